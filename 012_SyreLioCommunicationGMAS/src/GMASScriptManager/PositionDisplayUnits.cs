@@ -1,0 +1,20 @@
+namespace SyreLio.Communication.GMAS.GMASScriptManager
+{
+    #region Arguments enums
+
+    /// <summary>
+    /// Explicit codes fix each value; 7 has no member, so casting 7 gives an unnamed value.
+    /// </summary>
+    public enum PositionDisplayUnits
+    {
+        NoConversion = 0x0000,
+        Micrometers = 0x0001,
+        Millimeters = 0x0002,
+        Inches = 0x0003,
+        Degrees = 0x0004,
+        Radians = 0x0005,
+        Other = 0x0006,
+        Asterisk = 0x0008
+    }
+    #endregion
+}

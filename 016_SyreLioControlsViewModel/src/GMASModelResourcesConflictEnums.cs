@@ -1,0 +1,19 @@
+namespace SyreLio.Controls.ViewModel
+{
+    /// <summary>
+    /// None means no action was performed.
+    /// </summary>
+    public enum GMASResourcesConflicPreformedActions
+    {
+        Download,
+        Upload,
+        EthConfig,
+        None,
+    }
+
+    public enum GMASResourcesConflictModes
+    {
+        UploadOrDownload,
+        UploadOrNewConfiguration,
+    }
+}

@@ -1,0 +1,13 @@
+namespace SyreLio.Core.Base.Collections
+{
+	/// <summary>
+	/// Kind of change made to a collection item.
+	/// </summary>
+	public enum CollectionItemAction
+	{
+		Add,
+		Remove,
+		Change,
+		Swap
+	}
+}

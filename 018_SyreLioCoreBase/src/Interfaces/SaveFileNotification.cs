@@ -1,0 +1,12 @@
+using SyreLio.Core.Base.InversionOfController.Interfaces;
+using Microsoft.Practices.Prism.Events;
+
+namespace SyreLio.Core.Base.Interfaces
+{
+    /// <summary>
+    /// Notifies the change of a file saving state
+    /// </summary>
+    public class SaveFileNotification : CompositePresentationEvent<IEditor>
+    {
+    }
+}

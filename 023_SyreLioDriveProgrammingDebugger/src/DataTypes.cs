@@ -1,0 +1,9 @@
+namespace SyreLio.DriveProgramming.Debugger
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class DataTypes
+    {
+    }
+}

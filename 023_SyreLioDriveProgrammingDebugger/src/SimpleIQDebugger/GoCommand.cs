@@ -1,0 +1,39 @@
+using SyreLio.Communication.Base;
+using SyreLio.Core.Messages;
+
+namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
+{
+    /// <summary>
+    /// Sends "DB##GO[0]" and reports a continue message, or the error on failure.
+    /// </summary>
+    public class GoCommand : BaseDebugCommand
+    {
+        public GoCommand()
+            : base()
+        {
+            _id = 55;
+        }
+        public override bool InvokeCommand()
+        {
+            return Command();
+        }
+
+        #region Command With Answer
+        private bool Command()
+        {
+            string ans="", err;
+            DebuggerInfoMessage d = new DebuggerInfoMessage();
+            d.Info = Properties.Resources.Continue_Debug;
+            if (!Communication.SendCommandCheckErr("DB##GO[0]", out ans, out err, 500))
+            {
+                d.Info = err;
+                InvokeHandler(d);
+                return false;
+            }
+            InvokeHandler(d);
+            return true;
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,40 @@
+using SyreLio.Communication.Base;
+using SyreLio.Core.Base.Strings;
+using SyreLio.Core.Messages;
+
+namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
+{
+    /// <summary>
+    /// Sends "DB##SI[0]" and reports a continue message, or the link's error on failure.
+    /// </summary>
+    public class StepInCommand : BaseDebugCommand
+    {
+        public StepInCommand()
+            : base()
+        {
+            _id = 53;
+        }
+        public override bool InvokeCommand()
+        {
+            return Command();
+        }
+
+        #region Command With Answer
+        private bool Command()
+        {
+            string ans="", err;
+            DebuggerInfoMessage d = new DebuggerInfoMessage();
+            d.Info = Properties.Resources.Continue_Debug;
+            if (!Communication.SendCommandCheckErr("DB##SI[0]", out ans, out err, 500))
+            {
+                d.Info = err;
+                InvokeHandler(d);
+                return false;
+            }
+            InvokeHandler(d);
+            return true;
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using SyreLio.Core.UI.DynamicDialog;
+using SyreLio.ErrorMapping.Model.Editing;
+using SyreLio.ErrorMapping.ViewModel.Properties;
+using System.Windows.Forms;
+
+namespace SyreLio.ErrorMapping.View.Converters.Gmas
+{
+    /// <summary>
+    ///  Class represent number of points converter 
+    /// </summary>
+    public class GmasNumberOfPointsConverter : IMultiValueConverter
+    {
+        /// <summary>
+        /// listErrTbl list collection
+        /// </summary>
+        private System.Collections.ObjectModel.ObservableCollection<GmasErrorDimensionTableModel> listErrTbl;
+
+        /// <summary>
+        /// index as int
+        /// </summary>
+        private int index;
+
+        /// <summary>
+        /// Method to convert value 
+        /// </summary>
+        /// <param name="values">values [0] = value(bining Text box), [1] = list of x table, [2] = list of y table, [3] = index</param>
+        /// <param name="targetType">The target type</param>
+        /// <param name="parameter">The parameter</param>
+        /// <param name="culture">The target culture</param>
+        /// <returns>value - converted value of the table, number of piont of gmas table </returns> 
+        public object Convert(object[] values, System.Type targetType, object parameter, CultureInfo culture)
+        {
+            if (values[0] == DependencyProperty.UnsetValue ||
+                (values[1] == DependencyProperty.UnsetValue && values[2] == DependencyProperty.UnsetValue) ||
+                values[3] == DependencyProperty.UnsetValue)
+            {
+                return values[0];
+            }
+
+            if (values[1] is System.Collections.ObjectModel.ObservableCollection<GmasErrorDimensionTableModel>)
+            {
+                this.listErrTbl = (System.Collections.ObjectModel.ObservableCollection<GmasErrorDimensionTableModel>)values[1];
+            }
+            else if (values[2] is System.Collections.ObjectModel.ObservableCollection<GmasErrorDimensionTableModel>)
+            {
+                this.listErrTbl = (System.Collections.ObjectModel.ObservableCollection<GmasErrorDimensionTableModel>)values[2];
+            }
+
+            this.index = (int)values[3];
+
+            return values[0].ToString();
+        }
+
+        /// <summary>
+        /// Converting from view to model
+        /// </summary>
+        /// <param name="value">the value</param>
+        /// <param name="targetTypes">the type</param>
+        /// <param name="parameter">the parameter</param>
+        /// <param name="culture">culture</param>
+        /// <returns>new object converted back</returns>
+        public object[] ConvertBack(object value, System.Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            int numberOfPointInput = 0;
+            int numberOfPointsMaxVal = 100000;
+
+            if (int.TryParse(value.ToString(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.CurrentCulture, out numberOfPointInput))
+            {
+                bool msgflag = false;
+
+                if (numberOfPointInput < 1)
+                {
+                    numberOfPointInput = 1;
+                    msgflag = true;
+                }
+                else
+                {
+                    if (this.listErrTbl != null)
+                    {
+                        for (int num = 0; num < this.listErrTbl.Count; num++)
+                        {
+                            if (num != this.index)
+                            {
+                                numberOfPointsMaxVal = numberOfPointsMaxVal / (this.listErrTbl[num].NumberOfPoint > 0 ? this.listErrTbl[num].NumberOfPoint : 1);
+                            }
+                        }
+                    }
+
+                    if (this.index == 2 && numberOfPointsMaxVal > 100) // Es darf für Z nicht mehr als 100 eingegeben werden
+                    {
+                        numberOfPointsMaxVal = 100;
+                    }
+
+                    if (numberOfPointInput > numberOfPointsMaxVal)
+                    {
+                        numberOfPointInput = numberOfPointsMaxVal;
+                        msgflag = true;
+                    }
+                }
+
+                if (msgflag)
+                {
+                    MessagePanel.ShowErrorMessagePanel(
+                        Resources.InvalidNumberOfPointsTitle,
+                        string.Format(Resources.InvalidNumberOfPointsMessage, 1, numberOfPointsMaxVal),
+                        MessageBoxButtons.OK);
+                }
+
+                return new object[] { numberOfPointInput };
+            }
+
+            return new object[] { value };
+        }
+    }
+}

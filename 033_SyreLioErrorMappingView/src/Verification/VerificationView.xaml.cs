@@ -1,0 +1,47 @@
+#region Using directives
+
+using System.Windows;
+using System.Windows.Controls;
+
+#endregion
+
+namespace SyreLio.ErrorMapping.View.Verification
+{
+    /// <summary>
+    /// Interaction logic for VerificationView.xaml
+    /// </summary>
+    public partial class VerificationView : UserControl
+    {
+        /// <summary>
+        /// Content for the recorder area, default null. It is typed as object so either a control
+        /// or a view model can be passed in.
+        /// </summary>
+        public static readonly DependencyProperty RecorderContentProperty =
+           DependencyProperty.Register("RecorderContent", typeof(object), typeof(VerificationView),
+               new UIPropertyMetadata(null));
+
+        /// <summary>
+        /// Content for the 3D chart area, with the same rules as RecorderContent.
+        /// </summary>
+        public static readonly DependencyProperty Chart3DContentProperty =
+          DependencyProperty.Register("Chart3DContent", typeof(object), typeof(VerificationView),
+              new UIPropertyMetadata(null));
+
+        public VerificationView()
+        {
+            InitializeComponent();
+        }
+
+        public object RecorderContent
+        {
+            get { return GetValue(RecorderContentProperty); }
+            set { SetValue(RecorderContentProperty, value); }
+        }
+
+        public object Chart3DContent
+        {
+            get { return GetValue(Chart3DContentProperty); }
+            set { SetValue(Chart3DContentProperty, value); }
+        }
+    }
+}

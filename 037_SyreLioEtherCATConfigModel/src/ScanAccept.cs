@@ -1,0 +1,12 @@
+namespace SyreLio.EtherCATConfig.Model
+{
+    //--- Accept Options
+    public enum ScanAccept
+    {
+        Equal,
+        NoEqual,
+        NoEqualOnlyGallerexRevision,
+        NoEqualBoot,
+        NewOnlyIO
+    };
+}

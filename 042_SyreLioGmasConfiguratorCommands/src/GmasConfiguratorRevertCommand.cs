@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Input;
+using SyreLio.GmasConfigurator.ViewModel;
+
+namespace SyreLio.GmasConfigurator.Commands
+{
+    /// <summary>
+    /// Enabled only when given a tool model whose changes can be reverted. Null or any other type
+    /// disables it, and Execute then does nothing.
+    /// </summary>
+    public class GmasConfiguratorRevertCommand : ICommand
+    {
+        #region ICommand Members
+
+        public bool CanExecute(object parameter)
+        {
+            GmasConfiguratorToolModel toolModel = parameter as GmasConfiguratorToolModel;
+            return toolModel != null && toolModel.ParamsModel.CanRevert;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public void Execute(object parameter)
+        {
+            GmasConfiguratorToolModel toolModel = parameter as GmasConfiguratorToolModel;
+            if (toolModel != null)
+            {
+                toolModel.Revert();
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,40 @@
+using SyreLio.GmasIEC61131Programming.Model;
+using SyreLio.GmasIEC61131Programming.Model.Events;
+using SyreLio.GmasIEC61131Programming.Tasks.Properties;
+using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+
+namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
+{
+	/// <summary>
+	/// Continues once the project reports disconnected; a communication error fails the task.
+	/// </summary>
+	public class DisconnectFromTargetTransition : OngoingTransition
+	{
+		public DisconnectFromTargetTransition(IOngoingStep nextStep) : base(nextStep)
+		{
+		}
+
+		public override OngoingStatus GetStatus(object data, int timeout)
+		{
+			OngoingTaskContext context = data as OngoingTaskContext;
+			if (context == null || context.Project == null || context.EventPublisher == null)
+			{
+				return OngoingStatus.Failed;
+			}
+
+			// Status is refreshed before reading ComStatus so the check does not use a stale
+			// value.
+			context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
+			switch (context.Project.ComStatus)
+			{
+				case OnProjectComStatus.Disconnected:
+					return OngoingStatus.Continue;
+				case OnProjectComStatus.Error:
+					context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.CommunicationError);
+					return OngoingStatus.Failed;
+				default:
+					return OngoingStatus.NeedToWait;
+			}
+		}
+	}
+}

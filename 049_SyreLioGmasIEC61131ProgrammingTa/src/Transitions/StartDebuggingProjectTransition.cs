@@ -1,0 +1,24 @@
+using SyreLio.GmasIEC61131Programming.Model;
+using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+
+namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
+{
+	/// <summary>
+	/// Also treats a stop at a breakpoint as a successful start.
+	/// </summary>
+	public class StartDebuggingProjectTransition : StartProjectTransition
+	{
+		public StartDebuggingProjectTransition(IOngoingStep nextStep)
+			: base(nextStep)
+		{
+		}
+
+		protected override bool IsProjectRunning(OngoingTaskContext context)
+		{
+			if (context.Project.AppStatus == (uint)GmasAppStatus.Breakpoint)
+				return true;
+
+			return base.IsProjectRunning(context);
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using SyreLio.GmasIEC61131Programming.Model;
+using SyreLio.GmasIEC61131Programming.Model.Events;
+using SyreLio.GmasIEC61131Programming.Tasks.Properties;
+using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+
+namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
+{
+	/// <summary>
+	/// Continues while a running, breakpoint or cycle-stepping application exists, or when there is
+	/// no application at all.
+	/// </summary>
+	public class StopProjectTransition : OngoingTransition
+	{
+		public StopProjectTransition(IOngoingStep nextStep) : base(nextStep)
+		{
+		}
+
+		public override OngoingStatus GetStatus(object data, int timeout)
+		{
+			OngoingTaskContext context = data as OngoingTaskContext;
+			if (context == null || context.Project == null || context.EventPublisher == null)
+			{
+				return OngoingStatus.Failed;
+			}
+
+			context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
+			switch (context.Project.ComStatus)
+			{
+				case OnProjectComStatus.Connected:
+                    switch (context.Project.AppStatus)
+					{
+						case (uint)GmasAppStatus.Running:
+						case (uint)GmasAppStatus.Breakpoint:
+						case (uint)GmasAppStatus.RunCycleSteppingAfterCycle:
+						case (uint)GmasAppStatus.RunCycleSteppingCycling:
+							return OngoingStatus.Continue;
+                        // A crashed application is waited on until the remaining timeout drops to
+                        // 100 or less, then the task continues anyway.
+                        case (uint)GmasAppStatus.RunCrashError:
+							if (timeout <= 100)
+							{
+								return OngoingStatus.Continue;
+							}
+							return OngoingStatus.NeedToWait;
+					}
+					// Any other application state while connected keeps waiting.
+					break;
+				case OnProjectComStatus.NoApplication:
+					return OngoingStatus.Continue;
+				case OnProjectComStatus.Error:
+					context.PrintBuildMessage(Resources.Transitions_Communication_error_Possible_IEC_Runtime_is_not_work);
+					return OngoingStatus.Failed;
+			}
+			return OngoingStatus.NeedToWait;
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using SyreLio.GmasIEC61131Programming.Model;
+using SyreLio.GmasIEC61131Programming.ViewModel.Messages;
+namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Graphic
+{
+    /// <summary>
+    /// For internal use. Edit graphic model editor select all command.
+    /// </summary>
+    public class EditGraphicSelectAllIECCommand : BaseCommandEx
+    {
+        /// <summary>
+        /// Defines the method to be called when the command is invoked.
+        /// </summary>
+        /// <param name="parameter">Data used by the command. If the command does not require data to be passed, this object can be set to null.</param>
+        public override void Execute(object parameter)
+        {
+            // The select-all is not done here; the model raises an editor command event for the
+            // graphic editor to handle.
+            ProgrammingModel model = GetProgrammingModel(parameter);
+            if (model == null) return;
+
+            GraphicModel graphic = GetGraphicModel(parameter);
+            if (graphic == null) return;
+
+            model.FireEditorCommand(new EditorCommandSelectAllArgv(graphic));
+        }
+
+        /// <summary>
+        /// Defines the method that determines whether the command can execute in its current state.
+        /// </summary>
+        /// <param name="parameter">Data used by the command.  If the command does not require data to be passed, this object can be set to null.</param>
+        /// <returns><c>true</c> if this instance can execute; otherwise, <c>false</c>.</returns>
+        public override bool CanExecute(object parameter)
+        {
+            ProgrammingModel model = GetProgrammingModel(parameter);
+            if (model == null) return false;
+
+            GraphicModel graphic = GetGraphicModel(parameter);
+            // Selecting leaves the graphic unchanged, so the read-only and connected states are
+            // not checked.
+            if (graphic == null || graphic.Project == null) return false;
+
+            // A missing editor context disables the command instead of throwing.
+            return graphic.EditorContext != null && graphic.EditorContext.CanSelectAll;
+        }
+    }
+}

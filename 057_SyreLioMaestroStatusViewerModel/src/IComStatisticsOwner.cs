@@ -1,0 +1,15 @@
+using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+
+namespace SyreLio.MaestroStatusViewer.Model
+{
+    /// <summary>
+    /// Describes a view model that contains communication statistics
+    /// </summary>
+    public interface IComStatisticsOwner
+    {
+        /// <summary>
+        /// Communication statistics shown by the owning view model.
+        /// </summary>
+        MMCComStatisticsEx ComStatistics { get; set; }
+    }
+}

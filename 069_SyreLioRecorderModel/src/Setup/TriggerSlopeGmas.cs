@@ -1,0 +1,23 @@
+namespace SyreLio.Recorder.Model.Setup
+{
+    /// <summary>
+    /// None is -1, so a default or zero-initialised value of this enum is Rising, not None; set
+    /// None explicitly when no slope is meant.
+    /// </summary>
+    public enum TriggerSlopeGmas
+    {
+        None = -1,
+        Rising = 0,
+        Falling = 1,
+        IntoWindow = 2,
+        OutsideWindow = 3,
+        Bg = 4,
+        Lt = 5,
+        InsideAWindow = 6,
+        OutsideAWindow = 7,
+        RisingWithMask = 8,
+        FallingWithMask = 9,
+        EqWithMask = 10,
+        NotEqWithMask = 11
+    }
+}

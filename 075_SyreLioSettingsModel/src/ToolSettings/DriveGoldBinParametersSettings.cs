@@ -1,0 +1,19 @@
+using System;
+using System.Xml.Serialization;
+
+namespace SyreLio.Settings.Model.ToolSettings
+{
+    [Serializable]
+    public class DriveGoldBinParametersSettings : ToolSettingsModel
+    {
+        public static string SettingsID = "DriveGoldBinParametersSettings";
+
+        /// <summary>
+        /// Uses DriveParametersFolder, the same folder the other drive parameter settings reset to.
+        /// </summary>
+        public override void ResetFolders(UserFilesModel userFilesModel)
+        {
+            LoadSavePath = userFilesModel.DriveParametersFolder;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Xml.Serialization;
+
+namespace SyreLio.Settings.Model.ToolSettings
+{
+	[Serializable]
+	public class DriveSimplIQFirmwareToolSettingsModel : ToolSettingsModel
+	{
+		public static string SettingsID = "DriveSimplIQFirmware";
+
+		/// <summary>
+		/// Resets to the user files root, not to a tool-specific folder.
+		/// </summary>
+		public override void ResetFolders(UserFilesModel userFilesModel)
+		{
+			LoadSavePath = userFilesModel.UserFilesPath;
+		}
+	}
+}

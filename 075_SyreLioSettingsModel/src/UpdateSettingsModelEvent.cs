@@ -1,0 +1,15 @@
+using Microsoft.Practices.Prism.Events;
+using SyreLio.Perspectives.Model.SettingsModel;
+
+namespace SyreLio.Settings.Model
+{
+    /// <summary>
+    /// Prism event whose payload is the CategoryItem being published.
+    /// </summary>
+    public class UpdateSettingsModelEvent : CompositePresentationEvent<CategoryItem>
+    {
+        public UpdateSettingsModelEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System.ComponentModel;
+using SyreLio.Core.Base.Enums;
+
+namespace SyreLio.Target.Model
+{
+	public delegate void MotionParametersChangeHandler(object sender, MotionParametersEventArgs eventArgs);
+
+	/// <summary>
+	/// The numeric values are not in declaration order and must keep these exact values. Rotary
+	/// types are even-numbered or 1, linear types are 2, 3 or 6, and steppers are 4 and 6.
+	/// </summary>
+	public enum MotorTypeEnum
+	{
+		RotaryBrush = 1,
+		RotaryStepper = 4,
+		RotaryBrushless = 0,
+		LinearDC = 3,
+		LinearStepper = 6,
+		LinearBrushless = 2
+	}
+
+	public delegate void ParameterUpdated(object sender, ParameterChangedEventArgs args);
+
+	public enum ParametersGroupType
+	{
+		Global,
+		Axis,
+		Vector,
+		DriveObject
+	}
+
+	/// <summary>
+	/// The explicit values 0 to 3 fix the numeric encoding of each state, so new members must not
+	/// reuse them.
+	/// </summary>
+	public enum RrFlag
+	{
+		ROff = 0,
+		RWait = 1,
+		REnd = 2,
+		RProgress = 3
+	}
+
+	public delegate void TargetSelectionChangeHandler(object sender, TargetSelectionEventArgs eventArgs);
+
+	/// <summary>
+	/// The numeric values are explicit and gap-free from 0 to 13, so append new types at the end
+	/// instead of renumbering. The EnumItem text is the display name shown through
+	/// EnumTypeConverter.
+	/// </summary>
+	[TypeConverter(typeof(EnumTypeConverter))]
+	public enum TargetType
+	{
+		[EnumItem("SimplIQ Drive", true, "SimplIQ Family Drive.")]
+		DriveSimpleIQ = 0,
+		[EnumItem("Gold Drive", true, "NG Family Drive.")]
+		DriveNG = 1,
+		[EnumItem("Platinum Drive", true, "Platinum Family Drive.")]
+		DrivePlatinum = 2,
+		[EnumItem("Gold Maestro EtherCAT", true, "Multi-Axis Motion Controller.")]
+		GMAS = 3,
+		[EnumItem("Gold Maestro CAN", true, "Multi-Axis Motion Controller.")]
+		GMASCAN = 4,
+		[EnumItem("SimplIQ Drive Maestro Network", true, "SimplIQ Family Drive on Maestro.")]
+		DriveSimpleIQGMASNetwork = 5,
+		[EnumItem("Gold Drive Maestro Network", true, "NG Family Drive on Maestro.")]
+		DriveNGGMASNetwork = 6,
+		[EnumItem("Gold Drive Maestro Gateway", true, "NG Family2 Drive.")]
+		DriveNGGMASHost = 7,
+		[EnumItem("SimplIQ Drive Maestro Gateway", true, "SimplIQ Family Drive on Maestro.")]
+		DriveSimpleIQGMASHost = 8,
+		[EnumItem("Group", true, "Group.")]
+		Group = 9,
+		[EnumItem("GroupReference", true, "GroupReference.")]
+		GroupReference = 10,
+		[EnumItem("IO Device Maestro Network", true, "IO Family Drive on Maestro.")]
+		DriveIOGMASNetwork = 11,
+		[EnumItem("Platinum Maestro EtherCAT", true, "Multi-Axis Motion Controller.")]
+		PMAS = 12,
+		[EnumItem("Platinum Maestro CAN", true, "Multi-Axis Motion Controller.")]
+		PMASCAN = 13
+	}
+
+	/// <summary>
+	/// The member names do not match the displayed divisors. For example, Divider1 has value 1 but
+	/// displays "2", and Divider4 has value 2 but displays "4". Convert by the numeric value or the
+	/// EnumItem text, never by parsing the name.
+	/// </summary>
+	[TypeConverter(typeof(EnumTypeConverter))]
+	public enum TimeDivider
+	{
+		[EnumItem("0", true, "0")]
+		Divider0 = 0,
+		[EnumItem("2", true, "2")]
+		Divider1 = 1,
+		[EnumItem("4", true, "4")]
+		Divider4 = 2,
+		[EnumItem("8", true, "8")]
+		Divider8 = 3,
+		[EnumItem("16", true, "16")]
+		Divider16 = 4
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Encoding of a drive command's value.
+/// </summary>
+public enum DriveCommandType
+{
+    Integer,
+    Float,
+    BitField
+}

@@ -1,0 +1,26 @@
+namespace SyreLio.Target.Model
+{
+    /// <summary>
+    /// Values are explicit and run without gaps from 0 to 15. Keep existing numbers fixed when
+    /// adding members, because code may store or compare the numeric value.
+    /// </summary>
+    public enum ExtendedTargetType
+    {
+        DriveSimpleIQ = 0,
+        DriveNG = 1,
+        GMAS = 2,
+        GMASCAN = 3,
+        DriveSimpleIQGMASNetwork = 4,
+        DriveNGGMASEthercatNetwork = 5,
+        DriveNGGMASCanNetwork = 6,
+        VirtualDriveNGGMASEthercatNetwork = 7,
+        VirtualDriveNGGMASCanNetwork = 8,
+        DriveNGGMASEthercatHost = 9,
+        DriveNGGMASCanHost = 10,
+        DriveSimpleIQGMASHost = 11,
+        Group = 12,
+        GroupReference = 13,
+        DriveIOGMASEthercatNetwork = 14,
+        DriveIOGMASCanNetwork = 15,
+    }
+}

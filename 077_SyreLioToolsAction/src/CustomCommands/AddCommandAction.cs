@@ -1,0 +1,26 @@
+using SyreLio.Controller.Action;
+using SyreLio.Tools.Model;
+using SyreLio.Tools.Model.CustomCommands;
+using System;
+
+namespace SyreLio.Tools.Action.CustomCommands
+{
+    public class AddCommandAction : IActionBaseExt<IToolModel>
+    {
+        public void Execute()
+        {
+        }
+
+        /// <summary>
+        /// A non-null model that is not a custom-command model makes the cast yield null and throws
+        /// here.
+        /// </summary>
+        public void Execute(IToolModel param)
+        {
+            if (param != null)
+            {
+                (param as DriveCustomCmdToolModel).AddCommand();
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+namespace SyreLio.Tools.Action.CustomCommands
+{
+    #region Usings
+
+    using SyreLio.Controller.Action;
+    using SyreLio.Tools.Model.CustomCommands;
+    using SyreLio.Tools.Model;
+    #endregion
+
+    /// <summary>
+    /// Moves the selected custom command down one place.
+    /// </summary>
+    [ActionModel(typeof(MoveDownCommandActionModel))]
+    public class MoveDownCommandAction : IActionBaseExt<SyreLio.Tools.Model.IToolModel>
+    {
+        #region Public Methods
+
+        public void Execute()
+        {
+
+        }
+
+        /// <summary>
+        /// Executes the MoveDownCommandAction.
+        /// </summary>
+        public void Execute(SyreLio.Tools.Model.IToolModel param)
+        {
+            // The model must be a DriveCustomCmdToolModel; the cast result is not checked.
+            if (param != null)
+            {
+                (param as DriveCustomCmdToolModel).MoveDownCommand();
+            }
+        }
+        #endregion
+    }
+}

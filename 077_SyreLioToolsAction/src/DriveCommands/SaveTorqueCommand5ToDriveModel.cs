@@ -1,0 +1,15 @@
+namespace SyreLio.Tools.Action.DriveCommands
+{
+    public class SaveTorqueCommand5ToDriveModel : SingleAxisMotionToolBaseAction
+    {
+        #region Overrides of SingleAxisMotionToolBaseAction
+
+        protected override void ExecuteInner()
+        {
+            // This runs only after the base connection check and copies torque command 5 into the
+            // drive model.
+            _targetModel.TorqueCommand = _toolModel.MotionAreaCurrentTorqueCommand5;
+        }
+        #endregion
+    }
+}

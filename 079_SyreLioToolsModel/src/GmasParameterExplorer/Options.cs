@@ -1,0 +1,97 @@
+namespace SyreLio.Tools.Model.GmasParameterExplorer
+{
+    using System;
+    using System.Xml;
+    using System.IO;
+
+    /// <summary>
+    /// Summary description for <see cref="Options"/>.
+    /// </summary>
+    public partial class Options : IXmlEnable
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Options"/> class.
+        /// </summary>
+        public Options()
+        {
+            // The document is created once and kept, so Save appends into this same instance and
+            // writes it back to the same file.
+            doc = new XmlDocument();
+            // All three options default to true; Load only overrides a value when its node exists
+            // and parses as a boolean.
+            SaveAbsentParametersofData = true;
+            SaveAbsentParametersofPersonality = true;
+            SaveDefectParameters = true;
+        }
+
+        /// <summary>Gets or sets the save absent parametersof personality.</summary>
+        public bool SaveAbsentParametersofPersonality { get; set; }
+
+        /// <summary>Gets or sets the save absent parametersof data.</summary>
+        public bool SaveAbsentParametersofData { get; set; }
+
+        /// <summary>Gets or sets the save defect parameters.</summary>
+        public bool SaveDefectParameters { get; set; }
+
+        #region Values
+
+        /// <summary>
+        /// The doc.
+        /// </summary>
+        private XmlDocument doc;
+
+        /// <summary>
+        /// The filename.
+        /// </summary>
+        private string filename = "Options.xml";
+
+        /// <summary>
+        /// Loads this instance.
+        /// </summary>
+        private void Load()
+        {
+            // A missing options file is an error here rather than a fallback to the defaults set
+            // in the constructor.
+            if (!File.Exists(this.filename))
+            {
+                throw new Exception(string.Format("GMAS Parameters Values file {0} is absent", this.filename));
+            }
+
+            doc.Load(this.filename);
+
+            bool parsed;
+
+            // SelectSingleNode on the document with a bare name matches only a root element of
+            // that name, so each option is read only when it is the document element.
+            var rootItem = doc.SelectSingleNode("SaveAbsentParametersofData");
+            if (rootItem != null && bool.TryParse(rootItem.InnerText, out parsed))
+            {
+                SaveAbsentParametersofData = parsed;
+            }
+
+            rootItem = doc.SelectSingleNode("SaveAbsentParametersofPersonality");
+            if (rootItem != null && bool.TryParse(rootItem.InnerText, out parsed))
+            {
+                SaveAbsentParametersofPersonality = parsed;
+            }
+
+            rootItem = doc.SelectSingleNode("SaveDefectParameters");
+            if (rootItem != null && bool.TryParse(rootItem.InnerText, out parsed))
+            {
+                SaveDefectParameters = parsed;
+            }
+        }
+
+        /// <summary>
+        /// Saves this instance.
+        /// </summary>
+        public void Save()
+        {
+            // The node from GetXmlNode is appended to the same document each time, so a second
+            // Save on a document that already has a root element will fail.
+            doc.AppendChild(GetXmlNode(doc));
+            doc.Save(filename);
+        }
+        #endregion
+    }
+}

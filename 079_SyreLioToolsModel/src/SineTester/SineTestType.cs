@@ -1,0 +1,24 @@
+using SyreLio.Core.Base.Elements;
+using SyreLio.Core.Base.Utilities;
+using SyreLio.Core.Base.ProtocolConfigurations;
+using DraleLix.Common.EASComponents;
+using SyreLio.Target.Model;
+using Common.Logging;
+
+namespace SyreLio.Tools.Model.SineTester
+{
+    /// <summary>
+    /// Which loop, or pair of loops, a sine test drives.
+    /// </summary>
+    public enum SineTestType
+    {
+        Current,
+        Velocity,
+        VelocityCurrent,
+        Position,
+        PositionCurrent,
+        PositionVelocity,
+        Yaw
+    }
+
+}

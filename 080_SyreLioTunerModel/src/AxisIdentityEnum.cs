@@ -1,0 +1,11 @@
+namespace SyreLio.Tuner.Model
+{
+    /// <summary>
+    /// The role of an axis within a paired setup.
+    /// </summary>
+    public enum AxisIdentityEnum
+    {
+        Master,
+        Slave
+    }
+}

@@ -1,0 +1,9 @@
+namespace SyreLio.Tuner.Model.CurrentPageModel
+{
+
+    public enum ControllerPlotType
+    {
+        Controller,
+        PreFilter
+    }
+}

@@ -1,0 +1,12 @@
+namespace SyreLio.Tuner.Model
+{
+    /// <summary>
+    /// The number of feedback devices on the axis, or none.
+    /// </summary>
+    public enum FeedbackEnum
+    {
+        Single,
+        Dual,
+        NoFeedback
+    }
+}

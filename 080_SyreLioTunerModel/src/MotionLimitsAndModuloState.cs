@@ -1,0 +1,13 @@
+namespace SyreLio.Tuner.Model
+{
+    /// <summary>
+    /// Whether motion is bounded by limits or wraps around with modulo, plus an error state.
+    /// </summary>
+    public enum MotionLimitsAndModuloState
+    {
+        Error,
+        MotionLimits,
+        Modulo,
+        Modulo32bit
+    }
+}

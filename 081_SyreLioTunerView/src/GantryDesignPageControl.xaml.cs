@@ -1,0 +1,52 @@
+using System.Windows;
+using System.Windows.Controls;
+using SyreLio.Core.UI.WPF.TreeWithPages;
+using SyreLio.Recorder.View;
+using SyreLio.Tuner.ViewModel;
+using SyreLio.Tools.Model;
+
+namespace SyreLio.Tuner.View
+{
+    /// <summary>
+    /// Interaction logic for GantryDesignPageControl.xaml
+    /// </summary>
+    public partial class GantryDesignPageControl : UserControl, IPageViewWithRecorder
+    {
+        private GantryDesignVM _pageModel;
+
+        public IPageModel PageModel
+        {
+            get
+            {
+                return _pageModel;
+            }
+            set
+            {
+                // A page model that is not a GantryDesignVM becomes null here, and the recorder
+                // lines below then throw.
+                _pageModel = value as GantryDesignVM;
+                DataContext = _pageModel;
+
+                // The recorder ID is set to its runtime type name before Activate, so every
+                // recorder of the same type gets the same ID.
+                _pageModel.Model.RecorderModel.ID = _pageModel.Model.RecorderModel.GetType().Name;
+                _pageModel.Model.RecorderModel.Activate();
+            }
+        }
+
+        /// <summary>
+        /// RecorderContent defaults to null until the hosting page supplies a recorder view.
+        /// </summary>
+        public static readonly DependencyProperty RecorderContentProperty = DependencyProperty.Register("RecorderContent", typeof(RecorderViewExt), typeof(GantryDesignPageControl), new UIPropertyMetadata(null));
+        public RecorderViewExt RecorderContent
+        {
+            get { return (RecorderViewExt)GetValue(RecorderContentProperty); }
+            set { SetValue(RecorderContentProperty, value); }
+        }
+        
+        public GantryDesignPageControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
+{
+    /// <summary>
+    /// Current stage of a workspace files download; Idle means no stage is running.
+    /// </summary>
+    public enum DownloadStageEnum
+    {
+        Idle,
+        Firmware,
+        DeviceParameters,
+        UserPrograms,
+        GmasUserFiles
+    }
+}

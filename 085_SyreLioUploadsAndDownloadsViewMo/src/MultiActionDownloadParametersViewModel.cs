@@ -1,0 +1,71 @@
+namespace SyreLio.UploadsAndDownloads.ViewModel
+{
+	using System.ComponentModel.DataAnnotations;
+	using System.Windows;
+
+	using SyreLio.Communication.Drive;
+	using SyreLio.Communication.GMAS;
+	using SyreLio.Controls.Attributes;
+	using SyreLio.Controls.Model.Element;
+	using SyreLio.Controls.ViewModel.FilteredTreeList;
+	using SyreLio.Controls.ViewModel.UIContent;
+	using SyreLio.Domain;
+	using SyreLio.E103.Model.UIContent;
+	using SyreLio.Target.Model;
+	using SyreLio.Target.Model.TargetDevices;
+	using SyreLio.Target.Model.TargetDevices.DriveObjects;
+	using SyreLio.Target.Model.TargetDevices.GMAS;
+	using SyreLio.UploadsAndDownloads.Model;
+	using SyreLio.UploadsAndDownloads.Model.Common;
+	using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
+	using SyreLio.UploadsAndDownloads.ViewModel.Properties;
+	using SyreLio.Workspace.Model.Common;
+	using SyreLio.Workspace.ViewModel.Common;
+
+	using DraleLix.Drive.EASComponents.UploadsAndDownloads;
+
+	using GalaSoft.MvvmLight.Messaging;
+
+  public class MultiActionDownloadParametersViewModel : MultiActionViewModel
+  {
+
+    #region Fields
+
+    /// <summary>
+    /// Starts true, so load-to-RAM is on unless the user turns it off.
+    /// </summary>
+    private bool loadParameters = true;
+
+    #endregion
+
+    #region Public properties
+
+    public bool LoadParameters
+    {
+      get
+      {
+        return this.loadParameters;
+      }
+
+      set
+      {
+        this.loadParameters = value;
+        this.NotifyPropertyChanged("LoadParameters");
+      }
+    }
+
+    #endregion
+    public override void SaveSettingsObject()
+    {
+      // Only the RN and SQ parameter download modes get a settings object. In other modes
+      // Model.SettingsObject is left as it was.
+      if (Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadRNParam ||
+        Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadSQParam)
+      {
+        var settings = new DownloadBinSettings();
+        settings.LoadToRAM = LoadParameters;
+        Model.SettingsObject = settings;
+      }
+    }
+  }
+}

@@ -1,0 +1,19 @@
+using SyreLio.View.Model.WorkspaceTree;
+using SyreLio.View.Core;
+using SyreLio.Core.UI.Tree;
+
+namespace SyreLio.View.Model.EnableDisableFunctions
+{
+    public class EnableIfTargetIsGMAS:IEnableFunction
+    {
+        public bool EnableMenuItem(WorkspaceTreeNodeViewModel nodeModel)
+        {
+            // Only the node type decides here; connection state plays no part.
+            if (nodeModel.NodeType == TreeNodeType.Gmas)
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}

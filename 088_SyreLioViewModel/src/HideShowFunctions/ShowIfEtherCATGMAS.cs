@@ -1,0 +1,13 @@
+using SyreLio.View.Model.WorkspaceTree;
+
+namespace SyreLio.View.Model.HideShowFunctions
+{
+    public class ShowIfEtherCATGMAS : IShowFunction
+    {
+        public bool ShowMenuItem(WorkspaceTreeNodeViewModel nodeModel)
+        {
+            // Throws when the node has no target.
+            return nodeModel.Target.IsEthercatMaestro();
+        }
+    }
+}

@@ -1,0 +1,49 @@
+namespace SyreLio.EtherCATDiagnostics.View
+{
+    using SyreLio.Core.Model;
+    using SyreLio.EtherCATDiagnostics.ViewModel;
+    using SyreLio.Tools.Model;
+    using SyreLio.View.Tools;
+
+    /// <summary>
+    /// Interaction logic for EtherCATDiagnosticsView.xaml
+    /// </summary>
+    public partial class EtherCATDiagnosticsView : IToolView, IHelpService
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="EtherCATDiagnosticsView"/> class.
+        /// </summary>
+        public EtherCATDiagnosticsView()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Gets the tool model.
+        /// </summary>
+        /// <value>The tool model.</value>
+        public IToolModel ToolModel
+        {
+            get
+            {
+                // A DataContext of any type other than EtherCatDiagnosticsViewModel throws here.
+                // Only a null DataContext yields null.
+                return this.DataContext != null ? (this.DataContext as EtherCatDiagnosticsViewModel).ToolModel : null;
+            }
+        }
+
+        /// <summary>
+        /// Gets the help key.
+        /// Key used to launch the help for the current presented content.
+        /// </summary>
+        public string HelpKey
+        {
+            get
+            {
+                // This assumes the tool model implements IHelpService. A null tool model or one
+                // without that interface throws InvalidCastException or NullReferenceException.
+                return ((IHelpService)this.ToolModel).HelpKey;
+            }
+        }
+    }
+}

@@ -1,0 +1,110 @@
+using System;
+using SyreLio.Communication.Base;
+using SyreLio.Communication.GMAS.GMASEvents;
+using SyreLio.Controller.Action;
+using SyreLio.Core.Base.Prism;
+using SyreLio.Core.UI.DynamicDialog;
+using SyreLio.EtherCATDiagnostics.Model;
+using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tools.Model;
+using SyreLio.EtherCATDiagnostics.Action.Properties;
+using Common.Logging;
+using System.Windows.Forms;
+
+namespace SyreLio.EtherCATDiagnostics.Action
+{
+    public partial class EtherCATResetDiagnosticsAction : IActionBaseExt<IToolModel>
+    {
+        private static readonly ILog Log = LogManager.GetLogger(typeof(EtherCATResetDiagnosticsAction));
+        private EtherCATDiagnosticsToolModel diagnosticToolModel;
+        private MMCNetwork mMcNetwork = null;
+
+        public void Execute()
+        {
+        }
+
+        /// <summary>
+        /// Reset entry point. Every guard logs and returns without touching the controller, so a
+        /// disconnected or non-polling target is left unchanged.
+        /// </summary>
+        public void Execute(IToolModel param)
+        {
+            Log.Info("EtherCAT Diagnostic Reset Error Counter Action started");
+            diagnosticToolModel = param as EtherCATDiagnosticsToolModel;
+            if (diagnosticToolModel == null)
+            {
+                Log.Error("EtherCATDiagnosticsActionStatistics:  diagnosticToolModel == null");
+                return;
+            }
+
+            if (diagnosticToolModel.SelectedTarget == null)
+            {
+                Log.Error("EtherCATDiagnosticsActionStatistics:  diagnosticToolModel.SelectedTarget == null");
+                return;
+            }
+
+            // This cast throws if the selected target is not a MaestroTargetModel, so only such
+            // targets reach this point.
+            if (((MaestroTargetModel)diagnosticToolModel.SelectedTarget).DisablePollingThreads)
+            {
+                Log.Error("EtherCATDiagnosticsActionStatistics:  DisablePollingThreads == true");
+                return;
+            }
+
+            if (!diagnosticToolModel.SelectedTarget.Connected)
+            {
+                Log.Error("EtherCATDiagnosticsActionStatistics:  SelectedTarget.Connected == false");
+                return;
+            }
+
+            var trg = diagnosticToolModel.SelectedTarget as MaestroTargetModel;
+            // On controllers in fatal state at or above this version, the system errors are reset
+            // first and the counters are reset only once the reply event arrives.
+            if (trg.IsFatalError && trg.GetComparableVersion() >= Core.Base.Strings.NotationConventions.GmasNewConfigFileFormatVersion)
+            {
+                try
+                {
+                    trg.ResetSystemErrors();
+                    // Subscribing after the reset call relies on the reply arriving later,
+                    // asynchronously.
+                    GMASCommunicationEventData.Subscribe(OnAsyncEvent);
+                }
+                catch (MMCException ex)
+                {
+                    Log.Error(Resource.Diagnostic_Tool + Resource.ResetCommStatistics_or_ResetCommDiagnostics_MMCException___, ex);
+                    MessagePanel.ShowErrorMessagePanel(Resource.Diagnostic_Tool, Resource.ResetCommStatistics_or_ResetCommDiagnostics_MMCException___ + ex, MessageBoxButtons.OK);
+                }
+            }
+            else
+            {
+                ResetCounter();
+            }
+        }
+
+        /// <summary>
+        /// Handles only the system-errors-reset reply, unsubscribing first so later replies do not
+        /// reset the counters again.
+        /// </summary>
+        private void OnAsyncEvent(GMASCommunicationEventData obj)
+        {
+            if (Enum.IsDefined(typeof(MC_FUNC_IDS), (int)obj.FunctionID) && obj.FunctionID == MC_FUNC_IDS.GMAS_MC_CFG_SYSTEM_ERRORS_RESET)
+            {
+                GMASCommunicationEventData.Unsubscribe(OnAsyncEvent);
+                // Counters are reset only while the tool is still active and visible; otherwise
+                // the reply is consumed without effect.
+                if (diagnosticToolModel != null
+                    && diagnosticToolModel.Active
+                    && diagnosticToolModel.Visible)
+                {
+                    ResetCounter();
+                    
+                    var x = obj as GMASComGlobalAsyncReplyEventData;
+                    // A nonzero reply error asks the tool UI to refresh.
+                    if (x != null && x.EventReplyError != 0)
+                        Messenger.Instance.GetEvent<UpdateToolModelUIEvent>().Publish(null);
+                }
+            }
+        }
+    }
+}
