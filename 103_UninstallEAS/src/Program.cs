@@ -13,6 +13,9 @@ namespace UninstallEAS
     class Program
     {
         static LogHelper logger;
+
+        // Mono has no system folder: there the root folder, which no deleted tree holds, stands in.
+        static String SystemFolder => String.IsNullOrEmpty(Environment.SystemDirectory) ? Path.GetPathRoot(Path.GetTempPath()) : Environment.SystemDirectory;
         static void Main(string[] args)
         {
             // The log lives in the user's local application data folder and is appended to on
@@ -64,7 +67,7 @@ namespace UninstallEAS
                     // Windows cannot remove a directory that is a process's current directory. The
                     // current directory is moved to the system folder first so it cannot sit
                     // inside the tree being deleted.
-                    Environment.CurrentDirectory = Environment.SystemDirectory;
+                    Environment.CurrentDirectory = SystemFolder;
                     DeleteDirectory(targetDir);
                 }
             }
@@ -172,7 +175,7 @@ namespace UninstallEAS
 
             if (Directory.Exists(args[2]))
             {
-                Environment.CurrentDirectory = Environment.SystemDirectory;
+                Environment.CurrentDirectory = SystemFolder;
                 DeleteDirectory(args[2]);
             }
         }
@@ -235,7 +238,7 @@ namespace UninstallEAS
 
             if (Directory.Exists(targetDir))
             {
-                Environment.CurrentDirectory = Environment.SystemDirectory;
+                Environment.CurrentDirectory = SystemFolder;
                 DeleteDirectory(targetDir);
             }
             else
