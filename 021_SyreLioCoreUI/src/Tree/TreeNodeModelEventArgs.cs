@@ -23,6 +23,10 @@ namespace SyreLio.Core.UI.Tree
 			Selected = selected;
 		}
 
+		public TreeNodeModelEventArgs( TreeNodeModel node ) : this( node, false )
+		{
+		}
+
 		public TreeNodeModelEventArgs() : this( null, false )
 		{
 		}
