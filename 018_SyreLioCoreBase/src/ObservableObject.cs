@@ -22,6 +22,42 @@ namespace SyreLio.Core.Base
     }
 
     /// <summary>
+    /// Base of the observable models: raises PropertyChanged for a property named as a string, or
+    /// with the value it held before the change. Others (a dynamic tooltip) may raise it too,
+    /// through <see cref="Interfaces.IUpdateTargetProperty"/>.
+    /// </summary>
+    public class ObservableObject : System.ComponentModel.INotifyPropertyChanged, Interfaces.IUpdateTargetProperty
+    {
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Raised on every call, whether or not the value really changed.
+        /// </summary>
+        public virtual void RaisePropertyChanged(string propertyName)
+        {
+            FirePropertyChanged(new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Raises PropertyChanged with <see cref="ExPropertyChangedEventArgs"/>, so handlers can read
+        /// the value the property held before the change.
+        /// </summary>
+        protected void RaiseExPropertyChanged(string propertyName, object oldValue)
+        {
+            FirePropertyChanged(new ExPropertyChangedEventArgs(propertyName, oldValue));
+        }
+
+        private void FirePropertyChanged(System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+    }
+
+    /// <summary>
     /// Observable object extended with image name property.
     /// </summary>
     public class ObservableObjectWithImage : ObservableObject

@@ -8,6 +8,10 @@ namespace SyreLio.Core.Base.Collections
 		Add,
 		Remove,
 		Change,
-		Swap
+		Swap,
+		/// <summary>
+		/// An item put in place of another at the same index.
+		/// </summary>
+		Replace
 	}
 }

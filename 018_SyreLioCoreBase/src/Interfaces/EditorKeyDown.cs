@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using SyreLio.Core.Base.InversionOfController.Interfaces;
 using Microsoft.Practices.Prism.Events;
 
 namespace SyreLio.Core.Base.Interfaces

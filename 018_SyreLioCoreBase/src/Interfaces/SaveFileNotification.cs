@@ -1,4 +1,3 @@
-using SyreLio.Core.Base.InversionOfController.Interfaces;
 using Microsoft.Practices.Prism.Events;
 
 namespace SyreLio.Core.Base.Interfaces

@@ -805,5 +805,19 @@ return
         /// </summary>
         public static readonly System.Drawing.Color TargetBarFontColor = System.Drawing.Color.FromArgb(82, 96, 82);
         #endregion
+
+        #region Multi Axes Motion
+        /// <summary>
+        /// Names of the multi-axes motion model properties, as their change notifications carry
+        /// them.
+        /// </summary>
+        public const string IsInGSM = "IsInGSM";
+        public const string IsAsDefaultSetUp = "IsAsDefaultSetUp";
+        public const string IsKillRepetitiveAndHomeExEnable = "IsKillRepetitiveAndHomeExEnable";
+        public const string AbsolutePosition1 = "AbsolutePosition1";
+        public const string AbsolutePosition2 = "AbsolutePosition2";
+        public const string RelativePosition = "RelativePosition";
+        public const string PTPRelPosIsValid = "PTPRelPosIsValid";
+        #endregion
     }
 }

@@ -8,6 +8,10 @@ namespace SyreLio.Core.Base.Utils
 		Bottom,
 		Top,
 		Left,
-		Right
+		Right,
+		/// <summary>
+		/// All around a block of cells.
+		/// </summary>
+		Outside
 	}
 }
