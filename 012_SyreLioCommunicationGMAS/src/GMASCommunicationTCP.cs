@@ -14,22 +14,22 @@ using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS.GMASEvents;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.Common.EASComponents.Recording;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Recording;
-using MC_EXECUTION_MODE = SyreLio.GMAS.EASComponents.MMCLibDotNET.MC_EXECUTION_MODE;
-using MMCAxis = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCAxis;
-using MMCBulkRead = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCBulkRead;
-using MMCConnection = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCConnection;
-using MMCException = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCException;
-using MMCGroupAxis = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCGroupAxis;
-using MMCHostComm = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCHostComm;
-using MMCNetwork = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCNetwork;
-using MMCNode = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCNode;
-using MMCSingleAxis = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCSingleAxis;
-using MMC_BOOLEAN_PARAMETER_LIST_ENUM = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM;
-using MMC_PARAMETER_LIST_ENUM = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM;
+using MC_EXECUTION_MODE = DraleLix.GMAS.MMCLibDotNET.MC_EXECUTION_MODE;
+using MMCAxis = DraleLix.GMAS.MMCLibDotNET.MMCAxis;
+using MMCBulkRead = DraleLix.GMAS.MMCLibDotNET.MMCBulkRead;
+using MMCConnection = DraleLix.GMAS.MMCLibDotNET.MMCConnection;
+using MMCException = DraleLix.GMAS.MMCLibDotNET.MMCException;
+using MMCGroupAxis = DraleLix.GMAS.MMCLibDotNET.MMCGroupAxis;
+using MMCHostComm = DraleLix.GMAS.MMCLibDotNET.MMCHostComm;
+using MMCNetwork = DraleLix.GMAS.MMCLibDotNET.MMCNetwork;
+using MMCNode = DraleLix.GMAS.MMCLibDotNET.MMCNode;
+using MMCSingleAxis = DraleLix.GMAS.MMCLibDotNET.MMCSingleAxis;
+using MMC_BOOLEAN_PARAMETER_LIST_ENUM = DraleLix.GMAS.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM;
+using MMC_PARAMETER_LIST_ENUM = DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM;
 using SET_INCREMENTAL_ENCODER_POSITION_MODE = SyreLio.Communication.Base.SET_INCREMENTAL_ENCODER_POSITION_MODE;
 
 #endregion
@@ -1039,7 +1039,7 @@ namespace SyreLio.Communication.GMAS
 			{
 				MMCSingleAxis axis = GetSingleAxisByRef(axisRef);
 
-				SyreLio.GMAS.EASComponents.MMCLibDotNET.InternalArgs.SendReceiveCANRawData canRecData = null;
+				DraleLix.GMAS.MMCLibDotNET.InternalArgs.SendReceiveCANRawData canRecData = null;
 				try
 				{
 					axis.SendAndReceiveCANRawData(COB, length, data, out canRecData);

@@ -1,5 +1,5 @@
-using SyreLio.GMAS.EASComponents;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using SyreLio.Common.EASComponents;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS
 {

@@ -1,8 +1,8 @@
 using SyreLio.Communication.Base;
 using SyreLio.Core.Base;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET.InternalArgs;
+using DraleLix.GMAS.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET.InternalArgs;
 using DraleLix.Common.EASComponents;
 using DraleLix.Drive.EASComponents;
 using DraleLix.GMAS.MMCLibDotNET;

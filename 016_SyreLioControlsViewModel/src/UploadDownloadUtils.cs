@@ -1,6 +1,6 @@
 using Common.Logging;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

@@ -39,7 +39,7 @@ using SyreLio.View.Model.TableEditor;
 using SyreLio.ECAMTableEditor.Model.TableSettings.ECAMTableSettingsClone;
 using SyreLio.Core.Base.Undo;
 using SyreLio.View.Model.Commands;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System.Windows;
 using SyreLio.Target.Model.ErrorHandling.Logic;
 using System.Collections.ObjectModel;

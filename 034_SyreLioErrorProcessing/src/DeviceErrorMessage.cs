@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using Common.Logging;
 using System.Windows.Input;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.ErrorProcessing
 {

@@ -154,6 +154,15 @@ namespace SyreLio.ErrorProcessing
         }
 
         /// <summary>
+        /// Shows a message that no device error stands behind.
+        /// </summary>
+        /// <param name="message">The message.</param>
+        public void ShowErrorMessage(InternalErrorMessage message)
+        {
+            this.ShowErrorMessage(message, null);
+        }
+
+        /// <summary>
         /// Shows the error message.
         /// </summary>
         /// <param name="message">The message.</param>

@@ -32,6 +32,74 @@ namespace SyreLio.ErrorProcessing
         private InternalErrorMessageFactory()
         {
             this.rtfRegex = new Regex(this.strRegex);
+            // One table per category that has its own resource file; FileSystem, Modbus,
+            // ParameterExplorer, PathEditor, WorkspaceFilesDownload and MaestroStatusViewer have none.
+            this.Resources = new Dictionary<MessageCategoryEnum, ResourceManager>
+            {
+                { MessageCategoryEnum.Communication, Properties.Communication.ResourceManager },
+                { MessageCategoryEnum.Download, Properties.Download.ResourceManager },
+                { MessageCategoryEnum.DriveProgramming, Properties.DriveProgramming.ResourceManager },
+                { MessageCategoryEnum.EtherCAT, Properties.EtherCAT.ResourceManager },
+                { MessageCategoryEnum.GmasProgramming, Properties.GmasProgramming.ResourceManager },
+                { MessageCategoryEnum.Recorder, Properties.Recorder.ResourceManager },
+                { MessageCategoryEnum.Tuner, Properties.Tuner.ResourceManager },
+                { MessageCategoryEnum.Workspace, Properties.Workspace.ResourceManager },
+                { MessageCategoryEnum.Motion, Properties.DriveMotion.ResourceManager },
+                { MessageCategoryEnum.Global, Properties.Global.ResourceManager },
+                { MessageCategoryEnum.GmasScriptManager, Properties.GmasScriptManager.ResourceManager },
+                { MessageCategoryEnum.ErrorMapping, Properties.ErrorMapping.ResourceManager },
+                { MessageCategoryEnum.ApplicationTools, Properties.ApplicationTools.ResourceManager },
+                { MessageCategoryEnum.ExperimentTools, Properties.ExperimentTools.ResourceManager },
+                { MessageCategoryEnum.EcamTableEditor, Properties.EcamTableEditor.ResourceManager },
+            };
+            // The callers' other categories read the table that holds the codes they ask for.
+            this.Resources[MessageCategoryEnum.ConnectionToDrive] = Properties.Communication.ResourceManager;
+            this.Resources[MessageCategoryEnum.Initialization] = Properties.Communication.ResourceManager;
+            this.Resources[MessageCategoryEnum.Stage] = Properties.Communication.ResourceManager;
+            this.Resources[MessageCategoryEnum.Message] = Properties.Download.ResourceManager;
+            this.Resources[MessageCategoryEnum.DriveMessage] = Properties.DriveMotion.ResourceManager;
+            this.Resources[MessageCategoryEnum.Faults] = Properties.DriveMotion.ResourceManager;
+            this.Resources[MessageCategoryEnum.MotorMessage] = Properties.DriveMotion.ResourceManager;
+            this.Resources[MessageCategoryEnum.MultiAxesMotion] = Properties.DriveMotion.ResourceManager;
+            this.Resources[MessageCategoryEnum.NormalProductRestricted] = Properties.DriveMotion.ResourceManager;
+            this.Resources[MessageCategoryEnum.RequestedDataCanNotBeRetrivedFormDeviceException] = Properties.DriveMotion.ResourceManager;
+            this.Resources[MessageCategoryEnum.RunTimeError] = Properties.DriveMotion.ResourceManager;
+            this.Resources[MessageCategoryEnum.ERROR] = Properties.DriveProgramming.ResourceManager;
+            this.Resources[MessageCategoryEnum.MAJOR] = Properties.DriveProgramming.ResourceManager;
+            this.Resources[MessageCategoryEnum.Serialization] = Properties.EcamTableEditor.ResourceManager;
+            this.Resources[MessageCategoryEnum.XmlValidationError] = Properties.EcamTableEditor.ResourceManager;
+            this.Resources[MessageCategoryEnum.CommunicationError] = Properties.EtherCAT.ResourceManager;
+            this.Resources[MessageCategoryEnum.InfoMessage] = Properties.EtherCAT.ResourceManager;
+            this.Resources[MessageCategoryEnum.MessageBox] = Properties.EtherCAT.ResourceManager;
+            this.Resources[MessageCategoryEnum.eINACTION] = Properties.ExperimentTools.ResourceManager;
+            this.Resources[MessageCategoryEnum.FileError] = Properties.ExperimentTools.ResourceManager;
+            this.Resources[MessageCategoryEnum.Information] = Properties.ExperimentTools.ResourceManager;
+            this.Resources[MessageCategoryEnum.MAS_TOOL] = Properties.ExperimentTools.ResourceManager;
+            this.Resources[MessageCategoryEnum.InvalidDataOrValue] = Properties.Recorder.ResourceManager;
+            this.Resources[MessageCategoryEnum.MoutionControlErrorKey] = Properties.Recorder.ResourceManager;
+            this.Resources[MessageCategoryEnum.ToolSpecificMessages] = Properties.Recorder.ResourceManager;
+            this.Resources[MessageCategoryEnum.USER_ERROR] = Properties.Recorder.ResourceManager;
+            this.Resources[MessageCategoryEnum.DataError] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.Error_v2193] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.ErrorsThatShouldNotOccurInUse] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.HandledError] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.Info] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.Internal] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.Invalid] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.INVALID_CURRENT_CONTROLLER] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.NonCritical] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.Operational] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.SoftErrDialog] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.System] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.Tool] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.TunerTool] = Properties.Tuner.ResourceManager;
+            this.Resources[MessageCategoryEnum.BadParameters] = Properties.Workspace.ResourceManager;
+            this.Resources[MessageCategoryEnum.IoError] = Properties.Workspace.ResourceManager;
+            this.Resources[MessageCategoryEnum.MaestroErrorMessage] = Properties.Workspace.ResourceManager;
+            this.Resources[MessageCategoryEnum.MaestroWarning] = Properties.Workspace.ResourceManager;
+            this.Resources[MessageCategoryEnum.NoMemorySpace] = Properties.Workspace.ResourceManager;
+            this.Resources[MessageCategoryEnum.OperationRefusal] = Properties.Workspace.ResourceManager;
+            this.Resources[MessageCategoryEnum.WorkspaceModification] = Properties.Workspace.ResourceManager;
         }
         #endregion
 

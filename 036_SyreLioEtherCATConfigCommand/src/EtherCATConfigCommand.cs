@@ -28,7 +28,7 @@ using SyreLio.EtherCATConfig.Model;
 using SyreLio.EtherCATConfig.Model.Errors;
 using SyreLio.EtherCATConfig.Model.Topology;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

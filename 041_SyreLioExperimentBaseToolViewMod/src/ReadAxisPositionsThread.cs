@@ -3,8 +3,8 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows;
 using SyreLio.ExperimentBaseTool.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET.InternalArgs;
+using DraleLix.GMAS.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET.InternalArgs;
 using SyreLio.Target.Model.TargetDevices;
 
 namespace SyreLio.ExperimentBaseTool.ViewModel

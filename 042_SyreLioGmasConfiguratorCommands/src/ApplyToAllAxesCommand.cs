@@ -284,7 +284,7 @@ namespace SyreLio.GmasConfigurator.Commands
                                                                                                _toolModel.GmasTarget);
                     }
                 }
-                catch (SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCException ex)
+                catch (DraleLix.GMAS.MMCLibDotNET.MMCException ex)
                 {
                     // Other exception types are not caught here and end the whole run.
                     error.errorID = (int)ex.MMCError;

@@ -7,7 +7,7 @@ using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Controls.Workspace.WPF;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.UI.WPF;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasConfigurator.ViewModel;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
@@ -215,7 +215,7 @@ namespace SyreLio.GmasConfigurator.Commands
                         invalidValue = toolModel.GmasTarget.ParameterContainer.UpdateParameter( param, axisName, pair.Value, toolModel.GmasTarget);
                     }
                 }
-                catch (GMAS.EASComponents.MMCLibDotNET.MMCException e)
+                catch (DraleLix.GMAS.MMCLibDotNET.MMCException e)
                 {
                     error.errorID = (int)e.MMCError;
                 }

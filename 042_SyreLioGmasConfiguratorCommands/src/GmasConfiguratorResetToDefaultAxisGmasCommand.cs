@@ -1,5 +1,5 @@
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasConfigurator.ViewModel;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;

@@ -94,7 +94,7 @@ namespace SyreLio.GmasConfigurator.Commands
                     modulusModel.Lowmodulo = resultLow;
                 }
             }
-            catch (SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCException ex)
+            catch (DraleLix.GMAS.MMCLibDotNET.MMCException ex)
             {
                 Log.Error("Exception -", ex);
                 var err = new GMAS_ERROR { errorID = (int)ex.MMCError };
@@ -125,7 +125,7 @@ namespace SyreLio.GmasConfigurator.Commands
                     modulusModel.Himodulo = resultHigh;
                 }
             }
-            catch (SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCException ex)
+            catch (DraleLix.GMAS.MMCLibDotNET.MMCException ex)
             {
                 Log.Error("Exception -", ex);
                 var err = new GMAS_ERROR { errorID = (int)ex.MMCError };

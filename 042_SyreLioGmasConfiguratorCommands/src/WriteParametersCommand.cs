@@ -7,7 +7,7 @@ using SyreLio.Communication.Base;
 using SyreLio.Controls.Model;
 using SyreLio.Controls.Model.Controls;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasConfigurator.Commands.Properties;
 using SyreLio.GmasConfigurator.ViewModel;
 using SyreLio.GmasConfigurator.ViewModel.Model;

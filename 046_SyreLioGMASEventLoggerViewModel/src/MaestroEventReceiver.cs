@@ -20,7 +20,7 @@ namespace SyreLio.GMASEventLogger.ViewModel
 	using SyreLio.Core.Base.Prism;
 	using SyreLio.Core.Model;
 	using SyreLio.Core.XML;
-	using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+	using DraleLix.GMAS.MMCLibDotNET;
 	using SyreLio.GMASEventLogger.Model;
 	using SyreLio.GMASEventLogger.Model.Data;
 	using SyreLio.GMASEventLogger.ViewModel.Properties;

@@ -25,7 +25,7 @@ using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Personality;

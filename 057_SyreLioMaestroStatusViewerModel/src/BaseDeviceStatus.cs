@@ -3,7 +3,7 @@ using SyreLio.Communication.Base;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.UI.WPF.Converters;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.TargetDevices;

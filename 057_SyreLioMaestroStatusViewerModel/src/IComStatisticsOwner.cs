@@ -1,4 +1,4 @@
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.MaestroStatusViewer.Model
 {

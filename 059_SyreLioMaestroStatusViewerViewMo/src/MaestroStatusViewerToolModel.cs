@@ -28,7 +28,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
     using SyreLio.Settings.Model.ToolSettings;
     using SyreLio.Target.Model;
     using SyreLio.Target.Model.TargetDevices;
-    using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET;
     using SyreLio.Main.Model;
     using SyreLio.Communication.Base;
     using SyreLio.Workspace.Action;

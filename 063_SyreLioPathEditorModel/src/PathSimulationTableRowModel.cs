@@ -1,6 +1,6 @@
 using SyreLio.Core.Base;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasScriptManager.Model.Commands;
 using SyreLio.Core;
 using SyreLio.Target.Model;

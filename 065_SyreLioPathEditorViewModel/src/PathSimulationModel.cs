@@ -10,7 +10,7 @@ using SyreLio.Core.Base.Utils;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.ErrorProcessing;
 using SyreLio.GmasScriptManager.Model.Commands;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.View.Model.TableEditor;
 using SyreLio.PathEditor.Model;
 using SyreLio.PathEditor.ViewModel.Commands;

@@ -11,7 +11,7 @@ using SyreLio.Core.Base.Utils;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.UI.WPF.TableEditor;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasScriptManager.Action;
 using SyreLio.GmasScriptManager.Action.CommonActions;
 using SyreLio.GmasScriptManager.Model;
@@ -1087,7 +1087,7 @@ namespace SyreLio.PathEditor.ViewModel
                             double maxValue;
                             //init max velocity from bus.
                             if (gmasCommunication.ReadParameterFromAxis(relevantTarget.Name,
-                                GMAS.EASComponents.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_VEL,
+                                DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_VEL,
                                 -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.OK)
                             {
                                 upperLimits.MaxVelocity = maxValue;
@@ -1098,7 +1098,7 @@ namespace SyreLio.PathEditor.ViewModel
                             }
                             //init max acceleration value from bus.
                             if (gmasCommunication.ReadParameterFromAxis(relevantTarget.Name,
-                                GMAS.EASComponents.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_ACC,
+                                DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_ACC,
                                 -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.OK)
                             {
                                 upperLimits.MaxAcceleration = maxValue;
@@ -1109,7 +1109,7 @@ namespace SyreLio.PathEditor.ViewModel
                             }
                             //init max jerk value from bus.
                             if (gmasCommunication.ReadParameterFromAxis(relevantTarget.Name,
-                                GMAS.EASComponents.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_JERK,
+                                DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_JERK,
                                 -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.OK)
                             {
                                 upperLimits.MaxJerk = maxValue;

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using gmas = SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using gmas = DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Target.Model
 {

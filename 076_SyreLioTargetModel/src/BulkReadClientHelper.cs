@@ -1,4 +1,4 @@
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System;
 using System.Collections.Generic;
 using System.Linq;

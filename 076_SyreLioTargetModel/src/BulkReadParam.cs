@@ -1,5 +1,5 @@
 using System;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 
 namespace SyreLio.Target.Model

@@ -50,17 +50,17 @@ namespace SyreLio.Target.Model
     /// </summary>
     public class IntBulkReadParam : BulkReadParam
     {
-        public IntBulkReadParam( string name, GMAS.EASComponents.MMCLibDotNET.NC_PARAM_NAMES_ENUM low) : base(name,low,null,typeof(int)) { }
+        public IntBulkReadParam( string name, DraleLix.GMAS.MMCLibDotNET.NC_PARAM_NAMES_ENUM low) : base(name,low,null,typeof(int)) { }
     }
 
     public class UintBulkReadParam : BulkReadParam
     {
-        public UintBulkReadParam( string name, GMAS.EASComponents.MMCLibDotNET.NC_PARAM_NAMES_ENUM low) : base( name, low, null, typeof(uint)) { }
+        public UintBulkReadParam( string name, DraleLix.GMAS.MMCLibDotNET.NC_PARAM_NAMES_ENUM low) : base( name, low, null, typeof(uint)) { }
     }
 
     public class FloatBulkReadParam : BulkReadParam
     {
-        public FloatBulkReadParam(string name, GMAS.EASComponents.MMCLibDotNET.NC_PARAM_NAMES_ENUM low) : base(name, low, null, typeof(float)) { }
+        public FloatBulkReadParam(string name, DraleLix.GMAS.MMCLibDotNET.NC_PARAM_NAMES_ENUM low) : base(name, low, null, typeof(float)) { }
     }
 
     public class DoubleBulkReadParam : BulkReadParam
@@ -69,7 +69,7 @@ namespace SyreLio.Target.Model
         /// The only descriptor that passes a second parameter name, for values built from a low and
         /// a high part.
         /// </summary>
-        public DoubleBulkReadParam(string name, GMAS.EASComponents.MMCLibDotNET.NC_PARAM_NAMES_ENUM low, GMAS.EASComponents.MMCLibDotNET.NC_PARAM_NAMES_ENUM hidh) : base(name,low,hidh,typeof(double)) { }
+        public DoubleBulkReadParam(string name, DraleLix.GMAS.MMCLibDotNET.NC_PARAM_NAMES_ENUM low, DraleLix.GMAS.MMCLibDotNET.NC_PARAM_NAMES_ENUM hidh) : base(name,low,hidh,typeof(double)) { }
     }
     #endregion
 }

@@ -10,8 +10,8 @@ namespace SyreLio.Target.Model
     using DraleLix.Common.EASComponents.Personality;
     using System.Resources;
     using Core.Base;
-    using GMAS.EASComponents.MMCLibDotNET;
-    using GMAS.EASComponents.MMCLibDotNET.InternalArgs;
+    using DraleLix.GMAS.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET.InternalArgs;
     using SyreLio.Communication.GMAS;
     using System.Threading;
     
@@ -613,9 +613,9 @@ namespace SyreLio.Target.Model
             return groupParamArgs;
         }
 
-        public static SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCNode GetMMCNode(GMASNetworkTargetModel gmasTargetModel)
+        public static DraleLix.GMAS.MMCLibDotNET.MMCNode GetMMCNode(GMASNetworkTargetModel gmasTargetModel)
         {
-            SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCNode mmcNode = null;
+            DraleLix.GMAS.MMCLibDotNET.MMCNode mmcNode = null;
             if (gmasTargetModel.Axis != null)
             {
                 // The Axis reference wins over MmcNode when both are set.

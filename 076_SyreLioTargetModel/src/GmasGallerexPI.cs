@@ -6,7 +6,7 @@ using System.Xml;
 using Common.Logging;
 using SyreLio.Core.XML;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.GMAS.MMCLibDotNET.Recording;
 
 namespace SyreLio.Target.Model
@@ -183,8 +183,8 @@ namespace SyreLio.Target.Model
                 Name = XmlUtils.GetAttributeText(xmlNodeVariable, "DisplayName")
             };
 
-            GMAS.EASComponents.MMCLibDotNET.LARGE_VAR_TYPE largeVarType = var.LargeVarType = (LARGE_VAR_TYPE)(-1);
-            GMAS.EASComponents.MMCLibDotNET.VAR_TYPE varType = var.VarType = (VAR_TYPE)(- 1);
+            DraleLix.GMAS.MMCLibDotNET.LARGE_VAR_TYPE largeVarType = var.LargeVarType = (LARGE_VAR_TYPE)(-1);
+            DraleLix.GMAS.MMCLibDotNET.VAR_TYPE varType = var.VarType = (VAR_TYPE)(- 1);
 
             short size;
             if (!Int16.TryParse(var.BitSize, out size))

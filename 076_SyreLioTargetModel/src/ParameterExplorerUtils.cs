@@ -1,7 +1,7 @@
 using System;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using gmas = SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using gmas = DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Target.Model
 {

@@ -5,7 +5,7 @@ namespace SyreLio.Target.Model
     using Common.Logging;
 
     using SyreLio.Communication.Drive;
-    using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET;
     using SyreLio.Target.Model.TargetDevices;
 
     /// <summary>

@@ -9,7 +9,7 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utilities;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;

@@ -16,7 +16,7 @@ using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.ErrorProcessing;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.UploadsAndDownloads.Model;

@@ -10,7 +10,7 @@ using Common.Logging;
 using SyreLio.Communication.GMAS;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.UploadsAndDownloads.Model;

@@ -2,7 +2,7 @@ using Common.Logging;
 using SyreLio.Controller.Action;
 using SyreLio.Communication.GMAS;
 using SyreLio.Workspace.Model.Action.Network;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Main.Model;

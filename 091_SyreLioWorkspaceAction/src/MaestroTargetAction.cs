@@ -2,7 +2,7 @@ using System;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Workspace.Action.Properties;

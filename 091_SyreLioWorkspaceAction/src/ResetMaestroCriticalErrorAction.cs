@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using SyreLio.Controller.Action;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.TargetDevices;

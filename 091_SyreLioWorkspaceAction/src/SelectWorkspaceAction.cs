@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Common.Logging;
 using SyreLio.Controller.Action;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Workspace.Model;
 using SyreLio.Main.Model;

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.GMAS;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Main.Model;
@@ -166,15 +166,15 @@ namespace SyreLio.Workspace.Action
         /// <summary>
         /// Called when a load begins. Resets the progress entry for that load type to 0.
         /// </summary>
-        public void MaestroDownloadOnStart(int handle, global::SyreLio.GMAS.EASComponents.MMCLibDotNET.LoadType type)
+        public void MaestroDownloadOnStart(int handle, global::DraleLix.GMAS.MMCLibDotNET.LoadType type)
         {
             string s = type.ToString();
             _dmodel.SetParam(s, 0);
         }
-        public void MaestroDownloadOnProgress(int comHandle, global::SyreLio.GMAS.EASComponents.MMCLibDotNET.LoadType type, uint dataSize, global::SyreLio.GMAS.EASComponents.MMCLibDotNET.Stage stage)
+        public void MaestroDownloadOnProgress(int comHandle, global::DraleLix.GMAS.MMCLibDotNET.LoadType type, uint dataSize, global::DraleLix.GMAS.MMCLibDotNET.Stage stage)
         {
             string s;
-            if (type == global::SyreLio.GMAS.EASComponents.MMCLibDotNET.LoadType.CONFIGURATION)
+            if (type == global::DraleLix.GMAS.MMCLibDotNET.LoadType.CONFIGURATION)
             {
                 s = Properties.Resources.MaestroDownloadOnProgress_Config;
             }
@@ -187,14 +187,14 @@ namespace SyreLio.Workspace.Action
             // dataSize cast to int.
             _dmodel.SetParam(s, (int)dataSize);
         }
-        public void MaestroDownloadOnFinish(int comHandle, global::SyreLio.GMAS.EASComponents.MMCLibDotNET.LoadType type, global::SyreLio.GMAS.EASComponents.MMCLibDotNET.Error error)
+        public void MaestroDownloadOnFinish(int comHandle, global::DraleLix.GMAS.MMCLibDotNET.LoadType type, global::DraleLix.GMAS.MMCLibDotNET.Error error)
         {
             // Any non-success result ends the operation here. There is no restart or reconnect
             // phase.
-            if (error != global::SyreLio.GMAS.EASComponents.MMCLibDotNET.Error.SUCCESS)
+            if (error != global::DraleLix.GMAS.MMCLibDotNET.Error.SUCCESS)
             {
                 log.Error("Error in download resource file error = " + error.ToString());
-                if (error == global::SyreLio.GMAS.EASComponents.MMCLibDotNET.Error.INVALID_MODULES_FILE)
+                if (error == global::DraleLix.GMAS.MMCLibDotNET.Error.INVALID_MODULES_FILE)
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Validation, true, "PersonalityFileSystemReadAccessible", Path.Combine(this._path, "MMCResources.xml"));
                 }

@@ -12,7 +12,7 @@ namespace SyreLio.Workspace.Action
 
     using SyreLio.Target.Model.ErrorHandling;
 
-    using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET;
     using SyreLio.Communication.GMAS;
     using SyreLio.UploadsAndDownloads.Model;
     using SyreLio.Settings.Model;

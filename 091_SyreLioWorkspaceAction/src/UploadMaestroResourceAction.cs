@@ -1,7 +1,7 @@
 using System;
 using SyreLio.Controls.Model;
 using SyreLio.Target.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using Common.Logging;
 using SyreLio.Core.UI.DynamicDialog;
 using System.Windows.Forms;
@@ -85,7 +85,7 @@ namespace SyreLio.Workspace.Action
         /// </summary>
         private bool _resUploadFinished=false;
 
-        public void GMASUploadOnFinish(int comHandle, LoadType type, SyreLio.GMAS.EASComponents.MMCLibDotNET.Error error)
+        public void GMASUploadOnFinish(int comHandle, LoadType type, DraleLix.GMAS.MMCLibDotNET.Error error)
         {
             string str = type.ToString();
             _umodel.Description = str;
@@ -236,7 +236,7 @@ namespace SyreLio.Workspace.Action
         /// This runs when the configuration upload finishes. It copies the configuration, loads the
         /// resources and sets the final Status.
         /// </summary>
-        public void GMASCfgOnFinish(int comHandle, LoadType type, SyreLio.GMAS.EASComponents.MMCLibDotNET.Error error)
+        public void GMASCfgOnFinish(int comHandle, LoadType type, DraleLix.GMAS.MMCLibDotNET.Error error)
         {
             string str = type.ToString();
             _umodel.Description = str;

@@ -10,7 +10,7 @@ using SyreLio.Communication.Base;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.GMAS;
 using SyreLio.GmasIEC61131Programming.Helper.Com;
 

@@ -4,7 +4,7 @@ using SyreLio.Workspace.Command;
 
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Target.Model;

@@ -2,7 +2,7 @@ using System.Windows.Input;
 using Common.Logging;
 using SyreLio.Core.Base.Elements;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

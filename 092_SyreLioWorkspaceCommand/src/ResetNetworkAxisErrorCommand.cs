@@ -3,7 +3,7 @@ using System.Windows.Input;
 using Common.Logging;
 using SyreLio.Controller.Action;
 using SyreLio.Core.UI.Tree;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Workspace.Model.WorkspaceTree;

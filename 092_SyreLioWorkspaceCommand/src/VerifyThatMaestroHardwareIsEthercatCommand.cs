@@ -177,7 +177,7 @@ namespace SyreLio.Workspace.Command
                 GMAS_ERROR gmasError = new GMAS_ERROR();
 
                 ((maestro.Communication) as IGMASCommunication).ReadGlobalBoolParameter(
-                    SyreLio.GMAS.EASComponents.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_CONNECTION_TYPE_PARAM,
+                    DraleLix.GMAS.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_CONNECTION_TYPE_PARAM,
                     0,
                     out data,
                     ref gmasError);

@@ -158,7 +158,7 @@ namespace DraleLix.Drive.EASComponents
                 errorObj = new DriveErrorObject
                                {
                                    ErrorCode = DriveErrorCodes.NotDigitsErr,
-                                   LibraryErrorCode = LibraryErrorCodes.CommandReceive,
+                                   LibraryErrorCode = (int)LibraryErrorCodes.CommandReceive,
                                    LibraryErrorDescription = e.Message
                                };
                 return false;

@@ -173,7 +173,7 @@ namespace DraleLix.Drive.EASComponents
                 return false;
             }
 
-            DriveParameterBase currentParameter = personalityModel.ParametersDictionary[parts[0]];
+            DriveParameterBase currentParameter = (DriveParameterBase)personalityModel.ParametersDictionary[parts[0]];
 
             if (currentParameter is DriveParameterModel)
             {

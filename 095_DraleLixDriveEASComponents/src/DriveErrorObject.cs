@@ -51,6 +51,11 @@ namespace DraleLix.Drive.EASComponents
                    };
         }
 
+        public static DriveErrorObject CreateDriveLibraryErrorObject(LibraryErrorCodes libraryErrorCode, string libraryErrorDescription)
+        {
+            return CreateDriveLibraryErrorObject((int)libraryErrorCode, libraryErrorDescription);
+        }
+
         public static DriveErrorObject CreateDriveLibraryErrorObject(LibraryErrorCodes libraryErrorCode)
         {
             return new DriveErrorObject

@@ -355,7 +355,7 @@ namespace DraleLix.Drive.EASComponents
 
             //Get parameters
             byte[] arrParameters = UploadDataFromAddress(this._toc.StartParametersPartition + PARAMHEADER_STRUCT.Size(),
-                header.length * 2,totalPercentage: 100, startPercentage: 0);
+                (uint)(header.length * 2),totalPercentage: 100, startPercentage: 0);
 
             if (arrParameters == null)
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using Common.Logging;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

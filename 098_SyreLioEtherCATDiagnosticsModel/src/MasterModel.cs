@@ -7,7 +7,7 @@ using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.EtherCAT.ConfigurationFile;
 using SyreLio.EtherCATDiagnostics.Model.Properties;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System.Collections.ObjectModel;
 using SyreLio.Core.Base.Enums;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.EtherCATDiagnostics.Model.Properties;
 using SyreLio.Target.Model.TargetDevices;
 using System.Collections.Generic;

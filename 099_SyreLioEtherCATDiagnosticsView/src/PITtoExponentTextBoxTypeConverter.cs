@@ -4,7 +4,7 @@ namespace SyreLio.EtherCATDiagnostics.View
     using System.Diagnostics.CodeAnalysis;
     using System.Globalization;
     using System.Windows.Data;
-    using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET;
     using SyreLio.Target.Model;
 
     /// <summary>

@@ -9,7 +9,7 @@ using SyreLio.Core.Base.Threading;
 using SyreLio.Core.Model;
 using SyreLio.ErrorProcessing;
 using SyreLio.EtherCATDiagnostics.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;

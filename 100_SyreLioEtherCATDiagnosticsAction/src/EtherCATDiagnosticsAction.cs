@@ -1,7 +1,7 @@
 using System;
 using SyreLio.Controller.Action;
 using SyreLio.EtherCATDiagnostics.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Tools.Model;
 using Common.Logging;
 

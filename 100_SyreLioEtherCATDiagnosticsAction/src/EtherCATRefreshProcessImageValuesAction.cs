@@ -1,7 +1,7 @@
 using Common.Logging;
 using SyreLio.Controller.Action;
 using SyreLio.EtherCATDiagnostics.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;

@@ -5,7 +5,7 @@ using SyreLio.Controller.Action;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.EtherCATDiagnostics.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.EtherCATDiagnostics.Action.Properties;

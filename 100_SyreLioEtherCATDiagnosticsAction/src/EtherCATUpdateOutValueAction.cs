@@ -1,6 +1,6 @@
 using SyreLio.Controller.Action;
 using SyreLio.EtherCATDiagnostics.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using System;
 using Common.Logging;

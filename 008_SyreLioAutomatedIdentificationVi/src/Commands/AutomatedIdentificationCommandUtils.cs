@@ -733,7 +733,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                 {
                     
                         log.Debug("Power Off target " + networkOfSelectedDrive.Name);
-                        networkOfSelectedDrive.Axis.PowerOff(SyreLio.GMAS.EASComponents.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE);
+                        networkOfSelectedDrive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE);
                         log.Debug("Finish PowerOff target " + AISettings.SelectedDrive.Name);
                 }
             }

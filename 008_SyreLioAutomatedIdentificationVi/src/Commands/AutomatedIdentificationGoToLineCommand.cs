@@ -20,7 +20,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
     using SyreLio.ErrorProcessing;
     using SyreLio.ExperimentBaseTool.Model;
     using SyreLio.ExperimentBaseTool.ViewModel.Commands;
-    using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET;
     using SyreLio.Target.Model;
     using SyreLio.Target.Model.ErrorHandling;
     using SyreLio.Target.Model.TargetDevices;

@@ -1,5 +1,5 @@
 using SyreLio.Communication.Base;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS.GMASEvents
 {

@@ -1,6 +1,6 @@
 using System;
 using SyreLio.Communication.Base;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS.GMASEvents
 {

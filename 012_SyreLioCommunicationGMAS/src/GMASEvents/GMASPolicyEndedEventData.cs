@@ -1,5 +1,5 @@
 using SyreLio.Communication.GMAS.GMASEvents;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS.GMASEvents
 {

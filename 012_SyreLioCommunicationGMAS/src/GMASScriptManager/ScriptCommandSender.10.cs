@@ -1,7 +1,7 @@
 using Common.Logging;
 using SyreLio.Communication.Base;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

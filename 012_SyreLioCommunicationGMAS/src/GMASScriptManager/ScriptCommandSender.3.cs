@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SyreLio.Communication.Base;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS.GMASScriptManager
 {

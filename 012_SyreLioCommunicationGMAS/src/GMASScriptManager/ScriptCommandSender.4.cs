@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.PropertyGrid.Utils;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using Common.Logging;
 
 namespace SyreLio.Communication.GMAS.GMASScriptManager

@@ -8,7 +8,7 @@ using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.PropertyGrid.Utils;
 using SyreLio.Core.Utils;
 using Common.Logging;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS.GMASScriptManager
 {

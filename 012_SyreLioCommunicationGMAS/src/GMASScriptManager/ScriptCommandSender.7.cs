@@ -1,4 +1,4 @@
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -43,7 +43,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
             {
                 // The cast to MMCAxis is needed to read AxisReference, which the controller uses
                 // to identify the axis.
-                masterAxisReference = ((SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCAxis)this._maestroComm.GetSingleAxisInstance((masterAxis as ScriptTargetModel).Name)).AxisReference;
+                masterAxisReference = ((DraleLix.GMAS.MMCLibDotNET.MMCAxis)this._maestroComm.GetSingleAxisInstance((masterAxis as ScriptTargetModel).Name)).AxisReference;
             }
 
             // Convert.ToByte throws OverflowException for values outside 0..255.
@@ -202,7 +202,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                     // reference 0. The command is still sent with the remaining nodes.
                     try
                     {
-                        setTransformParam.Node[i] = ((SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCAxis)this._maestroComm.GetSingleAxisInstance(set.Name)).AxisReference;
+                        setTransformParam.Node[i] = ((DraleLix.GMAS.MMCLibDotNET.MMCAxis)this._maestroComm.GetSingleAxisInstance(set.Name)).AxisReference;
                     }
                     catch (Exception)
                     {
@@ -290,7 +290,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                         // SCRIPT_EXCEPTION_AXIS_IS_NULL.
                         try
                         {
-                            node.hNode = ((SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCAxis)this._maestroComm.GetSingleAxisInstance(nodeTarget.Name)).AxisReference;
+                            node.hNode = ((DraleLix.GMAS.MMCLibDotNET.MMCAxis)this._maestroComm.GetSingleAxisInstance(nodeTarget.Name)).AxisReference;
                         }
                         catch
                         {

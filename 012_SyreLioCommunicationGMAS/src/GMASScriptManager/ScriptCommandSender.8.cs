@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Serialization;
 using Common.Logging;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 
 #endregion

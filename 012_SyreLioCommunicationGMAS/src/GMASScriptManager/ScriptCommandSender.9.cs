@@ -1,7 +1,7 @@
 namespace SyreLio.Communication.GMAS.GMASScriptManager
 {
   using SyreLio.Core.PropertyGrid.PropertyGridModels;
-  using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+  using DraleLix.GMAS.MMCLibDotNET;
   using System;
   using System.Collections.ObjectModel;
   using System.Linq;

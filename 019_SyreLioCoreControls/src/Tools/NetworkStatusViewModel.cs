@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Core.UI.WPF;
 using SyreLio.Core.UI.WPF.Converters;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Tools.Model;
 using Microsoft.Practices.Prism.Events;

@@ -7,7 +7,7 @@ using SyreLio.Core.Base.Utils;
 using SyreLio.ECAMTableEditor.Model.Data.DataModels;
 using SyreLio.ECAMTableEditor.Model.Properties;
 using SyreLio.ECAMTableEditor.Model.TableSettings;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using DraleLix.Drive.EASComponents.Communication;
 

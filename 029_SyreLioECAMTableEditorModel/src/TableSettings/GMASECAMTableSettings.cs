@@ -2,7 +2,7 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.ECAMTableEditor.Model.Data.DataModels;
 using SyreLio.ECAMTableEditor.Model.Properties;
 using SyreLio.ECAMTableEditor.Model.Serialization;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.Config;
 using SyreLio.Target.Model.TargetUnits;

@@ -8,7 +8,7 @@ using SyreLio.ECAMTableEditor.Model.Data;
 using SyreLio.ECAMTableEditor.Model.Serialization;
 using SyreLio.ECAMTableEditor.Model.TableSettings;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 
 namespace SyreLio.ECAMTableEditor.ViewModel.Commands

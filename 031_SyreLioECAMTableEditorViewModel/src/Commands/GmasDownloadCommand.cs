@@ -7,7 +7,7 @@ using SyreLio.Core.Base;
 using SyreLio.ECAMTableEditor.Model;
 using SyreLio.ECAMTableEditor.Model.Serialization;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.TargetDevices;
 using System.Linq;

@@ -9,7 +9,7 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.Core.PI;
 using SyreLio.Gmas.Model;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Workspace.Model;

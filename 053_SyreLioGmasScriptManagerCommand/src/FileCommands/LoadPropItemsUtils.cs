@@ -1,5 +1,5 @@
 using System.Text;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System.Collections.Generic;
 
 namespace SyreLio.GmasScriptManager.Command.FileCommands

@@ -1,5 +1,5 @@
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasScriptManager.Model;
 using SyreLio.Tools.Model;
 using System;

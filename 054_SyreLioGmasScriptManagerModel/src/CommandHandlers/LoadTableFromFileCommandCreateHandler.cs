@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.PropertyGrid.Utils;

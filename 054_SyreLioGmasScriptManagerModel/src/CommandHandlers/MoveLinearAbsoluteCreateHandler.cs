@@ -6,7 +6,7 @@ using System.Windows;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Workspace.Model;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Core.Base.Strings;
 using System.Collections.Generic;
 using SyreLio.Core.PropertyGrid.Utils;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasScriptManager.Model.Properties;
 using SyreLio.Tools.Model.Properties;
 

@@ -21,7 +21,7 @@ using DraleLix.GMAS.MMCLibDotNET.GMAS;
 using Microsoft.Practices.Prism;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.ErrorProcessing;
 
 

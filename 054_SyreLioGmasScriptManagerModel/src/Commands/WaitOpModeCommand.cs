@@ -1,7 +1,7 @@
 using System.Linq;
 using SyreLio.Communication.GMAS;
 using SyreLio.Communication.GMAS.GMASScriptManager;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasScriptManager.Model.Commands.PropertyMetadata;
 
 namespace SyreLio.GmasScriptManager.Model.Commands

@@ -3,7 +3,7 @@ using System.Reflection;
 using SyreLio.Communication.GMAS;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using SyreLio.GmasScriptManager.Model.Commands.PropertyMetadata;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using Common.Logging;
 
 namespace SyreLio.GmasScriptManager.Model.Commands

@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.GmasScriptManager.Model.PropertyHandlers
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 
 namespace SyreLio.GmasScriptManager.Model.PropertyHandlers

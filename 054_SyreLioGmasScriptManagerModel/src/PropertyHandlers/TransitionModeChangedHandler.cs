@@ -1,6 +1,6 @@
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.PropertyGrid.Utils;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System.Collections.ObjectModel;
 using System.Text;
 

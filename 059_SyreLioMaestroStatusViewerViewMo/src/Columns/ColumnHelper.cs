@@ -6,7 +6,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Columns
 	using System.Windows.Controls;
 	using System.Windows.Markup;
 
-	using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+	using DraleLix.GMAS.MMCLibDotNET;
 	using SyreLio.Target.Model;
 	using SyreLio.MaestroStatusViewer.ViewModel.Properties;
 

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.MaestroStatusViewer.ViewModel.Properties;
 
 namespace SyreLio.MaestroStatusViewer.ViewModel.Columns

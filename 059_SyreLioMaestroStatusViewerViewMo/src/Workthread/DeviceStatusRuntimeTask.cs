@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Common.Logging;
 using SyreLio.Communication.GMAS;
 using SyreLio.Core.Base.Elements;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.MaestroStatusViewer.Model;
 using SyreLio.Target.Model.TargetDevices;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SyreLio.GmasScriptManager.Model.Commands;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.PathEditor.ViewModel.Commands
 {

@@ -10,7 +10,7 @@ using SyreLio.GmasScriptManager.Command;
 using SyreLio.GmasScriptManager.Model.Commands;
 using SyreLio.GmasScriptManager.Model;
 using DraleLix.GMAS.MMCLibDotNET;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System.Linq;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.Base.Elements;

@@ -18,7 +18,7 @@ using SyreLio.Core.Base.Utils;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.ErrorProcessing;
 using SyreLio.PathEditor.ViewModel.Properties;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.PathEditor.ViewModel.Commands
 {

@@ -20,7 +20,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
     using System.ComponentModel;
     using System.Threading;
     using DraleLix.GMAS.MMCLibDotNET.Recording;
-    using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET;
     using DraleLix.GMAS.MMCLibDotNET.Personality;
     using SyreLio.Tools.Model;
     using System.Windows.Threading;

@@ -22,7 +22,7 @@ using SyreLio.Ribbons.ViewModel.Properties;
 using SyreLio.View.Model.TableEditor;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using DraleLix.Common.EASComponents.Recording;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 {

@@ -9,7 +9,7 @@ using SyreLio.Core.Programs;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
 using Common.Logging;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.Common.EASComponents.Personality.Extension;
 using DraleLix.GMAS.MMCLibDotNET.Personality;

@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Target.Model.TargetDevices
 {

@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using Common.Logging;
 using SyreLio.Communication.Base;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.UserUnits;
 

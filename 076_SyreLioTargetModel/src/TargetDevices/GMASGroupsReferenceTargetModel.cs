@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 using SyreLio.Communication.Base;
 using SyreLio.Controller.Command;
 using SyreLio.Communication.GMAS;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Target.Model.TargetDevices
 {

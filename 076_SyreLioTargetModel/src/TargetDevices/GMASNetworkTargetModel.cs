@@ -7,7 +7,7 @@ using SyreLio.Communication.Base;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.Properties;
 using SyreLio.Target.Model.UserUnits;

@@ -2,7 +2,7 @@ using SyreLio.DataStructures;
 using SyreLio.Core.Help;
 using SyreLio.Communication.GMAS;
 
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Target.Model.TargetDevices
 {

@@ -1,6 +1,6 @@
 using SyreLio.Core.Help;
 using SyreLio.DataStructures;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Target.Model.TargetDevices
 {

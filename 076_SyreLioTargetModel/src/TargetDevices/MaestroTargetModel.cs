@@ -12,7 +12,7 @@ using SyreLio.Controller.Command;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Settings.Model.LoggerSettings;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model.ErrorHandling;

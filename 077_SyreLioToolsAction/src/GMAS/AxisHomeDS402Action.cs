@@ -12,7 +12,7 @@ using SyreLio.Tools.Model.MultiAxesMotion;
 
 using SyreLio.Controller;
 
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Tools.Action.GMAS
 {

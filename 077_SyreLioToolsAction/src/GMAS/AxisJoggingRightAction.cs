@@ -1,7 +1,7 @@
 using System;
 
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Settings.Model.ToolSettings.Activation;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Settings.Model.ToolSettings.Activation;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

@@ -4,7 +4,7 @@ using SyreLio.Tools.Model.MultiAxesMotion;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS.Exceptions;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.GMAS;
 using SyreLio.Communication.Base;
 using System.Diagnostics;

@@ -3,7 +3,7 @@ using System.Windows.Threading;
 using Common.Logging;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS.Exceptions;
 using SyreLio.Tools.Action.Properties;

@@ -6,7 +6,7 @@ using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS.Exceptions;

@@ -10,7 +10,7 @@ using SyreLio.Core.UI.WPF.UserUnits;
 using SyreLio.Controller.Action;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model.MultiAxesMotion;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Core.Base.Strings;
 

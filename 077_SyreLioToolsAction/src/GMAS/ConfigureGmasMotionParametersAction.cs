@@ -4,7 +4,7 @@ using SyreLio.Controller.Action;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.UI.WPF.UserUnits;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using TDM = SyreLio.Target.Model.TargetDevices;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using DraleLix.GMAS.MMCLibDotNET.Personality;

@@ -1,5 +1,5 @@
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Tools.Action.GMAS;
 using SyreLio.Tools.Command.Properties;
 using SyreLio.Tools.Model.MultiAxesMotion;

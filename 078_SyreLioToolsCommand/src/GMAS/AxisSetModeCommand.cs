@@ -1,6 +1,6 @@
 using SyreLio.Controller.Action;
 using SyreLio.Core.Base.Elements;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS;
 using SyreLio.Tools.Command.Properties;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Input;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using SyreLio.Tools.Command.Properties;

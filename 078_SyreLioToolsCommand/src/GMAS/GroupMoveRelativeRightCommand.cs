@@ -1,6 +1,6 @@
 #region Using Directives
 
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Command.Properties;
 using SyreLio.Tools.Model.MultiAxesMotion;

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using SyreLio.Tools.Command.Properties;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Tools.Command.GMAS
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Input;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS.Exceptions;
 using SyreLio.Tools.Command.Properties;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 using SyreLio.Controller.Action;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS;
 using SyreLio.Tools.Action.GMAS.Exceptions;

@@ -1,6 +1,6 @@
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System.Threading;
 
 

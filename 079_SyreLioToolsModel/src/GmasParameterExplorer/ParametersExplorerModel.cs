@@ -2,7 +2,7 @@
 
 using SyreLio.Core.Model;
 using SyreLio.Communication.GMAS;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

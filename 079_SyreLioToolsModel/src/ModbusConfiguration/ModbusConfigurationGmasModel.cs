@@ -9,7 +9,7 @@ using SyreLio.Core.Base.Prism;
 using SyreLio.Target.Model;
 using SyreLio.Core.Base.Xml;
 using SyreLio.Communication.Base;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Core.Model.Tools;
 using SyreLio.Target.Model.TargetDevices;
 using Microsoft.Practices.Prism.Events;

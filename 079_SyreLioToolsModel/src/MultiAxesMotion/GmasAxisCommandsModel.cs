@@ -5,9 +5,9 @@ using SyreLio.Tools.Model.Query;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.Model;
-using GMAS_MotionMode = SyreLio.GMAS.EASComponents.MMCLibDotNET.OPM402;
-using MMC_MotionMode = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMC_MotionMode;
-using GMASAxisType = SyreLio.GMAS.EASComponents.MMCLibDotNET.RestrictedAxisType;
+using GMAS_MotionMode = DraleLix.GMAS.MMCLibDotNET.OPM402;
+using MMC_MotionMode = DraleLix.GMAS.MMCLibDotNET.MMC_MotionMode;
+using GMASAxisType = DraleLix.GMAS.MMCLibDotNET.RestrictedAxisType;
 using SyreLio.Core.Base.Strings;
 using Common.Logging;
 using SyreLio.Core.UI.ViewModel;
@@ -246,7 +246,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
             {
                 ((GmasTarget.Communication as SyreLio.Communication.GMAS.GMASCommunicationTCP)).SetBoolParameterBase
                 (
-                    (SelectedTarget as SyreLio.Target.Model.TargetDevices.GMASNetworkTargetModel).MmcAxis as SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCSingleAxis,
+                    (SelectedTarget as SyreLio.Target.Model.TargetDevices.GMASNetworkTargetModel).MmcAxis as DraleLix.GMAS.MMCLibDotNET.MMCSingleAxis,
                     (int)profilerType,
                     230u,
                     -1
@@ -255,7 +255,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                 return true;
             }
 
-            catch (SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCException mmcEx)
+            catch (DraleLix.GMAS.MMCLibDotNET.MMCException mmcEx)
             {
                 log.Error(mmcEx.ToString());
 

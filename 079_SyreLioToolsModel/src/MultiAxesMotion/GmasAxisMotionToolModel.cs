@@ -12,10 +12,10 @@ using SyreLio.Tools.Model.Drive;
 using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 
-using MMC_MotionMode = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMC_MotionMode;
-using GMAS_MotionMode = SyreLio.GMAS.EASComponents.MMCLibDotNET.OPM402;
-using GMASAxisType = SyreLio.GMAS.EASComponents.MMCLibDotNET.RestrictedAxisType;
-using GMASAxisGroupType = SyreLio.GMAS.EASComponents.MMCLibDotNET.AxisGroupControlState;
+using MMC_MotionMode = DraleLix.GMAS.MMCLibDotNET.MMC_MotionMode;
+using GMAS_MotionMode = DraleLix.GMAS.MMCLibDotNET.OPM402;
+using GMASAxisType = DraleLix.GMAS.MMCLibDotNET.RestrictedAxisType;
+using GMASAxisGroupType = DraleLix.GMAS.MMCLibDotNET.AxisGroupControlState;
 using SyreLio.Target.Model;
 
 namespace SyreLio.Tools.Model.MultiAxesMotion

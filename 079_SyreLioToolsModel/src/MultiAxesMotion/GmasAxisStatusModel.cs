@@ -28,7 +28,7 @@ using SyreLio.Communication.Base;
 using SyreLio.Communication.Model.Reporting;
 using SyreLio.Communication.GMAS;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using DraleLix.Common.EASComponents.Personality;
 using SyreLio.Communication.Model.MessageHandling;
@@ -38,7 +38,7 @@ using SyreLio.Tools.Model.Properties;
 using SyreLio.Target.Model.ErrorsWarningsManagement;
 using SyreLio.Tools.Model.MultiAxesMotion.Dialogs;
 using SyreLio.Communication.Base.ErrorHandling;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET.Messages;
+using DraleLix.GMAS.MMCLibDotNET.Messages;
 
 
 namespace SyreLio.Tools.Model.MultiAxesMotion

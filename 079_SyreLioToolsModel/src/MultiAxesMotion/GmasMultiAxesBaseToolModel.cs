@@ -11,7 +11,7 @@ using SyreLio.Core.Base.Prism;
 using SyreLio.Core.Model;
 using SyreLio.Core.Utilities;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Settings.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;

@@ -19,7 +19,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
     using SyreLio.Core.Base.Strings;
     using SyreLio.Core.UI.DynamicDialog;
     using SyreLio.ErrorProcessing;
-    using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using DraleLix.GMAS.MMCLibDotNET;
     using SyreLio.Main.Model;
     using SyreLio.Target.Model;
     using SyreLio.Target.Model.ErrorHandling;
@@ -53,17 +53,17 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
         /// <summary>
         /// The start_cb.
         /// </summary>
-        private SyreLio.GMAS.EASComponents.MMCLibDotNET.GMASStartOperationCallback StartCallBack;
+        private DraleLix.GMAS.MMCLibDotNET.GMASStartOperationCallback StartCallBack;
 
         /// <summary>
         /// The progress_cb.
         /// </summary>
-        private SyreLio.GMAS.EASComponents.MMCLibDotNET.GMASProgressOperationCallback ProgressCallBack;
+        private DraleLix.GMAS.MMCLibDotNET.GMASProgressOperationCallback ProgressCallBack;
 
         /// <summary>
         /// The finish_cb.
         /// </summary>
-        private SyreLio.GMAS.EASComponents.MMCLibDotNET.GMASFinishOperationCallback FinishCallBack;
+        private DraleLix.GMAS.MMCLibDotNET.GMASFinishOperationCallback FinishCallBack;
 
         /// <summary>
         /// The index of the target currently processed.

@@ -19,7 +19,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
 	using GalaSoft.MvvmLight.Messaging;
 
-	using Emt = SyreLio.GMAS.EASComponents.MMCLibDotNET;
+	using Emt = DraleLix.GMAS.MMCLibDotNET;
 
 	/// <summary>
 	/// Downloading parameters to GMAS Target.

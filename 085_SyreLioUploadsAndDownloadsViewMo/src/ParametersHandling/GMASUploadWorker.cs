@@ -14,7 +14,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
     using GalaSoft.MvvmLight.Messaging;
 
-    using Emt = SyreLio.GMAS.EASComponents.MMCLibDotNET;
+    using Emt = DraleLix.GMAS.MMCLibDotNET;
 
     using SyreLio.UploadsAndDownloads.Model;
     using SyreLio.UploadsAndDownloads.Model.ParametersHandling;

@@ -11,7 +11,7 @@ using SyreLio.Core.Base.Prism;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Threading;
 using SyreLio.Core.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;

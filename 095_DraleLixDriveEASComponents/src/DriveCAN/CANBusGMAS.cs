@@ -1,5 +1,5 @@
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET.InternalArgs;
+using DraleLix.GMAS.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET.InternalArgs;
 
 using System.Collections.Generic;
 using System.Net;

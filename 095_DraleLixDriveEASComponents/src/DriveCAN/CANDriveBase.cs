@@ -5,6 +5,7 @@ using System.Threading;
 
 using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using DraleLix.Drive.EASComponents.Properties;
+using DraleLix.Drive.EASComponents.Recording;
 using DraleLix.Drive.EASComponents.Utils;
 
 namespace DraleLix.Drive.EASComponents.DriveCAN

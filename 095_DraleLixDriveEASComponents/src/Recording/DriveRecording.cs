@@ -287,7 +287,7 @@ namespace DraleLix.Drive.EASComponents.Recording
         /// <returns></returns>
         private RecordingStatus GetRecordingStatus(string input)
         {
-            RecordingStatus result = DraleLix.Common.EASComponents.Recording.RecordingStatus.ROff;
+            RecordingStatus result = RecordingStatus.ROff;
             int status = 0;
 
             bool ret = DriveCommunication.TryParseInt32(input, out status);
@@ -311,24 +311,24 @@ namespace DraleLix.Drive.EASComponents.Recording
             if (myBA1.Get(16) && myBA1.Get(17))
             {
                 // Bit16: Recording, Bit17: Waiting forever
-                result = DraleLix.Common.EASComponents.Recording.RecordingStatus.RProgress;
+                result = RecordingStatus.RProgress;
             }
 
             else if (myBA1.Get(16) && !myBA1.Get(17))
             {
                 // Bit16: Recording, !Bit17: Waiting forever
-                result = DraleLix.Common.EASComponents.Recording.RecordingStatus.RWait;
+                result = RecordingStatus.RWait;
             }
 
             else if (!myBA1.Get(16) && myBA1.Get(17))
             {
                 // !Bit16: Recording, Bit17: Waiting forever
-                result = DraleLix.Common.EASComponents.Recording.RecordingStatus.REnd;
+                result = RecordingStatus.REnd;
             }
             else if (!myBA1.Get(16) && !myBA1.Get(17))
             {
                 // !Bit16: Recording, !Bit17: Waiting forever
-                result = DraleLix.Common.EASComponents.Recording.RecordingStatus.ROff;
+                result = RecordingStatus.ROff;
             }
 
             return result;

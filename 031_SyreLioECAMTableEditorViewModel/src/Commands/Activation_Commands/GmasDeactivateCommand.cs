@@ -1,6 +1,6 @@
 using System;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.GMAS;
 using SyreLio.Core.Base.Logging;
 using SyreLio.ECAMTableEditor.Model.TableSettings;

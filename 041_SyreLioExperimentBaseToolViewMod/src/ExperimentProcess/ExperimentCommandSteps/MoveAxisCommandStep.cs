@@ -2,7 +2,7 @@ using Common.Logging;
 using SyreLio.Communication.GMAS;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using System;

@@ -7,7 +7,7 @@ using SyreLio.Target.Model.TargetDevices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentCommandSteps
 {

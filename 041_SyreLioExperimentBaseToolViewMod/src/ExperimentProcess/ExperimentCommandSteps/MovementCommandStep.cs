@@ -6,7 +6,7 @@ using SyreLio.ErrorProcessing;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.Properties;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.TargetDevices;

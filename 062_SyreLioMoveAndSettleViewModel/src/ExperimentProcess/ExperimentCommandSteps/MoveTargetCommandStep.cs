@@ -15,10 +15,10 @@ using Common.Logging;
 using SyreLio.Core.UI.WPF.ProgressStatus;
 using System.Windows;
 using SyreLio.Target.Model;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET.InternalArgs;
+using DraleLix.GMAS.MMCLibDotNET.InternalArgs;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.MoveAndSettle.ViewModel.Properties;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.GMAS;
 using GalaSoft.MvvmLight.Messaging;
 

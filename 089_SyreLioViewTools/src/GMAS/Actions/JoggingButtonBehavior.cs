@@ -73,7 +73,7 @@ namespace SyreLio.View.Tools.GMAS.Actions
             return toolModel.CommandsToolModel.SelectedTarget as GMASNetworkTargetModel;
         }
 
-        protected SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCSingleAxis GetAxis()
+        protected DraleLix.GMAS.MMCLibDotNET.MMCSingleAxis GetAxis()
         {
             GMASNetworkTargetModel targetModel = GetNetworkTargetModel();
             if (targetModel == null)

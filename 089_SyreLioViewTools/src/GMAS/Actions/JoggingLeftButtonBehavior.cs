@@ -6,7 +6,7 @@ using SyreLio.Target.Model;
 using SyreLio.Tools.Command.GMAS;
 using System.Windows.Interactivity;
 using SyreLio.Tools.Action.GMAS;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using System.Windows.Threading;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using SyreLio.Tools.Model;

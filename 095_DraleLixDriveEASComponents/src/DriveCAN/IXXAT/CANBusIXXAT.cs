@@ -1,8 +1,8 @@
 namespace DraleLix.Drive.EASComponents.DriveCAN.IXXAT
 {
     /// <summary>
-    /// A bus that transmits nothing and always reports success. The constructor ignores the node
-    /// info it is given.
+    /// A bus that transmits nothing and always reports success, and never receives a frame. The
+    /// constructor ignores the node info it is given.
     /// </summary>
     internal class CANBusIXXAT : CANBus
     {
@@ -19,6 +19,16 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.IXXAT
         {
             errorText = string.Empty;
             return true;
+        }
+
+        public override bool VirtualReceive(ref CANFrame cObj, int timeout)
+        {
+            return false;
+        }
+
+        public override string GetBusKey()
+        {
+            return "IXXAT";
         }
 
         #endregion Methods

@@ -9,7 +9,7 @@ using SyreLio.Communication.Drive;
 using SyreLio.Communication.GMAS;
 using SyreLio.Core.Base.Elements;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;

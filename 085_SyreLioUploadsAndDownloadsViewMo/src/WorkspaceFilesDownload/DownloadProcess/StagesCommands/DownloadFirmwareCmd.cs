@@ -14,7 +14,7 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.ErrorProcessing;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
@@ -57,7 +57,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         bool hasNetworkWithFirmware;
         Stopwatch _downloadEventTimer = new Stopwatch();
 
-        SyreLio.GMAS.EASComponents.MMCLibDotNET.Stage _lastStage;
+        DraleLix.GMAS.MMCLibDotNET.Stage _lastStage;
         private DownloadFOE_Cmd _downloadFoeCmd;
         bool _maestroStarted = false;
 
@@ -411,7 +411,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             {
                 uint value;
                 var error = new SyreLio.Communication.GMAS.GMAS_ERROR();
-                var result = maestroComm.ReadGlobalBoolParameter(SyreLio.GMAS.EASComponents.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM.STARTUP_SCRIPT_IEC_STARTUP, 0,
+                var result = maestroComm.ReadGlobalBoolParameter(DraleLix.GMAS.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM.STARTUP_SCRIPT_IEC_STARTUP, 0,
                                                                  out value, ref error);
                 if (result != SyreLio.Communication.Base.COMMAND_RESULT.SUCCESS)
                 {
@@ -426,7 +426,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                                                              string.Format(Resource.DeleteIec61131StartupScriptMessageText, maestro.Name), MessageBoxButtons.OKCancel)
                         == DialogResult.OK)
                     {
-                        maestroComm.WriteGlobalBoolParameterBase(0, SyreLio.GMAS.EASComponents.MMCLibDotNET.
+                        maestroComm.WriteGlobalBoolParameterBase(0, DraleLix.GMAS.MMCLibDotNET.
                                                                     MMC_BOOLEAN_PARAMETER_LIST_ENUM.STARTUP_SCRIPT_IEC_STARTUP, 0, 1);
                         result = maestroComm.SaveParameters(ref error);
                         if (result != SyreLio.Communication.Base.COMMAND_RESULT.SUCCESS)
@@ -435,7 +435,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                             return false;
                         }
                         var iecEmbedded =
-                            new SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCIECRuntimeControl(maestroComm.ConnectionHandle);
+                            new DraleLix.GMAS.MMCLibDotNET.MMCIECRuntimeControl(maestroComm.ConnectionHandle);
                         if (iecEmbedded.IsRuntimeStarted)
                         {
                             iecEmbedded.StopRuntime();
@@ -466,7 +466,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 }
                 // With the startup flag already clear, a runtime that is still running must be
                 // stopped with the user's consent.
-                var iecRuntimeActive = new SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCIECRuntimeControl(maestroComm.ConnectionHandle);
+                var iecRuntimeActive = new DraleLix.GMAS.MMCLibDotNET.MMCIECRuntimeControl(maestroComm.ConnectionHandle);
                 if (iecRuntimeActive.IsRuntimeStarted)
                 {
                     if (MessagePanel.ShowWarningMessagePanel(Resource.DeleteGmasStartupScriptMessageTitle,
@@ -592,7 +592,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         /// Only the first start event prints the started message. Each start event restarts the
         /// watchdog.
         /// </summary>
-        private void StartEventMaestro(int handle, SyreLio.GMAS.EASComponents.MMCLibDotNET.LoadType type)
+        private void StartEventMaestro(int handle, DraleLix.GMAS.MMCLibDotNET.LoadType type)
         {
             if (commandCompleted)
                 return;
@@ -604,7 +604,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             }
             DownloadModel.EndlessLoopIncrement();
         }
-        private void ProgressEventMaestro(int comHandle, SyreLio.GMAS.EASComponents.MMCLibDotNET.LoadType type, uint dataSize, SyreLio.GMAS.EASComponents.MMCLibDotNET.Stage stage)
+        private void ProgressEventMaestro(int comHandle, DraleLix.GMAS.MMCLibDotNET.LoadType type, uint dataSize, DraleLix.GMAS.MMCLibDotNET.Stage stage)
         {
             if (commandCompleted)
                 return;
@@ -619,7 +619,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             }
             DownloadModel.EndlessLoopIncrement();
         }
-        private void FinishEventMaestro(int comHandle, SyreLio.GMAS.EASComponents.MMCLibDotNET.LoadType type, SyreLio.GMAS.EASComponents.MMCLibDotNET.Error error)
+        private void FinishEventMaestro(int comHandle, DraleLix.GMAS.MMCLibDotNET.LoadType type, DraleLix.GMAS.MMCLibDotNET.Error error)
         {
             try
             {
@@ -629,23 +629,23 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 DownloadModel.EndlessLoopIncrement();
                 var maestro = firmwareModel.FirmwareTargetModel;
 
-                if (error != SyreLio.GMAS.EASComponents.MMCLibDotNET.Error.NoError)
+                if (error != DraleLix.GMAS.MMCLibDotNET.Error.NoError)
                 {
                     // On a TFTP timeout the target is disconnected. The code then still goes on to
                     // add the detailed TFTP or enum error message below.
-                    if (error == SyreLio.GMAS.EASComponents.MMCLibDotNET.Error.TFTPTimeout)
+                    if (error == DraleLix.GMAS.MMCLibDotNET.Error.TFTPTimeout)
                     {
                         DownloadModel.SetError(string.Format(Resource.LogFirmwareMaestroTimeout, IsPAL ? Resource.PAL_Stage : Resource.FirmwareStage, maestro.Name));
                         maestro.Disconnect();
                     }
 
-                    var msg = SyreLio.GMAS.EASComponents.MMCLibDotNET.MMCConnection.GetLastTftpError(comHandle);
+                    var msg = DraleLix.GMAS.MMCLibDotNET.MMCConnection.GetLastTftpError(comHandle);
                     if (!string.IsNullOrEmpty(msg))
                     {
                         // Only for these two error values is the controller's raw TFTP error text
                         // shown. Every other error is shown as its enum text even when a TFTP
                         // message exists.
-                        if (error == SyreLio.GMAS.EASComponents.MMCLibDotNET.Error.ProductCodeNotUnique
+                        if (error == DraleLix.GMAS.MMCLibDotNET.Error.ProductCodeNotUnique
                             || (int)error == -2)
                         {
                             DownloadModel.SetError(string.Format("[{0}] {1}", maestro.Name, msg));

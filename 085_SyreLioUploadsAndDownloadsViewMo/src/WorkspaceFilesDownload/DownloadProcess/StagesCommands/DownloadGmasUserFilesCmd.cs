@@ -4,7 +4,7 @@ using SyreLio.Core.Base;
 using SyreLio.Core.Base.Enums;
 using SyreLio.Common.Interfaces;
 using SyreLio.ErrorMapping.ViewModel.Commands;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
@@ -202,7 +202,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         /// Transfer finish callback. Reports the result for the current file, then clears the busy
         /// flag that releases the wait in DownloadSingleFile.
         /// </summary>
-        public void FinishEvent(int comHandle, LoadType type, SyreLio.GMAS.EASComponents.MMCLibDotNET.Error error)
+        public void FinishEvent(int comHandle, LoadType type, DraleLix.GMAS.MMCLibDotNET.Error error)
         {
             string name = Path.GetFileName(this.fileName);
             if (error != 0)

@@ -12,7 +12,7 @@ using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.Base.Elements;
 using SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload;
 using System.Windows.Forms;
-using SyreLio.GMAS.EASComponents.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Core.Base.Strings;
 using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
