@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.IO.Ports;
 using DraleLix.Drive.EASComponents;
-using DraleLix.Drive.EASComponents.Drive;
 using DraleLix.Drive.EASComponents.DriveCAN;
 using System.Xml.Serialization;
 using System.Xml;

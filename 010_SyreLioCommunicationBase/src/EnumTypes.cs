@@ -178,7 +178,14 @@ namespace SyreLio.Communication.Base
         /// <summary>
         /// Command not proceed
         /// </summary>
-        NOT_PROCEED = -2
+        NOT_PROCEED = -2,
+        /// <summary>
+        /// The names the controller communication returns: success, the controller rejected the
+        /// command (it ran and failed), or it failed on the host side (it never ran).
+        /// </summary>
+        COMMAND_OK = PROCEED_OK,
+        OBJECT_RETURNED_ERROR = PROCEED_ERROR,
+        LIBRARY_ERROR = NOT_PROCEED
     }
 
     #endregion

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Core.Base.ErrorHandling;
 using System.Xml.Serialization;
 
 namespace SyreLio.Communication.Base

@@ -64,11 +64,11 @@ namespace DraleLix.Drive.EASComponents
                     // Any object that does not implement IIPBaseInfo gives -2; a null gives -1.
                     return (-2);
                 }
-                if (this.Address != ibi.Address)
+                if (!Equals(this.Address, ibi.Address))
                 {
                     return (1);
                 }
-                if (this.HostAddress != ibi.HostAddress)
+                if (!Equals(this.HostAddress, ibi.HostAddress))
                 {
                     return (2);
                 }

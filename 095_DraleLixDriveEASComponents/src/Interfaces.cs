@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Net;
@@ -24,7 +25,7 @@ namespace DraleLix.Drive.EASComponents
     /// <summary>
     /// Address of a drive reached over IP.
     /// </summary>
-    public interface IIPBaseInfo
+    public interface IIPBaseInfo : IComparable
     {
         IPAddress Address { get; }
         IPAddress HostAddress { get; }
@@ -34,7 +35,7 @@ namespace DraleLix.Drive.EASComponents
     /// <summary>
     /// Settings of a drive reached over a serial port (RS232 or USB).
     /// </summary>
-    public interface ISerialBaseInfo
+    public interface ISerialBaseInfo : IComparable
     {
         string ComPort { get; }
         uint Baudrate { get; }

@@ -28,6 +28,17 @@ namespace DraleLix.Drive.EASComponents
 
         public byte Bytesize { get; private set; }
 
+        /// <summary>
+        /// Returns 0 only when port, baud rate, parity, stop bits and byte size all match.
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            ISerialBaseInfo info = obj as ISerialBaseInfo;
+            if (info == null)
+                return obj == null ? -1 : -2;
+            return info.ComPort == ComPort && info.Baudrate == Baudrate && info.Parity == Parity && info.Stopbits == Stopbits && info.Bytesize == Bytesize ? 0 : 1;
+        }
+
         public override string ToString()
         {
             return Baudrate == 0 ? ComPort : string.Format("{0} {1}", ComPort, Baudrate);
