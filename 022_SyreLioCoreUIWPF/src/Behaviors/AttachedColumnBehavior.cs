@@ -71,7 +71,7 @@ namespace SyreLio.Core.UI.WPF.Behaviors
         /// Position in Columns of the first generated column; columns before it are left alone.
         /// </summary>
         public static readonly DependencyProperty InsertColumnsFromIndexProperty =
-          DependencyProperty.Register("InsertColumnsFromIndex", typeof(int), typeof(AttachedColumnBehavior), new UIPropertyMetadata(null));
+          DependencyProperty.Register("InsertColumnsFromIndex", typeof(int), typeof(AttachedColumnBehavior), new UIPropertyMetadata(0));
 
         public int InsertColumnsFromIndex
         {

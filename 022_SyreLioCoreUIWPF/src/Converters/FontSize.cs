@@ -16,5 +16,10 @@ namespace SyreLio.Core.UI.WPF.Converters
         [EnumItem("Small")] Small = 10,
         [EnumItem("Medium")] Medium = 12,
         [EnumItem("Large")] Large = 16,
+
+        /// <summary>
+        /// Another name of Medium that some callers use; hidden from the lists.
+        /// </summary>
+        [Browsable(false)] Size12 = Medium,
     }
 }

@@ -120,7 +120,7 @@ namespace SyreLio.Core.UI.WPF.CreateEnvironmentDialog
 
     private void OnBrowse()
     {
-      var browser = new FolderBrowser(Resources.CreateEnvironment_FolderBrowserTitle, Model.Location);
+      var browser = new FolderBrowser(Properties.Resources.CreateEnvironment_FolderBrowserTitle, Model.Location);
       if (browser.Show())
       {
         Model.Location = browser.SelectedPath;

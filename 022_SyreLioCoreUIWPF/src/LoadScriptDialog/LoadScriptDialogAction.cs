@@ -14,5 +14,17 @@ namespace SyreLio.Core.UI.WPF.LoadScriptDialog
         Append,  //append new code next to the current code in this script
         Replace, //scrach the current code and replace with the new code
         Cancel,  //do nothing
+
+        /// <summary>
+        /// Other names callers use: adding to the script is Append, and rewriting, opening or
+        /// loading a file in place of the current one is Replace. Add1LineAndRenumber is the
+        /// maintenance choice, None, which loads nothing.
+        /// </summary>
+        Add = Append,
+        Rewrite = Replace,
+        Open = Replace,
+        LoadReplaceFile = Replace,
+        LoadCmdPath = Replace,
+        Add1LineAndRenumber = None,
     }
 }

@@ -76,6 +76,27 @@ namespace SyreLio.Core.UI.WPF.ProgressDialog
         Text,
         Error,
         Important,
-        Done
+        Done,
+
+        /// <summary>
+        /// Other names callers use for the same kinds. Error lines are logged as errors, Text lines
+        /// at debug level, Headline and Done lines as information; Important marks warnings.
+        /// </summary>
+        None = Headline,
+        OnlyStatusList = Headline,
+        Info = Headline,
+        MessageDisplay = Text,
+        Action = Text,
+        Debug = Text,
+        Normal = Text,
+        Process = Text,
+        OnlyLog = Error,
+        Failed = Error,
+        Warning = Important,
+        ClearMessageDisplay = Done,
+        Message = Done,
+        Result = Done,
+        Succeeded = Done,
+        Success = Done
     }
 }

@@ -10,6 +10,21 @@ namespace SyreLio.Core.UI.WPF.UploadTxtParametersFilter
         /// </summary>
         UploadAll,
         IgnoreAll,
-        Custom
+        Custom,
+
+        /// <summary>
+        /// The names the filter panels use for the same three states.
+        /// </summary>
+        UploadAllArrays = UploadAll,
+        IgnoreAllArrays = IgnoreAll,
+        CustomArrays = Custom,
+        CustomeizedFilter = Custom,
+
+        /// <summary>
+        /// The settings' default states: Default leaves the arrays out, Defaults uploads them
+        /// whole.
+        /// </summary>
+        Default = IgnoreAll,
+        Defaults = UploadAll
     }
 }

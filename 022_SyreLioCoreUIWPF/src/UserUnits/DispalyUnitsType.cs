@@ -12,6 +12,20 @@ namespace SyreLio.Core.UI.WPF.UserUnits
         Position = 0,
         Velocity = 1,
         Acceleration = 2,
-        Jerk = 3
+        Jerk = 3,
+
+        /// <summary>
+        /// Other names callers use for the same four quantities.
+        /// </summary>
+        Displacement = Position,
+        UserUnitsOnly = Position,
+        Speed = Velocity,
+        VelocityRate = Velocity,
+        UserPerSecUnits = Velocity,
+        AbsoluteVelocity = Velocity,
+        UserPerSecPowerUnits = Acceleration,
+        AbsoluteAccelerationDeceleration = Acceleration,
+        UserPerSecPower3Units = Jerk,
+        AbsoluteJerk = Jerk
     }
 }

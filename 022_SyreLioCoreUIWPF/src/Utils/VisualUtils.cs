@@ -79,7 +79,7 @@ namespace SyreLio.Core.UI.WPF.Utils
         /// <summary>
         /// Walks visual parents only; returns null at the root.
         /// </summary>
-        public static T FindParent<T>(DependencyObject child) where T : DependencyObject
+        public static T FindParent<T>(this DependencyObject child) where T : DependencyObject
         {
             //get parent item
             DependencyObject parentObject = VisualTreeHelper.GetParent(child);
