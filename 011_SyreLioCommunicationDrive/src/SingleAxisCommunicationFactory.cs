@@ -36,34 +36,34 @@ namespace SyreLio.Communication.Drive
 
             switch (cInfo.Type)
             {
-                // EASYMOTION shares the USB path and is built from the serial settings.
-                case SenderTypes.EASYMOTION:
-                    goto case SenderTypes.USB;
-                case SenderTypes.USB:
+                // USBSingleGw shares the USB path and is built from the serial settings.
+                case SenderTypes.USBSingleGw:
+                    goto case SenderTypes.USBSinglePeer;
+                case SenderTypes.USBSinglePeer:
                     // A prebuilt drive info takes precedence; the USB info is only derived when
                     // none was supplied.
                     if (drvCommInfo == null)
                         drvCommInfo = EasComp::DriveCommunicationFactory.CreateUSBCommunicationInfo(cInfo.SerialInfo);
                     drvComm = EasComp::DriveCommunicationFactory.CreateCommunication(drvCommInfo);
                     return new SingleAxisCommunication(drvComm, cInfo);
-                // TCP_GMAS shares the UDP path and builds its drive info from the IP settings.
-                case SenderTypes.TCP_GMAS:
-                    goto case SenderTypes.UDP;
-                case SenderTypes.UDP:
+                // IPSingleGw shares the UDP path and builds its drive info from the IP settings.
+                case SenderTypes.IPSingleGw:
+                    goto case SenderTypes.IPSinglePeer;
+                case SenderTypes.IPSinglePeer:
                     if (drvCommInfo == null)
                         drvCommInfo = EasComp::DriveCommunicationFactory.CreateUDPCommunicationInfo(cInfo.IpInfo);
                     drvComm = EasComp::DriveCommunicationFactory.CreateCommunication(drvCommInfo);
                     return new SingleAxisCommunication(drvComm, cInfo);
-                // COM_GMAS shares the RS232 path and builds from the serial settings.
-                case SenderTypes.COM_GMAS:
-                    goto case SenderTypes.SERIAL;
-                case SenderTypes.SERIAL:
+                // SerialSingleGw shares the RS232 path and builds from the serial settings.
+                case SenderTypes.SerialSingleGw:
+                    goto case SenderTypes.SerialSinglePeer;
+                case SenderTypes.SerialSinglePeer:
                     if (drvCommInfo == null)
                         drvCommInfo = EasComp::DriveCommunicationFactory.CreateRS232CommunicationInfo(cInfo.SerialInfo);
                     drvComm = EasComp::DriveCommunicationFactory.CreateCommunication(drvCommInfo);
                     return new SingleAxisCommunication(drvComm, cInfo);
                                                         
-                case SenderTypes.GMAS_USB2CAN:
+                case SenderTypes.CAN:
                     // A USB-to-CAN link cannot be derived from the plain settings, so without a
                     // prebuilt drive info no communication is returned.
                     if(drvCommInfo == null)
@@ -72,9 +72,9 @@ namespace SyreLio.Communication.Drive
                     return new SingleAxisCommunication(drvComm, cInfo);
 
                 // The TCP-to-CAN types pass drvCommInfo as is, even when it is null.
-                case SenderTypes.GMAS_TCPCAN:
-                    goto case SenderTypes.GMAS_TCPCAN_NG;
-                case SenderTypes.GMAS_TCPCAN_NG:
+                case SenderTypes.GMASTCPCAN:
+                    goto case SenderTypes.GMASTCPCAN_NG;
+                case SenderTypes.GMASTCPCAN_NG:
                     drvComm = EasComp::DriveCommunicationFactory.CreateCommunication(drvCommInfo);
                     return new SingleAxisCommunication(drvComm, cInfo);
             }

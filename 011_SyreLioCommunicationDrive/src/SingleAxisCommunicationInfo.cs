@@ -118,7 +118,7 @@ namespace SyreLio.Communication.Drive
                         }
                     }
                     // An empty device string becomes the command prefix of the created info.
-                    return CreateTCPtoCANCommunication("", SenderTypes.GMAS_TCPCAN, canid);
+                    return CreateTCPtoCANCommunication("", SenderTypes.GMASTCPCAN, canid);
                 case "GMAS_TCPCAN_NG":
                     while (reader.Read())
                     {
@@ -144,7 +144,7 @@ namespace SyreLio.Communication.Drive
                             }
                         }
                     }
-                    return CreateTCPtoCANCommunication("", SenderTypes.GMAS_TCPCAN_NG, canid);
+                    return CreateTCPtoCANCommunication("", SenderTypes.GMASTCPCAN_NG, canid);
             }
 
             //If this point was reached, an unknown communication
@@ -168,7 +168,7 @@ namespace SyreLio.Communication.Drive
 
             // Only GMAS_TCPCAN compares the CAN info and base fields; every other type,
             // GMAS_TCPCAN_NG included, counts as equal once the types match.
-            if (this.Type == SenderTypes.GMAS_TCPCAN)
+            if (this.Type == SenderTypes.GMASTCPCAN)
             {
                 if (this.IpCanInfo.CompareTo(iObj.IpCanInfo) != 0)
                     return 4;

@@ -3,23 +3,15 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using DraleLix.Common.EASComponents;
-using DraleLix.Common.EASComponents.Param;
 using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Recording;
-using DraleLix.GMAS.MMCLibDotNET.Version;
-using DraleLix.GMAS.MMCLibDotNET.Variables;
 using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.GMAS.MMCLibDotNET.InternalArgs;
-using DraleLix.Common.EASComponents.Asyn;
 using System.Threading;
-using DraleLix.Drive.EASComponents.Param;
-using DraleLix.Drive.EASComponents.Param.Enums;
 using DraleLix.Common.EASComponents.Recording;
-using SyreLio.Core.RecordDataFile;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using DraleLix.Drive.EASComponents.Param.Nodes;
 using SyreLio.Communication.Base;
 using SyreLio.Core;
 
@@ -601,7 +593,49 @@ namespace SyreLio.Communication.GMAS
             // Online requires info to be present and its type not OFFLINE. A null _info, which is
             // the state until a subclass sets it, counts as offline. GetInfo is called twice, so a
             // concurrent change to _info between the calls is possible.
-            return (GetInfo() != null && GetInfo().Type != SenderTypes.OFFLINE);
+            return (GetInfo() != null && GetInfo().Type != SenderTypes.Offline);
+        }
+
+        /// <summary>
+        /// The controller connection has no text command interpreter: drive commands go to a
+        /// node of the controller (SendCmdViaSDO / SendSdoCmd), never through these calls.
+        /// </summary>
+        public void SendCommand(string cmd, out string response, Int32 timeout)
+        {
+            throw new NotSupportedException(TextCommandsNotSupported(cmd));
+        }
+
+        public bool SendCommandCheckErr(string cmd, out string response, out string error, Int32 timeout)
+        {
+            throw new NotSupportedException(TextCommandsNotSupported(cmd));
+        }
+
+        public bool SendCommandCheckErrNoHEXConversion(string cmd, out string response, out string error, Int32 timeout)
+        {
+            throw new NotSupportedException(TextCommandsNotSupported(cmd));
+        }
+
+        public bool SendNativeCommandCheckErr(string cmd, out string response, out string error, Int32 timeout)
+        {
+            throw new NotSupportedException(TextCommandsNotSupported(cmd));
+        }
+
+        private static string TextCommandsNotSupported(string cmd)
+        {
+            return string.Format("The motion controller connection takes no text command (\"{0}\"); send it to a node through SDO.", cmd);
+        }
+
+        /// <summary>
+        /// Save current drive's parameter to flash: the controller's SaveParameters; a failure
+        /// is thrown with the controller's error id.
+        /// </summary>
+        public void Save()
+        {
+            var gErr = new GMAS_ERROR(GMASCommands.SaveParams, 0, -1);
+            if (SaveParameters(ref gErr) != COMMAND_RESULT.COMMAND_OK)
+            {
+                throw new InvalidOperationException(string.Format("Saving the controller parameters failed (error {0}, status {1}).", gErr.errorID, gErr.status));
+            }
         }
 
         #endregion

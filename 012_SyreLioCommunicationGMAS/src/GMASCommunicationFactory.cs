@@ -18,7 +18,8 @@ namespace SyreLio.Communication.GMAS
 
         public ICommunication CreateCommunication(ICommunicationInfo cInfo)
         {
-            if (cInfo.Type == SenderTypes.GMASTCP)
+            // A controller's TCP link is the multi-axis IP type (CommunicationInfo.CreateGmasTCPCommunication).
+            if (cInfo.Type == SenderTypes.IPMulti)
             {
                 var result = new GMASCommunicationTCP(cInfo);
                 result.EstablishingConnectionError = result.EstablishConnection();

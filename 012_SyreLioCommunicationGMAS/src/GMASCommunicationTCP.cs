@@ -30,7 +30,9 @@ using MMCNode = DraleLix.GMAS.MMCLibDotNET.MMCNode;
 using MMCSingleAxis = DraleLix.GMAS.MMCLibDotNET.MMCSingleAxis;
 using MMC_BOOLEAN_PARAMETER_LIST_ENUM = DraleLix.GMAS.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM;
 using MMC_PARAMETER_LIST_ENUM = DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM;
-using SET_INCREMENTAL_ENCODER_POSITION_MODE = SyreLio.Communication.Base.SET_INCREMENTAL_ENCODER_POSITION_MODE;
+// Both SyreLio.Communication.Base and the controller library declare this enum (same values);
+// the axis calls take the library's.
+using MC_BUFFERED_MODE_ENUM = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
 #endregion
 
@@ -100,6 +102,11 @@ namespace SyreLio.Communication.GMAS
 		/// Event to be raised when one or more group parameters were changed
 		/// </summary>
 		private EventHandler<GmasGroupParameterChangedEventArgs> _groupParametersChanged;
+
+		/// <summary>
+		/// Last CAN reply of each node (by CAN node id), kept by VirtualTransmit for VirtualReceive.
+		/// </summary>
+		private readonly Dictionary<ushort, can_object_data> _canReplies = new Dictionary<ushort, can_object_data>();
 
 		#endregion
 
@@ -2489,6 +2496,80 @@ namespace SyreLio.Communication.GMAS
 			MMCConnection.PerformPIBulkRead(hndl, bufferNum, out outBuff);
 			// Logged at Trace, not Debug, unlike the configuration call above.
 			log.Trace(MMCConnection.GetLastCommandLog(hndl));
+		}
+
+		/// <summary>
+		/// Fast resource download: blocks until the controller has taken the whole file, with no
+		/// progress callbacks (the controller stops any motion meanwhile).
+		/// </summary>
+		public override bool DownloadResources(string resFile, ResourcesType resourcesType)
+		{
+			if (resourcesType == ResourcesType.NOT_DEFINED)
+			{
+				return false;
+			}
+
+			Error result = Error.NoError;
+			var finished = new ManualResetEventSlim(false);
+			if (!MMCConnection.DownloadResouceFile(ConnectionHandle, resFile, null, null, (handle, type, error) =>
+			                                       {
+			                                       	result = error;
+			                                       	finished.Set();
+			                                       }))
+			{
+				return false;
+			}
+
+			finished.Wait();
+			return result == Error.NoError;
+		}
+
+		/// <summary>
+		/// Sends one raw CAN frame through the controller to the node that its COB id names (the
+		/// low 7 bits), and keeps that node's reply for VirtualReceive.
+		/// </summary>
+		public override bool VirtualTransmit(can_object_data cObj, out string errorText)
+		{
+			errorText = string.Empty;
+			var nodeId = (ushort) (cObj.cob_id & 0x7F);
+			var gErr = new GMAS_ERROR();
+			ushort axisRef;
+			CAN_RAW_REC recData = null;
+
+			if (GetAxisRefByCanID(nodeId, out axisRef, ref gErr) != COMMAND_RESULT.COMMAND_OK ||
+			    SendAndReceiveCANRawData(axisRef, cObj.cob_id, (byte) cObj.length, cObj.can_data, out recData, ref gErr) != COMMAND_RESULT.COMMAND_OK)
+			{
+				errorText = string.Format(CultureInfo.InvariantCulture, "CAN frame 0x{0:X3} to node {1} failed (error {2})", cObj.cob_id, nodeId, gErr.errorID);
+				return false;
+			}
+
+			lock (_canReplies)
+			{
+				_canReplies[nodeId] = new can_object_data {cob_id = cObj.cob_id, length = recData.can_data_length, can_data = recData.CanData};
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Takes the reply that the node named by cObj's COB id sent to the last VirtualTransmit;
+		/// false when there is none waiting.
+		/// </summary>
+		public override bool VirtualReceive(ref can_object_data cObj)
+		{
+			var nodeId = (ushort) (cObj.cob_id & 0x7F);
+			can_object_data reply;
+			lock (_canReplies)
+			{
+				if (!_canReplies.TryGetValue(nodeId, out reply))
+				{
+					return false;
+				}
+				_canReplies.Remove(nodeId);
+			}
+
+			cObj.length = reply.length;
+			cObj.can_data = reply.can_data;
+			return true;
 		}
 
 		/// <summary>

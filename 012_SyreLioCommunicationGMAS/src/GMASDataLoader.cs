@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using SyreLio.Common.EASComponents;
 using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Communication.GMAS

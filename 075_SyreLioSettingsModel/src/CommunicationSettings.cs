@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Perspectives.Model.SettingsModel;
 using System.Xml.Serialization;
 
 namespace SyreLio.Settings.Model

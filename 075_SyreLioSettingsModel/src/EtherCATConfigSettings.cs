@@ -1,4 +1,3 @@
-using SyreLio.Perspectives.Model.SettingsModel;
 
 namespace SyreLio.Settings.Model
 {

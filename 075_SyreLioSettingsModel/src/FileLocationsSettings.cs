@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using SyreLio.Core.Base;
-using SyreLio.Perspectives.Model.SettingsModel;
 
 namespace SyreLio.Settings.Model
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using SyreLio.Core.Base.ErrorsHandling;
 
 namespace SyreLio.Settings.Model
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SyreLio.Perspectives.Model.SettingsModel;
 using System.Threading;
 using System.Xml.Serialization;
 

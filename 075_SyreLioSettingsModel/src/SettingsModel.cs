@@ -1,6 +1,5 @@
 using SyreLio.Settings.Model.ApplicationTools;
 using SyreLio.Core.Base.Collections;
-using SyreLio.Core.Base.Utilities;
 using SyreLio.Perspectives.Model;
 using SyreLio.Settings.Model.Recorder;
 using SyreLio.Settings.Model.ToolSettings;

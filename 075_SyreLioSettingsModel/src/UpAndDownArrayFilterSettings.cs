@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
-using SyreLio.Core.Global;
 using Microsoft.Practices.Prism.ViewModel;
 
 namespace SyreLio.Settings.Model

@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.Events;
-using SyreLio.Perspectives.Model.SettingsModel;
 
 namespace SyreLio.Settings.Model
 {

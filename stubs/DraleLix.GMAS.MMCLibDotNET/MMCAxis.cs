@@ -206,7 +206,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
         }
 
         /// <summary>Holds the motion queue until a parameter meets the condition; the stand-in checks it at once.</summary>
-        public void WaitUntilConditionFB(double value, uint parameterNumber, int index, MC_CONDITIONFB_OPERATION_TYPE operation, ushort axisRef, byte execute)
+        public void WaitUntilConditionFB(double value, int parameterNumber, int index, MC_CONDITIONFB_OPERATION_TYPE operation, ushort axisRef, byte execute)
         {
             Log("WaitUntilConditionFB " + parameterNumber + " " + operation + " " + value);
         }
@@ -733,8 +733,16 @@ namespace DraleLix.GMAS.MMCLibDotNET
             Log("CancelVirtualEncoder");
         }
 
+        /// <summary>Couples this axis to a master axis; the stand-in keeps the master's reference.</summary>
+        public void LinkAxis(double ratioNumerator, double ratioDenominator, double masterStart, double slaveStart, ushort masterAxisReference, byte mode)
+        {
+            State.TrackedMaster = masterAxisReference;
+            Log("LinkAxis " + masterAxisReference + " " + mode);
+        }
+
         public void UnLinkAxis()
         {
+            State.TrackedMaster = 0;
             State.CamTable = 0;
             Log("UnLinkAxis");
         }
@@ -960,7 +968,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
             Log("TrackRotaryTable " + masterReference);
         }
 
-        public void TrackSyncOut(double masterOrigin, double[] targetPosition, double[] rampTrajectoryParams, double masterScaling, double time, double stopDeceleration,
+        public void TrackSyncOut(double[] masterOrigin, double[] targetPosition, double[] rampTrajectoryParams, double masterScaling, double time, double stopDeceleration,
             TRAJECTORY_MODE_ENUM trajectoryMode, ushort masterReference, byte instantly, byte execute)
         {
             State.TrackedMaster = 0;

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Perspectives.Model.SettingsModel;
 
 namespace SyreLio.Settings.Model.ApplicationTools
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace SyreLio.Settings.Model.ToolSettings
 {
@@ -19,6 +20,18 @@ namespace SyreLio.Settings.Model.ToolSettings
         /// <summary>
         /// Copy Selected Indices
         /// </summary>
-        Custom
+        Custom,
+
+        // The callers name the same three states in several spellings; each spelling shares the
+        // value of its state and is left out of the XML, so files keep the names above.
+        [XmlIgnore] All = UploadAll,
+        [XmlIgnore] UploadAllArrays = UploadAll,
+        [XmlIgnore] Defaults = UploadAll,
+        [XmlIgnore] Default = Ignore,
+        [XmlIgnore] UploadNone = Ignore,
+        [XmlIgnore] IgnoreAllArrays = Ignore,
+        [XmlIgnore] NoArrays = Ignore,
+        [XmlIgnore] CustomizedUpload = Custom,
+        [XmlIgnore] CustomArrayFilter = Custom
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Core.Programs;
 
 namespace SyreLio.Settings.Model.ToolSettings
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using SyreLio.Settings.Core;
 
 namespace SyreLio.Settings.Model.ToolSettings
 {

@@ -147,7 +147,7 @@ namespace SyreLio.Settings.Model.Tuner
     /// already saved under that key.
     /// </summary>
     [Serializable]
-    public class TunerSettings : Settings.Core.CategoryItem
+    public class TunerSettings : CategoryItem
     {
         /// <summary>
         /// The name passed to the base must stay stable for existing saved settings to be found

@@ -19,7 +19,7 @@ namespace SyreLio.Core.PropertyGrid.PropertyGridModels
         {
             if (value == null)
             {
-                throw new ArgumentNullException(Resources.EnumHelperToListArgNullExceptionValue);
+                throw new ArgumentNullException(Properties.Resources.EnumHelperToListArgNullExceptionValue);
             }
 
             // Lookup by ToString fails for combined flag values with no single field, leaving fi
@@ -39,7 +39,7 @@ namespace SyreLio.Core.PropertyGrid.PropertyGridModels
         {
             if (type == null)
             {
-                throw new ArgumentNullException(Resources.EnumHelperToListArgNullExceptionType);
+                throw new ArgumentNullException(Properties.Resources.EnumHelperToListArgNullExceptionType);
             }
             ArrayList list = new ArrayList();
             Array enumValues = Enum.GetValues(type);

@@ -6,7 +6,6 @@ using System.Windows.Shell;
 using System.Windows;
 using System.Collections;
 using System.Collections.ObjectModel;
-using SyreLio.Core.PropertyGrid.Converters;
 
 namespace SyreLio.Core.PropertyGrid.PropertyGridModels
 {

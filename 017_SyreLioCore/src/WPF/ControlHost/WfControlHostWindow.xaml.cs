@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Markup;
-using SyreLio.Core.UI.WPF.Commands;
 using Application = System.Windows.Application;
 
 namespace SyreLio.Core.WPF.ControlHost
