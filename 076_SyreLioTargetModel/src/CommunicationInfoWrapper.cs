@@ -88,37 +88,37 @@ namespace SyreLio.Target.Model
 
             switch (Type)
             {
-                case SenderTypes.IP:
-                case SenderTypes.GatewayIP:
+                case SenderTypes.IPSinglePeer:
+                case SenderTypes.IPSingleGw:
                     // Field order must match the positions read back in
                     // ParseCommunicationInfoString (IP at 1, IP Port at 2, Host at 3).
                     sb.AppendFormat("{0}:{1};", StrIP, _ip);
                     sb.AppendFormat("{0}:{1};", StrIPPort, _ipport);
                     sb.AppendFormat("{0}:{1};", StrHost, _host);
                     break;
-                case SenderTypes.MultiCastIP:
+                case SenderTypes.IPMulti:
                     sb.AppendFormat("{0}:{1};", StrIP, _ip);
                     sb.AppendFormat("{0}:{1};", StrHost, _host);
                     break;
-                case SenderTypes.Usb:
-                case SenderTypes.Simulator:
-                case SenderTypes.GatewayUsb:
+                case SenderTypes.USBSinglePeer:
+                case SenderTypes.USBMulti:
+                case SenderTypes.USBSingleGw:
                     sb.AppendFormat("{0}:{1};", StrPort, _port);
                     break;
-                case SenderTypes.Serial:
-                case SenderTypes.GatewayCOM:
-                case SenderTypes.SerialSimulator:
+                case SenderTypes.SerialSinglePeer:
+                case SenderTypes.SerialSingleGw:
+                case SenderTypes.SerialMulti:
                     sb.AppendFormat("{0}:{1};", StrPort, _port);
                     sb.AppendFormat("{0}:{1};", StrBaudRate, _baudRate);
                     sb.AppendFormat("{0}:{1};", StrParity, _parity);
                     break;
-                case SenderTypes.IPtoCAN:
-                case SenderTypes.IPtoCAN_NG:
+                case SenderTypes.GMASTCPCAN:
+                case SenderTypes.GMASTCPCAN_NG:
                     sb.AppendFormat("{0}:{1};", StrAxisName, _axisName);
                     sb.AppendFormat("{0}:{1};", StrIP, _ip);
                     sb.AppendFormat("{0}:{1};", StrHost, _host);
                     break;
-                case SenderTypes.DriveCAN:
+                case SenderTypes.CAN:
                     sb.AppendFormat("{0}:{1};", StrManufacturer, _canManufacturer);
                     sb.AppendFormat("{0}:{1};", StrChannel, _canBoardChannel);
                     // Written under the same "Baud Rate" key as serial links; only the type
@@ -152,32 +152,32 @@ namespace SyreLio.Target.Model
             // they can still be written as text.
             switch (_type)
             {
-                case SenderTypes.Usb:
+                case SenderTypes.USBSinglePeer:
                     return CommunicationInfo.CreateUSBCommunicationInfo(_port);
 
-                case SenderTypes.Serial:
+                case SenderTypes.SerialSinglePeer:
                     return CommunicationInfo.CreateSerialCommunicationInfo(_port, _baudRate.ToString(), _parity);
 
-                case SenderTypes.IP:
+                case SenderTypes.IPSinglePeer:
                     return CommunicationInfo.CreateIPCommunicationInfo(_ip, _host, _ipport.ToString());
 
-                case SenderTypes.MultiCastIP:
+                case SenderTypes.IPMulti:
                     return CommunicationInfo.CreateIPMultiCommunicationInfo(_ip, _host);
 
-                case SenderTypes.GatewayIP:
+                case SenderTypes.IPSingleGw:
                     return CommunicationInfo.CreateIPGWCommunicationInfo(_ip, _host, _ipport.ToString());
 
-                case SenderTypes.IPtoCAN:
+                case SenderTypes.GMASTCPCAN:
                     // The parse failure path sets these fields to null, and then no connection
                     // object is made.
                     if (_axisName == null || _ip == null || _host == null) return null;
                     return  CommunicationInfo.CreateIPtoCANCommunicationInfo(_ip, _host, _axisName);
 
-                case SenderTypes.IPtoCAN_NG:
+                case SenderTypes.GMASTCPCAN_NG:
                     if (_axisName == null || _ip == null || _host == null) return null;
                     return CommunicationInfo.CreateIPtoCAN_NG_CommunicationInfo(_ip, _host, _axisName);
 
-                case SenderTypes.DriveCAN:
+                case SenderTypes.CAN:
 
                     // Unknown manufacturer or baud rate text falls back to the enum value 0
                     // through ParseEnum.
@@ -213,22 +213,22 @@ namespace SyreLio.Target.Model
                 _type = info.Type;
                 switch (info.Type)
                 {
-                    case SenderTypes.Usb:
-                    case SenderTypes.Simulator:
-                    case SenderTypes.GatewayUsb:
+                    case SenderTypes.USBSinglePeer:
+                    case SenderTypes.USBMulti:
+                    case SenderTypes.USBSingleGw:
                         _port = info.SerialInfo.ComPort;
                         break;
 
-                    case SenderTypes.Serial:
-                    case SenderTypes.GatewayCOM:
-                    case SenderTypes.SerialSimulator:
+                    case SenderTypes.SerialSinglePeer:
+                    case SenderTypes.SerialSingleGw:
+                    case SenderTypes.SerialMulti:
                         _port = info.SerialInfo.ComPort;
                         _baudRate = info.SerialInfo.Baudrate;
                         _parity = info.SerialInfo.Parity;
                         break;
 
-                    case SenderTypes.IP:
-                    case SenderTypes.GatewayIP:
+                    case SenderTypes.IPSinglePeer:
+                    case SenderTypes.IPSingleGw:
                         // A missing address is kept as null, not empty, so ToString then writes an
                         // empty value.
                         _ip = (info.IpInfo.Address == null) ? null : info.IpInfo.Address.ToString();
@@ -236,13 +236,13 @@ namespace SyreLio.Target.Model
                         _host = (info.IpInfo.HostAddress == null) ? null : info.IpInfo.HostAddress.ToString();
                         break;
 
-                    case SenderTypes.MultiCastIP:
+                    case SenderTypes.IPMulti:
                         _ip = (info.IpInfo.Address == null) ? null : info.IpInfo.Address.ToString();
                         _host = (info.IpInfo.HostAddress == null) ? null : info.IpInfo.HostAddress.ToString();
                         break;
 
-                    case SenderTypes.IPtoCAN:
-                    case SenderTypes.IPtoCAN_NG:
+                    case SenderTypes.GMASTCPCAN:
+                    case SenderTypes.GMASTCPCAN_NG:
                         // Only the concrete CommunicationInfo carries CAN node data; other
                         // implementations leave axis, IP and host unchanged.
                         if (!(info is CommunicationInfo) ||
@@ -257,7 +257,7 @@ namespace SyreLio.Target.Model
                         _ip = (info as CommunicationInfo).DriveCommunicationInfo.CANNodeInfo.CANBoardIP.ToString();
                         _host = (info as CommunicationInfo).DriveCommunicationInfo.CANNodeInfo.CANBoardIPHost.ToString();
                         break;
-                    case SenderTypes.DriveCAN:
+                    case SenderTypes.CAN:
 
                         DraleLix.Drive.EASComponents.DriveCAN.ICANNodeInfo info2 = null;
                         if (info is CommunicationInfo && (info as CommunicationInfo).DriveCommunicationInfo != null)
@@ -292,9 +292,9 @@ namespace SyreLio.Target.Model
                 _type = ParseCommunicationInfoType(param);
                 switch (_type)
                 {
-                    case SenderTypes.Usb:
-                    case SenderTypes.Simulator:
-                    case SenderTypes.GatewayUsb:
+                    case SenderTypes.USBSinglePeer:
+                    case SenderTypes.USBMulti:
+                    case SenderTypes.USBSingleGw:
                         {
                             // A string with only the type field throws IndexOutOfRangeException
                             // here, since this case has no catch.
@@ -302,9 +302,9 @@ namespace SyreLio.Target.Model
                         }
                         break;
 
-                    case SenderTypes.Serial:
-                    case SenderTypes.GatewayCOM:
-                    case SenderTypes.SerialSimulator:
+                    case SenderTypes.SerialSinglePeer:
+                    case SenderTypes.SerialSingleGw:
+                    case SenderTypes.SerialMulti:
                         {
                             _port = GetCommunicationInfoAttributeValue(param[1], StrPort);
                             var sBaudRate = GetCommunicationInfoAttributeValue(param[2], StrBaudRate);
@@ -322,8 +322,8 @@ namespace SyreLio.Target.Model
                         }
                         break;
 
-                    case SenderTypes.IP:
-                    case SenderTypes.GatewayIP:
+                    case SenderTypes.IPSinglePeer:
+                    case SenderTypes.IPSingleGw:
                         {
                             _ip = GetCommunicationInfoAttributeValue(param[1], StrIP);
                             var sipPort = GetCommunicationInfoAttributeValue(param[2], StrIPPort);
@@ -339,15 +339,15 @@ namespace SyreLio.Target.Model
                         }
                         break;
 
-                    case SenderTypes.MultiCastIP:
+                    case SenderTypes.IPMulti:
                         {
                             _ip = GetCommunicationInfoAttributeValue(param[1], StrIP);
                             _host = GetCommunicationInfoAttributeValue(param[2], StrHost);
                         }
                         break;
 
-                    case SenderTypes.IPtoCAN:
-                    case SenderTypes.IPtoCAN_NG:
+                    case SenderTypes.GMASTCPCAN:
+                    case SenderTypes.GMASTCPCAN_NG:
                         {
                             // Only this case catches a short field list, and it sets the fields to
                             // null rather than empty.
@@ -364,7 +364,7 @@ namespace SyreLio.Target.Model
                         }
                         break;
 
-                    case SenderTypes.DriveCAN:
+                    case SenderTypes.CAN:
                         {
                             _canManufacturer = GetCommunicationInfoAttributeValue(param[1], StrManufacturer);
                             var sChannel = GetCommunicationInfoAttributeValue(param[2], StrChannel);

@@ -1,5 +1,4 @@
 using System.Security.Cryptography.X509Certificates;
-using SyreLio.Core.UI.Common.ImageConverter;
 
 
 namespace SyreLio.Target.Model

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Core.Base.About;
 
 /// <summary>
 /// Channel a drive command comes from. All is zero.

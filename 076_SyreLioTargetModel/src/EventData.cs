@@ -1,6 +1,5 @@
 using SyreLio.Communication.Base;
 using SyreLio.Core;
-using SyreLio.Core.Events;
 using Microsoft.Practices.Prism.Events;
 
 namespace SyreLio.Target.Model

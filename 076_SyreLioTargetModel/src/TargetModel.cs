@@ -244,6 +244,23 @@ namespace SyreLio.Target.Model
         }
 
         /// <summary>
+        /// The personality device type of this target, as PersonalityUtils works it out.
+        /// </summary>
+        public DraleLix.Common.EASComponents.Personality.DeviceType GetTargetDeviceType()
+        {
+            return PersonalityUtils.GetTargetDeviceType(this);
+        }
+
+        /// <summary>
+        /// The folder of the drive program compiler for this target, as PersonalityUtils works it
+        /// out.
+        /// </summary>
+        public string GetCompilerPath()
+        {
+            return PersonalityUtils.GetCompilerPath(this);
+        }
+
+        /// <summary>
         /// Is selected
         /// </summary>
         [XmlAttribute]
@@ -490,6 +507,22 @@ namespace SyreLio.Target.Model
 
         [XmlIgnore]
         public abstract ICommunication Communication { get; set; }
+
+        /// <summary>
+        /// Sends a text command over the target's communication. Offline, the response holds the
+        /// offline error text; drive and network targets override this.
+        /// </summary>
+        public virtual void SendCommand(string cmd, out string response, int timeout)
+        {
+            if (Connected && Communication != null)
+            {
+                Communication.SendCommand(cmd, out response, timeout);
+            }
+            else
+            {
+                response = GetErrorText(NotationConventions.Offline);
+            }
+        }
 
         [XmlIgnore]
         public virtual ICommunicationInfo CommunicationInfo

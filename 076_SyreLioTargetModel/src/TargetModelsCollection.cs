@@ -6,7 +6,6 @@ using SyreLio.Target.Model.TargetDevices;
 
 using SyreLio.Communication.Base;
 using SyreLio.Core.Base.Collections;
-using SyreLio.Core.Base.Events;
 
 namespace SyreLio.Target.Model
 {
@@ -461,11 +460,11 @@ namespace SyreLio.Target.Model
                 // When checkTargetDeviceTypeWhenOffline is set, a host with no sender type still
                 // qualifies if its DeviceType is CAN or TCPCAN.
                 if (target.CommunicationInfo.Type == SenderTypes.CAN ||
-                    target.CommunicationInfo.Type == SenderTypes.TCPCAN ||
+                    target.CommunicationInfo.Type == SenderTypes.GMASTCPCAN ||
                     (checkTargetDeviceTypeWhenOffline &&
-                     target.CommunicationInfo.Type == SenderTypes.None &&
+                     target.CommunicationInfo.Type == SenderTypes.Offline &&
                      (target.DeviceType == DeviceTypeEnum.GMASTCPCAN ||
-                      target.DeviceType == DeviceTypeEnum.CAN)))
+                      target.DeviceType == DeviceTypeEnum.GMASTCPCAN_NG)))
                 {
                     targets.Add(target);
                 }
@@ -494,7 +493,7 @@ namespace SyreLio.Target.Model
                         // continue skips to the next target, just as the break would.
                         if (target.CommunicationInfo == null) continue;
 
-                        if (target.CommunicationInfo.Type == SenderTypes.EtherCAT)
+                        if (target.CommunicationInfo.Type == SenderTypes.GMASTCPEtherCAT)
                         {
                             targets.Add(target);
                         }

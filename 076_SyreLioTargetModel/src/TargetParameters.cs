@@ -83,9 +83,9 @@ namespace SyreLio.Target.Model
             // The fields are set directly, so construction raises no PropertyChanged.
             // XmlSerializer sets only the attributes found in the file, so these defaults stay in
             // force for any attribute that is missing.
-            this.baudRateCAN = BaudRateCAN.Kbps125;
+            this.baudRateCAN = BaudRateCAN.KbitPerSecond125;
             this.functionality = DefaultFunctionality;
-            this.nnc = NNC.NETWORK_STATE;
+            this.nnc = NNC.Nc;
             // The id is the seconds past the hour, from 0 to 3599; at 12:34:56 it is 56 + 34 * 60
             // = 2096. DateTime.Now is read once for the seconds and once for the minutes. A value
             // loaded from XML replaces it through the ResID setter.

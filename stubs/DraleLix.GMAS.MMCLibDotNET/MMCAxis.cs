@@ -315,6 +315,11 @@ namespace DraleLix.GMAS.MMCLibDotNET
         {
         }
 
+        public MMCNode(string name, int connectionHandle)
+            : base(name, connectionHandle, false)
+        {
+        }
+
         public MMCNode(string name, int connectionHandle, ushort axisRef)
             : base(name, connectionHandle, axisRef)
         {
@@ -767,10 +772,10 @@ namespace DraleLix.GMAS.MMCLibDotNET
             State.StopEvent = false;
         }
 
-        public int GetAxisError(ref ushort errorDetail)
+        public ushort GetAxisError(ref ushort errorDetail)
         {
             errorDetail = State.ErrorId;
-            return State.Faulted ? 1 : 0;
+            return (ushort)(State.Faulted ? 1 : 0);
         }
     }
 

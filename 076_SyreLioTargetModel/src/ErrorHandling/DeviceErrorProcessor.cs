@@ -11,7 +11,6 @@ using SyreLio.Communication.GMAS;
 using Common.Logging;
 using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.Common.EASComponents.Personality;
-using DraleLix.Common.EASComponents.Personality.Extension;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 
 namespace SyreLio.Target.Model.ErrorHandling
@@ -879,7 +878,7 @@ namespace SyreLio.Target.Model.ErrorHandling
             var commandResult = maestroCommunication.GetRecordingStatus(ref recordingStatus, ref communicationError);
             // A failed recording query is only logged. The method still returns true, and
             // RecordingIsRunning keeps its value unless a status was returned.
-            if (commandResult != COMMAND_RESULT.EAS_SUCCESS && (communicationError != null && communicationError.errorID != 0))
+            if (commandResult != COMMAND_RESULT.COMMAND_OK && (communicationError != null && communicationError.errorID != 0))
             {
                 log.Warn(string.Format("AnalyzeMaestroErrorCode failed, maestroCommunication.GetRecordingStatus failed with error {0}", communicationError.errorID.ToString(CultureInfo.InvariantCulture)));
             }

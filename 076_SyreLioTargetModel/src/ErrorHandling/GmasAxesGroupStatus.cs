@@ -1,4 +1,3 @@
-using SyreLio.Infrastructure.Infrastructure.Entities.Group;
 
 using System.ComponentModel;
 

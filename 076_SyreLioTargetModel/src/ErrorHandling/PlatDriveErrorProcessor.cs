@@ -132,7 +132,7 @@ namespace SyreLio.Target.Model.ErrorHandling
                     else
                     {
                         // go to the ecCodes in the personality and match the errorRefCmd= DriveCompiler. enum 
-                        int ecNumIn = DriveCompiler.Utils.GetEnumIndex(errorRefCmd);
+                        int ecNumIn = DraleLix.Drive.EASComponents.DriveCompiler.Utils.GetEnumIndex(errorRefCmd);
                         // The command is mapped to an enum index that selects the extended-error
                         // table in the personality; -1 means the command is unknown.
                         if (ecNumIn == -1)

@@ -54,7 +54,7 @@ namespace SyreLio.Target.Model.TargetDevices
         public override bool Connect()
         {
             // Both branches return false, so this never connects whatever CommunicationInfo holds.
-            if (CommunicationInfo != null && CommunicationInfo.Type != SenderTypes.None)
+            if (CommunicationInfo != null && CommunicationInfo.Type != SenderTypes.Offline)
             {
                 return false;
             }

@@ -87,7 +87,7 @@ namespace SyreLio.Target.Model.TargetDevices
         public override bool Connect()
         {
             // Both branches return false; this never connects.
-            if (CommunicationInfo != null && CommunicationInfo.Type != SenderTypes.None)
+            if (CommunicationInfo != null && CommunicationInfo.Type != SenderTypes.Offline)
             {
                 return false;
             }

@@ -338,7 +338,7 @@ namespace SyreLio.Target.Model.TargetDevices
             get
             {
                 // no NNC == Virtual drive
-                return Parameters != null && Parameters.Nnc == NNC.CMM_PARAMS_NO_NNC ? true : false;
+                return Parameters != null && Parameters.Nnc == NNC.Vdm ? true : false;
             }
         }
 

@@ -1,5 +1,3 @@
-using SyreLio.DataStructures;
-using SyreLio.Core.Help;
 using SyreLio.Communication.GMAS;
 
 using DraleLix.GMAS.MMCLibDotNET;

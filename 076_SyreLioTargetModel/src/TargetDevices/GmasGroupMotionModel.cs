@@ -1,5 +1,3 @@
-using SyreLio.Core.Help;
-using SyreLio.DataStructures;
 using DraleLix.GMAS.MMCLibDotNET;
 
 namespace SyreLio.Target.Model.TargetDevices

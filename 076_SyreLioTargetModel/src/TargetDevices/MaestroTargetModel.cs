@@ -13,7 +13,7 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
 using SyreLio.ErrorProcessing;
 using DraleLix.GMAS.MMCLibDotNET;
-using SyreLio.Settings.Model.LoggerSettings;
+using static SyreLio.Settings.Model.LoggerSettings;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model.ErrorHandling;
 using DraleLix.Common.EASComponents.Personality;
@@ -970,8 +970,8 @@ namespace SyreLio.Target.Model.TargetDevices
                 string.Format("Trying to connect maestro {0}", 
                               Name));
 
-            // Demo targets never open a real connection.
-            if (CommunicationInfo == null || CommunicationInfo.Type == SenderTypes.Demo)
+            // Offline targets never open a real connection.
+            if (CommunicationInfo == null || CommunicationInfo.Type == SenderTypes.Offline)
             {
                 return false;
             }
@@ -1065,12 +1065,12 @@ namespace SyreLio.Target.Model.TargetDevices
                     {
                         Communication.Dispose();
                         // Setting Communication to null detaches all event handlers and removes
-                        // the CAN bus entry. This happens before Disconnected is raised, so
+                        // the CAN bus entry. This happens before Disconnect is raised, so
                         // listeners already see Connected as false.
                         Communication = null;
                     }
 
-                    InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.Disconnected));
+                    InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.Disconnect));
                     log.Info(string.Format("Maestro Target {0} is disconnected", Name));
                 }
                 _disconnecting = false;
@@ -1286,15 +1286,14 @@ namespace SyreLio.Target.Model.TargetDevices
                 GMAS_ERROR.Throw(gErr);
                 switch (res)
                 {
-                    // These three results, and an incomplete download with a zero status word, all
-                    // return an empty description.
-                    case COMMAND_RESULT.RETURN_DOWNLOAD_STATUS_NO_BOOT_BLOCK:
-                    case COMMAND_RESULT.RETURN_DOWNLOAD_STATUS_NO_APPLICATION:
-                    case COMMAND_RESULT.RETURN_DOWNLOAD_STATUS_EMPTY:
+                    // A failed read, and a read with a zero status word, both return an empty
+                    // description.
+                    case COMMAND_RESULT.OBJECT_RETURNED_ERROR:
+                    case COMMAND_RESULT.LIBRARY_ERROR:
                         {
                             break;
                         }
-                    case COMMAND_RESULT.RETURN_DOWNLOAD_STATUS_INCOMPLETE:
+                    case COMMAND_RESULT.COMMAND_OK:
                         {
                             if (eDownloadVersionStatus != 0)
                             {
@@ -1358,7 +1357,7 @@ namespace SyreLio.Target.Model.TargetDevices
         public bool ReadResourceID(out uint value, ref GMAS_ERROR gErr)
         {
             return ReadGlobalBoolParameter(MMC_BOOLEAN_PARAMETER_LIST_ENUM.CFG_FILENAME_ID, 0, out value, ref gErr) ==
-                   COMMAND_RESULT.RETURN_OK;
+                   COMMAND_RESULT.COMMAND_OK;
         }
 
         /// <summary>
@@ -1414,7 +1413,7 @@ namespace SyreLio.Target.Model.TargetDevices
 
         public void ConnectCommunicationEvent()
         {
-            InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.Connected));
+            InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.Connect));
             log.Info(string.Format("Maestro Target {0} is connected", Name));
         }
 
@@ -1672,7 +1671,7 @@ namespace SyreLio.Target.Model.TargetDevices
 
             string maestroVersion;
             GMAS_ERROR gErr = new GMAS_ERROR();
-            if (communication.GetVersion(out maestroVersion, ref gErr) != COMMAND_RESULT.RETURN_OK)
+            if (communication.GetVersion(out maestroVersion, ref gErr) != COMMAND_RESULT.COMMAND_OK)
             {
                 log.Debug("GetVersionCall from Communication Property failed");
                 return;
@@ -1685,7 +1684,7 @@ namespace SyreLio.Target.Model.TargetDevices
             if (version.CompareTo(NotationConventions.GmaslowestVersionSupportExtendedVersion) >= 0)
             {
                 string extVersion;
-                if (communication.GetVersionEx(out extVersion, ref gErr) != COMMAND_RESULT.RETURN_OK)
+                if (communication.GetVersionEx(out extVersion, ref gErr) != COMMAND_RESULT.COMMAND_OK)
                 {
                     Version = maestroVersion;
                     log.Debug("GetVersionCall from Communication Property failed");
@@ -1751,14 +1750,14 @@ namespace SyreLio.Target.Model.TargetDevices
             }
             if (!Connected)
             {
-                return RECONNECT_RESULT.RECONNECT_RESULT_EXIT_THREAD;
+                return RECONNECT_RESULT.FAIL_ON_CONNECT;
             }
             // The reconnect thread is always told to exit. The target is disconnected instead of
             // being reconnected.
             _communication.FailProccess = true;
             Disconnect();
             log.Debug("Failed and disconnected");
-            return RECONNECT_RESULT.RECONNECT_RESULT_EXIT_THREAD;
+            return RECONNECT_RESULT.FAIL_ON_CONNECT;
 
         }
 
@@ -2247,12 +2246,12 @@ namespace SyreLio.Target.Model.TargetDevices
                                 // MMC errors keep their own error and status codes.
                                 if (exp.MMCError == MMCErrors.MMC_LIBRARY_ERROR)
                                 {
-                                    gErr = new GMAS_ERROR(exp.CommandID, (int)exp.LibraryError,
+                                    gErr = new GMAS_ERROR((GMASCommands)exp.CommandID, (int)exp.LibraryError,
                                                                          (int)GALLEREX_MC_MSG_ERROR.COMM_TIMEOUT);
                                 }
                                 else
                                 {
-                                    gErr = new GMAS_ERROR(exp.CommandID, (int)exp.MMCError, (int)exp.Status);
+                                    gErr = new GMAS_ERROR((GMASCommands)exp.CommandID, (int)exp.MMCError, (int)exp.Status);
                                 }                                
                                 log.Error(exp.ToString());
                             }
@@ -2457,9 +2456,9 @@ namespace SyreLio.Target.Model.TargetDevices
                             catch (MMCException exp)
                             {
                                 if (exp.MMCError == MMCErrors.MMC_LIBRARY_ERROR)
-                                    gErr = new GMAS_ERROR(exp.CommandID, (int)exp.LibraryError, (int)GALLEREX_MC_MSG_ERROR.COMM_TIMEOUT);
+                                    gErr = new GMAS_ERROR((GMASCommands)exp.CommandID, (int)exp.LibraryError, (int)GALLEREX_MC_MSG_ERROR.COMM_TIMEOUT);
                                 else
-                                    gErr = new GMAS_ERROR(exp.CommandID, (int)exp.MMCError, (int)exp.Status);
+                                    gErr = new GMAS_ERROR((GMASCommands)exp.CommandID, (int)exp.MMCError, (int)exp.Status);
                                 log.Error(exp.ToString());
                             }
                         }

@@ -5,15 +5,12 @@ using SyreLio.Target.Model.UserUnits;
 using System.Reflection;
 using System.ComponentModel;
 using DraleLix.Drive.EASComponents;
-using DraleLix.GMAS.DriveGateway;
 using SyreLio.Communication.Base;
 using DraleLix.Drive.EASComponents.Recording;
 using System.Globalization;
 using DraleLix.Common.EASComponents.Recording;
 using DraleLix.Common.EASComponents.Personality;
-using DraleLix.Common.EASComponents.Diagnostics;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Controller.Command.Drive.Communication;
 using SyreLio.Communication.Drive;
 using Common.Logging;
 using System.Security.Policy;
@@ -28,8 +25,6 @@ using System.Threading;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Base.Errors;
 using SyreLio.Core.UI.WPF.UserUnits;
-using SyreLio.Controller.Command.Drive.Communication.Modal;
-using DraleLix.Drive.EASComponents.SIQoperatingMode;
 using SyreLio.Target.Model.Properties;
 using SyreLio.Settings.Model;
 using SyreLio.Core.Base.Prism;
@@ -3118,7 +3113,7 @@ private bool IsDCMotor()
             log.Debug(string.Format("Trying to connect drive {0}", this.Name));
 
             // Try Communication
-            if (CommunicationInfo == null || CommunicationInfo.Type == SenderTypes.Undefined)
+            if (CommunicationInfo == null || CommunicationInfo.Type == SenderTypes.Offline)
                 return false;
             Communication = SingleAxisCommunicationFactory.GetInstance().CreateCommunication(CommunicationInfo);
 
@@ -3553,7 +3548,7 @@ private bool IsDCMotor()
     public bool IsOnline()
         {
             var info = GetInfo();
-            return (info != null && info.Type != SenderTypes.Undefined);
+            return (info != null && info.Type != SenderTypes.Offline);
         }
 
         public ICommunicationInfo GetInfo()
@@ -4325,19 +4320,19 @@ private bool IsDCMotor()
             log.Debug(string.Format("OnCommunicationFailEvent started for command {0}", args.Command));
             if (args == null)
             {
-                return RECONNECT_RESULT.RECON_ERROR;
+                return RECONNECT_RESULT.INVALID_ARGUMENT;
             }
 
             log.Warn(string.Format("Communication failed on command {0}, disconnecting from drive {1}", args.Command, this.Name));
             // Set before disconnecting so listeners of the disconnect see it was caused by a
-            // fault. The result is RECON_FAILED even when a handler cancels the disconnect.
+            // fault. The result is FAIL_ON_CONNECT even when a handler cancels the disconnect.
             IsDisconnectedDueToCommunicationFault = true;
             if (DisconnectEx() == false)
             {
                 log.Info("Disconnect was canceled");
             }
 
-            return RECONNECT_RESULT.RECON_FAILED;
+            return RECONNECT_RESULT.FAIL_ON_CONNECT;
         }
 
         private void CheckResponse(string cmd, string response)
@@ -4354,14 +4349,13 @@ private bool IsDCMotor()
 
         private void OnCommunicationEvent(object sender, CommunicationEventArgs args)
         {
-            if (args.CommunicationEventType == CommunicationEventType.ConnectionEstablished ||
-                args.CommunicationEventType == CommunicationEventType.ConnectionRestored)
+            if (args.CommunicationEventType == CommunicationEventType.Connect)
             {
                 log.Debug(string.Format("DataLoadOn property changed to true due to CommunicationEvent {0}", args.CommunicationEventType.ToString()));
                 DataLoadOn = true;
             }
-            else if (args.CommunicationEventType == CommunicationEventType.GatewayShutDown ||
-                     args.CommunicationEventType == CommunicationEventType.TargetShutDown)
+            else if (args.CommunicationEventType == CommunicationEventType.Failure ||
+                     args.CommunicationEventType == CommunicationEventType.Disconnecting)
             {
                 log.Debug(string.Format("DataLoadOn property changed to false due to CommunicationEvent= {0}", args.CommunicationEventType.ToString()));
                 DataLoadOn = false;

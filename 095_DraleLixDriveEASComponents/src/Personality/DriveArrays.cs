@@ -70,5 +70,13 @@ namespace DraleLix.Drive.EASComponents.Personality
         public override object DefaultValue { get; internal set; }
 
         public override bool View { get; internal set; }
+
+        public object GetNumericValue(int index)
+        {
+            DriveParameterModel member;
+            if (!DriveParameters.TryGetValue(index, out member) || member == null) return null;
+            var value = member.DefaultValue;
+            return value == null || value is string || value is bool || !(value is System.IConvertible) ? null : value;
+        }
     }
 }

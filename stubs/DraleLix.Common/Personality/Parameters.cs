@@ -11,7 +11,7 @@ namespace DraleLix.Common.EASComponents.Personality
 
     public abstract class ParameterBase : IParameter
     {
-        public string ParameterName { get; set; }
+        public virtual string ParameterName { get; set; }
         public string Description { get; set; }
         /// <summary>CLR type of the value.</summary>
         public Type ParamType { get; set; }

@@ -45,8 +45,8 @@ namespace DraleLix.GMAS.MMCLibDotNET.Recording
     [Serializable]
     public class VariableGallerexPI
     {
-        public int VarOffset { get; set; }
-        public int BitOfsset { get; set; }
+        public uint VarOffset { get; set; }
+        public string BitOfsset { get; set; }
         public string DataType { get; set; }
         public InOutputTypeEnum InOutType { get; set; }
         public uint BitNumberInByte { get; set; }
