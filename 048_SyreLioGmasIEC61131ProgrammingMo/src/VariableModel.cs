@@ -11,9 +11,6 @@ using SyreLio.GmasIEC61131Programming.Helper.XML;
 using SyreLio.GmasIEC61131Programming.Model.Properties;
 using SyreLio.GmasIEC61131Programming.Wrappers;
 using SyreLio.GmasIEC61131Programming.Wrappers.K5;
-using UIManagerWrapper;
-using UIServices;
-using UIManagerWrapperLib;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
 using System.Xml.XPath;
 

@@ -17,7 +17,6 @@ using SyreLio.Tuner.Model.Properties;
 using SyreLio.Tuner.Model.Velocity_Position;
 using SyreLio.Workspace.Facade;
 using SyreLio.Workspace.Model;
-using NationalInstruments.MeasurementStudio.PropertyGridControl.Conversion;
 using System.Windows;
 using Common.Logging;
 using SyreLio.Core.Model;
