@@ -53,7 +53,7 @@ namespace SyreLio.DriveProgramming.Debugger
 
             string fileName = Path.GetFileNameWithoutExtension(_image);
             string directoryName = Path.GetDirectoryName(_image);
-            _pdbPath = directoryName + "\\" + fileName + ".pdb";
+            _pdbPath = Path.Combine(directoryName, fileName + ".pdb");
 
             if (!System.IO.File.Exists(_pdbPath))
                 return false;

@@ -17,7 +17,7 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
         
         public AddBreakPointCommand()
         {
-            _id = (int)DebugCommandID.ADD_BREAKPOINT;
+            _id = (int)DebugCommandID.ADD_BREAKPOINT_COMMAND;
         }
 
         #endregion
@@ -86,7 +86,7 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
         
         public RunToCursorCommand()
         {
-            _id = (int)DebugCommandID.RUN_TO_CURSOR;
+            _id = (int)DebugCommandID.RUN_TO_CURSOR_COMMAND;
         }
 
         #endregion
@@ -142,7 +142,7 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
         
         public RemBreakPointCommand()
         {
-            _id = (int)DebugCommandID.REM_BREAKPOINT;
+            _id = (int)DebugCommandID.REM_BREAKPOINT_COMMAND;
         }
 
         #endregion
@@ -270,7 +270,7 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
         
         public AddWathVariableCommand()
         {
-            _id = (int)DebugCommandID.ADD_WATCH_VARIABLE;
+            _id = (int)DebugCommandID.WATCH_VARIABLE;
         }
         
         #endregion
@@ -352,7 +352,7 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
         
         public DettachFromProccessCommand()
         {
-            _id = (int)DebugCommandID.DETATCH_FROM_PROCCESS;
+            _id = (int)DebugCommandID.DETACH_FROM_PROCCESS;
         }
         
         #endregion
@@ -440,7 +440,7 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
         
         public SetWatchVarValCommand()
         {
-            _id = (int)DebugCommandID.SET_WATCH_VAR_VAL;
+            _id = (int)DebugCommandID.SET_WATCH_VARIABLE_VALUE;
         }
         
         #endregion
