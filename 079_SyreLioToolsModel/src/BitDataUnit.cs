@@ -1,7 +1,6 @@
 using System;
 using SyreLio.Tools.Model.ModbusConfiguration;
 using System.ComponentModel;
-using SyreLio.Core.Base.Xml;
 using System.Xml.Serialization;
 using SyreLio.Tools.Model.Properties;
 using System.Collections.Generic;

@@ -11,5 +11,10 @@ namespace SyreLio.Tools.Model
         Equal = 0x01,
         Different = 0x02,
         Added = 0x04,
+
+        // Names the comparison commands and views use for the same two flags.
+        Modified = Different,
+        DataIsDifferent = Different,
+        Missing = Added,
     }
 }

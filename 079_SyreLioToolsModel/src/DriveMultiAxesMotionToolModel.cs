@@ -5,15 +5,12 @@ using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Target.Model.TargetDevices.Drive;
 using SyreLio.Tools.Model.Drive;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using SyreLio.Tools.Model.Properties;
-using SyreLio.Tools.Model.ToolList;
 using SyreLio.Settings.Model.ToolSettings;
 using System.Windows;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Model.Device;
 
 namespace SyreLio.Tools.Model
 {

@@ -7,9 +7,7 @@ using System.Collections;
 using System.Resources;
 using SyreLio.Core.Base.Collections;
 using System.Windows;
-using SyreLio.Core.UI.WPF.Controls.Chart;
 using System.Windows.Threading;
-using SyreLio.Core.Base.Utilities;
 using SyreLio.Settings.Model;
 
 namespace SyreLio.Tools.Model

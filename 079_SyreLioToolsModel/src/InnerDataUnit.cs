@@ -1,6 +1,5 @@
 using System;
 using SyreLio.Core.Base;
-using SyreLio.Target.Model.CommunicationModels;
 using SyreLio.Tools.Model.ModbusConfiguration;
 using System.Windows;
 

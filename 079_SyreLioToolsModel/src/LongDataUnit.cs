@@ -3,7 +3,6 @@ using SyreLio.Tools.Model.ModbusConfiguration;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using SyreLio.Core.Base.Xml;
 
 namespace SyreLio.Tools.Model
 {

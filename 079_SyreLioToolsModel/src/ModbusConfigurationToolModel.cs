@@ -368,14 +368,14 @@ namespace SyreLio.Tools.Model
             if (data.TargetModel != null && data.TargetModel == SelectedGmas.Target)
             {
 
-                if (data.CommunicationEventType == CommunicationEventType.Connected)
+                if (data.CommunicationEventType == CommunicationEventType.Connect)
                 {
                     if (IsServerActive)
                         ExtraInfo = Resources.Running;
                     else
                         ExtraInfo = Resources.Stopped;
                 }
-                else if (data.CommunicationEventType == CommunicationEventType.Disconnected)
+                else if (data.CommunicationEventType == CommunicationEventType.Disconnect)
                     ExtraInfo = Resources.TargetDisconnected;
             }
         }

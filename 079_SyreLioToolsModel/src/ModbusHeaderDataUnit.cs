@@ -1,4 +1,3 @@
-using SyreLio.Core.Base.Xml;
 using SyreLio.Tools.Model.ModbusConfiguration;
 using Spring.Objects.Factory.Config;
 

@@ -1,4 +1,3 @@
-using SyreLio.Core.UI.WPF.EditorTree;
 
 
 

@@ -2,7 +2,6 @@ using System;
 using SyreLio.Tools.Model.ModbusConfiguration;
 using SyreLio.Tools.Model.Properties;
 using System.Collections.Generic;
-using SyreLio.Core.Base.Xml;
 
 namespace SyreLio.Tools.Model
 {

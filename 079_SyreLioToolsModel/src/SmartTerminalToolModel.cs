@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using System.Collections.Generic;
 using SyreLio.Core.Model;
 using SyreLio.Core.Base.CustomCommands;
@@ -29,6 +30,7 @@ namespace SyreLio.Tools.Model
 
         private TerminalToolSettingsModel _settingsModel;
         private string shownHelpCommand;
+        private string _addedTerminalText;
 
         #endregion Fields
 
@@ -244,6 +246,29 @@ namespace SyreLio.Tools.Model
             }
         }
 
+        /// <summary>
+        /// Text picked from the command list, to be put in the terminal's input line.
+        /// </summary>
+        public string AddedTerminalText
+        {
+            get { return _addedTerminalText; }
+            set
+            {
+                _addedTerminalText = value;
+                NotifyPropertyChanged("AddedTerminalText");
+            }
+        }
+
+        /// <summary>
+        /// How many commands the terminal has sent.
+        /// </summary>
+        public int CommandCount { get; set; }
+
+        /// <summary>
+        /// Which targets the terminal's target list shows.
+        /// </summary>
+        public TargetsFilterEnum CurrentFilter { get; set; }
+
         public string ShownHelpCommand
         {
             get { return shownHelpCommand; }
@@ -269,6 +294,11 @@ namespace SyreLio.Tools.Model
         #endregion
 
         #region Events
+
+        /// <summary>
+        /// Asks the view to open the command list in the script editor.
+        /// </summary>
+        public event ModelEventHandler EditCustomCommandsEvent;
 
         public event EventHandler ClearRichTextBoxEvent;
         public void OnClearRichTextBox_Changed()
@@ -346,7 +376,33 @@ namespace SyreLio.Tools.Model
 
         public void InvokeEditCustomCommandsEvent()
         {
+            if (EditCustomCommandsEvent != null)
+            {
+                EditCustomCommandsEvent();
+            }
+        }
 
+        /// <summary>
+        /// Lets the user pick a script file (in CustomCommandsFolder) and puts its commands in place
+        /// of the command list; the list stays as it was when the file can't be read.
+        /// </summary>
+        public void LoadCommandsFromFile()
+        {
+            var fileDialog = new OpenFileDialog
+            {
+                InitialDirectory = CustomCommandsFolder,
+                Filter = Properties.Resources.ScriptFilesFilter
+            };
+            if (fileDialog.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            if (CommandModel.ReplaceFromFile(fileDialog.FileName, 0))
+            {
+                CommandModel.ScriptFilePath = fileDialog.FileName;
+                CommandModel.FileName = fileDialog.SafeFileName;
+                CustomCommandsFolder = Path.GetDirectoryName(fileDialog.FileName);
+            }
         }
 
         public void AddTargetName(TargetModel targetName)

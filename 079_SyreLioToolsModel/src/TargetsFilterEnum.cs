@@ -1,9 +1,7 @@
 using SyreLio.Communication.Base;
-using SyreLio.Communication.Base.Targets;
 using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
-using SyreLio.Target.Model.Targets;
 
 namespace SyreLio.Tools.Model
 {

@@ -40,7 +40,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 
                 uint u32NbIn = 0, u32NbOut = 0;
 
-                IntPtr intPtr = DBReg.GetBlockDesc(u32ID, out blkTemp.m_u32Kind, out blkTemp.m_u32LibNo, out u32NbIn, out u32NbOut);
+                IntPtr intPtr = DBReg.GetBlockDesc(u32ID, ref blkTemp.m_u32Kind, ref blkTemp.m_u32LibNo, ref u32NbIn, ref u32NbOut);
 
 				blkTemp.m_sName = Marshal.PtrToStringAnsi(intPtr);
 				// Comments are looked up by block name, so the name must be read before them; the
@@ -58,7 +58,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
                     BlockPin bpTemp = new BlockPin();
                     blkTemp.m_lstInput.Add(bpTemp);
 
-                    IntPtr pPinName = DBReg.GetBlockInput(u32ID, j, out bpTemp.m_u32Type);
+                    IntPtr pPinName = DBReg.GetBlockInput(u32ID, j, ref bpTemp.m_u32Type);
                     bpTemp.m_sName = Marshal.PtrToStringAnsi(pPinName);
 
                     IntPtr pPinTypeName = DBReg.GetBlockPinTypeName(bpTemp.m_u32Type);
@@ -81,7 +81,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
                     BlockPin bpTemp = new BlockPin();
                     blkTemp.m_lstOutput.Add(bpTemp);
 
-                    IntPtr pPinName = DBReg.GetBlockOutput(u32ID, j, out bpTemp.m_u32Type);
+                    IntPtr pPinName = DBReg.GetBlockOutput(u32ID, j, ref bpTemp.m_u32Type);
                     bpTemp.m_sName = Marshal.PtrToStringAnsi(pPinName);
 
                     IntPtr pPinTypeName = DBReg.GetBlockPinTypeName(bpTemp.m_u32Type);

@@ -69,11 +69,11 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 
 			//connect to K5 MW with open first project once needed
 			_m_hClient = MW.Connect(
-				hwndCallback: hwndCallback,
-				msgCallback: msgCallback,
-				dwFlags: dwFlags,
-				dwPassword: 0,
-				szClientName: szClientName);
+				hWnd: hwndCallback,
+				uMsg: msgCallback,
+				flags: dwFlags,
+				data: 0,
+				szClient: szClientName);
 
 			// A zero handle means the connection failed. Close is still called so both handles end
 			// up zero and IsReady reports false.

@@ -31,6 +31,20 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.W5 {
     public const int FBD_PASTE         =(14);
     public const int FBD_ADDRULE       =(15);
     #endregion
+    #region Notification
+    /// <summary>
+    /// Notification codes the editor sends in the high word of WM_COMMAND; they are the
+    /// W5EDITN_ codes of Const.
+    /// </summary>
+    public const uint ContextMenuF          = Const.W5EDITN_RCLICK;
+    public const uint SelChangedF           = Const.W5EDITN_SELCHANGE;
+    public const uint ModelessEditorF       = Const.W5EDITN_EDITPROPS;
+    public const uint SelectSymbolNoTypeF   = Const.W5EDITN_SETVARFIRSTCHAR;
+    public const uint SelectSymbolWithTypeF = Const.W5EDITN_SETVAR;
+    public const uint FBDblClickedF         = Const.W5EDITN_SETFB;
+    public const uint SelFBChangedF         = Const.W5EDITN_GETFOCUS;
+    public const uint StatusChangedF        = Const.W5EDITN_MODIFIED;
+    #endregion
     #region Symmetric
     /// <summary>
     /// Symmetry directions, vertical and horizontal, as separate codes 1 and 2.

@@ -201,5 +201,27 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.W5 {
             return (m_hWnd != IntPtr.Zero);
         }
         #endregion
+
+        #region Lists
+        /// <summary>
+        /// Dictionary, spy list and recipe commands; groups and variables are named as in the
+        /// project database.
+        /// </summary>
+        public void SetStyle(uint style) { Execute("SetStyle", style); }
+        public void SetFilter(uint filter) { Execute("SetFilter", filter); }
+        public void FilterGroup(String groups) { Execute("FilterGroup", groups); }
+        public void FocusGroup(String group) { Execute("FocusGroup", group); }
+        public void FocusVar(String group, String name) { Execute("FocusVar", group, name); }
+        public uint GetSelVarID() { return (uint)Execute("GetSelVarID"); }
+        public uint GetGroupID() { return (uint)Execute("GetGroupID"); }
+        public Boolean IsEnable() { return ExecuteBool("IsEnable"); }
+        public void SetEnable(bool enable) { Execute("SetEnable", enable); }
+        public void InsertItem(bool select, String item) { Execute("InsertItem", select, item); }
+        public Boolean CanInsertStructure() { return ExecuteBool("CanInsertStructure"); }
+        public void InsertStructure() { Execute("InsertStructure"); }
+        public Boolean CanSort(int column) { return ExecuteBool("CanSort", column); }
+        public void Sort(int column) { Execute("Sort", column); }
+        public void SetGraphicProperties(String graphicObject, String properties) { Execute("SetGraphicProperties", graphicObject, properties); }
+        #endregion
     }
 }

@@ -1,21 +1,15 @@
 using System.Xml.Serialization;
-using SyreLio.Communication.EASComponents;
 using SyreLio.Communication.GMAS;
 using SyreLio.Core.Base.CustomCommands;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.Utilities;
 using SyreLio.Core.Model;
-using SyreLio.Core.ModelBase.Drive;
 using SyreLio.Core.UI;
-using SyreLio.Core.UI.CustomCommands;
 using SyreLio.Core.UI.WPF;
 using SyreLio.ErrorProcessing;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Core.Base.Collections;
-using SyreLio.Core.Base.Resources;
 using DraleLix.Common.EASComponents;
-using SyreLio.Core.UI.Messaging;
 
 namespace SyreLio.Tools.Model.CustomCommands
 {

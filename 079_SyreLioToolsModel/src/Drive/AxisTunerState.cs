@@ -1,10 +1,7 @@
 using SyreLio.Core.Base.Collections;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Model;
-using SyreLio.Core.ModelBase.Drive;
 using SyreLio.Core.UI;
-using SyreLio.Core.UI.Commands.MenuCommands;
-using SyreLio.Core.UI.WPF.Controls.Chart;
 using SyreLio.ErrorProcessing;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;

@@ -51,7 +51,7 @@ namespace SyreLio.Tools.Model.FunctionBlock
         }
 
         /// <summary>
-        /// Offline when there is no communication object, no info, or the sender type is empty.
+        /// Offline when there is no communication object, no info, or the sender type is Offline.
         /// </summary>
         public static bool IsOnLine(ICommunication communication)
         {
@@ -63,7 +63,7 @@ namespace SyreLio.Tools.Model.FunctionBlock
             {
                 return false;
             }
-            return communication.GetInfo().Type != SenderTypes.empty;
+            return communication.GetInfo().Type != SenderTypes.Offline;
         }
     }
 }

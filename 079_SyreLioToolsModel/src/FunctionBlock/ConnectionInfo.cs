@@ -1,4 +1,3 @@
-using SyreLio.Core.Base.DataBase;
 using SyreLio.Core.Base.Strings;
 using System;
 using System.Xml;
@@ -86,7 +85,7 @@ namespace SyreLio.Tools.Model.FunctionBlock
             string axisName = string.Empty;
             // Falls back to SingleAxis when the node is null or the stored type text is not a
             // defined enum name, so an empty AxisType element reads back as SingleAxis.
-            AxisType axisType = AxisType.SingleAxis;
+            AxisType axisType = FunctionBlock.AxisType.SingleAxis;
             if (node != null)
             {
                 // Throws XmlChildException if either child element is absent; only a null node

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using SyreLio.Core.Base.DataBase;
 using SyreLio.Core.Base.Strings;
 
 namespace SyreLio.Tools.Model.FunctionBlock

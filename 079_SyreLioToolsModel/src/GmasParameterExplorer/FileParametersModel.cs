@@ -55,6 +55,14 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
 			get;
 			set;
 		}
+		/// <summary>
+		/// True while the file's values were changed and not saved yet.
+		/// </summary>
+		public bool Edited
+		{
+			get;
+			set;
+		}
 		public FileParametersModel(string fileName, bool isGmas) : base(fileName, isGmas)
 		{
 			this.GMASParametersContainerW = new GMASParametersContainerWrraper

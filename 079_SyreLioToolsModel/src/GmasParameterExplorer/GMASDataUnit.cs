@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using SyreLio.Targets.Model;
 using SyreLio.Tools.Model.Properties;
  
 

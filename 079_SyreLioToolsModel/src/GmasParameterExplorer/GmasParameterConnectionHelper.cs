@@ -22,7 +22,7 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
             {
                 foreach (var axisPair in axesGroupList)
                 {
-                    axis = axisPair.Key <= 0 ? AxisType.AxisType_OBJECT : AxisType.AxisType_GROUP;
+                    axis = axisPair.Key <= 0 ? AxisType.SingleAxis : AxisType.MultipleAxis;
                     connectionInfo = new ConnectionInfo(axisPair.Value, axis);
                     allAxes.Add(connectionInfo);
                 }
@@ -40,7 +40,7 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
         {
             GMAS_ERROR error = null;
             string version;
-            if (GMASCommunication.GetVersion(out version, ref error) == Communication.Base.COMMAND_RESULT.COMMAND_RESULT_OK)
+            if (GMASCommunication.GetVersion(out version, ref error) == Communication.Base.COMMAND_RESULT.COMMAND_OK)
             {
                 return version;
             }

@@ -94,12 +94,12 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
     }
 
     /// <summary>
-    /// Only NO_ERROR counts as success; error details come back through the error argument.
+    /// Only COMMAND_OK counts as success; error details come back through the error argument.
     /// </summary>
     public bool GetVersion(out string version, ref GMAS_ERROR error)
     {
       COMMAND_RESULT result = IGMASCommunication.GetVersion(out version, ref error);
-      return result == COMMAND_RESULT.NO_ERROR;
+      return result == COMMAND_RESULT.COMMAND_OK;
     }   
   }
 }

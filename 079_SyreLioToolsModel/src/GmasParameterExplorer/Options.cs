@@ -83,6 +83,25 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
         }
 
         /// <summary>
+        /// An Options element holding one element per option, with its value as text.
+        /// </summary>
+        public XmlNode GetXmlNode(XmlDocument document)
+        {
+            XmlElement options = document.CreateElement("Options");
+            AppendOption(document, options, "SaveAbsentParametersofData", SaveAbsentParametersofData);
+            AppendOption(document, options, "SaveAbsentParametersofPersonality", SaveAbsentParametersofPersonality);
+            AppendOption(document, options, "SaveDefectParameters", SaveDefectParameters);
+            return options;
+        }
+
+        private static void AppendOption(XmlDocument document, XmlElement options, string name, bool value)
+        {
+            XmlElement option = document.CreateElement(name);
+            option.InnerText = value.ToString();
+            options.AppendChild(option);
+        }
+
+        /// <summary>
         /// Saves this instance.
         /// </summary>
         public void Save()

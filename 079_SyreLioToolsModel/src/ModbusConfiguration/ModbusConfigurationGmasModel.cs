@@ -7,10 +7,8 @@ using System.Xml.Serialization;
 using System.Collections;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Target.Model;
-using SyreLio.Core.Base.Xml;
 using SyreLio.Communication.Base;
 using DraleLix.GMAS.MMCLibDotNET;
-using SyreLio.Core.Model.Tools;
 using SyreLio.Target.Model.TargetDevices;
 using Microsoft.Practices.Prism.Events;
 using SyreLio.Communication.GMAS;
@@ -191,14 +189,14 @@ namespace SyreLio.Tools.Model.ModbusConfiguration
             // Disconnected.
             if (data.TargetModel != null && data.TargetModel == target)
             {
-                if (data.CommunicationEventType == CommunicationEventType.Connected)
+                if (data.CommunicationEventType == CommunicationEventType.Connect)
                 {
                     // If Communication is not a GMASCommunication, HostComm keeps its previous
                     // value.
                     if (target.Communication is GMASCommunication)
                         HostComm = new MMCHostComm((target.Communication as GMASCommunication).ConnectionHandle);
                 }
-                else if (data.CommunicationEventType == CommunicationEventType.Disconnected)
+                else if (data.CommunicationEventType == CommunicationEventType.Disconnect)
                     HostComm = null;
             }
         }

@@ -1,6 +1,5 @@
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Model;
-using SyreLio.Core.UI.Commands.MenuCommands;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model;
 using SyreLio.Tools.Model.Drive;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using Common.Logging;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.Util;
-using SyreLio.Target.Model.Drives;
 using LabelAttribute = Spring.Validation.LabelAttribute;
 
 namespace SyreLio.Tools.Model.MultiAxesMotion

@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyreLio.Tools.Model.Query;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.Model;
 using GMAS_MotionMode = DraleLix.GMAS.MMCLibDotNET.OPM402;
-using MMC_MotionMode = DraleLix.GMAS.MMCLibDotNET.MMC_MotionMode;
-using GMASAxisType = DraleLix.GMAS.MMCLibDotNET.RestrictedAxisType;
 using SyreLio.Core.Base.Strings;
 using Common.Logging;
-using SyreLio.Core.UI.ViewModel;
-using SyreLio.Tools.Model.GroupCommands;
 using SyreLio.Tools.Model.MultiAxesMotion;
 
 

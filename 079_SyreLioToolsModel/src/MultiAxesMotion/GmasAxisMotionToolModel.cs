@@ -6,16 +6,12 @@ using System.Collections.ObjectModel;
 using Common.Logging;
 
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Core.UI.ViewModel;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Tools.Model.Drive;
 using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 
-using MMC_MotionMode = DraleLix.GMAS.MMCLibDotNET.MMC_MotionMode;
 using GMAS_MotionMode = DraleLix.GMAS.MMCLibDotNET.OPM402;
-using GMASAxisType = DraleLix.GMAS.MMCLibDotNET.RestrictedAxisType;
-using GMASAxisGroupType = DraleLix.GMAS.MMCLibDotNET.AxisGroupControlState;
 using SyreLio.Target.Model;
 
 namespace SyreLio.Tools.Model.MultiAxesMotion

@@ -2,43 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
-using SyreLio.Core.Base.CodeDOM;
 using SyreLio.Core.PropertyGrid;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.PropertyGrid.PropertyGridModels.Conditions;
-using SyreLio.Core.Base.CodeDOM.Elements;
-using SyreLio.Core.Base.CodeDOM.Elements.Expressions.Operators;
-using SyreLio.Core.Base.CodeDOM.Elements.Expressions;
-using SyreLio.Core.Base.CodeDOM.Elements.Statements;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.Settings;
-using SyreLio.Core.Misc;
-using SyreLio.Core.UI.DialogBoxes;
 using SyreLio.Core.UI.WPF;
-using SyreLio.Core.Helpers;
 using SyreLio.ErrorProcessing;
 using SyreLio.Settings.Model;
 using Microsoft.Practices.Prism.Commands;
-using SyreLio.Communication.Model.AdvancedMode;
-using SyreLio.Communication.Model;
-using SyreLio.Communication.Model.Messages.Requests;
-using SyreLio.Communication.Model.Messages.Responses;
 using SyreLio.Target.Model;
 using SyreLio.Communication.Base;
-using SyreLio.Communication.Model.Reporting;
 using SyreLio.Communication.GMAS;
 using SyreLio.Target.Model.TargetDevices;
 using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using DraleLix.Common.EASComponents.Personality;
-using SyreLio.Communication.Model.MessageHandling;
-using DraleLix.Common.EASComponents.EventManager;
 using Microsoft.Practices.Prism.Events;
 using SyreLio.Tools.Model.Properties;
-using SyreLio.Target.Model.ErrorsWarningsManagement;
-using SyreLio.Tools.Model.MultiAxesMotion.Dialogs;
-using SyreLio.Communication.Base.ErrorHandling;
-using DraleLix.GMAS.MMCLibDotNET.Messages;
 
 
 namespace SyreLio.Tools.Model.MultiAxesMotion
@@ -846,7 +825,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                 var targetChild = e.OldTarget as GMASChildTargetModel;
                 if (targetChild != null)
                 {
-                    GMASGroupTargetModel targetModelGroupChild = targetChild.Parent;
+                    GMASGroupTargetModel targetModelGroupChild = targetChild.Parent as GMASGroupTargetModel;
                 }
             }
             //new target
@@ -880,7 +859,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                 var targetChild = e.NewTarget as GMASChildTargetModel;
                 if (targetChild != null)
                 {
-                    GMASGroupTargetModel targetModelGroupChild = targetChild.Parent;
+                    GMASGroupTargetModel targetModelGroupChild = targetChild.Parent as GMASGroupTargetModel;
                 }
             }
 

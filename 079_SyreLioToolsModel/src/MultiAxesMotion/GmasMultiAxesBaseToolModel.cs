@@ -9,7 +9,6 @@ using System.Threading;
 using SyreLio.Communication.Base;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Core.Model;
-using SyreLio.Core.Utilities;
 using SyreLio.ErrorProcessing;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Settings.Model;

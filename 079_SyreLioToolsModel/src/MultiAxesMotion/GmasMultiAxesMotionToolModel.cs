@@ -456,7 +456,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                 if (AxesList[i] is GMASGroupTargetModel)
                 {
                     GMASGroupTargetModel target = (AxesList[i] as GMASGroupTargetModel);
-                    bool _isGroupEnable = target.CurrentStatus.GroupState == GroupState.Enable;
+                    bool _isGroupEnable = target.CurrentStatus.GroupState != GroupStatus.NC_GROUP_DISABLED_MASK;
                     if (_isGroupEnable)
                     {
                         IEnumerable<GMASGroupsReferenceTargetModel> _axes = target.Axes.Values;
@@ -516,7 +516,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
             }
 
             // Handle AxisStatus and AxisGroupStatus.
-            if(group.CurrentStatus.GroupState == GroupState.Enable)
+            if(group.CurrentStatus.GroupState != GroupStatus.NC_GROUP_DISABLED_MASK)
             {
                 for (int i = 0; i < DesignList.Count; i++)
                 {

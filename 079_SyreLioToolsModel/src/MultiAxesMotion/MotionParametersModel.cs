@@ -1,7 +1,5 @@
 using SyreLio.Core.Base.Enums;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.UI.WPF.ModelView.MvvmMessaging;
-using SyreLio.Core.UI.WPF.Prism;
 using SyreLio.Target.Model;
 using System;
 using System.Collections.Generic;

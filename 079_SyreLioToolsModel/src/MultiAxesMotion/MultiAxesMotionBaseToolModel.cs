@@ -14,10 +14,8 @@ using SyreLio.Settings.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Target.Model.Xml;
 using SyreLio.Tools.Model.Properties;
 using TargetModel = SyreLio.Target.Model.TargetModel;
-using XmlAttributes = SyreLio.Target.Model.Xml.XmlAttributes;
 
 namespace SyreLio.Tools.Model.MultiAxesMotion
 {

@@ -1,6 +1,4 @@
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.Utilities;
-using SyreLio.Core.Base.ProtocolConfigurations;
 using DraleLix.Common.EASComponents;
 using SyreLio.Target.Model;
 using Common.Logging;
