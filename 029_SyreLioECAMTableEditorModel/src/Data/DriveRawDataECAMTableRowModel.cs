@@ -1,4 +1,3 @@
-using SyreLio.Core.Base.Tools;
 using SyreLio.Core.Base.Undo;
 
 namespace SyreLio.ECAMTableEditor.Model.Data

@@ -1,13 +1,6 @@
 using SyreLio.Core.Base.Undo;
 using SyreLio.Target.Model;
 using System.ComponentModel;
-using DraleLix.GMAS.Interface;
-using DraleLix.Drive.Interface;
-using SyreLio.Core.Base.Merge;
-using DraleLix.GMAS.Model;
-using SyreLio.Core.Base.Tools;
-using DraleLix.Common.Interface;
-using DraleLix.Drive.Model;
 using Common.Logging;
 
 namespace SyreLio.ECAMTableEditor.Model.Data

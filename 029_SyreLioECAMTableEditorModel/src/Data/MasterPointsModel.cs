@@ -3,11 +3,6 @@ using SyreLio.Target.Model;
 using System;
 using System.Linq;
 using System.Collections.ObjectModel;
-using SyreLio.Core.Base.Merge;
-using DraleLix.GMAS.Model;
-using SyreLio.Core.Base.Tools;
-using DraleLix.Common.Interface;
-using DraleLix.Drive.Model;
 using Common.Logging;
 
 namespace SyreLio.ECAMTableEditor.Model.Data

@@ -4,7 +4,6 @@ using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.ECAMTableEditor.Model.Data;
 using SyreLio.ECAMTableEditor.Model.TableSettings;
 using SyreLio.ErrorProcessing;
-using SyreLio.ErrorProcessing.Logging;
 using SyreLio.Target.Model;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using SyreLio.Target.Model;
 using Common.Logging;
 using System.Windows.Forms;
 using System.Globalization;
-using SyreLio.Target.Model.ComponentsTypes.Motion;
 using System.Linq;
 using System.Collections.Generic;
 

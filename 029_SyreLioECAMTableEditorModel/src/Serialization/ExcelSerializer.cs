@@ -1,7 +1,5 @@
 using ClosedXML.Excel;
 using Common.Logging;
-using SyreLio.Core.Base.DataTypes;
-using SyreLio.Core.Base.DataTypes.Enums;
 using SyreLio.Core.Base.Utils;
 using SyreLio.ErrorProcessing;
 using System;

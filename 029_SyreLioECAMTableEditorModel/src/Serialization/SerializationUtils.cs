@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Common.Logging;
-using SyreLio.Core.Base.Exceptions;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
 using SyreLio.ECAMTableEditor.Model.Data.DataModels;
@@ -9,7 +8,6 @@ using SyreLio.ECAMTableEditor.Model.Properties;
 using SyreLio.ECAMTableEditor.Model.TableSettings;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
-using DraleLix.Drive.EASComponents.Communication;
 
 namespace SyreLio.ECAMTableEditor.Model.Serialization
 {
@@ -472,7 +470,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
         /// Only "Raw-Data-View", in any case, picks raw view; any other text, including null, means
         /// design.
         /// </summary>
-        internal static bool IsDesignMode(string tableViewMode)
+        internal static bool IsDesignMode(this string tableViewMode)
         {
             bool res = true;
             if (string.Equals("Raw-Data-View", tableViewMode, StringComparison.InvariantCultureIgnoreCase))

@@ -1,15 +1,12 @@
 using Common.Logging;
-using SyreLio.Core.Base.Data.EcamProfiles;
 using SyreLio.Core.Base.Enums;
 using SyreLio.ECAMTableEditor.Model.Data.DataModels;
 using SyreLio.ECAMTableEditor.Model.Properties;
 using SyreLio.ECAMTableEditor.Model.TableSettings;
-using SyreLio.Core.Base.Data;
 using SyreLio.Core.UI;
 using SyreLio.Core.XML;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model;
-using SyreLio.View.Model.Charts;
 using SyreLio.View.Model.TableEditor;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using SyreLio.View.Model.TableEditor;
-using SyreLio.View.Model.TableEditor.ChartModel.ChartData;
 using DraleLix.Drive.EASComponents.Personality;
 using SyreLio.Target.Model;
 using SyreLio.ECAMTableEditor.Model.Data;

@@ -5,7 +5,6 @@ using SyreLio.ECAMTableEditor.Model.Serialization;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.Config;
-using SyreLio.Target.Model.TargetUnits;
 using SyreLio.Target.Model.UserUnits;
 
 namespace SyreLio.ECAMTableEditor.Model.TableSettings

@@ -422,7 +422,7 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
 
              if (!ignoreUndo)
              {
-                 UndoModel.AddUndoCommand(new AddRemoveRowsUndoableAction(true, AfterIdx, data));
+                 UndoModel.AddUndoCommand(new AddRemoveRowsUndoableAction(true, AfterIdx + 1, data));
              }
          }
 
@@ -448,7 +448,7 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
                  chunk.Add(GetRowString(TableRows[lastExistingRowIndx + 1 + j]));
              }
 
-             UndoModel.AddUndoCommand(new AddRemoveRowsUndoableAction(true, lastExistingRowIndx, chunk.ToArray()));
+             UndoModel.AddUndoCommand(new AddRemoveRowsUndoableAction(true, lastExistingRowIndx + 1, chunk.ToArray()));
          }
 
          /// <summary>

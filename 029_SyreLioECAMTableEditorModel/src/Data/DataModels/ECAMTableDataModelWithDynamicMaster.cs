@@ -9,7 +9,6 @@ using Common.Logging;
 using SyreLio.ECAMTableEditor.Model.Data.UndoableActions;
 using System.Collections.ObjectModel;
 using SyreLio.ECAMTableEditor.Model.TableSettings;
-using SyreLio.Core.Base.ModuleManager;
 using SyreLio.Settings.Model;
 using SyreLio.ECAMTableEditor.Model.Data.TableActions;
 
@@ -122,7 +121,7 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
             foreach (var row in TableRows)
             {
                 ((GMASECAMTableRowModel)row).Ignore = true;
-                row.MasterPos = MasterPoints.Points[i++];
+                ((GMASECAMTableRowModel)row).MasterPos = MasterPoints.Points[i++];
                 ((GMASECAMTableRowModel)row).Ignore = false;
             }
         }

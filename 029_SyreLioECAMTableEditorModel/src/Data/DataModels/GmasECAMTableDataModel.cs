@@ -135,8 +135,8 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
 
             // get cycle time value
             uint cycleTimeValue = 0;
-            PositionDisplayUnits masterPosUnits = PositionDisplayUnits.Default;
-            VelocityDisplayUnits masterVelUnits = VelocityDisplayUnits.Default; 
+            PositionDisplayUnits masterPosUnits = PositionDisplayUnits.NoConversion;
+            VelocityDisplayUnits masterVelUnits = VelocityDisplayUnits.NoConversion; 
             double userDefinedFactorPos = 1, userDefinedFactorVel = 1;
             // Unit factors come only from a GMAS network master; other targets keep the default
             // units and factor 1.
@@ -181,7 +181,7 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
 
             // calculate user units factor 
             double userUnitsFactor = 1;
-            if (masterPosUnits != PositionDisplayUnits.Default || masterVelUnits != VelocityDisplayUnits.Default)
+            if (masterPosUnits != PositionDisplayUnits.NoConversion || masterVelUnits != VelocityDisplayUnits.NoConversion)
             {
                 // A zero factor would break the division, so the factor stays 1.
                 if (userDefinedFactorPos != 0 && userDefinedFactorVel != 0)
