@@ -5,8 +5,8 @@ using System.Reflection.Emit;
 namespace SyreLio.Tests.Tools
 {
     /// <summary>
-    /// Mono has no PresentationFramework. Tool models only name System.Windows.Window in a
-    /// property, so an empty Window type in an in-memory assembly lets them load.
+    /// Mono has no PresentationFramework. Tool and settings models only name System.Windows.Window
+    /// and WindowState, so those two in an in-memory assembly let them load.
     /// </summary>
     static class WpfTypesUnderMono
     {
@@ -16,7 +16,11 @@ namespace SyreLio.Tests.Tools
         {
             if (Type.GetType("Mono.Runtime") == null || _framework != null) return;
             var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
-            builder.DefineDynamicModule("PresentationFramework").DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
+            var module = builder.DefineDynamicModule("PresentationFramework");
+            module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
+            var state = module.DefineEnum("System.Windows.WindowState", TypeAttributes.Public, typeof(int));
+            state.DefineLiteral("Normal", 0); state.DefineLiteral("Minimized", 1); state.DefineLiteral("Maximized", 2);
+            state.CreateType();
             _framework = builder;
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) => e.Name.StartsWith("PresentationFramework,") ? _framework : null;
         }

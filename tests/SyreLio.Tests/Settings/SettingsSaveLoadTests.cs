@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using SyreLio.Core.Model;
+using SyreLio.Settings.Model;
+using SyreLio.Tests.Tools;
+using Xunit;
+
+namespace SyreLio.Tests.Settings
+{
+    public class SettingsSaveLoadTests
+    {
+        [Fact]
+        public void SavedSettingsAreLoadedBack()
+        {
+            WpfTypesUnderMono.Register();
+            string folder = Path.Combine(Path.GetTempPath(), "settings-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string previous = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = folder;
+                var saved = new SettingsModel();
+                saved.ActivityType = "Tuning";
+                saved.GeneralSettings.IgnoreGMASWarnings = !saved.GeneralSettings.IgnoreGMASWarnings;
+                using (var writer = File.CreateText("SettingsModelProperties.xml"))
+                    new XmlSerializer(typeof(SettingsModel)).Serialize(writer, saved);
+
+                EASApplicationContext.Instance.DeSerilizeSettingsModel();
+
+                Assert.NotSame(saved, EASApplicationContext.Instance.CurrentSettingsModel);
+                Assert.Equal("Tuning", EASApplicationContext.Instance.CurrentSettingsModel.ActivityType);
+                Assert.Equal(saved.GeneralSettings.IgnoreGMASWarnings, EASApplicationContext.Instance.CurrentSettingsModel.GeneralSettings.IgnoreGMASWarnings);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = previous;
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
