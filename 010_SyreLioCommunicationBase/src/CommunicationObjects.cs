@@ -216,7 +216,9 @@ namespace SyreLio.Communication.Base
 		[SyreLio.Core.Base.Enums.EnumItem(true)]
 		Nnc = 1,
 		[SyreLio.Core.Base.Enums.EnumItem(true)]
-		Vdm = 2
+		Vdm = 2,
+		[SyreLio.Core.Base.Enums.EnumItem(true)]
+		SRG = 3
 	}
 
 	#endregion

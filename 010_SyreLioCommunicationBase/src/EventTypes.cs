@@ -23,7 +23,12 @@ namespace SyreLio.Communication.Base
 		DownloadFinish,
 		UploadFinish,
 		UploadStarted,
-        Disconnecting
+        Disconnecting,
+        TargetInitializationCompleted,
+        TargetAttachedEvent,
+        CurrentStatusLetterReceived,
+        CurrentStatusEmergencyLetterReceived,
+        Operational
 	}
 
     /// <summary>

@@ -44,7 +44,7 @@ namespace SyreLio.Target.Model
 	public delegate void TargetSelectionChangeHandler(object sender, TargetSelectionEventArgs eventArgs);
 
 	/// <summary>
-	/// The numeric values are explicit and gap-free from 0 to 13, so append new types at the end
+	/// The numeric values are explicit and gap-free from 0 to 21, so append new types at the end
 	/// instead of renumbering. The EnumItem text is the display name shown through
 	/// EnumTypeConverter.
 	/// </summary>
@@ -78,7 +78,15 @@ namespace SyreLio.Target.Model
 		[EnumItem("Platinum Maestro EtherCAT", true, "Multi-Axis Motion Controller.")]
 		PMAS = 12,
 		[EnumItem("Platinum Maestro CAN", true, "Multi-Axis Motion Controller.")]
-		PMASCAN = 13
+		PMASCAN = 13,
+		RTN = 14,
+		EASEthernet = 15,
+		NetworkGatewayEthernet = 16,
+		NetworkGatewayXGW = 17,
+		Bus = 18,
+		Gib = 19,
+		MULTI_AXIS_BOARD = 20,
+		MULTI_AXIS_BOARD_OVER_ECAT = 21
 	}
 
 	/// <summary>

@@ -6,6 +6,7 @@ namespace SyreLio.Target.Model.TargetDevices
 	public enum PROFILER_TYPE
 	{
 		Polynomial = 0,
-		Sinusoidal
+		Sinusoidal,
+		PROFILER_SPLINE
 	}
 }

@@ -267,7 +267,7 @@ namespace SyreLio.Tools.Model.Drive
         int _homingTimeLimit;
         float _detectionVelocityLimit;
         int _detectionTimeLimit;
-        HomingMethodEnum _homingMethod = HomingMethodEnum.CW;
+        HomingMethodEnum _homingMethod = HomingMethodEnum.HomingMethod1;
         uint _highSpeed;
         uint _lowSpeed;
         protected bool _updateFromModel;
@@ -2039,7 +2039,7 @@ namespace SyreLio.Tools.Model.Drive
                 // Clears the motion status text through the -10 sentinel.
                 SetStatus(-10);
                 HomingAcceleration = 0;
-                HomingMethod = HomingMethodEnum.CW;
+                HomingMethod = HomingMethodEnum.HomingMethod1;
                 HomingOffset = 0;
                 HighSpeed = 0;
                 LowSpeed = 0;

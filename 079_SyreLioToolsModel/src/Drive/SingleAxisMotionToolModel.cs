@@ -609,14 +609,14 @@ namespace SyreLio.Tools.Model.Drive
         {
             // The modulo mode sits in bits 6 and 7 of PositioningOptions. For example 0x80 gives
             // 2. A connected drive with firmware older than PU_VU_FirmwareVersion is always shown
-            // as None, whatever those bits hold.
+            // as Normal, whatever those bits hold.
             int PO = target.Connected && target.FirmwareMainVersion < NotationConventions.PU_VU_FirmwareVersion ? 0 : (target.PositioningOptions & 0xc0) >> 6;
             switch (PO)
             {
-                case 0: ModuloMode = ModuloModeEnum.None; break;
-                case 1: ModuloMode = ModuloModeEnum.Modulo16bit; break;
-                case 2: ModuloMode = ModuloModeEnum.Modulo32bit; break;
-                case 3: ModuloMode = ModuloModeEnum.Modulo24bit; break;
+                case 0: ModuloMode = ModuloModeEnum.Normal; break;
+                case 1: ModuloMode = ModuloModeEnum.Negative; break;
+                case 2: ModuloMode = ModuloModeEnum.Positive; break;
+                case 3: ModuloMode = ModuloModeEnum.Optimized; break;
             }
         }
 

@@ -472,7 +472,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                     {
                         item.ParentGMASName = maestroTarget.Name;
                         var networkTarget = (GMASNetworkTargetModel)item;
-                        if (networkTarget.DeviceType == DeviceTypeEnum.Axis)
+                        if (networkTarget.DeviceType == DeviceTypeEnum.ds402)
                         {
                             AxesList.Add(networkTarget);
                         }
@@ -575,7 +575,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                 // SelectedTarget must not be null here. Entries that are not
                 // GMASNetworkTargetModel become null after the cast and fail on this line.
                 item.ParentGMASName = SelectedTarget.Name;
-                if (item.DeviceType == DeviceTypeEnum.Axis)
+                if (item.DeviceType == DeviceTypeEnum.ds402)
                 {
                     AxesList.Add(item);
                 }

@@ -22,7 +22,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
         #region Members
         private bool _isInGSM;
         private bool _isAsDefaultSetup;
-        private HomingMethodEnum _homingMethod = HomingMethodEnum.Default;
+        private HomingMethodEnum _homingMethod = HomingMethodEnum.HomingMethod1;
         #endregion
 
         #region Properties

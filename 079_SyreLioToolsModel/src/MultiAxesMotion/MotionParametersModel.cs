@@ -35,7 +35,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
             }
         }
 
-        private HomingMethodEnum _homingMethodView = HomingMethodEnum.N17;
+        private HomingMethodEnum _homingMethodView = HomingMethodEnum.HomingMethod17;
 
         public HomingMethodEnum HomingMethodView
         {

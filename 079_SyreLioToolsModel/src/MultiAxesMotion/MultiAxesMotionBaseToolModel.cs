@@ -308,12 +308,12 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
 		/// </summary>
 		public List<BulkReadParam> BulkReadParams
 		{
-			// Only the extended cyclic PDO bulk read mode has parameters; every other mode, or a
+			// Only the two-buffer (extended cyclic PDO) bulk read mode has parameters; every other mode, or a
 			// non-Maestro target, gives null.
 			get
 			{
 				var target = SelectedTarget as MaestroTargetModel;
-				if (target == null || (target.GMASBulkReadWorkingMode != GmasBulkReadModes.ExtendedBulkReadCyclicPdo))
+				if (target == null || (target.GMASBulkReadWorkingMode != GmasBulkReadModes.TwoBuffers))
 				{
 					return null;
 				}

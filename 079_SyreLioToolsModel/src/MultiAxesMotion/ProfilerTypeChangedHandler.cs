@@ -22,7 +22,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                 // unlocks it but keeps the value it had.
                 if ((PROFILER_TYPE)changedPropertyTyped.GetValue() == PROFILER_TYPE.PROFILER_SPLINE)
                 {
-                    bufferedModeItem.SetValue(MC_FILTER_BUFFERED_MODE_ENUM.MCF_BUFFERED_MODE);
+                    bufferedModeItem.SetValue(MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE);
                     bufferedModeItem.IsReadOnly = true;
                 }
                 else

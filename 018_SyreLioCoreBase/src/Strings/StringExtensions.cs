@@ -1,0 +1,20 @@
+using System.Globalization;
+
+namespace SyreLio.Core.Base.Strings
+{
+    /// <summary>
+    /// Text conversions callable on the string itself, in the invariant culture like
+    /// StringHelper.
+    /// </summary>
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// The number the text holds, or NaN when it holds none (null and empty included).
+        /// </summary>
+        public static double ParseDouble(this string text)
+        {
+            double value;
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : double.NaN;
+        }
+    }
+}
