@@ -82,6 +82,14 @@ namespace SyreLio.Controls.Model
 			Progress = progress;
 		}
 
+		/// <summary>
+		/// Reports a stage and its progress without touching End.
+		/// </summary>
+		public void SetParam(string desc, int progress)
+		{
+			SetParam(desc, progress, End);
+		}
+
 		public UpDownloadStaus Status
 		{
 			get
