@@ -13,8 +13,8 @@ namespace SyreLio.Settings.Model
     /// </summary>
     public class ExtraPersonalityParamsModel
     {
-        private Dictionary<string, ExtraPersonalityParam> _extraParams;
-        private Dictionary<string, ExtraVirtualPersonalityParam> _extraVirtualParams;
+        private Dictionary<string, ExtraPersonalityParam> _extraParams = new Dictionary<string, ExtraPersonalityParam>();
+        private Dictionary<string, ExtraVirtualPersonalityParam> _extraVirtualParams = new Dictionary<string, ExtraVirtualPersonalityParam>();
 
         public bool Contains(string key)
         {
