@@ -17,7 +17,7 @@ namespace SyreLio.Main.Model
 {
     /// <summary>
     /// Extension helpers for controller targets. Every method that takes a target returns a neutral
-    /// value (null, 0, false, the default count or runtime type None) when the target is null or
+    /// value (null, 0, false, the default count or runtime type Unknown) when the target is null or
     /// not a MaestroTargetModel, so callers need not check first.
     /// </summary>
     public static class MaestroTargetHelper
@@ -45,12 +45,12 @@ namespace SyreLio.Main.Model
         public static bool IsAxisDs402(this TargetModel target)
         {
             var axis = target as GMASNetworkTargetModel;
-            return axis != null && axis.DeviceType == DeviceTypeEnum.AxisDS402;
+            return axis != null && axis.DeviceType == DeviceTypeEnum.ds402;
         }
         public static bool IsNotVirtualAxisDs402(this TargetModel target)
         {
             var axis = target as GMASNetworkTargetModel;
-            return axis != null && axis.DeviceType == DeviceTypeEnum.AxisDS402 && !axis.IsVirtualDrive;
+            return axis != null && axis.DeviceType == DeviceTypeEnum.ds402 && !axis.IsVirtualDrive;
         }
         public static List<TargetModel> GetAxesFromWorkspace(this MaestroTargetModel maestro)
         {
@@ -93,9 +93,9 @@ namespace SyreLio.Main.Model
             {
                 return DEFAULT_CYCLE_TIME;
             }
-            // Only axes with parameters and Nnc equal to None are counted. For example, 5 axes
+            // Only axes with parameters and Nnc equal to Nc are counted. For example, 5 axes
             // where 2 have another Nnc value give axesNum = 3.
-            var axesNum = (uint)axes.Count(axis => axis.Parameters != null && axis.Parameters.Nnc == NNC.None);
+            var axesNum = (uint)axes.Count(axis => axis.Parameters != null && axis.Parameters.Nnc == NNC.Nc);
             return CommunicationInfo.GetMinCycleTimeForMaestro(maestro.Parameters.BaudRateCAN, axesNum);
         }
         public static void CheckMaestroCycleTime(this MaestroTargetModel maestro)
@@ -330,10 +330,10 @@ namespace SyreLio.Main.Model
             {
                 var list = new List<TargetModel>();
 
-                // adding ALL TargetDevices.DeviceTypeEnum.AxisDS402 from Maestro axis to list
+                // adding ALL TargetDevices.DeviceTypeEnum.ds402 from Maestro axis to list
                 if (maestro.Axes != null)
                 {
-                    foreach (var target in maestro.Axes.Where(target => target.DeviceType == DeviceTypeEnum.AxisDS402))
+                    foreach (var target in maestro.Axes.Where(target => target.DeviceType == DeviceTypeEnum.ds402))
                     {
                         AddTargetToList(list, axisRefs, target);
                     }
@@ -351,7 +351,7 @@ namespace SyreLio.Main.Model
                 // adding ALL other TargetDevices from Maestro axis to list
                 if (maestro.Axes != null)
                 {
-                    foreach (var target in maestro.Axes.Where(target => !(target.DeviceType == DeviceTypeEnum.AxisDS402)))
+                    foreach (var target in maestro.Axes.Where(target => !(target.DeviceType == DeviceTypeEnum.ds402)))
                     {
                         AddTargetToList(list, axisRefs, target);
                     }
@@ -509,18 +509,18 @@ namespace SyreLio.Main.Model
                     parameter.Values[0] = runtimeType.ToString(CultureInfo.InvariantCulture);
                 }
 
-                // Value 1 means Codesys. Any other value read maps to Coderunner.
-                return runtimeType == 1 ? Target.Model.TargetDevices.IECRuntimeType.IecRtTypeCodesys : Target.Model.TargetDevices.IECRuntimeType.IecRtTypeCoderunner;
+                // Value 1 means Enhanced (Codesys). Any other value read maps to Straton (Coderunner).
+                return runtimeType == 1 ? Target.Model.TargetDevices.IECRuntimeType.Enhanced : Target.Model.TargetDevices.IECRuntimeType.Straton;
             }
 
             // When the target is not read or the read fails, the cached personality value is used.
-            // Only when it is missing or unparsable is None returned.
+            // Only when it is missing or unparsable is Unknown returned.
             if (parameter != null && UInt32.TryParse(parameter.Values[0], out runtimeType))
             {
-                return runtimeType == 1 ? Target.Model.TargetDevices.IECRuntimeType.IecRtTypeCodesys : Target.Model.TargetDevices.IECRuntimeType.IecRtTypeCoderunner;
+                return runtimeType == 1 ? Target.Model.TargetDevices.IECRuntimeType.Enhanced : Target.Model.TargetDevices.IECRuntimeType.Straton;
             }
 
-            return Target.Model.TargetDevices.IECRuntimeType.None;
+            return Target.Model.TargetDevices.IECRuntimeType.Unknown;
         }
 
         public static SyreLio.Target.Model.TargetDevices.IECRuntimeType GetCurrentlyRunningIECRuntimeType(this TargetModel target, bool fromTarget = true)
@@ -537,8 +537,8 @@ namespace SyreLio.Main.Model
         {
             const uint paramID =  153; // Translate to GALLEREX_ID_IEC_RT_TYPE_REQ
 
-            // Every runtime type other than Codesys, including None, is written as 0.
-            uint value = runtimeType == SyreLio.Target.Model.TargetDevices.IECRuntimeType.IecRtTypeCodesys ? 1u : 0u;
+            // Every runtime type other than Enhanced, including Unknown, is written as 0.
+            uint value = runtimeType == SyreLio.Target.Model.TargetDevices.IECRuntimeType.Enhanced ? 1u : 0u;
 
             if (!target.WriteMaestroBoolParameter(paramID, value))
             {

@@ -44,7 +44,7 @@ namespace SyreLio.Target.Model
 	public delegate void TargetSelectionChangeHandler(object sender, TargetSelectionEventArgs eventArgs);
 
 	/// <summary>
-	/// The numeric values are explicit and gap-free from 0 to 21, so append new types at the end
+	/// The numeric values are explicit and gap-free from 0 to 38, so append new types at the end
 	/// instead of renumbering. The EnumItem text is the display name shown through
 	/// EnumTypeConverter.
 	/// </summary>
@@ -86,7 +86,24 @@ namespace SyreLio.Target.Model
 		Bus = 18,
 		Gib = 19,
 		MULTI_AXIS_BOARD = 20,
-		MULTI_AXIS_BOARD_OVER_ECAT = 21
+		MULTI_AXIS_BOARD_OVER_ECAT = 21,
+		EASSingleAxis = 22,
+		EASMultiAxis = 23,
+		Maestro_ALM = 24,
+		Maestro_CAN = 25,
+		Maestro_CAN_ALM = 26,
+		Maestro_MB = 27,
+		GMAS_Network = 28,
+		GMAS_KOMBI = 29,
+		GMAS_IO = 30,
+		GMAS_CAN = 31,
+		GMAS_Serial = 32,
+		GMAS_COE = 33,
+		Pdmm = 34,
+		PiccoloNetwork = 35,
+		Piccolo = 36,
+		CanOpenNetworkDevice = 37,
+		ModbusNetworkDevice = 38
 	}
 
 	/// <summary>

@@ -69,13 +69,35 @@ namespace SyreLio.Target.Model
             }
         }
 
+        /// <summary>
+        /// Number of items the last ReadXml could not read (unknown type or bad content).
+        /// </summary>
+        public int ReadXmlErrorsNumber { get; private set; }
+
         public override void ReadXml(XmlReader reader)
         {
             // Clearing first also empties the name map, so the loop below can use Add without
             // meeting keys from earlier content.
             Clear();
+            ReadXmlErrorsNumber = 0;
 
-            base.ReadXml(reader);
+            // As the base read, but each item that fails to read is counted.
+            bool isEmpty = reader.IsEmptyElement;
+            reader.Read();
+            if (!isEmpty)
+            {
+                reader.MoveToContent();
+                while (reader.NodeType != XmlNodeType.EndElement)
+                {
+                    var item = XmlSerializerHelper.ReadItem(s_Item, reader) as TargetModel;
+                    if (item != null)
+                        base.AddCore(item);
+                    else
+                        ReadXmlErrorsNumber++;
+                    reader.MoveToContent();
+                }
+                reader.ReadEndElement();
+            }
 
             int index = 0;
             foreach (var target in this)

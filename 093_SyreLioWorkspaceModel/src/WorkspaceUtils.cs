@@ -90,9 +90,9 @@ namespace SyreLio.Workspace.Model
 
         public static TargetModel GetAxisTarget(WorkspaceModel workspace, TargetModel gateway)
         {
-            // Only Can and EtherCan gateways lead to an axis; any other type, or a gateway without
+            // Only SimpleIQ and NG gateways (hosts) lead to an axis; any other type, or a gateway without
             // a parent GMAS name, yields null.
-            if (gateway == null || (gateway.TargetType != TargetType.EtherCan && gateway.TargetType != TargetType.Can))
+            if (gateway == null || (gateway.TargetType != TargetType.DriveNGGMASHost && gateway.TargetType != TargetType.DriveSimpleIQGMASHost))
             {
                 return null;
             }
@@ -104,9 +104,9 @@ namespace SyreLio.Workspace.Model
             }
 
             string axisName = GetAxisNameWithoutGmasPrefix(gateway.Name, gmasGatewayName);
-            // A Can gateway maps to a Petra axis and an EtherCan gateway to a GMAS network axis
+            // A SimpleIQ gateway maps to a SimpleIQ network axis and an NG gateway to an NG network axis
             // with the same short name under the same GMAS.
-            TargetType axisType = (gateway.TargetType == TargetType.Can) ? TargetType.Petra : TargetType.GmasAxisInNetwork;
+            TargetType axisType = (gateway.TargetType == TargetType.DriveSimpleIQGMASHost) ? TargetType.DriveSimpleIQGMASNetwork : TargetType.DriveNGGMASNetwork;
 
             return workspace.Targets.GetTarget(axisName, axisType, gmasGatewayName);
         }

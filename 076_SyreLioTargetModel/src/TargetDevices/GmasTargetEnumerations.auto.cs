@@ -8,7 +8,8 @@ namespace SyreLio.Target.Model.TargetDevices
 		NotSet,
 		Preset5,
 		DynamicPreset,
-		TwoBuffers
+		TwoBuffers,
+		UserDefined
 	}
 
 	/// <summary>

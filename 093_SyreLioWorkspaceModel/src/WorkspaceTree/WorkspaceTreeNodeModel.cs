@@ -122,7 +122,7 @@ namespace SyreLio.Workspace.Model.WorkspaceTree
                     }
                     if (!target.IsVirtualDrive)
                     {
-                        if (target.DeviceType == DeviceTypeEnum.Drive)
+                        if (target.DeviceType == DeviceTypeEnum.ds402)
                         {
                             connectionStatus += ", " + PersonalityUtils.GetPLCStatusString(target.AxisStatus);
                         }
@@ -199,7 +199,7 @@ namespace SyreLio.Workspace.Model.WorkspaceTree
         /// </summary>
         public bool IsGroup
         {
-            get { return NodeType == TreeNodeType.Group; }
+            get { return NodeType == TreeNodeType.GroupRoot; }
         }
 
         #endregion
@@ -445,12 +445,12 @@ namespace SyreLio.Workspace.Model.WorkspaceTree
                 {
                     switch (Target.TargetType)
                     {
-                        case TargetType.Maestro:
+                        case TargetType.GMAS:
                         case TargetType.Pdmm:
                         case TargetType.PiccoloNetwork:
                         case TargetType.Piccolo:
-                        case TargetType.Petra:
-                        case TargetType.GMASGroup:
+                        case TargetType.DriveSimpleIQGMASNetwork:
+                        case TargetType.Group:
                         case TargetType.CanOpenNetworkDevice:
                         case TargetType.ModbusNetworkDevice:
                             AllowEdit = true;
@@ -458,7 +458,7 @@ namespace SyreLio.Workspace.Model.WorkspaceTree
                         // A network axis can be renamed only if it is virtual or its parent
                         // Maestro is a CAN Maestro; in every other case AllowEdit keeps its
                         // previous value.
-                        case TargetType.GmasAxisInNetwork:
+                        case TargetType.DriveNGGMASNetwork:
                             GMASNetworkTargetModel gmasAxisNetworkTarget = Target as GMASNetworkTargetModel;
                             if (gmasAxisNetworkTarget != null)
                             {
