@@ -48,5 +48,35 @@ namespace SyreLio.Tests.Workspace
             }
             finally { Directory.Delete(folder, true); }
         }
+
+        [Fact]
+        public void OldWorkspaceFileIsReadTargetByTarget()
+        {
+            WpfTypesUnderMono.Register();
+            if (EASApplicationContext.Instance.ExtraParamsModel == null)
+                EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "<Workspace><Targets>" +
+                "<Target Name='Drive01' Type='EASSingleAxis'/>" +
+                "<Target Name='Maestro01' Type='Maestro_MB' ID='2' CycleTime='1000'/>" +
+                "<Target Name='Broken' Type='Maestro_CAN'/>" +
+                "</Targets></Workspace>");
+            try
+            {
+                var reader = new WorkspaceModelXmlWrapper { Workspace = new WorkspaceModel(), XmlResolver = null };
+                reader.Load(path);
+
+                Assert.False(reader.IsNewVersion);
+                Assert.Equal(3, reader.GetTargetsNumber());
+                Assert.IsType<SingleAxisTargetModel>(reader.GetTarget(0));
+                var controller = Assert.IsType<MaestroTargetModel>(reader.GetTarget(1));
+                Assert.Equal(2, controller.ID);
+                Assert.Equal(1000u, controller.Parameters.CycleTime);
+                Assert.Equal(5000u, controller.Parameters.MBCycleTime);
+                Assert.False(controller.Parameters.CAN);
+                Assert.Null(reader.GetTarget(2)); // no CycleTime: the target is not loaded
+            }
+            finally { File.Delete(path); }
+        }
     }
 }
