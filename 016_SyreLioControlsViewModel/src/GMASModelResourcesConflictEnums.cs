@@ -14,6 +14,7 @@ namespace SyreLio.Controls.ViewModel
     public enum GMASResourcesConflictModes
     {
         UploadOrDownload,
+        SelectAction = UploadOrDownload, // the name the view model uses
         UploadOrNewConfiguration,
     }
 }

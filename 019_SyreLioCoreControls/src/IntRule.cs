@@ -20,7 +20,7 @@ namespace SyreLio.Core.Controls
       {
         return ValidationResult.ValidResult;
       }
-      return new ValidationResult(false, Resources.IntRuleInvalidMessage);
+      return new ValidationResult(false, Properties.Resources.IntRuleInvalidMessage);
     }
   }
 }

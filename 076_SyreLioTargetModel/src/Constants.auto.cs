@@ -44,7 +44,7 @@ namespace SyreLio.Target.Model
 	public delegate void TargetSelectionChangeHandler(object sender, TargetSelectionEventArgs eventArgs);
 
 	/// <summary>
-	/// The numeric values are explicit and gap-free from 0 to 38, so append new types at the end
+	/// The numeric values are explicit and gap-free from 0 to 44, so append new types at the end
 	/// instead of renumbering. The EnumItem text is the display name shown through
 	/// EnumTypeConverter.
 	/// </summary>
@@ -103,7 +103,13 @@ namespace SyreLio.Target.Model
 		PiccoloNetwork = 35,
 		Piccolo = 36,
 		CanOpenNetworkDevice = 37,
-		ModbusNetworkDevice = 38
+		ModbusNetworkDevice = 38,
+		x32 = 39,
+		ix32 = 40,
+		x128 = 41,
+		ix128 = 42,
+		SerialInterpreter = 43,
+		MonitoringInterpreter = 44
 	}
 
 	/// <summary>

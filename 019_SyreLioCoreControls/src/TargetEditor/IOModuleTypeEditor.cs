@@ -68,10 +68,10 @@ namespace SyreLio.Core.Controls.TargetEditor
             }
 
             control.Items.Clear();
-            var digitalIn = control.Items.Add(Resources.DigitalInput);
-            var digitalOut = control.Items.Add(Resources.DigitalOutput);
-            var analogIn = control.Items.Add(Resources.AnalogInput);
-            var analogOut = control.Items.Add(Resources.AnalogOutput);
+            var digitalIn = control.Items.Add(Properties.Resources.DigitalInput);
+            var digitalOut = control.Items.Add(Properties.Resources.DigitalOutput);
+            var analogIn = control.Items.Add(Properties.Resources.AnalogInput);
+            var analogOut = control.Items.Add(Properties.Resources.AnalogOutput);
 
             // The value must be a boxed uint; any other type fails the cast.
             var val = new BitHelper32((uint)value);

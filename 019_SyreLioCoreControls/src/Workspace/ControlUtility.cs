@@ -16,9 +16,9 @@ namespace SyreLio.Core.Controls.Workspace
         /// </summary>
         public static void CannotReadtheFile(string rcdfileName, string nameControls)
         {
-            string msg = Resources.CannotreadtheFile + " " + rcdfileName + " \n";
+            string msg = Properties.Resources.CannotreadtheFile + " " + rcdfileName + " \n";
 
-            msg += Resources.MakePathCorrect;
+            msg += Properties.Resources.MakePathCorrect;
 
             MessagePanel.ShowErrorMessagePanel(nameControls, msg, MessageBoxButtons.OK);
         }

@@ -12,7 +12,7 @@ namespace SyreLio.Core.Controls.Workspace.WPF.Converters
             string text = value.ToString();
 
 			// The resource string is used as a format pattern with the value in slot {0}.
-			return string.Format(Resources.UploadDownloadResourceDialog_header, text);
+			return string.Format(Properties.Resources.UploadDownloadResourceDialog_header, text);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
