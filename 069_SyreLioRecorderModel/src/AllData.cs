@@ -18,7 +18,6 @@ using DraleLix.Common.EASComponents.Personality;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
 using SyreLio.Target.Model.UserUnits;
-using SyreLio.Tools.Model.TraceAndDaqData;
 using SyreLio.Core.Base.Strings;
 namespace SyreLio.Recorder.Model
 {

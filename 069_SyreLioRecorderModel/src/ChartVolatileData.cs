@@ -1,6 +1,4 @@
 namespace SyreLio.Recorder.Model {
-	using SyreLio.Core.Implement.Tools;
-	using SyreLio.Core.UI.Core.RouteEvents;
 	using SyreLio.Main.Model;
 	using DraleLix.Common.EASComponents.Recording;
 	using System;
@@ -9,7 +7,6 @@ namespace SyreLio.Recorder.Model {
 	using System.Drawing;
 	using System.Windows;
 	using System.Windows.Media;
-	using Workspace = SyreLio.Workspace.Model.WorkSpaceModule.WorkSpace;
 
 	/// <summary>
 	/// Display state of one chart. Most setters compare first and raise PropertyChanged only on a

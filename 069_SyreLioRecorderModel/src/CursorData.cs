@@ -1,7 +1,6 @@
 using System.ComponentModel;
 
 namespace SyreLio.Recorder.Model {
-    using SyreLio.Core.Implement.Tools;
     using DraleLix.Common.EASComponents.Recording;
     using System;
     using System.Drawing;

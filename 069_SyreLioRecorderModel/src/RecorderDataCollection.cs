@@ -1,4 +1,4 @@
-using SyreLio.Core.TreeGrid;
+using SyreLio.Core.UI.WPF.TreeGrid;
 using NationalInstruments.Controls;
 using System;
 using System.Collections;

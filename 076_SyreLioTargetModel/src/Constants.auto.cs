@@ -44,7 +44,7 @@ namespace SyreLio.Target.Model
 	public delegate void TargetSelectionChangeHandler(object sender, TargetSelectionEventArgs eventArgs);
 
 	/// <summary>
-	/// The numeric values are explicit and gap-free from 0 to 44, so append new types at the end
+	/// The numeric values are explicit and gap-free from 0 to 51, so append new types at the end
 	/// instead of renumbering. The EnumItem text is the display name shown through
 	/// EnumTypeConverter.
 	/// </summary>
@@ -109,7 +109,14 @@ namespace SyreLio.Target.Model
 		x128 = 41,
 		ix128 = 42,
 		SerialInterpreter = 43,
-		MonitoringInterpreter = 44
+		MonitoringInterpreter = 44,
+		IntegratorIntegrator = 45,
+		LocalIAIntegrator = 46,
+		NanommcIntegrator = 47,
+		NanommcGMAS = 48,
+		SingleAxis = 49,
+		GMASNetwork = 50,
+		RmhRedundencyMotorHandling = 51
 	}
 
 	/// <summary>

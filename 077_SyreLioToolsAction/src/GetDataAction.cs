@@ -1,5 +1,5 @@
 using SyreLio.Controller.Action;
-using SyreLio.Core.TreeGrid;
+using SyreLio.Core.UI.WPF.TreeGrid;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Tools.Action.ModbusConfiguration;

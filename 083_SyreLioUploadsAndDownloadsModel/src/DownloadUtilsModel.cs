@@ -228,7 +228,7 @@ namespace SyreLio.UploadsAndDownloads.Model
                 GMAS_ERROR error = new GMAS_ERROR();
                 int result;
                 var com = gmasTarget.GetGMASOperationMode(out result, ref error);
-                if (com == COMMAND_RESULT.COMMUNICATION_SUCCESS)
+                if (com == COMMAND_RESULT.COMMAND_OK)
                 {
                     // Mode 0 is operational and 2 is file-download mode; the model flag is updated
                     // only on change to avoid redundant notifications.

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using SyreLio.Communication.GMAS;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.Base.Utilities;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.ErrorProcessing;
 using DraleLix.GMAS.MMCLibDotNET;

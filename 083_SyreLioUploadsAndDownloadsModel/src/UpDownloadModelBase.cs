@@ -1154,7 +1154,7 @@ namespace SyreLio.UploadsAndDownloads.Model
                             MotorOnTargets.Add(trg);
                         // A recording counts as active when it is suspended, when it is saved but
                         // not yet read, or when the target reports recording mode.
-                        if (trg.CurrentStatus.RecordingState == RrFlag.IsSuspended || trg.CurrentStatus.RecordingState == RrFlag.IsSaved || trg.IsInRecordingMode)
+                        if (trg.CurrentStatus.RecordingState == RrFlag.RWait || trg.CurrentStatus.RecordingState == RrFlag.REnd || trg.IsInRecordingMode)
                             InReocordingTargets.Add(trg);
                         if (trg.CurrentStatus.ProgramStatus == Core.Programs.ProgramStatus.Running)
                             UserProgramRunningTargets.Add(trg);

@@ -1,5 +1,4 @@
 using System;
-using EnvConstants = SyreLio.Core.Model.Environment.Constants;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCAT.StaticUtility;
 using Common.Logging;

@@ -4,9 +4,7 @@ using System.Linq;
 using SyreLio.Core.Base.Strings;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCAT.StaticUtility;
-using SyreLio.EtherCAT.AlertListError;
 using SyreLio.EtherCAT.Properties;
-using EnvConstants = SyreLio.Core.Model.Environment.Constants;
 using System;
 using Common.Logging;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using EnvConstants = SyreLio.Core.Model.Environment.Constants;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCAT.StaticUtility;
 using Common.Logging;

@@ -33,7 +33,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             MasterName = "Master 1";
             EnableRedundancy = false;
             RedundancyCard = string.Empty;
-            InitialMasterState = EtherCATState.Preop;
+            InitialMasterState = EtherCATState.PRE_OPERATIONAL;
             // The backing fields are set here rather than the properties, so the constructor
             // neither raises MasterMainEvent nor lets CycleTime overwrite the frame size from
             // Utility.GetMaxFrameSize.

@@ -38,7 +38,7 @@ namespace SyreLio.EtherCAT.Slave_XML {
             // FmmuList and VariableList are not created here; FmmuList stays null until FromXml
             // finds at least one FmmuElement.
             DeviceParameterList = new List<DeviceParameter>();
-            NameTemplate = Path.GetFileNameWithoutExtension(path);
+            NameTemplate = System.IO.Path.GetFileNameWithoutExtension(path);
         }
 
         protected override XmlElement CreateXmlRoot() {
@@ -191,12 +191,12 @@ namespace SyreLio.EtherCAT.Slave_XML {
 
             // Templates from the given folder come first, then those from the per-user folder, so
             // callers see both sets in that order.
-            string applicationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"SyreLio\Application Studio\", @"EtherCATTemplates");
+            string applicationFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"SyreLio\Application Studio\", @"EtherCATTemplates");
             if (!Directory.Exists(applicationFolder)) {
                 return list;
             }
 
-            var userTemplateFolder = Path.Combine(applicationFolder, @"IOTemplates");
+            var userTemplateFolder = System.IO.Path.Combine(applicationFolder, @"IOTemplates");
             if (!Directory.Exists(userTemplateFolder)) {
                 return list;
             }
@@ -219,7 +219,7 @@ namespace SyreLio.EtherCAT.Slave_XML {
                     string[] files = Directory.GetFiles(devicesFolderPath);
 
                     foreach (string file in files) {
-                        string extTmp = Path.GetExtension(file);
+                        string extTmp = System.IO.Path.GetExtension(file);
                         // The extension is lower-cased but xmlExt is not, so it must be passed in
                         // lower case to match; ".TMI" on disk matches ".tmi".
                         if (extTmp != null && extTmp.ToLower().Equals(xmlExt)) {
@@ -257,12 +257,12 @@ namespace SyreLio.EtherCAT.Slave_XML {
         /// <param name="xmlExt">The XML ext.</param>
         public static List<FmmuTemplateXml> GetFmmuTemplateList(string xmlExt) {
             var list = new List<FmmuTemplateXml>();
-            string applicationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"SyreLio\Application Studio\", @"EtherCATTemplates");
+            string applicationFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"SyreLio\Application Studio\", @"EtherCATTemplates");
             if (!Directory.Exists(applicationFolder)) {
                 return list;
             }
 
-            var templateFolder = Path.Combine(applicationFolder, @"IOTemplates");
+            var templateFolder = System.IO.Path.Combine(applicationFolder, @"IOTemplates");
             if (!Directory.Exists(templateFolder)) {
                 return list;
             }
@@ -285,7 +285,7 @@ namespace SyreLio.EtherCAT.Slave_XML {
                     string[] files = Directory.GetFiles(devicesFolderPath);
 
                     foreach (string file in files) {
-                        string extTmp = Path.GetExtension(file);
+                        string extTmp = System.IO.Path.GetExtension(file);
                         if (extTmp != null && extTmp.ToLower().Equals(xmlExt)) {
                             var wrapper = new FmmuTemplateXml(file);
 
@@ -296,7 +296,7 @@ namespace SyreLio.EtherCAT.Slave_XML {
 
                             wrapper.FromXml(fmmuTemplate);
                             //we need file name
-                            wrapper.NameTemplate = Path.GetFileNameWithoutExtension(file);
+                            wrapper.NameTemplate = System.IO.Path.GetFileNameWithoutExtension(file);
 
                             listWrapper.Add(wrapper);
 

@@ -13,7 +13,7 @@ using Microsoft.Practices.Prism.Logging;
 
 namespace SyreLio.EtherCAT.StaticUtility
 {
-    public class Utility
+    public static class Utility
     {
         public const string NameString = "STRING";
         public static readonly string[] dataBaseTypes = new string[] {"BOOL",
@@ -90,7 +90,7 @@ namespace SyreLio.EtherCAT.StaticUtility
         /// </summary>
         /// <param name="str">String to convert</param>
         /// <returns>Normalize string</returns>
-        public static string NormalizeValue(string str)
+        public static string NormalizeValue(this string str)
         {
             // Only lengths that are a multiple of four are byte-swapped; other strings come back
             // unchanged without the prefix.
@@ -110,7 +110,7 @@ namespace SyreLio.EtherCAT.StaticUtility
         /// This function return NormalizeMappedPdo
         /// </summary>
         /// <param name="index">string to convert</param>
-        public static string NormalizeIndex(string index)
+        public static string NormalizeIndex(this string index)
         {
             // Only the first character is replaced by "0", e.g. "#x1600" becomes "0x1600".
             return "0" + index.Substring(1);
@@ -121,7 +121,7 @@ namespace SyreLio.EtherCAT.StaticUtility
         /// </summary>
         /// <param name="type">The type string to convert</param>
         /// <returns>The type string</returns>
-        public static string NormalizeType(string type)
+        public static string NormalizeType(this string type)
         {
             if (!type.Contains(NameString))
                 return type;
@@ -562,6 +562,11 @@ namespace SyreLio.EtherCAT.StaticUtility
             return String.Format("{0:X" + size + "}", value);
         }
 
+        public static string ToStringHexValueOnly(this uint value, int size)
+        {
+            return ToStringHexValueOnly((long)value, size);
+        }
+
         //From second and Minute to string
         public static string GetResID()
         {
@@ -653,7 +658,7 @@ namespace SyreLio.EtherCAT.StaticUtility
         /// <param name="str">string to convert to int</param>
         /// <param name="val">int value</param>
         /// <returns>if succeed return true else false</returns>
-        public static bool GetHexOrDecValue(string str,ref uint val)
+        public static bool GetHexOrDecValue(this string str,ref uint val)
         {
             uint z;
             bool ret = false;

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using SyreLio.Tools.Model.ChartOperations;
 
 namespace SyreLio.Recorder.Model.Setup
 {

@@ -1,4 +1,3 @@
-using SyreLio.Target.Model.Recorder;
 
 namespace SyreLio.Recorder.Model.Setup
 {

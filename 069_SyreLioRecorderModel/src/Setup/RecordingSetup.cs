@@ -233,7 +233,7 @@ namespace SyreLio.Recorder.Model.Setup
         public void CheckRecordingLength()
         {
             //if we are talking about Intaegrator we have A timebase timer only so
-            int recordingLengthMax = (int)(LengthBuffer[0] * (TriggerSetup.TrigMode != TriggerMode.Auto
+            int recordingLengthMax = (int)(LengthBuffer[0] * (TriggerSetup.TrigMode != TriggerMode.Automatic
                                                                  &&
                                                               _target.TargetType != TargetType.IntegratorIntegrator &&
                                                               _target.TargetType != TargetType.LocalIAIntegrator &&

@@ -2,10 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
-using SyreLio.Core.MachineScope;
 using SyreLio.Recorder.Model.Properties;
-using SyreLio.Recorder.Model.Setup.Consistency;
-using SyreLio.Tools.Model.ChartOperations;
 using DraleLix.Common.EASComponents.Recording;
 
 namespace SyreLio.Recorder.Model.Setup

@@ -52,7 +52,9 @@ namespace SyreLio.Target.Model.TargetDevices
 		NotSupported,
 		PI_Manager1,
 		PI_Manager2,
-		PI_Manager3
+		PI_Manager3,
+		ClassicPI,
+		ReducedIPAddressSpace
 	}
 
 	/// <summary>

@@ -10,7 +10,7 @@ namespace SyreLio.UploadsAndDownloads.Model.ParametersHandling
     public class DownloadParametersModel : ICommutable
     {
         private const int TimeOut = 1500;                                                                                                  //time to verify
-        private static readonly Common.Logging.ILog log = Common.Logging.LogManager.GetLogger(typeof(DownloadParametersModel));
+        private static readonly global::Common.Logging.ILog log = global::Common.Logging.LogManager.GetLogger(typeof(DownloadParametersModel));
 
         public ICommunication iCommunication;
         public DownloadType _downType;

@@ -133,7 +133,7 @@ namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
         {
             // A null version, an empty file name and the None notation all count as no selection.
             // Only a real file name means there is something to download.
-            return FirmwareVersion != null && !string.IsNullOrEmpty(FirmwareVersion.FileName) && FirmwareVersion.FileName != Strings.NotationConventions.None;
+            return FirmwareVersion != null && !string.IsNullOrEmpty(FirmwareVersion.FileName) && FirmwareVersion.FileName != Core.Base.Strings.NotationConventions.None;
         }
 
         #region INotifyPropertyChanged Implementation

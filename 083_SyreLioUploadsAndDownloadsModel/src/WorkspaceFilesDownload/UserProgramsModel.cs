@@ -161,7 +161,7 @@ namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
             {
                 var userProgram = programModel as ProgramModel;
                 if (userProgram != null && userProgram.ProgramProp != null && 
-                    userProgram.ProgramProp != null && userProgram.ProgramName != Strings.NotationConventions.None)
+                    userProgram.ProgramProp != null && userProgram.ProgramName != Core.Base.Strings.NotationConventions.None)
                     path = userProgram.ProgramProp.FullName;
             }
 
