@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Common.Logging;
 using SyreLio.Core.Base.Utils;
+using SyreLio.Core.Base;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;

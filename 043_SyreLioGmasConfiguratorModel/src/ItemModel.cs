@@ -1,3 +1,4 @@
+using SyreLio.Core.Base;
 namespace SyreLio.GmasConfigurator.Model
 {
     /// <summary>
@@ -53,6 +54,18 @@ namespace SyreLio.GmasConfigurator.Model
                 _isValid = value;
                 RaisePropertyChanged("IsValid");
             }
+        }
+
+        /// <summary>
+        /// Raised when the row's value is set, so the page can send the whole array again.
+        /// </summary>
+        public event System.EventHandler ParameterChanged;
+
+        protected void OnParameterChanged()
+        {
+            var handler = ParameterChanged;
+            if (handler != null)
+                handler(this, System.EventArgs.Empty);
         }
 
     }

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Common.Logging;
+using SyreLio.Core.Base;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Target.Model;

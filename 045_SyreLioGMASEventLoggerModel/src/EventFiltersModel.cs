@@ -1,6 +1,5 @@
 using SyreLio.Core.Base.Collections;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.Stuff;
 using SyreLio.GMASEventLogger.Model.Data;
 using SyreLio.Main.Model;
 using SyreLio.Settings.Model.Properties;

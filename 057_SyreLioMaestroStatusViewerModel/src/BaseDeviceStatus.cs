@@ -15,6 +15,7 @@ using System;
 using System.Runtime.CompilerServices;
 using SyreLio.Main.Model;
 using DraleLix.Common.EASComponents.Personality;
+using MC_BUFFERED_MODE_ENUM = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
 namespace SyreLio.MaestroStatusViewer.Model
 {
@@ -221,12 +222,12 @@ namespace SyreLio.MaestroStatusViewer.Model
             // target values but not the serial number, temperature or DC bus voltage.
             switch (args.CommunicationEventType)
             {
-                case CommunicationEventType.Connected:
+                case CommunicationEventType.Connect:
                     ReadTargetParameters();
                     OnPropertyChanged("IsGallerexDrive");
                     OnPropertyChanged("IsAxisDs402");
                     break;
-                case CommunicationEventType.Disconnected:
+                case CommunicationEventType.Disconnect:
                     ResetDataToDefault();
                     break;
             }

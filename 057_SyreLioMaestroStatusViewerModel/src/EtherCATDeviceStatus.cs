@@ -27,7 +27,7 @@ namespace SyreLio.MaestroStatusViewer.Model
             // ports are never null after construction.
             InputPort = new IOPort();
             OutputPort = new IOPort();
-            EcatState = EcatSlaveState.NONE;
+            EcatState = EcatSlaveState.EcatStateNotSet;
         }
 
         #endregion
@@ -88,7 +88,7 @@ namespace SyreLio.MaestroStatusViewer.Model
             // and OutputPort change notifications are not raised here.
             InputPort.Reset();
             OutputPort.Reset();
-            EcatState = EcatSlaveState.NONE;
+            EcatState = EcatSlaveState.EcatStateNotSet;
         }
 
         #endregion
@@ -97,8 +97,8 @@ namespace SyreLio.MaestroStatusViewer.Model
         /// </summary>
         public static EcatSlaveState GetEcatState(UInt16 axisState)
         {
-            // Stays NONE when none of the tested bits is set, including an axisState of zero.
-            EcatSlaveState ecatState = EcatSlaveState.NONE;
+            // Stays EcatStateNotSet when none of the tested bits is set, including an axisState of zero.
+            EcatSlaveState ecatState = EcatSlaveState.EcatStateNotSet;
 
             // Bits are tested in a fixed order and the first match wins, so a value with several
             // state bits set maps to the earliest one checked (PreOP before SafeOP, then
@@ -106,23 +106,23 @@ namespace SyreLio.MaestroStatusViewer.Model
             // such values.
             if ((axisState & (UInt16)AxisStates.PreOP) != 0)
             {
-                ecatState = EcatSlaveState.PreOP;
+                ecatState = EcatSlaveState.EcatStatePreop;
             }
             else if ((axisState & (UInt16)AxisStates.SafeOP) != 0)
             {
-                ecatState = EcatSlaveState.SafeOP;
+                ecatState = EcatSlaveState.EcatStateSafe;
             }
             else if ((axisState & (UInt16)AxisStates.Operational) != 0)
             {
-                ecatState = EcatSlaveState.OperateOP;
+                ecatState = EcatSlaveState.EcatStateOper;
             }
             else if ((axisState & (UInt16)AxisStates.Boot) != 0)
             {
-                ecatState = EcatSlaveState.Boot;
+                ecatState = EcatSlaveState.EcatStateBoot;
             }
             else if ((axisState & (UInt16)AxisStates.Init) != 0)
             {
-                ecatState = EcatSlaveState.Init;
+                ecatState = EcatSlaveState.EcatStateInit;
             }
             else if ((axisState & (UInt16)AxisStates.Offline) != 0)
             {
