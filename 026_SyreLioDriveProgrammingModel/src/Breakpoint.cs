@@ -67,6 +67,13 @@ namespace SyreLio.DriveProgramming.Model
 			_status = BreakpointStatus.Hit;
 		}
 
+		/// <summary>
+		/// A breakpoint just set by the user; it stays pending until the debugger takes it.
+		/// </summary>
+		public Breakpoint(int line, string path) : this(line, path, BreakpointStatus.Pending)
+		{
+		}
+
 		public Breakpoint(int line, string path, BreakpointStatus status)
 		{
 			_line = line;

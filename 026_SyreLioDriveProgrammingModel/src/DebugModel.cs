@@ -143,7 +143,7 @@ namespace SyreLio.DriveProgramming.Model
       if (line == Debugger.RunToCursor && line > 0 && Debugger.Communication != null)
       {
         Debugger.SendDebugCommand(
-          DebugCommandID.cmdRemoveBP,
+          DebugCommandID.REM_BREAKPOINT_COMMAND,
           new ICallArg[] {
         new CallArg() { ArgValue = line - 1, TypeofArg = typeof(int) }
       });
@@ -267,7 +267,7 @@ namespace SyreLio.DriveProgramming.Model
       // Detach is requested only for a disconnect of this model's own target while the debugger is
       // running.
       if (data.TargetModel != null && data.TargetModel == Target)
-        if (data.CommunicationEventType == CommunicationEventType.DisconnectedFromDevice &&
+        if (data.CommunicationEventType == CommunicationEventType.Disconnect &&
             IsRunning())
           if (OnDetachRequired != null)
             OnDetachRequired(this, EventArgs.Empty);
@@ -316,7 +316,7 @@ namespace SyreLio.DriveProgramming.Model
             AddBreakpoint(bp.Line - 1);
         }
 
-        return Debugger.SendDebugCommand(DebugCommandID.cmdRun, new[] 
+        return Debugger.SendDebugCommand(DebugCommandID.START_DEBUG_SESSION, new[] 
         { 
           new CallArg() 
           { 
@@ -335,7 +335,7 @@ namespace SyreLio.DriveProgramming.Model
       {
         RemoveAllBreakpoints();
 
-        res = Debugger.SendDebugCommand(DebugCommandID.cmdStop, null);
+        res = Debugger.SendDebugCommand(DebugCommandID.STOP_DEBUG_SESSION, null);
       }
       // Clearing the target unsubscribes from its property changes even when no stop command is
       // sent.
@@ -351,14 +351,14 @@ namespace SyreLio.DriveProgramming.Model
     {
       var args = new ICallArg[] {
         new CallArg() { ArgValue = line, TypeofArg = typeof(int) } };
-      return Debugger.SendDebugCommand(DebugCommandID.cmdSetBP, args);
+      return Debugger.SendDebugCommand(DebugCommandID.ADD_BREAKPOINT_COMMAND, args);
     }
 
     public bool RemoveBreakpoint(int line)
     {
       var args = new ICallArg[] {
         new CallArg() { ArgValue = line, TypeofArg = typeof(int) } };
-      return Debugger.SendDebugCommand(DebugCommandID.cmdRemoveBP, args);
+      return Debugger.SendDebugCommand(DebugCommandID.REM_BREAKPOINT_COMMAND, args);
     }
 
     /// <summary>
@@ -379,7 +379,7 @@ namespace SyreLio.DriveProgramming.Model
         string resStr = "";
         string chStr = "";
         string cmd = "";
-        cmd = DebugHelper.BuildCommand(DebugCommandID.cmdRemoveAllBP, null);
+        cmd = DebugHelper.BuildCommand(DebugCommandID.REM_ALL_BREAKPOINTS, null);
         bool resSendingCommend = task.SendCommandCheckErr(cmd, out resStr, out chStr, 500);
         return resSendingCommend;
       }
@@ -394,7 +394,7 @@ namespace SyreLio.DriveProgramming.Model
 				new CallArg() { ArgValue = showHex, TypeofArg = typeof(bool) }
 			};
 
-      return Debugger.SendDebugCommand(DebugCommandID.cmdViewVariable, args);
+      return Debugger.SendDebugCommand(DebugCommandID.VIEW_VARIABLE, args);
     }
 
     public bool WatchVariable(string variableName, bool showHex)
@@ -405,7 +405,7 @@ namespace SyreLio.DriveProgramming.Model
 				new CallArg() { ArgValue = showHex, TypeofArg = typeof(bool) }
 			};
 
-      return _debugger.SendDebugCommand(DebugCommandID.cmdWatchVariable, args);
+      return _debugger.SendDebugCommand(DebugCommandID.WATCH_VARIABLE, args);
     }
 
     public bool RemoveWatchVariable(string variableName, bool showHex)
@@ -413,7 +413,7 @@ namespace SyreLio.DriveProgramming.Model
       var args = new ICallArg[] {
         new CallArg() { ArgValue = variableName, TypeofArg = typeof(string) },
         new CallArg() { ArgValue = showHex, TypeofArg = typeof(bool) } };
-      return Debugger.SendDebugCommand(DebugCommandID.cmdRemoveWatchVariable, args);
+      return Debugger.SendDebugCommand(DebugCommandID.REM_WATCH_VARIABLE, args);
     }
 
     public bool GetStack()
@@ -446,7 +446,7 @@ namespace SyreLio.DriveProgramming.Model
             return false;
           _runToCursorLine = validLine;
           AddBreakpoint(validLine);
-          Debugger.SendDebugCommand(DebugCommandID.cmdGo, null);
+          Debugger.SendDebugCommand(DebugCommandID.GO_COMMAND, null);
           break;
         case DebuggerStatuses.NotRunning:
         case DebuggerStatuses.OutOfProgram:

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Common.Logging;
 using SyreLio.Core.Base;
 using SyreLio.Core.Base.Prism;
-using SyreLio.Core.Base.ToolType;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Programs;
 using SyreLio.ErrorProcessing;
@@ -71,7 +70,7 @@ namespace SyreLio.DriveProgramming.Model
         private void OnCommunicationEvent(CommunicationEventData data)
         {
             //if communication disconnected and target under debugger
-            if (data.TargetModel != null && data.TargetModel == _toolModel.DebugModel.Target && data.CommunicationEventType == Communication.Base.CommunicationEventType.DISCONNECTED_TARGET)
+            if (data.TargetModel != null && data.TargetModel == _toolModel.DebugModel.Target && data.CommunicationEventType == Communication.Base.CommunicationEventType.Disconnect)
             {
                 log.Warn("Compunication disconnected. reseting Debug StateMachine");
                 // Forcing Idle also clears the payload target in Idle_OnEnter.

@@ -11,7 +11,6 @@ using SyreLio.Settings.Model;
 using SyreLio.DriveProgramming.Debugger.SimpleIQDebugger;
 using SyreLio.DriveProgramming.Model.Interface;
 using SyreLio.DriveProgramming.Model.Properties;
-using SyreLio.Core.Base.ViewInfra;
 using DraleLix.Common.EASComponents.Personality;
 using SyreLio.Core.Base.Interfaces;
 using SyreLio.Main.Model;
@@ -45,7 +44,7 @@ namespace SyreLio.DriveProgramming.Model
             {
                 // A right-click on a program node in the tree takes precedence over the selected
                 // project, so context-menu commands act on the clicked project.
-                if ((toolModel.RightClickSelectionResults != null) && (toolModel.RightClickSelectionResults.SelectedNodeType == Core.UI.Tree.TreeNodeType.DriveUserProgram))
+                if ((toolModel.RightClickSelectionResults != null) && (toolModel.RightClickSelectionResults.SelectedNodeType == Core.UI.Tree.TreeNodeType.SolutionProject))
                 {
                     projectModel = toolModel.Solution.GetProjectByName(toolModel.RightClickSelectionResults.SelectedNodeName);
                 }
@@ -91,7 +90,7 @@ namespace SyreLio.DriveProgramming.Model
             {
                 // A right-clicked target node takes precedence over the selected target, as with
                 // projects.
-                if ((toolModel.RightClickSelectionResults != null) && (toolModel.RightClickSelectionResults.SelectedNodeType == Core.UI.Tree.TreeNodeType.DriveTarget))
+                if ((toolModel.RightClickSelectionResults != null) && (toolModel.RightClickSelectionResults.SelectedNodeType == Core.UI.Tree.TreeNodeType.SingleDrive))
                 {
                     targetModel = MainModel.Instance.Workspace.Targets.GetTarget(toolModel.RightClickSelectionResults.SelectedNodeName);
                 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using Common.Logging;
 using SyreLio.Core.Programs;
-using SyreLio.Core.Common;
 using System.Xml;
 using SyreLio.Core.Base.Collections;
 using SyreLio.DriveProgramming.Debugger.SimpleIQDebugger;
@@ -535,7 +534,7 @@ namespace SyreLio.DriveProgramming.Model
 
                     if (list.Count > 0)
                     {
-                        IEnumerable<string> enumerable = from s in list where s.SymbolType == SymbolType.VariableType select s.Name;
+                        IEnumerable<string> enumerable = from s in list where s.SymbolType == SymbolType.GlobalVariable select s.Name;
                         // Only symbols of variable type go to the shared editor list, which every
                         // project using StringBoxTypeEditor sees.
                         StringBoxTypeEditor.VarList = enumerable.ToList<string>();

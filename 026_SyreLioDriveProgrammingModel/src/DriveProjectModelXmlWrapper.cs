@@ -2,11 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using System.Xml;
-using SyreLio.Core.DataStructures;
 using SyreLio.Core.XML;
-using SyreLio.Core.XML.WrappingQueries;
-using SyreLio.Core.XML.QueryResult;
-using SyreLio.Debugger;
 using SyreLio.Common.Interfaces;
 
 

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using SyreLio.Core.XML;
-using SyreLio.Core.XML.QueryResult;
-using SyreLio.Core.XML.WrappingQueries;
 using System.Xml;
 using System.Windows.Forms;
 using System.Xml.Serialization;

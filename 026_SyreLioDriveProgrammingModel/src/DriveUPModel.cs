@@ -9,9 +9,7 @@ namespace SyreLio.DriveProgramming.Model
     using System.Xml;
     using System.Xml.Serialization;
     using SyreLio.Main.Model;
-    using Common.Logging;
-    using SyreLio.Common.Interfaces.Settings.Model;
-    using SyreLio.Common.Interfaces.Workspace.Model;
+    using global::Common.Logging;
 
     [Serializable]
     public class DriveUPModel

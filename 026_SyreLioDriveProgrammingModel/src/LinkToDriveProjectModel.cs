@@ -2,13 +2,11 @@ using System;
 using System.Windows;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Core.UI;
-using SyreLio.Core.UI.ProgramsManagement.Models.Configuration.Project.ProperySettings;
 using SyreLio.Core.Programs;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using SyreLio.Core.Base.Interfaces;
-using SyreLio.Core.UI.ProgramsManagement.Models.Configuration;
 
 namespace SyreLio.DriveProgramming.Model
 {

@@ -44,7 +44,7 @@ namespace SyreLio.Target.Model
 	public delegate void TargetSelectionChangeHandler(object sender, TargetSelectionEventArgs eventArgs);
 
 	/// <summary>
-	/// The numeric values are explicit and gap-free from 0 to 51, so append new types at the end
+	/// The numeric values are explicit and gap-free from 0 to 55, so append new types at the end
 	/// instead of renumbering. The EnumItem text is the display name shown through
 	/// EnumTypeConverter.
 	/// </summary>
@@ -116,7 +116,11 @@ namespace SyreLio.Target.Model
 		NanommcGMAS = 48,
 		SingleAxis = 49,
 		GMASNetwork = 50,
-		RmhRedundencyMotorHandling = 51
+		RmhRedundencyMotorHandling = 51,
+		EASComponents = 52,
+		EASPIDLoop = 53,
+		GallerexDrive = 54,
+		Etherviser = 55
 	}
 
 	/// <summary>

@@ -391,7 +391,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
             {
                 CleanTree();
             }
-            TreeNodeModel node = new DeviceTreeNodeModel();
+            DriveUPTreeNodeModel node = new DeviceTreeNodeModel();
             node.TreeModel = this;
             Root = node;
 

@@ -5,10 +5,7 @@ using System.ComponentModel;
 using Common.Logging;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Base.Prism;
-using SyreLio.Core.Base.Serialization;
-using SyreLio.Core.Base.ToolType;
 using SyreLio.Core.Programs;
-using SyreLio.Core.UI.ResourceBrowser;
 using SyreLio.Core.UI.Tree;
 using SyreLio.DriveProgramming.Debugger.SimpleIQDebugger;
 using SyreLio.Target.Model.TargetDevices;
@@ -230,8 +227,8 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
         {
             switch (step)
             {
-                case DebugerStep.DETATCHED:
-                case DebugerStep.DISCONNECTED:
+                case DebugerStep.DetachFromProcess:
+                case DebugerStep.DebuggerStoped:
                     OnPropertyChanged("IsUnderDebugger");
                     break;
             }

@@ -2,11 +2,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Common.Logging;
 using SyreLio.Core.Base.Interfaces;
-using SyreLio.Core.Debugger;
 using SyreLio.Core.Messages;
 using SyreLio.Core.Programs;
-using SyreLio.Core.Programs.Interops;
-using SyreLio.Core.UI.Docking.DockWindow;
 using SyreLio.Core.Base.Extensions;
 using SyreLio.ErrorProcessing;
 
