@@ -28,14 +28,14 @@ namespace SyreLio.Communication.Base
         /// </summary>
         /// <param name="cmd"></param>
         /// <param name="response"></param>
-		bool SendCommandCheckErr(string cmd, out string response, out string error, Int32 timeout);
+		bool SendCommandCheckErr(string cmd, out string response, out string error, Int32 timeout = 1000);
 
 		/// <summary>
 		/// Send command and check the returning values: response and error. no hex conversion
 		/// </summary>
 		/// <param name="cmd"></param>
 		/// <param name="response"></param>
-		bool SendCommandCheckErrNoHEXConversion(string cmd, out string response, out string error, Int32 timeout);
+		bool SendCommandCheckErrNoHEXConversion(string cmd, out string response, out string error, Int32 timeout = 1000);
 
         /// <summary>
         /// Send command and check the returning values: response and error.

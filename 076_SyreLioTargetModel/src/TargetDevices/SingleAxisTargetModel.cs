@@ -3741,7 +3741,7 @@ private bool IsDCMotor()
         /// <param name="error">error if command is failed.</param>
         /// <param name="timeout">time of awaiting command execution.</param>
         /// <returns>true if command is executed successfully; otherwise - false</returns>
-        public bool SendCommandCheckErr(string cmd, out string response, out string error, int timeout)
+        public bool SendCommandCheckErr(string cmd, out string response, out string error, int timeout = 1000)
         {
             bool success = SendCommandCheckErrCore(cmd, out response, out error, timeout);
             if (!success)
@@ -3763,7 +3763,7 @@ private bool IsDCMotor()
         /// <param name="deviceError">device error without conversion.</param>
         /// <param name="timeout">time of awaiting command execution.</param>
         /// <returns>true if command is executed successfully; otherwise - false</returns>
-        public bool SendCommandCheckErr(string cmd, out string response, out DeviceErrorMessage deviceError, int timeout)
+        public bool SendCommandCheckErr(string cmd, out string response, out DeviceErrorMessage deviceError, int timeout = 1000)
         {
             string error;
             bool success = SendCommandCheckErrCore(cmd, out response, out error, timeout);
