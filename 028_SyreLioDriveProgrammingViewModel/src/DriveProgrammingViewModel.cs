@@ -16,16 +16,13 @@ using SyreLio.Core.Programs;
 using SyreLio.Tools.Model;
 using SyreLio.Core.UI;
 using SyreLio.Core.Base;
-using SyreLio.Core.Base.Resources;
 using SyreLio.Main.Model;
 using SyreLio.Workspace.Model;
-using SyreLio.Debugger;
 using SyreLio.DriveProgramming.Model;
 using SyreLio.DriveProgramming.Model.Interface;
 using SyreLio.Settings.Model;
 using DraleLix.Drive.EASComponents.Personality;
 using SyreLio.Target.Model;
-using DraleLix.Drive.EASComponents.Transport;
 using DraleLix.Drive.EASComponents.DriveCompiler;
 using SyreLio.Core.Base.Interfaces;
 using SyreLio.Core.UI.Tree;
@@ -36,7 +33,6 @@ using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using SyreLio.DriveProgramming.Model.DeviceTree;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.Base.Utils;
-using SyreLio.Core.Base.UI;
 using System.ComponentModel;
 using SelectionChangedEventArgs = SyreLio.Core.UI.Selection.SelectionChangedEventArgs;
 
@@ -95,7 +91,7 @@ namespace SyreLio.DriveProgramming.ViewModel
             MenuItem MenuSource = p as MenuItem;
             if (MenuSource != null)
             {
-                ContextMenu passContextMenu = MenuSource.Parent as ContextMenu;
+                System.Windows.Controls.ContextMenu passContextMenu = MenuSource.Parent as System.Windows.Controls.ContextMenu;
 
                 if (passContextMenu != null)
                 {
@@ -119,7 +115,7 @@ namespace SyreLio.DriveProgramming.ViewModel
 
             if (MenuSource != null)
             {
-                ContextMenu passContextMenu = MenuSource.Parent as ContextMenu;
+                System.Windows.Controls.ContextMenu passContextMenu = MenuSource.Parent as System.Windows.Controls.ContextMenu;
 
                 if (passContextMenu != null)
                 {
@@ -144,7 +140,7 @@ namespace SyreLio.DriveProgramming.ViewModel
 
             if (MenuSource != null)
             {
-                ContextMenu passContextMenu = MenuSource.Parent as ContextMenu;
+                System.Windows.Controls.ContextMenu passContextMenu = MenuSource.Parent as System.Windows.Controls.ContextMenu;
 
                 if (passContextMenu != null)
                 {

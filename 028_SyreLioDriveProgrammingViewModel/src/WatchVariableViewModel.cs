@@ -270,7 +270,7 @@ namespace SyreLio.DriveProgramming.ViewModel
                     // Parameters take their type from the personality dictionary, keyed by
                     // upper-case name: short maps to 0, float to 1. Anything else falls back to
                     // the pair's own type.
-                    if (SymbolType == SymbolType.Parameter)
+                    if (SymbolType == SymbolType.DriveCommand)
                     {
                         string paramName = Variable.VariableName.ToUpper();
                         if (_watchViewModel.Personality.ParametersDictionary.ContainsKey(paramName))

@@ -635,7 +635,7 @@ namespace SyreLio.DriveProgramming.ViewModel
                                    new CallArg{ArgValue = varName,TypeofArg = typeof(string)},
                                    new CallArg{ArgValue = varValue,TypeofArg = typeof(string)}
                                };
-            DebugModel.Debugger.SendDebugCommand(DebugCommandID.SIMPLE_IQ_COMMAND_CUSTOM_DEBUG_GET_VAR_SET_VAR, arrArgs);
+            DebugModel.Debugger.SendDebugCommand(DebugCommandID.SET_WATCH_VARIABLE_VALUE, arrArgs);
         }
         internal void UpdateDebuggerVariableList()
         {
@@ -646,7 +646,7 @@ namespace SyreLio.DriveProgramming.ViewModel
                 ICallArg[] arrArgs = {
                                    new CallArg{ArgValue = _watchModel.WacthList,TypeofArg = typeof(IList<WatchPair>)}
                                };
-                DebugModel.Debugger.SendDebugCommand(DebugCommandID.SIMPLE_IQ_COMMAND_CUSTOM_DEBUG_UPDATE_VAR_LIST, arrArgs);
+                DebugModel.Debugger.SendDebugCommand(DebugCommandID.UPDATE_WATCH_LIST, arrArgs);
             }
         }
 

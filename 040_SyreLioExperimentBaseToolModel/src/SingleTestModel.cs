@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using SyreLio.Core.Base;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Target.Model.UserUnits;
 

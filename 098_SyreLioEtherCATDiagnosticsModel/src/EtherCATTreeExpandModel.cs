@@ -30,7 +30,7 @@ namespace SyreLio.EtherCATDiagnostics.Model
         /// </summary>
         public void UpdateExpandStateByTree(TreeNodeModel root)
         {
-            if (root == null || root.NodeType != TreeNodeType.RootNode)
+            if (root == null || root.NodeType != TreeNodeType.Workspace)
             {
                 return;
             }

@@ -390,7 +390,7 @@ namespace SyreLio.EtherCATDiagnostics.Model
                             {
                                 // A slave counts as having a bus error whenever its raw state byte
                                 // is not exactly the OP value, including combined or error bits.
-                                slave.TargetModel.BusError = (state != (byte)Communication.Base.EcatSlaveState.EC_OP);
+                                slave.TargetModel.BusError = (state != (byte)Communication.Base.EcatSlaveState.EcatStateOper);
                                 MMCNode node = slave.TargetModel.MmcNode;
                                 if (node != null)
                                 {
@@ -479,7 +479,7 @@ namespace SyreLio.EtherCATDiagnostics.Model
         }
         public bool GetAxisState(int id, out byte axisState, out Communication.Base.EcatSlaveState state)
         {
-            state = Communication.Base.EcatSlaveState.EC_UNDEFINED;
+            state = Communication.Base.EcatSlaveState.EcatStateNotSet;
             if (id <= MMCNetwork.CAN_ID_MAX + 1) // id is not from CANMotion, so it is the node (SlaveTargetIDOrCANID_SlaveCount) and not the Can ID
             {
                 if (id < 76)
@@ -499,30 +499,30 @@ namespace SyreLio.EtherCATDiagnostics.Model
             }
             // The bits are tested in a fixed priority order and the first set bit wins, so a byte
             // with both INIT and OP bits reports INIT. A byte with none of these bits leaves
-            // EC_UNDEFINED.
-            if ((axisState & (byte)Communication.Base.EcatSlaveState.EC_INIT) != 0)
+            // EcatStateNotSet.
+            if ((axisState & (byte)Communication.Base.EcatSlaveState.EcatStateInit) != 0)
             {
-                state = Communication.Base.EcatSlaveState.EC_INIT;
+                state = Communication.Base.EcatSlaveState.EcatStateInit;
             }
-            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EC_PREOP) != 0)
+            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EcatStatePreop) != 0)
             {
-                state = Communication.Base.EcatSlaveState.EC_PREOP;
+                state = Communication.Base.EcatSlaveState.EcatStatePreop;
             }
-            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EC_BOOT) != 0)
+            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EcatStateBoot) != 0)
             {
-                state = Communication.Base.EcatSlaveState.EC_BOOT;
+                state = Communication.Base.EcatSlaveState.EcatStateBoot;
             }
-            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EC_SAFEOP) != 0)
+            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EcatStateSafe) != 0)
             {
-                state = Communication.Base.EcatSlaveState.EC_SAFEOP;
+                state = Communication.Base.EcatSlaveState.EcatStateSafe;
             }
-            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EC_OP) != 0)
+            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EcatStateOper) != 0)
             {
-                state = Communication.Base.EcatSlaveState.EC_OP;
+                state = Communication.Base.EcatSlaveState.EcatStateOper;
             }
-            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EC_PREOP_ERROR) != 0)
+            else if ((axisState & (byte)Communication.Base.EcatSlaveState.EcatStateErrorFlag) != 0)
             {
-                state = Communication.Base.EcatSlaveState.EC_PREOP_ERROR;
+                state = Communication.Base.EcatSlaveState.EcatStateErrorFlag;
             }
             return true;
         }

@@ -9,6 +9,10 @@ namespace SyreLio.EtherCATDiagnostics.Model
         Diagnostic,
         Statistics,
         DiagnosticAndStatistics,
-        PI
+        PI,
+        // The view model's tabs and the worker thread name the same passes by these names.
+        MasterDiagnosticTab = DiagnosticAndStatistics,
+        ProcessImage = PI,
+        PDORead = PI
     }
 }

@@ -59,6 +59,22 @@ namespace SyreLio.Core.UI.Tree
         IEC61131GlobalDefines,
         IEC61131DataTypes,
         IEC61131Profiles,
-        IEC61131Target
+        IEC61131Target,
+        Project,
+        Program,
+        ActiveProgram,
+        Target,
+        Model,
+        TreeNodeProject,
+        TreeNodeProjectItem,
+        TreeNodeDownloadedProg,
+        TreeNodeCurrentDownloadedProg,
+        TreeNodeTargetsFolder,
+        Device,
+        MultiAxisDevice,
+        EASTable,
+        Axis,
+        GMASAxis,
+        GMASAxes
     }
 }

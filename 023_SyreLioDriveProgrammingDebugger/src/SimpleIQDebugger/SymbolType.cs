@@ -18,6 +18,8 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
         /// Description text differs from the member name.
         /// </summary>
         [Description("Drive Variable")]
-        DriveCommand = 3
+        DriveCommand = 3,
+        [Description("Code")]
+        Code = 4
     }
 }

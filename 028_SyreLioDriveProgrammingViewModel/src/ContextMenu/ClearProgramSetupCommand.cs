@@ -1,6 +1,5 @@
 using SyreLio.Core.UI.ContextMenus;
 using SyreLio.DriveProgramming.Model;
-using SyreLio.DriveProgramming.Model.SolutionTree;
 using SyreLio.Tools.Model;
 using SyreLio.DriveProgramming.Model.DeviceTree;
 

@@ -1,8 +1,5 @@
 using SyreLio.Core.UI.ContextMenus;
 using SyreLio.Core.UI.Tree;
-using SyreLio.Core.UI.ViewModels;
-using SyreLio.Core.UI.Events;
-using SyreLio.Core.Base.Managers;
 using SyreLio.DriveProgramming.Model;
 
 namespace SyreLio.DriveProgramming.ViewModel.ContextMenu

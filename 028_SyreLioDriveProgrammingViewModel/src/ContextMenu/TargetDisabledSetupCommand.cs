@@ -1,7 +1,6 @@
 using SyreLio.Core.UI.ContextMenus;
 using SyreLio.DriveProgramming.Model;
 using SyreLio.DriveProgramming.Model.DeviceTree;
-using SyreLio.DriveProgramming.Model.SolutionTree;
 using SyreLio.Target.Model;
 using SyreLio.Tools.Model;
 

@@ -3,7 +3,6 @@ using SyreLio.Target.Model;
 using System.IO;
 using System.Threading;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.ExperimentBaseTool.Model.Experiment;
 
 namespace SyreLio.ExperimentBaseTool.Model.ExperimentProcess
 {

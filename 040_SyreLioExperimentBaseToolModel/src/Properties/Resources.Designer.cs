@@ -1,0 +1,57 @@
+namespace SyreLio.ExperimentBaseTool.Model.Properties {
+    using System;
+    
+    
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings, etc.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    internal class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        internal Resources() {
+        }
+        
+        /// <summary>
+        ///   Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if ((resourceMan == null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("SyreLio.ExperimentBaseTool.Model.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        /// <summary>
+        ///   Name of the state of an experiment process that has not started yet.
+        /// </summary>
+        internal static string NotStartedState {
+            get {
+                return ResourceManager.GetString("NotStartedState", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Shown in place of an axis position that is not known.
+        /// </summary>
+        internal static string UnknownPosVal {
+            get {
+                return ResourceManager.GetString("UnknownPosVal", resourceCulture);
+            }
+        }
+    }
+}
