@@ -12,7 +12,6 @@ using SyreLio.Recorder.Model.Setup;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
-using DraleLix.GMAS.MMCLibDotNET.Utils;
 
 namespace SyreLio.Recorder.Action
 {
@@ -181,7 +180,7 @@ namespace SyreLio.Recorder.Action
                       ((s.Protocols & (uint)MaestroCommunicationProtocol.EthercatMaestro) > 0 &&
                        targetGmas.IsEthercatMaestro()) || s.Protocols == (uint)MaestroCommunicationProtocol.Common) &&
                      ((s.InAxes && !s.InIO &&
-                       (axisTargetType == TargetType.GMAS_Axis || axisTargetType == TargetType.GMAS_Group)) ||
+                       (axisTargetType == TargetType.GMAS_Axis || axisTargetType == TargetType.Group)) ||
                       (s.InIO && axisTargetType == TargetType.GMAS_IO))
                  select s).ToList();
 

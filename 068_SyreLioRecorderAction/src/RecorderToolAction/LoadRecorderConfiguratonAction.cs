@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using SyreLio.Common.EASComponents.Infra;
 using SyreLio.Controller.Action;
 using SyreLio.ErrorProcessing;
 using SyreLio.Recorder.Action;
@@ -9,7 +8,6 @@ using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Model.Setup;
 using SyreLio.Target.Model;
 using System.Xml;
-using SyreLio.Common.EASComponents.Utils;
 using Common.Logging;
 
 namespace SyreLio.Recorder.Action.RecorderToolAction

@@ -7,6 +7,7 @@ using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Model.Setup;
 using SyreLio.Target.Model;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
+using DraleLix.Common.EASComponents.Recording;
 using System;
 using System.Drawing;
 using System.Globalization;

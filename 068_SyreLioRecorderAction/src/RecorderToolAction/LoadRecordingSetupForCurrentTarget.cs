@@ -411,7 +411,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         {
             switch (targetType)
             {
-                case TargetType.Maestro:
+                case TargetType.GMAS:
                 case TargetType.MaestroCanStack:
                 case TargetType.MaestroEthercatStack:
                 case TargetType.MaestroSimulator:

@@ -40,7 +40,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // without it, even Auto triggering saves one file.
             bool IsAutoRecording = toolModel.CurrentRecordingSetup != null &&
                                    toolModel.CurrentRecordingSetup.TriggerSetup != null &&
-                                   toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Auto &&
+                                   toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic &&
                                    toolModel.SelectedTarget != null &&
                                    Directory.Exists(SavedAutoFilesFolder);
 

@@ -26,6 +26,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
     using System.Windows.Threading;
     using System.Linq;
     using DraleLix.Common.EASComponents.Personality; 
+    using DraleLix.Common.EASComponents.Recording;
     #endregion
     
     /// <summary>

@@ -18,7 +18,6 @@ using SyreLio.Tools.Model;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.Drive.EASComponents.Recording;
 using SyreLio.Recorder.Action.Properties;
-using MetaDataCollection = DraleLix.Common.EASComponents.Personality.MetaDataCollection;
 using SignalMetaData = DraleLix.Common.EASComponents.Personality.SignalMetaData;
 using DraleLix.Common.EASComponents.Recording;
 using SyreLio.Core.UI.WPF.UserUnits;
