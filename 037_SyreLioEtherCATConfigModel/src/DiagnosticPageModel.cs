@@ -41,7 +41,7 @@ namespace SyreLio.EtherCATConfig.Model
         {
             // Starts with Op requested. This notification fires before any view can have
             // subscribed.
-            RequestedState = EtherCATState.Op;
+            RequestedState = EtherCATState.OPERATIONAL;
         } 
 
         #endregion Init
