@@ -11,7 +11,6 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.DriveProgramming.Debugger;
     using SyreLio.Controller.Manager;
     using SyreLio.Core.Types;
-    using DraleLix.Common.EASComponents.DataBase.DBInterfaces;
     using SyreLio.Core.UI.DynamicDialog;
 
     /// <summary>

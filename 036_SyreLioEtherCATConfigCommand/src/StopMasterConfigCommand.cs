@@ -19,7 +19,6 @@ using SyreLio.EtherCATConfig.Model;
 using System.Windows.Forms;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.UI;
-using DraleLix.GMAS.MMCLibDotNET.Slave;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using SyreLio.Workspace.Action;
 using SyreLio.Activity.Model;

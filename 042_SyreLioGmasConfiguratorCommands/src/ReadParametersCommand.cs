@@ -8,7 +8,6 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.GmasConfigurator.ViewModel;
 using SyreLio.Target.Model.TargetDevices;
 using DraleLix.Common.EASComponents.Personality;
-using DraleLix.Common.EASComponents.Personality.ParameterTypes;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 
 namespace SyreLio.GmasConfigurator.Commands

@@ -20,8 +20,6 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Workspace.Action;
 using DraleLix.Common.EASComponents.Personality;
-using DraleLix.GMAS.MMCLibDotNET.Core;
-using DraleLix.GMAS.MMCLibDotNET.Core.Command;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using Microsoft.Practices.Prism.Events;
 

@@ -27,7 +27,6 @@ using GalaSoft.MvvmLight.Command;
 using System.Runtime.CompilerServices;
 using System;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
-using DraleLix.Common.Errors.Extentions;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using SyreLio.GmasConfigurator.ViewModel.ProcessAsyncAction;

@@ -9,7 +9,6 @@ using SyreLio.GmasConfigurator.Model;
 using SyreLio.Communication.DynamicStructures;
 using SyreLio.GmasConfigurator.ViewModel.Model;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
-using DraleLix.Common.DrivesDal;
 using SyreLio.GmasConfigurator.ViewModel.DriveControl;
 
 namespace SyreLio.GmasConfigurator.ViewModel

@@ -10,7 +10,6 @@ using Microsoft.Practices.Prism.Events;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Core.Model;
 
-using DraleLix.Common.EASComponents.Recording.Calculation;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Settings.Model;

@@ -18,7 +18,6 @@ using SyreLio.Target.Model;
 using DraleLix.Common.EASComponents.Recording;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Recording;
-using DraleLix.GMAS.MMCLibDotNET.Commands.Recording;
 using SyreLio.Target.Model.TargetDevices;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using System.Collections;

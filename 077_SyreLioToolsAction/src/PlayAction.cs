@@ -3,7 +3,6 @@ using SyreLio.Controller.Action;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Tools.Action.Properties;
 using SyreLio.Tools.Model;
-using DraleLix.GMAS.MMCLibDotNET.ErrorHandling;
 using System;
 using System.Windows.Forms;
 

@@ -11,7 +11,6 @@ using SyreLio.Tools.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using System.ComponentModel;
 using SyreLio.Core.Model.Data_Model;
-using DraleLix.Drive.EASComponents.Commons.Exceptions;
 using System;
 using System.Linq;
 using System.Xml.Serialization;

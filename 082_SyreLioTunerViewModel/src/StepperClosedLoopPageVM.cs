@@ -1,4 +1,3 @@
-using DraleLix.Drive.EASComponents.EASFilterTypesComponent;
 using System;
 using System.Collections.Generic;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;

@@ -24,7 +24,6 @@ using SyreLio.ErrorProcessing;
 using SyreLio.Communication;
 using SyreLio.Target.Model.SerialComm;
 using SyreLio.Workspace.Action.Properties;
-using DraleLix.GMAS.MMCLibDotNET.Communication;
 
 namespace SyreLio.Workspace.Action
 {

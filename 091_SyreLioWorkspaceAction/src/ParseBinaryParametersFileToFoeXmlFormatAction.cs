@@ -7,8 +7,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using DraleLix.Drive.EASComponents.PersonalityTypes.Simple;
-using DraleLix.Drive.EASComponents.PersonalityTypes.Structure;
 using SyreLio.Core.Base.ResourceDownload;
 using SyreLio.Controls.Model;
 using SyreLio.Controller.Action;

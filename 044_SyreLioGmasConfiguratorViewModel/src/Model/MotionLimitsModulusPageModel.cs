@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using SyreLio.Target.Model;
-using DraleLix.GMAS.MMCLibCs;
 
 namespace SyreLio.GmasConfigurator.ViewModel.Model
 {

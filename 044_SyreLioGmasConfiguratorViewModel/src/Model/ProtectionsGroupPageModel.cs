@@ -1,6 +1,5 @@
 using Common.Logging;
 using SyreLio.Target.Model;
-using DraleLix.GMAS.MMCLibCs;
 using System;
 
 namespace SyreLio.GmasConfigurator.ViewModel.Model

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SyreLio.Target.Model;
-using DraleLix.GMAS.MMCLibCs;
 
 namespace SyreLio.GmasConfigurator.ViewModel.Model
 {

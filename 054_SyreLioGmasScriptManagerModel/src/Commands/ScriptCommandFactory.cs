@@ -17,7 +17,6 @@ using SyreLio.Core.Base.Elements;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.UI.WPF.UserUnits;
 using System.Collections.Specialized;
-using DraleLix.GMAS.MMCLibDotNET.GMAS;
 using Microsoft.Practices.Prism;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Personality;

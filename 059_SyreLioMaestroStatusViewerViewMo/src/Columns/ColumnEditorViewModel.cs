@@ -15,7 +15,6 @@ using SyreLio.Core.WPF;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.MaestroStatusViewer.ViewModel.Properties;
 using SyreLio.MaestroStatusViewer.ViewModel.Settings;
-using DraleLix.GMAS.CoE;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;

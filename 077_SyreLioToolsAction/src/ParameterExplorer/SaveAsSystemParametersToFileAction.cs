@@ -6,7 +6,6 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.Drive;
 using SyreLio.Tools.Model.GmasParameterExplorer;
 using SyreLio.Tools.Model.ParametersExplorer;
-using DraleLix.Common.EASComponents.General;
 using DraleLix.Common.EASComponents.Personality;
 using SyreLio.Tools.Model;
 using SyreLio.Settings.Model.ToolSettings;

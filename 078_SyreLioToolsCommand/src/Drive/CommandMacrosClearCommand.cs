@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Input;
 using SyreLio.Tools.Model;
-using DraleLix.GMAS.MMCLibDotNET.Definitions;
 using SyreLio.Controller.Action;
-using DraleLix.Common.EASComponents.EventAggregation;
 using SyreLio.Tools.Action.CustomCommands;
 using SyreLio.Tools.Action;
 using SyreLio.Tools.Model.CustomCommands;

@@ -9,8 +9,6 @@ using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.CustomCommands;
 using SyreLio.Tools.Model.Drive;
 using SyreLio.Tools.Model.MultiAxesMotion;
-using DraleLix.GMAS.MMCLibDotNET.Definitions;
-using DraleLix.Common.EASComponents.EventAggregation;
 using SyreLio.Workspace.Model;
 using SyreLio.Core.Model;
 

@@ -5,9 +5,6 @@ using SyreLio.Core.Base.Enums;
 using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.Target.Model.TargetDevices;
 using DraleLix.Common.EASComponents;
-using DraleLix.Drive.EASComponents.Axis.Enums;
-using DraleLix.Drive.EASComponents.Axis.Params.Responses;
-using DraleLix.Drive.EASComponents.Interface;
 
 namespace SyreLio.Tuner.Model.AutoTuning
 {

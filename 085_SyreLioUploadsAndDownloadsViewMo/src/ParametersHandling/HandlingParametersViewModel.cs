@@ -12,10 +12,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 	using SyreLio.Target.Model;
 	using SyreLio.Target.Model.TargetDevices;
 	using SyreLio.Main.Model;
-	using DraleLix.Common.EASComponents.Tweakable;
-	using DraleLix.Common.EASComponents.Download;
 	using DraleLix.Common.EASComponents;
-	using DraleLix.Resources;
 	using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
 	using SyreLio.UploadsAndDownloads.Model;
 	using SyreLio.Communication.Base;

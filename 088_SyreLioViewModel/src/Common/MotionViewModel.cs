@@ -20,7 +20,6 @@ using SyreLio.Tools.Model.Recorder;
 using SyreLio.Target.Model;
 
 using DraleLix.Common.EASComponents;
-using DraleLix.Common.EASComponents.DataProvider;
 using DraleLix.GMAS.MMCLibDotNET;
 
 using SyreLio.Core.Model;
@@ -32,7 +31,6 @@ using SyreLio.Target.Model.TargetDevices.CiA402;
 using SyreLio.Tools.Command.PositionProfile;
 using SyreLio.Workspace.Action.WorkspaceActions;
 using SyreLio.Workspace.Model;
-using DraleLix.Drive.EASComponents.GMASComponents;
 using SyreLio.Communication.Drive;
 using SyreLio.Core.UI.WPF.ViewModel;
 using SyreLio.View.Model.Properties;

@@ -7,8 +7,6 @@ using SyreLio.ExperimentBaseTool.ViewModel.Enums;
 using SyreLio.ExperimentBaseTool.ViewModel.Properties;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using DraleLix.GMAS.MMCLibDotNET;
-using DraleLix.GMAS.MMCLibDotNET.Structures;
-using DraleLix.GMAS.MMCLibDotNET.Structures;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using DraleLix.Common.EASComponents.Personality;
 using SyreLio.Core.Base.Diagnostics;

@@ -1,7 +1,6 @@
 using System;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Target.Model;
-using DraleLix.GMAS.MMCLibDotNET.Structures;
 using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using DraleLix.Common.EASComponents.Personality;

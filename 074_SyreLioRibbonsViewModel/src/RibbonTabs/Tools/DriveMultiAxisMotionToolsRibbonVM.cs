@@ -4,7 +4,6 @@ using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Settings.Model;
 using SyreLio.Tools.Action;
 using SyreLio.Tools.Model;
-using DraleLix.Drive.EASComponents.Common.SequenceEAS.Common;
 using GalaSoft.MvvmLight.Command;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using System.ComponentModel;
