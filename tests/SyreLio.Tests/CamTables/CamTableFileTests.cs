@@ -1,0 +1,61 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using SyreLio.ECAMTableEditor.Model;
+using SyreLio.ECAMTableEditor.Model.Data;
+using SyreLio.ECAMTableEditor.Model.Serialization;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
+using Xunit;
+
+namespace SyreLio.Tests.CamTables
+{
+    public class CamTableFileTests
+    {
+        [Fact]
+        public void GcxTableIsLoadedBackAndWrittenAsCamFile()
+        {
+            WpfTypesUnderMono.Register();
+            string folder = Path.Combine(Path.GetTempPath(), "cam-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var sheet = new ECAMMultiTablesModel(TableTypes.GmasECAM);
+                var table = sheet.Tables[0];
+                table.DataModel.AddRowsWithData(table.Settings, new[] { "\t0\t0\t0", "\t16\t2.5\t1", "\t32\t-4.25\t0" }, -1, true);
+                string gcx = Path.Combine(folder, "Cams.gcx");
+                Assert.True(new GMAS_MultiTableXML_Serializer().Save(gcx, sheet));
+
+                // Loaded the way GenerateCamFiles does: serializer picked by extension, into a fresh main model.
+                var target = new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS };
+                var model = new ECAMMainModel(target, folder);
+                model.DevicesTables.Add(target, new ObservableCollection<ECAMMultiTablesModel>());
+                string error;
+                var serializer = SerializationUtils.GetSerializer(gcx, target, out error);
+                serializer.ErrorMethodology = ECAMSerializerErrorMethod.ThrowException;
+                Assert.True(serializer.Load(gcx, model, target));
+
+                var loaded = model.CurrentSheetModel.Tables[0];
+                Assert.Equal(table.Name, loaded.Name);
+                var rows = loaded.DataModel.TableRows;
+                Assert.Equal(3, rows.Count);
+                var row = (GMASECAMTableRowModel)rows[1];
+                Assert.Equal(16.0, row.MasterPos.Position);
+                Assert.Equal(2.5, row.SlavePos);
+                Assert.Equal(1, (int)row.CurveStyle);
+                Assert.Equal(-4.25, ((GMASECAMTableRowModel)rows[2]).SlavePos);
+
+                string cam = Path.Combine(folder, "Table.cam");
+                Assert.True(new ECAM_TableSerialiser().Save(cam, loaded));
+                string text = File.ReadAllText(cam);
+                Assert.Contains("ECAM num of pts\t3\n", text);
+                Assert.Contains("ECAM data start\n\t0.000000\t0.000000\n\t16.000000\t2.500000\t1\n\t32.000000\t-4.250000\t0\nECAM data end\n", text);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
