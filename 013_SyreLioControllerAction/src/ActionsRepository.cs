@@ -50,6 +50,13 @@ namespace SyreLio.Controller.Action
         public IActionBase GetIAction(Type type)
         {
             IActionBase returnValue = this[type];
+            // An action not yet registered is taken from the object definitions and kept.
+            if (returnValue == null)
+            {
+                returnValue = SyreLio.Core.Base.ClassFactory.Instance.GetObject(type) as IActionBase;
+                if (returnValue != null)
+                    RegisterAction(returnValue);
+            }
 
             return returnValue;
         }

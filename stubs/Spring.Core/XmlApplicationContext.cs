@@ -67,7 +67,7 @@ namespace Spring.Context.Support
         {
             lock (_lock)
             {
-                return _definitions.Where(d => type.IsAssignableFrom(ResolveType(d.TypeName)))
+                return _definitions.Where(d => type.IsAssignableFrom(TryResolveType(d.TypeName)))
                     .Select(d => d.Names[0]).ToArray();
             }
         }
@@ -377,6 +377,15 @@ namespace Spring.Context.Support
                 throw new TypeLoadException(string.Format("Could not load type '{0}'", typeName));
             _types[typeName] = type;
             return type;
+        }
+
+        /// <summary>The type, or null where it can't be loaded here (a definition whose type
+        /// can't be loaded is of no type asked for).</summary>
+        private Type TryResolveType(string typeName)
+        {
+            try { return ResolveType(typeName); }
+            catch (TypeLoadException) { return null; }
+            catch (IOException) { return null; }
         }
 
         private static int TopLevelComma(string typeName)

@@ -1,7 +1,6 @@
-using System.IO;
-using Spring.Context.Support;
 using SyreLio.Core.Base;
-using SyreLio.Core.Base.Undo;
+using SyreLio.Target.Model;
+using SyreLio.Tools.Model;
 using Xunit;
 
 namespace SyreLio.Tests.Base
@@ -11,25 +10,15 @@ namespace SyreLio.Tests.Base
         [Fact]
         public void ServesTheObjectsOfTheDefinitionsFile()
         {
-            string path = Path.GetTempFileName();
-            File.WriteAllText(path,
-                "<objects xmlns='http://www.springframework.net'>" +
-                "<object id='SharedUndo' type='SyreLio.Core.Base.Undo.UndoModel, SyreLio.Core.Base'><property name='UndoZeroPosition' value='true'/></object>" +
-                "<object id='NewUndo' type='SyreLio.Core.Base.Undo.UndoModel, SyreLio.Core.Base' singleton='false'/>" +
-                "</objects>");
-            try
-            {
-                ClassFactory.Instance.Factory = new XmlApplicationContext(path);
+            Definitions.Load();
 
-                var shared = (UndoModel)ClassFactory.Instance.GetObject("SharedUndo");
-                Assert.True(shared.UndoZeroPosition);
-                Assert.Same(shared, ClassFactory.Instance.GetObject("SharedUndo"));
-                Assert.NotSame(ClassFactory.Instance.GetObject("NewUndo"), ClassFactory.Instance.GetObject("NewUndo"));
-                Assert.Same(shared, ClassFactory.Instance.GetObject(typeof(UndoModel)));
-                Assert.Null(ClassFactory.Instance.GetObject("NoSuchObject"));
-                Assert.Null(ClassFactory.Instance.GetObject(typeof(ClassFactoryTests)));
-            }
-            finally { File.Delete(path); }
+            Assert.Same(ClassFactory.Instance.GetObject("KinematicNames"), ClassFactory.Instance.GetObject("KinematicNames"));
+            Assert.Equal("Y", KinematicNamesHelper.Instance.GetKinematicNameByIndex(1));
+            Assert.Equal("", KinematicNamesHelper.Instance.GetKinematicNameByIndex(99));
+            Assert.NotSame(ClassFactory.Instance.GetObject("ItemPropertiesToolModel"), ClassFactory.Instance.GetObject("ItemPropertiesToolModel"));
+            Assert.IsType<ItemPropertiesToolModel>(ClassFactory.Instance.GetObject(typeof(ItemPropertiesToolModel)));
+            Assert.Null(ClassFactory.Instance.GetObject("NoSuchObject"));
+            Assert.Null(ClassFactory.Instance.GetObject(typeof(ClassFactoryTests)));
         }
     }
 }
