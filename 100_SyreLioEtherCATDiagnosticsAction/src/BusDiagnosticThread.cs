@@ -288,6 +288,108 @@ namespace SyreLio.EtherCATDiagnostics.Action
             }
         }
 
+        /// <summary>
+        /// Reads the link layer state of the EtherCAT maestro's network devices, whose IDs are their
+        /// slave positions, and marks each one that is not in OP state as having a bus error. The
+        /// states are asked for in requests of at most 76 slave IDs each.
+        /// </summary>
+        private void EthercatDiagnostic(TargetModel trg)
+        {
+            var networkDevices = new TargetModelsCollection();
+            MainModel.Instance.Workspace.Targets.GetMaestroNetworkTargets(trg.Name, ref networkDevices);
+            if (networkDevices.Count == 0)
+            {
+                return;
+            }
+
+            MMCNetwork network = ((IGMASCommunication)trg.Communication).GetMMCNetworkInterface();
+            int slaveCount = GetMaxID(networkDevices) + 1;
+            for (int first = 0; first < slaveCount; first += 76)
+            {
+                int count = Math.Min(76, slaveCount - first);
+                ushort[] slaveIDs = new ushort[count];
+                for (int i = 0; i < count; i++)
+                {
+                    slaveIDs[i] = (ushort)(first + i);
+                }
+
+                MMCComStatisticsEx statistics = new MMCComStatisticsEx();
+                try
+                {
+                    if (network.GetNetworkInfoEx(slaveIDs, (byte)count, ref statistics) != 0 || statistics.usErrorID != 0)
+                    {
+                        log.Error("BusDiagnostic Thread - GetNetworkInfoEx ErrorID=" + statistics.usErrorID + ", target=" + trg.Name);
+                        return;
+                    }
+                }
+                catch (MMCException ex)
+                {
+                    log.Error("BusDiagnostic Thread - GetNetworkInfoEx, target=" + trg.Name, ex);
+                    return;
+                }
+
+                foreach (TargetModel device in networkDevices)
+                {
+                    var networkTarget = device as GMASNetworkTargetModel;
+                    if (networkTarget != null && device.ID >= first && device.ID < first + count)
+                    {
+                        networkTarget.BusError = statistics.pucAxesState[device.ID - first] != (byte)EcatSlaveState.EcatStateOper;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the node list of the CAN maestro's network and marks each network device whose ID
+        /// is missing from it, or whose node is not on the network (state not 0), as having a bus
+        /// error.
+        /// </summary>
+        private void CANDiagnostic(MaestroTargetModel target)
+        {
+            var networkDevices = new TargetModelsCollection();
+            MainModel.Instance.Workspace.Targets.GetMaestroNetworkTargets(target.Name, ref networkDevices);
+            if (networkDevices.Count == 0)
+            {
+                return;
+            }
+
+            MmcNetworkInfo networkInfo = new MmcNetworkInfo();
+            try
+            {
+                int error = ((IGMASCommunication)target.Communication).GetMMCNetworkInterface().GetNetworkInfo(ref networkInfo);
+                if (error != 0)
+                {
+                    log.Error("BusDiagnostic Thread - GetNetworkInfo error num = " + error + ", target=" + target.Name);
+                    return;
+                }
+            }
+            catch (MMCException ex)
+            {
+                log.Error("BusDiagnostic Thread - GetNetworkInfo, target=" + target.Name, ex);
+                return;
+            }
+
+            foreach (TargetModel device in networkDevices)
+            {
+                var networkTarget = device as GMASNetworkTargetModel;
+                if (networkTarget == null)
+                {
+                    continue;
+                }
+
+                bool onNetwork = false;
+                foreach (MMC_NODE_INFO node in networkInfo.NodesInfo)
+                {
+                    if (node.ucNodeID == device.ID && node.ucNodeState == 0)
+                    {
+                        onNetwork = true;
+                        break;
+                    }
+                }
+                networkTarget.BusError = !onNetwork;
+            }
+        }
+
         private int GetMaxID(SyreLio.Target.Model.TargetModelsCollection networkDevices)
         {
             int maxId = 0;

@@ -73,12 +73,12 @@ namespace SyreLio.EtherCATDiagnostics.Action
 
                 byte[] params_3 = null;
                 log.Trace($"{maestro.Name} PI BULK READ PERFORM");
-                master.PerformPIBulkRead(master.ConnectionHandle, NC_BULKREAD_CONFIG_PI_ENUM.NC_BULKREAD_CONFIG_PI_BUFFER3, ref params_3);
+                master.PerformPIBulkRead(master.ConnectionHandle, NC_BULKREAD_CONFIG_PI_ENUM.NC_BULKREAD_CONFIG_PI_BUFFER3, out params_3);
                 byte[] params_4 = null;
                 if (workingMode == PIBulkReadWorkingMode.TwoBuffers)
                 {
                     log.Trace($"{maestro.Name} PI BULK READ PERFORM");
-                    master.PerformPIBulkRead(master.ConnectionHandle, NC_BULKREAD_CONFIG_PI_ENUM.NC_BULKREAD_CONFIG_PI_BUFFER4, ref params_4);
+                    master.PerformPIBulkRead(master.ConnectionHandle, NC_BULKREAD_CONFIG_PI_ENUM.NC_BULKREAD_CONFIG_PI_BUFFER4, out params_4);
                     params_3 = params_3.ToArray().Concat(params_4.ToArray()).ToArray();
                 }
                 SavePIParametersToTargetModel(maestro, params_3);
@@ -567,7 +567,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
 
                 if (isSwapNeeded)
                 {
-                    arr = arr.Reverse().ToArray();
+                    arr = Enumerable.Reverse(arr).ToArray();
                 }
 
                 switch (type.Name)

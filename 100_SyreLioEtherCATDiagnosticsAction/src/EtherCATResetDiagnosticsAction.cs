@@ -1,5 +1,6 @@
 using System;
 using SyreLio.Communication.Base;
+using SyreLio.Communication.GMAS;
 using SyreLio.Communication.GMAS.GMASEvents;
 using SyreLio.Controller.Action;
 using SyreLio.Core.Base.Prism;
@@ -88,7 +89,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
         /// </summary>
         private void OnAsyncEvent(GMASCommunicationEventData obj)
         {
-            if (Enum.IsDefined(typeof(MC_FUNC_IDS), (int)obj.FunctionID) && obj.FunctionID == MC_FUNC_IDS.GMAS_MC_CFG_SYSTEM_ERRORS_RESET)
+            if (Enum.IsDefined(typeof(MC_FUNC_IDS), (int)obj.FunctionID) && (MC_FUNC_IDS)obj.FunctionID == MC_FUNC_IDS.GMAS_MC_CFG_SYSTEM_ERRORS_RESET)
             {
                 GMASCommunicationEventData.Unsubscribe(OnAsyncEvent);
                 // Counters are reset only while the tool is still active and visible; otherwise
@@ -103,6 +104,41 @@ namespace SyreLio.EtherCATDiagnostics.Action
                     // A nonzero reply error asks the tool UI to refresh.
                     if (x != null && x.EventReplyError != 0)
                         Messenger.Instance.GetEvent<UpdateToolModelUIEvent>().Publish(null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Resets the communication statistics and diagnostics counters on the controller of the
+        /// selected target.
+        /// </summary>
+        private void ResetCounter()
+        {
+            var communication = diagnosticToolModel.SelectedTarget.Communication as IGMASCommunication;
+            if (communication == null)
+            {
+                Log.Error("EtherCATDiagnosticsActionStatistics:  SelectedTarget.Communication is not IGMASCommunication");
+                return;
+            }
+
+            lock (diagnosticToolModel.LockSendCommand)
+            {
+                try
+                {
+                    mMcNetwork = communication.GetMMCNetworkInterface();
+
+                    MmcResetNetworkStatistic resetNetworkStatistic = diagnosticToolModel.ResetNetworkStatistic;
+                    mMcNetwork.ResetCommStatistics(ref resetNetworkStatistic);
+                    diagnosticToolModel.ResetNetworkStatistic = resetNetworkStatistic;
+
+                    MmcResetNetworkDiagnostic resetNetworkDiagnostic = diagnosticToolModel.ResetNetworkDiagnostic;
+                    mMcNetwork.ResetCommDiagnostics(ref resetNetworkDiagnostic);
+                    diagnosticToolModel.ResetNetworkDiagnostic = resetNetworkDiagnostic;
+                }
+                catch (MMCException ex)
+                {
+                    Log.Error(Resource.Diagnostic_Tool + Resource.ResetCommStatistics_or_ResetCommDiagnostics_MMCException___, ex);
+                    MessagePanel.ShowErrorMessagePanel(Resource.Diagnostic_Tool, Resource.ResetCommStatistics_or_ResetCommDiagnostics_MMCException___ + ex, MessageBoxButtons.OK);
                 }
             }
         }

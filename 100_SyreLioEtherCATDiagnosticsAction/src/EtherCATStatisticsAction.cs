@@ -1,4 +1,5 @@
 using System;
+using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.EtherCATDiagnostics.Action.Properties;
@@ -17,6 +18,43 @@ namespace SyreLio.EtherCATDiagnostics.Action
 
         public void Execute()
         {
+        }
+
+        /// <summary>
+        /// Reads the communication statistics of the selected target into the tool model
+        /// (StCommstatisticsEx, and StCommstatisticsEx2 past the first 76 slaves).
+        /// </summary>
+        public void Execute(IToolModel param)
+        {
+            toolModel = param as EtherCATDiagnosticsToolModel;
+            if (toolModel == null)
+            {
+                Log.Error("EtherCATStatisticsAction:  toolModel == null");
+                return;
+            }
+
+            var target = toolModel.SelectedTarget as MaestroTargetModel;
+            if (target == null || !target.Connected)
+            {
+                Log.Error("EtherCATStatisticsAction:  SelectedTarget is not a connected Maestro");
+                return;
+            }
+
+            var communication = target.Communication as IGMASCommunication;
+            if (communication == null)
+            {
+                Log.Error("EtherCATStatisticsAction:  SelectedTarget.Communication is not IGMASCommunication");
+                return;
+            }
+
+            lock (toolModel.LockSendCommand)
+            {
+                mMcNetwork = communication.GetMMCNetworkInterface();
+                if (!ScanNetwork())
+                {
+                    Log.Error(Resource.Diagnostic_Tool + " :  GetNetworkInfoEx failed");
+                }
+            }
         }
 
         /// <summary>

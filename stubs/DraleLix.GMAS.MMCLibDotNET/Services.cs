@@ -186,7 +186,12 @@ namespace DraleLix.GMAS.MMCLibDotNET
         /// <summary>Network statistics of the given slaves, from the nodes the controller knows.</summary>
         public int GetNetworkInfoEx(ushort[] slaves, byte count, ref MMCComStatisticsEx statistics)
         {
-            if (!ControllerRegistry.IsOpen(_handle)) return -1;
+            if (!ControllerRegistry.IsOpen(_handle))
+            {
+                // A failed read reports its error in the result, where the callers look for it.
+                if (statistics != null) statistics.usErrorID = (short)MMCErrors.MMC_LIBRARY_ERROR;
+                return -1;
+            }
             var memory = MMCConnection.Ctl(_handle);
             lock (memory.Sync)
             {
@@ -208,7 +213,11 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         public int GetCommDiagnostics(ref MmcCommdiagnostics diagnostics)
         {
-            if (!ControllerRegistry.IsOpen(_handle)) return -1;
+            if (!ControllerRegistry.IsOpen(_handle))
+            {
+                if (diagnostics != null) diagnostics.usErrorID = (short)MMCErrors.MMC_LIBRARY_ERROR;
+                return -1;
+            }
             var memory = MMCConnection.Ctl(_handle);
             lock (memory.Sync)
             {
