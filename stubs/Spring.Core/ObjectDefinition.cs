@@ -7,7 +7,7 @@ namespace Spring.Objects.Factory.Config
 {
     /// <summary>
     /// An object definition: &lt;object id="..." name="alias1,alias2" type="Full.Type.Name, Assembly"
-    /// singleton="true|false" lazy-init="true|false"&gt; holding &lt;constructor-arg&gt; and
+    /// singleton="true|false" lazy-init="true|false" factory-method="StaticMethod"&gt; holding &lt;constructor-arg&gt; and
     /// &lt;property&gt; elements, which the context reads when it creates the object.
     /// </summary>
     public class ObjectDefinition
@@ -25,7 +25,12 @@ namespace Spring.Objects.Factory.Config
             Names = names.ToArray();
             IsSingleton = !"false".Equals((string)element.Attribute("singleton"), StringComparison.OrdinalIgnoreCase);
             IsLazyInit = "true".Equals((string)element.Attribute("lazy-init"), StringComparison.OrdinalIgnoreCase);
+            FactoryMethod = (string)element.Attribute("factory-method");
         }
+
+        /// <summary>A static method of the type that gives the object (its constructor-args are the
+        /// method's arguments), or null where the constructor makes it.</summary>
+        public string FactoryMethod { get; private set; }
 
         /// <summary>The id first, then the aliases; empty for an unnamed (inner) object.</summary>
         public string[] Names { get; private set; }

@@ -127,7 +127,8 @@ namespace Spring.Context.Support
             try
             {
                 var type = ResolveType(definition.TypeName);
-                var instance = Construct(type, Children(definition.Element, "constructor-arg").ToList());
+                var args = Children(definition.Element, "constructor-arg").ToList();
+                var instance = definition.FactoryMethod == null ? Construct(type, args) : CallFactoryMethod(type, definition.FactoryMethod, args);
                 if (definition.IsSingleton && definition.Names.Length > 0)
                     _singletons[definition] = instance; // before its properties, so they may refer back to it
                 foreach (var property in Children(definition.Element, "property"))
@@ -175,6 +176,17 @@ namespace Spring.Context.Support
             }
             throw new MissingMethodException(string.Format("{0} has no constructor taking the {1} given arguments{2}",
                 type.FullName, args.Count, lastError == null ? "" : " (" + lastError.Message + ")"));
+        }
+
+        private object CallFactoryMethod(Type type, string name, List<XElement> args)
+        {
+            var method = type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Count);
+            if (method == null)
+                throw new MissingMethodException(type.FullName, name);
+            var parameters = method.GetParameters();
+            var ordered = OrderArguments(parameters, args);
+            return method.Invoke(null, parameters.Select((p, i) => Resolve(ordered[i], p.ParameterType)).ToArray());
         }
 
         /// <summary>Places each constructor-arg by its index, else its name, else in order of the
