@@ -11,7 +11,6 @@ namespace SyreLio.Tests
 
         public static void Load()
         {
-            Tools.WpfTypesUnderMono.Register();
             if (_context == null) _context = new XmlApplicationContext("services.xml");
             ClassFactory.Instance.Factory = _context;
             ToolModelFactory.Initialize(_context);

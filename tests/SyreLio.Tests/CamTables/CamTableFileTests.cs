@@ -16,7 +16,6 @@ namespace SyreLio.Tests.CamTables
         [Fact]
         public void GcxTableIsLoadedBackAndWrittenAsCamFile()
         {
-            WpfTypesUnderMono.Register();
             string folder = Path.Combine(Path.GetTempPath(), "cam-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try

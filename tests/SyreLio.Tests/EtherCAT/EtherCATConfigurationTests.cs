@@ -13,7 +13,6 @@ namespace SyreLio.Tests.EtherCAT
         [Fact]
         public void InitCmdWrittenToConfigFileIsReadBack()
         {
-            WpfTypesUnderMono.Register();
             string folder = Path.Combine(Path.GetTempPath(), "ethercat-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try

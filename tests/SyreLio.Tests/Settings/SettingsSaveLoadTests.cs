@@ -13,7 +13,6 @@ namespace SyreLio.Tests.Settings
         [Fact]
         public void SavedSettingsAreLoadedBack()
         {
-            WpfTypesUnderMono.Register();
             string folder = Path.Combine(Path.GetTempPath(), "settings-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string previous = Environment.CurrentDirectory;

@@ -6,13 +6,15 @@ namespace SyreLio.Tests.Tools
 {
     /// <summary>
     /// Mono has no PresentationFramework. Tool and settings models only name System.Windows.Window
-    /// and WindowState, so those two in an in-memory assembly let them load.
+    /// and WindowState, so those two in an in-memory assembly let them load. They are registered
+    /// when the test assembly loads, before any test method names a model type.
     /// </summary>
     static class WpfTypesUnderMono
     {
         static Assembly _framework;
 
-        public static void Register()
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Register()
         {
             if (Type.GetType("Mono.Runtime") == null || _framework != null) return;
             var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
@@ -25,4 +27,10 @@ namespace SyreLio.Tests.Tools
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) => e.Name.StartsWith("PresentationFramework,") ? _framework : null;
         }
     }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    sealed class ModuleInitializerAttribute : Attribute { }
 }

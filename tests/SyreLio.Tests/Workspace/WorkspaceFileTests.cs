@@ -18,7 +18,6 @@ namespace SyreLio.Tests.Workspace
         [Fact]
         public void DriveAndControllerTargetsAreWrittenAndReadBack()
         {
-            WpfTypesUnderMono.Register();
             if (EASApplicationContext.Instance.ExtraParamsModel == null)
                 EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
             string folder = Path.Combine(Path.GetTempPath(), "workspace-test-" + Guid.NewGuid().ToString("N"));
@@ -52,7 +51,6 @@ namespace SyreLio.Tests.Workspace
         [Fact]
         public void OldWorkspaceFileIsReadTargetByTarget()
         {
-            WpfTypesUnderMono.Register();
             if (EASApplicationContext.Instance.ExtraParamsModel == null)
                 EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
             string path = Path.GetTempFileName();
