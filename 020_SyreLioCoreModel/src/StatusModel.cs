@@ -15,7 +15,7 @@ namespace SyreLio.Core.Model
 		public event StatusModelChangeHandler StatusModelChangeEvent;
 		public event StatusModelChangeHandler DefaultStatusModelChangeEvent;
                         
-		public enum StatusEnum { ON, OFF, IDLE, OK, INFO, WARN, ERROR };
+		public enum StatusEnum { ON, OFF, IDLE, OK, INFO, WARN, ERROR, NotDefined };
 
         /// <summary>
         /// In seconds; the timer reads it only once, in the constructor, so later changes do not

@@ -12,7 +12,6 @@ using SyreLio.Settings.Model;
 using Common.Logging;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Communication.GMAS.GMASScriptManager;
-using SyreLio.GmasScriptManager.Model.Commands.CommandsProperties;
 using SyreLio.Communication.GMAS;
 
 namespace SyreLio.GmasScriptManager.Model

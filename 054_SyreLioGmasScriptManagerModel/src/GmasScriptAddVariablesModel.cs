@@ -15,7 +15,7 @@ namespace SyreLio.GmasScriptManager.Model
         {            
             _variableTypes = new List<KeyValuePair<VariableType, string>>();
             // Float is the only choice listed, so the VariableType picker offers a single option.
-            _variableTypes.Add(new KeyValuePair<VariableType, string>(VariableType.Float, Resources.VariableType_PathSelectHandle));
+            _variableTypes.Add(new KeyValuePair<VariableType, string>(VariableType.PathSelectHandle, Resources.VariableType_PathSelectHandle));
 
             NamePattern = Resources.VariableDefaultNamePattern;
             Quantity = 1;

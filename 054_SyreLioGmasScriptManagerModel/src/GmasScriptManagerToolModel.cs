@@ -15,7 +15,6 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Model;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.CrossPlatformMMC;
 using SyreLio.GmasScriptManager.Model.Commands;
 using SyreLio.GmasScriptManager.Model.Properties;
 using SyreLio.GmasScriptManager.Model.UndoCommands;
@@ -35,14 +34,12 @@ using Common.Logging;
 using System.Xaml;
 using System.Xml;
 using System.IO;
+// Both SyreLio.Communication.Base and the controller library declare this enum; the buffer mode
+// lists hold the library's.
+using MC_BUFFERED_MODE_ENUM = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
 namespace SyreLio.GmasScriptManager.Model
 {
-    /// <summary>
-    /// Asks whether the tool may be deactivated while a script is running.
-    /// </summary>
-    public delegate bool CanDeactivateRunningScriptHandler(object sender, EventArgs e);
-
     /// <summary>
     /// GMAS script manager tool model.
     /// </summary>
@@ -1670,14 +1667,14 @@ namespace SyreLio.GmasScriptManager.Model
                 // Go over all axes.
                 foreach (TargetModel axis in axisTargets)
                 {
-                    if ((axis.TargetType == TargetType.GMAS_Singleton_Axis) || (axis.TargetType == TargetType.GMAS_Group) ||
-                        (axis.TargetType == TargetType.GMAS_Operational_Space) || (axis.TargetType == TargetType.GMAS_Fast_Group))
+                    if ((axis.TargetType == TargetType.DriveNGGMASNetwork) || (axis.TargetType == TargetType.DriveSimpleIQGMASNetwork) ||
+                        (axis.TargetType == TargetType.DriveIOGMASNetwork) || (axis.TargetType == TargetType.Group))
                     {
                         tempAxis.Add(axis);
                         // isTheSame becomes true when an axis is new to AxisTargets, or when a
                         // group's axis count differs from its script target's NumAxes. The loop
                         // below also sets it for axes that have disappeared.
-                        if (!AxisTargets.Contains(axis) || ((axis.TargetType == TargetType.GMAS_Group) && (((GMASGroupTargetModel)axis).Axes.Count != ScriptModel.AxesManager.GetScriptTarget(axis).NumAxes)))
+                        if (!AxisTargets.Contains(axis) || ((axis.TargetType == TargetType.Group) && (((GMASGroupTargetModel)axis).Axes.Count != ScriptModel.AxesManager.GetScriptTarget(axis).NumAxes)))
                         {
                             isTheSame = true;
                         }
@@ -1930,7 +1927,7 @@ namespace SyreLio.GmasScriptManager.Model
                 RuntimeModel.GMASCommunication = SelectedTarget.Communication as IGMASCommunication;
             }
 
-            if (communicationType == CommunicationEventType.CommunicationOpen)
+            if (communicationType == CommunicationEventType.Connect)
             {
                 UpdateAxes();
             }
@@ -2012,7 +2009,7 @@ namespace SyreLio.GmasScriptManager.Model
             GMASChildTargetModel changed = null;
             foreach (ITargetModel target in AxisTargets)
             {
-                if (target.ID == targetModel.ID && (target.TargetType == TargetType.GMAS_Group) == targetModel.IsGroup)
+                if (target.ID == targetModel.ID && (target.TargetType == TargetType.Group) == targetModel.IsGroup)
                 {
                     changed = target as GMASChildTargetModel;
                     break;
@@ -2195,8 +2192,8 @@ namespace SyreLio.GmasScriptManager.Model
             {
                 // Only Aborting and Buffered map by name. Every other filter value, including any
                 // added later, maps to Unbuffered.
-                case MC_FILTER_BUFFERED_MODE_ENUM.Aborting: return MC_BUFFERED_MODE_ENUM.Aborting;
-                case MC_FILTER_BUFFERED_MODE_ENUM.Buffered: return MC_BUFFERED_MODE_ENUM.Buffered;
+                case MC_FILTER_BUFFERED_MODE_ENUM.MC_ABORTING_MODE: return MC_BUFFERED_MODE_ENUM.Aborting;
+                case MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE: return MC_BUFFERED_MODE_ENUM.Buffered;
                 default: return MC_BUFFERED_MODE_ENUM.Unbuffered;
             }
         }
@@ -2310,7 +2307,7 @@ namespace SyreLio.GmasScriptManager.Model
                 MaestroTargetModel target = SelectedTarget as MaestroTargetModel;
                 // Parameters exist only for a Maestro target in callback mode. They are built
                 // once, reused after that, and mark the target as needing configuration.
-                if (target == null || target.GMASBulkReadWorkingMode != GmasBulkReadModes.Call_back)
+                if (target == null || target.GMASBulkReadWorkingMode != GmasBulkReadModes.TwoBuffers)
                 {
                     // no need to assign bulk read is target is not present or is not in mode 3 (callback)
                     return null;
@@ -2389,7 +2386,7 @@ namespace SyreLio.GmasScriptManager.Model
 
                 if (SelectedAxisTarget != null)
                 {
-                    if (SelectedAxisTarget.TargetType != TargetType.GMAS_Group)
+                    if (SelectedAxisTarget.TargetType != TargetType.Group)
                     {
                         return "GMASScriptManagerSingleAxisCommands";
                     }

@@ -394,6 +394,17 @@ namespace SyreLio.GmasScriptManager.Model
         }
 
         /// <summary>
+        /// Handles an exception thrown while a command ran: it is logged, and the result says
+        /// whether the script halts on it (true) or goes on with the next command (false). Every
+        /// command error halts the script.
+        /// </summary>
+        public bool HandlerError(Exception exception)
+        {
+            log.Error(SyreLio.GmasScriptManager.Model.Properties.Resources.GmasHandlerErrorExeption, exception);
+            return true;
+        }
+
+        /// <summary>
         /// Updates the info message.
         /// </summary>
         public void UpdateInfoMessage()
@@ -611,6 +622,8 @@ namespace SyreLio.GmasScriptManager.Model
         #endregion
 
         #region private fields
+
+        private static readonly Common.Logging.ILog log = Common.Logging.LogManager.GetLogger(typeof(GmasScriptRuntimeModel));
 
         private const string SCRIPT_EXCEPTION_PARAMETER_IS_NULL = "CommandParameterIsNull";
         private const string SCRIPT_EXCEPTION_AXIS_IS_NULL = "CommandAxisIsNull";

@@ -1,4 +1,3 @@
-using SyreLio.Core.Base.Localization;
 using SyreLio.ErrorProcessing;
 using System;
 

@@ -3,7 +3,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
     #region Arguments enums
 
     /// <summary>
-    /// Explicit codes fix each value; 7 has no member, so casting 7 gives an unnamed value.
+    /// Explicit codes fix each value; they are the codes of the target's display units.
     /// </summary>
     public enum PositionDisplayUnits
     {
@@ -14,7 +14,8 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
         Degrees = 0x0004,
         Radians = 0x0005,
         Other = 0x0006,
-        Asterisk = 0x0008
+        Asterisk = 0x0008,
+        Counts = 0x0007
     }
     #endregion
 }

@@ -17,10 +17,8 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
         RoundsPerMinute = 0x0006,
         RoundsPerSec = 0x0007,
         Other = 0x0008,
-        /// <summary>
-        /// Code 9 is skipped.
-        /// </summary>
-        Asterisk = 0x000A
+        Asterisk = 0x000A,
+        Counts = 0x0009
     }
     #endregion
 }

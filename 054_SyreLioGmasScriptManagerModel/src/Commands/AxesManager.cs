@@ -44,7 +44,7 @@ namespace SyreLio.GmasScriptManager.Model.Commands
             {
                 ID = target.ID,
                 Name = target.Name,
-                IsGroup = target.TargetType == TargetType.GROUP_REF,
+                IsGroup = target.TargetType == TargetType.Group,
                 AxisRef = -1,
                 NumAxes = target is GMASGroupTargetModel
                                             ? ( (GMASGroupTargetModel)target ).Axes.Count
@@ -69,8 +69,8 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                     UpdatePIVariables( networkTarget, scriptTarget );
                 }
 
-                scriptTarget.PositionDisplayUnits = networkTarget.PositionDisplayUnits;
-                scriptTarget.VelocityDisplayUnits = networkTarget.VelocityDisplayUnits;
+                scriptTarget.PositionDisplayUnits = (PositionDisplayUnits)networkTarget.PositionDisplayUnits;
+                scriptTarget.VelocityDisplayUnits = (VelocityDisplayUnits)networkTarget.VelocityDisplayUnits;
             }
 
             if ( scriptTarget.IsGroup )
@@ -91,7 +91,7 @@ namespace SyreLio.GmasScriptManager.Model.Commands
         {
             // Group references are skipped; only network axes carry display units.
             var networkTargets = from x in toolModelAxisTargets
-                                 where x.TargetType != TargetType.GROUP_REF
+                                 where x.TargetType != TargetType.Group
                                  select x;
             foreach ( ITargetModel target in networkTargets )
             {
@@ -99,8 +99,8 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                 {
                     // Fetching also creates the entry when the target is not yet cached.
                     ScriptTargetModel scriptTarget = GetScriptTarget( target );
-                    scriptTarget.PositionDisplayUnits = ( target as GMASNetworkTargetModel ).PositionDisplayUnits;
-                    scriptTarget.VelocityDisplayUnits = ( target as GMASNetworkTargetModel ).VelocityDisplayUnits;
+                    scriptTarget.PositionDisplayUnits = (PositionDisplayUnits)( target as GMASNetworkTargetModel ).PositionDisplayUnits;
+                    scriptTarget.VelocityDisplayUnits = (VelocityDisplayUnits)( target as GMASNetworkTargetModel ).VelocityDisplayUnits;
                 }
             }
         }

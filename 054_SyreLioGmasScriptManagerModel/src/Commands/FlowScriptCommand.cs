@@ -1,8 +1,5 @@
 using System.Windows.Forms;
-using SyreLio.Core.Base.Logger;
-using SyreLio.Core.PropertyGrid.Base;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Target.Model.DataObjects;
 
 namespace SyreLio.GmasScriptManager.Model.Commands
 {

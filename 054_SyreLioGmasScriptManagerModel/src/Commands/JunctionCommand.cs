@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using SyreLio.Core.Base.Logger;
-using SyreLio.GmasScriptManager.Model.Utils;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Target.Model.DataObjects;
 
 namespace SyreLio.GmasScriptManager.Model.Commands
 {

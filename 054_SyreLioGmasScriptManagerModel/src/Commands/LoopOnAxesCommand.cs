@@ -4,7 +4,6 @@ using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
-using SyreLio.Tools.Model.XYZGuiControl;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -169,8 +168,8 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                         }
 
                         // Units on the retargeted row are reset to counts and counts per second.
-                        ScriptCommandFactory.SetUU_SupportedProperties(PositionDisplayUnits.Counts, VelocityDisplayUnits.Counts_s, commandList[i].PropertyList, addNewProperties : false,
-                                                                          isResetProperties : true);
+                        ScriptCommandFactory.SetUU_SupportedProperties(PositionDisplayUnits.Counts, VelocityDisplayUnits.Counts, commandList[i].PropertyList, fromHandler : false,
+                                                                          setLoopOnAxesTrue : true);
                     }
                 }
             }
@@ -241,15 +240,15 @@ namespace SyreLio.GmasScriptManager.Model.Commands
             {
                 ID = target.ID,
                 Name = target.Name,
-                IsGroup = (target.TargetType == TargetType.GMASGroup),
+                IsGroup = (target.TargetType == TargetType.Group),
                 AxisRef = -1,
                 NumAxes = (target is GMASGroupTargetModel == true) ? (target as GMASGroupTargetModel).Axes.Count : 0
             };
 
             if (target is GMASNetworkTargetModel == true)
             {
-                output.PositionDisplayUnits = (target as GMASNetworkTargetModel).PositionDisplayUnits;
-                output.VelocityDisplayUnits = (target as GMASNetworkTargetModel).VelocityDisplayUnits;
+                output.PositionDisplayUnits = (PositionDisplayUnits)(target as GMASNetworkTargetModel).PositionDisplayUnits;
+                output.VelocityDisplayUnits = (VelocityDisplayUnits)(target as GMASNetworkTargetModel).VelocityDisplayUnits;
             }
 
             if (output.IsGroup)

@@ -8,16 +8,10 @@ namespace SyreLio.GmasScriptManager.Model.Commands
     using SyreLio.Communication.GMAS;
     using SyreLio.Communication.GMAS.GMASScriptManager;
     using SyreLio.Core.Base.Elements;
-    using SyreLio.Core.Base.Factory;
     using SyreLio.Core.Base.Prism;
-    using SyreLio.Core.Base.Utilities;
-    using SyreLio.Core.PropertyGrid.PropertyConfiguration;
     using SyreLio.Core.PropertyGrid.PropertyGridModels;
     using SyreLio.Core.UI.Selection;
-    using SyreLio.GmasScriptManager.Model.Commands.GmasCommands.Conditional;
-    using SyreLio.GmasScriptManager.Model.Managers;
     using SyreLio.Settings.Model;
-    using SyreLio.Workspace.Model.DataModels;
 
     using Common.Logging;
     /// <summary>

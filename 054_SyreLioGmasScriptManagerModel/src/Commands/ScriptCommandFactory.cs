@@ -395,22 +395,22 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                         }
                         else
                         {
-                            collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.IO);
+                            collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.DriveIOGMASNetwork);
                         }
                         break;
                     case AxisTargetTypes.Single:
                         // The cast is used only when non-Gallerex devices are not supported; a
                         // target that is not a network target then throws a
                         // NullReferenceException.
-                        collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.AxisGroup && (axisProperty.SupportIO || x.TargetType != TargetType.IO) && (axisProperty.SupportNonGallerexDevice || (x as GMASNetworkTargetModel).IsGallerexDrive));
+                        collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.Group && (axisProperty.SupportIO || x.TargetType != TargetType.DriveIOGMASNetwork) && (axisProperty.SupportNonGallerexDevice || (x as GMASNetworkTargetModel).IsGallerexDrive));
                         break;
                     case AxisTargetTypes.SingleNotVirtual:
                         // Here the cast to GMASNetworkTargetModel is always evaluated for every
                         // non-group target, so each one must be a network target.
-                        collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.AxisGroup && ((x as GMASNetworkTargetModel).Parameters.Nnc != NNC.NNC_Virtual) && (axisProperty.SupportIO || x.TargetType != TargetType.IO) && (axisProperty.SupportNonGallerexDevice || (x as GMASNetworkTargetModel).IsGallerexDrive));
+                        collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.Group && ((x as GMASNetworkTargetModel).Parameters.Nnc != NNC.Vdm) && (axisProperty.SupportIO || x.TargetType != TargetType.DriveIOGMASNetwork) && (axisProperty.SupportNonGallerexDevice || (x as GMASNetworkTargetModel).IsGallerexDrive));
                         break;
                     case AxisTargetTypes.Group:
-                        collection = toolModelAxisTargets.Where(x => x.TargetType == TargetType.AxisGroup);
+                        collection = toolModelAxisTargets.Where(x => x.TargetType == TargetType.Group);
                         break;
                 }
 
@@ -500,7 +500,7 @@ namespace SyreLio.GmasScriptManager.Model.Commands
 
             IEnumerable<ITargetModel> collection = null;
 
-            collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.AxisGroup && x.TargetType != TargetType.IO);
+            collection = toolModelAxisTargets.Where(x => x.TargetType != TargetType.Group && x.TargetType != TargetType.DriveIOGMASNetwork);
 
             foreach (var model in collection)
             {

@@ -8,8 +8,6 @@ using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using Common.Logging;
-using SyreLio.GmasScriptManager.Model.Commands.CommandsProperties;
-using SyreLio.GmasScriptManager.Model.Commands.PropertyMetadata;
 using SyreLio.Core.Base.Elements;
 
 namespace SyreLio.GmasScriptManager.Model.Commands

@@ -1,5 +1,4 @@
 using SyreLio.Core.Base.Elements;
-using SyreLio.GmasScriptManager.Model.Commands.PropertyMetadata;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 
 namespace SyreLio.GmasScriptManager.Model.Commands

@@ -2,7 +2,6 @@ using System.Linq;
 using SyreLio.Communication.GMAS;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using DraleLix.GMAS.MMCLibDotNET;
-using SyreLio.GmasScriptManager.Model.Commands.PropertyMetadata;
 
 namespace SyreLio.GmasScriptManager.Model.Commands
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using SyreLio.Communication.GMAS;
 using SyreLio.Communication.GMAS.GMASScriptManager;
-using SyreLio.GmasScriptManager.Model.Commands.PropertyMetadata;
 using DraleLix.GMAS.MMCLibDotNET;
 using Common.Logging;
 

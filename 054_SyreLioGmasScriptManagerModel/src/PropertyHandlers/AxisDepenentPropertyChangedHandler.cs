@@ -22,7 +22,7 @@ namespace SyreLio.GmasScriptManager.Model.PropertyHandlers
                 var axis = (ScriptTargetModel)changedProperty.GetValue();
                 if (((AxisPropItem)changedProperty).Value != null && ((AxisPropItem)changedProperty).Value.DisplayName == "a#")
                 {
-                    axis = new ScriptTargetModel() { Name = "a#", PositionDisplayUnits = PositionDisplayUnits.cnt, VelocityDisplayUnits = VelocityDisplayUnits.cnt_per_sec };
+                    axis = new ScriptTargetModel() { Name = "a#", PositionDisplayUnits = PositionDisplayUnits.Counts, VelocityDisplayUnits = VelocityDisplayUnits.Counts };
                     isForAllAxes = true;
                 }
                 // The matched items are parameters bound to this axis property plus any closed
