@@ -4,7 +4,7 @@ namespace SyreLio.GmasScriptManager.ViewModel
     using System.Collections;
     using System.Windows.Input;
     using SyreLio.GmasScriptManager.ViewModel.CommandTree;
-    using SyreLio.View.Model.WPFTreeViewModel;
+    using SyreLio.Controls.ViewModel;
 
     /// <summary>
     /// Shared search over the command tree. Subclasses fix the direction through the factor and end

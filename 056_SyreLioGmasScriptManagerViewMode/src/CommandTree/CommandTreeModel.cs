@@ -8,7 +8,7 @@ namespace SyreLio.GmasScriptManager.ViewModel.CommandTree
     using System.ComponentModel;
     using System.Linq;
     using SyreLio.GmasScriptManager.Model;
-    using SyreLio.View.Model.WPFTreeViewModel;
+    using SyreLio.Controls.ViewModel;
     using System.Windows.Input;
 
     #endregion
@@ -240,7 +240,7 @@ namespace SyreLio.GmasScriptManager.ViewModel.CommandTree
         /// <param name="sender">SetTarget invokes the event</param>
         private void ChangeCommandRepository(object sender, EventArgs e)
         {
-            // No target gives independent commands. AXIS_GROUP gives group commands and GENERAL_IO
+            // No target gives independent commands. A group gives group commands and an I/O device
             // gives I/O commands. Every other target type falls to the axis repository.
             if (this._toolModel.SelectedAxisTarget == null)
             {
@@ -250,10 +250,10 @@ namespace SyreLio.GmasScriptManager.ViewModel.CommandTree
 
             switch (this._toolModel.SelectedAxisTarget.TargetType)
             {
-                case SyreLio.Target.Model.TargetType.AXIS_GROUP:
+                case SyreLio.Target.Model.TargetType.Group:
                     Repository = this._toolModel.GroupCommandRepository;
                     break;
-                case SyreLio.Target.Model.TargetType.GENERAL_IO:
+                case SyreLio.Target.Model.TargetType.DriveIOGMASNetwork:
                     Repository = this._toolModel.IOCommandRepository;
                     break;
                 default:

@@ -8,7 +8,7 @@ namespace SyreLio.GmasScriptManager.ViewModel.CommandTree
     using SyreLio.GmasScriptManager.Model;
     using SyreLio.GmasScriptManager.Model.Commands;
     using SyreLio.Core.Base.Elements;
-    using SyreLio.View.Model.WPFTreeViewModel;
+    using SyreLio.Controls.ViewModel;
     using SyreLio.Core.Model;
 
     #endregion // using
