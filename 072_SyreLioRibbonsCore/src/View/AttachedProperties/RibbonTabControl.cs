@@ -7,18 +7,35 @@ using System.Windows.Controls;
 
 namespace SyreLio.Ribbons.Core.View.AttachedProperties
 {
+    /// <summary>
+    /// Represent an aditional properties to Fluent RibbonTab control
+    /// </summary>
     public class RibbonTabControl
     {
         /// <summary>
         /// Holds the behavior created for a control, so later changes update that behavior instead
         /// of creating another one.
         /// </summary>
+        // This is an attached property DependencyProperty, which means that it becomes a property of any UIElement type which inherits from it.
         public static readonly DependencyProperty RibbonTabBehaviorProperty =
             DependencyProperty.RegisterAttached(
                 "RibbonTabBehavior",
                 typeof(RibbonTabBehavior),
-                typeof(RibbonTabControl)
-            );
+                typeof(RibbonTabControl), new FrameworkPropertyMetadata(null));
+
+        // Getter  
+        public static RibbonTabBehavior GetRibbonTabBehavior(UserControl d)
+        {
+            // The accessors accept only UserControl, even though the property can be set on any
+            // DependencyObject.
+            return (RibbonTabBehavior)d.GetValue(RibbonTabBehaviorProperty);
+        }
+
+        // Setter 
+        public static void SetRibbonTabBehavior(UserControl d, RibbonTabBehavior value)
+        {
+            d.SetValue(RibbonTabBehaviorProperty, value);
+        }
 
         #region Properties
 
