@@ -28,7 +28,9 @@ namespace SyreLio.Communication.Base
         TargetAttachedEvent,
         CurrentStatusLetterReceived,
         CurrentStatusEmergencyLetterReceived,
-        Operational
+        Operational,
+        RefreshValue,
+        PersonalityChanged
 	}
 
     /// <summary>

@@ -40,7 +40,7 @@ namespace SyreLio.Tuner.Model
         /// <param name="sourceStartBit">start bit</param>
         /// <param name="destination">the destination number</param>
         /// <param name="destiantionStartBit">start bit for destination number</param>
-        public static void SetBits(int bitsCount, Int32 source, int sourceStartBit, ref Int32 destination, int destiantionStartBit)
+        public static void SetBits(int bitsCount, Int32 source, int sourceStartBit, ref Int32 destination, int destiantionStartBit = 0)
         {
             // BitArray over a one-element int array has 32 bits with bit 0 the least significant,
             // so indexes match the shift positions used by SetBit and ClearBit.

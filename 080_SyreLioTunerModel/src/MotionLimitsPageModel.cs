@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using SyreLio.Target.Model;
-using SyreLio.Target.Model.Backend;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model.UserUnits;

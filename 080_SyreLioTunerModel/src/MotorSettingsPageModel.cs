@@ -32,7 +32,7 @@ namespace SyreLio.Tuner.Model
         private float _maxMotorSpeed;
         private float _motorMagneticPitch;
         private int _polePairsPerRevolution;
-        private MotorTypeEnum _motorType = MotorTypeEnum.Linear;
+        private MotorTypeEnum _motorType = MotorTypeEnum.LinearBrushless;
 
         /// <summary>
         /// Reference to the ToolModel.
@@ -69,7 +69,7 @@ namespace SyreLio.Tuner.Model
                     // Only the low 3 bits of CA[28] hold the motor type. The other bits are taken
                     // from the current value and kept, so types above 7 do not fit.
                     int ca20 = (int)ToolModel.GetBestParamValueAsInteger("CA[28]");
-                    ModelUtils.SetBits(NumBits: 3, value: (int)_motorType, SOURCE_SHIFT: 0, value_target: ref ca20, TARGET_SHIFT: (int)0);
+                    ModelUtils.SetBits(3, (int)_motorType, 0, ref ca20, 0);
                     OnParameterChanged("CA[28]", ca20);
                 }
             }

@@ -423,12 +423,12 @@ namespace SyreLio.Tuner.Model
 
                 if (HasFailedParam || HasInvalidParam)
                 {
-                    EASApplicationContext.Instance.StatusModel.PostDefaultMessage(StatusModel.StatusEnum.Error,
+                    EASApplicationContext.Instance.StatusModel.PostDefaultMessage(StatusModel.StatusEnum.ERROR,
                                                                                   Resources.Invalid_Param_Error);
                 }
                 else
                 {
-                    EASApplicationContext.Instance.StatusModel.PostDefaultMessage(StatusModel.StatusEnum.Info,
+                    EASApplicationContext.Instance.StatusModel.PostDefaultMessage(StatusModel.StatusEnum.INFO,
                                                                                   Headline + " Page");
                 }
             }

@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Logging;
 using SyreLio.Core.Base.Prism;
-using SyreLio.Core.Model.Configuration;
 using SyreLio.Communication.Base;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
+using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Target.Model.TargetDevices.Base;
 
 namespace SyreLio.Tuner.Model
 {

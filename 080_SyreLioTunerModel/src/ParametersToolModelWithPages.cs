@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SyreLio.Core.UI.WPF.TreeWithPages;
-using SyreLio.Common.EASComponents.UI.TargetSelection;
 using SyreLio.Target.Model;
 using System.Windows;
 using System.Windows.Threading;
 using SyreLio.Core.Model;
 using SyreLio.ErrorProcessing;
 using SyreLio.Tools.Model;
-using SyreLio.Common.EASComponents.Recorders;
 
 
 namespace SyreLio.Tuner.Model

@@ -28,7 +28,7 @@ namespace SyreLio.Tuner.Model
         /// </summary>
         public const string RangeValidationError_ResourceName = "RangeValidationErrorDA";
 
-        public event CurrentPageModel.Model.ParameterChangedEventHandler ParameterChanged;
+        public event Tuner.CurrentPageModel.Model.ParameterChangedEventHandler ParameterChanged;
 
         private int _positionErrorWindow;
         /// <summary>

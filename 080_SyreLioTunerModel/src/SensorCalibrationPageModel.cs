@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using SyreLio.Core.Interfaces.Base;
 using SyreLio.Core.Model;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.UI.WPF.ValidationRules;

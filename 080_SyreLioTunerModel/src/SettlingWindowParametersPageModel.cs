@@ -14,7 +14,7 @@ namespace SyreLio.Tuner.Model
     /// </summary>
     public class SettlingWindowParametersPageModel : BaseWithUserUnitsPageModel
     {
-        public event CurrentPageModel.Model.ParameterChangedEventHandler ParameterChanged;
+        public event Tuner.CurrentPageModel.Model.ParameterChangedEventHandler ParameterChanged;
 
         public const string TargetPositionWindow_PARAM = "TargetPositionWindow";
         private int _targetPositionWindow;

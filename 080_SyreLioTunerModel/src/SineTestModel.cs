@@ -1,6 +1,5 @@
 using System;
 using SyreLio.Target.Model;
-using SyreLio.Tuner.Model.Tools;
 
 namespace SyreLio.Tuner.Model
 {

@@ -1,13 +1,10 @@
 using SyreLio.Core.Base.Enums;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.Model.Enums;
-using SyreLio.Core.Model.Strings;
 using SyreLio.Core.UI;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.Drive;
-using SyreLio.Tools.Model.Recorder;
 using SyreLio.Tools.Model.SineTester;
 using SyreLio.Tuner.Model.Properties;
 using System;
@@ -22,7 +19,7 @@ namespace SyreLio.Tuner.Model
     /// </summary>
     public class TunerAxisMotionToolModel : AxisMotionToolModel, ISineTesterModel
     {
-        private SineCommands _sineCommand = SineCommands.Null;
+        private SineCommands _sineCommand = SineCommands.None;
         private string _sineUnit = Resources.UNIT_UNDEFINED_LABEL;
 
         private bool _isGantryMaster;
@@ -142,28 +139,28 @@ namespace SyreLio.Tuner.Model
         }
 
         /// <summary>
-        /// Sets the sine command for the current unit mode. Velocity and GearSlipAndStik share
-        /// SetVelCmd. Any other mode gives Null.
+        /// Sets the sine command for the current unit mode. VelocityLoop and Reserved share
+        /// Velocity. Any other mode gives None.
         /// </summary>
         private void SetSineCommands()
         {
             switch (UnitMode)
             {
-                case UnitMode.Nav:
-                    SineCommand = SineCommands.SetNav;
+                case UnitMode.CurrentLoop:
+                    SineCommand = SineCommands.Current;
                     break;
 
-                case UnitMode.Track:
-                    SineCommand = SineCommands.SetPosCmd;
+                case UnitMode.PositionLoop:
+                    SineCommand = SineCommands.Position;
                     break;
 
-                case UnitMode.Velocity:
-                case UnitMode.GearSlipAndStik:
-                    SineCommand = SineCommands.SetVelCmd;
+                case UnitMode.VelocityLoop:
+                case UnitMode.Reserved:
+                    SineCommand = SineCommands.Velocity;
                     break;
 
                 default:
-                    SineCommand = SineCommands.Null;
+                    SineCommand = SineCommands.None;
                     break;
             }
         }
@@ -474,14 +471,14 @@ namespace SyreLio.Tuner.Model
         public event EventHandler ResetSineEvent;
 
         /// <summary>
-        /// The reset event is raised in two cases. In Nav mode it is raised only when the call
-        /// comes from a motor on/off change and IsConfigSineOnMotorOn is set. In Track and Velocity
-        /// modes it is raised whenever IsConfigSineOnStart is set, whatever the source of the call.
+        /// The reset event is raised in two cases. In CurrentLoop mode it is raised only when the call
+        /// comes from a motor on/off change and IsConfigSineOnMotorOn is set. In PositionLoop and
+        /// VelocityLoop modes it is raised whenever IsConfigSineOnStart is set, whatever the source of the call.
         /// </summary>
         protected override void ResetSine(bool isFromMotorOnOff)
         {
-            bool isMotorOnMode = (UnitMode == UnitMode.Nav && IsConfigSineOnMotorOn);
-            bool isNotOnMotorOnMode = (UnitMode == UnitMode.Track || UnitMode == UnitMode.Velocity) &&
+            bool isMotorOnMode = (UnitMode == UnitMode.CurrentLoop && IsConfigSineOnMotorOn);
+            bool isNotOnMotorOnMode = (UnitMode == UnitMode.PositionLoop || UnitMode == UnitMode.VelocityLoop) &&
                                       IsConfigSineOnStart;
 
             if ((isMotorOnMode && isFromMotorOnOff) || isNotOnMotorOnMode)
@@ -512,7 +509,7 @@ namespace SyreLio.Tuner.Model
                 IsConfigSineOnStart = false;
             }
 
-            if (DriveStatus == AxisState.MotorOff)
+            if (DriveStatus == AxisState.Disabled)
             {
                 IsConfigSineOnMotorOn = false;
             }

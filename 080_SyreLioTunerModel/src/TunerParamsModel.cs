@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Model;
-using SyreLio.Core.Model.Interfaces;
 using SyreLio.Core.Resources;
-using SyreLio.Target.Model.ParametersDeclaration;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.A;
 using SyreLio.Tuner.A.AC;
 using SyreLio.Tuner.A.AG;
-using SyreLioResources.ENums;
 using SyreLio.Target.Model;
 
 namespace SyreLio.Tuner.Model

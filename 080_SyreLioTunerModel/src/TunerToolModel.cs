@@ -10,7 +10,6 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using System.ComponentModel;
-using SyreLio.Core.Model.Data_Model;
 using System;
 using System.Linq;
 using System.Xml.Serialization;
@@ -424,7 +423,7 @@ namespace SyreLio.Tuner.Model
 
             // Linear feedback on the load or the motor already counts in load units, so the gear
             // and mechanics conversion is skipped.
-            if (AppConfigModel.FeedbackConfig == FeedbackEnum.LinearFeedback
+            if (AppConfigModel.FeedbackConfig == FeedbackEnum.Single
                 && (AppConfigModel.SingleFeedbackConfig == SingleFeedbackEnum.LinearFeedbackOnLoad
                     || AppConfigModel.SingleFeedbackConfig == SingleFeedbackEnum.LinearFeedbackOnMotor))
                 gearBox = false;
@@ -446,7 +445,7 @@ namespace SyreLio.Tuner.Model
 
                     switch (AppConfigModel.ElectroMechanicalConfig)
                     {
-                        case ElectroMechanicalEnum.RotaryMotorRotaryLoadWithoutGear:
+                        case ElectroMechanicalEnum.RotaryMotorRotaryLoad:
                             break;
                         case ElectroMechanicalEnum.RotaryMotorRotaryLoadWithGear:
                             vh2calc = Math.Round(this.Resolution * f / 60 * (numerator / denominator));  //*Resolution / @CPR.SEC * Gear
@@ -534,7 +533,7 @@ namespace SyreLio.Tuner.Model
 
                     if (appCon != null && appCon.AxisControlConfig == AxisControlEnum.Gantry)
                     {
-                        if (appCon.AxisIdentity == AxisIdentityConfigEnum.Master)
+                        if (appCon.AxisIdentity == AxisIdentityEnum.Master)
                             return "ExpertTuningToolModel_ApplicationSettings_GantryMaster";
                         return "ExpertTuningToolModel_ApplicationSettings_GantrySlave";
                     }

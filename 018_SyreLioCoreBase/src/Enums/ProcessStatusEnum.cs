@@ -9,5 +9,6 @@ namespace SyreLio.Core.Base.Enums
         Closing,
         Done,
         NotRun,
+        Idle,
     }
 }

@@ -3,14 +3,12 @@ using System.Linq;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Model;
-using SyreLio.Core.Model.CollectTuningInfoService;
 using SyreLio.Tuner.A;
 using SyreLio.Target.Model;
 using SyreLio.Tuner.A.AC;
 using SyreLio.Tuner.Model.Velocity_Position;
 using System.Windows.Forms;
 using DraleLix.Drive.EASComponents;
-using SyreLio.Core.Base.Utils.ChangeTracking;
 
 namespace SyreLio.Tuner.Model.CurrentLoop
 {
@@ -192,15 +190,15 @@ namespace SyreLio.Tuner.Model.CurrentLoop
             {
                 if (version >= NotationConventions.SineSweepUnitsFirmwareVersion)
                 {
-                    if (!MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Torque, 0.1) &&
+                    if (!MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Current, 0.1) &&
                         !MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Velocity, 0.1) &&
                         !MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Position, 0.1))
-                        seSine = (float)SineTestUnits.Torque;
+                        seSine = (float)SineTestUnits.Current;
                 }
                 else
                 {
                     if (!MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Current, 0.1) && 
-                        !MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Torque, 0.1) &&
+                        !MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Current, 0.1) &&
                         !MathUtils.AlmostEqual(seSine, (float)SineTestUnits.Velocity, 0.1))
                         seSine = (float)SineTestUnits.Current;
                 }

@@ -126,7 +126,7 @@ namespace SyreLio.Tuner.Model.CurrentLoop
 
         public override int GetTimeStep()
         {
-            return TunerParamsModel.GetSampleTime(Core.Base.Enums.Loop.Current, _targetModel);
+            return TunerParamsModel.GetSampleTime(Loop.Current, _targetModel);
         }
 
         #endregion

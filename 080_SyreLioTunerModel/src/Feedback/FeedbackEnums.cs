@@ -400,6 +400,7 @@ namespace SyreLio.Tuner.Model.Feedback
 
     public enum PinSelection
     {
+        NC = 0,
         APin = 1,
         BPin = 2,
         IPin = 3

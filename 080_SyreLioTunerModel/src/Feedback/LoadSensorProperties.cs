@@ -1,8 +1,5 @@
-using SyreLio.Core.EASConfiguration;
-using SyreLio.Core.Utils;
 using SyreLio.Core.Base;
 using System.Linq;
-using Socket = SyreLio.Core.EASConfiguration.Socket;
 using SensorID = SyreLio.Tuner.Model.Feedback.SensorID;
 using System;
 
@@ -70,7 +67,7 @@ namespace SyreLio.Tuner.Model.Feedback
 
             // In positioning mode the load sensor shares the position socket; null if no socket
             // has the Position flag.
-            if (ConfigModel.OperationModeConfig == OperationModeEnum.Positioning)
+            if (ConfigModel.OperationModeConfig == OperationModeEnum.Position)
             {
                 return AllSockets.FirstOrDefault(s => (s.ControlFunctions & ControlFunctionEnum.Position) != 0);
             }
@@ -123,7 +120,7 @@ namespace SyreLio.Tuner.Model.Feedback
 
         protected override bool GetIsRotary()
         {
-            return (ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.RotaryMotorAndLoad ||
+            return (ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.RotaryMotorRotaryLoad ||
                     ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.RotaryMotorRotaryLoadWithGear);
         }
 

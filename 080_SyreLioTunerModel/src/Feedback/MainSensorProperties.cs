@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using SyreLio.Tuner.Model.Plots.Recording;
 
 
 namespace SyreLio.Tuner.Model.Feedback

@@ -60,7 +60,7 @@ namespace SyreLio.Tuner.Model.Feedback
 
             // In current mode the velocity socket is used, and this may return null when none
             // exists.
-            if (ConfigModel.OperationModeConfig == OperationModeEnum.CurrentMode)
+            if (ConfigModel.OperationModeConfig == OperationModeEnum.Current)
             {
                 return AllSockets.FirstOrDefault(s => (s.ControlFunctions & ControlFunctionEnum.Velocity) != 0);
             }

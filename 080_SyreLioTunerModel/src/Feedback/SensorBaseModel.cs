@@ -610,7 +610,7 @@ namespace SyreLio.Tuner.Model.Feedback
             // All three conditions must hold. Any one changing re-evaluates the flag through its
             // own event.
             IsGantryMasterDualLoop = GenericModel.AxisControlConfig == AxisControlEnum.Gantry &&
-                                           GenericModel.AxisIdentity == AxisIdentityEnum.Gantry_Master &&
+                                           GenericModel.AxisIdentity == AxisIdentityEnum.Master &&
                                            GenericModel.FeedbackConfig == FeedbackEnum.Dual;
         }
         #endregion
@@ -838,7 +838,7 @@ namespace SyreLio.Tuner.Model.Feedback
                 // CA[17] equal to Hall maps to enum value 1; any other value maps to 0.
                 DigitalHalls =
                     (HallsRegularEnum)
-                        (PageModel.ToolModel.GetBestParamValueAsInteger("CA[17]") == (int)AutoPhasingID.Hall ? 1 : 0);
+                        (PageModel.ToolModel.GetBestParamValueAsInteger("CA[17]") == (int)AutoPhasingID.DigitalHalls ? 1 : 0);
             }
         }
 
@@ -851,15 +851,15 @@ namespace SyreLio.Tuner.Model.Feedback
             }
 
             // These values apply when digital halls are used. Stepper axis configurations use
-            // SpecialSpiral with halls off. Other configurations without halls take the method
+            // Stepper phasing with halls off. Other configurations without halls take the method
             // from GetNoHallsCommutationMethod.
-            int autoPhasing = (int)AutoPhasingID.Hall; //1
+            int autoPhasing = (int)AutoPhasingID.DigitalHalls; //1
             int useHallParam = 1; //When using quad encoder usually 1
 
             if (GenericModel.AxisControlConfig == AxisControlEnum.StepperWithFeedback ||
                 GenericModel.AxisControlConfig == AxisControlEnum.StepperNoFeedback)
             {
-                autoPhasing = (int)AutoPhasingID.SpecialSpiral;
+                autoPhasing = (int)AutoPhasingID.Stepper;
                 useHallParam = 0;
             }
             else if (DigitalHalls != HallsRegularEnum.DigitalHalls)
@@ -993,7 +993,7 @@ namespace SyreLio.Tuner.Model.Feedback
         {
             // Only commutation sensors on a non-brushed motor with a socket and page model write
             // CA[18].
-            if (Socket == null || PageModel == null || !IsCommutationSensor() || GenericModel.MotorType == MotorTypeEnum.Brushed)
+            if (Socket == null || PageModel == null || !IsCommutationSensor() || GenericModel.MotorType == MotorTypeEnum.RotaryBrush)
             {
                 return;
             }

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Tuner.Model.ControllerCore;
 using SyreLio.Target.Model;
 using SyreLio.Core.Base;
 

@@ -1,6 +1,5 @@
 using System;
 using Common.Logging;
-using SyreLio.Target.Model.MotorSensor.Feedback;
 
 namespace SyreLio.Tuner.Model.Feedback
 {

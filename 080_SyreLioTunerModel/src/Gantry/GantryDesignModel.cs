@@ -3,14 +3,11 @@ using SyreLio.Tuner.A.AF;
 using SyreLio.Tuner.A.AG;
 using SyreLio.Tuner.A.AH;
 using SyreLio.Tuner.Model.AdvancedFilters;
-using SyreLio.Tuner.Model.Utils.Filters;
 using SyreLio.Tuner.Model.Validation;
 
 using System;
 using System.ComponentModel.DataAnnotations;
 using SyreLio.Core.Resources.Properties;
-using SyreLio.Tuner.Model.Validation.Validators;
-using SyreLio.Tuner.Model.AdvancedFiltersWindow;
 using SyreLio.Tuner.Model.Velocity_Position;
 
 namespace SyreLio.Tuner.Model.Gantry

@@ -7,6 +7,7 @@ namespace SyreLio.Tuner.Model.Gantry
     using A.AG;
     using Core.Resources.Properties;
     using Validation;
+    using PlantType = SyreLio.Tuner.A.AG.VelocityPlantIdentType;
 
     /// <summary>
     /// Identification model for gantry plants.

@@ -1,7 +1,7 @@
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using System.Collections.ObjectModel;
 
-namespace SyreLio.Tuner.Model.Gantry
+namespace SyreLio.Tuner.Model
 {
     /// <summary>
     /// Adds gantry-specific controller gains and a gantry filter list to the common parameter set.

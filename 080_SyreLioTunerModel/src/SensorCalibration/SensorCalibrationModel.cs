@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.Interfaces.Base;
 using SyreLio.Core.Model;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Target.Model.TargetDevices;

@@ -3,14 +3,7 @@ using System.Linq;
 using SyreLio.Target.Model;
 using SyreLio.Communication.Drive;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Tuner.Model.Tools;
-using SyreLio.Tools.Model.AxisDataRecordMechanism;
-using SyreLio.Tools.Model.Miscellaneous;
 using SyreLio.Recorder.Model;
-using SyreLio.Recorder.Model.RecorderFunction;
-using SyreLio.Recorder.Model.RecorderFunction.RecorderDeviceFunctions.DriveRecorderFunction;
-using SyreLio.Recorder.Model.RecorderFunction.RecorderDeviceFunctions;
-using SyreLio.Recorder.Model.Common_Components;
 
 
 namespace SyreLio.Tuner.Model.SensorCalibration

@@ -212,7 +212,7 @@ namespace SyreLio.Tuner.Model.UserUnits
             // internal units, meaning no scaling.
             double result = 1;
             bool hasDS402Model = (ds402UnitsModel != null) && ds402UnitsModel.UseDS402Units;
-            if (displayUnitsModel != null && displayUnitsModel.PositionUnits != PositionDisplayUnits.InternalUnits)
+            if (displayUnitsModel != null && displayUnitsModel.PositionUnits != PositionDisplayUnits.NoConversion)
             {
                 result = displayUnitsModel.PositionUnitsFactor;
                 if (hasDS402Model)
@@ -233,7 +233,7 @@ namespace SyreLio.Tuner.Model.UserUnits
             
             double result = 1;
             bool hasDS402Model = (ds402UnitsModel != null) && ds402UnitsModel.UseDS402Units;
-            if (displayUnitsModel != null && displayUnitsModel.VelocityUnits != VelocityDisplayUnits.InternalUnits)
+            if (displayUnitsModel != null && displayUnitsModel.VelocityUnits != VelocityDisplayUnits.NoConversion)
             {
                 result = displayUnitsModel.VelocityUnitsFactor;
                 if (hasDS402Model)
@@ -253,7 +253,7 @@ namespace SyreLio.Tuner.Model.UserUnits
             bool hasDS402Model = (ds402UnitsModel != null) && ds402UnitsModel.UseDS402Units;
             // The acceleration factor is gated on the velocity display units, not on a separate
             // acceleration setting.
-            if (displayUnitsModel != null && displayUnitsModel.VelocityUnits != VelocityDisplayUnits.InternalUnits)
+            if (displayUnitsModel != null && displayUnitsModel.VelocityUnits != VelocityDisplayUnits.NoConversion)
             {
                 result = displayUnitsModel.AccelerationUnitsFactor;
                 if (hasDS402Model)

@@ -6,6 +6,7 @@ using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Tuner.A;
 using SyreLio.Tuner.A.AG;
+using IdentTypes = SyreLio.Tuner.A.AG.VelocityAndPositionLoopTunerPlantIdentMethods;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.ErrorProcessing;
 

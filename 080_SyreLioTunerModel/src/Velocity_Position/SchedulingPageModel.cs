@@ -5,6 +5,7 @@ using System.Linq;
 using SyreLio.Core.UI;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.A.AB;
+using FilterType = SyreLio.Tuner.A.AB.FilterType;
 using SyreLio.Tuner.Model.AdvancedFilters;
 using SyreLio.Tuner.Model.Feedback;
 using SyreLio.Tuner.Model.Validation;

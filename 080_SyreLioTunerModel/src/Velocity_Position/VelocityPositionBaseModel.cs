@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Prop = SyreLio.Tuner.A;
+using SyreLio.Tuner.A.AG;
 
 namespace SyreLio.Tuner.Model.Velocity_Position
 {
@@ -18,13 +19,13 @@ namespace SyreLio.Tuner.Model.Velocity_Position
         public event EventHandler SelectedSchedulingChangedEvent;
         public event EventHandler SelectedSchedulingIndexChangedEvent;
         public event EventHandler MarginChanged;
-        public event CurrentPageModel.Model.ParameterChangedEventHandler ParameterChanged;
+        public event Tuner.CurrentPageModel.Model.ParameterChangedEventHandler ParameterChanged;
         public bool UpdatingFilterType { get; set; }
         protected bool IsGantry { get; set; }
-        public virtual PropertyGridConverter.EPlantType[] RelevantPlantTypes
+        public virtual VelocityPlantIdentType[] RelevantPlantTypes
         {
-            // The list holds the enum's default value together with Linear.
-            get { return new PropertyGridConverter.EPlantType[] { default(PropertyGridConverter.EPlantType), PropertyGridConverter.EPlantType.Linear }; }
+            // The list holds the enum's default value (Initial) together with Design.
+            get { return new VelocityPlantIdentType[] { default(VelocityPlantIdentType), VelocityPlantIdentType.Design }; }
         }
 
         public const string VelocityControllerGain_PARAM = "VelocityControllerGain";

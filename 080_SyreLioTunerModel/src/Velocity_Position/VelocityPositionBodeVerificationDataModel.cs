@@ -1,4 +1,3 @@
-using SyreLio.Core.Model.Velocity;
 using SyreLio.Core.UI.NotifyDirty;
 using System;
 using System.ComponentModel;

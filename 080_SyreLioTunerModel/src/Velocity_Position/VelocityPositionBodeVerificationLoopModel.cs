@@ -6,10 +6,7 @@ using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Model;
 using SyreLio.Tuner.A;
 using SyreLio.Tuner.A.AG;
-using SyreLio.Tuner.Model.FreqResp;
 using SyreLio.Tuner.Model.Properties;
-using SyreLio.Tuner.Model.SigGen;
-using SyreLio.Tuner.Model.Utils;
 using DraleLix.Drive.EASComponents;
 using MessageCategoryEnum = SyreLio.ErrorProcessing.MessageCategoryEnum;
 
@@ -132,7 +129,7 @@ namespace SyreLio.Tuner.Model.Velocity_Position
                     // is not stored exactly.
                     if (!MathUtils.AlmostEqual(readSineSweepUnits, (int)SineTestUnits.Current, 0.1) &&
                         !MathUtils.AlmostEqual(readSineSweepUnits, (int)SineTestUnits.Velocity, 0.1) &&
-                        !MathUtils.AlmostEqual(readSineSweepUnits, (int)SineTestUnits.External, 0.1))
+                        !MathUtils.AlmostEqual(readSineSweepUnits, (int)SineTestUnits.Position, 0.1))
                         readSineSweepUnits = (int)SineTestUnits.Current;
                 }
                 else
@@ -158,7 +155,7 @@ namespace SyreLio.Tuner.Model.Velocity_Position
         {
             //Set the params which should change during the sweep
 
-            SineTestUnits newSignalInputType = DataModel.LoopMode == Loop.Position ? SineTestUnits.External : SineTestUnits.Velocity;
+            SineTestUnits newSignalInputType = DataModel.LoopMode == Loop.Position ? SineTestUnits.Position : SineTestUnits.Velocity;
             controllerParams.UpdateParamWithNumber("SE[1]", SineSweepUnitsValueByDriveVersion(newSignalInputType));
             //SE[1]: Signal Input - 2: Velocity, 3: External
             controllerParams.UpdateParamWithNumber("SE[4]", 0);

@@ -7,12 +7,10 @@ using System.Windows;
 using Common.Logging;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Resources.Properties;
-using SyreLio.Core.UI.WPF.Common;
 using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.Core.UI.WPF.ValidationRules;
 using SyreLio.Tuner.A;
-using SyreLio.Tuner.Model.SigGen;
-using SyreLio.Tuner.Model.Utils;
+using PlantType = SyreLio.Tuner.A.AG.VelocityPlantIdentType;
 using SyreLio.Tuner.Model.Validation;
 
 namespace SyreLio.Tuner.Model.Velocity_Position

@@ -1,20 +1,11 @@
 using SyreLio.Core.Base;
-using SyreLio.Core.Base.Communication;
-using SyreLio.Core.Base.DataSource;
-using SyreLio.Core.Base.ErrorProcessing;
-using SyreLio.Core.Base.ParamModel.Impl;
-using SyreLio.Core.Base.Util;
 using SyreLio.Core.Model;
-using SyreLio.Core.Model.Recorder.Action;
-using SyreLio.Core.Model.Recorder.DataSource;
 using SyreLio.Tuner.A;
 using SyreLio.Tuner.A.AA;
 using SyreLio.Tuner.A.AF;
 using SyreLio.Tuner.A.AG;
 using SyreLio.Tuner.A.AH;
 using SyreLio.Tuner.Model.AdvancedFilters;
-using SyreLio.Tuner.Model.AdvancedFiltersWindow;
-using SyreLio.Tuner.Model.Statistics;
 using SyreLio.Tuner.Model.Validation;
 
 using System;
@@ -24,12 +15,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Windows.Forms;
 using System.ComponentModel;
 using SyreLio.Core.Resources.Properties;
-using SyreLio.Core.Model.ParamModel.Impl;
-using SyreLio.Tuner.Model.Utils.Filters;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.Base.Components.ErrorProcessing;
-using SyreLio.Core.Model.Statistics;
-using SyreLio.Settings.Model.ToolSettings.TuningWizard;
 
 namespace SyreLio.Tuner.Model.Velocity_Position
 {

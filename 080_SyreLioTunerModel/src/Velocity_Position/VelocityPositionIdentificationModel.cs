@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using SyreLio.Core.UI.WPF.Converters.ValueConverters;
 using SyreLio.Core.UI.WPF.ValidationRules;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Target.Model.UserUnits;
@@ -11,7 +10,6 @@ using SyreLio.Tuner.Model.Properties;
 using SyreLio.Tuner.Model.UserUnits;
 using SyreLio.Tuner.Model.Validation;
 using Resources = SyreLio.Core.Resources.Properties.Resources;
-using SyreLio.Core.Model.UserInformationMessages;
 using SyreLio.Core.Model;
 using SyreLio.Core.Base.Strings;
 

@@ -4,8 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using Common.Logging;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Tuner.A;
-using SyreLio.Core.Model.Socket.Events;
-using SyreLio.Core.Model.Socket;
 using SyreLio.Tuner.A.AB;
 using SyreLio.Tuner.Model.Validation;
 using Microsoft.Practices.Prism.Events;

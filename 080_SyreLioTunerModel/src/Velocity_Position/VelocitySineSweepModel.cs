@@ -8,7 +8,6 @@ namespace SyreLio.Tuner.Model.Velocity_Position
     using SyreLio.Core.Model;
     using SyreLio.ErrorProcessing;
     using SyreLio.Target.Model.TargetDevices;
-    using SyreLio.Tools.Model.Controller;
     using SyreLio.Tuner.A;
     using SyreLio.Tuner.A.AG;
     using System.ComponentModel;
@@ -159,10 +158,10 @@ namespace SyreLio.Tuner.Model.Velocity_Position
             this.isNeedUnwrap = needUnwrap;
             this.gantryMaster = isGantryMaster; 
 
-            // Only open-loop-only runs that don't use a frequency table take the user's adaptive
+            // Only new-plant runs that don't use a frequency table take the user's adaptive
             // flag directly. Every other mode takes it from CurrentSettings, where at most one of
             // the two flags can be true.
-            if ((this.SineSweepData.SineSweepIdentificationMode == SineSweepOpenLoopIdentificationMode.OpenLoopOnly) && !this.SineSweepData.ExperimentFrequencies.ByFrequencyTable)
+            if ((this.SineSweepData.SineSweepIdentificationMode == SineSweepIdentificationMode.NewPlant) && !this.SineSweepData.ExperimentFrequencies.ByFrequencyTable)
             {
                 this.IsAdaptiveCurrent = this.SineSweepData.IsAdaptiveCurrent;
                 this._currentFromTable = false;

@@ -67,6 +67,16 @@ namespace SyreLio.Tuner.Model.Velocity_Position
     }
 
     /// <summary>
+    /// The sine sweep units (SE[1]) of firmware older than SineSweepUnitsFirmwareVersion.
+    /// </summary>
+    public enum SineTestUnitsOld
+    {
+        Encoder = 0,
+        Velocity = 1,
+        Current = 2
+    }
+
+    /// <summary>
     /// Values 0 to 14 are velocity plots, 15 to 26 position plots and 27 to 29 combined plants;
     /// keep new members inside their block.
     /// </summary>

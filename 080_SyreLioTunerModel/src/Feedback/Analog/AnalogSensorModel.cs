@@ -241,7 +241,7 @@ namespace SyreLio.Tuner.Model.Feedback.Analog
             // values are not overwritten.
             if (Socket == null || (OnInit && !initDefaults)) return;
             // A sensor with no control function gets a fixed filter value.
-            if (ControlFunctions == ControlFunctionEnum.None) { GlitchFilter = 250000; return; }
+            if (ControlFunctions == (int)ControlFunctionEnum.None) { GlitchFilter = 250000; return; }
             try
             {
                 float glitchFilter;

@@ -5,7 +5,6 @@ using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Target;
 using SyreLio.Tuner.Model.Commutation;
 using SyreLio.Tuner.Model.Properties;
-using SyreLio.Tuner.Model.Utilities;
 
 namespace SyreLio.Tuner.Model.Feedback.Analog
 {

@@ -43,8 +43,8 @@ namespace SyreLio.Tuner.Model.Feedback.EncoderQuad
         {
             if (initDefault)
             {
-                // Default FIR window is F4 for gantry axes and F0 otherwise.
-                FIRFilterWindowSize = GenericModel.AxisControlConfig == AxisControlEnum.Gantry ? SocketFilterWindowSize.F4 : SocketFilterWindowSize.F0;
+                // Default FIR window is F4 for gantry axes and Disabled (0) otherwise.
+                FIRFilterWindowSize = GenericModel.AxisControlConfig == AxisControlEnum.Gantry ? SocketFilterWindowSize.F4 : SocketFilterWindowSize.Disabled;
             }
             else
             {
@@ -90,7 +90,7 @@ namespace SyreLio.Tuner.Model.Feedback.EncoderQuad
         public void UpdateGlitchFilter(bool initDefaults = false)
         {
             if (Socket == null || (OnInit && !initDefaults)) return;
-            if (ControlFunctions == ControlFunctionEnum.None)
+            if (ControlFunctions == (int)ControlFunctionEnum.None)
             {
                 GlitchFilter = 10000000;
                 return;

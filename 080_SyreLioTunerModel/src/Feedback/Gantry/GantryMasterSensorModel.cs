@@ -1,8 +1,6 @@
 #region
 
-using SyreLio.Tools.Model.Base;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.Search;
 
 #endregion
 

@@ -1,7 +1,5 @@
 #region
 
-using SyreLio.Core.Search;
-using SyreLio.Tools.Model.Base;
 
 #endregion
 
@@ -114,7 +112,7 @@ namespace SyreLio.Tuner.Model.Feedback.Gantry
                         DriveDesignation = (DriveDesignationType)((int)GenericModel.PlannarAxisIdentity + 1);
                         switch (GenericModel.PlannarAxisIdentity)
                         {
-                            case PlannarAxisIdentityType.Master:
+                            case PlanarAxisIdentityEnum.X1:
                                 ExternalReference = SocketEnumEx.Socket2;
                                 PWMSynchronization = PWMSynchronization.Master;
                                 break;
@@ -130,7 +128,7 @@ namespace SyreLio.Tuner.Model.Feedback.Gantry
                         ConnectedPort = GenericModel.ComplimentaryPort;
                         switch (GenericModel.AxisIdentity)
                         {
-                            case AxisIdentityType.Master:
+                            case AxisIdentityEnum.Master:
                                 ExternalReference = SocketEnumEx.Socket2;
                                 DriveDesignation = DriveDesignationType.XMaster;
                                 PWMSynchronization = PWMSynchronization.Master;
@@ -146,7 +144,7 @@ namespace SyreLio.Tuner.Model.Feedback.Gantry
                         ConnectedPort = GenericModel.ComplimentaryPort;
                         switch (GenericModel.AxisIdentity)
                         {
-                            case AxisIdentityType.Master:
+                            case AxisIdentityEnum.Master:
                                 ExternalReference = SocketEnumEx.Socket0;
                                 DriveDesignation = DriveDesignationType.SynchronizedCurrentMaster;
                                 PWMSynchronization = PWMSynchronization.Master;
@@ -185,7 +183,7 @@ namespace SyreLio.Tuner.Model.Feedback.Gantry
             // A gantry master with commutation from the encoder gets window F4 only on default
             // init; other cases keep the base behaviour.
             if (initDefault && GenericModel.IsCommutationEncoder && GenericModel.AxisControlConfig == AxisControlEnum.Gantry &&
-                GenericModel.AxisIdentity == AxisIdentityType.Master)
+                GenericModel.AxisIdentity == AxisIdentityEnum.Master)
                 FIRFilterWindowSize = SocketFilterWindowSize.F4;
             else
                 base.InitSensorFilter(initDefault);
@@ -259,7 +257,7 @@ namespace SyreLio.Tuner.Model.Feedback.Gantry
             // changes.
             if (OnInit || Socket == null) return;
             if (GenericModel.AxisControlConfig == AxisControlEnum.Gantry &&
-                GenericModel.AxisIdentity == AxisIdentityType.Master)
+                GenericModel.AxisIdentity == AxisIdentityEnum.Master)
                 FIRFilterWindowSize = SocketFilterWindowSize.F4;
         }
         #endregion

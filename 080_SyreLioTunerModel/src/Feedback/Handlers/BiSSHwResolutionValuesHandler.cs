@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Tuner.Model.Feedback.SerialAbsolute;
-using SyreLio.Tuner.Model.Extensions.Interfaces;
 
 
 #endregion

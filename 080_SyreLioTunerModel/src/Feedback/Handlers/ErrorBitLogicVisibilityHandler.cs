@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Tuner.Model.Feedback.SerialAbsolute;
+using Resources = SyreLio.Core.Resources;
 
 namespace SyreLio.Tuner.Model.Feedback.Handlers
 {

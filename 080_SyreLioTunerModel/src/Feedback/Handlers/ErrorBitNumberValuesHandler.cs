@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Tuner.Model.Feedback.SerialAbsolute;
+using Resources = SyreLio.Core.Resources;
 
 namespace SyreLio.Tuner.Model.Feedback.Handlers
 {

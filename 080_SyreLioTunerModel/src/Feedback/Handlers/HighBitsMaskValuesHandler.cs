@@ -5,6 +5,7 @@ using System.Linq;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Tuner.Model.Feedback.Analog;
 using SyreLio.Tuner.Model.Feedback.SerialAbsolute;
+using Resources = SyreLio.Core.Resources;
 
 namespace SyreLio.Tuner.Model.Feedback.Handlers
 {

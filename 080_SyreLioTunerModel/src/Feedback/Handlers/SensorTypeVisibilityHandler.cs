@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using SyreLio.Core.EASConfiguration;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 
 namespace SyreLio.Tuner.Model.Feedback.Handlers

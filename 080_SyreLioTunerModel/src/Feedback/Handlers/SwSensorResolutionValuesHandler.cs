@@ -2,9 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using SyreLio.Core.EASConfiguration;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.Utils;
 
 namespace SyreLio.Tuner.Model.Feedback.Handlers
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Tuner.Model.Feedback.SerialAbsolute;
+using Resources = SyreLio.Core.Resources;
 
 namespace SyreLio.Tuner.Model.Feedback.Handlers
 {

@@ -3,9 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using SyreLio.Core.EASConfiguration;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.Utils;
 using SyreLio.Tuner.Model.Feedback.SerialAbsolute;
 
 namespace SyreLio.Tuner.Model.Feedback.Handlers

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Core.EASConfiguration;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Model;
 using InputFilterType = SyreLio.Tuner.Model.Feedback.InputFilterType;

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Kernel;
 
 namespace SyreLio.Tuner.Model.Feedback.Miscellaneous
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using SyreLio.Core.Base;
-using SyreLio.Core.Base.Events;
-using SyreLio.Core.Base.Exceptions;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Interfaces;
 using SyreLio.Tuner.Model.Feedback.PulseAndDirection;
@@ -437,7 +435,7 @@ namespace SyreLio.Tuner.Model.Feedback.Miscellaneous
                 {
                     var ca47 = PageModel.ToolModel.GetBestParamValueAsInteger("CA[47]");
                     var sensorInCa47 = (SensorID)PageModel.ToolModel.GetBestParamValueAsInteger(String.Format("CA[4{0}]", ca47));
-                    if (sensorInCa47 != SensorID.None
+                    if (sensorInCa47 != SensorID.Undefined
                         && GenericModel.UseDigitalHalls)
                     {
                         retVal[1] = true;
@@ -454,7 +452,7 @@ namespace SyreLio.Tuner.Model.Feedback.Miscellaneous
         {
             // Returns the first pin whose cell is free. With forDirection, the pin already chosen
             // as PWMPin is passed over. The array needs at least three cells.
-            var retVal = PinSelection.Empty; // default = no pins available
+            var retVal = PinSelection.NC; // default = no pins available
             for (int i = 0; i < 3; i++)
             {
                 if (!illegalPins[i] && 

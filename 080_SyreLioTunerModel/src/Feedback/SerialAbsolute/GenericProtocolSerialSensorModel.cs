@@ -1,6 +1,5 @@
 namespace SyreLio.Tuner.Model.Feedback.SerialAbsolute
 {
-    using Xml;
 
     /// <summary>
     /// Base for generic serial protocols; error bit number, logic, protocol bits and LSB position

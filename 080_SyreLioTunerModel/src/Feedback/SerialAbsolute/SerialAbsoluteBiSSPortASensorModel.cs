@@ -1,6 +1,5 @@
 namespace SyreLio.Tuner.Model.Feedback.SerialAbsolute
 {
-    using Xml;
 
     public class SerialAbsoluteBiSSPortASensorModel : SerialAbsoluteSensorModel
     {

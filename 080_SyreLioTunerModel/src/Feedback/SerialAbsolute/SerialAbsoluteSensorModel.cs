@@ -10,7 +10,6 @@ namespace SyreLio.Tuner.Model.Feedback.SerialAbsolute
     using SyreLio.Tuner.Model.Commutation;
     using SyreLio.Tuner.Model.Properties;
 
-    using Xml;
 
     /// <summary>
     /// Base model for serial absolute encoders; maps CA[8], CA[35], CA[36], CA[58]-CA[62], CA[95]

@@ -32,7 +32,7 @@ namespace SyreLio.Tuner.Model.Feedback.SerialAbsolute
                         HwSensorResolution = _encoderType == YaskawaEncoderType.Absolute ? 16 : 13;
                         
                         // Incremental types have no multiturn data.
-                        if (_encoderType == YaskawaEncoderType.Incremental1 || _encoderType == YaskawaEncoderType.Incremental3)
+                        if (_encoderType == YaskawaEncoderType.Incremental || _encoderType == YaskawaEncoderType.Incremental3)
                         {
                             RotaryMultiturnResolution = 0;
                             HighBitsMask = HighBitsMask.F0;
@@ -63,7 +63,7 @@ namespace SyreLio.Tuner.Model.Feedback.SerialAbsolute
             }
             else
             {
-                EncoderType = YaskawaEncoderType.Incremental1;
+                EncoderType = YaskawaEncoderType.Incremental;
             }
         }
 
@@ -103,7 +103,7 @@ namespace SyreLio.Tuner.Model.Feedback.SerialAbsolute
         {
             // Each encoder type has its own allowed set; values outside it fall back to the first
             // entry, except for Incremental3, which is clamped to the 8 to 20 range.
-            if (EncoderType == YaskawaEncoderType.Incremental1)
+            if (EncoderType == YaskawaEncoderType.Incremental)
             {
                 // CA[59] = 13, 17 or 19
                 switch (ca59)
