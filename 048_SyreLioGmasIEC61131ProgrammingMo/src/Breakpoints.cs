@@ -206,7 +206,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                             // When the language number does not parse, the language stays ANY.
                             if (int.TryParse(sfcInfos[2], NumberStyles.Any, CultureInfo.InvariantCulture, out lang))
                             {
-                                EnumHelper.SetValue(ref sfcLevelTwoLanguage, lang, EnumHelper.EnumDefaultValue.Default);
+                                EnumHelper.SetValue(ref sfcLevelTwoLanguage, lang, EnumHelper.EnumDefaultValue.NoVal);
                             }
                         }
 

@@ -8,10 +8,7 @@ using SyreLio.GmasIEC61131Programming.Helper;
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Wrappers;
 using SyreLio.GmasIEC61131Programming.Wrappers.K5;
-using Specifications = SyreLio.GmasIEC61131Programming.Wrappers.Utilities.Specifications;
 using System.Globalization;
-using SyreLio.GmasIEC61131Programming.Wrappers.Resources;
-using SyreLio.GmasIEC61131Programming.Wrappers.K5Defines;
 
 namespace SyreLio.GmasIEC61131Programming.Model
 {

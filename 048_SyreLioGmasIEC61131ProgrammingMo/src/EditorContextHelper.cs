@@ -1,4 +1,5 @@
 using System;
+using SyreLio.Core.Base.Utils;
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 
@@ -25,8 +26,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
 
             Int32 caret = editor.GetCaret();
             // The caret packs the character in the low word and the line in the high word.
-            charNumberX = BitHelper32.LoWord32(caret);
-            lineNumberY = BitHelper32.HiWord32(caret);
+            charNumberX = BitHelper32.LoWord32((uint)caret);
+            lineNumberY = BitHelper32.HiWord32((uint)caret);
             return true;
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Specialized;
 using System.Runtime.InteropServices;
 using SyreLio.GmasIEC61131Programming.Wrappers;
+using K5 = SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Model
 {

@@ -7,10 +7,7 @@ using SyreLio.GmasIEC61131Programming.Helper;
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Wrappers;
 using SyreLio.GmasIEC61131Programming.Wrappers.K5;
-using Specifications = SyreLio.GmasIEC61131Programming.Wrappers.Utilities.Specifications;
-using SyreLio.GmasIEC61131Programming.Wrappers.Resources;
 using SyreLio.ErrorProcessing;
-using SyreLio.GmasIEC61131Programming.Wrappers.K5Defines;
 using System.Globalization;
 
 namespace SyreLio.GmasIEC61131Programming.Model

@@ -6,6 +6,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Xml;
 using SyreLio.GmasIEC61131Programming.Wrappers;
+using K5 = SyreLio.GmasIEC61131Programming.Wrappers.K5;
 using FB_Size = System.UInt32;
 
 namespace SyreLio.GmasIEC61131Programming.Model
@@ -431,7 +432,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 // Only the array flag is kept here, not the real array size. Outputs always pass 0
                 // for this value.
                 var pinTypeArraySize = isArray ? ParameterTypeArray : ParameterTypeBasic;
-                var attrib = K5.DBReg.IsBlockInputRef(hBlock, i) ? ProgramParameterAttribute.InputRef : ProgramParameterAttribute.InputBasic;
+                var attrib = K5.DBReg.IsBlockInputRef(hBlock, i) ? ProgramParameterAttribute.InOut : ProgramParameterAttribute.Input;
                 pParams.Add(new ProgramParameter(project, 0, inpPinName, "", attrib, pinTypeName, pinTypeArraySize, 0));
             }
             for (uint i = 0; i < outputCount; i++)

@@ -5,6 +5,13 @@ namespace SyreLio.GmasIEC61131Programming.Model
 {
     public class FolderModel : ProjectContainer
     {
+        /// <summary>
+        /// For the XML serializer: a folder without name or project, at the root.
+        /// </summary>
+        public FolderModel() : this(string.Empty, null)
+        {
+        }
+
         public FolderModel(string name, ProjectModel prj) :
             base(name, prj)
         {

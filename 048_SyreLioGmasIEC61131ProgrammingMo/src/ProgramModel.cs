@@ -9,7 +9,6 @@ using SyreLio.GmasIEC61131Programming.Wrappers.K5License;
 
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 
-using SyreLio.GmasIEC61131Programming.Model.Compilation;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 
 namespace SyreLio.GmasIEC61131Programming.Model

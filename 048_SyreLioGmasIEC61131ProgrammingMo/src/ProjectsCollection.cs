@@ -175,9 +175,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
         /// </summary>
         public void SetProjectAsActive(string projectName)
         {
-            // ContainsKey ignores case but the indexer does not, so a name differing only in case
-            // throws KeyNotFoundException here.
-            activeProject = ContainsKey(projectName) ? this[projectName] : null;
+            // Looked up like ContainsKey, without regard to case.
+            activeProject = this.GetProject(projectName);
         }
 
         /// <summary>
@@ -478,7 +477,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
             if (!projects.ContainsKey(name))
                 return null;
 
-            return projects[name];
+            // The key is found the way ContainsKey finds it, without regard to case.
+            return projects[projects.Keys.First(key => string.Compare(key, name, StringComparison.InvariantCultureIgnoreCase) == 0)];
         }
 
         /// <summary>

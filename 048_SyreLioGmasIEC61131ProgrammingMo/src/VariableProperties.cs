@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xaml;
 using System.Xml.Serialization;
 using SyreLio.Core.UI.DynamicProperty;
-using SyreLio.GmasIEC61131Programming.Helpers;
 using SyreLio.GmasIEC61131Programming.Model.TypeEditors;
 
 namespace SyreLio.GmasIEC61131Programming.Model {

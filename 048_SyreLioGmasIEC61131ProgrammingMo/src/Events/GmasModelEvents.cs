@@ -1,4 +1,3 @@
-using SyreLio.GmasIEC61131Programming.Model.Output;
 
 namespace SyreLio.GmasIEC61131Programming.Model.Events
 {

@@ -483,7 +483,7 @@ namespace SyreLio.GmasIEC61131Programming.Model.Events
                 return null;
             }
 
-            return ProgrammingModel.Projects[projectName];
+            return ProgrammingModel.Projects.GetProject(projectName);
         }
 
         /// <summary>

@@ -151,6 +151,8 @@ namespace SyreLio.GmasIEC61131Programming.Model.Events
         /// <summary>
         /// Adding a new member after this one keeps all existing numeric values unchanged.
         /// </summary>
-        FindFolderInTheTree
+        FindFolderInTheTree,
+        StructuresUpdateOnTree,
+        FunctionBlockUpdateOnTree
     }
 }

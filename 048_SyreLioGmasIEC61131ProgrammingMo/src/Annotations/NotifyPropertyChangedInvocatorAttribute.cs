@@ -1,0 +1,20 @@
+using System;
+
+namespace SyreLio.GmasIEC61131Programming.Model.Annotations
+{
+	/// <summary>
+	/// Marks a method that raises PropertyChanged for the property named by its argument.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+	{
+		public NotifyPropertyChangedInvocatorAttribute() { }
+
+		public NotifyPropertyChangedInvocatorAttribute(string parameterName)
+		{
+			ParameterName = parameterName;
+		}
+
+		public string ParameterName { get; private set; }
+	}
+}
