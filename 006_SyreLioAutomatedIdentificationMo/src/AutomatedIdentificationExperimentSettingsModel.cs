@@ -170,14 +170,14 @@ namespace SyreLio.AutomatedIdentification.Model
             // property handlers are attached from the start.
             SineSweepData = new VelocitySineSweepDataModel()
                             {
-                                CurrentSettings = CurrentSettings.Manual
+                                CurrentSettings = CurrentSettings.FixedCurrent
                             };
 
             FastIdData = new VelocityFastIdDataModel();
 
             BodeVerificationData = new VelocityPositionBodeVerificationDataModel()
              {
-                 LoopMode = Tuner.Model.Loop.SpdClosedLoop
+                 LoopMode = Tuner.Model.Loop.Velocity
              };
 
             // Default dwell time for a new settings object.
@@ -192,7 +192,7 @@ namespace SyreLio.AutomatedIdentification.Model
                     // Keeps IsAdaptiveCurrent in step with CurrentSettings; it is true only when
                     // Adaptive is selected.
                     SineSweepData.IsAdaptiveCurrent = (SineSweepData.CurrentSettings ==
-                        CurrentSettings.Adaptive);
+                        CurrentSettings.AdaptiveCurrent);
                     break;
             }
         }

@@ -1,10 +1,8 @@
-using SyreLio.Tuner.Model.Generator;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.Core.Base;
 using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.Tuner.Model;
 using Common.Logging;
-using SyreLio.Core.Base.Serialization;
 
 namespace SyreLio.AutomatedIdentification.Model
 {

@@ -2,10 +2,7 @@ using System;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Settings.Model;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.Filter;
 using SyreLio.Tuner.Model.Velocity_Position;
-using SyreLio.Tuner.Model.Velocity_Position.Experiments;
-using SyreLio.Core.Base.Serialization;
 
 namespace SyreLio.AutomatedIdentification.Model
 {

@@ -5,7 +5,6 @@ using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.GallerexControlLoopGadget;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -1,7 +1,6 @@
 using System;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using System.Windows.Input;
-using SyreLio.Core.Base.Serialization;
 
 namespace SyreLio.AutomatedIdentification.Model.ExperimentProcess
 {
