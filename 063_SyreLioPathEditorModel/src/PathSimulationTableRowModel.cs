@@ -173,7 +173,7 @@ namespace SyreLio.PathEditor.Model
         {
             RaisePropertyChanged("IsGroupTarget");
 
-            if (_target == null || _target.TargetType != TargetType.GMASGroup)
+            if (_target == null || _target.TargetType != TargetType.Group)
             {
                 if (_target == null)
                 {
