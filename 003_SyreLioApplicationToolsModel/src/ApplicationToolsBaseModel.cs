@@ -1,10 +1,7 @@
 using SyreLio.Core;
-using SyreLio.Core.DataTypes;
-using SyreLio.Core.Model.DataDispatcher.Parameters;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.WPF;
 using SyreLio.ErrorProcessing;
-using SyreLio.Target.Model.DataTypes.TargetDevices.EASCAN;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using System;

@@ -1,7 +1,6 @@
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using SyreLio.Core.UI;
 using SyreLio.GmasScriptManager.Model.Commands;
-using SyreLio.GmasScriptManager.Model.Resources;
 #pragma warning disable 618
 using Microsoft.Practices.Prism.Commands;
 #pragma warning restore 618

@@ -23,7 +23,7 @@ namespace SyreLio.GmasScriptManager.Command
                 // added to the same action inside the loop.
                 var commentUndoAction = new Model.UndoCommands.CommentCommandUndoAction();
                 toolModel.ScriptModel.UndoRedoManager.AddUndoCommand(commentUndoAction);
-                foreach (var scriptCommand in toolModel.ScriptModel.SelectedCommands)
+                foreach (Model.Commands.ScriptCommand scriptCommand in toolModel.ScriptModel.SelectedCommands)
                 {
                     scriptCommand.IsCommented = true;
                     commentUndoAction.AddCommandToList(scriptCommand);

@@ -4,12 +4,10 @@ using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.GmasScriptManager.Model;
 using SyreLio.GmasScriptManager.Model.Commands;
-using SyreLio.GmasScriptManager.Model.Resources;
 using System;
 using System.Linq;
 using Common.Logging;
 using SyreLio.ErrorProcessing;
-using SyreLio.GmasScriptManager.Model.PropertyList;
 using SyreLio.Tools.Model;
 using System.Windows.Forms;
 using System.Threading;
@@ -23,7 +21,7 @@ namespace SyreLio.GmasScriptManager.Command
         {
             // A paused script counts as active here too, so it must also be stopped before the
             // target changes.
-            if (GmasScriptRuntimeModel.IsRunningState(runtimeModel.RunningState) || runtimeModel.RunningState == GmasScriptRunningState.Paused)
+            if (GmasScriptRuntimeModel.IsRunningState(runtimeModel.RunningState) || runtimeModel.RunningState == GmasScriptRunningState.Pause)
             {
                 // need to stop the script runtime before changing the target
                 var oldTarget = toolModel.GetScirptNameByGmasName(runtimeModel.SelectedGmasTarget);
@@ -32,7 +30,7 @@ namespace SyreLio.GmasScriptManager.Command
                 var newTarget = toolModel.SelectedGmasTarget.Name;
                 if (MessagePanel.ShowQuestionMessagePanel(Properties.Resources.StopRuntimeScriptMessageTitle, string.Format(Properties.Resources.StopRuntimeScriptMessage, oldTarget, scriptState, oldTarget1, newTarget), System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                 {
-                    runtimeModel.RunningState = GmasScriptRunningState.Stopped;
+                    runtimeModel.RunningState = GmasScriptRunningState.Stop;
                     // Short pause after setting Stopped, before the runtime is given the new
                     // target.
                     Thread.Sleep(100);
@@ -63,15 +61,15 @@ namespace SyreLio.GmasScriptManager.Command
             {
                 if (isStopped)
                 {
-                    // A full stop, a backtrack, or no current command starts over from the first
-                    // command. Any other stopped state resumes at the current command.
-                    if (runtimeModel.RunningState == GmasScriptRunningState.Stopped || runtimeModel.RunningState == GmasScriptRunningState.Backtrack || 
+                    // A full stop or no current command starts over from the first command. Any
+                    // other stopped state (pause, error) resumes at the current command.
+                    if (runtimeModel.RunningState == GmasScriptRunningState.Stop ||
                         runtimeModel.ScriptModel.CurrentCommand == null)
                     {
                         runtimeModel.CurrentCommandIndex = 0;
                         runtimeModel.ScriptModel.CurrentCommand = runtimeModel.GetCurrentCommand();
                     }
-                    runtimeModel.RunningState = GmasScriptRunningState.Running;
+                    runtimeModel.RunningState = GmasScriptRunningState.Run;
                 }
             }
         }

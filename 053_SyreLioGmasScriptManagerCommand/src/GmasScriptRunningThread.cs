@@ -98,19 +98,19 @@ namespace SyreLio.GmasScriptManager.Command
                 _resetEvent.WaitOne();
                 switch (_runtimeModel.RunningState)
                 {
-                    case GmasScriptRunningState.Stopping:
+                    case GmasScriptRunningState.Stop:
                         StopRunning();
                         break;
-                    case GmasScriptRunningState.Running:
+                    case GmasScriptRunningState.Run:
                         RunCommand();
                         break;
-                    case GmasScriptRunningState.Pausing:
+                    case GmasScriptRunningState.Pause:
                         PauseRunning();
                         break;
-                    case GmasScriptRunningState.Stepping:
+                    case GmasScriptRunningState.Step:
                         this.Step();
                         break;
-                    case GmasScriptRunningState.ErrorOccur:
+                    case GmasScriptRunningState.Error:
                         StopRunning();
                         break;
                 }
@@ -128,7 +128,7 @@ namespace SyreLio.GmasScriptManager.Command
             if (RuntimeModel.ScriptModel.CurrentCommand == null)
             {
                 RuntimeModel.ScriptModel.CurrentCommand = RuntimeModel.GetCurrentCommand();
-                RuntimeModel.RunningState = GmasScriptRunningState.Pausing;
+                RuntimeModel.RunningState = GmasScriptRunningState.Pause;
             }
             else
             {
@@ -137,16 +137,16 @@ namespace SyreLio.GmasScriptManager.Command
 
                 // The step ends in a pause only when the index moved; past the last command, it
                 // stops instead.
-                if (RuntimeModel.RunningState == GmasScriptRunningState.Stepping && index != RuntimeModel.CurrentCommandIndex)
+                if (RuntimeModel.RunningState == GmasScriptRunningState.Step && index != RuntimeModel.CurrentCommandIndex)
                 {
                     //If the last command has been running, the new status is Stopping
                     if (RuntimeModel.CurrentCommandIndex < RuntimeModel.ScriptModel.CommandList.Count)
                     {
-                        RuntimeModel.RunningState = GmasScriptRunningState.Pausing;
+                        RuntimeModel.RunningState = GmasScriptRunningState.Pause;
                     }
                     else
                     {
-                        RuntimeModel.RunningState = GmasScriptRunningState.Stopping;
+                        RuntimeModel.RunningState = GmasScriptRunningState.Stop;
                     }
                 }
             }
@@ -223,7 +223,7 @@ namespace SyreLio.GmasScriptManager.Command
                 }
                 else
                 {
-                    _runtimeModel.RunningState = GmasScriptRunningState.Stopping;
+                    _runtimeModel.RunningState = GmasScriptRunningState.Stop;
                 }
             }
             catch (Exception exception)
@@ -247,7 +247,7 @@ namespace SyreLio.GmasScriptManager.Command
 
         private void OnHandleError(String errMessage)
         {
-            _runtimeModel.RunningState = GmasScriptRunningState.ErrorOccur;
+            _runtimeModel.RunningState = GmasScriptRunningState.Error;
             _runtimeModel.ErrorMessage = errMessage;
             // Lets every LoopOnAxesCommand restore its old target values after an error stops the
             // run.
@@ -263,7 +263,7 @@ namespace SyreLio.GmasScriptManager.Command
         private ScriptCommand NextCommand(ScriptCommand command, int index)
         {
             //If there was an exception in the last command, continue to the next command
-            if (_runtimeModel.RunningState == GmasScriptRunningState.ErrorOccur)
+            if (_runtimeModel.RunningState == GmasScriptRunningState.Error)
             {
                 // After an error the index stays on the failing command, so the position shows
                 // where the run stopped.
@@ -290,13 +290,13 @@ namespace SyreLio.GmasScriptManager.Command
                     // cleared.
                     if (_runtimeModel.CommandToPauseOn != null && _runtimeModel.CommandToPauseOn == command)
                     {
-                        _runtimeModel.RunningState = GmasScriptRunningState.Pausing;
+                        _runtimeModel.RunningState = GmasScriptRunningState.Pause;
                         _runtimeModel.CommandToPauseOn = null;
                     }
                 }
                 else
                 {
-                    _runtimeModel.RunningState = GmasScriptRunningState.Stopping;
+                    _runtimeModel.RunningState = GmasScriptRunningState.Stop;
                 }
             }
 
@@ -330,7 +330,7 @@ namespace SyreLio.GmasScriptManager.Command
             {
                 // A stop while paused is handled here, because the parked thread cannot see the
                 // new state.
-                if (oldState == GmasScriptRunningState.Pausing && newState == GmasScriptRunningState.Stopping)
+                if (oldState == GmasScriptRunningState.Pause && newState == GmasScriptRunningState.Stop)
                 {
                     #region Invoke Stop Thread
                     StopRunning();

@@ -120,7 +120,24 @@ namespace SyreLio.Target.Model
 		EASComponents = 52,
 		EASPIDLoop = 53,
 		GallerexDrive = 54,
-		Etherviser = 55
+		Etherviser = 55,
+		Unknown = 56,
+		Adapter = 57,
+		VirtualAdapter = 58,
+		VirtualDemoSystem = 59,
+		VirtualGmas = 60,
+		MaxelGmas = 61,
+		MpMotionViriualAxisGmas = 62,
+		GMAS_GroupGantry = 63,
+		Smarteye = 64,
+		GMAS_EthercatStack = 65,
+		GMAS_CanStack = 66,
+		DriveController = 67,
+		DualChannelDriveController = 68,
+		GMASDrive = 69,
+		GMASMicroDrive = 70,
+		GMASSlimDrive = 71,
+		MERCURY = 72
 	}
 
 	/// <summary>

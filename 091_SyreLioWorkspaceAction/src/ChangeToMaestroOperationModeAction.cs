@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
+using MMC_BOOLEAN_PARAMETER_LIST_ENUM = DraleLix.GMAS.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
@@ -56,7 +57,7 @@ namespace SyreLio.Workspace.Action
                 DeviceErrorMessage lastErrMessage;
                 int operationMode;
                 var res = gmas.GetGMASOperationMode(out operationMode, ref err);
-                if (res != COMMAND_RESULT.CR_OK)
+                if (res != COMMAND_RESULT.COMMAND_OK)
                 {
                     DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                     ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -85,7 +86,7 @@ namespace SyreLio.Workspace.Action
                 }
 
                 res = gmas.ChangeToOperationMode(ref err);
-                if (res != COMMAND_RESULT.CR_OK)
+                if (res != COMMAND_RESULT.COMMAND_OK)
                 {
                     DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                     ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -115,7 +116,7 @@ namespace SyreLio.Workspace.Action
 
                     // A nonzero asynchronous detection error is the more specific reason and is
                     // shown in place of the generic timeout message.
-                    if ((res == COMMAND_RESULT.CR_OK) && (lerr != 0))
+                    if ((res == COMMAND_RESULT.COMMAND_OK) && (lerr != 0))
                     {
                         DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality((int)lerr, targetModel.Version, out lastErrMessage);
                         ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -149,7 +150,7 @@ namespace SyreLio.Workspace.Action
                 int operationMode;
                 var gmas = targetModel.Communication as IGMASCommunication;
                 var res = gmas.GetGMASOperationMode(out operationMode, ref err);
-                if (res == COMMAND_RESULT.CR_OK && operationMode == 0)
+                if (res == COMMAND_RESULT.COMMAND_OK && operationMode == 0)
                 {
                     (targetModel as MaestroTargetModel).IsOperationalMode = true;
                     break;

@@ -27,7 +27,7 @@ namespace SyreLio.Workspace.Action
             DeviceErrorMessage lastErrMessage;
             int operationMode;
             var res = gmas.GetGMASOperationMode(out operationMode, ref err);
-            if (res != Communication.Base.COMMAND_RESULT.CR_OK)
+            if (res != Communication.Base.COMMAND_RESULT.COMMAND_OK)
             {
                 DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                 ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -42,14 +42,14 @@ namespace SyreLio.Workspace.Action
 
                 // The motors must be off before leaving operational mode; if the check fails the
                 // mode is left as it is.
-                if (!GMASStateVerification.CheckMaestroStateUtil(maestro, out bool drvChecked, out DeviceErrorMessage moreErr, title, VerificationStates.AxesOff))
+                if (!GMASStateVerification.CheckMaestroStateUtil(maestro, out bool drvChecked, out DeviceErrorMessage moreErr, title, VerificationStates.AxesMotorIsOff))
                 {
                     log.Error("failed to turn off the motors");
                     return;
                 }
 
                 res = gmas.ChangeToPreOPMode(ref err);
-                if (res != Communication.Base.COMMAND_RESULT.CR_OK)
+                if (res != Communication.Base.COMMAND_RESULT.COMMAND_OK)
                 {
                     DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                     ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);

@@ -1,4 +1,3 @@
-using SyreLio.Communication.Controller;
 using SyreLio.Controller.Action;
 using SyreLio.ErrorProcessing;
 using SyreLio.Main.Model;
@@ -93,6 +92,30 @@ namespace SyreLio.Workspace.Action
             {
                 Cursor.Current = Cursors.Default;
             }
+        }
+
+        /// <summary>
+        /// Seconds to wait for the controller's master to become operational.
+        /// </summary>
+        private readonly int OperationalModeTimeout = 30;
+
+        /// <summary>
+        /// Waits, checking once a second, until the controller's master is operational; false when
+        /// it is not within OperationalModeTimeout. With no drives to connect there is nothing to
+        /// wait for.
+        /// </summary>
+        private bool WaiteOperationalMode(TargetModel maestro, int drivesCount)
+        {
+            if (drivesCount == 0)
+                return true;
+            for (int i = 0; i < OperationalModeTimeout; i++)
+            {
+                if (MaestroActionUtils.IsMasterOperational(maestro))
+                    return true;
+                System.Threading.Thread.Sleep(1000);
+            }
+            log.Error("The master of " + maestro.Name + " is not operational");
+            return false;
         }
 
         public IActionBase Action { get; set; }

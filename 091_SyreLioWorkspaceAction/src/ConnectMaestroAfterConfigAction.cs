@@ -1,4 +1,3 @@
-using SyreLio.Communication.Controller;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Target.Model.TargetDevices;
 

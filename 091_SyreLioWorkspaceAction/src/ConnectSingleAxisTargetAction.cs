@@ -85,7 +85,7 @@ namespace SyreLio.Workspace.Action
                 {
                     _target = singleAxisTargetModel;
 
-                    if (_target.CommunicationInfo == null || _target.CommunicationInfo.Type == SenderTypes.none)
+                    if (_target.CommunicationInfo == null || _target.CommunicationInfo.Type == SenderTypes.Offline)
                     {
                         // With no communication type there is nothing to open; the finally block
                         // still closes the dialog and publishes the end event.
@@ -127,7 +127,7 @@ namespace SyreLio.Workspace.Action
 
                     if (_target.Connected)
                     {
-                        _target.InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.CommunicationChannelEstablished));
+                        _target.InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.Connect));
                     }
                     if (_target.Connected)
                     {
@@ -170,7 +170,7 @@ namespace SyreLio.Workspace.Action
                     // the generic cannot-connect message is not shown a second time.
                     if (!target.Connected && this.produceErrorMessage)
                     {
-                        if (target.TargetType == TargetType.Maestro || target.TargetType == TargetType.MaestroPro)
+                        if (target.TargetType == TargetType.DriveNGGMASHost || target.TargetType == TargetType.DriveSimpleIQGMASHost)
                         {
                             this._loadingControl.Dispatcher.Invoke(
                                 new ThreadStart(
@@ -225,7 +225,7 @@ namespace SyreLio.Workspace.Action
             {
                 // Over EtherCAT or TCP/IP the drive is reached through its parent GMAS target,
                 // which must be connected first.
-                if (_target.CommunicationInfo.Type == SenderTypes.EtherCAT || _target.CommunicationInfo.Type == SenderTypes.TCP_IP)
+                if (_target.CommunicationInfo.Type == SenderTypes.GMASTCPEtherCAT || _target.CommunicationInfo.Type == SenderTypes.GMASTCPCAN)
                 {
                     MaestroTargetModel maestro =
                         MainModel.Instance.Workspace.Targets.GetTarget(_target.ParentGMASName, TargetType.GMAS, string.Empty) as MaestroTargetModel;
@@ -339,8 +339,8 @@ namespace SyreLio.Workspace.Action
                 // treated as a plain connection failure. Otherwise it means the drive is in boot
                 // mode, and the user is offered a firmware download.
                 case ProductInfoLoadErrors.Timeout:
-                    if (this._target.TargetType == TargetType.Maestro || this._target.TargetType == TargetType.MaestroPro
-                        || (this._target.CommunicationInfo.Type == SenderTypes.Serial && !this._target.IsPlatinumDrive()))
+                    if (this._target.TargetType == TargetType.DriveNGGMASHost || this._target.TargetType == TargetType.DriveSimpleIQGMASHost
+                        || (this._target.CommunicationInfo.Type == SenderTypes.SerialSinglePeer && !this._target.IsPlatinumDrive()))
                     {
                         this._target.Disconnect();
                         this._target.Communication = null;
@@ -398,14 +398,15 @@ namespace SyreLio.Workspace.Action
 
         /// <summary>
         /// Rejects a drive whose hardware family does not match the chosen target type. A Silver
-        /// amplifier needs Maestro or GOLD, and a Gold amplifier needs MaestroPro or SIMPLIQ. On a
-        /// mismatch the target is disconnected and false is returned.
+        /// amplifier needs DriveNGGMASHost or DriveNG, and a Gold amplifier needs
+        /// DriveSimpleIQGMASHost or DriveSimpleIQ. On a mismatch the target is disconnected and
+        /// false is returned.
         /// </summary>
         protected bool CheckProductFamily(GallerexProductInfo pi)
         {
             if (pi.HardwareType == DriveHardwareType.SilverAmplifier
-                && _target.TargetType != TargetType.Maestro
-                && _target.TargetType != TargetType.GOLD)
+                && _target.TargetType != TargetType.DriveNGGMASHost
+                && _target.TargetType != TargetType.DriveNG)
             {
                 this._target.Disconnect();
                 this._loadingControl.Dispatcher.Invoke(
@@ -423,7 +424,7 @@ namespace SyreLio.Workspace.Action
                 return false;
             }
 
-            if (pi.HardwareType == DriveHardwareType.GoldAmplifier && _target.TargetType != TargetType.MaestroPro && _target.TargetType != TargetType.SIMPLIQ)
+            if (pi.HardwareType == DriveHardwareType.GoldAmplifier && _target.TargetType != TargetType.DriveSimpleIQGMASHost && _target.TargetType != TargetType.DriveSimpleIQ)
             {
                 this._target.Disconnect();
                 this._loadingControl.Dispatcher.Invoke(
@@ -600,7 +601,7 @@ namespace SyreLio.Workspace.Action
             this._target.StatusRegister = statusRegister;
 
             motorIsEnabled = this._target.CurrentStatus.MotorIsEnabled;
-            motorInRecording = this._target.CurrentStatus.RecordingState == RrFlag.Recording || this._target.IsInRecordingMode;
+            motorInRecording = this._target.CurrentStatus.RecordingState == RrFlag.RProgress || this._target.IsInRecordingMode;
             programRunning = this._target.CurrentStatus.ProgramStatus == SyreLio.Core.Programs.ProgramStatus.RUN;
 
             if (motorIsEnabled || motorInRecording || programRunning)

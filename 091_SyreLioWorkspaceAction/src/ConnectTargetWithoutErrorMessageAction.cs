@@ -1,5 +1,4 @@
 using SyreLio.Communication.Base;
-using SyreLio.Communication.Controller;
 using SyreLio.Communication.Drive;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;

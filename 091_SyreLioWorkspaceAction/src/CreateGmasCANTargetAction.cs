@@ -19,7 +19,7 @@ namespace SyreLio.Workspace.Action
 
         protected override TargetType TargetType
         {
-            get { return TargetType.GmasCAN; }
+            get { return TargetType.GMASCAN; }
         }
 
         protected override bool CreatingFolder
@@ -36,7 +36,7 @@ namespace SyreLio.Workspace.Action
     {
         protected override TargetType TargetType
         {
-            get { return TargetType.PmasCAN; }
+            get { return TargetType.PMASCAN; }
         }
 
     }

@@ -19,7 +19,7 @@ namespace SyreLio.Workspace.Action
 
         protected override TargetType TargetType
         {
-            get { return TargetType.GmasEtherCAT; }
+            get { return TargetType.GMAS; }
         }
 
         protected override bool CreatingFolder
@@ -36,7 +36,7 @@ namespace SyreLio.Workspace.Action
     {
         protected override TargetType TargetType
         {
-            get { return TargetType.PmasEtherCAT; }
+            get { return TargetType.PMAS; }
         }
     }
 }

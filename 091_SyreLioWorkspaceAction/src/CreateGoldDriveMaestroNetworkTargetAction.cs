@@ -15,7 +15,7 @@ namespace SyreLio.Workspace.Action
 
         protected override TargetType TargetType
         {
-            get { return TargetType.SimDrive_NETWORK; }
+            get { return TargetType.DriveNGGMASNetwork; }
         }
 
         protected override bool SaveResId
@@ -39,7 +39,7 @@ namespace SyreLio.Workspace.Action
 
         protected override DeviceTypeEnum DeviceType
         {
-            get { return DeviceTypeEnum.GDriveNetwork; }
+            get { return DeviceTypeEnum.ds402; }
         }
     }
 }

@@ -21,7 +21,7 @@ namespace SyreLio.Workspace.Action
     
         protected override TargetType TargetType
         {
-            get { return TargetType.GroupsReference; }
+            get { return TargetType.GroupReference; }
         }
        
         protected override bool SaveResId

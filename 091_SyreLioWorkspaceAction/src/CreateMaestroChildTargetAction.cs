@@ -129,7 +129,7 @@ namespace SyreLio.Workspace.Action
         /// </summary>
         protected virtual DeviceTypeEnum DeviceType
         {
-            get { return DeviceTypeEnum.GMASNetwork; }
+            get { return DeviceTypeEnum.ds402; }
         }
 
         protected abstract bool SaveResId { get; }

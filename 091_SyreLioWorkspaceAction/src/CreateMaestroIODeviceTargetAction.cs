@@ -29,7 +29,7 @@ namespace SyreLio.Workspace.Action
 
         protected override TargetType TargetType
         {
-            get { return TargetType.IODevice; }
+            get { return TargetType.DriveIOGMASNetwork; }
         }
 
         protected override bool SaveResId
@@ -40,7 +40,7 @@ namespace SyreLio.Workspace.Action
         protected override DeviceTypeEnum DeviceType
         {
             // IO devices use MaestroNetwork, not the base default GMASNetwork.
-            get { return DeviceTypeEnum.MaestroNetwork; }
+            get { return DeviceTypeEnum.ds401; }
         }
     }
 }

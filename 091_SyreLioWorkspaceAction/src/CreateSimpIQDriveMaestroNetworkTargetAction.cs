@@ -15,7 +15,7 @@ namespace SyreLio.Workspace.Action
             var gmasTarget = new GMASNetworkTargetModel();
             // This DeviceType is overwritten by the base class from the override below whenever a
             // parent name is given.
-            gmasTarget.DeviceType = DeviceTypeEnum.GDriveNetwork;
+            gmasTarget.DeviceType = DeviceTypeEnum.ds402;
             gmasTarget.SubType = "GALLEREX";
             return gmasTarget;
         }
@@ -27,7 +27,7 @@ namespace SyreLio.Workspace.Action
         }
         protected override TargetType TargetType
         {
-            get { return TargetType.SimpIQDrive_NETWORK; }
+            get { return TargetType.DriveSimpleIQGMASNetwork; }
         }
     
         protected override bool SaveResId
@@ -37,7 +37,7 @@ namespace SyreLio.Workspace.Action
 
         protected override DeviceTypeEnum DeviceType
         {
-            get { return DeviceTypeEnum.GDriveNetwork; }
+            get { return DeviceTypeEnum.ds402; }
         }
     }
 }

@@ -1,10 +1,8 @@
 using Common.Logging;
-using SyreLio.Communication.Target.Model.TargetCreation;
 using SyreLio.Controller.Action;
 using SyreLio.Main.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
-using SyreLio.Target.Model.Collections;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.UploadsAndDownloads.Model;
 using SyreLio.Workspace.Action.Properties;
@@ -34,7 +32,7 @@ namespace SyreLio.Workspace.Action
 
         protected override TargetType TargetType
         {
-            get { return TargetType.SIMPLIQ; }
+            get { return TargetType.DriveSimpleIQ; }
         }
 
         protected override bool SaveResId

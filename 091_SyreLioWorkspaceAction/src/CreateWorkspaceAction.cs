@@ -3,6 +3,7 @@ using System.Linq;
 using SyreLio.Controller.Action;
 using SyreLio.Workspace.Action.Properties;
 using SyreLio.Core.UI;
+using DynamicDialog = SyreLio.Core.UI.DynamicDialog;
 using System.Windows.Forms;
 using SyreLio.Target.Model;
 using SyreLio.Main.Model;

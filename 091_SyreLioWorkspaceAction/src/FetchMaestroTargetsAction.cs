@@ -26,7 +26,7 @@ namespace SyreLio.Workspace.Action
             var listGroupTemp = new List<GMASGroupTargetModel>();
             for (var i = 0; i < All_Targets.Count; ++i)
             {
-                if (All_Targets[i].TargetType == TargetType.EtherCATDriveTarget || All_Targets[i].TargetType == TargetType.EASNetworkTarget || All_Targets[i].TargetType == TargetType.EtherCATEincTarget)
+                if (All_Targets[i].TargetType == TargetType.DriveSimpleIQGMASNetwork || All_Targets[i].TargetType == TargetType.DriveNGGMASNetwork || All_Targets[i].TargetType == TargetType.DriveIOGMASNetwork)
                 {
                     // Without a GMAS connection nothing is linked, so the controller ends up with
                     // empty axis and group lists.
@@ -41,7 +41,7 @@ namespace SyreLio.Workspace.Action
                         }
                     }
                 }
-                else if (All_Targets[i].TargetType == TargetType.GMASGroupTarget) // Group
+                else if (All_Targets[i].TargetType == TargetType.Group) // Group
                 {
                     if (comm != null)
                     {

@@ -1,7 +1,6 @@
 using Common.Logging;
 using SyreLio.Controller.Action;
 using SyreLio.Communication.GMAS;
-using SyreLio.Workspace.Model.Action.Network;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

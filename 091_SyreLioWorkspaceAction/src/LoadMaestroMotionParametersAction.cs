@@ -429,7 +429,7 @@ namespace SyreLio.Workspace.Action
                         // The old buffered-mode enum maps onto the two-value filter enum. Only
                         // MC_BUFFERED_MODE becomes Buffered, and every other parsed value becomes
                         // Aborting.
-                        childTargetModel.MotionParameters.BufferedMode = (MC_BUFFERED_MODE_ENUM)Enum.Parse(typeof(MC_BUFFERED_MODE_ENUM), driveParameters.commandParameters.BufMode) != MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE ? MC_FILTER_BUFFERED_MODE_ENUM.Aborting : MC_FILTER_BUFFERED_MODE_ENUM.Buffered;
+                        childTargetModel.MotionParameters.BufferedMode = (MC_BUFFERED_MODE_ENUM)Enum.Parse(typeof(MC_BUFFERED_MODE_ENUM), driveParameters.commandParameters.BufMode) != MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE ? MC_FILTER_BUFFERED_MODE_ENUM.MC_ABORTING_MODE : MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE;
                         childTargetModel.MotionParameters.HomePosition = (double)int.Parse(driveParameters.commandParameters.HomePosition);
                         // HomeSetPosition in the old file maps onto SetPosition in the model.
                         childTargetModel.MotionParameters.SetPosition = int.Parse(driveParameters.commandParameters.HomeSetPosition);

@@ -121,7 +121,7 @@ namespace SyreLio.Workspace.Action
                 isMaestroTypeChanged = target.IsCanMaestro();
                 // The GMAS check is made on the old type before it is overwritten, so a GMAS stays
                 // a GMAS on either network.
-                target.TargetType = (target.IsGMAS())? TargetType.EtherCATGMAS: TargetType.EtherCATMaestro;
+                target.TargetType = (target.IsGMAS())? TargetType.GMAS: TargetType.PMAS;
                 target.Parameters.MBCycleTime = (UInt32)xmlDocument.GetGlobalParams("MB_CYCLE_TIME").ParseStringToIntWithDefaultValue(0);
                 target.Parameters.BGCycleTime = (UInt32)xmlDocument.GetGlobalParams("BG_CYCLE_TIME").ParseStringToIntWithDefaultValue(0);
             }
@@ -129,7 +129,7 @@ namespace SyreLio.Workspace.Action
             {
                 // only if try to change from Ethercat to CAN
                 isMaestroTypeChanged =target.IsEthercatMaestro();
-                target.TargetType = (target.IsGMAS())?TargetType.CANGMAS:TargetType.CANMaestro;
+                target.TargetType = (target.IsGMAS())?TargetType.GMASCAN:TargetType.PMASCAN;
             }
             string baudRate = xmlDocument.GetGlobalParams("BAUDRATE");
             int baudRateVal;
@@ -228,7 +228,7 @@ namespace SyreLio.Workspace.Action
                 {
                     // Drives that reach the CAN bus through an IP gateway carry a CANNodeInfo; its
                     // board addresses are used instead of the target's own IP info.
-                    if (trg.TargetType == TargetType.EtherCATDrive || trg.TargetType == TargetType.EtherCAT)
+                    if (trg.TargetType == TargetType.DriveNGGMASHost || trg.TargetType == TargetType.DriveSimpleIQGMASHost)
                     {
 
                         if (trg.CommunicationInfo is CommunicationInfo && (trg.CommunicationInfo as CommunicationInfo).DriveCommunicationInfo != null
@@ -240,7 +240,7 @@ namespace SyreLio.Workspace.Action
                             continue;
                         }
                     }
-                    if (trg.TargetType == TargetType.EtherCATDrive || trg.TargetType == TargetType.EtherCAT)
+                    if (trg.TargetType == TargetType.DriveNGGMASHost || trg.TargetType == TargetType.DriveSimpleIQGMASHost)
                     {
                         if (trg.CommunicationInfo != null && trg.CommunicationInfo.IpInfo != null)
                         {
@@ -308,7 +308,7 @@ namespace SyreLio.Workspace.Action
                                            {
                                                Selected = false,
                                                Active = true,
-                                               TargetType = TargetType.GMASGroup,
+                                               TargetType = TargetType.Group,
                                                ParentGMASName = maestroName,
                                                ID = gmasAttribute.ID.ParseStringToIntWithDefaultValue(0)
                                            };
@@ -330,7 +330,7 @@ namespace SyreLio.Workspace.Action
                             virtualMember.NumberAxis = axis.Key;
                             virtualMember.GroupName = virtualMemberName;
                             virtualMember.ParentGMASName = trg.ParentGMASName;
-                            virtualMember.TargetType = TargetType.GMASGroupReference;
+                            virtualMember.TargetType = TargetType.GroupReference;
                             // Two axes with the same name in one group make Add throw, and the
                             // whole load then ends as a corrupted file.
                             trg.Axes.Add(virtualMember.Name, virtualMember);
@@ -356,9 +356,9 @@ namespace SyreLio.Workspace.Action
             {
                 switch (gmasAttribute.TargetType)
                 {
-                    case TargetType.NetworkDI:
-                    case TargetType.NetworkAO:
-                    case TargetType.NetworkAI:
+                    case TargetType.DriveSimpleIQGMASNetwork:
+                    case TargetType.DriveNGGMASNetwork:
+                    case TargetType.DriveIOGMASNetwork:
                         //we check and apply the other I/O type that might exist
                         GMASNetworkTargetModel networkTrg = new GMASNetworkTargetModel(gmasAttribute.Name)
                         {
@@ -385,8 +385,8 @@ namespace SyreLio.Workspace.Action
                         tempWorkspace.AddTargetInList(networkTrg, false,false, (IPAddress)null, (IPAddress)null, (ushort)0);
                         break;
     
-                    case TargetType.EtherCAT:
-                    case TargetType.EtherCATDrive:
+                    case TargetType.DriveSimpleIQGMASHost:
+                    case TargetType.DriveNGGMASHost:
                         // The name is normalised to "<controller>.<axis>", whether or not the file
                         // already used that prefix.
                         string axisName = gmasAttribute.Name.GetAxisNameWithoutGmasPrefix(maestroId);
@@ -394,25 +394,25 @@ namespace SyreLio.Workspace.Action
                         // check in the parameters if the real physical device is Ethercat or CAN IPGW
                         DeviceTypeEnum deviceType = (DeviceTypeEnum)Enum.Parse(typeof(DeviceTypeEnum), gmasAttribute.Type);
                         // Init the device type to that which is calculated from the Maestro or set from the device type
-                        if (deviceType == DeviceTypeEnum.ETHERCAT || deviceType == DeviceTypeEnum.IPGW_Drive)
+                        if (deviceType == DeviceTypeEnum.IPSingleGw || deviceType == DeviceTypeEnum.Unknown)
                         {
                             if (maestroTrg.IsEthercatMaestro())
                             {
-                                deviceType = DeviceTypeEnum.Ethercat;
+                                deviceType = DeviceTypeEnum.IPSingleGw;
                             }
                             else
                             {
-                                // On a CAN controller, an EtherCATDrive maps to the 2X IPCAN type
-                                // and any other EtherCAT entry to the 2A type.
-                                deviceType = gmasAttribute.TargetType == TargetType.EtherCATDrive ? DeviceTypeEnum.CAN2XIPCAN : DeviceTypeEnum.CAN2AIPCAN;
+                                // On a CAN controller, a DriveNGGMASHost maps to the GMASTCPCAN_NG type
+                                // and any other gateway drive to GMASTCPCAN.
+                                deviceType = gmasAttribute.TargetType == TargetType.DriveNGGMASHost ? DeviceTypeEnum.GMASTCPCAN_NG : DeviceTypeEnum.GMASTCPCAN;
                             }
                         }
                         // initialize target
                         SingleAxisTargetModel saTrg = new SingleAxisTargetModel(gmasAttribute.Name, -1) { TargetType = gmasAttribute.TargetType, ParentGMASName = maestroId, DeviceType = deviceType };
                         switch (deviceType)
                         {
-                            case DeviceTypeEnum.CAN2AIPCAN:
-                            case DeviceTypeEnum.CAN2XIPCAN:
+                            case DeviceTypeEnum.GMASTCPCAN:
+                            case DeviceTypeEnum.GMASTCPCAN_NG:
                                 IPCANBaseInfo info = new IPCANBaseInfo();
                                 // if this is CAN drive, find the mboxAttribite of the maestro, then find the RecievedCAN setting, and use it as CANId
                                 TargetModel maestroNetworkChild = MainModel.Instance.Workspace.Targets.GetMaestroNetworkChild(maestroId, axisName);
@@ -432,7 +432,7 @@ namespace SyreLio.Workspace.Action
                                 tempWorkspace.AddTargetInList(saTrg, false,false, maestroTrg.CommunicationInfo.IpInfo.Address,
                                     maestroTrg.CommunicationInfo.IpInfo.HostAddress, (ushort)0);
                                 break;
-                            case DeviceTypeEnum.Ethercat:
+                            case DeviceTypeEnum.IPSingleGw:
                                 // Each EtherCAT drive gets its own gateway info built from its IP,
                                 // the controller's host address and its ID.
                                 saTrg.CommunicationInfo = Communication.Base.CommunicationInfo.CreateIPGWCommunicationInfo(gmasAttribute.IP, hostAddress, gmasAttribute.ID);

@@ -4,6 +4,9 @@ namespace SyreLio.Workspace.Action
     using Core.Messages;
     using Main.Model;
     using ErrorProcessing;
+    using Communication.GMAS;
+    using DraleLix.GMAS.MMCLibDotNET;
+    using Target.Model;
 
     public class MaestroActionUtils
     {       
@@ -20,6 +23,34 @@ namespace SyreLio.Workspace.Action
         {
             log.Error(string.Format("Could not connect to target {0}", targetName));
             MainModel.Instance.Workspace.InvokeNewMessage(new ErrorMessage(MainModel.Instance.Workspace, string.Format(Properties.Resources.WithFormat, ErrorMessage.Errors[ 5 ], targetName), 5));
+        }
+
+        /// <summary>
+        /// An EtherCAT controller is operational once its master reports the operational state (8);
+        /// a controller on CAN has no master state and counts as operational.
+        /// </summary>
+        internal static bool IsMasterOperational(TargetModel maestro)
+        {
+            if (!maestro.IsEthercatMaestro())
+            {
+                return true;
+            }
+            IGMASCommunication gmasCommunication = maestro.Communication as IGMASCommunication;
+            if (gmasCommunication == null || gmasCommunication.ConnectionHandle == 0)
+            {
+                return false;
+            }
+            try
+            {
+                MMCComStatisticsEx networkInfo = new MMCComStatisticsEx();
+                return gmasCommunication.GetMMCNetworkInterface().GetNetworkInfoEx(new ushort[1], 1, ref networkInfo) == 0
+                       && networkInfo.ucMasterState == (byte)LinkLayerState.Operational;
+            }
+            catch (MMCException exception)
+            {
+                log.Error("Can not read the master state of " + maestro.Name, exception);
+                return false;
+            }
         }
 
     }

@@ -6,23 +6,19 @@ using SyreLio.Core.UI;
 using SyreLio.Core.Base.Utils;
 using System.IO;
 using SyreLio.Main.Model;
-using SyreLio.Target.Model.TargetDevices.ResourceManger;
 using SyreLio.Controller.Action;
-using SyreLio.Core.Base.ResourceDownload;
 using SyreLio.Controls.Model;
 using SyreLio.Core.Controls.Workspace.WPF;
 using Common.Logging;
 using SyreLio.Core.UI.DynamicDialog;
 using System.Windows.Forms;
 using DialogResult = System.Windows.Forms.DialogResult;
-using SyreLio.Core.Base.Deletable;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Communication.GMAS;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.ErrorProcessing;
 using SyreLio.Communication;
-using SyreLio.Target.Model.SerialComm;
 using SyreLio.Workspace.Action.Properties;
 
 namespace SyreLio.Workspace.Action
@@ -80,10 +76,10 @@ namespace SyreLio.Workspace.Action
                 SyreLio.Core.Base.Utils.TimeHelper.LogDuration(log, "After DisableEthercatConfigMode", sw);
                 switch (retVal)
                 {
-                    case COMMAND_RESULT.COMMAND_RESULT_SUCCESS:
+                    case COMMAND_RESULT.COMMAND_OK:
                         break;
 
-                    case COMMAND_RESULT.COMMAND_RESULT_ERROR:
+                    case COMMAND_RESULT.LIBRARY_ERROR:
                         SetErrorNotProcced(err.Command.ToString());
                         target.Disconnect();
                         return;
@@ -152,10 +148,10 @@ namespace SyreLio.Workspace.Action
                 retVal = (target.Communication as IGMASCommunication).IsEthercatConfigMode(out isInEthercatConfigMode, ref err);
                 switch (retVal)
                 {
-                    case COMMAND_RESULT.COMMAND_RESULT_SUCCESS:
+                    case COMMAND_RESULT.COMMAND_OK:
                         break;
 
-                    case COMMAND_RESULT.COMMAND_RESULT_ERROR:
+                    case COMMAND_RESULT.LIBRARY_ERROR:
                         SetErrorNotProcced(err.Command.ToString());
                         target.Disconnect();
                         return;

@@ -15,7 +15,6 @@ namespace SyreLio.Workspace.Action
     using SyreLio.Target.Model;
     using SyreLio.UploadsAndDownloads.Model;
     using ErrorProcessing;
-    using States;
 
     /// <summary>
     /// Base for actions on a multi-axis controller target; both Execute overloads do nothing unless
@@ -54,10 +53,10 @@ namespace SyreLio.Workspace.Action
             switch (cRes)
             {
                 // A lost transaction is only logged; the user sees no message for it.
-                case COMMAND_RESULT.CR_TRANSACTION_LOST:
+                case COMMAND_RESULT.LIBRARY_ERROR:
                     SetErrorNotProcced(gErr.Command.ToString());
                     return false;
-                case COMMAND_RESULT.CR_FAILED:
+                case COMMAND_RESULT.OBJECT_RETURNED_ERROR:
                     {
                         log.Error("gmas error id=" + gErr.errorID + " command= " + gErr.Command + "  status= " + gErr.status);
                         string version;

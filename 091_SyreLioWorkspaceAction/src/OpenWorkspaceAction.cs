@@ -3,6 +3,7 @@ using System.Linq;
 using SyreLio.Controller.Action;
 using SyreLio.Workspace.Action.Properties;
 using SyreLio.Core.UI;
+using DynamicDialog = SyreLio.Core.UI.DynamicDialog;
 using System.Windows.Forms;
 using System.IO;
 using SyreLio.Target.Model;
@@ -13,7 +14,6 @@ using SyreLio.Workspace.Model;
 using SyreLio.Core.Model;
 using SyreLio.ErrorProcessing;
 using Common.Logging;
-using SyreLio.Core.Model.Command;
 using System.Windows.Controls;
 using SyreLio.Core.UI.WPF;
 

@@ -7,14 +7,12 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using SyreLio.Core.Base.ResourceDownload;
 using SyreLio.Controls.Model;
 using SyreLio.Controller.Action;
 using SyreLio.Target.Model;
 using SyreLio.Communication;
 using SyreLio.Communication.Base;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Core.Base.Deletable;
 using SyreLio.Core.Base.Elements;
 using DraleLix.Drive.EASComponents.Personality;
 using System.Text.RegularExpressions;
@@ -50,7 +48,7 @@ namespace SyreLio.Workspace.Action
             {
                 _binaryBufferIterator = value;
                 args.SetDescriptionAndPercent("Generating XML file",(ushort)((double)_binaryBufferIterator / (double)bufferSize * 100));
-                _umodel.SetParam(UpDownloadStaus.UseXmlTemplate, args);
+                _umodel.SetParam(UpDownloadStaus.Progress, args);
             }
         }
 
@@ -90,7 +88,7 @@ namespace SyreLio.Workspace.Action
             {
                 log.Error("Cannot find the Personality file");
                 args.description = "Cannot find the Personality file";
-                _umodel.SetParam(UpDownloadStaus.UpDownloadFailed, args);
+                _umodel.SetParam(UpDownloadStaus.Failure, args);
                 return;
             }
             List<ParameterAttributes> parameterAttributes = null;
@@ -98,7 +96,7 @@ namespace SyreLio.Workspace.Action
             if (!ReadPersonalityParams(personality.FilePath, ref parameterAttributes))
             {
                 args.description = "Failed parsing the Personality file";
-                _umodel.SetParam(UpDownloadStaus.UpDownloadFailed, args);
+                _umodel.SetParam(UpDownloadStaus.Failure, args);
                 return;
             }
 
@@ -106,7 +104,7 @@ namespace SyreLio.Workspace.Action
             {
                 log.Error("Cannot find the binary file " + path);
                 args.description = "Cannot find the binary file " + path;
-                _umodel.SetParam(UpDownloadStaus.UpDownloadFailed, args);
+                _umodel.SetParam(UpDownloadStaus.Failure, args);
                 return;
             }
 
@@ -121,7 +119,7 @@ namespace SyreLio.Workspace.Action
             if (dataElement == null)
             {
                 args.description = "Failed reading binary file" + path;
-                _umodel.SetParam(UpDownloadStaus.UpDownloadFailed, args);
+                _umodel.SetParam(UpDownloadStaus.Failure, args);
                 return;
             }
             // Each character is one hex digit, so one byte of the dump takes two chars.
@@ -214,7 +212,7 @@ namespace SyreLio.Workspace.Action
                 xmlDoc.Save(xmlWriter);
                 xmlWriter.Close();
                 args.OperationStatus = OPERATION_STATUS.OS_SUCCESS;
-                _umodel.SetParam(UpDownloadStaus.UpDownloadSuccess, args);
+                _umodel.SetParam(UpDownloadStaus.Success, args);
             }
 
         }

@@ -97,11 +97,11 @@ namespace SyreLio.Workspace.Action
 				return;
 			}
 
-            // CheckFlash verification stops the reset when the controller is not in a state that
+            // The motors-off verification stops the reset when the controller is not in a state that
             // allows it; the out values are not used further here.
             bool isDSPFlashEnviornment;
             DeviceErrorMessage deviceError;
-            if (!GMASStateVerification.CheckMaestroStateUtil(maestro, out isDSPFlashEnviornment, out deviceError,  VerificationStates.CheckFlash))            
+            if (!GMASStateVerification.CheckMaestroStateUtil(maestro, out isDSPFlashEnviornment, out deviceError,  VerificationStates.AxesMotorIsOff))            
                     {
 				// error syndrom already handled in CheckMaestroStateUtil
 				SendEvent(ResetGmasStatus.ResetNotExecute, false);
@@ -114,7 +114,7 @@ namespace SyreLio.Workspace.Action
 			// The command goes over the existing connection handle, so it has to be sent before
 			// any disconnect below.
 			COMMAND_RESULT result = gmasCommunication.ResetControl(gmasCommunication.ConnectionHandle, ref error);
-			if (result != COMMAND_RESULT.OK)
+			if (result != COMMAND_RESULT.COMMAND_OK)
 			{
 				log.Error("iGMASCommunication.ResetControl failed, " + error);
 				// send event
@@ -269,6 +269,14 @@ namespace SyreLio.Workspace.Action
 			}
 		}
 
+		/// <summary>
+		/// The controller is back from the reset when its master is operational again.
+		/// </summary>
+		private bool CheckOperationalMode(MaestroTargetModel maestroTarget)
+		{
+			return MaestroActionUtils.IsMasterOperational(maestroTarget);
+		}
+
 		 /// <summary>
 		 /// Raises ResetStatus, if there are subscribers, and sets polling to match the reset mode.
 		 /// Polling threads stay disabled while isInResetMode is true and are enabled again when it
@@ -280,7 +288,7 @@ namespace SyreLio.Workspace.Action
             {
 				ResetStatus(this, new ResetGmasEventArgs
                 {
-					status = ResetGmasStatus.RecoveredFromReset
+					status = status
                 });
             }
 			// Writes only when the value differs, which avoids needless property sets on the

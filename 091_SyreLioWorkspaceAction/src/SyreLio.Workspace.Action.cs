@@ -67,7 +67,7 @@ namespace SyreLio.Workspace.Action
                 if (!_target.Connected)
                 {
                     MessagePanel.ShowErrorMessagePanel(Properties.Resources.Download_GMAS_Resource, Properties.Resources.DownloadMaestroResource_TargetNotConnected, MessageBoxButtons.OK);
-                    _dmodel.Status = UpDownloadStaus.Error;
+                    _dmodel.Status = UpDownloadStaus.Failure;
                     return;
                 }
                 bool isRuntimeRunning = false;
@@ -105,7 +105,7 @@ namespace SyreLio.Workspace.Action
                             }
                             if (cunt == 50)
                             {
-                                _dmodel.Status = UpDownloadStaus.Error;
+                                _dmodel.Status = UpDownloadStaus.Failure;
                                 log.Error("Stop Runtime Timeout");
                                 return;
                             }
@@ -118,7 +118,7 @@ namespace SyreLio.Workspace.Action
                     }
                     else
                     {
-                        _dmodel.Status = UpDownloadStaus.Error;
+                        _dmodel.Status = UpDownloadStaus.Failure;
                         return;
                     }
                 }
@@ -133,10 +133,10 @@ namespace SyreLio.Workspace.Action
                 {
                     // Forces both states without checking the Maestro state first. Failure here
                     // aborts before any second download attempt.
-                    if (!GMASStateVerification.ForceHandelAllVerificationsWithoutCheckingMaestroState(_target, VerificationStates.MotorOff, VerificationStates.Errors))
+                    if (!GMASStateVerification.ForceHandelAllVerificationsWithoutCheckingMaestroState(_target, VerificationStates.AxesMotorIsOff, VerificationStates.AxesClearErrorState))
                     {
                         log.Error("force stoping all motors or clearing all axes erros failed");
-                        _dmodel.Status = UpDownloadStaus.Error;
+                        _dmodel.Status = UpDownloadStaus.Failure;
                         return;
                     }
                     else
@@ -149,7 +149,7 @@ namespace SyreLio.Workspace.Action
                             DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(-33, _target.Version, out errorMessage);
                         
                             ErrorDispatchingService.Instance.ShowErrorMessage(errorMessage);
-                            _dmodel.Status = UpDownloadStaus.Error;
+                            _dmodel.Status = UpDownloadStaus.Failure;
                             return;
                         }
 
@@ -202,7 +202,7 @@ namespace SyreLio.Workspace.Action
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.MaestroErrorMessage, true, "DownloadResourceFile", Path.Combine(this._path, "MMCResources.xml"), error.ToString());
                 }
-                _dmodel.Status = UpDownloadStaus.Error;
+                _dmodel.Status = UpDownloadStaus.Failure;
                 return;
             }
 
@@ -223,7 +223,7 @@ namespace SyreLio.Workspace.Action
                 string resourceFilePathBeforePatch = Path.Combine(_path, "MMCResources.gxml");
                 if (!File.Exists(resourceFilePathBeforePatch))
                 {
-                    _dmodel.Status = UpDownloadStaus.Error;
+                    _dmodel.Status = UpDownloadStaus.Failure;
                     MessagePanel.ShowErrorMessagePanel(Properties.Resources.Download_GMAS_Resource, Properties.Resources.Download_failed__source_file_not_found_, MessageBoxButtons.OK);
                     return;
                 }
@@ -232,7 +232,7 @@ namespace SyreLio.Workspace.Action
                 IGMASCommunication comm = _target.Communication as IGMASCommunication;
                 if (comm == null)
                 {
-                    _dmodel.Status = UpDownloadStaus.Error;
+                    _dmodel.Status = UpDownloadStaus.Failure;
                     return;
                 }
 
@@ -300,7 +300,7 @@ namespace SyreLio.Workspace.Action
                                     filePath = cfgFilePath;
 
                                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Validation, true, "fileNotExist", filePath);
-                                _dmodel.Status = UpDownloadStaus.Error;
+                                _dmodel.Status = UpDownloadStaus.Failure;
                                 return;
                             }
 
@@ -318,7 +318,7 @@ namespace SyreLio.Workspace.Action
                         if (!File.Exists(maestroResourcePathAfterPatch))
                         {
                             ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Validation, true, "fileNotExist", maestroResourcePathAfterPatch);
-                            _dmodel.Status = UpDownloadStaus.Error;
+                            _dmodel.Status = UpDownloadStaus.Failure;
                             return;
                         }
                         res = comm.DownloadResources(fileName, startCallBack, progressCallBack, finCallBack);
@@ -347,7 +347,7 @@ namespace SyreLio.Workspace.Action
                     if (ex.MMCError != MMCErrors.SUCCESS && DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality((int)ex.MMCError, _target.Version, out errorMessage))
                     {
                         ErrorDispatchingService.Instance.ShowErrorMessage(errorMessage);
-                        _dmodel.Status = UpDownloadStaus.Error;
+                        _dmodel.Status = UpDownloadStaus.Failure;
                         return;
                     }
 
@@ -356,7 +356,7 @@ namespace SyreLio.Workspace.Action
                 if (!res)
                 {
                     MessagePanel.ShowErrorMessagePanel(Properties.Resources.Download_GMAS_Resource, Properties.Resources.Download_resource_failed_for_ + ((NamedElement)_target).Name, MessageBoxButtons.OK);
-                    _dmodel.Status = UpDownloadStaus.Error;
+                    _dmodel.Status = UpDownloadStaus.Failure;
                     return;
                 }
                 
@@ -364,7 +364,7 @@ namespace SyreLio.Workspace.Action
             catch (Exception ex)
             {
                 log.Error("Exception in download resoures file ex= " + ex);
-                _dmodel.Status = UpDownloadStaus.Error;
+                _dmodel.Status = UpDownloadStaus.Failure;
                 // Any other failure, including file copy errors, is reported as workspace error
                 // index 5 for this target.
                 workspace.InvokeNewMessage(new ErrorMessage(this.workspace, string.Format(Properties.Resources.With, ErrorMessage.Errors[5], ((NamedElement)_target).Name), 5));
@@ -484,7 +484,7 @@ namespace SyreLio.Workspace.Action
                             {
                                 log.Error("copy file failed, " + tmpConfigPath + " -> " + persConfigPath);
                                 OnExit();
-                                this._dmodel.Status = UpDownloadStaus.Error;
+                                this._dmodel.Status = UpDownloadStaus.Failure;
                                 return;
                             }
                         if (!persResourcePath.Equals(tmpResourcePath))
@@ -496,7 +496,7 @@ namespace SyreLio.Workspace.Action
                             {
                                 log.Error("copy file failed, " + tmpResourcePath + " -> " + persResourcePath);
                                 OnExit();
-                                this._dmodel.Status = UpDownloadStaus.Error;
+                                this._dmodel.Status = UpDownloadStaus.Failure;
                                 return;
                             }
 
@@ -510,11 +510,11 @@ namespace SyreLio.Workspace.Action
 
 
                         // The result of this final Connect is not checked. Status is set to
-                        // Complete regardless.
+                        // Success regardless.
                         this._target.Connect();
 
                         OnExit();
-                        this._dmodel.Status = UpDownloadStaus.Complete;
+                        this._dmodel.Status = UpDownloadStaus.Success;
                     }
                 }
 
@@ -529,7 +529,7 @@ namespace SyreLio.Workspace.Action
                 MessagePanel.ShowWarningMessagePanel(Properties.Resources.GMAS_Target_CheckTimerStatus_SyreLio, Properties.Resources.GMAS_Target_CheckTimerStatus_Device_not_responding__Establish_connection_fault__Please_try_to_reconnect_manually_, MessageBoxButtons.OK);
 
                 OnExit();
-                this._dmodel.Status = UpDownloadStaus.Error;
+                this._dmodel.Status = UpDownloadStaus.Failure;
             }
 
 

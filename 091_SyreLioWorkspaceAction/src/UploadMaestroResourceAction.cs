@@ -122,7 +122,7 @@ namespace SyreLio.Workspace.Action
                 if (gmasCommunication == null)
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "GmasConnectionClosed", _target.Name);
-                    _umodel.Status = UpDownloadStaus.Fault;
+                    _umodel.Status = UpDownloadStaus.Failure;
                     return;
                 }
 
@@ -150,7 +150,7 @@ namespace SyreLio.Workspace.Action
                         if (DeviceErrorProcessor.Instance.CreateMaestroError(ex as MMCException, _target.Version, out errorMessage))
                         {
                             ErrorDispatchingService.Instance.ShowErrorMessage(errorMessage);
-                            _umodel.Status = UpDownloadStaus.Fault;
+                            _umodel.Status = UpDownloadStaus.Failure;
                             return;                           
                         }                                                
                     }
@@ -160,7 +160,7 @@ namespace SyreLio.Workspace.Action
                 {
                     log.Error("Upload failed func, gmasCommunication.UploadResources return false");
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "CantConnectToGmas", _target.Name);
-                    _umodel.Status = UpDownloadStaus.Fault;
+                    _umodel.Status = UpDownloadStaus.Failure;
                     return;
                 }
                 // The timer polls every 500 ms for the finish callback. The lock object is created
@@ -185,7 +185,7 @@ namespace SyreLio.Workspace.Action
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Fatal, true,"Global",ex.Message);
                 }               
-                _umodel.Status = UpDownloadStaus.Fault;
+                _umodel.Status = UpDownloadStaus.Failure;
                 workspace.InvokeNewMessage(new ErrorMessage(workspace, string.Format(Resources.With, ErrorMessage.Errors[5], _target.Name),
                     5));
             }
@@ -277,7 +277,7 @@ namespace SyreLio.Workspace.Action
                     }
                     catch
                     {
-                        _umodel.Status = UpDownloadStaus.Fault;
+                        _umodel.Status = UpDownloadStaus.Failure;
                         return;
                     }
 
@@ -317,7 +317,7 @@ namespace SyreLio.Workspace.Action
                         {
                             log.Error("Upload failed func, gmasCommunication.UploadEthercatConfig return false");
                             ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "CantConnectToGmas", _target.Name);
-                            _umodel.Status = UpDownloadStaus.Fault;
+                            _umodel.Status = UpDownloadStaus.Failure;
                             return;
                         }
                         return;
@@ -330,7 +330,7 @@ namespace SyreLio.Workspace.Action
                         }
                         catch
                         {
-                            _umodel.Status = UpDownloadStaus.Fault;
+                            _umodel.Status = UpDownloadStaus.Failure;
                             return;
                         }
                     }
@@ -338,7 +338,7 @@ namespace SyreLio.Workspace.Action
                     {
 
                         SyreLio.Core.UI.DynamicDialog.MessagePanel.ShowErrorMessagePanel(Resources.GMAS_TypeErrorMessageTitle, Resources.GMAS_TypeErrorMessageUnknown, MessageBoxButtons.OK);                        
-                        _umodel.Status = UpDownloadStaus.Fault;
+                        _umodel.Status = UpDownloadStaus.Failure;
                         return;
                     }
 
@@ -347,14 +347,14 @@ namespace SyreLio.Workspace.Action
                 else
                 {
                     SyreLio.Core.UI.DynamicDialog.MessagePanel.ShowErrorMessagePanel(Resources.GMAS_Target_CheckTimerStatus_SyreLio, string.Format(Resources.MaestroResourceUploadedErrMsgFileSize0, _pathToUploadedFile), MessageBoxButtons.OK);
-                    _umodel.Status = UpDownloadStaus.Fault;
+                    _umodel.Status = UpDownloadStaus.Failure;
                     return;
                 }
             }
             else
             {
                 ControlUtility.CannotReadtheFile(_pathToUploadedFile,Resources.GMAS_Target_CheckTimerStatus_SyreLio);               
-                _umodel.Status = UpDownloadStaus.Fault;
+                _umodel.Status = UpDownloadStaus.Failure;
                 return;
             }
             _umodel.Status = UpDownloadStaus.Success;
@@ -384,7 +384,7 @@ namespace SyreLio.Workspace.Action
                     }
                     catch
                     {
-                        _umodel.Status = UpDownloadStaus.Fault;
+                        _umodel.Status = UpDownloadStaus.Failure;
                         return;
                     }
                     _umodel.Status = UpDownloadStaus.Success;
@@ -400,7 +400,12 @@ namespace SyreLio.Workspace.Action
             {
                 ControlUtility.CannotReadtheFile(tmpCfgPath,Resources.GMAS_Target_CheckTimerStatus_SyreLio);
             }          
-            _umodel.Status = UpDownloadStaus.Fault; 
+            _umodel.Status = UpDownloadStaus.Failure; 
+        }
+
+        public void Execute()
+        {
+
         }
     }
 }

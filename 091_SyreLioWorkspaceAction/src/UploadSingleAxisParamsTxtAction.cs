@@ -112,14 +112,14 @@ namespace SyreLio.Workspace.Action
 
             switch (targetModel.TargetType)
             {
-                case TargetType.Drive:
-                case TargetType.EtherCAT_Drive:
-                case TargetType.MaestroEtherCAT_Drive:
+                case TargetType.DriveNG:
+                case TargetType.DriveNGGMASHost:
+                case TargetType.DriveNGGMASNetwork:
                     deviceType = DeviceType.AXIS;
                     break;
-                case TargetType.SM830E_COPLEY:
-                case TargetType.SM830F_COPLEY:
-                case TargetType.SM850E_COPLEY:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveSimpleIQGMASHost:
+                case TargetType.DriveSimpleIQGMASNetwork:
                     deviceType = DeviceType.FLT;
                     break;
             }

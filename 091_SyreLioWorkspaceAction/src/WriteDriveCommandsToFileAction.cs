@@ -105,15 +105,15 @@ namespace SyreLio.Workspace.Action
 
             switch (_singleAxisTargetModel.TargetType)
             {
-                case TargetType.Command:
-                case TargetType.EASeconomicDriveWithEtherCAT:
-                case TargetType.EASeconomicDriveOverNetwork:
+                case TargetType.DriveNG:
+                case TargetType.DriveNGGMASHost:
+                case TargetType.DriveNGGMASNetwork:
                     deviceType = DeviceType.ECONOMIC_DRIVE;
                     break;
 
-                case TargetType.Simulation:
-                case TargetType.EASeconomicDriveEmulation:
-                case TargetType.EASeconomicDriveOverEtherCatEmulation:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveSimpleIQGMASHost:
+                case TargetType.DriveSimpleIQGMASNetwork:
                     deviceType = DeviceType.SINGLE_AXIS_DRIVE;
                     break;
             }

@@ -22,6 +22,9 @@ namespace DraleLix.Drive.EASComponents
         /// <summary>Default number of bulk-read sets when the personality does not give one.</summary>
         private const int DefaultMaxBulkSets = 8;
 
+        /// <summary>Most commands one bulk-read set (one slot of the drive) is given.</summary>
+        public const int MaxCommandsPerBulkRead = 32;
+
         internal IComType comm;
 
         /// <summary>

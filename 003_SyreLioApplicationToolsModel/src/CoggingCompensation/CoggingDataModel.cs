@@ -1,10 +1,5 @@
-using SyreLio.Core.DataDispatcher;
 using SyreLio.Recorder.Model;
-using SyreLio.Target.Model.DataTypes.TargetDevices.EASCAN;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.CurrentPage;
-using SyreLio.Tuner.Model.Data;
-using SyreLio.Tuner.Model.RecordingPage;
 
 namespace SyreLio.ApplicationTools.Model.CoggingCompensation
 {

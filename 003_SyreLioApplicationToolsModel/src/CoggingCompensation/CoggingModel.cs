@@ -2,14 +2,9 @@
 
 using SyreLio.ApplicationTools.Model.Properties;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.DataTypes;
-using SyreLio.Core.Model.DataDispatcher.Parameters;
-using SyreLio.Core.Model.FTDI;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.Data;
-using SyreLio.Tuner.Model.LoopPage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -301,7 +296,7 @@ namespace SyreLio.ApplicationTools.Model.CoggingCompensation
         public override int GetTimeStep()
         {
             // Position loop sample time in position mode, current loop sample time otherwise.
-            return TunerParamsModel.GetSampleTime(IsPositionMode? Tuner.Model.Loop.PositionLoop : Tuner.Model.Loop.CurrentLoop, _targetModel);
+            return TunerParamsModel.GetSampleTime(IsPositionMode? Tuner.Model.Loop.Position : Tuner.Model.Loop.Current, _targetModel);
         }
 
         /// <summary>

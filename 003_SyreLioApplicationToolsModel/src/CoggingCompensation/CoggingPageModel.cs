@@ -1,12 +1,7 @@
 using SyreLio.Core.UI.WPF.ValidationRules;
 using SyreLio.Recorder.Model;
-using SyreLio.Target.Model.DataTypes.TargetDevices.EASCAN;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.CurrentPage;
-using SyreLio.Tuner.Model.Data;
-using SyreLio.Tuner.Model.FrequencyPerPage;
-using SyreLio.Tuner.Model.RecordingPage;
 using System;
 using System.ComponentModel.DataAnnotations;
 

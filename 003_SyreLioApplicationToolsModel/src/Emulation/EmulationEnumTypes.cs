@@ -1,7 +1,8 @@
 namespace SyreLio.ApplicationTools.Model.Emulation
 {
     /// <summary>
-    /// Values are not contiguous; 4 is skipped, so they must not be treated as a dense range.
+    /// Values are not in declaration order (External is 4), so they must not be treated as a
+    /// dense range.
     /// </summary>
     public enum EmulationWaveType
     {
@@ -11,6 +12,7 @@ namespace SyreLio.ApplicationTools.Model.Emulation
         Up_Down = 0x0003,
         PWM_100 = 0x0005,
         PWM_50 = 0x0006,
+        External = 0x0004,
     }
 
     public enum EmulationDirection

@@ -55,7 +55,7 @@ namespace SyreLio.ApplicationTools.Model.Emulation
                     _ea3 = value;
                     // Bit 0 gives the direction, so for example an EA3 value of 3 yields Inversed
                     // and bit 1 then yields BindToServoOn true.
-                    this.EmulationDirection = ModelUtils.GetBit(_ea3, 0) ? EmulationDirection.Inversed : EmulationDirection.Normal;
+                    this.EmulationDirection = ModelUtils.GetBit(_ea3, 0) ? EmulationDirection.Inversed : EmulationDirection.NonInversed;
                     this.BindToServoOn = ModelUtils.GetBit(_ea3, 1);
                     // Only cleared on the normal path; if a setter above throws, the flag stays
                     // set and later bit edits stop writing EA[3].
@@ -398,7 +398,7 @@ namespace SyreLio.ApplicationTools.Model.Emulation
         /// PTP EA[17] register        
         /// </summary>        
         [Range(0, 100000, ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = "RangeValidationErrorDA")]
-        [PWMEmulationCompare(CompareOperator.GreaterThanOrEqualTo, "DutyLowLimit", typeof(ToolsResources), "DutyLowLimitPropertyName", "EmulationWaveType")]        
+        [PWMEmulationCompare(CompareOperator.graterThanOrEqual, "DutyLowLimit", typeof(ToolsResources), "DutyLowLimitPropertyName", "EmulationWaveType")]        
         public int DutyHighLimit
         {
             get
@@ -448,7 +448,7 @@ namespace SyreLio.ApplicationTools.Model.Emulation
         /// <summary>
         /// PTP EA[13] register        
         /// </summary>
-        [PWMSourceCompare(CompareOperator.GreaterThanOrEqualTo, "VelocityMin", typeof(ToolsResources), "VelocityMinPropertyName", "EmulationWaveType", "PWMSource", true)]
+        [PWMSourceCompare(CompareOperator.graterThanOrEqual, "VelocityMin", typeof(ToolsResources), "VelocityMinPropertyName", "EmulationWaveType", "PWMSource", true)]
         public int VelocityMax
         {
             get
@@ -496,7 +496,7 @@ namespace SyreLio.ApplicationTools.Model.Emulation
         /// <summary>
         /// PTP EA[15] register        
         /// </summary>
-        [PWMSourceCompare(CompareOperator.GreaterThanOrEqualTo, "CurrentMin", typeof(ToolsResources), "CurrentMinPropertyName", "EmulationWaveType", "PWMSource", false)]
+        [PWMSourceCompare(CompareOperator.graterThanOrEqual, "CurrentMin", typeof(ToolsResources), "CurrentMinPropertyName", "EmulationWaveType", "PWMSource", false)]
         public int CurrentMax
         {
             get

@@ -110,7 +110,7 @@ namespace SyreLio.ApplicationTools.Model.ExternalReference
         /// <summary>
         /// PTP EM[2] register
         /// </summary>
-        [Compare(CompareOperator.GreaterThanOrEqualTo, "FirstIndex", typeof(ToolsResources), @"FirstIndexPropertyName")]
+        [Compare(CompareOperator.graterThanOrEqual, "FirstIndex", typeof(ToolsResources), @"FirstIndexPropertyName")]
         [Range(2, 2048, ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = RangeValidationError_ResourceName)]
         public int LastIndex
         {
@@ -155,7 +155,7 @@ namespace SyreLio.ApplicationTools.Model.ExternalReference
         /// <summary>
         /// PTP EM[4] register
         /// </summary>
-        [Compare(CompareOperator.GreaterThanOrEqualTo, "LastGapShortening", typeof(ToolsResources), @"LastGapShorteningPropertyName")]
+        [Compare(CompareOperator.graterThanOrEqual, "LastGapShortening", typeof(ToolsResources), @"LastGapShorteningPropertyName")]
         [Range(1, int.MaxValue, ErrorMessageResourceType = typeof(Resources), ErrorMessageResourceName = "RangeValidationErrorFrom_DA") ]
         public int MasterGap
         {

@@ -341,12 +341,12 @@ namespace SyreLio.ApplicationTools.Model.ExternalReference
         }
 
         /// <summary>
-        /// The sensor row is shown only when the master source is SensorSource and a real sensor is
+        /// The sensor row is shown only when the master source is Sensor and a real sensor is
         /// selected.
         /// </summary>
         private void SetIsSensorVisible()
         {
-            if (SelectedSensor != SensorID.NoSensor && MasterReferenceSource == MasterReferenceSourceEnum.SensorSource)
+            if (SelectedSensor != SensorID.Undefined && MasterReferenceSource == MasterReferenceSourceEnum.Sensor)
             {
                 IsSensorVisible = true;
             }

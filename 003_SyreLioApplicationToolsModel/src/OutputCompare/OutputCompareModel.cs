@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Threading;
 using System.ComponentModel.DataAnnotations;
 using Common.Logging;
-using SyreLio.Core.UI.WPF.Commands;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tuner.Model;

@@ -51,9 +51,9 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
             if (model.SensorSelectionItem != null)
             {
                 DrivePort port = SensorUtils.GetPortBySensorID(model.SensorSelectionItem.SensorID);
-                if (port == DrivePort.Port2)
+                if (port == DrivePort.B)
                     goVal = 2;
-                else if (port == DrivePort.Port1)
+                else if (port == DrivePort.A)
                     goVal = 1;
             }
             return goVal;

@@ -57,13 +57,13 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
         }
 
         /// <summary>
-        /// NoSensor gets a fixed text; any other sensor takes its name from ModelUtils.
+        /// Undefined (no sensor) gets a fixed text; any other sensor takes its name from ModelUtils.
         /// </summary>
         public string Tooltip
         {
             get
             {
-                if (SensorID == SensorID.NoSensor)
+                if (SensorID == SensorID.Undefined)
                     return "No Sensor";
                 return ModelUtils.GetSensorName(SensorID);
             }

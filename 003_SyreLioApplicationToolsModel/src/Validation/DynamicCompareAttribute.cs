@@ -1,5 +1,4 @@
 using SyreLio.ApplicationTools.Model.Emulation;
-using SyreLio.Target.Model.Tables;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.Validation;
 using System;

@@ -16,5 +16,14 @@ namespace SyreLio.Core.Base.Strings
             double value;
             return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : double.NaN;
         }
+
+        /// <summary>
+        /// The integer the text holds, or defaultValue when it holds none (null and empty included).
+        /// </summary>
+        public static int ParseStringToIntWithDefaultValue(this string text, int defaultValue)
+        {
+            int value;
+            return StringHelper.TryParseInt32(text, out value) ? value : defaultValue;
+        }
     }
 }

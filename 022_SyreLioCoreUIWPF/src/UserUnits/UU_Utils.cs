@@ -37,9 +37,9 @@ namespace SyreLio.Core.UI.WPF.UserUnits
         /// <summary>
         /// Replaces maskFormat in textMask with the localized unit name, looked up by the key
         /// "ClassName_EnumName". Acceleration and Jerk use fixed class names in place of the enum's
-        /// type name.
+        /// type name. Without a mask the text is the unit name alone.
         /// </summary>
-        public static string GetUnitNameText(Enum selectedDisplayUnits, DispalyUnitsType dispalyUnitsType, string textMask, string maskFormat, bool useDS402Units)
+        public static string GetUnitNameText(Enum selectedDisplayUnits, DispalyUnitsType dispalyUnitsType = DispalyUnitsType.Position, string textMask = "*unit*", string maskFormat = "*unit*", bool useDS402Units = false)
         {
             if (selectedDisplayUnits == null) // happens if storyboard is running or during designtime
             {

@@ -1,21 +1,16 @@
 using SyreLio.Core.PropertyGrid;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.PropertyGrid.PropertyGridModels.SpecialModels;
-using SyreLio.Core.UI.StatusBar;
-using SyreLio.Core.UI.StatusBar.StatusBarModels;
 using SyreLio.GmasScriptManager.Command.Properties;
 using SyreLio.GmasScriptManager.Model;
 using SyreLio.GmasScriptManager.Model.Commands;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Main.Model;
-using GMASGmasScripting;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows.Input;
 using System.Windows.Forms;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using SyreLio.GmasScriptManager.Model.Helper;
 using System.Windows;
 using System.Linq;
 using System.Xaml;
@@ -178,12 +173,12 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
                 else
                     isGroup = groupTarget.IsGroup;
             }
-            CommandRepository commandRepository;
+            ScriptCommandRepository commandRepository;
             if (isGroup)
                 commandRepository = toolModel.GroupCommandRepository;
             else
                 commandRepository = toolModel.AxisCommandRepository;
-            var command_TMP = toolModel.AxisCommandRepository.FindCommandByID(command.ID);
+            var command_TMP = commandRepository.FindCommandByID(command.ID);
             if (command_TMP is FunctionBlockCommand)
                 return (command_TMP as FunctionBlockCommand).FunctionBlockName;
             else return null;

@@ -8,15 +8,11 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using SyreLio.GmasScriptManager.Model.Commands;
-using SyreLio.GmasScriptManager.Model.Commands.ScriptCommnads;
 using SyreLio.Communication.GMAS.GMASScriptManager;
 using System.Text.RegularExpressions;
-using SyreLio.GmasScriptManager.Model.PropertyList;
 using SyreLio.Target.Model;
 using SyreLio.Core.Base.Elements;
-using SyreLio.GmasScriptManager.Model.Commands.ScriptCommnads.GlobalParameterCommands;
-using SyreLio.GmasScriptManager.Model.Commands.ScriptCommnads.InterlockCommands;
-using SyreLio.GmasScriptManager.Model.Commands.ScriptCommnads.StatementFlowCommands;
+using SyreLio.Core.UI.DynamicDialog;
 
 namespace SyreLio.GmasScriptManager.Command.FileCommands
 {
@@ -42,6 +38,53 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
         /// </summary>
         private StringBuilder errorMessages = new StringBuilder();
         private Dictionary<string, MMCAxis> _axes = new Dictionary<string, MMCAxis>();
+        #endregion
+
+        #region public methods
+
+        /// <summary>
+        /// Loads a script file of the older layout: every step under the file's root element
+        /// becomes a command, and the commands are put in the order of their "line" attributes.
+        /// The warnings gathered on the way are shown once at the end. When no step could be read,
+        /// the script is reported empty together with loadErrorMessage, the reason the file could
+        /// not be read in the current layout.
+        /// </summary>
+        public GmasScriptModel LoadOldFormatScriptFile(string path, GmasScriptManagerToolModel model, string loadErrorMessage)
+        {
+            _loadPropItemsUtils = new LoadPropItemsUtils() { ErrorMessages = errorMessages, Axes = _axes };
+
+            XElement elem = XElement.Load(path);
+            var loadedGmasSciptModel = new GmasScriptModel();
+            var loadOldCommands = new Dictionary<int?, IScriptCommandItem>();
+
+            SetScriptVariable(elem, loadedGmasSciptModel, model);
+            SetSetParameterCommands(elem, loadOldCommands, loadedGmasSciptModel, model);
+            SetJumpCommands(elem, loadOldCommands, loadedGmasSciptModel, model);
+            SetWaitTimeCommands(elem, loadOldCommands, loadedGmasSciptModel, model);
+            SetWaitStateCommands(elem, loadOldCommands, loadedGmasSciptModel, model);
+            SetWaitOpModeCommands(elem, loadOldCommands, loadedGmasSciptModel, model);
+            SetLoopCommands(elem, loadOldCommands, loadedGmasSciptModel, model);
+            SetConditionCommands(elem, loadOldCommands, loadedGmasSciptModel, model);
+            SetWaitParmsCondition(elem, loadOldCommands, loadedGmasSciptModel, model);
+
+            if (loadOldCommands.Count == 0)
+            {
+                errorMessages.AppendLine(SyreLio.GmasScriptManager.Model.Properties.Resources.ScriptFileOldMessageScriptIsEmpty);
+                errorMessages.AppendLine(loadErrorMessage);
+            }
+
+            foreach (var command in loadOldCommands.OrderBy(c => c.Key))
+            {
+                loadedGmasSciptModel.CommandList.Add(command.Value as ScriptCommand);
+            }
+
+            if (errorMessages.Length > 0)
+            {
+                MessagePanel.ShowWarningMessagePanel(SyreLio.GmasScriptManager.Model.Properties.Resources.ScriptFileOldMessageTitle, errorMessages.ToString());
+            }
+
+            return loadedGmasSciptModel;
+        }
         #endregion
 
         #region private methods

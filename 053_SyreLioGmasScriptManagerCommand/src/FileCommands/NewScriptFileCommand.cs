@@ -20,9 +20,9 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
         public void Execute(Object parameter)
         {
             // The cast yields null for any other parameter type, and that null is passed straight
-            // on to CommonFunctions.NewScriptFile.
+            // on to Model.CommonFunctions.NewScriptFile.
             GmasScriptManagerToolModel gmasScriptManagerToolModel = parameter as GmasScriptManagerToolModel;
-            CommonFunctions.NewScriptFile(gmasScriptManagerToolModel);
+            Model.CommonFunctions.NewScriptFile(gmasScriptManagerToolModel);
         }
     }
 }

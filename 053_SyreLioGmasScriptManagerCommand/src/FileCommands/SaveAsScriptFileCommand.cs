@@ -25,12 +25,12 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
             // ScriptFilePath cannot be saved as.
             if (gmasScriptManagerToolModel != null && !String.IsNullOrEmpty(gmasScriptManagerToolModel.ScriptFilePath))
             {
-                String ScriptFullFileName = CommonFunctions.OpenSaveScriptFileDialog(gmasScriptManagerToolModel);
+                String ScriptFullFileName = Model.CommonFunctions.OpenSaveScriptFileDialog(gmasScriptManagerToolModel);
                 // An empty name from the dialog means nothing is saved and the stored paths stay
                 // unchanged.
                 if (!String.IsNullOrEmpty(ScriptFullFileName))
                 {
-                    CommonFunctions.SaveScriptModelToFile(ScriptFullFileName, gmasScriptManagerToolModel.ScriptModel);
+                    Model.CommonFunctions.SaveScriptModelToFile(ScriptFullFileName, gmasScriptManagerToolModel.ScriptModel);
                     gmasScriptManagerToolModel.SetDefualtPathAfterSaveOrLoad(true);
                     gmasScriptManagerToolModel.SavePathsAtWorkspace();
                 }

@@ -33,7 +33,7 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
                 // save-as.
                 if (!File.Exists(ScriptFullFileName))
                 {
-                    ScriptFullFileName = CommonFunctions.OpenSaveScriptFileDialog(gmasScriptManagerToolModel);
+                    ScriptFullFileName = Model.CommonFunctions.OpenSaveScriptFileDialog(gmasScriptManagerToolModel);
                     IsSaveAs = true;
                 }
 
@@ -41,7 +41,7 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
 
                 if (!String.IsNullOrEmpty(ScriptFullFileName))
                 {
-                    CommonFunctions.SaveScriptModelToFile(ScriptFullFileName, gmasScriptManagerToolModel.ScriptModel);
+                    Model.CommonFunctions.SaveScriptModelToFile(ScriptFullFileName, gmasScriptManagerToolModel.ScriptModel);
                     // Paths are updated only when a dialog chose the name, since saving in place
                     // leaves the location unchanged.
                     if (IsSaveAs)

@@ -50,7 +50,7 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
 
                             if (!String.IsNullOrEmpty(ScriptFullFileName))
                             {
-                                CommonFunctions.SaveScriptModelToFile(ScriptFullFileName, DefualtLoadGmasScript.GmasScriptModel);
+                                Model.CommonFunctions.SaveScriptModelToFile(ScriptFullFileName, DefualtLoadGmasScript.GmasScriptModel);
                                 // A script never saved before has its default path set after this
                                 // first write.
                                 if (!DefualtLoadGmasScript.IsSavedFile)

@@ -38,7 +38,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 // script into Paused.
                 if (SyreLio.GmasScriptManager.Model.GmasScriptRuntimeModel.IsRunningState(runtimeModel.RunningState))
                 {
-                    runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Paused;
+                    runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Pause;
                 }
             }
         }

@@ -37,7 +37,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 // The handler detaches itself before running. Otherwise every restart would leave
                 // one more subscription, and a later reset would start the script again.
                 runtimeModel.ResetCompletedEvent -= new EventHandler(runtimeModel_ResetCompletedEvent);
-                CommonFunctions.RunScript(runtimeModel);
+                Command.CommonFunctions.RunScript(runtimeModel);
             }
         }
 
@@ -54,13 +54,13 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 
                 // Paused also counts here, so a paused script can be restarted. In any other
                 // state, restart does nothing.
-                bool isRunning = GmasScriptRuntimeModel.IsRunningState(runtimeModel.RunningState) || runtimeModel.RunningState == GmasScriptRunningState.Paused;
+                bool isRunning = GmasScriptRuntimeModel.IsRunningState(runtimeModel.RunningState) || runtimeModel.RunningState == GmasScriptRunningState.Pause;
                 if (isRunning)
                 {
                     // The handler is attached before the state changes, so it is already in place
                     // if the reset completes while the new state is being set.
                     runtimeModel.ResetCompletedEvent += new EventHandler(runtimeModel_ResetCompletedEvent);
-                    runtimeModel.RunningState = GmasScriptRunningState.Complete;
+                    runtimeModel.RunningState = GmasScriptRunningState.Stop;
                 }
             }
         }

@@ -40,7 +40,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 // runtime script or its state.
                 if (runtimeModel.SelectedGmasTarget != toolModel.SelectedGmasTarget)
                 {
-                    if (!CommonFunctions.ChangeRuntimeTarget(runtimeModel, toolModel))
+                    if (!Command.CommonFunctions.ChangeRuntimeTarget(runtimeModel, toolModel))
                     {
                         return;
                     }
@@ -55,7 +55,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 toolModel.RuntimeModel.ScriptModel = toolModel.ScriptModel;
                 // Execution is started by the state change alone. CommonFunctions.RunScript is not
                 // called here, unlike in RunScriptCommand.
-                runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Running;
+                runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Run;
             }
         }
     }

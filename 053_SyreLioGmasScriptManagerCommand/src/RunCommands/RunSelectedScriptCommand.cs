@@ -59,7 +59,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 // The editor's current line is kept in step with the runtime's start index.
                 scriptModel.CurrentCommand = runtimeModel.GetCurrentCommand();
 
-                runtimeModel.RunningState = GmasScriptRunningState.Running;
+                runtimeModel.RunningState = GmasScriptRunningState.Run;
             }
         }
     }

@@ -52,7 +52,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                                                   .IsStoppedState(runtimeModel.RunningState) &&
                                                !(runtimeModel.RunningState == SyreLio.GmasScriptManager.Model
                                                                                                .GmasScriptRunningState
-                                                                                               .Paused);
+                                                                                               .Pause);
 
                 // Exactly one selected line is needed, because that line is where the run stops.
                 bool single = toolModel.ScriptModel.SelectedCommands != null && 
@@ -65,7 +65,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 {
                     // The pause point is set before the run starts, so the runtime can stop on it.
                     runtimeModel.CommandToPauseOn = toolModel.ScriptModel.CurrentCommand;
-                    if (runtimeModel.RunningState ==SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Complete ||
+                    if (runtimeModel.RunningState ==SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Stop ||
                         runtimeModel.RunningState == SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Error ||
                         toolModel.ScriptModel.CurrentCommand == null)
                     {
@@ -73,7 +73,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                         toolModel.ScriptModel.CurrentCommand = runtimeModel.GetCurrentCommand();
                     }
 
-                    runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Running;
+                    runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Run;
                 }
             }
         }

@@ -81,7 +81,7 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
 
                     if (isEnable && (selectedCommands < 2) && isStopped)
                     {
-                        runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Stepping;
+                        runtimeModel.RunningState = SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Step;
                     }
                 }
             }

@@ -23,11 +23,10 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
             }
 
             GmasScriptRunningState runningState = _toolModel.RuntimeModel.RunningState;
-            // A normal run can only be stopped from the same target the runtime is running on,
-            // while a debug run can be stopped from any selected target.
+            // A run can only be stopped from the same target the runtime is running on.
             bool canExecute = _toolModel.SelectedGmasTarget == _toolModel.RuntimeModel.SelectedGmasTarget &&
                               GmasScriptRuntimeModel.IsRunningState(runningState);
-            CanExecuteProp = canExecute || runningState == GmasScriptRunningState.RunningInDebug;
+            CanExecuteProp = canExecute;
         }
 
         /// <summary>
@@ -53,11 +52,10 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                     }
                     // The state is checked again here because Execute receives the model as a
                     // parameter, which can differ from the one CanExecute looked at.
-                    bool isRunning = GmasScriptRuntimeModel.IsRunningState(runtimeModel.RunningState) ||
-                                     runtimeModel.RunningState == GmasScriptRunningState.RunningInDebug;
+                    bool isRunning = GmasScriptRuntimeModel.IsRunningState(runtimeModel.RunningState);
                     if (isRunning)
                     {
-                        runtimeModel.RunningState = GmasScriptRunningState.Stopped;
+                        runtimeModel.RunningState = GmasScriptRunningState.Stop;
                     }
                 }
             }

@@ -14,6 +14,7 @@ namespace SyreLio.Target.Model.TargetDevices
 		ds406,
 		ds301,
 		Offline,
-		Unknown
+		Unknown,
+		Servostar
 	}
 }

@@ -159,6 +159,14 @@ namespace SyreLio.Tuner.Model.Validation
                     }
 
                     break;
+
+                case CompareOperator.LessThanOrEqualTo:
+                    if (valueToValidate > valueToComapreTo)
+                    {
+                        compareErrorMessage = Resources.CompareValidationError_LessThanOrEqual;
+                    }
+
+                    break;
             }
 
             if (!string.IsNullOrEmpty(compareErrorMessage))

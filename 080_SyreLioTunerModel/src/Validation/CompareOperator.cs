@@ -3,7 +3,7 @@ using SyreLio.Core.Base.Enums;
 namespace SyreLio.Tuner.Model.Validation
 {
     /// <summary>
-    /// Only five operators exist; there is no less than or equal.
+    /// The comparison operators of CompareAttribute.
     /// </summary>
     public enum CompareOperator
     {
@@ -12,5 +12,6 @@ namespace SyreLio.Tuner.Model.Validation
         greaterThan,
         lessThan,
         graterThanOrEqual,
+        LessThanOrEqualTo,
     }
 }

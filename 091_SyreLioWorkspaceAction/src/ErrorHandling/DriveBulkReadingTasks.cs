@@ -1482,7 +1482,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
             if (!(data.TargetModel is SingleAxisTargetModel targetModel))
                 return;
 
-            if (data.CommunicationEventType == CommunicationEventType.Connected)
+            if (data.CommunicationEventType == CommunicationEventType.Connect)
             {
                 // the connect event might be received during stop reads because of exicution on last run of the thread. let the thread execute before and receive this event after that
                 bool stopReadsPending;
@@ -1500,7 +1500,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
 
             // target disconnected 	   - reconnect / disconnect / close software
             // target significant changes - Download (not one for a specific file, but an event on changes in `PersonalityModel` in `Target`)
-            if (data.CommunicationEventType == CommunicationEventType.Disconnected || data.CommunicationEventType == CommunicationEventType.PersonalityChanged)
+            if (data.CommunicationEventType == CommunicationEventType.Disconnect || data.CommunicationEventType == CommunicationEventType.PersonalityChanged)
             {
                 OnTargetDisconnect(targetModel);
             }

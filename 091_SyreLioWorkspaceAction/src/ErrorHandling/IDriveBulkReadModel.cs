@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DriveBulkReadingTasks;
+using static SyreLio.Workspace.Action.ErrorHandling.DriveBulkReadingTasks;
 using SyreLio.Target.Model.TargetDevices;
 
 namespace SyreLio.Workspace.Action.ErrorHandling

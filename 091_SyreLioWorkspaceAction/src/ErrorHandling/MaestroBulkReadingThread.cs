@@ -219,7 +219,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                     if (!BulkReadStatusPerform(bulkReadStatus, gamsmaestro))
                         continue;
 
-                    if (gamsmaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.FullPreset)
+                    if (gamsmaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.TwoBuffers)
                     {
                         if (IsMotionPollingNeeded(gamsmaestro))
                         {
@@ -234,9 +234,9 @@ namespace SyreLio.Workspace.Action.ErrorHandling
 
                     if (MaestroMotionTools.Count > 0 && _maestroRefreshAction != null)
                     {
-                        // In FullPreset mode, tools are not refreshed until the motion buffer is
+                        // In TwoBuffers mode, tools are not refreshed until the motion buffer is
                         // configured.
-                        if (gamsmaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.FullPreset && !gamsmaestro.IsBulkReadConfigured)
+                        if (gamsmaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.TwoBuffers && !gamsmaestro.IsBulkReadConfigured)
                             continue;
                         log.Trace(string.Format("Mestro {0} refresh action started", gamsmaestro.Name));
 
@@ -267,7 +267,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
         private void SaveAndAnalyzeData(MaestroTargetModel currentMaestro, MMCBulkRead bulkReadStatus,
             MMCBulkRead bulkReadMotion)
         {
-            if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.FullPreset)
+            if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.TwoBuffers)
             {
                 SaveBulkReadStatusResults(currentMaestro, bulkReadStatus);
 
@@ -279,7 +279,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                     ErrorProcessor.AnalyzeMaestroStatus(currentMaestro);
                 }
             }
-            else if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.DynamicIntervalBasedCustom)
+            else if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.DynamicPreset)
             {
                 SaveBulkReadResults(currentMaestro, bulkReadStatus);
                 ErrorProcessor.AnalyzeMaestroAxisErrorCode(currentMaestro, currentMaestro.BulkReadResults);
@@ -444,9 +444,9 @@ namespace SyreLio.Workspace.Action.ErrorHandling
             // The order here (motor drives, then groups, then other axes) decides which three-word
             // block each node reads. It must match the node order the status buffer was
             // initialised with.
-            targetModularList.AddRange(currentMaestro.Axes.Where(x => x.DeviceType == DeviceTypeEnum.GmasMotorDrive));
+            targetModularList.AddRange(currentMaestro.Axes.Where(x => x.DeviceType == DeviceTypeEnum.ds402));
             targetModularList.AddRange(currentMaestro.Groups);
-            targetModularList.AddRange(currentMaestro.Axes.Where(x => x.DeviceType != DeviceTypeEnum.GmasMotorDrive));
+            targetModularList.AddRange(currentMaestro.Axes.Where(x => x.DeviceType != DeviceTypeEnum.ds402));
 
             // Every node uses exactly three words, matching the three entries in
             // bulkParmasToReadStatus. Nodes that use fewer still skip the rest so later nodes stay
@@ -458,7 +458,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                 if (nodeElement is GMASNetworkTargetModel)
                 {
                     var node = nodeElement as GMASNetworkTargetModel;
-                    if (node.TargetType == TargetType.MaestroDI)
+                    if (node.TargetType == TargetType.DriveIOGMASNetwork)
                     {
                         // Only the axis status is used for this node type. The two remaining words
                         // of its block are skipped.
@@ -586,7 +586,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
 
             ushort[] axisRefs = GetAllRefs(currentMaestro);
 
-            if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.FullPreset)
+            if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.TwoBuffers)
             {
                 // Caps the node count so nodes times per-node size fits in 350 words. Example: a
                 // per-node size of 9 gives floor(350/9) = 38 nodes, and any extra refs are dropped
@@ -611,7 +611,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                 log.Trace(String.Format("bulkRead.Init() (Status buffer, buffer 3) was Performed, gamsName= {0}",
                                         currentMaestro.Name));
             }
-            else if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.DynamicIntervalBasedCustom)
+            else if (currentMaestro.GMASBulkReadWorkingMode == GmasBulkReadModes.DynamicPreset)
             {
                 int axesAllowedMax = (int)Math.Floor(350.0 / NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits);
                 if (axisRefs.Count() > axesAllowedMax)
@@ -660,9 +660,9 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                                        currentMaestro.Name, bulkRead.GetException()));
                 return false;
             }
-            // In FullPreset this flag stays set so the motion buffer is configured later by
+            // In TwoBuffers this flag stays set so the motion buffer is configured later by
             // CheckAndReconfigIfNeed. Other modes are fully configured here.
-            if (currentMaestro.GMASBulkReadWorkingMode != GmasBulkReadModes.FullPreset)
+            if (currentMaestro.GMASBulkReadWorkingMode != GmasBulkReadModes.TwoBuffers)
                 currentMaestro.IsBulkReadNeedBeConfigured = false;
             log.Trace(String.Format("bulkRead.Config was Performed, gamsName= {0}", currentMaestro.Name));
             // Only added after Init and Config both succeed. Presence in this dictionary is what
@@ -707,13 +707,13 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                 return;
             switch (data.CommunicationEventType)
             {
-                case CommunicationEventType.Connected:
+                case CommunicationEventType.Connect:
                     // The working mode is set on connect, before this thread first configures the
                     // target.
                     targetModel.SetBulkReadWorkingMode();
                     break;
-                case CommunicationEventType.Disconnected:
-                case CommunicationEventType.ConnectionLost:
+                case CommunicationEventType.Disconnect:
+                case CommunicationEventType.Failure:
                     // Forgetting the target makes it be configured again after it reconnects.
                     if (_maestroTargets.ContainsKey(targetModel.Name))
                     {
@@ -730,7 +730,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
             var err = new GMAS_ERROR();
             int opm;
             var opRes = comm.GetGMASOperationMode(out opm, ref err);
-            if (opRes == COMMAND_RESULT.OK)
+            if (opRes == COMMAND_RESULT.COMMAND_OK)
             {
                 // Mode 0 is treated as operational and any other value as not. The property is
                 // only written when the value changes.
@@ -754,10 +754,10 @@ namespace SyreLio.Workspace.Action.ErrorHandling
         {
             int axes = (currentMaestro.AxisRefs != null) ? currentMaestro.AxisRefs.Length : 0;
             int groups = (currentMaestro.GroupsRefs != null) ? currentMaestro.GroupsRefs.Length : 0;
-            // General devices are only read in FullPreset mode.
+            // General devices are only read in TwoBuffers mode.
             int generalDeviceNum = (currentMaestro.GeneralDeviceRefs != null &&
                                     currentMaestro.GMASBulkReadWorkingMode ==
-                                    GmasBulkReadModes.FullPreset)
+                                    GmasBulkReadModes.TwoBuffers)
                                        ? currentMaestro.GeneralDeviceRefs.Length : 0;
             // Result order is axes, then groups, then general devices. Callers that trim with Take
             // depend on this order.

@@ -6,7 +6,6 @@ using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Workspace.Model.Action.ErrorHandling;
 
 
 namespace SyreLio.Workspace.Action.ErrorHandling

@@ -24,8 +24,8 @@ namespace SyreLio.Workspace.Action.TargetCreation
         #region Methods
         /// <summary>
         /// The type depends on whether there is a parent and whether it is a gateway. The device
-        /// type follows the controller: none gives EasCub, EtherCAT gives Gmas, a gateway child
-        /// gives Drive, otherwise GmasDsp.
+        /// type follows the controller: none gives Unknown, EtherCAT gives IPSingleGw, a gateway
+        /// child gives GMASTCPCAN_NG, otherwise GMASTCPCAN.
         /// </summary>
         protected TargetModel CreateTarget(TargetModel param, TargetModel maestroTrg)
         {
@@ -36,13 +36,13 @@ namespace SyreLio.Workspace.Action.TargetCreation
             {
                 if (!String.IsNullOrEmpty(parent))
                 {
-                    if (param.TargetType == TargetType.GMASVIRTUALGATEWAY)
+                    if (param.TargetType == TargetType.DriveNGGMASNetwork)
                     {
-                        targetModel.TargetType = TargetType.EcatDriveOnMaestroGateway;
+                        targetModel.TargetType = TargetType.DriveNGGMASHost;
                     }
                     else
                     {
-                        targetModel.TargetType = TargetType.EcatDriveOnMaestro;
+                        targetModel.TargetType = TargetType.DriveSimpleIQGMASHost;
                     }
 
                     targetModel.ParentGMASName = param.ParentGMASName;
@@ -56,19 +56,19 @@ namespace SyreLio.Workspace.Action.TargetCreation
 
                 if (maestroTrg == null)
                 {
-                    targetModel.DeviceType = DeviceTypeEnum.EasCub;
+                    targetModel.DeviceType = DeviceTypeEnum.Unknown;
                 }
                 else if (maestroTrg.IsEthercatMaestro())
                 {
-                    targetModel.DeviceType = DeviceTypeEnum.Gmas;
+                    targetModel.DeviceType = DeviceTypeEnum.IPSingleGw;
                 }
-                else if (targetModel.TargetType == TargetType.EcatDriveOnMaestroGateway)
+                else if (targetModel.TargetType == TargetType.DriveNGGMASHost)
                 {
-                    targetModel.DeviceType = DeviceTypeEnum.Drive;
+                    targetModel.DeviceType = DeviceTypeEnum.GMASTCPCAN_NG;
                 }
                 else
                 {
-                    targetModel.DeviceType = DeviceTypeEnum.GmasDsp;
+                    targetModel.DeviceType = DeviceTypeEnum.GMASTCPCAN;
                 }
             }
 
@@ -88,7 +88,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
 
             WorkspaceModel workspaceModel = SyreLio.Main.Model.MainModel.Instance.Workspace as WorkspaceModel;
 
-            // Looks the parent controller up by name; a null result leads to the EasCub device
+            // Looks the parent controller up by name; a null result leads to the Unknown device
             // type.
             var maestroTrg = ((WorkspaceModel)workspaceModel).Targets.GetTarget(param.ParentGMASName);
             TargetModel newTarget = CreateTarget(param,maestroTrg);

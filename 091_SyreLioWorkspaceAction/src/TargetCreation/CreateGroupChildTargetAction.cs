@@ -65,7 +65,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
 
         protected TargetType TargetType
         {
-            get { return TargetType.GroupsReference; }
+            get { return TargetType.GroupReference; }
         }
 
         protected bool SaveResId

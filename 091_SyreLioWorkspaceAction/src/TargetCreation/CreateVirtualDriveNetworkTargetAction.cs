@@ -11,7 +11,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
         {
             GMASNetworkTargetModel networkTarget = new GMASNetworkTargetModel();
             // The NNC marks this network target as a virtual drive.
-            networkTarget.Parameters.Nnc = NNC.VirtualDrive;
+            networkTarget.Parameters.Nnc = NNC.Vdm;
             return networkTarget;
         }
 
@@ -19,7 +19,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
         {
             // Shares the SimDrive_NETWORK type and "a" prefix with regular drives, so both draw
             // from one numbering sequence per controller.
-            get { return TargetType.SimDrive_NETWORK; }
+            get { return TargetType.DriveNGGMASNetwork; }
         }
 
         protected override bool SaveResId
@@ -34,7 +34,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
 
         protected override DeviceTypeEnum DeviceType
         {
-            get { return DeviceTypeEnum.GDriveNetwork; }
+            get { return DeviceTypeEnum.ds402; }
         }
     }
 }

@@ -43,8 +43,8 @@ namespace SyreLio.Workspace.Action.TargetCreation
                 
                 switch (trg.TargetType)
                 {
-                    case TargetType.AbsoluteCommunicationMaestro:
-                    case TargetType.RelativeCommunicationMaestro:
+                    case TargetType.DriveSimpleIQGMASNetwork:
+                    case TargetType.DriveNGGMASNetwork:
                         TargetModel parentMaestro = workspace.Targets.GetTarget(trg.ParentGMASName);
 
                         // Without a parent, only this target is removed. The early return also
@@ -84,7 +84,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
 						workspace.Changed = true;
                         break;
 
-                    case TargetType.GMASVirtualAxis:
+                    case TargetType.DriveIOGMASNetwork:
                         TargetModel virtualTargetParentMaestro = workspace.Targets.GetTarget(trg.ParentGMASName);
                         workspace.RemoveTarget(trg, true);
                         if (virtualTargetParentMaestro != null)
@@ -94,9 +94,9 @@ namespace SyreLio.Workspace.Action.TargetCreation
                         }
                         break;
 
-                    case TargetType.GMASGroup:
+                    case TargetType.Group:
                         TargetModelsCollection groupAxes = new TargetModelsCollection();
-                        workspace.Targets.GetTargetsByTargetType(TargetType.GMASGroupAxis, ref groupAxes);
+                        workspace.Targets.GetTargetsByTargetType(TargetType.GroupReference, ref groupAxes);
                         foreach (GMASGroupsReferenceTargetModel groupAxis in groupAxes)
                         {
                             // Group axes are matched on both the group name and the parent,
@@ -123,7 +123,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
 
                         break;
 
-                    case TargetType.GMASGroupAxis:
+                    case TargetType.GroupReference:
                         // For a group axis, ParentGMASName names the parent Maestro. That target's
                         // resources are saved after the axis is removed.
                         TargetModel parentGroup = workspace.Targets.GetTarget(trg.ParentGMASName);
@@ -141,7 +141,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
                             return;
                         }
 
-                        TargetModel group = workspace.Targets.GetTarget(gmasGroupAxis.GroupName, TargetType.GMASGroup, gmasGroupAxis.ParentGMASName);
+                        TargetModel group = workspace.Targets.GetTarget(gmasGroupAxis.GroupName, TargetType.Group, gmasGroupAxis.ParentGMASName);
                         if (group == null)
                         {
 							workspace.RemoveTarget(trg, true);
@@ -172,10 +172,10 @@ namespace SyreLio.Workspace.Action.TargetCreation
                         break;
 
                     // Slingshot Features
-                    case TargetType.SlingshotVision:
-                    case TargetType.SlingshotTool:
-                    case TargetType.SlingshotDataInput:
-                    case TargetType.SlingshotDataOutput:
+                    case TargetType.GMAS:
+                    case TargetType.GMASCAN:
+                    case TargetType.PMAS:
+                    case TargetType.PMASCAN:
                         TargetModelsCollection icpToRemove = new TargetModelsCollection();
                         TargetModelsCollection _targets = workspace.Targets;
                         // Children found under this target are disconnected and removed, and each
@@ -207,8 +207,8 @@ namespace SyreLio.Workspace.Action.TargetCreation
 
                         break;
 
-                    case TargetType.GMASVirtualAxisGantryMaster:
-                    case TargetType.GMASVirtualAxisGantrySlave:
+                    case TargetType.DriveNGGMASHost:
+                    case TargetType.DriveSimpleIQGMASHost:
                         //change res id in maestro resource file, and save this resource
                         workspace.RemoveTarget(trg, true);
                         // The parent is looked up after removal. If it is missing, the return
@@ -222,8 +222,8 @@ namespace SyreLio.Workspace.Action.TargetCreation
                         workspace.SaveSpecificMaestroResources(virtualGantryAxisParentMaestro);
                         break;
 
-                    case TargetType.EASGmas:
-                    case TargetType.UMASModular_DektopAMP:
+                    case TargetType.DriveNG:
+                    case TargetType.DriveSimpleIQ:
                     default:
                         workspace.RemoveTarget(trg, true);
                         break;
@@ -319,7 +319,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
         /// <param name="groupRef"></param>
         private void AfterGroupRefRemovedFixCollections(GMASGroupsReferenceTargetModel groupRef)
         {
-            GMASGroupTargetModel group = MainModel.Instance.Workspace.Targets.GetTarget(groupRef.GroupName, TargetType.GMASGroup, groupRef.ParentGMASName) as GMASGroupTargetModel;
+            GMASGroupTargetModel group = MainModel.Instance.Workspace.Targets.GetTarget(groupRef.GroupName, TargetType.Group, groupRef.ParentGMASName) as GMASGroupTargetModel;
             if (group == null)
             {
                 return;

@@ -75,6 +75,45 @@ namespace DraleLix.Drive.EASComponents.Personality
             return _hFilesLoadedWell;
         }
 
+        /// <summary>
+        /// Number of values the parameters hold: every element of a simple array (StartingIndex to
+        /// EndingIndex), every member of a structure array (an empty one counts once), one per
+        /// other parameter; reserved buffers count none.
+        /// </summary>
+        public int GetParametersDictionaryActualSize()
+        {
+            int size = 0;
+            foreach (var parameter in ParametersDictionary.Values)
+            {
+                if (parameter is DriveReservedBuffer)
+                    continue;
+                int arraySize = GetArraySize(parameter);
+                size += arraySize > 0 ? arraySize : 1;
+            }
+            return size;
+        }
+
+        /// <summary>
+        /// Number of values of the named array: for AA with Size 11 (AA[1..10]) that is 10. 0 when
+        /// the name is no array of this personality.
+        /// </summary>
+        public int GetArraySizeByName(string arrayName)
+        {
+            ParameterBase parameter;
+            if (arrayName == null || ParametersDictionary == null || !ParametersDictionary.TryGetValue(arrayName, out parameter))
+                return 0;
+            return GetArraySize(parameter);
+        }
+
+        private static int GetArraySize(ParameterBase parameter)
+        {
+            var simpleArray = parameter as DriveSimpleArray;
+            if (simpleArray != null)
+                return simpleArray.EndingIndex - simpleArray.StartingIndex + 1;
+            var structureArray = parameter as DriveStructureArray;
+            return structureArray != null ? structureArray.DriveParameters.Count : 0;
+        }
+
         public int GetIndexInMenemTabArr(string command)
         {
             string up = command.ToUpperInvariant();
