@@ -349,7 +349,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         /// <summary>Operation mode: 1 pre-operational, 2 operational.</summary>
         public static void EnablePreOPMode(int handle) { Ctl(handle).OperationMode = 1; }
-        public static void EnableOPMode(int handle) { Ctl(handle).OperationMode = 2; }
+        public static void EnableOPMode(int handle) { Ctl(handle).OperationMode = 0; }
 
         public static void GetOperationMode(int handle, out byte mode)
         {
@@ -400,6 +400,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         #region Recording
 
+        /// <summary>Records on the controller's clock (a 1 ms cycle times the gap): at each tick the value every signal's parameter has then.</summary>
         public static void BeginRecording(int handle, uint gap, uint length, uint signalMask, uint[] parameters, uint[] signals)
         {
             var c = Ctl(handle);
@@ -408,9 +409,11 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 c.RecordingGap = Math.Max(gap, 1);
                 c.RecordingLength = length;
                 c.RecordingSignals = signals ?? new uint[0];
+                c.RecordedData = new int[0];
                 c.Recording = true;
-                c.RecordedData = RecordingSamples(c);
-                c.Recording = false;
+                int run = ++c.RecordingRun;
+                var samples = new List<int>();
+                new Recording.RecorderClock(1e-3 * c.RecordingGap, () => RecordingTick(c, run, samples));
             }
         }
 
@@ -419,22 +422,29 @@ namespace DraleLix.GMAS.MMCLibDotNET
             BeginRecording(handle, gap, length, signalMask, parameters, signals);
         }
 
-        /// <summary>The stand-in records at once: each signal holds its current value for the whole length.</summary>
-        internal static int[] RecordingSamples(ControllerMemory c)
+        /// <summary>One sample of each signal (axis reference in the high half, parameter number in the low half), interleaved.</summary>
+        private static bool RecordingTick(ControllerMemory c, int run, List<int> samples)
         {
-            int signals = c.RecordingSignals.Length;
-            var data = new int[signals * (int)c.RecordingLength];
-            for (int s = 0; s < signals; s++)
+            lock (c.Sync)
             {
-                AxisRecord axis;
-                c.AxesByRef.TryGetValue((ushort)(c.RecordingSignals[s] >> 16), out axis);
-                int value = axis == null ? 0 : (int)axis.ActualPosition;
-                for (int i = 0; i < c.RecordingLength; i++)
+                if (run != c.RecordingRun || !c.Recording)
                 {
-                    data[i * signals + s] = value;
+                    return false;
                 }
+                foreach (var signal in c.RecordingSignals)
+                {
+                    AxisRecord axis;
+                    c.AxesByRef.TryGetValue((ushort)(signal >> 16), out axis);
+                    samples.Add(axis == null ? 0 : (int)Math.Round(MMCAxis.ReadParameter(axis, signal & 0xFFFF, 0)));
+                }
+                c.RecordedData = samples.ToArray();
+                if (samples.Count >= c.RecordingSignals.Length * (long)c.RecordingLength)
+                {
+                    c.Recording = false;
+                    return false;
+                }
+                return true;
             }
-            return data;
         }
 
         public static void GetRecordingStatus(int handle, out uint status, out uint srStatus)

@@ -41,7 +41,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
         internal static MMCComStatisticsEx From(ControllerMemory memory, ushort[] slaves, byte count)
         {
             var result = new MMCComStatisticsEx();
-            byte state = (byte)(memory.OperationMode == 2 ? LinkLayerState.Operational : LinkLayerState.PreOperational);
+            byte state = (byte)(memory.OperationMode == 0 ? LinkLayerState.Operational : LinkLayerState.PreOperational);
             result.ucMasterState = state;
             int n = Math.Min(count, slaves == null ? 0 : slaves.Length);
             result.usNumOfSlaves = (ushort)memory.AxesByRef.Values.Count(a => !a.IsGroup);
