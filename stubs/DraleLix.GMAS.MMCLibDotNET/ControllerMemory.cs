@@ -113,6 +113,8 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public uint RecordingGap = 1;
         public uint RecordingLength;
         public bool Recording;
+        /// <summary>Which recording is current; the clock of an older one stops.</summary>
+        public int RecordingRun;
         public int[] RecordedData = new int[0];
         public string LastCommand = string.Empty;
         public string LastTftpError = string.Empty;

@@ -107,18 +107,27 @@ namespace DraleLix.GMAS.MMCLibDotNET
     {
         public static double Quantity(AxisRecord axis, string name)
         {
+            double value;
+            return TryQuantity(axis, name, out value) ? value : 0;
+        }
+
+        /// <summary>False when the name names none of the quantities the in-memory axis keeps.</summary>
+        public static bool TryQuantity(AxisRecord axis, string name, out double value)
+        {
             string n = name.ToUpperInvariant();
-            if (n.Contains("FACTORINDEX")) return 0;
-            if (n.Contains("ACTPOS") || n.Contains("ACTUALPOSITION") || n.Contains("ACT_POSITION") || n.Contains("POSITION_FEEDBACK") || n.EndsWith("_PFB")) return axis.ActualPosition;
-            if (n.Contains("COMMANDEDPOS") || n.Contains("POSITIONCOMMAND") || n.Contains("DES_POSITION") || n.Contains("TARGETPOSITION") || n.Contains("TARGET_POSITION") || n.Contains("POSITIONDEMAND")) return axis.TargetPosition;
-            if (n.Contains("ACTVEL") || n.Contains("ACTUALVELOCITY") || n.Contains("ACT_VELOCITY") || n.Contains("VELOCITY_FEEDBACK") || n.EndsWith("_VFB") || n.Contains("SPEEDFEEDBACK")) return axis.ActualVelocity;
-            if (n.Contains("VELOCITYCOMMAND") || n.Contains("DES_VELOCITY") || n.Contains("TARGETVELOCITY") || n.Contains("TARGET_VELOCITY") || n.Contains("VELOCITYDEMAND")) return axis.TargetVelocity;
-            if (n.Contains("TORQUE") || n.Contains("ACTIVECURRENT") || n.Contains("ACTIVE_I") || n.Contains("IRFEEDBACK")) return axis.ActualTorque;
-            if (n.Contains("OPMODE")) return (int)axis.OpMode;
-            if (n.Contains("OUTPUT") || n.Contains("DIGITALOUT")) return axis.DigitalOutputs;
-            if (n.Contains("ERROR") || n.Contains("EMCY")) return axis.ErrorId;
-            if (n.Contains("STATUS")) return axis.StatusRegister;
-            return 0;
+            value = 0;
+            if (n.Contains("FACTORINDEX")) return true;
+            if (n.Contains("ACTPOS") || n.Contains("ACTUALPOSITION") || n.Contains("ACT_POSITION") || n.Contains("POSITION_FEEDBACK") || n.EndsWith("_PFB")) value = axis.ActualPosition;
+            else if (n.Contains("COMMANDEDPOS") || n.Contains("POSITIONCOMMAND") || n.Contains("DES_POSITION") || n.Contains("TARGETPOSITION") || n.Contains("TARGET_POSITION") || n.Contains("POSITIONDEMAND")) value = axis.TargetPosition;
+            else if (n.Contains("ACTVEL") || n.Contains("ACTUALVELOCITY") || n.Contains("ACT_VELOCITY") || n.Contains("VELOCITY_FEEDBACK") || n.EndsWith("_VFB") || n.Contains("SPEEDFEEDBACK")) value = axis.ActualVelocity;
+            else if (n.Contains("VELOCITYCOMMAND") || n.Contains("DES_VELOCITY") || n.Contains("TARGETVELOCITY") || n.Contains("TARGET_VELOCITY") || n.Contains("VELOCITYDEMAND")) value = axis.TargetVelocity;
+            else if (n.Contains("TORQUE") || n.Contains("ACTIVECURRENT") || n.Contains("ACTIVE_I") || n.Contains("IRFEEDBACK")) value = axis.ActualTorque;
+            else if (n.Contains("OPMODE")) value = (int)axis.OpMode;
+            else if (n.Contains("OUTPUT") || n.Contains("DIGITALOUT")) value = axis.DigitalOutputs;
+            else if (n.Contains("ERROR") || n.Contains("EMCY")) value = axis.ErrorId;
+            else if (n.Contains("STATUS")) value = axis.StatusRegister;
+            else return false;
+            return true;
         }
 
         public static uint Read(AxisRecord axis, uint parameter, uint? previous)

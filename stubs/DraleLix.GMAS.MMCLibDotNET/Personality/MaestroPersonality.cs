@@ -70,7 +70,7 @@ namespace DraleLix.GMAS.MMCLibDotNET.Personality
         public bool InAxes { get; set; }
         public bool InGroup { get; set; }
         public bool InIO { get; set; }
-        public string IndexAxisOrGroup { get; set; }
+        public int IndexAxisOrGroup { get; set; }
     }
 
     /// <summary>The recorder signals of a personality and how the recorder lists them.</summary>
