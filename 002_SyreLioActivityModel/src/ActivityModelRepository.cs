@@ -20,7 +20,7 @@ namespace SyreLio.Activity.Model
 		/// <summary>
 		/// The activity classes of the application, in the order their pages are offered.
 		/// </summary>
-		private static readonly Type[] _activitiesTypes =
+		private static readonly List<Type> _activitiesTypes = new List<Type>
 		{
 			typeof(SystemConfigActivityModel),
 			typeof(DriveSetupAndMotionActivityModel),
@@ -44,7 +44,7 @@ namespace SyreLio.Activity.Model
 			}
 		}
 
-		public IEnumerable<Type> ActivitiesTypes
+		public List<Type> ActivitiesTypes
 		{
 			get { return _activitiesTypes; }
 		}

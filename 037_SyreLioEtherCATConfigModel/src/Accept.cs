@@ -8,6 +8,13 @@ namespace SyreLio.EtherCATConfig.Model
         None,
         Existing,
         Scaning,
-        Cancel
+        Cancel,
+        ConfigurationNotChange,
+        Abort,
+        Continue,
+        NewConfiguration,
+        Scanned,
+        All,
+        Yes
     };
 }

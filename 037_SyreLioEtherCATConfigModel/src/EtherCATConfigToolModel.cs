@@ -18,6 +18,7 @@ namespace SyreLio.EtherCATConfig.Model
         private uint masterHandle;
         private SlaveConfig selectedSlaveConfig;
         private bool newFormatTree;
+        private bool offlineMode;
 
         public EtherCATConfigToolModel()
         {
@@ -62,6 +63,17 @@ namespace SyreLio.EtherCATConfig.Model
                 NotifyPropertyChanged("OnlineMaster");
                 var handler = OnlineMasterChanged;
                 if (handler != null) handler(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Whether the configuration is edited without a master to talk to.</summary>
+        public bool OfflineMode
+        {
+            get { return offlineMode; }
+            set
+            {
+                offlineMode = value;
+                NotifyPropertyChanged("OfflineMode");
             }
         }
 

@@ -7,6 +7,16 @@ namespace SyreLio.EtherCATConfig.Model
         NoEqual,
         NoEqualOnlyGallerexRevision,
         NoEqualBoot,
-        NewOnlyIO
+        NewOnlyIO,
+        CompareAuto,
+        CompareModular,
+        RevisionChange,
+        EsiMissing,
+        CompareCan,
+        ListNotEqualBeepValues,
+        ListNotEqualDriveId,
+        ThereIsNoExistingConfiguration,
+        ListNotEqualProductCode,
+        Bootstrap
     };
 }

@@ -47,7 +47,8 @@ namespace SyreLio.View.Main.Actions
                 try
                 {
                     XmlSerializer xmlserializer = new XmlSerializer(typeof(SettingsModel));
-                    using (XmlReader reader = XmlReader.Create(settingsPath))
+                    // Opened as a file, not as a URI, so the path is read exactly as the save action wrote it.
+                    using (XmlReader reader = XmlReader.Create(File.OpenRead(settingsPath), new XmlReaderSettings { CloseInput = true }))
                     {
                         SettingsModel loadedSettingsModel=null;
                         try

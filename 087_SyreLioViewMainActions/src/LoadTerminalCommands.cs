@@ -31,7 +31,8 @@ namespace SyreLio.View.Main.Actions
                 try
                 {
                     XmlSerializer xmlserializer = new XmlSerializer(TerminalCommands.Instance.Commands.GetType());
-                    using (XmlReader reader = XmlReader.Create(settingsFilePath))
+                    // Opened as a file, not as a URI, so the path is read exactly as the save action wrote it.
+                    using (XmlReader reader = XmlReader.Create(File.OpenRead(settingsFilePath), new XmlReaderSettings { CloseInput = true }))
                     {
                         List<string> loadedCommands = null;
                         try
