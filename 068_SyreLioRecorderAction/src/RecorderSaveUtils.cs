@@ -436,7 +436,7 @@ namespace SyreLio.Recorder.Action
                     {
                         if (int.TryParse(signalMetadata.Element("Protocols").Value, out value))
                         {
-                            SignalMetaDataExNet.Protocols = value;
+                            SignalMetaDataExNet.Protocols = (uint)value;
                         }
                     }
                     metaData = SignalMetaDataExNet;

@@ -80,7 +80,7 @@ namespace SyreLio.Recorder.Action
             //SignalSetups with different setups which are generated from smb signal, where AxisNumber is not from the target
             if (signalSetup.AxisOrSocketIndex.HasValue)
             {
-                axisRef = signalSetup.AxisOrSocketIndex.Value;
+                axisRef = (int)signalSetup.AxisOrSocketIndex.Value;
             }
 
             return axisRef;
@@ -164,7 +164,7 @@ namespace SyreLio.Recorder.Action
 
             // A null axis target is treated as a plain axis. Such a node still lists axis signals
             // but gets no process-image variables.
-            var axisTargetType = TargetType.GMAS_Axis;
+            var axisTargetType = TargetType.DriveNGGMASNetwork;
             if (axisTargetModel != null)
             {
                 axisTargetType = axisTargetModel.TargetType;
@@ -180,8 +180,8 @@ namespace SyreLio.Recorder.Action
                       ((s.Protocols & (uint)MaestroCommunicationProtocol.EthercatMaestro) > 0 &&
                        targetGmas.IsEthercatMaestro()) || s.Protocols == (uint)MaestroCommunicationProtocol.Common) &&
                      ((s.InAxes && !s.InIO &&
-                       (axisTargetType == TargetType.GMAS_Axis || axisTargetType == TargetType.Group)) ||
-                      (s.InIO && axisTargetType == TargetType.GMAS_IO))
+                       (axisTargetType == TargetType.DriveNGGMASNetwork || axisTargetType == TargetType.DriveSimpleIQGMASNetwork || axisTargetType == TargetType.Group)) ||
+                      (s.InIO && axisTargetType == TargetType.DriveIOGMASNetwork))
                  select s).ToList();
 
             foreach (var axisSignal in axisSignals)

@@ -10,6 +10,7 @@ namespace SyreLio.Recorder.Model
         RecorderToolModel ToolModel { get; set; }
         bool IsActive { get; }
         IActionBaseExt<RecorderToolModel> DataCopyAction { get; set; }
+        bool InitRecorder();
         void StopRecording();
     }
 }

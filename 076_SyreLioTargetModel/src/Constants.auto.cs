@@ -44,7 +44,7 @@ namespace SyreLio.Target.Model
 	public delegate void TargetSelectionChangeHandler(object sender, TargetSelectionEventArgs eventArgs);
 
 	/// <summary>
-	/// The numeric values are explicit and gap-free from 0 to 55, so append new types at the end
+	/// The numeric values are explicit and gap-free from 0 to 82, so append new types at the end
 	/// instead of renumbering. The EnumItem text is the display name shown through
 	/// EnumTypeConverter.
 	/// </summary>
@@ -137,7 +137,18 @@ namespace SyreLio.Target.Model
 		GMASDrive = 69,
 		GMASMicroDrive = 70,
 		GMASSlimDrive = 71,
-		MERCURY = 72
+		MERCURY = 72,
+		SoftMotion = 73,
+		Drive_ECAT = 74,
+		Drive_SYNQNET = 75,
+		EASSERVO_SIMPLIQ_DRIVE = 76,
+		GMAS_SIMPLIQ_DRIVE = 77,
+		EASSERVO_DIRECT_SERVO_MASTER = 78,
+		MAESTRO_DIRECT_BACK_PANNEL = 79,
+		GMAS_MICRO_SIMPLIQ_DRIVE = 80,
+		SimulatedTarget = 81,
+		ComplexSimulatedTarget = 82,
+		SAFETY_SERVER = 83
 	}
 
 	/// <summary>

@@ -45,10 +45,11 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // exact trigger duration defined at terget rec settings
             bool isExatTrigger = recordingSetup.TriggerSetup.TrigMode == TriggerMode.DefinedSamples;
 
-            bool isExactTriggerTarget = recordingSetup.TargetType == TargetType.DriveNetwork ||
-                                        recordingSetup.TargetType == TargetType.DriveSingleAxis ||
-                                        recordingSetup.TargetType == TargetType.DriveCOE ||
-                                        recordingSetup.TargetType == TargetType.DriveH;
+            bool isExactTriggerTarget = recordingSetup.TargetType == TargetType.DriveSimpleIQ ||
+                                        recordingSetup.TargetType == TargetType.DriveNG ||
+                                        recordingSetup.TargetType == TargetType.DrivePlatinum ||
+                                        recordingSetup.TargetType == TargetType.DriveNGGMASHost ||
+                                        recordingSetup.TargetType == TargetType.DriveSimpleIQGMASHost;
 
             for (int i = 0; i < listSize; i++)
             {

@@ -35,16 +35,17 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             {
                 case TargetType.Unknown:
                     break;
-                case TargetType.DriveH:
-                case TargetType.DriveSingleAxis:
-                case TargetType.DriveNetwork:
-                case TargetType.DriveCOE:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveNG:
+                case TargetType.DrivePlatinum:
+                case TargetType.DriveNGGMASHost:
+                case TargetType.DriveSimpleIQGMASHost:
                     InitBufferLengthDrive(recordingSetup);
                     break;
-                case TargetType.MotionController:
-                case TargetType.Gmas:
-                case TargetType.KmotionGmas:
-                case TargetType.PhotonAcceleratorGmas:
+                case TargetType.GMAS:
+                case TargetType.GMASCAN:
+                case TargetType.PMAS:
+                case TargetType.PMASCAN:
                     InitBufferLengthGmas(recordingSetup);
                     break;
                 case TargetType.VirtualDemoSystem:
@@ -160,12 +161,13 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             bool isTitan = false;
             switch (recordingSetup.Target.TargetType)
             {
-                case TargetType.DriveSingleAxis:
-                case TargetType.DriveH:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveSimpleIQGMASHost:
                     maxVector = MaxVectorSize;
                     break;
-                case TargetType.DriveNetwork:
-                case TargetType.DriveCOE:
+                case TargetType.DriveNG:
+                case TargetType.DrivePlatinum:
+                case TargetType.DriveNGGMASHost:
                     // Network and CoE drives that are not single-axis models fall back to the
                     // 16384 capacity.
                     var sat = recordingSetup.Target as SingleAxisTargetModel;

@@ -29,17 +29,18 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // Target types not listed here leave ResolutionList unchanged.
             switch (toolModel.SelectedTarget.TargetType)
             {
-                case TargetType.DriveOCan:
-                case TargetType.DriveUSB:
-                case TargetType.SingleAxisTarget:
-                case TargetType.MultiAxisTarget:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveNG:
+                case TargetType.DrivePlatinum:
+                case TargetType.DriveNGGMASHost:
+                case TargetType.DriveSimpleIQGMASHost:
                     InitResolutionsDrive(toolModel);
                     break;
 
-                case TargetType.SimulinkTarget:
-                case TargetType.DriveIP:
-                case TargetType.BaseAxisSimulation:
-                case TargetType.GMAS_Target:
+                case TargetType.GMAS:
+                case TargetType.GMASCAN:
+                case TargetType.PMAS:
+                case TargetType.PMASCAN:
                     InitResolutionsGmas(toolModel, recordingSettings);
                     break;
 

@@ -36,10 +36,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // unchanged.
             switch (toolModel.SelectedTarget.TargetType)
             {
-                case TargetType.Maestro_EtherCAT:
-                case TargetType.Maestro_RTEX:
-                case TargetType.MotionControl_EtherCAT:
-                case TargetType.MotionControl_RTEX:
+                case TargetType.GMAS:
+                case TargetType.GMASCAN:
+                case TargetType.PMAS:
+                case TargetType.PMASCAN:
                     InitMaestroSignalsMetaData(toolModel);
                     break;
                 default:

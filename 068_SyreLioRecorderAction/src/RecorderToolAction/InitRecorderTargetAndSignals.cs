@@ -39,17 +39,17 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // SelectedTarget is read before any null check, so it must not be null.
             switch (toolModel.SelectedTarget.TargetType)
             {
-                case TargetType.Drive:
-                case TargetType.SingleAxis_Servo_RTEX:
-                case TargetType.SingleAxis_Servo_ECAT:
-                case TargetType.SmartMotion:
-                case TargetType.SmartMotionPlus:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveNG:
+                case TargetType.DrivePlatinum:
+                case TargetType.DriveNGGMASHost:
+                case TargetType.DriveSimpleIQGMASHost:
                     InitDriveSignalsMetaData(toolModel);
                     break;
-                case TargetType.Maestro_EtherCAT:
-                case TargetType.Maestro_RTEX:
-                case TargetType.MotionControl_EtherCAT:
-                case TargetType.MotionControl_RTEX:
+                case TargetType.GMAS:
+                case TargetType.GMASCAN:
+                case TargetType.PMAS:
+                case TargetType.PMASCAN:
                   InitMaestroSignalsMetaData(toolModel);
                     break;
             }
@@ -205,11 +205,11 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             {
                 switch (targetModel.TargetType)
                 {
-                    case TargetType.Axis:
-                    case TargetType.GMAS_Axis_ECAT:
+                    case TargetType.DriveNGGMASNetwork:
+                    case TargetType.DriveSimpleIQGMASNetwork:
                         listAxis.Add(targetModel.Name);
                         break;
-                    case TargetType.AxisGroup:
+                    case TargetType.Group:
                         listAxisGroup.Add(targetModel.Name);
                         break;
                     case TargetType.GMAS_GroupGantry:
@@ -281,7 +281,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         {
             // The name is matched against all axis and axis-group types, so if an axis and an axis
             // group share a name, the first one in the collection is used.
-            var target = targetModelsCollection.FirstOrDefault(s => s.Name == axisName && (s.TargetType == TargetType.Axis || s.TargetType == TargetType.GMAS_Axis_ECAT || s.TargetType == TargetType.AxisGroup));
+            var target = targetModelsCollection.FirstOrDefault(s => s.Name == axisName && (s.TargetType == TargetType.DriveNGGMASNetwork || s.TargetType == TargetType.DriveSimpleIQGMASNetwork || s.TargetType == TargetType.Group));
             if (target != null)
             {
                 var axisNodeDescription = new SignalsUtils().GetGmasAxisNodeDescription(toolModel, targetMaestro, target);

@@ -359,15 +359,15 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             switch (triggerMode)
             {
                 case "0":
-                    return TriggerMode.EveryTime;
+                    return TriggerMode.Normal;
 
                 case "2":
-                    return TriggerMode.Once;
+                    return TriggerMode.Single;
 
                 case "1":
-                    return TriggerMode.Once;
+                    return TriggerMode.Single;
             }
-            return TriggerMode.EveryTime;
+            return TriggerMode.Normal;
         }
 
         /// <summary>

@@ -170,7 +170,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
                 if (recordingSetup.XAxisSignals != null)
                 {
-                    foreach (var signalSetup in recordingSetup.XAxisSignals.Values)
+                    foreach (var signalSetup in recordingSetup.XAxisSignals.Values.OfType<SignalSetup>())
                     {
                         // On multi-axis targets, each signal is bound to the axis in GmasAxes with
                         // a matching name. If no axis matches, Target becomes null. More than one
@@ -379,8 +379,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
         private bool MatchingTargetTypes(TargetType setupType, TargetType targetType)
         {
-            // MaestroSimulator counts as Maestro-family here, but Smarteye and the GMAS stack
-            // types are in neither group, so a setup with one of those types never matches.
+            // Smarteye and the GMAS stack types are in neither group, so a setup with one of
+            // those types never matches.
             if (IsDrive(setupType) && IsDrive(targetType))
             {
                 return true;
@@ -397,10 +397,11 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         {
             switch (targetType)
             {
-                case TargetType.Alpha:
-                case TargetType.Argon:
-                case TargetType.Quark:
-                case TargetType.Ruby:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveNG:
+                case TargetType.DrivePlatinum:
+                case TargetType.DriveNGGMASHost:
+                case TargetType.DriveSimpleIQGMASHost:
                     return true;
 
                 default:
@@ -412,9 +413,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             switch (targetType)
             {
                 case TargetType.GMAS:
-                case TargetType.MaestroCanStack:
-                case TargetType.MaestroEthercatStack:
-                case TargetType.MaestroSimulator:
+                case TargetType.GMASCAN:
+                case TargetType.PMAS:
+                case TargetType.PMASCAN:
                     return true;
 
                 default:

@@ -75,18 +75,18 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 						}
 						toolModel.DispData.RecordingFileProperties = null;
 						// Zoom is reset only for auto-mode recordings or when the last run used
-						// Changes triggering. Otherwise the user's zoom is kept for the restore in
+						// Automatic triggering. Otherwise the user's zoom is kept for the restore in
 						// ResetZooms.
-						if (IsAutoModeRecording(toolModel) || toolModel.LastRunTriggerMode == TriggerMode.Changes)
+						if (IsAutoModeRecording(toolModel) || toolModel.LastRunTriggerMode == TriggerMode.Automatic)
 						{
 							(ActionsRepository.Instance.GetIAction(typeof(UnZoomAllChartsAction)) as IActionBaseExt<RecorderToolModel>)?.Execute(toolModel);
 						}
 					}
 					toolModel.TimeResolution = toolModel.CurrentRecordingSetup.TimeResolution;
 					toolModel.RecordingLength = toolModel.CurrentRecordingSetup.RecordingLength;
-					if (toolModel.CurrentRecordingSetup.TriggerSetup != null && toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Changes)
+					if (toolModel.CurrentRecordingSetup.TriggerSetup != null && toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic)
 					{
-						// In Changes trigger mode the length is the number of samples that fit in
+						// In Automatic trigger mode the length is the number of samples that fit in
 						// the buffer, not the setup's RecordingLength. For example, a buffer of 10
 						// with a sampling time of 0.001 and a time resolution of 2 gives 10 /
 						// 0.002 = 5000 samples.
@@ -101,9 +101,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 					// The cast to double keeps the product in floating point. For example, 1000
 					// samples × 0.001 × 4 gives 4.0 time units.
 					toolModel.SelectedRecordTime.value = (double)toolModel.CurrentRecordingSetup.RecordingLength * toolModel.CurrentRecordingSetup.SamplingTime * toolModel.CurrentRecordingSetup.TimeResolution;
-					if (toolModel.CurrentRecordingSetup.TriggerSetup != null && toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Changes)
+					if (toolModel.CurrentRecordingSetup.TriggerSetup != null && toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic)
 					{
-						// In Changes mode the record time shown is the raw RecordingBufferSize.
+						// In Automatic mode the record time shown is the raw RecordingBufferSize.
 						// This overrides the length × sampling × resolution product set just
 						// above, so this assignment must stay after that one.
 						toolModel.SelectedRecordTime.value = toolModel.CurrentRecordingSetup.RecordingBufferSize;
@@ -154,10 +154,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 			RecordingSetup currentRecordingSetup = toolModel.CurrentRecordingSetup;
 			if (currentRecordingSetup.ClearRequired || currentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Normal)
 			{
-				// Charts get a new length only when clearing or in Normal mode. In Changes mode
+				// Charts get a new length only when clearing or in Normal mode. In Automatic mode
 				// the length is the number of samples that fit into RecordingDisplayTime rather
 				// than RecordingLength.
-				chartData.ChartVolatile.RecordingLength = ((currentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Changes) ? currentRecordingSetup.RecordingLength : ((int)(currentRecordingSetup.RecordingDisplayTime / (currentRecordingSetup.SamplingTime * currentRecordingSetup.TimeResolution))));
+				chartData.ChartVolatile.RecordingLength = ((currentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic) ? currentRecordingSetup.RecordingLength : ((int)(currentRecordingSetup.RecordingDisplayTime / (currentRecordingSetup.SamplingTime * currentRecordingSetup.TimeResolution))));
 			}
 			if (currentRecordingSetup.ClearRequired)
 			{
@@ -167,9 +167,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 			{
 				chartData.ChartPersistent.Name = currentRecordingSetup.ChartsNames[chartData.Index];
 			}
-			if (currentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Changes)
+			if (currentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic)
 			{
-				// Changes mode forces the chart into auto-run, showing a sliding window of
+				// Automatic mode forces the chart into auto-run, showing a sliding window of
 				// RecordingDisplayTime.
 				chartData.IsAutoRun = true;
 				chartData.ChartVolatile.AutoDisplayTime = currentRecordingSetup.RecordingDisplayTime;
@@ -732,12 +732,12 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 			if (toolModel.CurrentRecordingSetup.ClearRequired)
 			{
 				List<SignalDisplayDataEx> list = new List<SignalDisplayDataEx>();
-				if (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Changes || !toolModel.SelectedTarget.IsInRecordingMode)
+				if (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic || !toolModel.SelectedTarget.IsInRecordingMode)
 				{
 					if (chartData.ChartVolatile.CursorLeft != null)
 					{
 						// Cursors are cloned before they are cleared so they can be restored after
-						// new data arrives. They are not saved during an active Changes-mode
+						// new data arrives. They are not saved during an active Automatic-mode
 						// recording. Item3 marks whether the left cursor was the main rider.
 						_cursors.Add(chartData, new Tuple<CursorData, CursorData, bool>(chartData.ChartVolatile.CursorLeft.Clone() as CursorData, chartData.ChartVolatile.CursorRight.Clone() as CursorData, chartData.ChartVolatile.CursorLeft == toolModel.MainRider1));
 					}
@@ -800,12 +800,12 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 		}
 
 		/// <summary>
-		/// Auto mode means Changes triggering while the target is recording or an auto stop is in
+		/// Auto mode means Automatic triggering while the target is recording or an auto stop is in
 		/// progress.
 		/// </summary>
 		private bool IsAutoModeRecording(RecorderToolModel toolModel)
 		{
-			bool flag = toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Changes;
+			bool flag = toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic;
 			bool flag2 = toolModel.SelectedTarget.IsInRecordingMode || toolModel.IsAutoOnStoping;
 			if (!flag)
 			{

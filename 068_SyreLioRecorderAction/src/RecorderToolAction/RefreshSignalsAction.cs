@@ -47,10 +47,11 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
             var analysesToRemove = new List<AnalysisSetupModel>();
 
-            // Servo drives, simulators and their virtual machine variants are checked against the
-            // drive signal dictionary. Every other target type is checked against the GMAS axes.
-            if ((toolModel.SelectedTarget.TargetType == TargetType.Servo) || (toolModel.SelectedTarget.TargetType == TargetType.Simulator)
-                || (toolModel.SelectedTarget.TargetType == TargetType.SimulatorVirtualMachine) || (toolModel.SelectedTarget.TargetType == TargetType.ServoVirtualMachine))
+            // Drives, gateway drives included, are checked against the drive signal dictionary.
+            // Every other target type is checked against the GMAS axes.
+            if ((toolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQ) || (toolModel.SelectedTarget.TargetType == TargetType.DriveNG)
+                || (toolModel.SelectedTarget.TargetType == TargetType.DrivePlatinum) || (toolModel.SelectedTarget.TargetType == TargetType.DriveNGGMASHost)
+                || (toolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQGMASHost))
             {
                 this.CheckDriverTrigger(toolModel);
                 CheckDriveSignals(toolModel, modifiedSignals);
@@ -94,7 +95,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // The automatic mode flag is read once, before any changes are made, and decides how
             // the collected analyses are handled at the end.
             var isAutoMode = toolModel.CurrentRecordingSetup != null && toolModel.CurrentRecordingSetup.TriggerSetup != null
-                             && (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.TrigModeAuto);
+                             && (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic);
 
             List<SignalSetup> modifiedSignals = new List<SignalSetup>();
 
@@ -210,7 +211,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                     // Time-to-follow, is-valid and SRS capture time-to-follow analyses are not
                     // supported in automatic trigger mode. They are collected here whether or not
                     // their signals still exist.
-                    if (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.TrigModeAuto)
+                    if (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic)
                     {
                         if (analysis.Type == AnalysisType.TimeToFollow || analysis.Type == AnalysisType.IsValid
                             || analysis.Type == AnalysisType.SRSCaptureTimeToFollow)
@@ -465,7 +466,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         private void CheckAutoXAxis(RecorderToolModel toolModel)
         {
             // X axis signals are only checked in automatic trigger mode.
-            if ((toolModel.CurrentRecordingSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.TrigModeAuto))
+            if ((toolModel.CurrentRecordingSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic))
             {
                 return;
             }
@@ -518,7 +519,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         {
             // This check is skipped unless automatic mode is still active. The analyses collected
             // by CheckMaestroSignals are then left in place.
-            if ((toolModel.CurrentRecordingSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.TrigModeAuto))
+            if ((toolModel.CurrentRecordingSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup == null) || (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic))
             {
                 return;
             }

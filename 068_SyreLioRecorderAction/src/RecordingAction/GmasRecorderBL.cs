@@ -27,6 +27,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
     using System.Linq;
     using DraleLix.Common.EASComponents.Personality; 
     using DraleLix.Common.EASComponents.Recording;
+    using SyreLio.Core.Base.Threading;
     #endregion
     
     /// <summary>
@@ -184,13 +185,13 @@ namespace SyreLio.Recorder.Action.RecordingAction
             // Set the normal run values      
             if (_toolModel.DispData != null)
             {
-                // Every chart is flagged for a first record. Only NORMAL trigger mode also marks
+                // Every chart is flagged for a first record. Only Normal trigger mode also marks
                 // the run as normal. RecordingComplete clears both flags when the run ends.
                 foreach (ChartData chart in ((Dictionary<Int32, ChartData>)_toolModel.DispData.ChartDataList).Values)
                 {
                     chart.IsFirstRec = true;
                     if (_toolModel.CurrentRecordingSetup.TriggerSetup != null &&
-                        _toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.NORMAL)
+                        _toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Normal)
                     {
                         chart.IsNormalRun = true;
                     }
@@ -217,9 +218,9 @@ namespace SyreLio.Recorder.Action.RecordingAction
             _recWaiting.RunWorkerAsync(this);
 
             // Start auto-record thread
-            if (_toolModel.RecordingSetups[_target].TriggerSetup.TrigMode == TriggerMode.AUTOARM)
+            if (_toolModel.RecordingSetups[_target].TriggerSetup.TrigMode == TriggerMode.Automatic)
             {                
-                // The handler subscribes here on every AUTOARM start. The handler removes itself
+                // The handler subscribes here on every Automatic start. The handler removes itself
                 // when it runs, so it fires once for each subscription.
                 _autoRecorderWorker.CopyAutoDataFinishEvent += _autoRecorderWorker_CopyAutoDataFinishEvent;
                 _autoRecorderWorker.InitWorker(_toolModel, _target, _sampleSize, _currentCapacity);
@@ -263,9 +264,9 @@ namespace SyreLio.Recorder.Action.RecordingAction
             {
                 autoDataLength = 2;
             }
-            // Only AUTOARM uses the derived length. Every other trigger mode takes RecordingLength
+            // Only Automatic uses the derived length. Every other trigger mode takes RecordingLength
             // from the setup unchanged.
-            _dataLength = (uint)((_toolModel.RecordingSetups[_target].TriggerSetup.TrigMode == TriggerMode.AUTOARM) ?
+            _dataLength = (uint)((_toolModel.RecordingSetups[_target].TriggerSetup.TrigMode == TriggerMode.Automatic) ?
                     (int)autoDataLength : _toolModel.RecordingSetups[_target].RecordingLength);
 
             _apiSetup = GetAPIRecorderSetup();
@@ -280,10 +281,10 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
             switch (cmdResult)
             {
-                case COMMAND_RESULT.COMMAND_COMMUNICATION_FAILD:                  
+                case COMMAND_RESULT.LIBRARY_ERROR:                  
                     SetErrorProcced("beginError", gErr);
                     return false;
-                case COMMAND_RESULT.COMMAND_DEVICE_ERROR:
+                case COMMAND_RESULT.OBJECT_RETURNED_ERROR:
                     // Error ID -5 is the only device error that asks the user whether to stop.
                     // Answering No leaves the device as it is, and this method still returns
                     // false.
@@ -370,8 +371,8 @@ namespace SyreLio.Recorder.Action.RecordingAction
             // The previous active state is captured first. Only a run that was actually active
             // sends a stop or completed status to the UI.
             bool recordingMode = _recorderActive;
-            TriggerMode trMode = _toolModel.CurrentRecordingSetup.TriggerSetup == null ? TriggerMode.OFF : _toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode;
-            if (trMode == TriggerMode.AUTOARM)
+            TriggerMode trMode = _toolModel.CurrentRecordingSetup.TriggerSetup == null ? TriggerMode.Manual : _toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode;
+            if (trMode == TriggerMode.Automatic)
             {
                 // This flag is set before _recorderActive is cleared, so the auto-record side can
                 // tell that a stop is in progress.
@@ -388,8 +389,8 @@ namespace SyreLio.Recorder.Action.RecordingAction
             }
             MaestroRecordStep recState = MaestroRecordStep.MAESTRO_RECORD_STOP_SUCCESSFULLY;
             // Check TriggerMode
-            if (trMode == TriggerMode.AUTOARM || (_oneCycleCompleted && trMode == TriggerMode.NORMAL))
-            { // In AUTOARM or waitForCycleCompleted, recording should be considered completed
+            if (trMode == TriggerMode.Automatic || (_oneCycleCompleted && trMode == TriggerMode.Normal))
+            { // In Automatic or waitForCycleCompleted, recording should be considered completed
                 recState = MaestroRecordStep.MAESTRO_RECORD_COMPLETED;
             }
 
@@ -415,11 +416,11 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 cRes = iGMASCommunication.StopRecording(ref gErr);
                 switch (cRes)
                 {
-                    case COMMAND_RESULT.COMMAND_COMMUNICATION_FAILD:
+                    case COMMAND_RESULT.LIBRARY_ERROR:
                         ErrorDispatchingService.Instance.ShowErrorMessage(
                             MessageCategoryEnum.ToolSpecificMessages, true, "GmasCommunicationFailure");
                         break;
-                    case COMMAND_RESULT.COMMAND_DEVICE_ERROR:
+                    case COMMAND_RESULT.OBJECT_RETURNED_ERROR:
                         SetErrorProcced("uploadDataError", gErr);
                         break;                    
                 }
@@ -559,9 +560,9 @@ namespace SyreLio.Recorder.Action.RecordingAction
             {
                 // The trigger mode is read once, so a change to the setup during a recording does
                 // not affect this loop.
-                TriggerMode trMode = _toolModel.RecordingSetups[_target].TriggerSetup == null ? TriggerMode.OFF : _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode;
+                TriggerMode trMode = _toolModel.RecordingSetups[_target].TriggerSetup == null ? TriggerMode.Manual : _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode;
                 DraleLix.Common.EASComponents.Recording.RecordingData data = null;
-                // The outer loop runs once when the trigger mode is OFF. Triggered modes repeat
+                // The outer loop runs once when the trigger mode is Manual. Triggered modes repeat
                 // the poll-and-upload cycle until the run is cancelled or deactivated.
                 do
                 {
@@ -587,13 +588,13 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
                         switch (cRes)
                         {
-                            case COMMAND_RESULT.COMMAND_COMMUNICATION_FAILD:
+                            case COMMAND_RESULT.LIBRARY_ERROR:
                                 ErrorDispatchingService.Instance.ShowErrorMessage(
                                     MessageCategoryEnum.ToolSpecificMessages, true, "GmasCommunicationFailure");
                                 e.Cancel = true;
                                 e.Result = 2;
                                 return;
-                            case COMMAND_RESULT.COMMAND_DEVICE_ERROR:
+                            case COMMAND_RESULT.OBJECT_RETURNED_ERROR:
                                 SetErrorProcced("statusFailedError", gErr);
                                 e.Cancel = true;
                                 e.Result = 2;
@@ -634,9 +635,9 @@ namespace SyreLio.Recorder.Action.RecordingAction
                         }
 
 
-                        if (trMode == TriggerMode.AUTOARM)
+                        if (trMode == TriggerMode.Automatic)
                         {
-                            // In AUTOARM mode, progress is raised only when the auto worker's time
+                            // In Automatic mode, progress is raised only when the auto worker's time
                             // changes, which keeps the UI from being flooded every 5 ms.
                             if (count != _autoRecorderWorker.CurrentTime)
                             {
@@ -655,11 +656,11 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
                         // Triggered modes are finished once the device reports a ready buffer.
                         // Untriggered recording is finished when the index reaches 0.
-                        if (trMode != TriggerMode.OFF) 
+                        if (trMode != TriggerMode.Manual) 
                         {
                             if (currAxisBufIdx > 0)
                             {
-                                if (trMode != TriggerMode.AUTOARM)
+                                if (trMode != TriggerMode.Automatic)
                                 {
                                     UpdateEventRun(currRecordingPhase, 100, 100); // Recording finished 100%, uploading...
                                 }
@@ -678,7 +679,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                         Thread.Sleep(infoRate);
                     } while (true);
 
-                    if (trMode != TriggerMode.AUTOARM)
+                    if (trMode != TriggerMode.Automatic)
                     {
                         UpdateEventRun(
                             MaestroRecordStep.MAESTRO_RECORD_UPLOAD_IN_PROGRESS, 100, 0);
@@ -688,7 +689,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                     // progress it reports belongs to this cycle.
                     iGMASCommunication.AcceptResultEvent += comm_AcceptResultEvent;
 
-                    if (trMode == TriggerMode.AUTOARM)
+                    if (trMode == TriggerMode.Automatic)
                     {
                         int[] rawData = null;
 
@@ -723,7 +724,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                         e.Result = 0;
                         return;
                     }
-                } while (!e.Cancel && trMode != TriggerMode.OFF);
+                } while (!e.Cancel && trMode != TriggerMode.Manual);
                 e.Result = 0;
             }
             catch
@@ -801,16 +802,16 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
         public void CopyDataToGUI(TriggerMode triggerMode, Dictionary<int, double[]> data)
         {
-            // In AUTOARM mode, data reaches the GUI through the auto-record worker, so this method
+            // In Automatic mode, data reaches the GUI through the auto-record worker, so this method
             // does nothing.
-            if (triggerMode == TriggerMode.AUTOARM)
+            if (triggerMode == TriggerMode.Automatic)
             {
                 return;
             }
 
             // Invoke blocks the worker thread until the chart data has been updated on the UI
             // thread, which keeps the worker from starting the next cycle in the meantime.
-            System.Windows.Application.Current.Dispatcher.Invoke((System.Action)(() =>
+            DispatchService.Invoke((System.Action)(() =>
             {
                 double start = 0;
                 List<double> xAxis = new List<double>();
@@ -835,19 +836,19 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
                 // Since Gms has different notification scheme, copy data to GUI set recording status completed
                 UpdateEventRun(MaestroRecordStep.MAESTRO_RECORD_UPLOAD_IN_PROGRESS, 100, 100);
-                if (triggerMode != TriggerMode.NORMAL)
+                if (triggerMode != TriggerMode.Normal)
                 {
                     UpdateEventRun(MaestroRecordStep.MAESTRO_RECORD_UPLOAD_COMPLETE, 0, 0);
                 }
 
-                if (this.DataCopyAction != null && _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode != TriggerMode.AUTOARM)
+                if (this.DataCopyAction != null && _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode != TriggerMode.Automatic)
                 {
                     this.DataCopyAction.Execute(ToolModel);
                 }
 
-                // Only untriggered runs build the time signal here. NORMAL runs build it in
-                // RecordingComplete, and AUTOARM runs build it after the auto copy finishes.
-                if (triggerMode == TriggerMode.OFF)
+                // Only untriggered runs build the time signal here. Normal runs build it in
+                // RecordingComplete, and Automatic runs build it after the auto copy finishes.
+                if (triggerMode == TriggerMode.Manual)
                 {
                     CreateTimeSignal(_toolModel);
                 }
@@ -855,7 +856,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
             
             // This marks that a triggered cycle has delivered data, so a later stop is reported as
             // completed.
-            if (triggerMode != TriggerMode.OFF && _recorderActive)
+            if (triggerMode != TriggerMode.Manual && _recorderActive)
             {
                 _oneCycleCompleted = true;
             }
@@ -866,7 +867,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
         /// </summary>
         public void RecordingComplete(object sender, RunWorkerCompletedEventArgs e)
         {
-            TriggerMode trMode = _toolModel.RecordingSetups[_target].TriggerSetup == null ? TriggerMode.OFF : _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode;
+            TriggerMode trMode = _toolModel.RecordingSetups[_target].TriggerSetup == null ? TriggerMode.Manual : _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode;
             try
             {
                 // A cancelled worker, or a recorder that has been made inactive, counts as a user
@@ -874,10 +875,10 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 if (e.Cancelled || !_recorderActive)
                 {
                     log.Debug("RecordingComplete - CancelationUsed");
-                    if (trMode == TriggerMode.AUTOARM || (_oneCycleCompleted && trMode == TriggerMode.NORMAL))
+                    if (trMode == TriggerMode.Automatic || (_oneCycleCompleted && trMode == TriggerMode.Normal))
                     {
-                        // In AUTOARM or waitForCycleCompleted, recording should be considered completed
-                        if (trMode == TriggerMode.NORMAL)
+                        // In Automatic or waitForCycleCompleted, recording should be considered completed
+                        if (trMode == TriggerMode.Normal)
                         {
                             CreateTimeSignal(_toolModel);
                         }
@@ -892,7 +893,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 else
                 {
                     // The stop function was not called, Recording was completed
-                    if (trMode == TriggerMode.OFF || !_recorderActive)
+                    if (trMode == TriggerMode.Manual || !_recorderActive)
                     {
                         AbortRecording();
                     }
@@ -910,7 +911,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                     .Where(c => !c.IsFirstRec).FirstOrDefault() != null;
                 if (noFirstRecord && 
                     this.DataCopyAction != null && 
-                    trMode == TriggerMode.NORMAL)
+                    trMode == TriggerMode.Normal)
                 {
                     this._toolModel.IsNormalStopUpdate = true;
                     DataCopyAction.Execute(ToolModel);

@@ -198,7 +198,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
             RecordStep step = RecordStep.Recording_Cancelled;
             // A continuous recording that has finished at least one cycle already has data worth
             // keeping, so it reports a cancel that saves that data.
-            if (_oneCycleCompleted && ToolModel.CurrentRecordingSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.CONTINUOUS)
+            if (_oneCycleCompleted && ToolModel.CurrentRecordingSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.Normal)
             {
                 step = RecordStep.Recording_CancelledSaveCompleted;
             }
@@ -213,7 +213,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
             // The copy runs only if some chart already holds a completed recording, that is, some
             // chart is no longer marked as first record.
             bool plotValid = _toolModel.DispData.ChartDataList.Values.Where(c => !c.IsFirstRec).FirstOrDefault() != null;
-            if (recordingStarted && plotValid && DataCopyAction != null && ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.CONTINUOUS)
+            if (recordingStarted && plotValid && DataCopyAction != null && ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.Normal)
             {
                 _toolModel.IsNormalStopUpdate = true;
                 DataCopyAction.Execute(ToolModel);
@@ -255,8 +255,8 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 {
                     var sigInfo = new RecorderSignalSetup()
                     {
-                        AxisId = sig.MetaData.AxisRelated ? sig.AxisOrSocketIndex : null,
-                        SocketId = sig.MetaData.SocketRelated ? sig.AxisOrSocketIndex : null,
+                        AxisId = sig.MetaData.AxisRelated ? (int?)sig.AxisOrSocketIndex : null,
+                        SocketId = sig.MetaData.SocketRelated ? (int?)sig.AxisOrSocketIndex : null,
                         SignalMetaData = sig.MetaData.Clone()
                     };
                     ngRecorderSetup.SignalData.Add(sigInfo);
@@ -294,8 +294,8 @@ namespace SyreLio.Recorder.Action.RecordingAction
                         new RecorderSignalSetup
                         {
                             SignalMetaData = MetaData,
-                            AxisId = MetaData.AxisRelated ? recSetup.TriggerSetup.TriggerSignal.AxisOrSocketIndex : null,
-                            SocketId = MetaData.SocketRelated ? recSetup.TriggerSetup.TriggerSignal.AxisOrSocketIndex : null
+                            AxisId = MetaData.AxisRelated ? (int?)recSetup.TriggerSetup.TriggerSignal.AxisOrSocketIndex : null,
+                            SocketId = MetaData.SocketRelated ? (int?)recSetup.TriggerSetup.TriggerSignal.AxisOrSocketIndex : null
                         };
                 }
 
@@ -334,7 +334,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                         cd.IsFirstRec = true;
                         // Charts are marked as a normal run only in continuous mode; this flag is
                         // cleared again in StopRecording.
-                        if (_toolModel.CurrentRecordingSetup.TriggerSetup != null && _toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.CONTINUOUS)
+                        if (_toolModel.CurrentRecordingSetup.TriggerSetup != null && _toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.Normal)
                         {
                             cd.IsNormalRun = true;
                         }
@@ -730,7 +730,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 {
                     if (UpdateEvent != null)
                     {
-                        if (_oneCycleCompleted && ToolModel.CurrentRecordingSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.CONTINUOUS)
+                        if (_oneCycleCompleted && ToolModel.CurrentRecordingSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup != null && ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == Setup.TriggerMode.Normal)
                         {
                             if (ToolModel.CurrentRecordingSetup.AddTimeSignal)
                             {
@@ -767,7 +767,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 }
 
                 // add time signal for plots
-                if (ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != Setup.TriggerMode.CONTINUOUS && ToolModel.CurrentRecordingSetup.AddTimeSignal)
+                if (ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != Setup.TriggerMode.Normal && ToolModel.CurrentRecordingSetup.AddTimeSignal)
                 {
                     CreateTimeSignal(_toolModel);
                 }
@@ -779,7 +779,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
                 // In continuous mode a good cycle restarts the drive straight away; any other
                 // result ends the run.
-                if (_toolModel.RecordingSetups[_target].TriggerSetup.TrigMode == Setup.TriggerMode.CONTINUOUS)
+                if (_toolModel.RecordingSetups[_target].TriggerSetup.TrigMode == Setup.TriggerMode.Normal)
                 {
                     if ((int)e.Result == 0 && _recorderActive)
                     {
@@ -817,8 +817,8 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 {
                     _toolModel.RecordingSetups[_target].UploadResults = true;
                 }
-                // With no trigger setup, the last run counts as NORMAL.
-                _toolModel.LastRunTriggerMode = _toolModel.RecordingSetups[_target].TriggerSetup == null ? Setup.TriggerMode.NORMAL : _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode;
+                // With no trigger setup, the last run counts as Manual.
+                _toolModel.LastRunTriggerMode = _toolModel.RecordingSetups[_target].TriggerSetup == null ? Setup.TriggerMode.Manual : _toolModel.RecordingSetups[_target].TriggerSetup.TrigMode;
             }
         }
 
@@ -909,12 +909,12 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
         private void AdjustUnitFactors()
         {
-            _toolModel.DispData.RecordingData.PositionDisplayUnits = PositionDisplayUnits.NU;
+            _toolModel.DispData.RecordingData.PositionDisplayUnits = PositionDisplayUnits.NoConversion;
             if (SendCommand("ZI[3]", out string input, 500) && int.TryParse(input, out int value))
             {
                 _toolModel.DispData.RecordingData.PositionDisplayUnits = (PositionDisplayUnits)value;
             }
-            _toolModel.DispData.RecordingData.VelocityDisplayUnits = VelocityDisplayUnits.NU;
+            _toolModel.DispData.RecordingData.VelocityDisplayUnits = VelocityDisplayUnits.NoConversion;
             if (SendCommand("ZI[4]", out input, 500) && int.TryParse(input, out value))
             {
                 _toolModel.DispData.RecordingData.VelocityDisplayUnits = (VelocityDisplayUnits)value;

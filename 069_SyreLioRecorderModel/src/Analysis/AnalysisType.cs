@@ -41,6 +41,7 @@ namespace SyreLio.Recorder.Model.Analysis
         FrequencyResponse,
         FrequencyAnalysis = FrequencyResponse,
         TimeToFollow,
-        SRSCaptureTimeToFollow
+        SRSCaptureTimeToFollow,
+        IsValid
     }
 }

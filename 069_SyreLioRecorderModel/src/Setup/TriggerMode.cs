@@ -7,6 +7,11 @@ namespace SyreLio.Recorder.Model.Setup
     {
         Manual = 0,
         Normal = 1,
-        Automatic = 2
+        Automatic = 2,
+        Single = 3,
+        Oscilloscope = 4,
+        CircularBuffer = 5,
+        Posttrigger = 6,
+        DefinedSamples = 7
     }
 }

@@ -18,6 +18,19 @@ namespace SyreLio.Recorder.Model.Setup
         RisingWithMask = 8,
         FallingWithMask = 9,
         EqWithMask = 10,
-        NotEqWithMask = 11
+        NotEqWithMask = 11,
+        NOSLOPE = None,
+        EITHER = 12,
+        EITHER_HYT_POS = 13,
+        NEGATIVE = 14,
+        EITHER_HYT_NEG = 15,
+        BOTH = 16,
+        BOTH_HYST_POS = 17,
+        BOTH_HYST_NEG = 18,
+        BOTH_HYST_NEG_POS = 19,
+        EXPRESSION = 20,
+        NEWTRIGG = 21,
+        HYST_NEG = 22,
+        HYST_NEG_POS = 23
     }
 }
