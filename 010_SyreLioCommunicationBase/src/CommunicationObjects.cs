@@ -218,7 +218,9 @@ namespace SyreLio.Communication.Base
 		[SyreLio.Core.Base.Enums.EnumItem(true)]
 		Vdm = 2,
 		[SyreLio.Core.Base.Enums.EnumItem(true)]
-		SRG = 3
+		SRG = 3,
+		[SyreLio.Core.Base.Enums.EnumItem(true)]
+		External = 4
 	}
 
 	#endregion

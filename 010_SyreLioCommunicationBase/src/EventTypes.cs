@@ -30,7 +30,9 @@ namespace SyreLio.Communication.Base
         CurrentStatusEmergencyLetterReceived,
         Operational,
         RefreshValue,
-        PersonalityChanged
+        PersonalityChanged,
+        ProjectLoaded,
+        ProjectClosed
 	}
 
     /// <summary>

@@ -103,18 +103,19 @@ namespace SyreLio.Recorder.ViewModel
             {
                 switch (ToolModel.SelectedTarget.TargetType)
                 {
-                    case TargetType.SME:
-                    case TargetType.SMC:
-                    case TargetType.SPiCe:
-                    case TargetType.Drive:
+                    case TargetType.DriveSimpleIQ:
+                    case TargetType.DriveNG:
+                    case TargetType.DrivePlatinum:
+                    case TargetType.DriveNGGMASHost:
+                    case TargetType.DriveSimpleIQGMASHost:
                         folder = Path.Combine(rootdir, @"DrivePresets");
                         break;
 
                     // GMAS
-                    case TargetType.GMAS_Master:
-                    case TargetType.GMAS_Slave:
-                    case TargetType.NcVirtualMc:
-                    case TargetType.NcPhysicalMc:
+                    case TargetType.GMAS:
+                    case TargetType.GMASCAN:
+                    case TargetType.PMAS:
+                    case TargetType.PMASCAN:
                         folder = Path.Combine(rootdir, @"GMASPresets");
                         break;
                 }

@@ -20,7 +20,6 @@ using System.Windows;
 using DraleLix.GMAS.MMCLibDotNET.Recording;
 using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Model.Setup;
-using SyreLio.Recorder.Model.MarkerRider;
 using SyreLio.Recorder.Action.RecorderToolAction;
 
 using DraleLix.Common.EASComponents.Recording;
@@ -458,17 +457,18 @@ namespace SyreLio.Recorder.ViewModel
                     // to the tool model.
                     switch (ToolModel.SelectedTarget.TargetType)
                     {
-                        case TargetType.stStandardTarget:
-                        case TargetType.stKernelViaCAN:
-                        case TargetType.stTwitter:
-                        case TargetType.stSimulator:
+                        case TargetType.DriveSimpleIQ:
+                        case TargetType.DriveNG:
+                        case TargetType.DrivePlatinum:
+                        case TargetType.DriveNGGMASHost:
+                        case TargetType.DriveSimpleIQGMASHost:
                             RecorderBL = _ngRecorderBL;
                             break;
 
-                        case TargetType.stMaestroTarget:
-                        case TargetType.stMaestroRemote:
-                        case TargetType.stNetworkKernel:
-                        case TargetType.stSimulatedNetworkKernel:
+                        case TargetType.GMAS:
+                        case TargetType.GMASCAN:
+                        case TargetType.PMAS:
+                        case TargetType.PMASCAN:
                             RecorderBL = _gmasRecorderBL;
                             break;
                     }
@@ -859,7 +859,7 @@ namespace SyreLio.Recorder.ViewModel
                 }
                 // The label is updated for every step except PrepareMeasuredData in single trigger
                 // mode, which keeps the previous text.
-                if ((((rc == MaestroRecordStep.GettingMeasureData) || (rc == MaestroRecordStep.PrepareMeasuredData)) && (_toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.tmSingle))
+                if ((((rc == MaestroRecordStep.GettingMeasureData) || (rc == MaestroRecordStep.PrepareMeasuredData)) && (_toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Single))
                     || ((rc != MaestroRecordStep.GettingMeasureData) && (rc != MaestroRecordStep.PrepareMeasuredData)))
                 {
                     try
@@ -943,9 +943,9 @@ namespace SyreLio.Recorder.ViewModel
                 _toolModel.RecorderBL.StopRecording();
 
                 GmasRecorderBL gmasRecorderBL = _toolModel.RecorderBL as GmasRecorderBL;
-                TriggerMode trigMode = (_toolModel.CurrentRecordingSetup.TriggerSetup == null) ? TriggerMode.tmNormal
+                TriggerMode trigMode = (_toolModel.CurrentRecordingSetup.TriggerSetup == null) ? TriggerMode.Normal
                     : _toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode;
-                if ((gmasRecorderBL != null) && (trigMode == TriggerMode.tmAutomatic))
+                if ((gmasRecorderBL != null) && (trigMode == TriggerMode.Automatic))
                 {
                     gmasRecorderBL.CopyAutoDataFinishEvent += new EventHandler(_gmasBL_CopyAutoDataFinishEvent);
                 }
@@ -1348,7 +1348,7 @@ namespace SyreLio.Recorder.ViewModel
                     }
                 }
                 else if (data.CommunicationEventType == CommunicationEventType.ProjectClosed ||
-                        data.CommunicationEventType == CommunicationEventType.Disconnected)
+                        data.CommunicationEventType == CommunicationEventType.Disconnect)
                 {
                     if ((RecorderBL != null) && (RecorderBL.IsActive))
                     {

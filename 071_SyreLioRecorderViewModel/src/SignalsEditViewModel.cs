@@ -99,7 +99,7 @@ namespace SyreLio.Recorder.ViewModel
             // Unlike InitAnalyses, this tolerates a missing recording setup or trigger setup.
             if ((model.ToolModel.CurrentRecordingSetup != null 
                 && model.ToolModel.CurrentRecordingSetup.TriggerSetup != null
-                && model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Continuous) || IsForNonSetTarget)
+                && model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic) || IsForNonSetTarget)
             {
                 ShowXAxis = false;
                 ShowXAxisEnable = false;
@@ -255,9 +255,9 @@ namespace SyreLio.Recorder.ViewModel
         }
 
         /// <summary>
-        /// Any target that is not Maestro, Virtual, MaestroDrive or Drive_CAN counts here.
+        /// Any target that is not Maestro and not one of the three SimplIQ drive types counts here.
         /// </summary>
-        public bool IsGoldDrive => !_model.ToolModel.SelectedTarget.IsMaestro() && _model.ToolModel.SelectedTarget.TargetType != TargetType.Virtual && _model.ToolModel.SelectedTarget.TargetType != TargetType.MaestroDrive && _model.ToolModel.SelectedTarget.TargetType != TargetType.Drive_CAN;
+        public bool IsGoldDrive => !_model.ToolModel.SelectedTarget.IsMaestro() && _model.ToolModel.SelectedTarget.TargetType != TargetType.DriveSimpleIQ && _model.ToolModel.SelectedTarget.TargetType != TargetType.DriveSimpleIQGMASHost && _model.ToolModel.SelectedTarget.TargetType != TargetType.DriveSimpleIQGMASNetwork;
 
         /// <summary>
         /// Each chart shows either its two axis descriptors or its flat signal list.
@@ -2079,13 +2079,13 @@ namespace SyreLio.Recorder.ViewModel
             _analyses.Add(new Analysis("Abs", AnalysisType.Abs));
             _analyses.Add(new Analysis("Add & Subtract", AnalysisType.AddSubtract));
             _analyses.Add(new Analysis("Average", AnalysisType.Average));
-            if (_model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Continuous)
+            if (_model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic)
             {
                 _analyses.Add(new Analysis("Differentiate", AnalysisType.Differential));
             }
             _analyses.Add(new Analysis("Extract Bit", AnalysisType.ExtractBits));
             _analyses.Add(new Analysis("Mask", AnalysisType.Mask));
-            if (_model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Continuous)
+            if (_model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic)
             {
                 _analyses.Add(new Analysis("Integrate", AnalysisType.Integrate));
             }
@@ -2093,7 +2093,7 @@ namespace SyreLio.Recorder.ViewModel
             _analyses.Add(new Analysis("Max", AnalysisType.Max));
             _analyses.Add(new Analysis("Min", AnalysisType.Min));
             _analyses.Add(new Analysis("Multiply & Divide", AnalysisType.MultiplyDivide));
-            if (_model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Continuous)
+            if (_model.ToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic)
             {
                 _analyses.Add(new Analysis("FFT", AnalysisType.Fft));
             }
@@ -2415,7 +2415,7 @@ namespace SyreLio.Recorder.ViewModel
             }
 
             var maxSpace = 15;
-            if (Model.ToolModel.SelectedTarget.TargetType == TargetType.Virtual || Model.ToolModel.SelectedTarget.TargetType == TargetType.MaestroDrive || Model.ToolModel.SelectedTarget.TargetType == TargetType.Drive_CAN)
+            if (Model.ToolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQ || Model.ToolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQGMASHost || Model.ToolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork)
             {
                 maxSpace = 8;
             }
@@ -2560,10 +2560,10 @@ namespace SyreLio.Recorder.ViewModel
             {
                 switch (_model.ToolModel.SelectedTarget.TargetType)
                 {
-                    case TargetType.M3GmasComm:
-                    case TargetType.M3GmasSim:
-                    case TargetType.M3SchedulerComm:
-                    case TargetType.M3SchedulerSim:
+                    case TargetType.GMAS:
+                    case TargetType.GMASCAN:
+                    case TargetType.PMAS:
+                    case TargetType.PMASCAN:
                         return "SignalsEditDialog_Gmas";
                     default:
                         return "SignalsEditDialog_Drive";
@@ -2629,7 +2629,7 @@ namespace SyreLio.Recorder.ViewModel
                 if (model != null && model.Target != null &&
                     (model.Target.IsMaestro() || 
                     model.Target.TargetType == TargetType.SoftMotion ||
-                    model.Target.TargetType == TargetType.Drive_CAN ||
+                    model.Target.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
                     model.Target.TargetType == TargetType.Drive_ECAT ||
                     model.Target.TargetType == TargetType.Drive_SYNQNET))
                 {
@@ -2660,7 +2660,7 @@ namespace SyreLio.Recorder.ViewModel
                 var checkMaxSize = CheckMaxSingalsAmount(MetaDataSelected);
                 if (!checkMaxSize)
                 {
-                    ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, synchronized: false, messageCode: "SignalVectorSizeExceedsMaximum", param: new []{signalSetup.Name});
+                    ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, isError: false, codeID: "SignalVectorSizeExceedsMaximum", detailsParams: new []{signalSetup.Name});
                     return;
                 }
 
@@ -2675,7 +2675,7 @@ namespace SyreLio.Recorder.ViewModel
                     // Duplicates are refused on the vertical axis, except developer signals.
                     if (!CanAddSignal(signalSetup, signals))
                     {
-                        ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, synchronized: false, messageCode: "SignalAlreadyExists", param: new[] { signalSetup.Name });
+                        ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, isError: false, codeID: "SignalAlreadyExists", detailsParams: new[] { signalSetup.Name });
                         return;
                     }
                     UpdateSignalName(signalSetup);

@@ -8,6 +8,7 @@ using SyreLio.Recorder.Action;
 using SyreLio.Controller.Action;
 using System.Collections.Generic;
 using DraleLix.Common.EASComponents.Recording;
+using RecorderToolAction = SyreLio.Recorder.Action.RecorderToolAction;
 
 namespace SyreLio.Recorder.ViewModel
 {

@@ -5,10 +5,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using SyreLio.Core.Model;
 using SyreLio.Core.Base.Errors;
-using SyreLio.Core.Base.Properties;
 using SyreLio.Tools.Model;
-using SyreLio.Communication.Base.Model;
-using SyreLio.ErrorProcessing.ErrorHandling;
 using SyreLio.ErrorProcessing.Properties;
 using System.Windows.Forms;
 using SyreLio.Recorder.Model;
@@ -24,6 +21,7 @@ using System.Collections;
 using System.ComponentModel;
 
 using GalaSoft.MvvmLight.Command;
+using TriggerSetup = SyreLio.Recorder.Model.Setup.TriggerSetup;
 
 namespace SyreLio.Recorder.ViewModel
 {
@@ -134,9 +132,9 @@ namespace SyreLio.Recorder.ViewModel
             get
             {
                 return !Model.ToolModel.SelectedTarget.IsMaestro() &&
-                    Model.ToolModel.SelectedTarget.TargetType != TargetType.EASSERVO_NET_GALLEREX_G_DRIVE &&
-                    Model.ToolModel.SelectedTarget.TargetType != TargetType.GMAS_DEDICATED_BRIDGE &&
-                    Model.ToolModel.SelectedTarget.TargetType != TargetType.MILANO_DIRECT_BACK_PANNEL;
+                    Model.ToolModel.SelectedTarget.TargetType != TargetType.DriveSimpleIQ &&
+                    Model.ToolModel.SelectedTarget.TargetType != TargetType.DriveSimpleIQGMASHost &&
+                    Model.ToolModel.SelectedTarget.TargetType != TargetType.DriveSimpleIQGMASNetwork;
             }
         }
 
@@ -245,8 +243,8 @@ namespace SyreLio.Recorder.ViewModel
                     // The slope family comes from the selection's target type, not from IsGmas.
                     // These four drive types use TriggerSlope, and all other types use the GMAS
                     // slope.
-                    if (theSelectedTarget.TargetType == TargetType.EASSERVO_NET_GALLEREX_G_DRIVE ||
-                    theSelectedTarget.TargetType == TargetType.GMAS_DEDICATED_BRIDGE ||
+                    if (theSelectedTarget.TargetType == TargetType.DriveSimpleIQ ||
+                    theSelectedTarget.TargetType == TargetType.DriveSimpleIQGMASHost ||
                     theSelectedTarget.TargetType == TargetType.EASSERVO_SIMPLIQ_DRIVE ||
                     theSelectedTarget.TargetType == TargetType.GMAS_SIMPLIQ_DRIVE
                     )
@@ -282,7 +280,7 @@ namespace SyreLio.Recorder.ViewModel
                             // On these target types, a trigger with no signal is shown as
                             // "target.trigger".
                             if (trgSetup.Target.TargetType == TargetType.EASSERVO_DIRECT_SERVO_MASTER || trgSetup.Target.TargetType == TargetType.MAESTRO_DIRECT_BACK_PANNEL ||
-                                trgSetup.Target.TargetType == TargetType.MILANO_DIRECT_BACK_PANNEL ||
+                                trgSetup.Target.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
                                 trgSetup.Target.TargetType == TargetType.GMAS_MICRO_SIMPLIQ_DRIVE)
                             {
                                 return string.Format("{0}.{1}", trgSetup.Target.Name, trgSetup.Name);
@@ -1506,9 +1504,9 @@ namespace SyreLio.Recorder.ViewModel
             trgrSetup.High = ValueConversionIfNeeded(GetHighValue(), false);
             trgrSetup.SlopeType = this.SlopeType;
             trgrSetup.SlopeTypeGmas = this.SlopeTypeGmas;
-            // The trigger mode is carried over from the current setup and defaults to ONESHOT when
+            // The trigger mode is carried over from the current setup and defaults to Single when
             // there is none. Both slope families are always saved.
-            trgrSetup.TrigMode = Model.ToolModel.RecordingSetups[Model.ToolModel.SelectedTarget].TriggerSetup != null ? Model.ToolModel.RecordingSetups[Model.ToolModel.SelectedTarget].TriggerSetup.TrigMode : TriggerMode.ONESHOT;
+            trgrSetup.TrigMode = Model.ToolModel.RecordingSetups[Model.ToolModel.SelectedTarget].TriggerSetup != null ? Model.ToolModel.RecordingSetups[Model.ToolModel.SelectedTarget].TriggerSetup.TrigMode : TriggerMode.Single;
             Model.ToolModel.RecordingSetups[Model.ToolModel.SelectedTarget].TriggerSetup = trgrSetup;
 
             IsCloseDialog = true;
@@ -1592,13 +1590,13 @@ namespace SyreLio.Recorder.ViewModel
                 // The GMAS family uses the GMAS help key, and every other type uses the drive key.
                 switch (Model.ToolModel.SelectedTarget.TargetType)
                 {
-                    case TargetType.GMAS_MAESTRO:
-                    case TargetType.GMAS_FLEXIBLE_DRIVE:
-                    case TargetType.GMAS_SIMPLIQ_DEDICATED_BRIDGE:
-                    case TargetType.MAESTRO_GMAS_SIMPLIQ:
+                    case TargetType.GMAS:
+                    case TargetType.GMASCAN:
+                    case TargetType.PMAS:
+                    case TargetType.PMASCAN:
                         return "TriggersEditDialog_Gmas";
-                    case TargetType.EASSERVO_NET_GALLEREX_G_DRIVE:
-                    case TargetType.GMAS_DEDICATED_BRIDGE:
+                    case TargetType.DriveSimpleIQ:
+                    case TargetType.DriveSimpleIQGMASHost:
                     case TargetType.EASSERVO_SIMPLIQ_DRIVE:
                     default:
                         return "TriggersEditDialog_Drive";

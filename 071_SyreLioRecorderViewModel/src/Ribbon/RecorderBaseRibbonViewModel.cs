@@ -41,8 +41,8 @@ namespace SyreLio.Recorder.ViewModel.Ribbon
             bool result = IsSignalsCountGreaterThanZero();
             if (_recorderToolModel != null && _recorderToolModel.SelectedTarget != null && _recorderToolModel.CurrentRecordingSetup != null)
             {
-                // While recording, saving is allowed only when the trigger mode is not READ.
-                result = result && (_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.READ || !_recorderToolModel.IsInRecording);
+                // While recording, saving is allowed only when the trigger mode is not Automatic.
+                result = result && (_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic || !_recorderToolModel.IsInRecording);
             }
 
             // Saving is blocked whenever a target is selected and a recording is running; with no

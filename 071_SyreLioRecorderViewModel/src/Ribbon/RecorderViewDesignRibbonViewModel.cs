@@ -237,9 +237,9 @@ namespace SyreLio.Recorder.ViewModel.Ribbon
             var result = IsSignalsCountGreaterThanZero();
             if (_recorderToolModel != null && _recorderToolModel.SelectedTarget != null && _recorderToolModel.CurrentRecordingSetup != null)
             {
-                // Same rule as saving: during a recording only a non-READ trigger mode allows
+                // Same rule as saving: during a recording only a non-Automatic trigger mode allows
                 // analysis.
-                result = result && (_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != SyreLio.Recorder.Model.Setup.TriggerMode.READ || !_recorderToolModel.IsInRecording);
+                result = result && (_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != SyreLio.Recorder.Model.Setup.TriggerMode.Automatic || !_recorderToolModel.IsInRecording);
             }
 
             if (analysisType == AnalysisType.FrequencyAnalysis)
