@@ -6,7 +6,6 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.DriveProgramming.Model;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Tools.Model;
-using SyreLio.DriveProgramming.Model.PRQA;
 using System.IO;
 using SyreLio.ErrorProcessing;
 using SyreLio.DriveProgramming.Debugger.SimpleIQDebugger;

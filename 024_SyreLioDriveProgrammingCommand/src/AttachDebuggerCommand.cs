@@ -22,7 +22,7 @@ namespace SyreLio.DriveProgramming.Command
             {
                 return;
             }
-            toolModel.DebugSM.ChangeState(DebugStates.START_DEBUGGER);
+            toolModel.DebugSM.ChangeState(DebugStates.AttachStart);
         }
 
         public override bool CanExecute(object parameter)
@@ -34,7 +34,7 @@ namespace SyreLio.DriveProgramming.Command
             }
             // Attaching is only possible from the idle debug state, which stops a second attach
             // while one is in progress.
-            if (toolModel.DebugSM.CurrentState.State != DebugStates.IDLE)
+            if (toolModel.DebugSM.CurrentState.State != DebugStates.Idle)
             {
                 return false;
             }

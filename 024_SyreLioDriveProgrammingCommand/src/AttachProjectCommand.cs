@@ -5,6 +5,7 @@ using SyreLio.Core.WPF.ControlHost;
 using SyreLio.DriveProgramming.Model;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
+using MessagePanel = SyreLio.Core.UI.DynamicDialog.MessagePanel;
 using System.Windows.Forms;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Target.Model;
@@ -44,10 +45,13 @@ namespace SyreLio.DriveProgramming.Command
             // clearing the model below does not lose them.
             foreach (TargetModel target in toolModel.Workspace.Targets)
             {
-                if (target.TargetType == TargetType.MAESTRO_SERVO ||
-                    target.TargetType == TargetType.SINGLE_AXIS ||
-                    target.TargetType == TargetType.MAESTRO_CHILD ||
-                    target.TargetType == TargetType.GATEWAY_CHILD)
+                if (target.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
+                    target.TargetType == TargetType.DriveNGGMASNetwork ||
+                    target.TargetType == TargetType.DriveSimpleIQ ||
+                    target.TargetType == TargetType.DriveNG ||
+                    target.TargetType == TargetType.DrivePlatinum ||
+                    target.TargetType == TargetType.DriveNGGMASHost ||
+                    target.TargetType == TargetType.DriveSimpleIQGMASHost)
                 {
                     listTarget.Add(target.Name);
                     temp = toolModel.UserProgramModel.GetModelByTargetName(target.Name);
@@ -151,7 +155,7 @@ namespace SyreLio.DriveProgramming.Command
             {
                 return false;
             }
-            if ((toolModel.RightClickSelectionResults == null) || (toolModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.DRIVE_PROJECT_LOC))
+            if ((toolModel.RightClickSelectionResults == null) || (toolModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.Project))
             {
                 return false;
             }

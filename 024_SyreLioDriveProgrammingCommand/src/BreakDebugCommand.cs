@@ -22,8 +22,8 @@ namespace SyreLio.DriveProgramming.Command
             {
                 // The state machine enters the break state before the command goes out, so the
                 // debugger's response is handled in that state.
-                toolModel.DebugSM.ChangeState(DebugStates.BREAK_PROGRAM);
-                toolModel.DebugModel.Debugger.SendDebugCommand(DebugCommandID.BREAK, null);
+                toolModel.DebugSM.ChangeState(DebugStates.BreakDebuger);
+                toolModel.DebugModel.Debugger.SendDebugCommand(DebugCommandID.BREAK_COMMAND, null);
 
             }
         }

@@ -69,7 +69,7 @@ namespace SyreLio.DriveProgramming.Command
             }
             // Reached directly when no stop was needed, or after the stop and motor-off commands
             // succeeded.
-            toolModel.BuildSM.ChangeState(BuildStates.START_COMPILE);
+            toolModel.BuildSM.ChangeState(BuildStates.Build);
          }
          finally
          {
@@ -86,7 +86,7 @@ namespace SyreLio.DriveProgramming.Command
          {
             // The compile command must also allow it, so both the build state machine and the
             // compiler can veto.
-            bool canBuild = toolModel.BuildSM.CanChangeState(BuildStates.START_COMPILE);
+            bool canBuild = toolModel.BuildSM.CanChangeState(BuildStates.Build);
 
             if (canBuild)
             {

@@ -8,7 +8,6 @@ using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.WPF.ControlHost;
 using SyreLio.DriveProgramming.Model;
-using SyreLio.DriveProgramming.Model.PRQA;
 using SyreLio.ErrorProcessing;
 
 namespace SyreLio.DriveProgramming.Command

@@ -10,7 +10,6 @@ using SyreLio.DriveProgramming.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using System.Windows.Forms;
-using SyreLio.Workspace.Model.Extender;
 using System;
 
 namespace SyreLio.DriveProgramming.Command
@@ -30,7 +29,7 @@ namespace SyreLio.DriveProgramming.Command
          }
          DriveUPtoolModel toolModel = parameter as DriveUPtoolModel;
          // Without a single-axis node selected, the active target is cleared instead.
-         if (toolModel.RightClickSelectionResults == null || toolModel.RightClickSelectionResults.SelectedNodeType != Core.UI.Tree.TreeNodeType.SINGLE_AXIS || string.IsNullOrEmpty(toolModel.RightClickSelectionResults.SelectedNodeName))
+         if (toolModel.RightClickSelectionResults == null || toolModel.RightClickSelectionResults.SelectedNodeType != Core.UI.Tree.TreeNodeType.Target || string.IsNullOrEmpty(toolModel.RightClickSelectionResults.SelectedNodeName))
          {
             if (!CheckAndStopDebuggger(toolModel))
             {

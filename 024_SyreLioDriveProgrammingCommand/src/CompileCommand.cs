@@ -1,6 +1,6 @@
 namespace SyreLio.DriveProgramming.Command
 {
-    using Common.Logging;
+    using global::Common.Logging;
     using SyreLio.Controller.Command;
     using SyreLio.Core.Programs;
     using SyreLio.Core.UI.DynamicDialog;
@@ -16,7 +16,6 @@ namespace SyreLio.DriveProgramming.Command
     using System.IO;
     using System.Windows.Forms;
     using System.Windows.Input;
-    using SyreLio.Controller.Interface;
 
     /// <summary>
     /// Builds the active program of the current project for the active target, saving unsaved
@@ -51,7 +50,7 @@ namespace SyreLio.DriveProgramming.Command
                             DrivePersonalityModel personality = null;
                             bool applyPersonalityInfo = false;
 
-                            TargetType targetType = TargetType.Undefined;
+                            TargetType targetType = TargetType.Unknown;
                             if (driveModel.ActiveTarget != null)
                             {
                                 targetType = driveModel.ActiveTarget.TargetType;
@@ -126,7 +125,7 @@ namespace SyreLio.DriveProgramming.Command
 
                             // Only the NothingToBuild response is finished in this method; other
                             // responses are left to the callback passed to Build.
-                            driveModel.BuildSM.ChangeState(BuildStates.Building);
+                            driveModel.BuildSM.ChangeState(BuildStates.Compiling);
 
                             CompileResponse result = DriveCompiler.Build(settings, new DriveCompiler.CompileResponseCallback(driveModel.OnCompilerResponse));
 
@@ -136,8 +135,8 @@ namespace SyreLio.DriveProgramming.Command
                             if (result.Response == ResponseType.NothingToBuild)
                             {
                                 driveModel.OnCompilerResponse(result);
-                                driveModel.BuildSM.ChangeState(BuildStates.BuildFinished);
-                                driveModel.BuildSM.ChangeState(BuildStates.None);
+                                driveModel.BuildSM.ChangeState(BuildStates.CompilingFinish);
+                                driveModel.BuildSM.ChangeState(BuildStates.Idle);
                             }
                         }
                         else
@@ -174,7 +173,7 @@ namespace SyreLio.DriveProgramming.Command
 
             if (driveModel.BuildSM != null)
             {
-                if (!driveModel.BuildSM.CanChangeState(BuildStates.Building))
+                if (!driveModel.BuildSM.CanChangeState(BuildStates.Compiling))
                 {
                     return false;
                 }
@@ -195,7 +194,7 @@ namespace SyreLio.DriveProgramming.Command
             }
 
             /// Check if compilation is enabled
-            if (!driveModel.BuildSM.CanChangeState(BuildStates.Building))
+            if (!driveModel.BuildSM.CanChangeState(BuildStates.Compiling))
             {
                 return false;
             }

@@ -1,6 +1,5 @@
 namespace SyreLio.DriveProgramming.Command
 {
-    using SyreLio.Controller.Interface;
     using SyreLio.Core.UI.WPF;
     using SyreLio.DriveProgramming.Model;
     

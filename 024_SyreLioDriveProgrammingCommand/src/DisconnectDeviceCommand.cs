@@ -40,7 +40,7 @@ namespace SyreLio.DriveProgramming.Command
             if (tm != null && tm.Connected)
             {
                 // Listeners are told of the disconnection before the link is dropped.
-                tm.InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.DisconnectingDevice));
+                tm.InvokeCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.Disconnecting));
                 tm.Disconnect();
             }
         }

@@ -4,7 +4,6 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.Core.UI.WPF.FindView;
     using SyreLio.DriveProgramming.Model;
     using System.Collections.Generic;
-    using SyreLio.Controller.Interface;
 
     /// <summary>
     /// Shows the find dialog seeded with the stored settings, keeps the user's choices, then

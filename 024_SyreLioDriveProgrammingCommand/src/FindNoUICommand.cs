@@ -2,7 +2,6 @@ namespace SyreLio.DriveProgramming.Command
 {
     using SyreLio.Core.UI.WPF;
     using SyreLio.DriveProgramming.Model;
-    using SyreLio.Controller.Interface;
 
     /// <summary>
     /// Searches with the stored settings without showing a dialog, then saves the solution.

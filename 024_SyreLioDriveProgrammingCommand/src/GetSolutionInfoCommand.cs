@@ -1,6 +1,6 @@
 namespace SyreLio.DriveProgramming.Command
 {
-    using Common.Logging;
+    using global::Common.Logging;
     using SyreLio.Common.Interfaces;
     using SyreLio.Core.UI.WPF;
     using SyreLio.DriveProgramming.Model;

@@ -2,7 +2,6 @@ namespace SyreLio.DriveProgramming.Command
 {
     using SyreLio.Core.UI.WPF;
     using SyreLio.DriveProgramming.Model;
-    using SyreLio.Controller.Interface;
 
     /// <summary>
     /// Moves the active editor's caret to column 0 of the debugger's break line.

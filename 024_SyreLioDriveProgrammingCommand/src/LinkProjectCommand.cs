@@ -9,8 +9,8 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.Controller.Command;
     using SyreLio.Core.WPF.ControlHost;
     using SyreLio.DriveProgramming.Debugger;
-    using SyreLio.Controller.Manager;
-    using SyreLio.Core.Types;
+    using SyreLio.Core.UI.Tree;
+    using MessagePanel = SyreLio.Core.UI.DynamicDialog.MessagePanel;
     using SyreLio.Core.UI.DynamicDialog;
 
     /// <summary>

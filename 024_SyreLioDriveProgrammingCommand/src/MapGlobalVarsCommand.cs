@@ -9,7 +9,8 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.DriveProgramming.Model;
     using SyreLio.Target.Model;
     using SyreLio.Target.Model.TargetDevices;
-    using SyreLio.DriveProgramming.View;
+    using SyreLio.Core.UI.DynamicDialog;
+    using SimpleIQDebugger = SyreLio.DriveProgramming.Debugger.SimpleIQDebugger;
     using System.Collections;
     using SyreLio.Settings.Model;
     using System.Windows.Forms;
@@ -88,7 +89,7 @@ namespace SyreLio.DriveProgramming.Command
             {
                 foreach (var symbol in list)
                 {
-                    if (symbol.SymbolType == SimpleIQDebugger.SymbolType.Variable)
+                    if (symbol.SymbolType == SimpleIQDebugger.SymbolType.GlobalVariable)
                     {
                         vars.Add(symbol.Name);
                     }

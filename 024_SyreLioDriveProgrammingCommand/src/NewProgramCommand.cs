@@ -9,7 +9,6 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.Core.UI.DynamicDialog;
     using SyreLio.ErrorProcessing;
     using SyreLio.Core.Programs;
-    using SyreLio.Core.Base.File;
 
     /// <summary>
     /// Creates a program file from the template file, or else from built-in text. It then attaches

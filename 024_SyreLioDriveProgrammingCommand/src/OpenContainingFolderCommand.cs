@@ -7,7 +7,6 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.DriveProgramming.Model;
     using SyreLio.DriveProgramming.Model.SolutionTree;
     using SyreLio.ErrorProcessing;
-    using SyreLio.ErrorProcessing.ClientAPI;
     using System.IO;
     using System.Diagnostics;
 

@@ -5,7 +5,6 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.Core.UI.WPF;
     using SyreLio.DriveProgramming.Model;
     using SyreLio.Core.UI.DynamicDialog;
-    using SyreLio.Core.Base.File;
     using System.IO;
     using SyreLio.Core.Programs;
     using SyreLio.ErrorProcessing;

@@ -3,7 +3,7 @@ namespace SyreLio.DriveProgramming.Command
 {
     using System.Windows.Forms;
     using System.Windows.Input;
-    using Common.Logging;
+    using global::Common.Logging;
     using SyreLio.Controller.Command;
     using SyreLio.Core.UI.WPF;
     using SyreLio.DriveProgramming.Model;

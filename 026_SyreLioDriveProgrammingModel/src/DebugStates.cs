@@ -21,6 +21,7 @@ namespace SyreLio.DriveProgramming.Model
         BreakDebuger = 13,
         DebugBreakOnError = 14,
         WaitForDownloadFinish = 15,
-        PauseStart = 16
+        PauseStart = 16,
+        OfflineDebugState = 17
     }
 }

@@ -322,7 +322,7 @@ namespace SyreLio.Target.Model
             {
                 // The result ends in a separator, for example "<LocalAppData>\SyreLio\Application
                 // Studio\".
-                location = Path.Combine(dirInfo.FullName, "SyreLio\\Application Studio\\");
+                location = Path.Combine(dirInfo.FullName, "SyreLio", "Application Studio") + Path.DirectorySeparatorChar;
             }
             return location;
         }

@@ -830,9 +830,10 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
             bool supportPesonalityCompileBinaries = (_settings.ApplyPersonalityInfo == true && !string.IsNullOrEmpty(_Flags));
 
             // The embedded compiler binary is chosen by device type. Its length is compared with
-            // the file on disk, so switching device type rewrites the toolset.
+            // the file on disk, so switching device type rewrites the toolset. Without a
+            // personality (a simulated target) the common compiler is written.
             byte[] dammaCompiler =
-                _settings.Personality.deviceType == DraleLix.Common.EASComponents.Personality.DeviceType.gallerexDrive ?
+                _settings.Personality != null && _settings.Personality.deviceType == DraleLix.Common.EASComponents.Personality.DeviceType.gallerexDrive ?
                 DriveCompilerFiles.DamaCompilerPlatDrive : DriveCompilerFiles.DamaCompiler;
 
             if (!File.Exists(compilerFile) ||
