@@ -220,7 +220,8 @@ namespace SyreLio.Communication.Base
 		[SyreLio.Core.Base.Enums.EnumItem(true)]
 		SRG = 3,
 		[SyreLio.Core.Base.Enums.EnumItem(true)]
-		External = 4
+		External = 4,
+		TCP = 5
 	}
 
 	#endregion

@@ -241,7 +241,7 @@ namespace SyreLio.EtherCATConfig.Command
 						{
 							return false;
 						}
-						treeInfo.State = EtherCATState.Unknow;
+						treeInfo.State = EtherCATState.NONE;
 						treeInfo.SlaveState = TreeEtherCATStateBg.ErrorSlave;
 					}
 					else
@@ -661,13 +661,13 @@ namespace SyreLio.EtherCATConfig.Command
                 nLTLength = _masterDiagnost.nLTLength,
             };
             masterDiagnosticInfo.byExpirationDate = new byte[32];
-		    fixed (byte* byExpirationDatePtr = &_masterDiagnost.byExpirationDate.FixedElementField)
+		    fixed (byte* byExpirationDatePtr = _masterDiagnost.byExpirationDate)
 		    {
 		        EtherCAT_Utils.MemoryCopy(byExpirationDatePtr,0, masterDiagnosticInfo.byExpirationDate,0, 32);
 		    }
             
             masterDiagnosticInfo.byLicensedTo= new byte[64];
-            fixed (byte* byLicensedToPtr = &_masterDiagnost.byLicensedTo.FixedElementField)
+            fixed (byte* byLicensedToPtr = _masterDiagnost.byLicensedTo)
             {
                 EtherCAT_Utils.MemoryCopy(byLicensedToPtr,0, masterDiagnosticInfo.byLicensedTo, 0, 64);
             }

@@ -7,15 +7,11 @@ using System.Windows.Interop;
 using SyreLio.Workspace.Model;
 using SyreLio.Controller.Command;
 using SyreLio.Controller.Action;
-using SyreLio.Controller.Service;
-using SyreLio.Main.View;
 using SyreLio.Core.UI.WPF;
 using DraleLix.Common.EASComponents;
 using SyreLio.Target.Model;
 using DraleLix.Drive.EASComponents;
-using SyreLio.Targets.Maestro.Model;
 using SyreLio.Communication.Base;
-using SyreLio.Target.View;
 using SyreLio.EtherCATConfig.Model;
 using System.Windows.Forms;
 using SyreLio.Core.UI.DynamicDialog;
@@ -28,7 +24,6 @@ using SyreLio.Main.Model;
 using SyreLio.EtherCATConfig.Model.Abstracts;
 using SyreLio.EtherCATConfig.Command.Properties;
 using Re = SyreLio.EtherCATConfig.Command.Properties.Resources;
-using SyreLio.Core.Communication;
 using Common.Logging;
 
 

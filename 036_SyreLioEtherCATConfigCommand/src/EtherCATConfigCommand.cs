@@ -40,6 +40,7 @@ using DraleLix.Common.EASComponents.Personality;
 using DraleLix.Drive.EASComponents.ProductInfo;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using Common.Logging;
+using DriveInfo = SyreLio.EtherCAT.ConfigurationFile.DriveInfo;
 
 namespace SyreLio.EtherCATConfig.Command
 {
@@ -620,23 +621,23 @@ namespace SyreLio.EtherCATConfig.Command
             byte masterState;
             switch (EtherCATToolModel.ConfigMain.Master.InitialMasterState)
             {
-                case (EtherCATState.ESTATE_INIT):
-                    masterState = (byte)EtherCATState.ESTATE_INIT;
+                case (EtherCATState.INIT):
+                    masterState = (byte)EtherCATState.INIT;
                     break;
-                case (EtherCATState.ESTATE_PREOP):
-                    masterState = (byte)EtherCATState.ESTATE_PREOP;
+                case (EtherCATState.PRE_OPERATIONAL):
+                    masterState = (byte)EtherCATState.PRE_OPERATIONAL;
                     break;
-                case (EtherCATState.ESTATE_SAFEOP):
-                    masterState = (byte)EtherCATState.ESTATE_SAFEOP;
+                case (EtherCATState.SAFE_OPERATIONAL):
+                    masterState = (byte)EtherCATState.SAFE_OPERATIONAL;
                     break;
-                case (EtherCATState.ESTATE_OP):
-                    masterState = (byte)EtherCATState.ESTATE_OP;
+                case (EtherCATState.OPERATIONAL):
+                    masterState = (byte)EtherCATState.OPERATIONAL;
                     break;
-                case (EtherCATState.ESTATE_BOOT):
-                    masterState = (byte)EtherCATState.ESTATE_BOOT;
+                case (EtherCATState.BOOTSTRAP):
+                    masterState = (byte)EtherCATState.BOOTSTRAP;
                     break;
                 default:
-                    masterState = (byte)EtherCATState.ESTATE_OP;
+                    masterState = (byte)EtherCATState.OPERATIONAL;
                     break;
             }
             return masterState;
@@ -1449,7 +1450,7 @@ namespace SyreLio.EtherCATConfig.Command
                 arLisNewName[i] = listSlave[i].SlaveMain.SlaveName;
             }
 
-            TargetType[] arTargetType = new[] { TargetType.GMAS_NETWORK, TargetType.PEG_NETWORK };
+            TargetType[] arTargetType = new[] { TargetType.DriveNGGMASNetwork, TargetType.DriveIOGMASNetwork };
             // A rearrangement exists when a name in the new list is already held by a network
             // target whose ID differs from that name's slot index. Only then is the two-pass
             // temporary rename needed.
@@ -1523,7 +1524,7 @@ namespace SyreLio.EtherCATConfig.Command
                 Application.DoEvents();
                 string newName = listNewName[i];
 
-                TargetType[] types = new TargetType[] { TargetType.GMAS_NETWORK, TargetType.PEG_NETWORK };
+                TargetType[] types = new TargetType[] { TargetType.DriveNGGMASNetwork, TargetType.DriveIOGMASNetwork };
                 // Targets are found by slot, the negated AutoIncAddr, not by name. This lets
                 // renaming work even when names change.
                 TargetModel slaveTargetNetwork = GetTarget(workspaceManager, parentMaestroName, (short)(-listSlave[i].SlaveMain.AutoIncAddr), types);
@@ -1565,7 +1566,7 @@ namespace SyreLio.EtherCATConfig.Command
                 if (listSlave[i].SlaveMain.VendorID == Utility.GallerexVendorID) // Gallerex
                 {
                     // Check gateway
-                    TargetType[] typesEoe = new TargetType[] { TargetType.EOE };
+                    TargetType[] typesEoe = new TargetType[] { TargetType.DriveNGGMASHost };
                     TargetModel eoeTarget = GetTarget(workspaceManager, parentMaestroName, (short)(-listSlave[i].SlaveMain.AutoIncAddr), typesEoe);
                     if (eoeTarget != null)
                     {
@@ -1602,7 +1603,7 @@ namespace SyreLio.EtherCATConfig.Command
                             {
                                 // The gateway created by the action is found by slot ID and gets
                                 // its IP from the slave's EoE data, port 5001.
-                                if (tModel.ID == i && tModel.TargetType == TargetType.EOE)
+                                if (tModel.ID == i && tModel.TargetType == TargetType.DriveNGGMASHost)
                                 {
                                     string ipAddress = Utility.GetIpFromEoeData(listSlave[i].SlaveMailbox.EoEData);
                                     tModel.CommunicationInfo = SyreLio.Communication.Base.CommunicationInfo.CreateIPGWCommunicationInfo(ipAddress,
@@ -1627,7 +1628,7 @@ namespace SyreLio.EtherCATConfig.Command
             {
                 switch (tModel.TargetType)
                 {
-                    case TargetType.GMAS_NETWORK:
+                    case TargetType.DriveNGGMASNetwork:
                         // External NNC axes and safety servers are renumbered to follow the
                         // slaves. For example, with 4 slaves they get IDs 4, 5, and so on, so they
                         // never collide with slave IDs.
@@ -1640,7 +1641,7 @@ namespace SyreLio.EtherCATConfig.Command
                             workspaceManager.RemoveTarget(tModel);
                         }
                         break;
-                    case TargetType.EOE:
+                    case TargetType.DriveNGGMASHost:
                         if (tModel.ID >= numberSlave)
                         {
                             workspaceManager.RemoveTarget(tModel);
@@ -1649,7 +1650,7 @@ namespace SyreLio.EtherCATConfig.Command
                     case TargetType.SAFETY_SERVER:
                         tModel.ID = newIndex++;
                         break;
-                    case TargetType.PEG_NETWORK:
+                    case TargetType.DriveIOGMASNetwork:
                         if (tModel.ID >= numberSlave)
                         {
                             workspaceManager.RemoveTarget(tModel);
@@ -1668,7 +1669,7 @@ namespace SyreLio.EtherCATConfig.Command
             {
                 switch (tModel.TargetType)
                 {
-                    case TargetType.GMAS_NETWORK:
+                    case TargetType.DriveNGGMASNetwork:
                         if (tModel.Parameters.Nnc == NNC.External)
                         {
                             tModel.ID = newIndex++;
@@ -1686,13 +1687,13 @@ namespace SyreLio.EtherCATConfig.Command
         {
             switch (listSlave[i].SlaveMain.DsType)
             {
-                case DsTypeEnum.DS402:
+                case DsTypeEnum.ds402:
                     // For Ds402
-                    slavetargetnetwork.DeviceType = DeviceTypeEnum.MDrive;
+                    slavetargetnetwork.DeviceType = DeviceTypeEnum.ds402;
                     break;
-                case DsTypeEnum.DS301:
+                case DsTypeEnum.ds301:
                     // For Ds301
-                    slavetargetnetwork.DeviceType = DeviceTypeEnum.HinField;
+                    slavetargetnetwork.DeviceType = DeviceTypeEnum.ds301;
                     slavetargetnetwork.Parameters.Functionality = "General";
                     break;
             }
@@ -1770,13 +1771,13 @@ namespace SyreLio.EtherCATConfig.Command
 
         private GMASNetworkTargetModel AddDs402Target(List<SlaveConfig> listSlave, int i, string name, string parentMaestroName, string vendorName, WorkspaceModel workspaceManager, IActionBaseExt<TargetModel> actionHost)
         {
-            if (listSlave[i].SlaveMain.DsType == DsTypeEnum.DS402)
+            if (listSlave[i].SlaveMain.DsType == DsTypeEnum.ds402)
             {
                 var slaveTargetNetwork = new GMASNetworkTargetModel(name)
                 {
                     Selected = false,
                     Active = true,
-                    TargetType = TargetType.GMAS_NETWORK,
+                    TargetType = TargetType.DriveNGGMASNetwork,
                     ParentGMASName = parentMaestroName,
                     ID = i,
                     Revision = (int)listSlave[i].SlaveMain.RevisionNumber,
@@ -1809,7 +1810,7 @@ namespace SyreLio.EtherCATConfig.Command
                     workspaceManager.Targets.GetMaestroChildren(parentMaestroName, ref tModelSet);
                     foreach (TargetModel tModel in tModelSet)
                     {
-                        if (tModel.ID == i && tModel.TargetType == TargetType.EOE)
+                        if (tModel.ID == i && tModel.TargetType == TargetType.DriveNGGMASHost)
                         {
                             string ipAddress = Utility.GetIpFromEoeData(listSlave[i].SlaveMailbox.EoEData);
                             tModel.CommunicationInfo = SyreLio.Communication.Base.CommunicationInfo.CreateIPGWCommunicationInfo(ipAddress, 
@@ -1831,7 +1832,7 @@ namespace SyreLio.EtherCATConfig.Command
             // devices, use the ESI vendor name, or "Vendor ID <n>" when that name is empty.
             if (listSlave[i].SlaveMain.VendorID != Utility.GallerexVendorID ||
                 (listSlave[i].SlaveMain.VendorID == Utility.GallerexVendorID &&
-                 listSlave[i].SlaveMain.DsType == DsTypeEnum.DS301))
+                 listSlave[i].SlaveMain.DsType == DsTypeEnum.ds301))
             {
                 if (string.IsNullOrEmpty(listSlave[i].SlaveMain.VendorName))
                 {
@@ -1847,16 +1848,16 @@ namespace SyreLio.EtherCATConfig.Command
 
         private static GMASNetworkTargetModel AddDs301Target(List<SlaveConfig> listSlave, int i, string parentMaestroName, string vendorName, WorkspaceModel workspaceManager)
         {
-            if (listSlave[i].SlaveMain.DsType == DsTypeEnum.DS301)
+            if (listSlave[i].SlaveMain.DsType == DsTypeEnum.ds301)
             {
                 var slaveTargetNetwork = new GMASNetworkTargetModel(listSlave[i].SlaveMain.SlaveName)
                 {
                     Selected = false,
                     Active = true,
-                    TargetType = TargetType.PEG_NETWORK,
+                    TargetType = TargetType.DriveIOGMASNetwork,
                     ParentGMASName = parentMaestroName,
                     ID = i,
-                    DeviceType = DeviceTypeEnum.HinField
+                    DeviceType = DeviceTypeEnum.ds301
                 };
                 slaveTargetNetwork.Parameters.Functionality = "General";
                 slaveTargetNetwork.SubType = vendorName;
@@ -1984,7 +1985,7 @@ namespace SyreLio.EtherCATConfig.Command
             if (communication != null)
             {
                 COMMAND_RESULT result = communication.EnableEthercatConfigMode(ref error);
-                if (result == COMMAND_RESULT.FAIL)
+                if (result == COMMAND_RESULT.OBJECT_RETURNED_ERROR)
                 {
                     // Being already in configuration mode is logged but treated as success.
                     if (error.errorID == GMAS_COMMAND_ERROR.GERR_ALREADY_IN_THIS_MODE)
@@ -2057,7 +2058,7 @@ namespace SyreLio.EtherCATConfig.Command
                         SlaveODDestroyObject(_phObject);
                         return false;
                     }
-                    const ODDataType type = ODDataType.UNSIGNED32;
+                    const ODDataType type = ODDataType.UDINT;
                     long deviceType;
                     GetODDataType(type, headerValue, out deviceType);
                     // The lower 16 bits of object 0x1000 carry the device profile number. For
@@ -2065,7 +2066,7 @@ namespace SyreLio.EtherCATConfig.Command
                     // Any other value leaves DsType as it was.
                     if ((deviceType & 0xFFFF) == 402)
                     {
-                        slaveConfig.SlaveMain.DsType = DsTypeEnum.DS402;
+                        slaveConfig.SlaveMain.DsType = DsTypeEnum.ds402;
                     }
                     slaveConfig.SlaveMain.Device.DeviceType = deviceType;
 
@@ -2373,7 +2374,7 @@ namespace SyreLio.EtherCATConfig.Command
                     return false;
                 }
                 long nameObject;
-                GetODDataType(ODDataType.UNSIGNED16, headerValue, out nameObject);
+                GetODDataType(ODDataType.UINT, headerValue, out nameObject);
                 string stringObject = string.Empty;
                 // List type 2 (read from 0x1C12) is named Outputs and list type 3 (read from
                 // 0x1C13) is named Inputs.
@@ -2590,7 +2591,7 @@ namespace SyreLio.EtherCATConfig.Command
                 // Each mapping entry is 4 bytes. Byte 0 is the bit length, byte 1 the subindex,
                 // and bytes 2–3 the little-endian object index. For example, {0x10, 0x00, 0x40,
                 // 0x60} is index 0x6040, subindex 0, 16 bits.
-                GetODDataType(ODDataType.UNSIGNED16, new byte[] { headerValue[2], headerValue[3] }, out nameObject);
+                GetODDataType(ODDataType.UINT, new byte[] { headerValue[2], headerValue[3] }, out nameObject);
                 long nameSubindex = nameObject;
                 int numberSubindex = headerValue[1];
                 int lengthObject = headerValue[0];
@@ -2648,40 +2649,40 @@ namespace SyreLio.EtherCATConfig.Command
             var valueODDataType = string.Empty;
             switch (type)
             {
-                case ODDataType.BOOLEAN:
+                case ODDataType.BOOL:
                     valueLong = GetValue(valueByte, 1);
                     break;
-                case ODDataType.INTEGER8:
+                case ODDataType.SINT:
                     valueLong = GetValue(valueByte, 1);
                     break;
-                case ODDataType.INTEGER16:
+                case ODDataType.INT:
                     valueLong = GetValue(valueByte, 2);
                     break;
-                case ODDataType.INTEGER32:
+                case ODDataType.DINT:
                     valueLong = GetValue(valueByte, 4);
                     break;
-                case ODDataType.INTEGER64:
+                case ODDataType.LINT:
                     valueLong = GetValue(valueByte, 1);
                     break;
-                case ODDataType.UNSIGNED16:
+                case ODDataType.UINT:
                     valueLong = GetValue(valueByte, 2);
                     break;
-                case ODDataType.UNSIGNED32:
+                case ODDataType.UDINT:
                     valueLong = GetValue(valueByte, 4);
                     break;
-                case ODDataType.UNSIGNED24:
+                case ODDataType.UINT24:
                     valueLong = GetValue(valueByte, 3);
                     break;
-                case ODDataType.UNSIGNED40:
+                case ODDataType.UINT40:
                     valueLong = GetValue(valueByte, 5);
                     break;
-                case ODDataType.UNSIGNED48:
+                case ODDataType.UINT48:
                     valueLong = GetValue(valueByte, 6);
                     break;
-                case ODDataType.UNSIGNED56:
+                case ODDataType.UINT56:
                     valueLong = GetValue(valueByte, 7);
                     break;
-                case ODDataType.UNSIGNED64:
+                case ODDataType.ULINT:
                     valueLong = GetValue(valueByte, 8);
                     break;
                 case ODDataType.BITARR16:
@@ -2775,7 +2776,7 @@ namespace SyreLio.EtherCATConfig.Command
         {
             // Drive parameters are read only when the configured initial state is SAFEOP or
             // higher; below that, the object dictionary is not read here.
-            if ((int)EtherCATToolModel.ConfigMain.Master.InitialMasterState < (int)EtherCATState.ESTATE_SAFEOP)
+            if ((int)EtherCATToolModel.ConfigMain.Master.InitialMasterState < (int)EtherCATState.SAFE_OPERATIONAL)
             {
                 return;
             }
@@ -2800,7 +2801,7 @@ namespace SyreLio.EtherCATConfig.Command
                             EtherCATToolModel.EtherCATErrors.ShowErrorOutput("GetSlaveStateByPosIndex", Err);
                             continue;
                         }
-                        if (bCurrentState >= (int)EtherCATState.ESTATE_SAFEOP)
+                        if (bCurrentState >= (int)EtherCATState.SAFE_OPERATIONAL)
                         {
                             break;
                         }
@@ -2809,7 +2810,7 @@ namespace SyreLio.EtherCATConfig.Command
                     }
 
                     // Slaves that never reach SAFEOP keep their previous device type.
-                    if (bCurrentState >= (int)EtherCATState.ESTATE_SAFEOP)
+                    if (bCurrentState >= (int)EtherCATState.SAFE_OPERATIONAL)
                     {
                         //   - Чтение WS[0x1E] для определения имени устройства
                         int indextmp = 0;

@@ -355,7 +355,7 @@ namespace SyreLio.EtherCATConfig.Command
                 DeviceEtherCAT device = obj.SlaveMain.Device;
                 if (device != null)
                 {
-                    if (obj.SlaveMain.DsType == DsTypeEnum._402Device)
+                    if (obj.SlaveMain.DsType == DsTypeEnum.ds402)
                     {
                         if (Utility.GallerexVendorID == obj.SlaveMain.VendorID)
                             ValidMandatoryGallerex(obj, device, notMandatoryList);

@@ -109,8 +109,8 @@ namespace SyreLio.EtherCATConfig.Command
         /// Check if GMAS reply was correct
         /// </summary>
         /// <param name="im">The im.</param>
-        /// <param name="gErr">Err - Description of the error, if return value is COMMAND_RESULT.ERROR.  Up to 63 characters</param>
-        /// <param name="numErr">NumErr - Error number,  if return value is COMMAND_RESULT.ERROR</param>
+        /// <param name="gErr">Err - Description of the error, if return value is COMMAND_RESULT.OBJECT_RETURNED_ERROR.  Up to 63 characters</param>
+        /// <param name="numErr">NumErr - Error number,  if return value is COMMAND_RESULT.OBJECT_RETURNED_ERROR</param>
         /// <returns><c>true</c> if [rezult ok st] [the specified im]; otherwise, <c>false</c>.</returns>
         protected bool RezultOKSt(IGMASCommunication im, GMAS_ERROR gErr, string numErr)
         {
@@ -118,11 +118,11 @@ namespace SyreLio.EtherCATConfig.Command
             // or ERROR counts as success.
             switch (cRes)
             {
-                case COMMAND_RESULT.NOT_PROCESSED:
+                case COMMAND_RESULT.LIBRARY_ERROR:
                     SetErrorNotProcced(gErr.Command.ToString());
                     return false;
 
-                case COMMAND_RESULT.ERROR:
+                case COMMAND_RESULT.OBJECT_RETURNED_ERROR:
 
                     string str = String.Empty;
 
@@ -172,8 +172,8 @@ namespace SyreLio.EtherCATConfig.Command
         /// Check if GMAS reply was correct
         /// </summary>
         /// <param name="im">The im.</param>
-        /// <param name="gErr">Err - Description of the error, if return value is COMMAND_RESULT.ERROR.  Up to 63 characters</param>
-        /// <param name="numErr">NumErr - Error number,  if return value is COMMAND_RESULT.ERROR</param>
+        /// <param name="gErr">Err - Description of the error, if return value is COMMAND_RESULT.OBJECT_RETURNED_ERROR.  Up to 63 characters</param>
+        /// <param name="numErr">NumErr - Error number,  if return value is COMMAND_RESULT.OBJECT_RETURNED_ERROR</param>
         /// <returns><c>true</c> if [rezult ok] [the specified im]; otherwise, <c>false</c>.</returns>
         protected bool RezultOK(IGMASCommunication im, GMAS_ERROR gErr, string numErr)
         {

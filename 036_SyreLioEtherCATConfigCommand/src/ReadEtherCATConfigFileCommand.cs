@@ -13,7 +13,6 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.UI.WPF;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
-using SyreLio.Target.Model.TargetState;
 using SyreLio.ErrorProcessing;
 using SyreLio.EtherCAT.ConfigurationFile;
 using SyreLio.EtherCAT.StaticUtility;

@@ -158,12 +158,12 @@ namespace SyreLio.EtherCATConfig.Command
                 COMMAND_RESULT cRes = gmasMaestro.DisableEthercatConfigMode(ref gErr);
                 switch (cRes)
                 {
-                    case COMMAND_RESULT.NOT_PROCESSED:
+                    case COMMAND_RESULT.LIBRARY_ERROR:
                         string msg = String.Format("{0}, {1}", "Critical Error", "DisableEthercatConfigMode");
                         Log.Error(msg);
                         MaestroTarget.Disconnect();
                         break;
-                    case COMMAND_RESULT.ERROR:
+                    case COMMAND_RESULT.OBJECT_RETURNED_ERROR:
                         Log.Error("Maestro failed functionName = DisableEthercatConfigMode  errorId=" + gErr.errorID + " command= " +
                                   gErr.Command + "  status= " + gErr.status);
 
@@ -425,13 +425,13 @@ namespace SyreLio.EtherCATConfig.Command
                 if (gatewayNumber == lastIp)
                 {
                     EtherCATToolModel.ConfigMain.Master.CreateGateway = true;
-                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.Automatic
+                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.Automatically
                         ;
                 }
                 else
                 {
                     EtherCATToolModel.ConfigMain.Master.CreateGateway = true;
-                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.ByUser
+                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.Custom
                                                                                    ;
                     startIP[3] = gatewayNumber.ToString(CultureInfo.InvariantCulture);
                     EtherCATToolModel.ConfigMain.Master.EoEIpStartAddress = String.Join(".", startIP);
@@ -444,13 +444,13 @@ namespace SyreLio.EtherCATConfig.Command
                 if (gatewayNumber != 0)
                 {
                     EtherCATToolModel.ConfigMain.Master.CreateGateway = true;
-                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.ByUser
+                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.Custom
                                                                                         ;
                 }
                 else
                 {
                     EtherCATToolModel.ConfigMain.Master.CreateGateway = false;
-                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.Automatic
+                    EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.Automatically
                                                                                         ;
                 }
             }

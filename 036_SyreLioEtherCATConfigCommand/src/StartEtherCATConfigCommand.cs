@@ -14,7 +14,6 @@ using SyreLio.Activity.Action.Toolset;
 using SyreLio.Core.UI;
 using System.Windows.Forms;
 using SyreLio.Activity.Model;
-using SyreLio.Core.UI.ErrorsAndMessages;
 using SyreLio.Core.Base.Elements;
 
 namespace SyreLio.EtherCATConfig.Command

@@ -7,14 +7,11 @@ using System.Windows.Interop;
 using SyreLio.Workspace.Model;
 using SyreLio.Controller.Command;
 using SyreLio.Controller.Action;
-using SyreLio.Controller.Service;
-using SyreLio.Main.View;
 using SyreLio.Core.UI.WPF;
 using DraleLix.Common.EASComponents;
 using SyreLio.Target.Model;
 using DraleLix.Drive.EASComponents;
 using SyreLio.Communication.Base;
-using SyreLio.Target.View;
 using SyreLio.EtherCATConfig.Model;
 using System.Windows.Forms;
 using SyreLio.Core.UI.DynamicDialog;
@@ -181,12 +178,12 @@ namespace SyreLio.EtherCATConfig.Command
             DateTime previous1 = DateTime.Now;
             // Devices are first brought fully to Operational so that modular device information
             // can be read back.
-            state = (byte)EtherCATState.Operational;
+            state = (byte)EtherCATState.OPERATIONAL;
 
 
             foreach (SlaveConfig SLC in EtherCATToolModel.ConfigMain.SlaveConfigList)
             {
-                SLC.SlaveMain.RequestedState = EtherCATState.Operational;
+                SLC.SlaveMain.RequestedState = EtherCATState.OPERATIONAL;
             }
 
             if (!SetMasterState(state))

@@ -3,13 +3,14 @@ using System.Windows.Input;
 using SyreLio.EtherCAT;
 using Common.Logging;
 using System.ComponentModel;
-using SyreLio.Core.Base.CoreThreading;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Main.Model;
 using SyreLio.EtherCAT.StaticUtility;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.Core.UI.WPF;
 using System.Collections.Generic;
+using ConfigurationFile = SyreLio.EtherCAT.ConfigurationFile;
+using SyreLio.EtherCATConfig.Model.Abstracts;
 
 namespace SyreLio.EtherCATConfig.Command
 {

@@ -11,7 +11,7 @@ namespace SyreLio.EtherCATConfig.Model
     /// configuration being edited, the master handle, the selected slave and the error output.
     /// The pages and the tree follow it through its events.
     /// </summary>
-    public class EtherCATConfigToolModel : ToolModel
+    public partial class EtherCATConfigToolModel : ToolModel
     {
         private ConfigXml configMain;
         private bool onlineMaster;

@@ -277,7 +277,7 @@ namespace SyreLio.EtherCATConfig.Model
                 currentObject.Children = new List<HierarchyMailboxCoE>();
                 object data;
                 object array;
-                // A DataType.None result matches no case below, and the object is added with only
+                // A DataType.NONE result matches no case below, and the object is added with only
                 // Index and Name.
                 DataType dataType = GetAllData(obj, out data, out array);
                 currentObject.Index = obj.Index.NormalizeIndex();
@@ -300,7 +300,7 @@ namespace SyreLio.EtherCATConfig.Model
                             SetDefData(obj, currentObject);
                             break;
                         }
-                    case DataType.Record://структура
+                    case DataType.RECORD://структура
                         {
                             //название DataType
                             if ((obj.DataType != null && obj.DataType.DataTypeElementList.Count > 1 || !IsDataBaseTypes(obj.Type)) &&
@@ -308,7 +308,7 @@ namespace SyreLio.EtherCATConfig.Model
                             {
                                 continue;
                             }
-                            currentObject.Type = DataType.Record.ToString();
+                            currentObject.Type = DataType.RECORD.ToString();
                             var temp = data as Dictionary<int, DataTypeElementEtherCAT>;
                             if (temp != null)
                             {
@@ -319,7 +319,7 @@ namespace SyreLio.EtherCATConfig.Model
                             }
                             break;
                         }
-                    case DataType.Array://масив
+                    case DataType.ARRAY://масив
                         {
                             // Same shape as the record case, keyed on DefaultData.Count. A
                             // one-value array of a base type is kept without children. Otherwise
@@ -329,7 +329,7 @@ namespace SyreLio.EtherCATConfig.Model
                             {
                                 continue;
                             }
-                            currentObject.Type = DataType.Array.ToString();
+                            currentObject.Type = DataType.ARRAY.ToString();
                             var temp = data as Dictionary<int, DataTypeElementEtherCAT>;
                             if (temp != null)
                             {
@@ -389,12 +389,12 @@ namespace SyreLio.EtherCATConfig.Model
                 System.Windows.Forms.Application.DoEvents();
 
                 var currentObject = new HierarchyMailboxCoE { Children = new List<HierarchyMailboxCoE>() };
-                // OD indexes are shown as four hex digits, so 0x1000 reads "1000".
+                // OD indexes are shown as "0x" and four hex digits, as ESI indexes are.
                 currentObject.Index = obj.Index.ToStringHex(4);
                 currentObject.Name = obj.Name;
                 switch (obj.DataTypeNew)
                 {
-                    case DataTypeNew.Uint://простой тип
+                    case DataTypeNew.Variable://простой тип
                         currentObject.Type = obj.DataType.NormalizeType();
                         currentObject.Flags = obj.Flags.ToString();
                         // STRING entries carry their text in ValueStr; it fills both columns
@@ -402,16 +402,16 @@ namespace SyreLio.EtherCATConfig.Model
                         currentObject.ValueInDec = obj.DataType == NameString ? obj.ValueStr : obj.Value.ToString();
                         currentObject.ValueInHex = obj.DataType == NameString ? obj.ValueStr : "0x" + obj.Value.ToString("X");
                         break;
-                    case DataTypeNew.Record://структура
+                    case DataTypeNew.RECORD://структура
                         InitRecordTableOD(obj, currentObject);
-                        currentObject.Type = DataType.Record.ToString();
+                        currentObject.Type = DataType.RECORD.ToString();
                         currentObject.ValueInDec = (obj.EntryList.Count - 1).ToString();
                         currentObject.ValueInHex = "0x" + (obj.EntryList.Count - 1).ToString("X");
                         break;
 
-                    case DataTypeNew.Array://масив
+                    case DataTypeNew.ARRAY://масив
                         InitRecordTableOD(obj, currentObject);
-                        currentObject.Type = DataType.Array.ToString();
+                        currentObject.Type = DataType.ARRAY.ToString();
                         currentObject.ValueInDec = (obj.EntryList.Count - 1).ToString();
                         currentObject.ValueInHex = "0x" + (obj.EntryList.Count - 1).ToString("X");
                         break;
@@ -693,9 +693,9 @@ namespace SyreLio.EtherCATConfig.Model
             }
             if (!isStructure)
             {
-                return DataType.Record;
+                return DataType.RECORD;
             }
-            return DataType.Array;
+            return DataType.ARRAY;
         }
 
         /// <summary>
@@ -717,9 +717,9 @@ namespace SyreLio.EtherCATConfig.Model
             }
             if (!isStructure)
             {
-                return DataType.Record;
+                return DataType.RECORD;
             }
-            return DataType.Array;
+            return DataType.ARRAY;
         }
 
         /// <summary>
@@ -734,7 +734,7 @@ namespace SyreLio.EtherCATConfig.Model
                 if (data == null)
                 {
                     Log.Error("data not is DataTypeEtherCAT");
-                    return DataType.None;
+                    return DataType.NONE;
                 }
                 var temp = data.DataTypeElementList;
                 var isStructure = false;
@@ -747,16 +747,16 @@ namespace SyreLio.EtherCATConfig.Model
                 }
                 if (!isStructure)
                 {
-                    return DataType.Record;
+                    return DataType.RECORD;
                 }
-                return DataType.Array;
+                return DataType.ARRAY;
             }
             data = null;
-            return DataType.None;
+            return DataType.NONE;
         }
 
         /// <summary>
-        /// Looks the type up by name in the profile. An unknown name gives DataType.None with both
+        /// Looks the type up by name in the profile. An unknown name gives DataType.NONE with both
         /// outs null, and UpdateTableStatic then adds the object with only Index and Name.
         /// </summary>
         private DataType GetDataList(string type, out object data, out object array)
@@ -777,13 +777,13 @@ namespace SyreLio.EtherCATConfig.Model
                 }
                 if (!isStructure)
                 {
-                    return DataType.Record;
+                    return DataType.RECORD;
                 }
-                return DataType.Array;
+                return DataType.ARRAY;
             }
             data = null;
             array = null;
-            return DataType.None;
+            return DataType.NONE;
         }
 
         /// <summary>

@@ -9,5 +9,14 @@ namespace SyreLio.EtherCATConfig.Model
     public class TreeModelMailboxCoE
     {
         public IList Children { get; set; }
+
+        /// <summary>The rows under a row; the top rows for null.</summary>
+        public IEnumerable GetChildren(object parent)
+        {
+            if (parent == null)
+                return Children;
+            var row = parent as HierarchyMailboxCoE;
+            return row != null ? row.Children : null;
+        }
     }
 }

@@ -148,7 +148,11 @@ namespace SyreLio.Target.Model
 		GMAS_MICRO_SIMPLIQ_DRIVE = 80,
 		SimulatedTarget = 81,
 		ComplexSimulatedTarget = 82,
-		SAFETY_SERVER = 83
+		SAFETY_SERVER = 83,
+		EASCamRT = 84,
+		EASCamRTCore = 85,
+		GenericScriptTarget = 86,
+		TCP_IPTarget = 87
 	}
 
 	/// <summary>

@@ -141,8 +141,8 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             SlaveMain.ESIWrapper = selectSlaveVisiting.DriveXmlWrapper;
             SlaveMain.InitialShort(number, name, selectSlaveVisiting.DriveXmlWrapper);
             SetFmmuList(this.SlaveMain.Device);
-            // The slave number is turned into an auto-increment position. For example, slave 3
-            // becomes -2.
+            // The auto-increment address is turned into the slave number. For example, address -2
+            // becomes slave 3.
             this.CreateInitCommands(configMain, (-number) + 1, selectSlaveVisiting.DriveXmlWrapper);
             if (this.SlaveMain.WatchdogState == WatchdogStateEnum.Disable)
             {

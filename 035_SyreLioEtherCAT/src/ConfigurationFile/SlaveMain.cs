@@ -130,14 +130,15 @@ namespace SyreLio.EtherCAT.ConfigurationFile
         #region Initial
 
         /// <summary>
-        /// Sets name, addresses and identity for slave number (1 = first on the bus) from the
-        /// Device already set.
+        /// Sets name, addresses and identity from the Device already set; number is the slave's
+        /// auto-increment address (0 = first on the bus, -1 = second, ...), whose physical
+        /// address is 1001, 1002, ...
         /// </summary>
         public void InitialShort(int number, string name, EtherCATDriveXmlWrapper esiWrapper)
         {
             SlaveName = name;
-            AutoIncAddr = 1 - number;
-            PhysicalAddress = PhysicalAddressBase + number;
+            AutoIncAddr = number;
+            PhysicalAddress = PhysicalAddressBase + 1 - number;
             if (esiWrapper != null && esiWrapper.Vendor != null)
             {
                 VendorID = esiWrapper.Vendor.Id;

@@ -10,5 +10,7 @@ namespace SyreLio.EtherCAT.StaticUtility
         ENUM = 1,
         RECORD = 2,
         ARRAY = 3,
+        /// <summary>A simple (base) type.</summary>
+        Uint = 4,
     }
 }

@@ -26,7 +26,15 @@ namespace SyreLio.EtherCAT.StaticUtility
         UINT48 = 25,
         UINT56 = 26,
         ULINT = 27,        
-        STRING = 9
+        STRING = 9,
+        // Not CoE codes (those above are): kept clear of them so that a code read from a slave
+        // never takes one of these names.
+        Unknown = 0x100,
+        BITARR16,
+        BITARR40,
+        BITARR48,
+        BITARR56,
+        BITARR64
 
 
 

@@ -567,6 +567,12 @@ namespace SyreLio.EtherCAT.StaticUtility
             return ToStringHexValueOnly((long)value, size);
         }
 
+        /// <summary>An object index as "0x" and size hex digits, e.g. 0x1000 with size 4 gives "0x1000".</summary>
+        public static string ToStringHex(this ushort value, int size)
+        {
+            return EtherCATDriveXmlWrapper.ToStringHex(value, size);
+        }
+
         //From second and Minute to string
         public static string GetResID()
         {

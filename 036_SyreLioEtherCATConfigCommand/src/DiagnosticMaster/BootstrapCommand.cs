@@ -19,7 +19,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticMaster
 
         public void Execute(object parameter)
         {
-            InitCommand.DiagnosticCommand(parameter, EtherCATState.Bootstrap);
+            InitCommand.DiagnosticCommand(parameter, EtherCATState.BOOTSTRAP);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticMaster
         public event EventHandler CanExecuteChanged;
         public void Execute(object parameter)
         {
-            DiagnosticCommand(parameter, EtherCATState.Init);
+            DiagnosticCommand(parameter, EtherCATState.INIT);
         }
         /// <summary>
         /// Shared by all master state commands. The parameter must be a DiagnosticPageModel,

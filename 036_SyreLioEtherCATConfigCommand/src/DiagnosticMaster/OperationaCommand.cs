@@ -20,7 +20,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticMaster
         public event EventHandler CanExecuteChanged;
         public void Execute(object parameter)
         {
-            InitCommand.DiagnosticCommand(parameter, EtherCATState.Operational);
+            InitCommand.DiagnosticCommand(parameter, EtherCATState.OPERATIONAL);
         }
     }
 }

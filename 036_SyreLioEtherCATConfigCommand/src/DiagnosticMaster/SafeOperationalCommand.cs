@@ -21,7 +21,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticMaster
 
         public void Execute(object parameter)
         {
-            InitCommand.DiagnosticCommand(parameter, EtherCATState.SafeOperational);
+            InitCommand.DiagnosticCommand(parameter, EtherCATState.SAFE_OPERATIONAL);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticSlave
 
         public void Execute(object parameter)
         {
-            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.Bootstrap);
+            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.BOOTSTRAP);
         }
     }
 }

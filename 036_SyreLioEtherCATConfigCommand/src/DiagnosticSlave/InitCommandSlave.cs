@@ -15,7 +15,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticSlave
 
         public void Execute(object parameter)
         {
-            StateSlaveCommand(parameter, EtherCATState.Init);
+            StateSlaveCommand(parameter, EtherCATState.INIT);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticSlave
         public event EventHandler CanExecuteChanged;
         public void Execute(object parameter)
         {
-            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.Operational);
+            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.OPERATIONAL);
         }
     }
 }

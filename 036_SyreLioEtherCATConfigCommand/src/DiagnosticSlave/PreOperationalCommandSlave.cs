@@ -20,7 +20,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticSlave
         public event EventHandler CanExecuteChanged;
         public void Execute(object parameter)
         {
-            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.PreOperational);
+            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.PRE_OPERATIONAL);
         }
     }
 }

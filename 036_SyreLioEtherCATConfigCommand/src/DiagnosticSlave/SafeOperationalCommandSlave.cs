@@ -21,7 +21,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticSlave
 
         public void Execute(object parameter)
         {
-            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.SafeOperational);
+            InitCommandSlave.StateSlaveCommand(parameter, EtherCATState.SAFE_OPERATIONAL);
         }
     }
 }

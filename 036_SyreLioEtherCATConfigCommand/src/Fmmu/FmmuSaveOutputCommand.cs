@@ -14,6 +14,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
+using ConfigurationFile = SyreLio.EtherCAT.ConfigurationFile;
 
 namespace SyreLio.EtherCATConfig.Command.Fmmu
 {

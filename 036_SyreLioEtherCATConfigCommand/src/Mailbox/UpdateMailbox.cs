@@ -97,58 +97,58 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
             string retVal =string.Empty;
             switch (type)
             {
-                case ODDataType.Boolean:
+                case ODDataType.BOOL:
                     valueLong = GetValue(valueByte, 1);
                     break;
-                case ODDataType.Integer8:
+                case ODDataType.SINT:
                     valueLong = GetValue(valueByte, 1);
                     break;
-                case ODDataType.Integer16:
+                case ODDataType.INT:
                     valueLong = GetValue(valueByte, 2);
                     break;
-                case ODDataType.Integer32:
+                case ODDataType.DINT:
                     valueLong = GetValue(valueByte, 4);
                     break;
-                case ODDataType.Unsigned8:
+                case ODDataType.USINT:
                     valueLong = GetValue(valueByte, 1);
                     break;
-                case ODDataType.Unsigned16:
+                case ODDataType.UINT:
                     valueLong = GetValue(valueByte, 2);
                     break;
-                case ODDataType.Unsigned32:
+                case ODDataType.UDINT:
                     valueLong = GetValue(valueByte, 4);
                     break;
-                case ODDataType.Integer24:
+                case ODDataType.INT24:
                     valueLong = GetValue(valueByte, 3);
                     break;
-                case ODDataType.Integer40:
+                case ODDataType.INT40:
                     valueLong = GetValue(valueByte, 5);
                     break;
-                case ODDataType.Integer48:
+                case ODDataType.INT48:
                     valueLong = GetValue(valueByte, 6);
                     break;
-                case ODDataType.Integer56:
+                case ODDataType.INT56:
                     valueLong = GetValue(valueByte, 7);
                     break;
-                case ODDataType.Integer64:
+                case ODDataType.LINT:
                     valueLong = GetValue(valueByte, 8);
                     break;
-                case ODDataType.Unsigned24:
+                case ODDataType.UINT24:
                     valueLong = GetValue(valueByte, 3);
                     break;
-                case ODDataType.Unsigned40:
+                case ODDataType.UINT40:
                     valueLong = GetValue(valueByte, 5);
                     break;
-                case ODDataType.Unsigned48:
+                case ODDataType.UINT48:
                     valueLong = GetValue(valueByte, 6);
                     break;
-                case ODDataType.Unsigned56:
+                case ODDataType.UINT56:
                     valueLong = GetValue(valueByte, 7);
                     break;
-                case ODDataType.Unsigned64:
+                case ODDataType.ULINT:
                     valueLong = GetValue(valueByte, 8);
                     break;
-                case ODDataType.VisibleString:
+                case ODDataType.STRING:
                     int i;
                     // The string ends at the first zero byte, or covers the whole buffer if there
                     // is none.
@@ -213,7 +213,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
                         // Progress counts only HierarchyMailboxCoE children but divides by all
                         // children. For example, the 3rd of 12 gives 25.
                         int value = (int)(((double)j / _coEModel.Model.Children.Count) * 100.0);
-                        var args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.UpdateMailboxWaitedDialogValue, value, 100);
+                        var args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.Value, value, 100);
                         _coEModel.EtherCATToolModel.InvokeMailboxWaitedDialogEvent(args);
 
                         int resultInt;
@@ -300,12 +300,12 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
             // decode.
             if (obj.Type == "ENUM")
             {
-                val = GetODDataType(ODDataType.Integer16, valueByte, out valueLong);
+                val = GetODDataType(ODDataType.INT, valueByte, out valueLong);
             }
 
             obj.ValueInDec = valueLong.ToString();
             obj.ValueInHex = "0x" + valueLong.ToString("X");
-            if (odDataType == ODDataType.VisibleString)
+            if (odDataType == ODDataType.STRING)
             {
                 obj.ValueInHex = obj.ValueInDec = val;
             }

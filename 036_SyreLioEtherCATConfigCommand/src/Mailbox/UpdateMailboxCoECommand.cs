@@ -124,7 +124,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
         protected void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             MailboxWaitedDialogEventArgs eventArgs = new MailboxWaitedDialogEventArgs(
-                                                                    ParamMailboxWaitedDialog.Stop, 0, 100);
+                                                                    ParamMailboxWaitedDialog.Close, 0, 100);
             _coEModel.EtherCATToolModel.InvokeMailboxWaitedDialogEvent(eventArgs);
             _coEModel.EtherCATToolModel.CancelMailboxWaitedDialogEvent -= EtherCATToolModel_CancelMailboxWaitedDialogEvent;
          }

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Threading;
-using SyreLio.Core.Base.Exceptions;
 using SyreLio.Core.Base.Strings;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCAT.StaticUtility;
@@ -82,7 +81,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
                 // The cancel handler is attached only when the master is online, and
                 // RunWorkerCompleted removes it under the same condition.
                 _coEModel.EtherCATToolModel.CancelMailboxWaitedDialogEvent += EtherCATToolModel_CancelMailboxWaitedDialogEvent;
-                MailboxWaitedDialogEventArgs args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.ShowMailboxWaitedDialog, 0, 100);
+                MailboxWaitedDialogEventArgs args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.Start, 0, 100);
                 _coEModel.EtherCATToolModel.InvokeMailboxWaitedDialogEvent(args);
             }
             _coEModel.UpdateODCoECommandEnabled = _updateOdcoECommandEnabled;
@@ -147,7 +146,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
                             // first object and never reaches 100 here. For example, with 40
                             // indexes and i = 10 the value is 25.
                             int value = (int)(((double)i / indexes.Length) * 100.0);
-                            MailboxWaitedDialogEventArgs args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.UpdateMailboxWaitedDialogValue, value, indexes.Length);
+                            MailboxWaitedDialogEventArgs args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.Value, value, indexes.Length);
                             _coEModel.EtherCATToolModel.InvokeMailboxWaitedDialogEvent(args);
                             // DoEvents keeps the dialog, including its Cancel button, responsive
                             // while the reads run on the UI thread.
@@ -428,26 +427,26 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
         {
             switch (type)
             {
-                case ODDataType.Boolean:
-                case ODDataType.Integer8:
-                case ODDataType.Integer16:
-                case ODDataType.Integer32:
-                case ODDataType.Unsigned8:
-                case ODDataType.Unsigned16:
-                case ODDataType.Unsigned32:
-                case ODDataType.Real32:
-                case ODDataType.VisibleString:
-                case ODDataType.Integer24:
-                case ODDataType.Real64:
-                case ODDataType.Integer40:
-                case ODDataType.Integer48:
-                case ODDataType.Integer56:
-                case ODDataType.Integer64:
-                case ODDataType.Unsigned24:
-                case ODDataType.Unsigned40:
-                case ODDataType.Unsigned48:
-                case ODDataType.Unsigned56:
-                case ODDataType.Unsigned64:
+                case ODDataType.BOOL:
+                case ODDataType.SINT:
+                case ODDataType.INT:
+                case ODDataType.DINT:
+                case ODDataType.USINT:
+                case ODDataType.UINT:
+                case ODDataType.UDINT:
+                case ODDataType.REAL:
+                case ODDataType.STRING:
+                case ODDataType.INT24:
+                case ODDataType.LREAL:
+                case ODDataType.INT40:
+                case ODDataType.INT48:
+                case ODDataType.INT56:
+                case ODDataType.LINT:
+                case ODDataType.UINT24:
+                case ODDataType.UINT40:
+                case ODDataType.UINT48:
+                case ODDataType.UINT56:
+                case ODDataType.ULINT:
                     return type.ToString();
             }
             return "User Data Type";
@@ -511,7 +510,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
             {
                 _coEModel.EtherCATToolModel.CancelMailboxWaitedDialogEvent -= EtherCATToolModel_CancelMailboxWaitedDialogEvent;
                 _coEModel.RequestClose = true;
-                MailboxWaitedDialogEventArgs args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.CloseMailboxWaitedDialog, 0, 100);
+                MailboxWaitedDialogEventArgs args = new MailboxWaitedDialogEventArgs(ParamMailboxWaitedDialog.Close, 0, 100);
                 _coEModel.EtherCATToolModel.InvokeMailboxWaitedDialogEvent(args);
             }
         }
