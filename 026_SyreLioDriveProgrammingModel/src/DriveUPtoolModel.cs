@@ -43,6 +43,7 @@ namespace SyreLio.DriveProgramming.Model
         private TargetModel _activeTarget;
         private DriveProjectModel _selectedProject;
         private IProgramEditorModel _activeEditorModel;
+        private int _currentEditorLine = -1;
 
         #endregion
 
@@ -258,14 +259,17 @@ namespace SyreLio.DriveProgramming.Model
         public IProgramEditorModel ActiveEditorModel
         {
             get { return _activeEditorModel; }
+            set { _activeEditorModel = value; }
         }
 
         /// <summary>
-        /// Caret line of the tab on top, -1 when no tab is open.
+        /// The editor line the view hands to the breakpoint commands (the caret line, or the line
+        /// of a margin click); -1 when none.
         /// </summary>
         public int CurrentEditorLine
         {
-            get { return _activeEditorModel != null ? _activeEditorModel.CurrentLine : -1; }
+            get { return _currentEditorLine; }
+            set { _currentEditorLine = value; }
         }
 
         public bool IsDownloading { get; private set; }

@@ -94,6 +94,7 @@ namespace SyreLio.DriveProgramming.View
 
                 _viewModel = value;
                 DataContext = _viewModel;
+                editorViewControl1.ViewModel = _viewModel;
 
                 if (_viewModel != null)
                 {
@@ -186,11 +187,11 @@ namespace SyreLio.DriveProgramming.View
                         {
                             if (dtmv.AddVariable)
                             {
-                                _toolModel.DebugModel.Debugger.SendDebugCommand(DebugCommandID.AddVariableToWatchList, args);
+                                _toolModel.DebugModel.Debugger.SendDebugCommand(DebugCommandID.WATCH_VARIABLE, args);
                             }
                             else
                             {
-                                _toolModel.DebugModel.Debugger.SendDebugCommand(DebugCommandID.RemoveVariableFromWatchList, args);
+                                _toolModel.DebugModel.Debugger.SendDebugCommand(DebugCommandID.REM_WATCH_VARIABLE, args);
                             }
                         }
                     }
