@@ -283,6 +283,34 @@ namespace SyreLio.GmasIEC61131Programming.Model
             return this.Count(p => p != null && p.IsOutput);
         }
 
+        public ProgramParameters GetInParameters()
+        {
+            return GetParameters(ProgramParameterAttribute.Input);
+        }
+
+        public ProgramParameters GetInOutParameters()
+        {
+            return GetParameters(ProgramParameterAttribute.InOut);
+        }
+
+        public ProgramParameters GetOutParameters()
+        {
+            return GetParameters(ProgramParameterAttribute.Output);
+        }
+
+        /// <summary>
+        /// The parameters of one attribute, in their order, in a new list of the same program.
+        /// </summary>
+        private ProgramParameters GetParameters(ProgramParameterAttribute attribute)
+        {
+            var parameters = new ProgramParameters(Program);
+            foreach (var p in this.Where(p => p != null && p.Attribute == attribute))
+            {
+                parameters.Add(p);
+            }
+            return parameters;
+        }
+
         #endregion
 
         #region Ordering
@@ -323,6 +351,46 @@ namespace SyreLio.GmasIEC61131Programming.Model
             for (int i = index + 1; i < Count; i++)
             {
                 if (this[i].IsInputOrInOut == this[index].IsInputOrInOut)
+                {
+                    Swap(index, i);
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Moves the parameter before the previous one of the same attribute (input, in/out or
+        /// output). False when there is none.
+        /// </summary>
+        public bool MoveParameterUp(ProgramParameter parameter)
+        {
+            int index = IndexOf(parameter);
+            for (int i = index - 1; i >= 0; i--)
+            {
+                if (this[i].Attribute == parameter.Attribute)
+                {
+                    Swap(i, index);
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Moves the parameter after the next one of the same attribute. False when there is none.
+        /// </summary>
+        public bool MoveParameterDown(ProgramParameter parameter)
+        {
+            int index = IndexOf(parameter);
+            if (index < 0)
+            {
+                return false;
+            }
+
+            for (int i = index + 1; i < Count; i++)
+            {
+                if (this[i].Attribute == parameter.Attribute)
                 {
                     Swap(index, i);
                     return true;

@@ -1009,6 +1009,11 @@ namespace SyreLio.GmasIEC61131Programming.Model
             FireProgrammingModelEvent(ProgrammingModelEventType.TemporaryCloseAllProjectEditors, project);
         }
 
+        public void FireCloseAllProjectEditors(ProjectModel project)
+        {
+            FireProgrammingModelEvent(ProgrammingModelEventType.CloseAllProjectEditors, project);
+        }
+
         public void FireRestoreTemporaryClosedProjectEditors(ProjectModel project)
         {
             FireProgrammingModelEvent(ProgrammingModelEventType.RestoreTemporaryClosedProjectEditors, project);
@@ -1144,6 +1149,11 @@ namespace SyreLio.GmasIEC61131Programming.Model
         public void FireInsertProjectsItem(object item)
         {
             FireProgrammingModelEvent(ProgrammingModelEventType.InsertProjectsItem, item);
+        }
+
+        public void FireRemoveProjectsItem(object item)
+        {
+            FireProgrammingModelEvent(ProgrammingModelEventType.RemoveProjectsItem, item);
         }
 
         public void FireRefreshProjectsItem(object item)

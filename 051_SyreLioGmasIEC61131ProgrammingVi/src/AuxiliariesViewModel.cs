@@ -21,7 +21,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel
 
             // Nothing can be subscribed yet, so these notifications reach nobody; AllowGraphic
             // stays false until the selection first changes.
-            LayoutType = AuxiliariesLayoutType.Both;
+            LayoutType = AuxiliariesLayoutType.ShowFirst | AuxiliariesLayoutType.ShowSecond;
         }
 
         public SelectionModel Selection { get; set; }

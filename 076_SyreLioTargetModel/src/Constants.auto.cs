@@ -152,7 +152,15 @@ namespace SyreLio.Target.Model
 		EASCamRT = 84,
 		EASCamRTCore = 85,
 		GenericScriptTarget = 86,
-		TCP_IPTarget = 87
+		TCP_IPTarget = 87,
+		Velocity = 88,
+		Current = 89,
+		UvwAnalyzer = 90,
+		Hse = 91,
+		MAC = 92,
+		MicroMac = 93,
+		MaestroGPIO = 94,
+		MaestroADC = 95
 	}
 
 	/// <summary>

@@ -6,7 +6,6 @@ using SyreLio.Communication.Base;
 using SyreLio.Main.Model;
 using System.Text.RegularExpressions;
 using SyreLio.Target.Model;
-using SyreLio.Target.Model.TargetContainers;
 using SyreLio.Core.Base.Collections;
 using SyreLio.Core.Model;
 using System.Linq;
@@ -314,7 +313,7 @@ namespace SyreLio.Tools.Action
         {
             switch (target.TargetType)
             {
-                case TargetType.SimpleIQ: return true;
+                case TargetType.DriveSimpleIQ: return true;
                 case TargetType.SingleAxis: return true;
                 case TargetType.EASCamRT: return true;
                 case TargetType.EASCamRTCore: return true;

@@ -54,14 +54,14 @@ namespace SyreLio.Tools.Action
                     {
                         // Holding is added as float pairs and Long as int pairs; both take two
                         // addresses per item, so Count 3 from address 10 uses 10 to 15.
-                        case GmasDataType.Holding:
-                            Add32BitData<FloatDataUnit, float>(param, aModel.Count, Resource.Float_Header, 4, Resources.Float_prefix, aModel.Alias, GmasDataType.Holding, aModel.StartAddress, aModel.IsSwapped);
+                        case GmasDataType.Float:
+                            Add32BitData<FloatDataUnit, float>(param, aModel.Count, Resource.Float_Header, 4, Resources.Float_prefix, aModel.Alias, GmasDataType.Float, aModel.StartAddress, aModel.IsSwapped);
                             break;
                         case GmasDataType.Long:
                             Add32BitData<LongDataUnit, int>(param, aModel.Count, Resource.Long_Header, 4, Resources.Long_Prefix, aModel.Alias, GmasDataType.Long, aModel.StartAddress, aModel.IsSwapped);
                             break;
-                        case GmasDataType.Register:
-                            AddRegisterData(param, aModel.Count, Resource.Register_Header, 4, Resources.Register_Prefix, aModel.Alias, GmasDataType.Register, aModel.StartAddress);
+                        case GmasDataType.HoldingRegister:
+                            AddRegisterData(param, aModel.Count, Resource.Register_Header, 4, Resources.Register_Prefix, aModel.Alias, GmasDataType.HoldingRegister, aModel.StartAddress);
                             break;
                         case GmasDataType.Coil:
                             AddBitData(param, aModel.Count, Resource.Coil_Header, 1, Resources.Coil, aModel.Alias, GmasDataType.Coil, aModel.StartAddress);

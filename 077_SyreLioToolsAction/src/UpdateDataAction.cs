@@ -94,7 +94,7 @@ namespace SyreLio.Tools.Action
 
         private void FillCoils(ModbusConfigurationToolModel param)
         {
-            HeaderDataUnit coils = GetHeader(param, GmasDataType.Output);
+            HeaderDataUnit coils = GetHeader(param, GmasDataType.Coil);
             if (coils != null && coils.Children.Count > 0)
             {
                 Dictionary<int, IModbusDataUnit> coilsBackup;

@@ -42,7 +42,8 @@ namespace SyreLio.Tools.Model
         StepperApp = 6,
         Stepper = 3,
         Reserved = 4,
-        None = 7
+        None = 7,
+        Profiled_Position
     }
 
 }

@@ -273,6 +273,11 @@ namespace DraleLix.GMAS.MMCLibDotNET
             Stop(Deceleration, Jerk, bufferMode);
         }
 
+        public void Stop(float deceleration, MC_BUFFERED_MODE_ENUM bufferMode)
+        {
+            Stop(deceleration, Jerk, bufferMode);
+        }
+
         public void Halt(MC_BUFFERED_MODE_ENUM bufferMode)
         {
             StopMotion();
@@ -569,10 +574,12 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         #endregion
 
-        public void SetOpMode(OPM402 mode)
+        /// <summary>Returns the library's error code, 0 when the mode is set.</summary>
+        public int SetOpMode(OPM402 mode)
         {
             State.OpMode = mode;
             Log("SetOpMode " + mode);
+            return 0;
         }
 
         /// <summary>Changes the mode of operation; the initial value is the starting set point of the new mode.</summary>
@@ -705,7 +712,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
             }
         }
 
-        public void Home(ref int returnValue, ref int jobId)
+        public void Home(ref short returnValue, ref uint jobId)
         {
             HomeDS402();
             returnValue = 0;

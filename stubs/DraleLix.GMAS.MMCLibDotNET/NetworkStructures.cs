@@ -180,7 +180,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public double tPos;
         public double tVel;
         public double tTorque;
-        public double faInputs;
+        public float faInputs;
         public uint uiOutputs;
         public uint uStatusWord;
         public uint uControlWord;

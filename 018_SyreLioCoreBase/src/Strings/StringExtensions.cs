@@ -18,6 +18,15 @@ namespace SyreLio.Core.Base.Strings
         }
 
         /// <summary>
+        /// The number the text holds as a float, or NaN when it holds none (null and empty included).
+        /// </summary>
+        public static float ParseFloat(this string text)
+        {
+            float value;
+            return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : float.NaN;
+        }
+
+        /// <summary>
         /// The integer the text holds, or defaultValue when it holds none (null and empty included).
         /// </summary>
         public static int ParseStringToIntWithDefaultValue(this string text, int defaultValue)

@@ -20,5 +20,19 @@ namespace SyreLio.Core.UI.WPF.TreeGrid
             OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
+
+        /// <summary>
+        /// Removes count items from index on, with a single Reset notification.
+        /// </summary>
+        public void RemoveRange(int index, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                Items.RemoveAt(index);
+            }
+            OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
     }
 }

@@ -37,7 +37,7 @@ namespace SyreLio.GmasIEC61131Programming.Helper.Com
         /// <summary>
         /// True when the target has a GMAS communication to ask.
         /// </summary>
-        public static bool IsGmasCommunicationInfoAccessible(TargetModel target)
+        public static bool IsGmasCommunicationInfoAccessible(this TargetModel target)
         {
             return GetGmasCommunicationFromTarget(target) != null;
         }
@@ -50,6 +50,11 @@ namespace SyreLio.GmasIEC61131Programming.Helper.Com
             return target == null || !target.Connected || GetGmasCommunicationFromTarget(target) == null;
         }
 
+        public static bool IsGmasConnected(this TargetModel target)
+        {
+            return !target.IsGmasDisconnected();
+        }
+
         private static bool HasConnection(IGMASCommunication communication)
         {
             return communication != null && communication.ConnectionHandle != 0;
@@ -60,8 +65,8 @@ namespace SyreLio.GmasIEC61131Programming.Helper.Com
         #region Operation mode
 
         /// <summary>
-        /// The controller's operation mode: 0 for pre-operational, above 0 for operational, -1 when
-        /// it cannot be read.
+        /// The controller's operation mode: 0 for operational, 1 for pre-operational, -1 when it
+        /// cannot be read.
         /// </summary>
         public static int GmasOperationMode(IGMASCommunication communication)
         {
@@ -85,12 +90,12 @@ namespace SyreLio.GmasIEC61131Programming.Helper.Com
 
         public static bool IsGmasInOperationMode(TargetModel target)
         {
-            return !target.IsGmasDisconnected() && GmasOperationMode(GetGmasCommunicationFromTarget(target)) > 0;
+            return !target.IsGmasDisconnected() && GmasOperationMode(GetGmasCommunicationFromTarget(target)) == 0;
         }
 
         public static bool IsGmasInPreOperationMode(TargetModel target)
         {
-            return !target.IsGmasDisconnected() && GmasOperationMode(GetGmasCommunicationFromTarget(target)) == 0;
+            return !target.IsGmasDisconnected() && GmasOperationMode(GetGmasCommunicationFromTarget(target)) == 1;
         }
 
         #endregion

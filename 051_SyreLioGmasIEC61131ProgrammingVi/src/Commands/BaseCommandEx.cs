@@ -8,7 +8,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands
     using Helper;
     using Settings.Model;
     using Wrappers.W5;
-    using Target.Model;
+    using SyreLio.Target.Model;
 
     /// <summary>
     /// Extended base command 

@@ -106,7 +106,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Profiles
             }
         }
 
-        public Profiles Profiles => (this.Project != null) ? this.Project.Profiles : null;
+        public Model.Profiles Profiles => (this.Project != null) ? this.Project.Profiles : null;
 
         public bool IsDebugMode
         {

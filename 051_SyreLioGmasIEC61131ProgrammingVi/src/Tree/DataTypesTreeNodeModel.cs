@@ -21,9 +21,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
     public DataTypesTreeNodeModel()
     {
-      NodeType = TreeNodeType.DataTypesTreeNode;
+      NodeType = TreeNodeType.IEC61131DataTypes;
 
-      ImageIndex = (int)ProjectTreeImageIndex.DataTypes;
+      ImageIndex = (int)TreeImageIndices.IEC61131Types;
       Text = Resources.DataTypesTreeNodeModel_DataTypesTreeNodeModel_Data_Types;
 
       XmlElementTag = TypesTag;

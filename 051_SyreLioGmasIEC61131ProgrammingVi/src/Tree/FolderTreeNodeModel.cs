@@ -46,8 +46,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
     private void Initialize()
     {
-      NodeType = TreeNodeType.FolderTreeNode;
-      ImageIndex = (int) ProjectTreeImageIndex.FolderClose;
+      NodeType = TreeNodeType.IEC61131Folder;
+      ImageIndex = (int) TreeImageIndices.IEC61131Folder;
       XmlElementTag = FolderTag;
       ContextMenuStrip = new ContextMenuStrip();
       ContextMenuCommand = CommandRepository.Instance.GetCommand("ShowContextMenuFolderIECCommand");

@@ -21,9 +21,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
     public GlobalDefinesTreeNodeModel()
     {
-      NodeType = TreeNodeType.GlobalDefinesTreeNode;
+      NodeType = TreeNodeType.IEC61131GlobalDefines;
 
-      ImageIndex = (int)ProjectTreeImageIndex.GlobalVariablesDefinition;
+      ImageIndex = (int)TreeImageIndices.IEC61131Defines;
       Text = Resources.GlobalDefinesTreeNodeModel_ToolTip_Global_Defines;
 
       XmlElementTag = GlobalDefTag;

@@ -21,9 +21,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
     public GlobalVariablesTreeNodeModel()
     {
-      NodeType = TreeNodeType.GlobalVariablesTreeNode;
+      NodeType = TreeNodeType.IEC61131GlobalVariables;
 
-      ImageIndex = (int)ProjectTreeImageIndex.GlobalVariables;
+      ImageIndex = (int)TreeImageIndices.IEC61131GlobalVariables;
       Text = Resources.GlobalVariablesTreeNodeModel_GlobalVariablesTreeNodeModel_Variables;
 
       XmlElementTag = VarsTag;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using SyreLio.Controller.Command;
 using SyreLio.Core.WPF.ControlHost;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.CommandLibrary;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
 
@@ -21,7 +20,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
         public GraphicTreeNodeModel()
         {
-            NodeType = Core.UI.Tree.TreeNodeType.Graphic;
+            NodeType = Core.UI.Tree.TreeNodeType.IEC61131Graphics;
             ImageIndex = GetLanguageIcon();
             XmlElementTag = FileTag;
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Input;
 using SyreLio.Controller.Command;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.CommandLibrary;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
 
@@ -18,7 +17,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
         public ProfilesTreeNodeModel()
         {
-            NodeType = Core.UI.Tree.TreeNodeType.Profiles;
+            NodeType = Core.UI.Tree.TreeNodeType.IEC61131Profiles;
             ImageIndex = 16;
             Text = Resources.ProfilesTreeNodeModel_ProfilesTreeNodeModel_Profiles;
             XmlElementTag = ProfilesTag;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using SyreLio.Controller.Command;
 using SyreLio.Core.WPF.ControlHost;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.CommandLibrary;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
 using SyreLio.Core.UI.ContextMenus;
@@ -199,17 +198,17 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
             switch (prg.ProgramLanguage)
             {
-                case ProgramLanguage.St:
+                case ProgramLanguage.ST:
                     return 19;
-                case ProgramLanguage.Fbd:
+                case ProgramLanguage.FBD:
                     return 22;
-                case ProgramLanguage.Ld:
+                case ProgramLanguage.LD:
                     return 21;
-                case ProgramLanguage.Il:
+                case ProgramLanguage.IL:
                     return 20;
-                case ProgramLanguage.SfcAction:
+                case ProgramLanguage.SFC:
                     return 23;
-                case ProgramLanguage.EG:
+                case ProgramLanguage.SFCGRID:
                     return 24;
                 default:
                     return defaultIndex;
@@ -229,17 +228,17 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
             switch (prg.ProgramLanguage)
             {
-                case ProgramLanguage.EG:
+                case ProgramLanguage.SFCGRID:
                     return "SFCGRID";
-                case ProgramLanguage.SfcAction:
+                case ProgramLanguage.SFC:
                     return "SFC";
-                case ProgramLanguage.St:
+                case ProgramLanguage.ST:
                     return "ST";
-                case ProgramLanguage.Fbd:
+                case ProgramLanguage.FBD:
                     return "FBD";
-                case ProgramLanguage.Ld:
+                case ProgramLanguage.LD:
                     return "LD";
-                case ProgramLanguage.Il:
+                case ProgramLanguage.IL:
                     return "IL";
                 default:
                     return string.Empty;

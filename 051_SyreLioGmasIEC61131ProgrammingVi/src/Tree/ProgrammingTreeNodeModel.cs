@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Windows.Input;
 using SyreLio.Controller.Command;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.CommandLibrary;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
 using SyreLio.Core.UI.ContextMenus;
@@ -21,7 +20,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
         /// </summary>
         public ProgrammingTreeNodeModel()
         {
-            NodeType = Core.UI.Tree.TreeNodeType.IEC;
+            NodeType = Core.UI.Tree.TreeNodeType.IEC61131ProjectsRoot;
             ImageIndex = 0;
             Text = Resources.ProgrammingTreeNodeModel_ToolTip_IEC61131_Solution;
             

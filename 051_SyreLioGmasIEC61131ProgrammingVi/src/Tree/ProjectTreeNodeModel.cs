@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.Helper;
 using SyreLio.Core.UI.Tree;
-using SyreLio.Core.UI.Tree.Converter;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
-using SyreLio.GmasIEC61131Programming.Model.FileAccess;
 using SyreLio.Controller.Command;
 using System.Windows.Input;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
-using SyreLio.GmasIEC61131Programming.ViewModel.Helper;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 {

@@ -25,7 +25,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
         /// </summary>
         public TargetTreeNodeModel()
         {
-            NodeType = TreeNodeType.TargetTreeNode;
+            NodeType = TreeNodeType.IEC61131Target;
             XmlElementTag = TargetTag;
 
             ContextMenuStrip = new ContextMenuStrip();
@@ -147,17 +147,17 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
                 switch (MaestroHelper.GmasOperationMode(communication))
                 {
                     case -1:
-                        return (int)(target.IsPMAS() ? TreeImageIndices.PMACTargetNotConnected : TreeImageIndices.TargetNotConnected);
+                        return (int)(target.IsPMAS() ? TreeImageIndices.MaestroPlatOffline : TreeImageIndices.MaestroGoldOffline);
 
                     case 0:
-                        return (int)(target.IsPMAS() ? TreeImageIndices.PMACTargetConnected : TreeImageIndices.TargetConnected);
+                        return (int)(target.IsPMAS() ? TreeImageIndices.MaestroPlatOnlineOpMode : TreeImageIndices.MaestroGoldOnlineOpMode);
 
                     default:
-                        return (int)(target.IsPMAS() ? TreeImageIndices.PMACTargetConnectedOperational : TreeImageIndices.TargetConnectedOperational);
+                        return (int)(target.IsPMAS() ? TreeImageIndices.MaestroPlatOnlinePreopMode : TreeImageIndices.MaestroGoldOnlinePreopMode);
                 }
             }
 
-            return (int)TreeImageIndices.PMACTargetNotConnected;
+            return (int)TreeImageIndices.MaestroPlatOffline;
         }
 
         public static string GetGmasLeftIconName(MaestroTargetModel target)
@@ -168,17 +168,17 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
                 switch (MaestroHelper.GmasOperationMode(communication))
                 {
                     case -1:
-                        return (target.IsPMAS() ? TreeImageIndices.PMACTargetNotConnected : TreeImageIndices.TargetNotConnected).ToString();
+                        return (target.IsPMAS() ? TreeImageIndices.MaestroPlatOffline : TreeImageIndices.MaestroGoldOffline).ToString();
 
                     case 0:
-                        return (target.IsPMAS() ? TreeImageIndices.PMACTargetConnected : TreeImageIndices.TargetConnected).ToString();
+                        return (target.IsPMAS() ? TreeImageIndices.MaestroPlatOnlineOpMode : TreeImageIndices.MaestroGoldOnlineOpMode).ToString();
 
                     default:
-                        return (target.IsPMAS() ? TreeImageIndices.PMACTargetConnectedOperational : TreeImageIndices.TargetConnectedOperational).ToString();
+                        return (target.IsPMAS() ? TreeImageIndices.MaestroPlatOnlinePreopMode : TreeImageIndices.MaestroGoldOnlinePreopMode).ToString();
                 }
             }
 
-            return TreeImageIndices.PMACTargetNotConnected.ToString();
+            return TreeImageIndices.MaestroPlatOffline.ToString();
         }
 
         /// <summary>

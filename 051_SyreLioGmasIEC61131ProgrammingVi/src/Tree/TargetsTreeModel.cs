@@ -233,13 +233,13 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
                 oldNode.Selected = false;
                 switch (oldNode.NodeType)
                 {
-                    case TreeNodeType.TargetInstanceTreeNode:
+                    case TreeNodeType.Project:
                         if (oldNode.ParentNode != null)
                             oldNode.ParentNode.Marked = false;
 
                         break;
 
-                    case TreeNodeType.TargetTreeNode:
+                    case TreeNodeType.IEC61131Target:
                         oldNode.Marked = false;
                         break;
                 }
@@ -252,7 +252,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
                 newNode.Selected = true;
                 switch (newNode.NodeType)
                 {
-                    case TreeNodeType.TargetInstanceTreeNode:
+                    case TreeNodeType.Project:
                         if (newNode.ParentNode != null)
                         {
                             newNode.ParentNode.Marked = true;
@@ -261,7 +261,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
                         break;
 
-                    case TreeNodeType.TargetTreeNode:
+                    case TreeNodeType.IEC61131Target:
                         newNode.Marked = true;
                         project = GetLinkedProjectFromNode(newNode);
                         break;
@@ -269,7 +269,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
                 // Suppressed during BuildTree so that restoring the selection on rebuild does not
                 // jump the POU tree.
-                if (project != null && (!isBuildTree && Options.GdiOptions.FindPouInTheTree))
+                if (project != null && (!isBuildTree && GdiOptions.FindPouInTheTree))
                     ProgrammingModel.FireFindPouInTheTree(project);
             }
         }
@@ -438,7 +438,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
                 project = GetLinkedProjectFromNode(node.ParentNode);
             }
 
-            if (project != null && Options.GdiOptions.FindPouInTheTree)
+            if (project != null && GdiOptions.FindPouInTheTree)
                 ProgrammingModel.FireFindPouInTheTree(project);
         }
 
@@ -624,16 +624,16 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
             if (targetNode.Connected)
             {
                 if (target.IsOperationalMode)
-                    return (isPmac ? TreeImageIndices.PMACTargetConnected : TreeImageIndices.TargetConnected).ToString();
+                    return (isPmac ? TreeImageIndices.MaestroPlatOnlineOpMode : TreeImageIndices.MaestroGoldOnlineOpMode).ToString();
 
-                return (isPmac ? TreeImageIndices.PMACTargetConnectedOperational : TreeImageIndices.TargetConnectedOperational).ToString();
+                return (isPmac ? TreeImageIndices.MaestroPlatOnlinePreopMode : TreeImageIndices.MaestroGoldOnlinePreopMode).ToString();
             }
 
             // A fault-caused disconnect gets a warning icon, separate from an ordinary disconnect.
             if (target.IsDisconnectedDueToCommunicationFault)
-                return (isPmac ? TreeImageIndices.PMACTargetNotConnectedWarning : TreeImageIndices.TargetNotConnectedWarning).ToString();
+                return (isPmac ? TreeImageIndices.MaestroPlatDissconnectedDueToCommError : TreeImageIndices.MaestroGoldDissconnectedDueToCommError).ToString();
 
-            return (isPmac ? TreeImageIndices.PMACTargetNotConnected : TreeImageIndices.TargetNotConnected).ToString();
+            return (isPmac ? TreeImageIndices.MaestroPlatOffline : TreeImageIndices.MaestroGoldOffline).ToString();
         }
 
         #region IHelpService Members

@@ -1,6 +1,5 @@
 using SyreLio.Core.UI.Tree;
 using SyreLio.GmasIEC61131Programming.Helper.Base;
-using SyreLio.GmasIEC61131Programming.Model.Profiles;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 {
@@ -41,7 +40,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
     protected TreeNodeModelWithContent()
     {
       // Defaults that subclasses override in their own constructors, which run after this one.
-      NodeType = TreeNodeType.NodeWithChildren;
+      NodeType = TreeNodeType.IEC61131Object;
       XmlElementTag = NodeTag;
 
       Enabled = true;

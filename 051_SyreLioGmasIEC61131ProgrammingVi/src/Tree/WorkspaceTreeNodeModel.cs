@@ -16,7 +16,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
         public WorkspaceTreeNodeModel()
         {
-            NodeType = TreeNodeType.Node;
+            NodeType = TreeNodeType.Workspace;
             XmlElementTag = WorkspaceTag;
             // Starts disabled until a workspace is attached.
             Enabled = false;

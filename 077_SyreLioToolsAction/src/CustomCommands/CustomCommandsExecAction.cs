@@ -4,7 +4,6 @@ namespace SyreLio.Tools.Action.CustomCommands
 
     using SyreLio.Controller.Action;
     using SyreLio.Core.Base.CustomCommands;
-    using SyreLio.Core.Communication.Base;
     using SyreLio.Core.Model;
     using SyreLio.ErrorProcessing;
     using SyreLio.Tools.Model;

@@ -6,6 +6,7 @@ namespace SyreLio.Tools.Action.CustomCommands
     using SyreLio.Core.Model;
     using SyreLio.Tools.Action.Properties;
     using SyreLio.Tools.Model;
+    using SyreLio.Tools.Model.CustomCommands;
     using System;
     using System.IO;
     using System.Windows.Forms;

@@ -69,8 +69,8 @@ namespace SyreLio.Tools.Action.DriveCommands
             if (_toolModel.SelectedDrive == null)
             {
                 isUseDS402Units = false;
-                positionDispalyUnits = PositionDisplayUnits.UU_GALLEREX_ENCODER;
-                velocityDisplayUnits = VelocityDisplayUnits.UU_GALLEREX_VELOCITY;
+                positionDispalyUnits = PositionDisplayUnits.Counts;
+                velocityDisplayUnits = VelocityDisplayUnits.Counts;
 
                 accelerationDS402UnitsFactor = positionDS402UnitsFactor = velocityDS402UnitsFactor = 1;
                 accelerationDisplayUnitsFactor = positionDisplayUnitsFactor = velocityDisplayUnitsFactor = 1;

@@ -8,9 +8,7 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.Properties;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.Drive;
-using SyreLio.Tools.Model.PTPMotion;
 using ToolModelResources = SyreLio.Tools.Model.Properties.Resources;
-using SyreLio.Workspace.Model.Base;
 using SyreLio.Workspace.Action;
 
 namespace SyreLio.Tools.Action.DriveCommands
@@ -76,13 +74,13 @@ namespace SyreLio.Tools.Action.DriveCommands
 			// switch, which leaves the parameter list empty because it was cleared just above.
 			switch (_toolModel.UnitMode)
 			{
-				case UnitMode.Position:
+				case UnitMode.PositionLoop:
 					InitializeParametersForPosition();
 					break;
-				case UnitMode.Velocity:
+				case UnitMode.VelocityLoop:
 					InitializeParametersForVelocity();
 					break;
-				case UnitMode.StepperSpeedAndAngle:
+				case UnitMode.StepperApp:
 					InitializeParametersForStepperApp();
 					break;
 			}

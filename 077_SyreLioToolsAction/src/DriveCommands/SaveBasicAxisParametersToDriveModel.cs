@@ -44,7 +44,7 @@ namespace SyreLio.Tools.Action.DriveCommands
                             ((SingleAxisMotionToolModel)_toolModel).MotionAreaStepperCurOfCL / 100);
                         }
                         break;
-                    case Model.UnitMode.Current:
+                    case Model.UnitMode.CurrentLoop:
                         {
                             _targetModel.TorqueCommand = _toolModel.Current;
                             break;

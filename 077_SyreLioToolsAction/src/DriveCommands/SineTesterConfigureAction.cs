@@ -71,13 +71,13 @@ namespace SyreLio.Tools.Action.DriveCommands
                 case SineCommands.Time:
                     switch ((UnitMode) TargetModel.UnitMode)
                     {
-                        case UnitMode.Dual_Loop:
+                        case UnitMode.Reserved:
                             DefineSineTestType(SineTestType.CurrentRefSine);
                             break;
-                        case UnitMode.Velocity:
+                        case UnitMode.VelocityLoop:
                             DefineSineTestType(SineTestType.VelocitySine);
                             break;
-                        case UnitMode.Position:
+                        case UnitMode.PositionLoop:
                         case UnitMode.Profiled_Position:
                             DefineSineTestType(SineTestType.PositionFbkSine);
                             break;
@@ -87,11 +87,11 @@ namespace SyreLio.Tools.Action.DriveCommands
                 case SineCommands.Velocity:
                     switch ((UnitMode)TargetModel.UnitMode)
                     {
-                        case UnitMode.Velocity:
+                        case UnitMode.VelocityLoop:
                             DefineSineTestType(SineTestType.PositionRefSine);
                             break;
 
-                        case UnitMode.Dual_Loop:
+                        case UnitMode.Reserved:
                             DefineSineTestType(SineTestType.DualLoopVelocitySine);
                             break;
                     }
@@ -100,7 +100,7 @@ namespace SyreLio.Tools.Action.DriveCommands
                 case SineCommands.Position:
                     switch ((UnitMode)TargetModel.UnitMode)
                     {
-                        case UnitMode.Dual_Loop:
+                        case UnitMode.Reserved:
                             DefineSineTestType(SineTestType.VelocityRefSine);
                             break;
                     }
@@ -207,11 +207,11 @@ namespace SyreLio.Tools.Action.DriveCommands
 
             switch ((UnitMode)TargetModel.UnitMode)
             {
-                case UnitMode.Position:
+                case UnitMode.PositionLoop:
                 case UnitMode.Profiled_Position:
                     SineTester.SineSweepStage = IsCurrentStage(sineSweepUnits, ca68, ca69, ca70, sensors);
                     break;
-                case UnitMode.Velocity:
+                case UnitMode.VelocityLoop:
 
                     switch (sineSweepUnits)
                     {
@@ -226,7 +226,7 @@ namespace SyreLio.Tools.Action.DriveCommands
                             break;
                     }
                     break;
-                case UnitMode.Dual_Loop:
+                case UnitMode.Reserved:
                     switch (sineSweepUnits)
                     {
                         case SineCommands.Time:

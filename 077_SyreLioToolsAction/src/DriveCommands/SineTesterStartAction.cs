@@ -1,7 +1,6 @@
 using System.Windows;
 using Common.Logging;
 using SyreLio.Controller.Action;
-using SyreLio.Core.Utilities;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.Drive;
@@ -12,7 +11,6 @@ using SyreLio.Tools.Action.Properties;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Model;
 using SyreLio.ErrorProcessing;
-using SyreLio.Controls.Action;
 using System.Windows.Forms;
 
 namespace SyreLio.Tools.Action.DriveCommands

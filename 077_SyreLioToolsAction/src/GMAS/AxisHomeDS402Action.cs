@@ -13,6 +13,7 @@ using SyreLio.Tools.Model.MultiAxesMotion;
 using SyreLio.Controller;
 
 using DraleLix.GMAS.MMCLibDotNET;
+using GMASScriptManager = SyreLio.Communication.GMAS.GMASScriptManager;
 
 namespace SyreLio.Tools.Action.GMAS
 {
@@ -89,7 +90,7 @@ namespace SyreLio.Tools.Action.GMAS
                                                 AxisRef = (int)target.Axis.AxisReference,
                                                 Name = target.Axis.AxisName
                                             }, _toolModel.MotionParameters.HomeAcceleration,
-                    _toolModel.MotionParameters.HomeBufferedMode == Target.Model.MC_FILTER_BUFFERED_MODE_ENUM.MC_ABORTING ? MC_BUFFERED_MODE_ENUM.MC_ABORTING : MC_BUFFERED_MODE_ENUM.MC_BUFFERED,
+                    _toolModel.MotionParameters.HomeBufferedMode == Target.Model.MC_FILTER_BUFFERED_MODE_ENUM.MC_ABORTING_MODE ? MC_BUFFERED_MODE_ENUM.MC_ABORTING : MC_BUFFERED_MODE_ENUM.MC_BUFFERED,
                     (float)_toolModel.MotionParameters.DistanceLimit, (int)_toolModel.MotionParameters.HomingMethod,
                     _toolModel.MotionParameters.HomePosition, (uint)_toolModel.MotionParameters.TimeLimit,
                     _toolModel.MotionParameters.TorqueLimit,
@@ -121,9 +122,9 @@ namespace SyreLio.Tools.Action.GMAS
         {
             switch (filterEnumVal)
             {
-                case Target.Model.MC_FILTER_BUFFERED_MODE_ENUM.MC_ABORTING:
+                case Target.Model.MC_FILTER_BUFFERED_MODE_ENUM.MC_ABORTING_MODE:
                     return MC_BUFFERED_MODE_ENUM.MC_ABORTING;
-                case Target.Model.MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED:
+                case Target.Model.MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE:
                     return MC_BUFFERED_MODE_ENUM.MC_BUFFERED;
                 default:
                     return default(MC_BUFFERED_MODE_ENUM);

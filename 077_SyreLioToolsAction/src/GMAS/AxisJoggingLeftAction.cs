@@ -2,7 +2,6 @@ using System;
 
 using SyreLio.Controller.Action;
 using DraleLix.GMAS.MMCLibDotNET;
-using SyreLio.Settings.Model.ToolSettings.Activation;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS.Exceptions;
@@ -60,7 +59,7 @@ namespace SyreLio.Tools.Action.GMAS
                 speed = this._toolModel.MotionParameters.Speed;
             }
             //Calculate BufferedMode
-            MC_BUFFERED_MODE_ENUM bufferedModeMode = this._toolModel.MotionParameters.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.Buffered ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
+            MC_BUFFERED_MODE_ENUM bufferedModeMode = this._toolModel.MotionParameters.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
 
             // Perform the function for selected target.
             MMCSingleAxis axis = ((GMASNetworkTargetModel)this._toolModel.SelectedTarget).Axis;

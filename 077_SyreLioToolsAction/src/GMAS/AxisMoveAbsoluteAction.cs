@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using DraleLix.GMAS.MMCLibDotNET;
-using SyreLio.Settings.Model.ToolSettings.Activation;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.GMAS.Exceptions;
@@ -13,6 +12,7 @@ using SyreLio.Tools.Action.Properties;
 using SyreLio.Tools.Model.MultiAxesMotion;
 
 using Common.Logging;
+using GMASScriptManager = SyreLio.Communication.GMAS.GMASScriptManager;
 
 namespace SyreLio.Tools.Action.GMAS
 {
@@ -70,7 +70,7 @@ namespace SyreLio.Tools.Action.GMAS
             float speed = cmdModel.IsLowSpeed ? cmdModel.MotionParameters.Speed / 10f : cmdModel.MotionParameters.Speed;
 
             // Calculate BufferedMode.
-            MC_BUFFERED_MODE_ENUM bufferedModeMode = targetMotion.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.Buffered ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
+            MC_BUFFERED_MODE_ENUM bufferedModeMode = targetMotion.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
 
             // Perform the function for selected target.
             MMCSingleAxis axis = ((GMASNetworkTargetModel)cmdModel.SelectedTarget).Axis;
@@ -204,7 +204,7 @@ namespace SyreLio.Tools.Action.GMAS
 
             float speed = cmdModel.IsLowSpeed ? motionParameters.Speed / 10f : motionParameters.Speed;
 
-            MC_BUFFERED_MODE_ENUM bufferedModeMode = motionParameters.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.Buffered ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
+            MC_BUFFERED_MODE_ENUM bufferedModeMode = motionParameters.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
 
             try
             {

@@ -9,6 +9,7 @@ using SyreLio.Communication.GMAS;
 using SyreLio.Communication.Base;
 using System.Diagnostics;
 using Common.Logging;
+using MC_BUFFERED_MODE_ENUM = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
 namespace SyreLio.Tools.Action.GMAS
 {

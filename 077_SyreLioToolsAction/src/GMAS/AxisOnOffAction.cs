@@ -60,7 +60,7 @@ namespace SyreLio.Tools.Action.GMAS
                 if (this._toolModel is GmasAxisCommandsModel)
                 {
                     // Calculate BufferedMode.
-                    bufferedModeMode = (this._toolModel as GmasAxisCommandsModel).MotionParameters.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.Buffered ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
+                    bufferedModeMode = (this._toolModel as GmasAxisCommandsModel).MotionParameters.BufferedMode == MC_FILTER_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE ? MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE : MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
                     target.Axis.PowerOn(bufferedModeMode);
                 }
                 else

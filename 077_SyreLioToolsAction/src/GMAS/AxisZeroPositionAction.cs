@@ -14,6 +14,7 @@ using SyreLio.Tools.Action.Properties;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
+using MC_BUFFERED_MODE_ENUM = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
 namespace SyreLio.Tools.Action.GMAS
 {

@@ -96,8 +96,8 @@ namespace SyreLio.Tools.Action.GMAS
                 // the choices the user can pick.
                 homingMethodsToHide = new List<HomingMethodEnum>
                                           {
-                                              HomingMethodEnum.NegativeSwithBlock,
-                                              HomingMethodEnum.PositiveSwithBlock
+                                              HomingMethodEnum.HomingOnBlock1,
+                                              HomingMethodEnum.HomingOnBlock2
                                           };
             }
 

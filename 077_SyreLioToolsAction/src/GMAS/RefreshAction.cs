@@ -45,17 +45,17 @@ namespace SyreLio.Tools.Action.GMAS
             // current bulk-read mode.
             switch (param.GMASBulkReadWorkingMode)
             {
-               case GmasBulkReadModes.BulkReadEX:
+               case GmasBulkReadModes.TwoBuffers:
                   bulkReadCustomPreset = param.BulkReadResults;
                   bulkArrSize = param.BulkReadResults.Count;
                   floatFactor = (param.Communication as IGMASCommunication).BulkReaderEX.FloatFactor;
                   break;
-               case GmasBulkReadModes.BulkRead:
+               case GmasBulkReadModes.DynamicPreset:
                   bulkReadCustomPreset = param.BulkReadResults;
                   bulkArrSize = param.BulkReadResults.Count;
                   floatFactor = (param.Communication as IGMASCommunication).BulkReader.FloatFactor;
                   break;
-               case GmasBulkReadModes.BulkRead_5:
+               case GmasBulkReadModes.Preset5:
                   bulkReaderPreset5 = (param.Communication as IGMASCommunication).BulkReader;
                   bulkArrSize = bulkReaderPreset5.Preset_5.Length;
                   floatFactor = (param.Communication as IGMASCommunication).BulkReader.FloatFactor;
@@ -67,7 +67,7 @@ namespace SyreLio.Tools.Action.GMAS
                   return;
             }
 
-            if (param.GMASBulkReadWorkingMode == GmasBulkReadModes.BulkReadEX) // RefreshAxes of two buffers
+            if (param.GMASBulkReadWorkingMode == GmasBulkReadModes.TwoBuffers) // RefreshAxes of two buffers
             {
                this.RefreshAxesTwoBuffers( param, bulkReadCustomPreset, floatFactor );
             }
@@ -247,11 +247,11 @@ namespace SyreLio.Tools.Action.GMAS
 
                switch (param.GMASBulkReadWorkingMode)
                {
-                  case GmasBulkReadModes.BulkRead:
+                  case GmasBulkReadModes.DynamicPreset:
                      this.RefreshAxis(param.Axes[i] as GMASNetworkTargetModel, floatFactor, bulkReadCustomPreset[i], i, NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits, 1);
                      break;
 
-                  case GmasBulkReadModes.BulkRead_5:
+                  case GmasBulkReadModes.Preset5:
                      this.RefreshAxis(param.Axes[i] as GMASNetworkTargetModel, floatFactor, bulkReaderPreset5.Preset_5[i], i);
                      break;
                      
@@ -267,11 +267,11 @@ namespace SyreLio.Tools.Action.GMAS
 
             switch (param.GMASBulkReadWorkingMode)
             {
-               case GmasBulkReadModes.BulkRead:
+               case GmasBulkReadModes.DynamicPreset:
                   // Feed the group with refreshed data
                   group.CurrentStatus.StatusRegister = bulkReadCustomPreset[groupCount + i].uiStatusRegister;
                   break;
-               case GmasBulkReadModes.BulkRead_5:
+               case GmasBulkReadModes.Preset5:
                   group.CurrentStatus.StatusRegister = bulkReaderPreset5.Preset_5[groupCount + i].uiStatusRegister;
                   break;
             }

@@ -1,6 +1,5 @@
 using SyreLio.Controller.Action;
 using SyreLio.Tools.Model.GmasParameterExplorer;
-using SyreLio.Controls.Action;
 using SyreLio.Tools.Model.ParametersExplorer;
 
 namespace SyreLio.Tools.Action.GmasParameterExplorer

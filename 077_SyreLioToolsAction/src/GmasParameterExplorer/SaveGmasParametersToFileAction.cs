@@ -1,6 +1,6 @@
 using SyreLio.Controller.Action;
-using SyreLio.Controller.Action.EasCom;
-using SyreLio.Controls.Action;
+using SyreLio.Tools.Model.ParametersExplorer;
+using SyreLio.Tools.Action.Drive;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model.GmasParameterExplorer;

@@ -30,7 +30,7 @@ namespace SyreLio.Tools.Action.ModbusConfiguration
                 model = value;
                 // Binary and FVarInt are picked as data types and disable the display type; any
                 // other stored type is read as a display type over a UInt register.
-                if (model.DataType == GmasDataType.Binary || model.DataType == GmasDataType.FVarInt)
+                if (model.DataType == GmasDataType.Coil || model.DataType == GmasDataType.Input)
                 {
                     DataType = model.DataTypeList.First(item => item.DataType == model.DataType);
                     DisplayType = model.DisplayTypeList.First(item => item.DataType == DataType.DataType);
@@ -41,7 +41,7 @@ namespace SyreLio.Tools.Action.ModbusConfiguration
                     // DisplayTypeEnabled, which reads DisplayType; on the first assignment it
                     // would still be null.
                     DisplayType = model.DisplayTypeList.First(item => item.DataType == model.DataType);
-                    DataType = model.DataTypeList.First(item => item.DataType == GmasDataType.UInt);
+                    DataType = model.DataTypeList.First(item => item.DataType == GmasDataType.HoldingRegister);
                 }
                 OnPropertyChanged("Model");
             }
@@ -53,8 +53,8 @@ namespace SyreLio.Tools.Action.ModbusConfiguration
             set
             {
                 dataType = value;
-                DisplayTypeEnabled = (dataType.DataType != GmasDataType.Binary) &&
-                                     (dataType.DataType != GmasDataType.FVarInt);
+                DisplayTypeEnabled = (dataType.DataType != GmasDataType.Coil) &&
+                                     (dataType.DataType != GmasDataType.Input);
                 DisplayType = GetDisplayType();
                 OnPropertyChanged("DataType");
             }
@@ -65,9 +65,9 @@ namespace SyreLio.Tools.Action.ModbusConfiguration
             // First throws InvalidOperationException when no entry matches, so DisplayTypeList
             // must hold an entry for every data type, Binary and FVarInt included.
             GmasType displayType = model.DisplayTypeList.First(item => item.DataType == DataType.DataType);
-            if (displayType.DataType == GmasDataType.UInt)
+            if (displayType.DataType == GmasDataType.HoldingRegister)
             {
-                displayType = model.DisplayTypeList.First(item => item.DataType == GmasDataType.UInt);
+                displayType = model.DisplayTypeList.First(item => item.DataType == GmasDataType.HoldingRegister);
             }
             return displayType;
         }
@@ -98,7 +98,7 @@ namespace SyreLio.Tools.Action.ModbusConfiguration
 
         private void SetSwapVisible()
         {
-            SwapVisible = (DisplayType.DataType != GmasDataType.UInt);
+            SwapVisible = (DisplayType.DataType != GmasDataType.HoldingRegister);
         }
 
         public bool SwapVisible

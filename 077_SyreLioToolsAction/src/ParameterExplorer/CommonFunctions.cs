@@ -98,7 +98,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                 // one; an error message is shown only when the error ID maps to a known message
                 // for this version.
                 COMMAND_RESULT res = communicationGmas.SaveParameters(ref err);
-                if (res == COMMAND_RESULT.COMMAND_FAILED)
+                if (res == COMMAND_RESULT.OBJECT_RETURNED_ERROR)
                 {
                     DeviceErrorMessage errorMsg;
                     bool isValid = DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, maestro.Version, out errorMsg);

@@ -49,7 +49,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                 // On failure the controller fills error.errorID, which is mapped to a message
                 // through the selected target's version.
                 var retVal = communication.LoadParametersBase(ref error);
-                if (retVal == COMMAND_RESULT.FAILED)
+                if (retVal == COMMAND_RESULT.OBJECT_RETURNED_ERROR)
                 {
                     DeviceErrorMessage deviceError = new DeviceErrorMessage();
                     var isFound = DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(error.errorID, param.SelectedTarget.Version, out deviceError);

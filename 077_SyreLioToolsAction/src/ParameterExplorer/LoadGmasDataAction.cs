@@ -92,11 +92,11 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                             continue;
                         else
                         {
-                            if (item.Value.ParametersGroupType == ParametersGroupType.AxisParameter)
+                            if (item.Value.ParametersGroupType == ParametersGroupType.Axis)
                             {
                                 CommonFunctions.CreateAxisNode(_model, personality, false, personality.ParametersDictionary.Values.OfType<MaestroParameter>().Where(param => param.IsAxisParameter == true), children, item, null);
                             }
-                            else if (item.Value.ParametersGroupType == ParametersGroupType.VectorParameter)
+                            else if (item.Value.ParametersGroupType == ParametersGroupType.Vector)
                             {
                                 CommonFunctions.CreateVectorNode(_model, personality, false, personality.ParametersDictionary.Values.OfType<MaestroParameter>().Where(param => param.IsVectorParameter == true), children, item, null);
                             }

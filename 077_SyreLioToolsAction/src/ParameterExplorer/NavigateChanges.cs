@@ -7,7 +7,6 @@ using SyreLio.Controller.Action;
 using SyreLio.Tools.Model.ParametersExplorer;
 using SyreLio.Core.UI.WPF.TreeGrid.Tree;
 using SyreLio.Tools.Model;
-using SyreLio.Controller.Action.EasCom;
 
 namespace SyreLio.Tools.Action.ParameterExplorer
 {

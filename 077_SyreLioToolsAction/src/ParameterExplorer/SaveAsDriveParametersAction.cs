@@ -6,7 +6,6 @@ using SyreLio.Tools.Model.GmasParameterExplorer;
 using SyreLio.Tools.Model.ParametersExplorer;
 using SyreLio.Tools.Action.Drive;
 using DraleLix.Common.EASComponents.Personality;
-using SyreLio.Controls.Action;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Workspace.Action;

@@ -1,6 +1,5 @@
 using System.Xml;
 using SyreLio.Controller.Action;
-using SyreLio.Controls.Action;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.Drive;

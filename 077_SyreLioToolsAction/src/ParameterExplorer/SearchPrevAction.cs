@@ -44,5 +44,9 @@ namespace SyreLio.Tools.Action.ParameterExplorer
 				   ToolModel.SearchText != null &&
 				   !(row.Name.IndexOf(ToolModel.SearchText, StringComparison.CurrentCultureIgnoreCase) == -1);
 		}
+
+		public void Execute()
+		{
+		}
     }
 }

@@ -30,6 +30,10 @@ namespace SyreLio.Tools.Action.ParameterExplorer
 	{
 		#region IAction Members
 
+		public void Execute()
+		{
+		}
+
 		public void Execute(ParametersExplorerModel param)
 		{
 			OpenFileDialog f = new OpenFileDialog();

@@ -70,7 +70,7 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
         private ITreeGridModel _model;
         private bool _compare;
         private IList _selectedItems;
-        private TreeNode _selectedItem;
+        private IChildrenContainer _selectedItem;
 
         #endregion
 
@@ -162,7 +162,7 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
         /// <summary>
         /// The node to select in the grid.
         /// </summary>
-        public TreeNode SelectedItem
+        public IChildrenContainer SelectedItem
         {
             get { return _selectedItem; }
             set

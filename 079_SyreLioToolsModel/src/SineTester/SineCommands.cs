@@ -10,5 +10,10 @@ namespace SyreLio.Tools.Model.SineTester
         Position = 3,
         Yaw = 4,
         None = 8,
+        Time,
+        Disabled,
+        QCurrent,
+        SteadyStateVelocity,
+        LowFrequencyVelocity
     }
 }

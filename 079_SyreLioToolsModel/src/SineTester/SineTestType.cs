@@ -16,7 +16,17 @@ namespace SyreLio.Tools.Model.SineTester
         Position,
         PositionCurrent,
         PositionVelocity,
-        Yaw
+        Yaw,
+        CurrentRefSine,
+        VelocitySine,
+        PositionFbkSine,
+        PositionRefSine,
+        DualLoopVelocitySine,
+        VelocityRefSine,
+        QCurrentSine,
+        BodeCommutation,
+        BodeMeasurement,
+        RippleAnalysis
     }
 
 }

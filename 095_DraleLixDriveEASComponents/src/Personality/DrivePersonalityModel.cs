@@ -76,6 +76,14 @@ namespace DraleLix.Drive.EASComponents.Personality
         }
 
         /// <summary>
+        /// Name of the parameter group with this number, or null when the personality names none.
+        /// </summary>
+        public string GetParameterGroup(int group)
+        {
+            return group >= 0 && group < Groups.Count ? Groups[group] : null;
+        }
+
+        /// <summary>
         /// Number of values the parameters hold: every element of a simple array (StartingIndex to
         /// EndingIndex), every member of a structure array (an empty one counts once), one per
         /// other parameter; reserved buffers count none.

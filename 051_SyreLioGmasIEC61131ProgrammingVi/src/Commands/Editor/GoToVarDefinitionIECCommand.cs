@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.Messages;
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
 {
     /// <summary>

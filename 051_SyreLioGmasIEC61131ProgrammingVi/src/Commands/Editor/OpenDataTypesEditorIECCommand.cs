@@ -23,16 +23,16 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
         return;
       }
 
-      // A control among the parameters selects the NewDataTypesEditor event, and any other
-      // parameter selects OpenDataTypesEditor; both carry the same project.
+      // A control among the parameters selects the AddDataTypesEditorModal event, and any other
+      // parameter selects AddDataTypesEditor; both carry the same project.
       var parameterArray = parameter as object[];
       if (parameterArray != null && parameterArray.OfType<Control>().Any())
       {
-        programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.NewDataTypesEditor, projectModel, true);
+        programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.AddDataTypesEditorModal, projectModel, true);
       }
       else
       {
-        programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.OpenDataTypesEditor, projectModel, true);
+        programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.AddDataTypesEditor, projectModel, true);
       }
     }
     public override bool CanExecute(object parameter)

@@ -21,7 +21,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
       {
         return;
       }
-      programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.OpenDictionaryEditor, projectModel, true);
+      programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.AddDictionaryEditor, projectModel, true);
     }
     public override bool CanExecute(object parameter)
     {

@@ -21,7 +21,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
       {
         return;
       }
-      programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.OpenGraphicEditor, graphicModel, true);
+      programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.AddGraphicEditor, graphicModel, true);
     }
     public override bool CanExecute(object parameter)
     {

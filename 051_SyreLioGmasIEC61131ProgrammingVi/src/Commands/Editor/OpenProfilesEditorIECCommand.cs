@@ -21,7 +21,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
       {
         return;
       }
-      programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.OpenProfilesEditor, projectModel, true);
+      programmingModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.AddProfilesEditor, projectModel, true);
     }
     public override bool CanExecute(object parameter)
     {

@@ -1,6 +1,5 @@
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.Messages;
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
 {
     /// <summary>

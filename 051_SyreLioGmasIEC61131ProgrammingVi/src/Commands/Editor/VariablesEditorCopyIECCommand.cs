@@ -1,5 +1,4 @@
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.Messages;
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
 {
     /// <summary>

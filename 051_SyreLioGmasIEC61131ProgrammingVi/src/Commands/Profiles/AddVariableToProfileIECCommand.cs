@@ -3,7 +3,7 @@
 using SyreLio.Core.UI;
 using SyreLio.Core.WPF.ControlHost;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.Wrappers.K5.DBSrv;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
 using System.Windows;
 using System.Windows.Interop;
@@ -114,7 +114,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Profiles
 
             var mainWindowHandle = new WindowInteropHelper(MainWindowHolder.Instance.MainWindow).Handle;
 
-            var selection = new str_K5DBvsel
+            var selection = new DBSrv.str_K5DBvsel
             {
                 ptPos = point,
                 hwndParent = mainWindowHandle,

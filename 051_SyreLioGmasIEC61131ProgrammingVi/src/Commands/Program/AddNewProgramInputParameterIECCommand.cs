@@ -2,7 +2,6 @@
 
 using SyreLio.Core.UI;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.Wrappers.K5.DBSrv;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;

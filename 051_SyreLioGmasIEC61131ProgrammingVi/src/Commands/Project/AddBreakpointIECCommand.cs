@@ -6,7 +6,7 @@ using SyreLio.GmasIEC61131Programming.ViewModel;
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {
     /// <summary>
-    /// Adds a breakpoint at the current editor position. For Haldor programs, the breakpoint
+    /// Adds a breakpoint at the current editor position. For SFC programs, the breakpoint
     /// context comes from the program container instead of the program model.
     /// </summary>
     public class AddBreakpointIECCommand : BaseCommandEx
@@ -25,9 +25,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             if (program == null)
                 return;                    
 
-            if (program.ProgramLanguage != ProgramLanguage.Haldor)
+            if (program.ProgramLanguage != ProgramLanguage.SFC)
             {
-                project.AddBreakpoint(BreakpointType.Common, program.BreakpointContext);
+                project.AddBreakpoint(BreakpointType.Breakpoint, program.BreakpointContext);
                 // The program's breakpoints are shown only when the connection reports a problem,
                 // so the user can still see the breakpoint that was set.
                 if (!project.IsProjectConnectionNoError)
@@ -39,7 +39,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 if (pc == null|| pc.Project == null || pc.Program == null || pc.Program.BreakpointContext == null)
                     return ;
 
-                pc.Project.AddBreakpoint(BreakpointType.Common, pc.Program.BreakpointContext);
+                pc.Project.AddBreakpoint(BreakpointType.Breakpoint, pc.Program.BreakpointContext);
                 if (!pc.Project.IsProjectConnectionNoError)
                     programming.FireShowAllProgramBreakpoints(pc.Program);
             }
@@ -55,18 +55,18 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return false;
 
             ProjectModel project = GetProjectModelEx(parameter);
-            // New breakpoints are refused once 16 exist, and PlcOpen projects do not support them.
+            // New breakpoints are refused once 16 exist, and Release projects do not support them.
             // The check is for exactly 16, so a count above 16 is not blocked.
             if (project == null || project.Breakpoints == null || project.Breakpoints.Count == 16 ||
-                project.ProjectConfiguration == ProjectConfiguration.PlcOpen)
+                project.ProjectConfiguration == ProjectConfiguration.Release)
                 return false;
 
             ProgramModel program = GetProgramModelEx(parameter);
             if (program == null) 
                 return false;
 
-            // For languages other than Haldor, the program's own breakpoint context must be valid.
-            if (program.ProgramLanguage != ProgramLanguage.Haldor)
+            // For languages other than SFC, the program's own breakpoint context must be valid.
+            if (program.ProgramLanguage != ProgramLanguage.SFC)
                 return program.BreakpointContext != null && program.BreakpointContext.IsValid;
             ProgramContainer pc = GetProgramContainer(parameter);
             

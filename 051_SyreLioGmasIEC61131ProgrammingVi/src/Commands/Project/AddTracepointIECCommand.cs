@@ -60,10 +60,10 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 				return false;
 
 			var project = GetProjectModelEx(parameter);
-			// The command is disabled once the project holds 16 breakpoints and for the Controller
+			// The command is disabled once the project holds 16 breakpoints and for the Release
 			// configuration.
 			if (project == null || project.Breakpoints == null || project.Breakpoints.Count == 16 ||
-			    project.ProjectConfiguration == ProjectConfiguration.Controller)
+			    project.ProjectConfiguration == ProjectConfiguration.Release)
 				return false;
 
 			var programModel = GetProgramModelEx(parameter);

@@ -29,7 +29,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 		
 		/// <summary>
 		/// Reads the configuration from a bare ProjectConfiguration or from the first one in an
-		/// object array. Any other parameter, including null, gives RealTime; an array holding none
+		/// object array. Any other parameter, including null, gives Debug; an array holding none
 		/// gives the enum default.
 		/// </summary>
 		public static ProjectConfiguration GetProjectConfiguration(object parameter)
@@ -39,7 +39,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 
 			var pp = parameter as object[];
 			if (pp == null)
-				return ProjectConfiguration.RealTime;
+				return ProjectConfiguration.Debug;
 
 			return pp.OfType<ProjectConfiguration>().FirstOrDefault();
 		}

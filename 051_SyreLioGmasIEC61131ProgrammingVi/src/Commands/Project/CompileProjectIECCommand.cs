@@ -85,12 +85,12 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             {
                 // Return skips the trailing DoEvents only; PostBuildAction still runs from
                 // Execute, so access is restored on failure too.
-                case CompilationResult.CompilationFail:
+                case CompilationResult.Failed:
                     pm.FireBuildOutputMessage(string.Format(Resources.CompileProjectIECCommand_CompileProject_Compiling_failed, ProjectTag, prj.Name));
                     IsOk = false;
                     return;
                 // Up-to-date counts as success, so IsOk is true without a new build.
-                case CompilationResult.CompilationSuccess:
+                case CompilationResult.OK:
                     pm.FireBuildOutputMessage(string.Format(Resources.CompileProjectIECCommand_CompileProject__Compiling_succeeded, ProjectTag, prj.Name));
                     IsOk = true;
                     break;

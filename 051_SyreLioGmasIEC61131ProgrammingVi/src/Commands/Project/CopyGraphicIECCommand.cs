@@ -6,8 +6,6 @@ using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Wrappers;
-using SyreLio.GmasIEC61131Programming.ViewModel.Tools;
-using SyreLio.GmasIEC61131Programming.ViewModel.Tools.FilesTypeConverters;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {
@@ -121,7 +119,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 
                 // The graphic is fetched again by name because the project was closed and reopened
                 // after it was created.
-                progModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.OpenNewFile, iecProject.GetGraphic(graphName), true);
+                progModel.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.AddGraphicEditor, iecProject.GetGraphic(graphName), true);
             }
         }
 

@@ -5,7 +5,6 @@ using SyreLio.Core.WPF.ControlHost;
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.Core.UI;
-using SyreLio.Core.UI.Attributes;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using SyreLio.Core.UI;
-using SyreLio.Core.UI.Attributes;
 using SyreLio.GmasIEC61131Programming.Model;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using SyreLio.Core.UI;
-using SyreLio.Core.UI.Attributes;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SyreLio.Core.WPF.ControlHost;
-using SyreLio.Core.UI.Attributes;
 using SyreLio.GmasIEC61131Programming.Model;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project

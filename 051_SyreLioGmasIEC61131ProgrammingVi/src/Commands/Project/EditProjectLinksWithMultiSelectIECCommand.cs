@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
-using SyreLio.Core.Base.Import;
 using SyreLio.Core.UI;
-using SyreLio.Core.UI.Attributes;
 using SyreLio.Core.WPF.ControlHost;
 using SyreLio.GmasIEC61131Programming.Model;
 

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Windows;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.UI.WPF.EditControl.Document;
-using SyreLio.Core.UI.WPF.MessageControl;
 using SyreLio.Core.WPF.ControlHost;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;

@@ -4,16 +4,8 @@ using System.IO;
 using System.Windows.Forms;
 using SyreLio.Core.UI.Actions;
 using System.Windows;
-using SyreLio.Core.UI.Launchers;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.Core.Base.Controllers;
-using SyreLio.Core.UI.Controllers;
-using SyreLio.Core.UI.ViewModel;
-using SyreLio.Core.UI.Utils;
-using SyreLio.Core.WPF.Actions.Commands;
-using SyreLio.Core.UI.Elements;
 using SyreLio.Core.WPF.ControlHost;
-using SyreLio.Core.Base.Logger;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {

@@ -6,12 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.Core.Base.Controllers;
-using SyreLio.Core.UI.Controllers;
-using SyreLio.Core.UI.Launchers;
-using SyreLio.Core.UI.ViewModel;
-using SyreLio.Core.WPF.Actions.Commands;
-using SyreLio.Core.UI.Elements;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {

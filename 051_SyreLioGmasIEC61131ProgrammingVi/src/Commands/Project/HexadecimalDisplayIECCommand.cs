@@ -4,11 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using SyreLio.Core.UI.Actions;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.Core.Base.Controllers;
-using SyreLio.Core.UI.Controllers;
-using SyreLio.Core.UI.ViewModel;
-using SyreLio.Core.WPF.Actions.Commands;
-using SyreLio.Core.UI.Elements;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {

@@ -131,8 +131,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 {
                     // Project parameters are reset for the Intel runtime before the first build
                     // and for Motorola before the second.
-                    ProjectModel.ResetProjectParametersForRelease(project.Folder, RuntimeSystemType.Intel);
-                    success = (project.CompileProject(listBox.Handle) != CompilationResult.Error);
+                    ProjectModel.ResetProjectParametersForRelease(project.Folder, RuntimeSystemType.LittleEndian);
+                    success = (project.CompileProject(listBox.Handle) != CompilationResult.Failed);
 
                     output = string.Format(Properties.Resources.IECSolutionInfo_Compile_Build_started_for_intel_project, project.Name) + "\n";
                     output += GetListBoxText(listBox.Handle);
@@ -143,8 +143,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                     {
                         File.Copy(oprojectInfo.AppliForBigEndian, Path.Combine(paths.Item2, oprojectInfo.NameForBigEndian), true);
 
-                        ProjectModel.ResetProjectParametersForRelease(project.Folder, RuntimeSystemType.Motorola);
-                        success = (project.CompileProject(listBox.Handle) != CompilationResult.Error);
+                        ProjectModel.ResetProjectParametersForRelease(project.Folder, RuntimeSystemType.BigEndian);
+                        success = (project.CompileProject(listBox.Handle) != CompilationResult.Failed);
 
                         output += "\n" + string.Format(Properties.Resources.IECSolutionInfo_Compile_Build_started_for_motorola_project, project.Name) + "\n";
                         output += GetListBoxText(listBox.Handle);
@@ -155,7 +155,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                             Messenger.Instance.GetEvent<WFDNotification>().Publish(new WFDNotificationData
                             {
                                 Success = true,
-                                ProgramType = ProgramType.Iec6113,
+                                ProgramType = ProgramType.IEC61131,
                                 ProjectName = project.Name
                             });
                         }

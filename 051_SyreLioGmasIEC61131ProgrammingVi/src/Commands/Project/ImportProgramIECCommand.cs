@@ -9,15 +9,8 @@ using System.Windows;
 using System.Windows.Input;
 using SyreLio.Core.UI.DynamicProperty;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.Core.Base.Controllers;
-using SyreLio.Core.UI.Controllers;
-using SyreLio.Core.UI.ViewModel;
-using SyreLio.Core.UI.Utils;
 using System.Windows.Forms;
-using SyreLio.Core.WPF.Actions.Commands;
-using SyreLio.Core.UI.Elements;
 using SyreLio.Core.WPF.ControlHost;
-using SyreLio.Core.Base.Logger;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {

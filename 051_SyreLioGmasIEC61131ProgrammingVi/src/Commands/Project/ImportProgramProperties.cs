@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Globalization;
 using System.IO;
 using SyreLio.Core.UI.DynamicProperty;
-using SyreLio.Core.UI.Elements;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.Core.WPF.ControlHost;
 

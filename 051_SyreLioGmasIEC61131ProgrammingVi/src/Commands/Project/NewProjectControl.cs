@@ -590,15 +590,15 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             ProgramLanguage language = program.ProgramLanguage;
             switch (language)
             {
-                case ProgramLanguage.Fbd:
+                case ProgramLanguage.FBD:
                     return 13;
                 case ProgramLanguage.IL:
                     return 9;
-                case ProgramLanguage.Ld:
+                case ProgramLanguage.LD:
                     return 11;
-                case ProgramLanguage.Sfc:
+                case ProgramLanguage.SFC:
                     return 10;
-                case ProgramLanguage.St:
+                case ProgramLanguage.ST:
                     return 12;
                 default:
                     return 15;

@@ -18,7 +18,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             if (value is StringLength)
             {
                 var len = (StringLength)value;
-                if (len == SyreLio.GmasIEC61131Programming.Model.StringLength.Default)
+                if (len == SyreLio.GmasIEC61131Programming.Model.StringLength.F0)
                 {
                     return string.Empty;
                 }
@@ -35,14 +35,14 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             // Empty, blank or unparsable text maps back to Default.
             var str = value as string;
             if (string.IsNullOrWhiteSpace(str))
-                return  StringLength.Default;
+                return  StringLength.F0;
             str = str.Trim();
             if (string.IsNullOrWhiteSpace(str))
-                return StringLength.Default;
+                return StringLength.F0;
 
             uint tmp;
             if (!UInt32.TryParse(str, out tmp))
-                return StringLength.Default;
+                return StringLength.F0;
 
             // Lengths above 255 are clamped, so typing 300 stores 255.
             if (tmp > 255)

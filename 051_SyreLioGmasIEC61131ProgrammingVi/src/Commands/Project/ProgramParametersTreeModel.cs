@@ -9,7 +9,7 @@ using System.Linq;
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 {
     /// <summary>
-    /// Tree model for a parameter grid: the root holds up to three groups (inputs, retained values,
+    /// Tree model for a parameter grid: the root holds up to three groups (inputs, in-out values,
     /// outputs), each group's rows are its parameters.
     /// </summary>
     public class ProgramParametersTreeModel : ITreeGridModel, IDisposable
@@ -24,24 +24,24 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             if (item == null || item.Params == null)
                 return;
 
-            // Retained values are only shown when the block has inputs; with InpNum zero both
+            // In-out values are only shown when the block has inputs; with InpNum zero both
             // groups stay out even if parameters carry those attributes.
             if (item.InpNum > 0)
             {
-                var cnt = item.Params.Count(pp => pp.Attribute == ProgramParameterAttribute.Inp);
+                var cnt = item.Params.Count(pp => pp.Attribute == ProgramParameterAttribute.Input);
                 if (cnt > 0)
                 {
-                    var parameters = new ProgramParametersEx(item.Params.Program, ProgramParameterAttribute.Inp);
-                    foreach (var p in item.Params.Where(pp => pp.Attribute == ProgramParameterAttribute.Inp))
+                    var parameters = new ProgramParametersEx(item.Params.Program, ProgramParameterAttribute.Input);
+                    foreach (var p in item.Params.Where(pp => pp.Attribute == ProgramParameterAttribute.Input))
                         parameters.Add(p);
                     Children.Add(parameters);
                 }
 
-                cnt = item.Params.Count(pp => pp.Attribute == ProgramParameterAttribute.Retain);
+                cnt = item.Params.Count(pp => pp.Attribute == ProgramParameterAttribute.InOut);
                 if (cnt > 0)
                 {
-                    var parameters = new ProgramParametersEx(item.Params.Program, ProgramParameterAttribute.Retain);
-                    foreach (var p in item.Params.Where(pp => pp.Attribute == ProgramParameterAttribute.Retain))
+                    var parameters = new ProgramParametersEx(item.Params.Program, ProgramParameterAttribute.InOut);
+                    foreach (var p in item.Params.Where(pp => pp.Attribute == ProgramParameterAttribute.InOut))
                         parameters.Add(p);
                     Children.Add(parameters);
                 }
@@ -51,8 +51,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             // when no parameter has the Out attribute, so it can appear empty.
             if (item.OutNum > 0)
             {
-                var parameters = new ProgramParametersEx(item.Params.Program, ProgramParameterAttribute.Out);
-                foreach (var p in item.Params.Where(pp => pp.Attribute == ProgramParameterAttribute.Out))
+                var parameters = new ProgramParametersEx(item.Params.Program, ProgramParameterAttribute.Output);
+                foreach (var p in item.Params.Where(pp => pp.Attribute == ProgramParameterAttribute.Output))
                     parameters.Add(p);
                 Children.Add(parameters);
             }
@@ -60,7 +60,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 
         /// <summary>
         /// Same grouping for a program's properties, but driven only by parameter attributes: a
-        /// group is added only when it has at least one member, in the order inputs, retained,
+        /// group is added only when it has at least one member, in the order inputs, in-out,
         /// outputs.
         /// </summary>
         public ProgramParametersTreeModel(ProgramProperties properties)
@@ -70,29 +70,29 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             if (properties == null || properties.Parameters == null)
                 return;
 
-            var cnt = properties.Parameters.Count(pp => pp.Attribute == ProgramParameterAttribute.Inp);
+            var cnt = properties.Parameters.Count(pp => pp.Attribute == ProgramParameterAttribute.Input);
             if (cnt > 0)
             {
-                var parameters = new ProgramParametersEx(properties.Parameters.Program, ProgramParameterAttribute.Inp);
-                foreach (var p in properties.Parameters.Where(pp => pp.Attribute == ProgramParameterAttribute.Inp))
+                var parameters = new ProgramParametersEx(properties.Parameters.Program, ProgramParameterAttribute.Input);
+                foreach (var p in properties.Parameters.Where(pp => pp.Attribute == ProgramParameterAttribute.Input))
                     parameters.Add(p);
                 Children.Add(parameters);
             }
 
-            cnt = properties.Parameters.Count(pp => pp.Attribute == ProgramParameterAttribute.Retain);
+            cnt = properties.Parameters.Count(pp => pp.Attribute == ProgramParameterAttribute.InOut);
             if (cnt > 0)
             {
-                var parameters = new ProgramParametersEx(properties.Parameters.Program, ProgramParameterAttribute.Retain);
-                foreach (var p in properties.Parameters.Where(pp => pp.Attribute == ProgramParameterAttribute.Retain))
+                var parameters = new ProgramParametersEx(properties.Parameters.Program, ProgramParameterAttribute.InOut);
+                foreach (var p in properties.Parameters.Where(pp => pp.Attribute == ProgramParameterAttribute.InOut))
                     parameters.Add(p);
                 Children.Add(parameters);
             }
 
-            cnt = properties.Parameters.Count(pp => pp.Attribute == ProgramParameterAttribute.Out);
+            cnt = properties.Parameters.Count(pp => pp.Attribute == ProgramParameterAttribute.Output);
             if (cnt > 0)
             {
-                var parameters = new ProgramParametersEx(properties.Parameters.Program, ProgramParameterAttribute.Out);
-                foreach (var p in properties.Parameters.Where(pp => pp.Attribute == ProgramParameterAttribute.Out))
+                var parameters = new ProgramParametersEx(properties.Parameters.Program, ProgramParameterAttribute.Output);
+                foreach (var p in properties.Parameters.Where(pp => pp.Attribute == ProgramParameterAttribute.Output))
                     parameters.Add(p);
                 Children.Add(parameters);
             }

@@ -65,7 +65,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 new DelegateCommand(MoveParameterDown, CanMoveParameterDown)
             };
             // Fixed list in the order input, in-out, output. It is not taken from the project.
-            attributeComboSource = new ObservableCollection<ProgramParameterAttribute>() { ProgramParameterAttribute.PP_IN, ProgramParameterAttribute.PP_INOUT, ProgramParameterAttribute.PP_OUT };
+            attributeComboSource = new ObservableCollection<ProgramParameterAttribute>() { ProgramParameterAttribute.Input, ProgramParameterAttribute.InOut, ProgramParameterAttribute.Output };
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
         public ProgramParameterAttribute SelectedParameterAttribute
         {
             // With nothing selected, the direction combo shows input as its default.
-            get { return (this.SelectedParameter == null) ? ProgramParameterAttribute.PP_IN : this.SelectedParameter.Attribute; }
+            get { return (this.SelectedParameter == null) ? ProgramParameterAttribute.Input : this.SelectedParameter.Attribute; }
             set
             {
                 if (this.SelectedParameter == null)
@@ -278,6 +278,14 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             }
         }
 
+        /// <summary>
+        /// True when any parameter holds a validation error.
+        /// </summary>
+        public bool HasErrors
+        {
+            get { return this.Parameters != null && this.Parameters.Any(p => p != null && p.HasErrors); }
+        }
+
         #region Commands + CanExecute + Execute
         /// <summary>
         /// Gets the add parameter command.
@@ -298,7 +306,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             // A new parameter inherits the selected parameter's direction, or is an input when
             // nothing is selected. It starts as BOOL with the name "param" plus the first free
             // number.
-            ProgramParameterAttribute newAttribute = this.SelectedParameter != null ? this.SelectedParameter.Attribute : ProgramParameterAttribute.PP_IN;
+            ProgramParameterAttribute newAttribute = this.SelectedParameter != null ? this.SelectedParameter.Attribute : ProgramParameterAttribute.Input;
             ProgramParameter newParam = new ProgramParameter(Project, 0, FindFreeName("param"), "", newAttribute, "BOOL", 0, 0);
             this.Parameters.Add(newParam);
             this.ParametersTreeModel = new ProgramParametersTreeModel(this.ProgramProperties);
@@ -605,13 +613,13 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             {
                 switch (this.SelectedParameter.Attribute)
                 {
-                    case ProgramParameterAttribute.PP_IN:
+                    case ProgramParameterAttribute.Input:
                         ppRoot = Parameters.GetInParameters();
                         break;
-                    case ProgramParameterAttribute.PP_INOUT:
+                    case ProgramParameterAttribute.InOut:
                         ppRoot = Parameters.GetInOutParameters();
                         break;
-                    case ProgramParameterAttribute.PP_OUT:
+                    case ProgramParameterAttribute.Output:
                         ppRoot = Parameters.GetOutParameters();
                         break;
                     default:
@@ -654,11 +662,11 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             // always get their own prefix.
             switch (attribute)
             {
-                case ProgramParameterAttribute.PP_IN:
+                case ProgramParameterAttribute.Input:
                     return this.FindFreeName("inParam");
-                case ProgramParameterAttribute.PP_OUT:
+                case ProgramParameterAttribute.Output:
                     return this.FindFreeName("outParam");
-                case ProgramParameterAttribute.PP_INOUT:
+                case ProgramParameterAttribute.InOut:
                     return this.FindFreeName("inOutParam");
                 default:
                     return this.FindFreeName(defName);

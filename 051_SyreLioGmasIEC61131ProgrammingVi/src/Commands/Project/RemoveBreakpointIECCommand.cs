@@ -86,9 +86,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             }
 
             var prj = this.GetProjectModelEx(parameter);
-            // The command stays disabled when the project has no breakpoints or is a template
+            // The command stays disabled when the project has no breakpoints or is a Release
             // configuration.
-            if (prj == null || prj.Breakpoints == null || prj.Breakpoints.Count == 0 || prj.ProjectConfiguration == ProjectConfiguration.Template)
+            if (prj == null || prj.Breakpoints == null || prj.Breakpoints.Count == 0 || prj.ProjectConfiguration == ProjectConfiguration.Release)
             {
                 return false;
             }

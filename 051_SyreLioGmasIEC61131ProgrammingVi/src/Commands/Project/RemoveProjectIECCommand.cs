@@ -7,7 +7,6 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
     using SyreLio.GmasIEC61131Programming.Model;
     using SyreLio.GmasIEC61131Programming.Wrappers;
     using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
-    using SyreLio.GmasIEC61131Programming.Wrappers.Helpers;
 
     /// <summary>
     /// RemoveProjectIECCommand Class.

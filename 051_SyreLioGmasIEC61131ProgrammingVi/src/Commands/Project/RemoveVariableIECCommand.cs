@@ -3,7 +3,6 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
     using System.Windows.Forms;
 
     using SyreLio.Core.WPF.ControlHost;
-    using SyreLio.GmasIEC61131Programming.WPFResourcesModel;
     using SyreLio.GmasIEC61131Programming.Model;
     using SyreLio.GmasIEC61131Programming.Wrappers;
     using SyreLio.GmasIEC61131Programming.ViewModel.Properties;

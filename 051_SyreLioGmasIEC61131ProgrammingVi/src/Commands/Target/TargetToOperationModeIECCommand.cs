@@ -4,7 +4,6 @@ using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
 using SyreLio.Target.Model;
 using SyreLio.Workspace.Action;
-using SyreLio.GmasIEC61131Programming.ViewModel.Tools;
 using SyreLio.Target.Model.Parameters;
 using SyreLio.Controller.Action;
 

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using SyreLio.GmasIEC61131Programming.Helper.Com;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.Tools;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.Parameters;
 

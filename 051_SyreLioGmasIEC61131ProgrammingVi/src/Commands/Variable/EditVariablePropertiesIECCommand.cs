@@ -2,7 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.UI.Variables;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Variable
 {

@@ -4,12 +4,9 @@ using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Resources;
-using SyreLio.Core.Model.Undo;
 using SyreLio.Core.WPF.ControlHost;
-using SyreLio.GmasIEC61131Programming.Helper.QuickStart;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.ViewModel.Properties;
-using SyreLio.GmasIEC61131Programming.ViewModel.Tools;
 
 namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Variable
 {
