@@ -60,6 +60,11 @@ namespace NationalInstruments.Controls
         {
         }
 
+        /// <summary>Drops the zoom steps the user made on the graph; the stand-in graph does not zoom by itself, so it keeps none.</summary>
+        public void ResetZoomHistory()
+        {
+        }
+
         protected override IEnumerator LogicalChildren => new object[] { _plotArea }.GetEnumerator();
 
         protected override int VisualChildrenCount => 1;

@@ -42,6 +42,8 @@ namespace SyreLio.Recorder.Model.Analysis
         FrequencyAnalysis = FrequencyResponse,
         TimeToFollow,
         SRSCaptureTimeToFollow,
-        IsValid
+        IsValid,
+        Pivot,
+        RestoreDefaultAllInputPanel
     }
 }

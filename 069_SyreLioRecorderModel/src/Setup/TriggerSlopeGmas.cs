@@ -31,6 +31,10 @@ namespace SyreLio.Recorder.Model.Setup
         EXPRESSION = 20,
         NEWTRIGG = 21,
         HYST_NEG = 22,
-        HYST_NEG_POS = 23
+        HYST_NEG_POS = 23,
+        TriggerData = 24,
+        TriggerThreshold = 25,
+        TriggerTime = 26,
+        TriggerTimeAfterEvent = 27
     }
 }

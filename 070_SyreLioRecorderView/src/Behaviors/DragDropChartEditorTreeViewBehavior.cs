@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media;
 using SyreLio.Core.Model;
-using SyreLio.Recorder.Action.Common;
 using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Model.Setup;
 using SyreLio.Recorder.View.Properties;

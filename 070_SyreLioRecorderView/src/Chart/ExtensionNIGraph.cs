@@ -396,6 +396,12 @@ namespace SyreLio.Recorder.View.Chart
             return majorGridLines;
         }
 
+        private RangeDivisions CreateMajorDivisions()
+        {
+            // Major divisions keep their ticks; their count is left to the axis.
+            return new RangeDivisions();
+        }
+
         private RangeDivisions CreateMinorDivisions()
         {
             var minorDivisons = new RangeDivisions();
@@ -467,6 +473,12 @@ namespace SyreLio.Recorder.View.Chart
             {
                 newPlotArea.SizeChanged += PlotArea_SizeChanged;
             }
+        }
+
+        private void PlotArea_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            // Listeners of ActualPlotArea (its size sets how many divisions fit) are told.
+            OnPropertyChanged("ActualPlotArea");
         }
 
         #endregion
