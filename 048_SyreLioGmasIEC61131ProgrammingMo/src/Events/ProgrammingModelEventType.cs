@@ -153,6 +153,13 @@ namespace SyreLio.GmasIEC61131Programming.Model.Events
         /// </summary>
         FindFolderInTheTree,
         StructuresUpdateOnTree,
-        FunctionBlockUpdateOnTree
+        FunctionBlockUpdateOnTree,
+        /// <summary>
+        /// The project was saved (raised after ProjectSave has been waited on).
+        /// </summary>
+        ProjectSaved,
+        IsApplicationRunning,
+        ChangingApplicationStatusSucceeded,
+        SetConditionalPoints
     }
 }

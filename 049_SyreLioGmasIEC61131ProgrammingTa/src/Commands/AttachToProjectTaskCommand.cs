@@ -23,7 +23,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Commands
             if (!context.Project.IsProjectOpened) return false;
             if (!context.Project.IsProjectCanBeConnected)return false;
             // A project with static configuration cannot be attached to.
-            if (context.Project.ProjectConfiguration == Model.ProjectConfiguration.Static)	return false;
+            if (context.Project.ProjectConfiguration == Model.ProjectConfiguration.Release)	return false;
             if (context.Project.IsProjectConnected)	return false;
 
             var toolModel = context.EventPublisher as IToolModel;
@@ -35,7 +35,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Commands
             // On targets with the enhanced IEC runtime, the command stays disabled while any
             // runtime type is already running.
             if (MaestroTargetHelper.IsEnhancedIECRuntimeSupported(toolModel.SelectedTarget)
-                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.None)
+                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.Straton)
                 return false;
 
 

@@ -31,7 +31,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Commands
 
             // Disabled while an enhanced IEC runtime of any type is already running on the target.
             if (MaestroTargetHelper.IsEnhancedIECRuntimeSupported(toolModel.SelectedTarget)
-                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.None)
+                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.Straton)
                 return false;
 
             return true;

@@ -26,13 +26,13 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Commands
             if (!context.Project.IsProjectOpened) return false;
             if (!context.Project.IsProjectCanBeConnected) return false;
             // A static project configuration cannot be debugged.
-            if (context.Project.ProjectConfiguration == Model.ProjectConfiguration.Static) return false;
+            if (context.Project.ProjectConfiguration == Model.ProjectConfiguration.Release) return false;
 
             var toolModel = context.EventPublisher as IToolModel;
             if (toolModel == null || toolModel.SelectedTarget == null || MaestroHelper.IsGmasDisconnected(toolModel.SelectedTarget)) return false;
 
             if (MaestroTargetHelper.IsEnhancedIECRuntimeSupported(toolModel.SelectedTarget)
-                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.None)
+                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.Straton)
                 return false;
 
             // When not connected, this command handles the whole start sequence itself.

@@ -27,7 +27,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Commands
                 || MaestroHelper.IsGmasDisconnected(toolModel.SelectedTarget)) return false;
 
             if (MaestroTargetHelper.IsEnhancedIECRuntimeSupported(toolModel.SelectedTarget)
-                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.None)
+                && MaestroTargetHelper.GetCurrentlyRunningIECRuntimeType(toolModel.SelectedTarget, false) != IECRuntimeType.Straton)
                 return false;
 
             // While connected, this command is enabled only for a suspended application that is

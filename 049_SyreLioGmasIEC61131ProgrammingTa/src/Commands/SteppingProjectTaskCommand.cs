@@ -19,7 +19,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Commands
             if (!context.Project.IsProjectOpened) return false;
             if (!context.Project.IsProjectCanBeConnected) return false;
             // Stepping is not offered for a static project configuration.
-            if (context.Project.ProjectConfiguration == Model.ProjectConfiguration.Static) return false;
+            if (context.Project.ProjectConfiguration == Model.ProjectConfiguration.Release) return false;
             if (context.Project.IsProjectNotConnected) return false;
                         
             return (context.Project.IsProjectApplicationInBreakpoint

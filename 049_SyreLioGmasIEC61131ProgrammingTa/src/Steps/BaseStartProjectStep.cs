@@ -26,8 +26,8 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Steps
 
 			// Any running debug session is stopped before online debugging mode is enabled for the
 			// new start.
-			context.FireEventCrossThread(ProgrammingModelEventType.StopDebugging, false);
-			context.FireEventCrossThread(ProgrammingModelEventType.EnableOnlineDebuggingMode, true);
+			context.FireEventCrossThread(ProgrammingModelEventType.EnableDebuggingProject, false);
+			context.FireEventCrossThread(ProgrammingModelEventType.EnableDebuggingProject, true);
 
 			if (!StartApplication(context))
 			{

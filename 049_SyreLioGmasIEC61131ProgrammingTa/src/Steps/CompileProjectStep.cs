@@ -23,7 +23,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Steps
 			}
 
 			context.Project.StartSaving();
-			context.FireEventCrossThread(ProgrammingModelEventType.Saving, context.Project);
+			context.FireEventCrossThread(ProgrammingModelEventType.ProjectSave, context.Project);
 			// Waits up to 100 for the save to finish so the compiler sees the saved project.
 			context.Project.WaitForSaving(100);
 
@@ -35,13 +35,13 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Steps
 				switch (context.Project.CompileProject(((IOutputOwner)context.EventPublisher).OutputBuildHandle))
 				{
 					case CompilationResult.Failed:
-						context.FireEventCrossThread(ProgrammingModelEventType.CompilationFailed);
+						context.FireEventCrossThread(ProgrammingModelEventType.ProjectCompilationFailed);
 						return false;
-					case CompilationResult.Success:
-						context.FireEventCrossThread(ProgrammingModelEventType.CompilationSucceeded);
+					case CompilationResult.OK:
+						context.FireEventCrossThread(ProgrammingModelEventType.ProjectCompilationSucceeded);
 						return true;
-					case CompilationResult.SuccessWithWarnings:
-						context.FireEventCrossThread(ProgrammingModelEventType.CompilationSucceededWithWarnings);
+					case CompilationResult.UpToDate:
+						context.FireEventCrossThread(ProgrammingModelEventType.ProjectUpToDate);
 						return true;
 				}
 			}

@@ -23,12 +23,12 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Steps
 
         protected virtual bool PerformResuming(OngoingTaskContext context)
         {
-            context.PrintMessage(Resources.Steps_Application_resuming, ProgrammingModelEventType.Build);
+            context.PrintMessage(Resources.Steps_Application_resuming, ProgrammingModelEventType.BuildOutputMessage);
             // A failed resume also disconnects the project, so the task does not leave a
             // half-connected session behind.
             if (!context.Project.ResumeApplicationThreadSafe(context.EventPublisher))
             {
-                context.PrintMessage(Resources.Steps_Application_can_t_be_resumed, ProgrammingModelEventType.Build);
+                context.PrintMessage(Resources.Steps_Application_can_t_be_resumed, ProgrammingModelEventType.BuildOutputMessage);
                 context.Project.DisconnectProjectCrossThread(context.EventPublisher);
                 return false;
             }

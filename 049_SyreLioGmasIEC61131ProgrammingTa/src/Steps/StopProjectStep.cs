@@ -83,7 +83,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Steps
                         string.Format(Resources.Steps_Target_, context.Project.TargetAddress)))
                 {
                     // A declined stop aborts the task and disconnects the project.
-                    context.PrintMessage(Resources.Steps_Task_aborted, ProgrammingModelEventType.Build);
+                    context.PrintMessage(Resources.Steps_Task_aborted, ProgrammingModelEventType.BuildOutputMessage);
                     context.Project.DisconnectProjectCrossThread(context.EventPublisher);
 
                     return false;

@@ -3,6 +3,7 @@ using SyreLio.GmasIEC61131Programming.Tasks.Transitions;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
 {
@@ -82,11 +83,11 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
             // still calls the base hook.
             if (Project != null && EventPublisher != null)
             {
-                Context.FireEventCrossThread(ProgrammingModelEventType.Compile);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectBuilding);
                 // Saving is started before the save event and then waited on with a bound of 100,
                 // so the build sees the saved sources.
                 Project.StartSaving();
-                Context.FireEventCrossThread(ProgrammingModelEventType.SaveProject,Project);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectSave,Project);
                 Project.WaitForSaving(100);
                 Context.FireEventCrossThread(ProgrammingModelEventType.ProjectSaved,Project);
             }
@@ -99,18 +100,18 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
             if (Project != null && EventPublisher != null)
             {
                 Project.RefreshProjectStatusCrossThread(EventPublisher);
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
 
                 // The state is refreshed first, so this check reads the state after attaching and
                 // not the state from before.
-                if (Project.AppStatus == ApplicationStatus.Stepping)
+                if (Project.AppStatus == (uint)K5Constants.Application.APP_IN_BREAKPOINT)
                 {
                     Project.FireProjectStatusEventSteppingEx(500);
                     Context.PrintRuntimeMessage(Resources.Tasks_Application_resumed);
                 }
                 else
                 {
-                    Context.FireEventCrossThread(ProgrammingModelEventType.StartDebug);
+                    Context.FireEventCrossThread(ProgrammingModelEventType.ProjectDebugging);
                     Context.PrintRuntimeMessage(Resources.Tasks_Application_debugging_started);
 
                 }
@@ -133,11 +134,11 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
                 Project.SetForceToStopDebugging();
                 Context.FireEventCrossThread(ProgrammingModelEventType.SetConditionalPoints, false);
 
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
 
-                Context.FireEventCrossThread(ProgrammingModelEventType.StopDebug);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
 
-                Context.PrintMessage(string.Format(Resources.Tasks_Attachment_failed, Project.Name),ProgrammingModelEventType.ProjectPending);
+                Context.PrintMessage(string.Format(Resources.Tasks_Attachment_failed, Project.Name),ProgrammingModelEventType.RuntimeOutputMessage);
 
             }
 

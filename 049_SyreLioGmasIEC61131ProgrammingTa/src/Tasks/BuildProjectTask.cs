@@ -75,13 +75,13 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
 			// Toolbar stays blocked until success or failure unblocks it.
 			if (Project != null && EventPublisher != null)
 			{
-				Context.FireEventCrossThread(ProgrammingModelEventType.BlockToolbarting);
+				Context.FireEventCrossThread(ProgrammingModelEventType.AccessDenied);
 
 				Project.StartSaving();
-				Context.FireEventCrossThread(ProgrammingModelEventType.Saving, Project);
+				Context.FireEventCrossThread(ProgrammingModelEventType.ProjectSave, Project);
 				Project.WaitForSaving(100);
 
-				Context.FireEventCrossThread(ProgrammingModelEventType.Compilation, Project);
+				Context.FireEventCrossThread(ProgrammingModelEventType.ProjectBuilding, Project);
 			}
 			base.OnTaskStarted();
 		}
@@ -96,8 +96,8 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
 				{
 					Project.DisconnectProjectCrossThread(EventPublisher);
 				}
-				Context.FireEventCrossThread(ProgrammingModelEventType.UnblockToolbar);
-				Context.FireEventCrossThread(ProgrammingModelEventType.UnblockMonitoring);
+				Context.FireEventCrossThread(ProgrammingModelEventType.AccessAllowed);
+				Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
 				Context.PrintBuildMessage(Resources.Tasks_Build_successful);
 			}
 			base.OnTaskSucceeded();
@@ -111,8 +111,8 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
 				{
 					Project.DisconnectProjectCrossThread(EventPublisher);
 				}
-				Context.FireEventCrossThread(ProgrammingModelEventType.UnblockToolbar);
-				Context.FireEventCrossThread(ProgrammingModelEventType.UnblockMonitoring);
+				Context.FireEventCrossThread(ProgrammingModelEventType.AccessAllowed);
+				Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
 				Context.PrintBuildMessage(Resources.Tasks_Build_failed);
 			}
 			base.OnTaskFailed();

@@ -91,7 +91,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
         /// Output goes both to the event channel and to the project's own log when a project
         /// exists.
         /// </summary>
-        public void PrintMessage(string message, ProgrammingModelEventType eventType = ProgrammingModelEventType.PrintMessageToOutput)
+        public void PrintMessage(string message, ProgrammingModelEventType eventType = ProgrammingModelEventType.OutputMessage)
         {
             FireEventCrossThread(eventType, message);
             if (Project != null)
@@ -102,12 +102,12 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
 
         public void PrintRuntimeMessage(string message)
         {
-            PrintMessage(message, ProgrammingModelEventType.PrintRuntimeMessageToOutput);
+            PrintMessage(message, ProgrammingModelEventType.RuntimeOutputMessage);
         }
 
         public void PrintBuildMessage(string message)
         {
-            PrintMessage(message, ProgrammingModelEventType.PrintBuildMessageToOutput);
+            PrintMessage(message, ProgrammingModelEventType.BuildOutputMessage);
         }
     }
 }

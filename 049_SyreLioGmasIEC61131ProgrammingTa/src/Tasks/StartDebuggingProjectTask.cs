@@ -3,6 +3,7 @@ using SyreLio.GmasIEC61131Programming.Tasks.Transitions;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
@@ -114,19 +115,19 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
             if (Project != null && EventPublisher != null)
             {
                 Project.RefreshProjectStatusCrossThread(EventPublisher);
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
 
                 // The state is refreshed just above, so a program that stops at a breakpoint at
                 // once is reported as resumed and not as debugging started.
-                if (Project.AppStatus == ApplicationStatus.Stepping )
+                if (Project.AppStatus == (uint)K5Constants.Application.APP_IN_BREAKPOINT )
                 {
                     Project.FireProjectStatusEventSteppingEx(500);
-                    Context.PrintMessage(Resources.Tasks_Application_resumed,ProgrammingModelEventType.ProjectPending);
+                    Context.PrintMessage(Resources.Tasks_Application_resumed,ProgrammingModelEventType.RuntimeOutputMessage);
                 }
                 else
                 {
-                    Context.FireEventCrossThread(ProgrammingModelEventType.StartDebug);
-                    Context.PrintMessage(Resources.Tasks_Application_debugging_started,ProgrammingModelEventType.ProjectPending);
+                    Context.FireEventCrossThread(ProgrammingModelEventType.ProjectDebugging);
+                    Context.PrintMessage(Resources.Tasks_Application_debugging_started,ProgrammingModelEventType.RuntimeOutputMessage);
                 }
             }
             base.OnTaskSucceeded();
@@ -145,12 +146,12 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
                 }
                 Project.SetForceToStopDebugging();
                 Context.FireEventCrossThread(ProgrammingModelEventType.SetConditionalPoints, false);
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
 
 
-                Context.FireEventCrossThread(ProgrammingModelEventType.StopDebug);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
 
-                Context.PrintMessage(Resources.Tasks_Application_debugging_failed, ProgrammingModelEventType.ProjectPending);
+                Context.PrintMessage(Resources.Tasks_Application_debugging_failed, ProgrammingModelEventType.RuntimeOutputMessage);
 
             }
 

@@ -87,9 +87,9 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
         {
             if (Project != null && EventPublisher != null)
             {
-                Context.FireEventCrossThread(ProgrammingModelEventType.Compile);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectBuilding);
                 Project.StartSaving();
-                Context.FireEventCrossThread(ProgrammingModelEventType.SaveProject,Project);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectSave,Project);
                 // The save is waited on with a bound of 100 before the build goes on, as in
                 // attach.
                 Project.WaitForSaving(100);
@@ -104,8 +104,8 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
             if (Project != null && EventPublisher != null)
             {
                 Context.PrintBuildMessage(Resources.Tasks_Application_started);
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
-                Context.FireEventCrossThread(ProgrammingModelEventType.Started);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectRunning);
             }
 
             base.OnTaskSucceeded();
@@ -124,8 +124,8 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
                 }
                 Context.FireEventCrossThread(ProgrammingModelEventType.SetConditionalPoints, false);
 
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
-                Context.FireEventCrossThread(ProgrammingModelEventType.StopDebug);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
                 Context.PrintBuildMessage(Resources.Tasks_Application_start_failed);
 
             }

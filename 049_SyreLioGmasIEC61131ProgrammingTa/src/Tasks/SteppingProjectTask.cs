@@ -1,6 +1,7 @@
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
 {
@@ -42,18 +43,18 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
                 Project.RefreshProjectStatusCrossThread(EventPublisher);
                 switch (Project.AppStatus)
                 {
-                    case ApplicationStatus.Running:
-                        EventPublisher.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.StartDebug, null, true);
+                    case (uint)K5Constants.Application.APP_IN_RUN:
+                        EventPublisher.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.ProjectDebugging, null, true);
                         break;
 
                     // Both stepping and stopped resolve step points, so the current position is
                     // shown again.
-                    case ApplicationStatus.Stepping:
-                        EventPublisher.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.ResolveStepPoints, new DebuggingParams(DebuggingEvent.Started, string.Empty), true);
+                    case (uint)K5Constants.Application.APP_IN_BREAKPOINT:
+                        EventPublisher.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.ProjectStepping, new DebuggingParams(DebuggingEvent.SetStepPos, string.Empty), true);
                         break;
 
-                    case ApplicationStatus.Stopped:
-                        EventPublisher.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.ResolveStepPoints, new DebuggingParams(DebuggingEvent.Started, string.Empty), true);
+                    case (uint)K5Constants.Application.APP_SUSPENDED:
+                        EventPublisher.FireProgrammingModelEventCrossThread(ProgrammingModelEventType.ProjectStepping, new DebuggingParams(DebuggingEvent.SetStepPos, string.Empty), true);
                         break;
 
                     // Any other state is only reported, using the task title and the parsed state.

@@ -58,7 +58,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
             if (Project!=null && EventPublisher != null)
             {
                 Context.PrintRuntimeMessage(string.Format(Resources.Tasks_Project_was_forced_to_begin_stop_sequence, Project.Name));
-                Context.FireEventCrossThread(ProgrammingModelEventType.Compile);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectBuilding);
             }
 
             base.OnTaskStarted();
@@ -70,10 +70,10 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
             {
                 Context.PrintRuntimeMessage(Resources.Tasks_Application_stopped);
                 Project.FireProjectStatusEventResetStepPos();
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
-                Context.FireEventCrossThread(ProgrammingModelEventType.StopDebug);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
 
-                Context.FireEventCrossThread(ProgrammingModelEventType.Stopped);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
             }
 
             base.OnTaskSucceeded();
@@ -94,10 +94,10 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
                 }
                 
                 Project.FireProjectStatusEventResetStepPos();
-                Context.FireEventCrossThread(ProgrammingModelEventType.RefreshProjectStatus);
-                Context.FireEventCrossThread(ProgrammingModelEventType.StopDebug);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
 
-                Context.FireEventCrossThread(ProgrammingModelEventType.Stopped);
+                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectEditing);
 
             }
             base.OnTaskFailed();

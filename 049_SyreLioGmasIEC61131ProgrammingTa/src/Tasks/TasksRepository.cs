@@ -9,6 +9,16 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
         private TasksRepository()
         {
             tasks = new Dictionary<Type, OngoingTask>();
+            // One instance of each task; the task commands look them up by type name.
+            foreach (var task in new OngoingTask[]
+                {
+                    new AttachToProjectTask(), new BuildProjectTask(), new StartProjectTask(),
+                    new StartDebuggingProjectTask(), new StopProjectTask(), new SingleCycleProjectTask(),
+                    new StepIntoProjectTask(), new StepOverProjectTask(), new StepOutProjectTask()
+                })
+            {
+                tasks.Add(task.GetType(), task);
+            }
         }
 
         public static TasksRepository Instance => GetInstance();

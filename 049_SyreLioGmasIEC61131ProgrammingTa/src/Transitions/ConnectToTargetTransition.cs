@@ -36,7 +36,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 			{
 				return OngoingStatus.Failed;
 			}
-			ITargetModel target = programmingModeMaestro.GetRelevantTargetByAddress(context.Project);
+			var target = programmingModeMaestro.GetRelevantTargetByAddress(context.Project);
 			if (target == null)
 			{
 				return OngoingStatus.Failed;

@@ -2,6 +2,7 @@ using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
 using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 {
@@ -27,10 +28,10 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 			context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
 			switch (context.Project.ComStatus)
 			{
-				case OnProjectComStatus.Disconnected:
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_NOAPP:
 					return OngoingStatus.Continue;
-				case OnProjectComStatus.Error:
-					context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.CommunicationError);
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR:
+					context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.OutputMessage);
 					return OngoingStatus.Failed;
 				default:
 					return OngoingStatus.NeedToWait;

@@ -1,6 +1,7 @@
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
 using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 {
@@ -27,9 +28,9 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 			context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
 			switch (context.Project.ComStatus)
 			{
-				case OnProjectComStatus.Disconnected:
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_NOAPP:
 					return OngoingStatus.Continue;
-				case OnProjectComStatus.Error:
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR:
 					context.PrintBuildMessage(Resources.Transitions_Communication_error_Possible_IEC_Runtime_is_not_work);
 					return OngoingStatus.Failed;
 				default:

@@ -234,7 +234,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
             // instead of waiting.
             if (context.Project.ComStatus == 14)//Communication error. Possible IEC Runtime is not work.
             {
-                context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.PrintMessageToOutput);
+                context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.OutputMessage);
                 return OngoingStatus.Failed;
             }
             if(!CheckStatus(context, timeout))
@@ -286,7 +286,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
             context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
             if (context.Project.ComStatus == 14)//Communication error. Possible IEC Runtime is not work.
             {
-                context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.PrintMessageToOutput);
+                context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.OutputMessage);
                 return OngoingStatus.Failed;
             }
 

@@ -1,5 +1,6 @@
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 {
@@ -15,7 +16,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 
 		protected override bool IsProjectRunning(OngoingTaskContext context)
 		{
-			if (context.Project.AppStatus == (uint)GmasAppStatus.Breakpoint)
+			if (context.Project.AppStatus == (uint)K5Constants.Application.APP_IN_BREAKPOINT)
 				return true;
 
 			return base.IsProjectRunning(context);

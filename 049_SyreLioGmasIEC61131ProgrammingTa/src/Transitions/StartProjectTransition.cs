@@ -2,6 +2,7 @@ using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
 using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 {
@@ -27,14 +28,14 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 			context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
 			switch (context.Project.ComStatus)
 			{
-				case OnProjectComStatus.Connected:
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_OK:
 					if (!IsProjectRunning(context))
 					{
 						return OngoingStatus.NeedToWait;
 					}
 					return OngoingStatus.Continue;
-				case OnProjectComStatus.Error:
-					context.PrintMessage(Resources.Transitions_Communication_error_Possible_IEC_Runtime_is_not_work, ProgrammingModelEventType.CommunicationError);
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR:
+					context.PrintMessage(Resources.Transitions_Communication_error_Possible_IEC_Runtime_is_not_work, ProgrammingModelEventType.OutputMessage);
 					return OngoingStatus.Failed;
 				default:
 					return OngoingStatus.NeedToWait;
@@ -47,10 +48,10 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 		protected virtual bool IsProjectRunning(OngoingTaskContext context)
 		{
 			// The stepping-cycling state counts only when the project is in cycle-stepping mode.
-			if (context.Project.CycleSteppingMode && (context.Project.AppStatus == (uint)GmasAppStatus.RunCycleSteppingCycling))
+			if (context.Project.CycleSteppingMode && (context.Project.AppStatus == (uint)K5Constants.Application.APP_SUSPENDED))
 				return true;
 			
-			return (context.Project.AppStatus == (uint)GmasAppStatus.Running);
+			return (context.Project.AppStatus == (uint)K5Constants.Application.APP_IN_RUN);
 		}
 	}
 }

@@ -2,12 +2,13 @@ using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
 using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 {
 	/// <summary>
-	/// Continues while a running, breakpoint or cycle-stepping application exists, or when there is
-	/// no application at all.
+	/// Continues while a running, breakpoint or cycle-stepping application exists, or when another
+	/// project's application is on the target.
 	/// </summary>
 	public class StopProjectTransition : OngoingTransition
 	{
@@ -26,17 +27,16 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 			context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
 			switch (context.Project.ComStatus)
 			{
-				case OnProjectComStatus.Connected:
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_OK:
                     switch (context.Project.AppStatus)
 					{
-						case (uint)GmasAppStatus.Running:
-						case (uint)GmasAppStatus.Breakpoint:
-						case (uint)GmasAppStatus.RunCycleSteppingAfterCycle:
-						case (uint)GmasAppStatus.RunCycleSteppingCycling:
+						case (uint)K5Constants.Application.APP_IN_RUN:
+						case (uint)K5Constants.Application.APP_IN_BREAKPOINT:
+						case (uint)K5Constants.Application.APP_SUSPENDED:
 							return OngoingStatus.Continue;
                         // A crashed application is waited on until the remaining timeout drops to
                         // 100 or less, then the task continues anyway.
-                        case (uint)GmasAppStatus.RunCrashError:
+                        case (uint)K5Constants.Application.APP_STOPPED:
 							if (timeout <= 100)
 							{
 								return OngoingStatus.Continue;
@@ -45,9 +45,9 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 					}
 					// Any other application state while connected keeps waiting.
 					break;
-				case OnProjectComStatus.NoApplication:
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_OTHERAPP:
 					return OngoingStatus.Continue;
-				case OnProjectComStatus.Error:
+				case (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR:
 					context.PrintBuildMessage(Resources.Transitions_Communication_error_Possible_IEC_Runtime_is_not_work);
 					return OngoingStatus.Failed;
 			}
