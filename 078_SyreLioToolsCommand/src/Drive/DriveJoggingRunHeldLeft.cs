@@ -53,20 +53,19 @@ namespace SyreLio.Tools.Command.Drive
             // command, the same action type the right jog uses.
             switch (axisMotionToolModel.UnitMode)
             {
-                    case Model.UnitMode.mm:
-                    case Model.UnitMode.rot:
+                    case Model.UnitMode.PositionLoop:
                         driveModeAction = ActionsRepository.Instance.GetIAction(typeof (JoggingLeftStartAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;
-                    case Model.UnitMode.rpm:
+                    case Model.UnitMode.VelocityLoop:
                     driveModeAction = ActionsRepository.Instance.GetIAction(typeof(VelocityJoggingLeftStartAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;
-                    case Model.UnitMode.Nm:
+                    case Model.UnitMode.CurrentLoop:
                     driveModeAction = ActionsRepository.Instance.GetIAction(typeof(TorqueCommandAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;
-                    case Model.UnitMode.StepsPerSec:
+                    case Model.UnitMode.Stepper:
                     driveModeAction = ActionsRepository.Instance.GetIAction(typeof(StepperJoggingLeftStartAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;

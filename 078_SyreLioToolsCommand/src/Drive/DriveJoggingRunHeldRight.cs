@@ -52,20 +52,19 @@ namespace SyreLio.Tools.Command.Drive
             // Jogging right axis motion:
             switch (axisMotionToolModel.UnitMode)
             {
-                    case Model.UnitMode.mm:
-                    case Model.UnitMode.rot:
+                    case Model.UnitMode.PositionLoop:
                         driveModeAction = ActionsRepository.Instance.GetIAction(typeof (JoggingRightStartAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;
-                    case Model.UnitMode.rpm:
+                    case Model.UnitMode.VelocityLoop:
                     driveModeAction = ActionsRepository.Instance.GetIAction(typeof(VelocityJoggingRightStartAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;
-                    case Model.UnitMode.Nm:
+                    case Model.UnitMode.CurrentLoop:
                     driveModeAction = ActionsRepository.Instance.GetIAction(typeof(TorqueCommandAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;
-                    case Model.UnitMode.StepsPerSec:
+                    case Model.UnitMode.Stepper:
                     driveModeAction = ActionsRepository.Instance.GetIAction(typeof(StepperJoggingRightStartAction)) as
                                   IActionBaseExt<TargetModel>;
                     break;

@@ -46,7 +46,7 @@ namespace SyreLio.Tools.Command.Drive
             saveAxisMotionParametersActionAction.Execute(axisMotionToolModel);
 
             // Absolute 2 axis motion:
-            if (axisMotionToolModel.UnitMode == Model.UnitMode.mm || axisMotionToolModel.UnitMode == Model.UnitMode.rot)
+            if (axisMotionToolModel.UnitMode == Model.UnitMode.PositionLoop)
             {
                 IActionBaseExt<TargetModel> driveModeAction = ActionsRepository.Instance.GetIAction(
                     typeof (PositionAbsoluteBeginMotionAction)) as IActionBaseExt<TargetModel>;
@@ -54,7 +54,7 @@ namespace SyreLio.Tools.Command.Drive
                 driveModeAction.Execute(axisMotionToolModel.SelectedTarget);
             }
             //Steppers Absolute 2
-            else if (axisMotionToolModel.UnitMode == Model.UnitMode.StepsPerSec)
+            else if (axisMotionToolModel.UnitMode == Model.UnitMode.Stepper)
             {
                 IActionBaseExt<TargetModel> driveModeAction = ActionsRepository.Instance.GetIAction(
                     typeof(StepperPositionAbsoluteBeginMotionAction)) as IActionBaseExt<TargetModel>;

@@ -50,7 +50,7 @@ namespace SyreLio.Tools.Command.Drive
             saveAxisMotionParametersActionAction.Execute(axisMotionToolModel);
 
             // Relative left axis motion:
-            if (axisMotionToolModel.UnitMode == Model.UnitMode.mm || axisMotionToolModel.UnitMode == Model.UnitMode.rot)
+            if (axisMotionToolModel.UnitMode == Model.UnitMode.PositionLoop)
             {
                 IActionBaseExt<TargetModel> driveModeAction = ActionsRepository.Instance.GetIAction(
                     typeof (PositionRelativeLeftBeginMotionAction)) as IActionBaseExt<TargetModel>;
@@ -58,7 +58,7 @@ namespace SyreLio.Tools.Command.Drive
                 driveModeAction.Execute(axisMotionToolModel.SelectedTarget);
             }
             //Steppers Relative Left
-            else if (axisMotionToolModel.UnitMode == Model.UnitMode.StepsPerSec)
+            else if (axisMotionToolModel.UnitMode == Model.UnitMode.Stepper)
             {
                 IActionBaseExt<TargetModel> driveModeAction = ActionsRepository.Instance.GetIAction(
                     typeof(StepperRelativeLeftBeginMotionAction)) as IActionBaseExt<TargetModel>;

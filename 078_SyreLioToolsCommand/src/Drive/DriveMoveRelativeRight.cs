@@ -38,7 +38,7 @@ namespace SyreLio.Tools.Command.Drive
 
 		    // Position and UserDefined share one motion action; any other mode besides Stepper
 		    // starts no motion.
-		    if ((drive.UnitMode == UnitMode.Position) || (drive.UnitMode == UnitMode.UserDefined))
+		    if (drive.UnitMode == UnitMode.PositionLoop)
 		    {
 		        var action2 =ActionsRepository.Instance.GetIAction(typeof (PositionRelativeRightBeginMotionAction)) as IActionBaseExt<TargetModel>;
                 action2.Execute(drive.SelectedTarget);

@@ -39,9 +39,9 @@ namespace SyreLio.Tools.Command.Drive
 		    var sineTesterModel = motionTool as ISineTesterModel;
 		    // Only sine-tester tools whose drive is off get this preparation before switching on.
 		    if (sineTesterModel != null &&
-		        motionTool.DriveStatus == AxisState.Off)
+		        motionTool.DriveStatus == AxisState.Disabled)
 		    {
-                if (motionTool.UnitMode == UnitMode.Position)
+                if (motionTool.UnitMode == UnitMode.PositionLoop)
                 {
                     // In Position mode the sine test is configured only when the tool asks for it
                     // at motor-on.

@@ -109,7 +109,7 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
 
         public static void InitData(ModbusConfigurationGmasModel model)
         {
-            var coil = model.Data.FirstOrDefault(item => (item as ModbusHeaderDataUnit).DataType == GmasDataType.Register);
+            var coil = model.Data.FirstOrDefault(item => (item as ModbusHeaderDataUnit).DataType == GmasDataType.HoldingRegister);
 
             if (coil != null)
             {
@@ -117,7 +117,7 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                 {
                     GetDataAction.InitPrefixData(Model.Properties.Resources.Register_Prefix, item.Adress, item);
                     model.Registers.Add(item.Adress, new RegisterWraper(item.Inner) { CountInUse = 1 });
-                    item.DataType = GmasDataType.Register;
+                    item.DataType = GmasDataType.HoldingRegister;
                     item.Region = 4;
                 }
             }
@@ -196,7 +196,7 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                                        GmasDataType.Input, Properties.Resources.Input_Header,
                                        Properties.Resources.Input_Name);
             AddData<ShortDataUnit, short>(model, lst, Properties.Resources.Register_TableName,
-                                          GmasDataType.Register, Properties.Resources.Register_Header,
+                                          GmasDataType.HoldingRegister, Properties.Resources.Register_Header,
                                           Properties.Resources.Register_Name);
             AddData<FloatDataUnit, float>(model, lst, Properties.Resources.Float_TableName,
                                           GmasDataType.Float, Properties.Resources.Float_Header,
@@ -296,7 +296,7 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
             foreach (var row in groupedByRows)
             {
                 var shortDataUnit = new ShortDataUnit();
-                shortDataUnit.DataType = GmasDataType.Register;
+                shortDataUnit.DataType = GmasDataType.HoldingRegister;
                 shortDataUnit.Adress = startAdress + i++;
 
                 var aliasEl = row.First(el => el.Attribute("column_num").Value == "4");

@@ -234,22 +234,22 @@ namespace SyreLio.Tools.Command.ParamaterExplorer
                     else
                         communication.WriteGlobalParameterBase(Convert.ToDouble(value), index, 1, Convert.ToUInt32(parameterNumber));
                     break;
-                case ParametersGroupType.Group:
+                case ParametersGroupType.Axis:
                     var axes = maestroTarget.Axes;
                     GMASNetworkTargetModel axis = axes.FirstOrDefault(t => t.Name == rootName) as GMASNetworkTargetModel;
                     GMASParametersContainer.SetParameterValue(axis, arrIndex, parameterNumber, parameterType, value);
                     break;
 
-                case ParametersGroupType.Movement:
+                case ParametersGroupType.Vector:
                     var groups = maestroTarget.Groups;
                     GMASGroupTargetModel group = groups.FirstOrDefault(t => t.Name == rootName);
                     GroupParametersArgs[] groupArgs = GetGroupParametersArgs(group, parameterNumber, arrIndex,
                         value);
                     // If no group has this name, GetGroupParametersArgs returns null and
                     // group.MmcGroup throws.
-                    communication.WriteGroupParametersBase(group.MmcGroup, groupArgs);
+                    communication.WriteGroupParametersBase(group.MmcGroup, groupArgs, MC_EXECUTION_MODE.mcBlocking, (byte)groupArgs.Length);
                     break;
-                case ParametersGroupType.Axis:
+                case ParametersGroupType.DriveObject:
                     GMASNetworkTargetModel axisMod = maestroTarget.GetAxisByName(rootName);
                     if (axisMod != null)
                     {

@@ -40,14 +40,14 @@ namespace SyreLio.Tools.Command.ParamaterExplorer
                     drive = target as SingleAxisTargetModel;
                     if (drive != null)
                     {
-                        CommonFunctions.SVCommand(drive);
+                        Action.ParameterExplorer.CommonFunctions.SVCommand(drive);
                     }
                     else
                     {
                         gmas = target as MaestroTargetModel;
                         if (gmas != null)
                         {
-                            CommonFunctions.SaveParameters(gmas);
+                            Action.ParameterExplorer.CommonFunctions.SaveParameters(gmas);
                         }
                     }
                 }

@@ -39,7 +39,7 @@ namespace SyreLio.Tools.Command.ParameterExplorer
                         if (toolModel.SelectedModel.IsGmasTarget)
                         {
                             SaveGmasParametersToFileAction action = ActionsRepository.Instance.GetIAction(typeof(SaveGmasParametersToFileAction)) as SaveGmasParametersToFileAction;
-                            action.Execute(toolModel, autoSave: false);
+                            action.Execute(toolModel, isSaveAs: false);
                         }
                         else
                         {
