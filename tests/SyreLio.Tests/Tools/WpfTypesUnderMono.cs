@@ -5,13 +5,16 @@ using System.Reflection.Emit;
 namespace SyreLio.Tests.Tools
 {
     /// <summary>
-    /// Mono has no PresentationFramework. Tool and settings models only name System.Windows.Window
-    /// and WindowState, so those two in an in-memory assembly let them load. They are registered
-    /// when the test assembly loads, before any test method names a model type.
+    /// Mono has no PresentationFramework or PresentationCore. Tool and settings models only name
+    /// System.Windows.Window and WindowState, property items (017) Data.IValueConverter, and
+    /// EtherCAT slave slots (035) PresentationCore's DragDropEffects, so those in in-memory
+    /// assemblies let them load. They are registered when the test assembly loads, before any test
+    /// method names a model type.
     /// </summary>
     static class WpfTypesUnderMono
     {
         static Assembly _framework;
+        static Assembly _core;
 
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
@@ -23,8 +26,19 @@ namespace SyreLio.Tests.Tools
             var state = module.DefineEnum("System.Windows.WindowState", TypeAttributes.Public, typeof(int));
             state.DefineLiteral("Normal", 0); state.DefineLiteral("Minimized", 1); state.DefineLiteral("Maximized", 2);
             state.CreateType();
+            var converter = module.DefineType("System.Windows.Data.IValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
+            foreach (var name in new[] { "Convert", "ConvertBack" })
+                converter.DefineMethod(name, MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot,
+                    typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(System.Globalization.CultureInfo) });
+            converter.CreateType();
             _framework = builder;
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) => e.Name.StartsWith("PresentationFramework,") ? _framework : null;
+            var core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
+            var effects = core.DefineDynamicModule("PresentationCore").DefineEnum("System.Windows.DragDropEffects", TypeAttributes.Public, typeof(int));
+            effects.DefineLiteral("None", 0); effects.DefineLiteral("Copy", 1); effects.DefineLiteral("Move", 2); effects.DefineLiteral("Link", 4);
+            effects.CreateType();
+            _core = core;
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+                e.Name.StartsWith("PresentationFramework,") ? _framework : e.Name.StartsWith("PresentationCore,") ? _core : null;
         }
     }
 }

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DraleLix.GMAS.MMCLibDotNET;
+using SyreLio.Communication.Base;
+using SyreLio.Communication.GMAS;
+using SyreLio.Controller.Action;
+using SyreLio.Controller.Command;
+using SyreLio.GmasScriptManager.Command;
+using SyreLio.GmasScriptManager.Command.RunCommands;
+using SyreLio.GmasScriptManager.Model;
+using SyreLio.Main.Model;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tools.Model;
+using SyreLio.Workspace.Action;
+using Xunit;
+
+namespace SyreLio.Tests.ScriptManager
+{
+    /// <summary>
+    /// Saving the script and loading it back is not part of this test: under Mono, XamlServices
+    /// (SaveScriptModelToFile, LoadScriptFileCommand) fails before it reads or writes anything,
+    /// since Mono's System.Xaml and WindowsBase both map the xaml namespace to the CLR namespace
+    /// System.Windows.Markup and Mono's XamlSchemaContext adds that key twice.
+    /// </summary>
+    public class ControllerScriptTests
+    {
+        [Fact]
+        public void AScriptOfPowerOnAndMoveAbsoluteRunsOnTheControllerAndMovesTheAxis()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var thread = new GmasScriptRunningThread();
+            try
+            {
+                var workspace = MainModel.Instance.Workspace;
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+                var controller = (MaestroTargetModel)workspace.Targets.Single();
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+                // The command that finds a network axis's controller (092
+                // GetMaestroNetworkTargetModelParentCommand) is in a part that is not built yet.
+                drive.Parent = controller;
+
+                // The workspace holds the controller's resources (none yet): no conflict dialog.
+                controller.Parameters.ResID = "0";
+                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                Assert.True(controller.Connected);
+                var comm = (IGMASCommunication)controller.Communication;
+                var error = new GMAS_ERROR();
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ChangeToOperationMode(ref error));
+                // As the bulk reading thread does when the controller reports mode 0.
+                int mode;
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.GetGMASOperationMode(out mode, ref error));
+                controller.IsOperationalMode = mode == 0;
+                double start;
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out start, ref error));
+
+                // The tool on the controller, as its view sets it up: the controller's axes, the
+                // running thread on the tool's runtime, and the panel following run and stop.
+                var tool = (GmasScriptManagerToolModel)ToolModelFactory.Instance.GetToolModel("GmasScriptManagerToolModel");
+                tool.SelectedTarget = controller;
+                var axes = new TargetModelsCollection();
+                workspace.Targets.GetMaestroChildren(controller.Name, ref axes);
+                tool.UpdateAxisTargets(axes);
+                tool.Visible = true;
+                thread.Start(tool.RuntimeModel);
+                tool.StartRunning += delegate { };
+                tool.StopRunning += delegate { };
+                Assert.Same(drive, tool.SelectedAxisTarget);
+
+                // The two commands picked from the axis commands and added, then the move's target.
+                var add = CommandRepository.Instance.GetCommand(typeof(AddScriptCommandCommand));
+                tool.AvailableCommand = tool.AxisCommandRepository.FindCommandByID("PowerOnCommand");
+                add.Execute(tool);
+                tool.AvailableCommand = tool.AxisCommandRepository.FindCommandByID("MoveAbsoluteCommand");
+                add.Execute(tool);
+                Assert.Equal(new[] { "Power On", "Move Absolute" }, tool.ScriptModel.CommandList.Select(c => c.Name));
+                tool.ScriptModel.CommandList[1].PropertyList.Single(p => p.Name == "Position").SetValue(start + 250.0);
+
+                var run = CommandRepository.Instance.GetCommand(typeof(RunScriptCommand));
+                ((ICommandWithToolModel)run).ToolModel = tool;
+                Assert.True(run.CanExecute(tool));
+                run.Execute(tool);
+                Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop, TimeSpan.FromSeconds(20)));
+
+                double position;
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out position, ref error));
+                Assert.Equal(start + 250.0, position);
+            }
+            finally
+            {
+                thread.Stop();
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
