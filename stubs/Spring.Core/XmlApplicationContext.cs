@@ -67,7 +67,7 @@ namespace Spring.Context.Support
         {
             lock (_lock)
             {
-                return _definitions.Where(d => type.IsAssignableFrom(TryResolveType(d.TypeName)))
+                return _definitions.Where(d => IsOfType(d.TypeName, type))
                     .Select(d => d.Names[0]).ToArray();
             }
         }
@@ -391,13 +391,13 @@ namespace Spring.Context.Support
             return type;
         }
 
-        /// <summary>The type, or null where it can't be loaded here (a definition whose type
-        /// can't be loaded is of no type asked for).</summary>
-        private Type TryResolveType(string typeName)
+        /// <summary>Whether the named type is the type asked for or derives from it; a type that can't
+        /// be loaded here is of no type asked for.</summary>
+        private bool IsOfType(string typeName, Type type)
         {
-            try { return ResolveType(typeName); }
-            catch (TypeLoadException) { return null; }
-            catch (IOException) { return null; }
+            try { return type.IsAssignableFrom(ResolveType(typeName)); }
+            catch (TypeLoadException) { return false; }
+            catch (IOException) { return false; }
         }
 
         private static int TopLevelComma(string typeName)
