@@ -18,5 +18,12 @@ namespace SyreLio.ErrorMapping.View.Action
             get { return (ParametersToolModelExtended)GetValue(VMProperty); }
             set { SetValue(VMProperty, value); }
         }
+
+        /// <summary>
+        /// The action only carries VM to the button; its click runs nothing here.
+        /// </summary>
+        protected override void Invoke(object parameter)
+        {
+        }
     }
 }

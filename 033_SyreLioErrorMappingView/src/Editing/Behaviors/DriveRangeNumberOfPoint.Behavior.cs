@@ -198,7 +198,7 @@ namespace SyreLio.ErrorMapping.View.Editing.Behaviors
         private void DisplayMessageNumberOfPointsChanged(int minPoints, int maxPoints, int baseValue, int actualValue)
         {
             System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.DataBind,
-                                                       new Action(
+                                                       new System.Action(
                                                            () =>
                                                            {
                                                                var title = Resources.InvalidNumberOfPointsTitle;
