@@ -49,7 +49,10 @@ namespace SyreLio.Tools.Model
         Enable,
         Disconnected,
         Stopping,
-        InMotion
+        InMotion,
+        AxisStateStarting,
+        DataLoad,
+        NotInUse
     }
 
     public delegate void SubToolModelsChangeHandler(object sender, SubToolModelsChangedEventArgs eventArgs);

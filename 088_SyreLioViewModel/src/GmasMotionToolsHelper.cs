@@ -58,11 +58,11 @@ namespace SyreLio.View.Model
                 else
                 {
                     int counter = 0;
-                    // Only GALLEREX_GMAS axes get a column. E.g. 3 axes, 2 of that type, plus 1
+                    // Only ds402 axes get a column. E.g. 3 axes, 2 of that type, plus 1
                     // group gives 3 columns.
                     foreach (var axis in maestro.Axes)
                     {
-                        if (axis.DeviceType == DeviceTypeEnum.GALLEREX_GMAS)
+                        if (axis.DeviceType == DeviceTypeEnum.ds402)
                             counter++;
                     }
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Communication.Base.Device;
-using SyreLio.Core.Common;
 using SyreLio.Core.Controls;
 using SyreLio.Core;
 using SyreLio.Core.Base;
@@ -13,13 +11,10 @@ using SyreLio.Main.Model;
 using SyreLio.Communication.Base;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.View.Model.GMAC;
 using System.Security.Permissions;
 using SyreLio.Settings.Model;
 using SyreLio.Tools.Command.GMAS;
-using SyreLio.Tools.Model.Actions;
 using SyreLio.Tools.Model.MultiAxesMotion;
-using SyreLio.Workspace.Action.CommonWizards;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Workspace.Model;
 using SyreLio.Tools.Model;
@@ -328,7 +323,7 @@ namespace SyreLio.View.Model.Common
             if (eventArgs.OldTarget != null && eventArgs.OldTarget is MaestroTargetModel)
             {
                 ((eventArgs.OldTarget as MaestroTargetModel).AxesChangedEvent) -= new EventHandler(MaestroMultiAxesMotionToolViewModel_AxesChangedEvent);
-                (((eventArgs.OldTarget as MaestroTargetModel) as TargetModel).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged));
+                ((eventArgs.OldTarget as MaestroTargetModel) as TargetModel).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
             }
             if (eventArgs.NewTarget is MaestroTargetModel)
             {

@@ -8,15 +8,10 @@ using SyreLio.Controller.Action;
 using SyreLio.ErrorProcessing;
 using SyreLio.Tools.Action;
 using SyreLio.Tools.Action.DriveCommands;
-using SyreLio.Tools.Action.RecorderToolCommands;
 using SyreLio.Tools.Command.Drive;
-using SyreLio.Tools.Command.MotionRecorderTool;
-using SyreLio.Tools.Command.MultiAxesMotion;
 using SyreLio.Tools.Model.MultiAxesMotion;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
-using SyreLio.Tools.Model.Internal;
-using SyreLio.Tools.Model.Recorder;
 using SyreLio.Target.Model;
 
 using DraleLix.Common.EASComponents;
@@ -24,12 +19,8 @@ using DraleLix.GMAS.MMCLibDotNET;
 
 using SyreLio.Core.Model;
 
-using SyreLio.Core.UI.WPF.UIInfraStructure.Services;
 using SyreLio.Tools.Model.Drive;
 using SyreLio.Main.Model;
-using SyreLio.Target.Model.TargetDevices.CiA402;
-using SyreLio.Tools.Command.PositionProfile;
-using SyreLio.Workspace.Action.WorkspaceActions;
 using SyreLio.Workspace.Model;
 using SyreLio.Communication.Drive;
 using SyreLio.Core.UI.WPF.ViewModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Workspace.Action.CommonWizards;
 using SyreLio.Workspace.Action.ErrorHandling;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.Attributes;

@@ -1,7 +1,5 @@
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.Drive;
-using SyreLio.Workspace.Action.CommonWizards;
-using SyreLio.Core.Common;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Practices.Prism.Regions;
 namespace SyreLio.View.Model.Drive

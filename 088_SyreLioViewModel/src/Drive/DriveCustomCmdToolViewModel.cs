@@ -10,12 +10,10 @@ using System.IO;
 using SyreLio.Communication.Base;
 using System.Xml.Serialization;
 using SyreLio.Workspace.Model;
-using SyreLio.ErrorProcessing.Exceptions;
 using SyreLio.Core.Model;
 using SyreLio.ErrorProcessing;
 using SyreLio.Tools.Model;
 using SyreLio.Target.Model;
-using SyreLio.Tools.Model.CustomCommands.StructureElements;
 using SyreLio.Core.Base.CustomCommands;
 
 

@@ -61,7 +61,7 @@ namespace SyreLio.View.Model.Drive
             {
                 var realAxisModel = baseAxis as AxisMotionToolModel;
                 if (realAxisModel != null && Equals(realAxisModel.SelectedTarget, targetModel))
-                    realAxisModel.DriveStatus = AxisState.Disconnect;
+                    realAxisModel.DriveStatus = AxisState.Disconnected;
             }
         }
 

@@ -42,7 +42,7 @@ namespace SyreLio.View.Model.Drive
             {
                 return;
             }
-            if (data.CommunicationEventType == Communication.Base.CommunicationEventType.Disconect &&
+            if (data.CommunicationEventType == Communication.Base.CommunicationEventType.Disconnect &&
                 Equals(_toolModel.SelectedTarget, targetModel))
             {
                 _toolModel.ClearParameters();

@@ -40,8 +40,8 @@ namespace SyreLio.View.Model.Drive
 
         public SingleAxisMotionViewModel() : base()
         {
-            SingleJoggingRunHeldLeft = new SingleJoggingRunHeldLeft();
-            SingleJoggingRunHeldRight = new SingleJoggingRunHeldRight();
+            SingleJoggingRunHeldLeft = new DriveJoggingRunHeldLeft();
+            SingleJoggingRunHeldRight = new DriveJoggingRunHeldRight();
             SingleTorqueCommand1 = new SingleTorqueCommand1();
             SingleTorqueCommand2 = new SingleTorqueCommand2();
             SingleTorqueCommand3 = new SingleTorqueCommand3();
@@ -396,10 +396,10 @@ namespace SyreLio.View.Model.Drive
         /// </summary>
         private static bool IsDrive(TargetType type)
         {
-            return type == TargetType.DigitalINOUTmmc ||
-                   type == TargetType.DigitalINmmc ||
-                   type == TargetType.DigitalOUTmmc ||
-                   type == TargetType.AnalogOUTmmc;
+            return type == TargetType.DriveSimpleIQ ||
+                   type == TargetType.DriveNG ||
+                   type == TargetType.DriveNGGMASHost ||
+                   type == TargetType.DriveSimpleIQGMASHost;
         }
 
         private void _toolModel_SelectedTargetChanged(object sender, TargetSelectionEventArgs eventArgs)
@@ -417,11 +417,11 @@ namespace SyreLio.View.Model.Drive
                 }
                 else
                 {
-                    foreach (var target in MainModel.Instance.Workspace.Targets)
+                    foreach (var workspaceTarget in MainModel.Instance.Workspace.Targets)
                     {
-                        if (IsDrive(target.TargetType))
+                        if (IsDrive(workspaceTarget.TargetType))
                         {
-                            newTarget = target;
+                            newTarget = workspaceTarget;
                             break;
                         }
                     }
@@ -493,7 +493,7 @@ namespace SyreLio.View.Model.Drive
         /// </summary>
         private void NewTarget_CommunicationEvent(CommunicationEventData data)
         {
-            if (data.CommunicationEventType == CommunicationEventType.TargetConnected &&
+            if (data.CommunicationEventType == CommunicationEventType.Connect &&
                 data.TargetModel != null && data.TargetModel == _toolModel.SelectedTarget)
             {
                 IsVersionSupportDetectionLimits = _toolModel.SelectedDrive.IsHasDetectionLimits();
@@ -568,24 +568,24 @@ namespace SyreLio.View.Model.Drive
             var condition1 = !target.Connected || target.FirmwareMainVersion >= NotationConventions.LorvolinIncrementalFirmwareVersion;
             if (condition1)
             {
-                addHomingMethodValue(HomingMethodEnum.MH_PosDir);
-                addHomingMethodValue(HomingMethodEnum.MH_NegDir);
+                addHomingMethodValue(HomingMethodEnum.HomingOnBlock1);
+                addHomingMethodValue(HomingMethodEnum.HomingOnBlock2);
             }
             else
             {
-                removeHomingMethodValue(HomingMethodEnum.MH_PosDir);
-                removeHomingMethodValue(HomingMethodEnum.MH_NegDir);
+                removeHomingMethodValue(HomingMethodEnum.HomingOnBlock1);
+                removeHomingMethodValue(HomingMethodEnum.HomingOnBlock2);
             }
             var condition2 = !target.Connected || target.FirmwareMainVersion >= NotationConventions.Homing_3_4Supported;
             if (condition2)
             {
-                addHomingMethodValue(HomingMethodEnum.MH_ThreeInPos);
-                addHomingMethodValue(HomingMethodEnum.MH_FourInNeg);
+                addHomingMethodValue(HomingMethodEnum.HomingOnBlock3);
+                addHomingMethodValue(HomingMethodEnum.HomingOnBlock4);
             }
             else
             {
-                removeHomingMethodValue(HomingMethodEnum.MH_ThreeInPos);
-                removeHomingMethodValue(HomingMethodEnum.MH_FourInNeg);
+                removeHomingMethodValue(HomingMethodEnum.HomingOnBlock3);
+                removeHomingMethodValue(HomingMethodEnum.HomingOnBlock4);
             }
             // Add appends at the end, so the list is re-sorted. Assigning a new collection through
             // the setter also raises the change notification.

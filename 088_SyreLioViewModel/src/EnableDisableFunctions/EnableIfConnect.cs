@@ -1,5 +1,4 @@
 using SyreLio.View.Model.WorkspaceTree;
-using SyreLio.View.Core;
 
 namespace SyreLio.View.Model.EnableDisableFunctions
 {

@@ -1,6 +1,5 @@
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
-using SyreLio.View.Core;
 using SyreLio.View.Model.WorkspaceTree;
 
 namespace SyreLio.View.Model.EnableDisableFunctions

@@ -1,5 +1,4 @@
 using SyreLio.View.Model.WorkspaceTree;
-using SyreLio.View.Core;
 using SyreLio.Core.UI.Tree;
 
 namespace SyreLio.View.Model.EnableDisableFunctions
@@ -9,7 +8,7 @@ namespace SyreLio.View.Model.EnableDisableFunctions
         public bool EnableMenuItem(WorkspaceTreeNodeViewModel nodeModel)
         {
             // Only the node type decides here; connection state plays no part.
-            if (nodeModel.NodeType == TreeNodeType.Gmas)
+            if (nodeModel.NodeType == TreeNodeType.GMAS)
             {
                 return true;
             }

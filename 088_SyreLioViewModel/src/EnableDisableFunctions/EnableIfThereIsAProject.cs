@@ -1,4 +1,3 @@
-using SyreLio.View.Core;
 using SyreLio.View.Model.WorkspaceTree;
 
 namespace SyreLio.View.Model.EnableDisableFunctions

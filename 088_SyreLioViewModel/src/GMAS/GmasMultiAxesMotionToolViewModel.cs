@@ -587,7 +587,7 @@ namespace SyreLio.View.Model.GMAS
                     }
                     else
                     {
-                        maestroGroups = maestro.Groups.ToList();
+                        maestroGroups = maestro.Groups.ToList<TargetModel>();
                     }
 
                     XElement AxesStateElement = file.Element("AxesState");

@@ -25,7 +25,6 @@ using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Main.Model;
-using SyreLio.Main.Model.Configuration;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
@@ -295,14 +294,14 @@ namespace SyreLio.View.Model.SystemConfiguration
                                 case PropItemsNames.NncWithoutVirtualOption:
                                     if (CurrentTarget != null)
                                     {
-                                        // Any Nnc other than NoFeedbacks shows as HasFeedbacks.
-                                        if (CurrentTarget.Parameters.Nnc == NNC.NoFeedbacks)
+                                        // Any Nnc other than Nnc (Vdm included) shows as Nc.
+                                        if (CurrentTarget.Parameters.Nnc == NNC.Nnc)
                                         {
-                                            item.SetValue(NncWithoutVirtualOption.NoFeedbacks);
+                                            item.SetValue(NncWithoutVirtualOption.Nnc);
                                         }
                                         else
                                         {
-                                            item.SetValue(NncWithoutVirtualOption.HasFeedbacks);
+                                            item.SetValue(NncWithoutVirtualOption.Nc);
                                         }
                                     }
                                     break;
@@ -416,7 +415,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                                         }
                                     }
                                     // Showing the grid rebuilds the target's CommunicationInfo
-                                    // from the fields just loaded; for SenderTypes.None that is a
+                                    // from the fields just loaded; for SenderTypes.Offline that is a
                                     // fresh empty CommunicationInfo.
                                     CreatCommunicationInfo();
                                     item.SetValue(commType);
@@ -531,9 +530,9 @@ namespace SyreLio.View.Model.SystemConfiguration
                                     {
                                         if (CurrentTarget != null && CurrentTarget.Parameters != null)
                                         {
-                                            if (CurrentTarget.Parameters.BaudRateCAN == BaudRateCAN.None)
+                                            if (CurrentTarget.Parameters.BaudRateCAN == BaudRateCAN.Undefined)
                                             {
-                                                CurrentTarget.Parameters.BaudRateCAN = BaudRateCAN.L500K;
+                                                CurrentTarget.Parameters.BaudRateCAN = BaudRateCAN.KbitPerSecond500;
                                             }
                                             item.SetValue(CurrentTarget.Parameters.BaudRateCAN);
                                         }
@@ -743,12 +742,12 @@ namespace SyreLio.View.Model.SystemConfiguration
                                             // used.
                                             BaudRateCAN baudrate = GetCANCardBusBaudRate();
 
-                                            if (baudrate != BaudRateCAN.None)
+                                            if (baudrate != BaudRateCAN.Undefined)
                                                 CurrentTarget.Parameters.BaudRateCAN = baudrate;
 
-                                            if (CurrentTarget.Parameters.BaudRateCAN == BaudRateCAN.None)
+                                            if (CurrentTarget.Parameters.BaudRateCAN == BaudRateCAN.Undefined)
                                             {
-                                                CurrentTarget.Parameters.BaudRateCAN = BaudRateCAN.L500K;
+                                                CurrentTarget.Parameters.BaudRateCAN = BaudRateCAN.KbitPerSecond500;
                                             }
                                             item.SetValue(CurrentTarget.Parameters.BaudRateCAN);
                                             // Rebuilt so the CAN connection carries the rate just
@@ -824,7 +823,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                                         // targets keep the type set when the grid was filled.
                                         if (singleAxisTargetModel != null && singleAxisTargetModel.NGDriveType == HardwareType.VanillaFresh)
                                         {
-                                            item.SetValue(TargetType.MotionIO);
+                                            item.SetValue(TargetType.DrivePlatinum);
                                         }
                                     }
                                     break;
@@ -1036,8 +1035,8 @@ namespace SyreLio.View.Model.SystemConfiguration
                                     CurrentTarget.ID = newId;
                                     // For CANopen drive IO module targets, the matching gateway
                                     // child is given the same ID, so the two stay in step.
-                                    if (CurrentTarget.TargetType == TargetType.CANopenDriveIoModuleTarget ||
-                                        CurrentTarget.TargetType == TargetType.CABinetCANopenDriveIoModuleTarget)
+                                    if (CurrentTarget.TargetType == TargetType.DriveNGGMASNetwork ||
+                                        CurrentTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork)
                                     {
                                         ChangeMatchingGatewayID(newId);
                                     }
@@ -1903,10 +1902,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                 if (CurrentTarget != null)
                 {
                     if (CurrentTarget.IsMaestro() ||
-                        CurrentTarget.TargetType == TargetType.GoldDrive ||
-                        CurrentTarget.TargetType == TargetType.SimpliQDrive ||
-                        CurrentTarget.TargetType == TargetType.GoldNetworkDrive ||
-                        CurrentTarget.TargetType == TargetType.CanIOModule)
+                        CurrentTarget.TargetType == TargetType.DriveNG ||
+                        CurrentTarget.TargetType == TargetType.DriveSimpleIQ ||
+                        CurrentTarget.TargetType == TargetType.DriveNGGMASHost ||
+                        CurrentTarget.TargetType == TargetType.DriveSimpleIQGMASHost)
                     {
                         IsPropertyGridDisabled = CurrentTarget.Connected;
                         return;
@@ -1927,10 +1926,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                 if (CurrentTarget == data.Target || (parent != null && parent == data.Target))
                 {
                     if (CurrentTarget.IsMaestro() ||
-                        CurrentTarget.TargetType == TargetType.GoldDrive ||
-                        CurrentTarget.TargetType == TargetType.SimpliQDrive ||
-                        CurrentTarget.TargetType == TargetType.GoldNetworkDrive ||
-                        CurrentTarget.TargetType == TargetType.CanIOModule)
+                        CurrentTarget.TargetType == TargetType.DriveNG ||
+                        CurrentTarget.TargetType == TargetType.DriveSimpleIQ ||
+                        CurrentTarget.TargetType == TargetType.DriveNGGMASHost ||
+                        CurrentTarget.TargetType == TargetType.DriveSimpleIQGMASHost)
                     {
                         if (CurrentTarget.Connected)
                         {
@@ -2278,9 +2277,9 @@ namespace SyreLio.View.Model.SystemConfiguration
             }
             // Gold drives are found by a UDP scan, Maestro network drives by the Maestro scan, and
             // every other type by the PMAS scan.
-            bool isGold = CurrentTarget.TargetType == TargetType.GoldDrive || CurrentTarget.TargetType == TargetType.GoldNetworkDrive;
-            bool isMaestro = CurrentTarget.TargetType == TargetType.MaestroEthercatNetworkDrive ||
-                             CurrentTarget.TargetType == TargetType.MaestroNetworkDrive;
+            bool isGold = CurrentTarget.TargetType == TargetType.DriveNG || CurrentTarget.TargetType == TargetType.DriveNGGMASHost;
+            bool isMaestro = CurrentTarget.TargetType == TargetType.GMAS ||
+                             CurrentTarget.TargetType == TargetType.GMASCAN;
 
             var content=new BetterObservableCollection<ListItemModel>();
 
@@ -2421,12 +2420,12 @@ namespace SyreLio.View.Model.SystemConfiguration
                     if (CurrentTarget != null)
                     {
                         var currentTargetType = CurrentTarget.TargetType;
-                        var parentTargetType = TargetType.GoldDrive;
+                        var parentTargetType = TargetType.DriveNG;
 
-                        if(currentTargetType == TargetType.EthercatIOModule || currentTargetType == TargetType.CANopenDriveIoModuleTarget 
-                            || currentTargetType == TargetType.GoldNetworkDrive || currentTargetType == TargetType.CanIOModule
-                            || currentTargetType == TargetType.CABinetCANopenDriveIoModuleTarget || currentTargetType == TargetType.CABinetEthercatIOModule
-                            || currentTargetType == TargetType.CABinetCANIOModule)
+                        if(currentTargetType == TargetType.DriveIOGMASNetwork || currentTargetType == TargetType.DriveNGGMASNetwork 
+                            || currentTargetType == TargetType.DriveNGGMASHost || currentTargetType == TargetType.DriveSimpleIQGMASHost
+                            || currentTargetType == TargetType.DriveSimpleIQGMASNetwork || currentTargetType == TargetType.GroupReference
+                            || currentTargetType == TargetType.Group)
                         {
                             // Child types look up their parent Maestro by ParentGMASName. Without
                             // one, the type is resolved as if the parent were a Gold drive.
@@ -2454,14 +2453,14 @@ namespace SyreLio.View.Model.SystemConfiguration
                         var treeNodeType = ((WorkspaceTreeNodeModel)TreeModel.TreeSelectionModel.SelectedItem).NodeType;
                         switch (treeNodeType)
                         {
-                            case TreeNodeType.RootNode:
+                            case TreeNodeType.Workspace:
                                 log.Debug("OnWorkspaceTreeModel_TreeNodeSelectionChanged to Worksapce");
                                 SelectedPropertyList = _toolModel.WorkspacePropertyList;
                                 break;
-                            case TreeNodeType.TargetsNode:
-                            case TreeNodeType.TargetsDirectoryNode:
-                            case TreeNodeType.WebserverNode:
-                            case TreeNodeType.WorkspaceSettingsNode:
+                            case TreeNodeType.EtherCATNetwork:
+                            case TreeNodeType.CANNetwork:
+                            case TreeNodeType.GatewayRoot:
+                            case TreeNodeType.GroupsRoot:
                                 log.Debug("OnWorkspaceTreeModel_TreeNodeSelectionChanged to " + treeNodeType);
                                 SelectedPropertyList = null;
                                 break;
@@ -2491,20 +2490,20 @@ namespace SyreLio.View.Model.SystemConfiguration
             CurrentTarget = (TreeModel.TreeSelectionModel.SelectedItem as WorkspaceTreeNodeModel).Target;
             switch (commType)
             {
-                case SenderTypes.TcpIp:
+                case SenderTypes.IPSinglePeer:
                     {
                         CurrentTarget.CommunicationInfo = CommunicationInfo.CreateIPCommunicationInfo(commIP, commIPHost, ipPort.ToString());
                         break;
                     }
-                case SenderTypes.UdpIp:
+                case SenderTypes.IPSingleGw:
                     {
                         CurrentTarget.CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo(commIP, commIPHost, ipPort.ToString());
                         break;
                     }
-                case SenderTypes.UsbToSerial:
+                case SenderTypes.USBSinglePeer:
                     {
                         // Gold drives keep the COM port name; other types pass ipPort as a number.
-                        if (CurrentTarget.TargetType == TargetType.GoldDrive)
+                        if (CurrentTarget.TargetType == TargetType.DriveNG)
                         {
                             CurrentTarget.CommunicationInfo = CommunicationInfo.CreateUSBCommunicationInfo(commUSBPort);
                         }
@@ -2516,14 +2515,14 @@ namespace SyreLio.View.Model.SystemConfiguration
                         }
                         break;
                     }
-                case SenderTypes.Serial:
+                case SenderTypes.SerialSinglePeer:
                     {
                         CurrentTarget.CommunicationInfo = CommunicationInfo.CreateSerialCommunicationInfo(commRS232Port, baudRate, parity);
                         break;
                     }
-                case SenderTypes.Multi:
+                case SenderTypes.IPMulti:
                     {
-                        if (CurrentTarget.TargetType == TargetType.GoldDrive)
+                        if (CurrentTarget.TargetType == TargetType.DriveNG)
                         {
                             // Gold drives combine the RS232 port with the host address.
                             CurrentTarget.CommunicationInfo = CommunicationInfo.CreateIPMultiCommunicationInfo(commRS232Port, commIPHost);
@@ -2535,7 +2534,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                             // own address and port and take the new host address.
                             if (CurrentTarget.IsEthercatMaestro())
                             {
-                                foreach (TargetModel axis in MainModel.Instance.Workspace.Targets.Where(x => x.TargetType == TargetType.GoldNetworkDrive && x.ParentGMASName == CurrentTarget.Name).ToList())
+                                foreach (TargetModel axis in MainModel.Instance.Workspace.Targets.Where(x => x.TargetType == TargetType.DriveNGGMASHost && x.ParentGMASName == CurrentTarget.Name).ToList())
                                 {
                                     if (axis != null && axis.CommunicationInfo != null && axis.CommunicationInfo.IpInfo != null)
                                     {
@@ -2552,11 +2551,11 @@ namespace SyreLio.View.Model.SystemConfiguration
                                 foreach (TargetModel axis in
                                     MainModel.Instance.Workspace.Targets.Where(
                                         x =>
-                                        (x.TargetType == TargetType.GoldNetworkDrive ||
-                                         x.TargetType == TargetType.CanIOModule) &&
+                                        (x.TargetType == TargetType.DriveNGGMASHost ||
+                                         x.TargetType == TargetType.DriveSimpleIQGMASHost) &&
                                         x.ParentGMASName == CurrentTarget.Name).ToList())
                                 {
-                                    if (axis.TargetType == TargetType.CanIOModule)
+                                    if (axis.TargetType == TargetType.DriveSimpleIQGMASHost)
                                     {
                                         axis.CommunicationInfo = CommunicationInfo.CreateIPtoCANCommunicationInfo(commIP, commIPHost,(axis.Name).GetAxisNameWithoutGmasPrefix(CurrentTarget.Name));
                                     }
@@ -2570,24 +2569,24 @@ namespace SyreLio.View.Model.SystemConfiguration
                         }
                         break;
                     }
-                case SenderTypes.Can:
+                case SenderTypes.CAN:
                     {
                         // "SIMPLIQ" is used for SimpliQ drives and "GOLD" for every other type.
                         // The target ID serves as the node ID, together with the card, bus ID and
                         // CAN baud rate.
-                        CurrentTarget.CommunicationInfo = CommunicationInfo.CreateDriveCANKvaserCommunication(CurrentTarget.TargetType == TargetType.SimpliQDrive ? "SIMPLIQ" : "GOLD",
+                        CurrentTarget.CommunicationInfo = CommunicationInfo.CreateDriveCANKvaserCommunication(CurrentTarget.TargetType == TargetType.DriveSimpleIQ ? "SIMPLIQ" : "GOLD",
                                                                                                                                             CANCard,
                                                                                                                                             CANCardId,
                                                                                                                                             CurrentTarget.Parameters.BaudRateCAN,
                                                                                                                                             CurrentTarget.ID);
                         break;
                     }
-                case SenderTypes.None:
+                case SenderTypes.Offline:
                     {
                         CurrentTarget.CommunicationInfo = new CommunicationInfo();
                         break;
                     }
-                case SenderTypes.CanGMASNetwork:
+                case SenderTypes.GMASTCPCAN_NG:
                     {
                         // The info already on the target is left as it is.
                         break;
@@ -2601,8 +2600,8 @@ namespace SyreLio.View.Model.SystemConfiguration
             // address. A CAN Maestro network drive is then always switched to the UDP gateway
             // transport, whatever was picked.
             log.Debug("CreatCommunicationInfoFromComType" + commType.ToString());
-            if ((CurrentTarget.TargetType == TargetType.GoldNetworkDrive && parent.IsCanMaestro()) ||
-                CurrentTarget.TargetType == TargetType.CanIOModule)
+            if ((CurrentTarget.TargetType == TargetType.DriveNGGMASHost && parent.IsCanMaestro()) ||
+                CurrentTarget.TargetType == TargetType.DriveSimpleIQGMASHost)
             {
                 parent = MainModel.Instance.Workspace.Targets.GetTarget(CurrentTarget.ParentGMASName);
                 if ((parent != null) && (parent.CommunicationInfo != null) && (parent.CommunicationInfo.IpInfo != null))
@@ -2610,12 +2609,12 @@ namespace SyreLio.View.Model.SystemConfiguration
                     CurrentTarget.CommunicationInfo = CommunicationInfo.CreateDriveCANGMASCommunication(parent.CommunicationInfo.IpInfo.Address,
                                                                                                         parent.CommunicationInfo.IpInfo.Address,
                                                                                                         CurrentTarget.Name,
-                                                                                                       (CurrentTarget.TargetType == TargetType.SimpliQDrive ? "SIMPLIQ" : "GOLD"));
+                                                                                                       (CurrentTarget.TargetType == TargetType.DriveSimpleIQ ? "SIMPLIQ" : "GOLD"));
                 }
             }
-            if (extendedTargetType == ExtendedTargetType.CanMaestroNetworkDrive)
+            if (extendedTargetType == ExtendedTargetType.DriveNGGMASCanHost)
             {
-                commType = SenderTypes.UdpIp;
+                commType = SenderTypes.IPSingleGw;
                 CurrentTarget.CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo(commIP, commIPHost, ipPort.ToString());
             }
             else
@@ -2632,7 +2631,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                 CurrentTarget.Version = NotationConventions.Unknown;
                 CurrentTarget.Communication = null;
             }
-            else if (CurrentTarget.CommunicationInfo.Type == SenderTypes.None)
+            else if (CurrentTarget.CommunicationInfo.Type == SenderTypes.Offline)
             {
                 CurrentTarget.Version = NotationConventions.Unknown;
                 CurrentTarget.Communication = null;
@@ -2649,13 +2648,13 @@ namespace SyreLio.View.Model.SystemConfiguration
             commIP = "127.0.0.1";
             commRS232Port = "COM1";
             commUSBPort = "COM1";
-            if (CurrentTarget.TargetType == TargetType.SimpliQDrive)
+            if (CurrentTarget.TargetType == TargetType.DriveSimpleIQ)
             {
-                baudRate = BaudRate.Baud57600;
+                baudRate = BaudRate.BitPerSecond57600;
             }
             else
             {
-                baudRate = BaudRate.Baud115200;
+                baudRate = BaudRate.BitPerSecond115200;
             }
 
             string hostName = Dns.GetHostName();
@@ -2665,7 +2664,7 @@ namespace SyreLio.View.Model.SystemConfiguration
             // first local address GMASDataLoader.Filter keeps, or loopback if none is kept. The
             // Dns calls can throw SocketException, which ends the grid fill through its catch.
             _commIPHost = addressInfosDefault.Length > 0 ? addressInfosDefault[0].ToString() : "127.0.0.1";
-            "5001".TryParseUint16(out ipPort);
+            StringHelper.TryParseUint16("5001", out ipPort);
             parity = Parity.None;
         }
 
@@ -2675,19 +2674,19 @@ namespace SyreLio.View.Model.SystemConfiguration
         /// </summary>
         private bool IDValidation(int newId)
         {
-            if (CurrentTarget.TargetType == TargetType.EthercatIOModule ||
-                CurrentTarget.TargetType == TargetType.CANopenDriveIoModuleTarget ||
-                CurrentTarget.TargetType == TargetType.CABinetCANopenDriveIoModuleTarget ||
-                CurrentTarget.TargetType == TargetType.CABinetCANIOModule ||
-                CurrentTarget.TargetType == TargetType.GoldDrive ||
-                CurrentTarget.TargetType == TargetType.SimpliQDrive)
+            if (CurrentTarget.TargetType == TargetType.DriveIOGMASNetwork ||
+                CurrentTarget.TargetType == TargetType.DriveNGGMASNetwork ||
+                CurrentTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
+                CurrentTarget.TargetType == TargetType.Group ||
+                CurrentTarget.TargetType == TargetType.DriveNG ||
+                CurrentTarget.TargetType == TargetType.DriveSimpleIQ)
             {
                 // Gold and SimpliQ drives, and CANopen drive IO modules under a CAN Maestro, need
                 // IDs of at least 1. The other listed types also accept 0.
-                if (CurrentTarget.TargetType == TargetType.GoldDrive || CurrentTarget.TargetType == TargetType.SimpliQDrive ||
+                if (CurrentTarget.TargetType == TargetType.DriveNG || CurrentTarget.TargetType == TargetType.DriveSimpleIQ ||
                     ((parent != null) &&
-                    (CurrentTarget.TargetType == TargetType.CABinetCANopenDriveIoModuleTarget ||
-                     CurrentTarget.TargetType == TargetType.CANopenDriveIoModuleTarget) &&
+                    (CurrentTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
+                     CurrentTarget.TargetType == TargetType.DriveNGGMASNetwork) &&
                     parent.IsCanMaestro()))
                 {
 
@@ -2706,7 +2705,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                 }
                 // Uniqueness is checked within the parent Maestro for every listed type except
                 // Gold and SimpliQ drives.
-                if ((CurrentTarget.TargetType != TargetType.GoldDrive && CurrentTarget.TargetType != TargetType.SimpliQDrive) && MainModel.Instance.Workspace.Targets.ContainsIdInMaestro(CurrentTarget,
+                if ((CurrentTarget.TargetType != TargetType.DriveNG && CurrentTarget.TargetType != TargetType.DriveSimpleIQ) && MainModel.Instance.Workspace.Targets.ContainsIdInMaestro(CurrentTarget,
                     ((NamedElement)CurrentTarget).Name, ((NamedElement)parent).Name, newId))
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.WorkspaceModification, true, "DuplicateIdNumber", new[] { newId.ToString() });
@@ -2724,7 +2723,7 @@ namespace SyreLio.View.Model.SystemConfiguration
         /// </summary>
         private void ChangeMatchingGatewayID(int newId)
         {
-            if (CurrentTarget.TargetType == TargetType.CANopenDriveIoModuleTarget || CurrentTarget.TargetType == TargetType.CABinetCANopenDriveIoModuleTarget)
+            if (CurrentTarget.TargetType == TargetType.DriveNGGMASNetwork || CurrentTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork)
             {
                 var lParent = MainModel.Instance.Workspace.Targets.GetTarget(CurrentTarget.ParentGMASName);
                 if ((lParent != null) && (lParent.IsCanMaestro()))
@@ -2747,10 +2746,9 @@ namespace SyreLio.View.Model.SystemConfiguration
                                 }
                                 else
                                 {
-                                    // Without existing single-axis info, CAN IO modules get the
-                                    // CAN Maestro gateway type and everything else gets
-                                    // CanGMASNetwork.
-                                    type = child.TargetType == TargetType.CanIOModule ? SenderTypes.CanMaestroGateway : SenderTypes.CanGMASNetwork;
+                                    // Without existing single-axis info, SimplIQ gateways get
+                                    // GMASTCPCAN and everything else gets GMASTCPCAN_NG.
+                                    type = child.TargetType == TargetType.DriveSimpleIQGMASHost ? SenderTypes.GMASTCPCAN : SenderTypes.GMASTCPCAN_NG;
                                     
                                 }
                                 var idinfo = new IPCANBaseInfo();
@@ -2853,7 +2851,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                 }
 
                 int iPort;
-                if (currentPort.TryParseInt32(out iPort) && iPort > 0)
+                if (StringHelper.TryParseInt32(currentPort, out iPort) && iPort > 0)
                 {
                     return "COM" + currentPort;
                 }
@@ -2954,7 +2952,7 @@ namespace SyreLio.View.Model.SystemConfiguration
         }
 
         /// <summary>
-        /// BaudRateCAN.None means there is no CAN drive connection or no known bus. The cast relies
+        /// BaudRateCAN.Undefined means there is no CAN drive connection or no known bus. The cast relies
         /// on the bus rate sharing values with BaudRateCAN.
         /// </summary>
         private BaudRateCAN GetCANCardBusBaudRate()
@@ -2966,10 +2964,10 @@ namespace SyreLio.View.Model.SystemConfiguration
             {
                 var cardBus = CANBoardsDictionary.GetCANBus((CurrentTarget.CommunicationInfo as CommunicationInfo).DriveCommunicationInfo.CANNodeInfo);
                 if (cardBus == null)
-                    return BaudRateCAN.None;
+                    return BaudRateCAN.Undefined;
                 return (BaudRateCAN) cardBus.BaudRate;
             }
-            return BaudRateCAN.None;
+            return BaudRateCAN.Undefined;
         }
         #endregion
 

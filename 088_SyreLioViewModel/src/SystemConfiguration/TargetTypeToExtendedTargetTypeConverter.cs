@@ -10,9 +10,9 @@ namespace SyreLio.View.Model.SystemConfiguration
     public class TargetTypeToExtendedTargetTypeConverter
     {
         /// <summary>
-        /// Maps a hardware target type to its extended type; card, drive and workstation types also
-        /// depend on the parent device, and drives on the network mode. Any combination not matched
-        /// falls through to Drive_GMAS_Chip_Protected.
+        /// Maps a target type to its extended type; IO devices, network drives and gateway drives
+        /// also depend on the parent Maestro (EtherCAT or CAN), and drives on the network mode. Any
+        /// combination not matched falls through to DriveNGGMASEthercatNetwork.
         /// </summary>
         public static ExtendedTargetType Convert(TargetType targetType,
                                                  TargetType parentType,
@@ -20,82 +20,82 @@ namespace SyreLio.View.Model.SystemConfiguration
         {
             switch (targetType)
             {
-                case TargetType.C28x_E100:
-                    return ExtendedTargetType.C28x_E100;
-                case TargetType.C28x_Triton:
-                    return ExtendedTargetType.C28x_Triton;
-                // Single and two-channel chip variants map to the same extended type, so later
-                // code cannot tell them apart.
-                case TargetType.C28x_MMC_Chip:
-                case TargetType.C28x_MMC_Chip_2CH:
-                    return ExtendedTargetType.C28x_MMC_Chip;
-                case TargetType.C28x_MZap:
-                case TargetType.C28x_MZap_Chip_2CH:
-                    return ExtendedTargetType.C28x_MZap_Chip;
-                case TargetType.MMC_Chip_GMAS:
-                    return ExtendedTargetType.MMC_Chip_GMAS;
-                case TargetType.MMC_Card_Type:
-                    if (parentType == TargetType.C28x_MMC_Chip || parentType == TargetType.C28x_MMC_Chip_2CH)
+                case TargetType.DriveSimpleIQ:
+                    return ExtendedTargetType.DriveSimpleIQ;
+                case TargetType.DriveNG:
+                    return ExtendedTargetType.DriveNG;
+                // Gold and Platinum Maestros map to the same extended type, so later code cannot
+                // tell them apart.
+                case TargetType.GMAS:
+                case TargetType.PMAS:
+                    return ExtendedTargetType.GMAS;
+                case TargetType.GMASCAN:
+                case TargetType.PMASCAN:
+                    return ExtendedTargetType.GMASCAN;
+                case TargetType.DriveSimpleIQGMASNetwork:
+                    return ExtendedTargetType.DriveSimpleIQGMASNetwork;
+                case TargetType.DriveIOGMASNetwork:
+                    if (parentType == TargetType.GMAS || parentType == TargetType.PMAS)
                     {
-                        return ExtendedTargetType.MMC_Card_Axis;
+                        return ExtendedTargetType.DriveIOGMASEthercatNetwork;
                     }
-                    if (parentType == TargetType.C28x_MZap ||
-                        parentType == TargetType.C28x_MZap_Chip_2CH)
+                    if (parentType == TargetType.GMASCAN ||
+                        parentType == TargetType.PMASCAN)
                     {
-                        return ExtendedTargetType.MZap_Card_Axis;
-                    }
-                    break;
-                case TargetType.Drive:
-                    // With CiA402 the drive is reported as exposed; any other mode, or CiA402
-                    // under an unmatched parent, continues to the protected checks.
-                    if (nnc == NNC.CiA402)
-                    {
-                        if (parentType == TargetType.C28x_MMC_Chip ||
-                            parentType == TargetType.C28x_MMC_Chip_2CH)
-                        {
-                            return ExtendedTargetType.Drive_GMAS_Chip_Exposed;
-                        }
-                        if (parentType == TargetType.C28x_MZap ||
-                            parentType == TargetType.C28x_MZap_Chip_2CH)
-                        {
-                            return ExtendedTargetType.Drive_MZap_Exposed;
-                        }
-                    }
-                    if (parentType == TargetType.C28x_MMC_Chip || parentType == TargetType.C28x_MMC_Chip_2CH)
-                    {
-                        return ExtendedTargetType.Drive_GMAS_Chip_Protected;
-                    }
-                    if (parentType == TargetType.C28x_MZap || parentType == TargetType.C28x_MZap_Chip_2CH)
-                    {
-                        return ExtendedTargetType.Drive_MZap_Protected;
+                        return ExtendedTargetType.DriveIOGMASCanNetwork;
                     }
                     break;
-                case TargetType.EscDrive:
-                    // Under CiA402 an EscDrive maps to Drive_MZap_Exposed regardless of parent;
-                    // otherwise it is always Drive_Esc_Protected.
-                    if (nnc == NNC.CiA402)
+                case TargetType.DriveNGGMASNetwork:
+                    // With Vdm the drive is reported as virtual; any other mode, or Vdm under an
+                    // unmatched parent, continues to the plain network checks.
+                    if (nnc == NNC.Vdm)
                     {
-                        return ExtendedTargetType.Drive_MZap_Exposed;
+                        if (parentType == TargetType.GMAS ||
+                            parentType == TargetType.PMAS)
+                        {
+                            return ExtendedTargetType.VirtualDriveNGGMASEthercatNetwork;
+                        }
+                        if (parentType == TargetType.GMASCAN ||
+                            parentType == TargetType.PMASCAN)
+                        {
+                            return ExtendedTargetType.VirtualDriveNGGMASCanNetwork;
+                        }
                     }
-                    return ExtendedTargetType.Drive_Esc_Protected;
-                case TargetType.E100_WHW:
-                    return ExtendedTargetType.E100_WHW;
-                case TargetType.Triton_WHW:
-                    return ExtendedTargetType.Triton_WHW;
-                case TargetType.GMAS_MMC_WHW:
-                    if (parentType == TargetType.C28x_MMC_Chip || parentType == TargetType.C28x_MMC_Chip_2CH)
+                    if (parentType == TargetType.GMAS || parentType == TargetType.PMAS)
                     {
-                        return ExtendedTargetType.GMAS_MMC_WHW_Chip;
+                        return ExtendedTargetType.DriveNGGMASEthercatNetwork;
                     }
-                    if (parentType == TargetType.C28x_MZap || parentType == TargetType.C28x_MZap_Chip_2CH)
+                    if (parentType == TargetType.GMASCAN || parentType == TargetType.PMASCAN)
                     {
-                        return ExtendedTargetType.GMAS_MMC_WHW_MZap;
+                        return ExtendedTargetType.DriveNGGMASCanNetwork;
+                    }
+                    break;
+                case TargetType.DriveSimpleIQGMASHost:
+                    // Under Vdm a SimplIQ gateway maps to VirtualDriveNGGMASCanNetwork regardless of
+                    // parent; otherwise it is always DriveSimpleIQGMASHost.
+                    if (nnc == NNC.Vdm)
+                    {
+                        return ExtendedTargetType.VirtualDriveNGGMASCanNetwork;
+                    }
+                    return ExtendedTargetType.DriveSimpleIQGMASHost;
+                case TargetType.Group:
+                    return ExtendedTargetType.Group;
+                case TargetType.GroupReference:
+                    return ExtendedTargetType.GroupReference;
+                case TargetType.DriveNGGMASHost:
+                    if (parentType == TargetType.GMAS || parentType == TargetType.PMAS)
+                    {
+                        return ExtendedTargetType.DriveNGGMASEthercatHost;
+                    }
+                    if (parentType == TargetType.GMASCAN || parentType == TargetType.PMASCAN)
+                    {
+                        return ExtendedTargetType.DriveNGGMASCanHost;
                     }
                     break;
             }
-            // Reached by unlisted target types and by card, drive or workstation types whose
-            // parent matched no branch, so those also become Drive_GMAS_Chip_Protected.
-            return ExtendedTargetType.Drive_GMAS_Chip_Protected;
+            // Reached by unlisted target types and by IO, network or gateway types whose parent
+            // matched no branch, so those also become DriveNGGMASEthercatNetwork.
+            return ExtendedTargetType.DriveNGGMASEthercatNetwork;
         }
     }
 }

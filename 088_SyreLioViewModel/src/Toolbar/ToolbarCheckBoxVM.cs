@@ -1,5 +1,3 @@
-using SyreLio.Core.UI.Commands;
-using SyreLio.Core.UI.Toolbar;
 
 namespace SyreLio.View.Model.Toolbar
 {

@@ -1,4 +1,3 @@
-using SyreLio.Core.UI.Toolbar;
 namespace SyreLio.View.Model.Toolbar
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using SyreLio.Core.UI.Commands;
 namespace SyreLio.View.Model.Toolbar
 {
     /// <summary>

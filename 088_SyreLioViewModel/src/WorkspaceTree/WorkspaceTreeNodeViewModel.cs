@@ -1,13 +1,9 @@
 using SyreLio.Core.UI.Tree;
-using SyreLio.Core.UI.Extensions;
-using SyreLio.Target.Model.TargetCommon;
 using SyreLio.Core.Base.Extensions;
 using SyreLio.Core.Base.Enums;
 using GalaSoft.MvvmLight.Command;
 using Common.Logging;
 using SyreLio.Workspace.Model.WorkspaceTree;
-using SyreLio.View.Model.Settings;
-using SyreLio.Communication.Base.Model;
 using SyreLio.Core.Base;
 using SyreLio.Workspace.Model;
 

@@ -1,5 +1,4 @@
 using System;
-using SyreLio.Core.UI.Extensions;
 using SyreLio.Core.UI.Selection;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Workspace.Model.WorkspaceTree;

@@ -71,7 +71,7 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
         {
             get
             {
-                return _node == null ? TreeNodeType.UnknownNode : _node.NodeType;
+                return _node == null ? TreeNodeType.Unknown : _node.NodeType;
             }
         }
 
@@ -101,17 +101,17 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
                     else
                     {
                         var senderType = target.CommunicationInfo.Type;
-                        if (senderType == SenderTypes.NoSender)
+                        if (senderType == SenderTypes.Offline)
                         {
                             result = true;
                         }
-                        else if ((senderType == SenderTypes.CanGMAS) || (senderType == SenderTypes.EthGMAS))
+                        else if ((senderType == SenderTypes.GMASTCPCAN) || (senderType == SenderTypes.GMASTCPEtherCAT))
                         {
                             var workspace = MainModel.Instance.Workspace;
 
                             var te = workspace.Targets.GetTarget(target.ParentGMASName);
 
-                            if (te != null && te.CommunicationInfo != null && te.CommunicationInfo.Type != SenderTypes.NoSender)
+                            if (te != null && te.CommunicationInfo != null && te.CommunicationInfo.Type != SenderTypes.Offline)
                             {
                                 result = false;
                             }

@@ -12,8 +12,8 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
             {
                 // Only these target kinds, or any maestro, can be connected from here; all others
                 // hide the item.
-                if (_node.Target.TargetType == TargetType.Drive || _node.Target.TargetType == TargetType.Dcom ||
-                    _node.Target.TargetType == TargetType.FirstLevelGmas || _node.Target.TargetType == TargetType.Simulator
+                if (_node.Target.TargetType == TargetType.DriveSimpleIQ || _node.Target.TargetType == TargetType.DriveNG ||
+                    _node.Target.TargetType == TargetType.DriveNGGMASHost || _node.Target.TargetType == TargetType.DriveSimpleIQGMASHost
                     || _node.Target.IsMaestro())
                 {
                     // Shown while disconnected; disabled when the target has no usable sender.

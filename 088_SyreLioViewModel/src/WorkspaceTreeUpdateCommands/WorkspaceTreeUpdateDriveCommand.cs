@@ -12,7 +12,7 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
             {
                 // This replaces the HasTarget result, so a drive root without a target is shown
                 // again.
-                FilterByNodeType(new[] { TreeNodeType.DriveRootNode });
+                FilterByNodeType(new[] { TreeNodeType.DirectAccessDrive });
             }
         }
     }

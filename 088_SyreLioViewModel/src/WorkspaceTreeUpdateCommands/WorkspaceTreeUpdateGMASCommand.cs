@@ -12,7 +12,7 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
 
             if (_model != null && _node != null)
             {
-                FilterByNodeType(new [] { TreeNodeType.TargetRootNode });
+                FilterByNodeType(new [] { TreeNodeType.GMAS });
             }
         }
     }

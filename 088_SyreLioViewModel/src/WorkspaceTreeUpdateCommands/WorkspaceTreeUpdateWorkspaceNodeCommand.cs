@@ -11,7 +11,7 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
             if (_node != null)
             {
                 // Shown only on the workspace root node.
-                FilterByNodeType(new[] { TreeNodeType.WorkspaceRoot });
+                FilterByNodeType(new[] { TreeNodeType.Workspace });
             }
         }
     }
