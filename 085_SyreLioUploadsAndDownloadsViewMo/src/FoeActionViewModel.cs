@@ -263,7 +263,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
             {
                 // In BootstrapGeneration mode no drive has to match. Only the base conditions
                 // apply.
-                if (this.Model.UploadDownloadWorkingMode == SyreLio.UploadsAndDownloads.Model.UploadDownloadWorkingMode.BootstrapGeneration)
+                if (this.Model.UploadDownloadWorkingMode == SyreLio.UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFoeFirmware)
                 {
                     return base.IsActionAvailable;
                 }

@@ -5,22 +5,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
 
 	using SyreLio.Communication.Drive;
 	using SyreLio.Communication.GMAS;
-	using SyreLio.Controls.Attributes;
-	using SyreLio.Controls.Model.Element;
-	using SyreLio.Controls.ViewModel.FilteredTreeList;
-	using SyreLio.Controls.ViewModel.UIContent;
-	using SyreLio.Domain;
-	using SyreLio.E103.Model.UIContent;
 	using SyreLio.Target.Model;
 	using SyreLio.Target.Model.TargetDevices;
-	using SyreLio.Target.Model.TargetDevices.DriveObjects;
-	using SyreLio.Target.Model.TargetDevices.GMAS;
 	using SyreLio.UploadsAndDownloads.Model;
-	using SyreLio.UploadsAndDownloads.Model.Common;
 	using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
 	using SyreLio.UploadsAndDownloads.ViewModel.Properties;
-	using SyreLio.Workspace.Model.Common;
-	using SyreLio.Workspace.ViewModel.Common;
 
 	using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 
@@ -59,8 +48,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
     {
       // Only the RN and SQ parameter download modes get a settings object. In other modes
       // Model.SettingsObject is left as it was.
-      if (Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadRNParam ||
-        Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadSQParam)
+      if (Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DowloadDriveParametersBinaryGold ||
+        Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DowloadDriveParametersBinarySmpliq)
       {
         var settings = new DownloadBinSettings();
         settings.LoadToRAM = LoadParameters;

@@ -4,13 +4,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
 
 	using SyreLio.Communication.Drive;
 	using SyreLio.Communication.GMAS;
-	using SyreLio.E103.Model.UIContent;
 	using SyreLio.Target.Model;
 	using SyreLio.Target.Model.TargetDevices;
-	using SyreLio.Target.Model.TargetDevices.DriveObjects;
-	using SyreLio.Target.Model.TargetDevices.GMAS;
 	using SyreLio.UploadsAndDownloads.Model;
-	using SyreLio.UploadsAndDownloads.Model.Common;
 	using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
 	using SyreLio.UploadsAndDownloads.ViewModel.Properties;
 	using DraleLix.Drive.EASComponents.UploadsAndDownloads;

@@ -2,19 +2,14 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
 {
 	using System.Windows;
 
+	using SyreLio.Communication.Base;
 	using SyreLio.Communication.Drive;
 	using SyreLio.Communication.GMAS;
-	using SyreLio.E103.Model.UIContent;
 	using SyreLio.Target.Model;
 	using SyreLio.Target.Model.TargetDevices;
-	using SyreLio.Target.Model.TargetDevices.DriveObjects;
-	using SyreLio.Target.Model.TargetDevices.GMAS;
 	using SyreLio.UploadsAndDownloads.Model;
-	using SyreLio.UploadsAndDownloads.Model.Common;
 	using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
 	using SyreLio.UploadsAndDownloads.ViewModel.Properties;
-	using SyreLio.Workspace.Model.Common;
-	using SyreLio.Workspace.ViewModel.Common;
 
 	using GalaSoft.MvvmLight.Messaging;
 
@@ -32,7 +27,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
       {
         // Only one USB target can be active at a time. Selecting one deselects every other
         // selected item, whatever its connection type.
-        if (item.Target.CommunicationInfo.Type == CommunicationType.USB)
+        if (item.Target.CommunicationInfo.Type == SenderTypes.USBSinglePeer)
         {
           // only one USB can be selected
           foreach (TreeElementViewModel treeElement in this.Targets)

@@ -57,7 +57,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                     return false;
 
                 foreach (ProcessStatus process in Model.TargetsData)
-                    if (process.ProcessStage == ProcessStage.Work)
+                    if (process.ProcessStage == ProcessStage.Running)
                         return false;
 
                 return true;

@@ -8,7 +8,6 @@ using SyreLio.Core.Model;
 using SyreLio.Target.Model;
 using DraleLix.Drive.EASComponents.Personality;
 using SyreLio.Settings.Model.ToolSettings;
-using SyreLio.Core.UI.WPF.XmlViewerControl;
 
 using Common.Logging;
 

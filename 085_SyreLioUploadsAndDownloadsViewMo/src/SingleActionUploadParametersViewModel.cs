@@ -3,8 +3,6 @@ using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using SyreLio.Core.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.UploadsAndDownloads.Model;
-using SyreLio.Workspace.Model.Configuration;
-using SyreLio.Workspace.Model.Workspace;
 using Common.Logging;
 
 namespace SyreLio.UploadsAndDownloads.ViewModel
@@ -60,8 +58,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
         /// </summary>
         public override void SaveSettingsObject()
         {
-            if ((Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.UploadThenParamLoad) ||
-                (Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.UploadWithXmlThenParamLoad))
+            if ((Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.UploadDriveParametersBinaryGold) ||
+                (Model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.UploadDriveParametersBinarySimpliq))
             {
                 UploadBinSettings settings = new UploadBinSettings();
                 settings.CreateFoEXml = GenerateXML;

@@ -127,20 +127,20 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                 // their own image. The paths are relative resource paths.
                 switch (this.Target.TargetType)
                 {
-                    case TargetType.Drive:
-                    case TargetType.DiscreteDrive:
-                    case TargetType.SafeDrive:
-                    case TargetType.SafeReadDrive:
-                    case TargetType.Gateway:
-                    case TargetType.GatewayBMS:
-                    case TargetType.CanMc:
+                    case TargetType.DriveNG:
+                    case TargetType.DriveSimpleIQ:
+                    case TargetType.DrivePlatinum:
+                    case TargetType.DriveNGGMASHost:
+                    case TargetType.DriveSimpleIQGMASHost:
+                    case TargetType.DriveNGGMASNetwork:
+                    case TargetType.DriveSimpleIQGMASNetwork:
                         return "Resources/Drive.png";
-                    case TargetType.SimpleNetwork:
-                    case TargetType.PerfomanceNetwork:
+                    case TargetType.GMAS_Network:
+                    case TargetType.GMASNetwork:
                         return "Resources/ConnectedGold.png"; 
                     
                     case TargetType.GMAS:
-                    case TargetType.GMASMc:
+                    case TargetType.PMAS:
                         return "Resources/ConnectedPlat.png";
 
                     default:

@@ -94,10 +94,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
         {
             switch (e.LogicPartToRefresh)
             {
-                case LogicPartToRefresh.ContainerDialogProperties:
+                case LogicPartToRefresh.GlobalProperties:
                     RefreshContainerDialogProperties();
                     break;
-                case LogicPartToRefresh.WindowVisibility:
+                case LogicPartToRefresh.Visibility:
                     if (this.Model.IsWindowVisible)
                     {
                         WindowVisibility = Visibility.Visible;
@@ -255,27 +255,27 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                 // Working modes not listed here give an empty label rather than throwing.
                 switch (Model.UploadDownloadWorkingMode)
                 {
-                    case UploadDownloadWorkingMode.EncoderConfigUpload:
-                    case UploadDownloadWorkingMode.ScriptDownload:
-                    case UploadDownloadWorkingMode.CfgDownload:
-                    case UploadDownloadWorkingMode.FramewareDownloadWriteFlash:
-                    case UploadDownloadWorkingMode.FramewareDownloadProgram:
-                    case UploadDownloadWorkingMode.FlashAreaDownload:
-                    case UploadDownloadWorkingMode.VariablesManagerImport:
-                    case UploadDownloadWorkingMode.PalDownload:
-					case UploadDownloadWorkingMode.FlashParameterDownload:
-						case UploadDownloadWorkingMode.ValuesSetDownload:
-					case UploadDownloadWorkingMode.ExceptionLogDownload:
-					case UploadDownloadWorkingMode.MotionLogDownload:
+                    case UploadDownloadWorkingMode.DownloadGmasUserFile:
+                    case UploadDownloadWorkingMode.DownloadGmasFirmware:
+                    case UploadDownloadWorkingMode.DownloadGmasParameters:
+                    case UploadDownloadWorkingMode.DownloadFoeFirmware:
+                    case UploadDownloadWorkingMode.DownloadFoePal:
+                    case UploadDownloadWorkingMode.DownloadDriveFirmwareGold:
+                    case UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq:
+                    case UploadDownloadWorkingMode.DownloadDrivePal:
+					case UploadDownloadWorkingMode.DowloadDriveParametersTextualGold:
+						case UploadDownloadWorkingMode.DowloadDriveParametersTextualSimpliq:
+					case UploadDownloadWorkingMode.DowloadDriveParametersBinaryGold:
+					case UploadDownloadWorkingMode.DowloadDriveParametersBinarySmpliq:
 					return Resource.DownloadMessage;
-                    case UploadDownloadWorkingMode.EncoderConfigDownload:
-                    case UploadDownloadWorkingMode.ScriptUpload:
-                    case UploadDownloadWorkingMode.CfgUpload:
-                    case UploadDownloadWorkingMode.FramewareUpload:                    
-                    case UploadDownloadWorkingMode.FlashAreaUpload:
-                    case UploadDownloadWorkingMode.VariablesManagerExport:
-                    case UploadDownloadWorkingMode.PalUpload:
-                    case UploadDownloadWorkingMode.PalAndVarsUpload:
+                    case UploadDownloadWorkingMode.UploadGmasUserFile:
+                    case UploadDownloadWorkingMode.UploadGmasParameters:
+                    case UploadDownloadWorkingMode.UploadDriveParametersTextualGold:
+                    case UploadDownloadWorkingMode.UploadDriveParametersTextualSimpliq:                    
+                    case UploadDownloadWorkingMode.UploadDriveParametersBinaryGold:
+                    case UploadDownloadWorkingMode.UploadDriveParametersBinarySimpliq:
+                    case UploadDownloadWorkingMode.UploadDrivePersonalityGold:
+                    case UploadDownloadWorkingMode.UploadDrivePersonalitySimpliq:
 					return Resource.UploadMessage;
                 }
 
@@ -311,7 +311,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
         public virtual bool IsActionAvailable
         {
             // With no target data there is nothing to act on, so this is false. It is also false
-            // while any target is InProggress, so one running transfer blocks the action for all.
+            // while any target is Running, so one running transfer blocks the action for all.
             get
             {
                 //predefined false conditions
@@ -323,7 +323,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
 
                 foreach (ProcessStatus status in this.Model.TargetsData)
                 {
-                    if (status.ProcessStage == ProcessStage.InProggress)
+                    if (status.ProcessStage == ProcessStage.Running)
                     {
                         return false;
                     }
@@ -494,7 +494,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
         {
             foreach (ProcessStatus status in this.Model.TargetsData)
             {
-                if (status.ProcessStage == ProcessStage.InProggress)
+                if (status.ProcessStage == ProcessStage.Running)
                 {
                     IsTreeSelectionAvailable = false;
                     return;

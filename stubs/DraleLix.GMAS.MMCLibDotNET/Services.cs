@@ -445,11 +445,12 @@ namespace DraleLix.GMAS.MMCLibDotNET
             }
         }
 
-        public void RemoveFile(string name)
+        /// <summary>Removes a user file; -1 when the controller has no such file.</summary>
+        public short RemoveFile(string name)
         {
             lock (Memory.Sync)
             {
-                Memory.Files.Remove("user/" + name);
+                return (short)(Memory.Files.Remove("user/" + name) ? 0 : -1);
             }
         }
 

@@ -55,8 +55,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                 if (model == null)
                     return;
 
-                // A path type other than File, SaveFile or Directory shows no dialog.
-                if (model.PathType == PathType.File)
+                // A path type other than FileToDownload, FileToUpload or Folder shows no dialog.
+                if (model.PathType == PathType.FileToDownload)
                 {
                     var openFileDialog = new WindowsForms.OpenFileDialog();
                     openFileDialog.Filter = model.FileExtensionFilter;
@@ -72,7 +72,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
 
                     model.Path = openFileDialog.FileName;
                 }
-                else if (model.PathType == PathType.SaveFile)
+                else if (model.PathType == PathType.FileToUpload)
                 {
                     // OverwritePrompt is off and CheckFileExists is off, so any new or existing
                     // file name can be returned without a confirmation step; only the folder must
@@ -100,7 +100,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
 
                     model.Path = saveFileDialog.FileName;
                 }
-                else if (model.PathType == PathType.Directory)
+                else if (model.PathType == PathType.Folder)
                 {
                     using (WindowsForms.FolderBrowserDialog folderBrowserDialog = new WindowsForms.FolderBrowserDialog())
                     {
@@ -150,8 +150,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
 
                 // Recorder and performance tuner log uploads never reuse the current path's name;
                 // they fall straight through to the uploaded file name.
-                if (model.UploadDownloadWorkingMode != UploadDownloadWorkingMode.RecorderLogUpload &&
-                   model.UploadDownloadWorkingMode != UploadDownloadWorkingMode.PerformanceTunerLogUpload)
+                if (model.UploadDownloadWorkingMode != UploadDownloadWorkingMode.UploadDrivePersonalityGold &&
+                   model.UploadDownloadWorkingMode != UploadDownloadWorkingMode.UploadDrivePersonalitySimpliq)
                 {
                     // Only the bare name is kept and the short extension is appended, e.g. a path
                     // ending in "axis.txt" with extension ".cfg" suggests "axis.cfg".

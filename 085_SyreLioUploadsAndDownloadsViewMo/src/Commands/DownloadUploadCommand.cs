@@ -11,12 +11,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
     using System.Windows.Input;
 
 
-    using Common.Logging;
+    using global::Common.Logging;
 
     using SyreLio.Communication.Base;
     using SyreLio.Communication.GMAS;
     using SyreLio.Controller.Action;
     using SyreLio.Core.Base.Strings;
+    using SyreLio.Core.Base.Threading;
     using SyreLio.Core.UI.DynamicDialog;
     using SyreLio.ErrorProcessing;
     using DraleLix.GMAS.MMCLibDotNET;
@@ -28,6 +29,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
     using SyreLio.Workspace.Action;
     using SyreLio.Workspace.Model;
 
+    using ErrorItem = SyreLio.UploadsAndDownloads.Model.ErrorItem;
     using DraleLix.Common.EASComponents.Personality;
     using DraleLix.Drive.EASComponents;
     using DraleLix.Drive.EASComponents.UploadsAndDownloads;
@@ -173,7 +175,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
 
             foreach (var pstatus in this.model.TargetsData)
             {
-                pstatus.ProcessStage = ProcessStage.RunnigProcess;
+                pstatus.ProcessStage = ProcessStage.Running;
                 pstatus.SetNote(Properties.Resource.ProcessStatusStartingMessage);
                 pstatus.Progress = 0;
             }
@@ -183,36 +185,36 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
             this.iterator = 0;
             switch (this.model.UploadDownloadWorkingMode)
             {
-                case UploadDownloadWorkingMode.DownloadUserFiles:
-                case UploadDownloadWorkingMode.DownloadFirmware:
+                case UploadDownloadWorkingMode.DownloadGmasUserFile:
+                case UploadDownloadWorkingMode.DownloadGmasFirmware:
                 case UploadDownloadWorkingMode.DownloadGmasParameters:
-                case UploadDownloadWorkingMode.UploadGmasUserFiles:
+                case UploadDownloadWorkingMode.UploadGmasUserFile:
                 case UploadDownloadWorkingMode.UploadGmasParameters:
                     {
                         this.MaestroLogic();
                         break;
                     }
 
-                case UploadDownloadWorkingMode.DownloadPalDrive:
-                case UploadDownloadWorkingMode.DownloadFoePalDrive:
+                case UploadDownloadWorkingMode.DownloadFoeFirmware:
+                case UploadDownloadWorkingMode.DownloadFoePal:
                     {
                         this.FoeLogic();
                         break;
                     }
 
-                case UploadDownloadWorkingMode.DefinitionUploadPersonality:
-                case UploadDownloadWorkingMode.FirmwareUploadPersonality:
-                case UploadDownloadWorkingMode.FirmwareDownloadDrive:
-                case UploadDownloadWorkingMode.FirmwareDownloadDrive64Bit:
-                case UploadDownloadWorkingMode.PalDownloadDrive:
-                case UploadDownloadWorkingMode.TxtDownloadParameters:
-                case UploadDownloadWorkingMode.TxtDownloadParametersFile:
-                case UploadDownloadWorkingMode.BinDownloadParameters:
-                case UploadDownloadWorkingMode.BinDownloadParametersFile:
-                case UploadDownloadWorkingMode.TxtUploadParameters:
-                case UploadDownloadWorkingMode.TxtUploadParametersFile:
-                case UploadDownloadWorkingMode.BinUploadParameters:
-                case UploadDownloadWorkingMode.BinUploadParametersFile:
+                case UploadDownloadWorkingMode.UploadDrivePersonalityGold:
+                case UploadDownloadWorkingMode.UploadDrivePersonalitySimpliq:
+                case UploadDownloadWorkingMode.DownloadDriveFirmwareGold:
+                case UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq:
+                case UploadDownloadWorkingMode.DownloadDrivePal:
+                case UploadDownloadWorkingMode.DowloadDriveParametersTextualGold:
+                case UploadDownloadWorkingMode.DowloadDriveParametersTextualSimpliq:
+                case UploadDownloadWorkingMode.DowloadDriveParametersBinaryGold:
+                case UploadDownloadWorkingMode.DowloadDriveParametersBinarySmpliq:
+                case UploadDownloadWorkingMode.UploadDriveParametersTextualGold:
+                case UploadDownloadWorkingMode.UploadDriveParametersTextualSimpliq:
+                case UploadDownloadWorkingMode.UploadDriveParametersBinaryGold:
+                case UploadDownloadWorkingMode.UploadDriveParametersBinarySimpliq:
                     {
                         this.DriveLogic();
                         break;
@@ -270,7 +272,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                 {
                     switch (this.model.UploadDownloadWorkingMode)
                     {
-                        case UploadDownloadWorkingMode.DownloadUserFiles:
+                        case UploadDownloadWorkingMode.DownloadGmasUserFile:
                             {
                                 this.log.Info("calling iGMASCommunication.DownloadUserFile");
                                 communication.DownloadUserFile(this.model.Path, this.StartCallBack, this.ProgressCallBack, this.FinishCallBack);
@@ -306,7 +308,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                     // now. An error result is turned into a device message when
                                     // the personality can decode its ID. Otherwise a generic text
                                     // is used.
-                                    if (communication.SaveParameters(ref errObj) == COMMAND_RESULT.COMMAND_RESULT_ERROR)
+                                    if (communication.SaveParameters(ref errObj) == COMMAND_RESULT.OBJECT_RETURNED_ERROR)
                                     {
                                         var failMessage = Properties.Resource.MaestroLogicFailedParamsSaving;
 
@@ -348,10 +350,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                 DeviceErrorMessage errorMessage;
 
                                 // The download goes ahead only if the controller passes the state
-                                // check for motion enabled, motion disabled and a running program.
+                                // check for motors off, axes out of error and no running program.
                                 // A warning result means the operator cancelled, and it is
                                 // reported as Canceled rather than as a wrong state.
-                                if (!GMASStateVerification.CheckMaestroStateUtil(maestro as MaestroTargetModel, out isWrongStateWarning, out errorMessage, VerificationStates.MotionEnabled, VerificationStates.MotionDisabled, VerificationStates.ProgramRunning))
+                                if (!GMASStateVerification.CheckMaestroStateUtil(maestro as MaestroTargetModel, out isWrongStateWarning, out errorMessage, VerificationStates.AxesMotorIsOff, VerificationStates.AxesClearErrorState, VerificationStates.NoGEXERunning))
                                 {
                                     if (isWrongStateWarning)
                                     {
@@ -369,7 +371,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                 break;
                             }
 
-                        case UploadDownloadWorkingMode.DownloadFirmware:
+                        case UploadDownloadWorkingMode.DownloadGmasFirmware:
                             {
                                 this.log.Debug("calling iGMASCommunication.DownloadFirmware");
 
@@ -394,9 +396,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                 bool isWrongStateWarning;
                                 DeviceErrorMessage errorMessage;
 
-                                // The firmware state check passes WrongState in place of
-                                // ProgramRunning, unlike the parameter download above.
-                                if (!GMASStateVerification.CheckMaestroStateUtil(maestro as MaestroTargetModel, out isWrongStateWarning, out errorMessage, VerificationStates.MotionEnabled, VerificationStates.MotionDisabled, VerificationStates.WrongState))
+                                // The firmware state check passes GmasIsNotRecording in place of
+                                // NoGEXERunning, unlike the parameter download above.
+                                if (!GMASStateVerification.CheckMaestroStateUtil(maestro as MaestroTargetModel, out isWrongStateWarning, out errorMessage, VerificationStates.AxesMotorIsOff, VerificationStates.AxesClearErrorState, VerificationStates.GmasIsNotRecording))
                                 {
                                     if (isWrongStateWarning)
                                     {
@@ -417,7 +419,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                 break;
                             }
 
-                        case UploadDownloadWorkingMode.UploadGmasUserFiles:
+                        case UploadDownloadWorkingMode.UploadGmasUserFile:
                             {
                                 this.log.Info("calling iGMASCommunication.UploadGmasUserFile");
                                 // Here TmpPath is the final destination in the chosen folder, not
@@ -486,7 +488,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
             // MMC_AUTO_START_IEC is read as a global boolean. Any non-zero value is taken to mean
             // the runtime starts by itself and has to be switched off persistently.
             var result = gmas.ReadGlobalBoolParameter(MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_AUTO_START_IEC, 0, out value, ref initError);
-            if (result != COMMAND_RESULT.COMMAND_RESULT_OK)
+            if (result != COMMAND_RESULT.COMMAND_OK)
             {
                 this.FailedEvent(string.Format("Read Parameters error {0}", initError.errorID));
                 return false;
@@ -509,7 +511,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         gmas.WriteGlobalBoolParameterBase(0, MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_AUTO_START_IEC, 0, 1);
                         
                         result = gmas.SaveParameters(ref initError);
-                        if (result != COMMAND_RESULT.COMMAND_RESULT_OK)
+                        if (result != COMMAND_RESULT.COMMAND_OK)
                         {
                             this.FailedEvent(string.Format("Save Parameters error {0}", initError.errorID));
                             return false;
@@ -727,7 +729,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
             // treated as a warning, and a zero or negative one as a hard failure. A decoded error
             // is also shown through the error dispatching service.
             var result = communication.LoadParameters(ref gmasError);
-            if (result == COMMAND_RESULT.COMMAND_RESULT_OK && gmasError.errorID == 0)
+            if (result == COMMAND_RESULT.COMMAND_OK && gmasError.errorID == 0)
             {
                 isWarning = false;
                 errorDetails = null;
@@ -783,9 +785,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
 
             bool isWrongStateWarning;
             DeviceErrorMessage errorMessage;
-            // The FoE download starts only when the controller passes the motion-enabled state
+            // The FoE download starts only when the controller passes the motors-off state
             // check. Otherwise every row is failed with the stop-program message.
-            if (!GMASStateVerification.CheckMaestroStateUtil(maestro as MaestroTargetModel, out isWrongStateWarning, out errorMessage, VerificationStates.MotionEnabled))
+            if (!GMASStateVerification.CheckMaestroStateUtil(maestro as MaestroTargetModel, out isWrongStateWarning, out errorMessage, VerificationStates.AxesMotorIsOff))
             {
                 foreach (var ps in this.model.TargetsData)
                 {
@@ -910,7 +912,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     // finish callback of this run is processed.
                     this.IsFinishEventFOEArrived = false;
                     (this.model as UpDownloadFoeModel).SelectedGMAS.SetNote(Properties.Resource.ProcessStatusStartingMessage);
-                    (this.model as UpDownloadFoeModel).SelectedGMAS.ProcessStage = ProcessStage.RunnigProcess;
+                    (this.model as UpDownloadFoeModel).SelectedGMAS.ProcessStage = ProcessStage.Running;
                     (this.model as UpDownloadFoeModel).SelectedGMAS.Progress = 0;
 
                     foreach (var ps in this.model.TargetsData)
@@ -919,7 +921,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         // Rows failed above stay failed.
                         if (slavesIds.Contains((ushort) ps.Target.ID))
                         {
-                            ps.ProcessStage = ProcessStage.RunnigProcess;    
+                            ps.ProcessStage = ProcessStage.Running;    
                         }
                     }
                     
@@ -1004,46 +1006,46 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     bool isFirmware = false;
                     switch (this.model.UploadDownloadWorkingMode)
                     {
-                        case UploadDownloadWorkingMode.FirmwareDownloadDrive:
-                        case UploadDownloadWorkingMode.FirmwareDownloadDrive64Bit:
+                        case UploadDownloadWorkingMode.DownloadDriveFirmwareGold:
+                        case UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq:
                             uploadDownload = drive.DownloadFirmware(this.model.Path, out message);
                             isFirmware = true;
                             break;
 
-                        case UploadDownloadWorkingMode.DefinitionUploadPersonality:
-                        case UploadDownloadWorkingMode.FirmwareUploadPersonality:
+                        case UploadDownloadWorkingMode.UploadDrivePersonalityGold:
+                        case UploadDownloadWorkingMode.UploadDrivePersonalitySimpliq:
                             uploadDownload = drive.UploadPersonality(this.model.Path, out message);
                             break;
 
-                        case UploadDownloadWorkingMode.TxtDownloadParameters:
-                        case UploadDownloadWorkingMode.TxtDownloadParametersFile:
+                        case UploadDownloadWorkingMode.DowloadDriveParametersTextualGold:
+                        case UploadDownloadWorkingMode.DowloadDriveParametersTextualSimpliq:
                             // Earlier per-parameter errors are cleared on the UI thread, because
                             // Errors is bound to the view.
                             if (this.model is UpDownloadDwonloadTxtParametersModel)
                             {
-                                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => 
-                                    (this.model as UpDownloadDwonloadTxtParametersModel).Errors.Clear()));
+                                DispatchService.Invoke(new Action(() => 
+                                    (this.model as UpDownloadDwonloadTxtParametersModel).Errors.Clear()), System.Windows.Threading.DispatcherPriority.Normal);
                             }
 
                             uploadDownload = drive.DownloadTxtParameters(this.model.Path, this.model.SettingsObject as DownloadTxtSettings, out message);
                             break;
 
-                        case UploadDownloadWorkingMode.BinDownloadParameters:
-                        case UploadDownloadWorkingMode.BinDownloadParametersFile:
+                        case UploadDownloadWorkingMode.DowloadDriveParametersBinaryGold:
+                        case UploadDownloadWorkingMode.DowloadDriveParametersBinarySmpliq:
                             uploadDownload = drive.DownloadBinParameters(this.model.Path, this.model.SettingsObject as DownloadBinSettings, out message);
                             break;
 
-                        case UploadDownloadWorkingMode.TxtUploadParameters:
-                        case UploadDownloadWorkingMode.TxtUploadParametersFile:
+                        case UploadDownloadWorkingMode.UploadDriveParametersTextualGold:
+                        case UploadDownloadWorkingMode.UploadDriveParametersTextualSimpliq:
                             uploadDownload = drive.UploadTxtParameters(this.model.Path, this.model.SettingsObject as UploadTxtSettings, out message);
                             break;
 
-                        case UploadDownloadWorkingMode.BinUploadParameters:
-                        case UploadDownloadWorkingMode.BinUploadParametersFile:
+                        case UploadDownloadWorkingMode.UploadDriveParametersBinaryGold:
+                        case UploadDownloadWorkingMode.UploadDriveParametersBinarySimpliq:
                             uploadDownload = drive.UploadBinParameters(this.model.Path, this.model.SettingsObject as UploadBinSettings, out message);
                             break;
 
-                        case UploadDownloadWorkingMode.PalDownloadDrive:
+                        case UploadDownloadWorkingMode.DownloadDrivePal:
                             {
                                 var setting = new PalSettings(drive.NGDriveType, ps.SelectedPal.Key);
                                 var processStatus = this.model.GetProcessStatus(drive);
@@ -1143,7 +1145,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     {
                         // Cancel is shown as Successful, just like Success. Only the
                         // text-parameter error list says Canceled.
-                        ps.ProcessStage = ProcessStage.Successful;
+                        ps.ProcessStage = ProcessStage.Idle;
 
                         uploadDownload.OnFailed -= this.DriveEvent;
                         uploadDownload.OnFinish -= this.DriveEvent;
@@ -1166,7 +1168,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         if (this.model.IsOperationRequireReconnect(ps.Target))
                         {
                             // This must be on UI thread due to target's selection
-                            Application.Current.Dispatcher.Invoke(() =>
+                            DispatchService.Invoke(() =>
                             {
                                 ConnectTargetAction connectSingleAction =
                                     (ConnectTargetAction)ActionsRepository.Instance.GetIAction(typeof(ConnectSingleAxisTargetAction));
@@ -1209,8 +1211,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         {
                             // After a failure, a drive is disconnected only for firmware
                             // downloads, even when the operation asks for a disconnect.
-                            if (this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.FirmwareDownloadDrive
-                                || this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.FirmwareDownloadDrive64Bit)
+                            if (this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadDriveFirmwareGold
+                                || this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq)
                             {
                                 var action = ActionsRepository.Instance.GetIAction(typeof(DisconnectAnyTargetAction)) as DisconnectAnyTargetAction;
                                 action.Execute(ps.Target);
@@ -1235,7 +1237,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                 case OPERATION_STATUS.Message:
                     // Progress and message events keep the row running. Percent and description
                     // were already copied above.
-                    ps.ProcessStage = ProcessStage.RunnigProcess;
+                    ps.ProcessStage = ProcessStage.Running;
                     break;
             }
         }
@@ -1256,8 +1258,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
             }
 
             // Errors is bound to the view, so new entries are added on the UI thread.
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
-                dlTxtModel.Errors.Add(new ErrorItem(targetName, error, isError))));
+            DispatchService.Invoke(new Action(() =>
+                dlTxtModel.Errors.Add(new ErrorItem(targetName, error, isError))), System.Windows.Threading.DispatcherPriority.Normal);
         }
         #endregion
 
@@ -1296,7 +1298,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                 var target = this.model.TargetsData[this.iterator].Target;
                 if (error != Error.E_SUCCESS)
                 {
-                    if (this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadFirmware)
+                    if (this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadGmasFirmware)
                     {
                         // For firmware, a communication error or a failed ping disconnects the
                         // target, because the controller may be restarting.
@@ -1338,7 +1340,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                     {
                                         // 90 marks that the transfer worked but loading the
                                         // parameters did not. A warning then ends the row as
-                                        // Canceled at 100, and still raises a full configuration
+                                        // Failed_Warning at 100, and still raises a value
                                         // refresh.
                                         failedParamsPs.Progress = 90;
                                         if (null == errorDetails)
@@ -1352,10 +1354,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
 
                                         if (warning)
                                         {
-                                            failedParamsPs.ProcessStage = ProcessStage.Canceled;
+                                            failedParamsPs.ProcessStage = ProcessStage.Failed_Warning;
                                             failedParamsPs.Progress = 100;
 
-                                            this.FireCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.FULL_CONFIGURATION));
+                                            this.FireCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.RefreshValue));
                                         }
                                         else
                                         {
@@ -1366,11 +1368,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                     return;
                                 }
 
-                                this.FireCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.FULL_CONFIGURATION));
+                                this.FireCommunicationEvent(new CommunicationEventArgs(CommunicationEventType.RefreshValue));
                                 break;
                             }
 
-                        case UploadDownloadWorkingMode.DownloadFirmware:
+                        case UploadDownloadWorkingMode.DownloadGmasFirmware:
                             {
                                 // After a firmware download, the code waits for the controller to
                                 // reconnect. A non-empty CheckDownloadStatus message ends the row
@@ -1387,7 +1389,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                         if (null != ps)
                                         {
                                             ps.SetNote(msg);
-                                            ps.ProcessStage = ProcessStage.Canceled;
+                                            ps.ProcessStage = ProcessStage.Failed_Warning;
                                             ps.Progress = 100;
                                         }
 
@@ -1398,7 +1400,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                 break;
                             }
 
-                        case UploadDownloadWorkingMode.DownloadUserFiles:
+                        case UploadDownloadWorkingMode.DownloadGmasUserFile:
                             {
                                 FileInfo fi = new FileInfo(this.model.Path);
                                 // An uploaded .gexe or .pexe file is made executable on
@@ -1417,7 +1419,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                             if (null != ps)
                                             {
                                                 ps.SetNote(string.Format(Properties.Resource.MaestroFinishEventCannotChangePermission, fi.Name, maestroSpec.Name));
-                                                ps.ProcessStage = ProcessStage.Canceled;
+                                                ps.ProcessStage = ProcessStage.Failed_Warning;
                                                 ps.Progress = 100;
                                                 // The return is inside the null check. If the row is
                                                 // missing, the code falls through to the success
@@ -1452,7 +1454,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     {
                         processStatus.Progress = 100;
                         processStatus.SetNote(Properties.Resource.CompletedSuccessfully);
-                        processStatus.ProcessStage = ProcessStage.Successful;
+                        processStatus.ProcessStage = ProcessStage.Idle;
                     }
                 }
             }
@@ -1521,7 +1523,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
             {
                 ps.Progress = 0;
                 ps.SetNote(Properties.Resource.ProcessStatusStartedMessage);
-                ps.ProcessStage = ProcessStage.RunnigProcess;
+                ps.ProcessStage = ProcessStage.Running;
 
                 if (ps.Target is MaestroTargetModel)
                 {
@@ -1567,7 +1569,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                 // Convert.ToInt32 throws for values above int.MaxValue.
                 ps.Progress = Convert.ToInt32(dataSize);
                 ps.SetNote(DownloadUtils.EnumToString(DeviceType.GMAS, stage));
-                ps.ProcessStage = ProcessStage.RunnigProcess;
+                ps.ProcessStage = ProcessStage.Running;
                 ps.IsProgressIndeterminate = false;
             }
         }
@@ -1651,7 +1653,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                 return;
             }
 
-            if (this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadFoePalDrive)
+            if (this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadFoePal)
             {
                 ps.SetNote(Properties.Resource.ProcessStatusDownloadPalToDrives);
             }
@@ -1760,18 +1762,18 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                                 for (int i = 0; i < this.model.TargetsData.Count(); i++)
                                 {
                                     var p = this.model.TargetsData[i];
-                                    if (p.ProcessStage != ProcessStage.Successful
+                                    if (p.ProcessStage != ProcessStage.Idle
                                       && p.ProcessStage != ProcessStage.Failed
-                                      && p.ProcessStage != ProcessStage.Canceled)
+                                      && p.ProcessStage != ProcessStage.Failed_Warning)
                                     {
                                         arrived = false;
                                         // The value 0x8 is treated as operational, and it marks
                                         // the row successful.
                                         if (stat.pucAxesState[i] == /*Operational*/ 0x8)
                                         {
-                                            p.ProcessStage = ProcessStage.Successful;
+                                            p.ProcessStage = ProcessStage.Idle;
                                             p.SetNote(
-                                            this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadFoePalDrive ?
+                                            this.model.UploadDownloadWorkingMode == UploadDownloadWorkingMode.DownloadFoePal ?
                                             string.Format("{0}, {1}", Properties.Resource.CompletedSuccessfully, Properties.Resource.DriveRebootMessage) : Properties.Resource.CompletedSuccessfully);
                                         }
                                     }
@@ -1794,9 +1796,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         p.IsProgressIndeterminate = false;
                         // Rows that never became operational and have no error recorded are
                         // canceled with the reboot message.
-                        if (p.ProcessStage != ProcessStage.Successful && p.LastError == null)
+                        if (p.ProcessStage != ProcessStage.Idle && p.LastError == null)
                         {
-                            p.ProcessStage = ProcessStage.Canceled;
+                            p.ProcessStage = ProcessStage.Failed_Warning;
                             p.SetNote(Properties.Resource.DriveRebootMessage);
                         }
                     }
@@ -1805,7 +1807,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     foreach (var p in this.model.TargetsData)
                     {
                         if (p.ProcessStage != ProcessStage.Failed &&
-                            p.ProcessStage != ProcessStage.Canceled)
+                            p.ProcessStage != ProcessStage.Failed_Warning)
                         {
                             string res;
 
@@ -1828,7 +1830,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         {
                             containsFailed = true;
                         }
-                        else if (ps.ProcessStage == ProcessStage.Canceled)
+                        else if (ps.ProcessStage == ProcessStage.Failed_Warning)
                         {
                             containsCanceled = true;
                         }
@@ -1877,11 +1879,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     }
                     else if (containsCanceled)
                     {
-                        (this.model as UpDownloadFoeModel).SelectedGMAS.ProcessStage = ProcessStage.Canceled;
+                        (this.model as UpDownloadFoeModel).SelectedGMAS.ProcessStage = ProcessStage.Failed_Warning;
                     }
                     else
                     {
-                        (this.model as UpDownloadFoeModel).SelectedGMAS.ProcessStage = ProcessStage.Successful;
+                        (this.model as UpDownloadFoeModel).SelectedGMAS.ProcessStage = ProcessStage.Idle;
                     }
                 }
                 else
@@ -1897,9 +1899,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                 foreach (var ps in this.model.TargetsData)
                 {
                     if (ps.ProcessStage != ProcessStage.Failed
-                        && ps.ProcessStage != ProcessStage.Canceled)
+                        && ps.ProcessStage != ProcessStage.Failed_Warning)
                     {
-                        ps.ProcessStage = ProcessStage.Successful;
+                        ps.ProcessStage = ProcessStage.Idle;
                     }
                 }
             }

@@ -3,29 +3,20 @@ using SyreLio.Communication.Drive;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.CollectionWrappers;
 using SyreLio.Core.Model;
-using SyreLio.Core.UI.ColoringConvention;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.Core.UI.LoadingAnimation;
 using SyreLio.Core.UI.NotifyDirty;
 using SyreLio.ErrorMapping.ViewModel;
 using SyreLio.ErrorProcessing;
-using SyreLio.GmasIEC61131Programming.Helper;
 using SyreLio.Main.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
-using SyreLio.Target.Model.FileTargets;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
 using SyreLio.Workspace.Action;
-using SyreLio.Workspace.Action.Persistable;
 using SyreLio.Workspace.Model;
 using SyreLio.Workspace.ViewModel;
-using SyreLio.Workspace.ViewModel.FileTargets;
-using SyreLio.Workspace.ViewModel.FileTargets.IEC61131;
-using SyreLio.Workspace.ViewModel.FileTargets.Trajectory;
 using DraleLix.Common.EASComponents;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.Drive.EASComponents;
@@ -43,7 +34,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Xml;
-using SyreLio.Workspace.ViewModel.Properties;
 using Resource = SyreLio.UploadsAndDownloads.ViewModel.Properties.Resource;
 using SyreLio.Core.Base.Strings;
 using System.IO;
@@ -332,9 +322,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                     switch (target.TargetType)
                     {
                         case TargetType.GMAS:
-                        case TargetType.GMASWithCockpit:
-                        case TargetType.PacStyle:
-                        case TargetType.PacStyleWithCockpit:
+                        case TargetType.GMASCAN:
+                        case TargetType.PMAS:
+                        case TargetType.PMASCAN:
                             // GMAS-type targets are kept only when their communication is
                             // IGMASCommunication.
                             if (target.Communication is IGMASCommunication)
@@ -342,8 +332,6 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                             else
                                 continue;
                         case TargetType.SingleAxis:
-                        case TargetType.SingleAxisWithSimulator:
-                        case TargetType.SingleAxisWithCockpit:
                             productInfo = (target.Communication as ISingleAxisCommunication).GetProductInfo(out availableErrors);
                             // Single-axis targets are kept only when the product info reports
                             // Maestro hardware. A null product info drops the target.
@@ -351,9 +339,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                 break;
                             else
                                 continue;
-                        case TargetType.Drive:
-                        case TargetType.DriveWithSimulator:
-                        case TargetType.DriveWithCockpit:
+                        case TargetType.DriveNG:
+                        case TargetType.DriveSimpleIQ:
+                        case TargetType.DrivePlatinum:
                             productInfo = (target.Communication as ISingleAxisCommunication).GetProductInfo(out availableErrors);
                             // Drive targets are kept only when the product info reports Drive
                             // hardware. Target types not listed are always kept.
@@ -722,7 +710,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                 {
                     // Single-axis sources are compared in short firmware form against the target's
                     // FirmwareVersion, not its full Version.
-                    sourceVersion = sourceVersion.GetSingleAxisFirmwareVersionByVersion();
+                    sourceVersion = TargetModelUtils.GetSingleAxisFirmwareVersionByVersion(sourceVersion);
                     targetVersion = ((SingleAxisTargetModel)param.Target).FirmwareVersion;
                 }
 
@@ -861,8 +849,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                         var indexProgress = GmasUpDownloadList.Count - DownloadGmasProgressAmount;
                         foreach (var gmasUpDownloadVM in GmasUpDownloadList)
                         {
-                            if (gmasUpDownloadVM.UpDownloadModel.Status != UpDownloadStaus.Succeeded
-                                && gmasUpDownloadVM.UpDownloadModel.Status != UpDownloadStaus.Failed)
+                            if (gmasUpDownloadVM.UpDownloadModel.Status != UpDownloadStaus.Success
+                                && gmasUpDownloadVM.UpDownloadModel.Status != UpDownloadStaus.Failure)
                             {
                                 // Still need to update ProgressAmount
                                 if (DownloadGmasProgressAmount > 0)

@@ -49,9 +49,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             _target = UploadHandlingParamsVM.UpDownloadParamsModel.Target;
             switch (_target.TargetType)
             {
-                case TargetType.New:
-                case TargetType.USB:
-                case TargetType.COM:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveNG:
+                case TargetType.DrivePlatinum:
                     {
                         // Standalone targets take every parameter group, while gateway-connected
                         // targets take only the REST mask. Any other TargetType leaves downType at
@@ -59,7 +59,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                         downType = (DownloadType)UploadMask.ALL;
                     }
                     break;
-                case TargetType.GMAS_EOE:
+                case TargetType.DriveNGGMASHost:
                 case TargetType.GMAS_CAN:
                 case TargetType.GMAS_COE:
                     {
@@ -72,11 +72,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             // SV step after the download is skipped as well.
             if (!Core.Model.EASApplicationContext.Instance.CurrentSettingsModel.UploadArrayFilterToolSettingsModel.IsDownloadCommunication)
             {
-                autoRestore = AutoRestore.SYSTEM_AUTO_RESTORE;
+                autoRestore = AutoRestore.Retain;
             }
             else
             {
-                autoRestore = AutoRestore.SYSTEM_NO_AUTO_RESTORE;
+                autoRestore = AutoRestore.FileContents;
             }
 
 
@@ -87,7 +87,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             // skipped.
             if (!File.Exists(upDownloadFilePath))
             {
-                _dmodel.Status = UpDownloadStaus.ERROR;
+                _dmodel.Status = UpDownloadStaus.Failure;
 
                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Informatory, true, "fileNotExist", upDownloadFilePath);
                 return;
@@ -105,28 +105,28 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             _dmodel.End = true;
             if (UploadHandlingParamsVM.IsCancelProgress)
             {
-                _dmodel.Status = UpDownloadStaus.CANCELED;
+                _dmodel.Status = UpDownloadStaus.Canceled;
             }
             else
             {
                 _dmodel.Progress = 100;
-                if (_dmodel.Status != UpDownloadStaus.ERROR)
+                if (_dmodel.Status != UpDownloadStaus.Failure)
                 {
                     // downloadParametersmodel is null when the file was missing, but the ERROR
                     // status set in that case keeps this branch from dereferencing it.
-                    if (autoRestore == AutoRestore.SYSTEM_AUTO_RESTORE && !downloadParametersmodel.SendSV())
+                    if (autoRestore == AutoRestore.Retain && !downloadParametersmodel.SendSV())
                     {
-                        _dmodel.Status = UpDownloadStaus.ERROR;
+                        _dmodel.Status = UpDownloadStaus.Failure;
                     }
-                    if (_dmodel.Status != UpDownloadStaus.ERROR)
+                    if (_dmodel.Status != UpDownloadStaus.Failure)
                     {
                         if (!downloadParametersmodel.SendLD())
                         {
-                            _dmodel.Status = UpDownloadStaus.ERROR;
+                            _dmodel.Status = UpDownloadStaus.Failure;
                         }
                         else
                         {
-                            _dmodel.Status = UpDownloadStaus.OK;
+                            _dmodel.Status = UpDownloadStaus.Success;
                         }
                     }
                 }
@@ -166,7 +166,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             // call, before RunWorkerCompleted.
             if (!downloadParametersmodel.StartDownload())
             {
-                _dmodel.Status = UpDownloadStaus.ERROR;
+                _dmodel.Status = UpDownloadStaus.Failure;
             }
 
         }

@@ -175,7 +175,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                         model.OnFinish -= new EventHandler<EventArgs>(DriveEvent);
                         model.OnProgress -= new EventHandler<EventArgs>(DriveEvent);
                         model.OnStart -= new EventHandler<EventArgs>(DriveEvent);
-                        this.model.Status = UpDownloadStaus.Cancel;
+                        this.model.Status = UpDownloadStaus.Canceled;
                         isFinish = true;
                         this.model.IsProgressIndeterminate = false;
                     }

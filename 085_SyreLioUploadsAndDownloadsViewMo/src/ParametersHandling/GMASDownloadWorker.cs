@@ -11,7 +11,6 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 	using SyreLio.Main.Model;
 	using SyreLio.Target.Model;
 	using SyreLio.Target.Model.ErrorHandling;
-	using SyreLio.Target.Model.TargetDevices.GMAS;
 	using SyreLio.UploadsAndDownloads.Model;
 	using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
 	using SyreLio.UploadsAndDownloads.ViewModel.Properties;
@@ -102,11 +101,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 			// commit marks the whole download failed.
 			if (this.LoadParameters())
 			{
-				this._dmodel.Status = UpDownloadStaus.DownloadFinished;
+				this._dmodel.Status = UpDownloadStaus.Success;
 			}
 			else
 			{
-				this._dmodel.Status = UpDownloadStaus.DownloadFailed;
+				this._dmodel.Status = UpDownloadStaus.Failure;
 			}
 
 			// Setting this flag releases the polling loop in _worker_DoWork. If the finish
@@ -138,7 +137,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                 // controller.
                 if (!File.Exists(filePath))
 				{
-					this._dmodel.Status = UpDownloadStaus.DownloadFailed;
+					this._dmodel.Status = UpDownloadStaus.Failure;
 				    ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "fileNotExist", filePath);
 					return;
 				}
@@ -148,7 +147,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 				var gmasCommunication = this._target.Communication as IGMASCommunication;
 				if (gmasCommunication == null)
 				{
-					this._dmodel.Status = UpDownloadStaus.DownloadFailed;
+					this._dmodel.Status = UpDownloadStaus.Failure;
 					return;
 				}
 
@@ -189,7 +188,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 						this.OnWorkerCheckErrorEvent(item);
 					}
 
-					this._dmodel.Status = UpDownloadStaus.DownloadFailed;
+					this._dmodel.Status = UpDownloadStaus.Failure;
 					return;
 				}
 
@@ -202,7 +201,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 			}
 			catch (System.Exception)
 			{
-				this._dmodel.Status = UpDownloadStaus.DownloadFailed;
+				this._dmodel.Status = UpDownloadStaus.Failure;
 				workspace.InvokeNewMessage(new Core.Messages.ErrorMessage(this.workspace, string.Format(Resource.WithMessage, Core.Messages.ErrorMessage.Errors[(int)Core.Messages.ErrorMessage.ErrorCode.ProcessFailed], this._target.Name), (int)Core.Messages.ErrorMessage.ErrorCode.ProcessFailed));
 			}
 		}
@@ -234,7 +233,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
 			// Success needs both conditions: the command was sent and the controller reported
 			// error ID zero.
-			if (res == COMMAND_RESULT.SENT_SUCCESSFULY && result.errorID == 0)
+			if (res == COMMAND_RESULT.COMMAND_OK && result.errorID == 0)
 			{
 				return true;
 			}

@@ -9,7 +9,6 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
     using SyreLio.ErrorProcessing;
     using SyreLio.Target.Model;
     using SyreLio.Target.Model.ErrorHandling;
-    using SyreLio.Target.Model.TargetDevices.GMAS;
     using SyreLio.UploadsAndDownloads.ViewModel.Properties;
 
     using GalaSoft.MvvmLight.Messaging;
@@ -58,7 +57,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
             // The controller must save its parameters before they are fetched. If saving fails, no
             // file is requested.
-            if (gmasCommunication.SaveParameters(ref result) != COMMAND_RESULT.SENT_SUCCESSFULY)
+            if (gmasCommunication.SaveParameters(ref result) != COMMAND_RESULT.COMMAND_OK)
             {
                 DeviceErrorMessage deviceErrorMessage;
 
@@ -73,7 +72,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                    UploadHandlingParamsVM.ExpandFailedMessage += Resource.SaveParametersError;
                 }
 
-                model.Status = UpDownloadStaus.UploadFailed;
+                model.Status = UpDownloadStaus.Failure;
                 return;
             }
 
@@ -112,7 +111,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                 }
                 if (!sucsses)
                 {
-                    this.model.Status = UpDownloadStaus.UploadFailed;
+                    this.model.Status = UpDownloadStaus.Failure;
                     return;
                 }
 
@@ -122,7 +121,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             }
             catch
             {
-                this.model.Status = UpDownloadStaus.UploadFailed;
+                this.model.Status = UpDownloadStaus.Failure;
             }
         }
 
@@ -161,7 +160,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             this.model.End = true;
 
             //If error happened, so the Status - if UploadFailed.
-            if (this.model.Status == UpDownloadStaus.UploadFailed)
+            if (this.model.Status == UpDownloadStaus.Failure)
             {
                 return;
             }
@@ -170,11 +169,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             // stopped.
             if (this.UploadHandlingParamsVM.IsCancelProgress)
             {
-                this.model.Status = UpDownloadStaus.UploadCanceled;
+                this.model.Status = UpDownloadStaus.Canceled;
             }
             else
             {
-                this.model.Status = UpDownloadStaus.UploadFinished;
+                this.model.Status = UpDownloadStaus.Success;
             }
             // Completion is raised from the callback, because _worker_DoWork returns without
             // waiting for the transfer.

@@ -23,6 +23,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 	using GalaSoft.MvvmLight.Command;
 	using System.IO;
 	using DraleLix.Common.EASComponents.Personality;
+	using ErrorItem = SyreLio.UploadsAndDownloads.Model.ErrorItem;
 	using SyreLio.Tools.Model;
 	using SyreLio.Settings.Model;
 	using SyreLio.Settings.Model.ToolSettings;
@@ -554,16 +555,16 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 						// happens for every status.
 						switch (uw.UploadHandlingParamsVM.UpDownloadModel.Status)
 						{
-							case UpDownloadStaus.Aborted:
+							case UpDownloadStaus.Canceled:
 						AddMessageToLog(new ErrorItem(uw.UploadHandlingParamsVM.UpDownloadParamsModel.Target.Name, SyreLio.UploadsAndDownloads.ViewModel.Properties.Resource.Canceled));
 								break;
-							case UpDownloadStaus.Failed:
+							case UpDownloadStaus.Failure:
 						uw.UploadHandlingParamsVM.UploadFailedMessage = SyreLio.UploadsAndDownloads.ViewModel.Properties.Resource.DownloadFailedMessage;
 						downloadCompletedSuccessfully = false;
 						uw.UploadHandlingParamsVM.IsProgressVisible = false;
 						AddMessageToLog(new ErrorItem(uw.UploadHandlingParamsVM.UpDownloadParamsModel.Target.Name, SyreLio.UploadsAndDownloads.ViewModel.Properties.Resource.Failed));
 						break;
-							case UpDownloadStaus.PartialSuccess:
+							case UpDownloadStaus.Success:
 						downloadPartialSuccess = true;
 						// The failure count is taken from log entries already added for this
 						// device, so error events raised before completion are what make up the

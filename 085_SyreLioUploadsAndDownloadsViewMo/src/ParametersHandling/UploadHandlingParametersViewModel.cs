@@ -29,6 +29,8 @@ using System.Windows.Forms;
 using DialogResult = System.Windows.Forms.DialogResult;
 using System.Timers;
 using SyreLio.Core.Base.Elements;
+using SyreLio.Tools.Action.Drive;
+using SyreLio.Main.Model;
 
 
 namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
@@ -486,7 +488,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 						DriveParametersFileAction.CreateAttribute(PARENT, target.ParentGMASName, deviceElem, document);
 						// The network type is inferred from the device kind alone: drives are CAN,
 						// and everything else under a parent is EtherCAT.
-						string networkType = target.DeviceType == TargetDevices.DeviceTypeEnum.drive ? "CAN" : "EtherCAT";
+						string networkType = target.DeviceType == SyreLio.Target.Model.TargetDevices.DeviceTypeEnum.ds402 ? "CAN" : "EtherCAT";
 						DriveParametersFileAction.CreateAttribute(NETWORKTYPE, networkType, deviceElem, document);
 						DriveParametersFileAction.CreateAttribute(NETWORKID, GetTargetId(target), deviceElem, document);
 					}
@@ -636,8 +638,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
 					foreach (var upDownVM in GmasUpDownloadList)
 					{
-						if (upDownVM.UpDownloadModel.Status != UpDownloadStaus.Error
-						    && upDownVM.UpDownloadModel.Status != UpDownloadStaus.Abord)
+						if (upDownVM.UpDownloadModel.Status != UpDownloadStaus.Failure
+						    && upDownVM.UpDownloadModel.Status != UpDownloadStaus.Canceled)
 						{
 							if (uploadGmasProgressAmount > 0)
 							{
@@ -657,7 +659,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 				_workersList.Remove(w);
 				w.UploadWorkerCompleted -= uw_UploadWorkerCompleted;
 
-				if (w.UploadHandlingParamsVM.UpDownloadModel.Status == UpDownloadStaus.Error)
+				if (w.UploadHandlingParamsVM.UpDownloadModel.Status == UpDownloadStaus.Failure)
 				{
 					w.UploadHandlingParamsVM.UploadFailedMessage = "Upload failed!";
 					uploadCompletedSuccessfully = false;
@@ -809,15 +811,15 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
 		private bool CheckNodeType(TreeNodeType type)
 		{
-			if (type == TreeNodeType.Drive
-				|| type == TreeNodeType.Maestro
-				|| type == TreeNodeType.Motor
-				|| type == TreeNodeType.MasterDrive
-				|| type == TreeNodeType.GMASSafetyMaster)
+			if (type == TreeNodeType.DirectAccessDrive
+				|| type == TreeNodeType.GMAS
+				|| type == TreeNodeType.EtherCATNetworkDrive
+				|| type == TreeNodeType.CANNetworkDrive
+				|| type == TreeNodeType.Gateway)
 			{
 				return true;
 			}
-			else if (type == TreeNodeType.EtherCATSlave || type == TreeNodeType.GMASSafetySlave)
+			else if (type == TreeNodeType.IOGMASNetwork || type == TreeNodeType.Slave)
 			{
 				return false;
 			}

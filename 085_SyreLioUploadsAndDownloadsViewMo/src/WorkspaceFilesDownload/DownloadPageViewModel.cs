@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Xml.Linq;
 using SyreLio.Core.Base.Collections;
 using SyreLio.Core.Base.Enums;
-using SyreLio.Core.Tools.Enums;
 using SyreLio.ErrorProcessing;
 using SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
@@ -137,9 +136,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 
         private void Model_StatusChangedEvent(object sender, EventArgs e)
         {
-            // Starting counts as running, so the run and reset buttons are disabled from the
-            // moment a download is requested, not only once it is under way.
-            IsDownloadRunning = (Model.DownloadStatus == ProcessStatusEnum.Running || Model.DownloadStatus == ProcessStatusEnum.Starting);
+            // Started covers starting and running, so the run and reset buttons are disabled from
+            // the moment a download is requested, not only once it is under way.
+            IsDownloadRunning = (Model.DownloadStatus == ProcessStatusEnum.Started);
         }
 
         public override void WFDViewModel_Init(bool onClear = false)
@@ -222,10 +221,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                 // parameters, user programs and controller files pages at indexes 1 to 4. A
                 // shorter list throws here, and a page of another type at one of these indexes
                 // gives a null from "as" and then throws on the member access.
-                pageModelsDic.Add(DownloadStageEnum.All_Firmware, (pages[1] as FirmwareViewModel).Model);
-                pageModelsDic.Add(DownloadStageEnum.Parameters, (pages[2] as ParametersHandlingViewModel).SourceVM);
-                pageModelsDic.Add(DownloadStageEnum.User_Programs, (pages[3] as UserProgramsViewModel).Model);
-                pageModelsDic.Add(DownloadStageEnum.GMAS_User_Files, (pages[4] as GMASUserFilesViewModel).Model);
+                pageModelsDic.Add(DownloadStageEnum.Firmware, (pages[1] as FirmwareViewModel).Model);
+                pageModelsDic.Add(DownloadStageEnum.DeviceParameters, (pages[2] as ParametersHandlingViewModel).SourceVM);
+                pageModelsDic.Add(DownloadStageEnum.UserPrograms, (pages[3] as UserProgramsViewModel).Model);
+                pageModelsDic.Add(DownloadStageEnum.GmasUserFiles, (pages[4] as GMASUserFilesViewModel).Model);
             }
             return pageModelsDic;
         }
@@ -269,7 +268,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
             // Reset is only allowed while no download is running. It marks the run as stopped by
             // the user and clears each stage's downloaded flag, so the next run starts with every
             // stage still to be done.
-            Model.DownloadStatus = ProcessStatusEnum.StopByUser;
+            Model.DownloadStatus = ProcessStatusEnum.Closing;
             foreach (var stageModel in Model.StagesList)
             {
                 stageModel.PhaseDownloaded = false;

@@ -9,7 +9,6 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
     using SyreLio.Core.UI.DynamicDialog;
     using SyreLio.Core.UI.NotifyDirty;
     using SyreLio.Core.UI.WPF.TreeGrid.Tree;
-    using SyreLio.Core.UI.WPF.TreeGridListsViewModels;
     using SyreLio.Main.Model;
     using SyreLio.Target.Model;
     using SyreLio.Target.Model.TargetDevices;
@@ -302,7 +301,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
         {
             // PAL targets may have no file of their own and still be saved when a child has one;
             // other targets without a file are dropped.
-            if (item.FirmwareType != FirmwareTargetTypeEnum.PAL && !item.HasFile())
+            if (item.FirmwareType != FirmwareTargetTypeEnum.GMAS && !item.HasFile())
             {
                 return null;
             }
@@ -335,7 +334,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                      new XAttribute(TYPE_ATTRIBUTE, item.FirmwareType));
                 // PAL entries carry no fileName attribute, which is why ExtractListFromXML
                 // restores them only through their Axis_List children.
-                if (item.FirmwareType != FirmwareTargetTypeEnum.PAL)
+                if (item.FirmwareType != FirmwareTargetTypeEnum.GMAS)
                 {
                     xelement.Add(new XAttribute(FILE_NAME_ATTRIBUTE, item.FirmwareVersion.FileName));
                 }
@@ -487,8 +486,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                 bool isFirmware = false;
                 bool isPal = false;
 
-                // Joystick IP drives and virtual GMAS targets never appear in either list.
-                if (item.TargetType != TargetType.JoystickIPDrive && item.TargetType != TargetType.VirtualGMAS)
+                // Virtual GMAS targets never appear in either list.
+                if (item.TargetType != TargetType.VirtualGmas)
                 {
                     FirmwareTarget firmwareTarget = new FirmwareTarget { FirmwareTargetModel = item, FirmwareTargetName = item.Name, ParentTarget = item.ParentGMASName };
 
@@ -496,7 +495,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                     {
                         // A MAESTRO always gets a firmware entry; it goes into the PAL list only
                         // when it has children and is not a CAN MAESTRO.
-                        firmwareTarget.FirmwareType = FirmwareTargetTypeEnum.PAL;
+                        firmwareTarget.FirmwareType = FirmwareTargetTypeEnum.GMAS;
                         isFirmware = true;
                         TargetModelsCollection childList = new TargetModelsCollection();
                         MainModel.Instance.Workspace.Targets.GetMaestroChildren(item.Name, ref childList);
@@ -507,7 +506,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                             // The PAL entry's ParentTarget is empty so restored axis entries of
                             // its children match by this MAESTRO's name rather than its own
                             // parent.
-                            model.PALCollection.Children.Add(new FirmwareTarget { FirmwareTargetModel = item, FirmwareTargetName = item.Name, FirmwareType = FirmwareTargetTypeEnum.PAL, ParentTarget = string.Empty });
+                            model.PALCollection.Children.Add(new FirmwareTarget { FirmwareTargetModel = item, FirmwareTargetName = item.Name, FirmwareType = FirmwareTargetTypeEnum.GMAS, ParentTarget = string.Empty });
                         }
                     }
                     else if (item.IsGoldOrPlatDrive() || item.IsSimplIQDrive())
@@ -524,8 +523,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 
                                 if (parent != null && !parent.IsCanMaestro())
                                 {
-                                    firmwareTarget.FirmwareType = FirmwareTargetTypeEnum.Drive;
-                                    palTarget.FirmwareType = FirmwareTargetTypeEnum.Drive;
+                                    firmwareTarget.FirmwareType = FirmwareTargetTypeEnum.DriveEtherCATSlave;
+                                    palTarget.FirmwareType = FirmwareTargetTypeEnum.DriveEtherCATSlave;
                                     isFirmware = true;
                                     isPal = true;
                                 }
@@ -537,14 +536,12 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 
                             if (communicationInfo != null)
                             {
-                                if (communicationInfo.Type == SenderTypes.SerialCOMM
-                                    || communicationInfo.Type == SenderTypes.Ethernet
-                                    || communicationInfo.Type == SenderTypes.CANopenNative
-                                    || communicationInfo.Type == SenderTypes.CANopenDLL
+                                if (communicationInfo.Type == SenderTypes.SerialSinglePeer
+                                    || communicationInfo.Type == SenderTypes.IPSinglePeer
                                     || communicationInfo.Type == SenderTypes.CAN)
                                 {
-                                    firmwareTarget.FirmwareType = FirmwareTargetTypeEnum.PALFirmware;
-                                    palTarget.FirmwareType = FirmwareTargetTypeEnum.PALFirmware;
+                                    firmwareTarget.FirmwareType = FirmwareTargetTypeEnum.DriveUSB_RS232;
+                                    palTarget.FirmwareType = FirmwareTargetTypeEnum.DriveUSB_RS232;
                                     isFirmware = true;
 
                                     // SimplIQ drives get only a firmware entry in this path, no
@@ -622,7 +619,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 
             // Both firmware and PAL choices come from the same Drive folder of the current
             // workspace; a missing folder leaves only None.
-            string thePath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Drive));
+            string thePath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Firmware));
 
             if (Directory.Exists(thePath))
             {
@@ -656,7 +653,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
             // version then newest date first.
             firmwareModel.FirmwareChildrenCollectionView = CollectionViewSource.GetDefaultView(result) as ListCollectionView;
             firmwareModel.FirmwareChildrenCollectionView.SortDescriptions.Add(new SortDescription("Version", ListSortDirection.Ascending));
-            if (firmwareModel.FirmwareType == FirmwareTargetTypeEnum.PAL)
+            if (firmwareModel.FirmwareType == FirmwareTargetTypeEnum.GMAS)
             {
                 firmwareModel.FirmwareChildrenCollectionView.SortDescriptions.Add(new SortDescription("VersionBuild", ListSortDirection.Ascending));
             }
@@ -684,7 +681,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
         public void AfterBrowserFiles(string fileName, string[] safeFileNames,
             FirmwareTarget selectedTarget, bool isFirmware = true)
         {
-            string currentDirectoryPath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Drive));
+            string currentDirectoryPath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Firmware));
             bool isExist = Directory.Exists(currentDirectoryPath);
             if (!isExist)
             {
@@ -764,7 +761,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
         /// <param name="selectedFirmware">The selected firmware should be updated</param>
         private void AddFilesToVersionList(Dictionary<string, bool> filesNamesAdded, FirmwareTarget selectedFirmware)
         {
-            string directoryPath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Drive));
+            string directoryPath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Firmware));
 
             foreach (KeyValuePair<string, bool> file in filesNamesAdded)
             {
@@ -820,7 +817,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 
                 // Only PAL parents have their children visited, since only they hold nested
                 // network targets here.
-                if (target.FirmwareType == FirmwareTargetTypeEnum.PAL && target.Children != null)
+                if (target.FirmwareType == FirmwareTargetTypeEnum.GMAS && target.Children != null)
                 {
                     foreach (FirmwareTarget axisTarget in target.Children)
                     {
@@ -870,7 +867,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
             }
             switch (firmwareType)
             {
-                case FirmwareTargetTypeEnum.PAL:
+                case FirmwareTargetTypeEnum.GMAS:
                     // A PAL target takes .gms only when it is a GMAS and .pms only when it is a
                     // PMAS.
                     if ((target.IsGMAS() && (extension == ".gms")) || (target.IsPMAS() && (extension == ".pms")))
@@ -878,13 +875,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                         return true;
                     }
                     break;
-                case FirmwareTargetTypeEnum.PALFirmware:
+                case FirmwareTargetTypeEnum.DriveUSB_RS232:
                     if (extension == ".gabs")
                     {
                         return true;
                     }
                     break;
-                case FirmwareTargetTypeEnum.Drive:
+                case FirmwareTargetTypeEnum.DriveEtherCATSlave:
                     // Drive targets take .abs in the firmware list and .pbin in the PAL list.
                     if ((!isPAL && (extension == ".abs")) || (isPAL && (extension == ".pbin")))
                     {
@@ -914,7 +911,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                     // For a Drive choice, each parent with children applies the file to its Drive
                     // children and is itself skipped; a parent without children falls through to
                     // the same type check below.
-                    if (selectedTarget.FirmwareType == FirmwareTargetTypeEnum.Drive)
+                    if (selectedTarget.FirmwareType == FirmwareTargetTypeEnum.DriveEtherCATSlave)
                     {
                         // all drives
                         if (item.Children != null && item.Children.Count > 0)
@@ -936,7 +933,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                     if (item.FirmwareType == selectedTarget.FirmwareType)
                     {
                         // all same category - firmware or PAL
-                        if (selectedTarget.FirmwareType != FirmwareTargetTypeEnum.PAL || (selectedTarget.FirmwareTargetModel.IsPMAS() == item.FirmwareTargetModel.IsPMAS()))
+                        if (selectedTarget.FirmwareType != FirmwareTargetTypeEnum.GMAS || (selectedTarget.FirmwareTargetModel.IsPMAS() == item.FirmwareTargetModel.IsPMAS()))
                         {
                             item.FirmwareVersion = item.VersionList.FirstOrDefault(x => x.FileName == selectedTarget.FirmwareVersion.FileName);
                         }

@@ -1,4 +1,3 @@
-using SyreLio.Communication.Base.GeneralService;
 using SyreLio.Controller.Action;
 using SyreLio.Core;
 using SyreLio.Core.Model;
@@ -19,7 +18,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Linq;
 using FileAttributes = System.IO.FileAttributes;
-using SyreLio.Communication.Base.Exceptions;
 
 namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 {
@@ -317,7 +315,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 									// The category folder comes from the saved path itself, not
 									// from the enum. A file whose folder or file no longer exists
 									// on disk is skipped.
-									string directoryTarget = Path.Combine(CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.UserFiles), directory);
+									string directoryTarget = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.GmasUserFiles), directory);
 
 									if (Directory.Exists(directoryTarget))
 									{
@@ -409,7 +407,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 				// finds files imported earlier.
 				var directoryName = Resource.ResourceManager.GetString(string.Format("{0}DirectoryName", enumValue.ToString()));
 
-				string directoryTarget = Path.Combine(CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.UserFiles), directoryName);
+				string directoryTarget = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.GmasUserFiles), directoryName);
 
 				if (Directory.Exists(directoryTarget))
 				{
@@ -470,7 +468,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 		#region Checks
 
 		/// <summary>
-		/// Database and EtherCAT accept any extension. The others accept only the extensions
+		/// MotionProfiles and MiscellaneousUserFiles accept any extension. The others accept only the extensions
 		/// listed, compared in lower case.
 		/// </summary>
 		private bool IsLegalFile(GMASUserDirectoryEnum directory, string extension)
@@ -484,21 +482,21 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 						return true;
 					}
 					break;
-				case GMASUserDirectoryEnum.ECAMTableEditor:
+				case GMASUserDirectoryEnum.ECAMTables:
 					if (extensionLower == ".xlsx" || extensionLower == ".gcx" || extensionLower == ".cam")
 					{
 						return true;
 					}
 					break;
-				case GMASUserDirectoryEnum.Database:
+				case GMASUserDirectoryEnum.MotionProfiles:
 					return true;
-				case GMASUserDirectoryEnum.XML:
+				case GMASUserDirectoryEnum.GMASUserParameters:
 					if (extensionLower == ".xml")
 					{
 						return true;
 					}
 					break;
-				case GMASUserDirectoryEnum.EtherCAT:
+				case GMASUserDirectoryEnum.MiscellaneousUserFiles:
 					return true;
 				default:
 					break;
@@ -567,12 +565,12 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 					case GMASUserDirectoryEnum.ErrorMapping:
 						openFileDialog.InitialDirectory = EASApplicationContext.GetExistingDirectoryName(ErrorMappingSettingsModel.LoadSavePath);
 						break;
-					case GMASUserDirectoryEnum.ECAMTableEditor:
+					case GMASUserDirectoryEnum.ECAMTables:
 						openFileDialog.InitialDirectory = EASApplicationContext.GetExistingDirectoryName(ECAMTableEditorSettingsModel.LoadSavePath);
 						break;
-					case GMASUserDirectoryEnum.Database:
-					case GMASUserDirectoryEnum.XML:
-					case GMASUserDirectoryEnum.EtherCAT:
+					case GMASUserDirectoryEnum.MotionProfiles:
+					case GMASUserDirectoryEnum.GMASUserParameters:
+					case GMASUserDirectoryEnum.MiscellaneousUserFiles:
 						openFileDialog.InitialDirectory = EASApplicationContext.GetExistingDirectoryName(ImportPath);
 						break;
 				}
@@ -580,7 +578,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 				if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
 					//Create user files directory
-					string directories = Path.Combine(CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.UserFiles));
+					string directories = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.GmasUserFiles));
 					bool existDirectories = Directory.Exists(directories);
 					if (!existDirectories)
 					{
@@ -614,7 +612,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 							{
 								// Yes deletes the existing copy so that File.Copy can write the
 								// new one. No skips this file and goes on with the rest.
-								var result = DynamicDialog.MessagePanel.ShowWarningMessagePanel(Resource.ImportFileTitle,
+								var result = SyreLio.Core.UI.DynamicDialog.MessagePanel.ShowWarningMessagePanel(Resource.ImportFileTitle,
 								string.Format(Resource.ImportFileMessage, fullPathFile), System.Windows.Forms.MessageBoxButtons.YesNo);
 
 								if (result == System.Windows.Forms.DialogResult.Yes)
@@ -649,7 +647,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 						}
 					}
 					// The remembered import location is updated only when at least one file was
-					// imported. For ErrorMapping and ECAMTableEditor the file path is stored; for
+					// imported. For ErrorMapping and ECAMTables the file path is stored; for
 					// the other categories only its folder is stored.
 					if (isAdded)
 					{
@@ -658,12 +656,12 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 							case GMASUserDirectoryEnum.ErrorMapping:
 								ErrorMappingSettingsModel.LoadSavePath = openFileDialog.FileName;
 								break;
-							case GMASUserDirectoryEnum.ECAMTableEditor:
+							case GMASUserDirectoryEnum.ECAMTables:
 								ECAMTableEditorSettingsModel.LoadSavePath = openFileDialog.FileName;
 								break;
-							case GMASUserDirectoryEnum.Database:
-							case GMASUserDirectoryEnum.XML:
-							case GMASUserDirectoryEnum.EtherCAT:
+							case GMASUserDirectoryEnum.MotionProfiles:
+							case GMASUserDirectoryEnum.GMASUserParameters:
+							case GMASUserDirectoryEnum.MiscellaneousUserFiles:
 								ImportPath = Path.GetDirectoryName(openFileDialog.FileName);
 
 								break;

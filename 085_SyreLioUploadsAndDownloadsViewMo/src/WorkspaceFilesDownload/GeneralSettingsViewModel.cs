@@ -15,6 +15,17 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
     public class GeneralSettingsViewModel : WFDPageVMBase
     {
         /// <summary>
+        /// Positions of the pages in the wizard's page list, which starts with this page.
+        /// </summary>
+        private new enum Pages
+        {
+            FIRMWARE_PAGE = 1,
+            PARAMETERS_HANDLING_PAGE = 2,
+            USER_PROGRAMS_PAGE = 3,
+            GMAS_USER_FILES_PAGE = 4
+        }
+
+        /// <summary>
         /// General_Page xml element name
         /// </summary>
         private const string GENERAL_PAGE = "General_Page";

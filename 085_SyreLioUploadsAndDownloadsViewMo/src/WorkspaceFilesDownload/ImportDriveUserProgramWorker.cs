@@ -10,8 +10,6 @@ using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.Common.Interfaces;
 using SyreLio.Controller.Command;
 using SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload;
-using SyreLio.Workspace.Model.KnowlegeBase.Interfaces;
-using SyreLio.Workspace.ViewModel.Solution;
 using SyreLio.Workspace.Model.KnowlegeBase;
 using DraleLix.Drive.EASComponents;
 using DraleLix.Common.EASComponents;

@@ -195,7 +195,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                         // source the file load gave them. The page element is written only when
                         // the list has at least one item.
                         doc.Element(GetRootXMLXElementName()).Add(new XElement(PARAMETERS_HANDLING_PAGE,
-                            new XAttribute(PARAMETERS_FILE_ATTRIBUTE, SelectedParameterFileName), SourceVM.UpDownloadList.Where(item => item != null && item.UpDownloadParamsModel != null && item.UpDownloadParamsModel.Source.Name != Strings.NotationConventions.None).Select(item => new XElement(TARGET, new XAttribute(NAME_ATTRIBUTE, item.UpDownloadParamsModel.Target.Name), new XAttribute(TYPE_ATTRIBUTE, (item.UpDownloadParamsModel.Target.TargetType).ToString()), new XAttribute(SELECTED_SOURCE, item.UpDownloadParamsModel.Source.Name)))));
+                            new XAttribute(PARAMETERS_FILE_ATTRIBUTE, SelectedParameterFileName), SourceVM.UpDownloadList.Where(item => item != null && item.UpDownloadParamsModel != null && item.UpDownloadParamsModel.Source.Name != NotationConventions.None).Select(item => new XElement(TARGET, new XAttribute(NAME_ATTRIBUTE, item.UpDownloadParamsModel.Target.Name), new XAttribute(TYPE_ATTRIBUTE, (item.UpDownloadParamsModel.Target.TargetType).ToString()), new XAttribute(SELECTED_SOURCE, item.UpDownloadParamsModel.Source.Name)))));
                     }
                 }
                 catch (Exception)
@@ -215,9 +215,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                     // A saved file name is restored only if it is still listed in the workspace
                     // parameters folder and still exists on disk. Otherwise the whole page state
                     // is ignored, including the per-target sources.
-                    if (parametersFile != Strings.NotationConventions.None && ParametersFilesItemsSource.Any(x => x == parametersFile.ToString()))
+                    if (parametersFile != NotationConventions.None && ParametersFilesItemsSource.Any(x => x == parametersFile.ToString()))
                     {
-                        string folderPath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Parameters));
+                        string folderPath = Path.Combine(WFDViewModel.CurrentPath, WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.ParametersHandling));
                         string filePath = Path.Combine(folderPath, parametersFile);
 
                         if (File.Exists(filePath))
@@ -243,7 +243,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                                     UploadDownloadViewModel target = SourceVM.UpDownloadList.FirstOrDefault(x => x.UpDownloadParamsModel.Target.Name == item.TargetName && x.UpDownloadParamsModel.Target.TargetType == type);
                                     if (target != null && !string.IsNullOrEmpty(item.SelectedSource))
                                     {
-                                        if (item.SelectedSource == Strings.NotationConventions.None)
+                                        if (item.SelectedSource == NotationConventions.None)
                                         {
                                             // The None source is taken to be the first entry of
                                             // Sources.
@@ -278,7 +278,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
         {
             if (!string.IsNullOrEmpty(fileName))
             {
-                if (fileName == Strings.NotationConventions.None)
+                if (fileName == NotationConventions.None)
                 {
                     SourceVM.FindMatchSourceToTargets = false;
 
@@ -292,7 +292,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                 }
                 else
                 {
-                    string folderPath = WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Parameters);
+                    string folderPath = WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.ParametersHandling);
                     string subDirPath = Path.Combine(WFDViewModel.CurrentPath, folderPath);
                     string filePath = Path.Combine(subDirPath, fileName);
 
@@ -314,9 +314,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 
             // None is kept first, because SetDefaultPathAndNameAndReload and the restore logic
             // rely on it being a valid choice when no file is chosen.
-            ParametersFilesItemsSource.Add(Strings.NotationConventions.None);
+            ParametersFilesItemsSource.Add(NotationConventions.None);
 
-            string folderPath = WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Parameters);
+            string folderPath = WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.ParametersHandling);
             string subDirPath = Path.Combine(WFDViewModel.CurrentPath, folderPath);
 
             if (System.IO.Directory.Exists(subDirPath))
@@ -346,7 +346,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
         {
             if (!string.IsNullOrEmpty(SelectedFilePath) && System.IO.Directory.Exists(WFDViewModel.CurrentPath))
             {
-                string folderPath = WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.Parameters);
+                string folderPath = WFDEnvironmentMainItemsContext.GetName(WFDEnvironmentMainItem.ParametersHandling);
                 string subDirPath = Path.Combine(WFDViewModel.CurrentPath, folderPath);
 
                 if (!System.IO.Directory.Exists(subDirPath)) System.IO.Directory.CreateDirectory(subDirPath);

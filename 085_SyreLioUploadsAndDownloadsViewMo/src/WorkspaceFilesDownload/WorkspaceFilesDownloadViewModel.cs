@@ -97,6 +97,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
         {
             get { return WorkspaceFilesDownloadModel == null ? null : WorkspaceFilesDownloadModel.EnabledPages; }
         }
+        /// <summary>
+        /// All pages of the wizard, in their fixed order.
+        /// </summary>
+        public List<IPageModel> Pages
+        {
+            get { return WorkspaceFilesDownloadModel == null ? null : WorkspaceFilesDownloadModel.Pages; }
+        }
         public WorkspaceFilesDownloadModel WorkspaceFilesDownloadModel { get { return ToolModel as WorkspaceFilesDownloadModel; } }
         /// <summary>
         /// bind the page change in the view-model to the current page in the model

@@ -31,10 +31,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
             // Only an in-progress download is touched; any other status leaves the model
             // unchanged.
-            if (uploadModel.DownloadStatus == ProcessStatusEnum.IN_PROGRESS)
+            if (uploadModel.DownloadStatus == ProcessStatusEnum.Started)
             {
-                // Status is set to INTERRUPTED before Abort is called.
-                uploadModel.DownloadStatus = ProcessStatusEnum.INTERRUPTED;
+                // Status is set to Closing before Abort is called.
+                uploadModel.DownloadStatus = ProcessStatusEnum.Closing;
                 uploadModel.Abort();
             }
         }

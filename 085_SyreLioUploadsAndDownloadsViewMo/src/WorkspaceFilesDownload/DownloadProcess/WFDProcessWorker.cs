@@ -35,9 +35,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         {
             log.Debug(string.Format("Running automatic tuning worker"));
 
-            // A placeholder Initialize stage keeps CurrentStage non-null before the first real
+            // A placeholder Idle stage keeps CurrentStage non-null before the first real
             // stage is picked.
-            DownloadModel.CurrentStage = new StageModelDownload(DownloadStageEnum.Initialize);
+            DownloadModel.CurrentStage = new StageModelDownload(DownloadStageEnum.Idle);
 
             foreach (StageModelDownload stage in DownloadModel.StagesList)
             {
@@ -63,9 +63,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             // The status is read before being overwritten, so a user cancel shows no success or
             // error summary.
             var previousWorkerState = DownloadModel.DownloadStatus;
-            DownloadModel.DownloadStatus = ProcessStatusEnum.Endded;
+            DownloadModel.DownloadStatus = ProcessStatusEnum.Done;
 
-            if (previousWorkerState != ProcessStatusEnum.ManuelyEnded)
+            if (previousWorkerState != ProcessStatusEnum.Closing)
             {
                 bool hasErrors = false;
                 foreach (var slot in DownloadModel.StagesList)
@@ -109,14 +109,14 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             {
                 if (Thread.CurrentThread.Name == null)
                     Thread.CurrentThread.Name = Resource.DownloadThreadName;
-                DownloadModel.DownloadStatus = ProcessStatusEnum.InProgress;
+                DownloadModel.DownloadStatus = ProcessStatusEnum.Started;
                 DownloadModel.ClosingEvent += DownloadModel_IsDoneEvent;
                 DownloadModel.IsDoneEvent += DownloadModel_IsDoneEvent;
 
 
                 for (int i = 0; i < DownloadModel.StagesList.Count && !_worker.CancellationPending; i++)
                 {
-                    if (DownloadModel.DownloadStatus == ProcessStatusEnum.ManuelyEnded)
+                    if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                         break;
 
                     StageModelDownload currentStage = DownloadModel.StagesList[i];
@@ -167,7 +167,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
         private void ExecuteStageCommand(object executeParameter)
         {
-            if (DownloadModel.DownloadStatus == ProcessStatusEnum.ManuelyEnded)
+            if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                 return;
 
             // When the page model for a stage is missing, no command is created, the stage never
@@ -191,7 +191,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 //eject the event from the command, since the stage has done and another one to be run
                 stageCommandFinished.StageFinishedEvent -= new EventHandler(stageCommand_StageFinished);
             }
-            if (DownloadModel != null && DownloadModel.DownloadStatus != ProcessStatusEnum.ManuelyEnded)
+            if (DownloadModel != null && DownloadModel.DownloadStatus != ProcessStatusEnum.Closing)
             {
                 // After a user cancel the stage is not marked done, though the worker is still
                 // resumed.
@@ -208,7 +208,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
             // On a user cancel the running command is told to stop and the worker is not resumed
             // here; it is expected to continue once the command raises StageFinished.
-            if (DownloadModel != null && DownloadModel.DownloadStatus == ProcessStatusEnum.ManuelyEnded)
+            if (DownloadModel != null && DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
             {
                 //donwload was canceled
                 currentStageCommand.StageCanceled();

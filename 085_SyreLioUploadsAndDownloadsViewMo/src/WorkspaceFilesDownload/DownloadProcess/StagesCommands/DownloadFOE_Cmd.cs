@@ -19,7 +19,6 @@ using DraleLix.Common.EASComponents.Personality;
 using Common.Logging;
 using System.Windows.Input;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Target.Model.Files;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
 
 

@@ -82,7 +82,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
             // Gateways are disconnected before touching a controller or the networks behind it.
             // Any failure is swallowed so the download still goes ahead.
-            if (hasNetworkWithFirmware || (firmwareModel.FirmwareType == FirmwareTargetTypeEnum.MAESTRO &&
+            if (hasNetworkWithFirmware || (firmwareModel.FirmwareType == FirmwareTargetTypeEnum.GMAS &&
                                           firmwareModel.HasFile()))
             {
                 try
@@ -123,10 +123,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             {
                 switch (firmwareModel.FirmwareType)
                 {
-                    case FirmwareTargetTypeEnum.MAESTRO:
+                    case FirmwareTargetTypeEnum.GMAS:
                         DownloadVersionMaestro();
                         break;
-                    case FirmwareTargetTypeEnum.DRIVE:
+                    case FirmwareTargetTypeEnum.DriveUSB_RS232:
                         DownloadDriveVersion();
                         break;
                 }
@@ -169,7 +169,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         /// </summary>
         public void CheckUserCanceledProcess()
         {
-            if (DownloadModel != null && DownloadModel.DownloadStatus == ProcessStatusEnum.Running)
+            if (DownloadModel != null && DownloadModel.DownloadStatus == ProcessStatusEnum.Started)
             {
                 userCanceled = true;
             }
@@ -413,7 +413,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 var error = new SyreLio.Communication.GMAS.GMAS_ERROR();
                 var result = maestroComm.ReadGlobalBoolParameter(DraleLix.GMAS.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM.STARTUP_SCRIPT_IEC_STARTUP, 0,
                                                                  out value, ref error);
-                if (result != SyreLio.Communication.Base.COMMAND_RESULT.SUCCESS)
+                if (result != SyreLio.Communication.Base.COMMAND_RESULT.COMMAND_OK)
                 {
                     DownloadModel.SetError(string.Format("Read Parameters error {0}", error.errorID));
                     return false;
@@ -429,7 +429,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                         maestroComm.WriteGlobalBoolParameterBase(0, DraleLix.GMAS.MMCLibDotNET.
                                                                     MMC_BOOLEAN_PARAMETER_LIST_ENUM.STARTUP_SCRIPT_IEC_STARTUP, 0, 1);
                         result = maestroComm.SaveParameters(ref error);
-                        if (result != SyreLio.Communication.Base.COMMAND_RESULT.SUCCESS)
+                        if (result != SyreLio.Communication.Base.COMMAND_RESULT.COMMAND_OK)
                         {
                             DownloadModel.SetError(string.Format("Save Parameters error {0}", error.errorID));
                             return false;

@@ -251,7 +251,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         {
             if (this.DownloadModel != null)
             {
-                if (DownloadModel.DownloadStatus == ProcessStatusEnum.UserCanceled)
+                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                 {
                     this.userCanceled = true;
                 }

@@ -6,25 +6,19 @@ using SyreLio.Communication.GMAS;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Enums;
-using SyreLio.Core.Base.Resources.Enums;
 using SyreLio.UploadsAndDownloads.Model;
 using System.Collections.ObjectModel;
-using SyreLio.Communication.Base.Resources_Files_Management;
 using SyreLio.Controller.Command;
 using SyreLio.Target.Model;
 using System.Linq;
-using SyreLio.Communication.Base.Firmware;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.Target.Model.CoeParameters.MaestroParameters;
-using SyreLio.Target.Model.Interfaces;
 using SyreLio.Workspace.Action;
 using SyreLio.ErrorProcessing;
 using SyreLio.ErrorMapping.ViewModel;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
 using SyreLio.Communication.Base;
 using SyreLio.Target.Model.ErrorHandling;
-using SyreLio.GmasIEC61131Programming.ViewModel.Actions;
 using System.Windows.Forms;
 using ProcessStatusEnum = SyreLio.Core.Base.Enums.ProcessStatusEnum;
 using SyreLio.Controller.Action;
@@ -91,7 +85,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 }
 
                 // An abort during the firmware pass stops the stage before PAL is attempted.
-                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Aborted)
+                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                 {
                     StageFinished();
                     return;
@@ -172,7 +166,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 foreach (var data in firmwareCollect)
                 {
                     // Checked before each target so an abort stops the loop between downloads.
-                    if (DownloadModel.DownloadStatus == ProcessStatusEnum.Aborted)
+                    if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                         return false;
                     // ignore steps with no files and no children that have files
                     if (!data.HasFile() && (data.Children == null || data.Children.Any(x=>x.HasFile()) == false))
@@ -263,7 +257,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                         {
                             // Waits for each Maestro to come back after the user's reboot before
                             // querying its version.
-                            DownloadUtils.WaitGmasToConnect(maestro,DownloadModel:DownloadModel);
+                            DownloadUtils.WaitGmasToConnect(maestro, wfdDownloadModel: DownloadModel);
 
                             if (!maestro.Connected)
                             {
@@ -293,7 +287,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                                     COMMAND_RESULT resetSuccess = gmasCommunication.ResetControl(gmasCommunication.ConnectionHandle, ref newError);
 
                                     DownloadModel.EndlessLoopIncrement();
-                                    if (resetSuccess != COMMAND_RESULT.OK)
+                                    if (resetSuccess != COMMAND_RESULT.COMMAND_OK)
                                     {
                                         DeviceErrorMessage deviceErrorMessage = new DeviceErrorMessage();
                                         DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(newError.errorID, maestro.Version, out deviceErrorMessage);
@@ -302,7 +296,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                                     else
                                     {
                                         // Making sure we start to send commands only when GMAS is connected
-                                        DownloadUtils.WaitGmasToConnect(maestro,DownloadModel:DownloadModel, waitForMMCConnection:true);
+                                        DownloadUtils.WaitGmasToConnect(maestro, wfdDownloadModel: DownloadModel, waitOpMode: true);
                                     }
                                 }
                                 // Resetting the critical error of the maestro after reset
@@ -343,7 +337,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                     DownloadModel.End();
                 }
 
-                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Aborted)
+                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                     return false;
 
                 // On abort End is not called here; otherwise it closes the Begin made at the

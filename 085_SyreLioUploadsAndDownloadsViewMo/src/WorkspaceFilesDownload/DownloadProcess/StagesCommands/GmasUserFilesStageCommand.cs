@@ -1,9 +1,7 @@
 using SyreLio.Communication.Base;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Base.Enums;
-using SyreLio.Core.Base.Resources.Enums;
 using SyreLio.ErrorMapping.ViewModel;
-using SyreLio.GmasIEC61131Programming.ViewModel.Actions;
 using SyreLio.Target.Model;
 using SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
@@ -67,7 +65,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
                 // On abort this returns without StageFinished, the base call or deleting the temp
                 // folders.
-                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Aborted)
+                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                     return;
 
                 // Targets still disconnected after the connect step are skipped; only those with
@@ -133,18 +131,18 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             try
             {
                 DownloadModel.EndlessLoopIncrement();
-                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Aborted)
+                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                     return false;
 
                 foreach (CommandModel step in commandSteps)
                 {
-                    if (DownloadModel.DownloadStatus == ProcessStatusEnum.Aborted)
+                    if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                         return false;
 
                     step.Command.Execute(step.CommandParameter);
                 }
 
-                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Aborted)
+                if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
                     return false;
 
             }

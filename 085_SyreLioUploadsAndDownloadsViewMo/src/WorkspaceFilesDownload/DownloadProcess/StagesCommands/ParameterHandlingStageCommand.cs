@@ -1,8 +1,5 @@
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.ViewModel;
 using SyreLio.Target.Model;
-using SyreLio.Devices;
-using SyreLio.Tools.Model.Wizard;
 using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
 using SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling;
 using SyreLio.UploadsAndDownloads.ViewModel.Properties;
@@ -212,7 +209,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                         break;
 
                     /// Show message in the UI 
-                    case UpDownloadStaus.Failed:
+                    case UpDownloadStaus.Failure:
                         up.UploadFailedMessage = Resource.DownloadFailedMessage;
                         
                         // The overall flag is cleared, so the stage summary can at best report
@@ -223,7 +220,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                         break;
 
                     /// Progress succeed...
-                    case UpDownloadStaus.Succeed:
+                    case UpDownloadStaus.Success:
                         downloadPartialSuccess = true;
                         // Counts every error or warning logged for this target name during the
                         // run. For example, 3 entries give "3" in the completion message.

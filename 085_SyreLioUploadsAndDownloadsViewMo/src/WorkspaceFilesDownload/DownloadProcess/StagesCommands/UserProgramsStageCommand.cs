@@ -68,7 +68,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 DownloadModel.Begin();
                 foreach (UserProgramBase prog in model.DrivePrograms)
                 {
-                    if (prog != null && prog.SelectedProgram != null && prog.SelectedProgram.ProgramName != Strings.NotationConventions.None)
+                    if (prog != null && prog.SelectedProgram != null && prog.SelectedProgram.ProgramName != NotationConventions.None)
                     {
                         exists = true;
                         string imageFilePath = UserProgramUtils.GetUserProgramImagePath(prog.SelectedProgram, prog.SettingsModel.LoadSavePath);
@@ -102,7 +102,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 {
                     if (_downloadCanceled) { break; }
 
-                    if (prog != null && prog.SelectedProgram != null && prog.SelectedProgram.ProgramName != Strings.NotationConventions.None)
+                    if (prog != null && prog.SelectedProgram != null && prog.SelectedProgram.ProgramName != NotationConventions.None)
                     {
                         exists = true;
                         string filePath = UserProgramUtils.GetUserProgramImagePath(prog.SelectedProgram, prog.SettingsModel.LoadSavePath);
@@ -129,7 +129,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 {
                     if (_downloadCanceled) { break; }
 
-                    if (prog != null && prog.SelectedProgram != null && prog.SelectedProgram.ProgramName != Strings.NotationConventions.None)
+                    if (prog != null && prog.SelectedProgram != null && prog.SelectedProgram.ProgramName != NotationConventions.None)
                     {
                         exists = true;
                         string filePath = UserProgramUtils.GetUserProgramImagePath(prog.SelectedProgram, prog.SettingsModel.LoadSavePath);
@@ -480,9 +480,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             // The runtime is stopped before copying so the file being replaced is not in use; the
             // wait is capped at 100 polls of 200 ms, about 20 seconds, after which the download
             // goes ahead anyway.
-            if (maestroTarget.IsRuntimeStarted())
+            if (MaestroHelper.IsRuntimeStarted(maestroTarget))
             {
-                if (!maestroTarget.StopRuntime())
+                if (!MaestroHelper.StopRuntime(MaestroHelper.GetGmasCommunicationFromTarget(maestroTarget)))
                 {
                     log.Error("fail to stop runtime");
                     DownloadModel.SetError(string.Format(Resource.LogUserProgramFailedStopRuntime, maestroTarget.Name, fileName));
@@ -490,7 +490,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                     return false;
                 }
                 cnt = 100;
-                while (maestroTarget.IsRuntimeStarted())
+                while (MaestroHelper.IsRuntimeStarted(maestroTarget))
                 {
                     --cnt;
                     Thread.Sleep(200);
@@ -576,7 +576,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 // Only targets that are not yet connected and have a real program selected are
                 // connected; SelectedProgram is assumed non-null here.
                 var targetsToConnect = maestroProgramsCollect.Where(x =>x.TargetUserPrograms !=null 
-                    && !x.TargetUserPrograms.Connected && x.SelectedProgram.ProgramName != Strings.NotationConventions.None).Select(y => y.TargetUserPrograms);
+                    && !x.TargetUserPrograms.Connected && x.SelectedProgram.ProgramName != NotationConventions.None).Select(y => y.TargetUserPrograms);
                 if (targetsToConnect != null &&  targetsToConnect.Count() > 0)
                 {
                     if (isCPP)
@@ -594,7 +594,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
         private void CheckProcessCancel()
         {
-            if ((DownloadModel != null) && (DownloadModel.DownloadStatus == ProcessStatusEnum.Cancel))
+            if ((DownloadModel != null) && (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing))
             {
                 _downloadCanceled = true;
             }
@@ -604,7 +604,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         {
             // Changing permissions requires this feature on the target, so executables cannot be
             // completed on targets without it.
-            if (!maestroTarget.IsContainsFeature(Strings.NotationConventions.MaestroFeatureVersion_SCARA_ROBOT_SUPPORT))
+            if (!maestroTarget.IsContainsFeature(NotationConventions.MaestroFeatureVersion_SCARA_ROBOT_SUPPORT))
             {
                 log.Error("cannot change file permission");
                 DownloadModel.SetError(string.Format(Resource.LogUserProgramCantChangePermission, maestroTarget.Name, fileName));
