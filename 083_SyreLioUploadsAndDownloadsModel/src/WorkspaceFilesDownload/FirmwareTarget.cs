@@ -157,7 +157,7 @@ namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
         /// <summary>
         /// Gets raised, when the Dirty Bit of this object changes.
         /// </summary>
-        public event Action DirtyChanged;
+        public event System.Action DirtyChanged;
 
         /// <summary>
         /// Also wired to the child collection, so a change anywhere below this node is reported

@@ -98,7 +98,7 @@ namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
         /// <summary>
         /// Gets raised, when the Dirty Bit of this object changes.
         /// </summary>
-        public event Action DirtyChanged;
+        public event System.Action DirtyChanged;
 
         private void OnDirtyChanged()
         {

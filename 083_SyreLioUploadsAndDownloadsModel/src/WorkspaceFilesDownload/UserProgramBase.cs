@@ -28,7 +28,7 @@ namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
         #endregion
 
         #region Public Members
-        public event Action DirtyChanged;
+        public event System.Action DirtyChanged;
         #endregion
 
         #region Constructor

@@ -22,7 +22,7 @@ namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
             }
         }
 
-        public event Action DirtyChanged;
+        public event System.Action DirtyChanged;
 
         protected void OnDirtyChanged()
         {

@@ -225,7 +225,7 @@ namespace SyreLio.UploadsAndDownloads.View.Behaviors
                         }
                         // A drive counts as recording if either the reported recording flag is
                         // active or the model is in recording mode.
-                        if (singleAxisTarget.CurrentStatus.RecordingState == RrFlag.Active || singleAxisTarget.IsInRecordingMode)
+                        if (singleAxisTarget.CurrentStatus.RecordingState == RrFlag.RProgress || singleAxisTarget.IsInRecordingMode)
                         {
                             inReocordingTargets.Add(singleAxisTarget);
                         }

@@ -31,12 +31,12 @@ namespace SyreLio.UploadsAndDownloads.View.Converters
 
             switch (processStage)
             {
-                case ProcessStage.Error:
+                case ProcessStage.Failed:
                     return new SolidColorBrush(errorColor);
-                case ProcessStage.Warning:
+                case ProcessStage.Failed_Warning:
                     return new SolidColorBrush(warningColor);
                 case ProcessStage.Idle:
-                case ProcessStage.OnGoing:
+                case ProcessStage.Running:
                     return new SolidColorBrush(idleColor);
                 // Stages not listed above also fall back to the idle colour.
                 default:
