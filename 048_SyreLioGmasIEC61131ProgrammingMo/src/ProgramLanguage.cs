@@ -37,6 +37,9 @@ namespace SyreLio.GmasIEC61131Programming.Model
         /// 23 + 8 is 31, the bits of SFCGRID, ST, FBD, LD and IL; SFC (32) is not included.
         /// </summary>
         [EnumItem("ANY", false, "Any language.")]
-        ANY             = 23 + 8
+        ANY             = 23 + 8,
+
+        [EnumItem("None", false, "No language.")]
+        None            = 0
     };
 }

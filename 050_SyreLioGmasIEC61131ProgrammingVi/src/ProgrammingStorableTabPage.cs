@@ -5,7 +5,6 @@ using SyreLio.GmasIEC61131Programming.Model;
 using IBaseEditor = SyreLio.GmasIEC61131Programming.View.ProgramEditors.IBaseEditor;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors;
 using System.Windows.Forms.Design;
-using SyreLio.GmasIEC61131Programming.View.DockingPanels;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo;
 using SfcLevelTwoDoubleEditor = SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo.SfcLevelTwoDoubleEditor;
 
@@ -65,7 +64,7 @@ namespace SyreLio.GmasIEC61131Programming.View
                     var pm = me.InnerModel as ProgramModel;
                     if (pm != null)
                     {
-                        if (pm.ProgramLanguage == ProgramLanguage.ProgramLanguageSFC)
+                        if (pm.ProgramLanguage == ProgramLanguage.SFC)
                         {
                             var se = MainTool as SfcEditor;
                             if (se != null && se.SfcLevelTwoEditor != null)

@@ -160,6 +160,10 @@ namespace SyreLio.GmasIEC61131Programming.Model.Events
         ProjectSaved,
         IsApplicationRunning,
         ChangingApplicationStatusSucceeded,
-        SetConditionalPoints
+        SetConditionalPoints,
+        /// <summary>
+        /// A breakpoint of the project was set or removed.
+        /// </summary>
+        BreakpointChanged
     }
 }

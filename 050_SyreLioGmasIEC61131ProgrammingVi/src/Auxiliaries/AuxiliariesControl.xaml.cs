@@ -14,7 +14,6 @@ using System.Windows.Interactivity;
 using System.Windows.Forms;
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 
-using IECUtil = SyreLio.GmasIEC61131Programming.Model.Util;
 
 namespace SyreLio.GmasIEC61131Programming.View.Auxiliaries
 {
@@ -193,8 +192,8 @@ namespace SyreLio.GmasIEC61131Programming.View.Auxiliaries
                 ViewModel.Selection.SelectedComponent.LayoutType;
 
             // A section is shown only if both the view model layout and the selected component
-            // enable it. For example, Dictionary|Variables combined with Dictionary leaves only
-            // Dictionary.
+            // enable it. For example, ShowFirst|ShowSecond combined with ShowFirst leaves only
+            // ShowFirst.
             var layout = ViewModel.LayoutType & componentLayout;
 
             // Both rows and the splitter are reset first, so a section hidden earlier comes back
@@ -204,7 +203,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Auxiliaries
             spliter.Visibility = Visibility.Visible;
 
           
-            if ((layout & AuxiliariesLayoutType.Dictionary  )  == 0)
+            if ((layout & AuxiliariesLayoutType.ShowFirst  )  == 0)
             {
                 firstRow.Height = new GridLength(0);
                 // The splitter is useful only when both rows are visible, so hiding either row
@@ -212,7 +211,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Auxiliaries
                 spliter.Visibility = Visibility.Collapsed;
             }
 
-            if ((layout & AuxiliariesLayoutType.Variables  )  == 0)
+            if ((layout & AuxiliariesLayoutType.ShowSecond  )  == 0)
             {
                 secondRow.Height = new GridLength(0);
                 spliter.Visibility = Visibility.Collapsed;
@@ -409,14 +408,14 @@ namespace SyreLio.GmasIEC61131Programming.View.Auxiliaries
 
             AssociatedObject.Depositary.SetComponent(ViewModel.Selection.SelectedComponent);
 
-            // A ProgramModel is opened as a program. Other Program or LibraryModel components open
+            // A ProgramModel is opened as a program. Other Program or Graphic components open
             // their whole project in the dictionary, and any remaining component types leave the
             // dictionary closed.
             if (ViewModel.Selection.SelectedComponent is ProgramModel)
             {
                 AssociatedObject.Dictionary.SelectProgram(ViewModel.Selection.SelectedComponent as ProgramModel);
             }
-            else if (ViewModel.Selection.SelectedComponent.ComponentType == ComponentType.Program || ViewModel.Selection.SelectedComponent.ComponentType == ComponentType.LibraryModel)
+            else if (ViewModel.Selection.SelectedComponent.ComponentType == ComponentType.Program || ViewModel.Selection.SelectedComponent.ComponentType == ComponentType.Graphic)
             {
                 AssociatedObject.Dictionary.SelectProject(ViewModel.Selection.SelectedComponent.Project, false);
             }

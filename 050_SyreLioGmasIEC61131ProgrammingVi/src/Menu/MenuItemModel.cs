@@ -186,7 +186,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Menu
         /// </summary>
         public bool IsSeparator
         {
-            get { return (String.Compare(this.Name, Resources.MenuItemSeparator,StringComparison.InvariantCultureIgnoreCase) == 0); }
+            get { return (String.Compare(this.Name, Properties.Resources.MenuItemSeparator,StringComparison.InvariantCultureIgnoreCase) == 0); }
         }
         public bool IsVisible { get; set; }
         public bool IsIconVisible { get; set; }
@@ -402,7 +402,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Menu
             var defaultValue = name;
             try
             {
-                var resourceValue = Resources.ResourceManager.GetString(name + textPropertySuffix);
+                var resourceValue = Properties.Resources.ResourceManager.GetString(name + textPropertySuffix);
                 return string.IsNullOrEmpty(resourceValue) ? defaultValue : resourceValue;
             }
             catch {}
@@ -417,7 +417,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Menu
             const string imagePropertySuffix = "Image";
             try
             {
-                return Resources.ResourceManager.GetObject(name + imagePropertySuffix) as Image;
+                return Properties.Resources.ResourceManager.GetObject(name + imagePropertySuffix) as Image;
             }
             catch {}
             return null;
@@ -439,7 +439,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Menu
     {
         public MenuItemSeparator()
         {
-            Name = Resources.MenuItemSeparator;
+            Name = Properties.Resources.MenuItemSeparator;
         }
     }
 

@@ -1,6 +1,5 @@
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.ViewModel.TreeData;
 using SyreLio.GmasIEC61131Programming.ViewModel.Commands.Target;
 using SyreLio.Core.Base.Strings;
 

@@ -63,7 +63,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
         #region Output Message Settings
 
         /// <summary>
-        /// The Settings_OutputMessagePrefixType event replaces this value. It is read each time a
+        /// The MessagePrefixFormat event replaces this value. It is read each time a
         /// prefix is built.
         /// </summary>
         public OutputMessagePrefixType OutputMessagePrefixType = OutputMessagePrefixType.WithTime;
@@ -1265,14 +1265,14 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
             {
                 #region Build
 
-                case ProgrammingModelEventType.BuildProject:
+                case ProgrammingModelEventType.ProjectBuilding:
                     if (prj != null)
                     {
                         StartBuildMessage(prj);
                     }
                     break;
 
-                case ProgrammingModelEventType.UpToDateProject:
+                case ProgrammingModelEventType.ProjectUpToDate:
                     if (prj != null)
                     {
                         SelectBuild();
@@ -1280,7 +1280,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.CompileProjectSucceeded:
+                case ProgrammingModelEventType.ProjectCompilationSucceeded:
                     if (prj != null)
                     {
                         SelectBuild();
@@ -1288,7 +1288,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.CompileProjectFailed:
+                case ProgrammingModelEventType.ProjectCompilationFailed:
                     if (prj != null)
                     {
                         SelectBuild();
@@ -1296,11 +1296,11 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.ClearAll:
+                case ProgrammingModelEventType.ClearOutput:
                     ClearAll();
                     break;
 
-                case ProgrammingModelEventType.BuildInfo:
+                case ProgrammingModelEventType.BuildOutputMessage:
                     if (prj != null)
                     {
                         var buildInfo = parameters[3] as string;
@@ -1312,7 +1312,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
 
                 #region Run Time
 
-                case ProgrammingModelEventType.LaunchProject:
+                case ProgrammingModelEventType.RuntimeOutputInitialize:
                     if (prj != null)
                     {
                         // The payload must be a boxed bool here. Any other type throws on the
@@ -1322,14 +1322,14 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.TerminateProject:
+                case ProgrammingModelEventType.RuntimeOutputUninitialize:
                     if (prj != null)
                     {
                         UninitializeRuntime(prj.MiddlewareClient);
                     }
                     break;
 
-                case ProgrammingModelEventType.NoneStopModeProject:
+                case ProgrammingModelEventType.ProjectRunning:
                     if (prj != null)
                     {
                         SelectRuntime();
@@ -1337,7 +1337,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.StopModeProject:
+                case ProgrammingModelEventType.ProjectDebugging:
                     if (prj != null)
                     {
                         // Starting with debugging empties the Breakpoints tab.
@@ -1347,7 +1347,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.ClearCallStack:
+                case ProgrammingModelEventType.ProjectStepping:
                     if (prj != null)
                     {
                         ClearCallStack();
@@ -1357,7 +1357,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.RunTimeInfo:
+                case ProgrammingModelEventType.RuntimeOutputMessage:
                     if (prj != null)
                     {
                         var rtInfo = parameters[3] as string;
@@ -1369,7 +1369,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
 
                 #region Common
 
-                case ProgrammingModelEventType.Connect:
+                case ProgrammingModelEventType.OutputMessage:
                     if (prj != null)
                     {
                         var message = parameters[3] as string;
@@ -1377,7 +1377,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.TargetConnect:
+                case ProgrammingModelEventType.TargetConnected:
                     var targetModelConnect = BaseCommandParameterConverter.GetTargetModel(parameters);
                     if (targetModelConnect != null)
                     {
@@ -1385,7 +1385,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.TargetDisconnect:
+                case ProgrammingModelEventType.TargetDisconnected:
                     var targetModelDisconnect = BaseCommandParameterConverter.GetTargetModel(parameters);
                     if (targetModelDisconnect != null)
                     {
@@ -1397,11 +1397,11 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
 
                 #region Cross Reference
 
-                case ProgrammingModelEventType.ClearCrossRef:
+                case ProgrammingModelEventType.OutputCrossRefClear:
                     ClearCrossReferencesInfo();
                     break;
 
-                case ProgrammingModelEventType.CrossRefInfo:
+                case ProgrammingModelEventType.OutputCrossRefSelect:
                     SelectCrossReferences();
                     // A non-int payload counts as 0. Negative selects the last line, 0 the first,
                     // and any other value that exact line.
@@ -1421,17 +1421,17 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     }
                     break;
 
-                case ProgrammingModelEventType.FillCrossRef:
+                case ProgrammingModelEventType.OutputCrossRefMessage:
                     string crossRefInfo = parameters[3] as string;
                     AddCrossReferencesInfo(crossRefInfo);
                     break;
 
-                case ProgrammingModelEventType.CrossRefGotoNext:
+                case ProgrammingModelEventType.OutputCrossRefNextLine:
                     SelectCrossReferences();
                     SelectCrossRefNextLine();
                     break;
 
-                case ProgrammingModelEventType.CrossRefGotoPrev:
+                case ProgrammingModelEventType.OutputCrossRefPrevLine:
                     SelectCrossReferences();
                     SelectCrossRefPrevLine();
                     break;
@@ -1444,18 +1444,18 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
                     ClearAll();
                     break;
 
-                case ProgrammingModelEventType.FillBreakpoints:
-                case ProgrammingModelEventType.UpdateBreakpoints:
+                case ProgrammingModelEventType.ShowAllProjectBreakpoints:
+                case ProgrammingModelEventType.ShowAllProgramBreakpoints:
                     FillBreakpointsList();
                     break;
 
-                case ProgrammingModelEventType.ThreadExecutionChanged:
+                case ProgrammingModelEventType.UpdateBreakpointContext:
                     SelectBreakpointByContext(parameters[3]);
                     break;
 
                     #endregion
 
-                case ProgrammingModelEventType.Settings_OutputMessagePrefixType:
+                case ProgrammingModelEventType.MessagePrefixFormat:
                     // The payload must be a boxed OutputMessagePrefixType. It affects only
                     // prefixes built from now on.
                     OutputMessagePrefixType = (OutputMessagePrefixType)parameters[3];
@@ -2251,20 +2251,20 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
 
             switch (dbgParams.DebuggingEvent)
             {
-                case DebuggingEvent.ResetBreakpoints:
+                case DebuggingEvent.DelAllBreakpoints:
                     ClearBreakpointsInfo();
                     break;
-                case DebuggingEvent.RemoveBreakpoint:
+                case DebuggingEvent.DelBreakpoint:
                     RemoveBreakpointInfo(dbgParams.DebuggingData);
                     break;
-                case DebuggingEvent.AddBreakpoint:
+                case DebuggingEvent.SetBreakpoint:
                     // A breakpoint is listed only when its stepping location is not blank.
                     if (!string.IsNullOrWhiteSpace(dbgParams.GetSteppingLocation()))
                     {
                         AddBreakpointInfo(dbgParams.DebuggingData);
                     }
                     break;
-                case DebuggingEvent.BreakpointDefStatus:
+                case DebuggingEvent.SetStepPos:
                     SelectBreakpointByDebuggingData(dbgParams.DebuggingData);
                     break;
             }

@@ -2,15 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using Gallerex.Core.UI;
-using SyreLio.Core.UI.Controls;
 using SyreLio.Core.UI.ToolContainer;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools;
 using SyreLio.GmasIEC61131Programming.View.WpfView;
-using SyreLio.GmasIEC61131Programming.ViewModel.TabContainer;
-using SyreLio.GmasIEC61131Programming.ViewModel.ViewPartsLibrary;
 using TextBox=System.Windows.Controls.TextBox;
 
 namespace SyreLio.GmasIEC61131Programming.View.TabContainer

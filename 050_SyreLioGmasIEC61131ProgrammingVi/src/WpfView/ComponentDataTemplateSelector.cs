@@ -22,11 +22,11 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 DataTemplate template;
                 switch (vm.Component.ComponentType)
                 {
-                    case ComponentType.GlobalDefinitions:
+                    case ComponentType.GlobalDefines:
                         break;
-                    case ComponentType.Dictionary:
+                    case ComponentType.Variables:
                         break;
-                    case ComponentType.ProfileEditor:
+                    case ComponentType.Profiles:
                         break;
                     case ComponentType.DataTypes:
                         break;
@@ -55,13 +55,11 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                                 break;
                             case ProgramLanguage.SFC:
                                 break;
-                            case ProgramLanguage.Absolute:
-                                break;
                             default:
                                 break;
                         }
                         break;
-                    case ComponentType.Simulink:
+                    case ComponentType.Graphic:
                         break;
                     default:
                         break;

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using SyreLio.GmasIEC61131Programming.ViewModel;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools;
-using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo.Editors;
-using SyreLio.GmasIEC61131Programming.Model.Cpp20Files;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels;
 using System.Windows.Forms.Integration;
 

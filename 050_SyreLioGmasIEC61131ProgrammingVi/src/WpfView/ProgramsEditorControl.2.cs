@@ -39,7 +39,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             ProgrammingModel.FireFindText(pattern.Item1);
             ProgrammingModel.FireOutputCrossRefClear();
             ProgrammingModel.FireOutputCrossRefMessage(string.Format(">{0}", graphic.Project.Name));
-            if (scopeForFinding == ScopeForFinding.Project)
+            if (scopeForFinding == ScopeForFinding.CurrentProject)
             {
                 // Open pages are saved first so that the file-based replace sees unsaved edits.
                 // Otherwise the engine would work on stale files.
@@ -155,7 +155,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
             // The filter stays empty for project scope, so every result line is printed.
             string filterProject = string.Empty;
-            if (scopeForFinding == ScopeForFinding.Project)
+            if (scopeForFinding == ScopeForFinding.CurrentProject)
             {
                 ProgrammingModel.FireOutputCrossRefMessage(string.Format(Properties.Resources.ProgramEditorsControl_OnFindInProgramPressed_in_Project, "Find All", pattern, project.Name));
                 SaveAllProjectPages(project);
@@ -192,7 +192,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             ProgrammingModel.FireFindText(pattern.Item1);
             ProgrammingModel.FireOutputCrossRefClear();
             ProgrammingModel.FireOutputCrossRefMessage(string.Format(">{0}", project.Name));
-            if (scopeForFinding == ScopeForFinding.Project)
+            if (scopeForFinding == ScopeForFinding.CurrentProject)
             {
                 ProgrammingModel.FireOutputCrossRefMessage(string.Format(Properties.Resources.ProgramEditorsControl_OnReplaceAllInProgramPressed_in_Project, "Replace All", pattern.Item1, pattern.Item2, project.Name));
                 SaveAllProjectPages(project);
@@ -456,7 +456,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
             // On an editor view, the variable is first shown in the editor's own dictionary.
             // Members of a profile skip this step and go to the routes below.
-            if (curPage.Component.ComponentType == ComponentType.EditorView && !variable.IsProfileMember && ShowInEditorDictionary(variable))
+            if (curPage.Component.ComponentType == ComponentType.Program && !variable.IsProfileMember && ShowInEditorDictionary(variable))
             {
                 return;
             }

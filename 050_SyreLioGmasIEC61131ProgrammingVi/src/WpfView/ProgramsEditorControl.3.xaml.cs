@@ -6,10 +6,9 @@ using System.Windows.Markup;
 using System.Windows.Forms.Integration;
 
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.Model.Breakpoints;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Model.Options;
-using SyreLio.GmasIEC61131Programming.Model.Profiles.Setting;
+
 
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 
@@ -19,8 +18,6 @@ using SyreLio.GmasIEC61131Programming.ViewModel.Find;
 
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools;
-using SyreLio.GmasIEC61131Programming.View.WpfResources;
-using SyreLio.GmasIEC61131Programming.View.WpfHelper;
 
 namespace SyreLio.GmasIEC61131Programming.View.WpfView {
     /// <summary>
@@ -34,8 +31,8 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView {
             if (args == null) return;
 
             switch (args.EventType) {
-                case OutputMessageType.ExceptionError:
-                case OutputMessageType.CommonMessage:
+                case OutputMessageType.RuntimeMessage:
+                case OutputMessageType.BuidMessage:
                     OnBuidErrorMessage(args);
                     break;
                 case OutputMessageType.CrossRefMessage:
@@ -305,7 +302,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView {
             }
 
             // DictionaryView
-            if(SelectedPage.Component.ComponentType == ComponentType.Dictionary) {
+            if(SelectedPage.Component.ComponentType == ComponentType.Variables) {
                 FireChangeContextForDictionary();
             }
             // GlobalDefinesView
@@ -317,7 +314,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView {
                 FireChangeContextForProfilesEditor();
             }
             // Source Code Editor or Graphic Editor
-            else if(SelectedPage.Component.ComponentType == ComponentType.SourceCode || SelectedPage.Component.ComponentType == ComponentType.Graphical) {
+            else if(SelectedPage.Component.ComponentType == ComponentType.Program || SelectedPage.Component.ComponentType == ComponentType.Graphic) {
                 FireChangeContextForEditor();
             }
             // Unknown editor
@@ -331,7 +328,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView {
         }
 
         private void FireChangeContextForDictionary() {
-            if(SelectedPage.Component.ComponentType == ComponentType.Dictionary) {
+            if(SelectedPage.Component.ComponentType == ComponentType.Variables) {
                 var tabItem = GetContainer(SelectedPage);
                 if(tabItem != null) {
                     var host = tabItem.Content as WindowsFormsHost;
@@ -515,7 +512,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView {
                 case ProgrammingModelEventType.SaveUnsavedFiles:
                     OnProgrammingModelEventSaveUnsavedFiles(parameters);
                     break;
-                case ProgrammingModelEventType.ResetModifiedFlag:
+                case ProgrammingModelEventType.ResetModifiedFlagForUnsavedFiles:
                     OnProgrammingModelEventResetModifiedFlag(parameters);
                     break;
                 case ProgrammingModelEventType.EnableDebuggingProject:

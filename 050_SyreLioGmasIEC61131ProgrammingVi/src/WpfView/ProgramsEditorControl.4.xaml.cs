@@ -6,12 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using SyreLio.Core.Base.ApplicationEvents;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.Tools;
-using SyreLio.Core.Translations;
 using SyreLio.Core.WPF.ControlHost;
-using SyreLio.Core.WPF.ControlManager;
 using SyreLio.GmasIEC61131Programming.Helper;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
@@ -22,9 +18,8 @@ using SyreLio.GmasIEC61131Programming.View.TabContainer;
 using SyreLio.GmasIEC61131Programming.ViewModel;
 using SyreLio.GmasIEC61131Programming.ViewModel.Commands;
 using SyreLio.GmasIEC61131Programming.ViewModel.Find;
-using SyreLio.GmasIEC61131Programming.ViewModel.Tabs;
-using SyreLio.GmasIEC61131Programming.ViewModel.Toolbars;
 using Microsoft.Practices.Prism.Commands;
+using ControlHostWindow = SyreLio.GmasIEC61131Programming.View.TabContainer.ControlHostWindow;
 
 namespace SyreLio.GmasIEC61131Programming.View.WpfView
 {
@@ -36,9 +31,9 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
         #region Class Properties
 
         /// <summary>
-        /// Static, so shared by every instance of this control. It starts at InitialFinding.
+        /// Static, so shared by every instance of this control. It starts at CurrentDocument.
         /// </summary>
-        private static ScopeForFinding scopeForFinding = ScopeForFinding.InitialFinding;
+        private static ScopeForFinding scopeForFinding = ScopeForFinding.CurrentDocument;
 
         #endregion Class Properties
 
@@ -599,9 +594,9 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             if (argv == null || argv.POU == null)
                 return;
             var editor = GetInnerEditor(argv);
-            // Xml commands are applied even when no inner editor is found. Every other command
+            // Find commands are applied even when no inner editor is found. Every other command
             // type needs an editor.
-            if (argv.CommandType != EditorCommandType.Xml && editor == null)
+            if (argv.CommandType != EditorCommandType.Find && editor == null)
                 return;
             ApplyEditorCommand(editor, argv);
         }

@@ -234,7 +234,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
         {
             // Any other debugging event, or missing input, is ignored, so this method is safe to
             // call for every debugging notification.
-            if (project == null || dbgParams == null || dbgParams.DebuggingEvent != DebuggingEvent.PrepareForStepping)
+            if (project == null || dbgParams == null || dbgParams.DebuggingEvent != DebuggingEvent.SetStepPos)
                 return;
 
             ProgramModel program = project.GetProgram(dbgParams.GetSteppingProgramName());
@@ -282,7 +282,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
         }
 
         /// <summary>
-        /// Commands not listed in the switch are ignored. Find and ChangeLevelTwoLanguage expect
+        /// Commands not listed in the switch are ignored. Find and LevelTwoLanguage expect
         /// the argument to be of their own subtype, otherwise the cast throws.
         /// </summary>
         private void ApplyEditorCommand(Wrappers.W5.Edit innerEditor, EditorCommandArgv argv)
@@ -301,16 +301,16 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 case EditorCommandType.SelectAll:
                     innerEditor.SelectAll();
                     break;
-                case EditorCommandType.UnDo:
+                case EditorCommandType.Undo:
                     innerEditor.Undo();
                     break;
-                case EditorCommandType.ReDo:
+                case EditorCommandType.Redo:
                     innerEditor.Redo();
                     break;
                 case EditorCommandType.Find:
                     FindInEditor((EditorCommandFindArgv)argv);
                     break;
-				case EditorCommandType.ChangeLevelTwoLanguage:
+				case EditorCommandType.LevelTwoLanguage:
 			        ChangeLevelTwoLanguage((EditorCommandLevelTwoLanguageArgv)argv);
 			        break;
             }
@@ -417,10 +417,10 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             else
             {
                 ComponentTabViewModel page = SelectedPage as ComponentTabViewModel;
-                if (page.Component.ComponentType == ComponentType.ProjectFilter ||
+                if (page.Component.ComponentType == ComponentType.GlobalDefines ||
                     page.Component.ComponentType == ComponentType.Profiles ||
                     page.Component.ComponentType == ComponentType.DataTypes ||
-                    page.Component.ComponentType == ComponentType.Dictionary)
+                    page.Component.ComponentType == ComponentType.Variables)
                 {
                     // A fresh container is built around the same project, so the search is scoped
                     // to the whole project.
@@ -527,7 +527,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 ProgrammingModel.FireOutputCrossRefClear();
                 string findPrefix = String.Empty;
                 ProjectModel project;
-                if (scopeForFinding == ScopeForFinding.Project)
+                if (scopeForFinding == ScopeForFinding.CurrentProject)
                 {
                     project = program.Project;
 
@@ -593,7 +593,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
             ProgrammingModel.FireOutputCrossRefMessage(String.Format(">{0}", program.Project.Name));
 
-            if (scopeForFinding == ScopeForFinding.Project)
+            if (scopeForFinding == ScopeForFinding.CurrentProject)
             {
                 SaveAllProjectPages(program.Project);
 
@@ -743,7 +743,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
                 string findPrefix = String.Empty;
                 ProjectModel project;
-                if (scopeForFinding == ScopeForFinding.Project)
+                if (scopeForFinding == ScopeForFinding.CurrentProject)
                 {
                     project = graphic.Project;
 

@@ -76,7 +76,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 			}
 		}
 
-        public event PropertyChangedEventHandler PropertyChanged;
+        private PropertyChangedEventHandler ct;
 		#region UI Handlers
 
 		private void tabcontrol_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -431,7 +431,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 						continue;
 					}
 
-					if (page.Component.ComponentType == ComponentType.Dictionary)
+					if (page.Component.ComponentType == ComponentType.Variables)
 					{
 						ProgrammingModel.LayoutModel.InsertDictionaryData(((ProjectContainer)page.Component).Project);
 						continue;

@@ -288,7 +288,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             }
 
             // Find the page.
-            return FindByProjectAndType(project, ComponentType.Dictionary);
+            return FindByProjectAndType(project, ComponentType.Variables);
         }
 
         private ComponentTabViewModel FindByProjectAndType(ProjectModel project, ComponentType type)
@@ -369,7 +369,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
         /// <returns>the created page</returns>
         public ComponentTabViewModel AddDictionaryEditorPage(ProjectModel project, bool selectTabPage = true)
         {
-            ComponentModel model = new ComponentModel("Dictionary", project, ComponentType.Dictionary);
+            ComponentModel model = new ComponentModel("Dictionary", project, ComponentType.Variables);
 
             ComponentTabViewModel page = new ComponentTabViewModel(model);
 
@@ -515,7 +515,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
         public ComponentTabViewModel AddProfilesEditorPage(ProjectModel project, TabPageLayoutType layout, double mainSplitterDistance = 0.75, double auxiliarySplitterDistance = 0.5, int auxiliaryTopTabIndex = 0, int auxiliaryBottomTabIndex = 0, bool selectTabPage = true)
         {
-            ComponentModel model = new ComponentModel(ComponentType.Profiles.ToString(), project, ComponentType.Profiles) { LayoutType = AuxiliariesLayoutType.Auxiliary };
+            ComponentModel model = new ComponentModel(ComponentType.Profiles.ToString(), project, ComponentType.Profiles) { LayoutType = AuxiliariesLayoutType.ShowFirst };
             ComponentTabViewModel page = new ComponentTabViewModel(model);
 
             this.ViewModel.TabsContainerViewModel.Tabs.Add(page);
@@ -704,7 +704,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 // If the project is the page's project, remember to open it as the prior selected model.
                 temporarySelectedProject = SelectedProject == project ? null : SelectedProject;
 
-                if (SelectedPage.Component.ComponentType == ComponentType.Dictionary ||
+                if (SelectedPage.Component.ComponentType == ComponentType.Variables ||
                     SelectedPage.Component.ComponentType == ComponentType.DataTypes ||
                     SelectedPage.Component.ComponentType == ComponentType.GlobalDefines ||
                     SelectedPage.Component.ComponentType == ComponentType.Profiles)

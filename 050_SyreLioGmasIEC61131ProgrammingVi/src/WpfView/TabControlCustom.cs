@@ -89,7 +89,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
         }
 
         /// <summary>
-        /// Returns null for a null view model, for programs with language None, Absolute or
+        /// Returns null for a null view model, for programs with language None or
         /// unknown, and for unknown component types.
         /// </summary>
         public FrameworkElement GetContent(ComponentTabViewModel vm)
@@ -113,14 +113,14 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
                 switch (vm.Component.ComponentType)
                 {
-                    case ComponentType.GlobalDefinitions:
+                    case ComponentType.GlobalDefines:
                         // Global definitions, dictionary, profile and data type tabs need the
                         // component to be a ProjectContainer to reach its Project.
                         return new WindowsFormsHost()
                         {
                             Child = new GlobalDefinesEditorPanel((programmingVm).ProgrammingModel, (vm.Component as ProjectContainer).Project)
                         };
-                    case ComponentType.Dictionary:
+                    case ComponentType.Variables:
                         return new WindowsFormsHost()
                         {
 
@@ -185,13 +185,11 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 						        		}
 						        	};
 
-                            case ProgramLanguage.Absolute:
-                                break;
                             default:
                                 break;
                         }
                         break;
-                    case ComponentType.ProfileEditor:
+                    case ComponentType.Profiles:
                         return new ProfilesEditorView(new ProfilesEditorViewModel(programmingVm.ProgrammingModel, (vm.Component as ProjectContainer).Project));
 
                      case ComponentType.DataTypes:
@@ -202,7 +200,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                                         Child = new DictionaryControl((programmingVm).ProgrammingModel, (vm.Component as ProjectContainer).Project)
                                     };
                         
-                    case ComponentType.Simulink:
+                    case ComponentType.Graphic:
                         return new ComponentHost<GraphicEditor, GraphicEditorPanel>
                             {
                                 Editor = { EditorViewModel = (vm as EditorTabViewModel).Editor }

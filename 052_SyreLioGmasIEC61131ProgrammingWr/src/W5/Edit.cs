@@ -100,7 +100,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.W5 {
 
         #region Files
         public virtual void Load(String path) { Execute("Load", path); }
-        public virtual Boolean Save(String path) { return ExecuteBool("Save", path); }
+        public virtual void Save(String path) { Execute("Save", path); }
         public virtual Boolean CanSave() { return ExecuteBool("CanSave"); }
         /// <summary>
         /// The file the editor works on; EditGra and EditVar keep their own.

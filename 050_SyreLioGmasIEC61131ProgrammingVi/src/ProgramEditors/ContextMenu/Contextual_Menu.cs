@@ -135,12 +135,12 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
             if (program.IsSubProgram())
             {
                 itemModel.IsVisible = true;
-                itemModel.Text = Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_SubProgram_Parameters;
+                itemModel.Text = Properties.Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_SubProgram_Parameters;
             }
             else if (program.IsUDFB())
             {
                 itemModel.IsVisible = true;
-                itemModel.Text = Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_UDFB_Parameters;
+                itemModel.Text = Properties.Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_UDFB_Parameters;
             }
             else
             {
@@ -166,13 +166,13 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
 
             if (program.IsUDFB())
             {
-                itemModel.Text = Resources.ShowContextMenuFbdIECCommand_OpenUDFBCodeVisibility_Open_UDFB_Code;
-                itemModel.Image = Resources.ProgramContextMenuOpenUDFBCodeImage;
+                itemModel.Text = Properties.Resources.ShowContextMenuFbdIECCommand_OpenUDFBCodeVisibility_Open_UDFB_Code;
+                itemModel.Image = Properties.Resources.ProgramContextMenuOpenUDFBCodeImage;
             }
             else
             {
-                itemModel.Text = Resources.ShowContextMenuFbdIECCommand_OpenUDFBCodeVisibility_Open_SubProgram_Code;
-                itemModel.Image = Resources.ProgramContextMenuOpenSPCodeImage;
+                itemModel.Text = Properties.Resources.ShowContextMenuFbdIECCommand_OpenUDFBCodeVisibility_Open_SubProgram_Code;
+                itemModel.Image = Properties.Resources.ProgramContextMenuOpenSPCodeImage;
             }
         }
 
@@ -459,7 +459,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
                 {
                     // Raised cross-thread so that listeners on other threads learn that global
                     // structures now exist.
-                    programming.FireProgrammingModelEventCrossThread(Model.Events.ProgrammingModelEventType.GlobalStructExistStateChanged, project, true);
+                    programming.FireProgrammingModelEventCrossThread(Model.Events.ProgrammingModelEventType.StructuresUpdateOnTree, project, true);
                 }
             }
         }
@@ -509,7 +509,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
                 project.SaveProject();
                 if (!project.HasStructuresEx)
                 {
-                    programming.FireProgrammingModelEventCrossThread(Model.Events.ProgrammingModelEventType.GlobalStructNotExistStateChanged, project, true);
+                    programming.FireProgrammingModelEventCrossThread(Model.Events.ProgrammingModelEventType.FunctionBlockUpdateOnTree, project, true);
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
                 return levlTwoPrm.LevelTwoLanguage;
             }
             // NONE means the parameter does not resolve to a level-two program.
-            return ProgramLanguage.NONE;
+            return ProgramLanguage.None;
 
         }
 
@@ -61,8 +61,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
                 return true;
             }
             // The result of this prompt decides whether the language change goes ahead.
-            return MessageModelHelper.ShowQuestionMessage(Resources.SetLanguageSfcLevelTwoIECCommand_ShowChangeLanguageQuestion,
-                Resources.SetLanguageSfcLevelTwoIECCommand_ShowChangeLanguageQuestion_Set_language);
+            return MessageModelHelper.ShowQuestionMessage(Properties.Resources.SetLanguageSfcLevelTwoIECCommand_ShowChangeLanguageQuestion,
+                Properties.Resources.SetLanguageSfcLevelTwoIECCommand_ShowChangeLanguageQuestion_Set_language);
         }
 
         #endregion view
@@ -134,7 +134,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
             // Set command only if langauge is different
             return (levelTwo.LevelTwoLanguage != ProgramLanguage.ST) &&
                     (levelTwo.LevelTwoLanguage != ProgramLanguage.IL) &&
-                    (levelTwo.LevelTwoLanguage != ProgramLanguage.NONE);
+                    (levelTwo.LevelTwoLanguage != ProgramLanguage.None);
         }
 
     }

@@ -168,12 +168,12 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
             if (program.IsSubProgram())
             {
                 itemModel.IsVisible = true;
-                itemModel.Text = Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_SubProgram_Parameters;
+                itemModel.Text = Properties.Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_SubProgram_Parameters;
             }
             else if (program.IsUDFB())
             {
                 itemModel.IsVisible = true;
-                itemModel.Text = Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_UDFB_Parameters;
+                itemModel.Text = Properties.Resources.ShowContextMenuDictionaryIECCommand_EditProgramParamsVisibility_Edit_UDFB_Parameters;
             }
             else
             {

@@ -1,7 +1,6 @@
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu
 {
 	using SyreLio.GmasIEC61131Programming.View.Menu;
-	using SyreLio.GmasIEC61131Programming.ViewModel.Commands.Spylist;
 
 	/// <summary>
 	/// Show context menu command for spy list editor for IEC language editing.

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.Tasks.Task1.Model;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels;

@@ -21,7 +21,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <returns>
         /// 	<c>true</c> if the specified e is transition; otherwise, <c>false</c>.
         /// </returns>
-        public static bool IsTransition(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsTransition(this ISfcLevelTwoEditorParamsOwner e)
         {
             // A transition with reference 0 or below counts as not a transition, because
             // GetTransition uses 0 for "none" as well.
@@ -35,7 +35,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <returns>
         /// 	<c>true</c> if the specified e is step; otherwise, <c>false</c>.
         /// </returns>
-        public static bool IsStep(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsStep(this ISfcLevelTwoEditorParamsOwner e)
         {
             // As with transitions, a step whose reference is 0 or negative reads as not a step.
             return GetStep(e) > 0;
@@ -48,7 +48,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <returns>
         /// 	<c>true</c> if the specified e is SFC level two; otherwise, <c>false</c>.
         /// </returns>
-        public static bool IsSfcLevelTwo(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsSfcLevelTwo(this ISfcLevelTwoEditorParamsOwner e)
         {
             // False when the owner has no params, or when its reference is not positive.
             return IsStep(e) || IsTransition(e);
@@ -63,7 +63,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e">The e.</param>
         /// <returns>Transition id or 0.</returns>
-        public static int GetTransition(ISfcLevelTwoEditorParamsOwner e)
+        public static int GetTransition(this ISfcLevelTwoEditorParamsOwner e)
         {
             // Params whose IsStep is true yield 0 here, so a step reference is never reported as a
             // transition.
@@ -80,7 +80,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e">The e.</param>
         /// <returns>Step id or 0.</returns>
-        public static int GetStep(ISfcLevelTwoEditorParamsOwner e)
+        public static int GetStep(this ISfcLevelTwoEditorParamsOwner e)
         {
             if (e == null || e.LevelTwoEditorParams == null || !e.LevelTwoEditorParams.IsStep)
             {
@@ -95,7 +95,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e">The e.</param>
         /// <returns>Qualifier id or 0.</returns>
-        public static int GetQualifier(ISfcLevelTwoEditorParamsOwner e)
+        public static int GetQualifier(this ISfcLevelTwoEditorParamsOwner e)
         {
             // The qualifier is returned whether the params mark a step or a transition.
             if (e == null || e.LevelTwoEditorParams == null)
@@ -112,7 +112,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <param name="e">The e.</param>
         /// <param name="id">The id.</param>
         /// <param name="qualifier">The qualifier.</param>
-        public static void SetTransition(ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
+        public static void SetTransition(this ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
         {
             if (e != null)
             {
@@ -128,7 +128,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <param name="e">The e.</param>
         /// <param name="id">The id.</param>
         /// <param name="qualifier">The qualifier.</param>
-        public static void SetStep(ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
+        public static void SetStep(this ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
         {
             if (e != null)
             {
@@ -143,7 +143,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <param name="e"></param>
         /// <param name="id"></param>
         /// <param name="qualifier"></param>
-        public static void SetTransitionEx(ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
+        public static void SetTransitionEx(this ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
         {
             // actual setter is called twice as sometimes e isn't an editor but panel
             SetTransition(e, id, qualifier);
@@ -198,7 +198,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <param name="e"></param>
         /// <param name="id"></param>
         /// <param name="qualifier"></param>
-        public static void SetStepEx(ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
+        public static void SetStepEx(this ISfcLevelTwoEditorParamsOwner e, int id, int qualifier)
         {
             // actual setter is called twice as sometimes e isn't an editor but panel
             SetStep(e, id, qualifier);
@@ -256,7 +256,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e">The e.</param>
         /// <returns></returns>
-        public static string GetQualifierName(ISfcLevelTwoEditorParamsOwner e)
+        public static string GetQualifierName(this ISfcLevelTwoEditorParamsOwner e)
         {
             // A null owner gives qualifier 0. Unless 0 maps to a named enum member, such an owner
             // falls to the default branch and gets an empty name.
@@ -292,7 +292,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <returns>
         /// 	<c>true</c> if [is same qualifier] [the specified qualifier]; otherwise, <c>false</c>.
         /// </returns>
-        public static bool IsSameQualifier(ISfcLevelTwoEditorParamsOwner e, string qualifier)
+        public static bool IsSameQualifier(this ISfcLevelTwoEditorParamsOwner e, string qualifier)
         {
             string q = GetQualifierName(e);
 
@@ -311,7 +311,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        public static bool IsQualifierCondition(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsQualifierCondition(this ISfcLevelTwoEditorParamsOwner e)
         {
             return e != null &&
                    e.LevelTwoEditorParams != null &&
@@ -323,7 +323,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        public static bool IsQualifierNotes(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsQualifierNotes(this ISfcLevelTwoEditorParamsOwner e)
         {
             return e != null &&
                    e.LevelTwoEditorParams != null &&
@@ -333,7 +333,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <summary>
         /// Determines whether is an actionable editor.
         /// </summary>
-        public static bool IsQualifierAction(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsQualifierAction(this ISfcLevelTwoEditorParamsOwner e)
         {
             return e != null &&
                    e.LevelTwoEditorParams != null &&
@@ -345,7 +345,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        public static bool IsQualifierP1(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsQualifierP1(this ISfcLevelTwoEditorParamsOwner e)
         {
             return e != null &&
                    e.LevelTwoEditorParams != null &&
@@ -357,7 +357,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        public static bool IsQualifierN(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsQualifierN(this ISfcLevelTwoEditorParamsOwner e)
         {
             return e != null &&
                    e.LevelTwoEditorParams != null &&
@@ -371,7 +371,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <returns>
         /// 	<c>true</c> if the specified e is qualifier P0; otherwise, <c>false</c>.
         /// </returns>
-        public static bool IsQualifierP0(ISfcLevelTwoEditorParamsOwner e)
+        public static bool IsQualifierP0(this ISfcLevelTwoEditorParamsOwner e)
         {
             return e != null &&
                    e.LevelTwoEditorParams != null &&

@@ -370,7 +370,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
             }
 
             // Any editor type not listed, null included, is reported as NOTES.
-            return ProgramLanguage.NOTES;
+            return ProgramLanguage.None;
         }
     }
 }

@@ -4,12 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using SyreLio.GmasIEC61131Programming.Helper.VisiObjects.Automation;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors;
-using SyreLio.GmasIEC61131Programming.View.ProgramTools.Model;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
-using W4 = SyreLio.GmasIEC61131Programming.Wrappers.W4;
 
 #endregion
 

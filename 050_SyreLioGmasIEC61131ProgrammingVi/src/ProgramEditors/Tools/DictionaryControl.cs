@@ -13,6 +13,7 @@ using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using DrPoint = System.Drawing.Point;
 using MessageResult = SyreLio.Core.WPF.ControlHost.MessageResult;
+using ControlHostWindow = SyreLio.Core.WPF.ControlHost.ControlHostWindow;
 using WfKeys = System.Windows.Forms.Keys;
 using WpfResizeMode = System.Windows.ResizeMode;
 
@@ -725,11 +726,11 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             var dialog = new InputTextPanel(name);
             var dialogWindow = new ControlHostWindow((Control)dialog, MessageResult.Cancel)
             {
-                Title = Resources.DictionaryControl_GetNewStructName_New_Structure_Name,
+                Title = Properties.Resources.DictionaryControl_GetNewStructName_New_Structure_Name,
                 ResizeMode = WpfResizeMode.NoResize,
                 Result = MessageResult.OK
             };
-            dialogWindow.DefineButtons(Resources.ShowModal_Cancel, Resources.ControlHostWindow_ShowModal_OK);
+            dialogWindow.DefineButtons(Properties.Resources.ShowModal_Cancel, Properties.Resources.ControlHostWindow_ShowModal_OK);
             // The validator is attached only while the dialog is shown. On cancel, name is left
             // unchanged and false is returned.
             dialog.ValidateText += ValidateName;
@@ -753,20 +754,20 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             // must come first so that value[0] below cannot fail.
             if (string.IsNullOrWhiteSpace(value))
             {
-                errorProvider.Error = Resources.DictionaryControl_ValidateName_Structure_name_is_empty;
+                errorProvider.Error = Properties.Resources.DictionaryControl_ValidateName_Structure_name_is_empty;
                 return;
             }
             if (value.Length > ProjectModel.MaxPouNameLength)
             {
                 errorProvider.Error = string.Format(
-                    Resources.DictionaryControl_ValidateName_Structure_name_is_too_long,
+                    Properties.Resources.DictionaryControl_ValidateName_Structure_name_is_too_long,
                     value);
                 return;
             }
             if (!char.IsLetter(value[0]))
             {
                 errorProvider.Error = string.Format(
-                    Resources.DictionaryControl_ValidateName_Structure_name_must_to_start_from_letter, value);
+                    Properties.Resources.DictionaryControl_ValidateName_Structure_name_must_to_start_from_letter, value);
                 return;
             }
             // Only the listed characters are rejected. Letters, digits and '_' after the first
@@ -778,7 +779,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             }) != -1)
             {
                 errorProvider.Error = string.Format(
-                    Resources.DictionaryControl_ValidateName_Structure_name_have_invalid_symbol, value);
+                    Properties.Resources.DictionaryControl_ValidateName_Structure_name_have_invalid_symbol, value);
             }
         }
 

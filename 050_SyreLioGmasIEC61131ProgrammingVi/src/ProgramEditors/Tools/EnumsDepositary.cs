@@ -4,9 +4,7 @@ using System.Drawing;
 
 using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
-using SyreLio.GmasIEC61131Programming.Helper.Static;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.GmasIEC61131Programming.Model.Communication;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Model.Options;
 using SyreLio.GmasIEC61131Programming.ViewModel;
@@ -26,7 +24,6 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
     using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 
     using ICommand = System.Windows.Input.ICommand;
-    using SyreLio.GmasIEC61131Programming.View.Controls;
     using SyreLio.GmasIEC61131Programming.View.ProgramEditors;
 
     using TreeView = System.Windows.Forms.TreeView;

@@ -342,15 +342,15 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             {
                 switch (fbLib.Type)
                 {
-                    case FBLibraryType.Programs:
+                    case FBLibraryType.All:
                         return 0;
-                    case FBLibraryType.Targets:
+                    case FBLibraryType.Project:
                         return 0;
-                    case FBLibraryType.Connections:
+                    case FBLibraryType.GallerexLibrary:
                         return 2;
-                    case FBLibraryType.Others:
+                    case FBLibraryType.InternalLibrary:
                         return 4;
-                    case FBLibraryType.FBLib:
+                    case FBLibraryType.ExternalLibrary:
                         return 1;
                     default:
                         return 4;

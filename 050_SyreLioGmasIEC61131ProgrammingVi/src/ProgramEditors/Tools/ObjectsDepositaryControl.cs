@@ -429,7 +429,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
     {
         public TabPageForFunctionBlocks(ProgrammingModel programming, ProjectModel project)
         {
-            this.Text = Resources.TabPageForFunctionBlocks_Blocks;
+            this.Text = Properties.Resources.TabPageForFunctionBlocks_Blocks;
             this.Name = "FunctionBlocksPage";
             this.Margin = new Padding(0);
 
@@ -482,7 +482,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
     {
         public TabPageForEnums(ProgrammingModel programming, ProjectModel project)
         {
-            this.Text = Resources.TabPageForEnums_Enums;
+            this.Text = Properties.Resources.TabPageForEnums_Enums;
             this.Name = "EnumsPage";
             this.Margin = new Padding(0);
 
@@ -532,7 +532,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             // 
             // GraphicPage
             // 
-            this.Text = Resources.TabPageForGraphics_Graphics;
+            this.Text = Properties.Resources.TabPageForGraphics_Graphics;
             this.Name = "GraphicPage";
             this.Margin = new Padding(0);
 
@@ -606,7 +606,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
 
         private void InitializeComponents()
         {
-            this.Text = Resources.TabPageForSpylict_Watch;
+            this.Text = Properties.Resources.TabPageForSpylict_Watch;
             this.Name = "WhatchPage";
             this.Margin = new Padding(0);
         }

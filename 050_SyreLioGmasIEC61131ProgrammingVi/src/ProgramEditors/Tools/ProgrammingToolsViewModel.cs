@@ -209,16 +209,15 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
         }
 
         /// <summary>
-        /// Only LD and FBD enable graphics. CFC, SFC and any language not listed here return false.
+        /// Only LD and FBD enable graphics. SFCGRID, SFC, ANY and any language not listed here return false.
         /// </summary>
         static bool IsGraphicEnabled(ProgramLanguage language)
         {
             switch (language)
             {
-                case ProgramLanguage.CFC:
+                case ProgramLanguage.SFCGRID:
                 case ProgramLanguage.SFC:
-                case ProgramLanguage.AnyCFC:
-                case ProgramLanguage.AnySFC:
+                case ProgramLanguage.ANY:
                     return false;
                 case ProgramLanguage.LD:
                 case ProgramLanguage.FBD:

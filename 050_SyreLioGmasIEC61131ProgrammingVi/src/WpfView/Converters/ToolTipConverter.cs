@@ -23,7 +23,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView.Converters
             // Needs at least four bound values, in the order the resource format expects. Fewer
             // values throw an IndexOutOfRangeException, and missing values are formatted as empty
             // text.
-            return string.Format(Resources.FbdTabPage_GetPageToolTipText_Program_Location ,
+            return string.Format(Properties.Resources.FbdTabPage_GetPageToolTipText_Program_Location ,
                 values[0], values[1], values[2], values[3]);
         }
 

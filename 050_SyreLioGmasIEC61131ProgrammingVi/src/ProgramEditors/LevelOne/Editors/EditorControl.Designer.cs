@@ -1,7 +1,5 @@
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
-using SyreLio.GmasIEC61131Programming.Model.Interfaces.Array;
-using SyreLio.GmasIEC61131Programming.Model.Variables;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo;
 using SyreLio.GmasIEC61131Programming.ViewModel;
@@ -56,7 +54,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
                     var programModel = EditorViewModel.Component as ProgramModel;
                     if (programModel != null)
                     {
-                        if (programModel.ProgramLanguage == ProgramLanguage.Sfc)
+                        if (programModel.ProgramLanguage == ProgramLanguage.SFC)
                         {
                             var sfcEditor = this as SfcEditor;
                             if(sfcEditor != null && sfcEditor.SfcLevelTwoEditor != null)

@@ -5,8 +5,6 @@ using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.ViewModel.Tree;
 using SyreLio.Core.Model;
-using SyreLio.GmasIEC61131Programming.ViewResources;
-using SyreLio.GmasIEC61131Programming.ViewModel.Tree.Editors.LevelOne;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 

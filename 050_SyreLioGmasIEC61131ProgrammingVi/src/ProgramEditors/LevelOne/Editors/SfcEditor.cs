@@ -7,7 +7,6 @@ using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
 
-using SyreLio.GmasIEC61131Programming.Helper.Global;
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
@@ -330,13 +329,13 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
                 switch (InnerEditor.GetDisplay())
                 {
                     case (int) Panels.SFCDisplay.ShowAll:
-                        buttonDisplayMode.ToolTipText = Resources.SfcEditorDisplayModeShowAll;
+                        buttonDisplayMode.ToolTipText = Properties.Resources.SfcEditorDisplayModeShowAll;
                         break;
                     case (int) Panels.SFCDisplay.ShowNote:
-                        buttonDisplayMode.ToolTipText = Resources.SfcEditorDisplayModeShowNote;
+                        buttonDisplayMode.ToolTipText = Properties.Resources.SfcEditorDisplayModeShowNote;
                         break;
                     case (int) Panels.SFCDisplay.ShowAction:
-                        buttonDisplayMode.ToolTipText = Resources.SfcEditorDisplayModeShowAction;
+                        buttonDisplayMode.ToolTipText = Properties.Resources.SfcEditorDisplayModeShowAction;
                         break;
                 }
             }
@@ -570,7 +569,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
             }
             // A code download resets breakpoints before the program-name filter runs, so an open
             // side panel is cleared whichever program the download concerns.
-            if (SfcLevelTwoEditor != null && dbgParams.DebuggingEvent == DebuggingEvent.DownloadCode)
+            if (SfcLevelTwoEditor != null && dbgParams.DebuggingEvent == DebuggingEvent.DelAllBreakpoints)
             {
                 SfcLevelTwoEditor.ResetBreakpoints();
                 return;
@@ -583,8 +582,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
             // still does nothing when SfcLevelTwoEditor is null.
             if (!PrepareLevelTwoForDebugging(dbgParams))
             {
-                if (dbgParams.DebuggingEvent != DebuggingEvent.ResetOutputStatuses &&
-                    dbgParams.DebuggingEvent != DebuggingEvent.DownloadCode)
+                if (dbgParams.DebuggingEvent != DebuggingEvent.ResetStepPos &&
+                    dbgParams.DebuggingEvent != DebuggingEvent.DelAllBreakpoints)
                 {
                     return;
                 }
@@ -595,13 +594,13 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
             }
             switch (dbgParams.DebuggingEvent)
             {
-                case DebuggingEvent.DownloadCode:
+                case DebuggingEvent.DelAllBreakpoints:
                     SfcLevelTwoEditor.ResetBreakpoints();
                     break;
-                case DebuggingEvent.SetLanguage:
+                case DebuggingEvent.DelBreakpoint:
                     SfcLevelTwoEditor.ResetBreakpoints();
                     break;
-                case DebuggingEvent.AddBreakpoint:
+                case DebuggingEvent.SetBreakpoint:
                     // A tracepoint is passed as kind 3 and a plain breakpoint as kind 1.
                     SfcLevelTwoEditor.SetBreakpoint(dbgParams,
                         dbgParams.IsTracepoint ? 3u : 1u);
@@ -609,7 +608,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
                 case DebuggingEvent.SetStepPos:
                     SfcLevelTwoEditor.SetStepPos(dbgParams);
                     break;
-                case DebuggingEvent.ResetOutputStatuses:
+                case DebuggingEvent.ResetStepPos:
                     SfcLevelTwoEditor.ResetStepPos();
                     break;
             }
@@ -622,7 +621,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
                 return false;
             }
             // Reset events reach every open side panel without checking the program or step.
-            if (SfcLevelTwoEditor != null && dbgParams.DebuggingEvent == DebuggingEvent.ResetOutputStatuses)
+            if (SfcLevelTwoEditor != null && dbgParams.DebuggingEvent == DebuggingEvent.ResetStepPos)
             {// SFC reset related (do not test the other things)
                 return true;
             }
@@ -665,7 +664,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
             if (NeedRefreshLevelTwoStep(dbgParams))
             {
                 if (dbgParams.DebuggingEvent == DebuggingEvent.SetStepPos ||
-                    dbgParams.DebuggingEvent == DebuggingEvent.ResetOutputStatuses)
+                    dbgParams.DebuggingEvent == DebuggingEvent.ResetStepPos)
                 {
                     if (IsOneQualifierMode)
                     {

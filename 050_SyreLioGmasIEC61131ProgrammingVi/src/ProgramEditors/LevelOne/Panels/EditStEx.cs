@@ -7,6 +7,7 @@ using SyreLio.GmasIEC61131Programming.Model;
 
 using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
+using SyreLio.Core.Base.Utils;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {
@@ -57,16 +58,16 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             // The caret is packed into one 32-bit value: the low word is the character, the high
             // word is the line, e.g. 0x00030005 is line 3, char 5.
-            charNumberX = BitHelper32.LoWord32(lPos);
-            lineNumberY = BitHelper32.HiWord32(lPos);
+            charNumberX = BitHelper32.LoWord32((uint)lPos);
+            lineNumberY = BitHelper32.HiWord32((uint)lPos);
         }
 
         public void GetCurPosXY(out UInt32 posX, out UInt32 posY)
         {
             int lPos = GetCurPos();
 
-            posX = BitHelper32.LoWord32(lPos);
-            posY = BitHelper32.HiWord32(lPos);
+            posX = BitHelper32.LoWord32((uint)lPos);
+            posY = BitHelper32.HiWord32((uint)lPos);
         }
 
         public String[] GetEditorLines()

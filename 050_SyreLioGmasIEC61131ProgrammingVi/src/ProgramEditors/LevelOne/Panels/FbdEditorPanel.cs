@@ -23,8 +23,9 @@ using SyreLio.GmasIEC61131Programming.ViewModel.Tree;
 using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
-using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI.Types;
 using GdiOptions = SyreLio.GmasIEC61131Programming.Model.Options.GdiOptions;
+using SyreLio.Core.Base.Utils;
+using static SyreLio.GmasIEC61131Programming.Wrappers.WinAPI.Types;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {
@@ -205,7 +206,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             }
 
             InnerEditor.SetGrid(GdiOptions.ShowGrid);
-            InnerEditor.Check((int)FBDMode.ModeReset);
+            InnerEditor.Check((int)FBDMode.FBD_SELECT);
 
             UpdateEditorContext();
             UpdateBreakpointContext();
@@ -342,7 +343,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             if (InnerEditor == null || ProgramModel == null || ProjectModel == null) return;
 
-            if (ProgramLanguage == ProgramLanguage.IEC_FBD)
+            if (ProgramLanguage == ProgramLanguage.FBD)
             {
                 if (enableDebug)
                     ProjectModel.ProjectStatusEvent += ProjectDebuggingEvent;
@@ -564,7 +565,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         /// </summary>
         public ProgramLanguage ProgramLanguage
         {
-            get { return ProgramModel != null ? ProgramModel.ProgramLanguage : ProgramLanguage.Undefined; }
+            get { return ProgramModel != null ? ProgramModel.ProgramLanguage : ProgramLanguage.None; }
         }
         /// <summary>
         /// Gets the group ID of the programModel in the FBD editor panel.
@@ -629,7 +630,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             get
             {
-                if (ProgramLanguage != ProgramLanguage.SFC_Level2) return null;
+                if (ProgramLanguage != ProgramLanguage.SFC) return null;
                 return SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this);
             }
         }
@@ -649,13 +650,13 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 if (!SfcLevelTwoHelper.IsStep(this)) return null;
                 if (!SfcLevelTwoHelper.IsQualifierP1(this) && !SfcLevelTwoHelper.IsQualifierN(this) && !SfcLevelTwoHelper.IsQualifierP0(this)) return null;
 
-                language = ProgramLanguage.IEC_FBD;
+                language = ProgramLanguage.FBD;
                 stepName = String.Format("GS{0}", SfcLevelTwoHelper.GetStep(this));
                 qualifierName = SfcLevelTwoHelper.GetQualifierName(this);
             }
             else
             {
-                language = ProgramLanguage.Undefined;
+                language = ProgramLanguage.None;
                 stepName = String.Empty;
                 qualifierName = String.Empty;
             }
@@ -713,7 +714,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         /// </summary>
         private void ToggleBreakpoint()
         {
-            if (ProjectModel == null || ProjectModel.ProjectConfiguration == ProjectConfiguration.PC104Project) return;
+            if (ProjectModel == null || ProjectModel.ProjectConfiguration == ProjectConfiguration.Release) return;
 
             // Update breakpoint context
             UpdateBreakpointContext();
@@ -928,7 +929,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             }
             if (e.KeyCode == Keys.Escape)
             {
-                InnerEditor.Check((int)FBDMode.ModeReset);
+                InnerEditor.Check((int)FBDMode.FBD_SELECT);
                 InvokeModified(EventArgs.Empty);
                 return;
             }
@@ -1078,7 +1079,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             UpdateBreakpointContext();
             UpdateEditorContext();
             Point p = MousePosition;
-            ShowContextMenu(this, p, ProgramLanguage != ProgramLanguage.SFC_Level2 ? ProgramModel as object : SfcLevelTwoProgram);
+            ShowContextMenu(this, p, ProgramLanguage != ProgramLanguage.SFC ? ProgramModel as object : SfcLevelTwoProgram);
         }
 
         #endregion
@@ -1118,7 +1119,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             UpdateEditorContext();
             UpdateBreakpointContext();
-            NamedElement treeNodeModel = ProgramLanguage == ProgramLanguage.SFC_Level2 ?
+            NamedElement treeNodeModel = ProgramLanguage == ProgramLanguage.SFC ?
                 SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this) : ProgramModel as NamedElement;
             SelectionChanged.Raise(this, new SelectEditorEventArgs(treeNodeModel));
             ProgrammingModel.FireChangeContext(treeNodeModel);
@@ -1156,17 +1157,17 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             switch (dbgParams.DebuggingEvent)
             {
-                case DebuggingEvent.Clear:
+                case DebuggingEvent.DelAllBreakpoints:
                     InnerEditor.RemoveAllBkp();
                     break;
-                case DebuggingEvent.SetAll:
+                case DebuggingEvent.DelBreakpoint:
                     ShowBreakpoints();
                     break;
-                case DebuggingEvent.Set:
+                case DebuggingEvent.SetBreakpoint:
                     if (ProgramModel != null && String.Compare(ProgramName, dbgParams.GetSteppingProgramName(), StringComparison.OrdinalIgnoreCase) == 0)
                         InnerEditor.SetBkpEx(dbgParams.DebuggingData, (uint)(dbgParams.IsTracepoint ? BkpType.IsTracepointEnabled : BkpType.IsBreakpointEnabled));
                     break;
-                case DebuggingEvent.Step:
+                case DebuggingEvent.SetStepPos:
                     if (ProgramModel != null && String.Compare(ProgramName, dbgParams.GetSteppingProgramName(), StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         if (IsUDFB && dbgParams.CanGetSteppingInstance)
@@ -1179,7 +1180,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                         InnerEditor.SetStepPos(dbgParams.DebuggingData);
                     }
                     break;
-                case DebuggingEvent.Reset:
+                case DebuggingEvent.ResetStepPos:
                     InnerEditor.ResetStepPos();
                     break;
             }
@@ -1250,7 +1251,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                             // Selection has changed
                         case EditFbdEx.SelFBChangedF:
                             InvokeSelectionChanged();
-                            if (ProgramLanguage == ProgramLanguage.IEC_FBD && GdiOptions.FindPouInTheTree)
+                            if (ProgramLanguage == ProgramLanguage.FBD && GdiOptions.FindPouInTheTree)
                             {
                                 if (LoadLayout)
                                     LoadLayout = false;

@@ -14,6 +14,7 @@ using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu;
+using Options = SyreLio.GmasIEC61131Programming.Model.Options;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {

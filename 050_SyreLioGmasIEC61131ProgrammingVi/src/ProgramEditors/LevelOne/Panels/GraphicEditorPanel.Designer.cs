@@ -1,4 +1,3 @@
-using SyreLio.View.Tools.Base;
 using System;
 using System.ComponentModel;
 using W5 = SyreLio.GmasIEC61131Programming.Wrappers.W5;

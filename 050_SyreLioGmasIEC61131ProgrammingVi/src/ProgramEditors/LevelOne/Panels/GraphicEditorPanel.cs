@@ -13,11 +13,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Threading;
-using WF;
 using W5 = SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using System.Threading.Tasks;
 using System.Threading;
 using SyreLio.GmasIEC61131Programming.View.TabContainer;
+using Options = SyreLio.GmasIEC61131Programming.Model.Options;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {

@@ -23,6 +23,7 @@ using SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.ViewModel.Tree;
 using Edit = SyreLio.GmasIEC61131Programming.Wrappers.W5.Edit;
+using SyreLio.Core.Base.Utils;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {
@@ -182,7 +183,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                             string.Format("{0} ({1}) [{2}]", ProgramName, 
                                           ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel), sInstance);
                     }
-                    return string.Format(Resources.IlEditorPanel_GetTitle_No_Instance, ProgramName,
+                    return string.Format(Properties.Resources.IlEditorPanel_GetTitle_No_Instance, ProgramName,
                                          ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel));
                 }                
                 return string.Format("{0} ({1})", ProgramName, ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel));
@@ -345,7 +346,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             if (InnerEditor == null || ProgramModel == null || ProjectModel == null) return;
             //Hangle project status event.
-            if (ProgramLanguage == ProgramLanguage.Il)
+            if (ProgramLanguage == ProgramLanguage.IL)
             {
                 if (enableDebug)
                     ProjectModel.ProjectStatusEvent += ProjectDebuggingEvent;
@@ -649,7 +650,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         /// <returns>Returns the corresponding program model program language.</returns>
         public ProgramLanguage ProgramLanguage
         {
-            get { return ProgramModel != null ? ProgramModel.ProgramLanguage : ProgramLanguage.Unknown; }
+            get { return ProgramModel != null ? ProgramModel.ProgramLanguage : ProgramLanguage.None; }
         }
 
         /// <summary>
@@ -727,7 +728,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             get
             {
-                return ProgramLanguage != ProgramLanguage.SfcL2 ? null : SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this); 
+                return ProgramLanguage != ProgramLanguage.SFC ? null : SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this); 
             }
         }
         #endregion
@@ -756,7 +757,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 if (!SfcLevelTwoHelper.IsQualifierP1(this) && !SfcLevelTwoHelper.IsQualifierN(this) &&
                     !SfcLevelTwoHelper.IsQualifierP0(this))
                     return null;
-                progLang = ProgramLanguage.Il;
+                progLang = ProgramLanguage.IL;
                 // Level-two breakpoints are keyed by "GS" plus the step number, the same key used
                 // in GetBreakpoints and UpdateBreakpoints.
                 stepName = "GS" + SfcLevelTwoHelper.GetStep(this);
@@ -765,7 +766,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 
             else
             {
-                progLang = ProgramLanguage.Unknown;
+                progLang = ProgramLanguage.None;
                 stepName = string.Empty;
                 transitionName = string.Empty;
             }
@@ -831,7 +832,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         private void ToggleBreakpoint()
         {
             // Breakpoints cannot be toggled in the simulation configuration.
-            if (ProjectModel == null || ProjectModel.ProjectConfiguration == ProjectConfiguration.Simulation) return;
+            if (ProjectModel == null || ProjectModel.ProjectConfiguration == ProjectConfiguration.Release) return;
             UpdateBreakpointContext();
             if (ProgramModel.BreakpointContext == null) return;
             bool isRemoved = false;
@@ -857,7 +858,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 if (ProjectModel.Breakpoints == null || ProjectModel.Breakpoints.Count == 16)
                     return;
                 //Add.
-                ProjectModel.AddBreakpoint(BreakpointType.LocationBased, ProgramModel.BreakpointContext);
+                ProjectModel.AddBreakpoint(BreakpointType.Breakpoint, ProgramModel.BreakpointContext);
                 if (!ProjectModel.IsProjectConnectionNoError)
                 {
                     ProgrammingModel.FireShowAllProgramBreakpoints(ProgramModel);
@@ -1541,7 +1542,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             var point = Control.MousePosition;
             //We pass first step for machine, but if user clicked inside of step 1, we expect editor level two param, because will fired SFCFindPattern.
             //We always returns 'null' for level one. Need to get current editor context.
-            object context = ProgramLanguage != ProgramLanguage.SfcL2 ? 
+            object context = ProgramLanguage != ProgramLanguage.SFC ? 
                 (object)ProgramModel : SfcLevelTwoProgram;
             
             ShowContextMenu(this, point, context);
@@ -1665,7 +1666,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                                 // LoadLayout suppresses exactly one tree lookup: the first
                                 // translation-done after a layout load clears the flag, and later
                                 // ones fire FindPouInTheTree again.
-                                if (ProgramLanguage == ProgramLanguage.Il &&
+                                if (ProgramLanguage == ProgramLanguage.IL &&
                                     GdiOptions.FindPouInTheTree)
                                 {
                                     if (LoadLayout)
@@ -1745,7 +1746,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             UpdateBreakpointContext();
             //Level one or level two inside.
             NamedElement inner;
-            if (ProgramLanguage == ProgramLanguage.SfcL2)
+            if (ProgramLanguage == ProgramLanguage.SFC)
                 inner = SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this);
             else
                 inner = ProgramModel;
@@ -1781,16 +1782,16 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             switch (dbgParams.DebuggingEvent)
             {
                 //Activity fired
-                case DebuggingEvent.OnActivity:
+                case DebuggingEvent.DelAllBreakpoints:
                     // After an activity the editor's breakpoint markers reflect a stale state, so
                     // all are cleared until the next breakpoint event redraws them.
                     InnerEditor.RemoveAllBkp(); //Bkps will have old state - clear bkps after activity fired.
                     break;
-                case DebuggingEvent.OnBreakpoint:
+                case DebuggingEvent.DelBreakpoint:
                     //Show active bkps.
                     ShowBreakpoints();
                     break;
-                case DebuggingEvent.OnTrace:
+                case DebuggingEvent.SetBreakpoint:
                     // The program name match here is case-insensitive, unlike ShowStepping which
                     // compares with InvariantCulture and is case-sensitive.
                     if (ProgramModel != null &&
@@ -1800,7 +1801,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                         InnerEditor.SetBkpEx(dbgParams.DebuggingData, dbgParams.IsTracepoint ? (uint)BreakPointState.TRACE : (uint)BreakPointState.ON);
                     }
                     break;
-                case DebuggingEvent.OnStop:
+                case DebuggingEvent.SetStepPos:
                     if (ProgramModel != null &&
                         string.Compare(ProgramName, dbgParams.GetSteppingProgramName(),
                                        StringComparison.OrdinalIgnoreCase) == 0)
@@ -1817,7 +1818,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                         InnerEditor.SetStepPos(dbgParams.DebuggingData);
                     }
                     break;
-                case DebuggingEvent.OnReset:
+                case DebuggingEvent.ResetStepPos:
                     InnerEditor.ResetStepPos();
                     break;
             }

@@ -1,6 +1,5 @@
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Wrappers;
-using SyreLio.GmasIEC61131Programming.Wrappers.W5.Tools;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {

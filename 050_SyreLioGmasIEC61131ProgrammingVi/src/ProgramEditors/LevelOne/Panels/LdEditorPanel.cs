@@ -25,6 +25,7 @@ using SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor;
 using SyreLio.GmasIEC61131Programming.ViewModel.Commands.Variable;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.ViewModel.Tree;
+using SyreLio.Core.Base.Utils;
 
 #endregion
 
@@ -93,7 +94,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                             string.Format("{0} ({1}) [{2}/{3}]", ProgramName, ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel), parent, instance) :
                             string.Format("{0} ({1}) [{2}]", ProgramName, ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel), instance);
                     }
-                    return string.Format(Resources.LdEditorPanel_GetTitle_No_Instance, ProgramName, ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel));
+                    return string.Format(Properties.Resources.LdEditorPanel_GetTitle_No_Instance, ProgramName, ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel));
                 }
 
                 return string.Format("{0} ({1})", ProgramName, ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel));
@@ -232,7 +233,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             // Only ladder programs subscribe to status events; other languages still get the debug
             // and read-only switch below.
-            if (ProgramLanguage == ProgramLanguage.LadderDiagram)
+            if (ProgramLanguage == ProgramLanguage.LD)
             {
                 if (enableDebug)
                 {
@@ -487,7 +488,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
         public ProgramLanguage ProgramLanguage
         {
-            get { return ProgramModel != null ? ProgramModel.ProgramLanguage : ProgramLanguage.Unknown; }
+            get { return ProgramModel != null ? ProgramModel.ProgramLanguage : ProgramLanguage.None; }
         }
 
         public uint GroupID
@@ -549,7 +550,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             get
             {
-                return this.ProgramLanguage != ProgramLanguage.SequenceFunctionChart ? null : SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(this.ProgramModel, this);
+                return this.ProgramLanguage != ProgramLanguage.SFC ? null : SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(this.ProgramModel, this);
             }
         }
         #endregion
@@ -574,7 +575,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 if (!SfcLevelTwoHelper.IsQualifierP1(this) && !SfcLevelTwoHelper.IsQualifierN(this) &&
                     !SfcLevelTwoHelper.IsQualifierP0(this)) return null;
                 
-                progLang = ProgramLanguage.LadderDiagram;
+                progLang = ProgramLanguage.LD;
                 // Level-two locations are keyed by a "GS" prefix and the step number, e.g. step 12
                 // becomes "GS12"; the same key is used in UpdateBreakpoints and GetBreakpoints.
                 step = string.Format("GS{0}", SfcLevelTwoHelper.GetStep(this));
@@ -582,7 +583,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             }
             else
             {
-                progLang = ProgramLanguage.Unknown;
+                progLang = ProgramLanguage.None;
                 step = string.Empty;
                 qualifier = string.Empty;
             }
@@ -654,7 +655,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
         private void ToggleBreakpoint()
         {
-            if (ProjectModel == null || ProjectModel.ProjectConfiguration == ProjectConfiguration.None)
+            if (ProjectModel == null || ProjectModel.ProjectConfiguration == ProjectConfiguration.Release)
             {
                 return;
             }
@@ -1031,7 +1032,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             UpdateBreakpointContext();
 
             NamedElement editorModel;
-            if (ProgramLanguage == ProgramLanguage.SequenceFunctionChart)
+            if (ProgramLanguage == ProgramLanguage.SFC)
             {
                 editorModel = SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this);
             }
@@ -1071,15 +1072,15 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             switch (dbgParams.DebuggingEvent)
             {
-                case DebuggingEvent.CommunicationLost:
+                case DebuggingEvent.DelAllBreakpoints:
                     InnerEditor.RemoveAllBkp();
                     break;
 
-                case DebuggingEvent.BreakpointReport:
+                case DebuggingEvent.DelBreakpoint:
                     ShowBreakpoints();
                     break;
 
-                case DebuggingEvent.DebugStep:
+                case DebuggingEvent.SetBreakpoint:
                     if (ProgramModel != null && string.Compare(this.ProgramName, dbgParams.GetSteppingProgramName(), StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // Type 3 marks a tracepoint and 1 a breakpoint, the same pair
@@ -1088,7 +1089,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                     }
                     break;
 
-                case DebuggingEvent.DebugSingleStep:
+                case DebuggingEvent.SetStepPos:
                     if (ProgramModel != null && string.Compare(this.ProgramName, dbgParams.GetSteppingProgramName(), StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         if (IsUDFB && dbgParams.CanGetSteppingInstance)
@@ -1101,7 +1102,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                     }
                     break;
 
-                case DebuggingEvent.ProjectLoaded:
+                case DebuggingEvent.ResetStepPos:
                     InnerEditor.ResetStepPos();
                     break;
             }            
@@ -1177,7 +1178,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                         case 8: // synchronize with tree
                             InvokeSelectionChanged();
 
-                            if (ProgramLanguage == ProgramLanguage.LadderDiagram && GdiOptions.FindPouInTheTree)
+                            if (ProgramLanguage == ProgramLanguage.LD && GdiOptions.FindPouInTheTree)
                             {
                                 // The first tree sync after a layout load is swallowed so
                                 // restoring a layout does not move the tree selection; later syncs
@@ -1446,7 +1447,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             Point point = Control.MousePosition;
             // SFC programs get their level-two model as the menu context, other languages the
             // program model.
-            object context = (ProgramLanguage == ProgramLanguage.SequenceFunctionChart) ? (object)SfcLevelTwoProgram : ProgramModel;
+            object context = (ProgramLanguage == ProgramLanguage.SFC) ? (object)SfcLevelTwoProgram : ProgramModel;
 
             ShowContextMenu(this, point, context);
         }

@@ -18,6 +18,7 @@ using SyreLio.GmasIEC61131Programming.Wrappers;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
 using SyreLio.GmasIEC61131Programming.View.ProgramEditors;
+using Options = SyreLio.GmasIEC61131Programming.Model.Options;
 
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
@@ -527,7 +528,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             get
             {
-                return ProgramModel == null ? ProgramLanguage.TEXT : ProgramModel.ProgramLanguage;
+                return ProgramModel == null ? ProgramLanguage.None : ProgramModel.ProgramLanguage;
             }
         }
 
@@ -586,7 +587,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             get
             {
                 // check the language
-                if (ProgramLanguage != ProgramLanguage.SFC_LEVEL_TWO)
+                if (ProgramLanguage != ProgramLanguage.SFC)
                 {
                     return null;
                 }
@@ -890,7 +891,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             NamedElement item;
             // For SFC level two a new wrapper is made on every report, so listeners receive a
             // different instance each time.
-            if (ProgramLanguage == ProgramLanguage.SFC_LEVEL_TWO)
+            if (ProgramLanguage == ProgramLanguage.SFC)
             {
                 item = SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this);
             }
@@ -1132,7 +1133,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             Point point = Control.MousePosition;
 
             // sfc or not
-            if (ProgramLanguage != ProgramLanguage.SFC_LEVEL_TWO)
+            if (ProgramLanguage != ProgramLanguage.SFC)
             {
                 ShowContextMenu(this, point, ProgramModel);
             }

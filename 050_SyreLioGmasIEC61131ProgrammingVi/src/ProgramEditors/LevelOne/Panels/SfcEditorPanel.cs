@@ -13,10 +13,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
     using SyreLio.Core.Base.Elements;
     using SyreLio.GmasIEC61131Programming.Helper.Tools;
     using SyreLio.GmasIEC61131Programming.Model;
-    using SyreLio.GmasIEC61131Programming.Model.Common;
     using SyreLio.GmasIEC61131Programming.Model.Options;
     using SyreLio.GmasIEC61131Programming.View.ProgramEditors.ContextMenu;
-    using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Factory;
     using SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo;
     using SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools;
     using SyreLio.GmasIEC61131Programming.View.Properties;
@@ -27,7 +25,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
     using SyreLio.GmasIEC61131Programming.Wrappers.K5;
     using SyreLio.GmasIEC61131Programming.Wrappers.W5;
     using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
-    using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI.Types;
+    using static SyreLio.GmasIEC61131Programming.Wrappers.WinAPI.Types;
 
     /// <summary>
     /// Panel that hosts the native step-sequence editor window as a child control. It translates

@@ -23,7 +23,6 @@ using SyreLio.GmasIEC61131Programming.ViewModel.Tree;
 using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
-using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI.Types;
 
 using Microsoft.Practices.Prism.Logging;
 
@@ -32,6 +31,8 @@ using DebuggingParams = SyreLio.GmasIEC61131Programming.Model.DebuggingParams;
 using ICommand = System.Windows.Input.ICommand;
 using ListBox = System.Windows.Forms.ListBox;
 using ProgramLanguage = SyreLio.GmasIEC61131Programming.Model.ProgramLanguage;
+using SyreLio.Core.Base.Utils;
+using static SyreLio.GmasIEC61131Programming.Wrappers.WinAPI.Types;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {
@@ -164,7 +165,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                     }
                     else
                     {
-                        return string.Format(Resources.StEditorPanel_GetTitle_No_Instance, ProgramName,
+                        return string.Format(Properties.Resources.StEditorPanel_GetTitle_No_Instance, ProgramName,
                                              ProgramTreeNodeModel.GetLanguageSymbol(ProgramModel));
                     }
                 }
@@ -675,7 +676,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             get
             {
                 var program = ProgramModel;
-                return program != null ? program.ProgramLanguage : ProgramLanguage.NONE;
+                return program != null ? program.ProgramLanguage : ProgramLanguage.None;
             }
         }
 
@@ -789,7 +790,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             }
             else
             {
-                language = ProgramLanguage.NONE;
+                language = ProgramLanguage.None;
                 element = string.Empty;
                 qualifier = string.Empty;
             }
@@ -1049,21 +1050,21 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             }
             switch (dbgParams.DebuggingEvent)
             {
-                case DebuggingEvent.DebuggingStart:
+                case DebuggingEvent.DelAllBreakpoints:
                     // Markers are cleared at start and redrawn on init, so stale breakpoints from
                     // editing are not shown during the session.
                     InnerEditor.RemoveAllBkp();
                     break;
-                case DebuggingEvent.DebuggingInit:
+                case DebuggingEvent.DelBreakpoint:
                     ShowBreakpoints();
                     break;
-                case DebuggingEvent.DebuggingBpHit:
+                case DebuggingEvent.SetBreakpoint:
                     if (ProgramModel != null && string.Compare(ProgramName, dbgParams.GetSteppingProgramName(), StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         InnerEditor.SetBkpEx(dbgParams.DebuggingData, (uint)(dbgParams.IsTracepoint ? BkpConsts.TCPBT_TRACEPOINT : BkpConsts.TCPBT_BREAKPOINT));
                     }
                     break;
-                case DebuggingEvent.DebuggingStep:
+                case DebuggingEvent.SetStepPos:
                     if (ProgramModel != null && string.Compare(ProgramName, dbgParams.GetSteppingProgramName(), StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // For an FB the stepped instance is shown before the position so the title
@@ -1077,7 +1078,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                         InnerEditor.SetStepPos(dbgParams.DebuggingData);
                     }
                     break;
-                case DebuggingEvent.DebuggingEnd:
+                case DebuggingEvent.ResetStepPos:
                     InnerEditor.ResetStepPos();
                     break;
             }

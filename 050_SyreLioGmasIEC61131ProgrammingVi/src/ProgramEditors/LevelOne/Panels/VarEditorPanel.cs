@@ -10,13 +10,13 @@ using SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor;
 using SyreLio.GmasIEC61131Programming.ViewModel.Menu;
 using SyreLio.GmasIEC61131Programming.Wrappers;
 using SyreLio.GmasIEC61131Programming.Wrappers.W5;
-using SyreLio.GmasIEC61131Programming.Wrappers.W5.Tools;
 using SyreLio.GmasIEC61131Programming.Wrappers.WinAPI;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Input;
 using W5Edit = SyreLio.GmasIEC61131Programming.Wrappers.W5.Edit;
+using SyreLio.Core.Base.Utils;
 
 namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 {
@@ -582,8 +582,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                     // The caret value is split into its low and high 16-bit words before inserting
                     // the default variable string there.
                     var caret = InnerEditor.GetCaret();
-                    var caretLine = BitHelper32.LoWord32(caret);
-                    var caretPos = BitHelper32.HiWord32(caret);
+                    var caretLine = BitHelper32.LoWord32((uint)caret);
+                    var caretPos = BitHelper32.HiWord32((uint)caret);
                     InnerEditor.InsertText((int)caretLine, (int)caretPos, EditVariablesModel.GetDefaultVariableString(false));
                 }
                 return;
