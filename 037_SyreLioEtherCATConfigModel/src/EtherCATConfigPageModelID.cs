@@ -22,5 +22,7 @@ namespace SyreLio.EtherCATConfig.Model
         Memory,
         Eeprom,
         ModularDevice,
+        /// <summary>No page: the master's pages before any was shown.</summary>
+        None,
     }
 }

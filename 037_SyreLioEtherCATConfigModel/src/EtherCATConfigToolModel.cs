@@ -74,6 +74,7 @@ namespace SyreLio.EtherCATConfig.Model
             {
                 offlineMode = value;
                 NotifyPropertyChanged("OfflineMode");
+                OnOfflineModeChanged();
             }
         }
 

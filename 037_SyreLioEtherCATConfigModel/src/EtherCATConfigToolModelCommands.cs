@@ -74,7 +74,7 @@ namespace SyreLio.EtherCATConfig.Model
 
         #region Properties
 
-        /// <summary>The controller whose network is configured.</summary>
+        /// <summary>The controller whose network is configured; setting it reads the controller's configuration (NewMaestroTarget).</summary>
         public MaestroTargetModel GMASTarget
         {
             get { return gmasTarget; }
@@ -82,6 +82,7 @@ namespace SyreLio.EtherCATConfig.Model
             {
                 gmasTarget = value;
                 NotifyPropertyChanged("GMASTarget");
+                OnNewMaestroTarget();
             }
         }
 

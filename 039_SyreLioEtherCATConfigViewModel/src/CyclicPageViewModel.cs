@@ -40,7 +40,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         /// </summary>
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.CyclicPage; }
+            get { return EtherCATConfigPageModelID.Cyclic; }
         }
 
         /// <summary>

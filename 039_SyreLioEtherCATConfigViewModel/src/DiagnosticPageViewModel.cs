@@ -84,7 +84,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         /// </summary>
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.DiagnosticPage; }
+            get { return EtherCATConfigPageModelID.MasterDiagnostic; }
         }
 
         public DiagnosticPageModel DiagnosticPageModel

@@ -9,11 +9,9 @@ using Common.Logging;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.UI.DataTemplateSelector.DataTemplate;
 using SyreLio.EtherCATConfig.Command.DiagnosticSlave;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.View.Model;
-using SyreLio.EtherCATConfig.Model.MVVM.Modles;
 namespace SyreLio.EtherCATConfig.ViewModel
 {
     /// <summary>
@@ -40,7 +38,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public string Header => Properties.Resources.DiagnosticHeader;
 
-        public EtherCATConfigPageModelID ID => EtherCATConfigPageModelID.DiagnosticPage;
+        public EtherCATConfigPageModelID ID => EtherCATConfigPageModelID.SlaveDiagnostic;
 
         public bool Visible
         {
@@ -266,7 +264,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
                 // DiagData stays null until a GetData call passes both the diagnostics and DL
                 // status reads.
-                var temp = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ProcessingUnitError, DiagData);
+                var temp = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ECATProcessingUnitError, DiagData);
                 info = temp.ToString() ;
 
                 var ECatProcessingUnitError = new PropItem<string>
@@ -281,7 +279,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 list.Add(ECatProcessingUnitError);
 
 
-                info = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PDIError, DiagData).ToString() ;
+                info = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PDIErrorCounter, DiagData).ToString() ;
 
                 var PDIErrorCounter = new PropItem<string>
                 {
@@ -443,7 +441,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 IsReadOnly = true,
                 Name = "forwardedRxError",
                 Type = EPropertyType.int_type,
-                Value = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ForwardRxError, DiagData)
+                Value = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_ForwardedRXError, DiagData)
             };
             PropertyListPortDiagnosticsA.Add(forwardedRxError);
 
@@ -519,7 +517,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 IsReadOnly = true,
                 Name = "forwardedRxError",
                 Type = EPropertyType.int_type,
-                Value = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ForwardRxError1, DiagData)
+                Value = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_ForwardedRXError, DiagData)
             };
             PropertyListPortDiagnosticsB.Add(forwardedRxError);
 

@@ -28,7 +28,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.DistributedClocks; }
+            get { return EtherCATConfigPageModelID.MasterDistributedClocks; }
         }
 
         public EtherCATConfigToolModel EtherCATToolModel
@@ -61,12 +61,12 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 {
                     GroupBoxReferenceClocks = true;
                     CheckBoxEnable = true;
-                    if (_masterDc.ReferenceClock == RefClock.firstDCslave)
+                    if (_masterDc.ReferenceClock == (int)RefClock.firstDCslave)
                     {
                         RadioButtonFirstDCSlave = true;
                         RadioButtonMaster = false;
 
-                        CheckBoxWriteMaster = _masterDc.MasterTimeAsRef != (uint)WriteTime.WithoutMasterTime;
+                        CheckBoxWriteMaster = _masterDc.MasterTimeAsRef != (int)WriteTime.WithoutMasterTime;
                     }
                     else
                     {
@@ -75,7 +75,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     }
                     // Any topology other than Line checks the box. Its setter writes back only
                     // Ring or Line.
-                    CheckBoxEnableDelay = _masterDc.Type != (uint)TopologyType.Line;
+                    CheckBoxEnableDelay = _masterDc.Type != (int)TopologyType.Line;
 
                 }
                 else
@@ -145,7 +145,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 // stores the MasterDC again.
                 _radioButtonFirstDCSlave = value;
                 OnPropertyChanged();
-                _masterDc.ReferenceClock = _radioButtonFirstDCSlave ? RefClock.firstDCslave : RefClock.master;
+                _masterDc.ReferenceClock = (int)(_radioButtonFirstDCSlave ? RefClock.firstDCslave : RefClock.master);
                 _etherCATToolModel.ConfigMain.Master.MasterDC = _masterDc;
             }
         }
@@ -157,7 +157,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 _radioButtonMaster = value;
                 // Checked stores WithMasterTime and unchecked stores WithoutMasterTime. Unlike the
                 // other setters, this one does not reassign Master.MasterDC.
-                _masterDc.MasterTimeAsRef = (uint)(_radioButtonMaster ? WriteTime.WithMasterTime : WriteTime.WithoutMasterTime);
+                _masterDc.MasterTimeAsRef = (int)(_radioButtonMaster ? WriteTime.WithMasterTime : WriteTime.WithoutMasterTime);
                 OnPropertyChanged();
             }
         }
@@ -186,7 +186,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     _checkBoxEnableDelay = value;
                     OnPropertyChanged();
                     // Checked stores Ring and unchecked stores Line.
-                    _masterDc.Type = (uint)(_checkBoxEnableDelay ? TopologyType.Ring : TopologyType.Line);
+                    _masterDc.Type = (int)(_checkBoxEnableDelay ? TopologyType.Ring : TopologyType.Line);
 
                     _etherCATToolModel.ConfigMain.Master.MasterDC = _masterDc;
                 }

@@ -59,7 +59,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.DistributedClocksSlave; }
+            get { return EtherCATConfigPageModelID.SlaveDistributedClocks; }
         }
 
         public bool Visible

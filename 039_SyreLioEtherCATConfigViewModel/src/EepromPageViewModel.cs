@@ -33,7 +33,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.EEPROM; }
+            get { return EtherCATConfigPageModelID.Eeprom; }
         }
 
         public EepromPageModel EepromPageModel

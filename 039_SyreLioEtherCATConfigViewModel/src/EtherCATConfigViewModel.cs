@@ -13,12 +13,12 @@ namespace SyreLio.EtherCATConfig.ViewModel
     using SyreLio.Core.Base.Collections;
     using SyreLio.Core.Base.Utils;
     using SyreLio.Core.Messages;
-    using SyreLio.Core.Settings;
     using SyreLio.Core.UI.Tree;
     using SyreLio.EtherCAT.ConfigurationFile;
     using SyreLio.EtherCAT.TreeInformation;
     using SyreLio.EtherCATConfig.Command;
     using SyreLio.EtherCATConfig.Model;
+    using SyreLio.EtherCATConfig.Model.Abstracts;
     using SyreLio.EtherCATConfig.Model.Errors;
     using SyreLio.EtherCATConfig.ViewModel.EtherCATTree;
     using SyreLio.EtherCATConfig.ViewModel.Mailbox;
@@ -854,9 +854,9 @@ namespace SyreLio.EtherCATConfig.ViewModel
             if(e == null) {return;}
             switch (e.Parameter)
             {
-                case ParamMailboxWaitedDialog.IsOpen:
+                case ParamMailboxWaitedDialog.Start:
                     this.MailboxWaitedDialogVM = new MailboxWaitedDialogViewModel(){ToolModel = this.toolModel};
-                    // Progress values sent later with SetProgress are measured against this
+                    // Progress values sent later with Value are measured against this
                     // maximum of 100.
                     this.MailboxWaitedDialogVM.MaxProgress = 100;
                     this.MailboxWaitedDialogVM.IsOpen = true;
@@ -867,8 +867,8 @@ namespace SyreLio.EtherCATConfig.ViewModel
                         this.MailboxWaitedDialogVM.CloseDialogSignal = true;
                     }
                     break;
-                case ParamMailboxWaitedDialog.SetProgress:
-                    // SetProgress requires an earlier IsOpen, which creates the dialog view model;
+                case ParamMailboxWaitedDialog.Value:
+                    // Value requires an earlier Start, which creates the dialog view model;
                     // Close works without one.
                     this.MailboxWaitedDialogVM.Progress = e.Value;
                     break;
@@ -1584,7 +1584,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 oldSlave = 0;
             }
 
-            if (this.ToolModel.SelectedNodeType == TreeNodeType.EtherCATMaster)
+            if (this.ToolModel.SelectedNodeType == TreeNodeType.Master)
             {
                 // PageList is bound to the tab control, and Clear/Add make the control push index
                 // changes back through MainTabSelectedIndex. While this flag is off, those calls
@@ -1657,7 +1657,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 this.MainTabSelectedIndex = oldMaster;    
                 this.SelectIndexPageID = pageId;
             }
-            else if (this.ToolModel.SelectedNodeType == TreeNodeType.EtherCATSlave)
+            else if (this.ToolModel.SelectedNodeType == TreeNodeType.Slave)
             {
                 this.enableMainTabSelectedIndex = false;
                 this.selectMaster = false;
@@ -1777,7 +1777,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     return;
                 }
 
-                if (slaveTreeNodeModel.NodeType == TreeNodeType.EtherCATSlave)
+                if (slaveTreeNodeModel.NodeType == TreeNodeType.Slave)
                 {
                     // The slave config is looked up by the node text, so the tree text and the
                     // slave name must match.
@@ -1801,7 +1801,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     toolModel.OnSelectedSlaveEvent();
                 }
 
-                if (slaveTreeNodeModel.NodeType == TreeNodeType.EtherCATMaster)
+                if (slaveTreeNodeModel.NodeType == TreeNodeType.Master)
                 {
                     // -1 marks the master; slave ids start at 0.
                     toolModel.SelectedNodeAddress = -1;
@@ -1963,7 +1963,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 // A target without a sender type or without a start address gets fixed default
                 // network settings. When CommunicationInfo is null, these three values keep what
                 // they held before.
-                if (maestroTarget.CommunicationInfo.Type == Communication.Base.SenderTypes.None
+                if (maestroTarget.CommunicationInfo.Type == Communication.Base.SenderTypes.Offline
                     || maestroTarget.StartIPAddress == null
                     || maestroTarget.StartIPAddress.Equals(string.Empty))
                 {
@@ -1982,7 +1982,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             // type whose personality for this version lists features. That personality must be a
             // MaestroPersonality.
             this.toolModel.GmasImageNew = false;
-            if (maestroTarget.CommunicationInfo != null && maestroTarget.CommunicationInfo.Type == Communication.Base.SenderTypes.None)
+            if (maestroTarget.CommunicationInfo != null && maestroTarget.CommunicationInfo.Type == Communication.Base.SenderTypes.Offline)
             {
                 var per = PersonalitiesRepository.Instance.GetPersonality(DraleLix.Common.EASComponents.Personality.DeviceType.GMAS, maestroTarget.Version);
                 var value2 = (per as DraleLix.GMAS.MMCLibDotNET.Personality.MaestroPersonality).FeaturesDictionary;
@@ -2056,7 +2056,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                         {
                             if (tmp.SlaveId == -slaveConfig.SlaveMain.AutoIncAddr)
                             {
-                                treeNodeState.SlaveState = tmp.SlaveState;
+                                treeNodeState.SlaveState = ToTreeState(tmp.SlaveState);
                                 treeNodeState.OperationString = CommonUtils.GetEtherCATStateAsString(tmp.State);
                                 treeNodeState.AlStatusCodeAndDescription = tmp.AlStatusCodeAndDescription;
                             }
@@ -2075,6 +2075,26 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
             this.etherCATTreeModel.SetSlaveListInformation(slaveTreeNodeStates);
             this.etherCATTreeModel.UpdateTree();
+        }
+
+        /// <summary>
+        /// The worker's slave state as the tree shows it: a slave that answers without error is
+        /// Enable, one in error is WrongConfig, one missing from the bus is Disable; the states
+        /// both enums share keep their names.
+        /// </summary>
+        private static TreeEtherCATState ToTreeState(TreeEtherCATStateBg state)
+        {
+            switch (state)
+            {
+                case TreeEtherCATStateBg.Init:
+                    return TreeEtherCATState.Enable;
+                case TreeEtherCATStateBg.SlaveInError:
+                    return TreeEtherCATState.WrongConfig;
+                case TreeEtherCATStateBg.ErrorSlave:
+                    return TreeEtherCATState.Disable;
+                default:
+                    return (TreeEtherCATState)state;
+            }
         }
 
         /// <summary>

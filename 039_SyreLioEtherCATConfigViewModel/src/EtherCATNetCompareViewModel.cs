@@ -12,7 +12,7 @@ using SyreLio.EtherCATConfig.Command.EtherCATNetCompare;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.EtherCATConfig.ViewModel.EtherCATTree;
 using SyreLio.EtherCATConfig.ViewModel.Properties;
-using SyreLio.View.Model.WPFTreeViewModel;
+using SyreLio.Controls.ViewModel;
 
 namespace SyreLio.EtherCATConfig.ViewModel
 {
@@ -106,7 +106,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             // the dialog reports failure.
             if (RootNodesScanning == null)
             {
-                _etherCATConfigToolModel.CompareAccept = Accept.Nothing;
+                _etherCATConfigToolModel.CompareAccept = Accept.None;
                     return false;
             }
             return true;

@@ -62,7 +62,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         public string Header { get { return Resources.MailboxPageHeader; } }
 
 
-        public EtherCATConfigPageModelID ID { get { return EtherCATConfigPageModelID.MailboxPageID; } }
+        public EtherCATConfigPageModelID ID { get { return EtherCATConfigPageModelID.Mailbox; } }
         #endregion
 
         private EtherCATConfigToolModel _etherCATToolModel;

@@ -74,7 +74,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public string Header { get { return Resources.MasterPageHeader; } }
 
-        public EtherCATConfigPageModelID ID { get { return EtherCATConfigPageModelID.MasterSettings; } }
+        public EtherCATConfigPageModelID ID { get { return EtherCATConfigPageModelID.Master; } }
 
         public EtherCATConfigToolModel EtherCATToolModel { get { return etherCATToolModel; }
             set { etherCATToolModel = value; }
@@ -450,7 +450,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 if (slaveConfig.SlaveMain.Device.Esc.IsESC)
                 {
                     slaveConfig.SlaveMain.WatchdogState = watchDog;
-                    if (watchDog == WatchdogStateEnum.NoneDefault)
+                    if (watchDog == WatchdogStateEnum.Disable)
                     {
                         slaveConfig.SlaveMain.WatchdogMultiplier = 2498;
                         slaveConfig.SlaveMain.WatchdogPDI = 0;
@@ -459,7 +459,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 }
                 else
                 {
-                    slaveConfig.SlaveMain.WatchdogState = WatchdogStateEnum.Default;
+                    slaveConfig.SlaveMain.WatchdogState = WatchdogStateEnum.Disable;
                 }
                 slaveConfig.WatchdogUpdate(EtherCATToolModel.ConfigMain.InitCmds.SlaveInitCmdsList);
                 etherCATToolModel.InvokeInitialinitCommandsEvent(new SlaveConfigEventArgs { SlaveConfig = slaveConfig });

@@ -83,7 +83,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public string Header { get { return Resources.MemoryPageHeader; } }
 
-        public EtherCATConfigPageModelID ID { get { return EtherCATConfigPageModelID.MemoryPageID; } }
+        public EtherCATConfigPageModelID ID { get { return EtherCATConfigPageModelID.Memory; } }
         #endregion
 
         private bool visible;

@@ -34,10 +34,10 @@ namespace SyreLio.EtherCATConfig.ViewModel
         private DeviceParameter parameter;
 
         private bool visible;
-        private ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> rootNodes;
-        private ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> rootNodesOutput;
-        private ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> rootNodesInput;
-        private ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> rootNodesInits;
+        private ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> rootNodes;
+        private ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> rootNodesOutput;
+        private ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> rootNodesInput;
+        private ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> rootNodesInits;
         private ICommand buttonCommandInput;
         private ICommand buttonCommandOutput;
         private ICommand buttonCommandUserInits;
@@ -84,7 +84,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     changedConfigurationValid = false;
 
                     etherCATQuickSettingsTreeModel.ToolModel = etherCATToolModel;
-                    ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> rn;
+                    ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> rn;
                     // When ApplyTree reports true, all three apply buttons start disabled.
                     if (etherCATQuickSettingsTreeModel.ApplyTree(out rn))
                     {
@@ -120,10 +120,10 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.QuickSettingsPageID; }
+            get { return EtherCATConfigPageModelID.QuickSettings; }
         }
 
-        public ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> RootNodes
+        public ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> RootNodes
         {
             get { return rootNodes; }
             set
@@ -133,7 +133,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             }
         }
 
-        public ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> RootNodesOutput
+        public ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> RootNodesOutput
         {
             get { return rootNodesOutput; }
             set
@@ -143,7 +143,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             }
         }
 
-        public ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> RootNodesInput
+        public ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> RootNodesInput
         {
             get { return rootNodesInput; }
             set
@@ -153,7 +153,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             }
         }
 
-        public ReadOnlyCollection<SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel> RootNodesInits
+        public ReadOnlyCollection<SyreLio.Controls.ViewModel.TreeNodeViewModel> RootNodesInits
         {
             get { return rootNodesInits; }
             set
@@ -255,7 +255,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         public void ShowMessageOutput()
 		{
 			var ic = GetDeviceList();
-			var oprocess = GetInOutList(InOutputType.Outputs);
+			var oprocess = GetInOutList(InOutputType.Output);
 
             SetChangedConfigurationParameter();
             foreach (var slaveConfig in EtherCATToolModel.ConfigMain.SlaveConfigList)
@@ -284,7 +284,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     Dictionary<int, List<string>> ds = new Dictionary<int, List<string>>();
                     int firstSmNumber = slaveConfig.SlaveMain.Device.GetFirstSmNumber(FmmuType.Outputs);
                     ds.Add(firstSmNumber, oprocess);
-                    List<string> inputIoProcess = slaveConfig.SlaveMain.GetInOutProcessImageList(InOutputType.Inputs);
+                    List<string> inputIoProcess = slaveConfig.SlaveMain.GetInOutProcessImageList(InOutputType.Input);
                     int firstSmNumber2 = slaveConfig.SlaveMain.Device.GetFirstSmNumber(FmmuType.Inputs);
                     ds.Add(firstSmNumber2, inputIoProcess);
                     etherCATToolModel.InitialFromFmmuWithoutUpdate(ds, etherCATToolModel.SelectedSlaveConfig);
@@ -301,7 +301,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         public void ShowMessageInput()
         {
             var ic = GetDeviceList();
-            var ip = GetInOutList(InOutputType.Inputs);
+            var ip = GetInOutList(InOutputType.Input);
             SetChangedConfigurationParameter();
             foreach (var slaveConfig in EtherCATToolModel.ConfigMain.SlaveConfigList)
             {
@@ -324,7 +324,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     // throws.
                     int firstSmNumber = slaveConfig.SlaveMain.Device.GetFirstSmNumber(FmmuType.Inputs);
                     ds.Add(firstSmNumber, ip);
-                    var outputIoProcess = slaveConfig.SlaveMain.GetInOutProcessImageList(InOutputType.Outputs);
+                    var outputIoProcess = slaveConfig.SlaveMain.GetInOutProcessImageList(InOutputType.Output);
                     int firstSmNumber2 = slaveConfig.SlaveMain.Device.GetFirstSmNumber(FmmuType.Outputs);
                     ds.Add(firstSmNumber2, outputIoProcess);
                     etherCATToolModel.InitialFromFmmuWithoutUpdate(ds, etherCATToolModel.SelectedSlaveConfig);
@@ -365,9 +365,9 @@ namespace SyreLio.EtherCATConfig.ViewModel
         public Dictionary<string, InitCmdsMailbox> GetUserInitList()
         {
             var ret = new Dictionary<string, InitCmdsMailbox>();
-            foreach (SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel c in RootNodesInits)
+            foreach (SyreLio.Controls.ViewModel.TreeNodeViewModel c in RootNodesInits)
             {
-                foreach (SyreLio.View.Model.WPFTreeViewModel.TreeNodeViewModel n2 in c.Children)
+                foreach (SyreLio.Controls.ViewModel.TreeNodeViewModel n2 in c.Children)
                 {
                     if (((EtherCATQuickSettingsApplayTreeNodeModel)n2).IsChecked &&
                         ((EtherCATQuickSettingsApplayTreeNodeModel)n2).InitCmdsMailboxList != null)
@@ -439,7 +439,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         public List<string> GetInOutList(InOutputType type)
         {
             var sl = new List<string>();
-            var nodes = type == InOutputType.Outputs ? rootNodesOutput : rootNodesInput;
+            var nodes = type == InOutputType.Output ? rootNodesOutput : rootNodesInput;
             foreach (var n0 in nodes)
             {
                 foreach (var n1 in n0.Children)
@@ -496,15 +496,15 @@ namespace SyreLio.EtherCATConfig.ViewModel
             {
                 switch ((e as TypeParameterEventArgs).Parameter)
                 {
-                    case InOutputType.Inputs:
+                    case InOutputType.Input:
                         IsEnabledInput =
                             ((TypeParameterEventArgs) e as TypeParameterEventArgs).Value;
                         break;
-                    case InOutputType.Outputs:
+                    case InOutputType.Output:
                         IsEnabledOutput =
                             ((TypeParameterEventArgs) e as TypeParameterEventArgs).Value;
                         break;
-                    case InOutputType.UserInits:
+                    case InOutputType.UserInit:
                         IsEnabledUserInits =
                             ((TypeParameterEventArgs) e as TypeParameterEventArgs).Value;
                         break;

@@ -70,7 +70,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.SlavePage; }
+            get { return EtherCATConfigPageModelID.Slave; }
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             // The handler below maps the choice back to Auto or No only, so another stored DsType
             // stays as it is until the user changes this item.
             DeviceTypeEnm deviceType = DeviceTypeEnm.MotionDeviceDS402;
-            if (_slaveMain.DsType != DsTypeEnum.Auto)
+            if (_slaveMain.DsType != DsTypeEnum.ds402)
             {
                 deviceType = DeviceTypeEnm.GeneralDevice;
             }
@@ -326,11 +326,11 @@ namespace SyreLio.EtherCATConfig.ViewModel
             var deviceType = ((PropItem<DeviceTypeEnm>)sender).Value;
             if (deviceType == DeviceTypeEnm.MotionDeviceDS402)
             {
-                _slaveMain.DsType = DsTypeEnum.Auto;
+                _slaveMain.DsType = DsTypeEnum.ds402;
             }
             else
             {
-                _slaveMain.DsType = DsTypeEnum.No;
+                _slaveMain.DsType = DsTypeEnum.ds301;
             }
             SetParameters();
             _etherCATToolModel.ChangedConfigurationParameter = true;

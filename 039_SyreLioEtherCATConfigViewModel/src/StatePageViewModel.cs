@@ -51,7 +51,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public EtherCATConfigPageModelID ID
         {
-            get { return EtherCATConfigPageModelID.State; }
+            get { return EtherCATConfigPageModelID.SlaveState; }
         }
 
         public StatePageModel StatePageModel

@@ -11,7 +11,6 @@ using SyreLio.Core.Base.Collections;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.EtherCATConfig.Command.SystemInformation;
 using SyreLio.EtherCATConfig.Model;
-using CommandBase = SyreLio.Controller.Command.CommandBase;
 using IPropItem = SyreLio.Core.PropertyGrid.PropertyGridModels.IPropItem;
 using System.Threading;
 
@@ -297,7 +296,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 		{
 			get
 			{
-				return EtherCATConfigPageModelID.SystemInformationPage;
+				return EtherCATConfigPageModelID.SystemInformation;
 			}
 		}
 

@@ -15,20 +15,18 @@ using SyreLio.Core.Base;
 using SyreLio.Core.Base.Collections;
 using SyreLio.Core.Base.EventsArgs;
 using SyreLio.Core.Base.Prism;
-using SyreLio.Core.Base.Tools;
 using SyreLio.Core.Base.Undo;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.UI.Tools;
-using SyreLio.Core.UI.Tools.LimitsTabsControl;
 using SyreLio.Core.UI.Tree;
+using JetBrains.Annotations;
 using SyreLio.ErrorProcessing;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.ViewModel.Commands;
 using SyreLio.ExperimentBaseTool.ViewModel.Properties;
 using SyreLio.ExperimentBaseTool.ViewModel.UndoableActions;
-using SyreLio.ExperimentBaseTool.ViewModel.UnitTypeConverters;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using GalaSoft.MvvmLight.Command;
@@ -36,8 +34,7 @@ using Microsoft.Practices.Prism.Events;
 using SyreLio.ErrorProcessing;
 using SyreLio.Tools.Model;
 using SyreLio.View.Model;
-using SyreLio.View.Model.Actions;
-using SyreLio.View.Model.WorkspaceTree.Actions;
+using SyreLio.Main.Model;
 using SyreLio.Workspace.Model;
 using SyreLio.Workspace.Model.WorkspaceTree;
 using SyreLio.Workspace.ViewModel;
@@ -116,10 +113,11 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 			{
 				if (!ReferenceEquals(_model, value))
 				{
+					ExperimentBaseModel oldModel = _model;
 					_model = value;
 					try
 					{
-						OnModelChanged(_model, value);
+						OnModelChanged(oldModel, value);
 					}
 					catch (Exception e)
 					{
@@ -348,7 +346,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 							axisMotionParams_PropertyChanged;
 					}
 
-					if (target.TargetType != TargetType.GMASGroup)
+					if (target.TargetType != TargetType.Group)
 					{
 					    motionParams = Model.ExperimentSettings.AxesMotionParamsDic[target];
 					    motionParams.Acceleration = _selectedAxisMotionParams.Acceleration;
@@ -364,7 +362,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 		{
 			// Groups are excluded, since ApplyToAllAxesExecute never copies values into group
 			// entries.
-			return SelectedAxisMotionParams != null && (SelectedTargetMotionParams.TargetType != TargetType.GMASGroup);
+			return SelectedAxisMotionParams != null && (SelectedTargetMotionParams.TargetType != TargetType.Group);
 		}
 
 		public RelayCommand GetMotionParamsFromDriveCommand { get; set; }
@@ -986,7 +984,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 			{
 				foreach (ITargetModel baseTarget in baseTargets)
 				{
-					if (baseTarget.TargetType == TargetType.GMASGroup)
+					if (baseTarget.TargetType == TargetType.Group)
 					{
 						GMASGroupTargetModel group = baseTarget as GMASGroupTargetModel;
 						if (group != null)
@@ -1413,6 +1411,15 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 		{
 		}
 
+		/// <summary>
+		/// Assigns the four experiment command fields (start, pause, smooth stop, stop).
+		/// </summary>
+		protected abstract void InitExperimentCommands();
+
+		protected virtual void InitDefaultExperimentPath()
+		{
+		}
+
 		protected virtual void FillAvailableTargets()
 		{
 			if (SelectedTarget != null)
@@ -1420,14 +1427,14 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 				IList<ITargetModel> availableTargets = new List<ITargetModel>();
 
 				TargetModelsCollection children = new TargetModelsCollection();
-				MainModel.Instance.Workspace.Targets.GetMaestroChildren(SelectedTarget.Name, out children);
+				MainModel.Instance.Workspace.Targets.GetMaestroChildren(SelectedTarget.Name, ref children);
 				foreach (TargetModel target in children)
 				{
 					// Only these three target kinds can be chosen for an experiment. The list is
 					// sorted by name.
-					if (target.TargetType == TargetType.MplsSingleAxis ||
-					    target.TargetType == TargetType.GMASSingle ||
-					    target.TargetType == TargetType.GMASGroup)
+					if (target.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
+					    target.TargetType == TargetType.DriveNGGMASNetwork ||
+					    target.TargetType == TargetType.Group)
 					{
 						availableTargets.Add(target as ITargetModel);
 					}
@@ -1465,7 +1472,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 
 			foreach (var target in targetsToRefresh)
 			{
-				if (target.TargetType == TargetType.GMASGroup)
+				if (target.TargetType == TargetType.Group)
 				{
 					GMASGroupTargetModel group = target as GMASGroupTargetModel;
 					if (group != null)
@@ -1741,7 +1748,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 		{
 			ObservableCollection<ITargetModel> experimentBaseTargets = Model.ExperimentSettings.BaseTargets;
 			TargetModel checkedTarget = (checkedNode as WorkspaceTreeNodeModel).Target;
-			bool isGroup = checkedTarget.TargetType == TargetType.GMASGroup;
+			bool isGroup = checkedTarget.TargetType == TargetType.Group;
 			if (experimentBaseTargets != null)
 			{
 				if (checkedNode.IsChecked)

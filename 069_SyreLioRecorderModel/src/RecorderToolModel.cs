@@ -634,7 +634,7 @@ namespace SyreLio.Recorder.Model
                     // Re-evaluation of WPF command CanExecute is marshalled to the UI dispatcher,
                     // because this property may be set from a non-UI thread. Invoke blocks until
                     // the dispatcher runs it.
-                    Application.Current.Dispatcher.Invoke(new Action(() => CommandManager.InvalidateRequerySuggested()));
+                    SyreLio.Core.Base.Threading.DispatchService.Invoke(() => CommandManager.InvalidateRequerySuggested());
 
                     NotifyPropertyChanged("IsInRecording");
                 }

@@ -16,7 +16,9 @@ namespace SyreLio.Target.Model
 		RotaryBrushless = 0,
 		LinearDC = 3,
 		LinearStepper = 6,
-		LinearBrushless = 2
+		LinearBrushless = 2,
+		BrushlessTubular = 7,
+		Synchronous = 8
 	}
 
 	public delegate void ParameterUpdated(object sender, ParameterChangedEventArgs args);

@@ -20,5 +20,8 @@ namespace SyreLio.Target.Model
         CONSTANT_VELOCITY = 0x00000004,
         ACCELERATING = 0x00000002,
         DECELERATING = 0x00000001,
+        WarmStart = 0,
+        MMC_WAITING_EXT_TRIG_RELEASE = 0x00000800,
+        MMC_WAITING_EXT_TRIG_START = 0x00001000,
     }
 }

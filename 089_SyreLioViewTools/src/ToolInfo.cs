@@ -8,7 +8,7 @@ namespace SyreLio.View.Tools
     /// Every displayed value derives from InternalName. For example, "Scope" gives the key
     /// "Scope_Name" and "Resources/ToolHeaderIcons/Scope_idle.png".
     /// </summary>
-    class ToolInfo:ObservableObject
+    public class ToolInfo:ObservableObject
     {
         public string InternalName { get; set; }
         public string Name

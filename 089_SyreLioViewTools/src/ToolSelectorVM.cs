@@ -5,7 +5,7 @@ using SyreLio.Core.Base;
 
 namespace SyreLio.View.Tools
 {
-    class ToolSelectorVM:ObservableObject
+    public class ToolSelectorVM:ObservableObject
     {
         /// <summary>
         /// Both commands start null and must be assigned before they can run.

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using SyreLio.Core.Base.Interfaces;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Base.Prism;
-using SyreLio.View.Tools.ViewModel.Base;
 using SyreLio.View.Model;
 using SyreLio.View.Model.Toolbar;
 using SyreLio.Settings.Model;

@@ -620,9 +620,9 @@ namespace DraleLix.GMAS.MMCLibDotNET
             MoveTo(CurrentTarget() + distance);
         }
 
-        public void MoveRelativeEx(double distance, float velocity, float acceleration, float deceleration, float jerk, MC_DIRECTION_ENUM direction, MC_BUFFERED_MODE_ENUM bufferMode)
+        public void MoveRelativeEx(double distance, float velocity, float acceleration, float deceleration, double jerk, MC_DIRECTION_ENUM direction, MC_BUFFERED_MODE_ENUM bufferMode)
         {
-            MoveRelative(distance, velocity, acceleration, deceleration, jerk, direction, bufferMode);
+            MoveRelative(distance, velocity, acceleration, deceleration, (float)jerk, direction, bufferMode);
         }
 
         /// <summary>Additive: the distance is added to the target of the motion before.</summary>

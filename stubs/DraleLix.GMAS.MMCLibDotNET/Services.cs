@@ -564,6 +564,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 double time = Math.Min(t, total);
                 if (time < ta) yield return new[] { 0.5 * a * time * time, a * time, a };
                 else if (time < ta + tc) yield return new[] { da + v * (time - ta), v, 0.0 };
+                else if (double.IsInfinity(a)) yield return new[] { distance, 0.0, 0.0 };
                 else
                 {
                     double td = time - ta - tc;

@@ -88,6 +88,27 @@ namespace SyreLio.Core.UI.Tree
         MaestroPlatOnlinePreopMode, // 46
         MaestroPlatOnlineError,     // 47
         MaestroPlatDissconnectedDueToCommError, // 48
-        MaestroPlatEtherCATConfig   // 49
+        MaestroPlatEtherCATConfig,  // 49
+
+        // EtherCAT configuration tree: masters and slaves
+        ConnectMaster,              // 50
+        ConnectPMAS,                // 51
+        DisconnectMaster,           // 52
+        DisconnectPMAS,             // 53
+        OtherMasterOnline,          // 54
+        OtherPMASOnline,            // 55
+        DefaultSlave,               // 56
+        SlaveConnect,               // 57
+        SlaveMixConnect,            // 58
+        SlaveDisconnect,            // 59
+
+        // EtherCAT diagnostics tree
+        iGMAS_Connected_ethercat,   // 60
+        iPMAS_Connected_ethercat,   // 61
+        iGMAS_Disconnected_ethercat, // 62
+        iPMAS_Disconnected_ethercat, // 63
+        iSlave,                     // 64
+        iGMAS_Good,                 // 65
+        iGMAS_Bad_Param             // 66
     }
 }

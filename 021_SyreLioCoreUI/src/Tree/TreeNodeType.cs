@@ -75,6 +75,10 @@ namespace SyreLio.Core.UI.Tree
         EASTable,
         Axis,
         GMASAxis,
-        GMASAxes
+        GMASAxes,
+        /// <summary>
+        /// The kind a diagnostics menu entry names when it applies to every node.
+        /// </summary>
+        Diagnostics
     }
 }

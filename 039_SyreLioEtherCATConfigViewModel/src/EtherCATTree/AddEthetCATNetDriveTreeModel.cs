@@ -5,7 +5,7 @@ using Common.Logging;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.EtherCATConfig.ViewModel.Properties;
-using SyreLio.View.Model.WPFTreeViewModel;
+using SyreLio.Controls.ViewModel;
 using SyreLio.EtherCAT.ConfigurationFile;
 
 namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree

@@ -6,7 +6,7 @@ using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCAT.StaticUtility;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.EtherCATConfig.ViewModel.Properties;
-using SyreLio.View.Model.WPFTreeViewModel;
+using SyreLio.Controls.ViewModel;
 using SyreLio.Controller.Command;
 using SyreLio.EtherCATConfig.Command;
 using SyreLio.Core.Base.Strings;
@@ -21,7 +21,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
     public class EtherCATCompareTreeModel
     {
         //数据文件
-        private static readonly ILog Log = LogManager.GetLogger(typeof(EtherCATFmmuTreeModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(EtherCATCompareTreeModel));
         private List<EtherCATDriveXmlWrapper> _listXmlWrapper;
 
         //树型结构链表

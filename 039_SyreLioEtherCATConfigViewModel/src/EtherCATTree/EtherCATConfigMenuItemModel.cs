@@ -9,7 +9,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
     /// </summary>
     public class EtherCATConfigMenuItemModel : MenuItemModel
     {
-        private TreeNodeType relevantNodeType = TreeNodeType.GMASDrive;
+        private TreeNodeType relevantNodeType = TreeNodeType.EtherCATNetworkDrive;
         public TreeNodeType RelevantNodeType
         {
             

@@ -244,7 +244,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             Root = new TreeNodeModel
                        {
                            Text = _workspaceName,
-                           NodeType = TreeNodeType.RootNodeType
+                           NodeType = TreeNodeType.Workspace
                        };
 
             // Removing before adding keeps one handler subscription even if this runs again on the
@@ -259,7 +259,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             {
                 var masterNode = new EtherCATTreeNodeModel
                 {
-                    NodeType = TreeNodeType.GmasNetworkNodeType,
+                    NodeType = TreeNodeType.GMAS,
                     Text = targetModel.Name,
                     Target = targetModel,
                     MasterNode = true,
@@ -284,7 +284,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             var foundTarget = MainModel.Instance.Workspace.Targets.GetMaestroNetworkChild(targetModel.Name, -slaveConfig.SlaveMain.AutoIncAddr);
             var slaveNode = new EtherCATTreeNodeModel
             {
-                NodeType = TreeNodeType.GmasNetworkChildNodeType,
+                NodeType = TreeNodeType.EtherCATNetworkDrive,
                 Text = slaveConfig.SlaveMain.SlaveName,
                 Parent = targetModel,
                 Target = foundTarget,
@@ -392,7 +392,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             }
 
 
-            if (nodeModel.NodeType == TreeNodeType.GmasNetworkNodeType)
+            if (nodeModel.NodeType == TreeNodeType.GMAS)
             {
                 // Masters pick a PMAS or GMAS icon in connected and disconnected variants.
                 bool isPmas = ggmasModel.Target.IsPMAS();
@@ -412,7 +412,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
 
                 return TreeImageIndices.iPMAS_Disconnected_ethercat.ToString();
             }
-            if (nodeModel.NodeType == TreeNodeType.GmasNetworkChildNodeType)
+            if (nodeModel.NodeType == TreeNodeType.EtherCATNetworkDrive)
             {
                 if (ggmasModel.Target is GMASNetworkTargetModel)
                 {

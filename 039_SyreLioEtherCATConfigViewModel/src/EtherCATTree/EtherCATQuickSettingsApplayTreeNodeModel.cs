@@ -5,7 +5,7 @@ using SyreLio.EtherCAT.ConfigurationFile;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.EtherCATConfig.ViewModel.Properties;
-using SyreLio.View.Model.WPFTreeViewModel;
+using SyreLio.Controls.ViewModel;
 using Common.Logging;
 
 namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
@@ -69,7 +69,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
 
                     if (temp.Equals(Resources.User_Init))
                     {
-                        type = InOutputType.InitCmds;
+                        type = InOutputType.UserInit;
                     }
 
                     ToolModel.InvokeQuickSettingsSelectedDeviceTypeEvent(new TypeParameterEventArgs(

@@ -4,7 +4,7 @@ using System.Linq;
 using SyreLio.EtherCAT.ConfigurationFile;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCATConfig.Model;
-using SyreLio.View.Model.WPFTreeViewModel;
+using SyreLio.Controls.ViewModel;
 using Common.Logging;
 
 namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
@@ -40,7 +40,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
         private ReadOnlyCollection<TreeNodeViewModel> rNodesInput;
         private ReadOnlyCollection<TreeNodeViewModel> rNodesUserInit;
 
-        private static readonly ILog Log = LogManager.GetLogger(typeof(EtherCATFmmuTreeModel));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(EtherCATQuickSettingsTreeModel));
         private EtherCATConfigToolModel toolModel;
 
         private TreeRepository treeRepositoryOutput;
@@ -84,7 +84,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             // instance again.
             GetCategories();
             treeRepository.Categories = categories;
-            rNodes = new ReadOnlyCollection<TreeNodeViewModel>(treeRepository.Categories.Select(child => new EtherCATQuickSettingsTreeNodeModel(child)).ToList());
+            rNodes = new ReadOnlyCollection<TreeNodeViewModel>(treeRepository.Categories.Select(child => new EtherCATQuickSettingsTreeNodeModel(child)).ToList<TreeNodeViewModel>());
             retNodes = rNodes;
             return true;
         }
@@ -302,7 +302,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             categoriesOutput = new List<TreeCaption>();
             GetCategoriesInOutput(list, param, InOutputType.Output);
             treeRepositoryOutput.Categories = categoriesOutput;
-            rNodesOutput = new ReadOnlyCollection<TreeNodeViewModel>(treeRepositoryOutput.Categories.Select(child => new EtherCATQuickSettingsApplayTreeNodeModel(child)).ToList());
+            rNodesOutput = new ReadOnlyCollection<TreeNodeViewModel>(treeRepositoryOutput.Categories.Select(child => new EtherCATQuickSettingsApplayTreeNodeModel(child)).ToList<TreeNodeViewModel>());
             return rNodesOutput;
         }
         #endregion
@@ -315,7 +315,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             categoriesInput = new List<TreeCaption>();
             GetCategoriesInOutput(list, param, InOutputType.Input);
             treeRepositoryInput.Categories = categoriesInput;
-            rNodesInput = new ReadOnlyCollection<TreeNodeViewModel>(treeRepositoryInput.Categories.Select(child => new EtherCATQuickSettingsApplayTreeNodeModel(child)).ToList());
+            rNodesInput = new ReadOnlyCollection<TreeNodeViewModel>(treeRepositoryInput.Categories.Select(child => new EtherCATQuickSettingsApplayTreeNodeModel(child)).ToList<TreeNodeViewModel>());
             return rNodesInput;
         }
         #endregion
@@ -332,7 +332,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             categoriesUserInit = new List<TreeCaption>();
             GetCategoriesUserInit(list, param);
             treeRepositoryUserInit.Categories = categoriesUserInit;
-            rNodesUserInit = new ReadOnlyCollection<TreeNodeViewModel>(treeRepositoryUserInit.Categories.Select(child => new EtherCATQuickSettingsApplayTreeNodeModel(child)).ToList());
+            rNodesUserInit = new ReadOnlyCollection<TreeNodeViewModel>(treeRepositoryUserInit.Categories.Select(child => new EtherCATQuickSettingsApplayTreeNodeModel(child)).ToList<TreeNodeViewModel>());
             return rNodesUserInit;
         }
         #endregion

@@ -3,7 +3,7 @@ using SyreLio.Core.Base.Elements;
 using SyreLio.EtherCAT;
 using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.EtherCATConfig.Model;
-using SyreLio.View.Model.WPFTreeViewModel;
+using SyreLio.Controls.ViewModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

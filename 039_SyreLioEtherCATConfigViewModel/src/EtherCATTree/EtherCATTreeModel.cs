@@ -4,9 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using Common.Logging;
 using SyreLio.Core.Base;
-using SyreLio.Core.Base.Exceptions;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.EAS.CustomControls;
 using SyreLio.Core.Model;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.ContextMenus;
@@ -18,7 +16,6 @@ using SyreLio.EtherCATConfig.Model;
 using SyreLio.Target.Model;
 using GalaSoft.MvvmLight.Command;
 using SyreLio.Core.Base.Utils;
-using SyreLio.Core.ViewModel;
 
 namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
 {
@@ -241,7 +238,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                 _treeNodeStateList.TryGetValue(hashKey, out treeNodeState);
                 // A slave back in Config loses its trailing marker, and the marker is assumed to
                 // sit at the end of the text, so only its length is cut off.
-                if (treeNodeState != null && treeNodeState.SlaveState == TreeEtherCATState.Config && text.Contains(NotationConventions.NoneAstr))
+                if (treeNodeState != null && treeNodeState.SlaveState == TreeEtherCATState.Enable && text.Contains(NotationConventions.NoneAstr))
                 {
                     text = text.Substring(0, text.Length - NotationConventions.NoneAstr.Length);
                 }
@@ -301,7 +298,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
 		{
             // Root takes the workspace name set by ApplyTree, so ApplyTree must run before the
             // first BuildTree.
-            Root = new TreeNodeModel { Text = _workspaceName, NodeType = TreeNodeType.Root };
+            Root = new TreeNodeModel { Text = _workspaceName, NodeType = TreeNodeType.Workspace };
             Root.TreeNodeModelSelectedChangedEvent += node_TreeNodeModelSelectedChangedEvent;
 		}
 
@@ -309,7 +306,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
         {
             var nodeMaster = new EtherCATTreeNodeModel
             {
-                NodeType = TreeNodeType.EtherCATMaster,
+                NodeType = TreeNodeType.Master,
                 Text = targetModel.Name,
                 Target = targetModel,
                 TreeSost = MasterState,
@@ -336,7 +333,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             // _treeNodeStateList and GetTreeNodeSlave.
             var node = new EtherCATTreeNodeModel
 			{
-				NodeType = TreeNodeType.EtherCATSlave,
+				NodeType = TreeNodeType.Slave,
                 Text = slaveConfig.SlaveMain.SlaveName,
                 Target = targetModel,
 				SlaveIndex = -slaveConfig.SlaveMain.AutoIncAddr,
@@ -362,7 +359,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                     if (treeNodeState != null)
                     {
                         node.TreeSost = treeNodeState.SlaveState;
-                        if (treeNodeState.SlaveState == TreeEtherCATState.Config && node.Text.Contains(NotationConventions.NoneAstr))
+                        if (treeNodeState.SlaveState == TreeEtherCATState.Enable && node.Text.Contains(NotationConventions.NoneAstr))
                         {
                             node.Text = node.Text.Substring(0, node.Text.Length - NotationConventions.NoneAstr.Length);
                         }
@@ -376,8 +373,8 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
 
 
             // Inputs are added before outputs, so TxPDO groups come first under the slave.
-            AddInOut(slaveConfig, InOutputType.TxPDO, node, false);
-            AddInOut(slaveConfig, InOutputType.RxPDO, node, false);
+            AddInOut(slaveConfig, InOutputType.Input, node, false);
+            AddInOut(slaveConfig, InOutputType.Output, node, false);
 
             nodeMaster.AddChild(node);
 
@@ -395,7 +392,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             if (device == null)
                 return;
             var nodeList = new List<EtherCATTreeNodeModel>();
-            var pdoList = inOutput == InOutputType.TxPDO ? device.TxPdoList : device.RxPdoList;
+            var pdoList = inOutput == InOutputType.Input ? device.TxPdoList : device.RxPdoList;
             EtherCATTreeNodeModel parentNode;
             foreach (var items in slaveConfig.SlaveMain.ProcessImageDictionary)
             {
@@ -418,7 +415,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                     {
                         var pdoNode = new EtherCATTreeNodeModel
                         {
-                            NodeType = inOutput == InOutputType.TxPDO ? TreeNodeType.TxPDO : TreeNodeType.RxPDO,
+                            NodeType = inOutput == InOutputType.Input ? TreeNodeType.Inputs : TreeNodeType.Outputs,
                             Text = pdo.Name,
                             SlaveIndex = nodeSlave.SlaveIndex,
                             Expanded = false,
@@ -440,7 +437,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                         var text = entry.Name + " (" + entry.DataType + ")";
                         var node = new EtherCATTreeNodeModel
                         {
-                            NodeType = inOutput == InOutputType.TxPDO ? TreeNodeType.TxPDO : TreeNodeType.RxPDO,
+                            NodeType = inOutput == InOutputType.Input ? TreeNodeType.Inputs : TreeNodeType.Outputs,
                             Text = text,
                             SlaveIndex = nodeSlave.SlaveIndex,
                             Expanded = false,
@@ -493,7 +490,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             if (node != null)
             {
                 node.TreeSost = treeNodeState.SlaveState;
-                if (treeNodeState.SlaveState == TreeEtherCATState.Config && node.Text.Contains(NotationConventions.NoneAstr))
+                if (treeNodeState.SlaveState == TreeEtherCATState.Enable && node.Text.Contains(NotationConventions.NoneAstr))
                 {
                     node.Text = node.Text.Substring(0, node.Text.Length - NotationConventions.NoneAstr.Length);
                 }
@@ -624,8 +621,8 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
 
             // Passes true so the new PDO group nodes are announced to the view after the old ones
             // are removed.
-            AddInOut(slaveConfigSel, InOutputType.TxPDO, (EtherCATTreeNodeModel)nodeSlave, true);
-            AddInOut(slaveConfigSel, InOutputType.RxPDO, (EtherCATTreeNodeModel)nodeSlave, true);
+            AddInOut(slaveConfigSel, InOutputType.Input, (EtherCATTreeNodeModel)nodeSlave, true);
+            AddInOut(slaveConfigSel, InOutputType.Output, (EtherCATTreeNodeModel)nodeSlave, true);
 
             RefreshNode(nodeSlave);
         }
@@ -708,7 +705,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
         public override string GetLeftImage(TreeNodeModel nodeModel, out bool isLocalImage)
         {
             isLocalImage = false;
-            if (nodeModel.NodeType == TreeNodeType.EtherCATMaster)
+            if (nodeModel.NodeType == TreeNodeType.Master)
             {
                 EtherCATTreeNodeModel treeNodeModel = nodeModel as EtherCATTreeNodeModel;
                 if (treeNodeModel == null)
@@ -721,7 +718,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                     if (treeNodeModel.Target.Name.Equals(NameGmas))
                     {
                      
-                        if (treeNodeModel.TreeSost == TreeEtherCATState.Config)
+                        if (treeNodeModel.TreeSost == TreeEtherCATState.Enable)
                         {
                             if (!isPMAS)
                             {
@@ -768,7 +765,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                     }
                 }
             }
-            if (nodeModel.NodeType == TreeNodeType.EtherCATSlave)
+            if (nodeModel.NodeType == TreeNodeType.Slave)
             {
                 var treeNodeModel = (EtherCATTreeNodeModel)nodeModel;
                 var slaveConfig = treeNodeModel.GetSlaveConfig();
@@ -809,7 +806,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                         return iconFileName;
                     }
                 }
-                if (treeNodeModel.TreeSost == TreeEtherCATState.Config)
+                if (treeNodeModel.TreeSost == TreeEtherCATState.Enable)
                 {
                     return TreeImageIndices.SlaveConnect.ToString();
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
-using SyreLio.Core.Base.ExtensionMethods;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.ErrorProcessing;
@@ -11,7 +10,6 @@ using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.Properties;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.ErrorProcessing.ExtensionMethods;
 
 namespace SyreLio.ExperimentBaseTool.ViewModel.Commands
 {

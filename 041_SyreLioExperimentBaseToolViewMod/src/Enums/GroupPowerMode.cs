@@ -20,5 +20,10 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.Enums
         //     The context menu of the group displays commmands for the group and for its
         //     children nodes
         GroupAndChildren,
+
+        //
+        // Summary:
+        //     The target is no group: its own command is sent
+        Target,
     }
 }

@@ -14,7 +14,9 @@ namespace SyreLio.Target.Model.UserUnits
 		Radians,
 		Other,
 		Counts,
-		Asterisk
+		Asterisk,
+		M,
+		EncoderIncrements
 	}
 
 	public enum VelocityDisplayUnits
@@ -29,6 +31,8 @@ namespace SyreLio.Target.Model.UserUnits
 		RoundsPerSec,
 		Other,
 		Counts,
-		Asterisk
+		Asterisk,
+		M_sec,
+		EncoderIncrements
 	}
 }

@@ -19,5 +19,6 @@ namespace SyreLio.Tools.Model.Drive
         Input15 = 0x080,
         Input16 = 0x100,
         None = 0x200,
+        Input11Position = 0x400,
     }
 }

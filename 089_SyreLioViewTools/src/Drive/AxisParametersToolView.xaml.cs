@@ -1,6 +1,4 @@
 using System.Windows;
-using SyreLio.Core.Base.Exceptions;
-using SyreLio.View.Model.MultiAxesMotion;
 
 namespace SyreLio.View.Tools.Drive
 {

@@ -4,14 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using SyreLio.Controller.Action;
 using SyreLio.Core.Base.Enums;
-using SyreLio.Core.Base.Notification;
-using SyreLio.Core.UI.WPF.DataGrid;
-using SyreLio.Core.UI.WPF.DataGrid.Behaviors;
 using SyreLio.Tools.Action.CustomCommands;
 using SyreLio.Tools.Model;
 using SyreLio.View.Model.Drive;
-using SyreLio.View.Model.MultiAxesMotion;
-using SyreLio.XService;
 
 namespace SyreLio.View.Tools.Drive
 {

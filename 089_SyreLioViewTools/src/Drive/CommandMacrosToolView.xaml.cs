@@ -1,12 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
-using SyreLio.Core.Base.Notification;
 using SyreLio.Core.Model;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.CustomCommands;
 using SyreLio.View.Model.Drive;
-using SyreLio.XService;
 
 namespace SyreLio.View.Tools.Drive
 {

@@ -16,11 +16,11 @@ namespace SyreLio.View.Tools.GMAS
 
             switch (node)
             {
-                case AxisState.NotConnected:
+                case AxisState.Disconnected:
                     return Brushes.Red;
-                case AxisState.ConnectedOff:
-                case AxisState.ConnectedOn:
-                case AxisState.InMotionOn:
+                case AxisState.Disabled:
+                case AxisState.Enable:
+                case AxisState.InMotion:
                     return Brushes.Green;
                 // Every state not listed above, including ones added later, shows gray.
                 default:

@@ -19,19 +19,19 @@ namespace SyreLio.View.Tools.GMAS
 
             switch (status)
             {
-                case GroupStatus.MMC_GROUP_DISABLED:
+                case GroupStatus.NC_GROUP_DISABLED_MASK:
                     return MotionResources.PLCStatusDisabled;
-                case GroupStatus.MMC_GROUP_ERROR_STOP:
+                case GroupStatus.NC_GROUP_ERROR_STOP_MASK:
                     return MotionResources.PLCStatusError;
-                case GroupStatus.MMC_GROUP_HOMING:
+                case GroupStatus.NC_GROUP_HOMING_MASK:
                     return MotionResources.MotionStatus_Home;
-                case GroupStatus.MMC_GROUP_IN_MOTION:
+                case GroupStatus.NC_GROUP_MOVING_MASK:
                     return MotionResources.InMotion;
-                case GroupStatus.MMC_GROUP_SYNC_MOTION:
+                case GroupStatus.NC_GROUP_SYNCHRONIZED_MOTION_MASK:
                     return MotionResources.PLCStatusSyncMotion;
-                case GroupStatus.MMC_GROUP_STANDBY:
+                case GroupStatus.NC_GROUP_STANDBY_MASK:
                     return MotionResources.PLCStatusStandBy;
-                case GroupStatus.MMC_GROUP_STOPPING:
+                case GroupStatus.NC_GROUP_STOPPING_MASK:
                     return MotionResources.PLCStatusStopping;
                 // A status not listed here shows no text.
                 default:

@@ -54,7 +54,7 @@ namespace SyreLio.View.Tools.SystemConfiguration
             switch (selectedSenderType)
             {
                     
-                case SenderTypes.Ethernet:
+                case SenderTypes.IPSinglePeer:
                     {
                         SetVisable(IPPropItem);
                         SetReadOnly(IPPropItem, false);
@@ -78,8 +78,8 @@ namespace SyreLio.View.Tools.SystemConfiguration
                         break;
                     }
 
-                // Gives exactly the same field set as Ethernet.
-                case SenderTypes.WlanSoft1:
+                // Gives exactly the same field set as IPSinglePeer.
+                case SenderTypes.IPSingleGw:
                     {
                         SetVisable(IPPropItem);
                         SetReadOnly(IPPropItem, false);
@@ -102,8 +102,8 @@ namespace SyreLio.View.Tools.SystemConfiguration
                         break;
                     }
 
-                // Unlike WlanSoft1, IPPort is hidden, so only IP and IPHost are shown.
-                case SenderTypes.WlanSoft2:
+                // Unlike IPSingleGw, IPPort is hidden, so only IP and IPHost are shown.
+                case SenderTypes.IPMulti:
                     {
                         SetVisable(IPPropItem);
                         SetReadOnly(IPPropItem, false);
@@ -127,7 +127,7 @@ namespace SyreLio.View.Tools.SystemConfiguration
                     }
 
                 // This is the only type that shows BaudRate, SimpliQBaudRate and Parity.
-                case SenderTypes.RS232:
+                case SenderTypes.SerialSinglePeer:
                     {
                         SetNonVisable(IPPropItem);
 
@@ -155,7 +155,7 @@ namespace SyreLio.View.Tools.SystemConfiguration
                         break;
                     }
                     
-                case SenderTypes.USB:
+                case SenderTypes.USBSinglePeer:
                     {
                         SetNonVisable(IPPropItem);
                         SetNonVisable(PortRS232PropItem);
@@ -177,7 +177,7 @@ namespace SyreLio.View.Tools.SystemConfiguration
                         break;
                     }
                     
-                // CAN and NONE change visibility only. Read-only flags keep whatever an earlier
+                // CAN and Offline change visibility only. Read-only flags keep whatever an earlier
                 // branch set.
                 case SenderTypes.CAN:
                     {
@@ -193,7 +193,7 @@ namespace SyreLio.View.Tools.SystemConfiguration
                         break;
                     }
                 // Hides every connection field, including the CAN group.
-                case SenderTypes.NONE:
+                case SenderTypes.Offline:
                     {
                         SetNonVisable(IPPropItem);
                         SetNonVisable(PortRS232PropItem);

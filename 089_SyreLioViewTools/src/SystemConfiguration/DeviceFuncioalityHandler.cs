@@ -20,9 +20,9 @@ namespace SyreLio.View.Tools.SystemConfiguration
 			refresh = false;
             // Unboxing cast: the value must hold a DeviceFunctionality, and null throws.
             DeviceFunctionality deviceFunctionalityType = (DeviceFunctionality)changedProperty.GetValue();
-			// GeneralPurpose shows DeviceTypeMotion, DoutSupport, both cycle-time fields and both
+			// Motion shows DeviceTypeMotion, DoutSupport, both cycle-time fields and both
 			// Nnc fields, and hides DeviceTypeGeneral. Every other value does the opposite.
-			if (deviceFunctionalityType == DeviceFunctionality.GeneralPurpose)
+			if (deviceFunctionalityType == DeviceFunctionality.Motion)
 			{
 				IPropItem deviceTypeMotionPItem = propertyList.FirstOrDefault(x => x.Name == "DeviceTypeMotion");
 				if (deviceTypeMotionPItem != null)

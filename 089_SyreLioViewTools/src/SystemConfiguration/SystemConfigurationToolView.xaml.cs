@@ -82,6 +82,14 @@ namespace SyreLio.View.Tools.SystemConfiguration
 
                 return null;
             }
+
+            set
+            {
+                if (this.DataContext != null)
+                {
+                    (this.DataContext as SystemConfigurationViewModel).ToolModel = value;
+                }
+            }
         }
 
         #endregion

@@ -48,8 +48,7 @@ namespace SyreLio.Tests.EtherCAT
                 // The controller's firmware (the stand-in's 2.0.0.0) has the process image manager,
                 // as its personality, uploaded at an earlier connection, says. The workspace holds
                 // the controller's resources (none yet), so connecting opens no conflict dialog.
-                File.WriteAllText(Path.Combine(ProgramDataFolder.Personalities, "GmasPersonality_2.0.0.0.xml"),
-                    "<Personality Version='2.0.0.0'><Feature Name='PI_MANAGER2' Version='2.0'/></Personality>");
+                ProgramDataFolder.WriteControllerPersonality();
                 controller.Parameters.ResID = "0";
                 controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
                 ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);

@@ -42,6 +42,8 @@ namespace SyreLio.Tests.Tools
                 var comm = (IGMASCommunication)controller.Communication;
                 var error = new GMAS_ERROR();
                 Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ChangeToOperationMode(ref error));
+                // The in-memory controller lasts the whole run: an earlier test may have left the axis on.
+                drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
 
                 // The tool's axis panel on the drive, as the motion view sets it up.
                 var tool = (GmasMultiAxesMotionToolModel)ToolModelFactory.Instance.GetToolModel("GmasMultiAxesMotionToolModel");

@@ -7,8 +7,9 @@ namespace SyreLio.Tests.Tools
     /// <summary>
     /// Mono has no PresentationFramework or PresentationCore. Tool and settings models only name
     /// System.Windows.Window and WindowState, property items (017) Data.IValueConverter, and
-    /// EtherCAT slave slots (035) PresentationCore's DragDropEffects, and the motion commands (078)
-    /// Input.Keyboard.Modifiers (no key held), so those in in-memory
+    /// EtherCAT slave slots (035) PresentationCore's DragDropEffects, the motion commands (078)
+    /// Input.Keyboard.Modifiers (no key held), and the recorder model (069) Media.SolidColorBrush of
+    /// Colors.White and Input.CommandManager.InvalidateRequerySuggested, so those in in-memory
     /// assemblies let them load. They are registered when the test assembly loads, before any test
     /// method names a model type.
     /// </summary>
@@ -46,6 +47,28 @@ namespace SyreLio.Tests.Tools
             il.Emit(OpCodes.Ret);
             keyboard.DefineProperty("Modifiers", PropertyAttributes.None, modifierKeys, null).SetGetMethod(getModifiers);
             keyboard.CreateType();
+            // The recorder's charts (069) start with a white plot area, and its tool model asks
+            // WPF to look again at which commands can run when a recording starts or stops.
+            var color = coreModule.DefineType("System.Windows.Media.Color", TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.SequentialLayout, typeof(ValueType));
+            color.DefineField("_argb", typeof(int), FieldAttributes.Private);
+            var colorType = color.CreateType();
+            var colors = coreModule.DefineType("System.Windows.Media.Colors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            var getWhite = colors.DefineMethod("get_White", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, colorType, Type.EmptyTypes);
+            il = getWhite.GetILGenerator();
+            il.DeclareLocal(colorType);
+            il.Emit(OpCodes.Ldloc_0);
+            il.Emit(OpCodes.Ret);
+            colors.DefineProperty("White", PropertyAttributes.None, colorType, null).SetGetMethod(getWhite);
+            colors.CreateType();
+            var brush = coreModule.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public);
+            il = brush.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { colorType }).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, typeof(object).GetConstructor(Type.EmptyTypes));
+            il.Emit(OpCodes.Ret);
+            brush.CreateType();
+            var commands = coreModule.DefineType("System.Windows.Input.CommandManager", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            commands.DefineMethod("InvalidateRequerySuggested", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
+            commands.CreateType();
             _core = core;
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
                 e.Name.StartsWith("PresentationFramework,") ? _framework : e.Name.StartsWith("PresentationCore,") ? _core : null;

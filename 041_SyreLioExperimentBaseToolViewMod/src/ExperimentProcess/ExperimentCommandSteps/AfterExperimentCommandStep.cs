@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
-using SyreLio.Core.Base.ExtensionMethods;
 using SyreLio.ErrorProcessing;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.Enums;
 using SyreLio.Target.Model;
-using SyreLio.ErrorProcessing.ExtensionMethods;
 
 namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentCommandSteps
 {

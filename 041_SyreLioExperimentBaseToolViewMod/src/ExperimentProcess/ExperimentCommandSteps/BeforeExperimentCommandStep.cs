@@ -1,5 +1,4 @@
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
-using SyreLio.ExperimentBaseTool.ViewModel.CommandSteps;
 using SyreLio.ExperimentBaseTool.ViewModel.Enums;
 using SyreLio.ExperimentBaseTool.ViewModel.Properties;
 using SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSteps;

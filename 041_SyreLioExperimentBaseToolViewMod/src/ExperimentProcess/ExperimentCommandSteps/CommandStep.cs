@@ -1,13 +1,11 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Common.Logging;
-using SyreLio.Core.Base.ExtensionMethods;
 using SyreLio.Core.Base.Strings;
 using SyreLio.ErrorProcessing;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.ErrorProcessing.ExtensionMethods;
 using SyreLio.Settings.Model;
 using SyreLio.Main.Model;
 

@@ -39,7 +39,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
         {
             get
             {
-                return Convert.ToUInt32(DevicePLCStatus.DEVICE_PLC_ERROR_STOP | DevicePLCStatus.DEVICE_PLC_DISABLED);
+                return Convert.ToUInt32(DevicePLCStatus.ERROR_STOP | DevicePLCStatus.DISABLED);
             }
         }
 
@@ -47,7 +47,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
         {
             get
             {
-                return Convert.ToUInt32(DevicePLCStatus.DEVICE_PLC_STAND_BY);
+                return Convert.ToUInt32(DevicePLCStatus.STAND_STILL);
             }
         }
 

@@ -49,7 +49,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
         {
             get
             {
-                return Convert.ToUInt32(GroupStatus.GROUP_ERROR_STOP |  GroupStatus.DISABLED);
+                return Convert.ToUInt32(GroupStatus.NC_GROUP_ERROR_STOP_MASK |  GroupStatus.NC_GROUP_DISABLED_MASK);
             }
         }
 
@@ -57,7 +57,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
         {
             get
             {
-                return Convert.ToUInt32(GroupStatus.STAND_BY_STATE);
+                return Convert.ToUInt32(GroupStatus.NC_GROUP_STANDBY_MASK);
             }
         }
 

@@ -9,7 +9,6 @@ using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using DraleLix.GMAS.MMCLibDotNET;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using DraleLix.Common.EASComponents.Personality;
-using SyreLio.Core.Base.Diagnostics;
 using Common.Logging;
 
 
@@ -98,7 +97,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
         /// Handles single axis power off command steps
         /// </summary>
         /// <param name="target">Target to command step is relevant for</param>
-        public PowerOffCommandStep(ITargetModel target, bool trackPower, GroupPowerMode groupPowerMode = GroupPowerMode.GroupOnly)
+        public PowerOffCommandStep(ITargetModel target, bool trackPower = false, GroupPowerMode groupPowerMode = GroupPowerMode.GroupOnly)
             : base(target, groupPowerMode, trackPower)
         {
         }
@@ -259,7 +258,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
         /// Handles single axis power on command steps
         /// </summary>
         /// <param name="target">Target to command step is relevant for</param>
-        public PowerOnCommandStep(ITargetModel target, bool trackPower,
+        public PowerOnCommandStep(ITargetModel target, bool trackPower = false,
                                 GroupPowerMode groupPowerMode = GroupPowerMode.GroupAndChildren)
             : base(target, groupPowerMode, trackPower)
         {

@@ -95,13 +95,13 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
         protected bool IsTargetInErrorState(GMASGroupTargetModel groupTarget)
         {
             ulong targetstate = GetStatus(groupTarget);
-            return ((targetstate & (ulong)GroupStatus.GROUP_ERROR_STOP)!=0);    //1<<14
+            return ((targetstate & (ulong)GroupStatus.NC_GROUP_ERROR_STOP_MASK)!=0);    //1<<14
 
         }
         protected bool IsTargetInErrorState(GMASNetworkTargetModel axisTarget)
         {
             ulong targetstate = GetStatus(axisTarget);
-            return ((targetstate & (ulong)DevicePLCStatus.DEVICE_PLC_ERROR_STOP)!=0);   //1<<10
+            return ((targetstate & (ulong)DevicePLCStatus.ERROR_STOP)!=0);   //1<<10
         }
 
 

@@ -1,5 +1,4 @@
 using SyreLio.ExperimentBaseTool.Model;
-using SyreLio.ExperimentBaseTool.ViewModel.CommandSteps;
 using SyreLio.ExperimentBaseTool.ViewModel.Properties;
 
 namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentCommandSteps

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using System.Windows.Interactivity;
-using SyreLio.View.Tools.Drive.Detail;
 
 namespace SyreLio.View.Tools.Drive.Actions
 {

@@ -5,7 +5,6 @@ using SyreLio.Tools.Model.MultiAxesMotion;
 using System.Windows.Forms;
 using SyreLio.Controller.Action;
 using System.Windows.Interactivity;
-using SyreLio.View.Tools.Drive.Detail;
 using SyreLio.Tools.Action.GMAS;
 using SyreLio.Tools.Action.DriveCommands;
 using SyreLio.Tools.Model.Drive;

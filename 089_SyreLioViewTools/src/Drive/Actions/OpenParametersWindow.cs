@@ -5,15 +5,12 @@ using SyreLio.Tools.Model.MultiAxesMotion;
 using System.Windows.Interop;
 using SyreLio.Core.UI;
 using System.Windows.Interactivity;
-using SyreLio.View.Tools.Drive.Detail;
 using SyreLio.Tools.Action.GMAS;
 using SyreLio.Tools.Action.DriveCommands;
 using SyreLio.Controller.Action;
 using SyreLio.Tools.Model.Drive;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Base.Interfaces;
-using SyreLio.Communication.Base.Service;
-using SyreLio.Core.Service.Manager;
 using TextBox = System.Windows.Controls.TextBox;
 
 

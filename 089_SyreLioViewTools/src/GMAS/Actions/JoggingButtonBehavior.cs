@@ -102,7 +102,7 @@ namespace SyreLio.View.Tools.GMAS.Actions
             {
                 return true;
             }
-            if ((status & (DevicePLCStatus.MMC_STOPPED)) == (DevicePLCStatus.MMC_STOPPED))
+            if ((status & (DevicePLCStatus.STAND_STILL)) == (DevicePLCStatus.STAND_STILL))
             {
                 return true;
             }
@@ -115,7 +115,7 @@ namespace SyreLio.View.Tools.GMAS.Actions
             // Moving means neither the trigger-release flag nor the stopped flag is fully set in
             // the status.
             return !((status & (DevicePLCStatus.MMC_WAITING_EXT_TRIG_RELEASE)) == (DevicePLCStatus.MMC_WAITING_EXT_TRIG_RELEASE))
-                && !((status & (DevicePLCStatus.MMC_STOPPED)) == (DevicePLCStatus.MMC_STOPPED));
+                && !((status & (DevicePLCStatus.STAND_STILL)) == (DevicePLCStatus.STAND_STILL));
         }
         protected void DoJogging()
         {

@@ -1,0 +1,143 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using SyreLio.Controller.Action;
+using SyreLio.Controller.Command;
+using SyreLio.Core.Model;
+using SyreLio.EtherCATConfig.Command;
+using SyreLio.EtherCATConfig.Command.InitCommands;
+using SyreLio.EtherCATConfig.Model;
+using SyreLio.Main.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tools.Model;
+using SyreLio.Workspace.Action;
+using Xunit;
+
+namespace SyreLio.Tests.EtherCAT
+{
+    /// <summary>
+    /// The configuration tool reads the controller's configuration as its read command does once
+    /// the EtherCAT client has started (ReadEtherCATConfigFileCommand.NewConfigXml): starting the
+    /// client and the master (StartClientAndMaster) calls the native ECAT.dll, which is not here,
+    /// so the test begins after it. The slave's device comes from the description file in the
+    /// user's slave library.
+    /// </summary>
+    public class EtherCATSlaveConfigurationTests
+    {
+        // A description (ESI) file of one I/O slave with a CoE mailbox.
+        const string Description =
+            "<EtherCATInfo><Vendor><Id>#x2A</Id><Name>Test Vendor</Name></Vendor><Descriptions>" +
+            "<Groups><Group><Type>IO</Type><Name>IO</Name></Group></Groups><Devices>" +
+            "<Device Physics='YY'><Type ProductCode='#x1234' RevisionNo='#x2'>TIO-8</Type><Name>Test IO 8</Name><GroupType>IO</GroupType>" +
+            "<Sm ControlByte='#x26' Enable='1' StartAddress='#x1000' DefaultSize='128'>MBoxOut</Sm><Sm ControlByte='#x22' Enable='1' StartAddress='#x1080' DefaultSize='128'>MBoxIn</Sm>" +
+            "<Mailbox><CoE/></Mailbox><Eeprom><ByteSize>2048</ByteSize><ConfigData>080E00CC8813000000000000</ConfigData></Eeprom></Device>" +
+            "</Devices></Descriptions></EtherCATInfo>";
+
+        // The controller's configuration: that slave, first on the bus, talking CoE.
+        const string Config =
+            "<EtherCATConfig><Config><Master/>" +
+            "<Slave><Info><Name>i01</Name><PhysAddr>1001</PhysAddr><AutoIncAddr>0</AutoIncAddr><VendorId>42</VendorId><ProductCode>4660</ProductCode><RevisionNo>2</RevisionNo></Info>" +
+            "<Mailbox><Protocol>CoE</Protocol></Mailbox></Slave>" +
+            "</Config><GallerexSpecialResources/></EtherCATConfig>";
+
+        // A start-up command template the user keeps: object 0x6060 set to 8 from PreOp to SafeOp.
+        const string Template =
+            "<Template><InitUserList><InitCmd CompleteAccess='0'><Transition>PS</Transition><Comment>set mode</Comment>" +
+            "<Timeout>100</Timeout><Ccs>1</Ccs><Index>24672</Index><SubIndex>0</SubIndex><Data>08</Data></InitCmd></InitUserList></Template>";
+
+        [Fact]
+        public void ASlaveFromItsDescriptionGetsAStartUpCommandAndTheSavedConfigurationHoldsBoth()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
+            try
+            {
+                bool read;
+                var tool = ConfigurationToolReading(folder, Description, out read);
+                Assert.True(read);
+                var slave = tool.ConfigMain.SlaveConfigList.Single();
+                Assert.Equal("Test IO 8", slave.SlaveMain.Device.Name);
+
+                // The start-up commands page: the user's template applied to the selected slave.
+                string templates = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SyreLio", "Application Studio", "EtherCATTemplates", "InitCommandTemplates");
+                Directory.CreateDirectory(templates);
+                File.WriteAllText(Path.Combine(templates, "Mode.tmic"), Template);
+                tool.SelectedSlaveConfig = slave;
+                var manage = new ManageUserInitModel { EtherCATConfigToolModel = tool, SelectedItems = "Mode" };
+                CommandRepository.Instance.GetCommand(typeof(ApplyManageTemplateUserInitCommand)).Execute(manage);
+
+                CommandRepository.Instance.GetCommand(typeof(SaveEtherCATConfigFileCommand)).Execute(tool);
+                var saved = XDocument.Load(Path.Combine(tool.PathFolderGMASResource, "Config.xml")).Root.Element("Config").Elements("Slave").Single();
+                Assert.Equal("i01", (string)saved.Element("Info").Element("Name"));
+                Assert.Equal("Test IO 8", (string)saved.Element("Info").Element("ProductName"));
+                var command = saved.Element("Mailbox").Element("CoE").Element("InitCmds").Elements("InitCmd").Single();
+                Assert.Equal("PS", (string)command.Element("Transition"));
+                Assert.Equal("24672", (string)command.Element("Index"));
+                Assert.Equal("08", (string)command.Element("Data"));
+            }
+            finally
+            {
+                EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ADescriptionFileThatIsNoXmlStopsTheConfigurationBeingRead()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
+            try
+            {
+                bool read;
+                var tool = ConfigurationToolReading(folder, "<EtherCATInfo><Vendor>", out read);
+                Assert.False(read);
+                Assert.Null(tool.ConfigMain.SlaveConfigList.Single().SlaveMain.Device);
+            }
+            finally
+            {
+                EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// A controller of a new workspace with the configuration in its resources folder, the
+        /// description file in the user's slave library (a folder of the test's), and the tool on
+        /// the controller, as its view model sets it up, reading the configuration.
+        /// </summary>
+        static EtherCATConfigToolModel ConfigurationToolReading(string folder, string description, out bool read)
+        {
+            var workspace = MainModel.Instance.Workspace;
+            workspace.RemoveAllTargets();
+            workspace.Path = Path.Combine(folder, "New.GallerexWS");
+            ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+            var controller = (MaestroTargetModel)workspace.Targets.Single();
+            string resources = Path.Combine(folder, "Targets", controller.Name, "Resources");
+            Directory.CreateDirectory(resources);
+            File.WriteAllText(Path.Combine(resources, "Config.xml"), Config);
+
+            string library = Path.Combine(folder, "EtherCAT Slave User Library");
+            Directory.CreateDirectory(library);
+            File.WriteAllText(Path.Combine(library, "TestIO.xml"), description);
+            EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
+            // The slave library the installation puts beside the program (empty here).
+            Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EtherCATSlaveLib"));
+
+            var tool = (EtherCATConfigToolModel)ToolModelFactory.Instance.GetToolModel("EtherCATConfigToolModel");
+            tool.GMASTarget = controller;
+            tool.PathFolderGMASResource = resources;
+            var command = (ReadEtherCATConfigFileCommand)CommandRepository.Instance.GetCommand(typeof(ReadEtherCATConfigFileCommand));
+            command.EtherCATToolModel = tool;
+            read = command.NewConfigXml(controller);
+            return tool;
+        }
+    }
+}

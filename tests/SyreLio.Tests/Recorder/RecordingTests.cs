@@ -1,0 +1,162 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DraleLix.Common.EASComponents.Recording;
+using DraleLix.GMAS.MMCLibDotNET;
+using SyreLio.Communication.Base;
+using SyreLio.Communication.GMAS;
+using SyreLio.Controller.Action;
+using SyreLio.Main.Model;
+using SyreLio.Recorder.Action.RecorderToolAction;
+using SyreLio.Recorder.Action.RecordingAction;
+using SyreLio.Recorder.Model;
+using SyreLio.Recorder.Model.Setup;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
+using SyreLio.Tools.Model;
+using SyreLio.Workspace.Action;
+using Xunit;
+using BufferMode = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
+
+namespace SyreLio.Tests.Recorder
+{
+    /// <summary>
+    /// The recorder on the controller stand-in, driven as its view model (071) drives it. The file
+    /// is saved and loaded as the save action does after its file dialog (SaveScopeAction opens a
+    /// WinForms dialog first) and as a recording is opened by its path.
+    /// </summary>
+    public class RecordingTests
+    {
+        [Fact]
+        public void TwoSignalsOfAnAxisAreRecordedWhileItMovesThenSavedAndLoadedBack()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "recording-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                GMASNetworkTargetModel drive;
+                var tool = RecorderOnTheController(folder, out drive);
+                var signals = tool.GmasAxes[drive].SignalSetups;
+
+                // The signals editor: chart 1 shows the axis's actual and target positions.
+                var editor = new SignalsSetupEditorModel(tool);
+                Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(editor);
+                editor.SignalsSetupList[0] = signals.Cast<SignalSetupBase>().ToList();
+                Action<IActionBaseExt<SignalsSetupEditorModel>>(typeof(SaveSignalsSetupAction)).Execute(editor);
+                tool.CurrentRecordingSetup.SamplingTime = 0.001;
+                tool.CurrentRecordingSetup.RecordingLength = 400;
+
+                int progress = 0;
+                ((GmasRecorderBL)tool.RecorderBL).UpdateEvent += (step, total, current) => progress = current;
+                Action<IActionBaseExt<RecorderToolModel>>(typeof(SetupRecordingSignalsAction)).Execute(tool);
+                Action<IActionBaseExt<IRecorderBL>>(typeof(StartRecordingAction)).Execute(tool.RecorderBL);
+                Assert.True(tool.IsInRecording);
+
+                // Once the first samples are in, the axis moves 100 further.
+                var error = new GMAS_ERROR();
+                double start;
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)tool.SelectedTarget.Communication).ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out start, ref error));
+                Assert.True(SpinWait.SpinUntil(() => progress > 0, TimeSpan.FromSeconds(5)));
+                drive.Axis.PowerOn(BufferMode.MC_ABORTING_MODE);
+                drive.Axis.MoveAbsolute(start + 100, BufferMode.MC_ABORTING_MODE);
+                drive.Axis.PowerOff(BufferMode.MC_ABORTING_MODE);
+                Assert.True(SpinWait.SpinUntil(() => !tool.SelectedTarget.IsInRecordingMode, TimeSpan.FromSeconds(10)));
+                tool.RecorderBL.StopRecording();
+
+                var shown = tool.DispData.ChartDataList[0].SignalDisplayDataList;
+                Assert.Equal(signals.Select(s => s.Name), shown.Select(s => s.Name));
+                var actual = shown[0].SignalData.DataCollection.GetYList();
+                var target = shown[1].SignalData.DataCollection.GetYList();
+                Assert.Equal(400, actual.Count);
+                Assert.Equal(400, target.Count);
+                Assert.Equal(start, actual.First());
+                Assert.Equal(start + 100, actual.Last());
+                Assert.Equal(start + 100, target.Last());
+
+                string file = Path.Combine(folder, "x.edv");
+                Action<IActionBaseExt<RecorderToolModel>>(typeof(PrepareSaveScopeDataForEdvAction)).Execute(tool);
+                Assert.True(new SaveRecording().Save(tool.RecordingDataModelQueue.Dequeue(), file));
+                var loaded = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
+                new LoadScopeActionEx { ToolModel = loaded }.Execute(file);
+
+                var read = loaded.DispData.ChartDataList[0].SignalDisplayDataList;
+                Assert.Equal(shown.Select(s => s.Name), read.Select(s => s.Name));
+                for (int i = 0; i < shown.Count; i++)
+                    Assert.Equal(shown[i].SignalData.DataCollection.GetYList(), read[i].SignalData.DataCollection.GetYList());
+            }
+            finally
+            {
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// With no signal chosen the recording does not start and the action hands the code
+        /// "recordingEmptySignalList" to the error service, whose message window is WPF: under Mono
+        /// it fails there, before it opens.
+        /// </summary>
+        [Fact]
+        public void StartingWithNoSignalChosenShowsTheEmptySignalListMessage()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "recording-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                GMASNetworkTargetModel drive;
+                var tool = RecorderOnTheController(folder, out drive);
+
+                var refused = Record.Exception(() => Action<IActionBaseExt<IRecorderBL>>(typeof(StartRecordingAction)).Execute(tool.RecorderBL));
+
+                Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*codeID[^\n]*\n[^\n]*StartRecordingAction\.Execute", refused.StackTrace);
+                Assert.False(tool.SelectedTarget.IsInRecordingMode);
+                Assert.False(tool.IsInRecording);
+            }
+            finally
+            {
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        static T Action<T>(Type type) where T : class
+        {
+            return (T)ActionsRepository.Instance.GetIAction(type);
+        }
+
+        /// <summary>
+        /// A connected controller with one axis, and the recorder tool on it as its view model sets
+        /// it up: the tool initialised for the controller and the controller's recorder logic.
+        /// </summary>
+        static RecorderToolModel RecorderOnTheController(string folder, out GMASNetworkTargetModel drive)
+        {
+            var workspace = MainModel.Instance.Workspace;
+            workspace.RemoveAllTargets();
+            workspace.Path = Path.Combine(folder, "New.GallerexWS");
+            ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+            var controller = (MaestroTargetModel)workspace.Targets.Single();
+            Action<IActionBaseExt<string>>(typeof(CreateGoldDriveMaestroNetworkTargetAction)).Execute(controller.Name);
+            drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+            // The command that finds a network axis's controller (092) is in a part not built yet.
+            drive.Parent = controller;
+            ProgramDataFolder.WriteControllerPersonality();
+            controller.Parameters.ResID = "0";
+            controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+            Action<IActionBaseExt<TargetModel>>(typeof(ConnectAnyTargetAction)).Execute(controller);
+            var error = new GMAS_ERROR();
+            Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
+
+            var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
+            tool.SelectedTarget = controller;
+            Action<IActionBaseExt<RecorderToolModel>>(typeof(InitRecorderToolAction)).Execute(tool);
+            tool.RecorderBL = new GmasRecorderBL { ToolModel = tool, DataCopyAction = Action<IActionBaseExt<RecorderToolModel>>(typeof(NewScopeAction)) };
+            return tool;
+        }
+    }
+}
