@@ -221,7 +221,8 @@ namespace SyreLio.Communication.Base
 		SRG = 3,
 		[SyreLio.Core.Base.Enums.EnumItem(true)]
 		External = 4,
-		TCP = 5
+		TCP = 5,
+		AE = 6
 	}
 
 	#endregion

@@ -32,7 +32,10 @@ namespace SyreLio.Communication.Base
         RefreshValue,
         PersonalityChanged,
         ProjectLoaded,
-        ProjectClosed
+        ProjectClosed,
+        TransferFinished,
+        Executing,
+        MonitoringUpdated
 	}
 
     /// <summary>

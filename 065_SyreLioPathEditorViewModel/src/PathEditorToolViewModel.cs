@@ -467,7 +467,7 @@ namespace SyreLio.PathEditor.ViewModel
                 OnPropertyChanged("HasSelectedSheet");
             }
             RegisterTableEditingEvents(_selectedTable);
-            if(_selectedTable != null && _selectedTable.TableType == TableTypeEnum.PathSimulationTable)
+            if(_selectedTable != null && _selectedTable.TableType == TableTypeEnum.PathSimulation)
             {
                 PathSimulationViewModel.TableModel = _selectedTable;
             }
@@ -590,9 +590,9 @@ namespace SyreLio.PathEditor.ViewModel
         internal void SetDefaultXYZ(GroupSettingsModel groupSettings)
         {
             // Only missing axes are filled in. Y falls back to the first axis when only one
-            // exists. Z is filled only for D2 and falls back to Y. For example, available axes [A,
-            // B] in D2 give X=A, Y=B, Z=B.
-            if (groupSettings.ChartDimension != DimensionsEnum.D0 && groupSettings.AvailableAxesForPositionChart.Count > 0)
+            // exists. Z is filled only for D3 and falls back to Y. For example, available axes [A,
+            // B] in D3 give X=A, Y=B, Z=B.
+            if (groupSettings.ChartDimension != DimensionsEnum.D1 && groupSettings.AvailableAxesForPositionChart.Count > 0)
             {
                 if (groupSettings.XAxis == null)
                     groupSettings.XAxis = groupSettings.AvailableAxesForPositionChart[0];
@@ -603,7 +603,7 @@ namespace SyreLio.PathEditor.ViewModel
                     else
                         groupSettings.YAxis = groupSettings.AvailableAxesForPositionChart[0];
                 }
-                if (groupSettings.ZAxis == null && groupSettings.ChartDimension == DimensionsEnum.D2)
+                if (groupSettings.ZAxis == null && groupSettings.ChartDimension == DimensionsEnum.D3)
                 {
                     if (groupSettings.AvailableAxesForPositionChart.Count > 2)
                         groupSettings.ZAxis = groupSettings.AvailableAxesForPositionChart[2];
@@ -624,15 +624,15 @@ namespace SyreLio.PathEditor.ViewModel
             int colorIndex = 0;
             switch (groupSettings.ChartDimension)
             {
-                case DimensionsEnum.D0:
+                case DimensionsEnum.D1:
                     ClearChart(groupRecorderData.ChartData.PositionChartData);
                     SetChartXAxis(groupRecorderData.ChartData.PositionChartData, XAxisName, null);
                     AddSelectedAxesSignalsInGroupTab(groupRecorderData, groupSettings, true, true, lineStyleGallerex, colorIndex, true, false);
                     break;
-                case DimensionsEnum.D1:
+                case DimensionsEnum.D2:
                     SetPositionChart2D(groupSettings, lineStyleGallerex, groupRecorderData.ChartData.PositionChartData, true);
                     break;
-                case DimensionsEnum.D2:
+                case DimensionsEnum.D3:
                     break;
                 default:
                     break;
@@ -716,11 +716,11 @@ namespace SyreLio.PathEditor.ViewModel
                     {
                         // With constant time spacing, row Index i is expected at (i-1)*TimeGap.
                         // For example, gap 0.5 puts row 3 at 1.0. A user edit that breaks this
-                        // switches the spline to MinimalTime. TimeGapChangingTime stops the bulk
+                        // switches the spline to VariableTime. TimeGapChangingTime stops the bulk
                         // rewrite in PT_TableModel_TimeGapChanged from triggering the switch.
-                        if (!pathTableEditingModel.TimeGapChangingTime && pathTableEditingModel.SplineType == PT_SplineTypeEnum.ConstantTimeSpacingMinimalTime
+                        if (!pathTableEditingModel.TimeGapChangingTime && pathTableEditingModel.SplineType == PT_SplineTypeEnum.FixedTime
                             && row.Time != (row.Index - 1) * pathTableEditingModel.TimeGap)
-                            pathTableEditingModel.SplineType = PT_SplineTypeEnum.MinimalTime;
+                            pathTableEditingModel.SplineType = PT_SplineTypeEnum.VariableTime;
                     }
                     CheckTimePosConsistent(row);
                 }
@@ -756,7 +756,7 @@ namespace SyreLio.PathEditor.ViewModel
             PT_TableEditingModel pathTableEditingModel = SelectedMaestroTab as PT_TableEditingModel;
             if (pathTableEditingModel != null && pathTableEditingModel.TableRows != null)
             {
-                if (pathTableEditingModel.SplineType == PT_SplineTypeEnum.ConstantTimeSpacingMinimalTime)
+                if (pathTableEditingModel.SplineType == PT_SplineTypeEnum.FixedTime)
                 {
                     // The flag stays raised for the whole rewrite, so the per-row Time changes do
                     // not flip the spline type.
@@ -790,12 +790,12 @@ namespace SyreLio.PathEditor.ViewModel
                 PT_TableEditingModel pt_TableEditingModel = null;
                 foreach (PathTableRowModel row in SelectedMaestroTab.TableRows)
                 {
-                    if (pathTableEditingModel.TableType == TableTypeEnum.PT_Table)
+                    if (pathTableEditingModel.TableType == TableTypeEnum.PositionTime)
                     {
                         pt_TableEditingModel = pathTableEditingModel as PT_TableEditingModel;
                         if (pt_TableEditingModel != null)
                         {
-                            if (pt_TableEditingModel.SplineType == PT_SplineTypeEnum.ConstantTimeSpacingMinimalTime)
+                            if (pt_TableEditingModel.SplineType == PT_SplineTypeEnum.FixedTime)
                             {
                                 // With constant spacing, times are regenerated rather than
                                 // checked. Other spline types only validate order in absolute mode
@@ -865,7 +865,7 @@ namespace SyreLio.PathEditor.ViewModel
                         RefreshRecorderDataCharts(false);
                     else if (!SelectedMaestroTab.SelectedAxisRecorder.IsUpperLimitsVisibilityUpToDate)
                     {
-                        RefreshLimitsCharts(EnumLimits.UpperLimit);
+                        RefreshLimitsCharts(EnumLimits.AllLimits);
                         SelectedMaestroTab.SelectedAxisRecorder.IsUpperLimitsVisibilityUpToDate = true;
                     }
                 });
@@ -892,7 +892,7 @@ namespace SyreLio.PathEditor.ViewModel
 
         private bool NeedToRefreshInTask()
         {
-            if (SelectedMaestroTab.TableType == TableTypeEnum.PathSimulationTable && PathSimulationViewModel.RuntimeModel.ChartsDataInUpdating)
+            if (SelectedMaestroTab.TableType == TableTypeEnum.PathSimulation && PathSimulationViewModel.RuntimeModel.ChartsDataInUpdating)
                 return true;
             return false;
         }
@@ -968,9 +968,9 @@ namespace SyreLio.PathEditor.ViewModel
                         });
                         
                         var groupSettings = groupRecorderData.GroupSettings;
-                        // Individual axes are added to the position chart only in D0. D1 draws X
+                        // Individual axes are added to the position chart only in D1. D2 draws X
                         // against Y instead.
-                        bool refreshPositionChart = groupSettings.ChartDimension == DimensionsEnum.D0;
+                        bool refreshPositionChart = groupSettings.ChartDimension == DimensionsEnum.D1;
                         LineStyleGallerex lineStyleGallerex = LineStyleGallerex.SolidLine;
                         int colorIndex = 0;
                         if (groupRecorderData.GroupTarget != null)
@@ -983,10 +983,10 @@ namespace SyreLio.PathEditor.ViewModel
                         AddSelectedAxesSignalsInGroupTab(axisRecorderData, groupSettings, refreshPositionChart, refreshOnlyPositionChart, lineStyleGallerex, colorIndex, false, false);
                         switch (groupSettings.ChartDimension)
                         {
-                            case DimensionsEnum.D1:
+                            case DimensionsEnum.D2:
                                 SetPositionChart2D(groupSettings, lineStyleGallerex, groupRecorderData.ChartData.PositionChartData, false);
                                 break;
-                            case DimensionsEnum.D2:
+                            case DimensionsEnum.D3:
                                 break;
                             default:
                                 break;
@@ -1130,7 +1130,7 @@ namespace SyreLio.PathEditor.ViewModel
             // Limits are not drawn on the group tab.
             if(SelectedMaestroTab.SelectedAxisRecorder.Axis.Name != SelectedMaestroTab.GroupRecorderName)
             {
-                RefreshLimitsCharts(EnumLimits.UpperLimit);
+                RefreshLimitsCharts(EnumLimits.AllLimits);
                 SelectedMaestroTab.SelectedAxisRecorder.IsUpperLimitsVisibilityUpToDate = true;
             }
             
@@ -1171,7 +1171,7 @@ namespace SyreLio.PathEditor.ViewModel
 
         private void StopSimulatorIfRunning()
         {
-            if (SelectedMaestroTab != null && SelectedMaestroTab.TableType == TableTypeEnum.PathSimulationTable)
+            if (SelectedMaestroTab != null && SelectedMaestroTab.TableType == TableTypeEnum.PathSimulation)
             {
                 // Stopping the simulator and waiting for the charts run under a loading indicator.
                 var loadingControl = new LoadingControl();
@@ -1196,7 +1196,7 @@ namespace SyreLio.PathEditor.ViewModel
             // Limits are not drawn until the charts are initialized.
             if (!SelectedMaestroTab.ChartsData.IsInitialized)
                 return false;
-            if(SelectedMaestroTab.TableType == TableTypeEnum.PathSimulationTable)
+            if(SelectedMaestroTab.TableType == TableTypeEnum.PathSimulation)
             {
                 PathSimulationViewModel.SetLimitsForSelectedTarget();
             }
@@ -1230,7 +1230,7 @@ namespace SyreLio.PathEditor.ViewModel
         private bool OpenFileCommandCanExec()
         {
             // Opening files is allowed only while the simulation is idle.
-            if (PathSimulationViewModel != null && PathSimulationViewModel.RuntimeModel != null && PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.Off)
+            if (PathSimulationViewModel != null && PathSimulationViewModel.RuntimeModel != null && PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.NotRunning)
                 return true;
 
             return false;
@@ -1321,7 +1321,7 @@ namespace SyreLio.PathEditor.ViewModel
                 foreach (TargetModel target in targetChildren)
                 {
                     // Only axis, virtual and group children are offered, sorted by name.
-                    if (target.TargetType == TargetType.Axis || target.TargetType == TargetType.Virtual || target.TargetType == TargetType.MaestroGroup)
+                    if (target.TargetType == TargetType.DriveNGGMASNetwork || target.TargetType == TargetType.DriveSimpleIQGMASNetwork || target.TargetType == TargetType.Group)
                         maestroAndChildren.Add(target);
                 }
 
@@ -1419,16 +1419,16 @@ namespace SyreLio.PathEditor.ViewModel
             TableEditingBaseModel sheetModel = null;
             switch (sheetType)
             {
-                case TableTypeEnum.Path_Table:
+                case TableTypeEnum.PositionVelocityTime:
                     sheetModel = new PVT_TableEditingModel(sheetType);
                     break;
-                case TableTypeEnum.PT_Table:
+                case TableTypeEnum.PositionTime:
                     sheetModel = new PT_TableEditingModel(sheetType);
                     break;
-                case TableTypeEnum.P_Table:
+                case TableTypeEnum.Position:
                     sheetModel = new P_TableEditingModel(sheetType);
                     break;
-                case TableTypeEnum.PathSimulationTable:
+                case TableTypeEnum.PathSimulation:
                     sheetModel = new PathSimulTableEditingModel(sheetType);
                     break;
                 default:
@@ -1496,7 +1496,7 @@ namespace SyreLio.PathEditor.ViewModel
             _inRemovingAxis = true;
             groupRecorderData.GroupSettings.SelectedAxes.Remove(axis);
             ChartsDataObject chartData = SelectedMaestroTab.SelectedAxisRecorder.ChartData;
-            if (groupRecorderData.GroupSettings.ChartDimension == DimensionsEnum.D0)
+            if (groupRecorderData.GroupSettings.ChartDimension == DimensionsEnum.D1)
             {
                 RemoveSignalFromChart(chartData.PositionChartData, axis.Name);
             }
@@ -1759,7 +1759,7 @@ namespace SyreLio.PathEditor.ViewModel
             }
             else
             {
-                if (SelectedMaestroTab.TableType == TableTypeEnum.PathSimulationTable)
+                if (SelectedMaestroTab.TableType == TableTypeEnum.PathSimulation)
                 {
                     PathSimulationViewModel.StartChainChange();
 
@@ -1885,7 +1885,7 @@ namespace SyreLio.PathEditor.ViewModel
             }
             else
             {
-                if (SelectedMaestroTab.TableType == TableTypeEnum.PathSimulationTable)
+                if (SelectedMaestroTab.TableType == TableTypeEnum.PathSimulation)
                 {
                     PathSimulationTableRowModel tableRowDuplicate = GetDuplicatedRow() as PathSimulationTableRowModel;
                     SelectedMaestroTab.TableRows.Insert(SelectedMaestroTab.SelectedIndex + 1, tableRowDuplicate);
@@ -1975,7 +1975,7 @@ namespace SyreLio.PathEditor.ViewModel
                 // Undo and redo are disabled while a simulation is running, even if history
                 // exists.
                 bool idleState = PathSimulationViewModel == null ||
-                    PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.Off;
+                    PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.NotRunning;
                 RedoButtonIsEnabled = idleState && SelectedMaestroTab.UndoManager.CanRedo;
                 UndoButtonIsEnabled = idleState && SelectedMaestroTab.UndoManager.CanUndo;
             }

@@ -451,7 +451,7 @@ namespace SyreLio.PathEditor.ViewModel
                                     if (pathData != null)
                                     {
                                         pathData = pathData.CellRight();
-                                        if (pathData.Value != null)
+                                        if (!pathData.Value.IsBlank)
                                         {
                                             generalSettings.CycleTime = pathData.GetValueAsUInt();
                                         }
@@ -462,7 +462,7 @@ namespace SyreLio.PathEditor.ViewModel
                                 if (pathData != null)
                                 {
                                     pathData = pathData.CellRight();
-                                    if (pathData.Value != null)
+                                    if (!pathData.Value.IsBlank)
                                     {
                                         generalSettings.SelectedResolutionIndex = pathData.GetValueAsInt();
                                     }
@@ -713,6 +713,7 @@ namespace SyreLio.PathEditor.ViewModel
                 tableModel.TableRows.Add(newTableRow);
 
                 int index = cell.GetValueAsInt();
+                newTableRow.Index = index;
 
                 IXLCell pathDataCellRight = cell.CellRight();
                 string comment = pathDataCellRight.GetValueAsString();
@@ -763,7 +764,7 @@ namespace SyreLio.PathEditor.ViewModel
 
                 if (targetModel != null)
                 {
-                    if (targetModel.TargetType == TargetType.GMASGroup)
+                    if (targetModel.TargetType == TargetType.Group)
                     {
                         string startPositions = pathDataCellRight.GetValueAsString();
                         // Entries that don't parse as numbers, such as the NA text, become null,

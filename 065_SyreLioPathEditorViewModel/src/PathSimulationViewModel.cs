@@ -1,7 +1,6 @@
 using Common.Logging;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
-using SyreLio.Controller.Action.CommonActions;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Base;
 using SyreLio.Core.Base.Elements;
@@ -12,17 +11,12 @@ using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.UI.WPF.TableEditor;
 using SyreLio.ErrorProcessing;
 using DraleLix.GMAS.MMCLibDotNET;
-using SyreLio.GmasScriptManager.Action;
-using SyreLio.GmasScriptManager.Action.CommonActions;
 using SyreLio.GmasScriptManager.Model;
 using SyreLio.GmasScriptManager.Model.Commands;
 using SyreLio.GmasScriptManager.Model.UndoCommands;
 using SyreLio.Main.Model;
 using SyreLio.PathEditor.Model;
-using SyreLio.PathEditor.ViewModel.Actions;
 using SyreLio.PathEditor.ViewModel.Commands;
-using SyreLio.PathEditor.ViewModel.Model;
-using SyreLio.PathEditor.ViewModel.UI;
 using SyreLio.Recorder.Action;
 using SyreLio.Recorder.Action.RecorderToolAction;
 using SyreLio.Recorder.Model;
@@ -193,9 +187,8 @@ namespace SyreLio.PathEditor.ViewModel
                 {
                     // Deferred to Loaded priority, so the cycle time and resolution are set once
                     // the view has loaded the new table.
-                    Dispatcher.CurrentDispatcher.BeginInvoke(
-                        new Action(() => SetCycleTimeAndResolution(newTableModel, simulSettings)),
-                        DispatcherPriority.Loaded);
+                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Loaded,
+                        new Action(() => SetCycleTimeAndResolution(newTableModel, simulSettings)));
                 }
             }
 
@@ -529,7 +522,7 @@ namespace SyreLio.PathEditor.ViewModel
 
         public bool IsRunning
         {
-            get { return RuntimeModel.IsRunning == IsRunningState.Running; }
+            get { return RuntimeModel.IsRunning == IsRunningState.IsRunning; }
         }
 
         public IList<ITargetModel> AxisTargets
@@ -730,7 +723,7 @@ namespace SyreLio.PathEditor.ViewModel
             {
                 GetParametersContainer = () => { return GMASParametersContainer; }
             };
-            CommonFunctions.ParseXML(filePath, parametersContainerWrraper, Path.GetFileName(filePath), "");
+            SyreLio.Tools.Action.ParameterExplorer.CommonFunctions.ParseXML(filePath, parametersContainerWrraper, Path.GetFileName(filePath), "");
             if (GMASParametersContainer.AllLoaded)
             {
                 if (ValidateParametersFile())
@@ -1088,7 +1081,7 @@ namespace SyreLio.PathEditor.ViewModel
                             //init max velocity from bus.
                             if (gmasCommunication.ReadParameterFromAxis(relevantTarget.Name,
                                 DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_VEL,
-                                -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.OK)
+                                -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.COMMAND_OK)
                             {
                                 upperLimits.MaxVelocity = maxValue;
                             }
@@ -1099,7 +1092,7 @@ namespace SyreLio.PathEditor.ViewModel
                             //init max acceleration value from bus.
                             if (gmasCommunication.ReadParameterFromAxis(relevantTarget.Name,
                                 DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_ACC,
-                                -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.OK)
+                                -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.COMMAND_OK)
                             {
                                 upperLimits.MaxAcceleration = maxValue;
                             }
@@ -1110,7 +1103,7 @@ namespace SyreLio.PathEditor.ViewModel
                             //init max jerk value from bus.
                             if (gmasCommunication.ReadParameterFromAxis(relevantTarget.Name,
                                 DraleLix.GMAS.MMCLibDotNET.MMC_PARAMETER_LIST_ENUM.MAX_JERK,
-                                -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.OK)
+                                -1, out maxValue, ref errCode, axis.IsGroup) == Communication.Base.COMMAND_RESULT.COMMAND_OK)
                             {
                                 upperLimits.MaxJerk = maxValue;
                             }
@@ -1657,7 +1650,7 @@ namespace SyreLio.PathEditor.ViewModel
         }
 
         /// <summary>
-        /// Only continuous, step and distance moves are offered for axes. For groups, everything in
+        /// Only continuous, absolute and relative moves are offered for axes. For groups, everything in
         /// Motion Commands is offered except commands whose name starts with "Track".
         /// </summary>
         private void InitMotionCommandsLists()
@@ -1671,8 +1664,8 @@ namespace SyreLio.PathEditor.ViewModel
                     FunctionBlockDependentCommand command = item as FunctionBlockDependentCommand;
                     if (command != null)
                         if (command.MethodName == GMASCommands.MoveContinuous.ToString()
-                            || command.MethodName == GMASCommands.MoveStep.ToString()
-                            || command.MethodName == GMASCommands.MoveDistance.ToString())
+                            || command.MethodName == GMASCommands.MoveAbsolute.ToString()
+                            || command.MethodName == GMASCommands.MoveRelative.ToString())
                         {
                             AxisFunctionBlocks.Add(CloneAndResetFbCommand(command));
                         }

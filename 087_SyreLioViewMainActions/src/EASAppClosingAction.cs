@@ -33,7 +33,11 @@ namespace SyreLio.View.Main.Actions
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(EASAppClosingAction));
 
-        Dictionary<string, System.Windows.Input.ICommand> SaveCommands;
+        /// <summary>
+        /// The command that saves each tool's unsaved files, by tool ID; the object definitions
+        /// fill it.
+        /// </summary>
+        public Dictionary<string, System.Windows.Input.ICommand> SaveCommands { get; set; }
 
         public void Execute(Tuple<CancelEventArgs> tupleArgs)
         {
@@ -83,9 +87,8 @@ namespace SyreLio.View.Main.Actions
                         {
                             foreach (IToolModel tool in unSavedFiles.Keys)
                             {
-                                // SaveCommands is keyed by tool ID, and this class never fills it,
-                                // so an ID that is missing throws here and drops to the outer
-                                // catch.
+                                // SaveCommands is keyed by tool ID; an ID that is missing throws
+                                // here and drops to the outer catch.
                                 SaveCommands[tool.ID].Execute(tool);
                             }
                         }

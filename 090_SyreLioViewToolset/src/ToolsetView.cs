@@ -303,6 +303,7 @@ namespace SyreLio.View.Toolset
 
         private void SetupWorkspace()
         {
+            MainModel.Instance.ActivityChanged += ActivityChanged;
             ActivityModel = MainModel.Instance.CurrentActivity;
         }
 
@@ -327,9 +328,14 @@ namespace SyreLio.View.Toolset
             }
             set
             {
+                if (_activityModel != null)
+                {
+                    _activityModel.CurrentToolsetChangeEvent -= CurrentToolsetChanged;
+                }
                 _activityModel = value;
                 if (_activityModel != null)
                 {
+                    _activityModel.CurrentToolsetChangeEvent += CurrentToolsetChanged;
                     ToolsetModel = _activityModel.CurrentToolset;
                 }
             }

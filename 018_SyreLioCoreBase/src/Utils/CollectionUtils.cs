@@ -32,19 +32,46 @@ namespace SyreLio.Core.Base.Utils
 
         /// <summary>
         /// Inserts the item before the first one whose key sorts after its own, so a list kept
-        /// this way stays sorted by key; equal keys keep the order they were added in.
+        /// this way stays sorted by key; equal keys keep the order they were added in. With
+        /// keepLastItemLast the last item is left out of the sort and stays the last one.
         /// </summary>
-        public static void AddSorted<T>(this IList<T> list, T item, Func<T, string> getKey, bool ignoreCase = false)
+        public static void AddSorted<T>(this IList<T> list, T item, Func<T, string> getKey, bool keepLastItemLast = false)
         {
-            var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
             string key = getKey(item);
+            int count = keepLastItemLast && list.Count > 0 ? list.Count - 1 : list.Count;
             int index = 0;
-            while (index < list.Count && string.Compare(getKey(list[index]), key, comparison) <= 0)
+            while (index < count && string.Compare(getKey(list[index]), key, StringComparison.Ordinal) <= 0)
             {
                 index++;
             }
 
             list.Insert(index, item);
+        }
+
+        /// <summary>
+        /// Puts newItem in the place of oldItem; nothing changes when oldItem is not in the list.
+        /// </summary>
+        public static void Replace<T>(this IList<T> list, T oldItem, T newItem)
+        {
+            int index = list.IndexOf(oldItem);
+            if (index >= 0)
+            {
+                list[index] = newItem;
+            }
+        }
+
+        /// <summary>
+        /// Removes every item that matches, and returns how many were removed.
+        /// </summary>
+        public static int RemoveAll<T>(this IList<T> list, Func<T, bool> match)
+        {
+            List<T> removed = list.Where(match).ToList();
+            foreach (T item in removed)
+            {
+                list.Remove(item);
+            }
+
+            return removed.Count;
         }
 
         /// <summary>

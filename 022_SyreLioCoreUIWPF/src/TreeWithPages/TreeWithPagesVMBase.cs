@@ -61,12 +61,32 @@ namespace SyreLio.Core.UI.WPF.TreeWithPages
         /// them as EnabledPages), and a current page that is no longer shown gives way to the
         /// first one.
         /// </summary>
-        protected void InitializeTree()
+        public void InitializeTree()
         {
             RaisePropertyChanged("EnabledPages");
             if (_currentPage != null && !_currentPage.Enabled)
             {
                 CurrentPage = GetNeighbourPage(1) ?? GetNeighbourPage(-1);
+            }
+        }
+
+        /// <summary>
+        /// Selects the current page in the page tree: its IsSelected is set, every other page's
+        /// is cleared.
+        /// </summary>
+        public void SetCurrentPageTreeSelection()
+        {
+            var root = _toolModel as IPageModel;
+            if (root == null)
+            {
+                return;
+            }
+
+            var pages = new List<IPageModel>();
+            AddPages(root.Pages, pages);
+            foreach (var page in pages)
+            {
+                page.IsSelected = page == _currentPage;
             }
         }
 

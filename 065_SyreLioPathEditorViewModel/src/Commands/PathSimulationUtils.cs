@@ -306,7 +306,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                                               !(x as PathSimulationTableRowModel).Comment &&
                                               (x as PathSimulationTableRowModel).Target != null && !isGroup &&
                                               (x as PathSimulationTableRowModel).IsACS_Mode &&
-                                              (x as PathSimulationTableRowModel).Target.TargetType == TargetType.GROUP &&
+                                              (x as PathSimulationTableRowModel).Target.TargetType == TargetType.Group &&
                                               ((x as PathSimulationTableRowModel).Target as GMASGroupTargetModel).Axes.Any(a => a.Key == targetName)))
                 {
                     return false;

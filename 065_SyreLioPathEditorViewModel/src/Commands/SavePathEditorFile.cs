@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 using SyreLio.PathEditor.Model;
 using SyreLio.PathEditor.ViewModel.Properties;
-using SyreLio.Communication.Base.Commands;
 using SyreLio.Core.UI.WPF.TableEditor;
 using Common.Logging;
 using SyreLio.ErrorProcessing;

@@ -1,6 +1,5 @@
 using SyreLio.Core.UI.WPF;
 using SyreLio.PathEditor.Model;
-using SyreLio.PathEditor.Model.Settings;
 
 namespace SyreLio.PathEditor.ViewModel.Commands
 {

@@ -299,8 +299,9 @@ namespace SyreLio.PathEditor.ViewModel.Commands
             try
             {
                 // DTDs are refused and no resolver is set, so loading never fetches external
-                // entities.
-                var readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                // entities. The indentation that Save writes is skipped, so the readers below
+                // meet only elements among the nodes they walk.
+                var readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, IgnoreWhitespace = true };
                 XDocument doc;
                 using (var reader = XmlReader.Create(path, readerSettings))
                 {
@@ -480,12 +481,12 @@ namespace SyreLio.PathEditor.ViewModel.Commands
 
                 foreach (TargetModel child in children)
                 {
-                    // Matching rule: a non-group row matches Single or Collection targets, a group
-                    // row matches only Basic targets, and a row with no Is-Group attribute matches
+                    // Matching rule: a non-group row matches network drive axes, a group
+                    // row matches only group targets, and a row with no Is-Group attribute matches
                     // any of the three.
-                    if((isGroup != null && ((isGroup == false && (child.TargetType == TargetType.Single || child.TargetType == Target.Model.TargetType.Collection))
-                                           || (isGroup == true && (child.TargetType == Target.Model.TargetType.Basic))))  
-                      || (isGroup == null && (child.TargetType == Target.Model.TargetType.Single || child.TargetType == Target.Model.TargetType.Collection || child.TargetType == Target.Model.TargetType.Basic)))                     
+                    if((isGroup != null && ((isGroup == false && (child.TargetType == TargetType.DriveNGGMASNetwork || child.TargetType == Target.Model.TargetType.DriveSimpleIQGMASNetwork))
+                                           || (isGroup == true && (child.TargetType == Target.Model.TargetType.Group))))  
+                      || (isGroup == null && (child.TargetType == Target.Model.TargetType.DriveNGGMASNetwork || child.TargetType == Target.Model.TargetType.DriveSimpleIQGMASNetwork || child.TargetType == Target.Model.TargetType.Group)))                     
                     {
                         if (child.Name.Equals(name))
                         {                            

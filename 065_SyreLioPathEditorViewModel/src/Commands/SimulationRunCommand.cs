@@ -72,7 +72,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
             if (toolModel != null
                 && toolModel.PathSimulationViewModel != null
                 && toolModel.PathSimulationViewModel.RuntimeModel != null
-                && toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.No
+                && toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.NotRunning
                 && toolModel.SelectedMaestroTab != null
                 )
             {
@@ -169,7 +169,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
 
             try
             {
-                simulationVm.RuntimeModel.IsRunning = IsRunningState.Simulation;
+                simulationVm.RuntimeModel.IsRunning = IsRunningState.IsRunning;
                 // This counts the points of every table on every target, minus the selected tab's
                 // own points.
                 var mtabs = mainViewModel.ModelForTargets.Select(y => y.Value.TablesList.Sum(x => x.AllPointsCount)).Sum() - mainViewModel.SelectedMaestroTab.AllPointsCount;
@@ -180,7 +180,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                 // executed again.
                 if (simulationVm.RuntimeModel.AllTablesPointsCnt == 7500 * 1000)
                 {
-                    simulationVm.RuntimeModel.IsRunning = IsRunningState.No;
+                    simulationVm.RuntimeModel.IsRunning = IsRunningState.NotRunning;
 
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "AllTablesPointsException");
                     return;
@@ -193,7 +193,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
 
                 if (rowsCount == 0)
                 {
-                    simulationVm.RuntimeModel.IsRunning = IsRunningState.No;
+                    simulationVm.RuntimeModel.IsRunning = IsRunningState.NotRunning;
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "NoTableRows_Run");
                     return;
                 }
@@ -205,7 +205,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                 {
                     if (!ValidateRow(rowModel))
                     {
-                        simulationVm.RuntimeModel.IsRunning = IsRunningState.No;
+                        simulationVm.RuntimeModel.IsRunning = IsRunningState.NotRunning;
                         return;
                     }
                 }
@@ -287,7 +287,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                         if (rowModel.StartPositions != null)
                             groupStartPositions = rowModel.StartPositions;
 
-                        string[] axesNames = new PathSimulationUtils().GetGroupAxesNames(currentTarget as GMASGroupTargetModel, rowModel.IsACS_Mode, false);
+                        List<string> axesNames = new PathSimulationUtils().GetGroupAxesNames(currentTarget as GMASGroupTargetModel, rowModel.IsACS_Mode, false);
                         simTarget.AxesName = axesNames;
                     }
                     else
@@ -378,7 +378,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                 // Any failure while building the run is logged and puts the state back to No, so
                 // the command becomes executable again.
                 _log.Error(ex);
-                simulationVm.RuntimeModel.IsRunning = IsRunningState.No;
+                simulationVm.RuntimeModel.IsRunning = IsRunningState.NotRunning;
             }
         }
 

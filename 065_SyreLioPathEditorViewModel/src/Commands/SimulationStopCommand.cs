@@ -111,7 +111,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
         {
             if (toolModel != null && toolModel.PathSimulationViewModel != null &&
                 toolModel.PathSimulationViewModel.RuntimeModel != null &&
-                toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.Running)
+                toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.IsRunning)
             {
                 CanExecuteProp = true;
             }

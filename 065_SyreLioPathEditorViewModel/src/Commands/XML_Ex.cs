@@ -14,7 +14,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
     /// </summary>
     public static class XML_Ex
     {
-        public static XElement ToXElement(object obj, Type fromType)
+        public static XElement ToXElement(this object obj, Type fromType)
         {
             using (var memoryStream = new MemoryStream())
             using (TextWriter streamWriter = new StreamWriter(memoryStream))
@@ -22,7 +22,8 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                 var xmlSerializer = new XmlSerializer(fromType);
                 xmlSerializer.Serialize(streamWriter, obj);
                 // StreamWriter defaults to UTF-8, so decoding the buffer as UTF-8 matches the
-                // bytes written; unflushed writer buffering would leave the array short.
+                // bytes written; the writer is flushed first so the array holds all of them.
+                streamWriter.Flush();
                 return XElement.Parse(Encoding.UTF8.GetString(memoryStream.ToArray()));
             }
         }
