@@ -23,8 +23,8 @@ namespace SyreLio.Workspace.Command
 
             // Only a plain or groupable drive may go into a group node.
             bool
-                ok = (nodeDrive.NodeType == TreeNodeType.Drive || nodeDrive.NodeType == TreeNodeType.GroupableDrive) &&
-                     nodeGroup.NodeType == TreeNodeType.Group;
+                ok = (nodeDrive.NodeType == TreeNodeType.EtherCATNetworkDrive || nodeDrive.NodeType == TreeNodeType.CANNetworkDrive) &&
+                     nodeGroup.NodeType == TreeNodeType.GroupRoot;
             if (nodeDrive is WorkspaceTreeNodeModel && nodeGroup is WorkspaceTreeNodeModel)
             {
                 TargetModel tmDrive = ((WorkspaceTreeNodeModel)nodeDrive).Target;

@@ -23,7 +23,7 @@ namespace SyreLio.Workspace.Command
                 return false;
             }
 
-            if (node.Target.TargetType != TargetType.AMPLIFIER && node.Target.TargetType != TargetType.GMAS)
+            if (node.Target.TargetType != TargetType.DriveNGGMASNetwork && node.Target.TargetType != TargetType.DriveSimpleIQGMASNetwork)
             {
                 return false;
             }
@@ -46,7 +46,7 @@ namespace SyreLio.Workspace.Command
             }
 
             // A target whose NNC is Hosted cannot take a gateway connection.
-            if (node.Target.Parameters.Nnc == NNC.Hosted)
+            if (node.Target.Parameters.Nnc == NNC.External)
             {
                 return false;
             }

@@ -26,7 +26,7 @@ namespace SyreLio.Workspace.Command
                 return false;
             }
 
-            if (node.NodeType != TreeNodeType.Group)
+            if (node.NodeType != TreeNodeType.GroupRoot)
             {
                 return false;
             }
@@ -38,7 +38,7 @@ namespace SyreLio.Workspace.Command
                 return false;
             }
 
-            if (nodeMaestro.NodeType != TreeNodeType.Gmas)
+            if (nodeMaestro.NodeType != TreeNodeType.GMAS)
             {
                 return false;
             }

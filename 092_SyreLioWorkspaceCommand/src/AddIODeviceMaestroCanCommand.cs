@@ -25,7 +25,7 @@ namespace SyreLio.Workspace.Command
             TargetModel maestroTarget = null;
             // From an IO header or MaestroCAN node, the Maestro is the parent GMAS node. From any
             // other node, the node's own target is used.
-            if (node.NodeType == TreeNodeType.IOHeader || node.NodeType == TreeNodeType.MaestroCAN)
+            if (node.NodeType == TreeNodeType.IOGMASNetwork || node.NodeType == TreeNodeType.CANNetwork)
             {
                 WorkspaceTreeNodeModel nodeMaestro = WorkspaceCommandUtils.GetParentGmasNode(node);
                 if (nodeMaestro == null)

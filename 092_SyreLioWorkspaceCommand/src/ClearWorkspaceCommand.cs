@@ -110,15 +110,15 @@ namespace SyreLio.Workspace.Command
                 {
                     // Only these target types are removed directly. Any type not listed here,
                     // including MODBUS_DEVICE, is skipped.
-                    case TargetType.CAN_DAQ:
-                    case TargetType.WORKSPACE:
-                    case TargetType.GROUP:
-                    case TargetType.MODBUS_MASTER:
-                    case TargetType.IO_DEVICE:
-                    case TargetType.VIRTUAL_DEVICE:
+                    case TargetType.DriveSimpleIQ:
+                    case TargetType.DriveNG:
+                    case TargetType.GMAS:
+                    case TargetType.GMASCAN:
+                    case TargetType.PMAS:
+                    case TargetType.PMASCAN:
                         Action.Execute(targetModel);
                         break;
-                    case TargetType.MODBUS_DEVICE:
+                    case TargetType.DriveIOGMASNetwork:
                         break;
                 }
             }

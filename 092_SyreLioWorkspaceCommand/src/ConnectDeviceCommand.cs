@@ -26,17 +26,17 @@ namespace SyreLio.Workspace.Command
                 return false;
             }
             SenderTypes type = node.Target.CommunicationInfo.Type;
-            if (type == SenderTypes.Unknown)
+            if (type == SenderTypes.Offline)
             {
                 return false;
             }
 
             // A target reached through a gateway also needs its parent GMAS in the workspace with
             // a known communication type.
-            if (type == SenderTypes.GatewayCom1 || type == SenderTypes.GatewayNet)
+            if (type == SenderTypes.SerialSingleGw || type == SenderTypes.IPSingleGw)
             {
                 TargetModel targetModelParent = MainModel.Instance.Workspace.Targets.GetTarget(node.Target.ParentGMASName);
-                if (targetModelParent == null || targetModelParent.CommunicationInfo.Type == SenderTypes.Unknown)
+                if (targetModelParent == null || targetModelParent.CommunicationInfo.Type == SenderTypes.Offline)
                 {
                     return false;
                 }

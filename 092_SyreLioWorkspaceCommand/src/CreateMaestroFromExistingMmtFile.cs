@@ -11,9 +11,6 @@ using SyreLio.Workspace.Model;
 using SyreLio.Workspace.Model.WorkspaceTree;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Controller.Action.SystemHeartbeat;
-using SyreLio.Workspace.Action.EthercatMaster.CreateMaestro;
-using SyreLio.Workspace.Model.MaestroTemplate;
 using SyreLio.Core.Base.Collections;
 
 namespace SyreLio.Workspace.Command
@@ -62,7 +59,7 @@ namespace SyreLio.Workspace.Command
             // passed as the host IP and HostAddress as the host port, and the protocol string
             // follows the drive family: SIMPLIQ for SimplIQ and GOLD for every other type.
             var driveComInfo = SyreLio.Communication.Base.CommunicationInfo.CreateDriveCANGMASCommunication(hostIp, hostPort,
-                daxisTargetName, newTarget.TargetType == TargetType.SimplIQ ? "SIMPLIQ" : "GOLD");
+                daxisTargetName, newTarget.TargetType == TargetType.DriveSimpleIQGMASHost ? "SIMPLIQ" : "GOLD");
             newTarget.CommunicationInfo = driveComInfo;
         }
     }
@@ -85,7 +82,7 @@ namespace SyreLio.Workspace.Command
             var structure = parameter as WorkspaceTreeNodeModel;
             if (structure == null)
                 return false;
-            if (structure.NodeType != Core.UI.Tree.TreeNodeType.Structure)
+            if (structure.NodeType != Core.UI.Tree.TreeNodeType.Workspace)
                 return false;
             return true;
         }
@@ -135,7 +132,7 @@ namespace SyreLio.Workspace.Command
                 // If not empty then check if connected to gw
                 if (gateways.Count > 0)
                 {
-                    var devices = gateways as TargetModel[] ?? gateways.ToArray();
+                    var devices = gateways.ToArray();
                     if (devices.Any(p => p.Connected))
                     {
                         return true;
@@ -146,7 +143,7 @@ namespace SyreLio.Workspace.Command
                 targets.GetMaestroGatewayEthercatTargets(mestro.Name, ref gateways);
                 if (gateways.Count > 0)
                 {
-                    var devices = gateways as TargetModel[] ?? gateways.ToArray();
+                    var devices = gateways.ToArray();
                     if (devices.Any(p => p.Connected))
                     {
                         return true;
@@ -190,7 +187,7 @@ namespace SyreLio.Workspace.Command
             {
                 // A null CommunicationInfo or a NotConfigured sender type means the CAN maestro
                 // has no route to its gateways.
-                if (mestro.CommunicationInfo == null || mestro.CommunicationInfo.Type == SenderTypes.NotConfigured)
+                if (mestro.CommunicationInfo == null || mestro.CommunicationInfo.Type == SenderTypes.Offline)
                     return false;
             }
 
@@ -205,7 +202,7 @@ namespace SyreLio.Workspace.Command
                 // If not empty then check if connected to gw
                 if (gateways.Count > 0)
                 {
-                    var devices = gateways as TargetModel[] ?? gateways.ToArray();
+                    var devices = gateways.ToArray();
 
                     if (devices.Any(p => !p.Connected))
                     {
@@ -219,7 +216,7 @@ namespace SyreLio.Workspace.Command
 
                 if (gateways.Count > 0)
                 {
-                    var devices = gateways as TargetModel[] ?? gateways.ToArray();
+                    var devices = gateways.ToArray();
 
                     if (devices.Any(p => !p.Connected))
                     {
@@ -269,7 +266,7 @@ namespace SyreLio.Workspace.Command
                 return false;
 
             // Must be of type drive
-            if (wtnModel.Target.TargetType != TargetType.DaxisGold && wtnModel.Target.TargetType != TargetType.DaxisSimplIQ)
+            if (wtnModel.Target.TargetType != TargetType.DriveNGGMASNetwork && wtnModel.Target.TargetType != TargetType.DriveSimpleIQGMASNetwork)
                 return false;
             var parentNode = WorkspaceCommandUtils.GetParentGmasNode(wtnModel);
 
@@ -294,7 +291,7 @@ namespace SyreLio.Workspace.Command
                 return;
             // Marking the drive's Nnc as virtual is the whole conversion; no other field of the
             // target is touched here.
-            wtnModel.Target.Parameters.Nnc = NNC.Virtual;
+            wtnModel.Target.Parameters.Nnc = NNC.Vdm;
         }
     }
 
@@ -316,7 +313,7 @@ namespace SyreLio.Workspace.Command
                 return false;
             // Structure nodes always allow a level-1 drive. Other nodes allow one only when their
             // target is a CAN maestro that is not connected.
-            if (wtnModel.NodeType == Core.UI.Tree.TreeNodeType.Structure)
+            if (wtnModel.NodeType == Core.UI.Tree.TreeNodeType.Workspace)
                 return true;
             {
                 var devTarget = wtnModel.Target;
@@ -339,9 +336,9 @@ namespace SyreLio.Workspace.Command
                 return;
             switch (wtnModel.NodeType)
             {
-                case Core.UI.Tree.TreeNodeType.System:
+                case Core.UI.Tree.TreeNodeType.Unknown:
                     break;
-                case Core.UI.Tree.TreeNodeType.Structure:
+                case Core.UI.Tree.TreeNodeType.Workspace:
                     {
                         // Create drive in Level 1
                         if (CreateLevel1DriveAction != null)
@@ -350,12 +347,12 @@ namespace SyreLio.Workspace.Command
                     break;
                 case Core.UI.Tree.TreeNodeType.Target:
                     break;
-                case Core.UI.Tree.TreeNodeType.DeviceGroup:
+                case Core.UI.Tree.TreeNodeType.GroupsRoot:
                     break;
                 // Axis and Device nodes add a drive under the owning controller, which is found
                 // through the tree.
-                case Core.UI.Tree.TreeNodeType.Axis:
-                case Core.UI.Tree.TreeNodeType.Device:
+                case Core.UI.Tree.TreeNodeType.CANNetwork:
+                case Core.UI.Tree.TreeNodeType.GMAS:
                     {
                         // Get parent gmas name
                         var parentGmasName = WorkspaceCommandUtils.GetParentGmasName(wtnModel);
@@ -363,9 +360,9 @@ namespace SyreLio.Workspace.Command
                             this.CreateGmasChildDriveAction.Execute(parentGmasName);
                     }
                     break;
-                case Core.UI.Tree.TreeNodeType.Plc:
+                case Core.UI.Tree.TreeNodeType.IEC61131Target:
                     break;
-                case Core.UI.Tree.TreeNodeType.PlcLibrary:
+                case Core.UI.Tree.TreeNodeType.IEC61131ProjectsRoot:
                     break;
                 default:
                     break;
@@ -520,13 +517,13 @@ namespace SyreLio.Workspace.Command
             UploadsAndDownloads.Model.UploadDownloadWorkingMode DefaultWorkingMode;
             // Each drive family has its own boot-mode working mode. Other target types are logged
             // and skipped.
-            if (trgModel.TargetType == TargetType.Gold)
+            if (trgModel.TargetType == TargetType.DriveNG)
             {
-                DefaultWorkingMode = UploadsAndDownloads.Model.UploadDownloadWorkingMode.FirmwareDloadBootMode;
+                DefaultWorkingMode = UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadDriveFirmwareGold;
             }
-            else if (trgModel .TargetType == TargetType.SimplIQ)
+            else if (trgModel .TargetType == TargetType.DriveSimpleIQ)
             {
-                DefaultWorkingMode = UploadsAndDownloads.Model.UploadDownloadWorkingMode.FirmwareDloadBootMode_SimplIQ;
+                DefaultWorkingMode = UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq;
             }
             else
             {
@@ -599,7 +596,7 @@ namespace SyreLio.Workspace.Command
             }
 
             UploadsAndDownloads.Model.UploadDownloadWorkingMode DefaultWorkingMode;
-            DefaultWorkingMode = UploadsAndDownloads.Model.UploadDownloadWorkingMode.FoEBootMode;
+            DefaultWorkingMode = UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFoeFirmware;
 
             UploadsAndDownloads.Model.UpDownloadModelBase upDwonMode = new UploadsAndDownloads.Model.UpDownloadFoeModel(DefaultWorkingMode);
 

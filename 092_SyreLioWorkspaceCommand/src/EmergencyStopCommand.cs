@@ -11,6 +11,7 @@ using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 
 using DraleLix.GMAS.MMCLibDotNET;
+using MC_BUFFERED_MODE_ENUM = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 using SyreLio.Communication.GMAS;
 using SyreLio.GmasIEC61131Programming.Helper.Com;
 
@@ -62,7 +63,7 @@ namespace SyreLio.Workspace.Command
 			if(data.TargetModel == null)
 				return;
 
-			if (data.CommunicationEventType == CommunicationEventType.Disconnected)
+			if (data.CommunicationEventType == CommunicationEventType.Disconnect)
 			{
 				// Guarded so a stray disconnect never drives the count below zero.
 				if(_connectedTargets > 0)
@@ -75,7 +76,7 @@ namespace SyreLio.Workspace.Command
 					RaiseCanExecuteChanged();
 				}
 			}
-			else if (data.CommunicationEventType == CommunicationEventType.Connected)
+			else if (data.CommunicationEventType == CommunicationEventType.Connect)
 			{
 				_connectedTargets++;
 				if(_connectedTargets == 1)
@@ -303,7 +304,7 @@ namespace SyreLio.Workspace.Command
 			trg.SendCommand("ST", out answer, CommandTimeout);
 
 
-			if (trg.TargetType == TargetType.P2P || trg.TargetType==TargetType.Library)
+			if (trg.TargetType == TargetType.DriveSimpleIQ || trg.TargetType==TargetType.DriveSimpleIQGMASHost)
           
 				trg.SendCommand("TC=0", out answer,CommandTimeout);
 			else
@@ -392,7 +393,7 @@ namespace SyreLio.Workspace.Command
         /// </summary>
         private void EmergencyStop(GMASNetworkTargetModel trg)
 		{
-			if (trg.DeviceType == DeviceTypeEnum.AXIS)
+			if (trg.DeviceType == DeviceTypeEnum.ds402)
 			{
 				trg.Axis.Stop(MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE);
 			}
@@ -410,7 +411,7 @@ namespace SyreLio.Workspace.Command
 		/// </summary>
 		private void MotorOff(GMASNetworkTargetModel trg)
 		{
-			if (trg.DeviceType == DeviceTypeEnum.AXIS)
+			if (trg.DeviceType == DeviceTypeEnum.ds402)
 			{
 				trg.Axis.PowerOff(MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE);
 			}
@@ -423,9 +424,9 @@ namespace SyreLio.Workspace.Command
 		private bool IsInMotion(GMASNetworkTargetModel trg)
 		{
 			DevicePLCStatus s = (DevicePLCStatus)trg.Axis.ReadStatus();
-			return !(((s & DevicePLCStatus.Motion) == DevicePLCStatus.Motion) ||
-				((s & DevicePLCStatus.Ready) == DevicePLCStatus.Ready) ||
-				((s & DevicePLCStatus.Standstill) == DevicePLCStatus.Standstill));
+			return !(((s & DevicePLCStatus.DISCRETE_MOTION) == DevicePLCStatus.DISCRETE_MOTION) ||
+				((s & DevicePLCStatus.DISABLED) == DevicePLCStatus.DISABLED) ||
+				((s & DevicePLCStatus.STAND_STILL) == DevicePLCStatus.STAND_STILL));
 		}
 		/// <summary>
 		/// Returns true while none of the moving, startup or stopping bits is set; the wait loop

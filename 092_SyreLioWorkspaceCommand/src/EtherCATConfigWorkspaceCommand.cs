@@ -93,7 +93,7 @@ namespace SyreLio.Workspace.Command
             }
 
             // A target with no communication channel cannot be switched to configuration mode.
-            if (commInfo.Type == SenderTypes.NONE)
+            if (commInfo.Type == SenderTypes.Offline)
             {
                 return false;
             }
@@ -223,7 +223,7 @@ namespace SyreLio.Workspace.Command
                 return;
             }
 
-            if (commInfo.Type == SenderTypes.NONE)
+            if (commInfo.Type == SenderTypes.Offline)
             {
                 WaitingDialog.Stop();
                 return;
@@ -301,7 +301,7 @@ namespace SyreLio.Workspace.Command
             int iOperationMode;
 
             var Res = gmasCommunication.GetGMASOperationMode(out iOperationMode, ref gmasError);
-            if (Res == COMMAND_RESULT.COMMAND_RESULT_OK)
+            if (Res == COMMAND_RESULT.COMMAND_OK)
             {
                 // Motors are checked only when the operation mode reads 1; other modes skip the
                 // servo prompts.
@@ -402,12 +402,12 @@ namespace SyreLio.Workspace.Command
             // Error -113 means the controller is already in configuration mode and is treated as
             // success. Error -33 gets one retry after the user forces all motors off.
             Res = gmasCommunication.EnableEthercatConfigMode(ref gmasError);
-            if (Res == COMMAND_RESULT.COMMAND_RESULT_NOT_PROCEED && gmasError.errorID == -113)
+            if (Res == COMMAND_RESULT.OBJECT_RETURNED_ERROR && gmasError.errorID == -113)
             {
                 Log.Error(String.Format("{0}: Already in desired mode ", _maestroTarget));
 
             }
-            else if (Res == COMMAND_RESULT.COMMAND_RESULT_NOT_PROCEED)
+            else if (Res == COMMAND_RESULT.OBJECT_RETURNED_ERROR)
             {
                 if (gmasError.errorID == -33)
                 {
@@ -424,7 +424,7 @@ namespace SyreLio.Workspace.Command
                     gmasError = new GMAS_ERROR();
                     Res = gmasCommunication.EnableEthercatConfigMode(ref gmasError);
 
-                    if (Res == COMMAND_RESULT.COMMAND_RESULT_NOT_PROCEED)
+                    if (Res == COMMAND_RESULT.OBJECT_RETURNED_ERROR)
                     {
                         if (gmasError.errorID == -33)
                         {
@@ -464,7 +464,7 @@ namespace SyreLio.Workspace.Command
                     return;
                 }
             }
-            else if (Res == COMMAND_RESULT.COMMAND_RESULT_FAILURE)
+            else if (Res == COMMAND_RESULT.LIBRARY_ERROR)
             {
                 Log.Error(String.Format("{0}: EnableEthercatConfigMode returns NOT_PROCEED", _maestroTarget));
             }
@@ -606,7 +606,7 @@ namespace SyreLio.Workspace.Command
                 return false;
             }
 
-            if (maestroTarget.CommunicationInfo.Type == SenderTypes.NONE)
+            if (maestroTarget.CommunicationInfo.Type == SenderTypes.Offline)
             {
                 return false;
             }

@@ -70,7 +70,7 @@ namespace SyreLio.Workspace.Command
             // This queries the controller each time CanExecute is evaluated, so a failed query
             // simply leaves the command disabled.
             Communication.Base.COMMAND_RESULT result = communication.GetGMASOperationMode(out opMode, ref error);
-            if (result == Communication.Base.COMMAND_RESULT.OKAY)
+            if (result == Communication.Base.COMMAND_RESULT.COMMAND_OK)
             {
                 // Enabled only when the controller reports mode 0; the cached IsOperationalMode
                 // flag is also forced to true so it matches that reading.

@@ -9,7 +9,6 @@ using SyreLio.Core.Base.Collections;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Workspace.Model.Workspace;
 using SyreLio.Workspace.Model.WorkspaceTree;
 
 
@@ -50,7 +49,7 @@ namespace SyreLio.Workspace.Command
                 else if(IsOneOfTheGateWaysConnected(tm))
                     return false;
             }
-            else if ((tm.TargetType == TargetType.Motor)||(tm.TargetType == TargetType.Servo_Motor))
+            else if ((tm.TargetType == TargetType.DriveNG)||(tm.TargetType == TargetType.DriveSimpleIQ))
             {
                 if (tm.Connected)
                     return false;
@@ -66,7 +65,7 @@ namespace SyreLio.Workspace.Command
 
             // A CAN network Maestro depends only on its parent's connection and skips the
             // remaining rules.
-            if (tm.TargetType == TargetType.GMAS_CAN_NetworkMaestro)
+            if (tm.TargetType == TargetType.DriveIOGMASNetwork)
             {
                 return !parent.Target.Connected;
             }
@@ -74,7 +73,7 @@ namespace SyreLio.Workspace.Command
 
 		// Under an EtherCAT Maestro only virtual devices and virtual axes may be removed, whether
 		// or not the parent is connected.
-		if(parent.Target.IsEthercatMaestro()&& tm.TargetType != TargetType.GMAS_Virtual && IsVirtualAxis(tm) == false)
+		if(parent.Target.IsEthercatMaestro()&& tm.TargetType != TargetType.Group && IsVirtualAxis(tm) == false)
 			return false;
                
             if (parent.Target.Connected && IsVirtualAxis(tm))
@@ -83,7 +82,7 @@ namespace SyreLio.Workspace.Command
             if (parent.Target.IsCanMaestro() && parent.Target.Connected)
                 return false;
 
-			if (tm.TargetType == TargetType.GMAS_Virtual && parent.Connected == true)
+			if (tm.TargetType == TargetType.Group && parent.Connected == true)
 				return false;
 				
             return true;
@@ -143,7 +142,7 @@ namespace SyreLio.Workspace.Command
 
         private bool IsVirtualAxis(TargetModel trg)
         {
-			     return trg.Parameters.Nnc == NNC.Virtual;
+			     return trg.Parameters.Nnc == NNC.Vdm;
         }
         #endregion
 

@@ -45,7 +45,7 @@ namespace SyreLio.Workspace.Command
 
             // Only maestros whose version is at or above the new configuration file format version
             // support this reset.
-            return maestro.GetComparableVersion() >= Strings.NotationConventions.GmasNewConfigFileFormatVersion;           
+            return maestro.GetComparableVersion() >= Core.Base.Strings.NotationConventions.GmasNewConfigFileFormatVersion;           
         }
 
 

@@ -135,38 +135,38 @@ namespace SyreLio.Workspace.Command
         {
             switch (uploadDownloadWorkingMode)
             {
-                case UploadDownloadWorkingMode.DownloadSingleActionDrive:
-                case UploadDownloadWorkingMode.DownloadMultiActionDrive:
-                case UploadDownloadWorkingMode.DownloadMultiActionDriveClear:
-                case UploadDownloadWorkingMode.DownloadBinParametersToDrive:
-                case UploadDownloadWorkingMode.UploadBinParametersFromDriveEnforced:
-                    return GetTargetsCollectionByType(TargetType.DriveSerial, TargetType.DriveCan, TargetType.DriveGold, TargetType.DriveP);
-                case UploadDownloadWorkingMode.DownloadMultiActionAnyDrive:
+                case UploadDownloadWorkingMode.DownloadGmasUserFile:
+                case UploadDownloadWorkingMode.DownloadGmasParameters:
+                case UploadDownloadWorkingMode.DownloadGmasFirmware:
+                case UploadDownloadWorkingMode.UploadGmasParameters:
+                case UploadDownloadWorkingMode.UploadGmasUserFile:
+                    return GetTargetsCollectionByType(TargetType.GMAS, TargetType.GMASCAN, TargetType.PMAS, TargetType.PMASCAN);
+                case UploadDownloadWorkingMode.DownloadDrivePal:
                     // Only Maestro or Drive targets count, and only when they are reached over one
                     // of these communication links.
-                    var targes = new TargetType[] { TargetType.Maestro, TargetType.Drive };
-                    var commTypes = new SenderTypes[] { SenderTypes.Serial, SenderTypes.Ethercat, SenderTypes.EasWebClient, SenderTypes.CANopen };
+                    var targes = new TargetType[] { TargetType.DriveNG, TargetType.DriveNGGMASHost };
+                    var commTypes = new SenderTypes[] { SenderTypes.SerialSinglePeer, SenderTypes.IPSingleGw, SenderTypes.IPSinglePeer, SenderTypes.USBSinglePeer };
                     return GetTargetsCollectionByCommType(targes, commTypes);
-                case UploadDownloadWorkingMode.DownloadMultiActionDriveEASStudio:
+                case UploadDownloadWorkingMode.DownloadDriveFirmwareGold:
                     return GetTargetsDownloadDriveFirmwareGoldAndPlatinum();
-                case UploadDownloadWorkingMode.DownloadMultiActionAnyMaestro:
-                    commTypes = new SenderTypes[] { SenderTypes.Ethercat, SenderTypes.Qepcix, SenderTypes.EasWebClient };
-                    return GetTargetsCollectionByCommType(new TargetType[] { TargetType.GoldMaestro, TargetType.PlatinumMaestro }, commTypes);
-                case UploadDownloadWorkingMode.UploadSingleActionFoeFromProduct:
-                case UploadDownloadWorkingMode.FoeDownloadDriveAndMaestro:
+                case UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq:
+                    commTypes = new SenderTypes[] { SenderTypes.IPSingleGw, SenderTypes.SerialSinglePeer, SenderTypes.IPSinglePeer };
+                    return GetTargetsCollectionByCommType(new TargetType[] { TargetType.DriveSimpleIQ, TargetType.DriveSimpleIQGMASHost }, commTypes);
+                case UploadDownloadWorkingMode.DownloadFoeFirmware:
+                case UploadDownloadWorkingMode.DownloadFoePal:
                     return GetDriveGoldNetworkAndGmasParentTargetsCollection();
-                case UploadDownloadWorkingMode.DownloadBinParameterToDriveSkipAutoExchangeVariables:
-                case UploadDownloadWorkingMode.UploadBinParametersToDriveQuickParametersLoad:
-                case UploadDownloadWorkingMode.UploadBinParametersFromDriveSkipAutoExchangeVariables:
-                case UploadDownloadWorkingMode.UploadBinParametersFromDriveEnforcedSkipAutoExchangeVariables:
-                case UploadDownloadWorkingMode.DownloadBinParametersToDrvieQuickParametersLoad:
-                    return GetTargetsCollectionByType(TargetType.Maestro, TargetType.Drive);
-                case UploadDownloadWorkingMode.DownloadBinParametersToDriveEnforceSkipAutoExchangeVariables:
-                case UploadDownloadWorkingMode.DownloadMultiActionDriveDebug:
-                case UploadDownloadWorkingMode.UploadBinParametersFromDrive:
-                case UploadDownloadWorkingMode.UploadBinParametersToDriveQuickParametersLoadSkipAutoExchangeVariables:
-                case UploadDownloadWorkingMode.DownloadBinParametersToDriveQuickParametersLoadSkipAutoExchangeVariables:
-                    return GetTargetsCollectionByType(TargetType.GoldMaestro, TargetType.PlatinumMaestro);
+                case UploadDownloadWorkingMode.DowloadDriveParametersTextualGold:
+                case UploadDownloadWorkingMode.DowloadDriveParametersBinaryGold:
+                case UploadDownloadWorkingMode.UploadDriveParametersTextualGold:
+                case UploadDownloadWorkingMode.UploadDriveParametersBinaryGold:
+                case UploadDownloadWorkingMode.UploadDrivePersonalityGold:
+                    return GetTargetsCollectionByType(TargetType.DriveNG, TargetType.DriveNGGMASHost);
+                case UploadDownloadWorkingMode.DowloadDriveParametersTextualSimpliq:
+                case UploadDownloadWorkingMode.DowloadDriveParametersBinarySmpliq:
+                case UploadDownloadWorkingMode.UploadDriveParametersTextualSimpliq:
+                case UploadDownloadWorkingMode.UploadDriveParametersBinarySimpliq:
+                case UploadDownloadWorkingMode.UploadDrivePersonalitySimpliq:
+                    return GetTargetsCollectionByType(TargetType.DriveSimpleIQ, TargetType.DriveSimpleIQGMASHost);
                 default: return null;
             }
         }
@@ -178,8 +178,8 @@ namespace SyreLio.Workspace.Command
         /// </summary>
         private TargetModelsCollection GetTargetsDownloadDriveFirmwareGoldAndPlatinum()
         {
-            var types = new TargetType[] { TargetType.Maestro, TargetType.Drive };
-            var commTypes = new SenderTypes[] { SenderTypes.Serial, SenderTypes.Ethercat, SenderTypes.EasWebClient, SenderTypes.CANopen };
+            var types = new TargetType[] { TargetType.DriveNG, TargetType.DriveNGGMASHost };
+            var commTypes = new SenderTypes[] { SenderTypes.SerialSinglePeer, SenderTypes.IPSingleGw, SenderTypes.IPSinglePeer, SenderTypes.USBSinglePeer };
             var runtimeTargetModels = new TargetModelsCollection();
             var targets = MainModel.Instance.Workspace.Targets;
             foreach (TargetModel target in targets)
@@ -195,7 +195,7 @@ namespace SyreLio.Workspace.Command
                         // This is a second route into the list for targets that fail the type and
                         // link test above.
                         var singleAxisTargetModel = target as SingleAxisTargetModel;
-                        if (singleAxisTargetModel != null && PersonalityUtils.GetTargetDeviceType(singleAxisTargetModel) == DeviceType.DotNet_PlatinumMaestro && target.CommunicationInfo.Type == SenderTypes.GmasUsb)
+                        if (singleAxisTargetModel != null && PersonalityUtils.GetTargetDeviceType(singleAxisTargetModel) == DeviceType.DotNet_PlatinumMaestro && target.CommunicationInfo.Type == SenderTypes.USBSinglePeer)
                         {
                             runtimeTargetModels.Add(target);
                         }
@@ -293,7 +293,7 @@ namespace SyreLio.Workspace.Command
                 foreach (TargetModel child in children)
                 {
                     // Only GMAS network nodes count, and those whose NNC is Slave are excluded.
-                    if (child.TargetType != TargetType.GmasNetworkNode || child.Parameters.Nnc == NNC.Slave)
+                    if (child.TargetType != TargetType.DriveNGGMASNetwork || child.Parameters.Nnc == NNC.External)
                     {
                         continue;
                     }
@@ -319,7 +319,7 @@ namespace SyreLio.Workspace.Command
         {
             switch (uploadDownloadWorkingMode)
             {
-                case UploadDownloadWorkingMode.DownloadSingleActionDrive:
+                case UploadDownloadWorkingMode.DownloadGmasUserFile:
                     return "Maestro";
                 default: return null;
 
@@ -334,81 +334,81 @@ namespace SyreLio.Workspace.Command
         {
             switch (uploadDownloadWorkingMode)
             {
-                case UploadDownloadWorkingMode.DownloadSingleActionDrive:
-                case UploadDownloadWorkingMode.DownloadBinParametersToDrive:
-                case UploadDownloadWorkingMode.DownloadMultiActionDrive:
-                case UploadDownloadWorkingMode.DownloadBinParametersToDrvieQuickParametersLoad:
-                case UploadDownloadWorkingMode.DownloadBinParametersToDriveQuickParametersLoadSkipAutoExchangeVariables:
+                case UploadDownloadWorkingMode.DownloadGmasUserFile:
+                case UploadDownloadWorkingMode.UploadGmasParameters:
+                case UploadDownloadWorkingMode.DownloadGmasParameters:
+                case UploadDownloadWorkingMode.UploadDrivePersonalityGold:
+                case UploadDownloadWorkingMode.UploadDrivePersonalitySimpliq:
 
                     model = new UpDownloadModelBase(uploadDownloadWorkingMode);
                     viewModel = new SingleActionViewModel();
                     return new SingleActionControl();
 
-                case UploadDownloadWorkingMode.DownloadMultiActionDriveClear:
-                case UploadDownloadWorkingMode.DownloadMultiActionDriveEASStudio:
-                case UploadDownloadWorkingMode.DownloadMultiActionAnyMaestro:
+                case UploadDownloadWorkingMode.DownloadGmasFirmware:
+                case UploadDownloadWorkingMode.DownloadDriveFirmwareGold:
+                case UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq:
 
                     model = new UpDownloadModelBase(uploadDownloadWorkingMode);
                     viewModel = new MultiActionViewModel();
                     return new MultiActionControl();
 
-                case UploadDownloadWorkingMode.UploadBinParametersFromDriveEnforced:
+                case UploadDownloadWorkingMode.UploadGmasUserFile:
 
                     model = new UpDownloadModelBase(uploadDownloadWorkingMode);
                     viewModel = new SingleActionUploadGmasUserFileViewModel();
                     return new UploadGmasUserFileControl();
 
-                case UploadDownloadWorkingMode.UploadSingleActionFoeFromProduct:
-                case UploadDownloadWorkingMode.FoeDownloadDriveAndMaestro:
+                case UploadDownloadWorkingMode.DownloadFoeFirmware:
+                case UploadDownloadWorkingMode.DownloadFoePal:
 
                     // FoE modes use the FoE model subtype rather than the base model.
                     model = new UpDownloadFoeModel(uploadDownloadWorkingMode);
                     viewModel = new FoeActionViewModel();
                     return new FoeActionControl();
 
-                case UploadDownloadWorkingMode.DownloadMultiActionAnyDrive:
+                case UploadDownloadWorkingMode.DownloadDrivePal:
 
                     model = new UpDownloadPalUsbModel(uploadDownloadWorkingMode);
                     viewModel = new MultiActionDownloadPalUsbViewModel();
                     return new DownloadDrivePalUsbControl();
 
-                case UploadDownloadWorkingMode.UploadBinParametersFromDrive:
+                case UploadDownloadWorkingMode.UploadDriveParametersTextualSimpliq:
 
                     model = new UpDownloadModelBase(uploadDownloadWorkingMode);
                     // This mode uses the same view model and control as the
                     // SkipAutoExchangeVariables upload below, but with the Drive device type
                     // instead of the GMAS Maestro one.
-                    viewModel = new SingleActionUploadParametersTxtViewModel(DeviceType.DotNet_Drive);
+                    viewModel = new SingleActionUploadParametersTxtViewModel(DeviceType.SimpleIQ);
                     var singleActionViewModel = viewModel as SingleActionUploadParametersTxtViewModel;
                     // The filter control is built on the view model's own filtersViewModel, so the
                     // filters and the upload share the same state.
                     UploadTxtParametersFilterControl tempFiltersControl2 = new UploadTxtParametersFilterControl(singleActionViewModel.filtersViewModel);
                     return new SingleActionUploadParametersTxtControl(tempFiltersControl2);
 
-                case UploadDownloadWorkingMode.UploadBinParametersFromDriveSkipAutoExchangeVariables:
+                case UploadDownloadWorkingMode.UploadDriveParametersTextualGold:
 
                     model = new UpDownloadModelBase(uploadDownloadWorkingMode);
-                    viewModel = new SingleActionUploadParametersTxtViewModel(DeviceType.DotNet_GMAS_Maestro);
+                    viewModel = new SingleActionUploadParametersTxtViewModel(DeviceType.Gold);
                     var singleActionViewModel1 = viewModel as SingleActionUploadParametersTxtViewModel;
                     UploadTxtParametersFilterControl tempFiltersControl1 = new UploadTxtParametersFilterControl(singleActionViewModel1.filtersViewModel);
                     return new SingleActionUploadParametersTxtControl(tempFiltersControl1);
 
-                case UploadDownloadWorkingMode.UploadBinParametersFromDriveEnforcedSkipAutoExchangeVariables:
-                case UploadDownloadWorkingMode.UploadBinParametersToDriveQuickParametersLoadSkipAutoExchangeVariables:
+                case UploadDownloadWorkingMode.UploadDriveParametersBinaryGold:
+                case UploadDownloadWorkingMode.UploadDriveParametersBinarySimpliq:
 
                     model = new UpDownloadModelBase(uploadDownloadWorkingMode);
                     viewModel = new SingleActionUploadParametersViewModel(DeviceType.DotNet_GMAS_Maestro);
                     return new SingleActionUploadParametersBinControl();
 
-                case UploadDownloadWorkingMode.UploadBinParametersToDriveQuickParametersLoad:
-                case UploadDownloadWorkingMode.DownloadMultiActionDriveDebug:
+                case UploadDownloadWorkingMode.DowloadDriveParametersBinaryGold:
+                case UploadDownloadWorkingMode.DowloadDriveParametersBinarySmpliq:
 
                     model = new UpDownloadModelBase(uploadDownloadWorkingMode);
                     viewModel = new MultiActionDownloadParametersViewModel();
                     return new MultiActionDownloadBinParametersControl();
 
-                case UploadDownloadWorkingMode.DownloadBinParameterToDriveSkipAutoExchangeVariables:
-                case UploadDownloadWorkingMode.DownloadBinParametersToDriveEnforceSkipAutoExchangeVariables:
+                case UploadDownloadWorkingMode.DowloadDriveParametersTextualGold:
+                case UploadDownloadWorkingMode.DowloadDriveParametersTextualSimpliq:
 
                     // Text parameter downloads use the dedicated text-parameters model subtype.
                     model = new UpDownloadDwonloadTxtParametersModel(uploadDownloadWorkingMode);

@@ -16,9 +16,10 @@ using SyreLio.UploadsAndDownloads.Model;
 
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.Core.UI.Logger;
 
 using SyreLio.Controls.Model;
+using SyreLio.Controller.Action;
+using SyreLio.Workspace.Action;
 
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
@@ -107,7 +108,7 @@ namespace SyreLio.Workspace.Command
                     DeviceErrorMessage errorMessage;
 
                     // A failed state check is only logged; the download is still attempted.
-                    if (!GMASStateVerification.CheckMaestroStateUtil(_maestroTarget, out passVerification, out errorMessage, new VerificationStates[] { VerificationStates.Connected, VerificationStates.NotRunning }))
+                    if (!GMASStateVerification.CheckMaestroStateUtil(_maestroTarget, out passVerification, out errorMessage, new VerificationStates[] { VerificationStates.AxesMotorIsOff, VerificationStates.GMASIECRuntimeIsNotRunning }))
                         Log.Error("GMASStateVerification faild.. trying to continue");
 
                     // Set before the worker starts so the wait loop below cannot see false before
@@ -169,6 +170,31 @@ namespace SyreLio.Workspace.Command
             return (Path.Combine(res, "Resources"));
         }
 
+        /// <summary>
+        /// Downloads the resource file of the target's Resources folder to the Maestro through
+        /// DownloadMaestroResourceAction; the model's status events end the wait in Execute.
+        /// </summary>
+        private void downloadEmptyResourceFile_DoWork(object sender, DoWorkEventArgs e)
+        {
+            _upDownloadModel = new UpDownloadModel()
+            {
+                Target = _maestroTarget,
+                Path = GetPathFolderGMASResource(_maestroTarget)
+            };
+            SubscribeDownlodEvents();
+            _maestroTarget.DisablePollingThreads = true;
+            try
+            {
+                var downloadAction = ActionsRepository.Instance.GetIAction(typeof(DownloadMaestroResourceAction)) as IActionBaseExt<UpDownloadModel>;
+                downloadAction.Execute(_upDownloadModel);
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Exception = " + ex);
+                _upDownloadModel.Status = UpDownloadStaus.Failure;
+            }
+        }
+
         private bool? IsGmasEtherCAT(MaestroTargetModel maestro)
         {
             try
@@ -225,8 +251,8 @@ namespace SyreLio.Workspace.Command
         }
 
         /// <summary>
-        /// Handles failure, exit and cancel. It leaves _endDownload unchanged, so only a success
-        /// event ends the wait loops in Execute.
+        /// Handles failure, exit and cancel; like a success it ends the wait loops in Execute,
+        /// which then disconnect the Maestro since _isSucceeded is false.
         /// </summary>
         private void HandleFailedDownloadEvents()
         {
@@ -237,6 +263,8 @@ namespace SyreLio.Workspace.Command
             _maestroTarget.DisablePollingThreads = false;
             // Detaches the handlers so a later run does not receive these events twice.
             UnsubscribeDownlodEvents();
+
+            _endDownload = false;
         }
         
         private void HandleFinishDownloadEvents()

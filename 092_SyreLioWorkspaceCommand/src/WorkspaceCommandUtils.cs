@@ -24,7 +24,7 @@ namespace SyreLio.Workspace.Command
             {
                 // Chain and Server nodes are checked on their parent node, which carries the
                 // Maestro target; other nodes are checked on themselves.
-                if (nodeModel.NodeType == Core.UI.Tree.TreeNodeType.Chain || nodeModel.NodeType == Core.UI.Tree.TreeNodeType.Server)
+                if (nodeModel.NodeType == Core.UI.Tree.TreeNodeType.EtherCATNetwork || nodeModel.NodeType == Core.UI.Tree.TreeNodeType.CANNetwork)
                 {
                     if (nodeModel.ParentNode != null)
                     {
@@ -75,14 +75,14 @@ namespace SyreLio.Workspace.Command
             // false unless it is added here.
             switch (target.TargetType)
             {
-                case TargetType.LocalMaestro:
-                case TargetType.RemoteMaestro:
-                case TargetType.ControlSuite:
-                case TargetType.Studio:
-                case TargetType.RemoteMaestroIntegrated:
-                case TargetType.Maestro2:
-                case TargetType.SimNoDriveMaestro:
-                case TargetType.SimDriveMaestro:
+                case TargetType.GMAS:
+                case TargetType.GMASCAN:
+                case TargetType.PMAS:
+                case TargetType.PMASCAN:
+                case TargetType.DriveNG:
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveNGGMASHost:
+                case TargetType.DriveSimpleIQGMASHost:
                     return true;
 
                 default:
@@ -109,7 +109,7 @@ namespace SyreLio.Workspace.Command
                 return null;
             }
 
-            if (parentNode.NodeType == Core.UI.Tree.TreeNodeType.Gmas)
+            if (parentNode.NodeType == Core.UI.Tree.TreeNodeType.GMAS)
             {
                 return parentNode;
             }

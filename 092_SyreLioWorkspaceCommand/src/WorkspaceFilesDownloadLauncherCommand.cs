@@ -6,7 +6,6 @@ using SyreLio.Activity.Model;
 using SyreLio.Core.Model;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.Core.UI.Logger;
 using SyreLio.Core.UI.WPF.TreeWithPages;
 using SyreLio.Settings.Model;
 using SyreLio.Settings.Model.ToolSettings;
@@ -49,7 +48,7 @@ namespace SyreLio.Workspace.Command
             
             UploadDownloadWorkingMode mode = uploadOrDownloadMode.Value;
             
-            if (mode == UploadDownloadWorkingMode.ExportEnvironmentOperation)
+            if (mode == UploadDownloadWorkingMode.WorkspaceFilesDownloadExport)
             {
                 string toolSettingsID = WorkspaceFilesDownloadToolSettingsModel.SettingsID;
                 WorkspaceFilesDownloadToolSettingsModel toolSettings = null;
@@ -100,7 +99,7 @@ namespace SyreLio.Workspace.Command
 
             WorkspaceFilesDownloadViewModel vm = new WorkspaceFilesDownloadViewModel();
 
-            if (mode == UploadDownloadWorkingMode.ImportEnvironmentOperation)
+            if (mode == UploadDownloadWorkingMode.WorkspaceFilesDownloadImport)
             {
                 var dlg = new ImportEnvironmentDialogVM();
                 dlg.ZipFilePath = (vm.SettingsModel as WorkspaceFilesDownloadToolSettingsModel).ExportImportFolder;
@@ -134,7 +133,7 @@ namespace SyreLio.Workspace.Command
 
             vm.InitializeTree();
 
-            if (mode == UploadDownloadWorkingMode.UploadModeOperation)
+            if (mode == UploadDownloadWorkingMode.WorkspaceFilesDownloadDownload)
             {
                 // Selects the page named "DownloadPage"; FirstOrDefault leaves CurrentPage null if
                 // no page has that name.

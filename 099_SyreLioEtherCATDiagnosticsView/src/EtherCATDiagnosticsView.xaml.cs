@@ -30,6 +30,15 @@ namespace SyreLio.EtherCATDiagnostics.View
                 // Only a null DataContext yields null.
                 return this.DataContext != null ? (this.DataContext as EtherCatDiagnosticsViewModel).ToolModel : null;
             }
+
+            set
+            {
+                // While there is no DataContext, an assigned value is dropped.
+                if (this.DataContext != null)
+                {
+                    (this.DataContext as EtherCatDiagnosticsViewModel).ToolModel = value;
+                }
+            }
         }
 
         /// <summary>

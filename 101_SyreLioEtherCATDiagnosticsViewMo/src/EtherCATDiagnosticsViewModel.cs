@@ -172,8 +172,8 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 selection.IsMultiSelect = false;
                 TreeNodeSelectionFilter filter = new TreeNodeSelectionFilter();
                 filter.AllowedTypes = new List<TreeNodeType>();
-                filter.AllowedTypes.Add(TreeNodeType.MaestroTargetNode);
-                filter.AllowedTypes.Add(TreeNodeType.SlaveNode);
+                filter.AllowedTypes.Add(TreeNodeType.GMAS);
+                filter.AllowedTypes.Add(TreeNodeType.EtherCATNetworkDrive);
                 // The tree's context menu comes from the first tree context menu group of the tool
                 // model.
                 EtherCatDiagnosticsTreeModel.ContextMenuList = new ObservableCollection<MenuItemModel>(toolModel.TreeContextMenus[0].Items);
@@ -457,7 +457,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 SelectedTreeNodeType = selectedTreeNode.NodeType;
 
                 var etherCATTreeNodeModel = selectedTreeNode as EtherCATTreeNodeModel;
-                if (SelectedTreeNodeType == TreeNodeType.MaestroTargetNode)
+                if (SelectedTreeNodeType == TreeNodeType.GMAS)
                 {
                     toolModel.SelectedTarget = etherCATTreeNodeModel.Target;
 
@@ -477,7 +477,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                     }
                     SlaveVisability = false;
                 }
-                else if (SelectedTreeNodeType == TreeNodeType.SlaveNode)
+                else if (SelectedTreeNodeType == TreeNodeType.EtherCATNetworkDrive)
                 {
                     // The tool model always points at the owning target, even when a slave node is
                     // selected.
@@ -837,7 +837,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
             {
                 MasterVM.InitializeProcessImageGrid();
                 // The slave process image grid is rebuilt only while a slave node is selected.
-                if (SelectedTreeNodeType == TreeNodeType.SlaveNode)
+                if (SelectedTreeNodeType == TreeNodeType.EtherCATNetworkDrive)
                 {
                     SlaveVM.InitializeProcessImageGrid();
                 }
@@ -1278,10 +1278,10 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
 
                 switch (data.CommunicationEventType)
                 {
-                    case CommunicationEventType.Connected:
+                    case CommunicationEventType.Connect:
                         OnTargetConnectedEvent(data.TargetModel);
                         break;
-                    case CommunicationEventType.Disconnected:
+                    case CommunicationEventType.Disconnect:
                         OnTargetDisconnectedEvent(data.TargetModel);
                         break;
                     // A finished transfer is handled like a disconnect, clearing live diagnostics
@@ -1314,14 +1314,14 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 if (toolModel.Visible)
                 {
 
-                    if (SelectedTreeNodeType == TreeNodeType.SlaveNode)
+                    if (SelectedTreeNodeType == TreeNodeType.EtherCATNetworkDrive)
                     {
                         SlaveVM.UpdateParmeters();
                     }
 
                     MasterVM.SetAllSlaveInforamtion();
                     
-                    EtherCatDiagnosticsTreeModel.UpdateTargetState(targetModel.Name, TreeEtherCATState.Connected);
+                    EtherCatDiagnosticsTreeModel.UpdateTargetState(targetModel.Name, TreeEtherCATState.Enable);
 
                     var target = targetModel as MaestroTargetModel;
                     if (target == null)
@@ -1363,12 +1363,12 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 Log.Debug(string.Format("Target {0} Disconnected ", TargetModel.Name));
                 if (toolModel.Visible)
                 {
-                    if (SelectedTreeNodeType == TreeNodeType.SlaveNode)
+                    if (SelectedTreeNodeType == TreeNodeType.EtherCATNetworkDrive)
                     {
                         SlaveVM.CleanParmeters();
                     }
                     MasterVM.CleanSlaveInforamtion();
-                    EtherCatDiagnosticsTreeModel.UpdateTargetState(TargetModel.Name, TreeEtherCATState.Disconnected);
+                    EtherCatDiagnosticsTreeModel.UpdateTargetState(TargetModel.Name, TreeEtherCATState.Disconnect);
 
                 }
                 // The diagnostic info is reset even when the view is hidden, so stale data is not

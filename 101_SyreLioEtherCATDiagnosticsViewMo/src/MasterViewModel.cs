@@ -493,8 +493,8 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 {
                     return GetState(MasterModel.MasterState);
                 }
-                // Unknown is shown when no master model is set.
-                return EtherCATState.Unknown;
+                // NONE is shown when no master model is set.
+                return EtherCATState.NONE;
             }
         }
 

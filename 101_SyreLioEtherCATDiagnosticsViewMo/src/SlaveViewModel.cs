@@ -1,5 +1,4 @@
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
-using SyreLio.Core.UI.PropertyGrid;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.EtherCATDiagnostics.Action;
 using SyreLio.EtherCATDiagnostics.Model;
@@ -143,7 +142,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                                                if (SlaveModel != null && SlaveModel.DiagnosticBuff != null && SlaveModel.DiagnosticBuff.Length >= 32)
                                                {
                                                    GeneralDiagnostic.ECATProcessingUnitError.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ECATProcessingUnitError, SlaveModel.DiagnosticBuff));
-                                                   GeneralDiagnostic.PDIErrorCounter.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PDIError, SlaveModel.DiagnosticBuff));
+                                                   GeneralDiagnostic.PDIErrorCounter.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PDIErrorCounter, SlaveModel.DiagnosticBuff));
                                                }
                                                OnPropertyChanged("GeneralDiagnosticPropertyList");
                                                #endregion
@@ -213,43 +212,43 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 DispatchService.Invoke(() =>
                                            {
 
-                                               if ((byte)PortA.RxErrors.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.RxErrorA, SlaveModel.DiagnosticBuff))
+                                               if ((byte)PortA.RxErrors.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_RxErrors, SlaveModel.DiagnosticBuff))
                                                {
-                                                   PortA.RxErrors.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.RxErrorA, SlaveModel.DiagnosticBuff));
+                                                   PortA.RxErrors.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_RxErrors, SlaveModel.DiagnosticBuff));
                                                }
 
-                                               if ((byte)PortA.LostLinks.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.LostLinkA, SlaveModel.DiagnosticBuff))
+                                               if ((byte)PortA.LostLinks.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_LostLinks, SlaveModel.DiagnosticBuff))
                                                {
-                                                   PortA.LostLinks.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.LostLinkA, SlaveModel.DiagnosticBuff));
+                                                   PortA.LostLinks.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_LostLinks, SlaveModel.DiagnosticBuff));
                                                }
 
-                                               if ((byte)PortA.InvalidFrames.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.InvalidFramesA, SlaveModel.DiagnosticBuff))
+                                               if ((byte)PortA.InvalidFrames.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_InvalidFrames, SlaveModel.DiagnosticBuff))
                                                {
-                                                   PortA.InvalidFrames.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.InvalidFramesA, SlaveModel.DiagnosticBuff));
+                                                   PortA.InvalidFrames.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_InvalidFrames, SlaveModel.DiagnosticBuff));
                                                }
 
-                                               if ((byte)PortA.ForwardedRXError.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ForwardedRXErrorA, SlaveModel.DiagnosticBuff))
+                                               if ((byte)PortA.ForwardedRXError.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_ForwardedRXError, SlaveModel.DiagnosticBuff))
                                                {
-                                                   PortA.ForwardedRXError.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ForwardedRXErrorA, SlaveModel.DiagnosticBuff));
+                                                   PortA.ForwardedRXError.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_ForwardedRXError, SlaveModel.DiagnosticBuff));
                                                }
 
-                                               if ((byte)PortB.RxErrors.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.RxErrorB, SlaveModel.DiagnosticBuff))
+                                               if ((byte)PortB.RxErrors.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_RxErrors, SlaveModel.DiagnosticBuff))
                                                {
-                                                   PortB.RxErrors.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.RxErrorB, SlaveModel.DiagnosticBuff));
+                                                   PortB.RxErrors.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_RxErrors, SlaveModel.DiagnosticBuff));
                                                }
-                                               if ((byte)PortB.LostLinks.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.LostLinkB, SlaveModel.DiagnosticBuff))
+                                               if ((byte)PortB.LostLinks.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_LostLinks, SlaveModel.DiagnosticBuff))
                                                {
-                                                   PortB.LostLinks.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.LostLinkB, SlaveModel.DiagnosticBuff));
-                                               }
-
-                                               if ((byte)PortB.InvalidFrames.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.InvalidFramesB, SlaveModel.DiagnosticBuff))
-                                               {
-                                                   PortB.InvalidFrames.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.InvalidFramesB, SlaveModel.DiagnosticBuff));
+                                                   PortB.LostLinks.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_LostLinks, SlaveModel.DiagnosticBuff));
                                                }
 
-                                               if ((byte)PortB.ForwardedRXError.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ForwardedRXErrorB, SlaveModel.DiagnosticBuff))
+                                               if ((byte)PortB.InvalidFrames.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_InvalidFrames, SlaveModel.DiagnosticBuff))
                                                {
-                                                   PortB.ForwardedRXError.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.ForwardedRXErrorB, SlaveModel.DiagnosticBuff));
+                                                   PortB.InvalidFrames.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_InvalidFrames, SlaveModel.DiagnosticBuff));
+                                               }
+
+                                               if ((byte)PortB.ForwardedRXError.GetValue() != EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_ForwardedRXError, SlaveModel.DiagnosticBuff))
+                                               {
+                                                   PortB.ForwardedRXError.SetValue(EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_ForwardedRXError, SlaveModel.DiagnosticBuff));
                                                }
                                                OnPropertyChanged("PortDiagnosticAPropertyList");
                                                OnPropertyChanged("PortDiagnosticBPropertyList");
@@ -346,7 +345,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                                                        InOutput = Properties.Resources.Input
                                                    };
             // First level of children - input-output variable 
-            GetTable(inputsList.Children, InOutputType.input);
+            GetTable(inputsList.Children, InOutputType.Input);
             inputsList.Header = Properties.Resources.Input_variables_;
             List.Add(inputsList);
 
@@ -356,7 +355,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                                                         Children = new List<HierarchyProcessImage>(),
                                                         InOutput = Properties.Resources.Output
                                                     };
-            GetTable(outputsList.Children, InOutputType.output);
+            GetTable(outputsList.Children, InOutputType.Output);
             outputsList.Header = Properties.Resources.Output_variables;
             List.Add(outputsList);
 
@@ -394,7 +393,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
             {
                 return;
             }
-            if (inOutput == InOutputType.input)
+            if (inOutput == InOutputType.Input)
             {
                 // Set the Input parameters
                 if (slave.InputList != null)
@@ -404,7 +403,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                         var slaveChildren = new HierarchyProcessImage
                         {
                             Header = child.Name
-                            , InOutput = InOutputType.input.ToString()
+                            , InOutput = InOutputType.Input.ToString()
                             , SlaveTargetModel = SlaveModel.TargetModel
                             , Pi = child
                             , Editable = false
@@ -413,7 +412,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                     }
                 }
             }
-            else if (inOutput == InOutputType.output)
+            else if (inOutput == InOutputType.Output)
             {
                 if (slave.OutputList != null)
                 {
@@ -424,7 +423,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                         var slaveChildren = new HierarchyProcessImage
                         {
                             Header = child.Name,
-                            InOutput = InOutputType.output.ToString(),
+                            InOutput = InOutputType.Output.ToString(),
                             SlaveTargetModel = SlaveModel.TargetModel,
                             Pi = child
                         };

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using SyreLio.EtherCATConfig.Model;
 using SyreLio.EtherCATConfig.ViewModel;
 using SyreLio.EtherCATConfig.ViewModel.EtherCATTree;
-using SyreLio.View.Model.WPFTreeViewModel;
+using SyreLio.Controls.ViewModel;
 
 namespace SyreLio.EtherCATConfig.View.Helpers
 {

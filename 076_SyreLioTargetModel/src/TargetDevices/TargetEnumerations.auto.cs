@@ -15,6 +15,8 @@ namespace SyreLio.Target.Model.TargetDevices
 		ds301,
 		Offline,
 		Unknown,
-		Servostar
+		Servostar,
+		Raven,
+		Etherlink
 	}
 }

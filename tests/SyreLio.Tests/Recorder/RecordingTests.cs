@@ -143,8 +143,6 @@ namespace SyreLio.Tests.Recorder
             var controller = (MaestroTargetModel)workspace.Targets.Single();
             Action<IActionBaseExt<string>>(typeof(CreateGoldDriveMaestroNetworkTargetAction)).Execute(controller.Name);
             drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-            // The command that finds a network axis's controller (092) is in a part not built yet.
-            drive.Parent = controller;
             ProgramDataFolder.WriteControllerPersonality();
             controller.Parameters.ResID = "0";
             controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);

@@ -43,9 +43,6 @@ namespace SyreLio.Tests.ScriptManager
                 var controller = (MaestroTargetModel)workspace.Targets.Single();
                 ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
                 var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                // The command that finds a network axis's controller (092
-                // GetMaestroNetworkTargetModelParentCommand) is in a part that is not built yet.
-                drive.Parent = controller;
 
                 // The workspace holds the controller's resources (none yet): no conflict dialog.
                 controller.Parameters.ResID = "0";

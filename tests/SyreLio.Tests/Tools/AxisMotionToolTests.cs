@@ -34,8 +34,6 @@ namespace SyreLio.Tests.Tools
                 var controller = (MaestroTargetModel)workspace.Targets.Single();
                 ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
                 var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                // The command that finds a network axis's controller (092) is in a part not built yet.
-                drive.Parent = controller;
                 controller.Parameters.ResID = "0";
                 controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
                 ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
