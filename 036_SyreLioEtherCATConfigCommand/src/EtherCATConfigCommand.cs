@@ -2943,10 +2943,10 @@ namespace SyreLio.EtherCATConfig.Command
                 switch (EtherCATToolModel.CompareAccept)
                 {
 
-                case Accept.Continue:
+                case Accept.Existing:
                     break;
 
-                case Accept.NewConfiguration:
+                case Accept.Scaning:
                     // Slave names are kept by auto-increment address across the rebuild so
                     // InsertDeviceListNew can restore user-given names. The map is cleared
                     // afterwards so it never leaks into a later scan.

@@ -11,10 +11,6 @@ namespace SyreLio.EtherCATConfig.Model
         Cancel,
         ConfigurationNotChange,
         Abort,
-        Continue,
-        NewConfiguration,
-        Scanned,
-        All,
         Yes
     };
 }

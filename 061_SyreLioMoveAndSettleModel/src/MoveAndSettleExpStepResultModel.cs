@@ -13,6 +13,15 @@ namespace SyreLio.MoveAndSettle.Model
         {
         }
 
+        /// <summary>
+        /// The step of this result, as the move-and-settle step it is; stored in the base.
+        /// </summary>
+        public new MoveAndSettleExpStepModel ExpStepModel
+        {
+            get { return (MoveAndSettleExpStepModel)base.ExpStepModel; }
+            set { base.ExpStepModel = value; }
+        }
+
         private double _propTime;
         /// <summary>
         /// Backed by the field _propTime.

@@ -1,3 +1,4 @@
+using SyreLio.Core.Base;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Base.Undo;
 using SyreLio.Core.Base.Utils;
@@ -35,8 +36,8 @@ namespace SyreLio.MoveAndSettle.ViewModel
         /// <summary>
         /// The order of these arrays is the order the units appear in the drop-downs.
         /// </summary>
-        public Array _possiblePositionUnits = new PositionDisplayUnits[] { PositionDisplayUnits.MU, PositionDisplayUnits.MM, PositionDisplayUnits.Cnt, PositionDisplayUnits.Deg, PositionDisplayUnits.Rev, PositionDisplayUnits.Rad, PositionDisplayUnits.Mil };
-        public Array _possibleVelocityUnits = new VelocityDisplayUnits[] { VelocityDisplayUnits.Mu_Pers, VelocityDisplayUnits.Cnt_Pers, VelocityDisplayUnits.RPM, VelocityDisplayUnits.mm_Pers, VelocityDisplayUnits.Deg_Pers, VelocityDisplayUnits.Rev_Pers, VelocityDisplayUnits.Rad_Pers, VelocityDisplayUnits.Mil_Pers, VelocityDisplayUnits.KiloCnt_Pers };
+        public Array _possiblePositionUnits = new PositionDisplayUnits[] { PositionDisplayUnits.Micrometers, PositionDisplayUnits.Millimeters, PositionDisplayUnits.Counts, PositionDisplayUnits.Degrees, PositionDisplayUnits.Other, PositionDisplayUnits.Radians, PositionDisplayUnits.Inches };
+        public Array _possibleVelocityUnits = new VelocityDisplayUnits[] { VelocityDisplayUnits.MicrometersPerSec, VelocityDisplayUnits.Counts, VelocityDisplayUnits.RoundsPerMinute, VelocityDisplayUnits.MillimetersPerSec, VelocityDisplayUnits.DegreesPerSec, VelocityDisplayUnits.RoundsPerSec, VelocityDisplayUnits.RadiansPerSec, VelocityDisplayUnits.InchesPerSec, VelocityDisplayUnits.Other };
         private ExperimentSettingsModel _experimentModel;
         private ObservableCollection<ISingleTestModel> _testModelsList;
         private ObservableCollection<object> _selectedTestsRows = new ObservableCollection<object>();
@@ -463,7 +464,7 @@ namespace SyreLio.MoveAndSettle.ViewModel
         /// <summary>
         /// Fills a drop-down from the given enum values, in array order. The display text comes
         /// from the resource key "&lt;enum type&gt;_&lt;value&gt;". For example,
-        /// PositionDisplayUnits.MM reads key "PositionDisplayUnits_MM". A missing key gives a null
+        /// PositionDisplayUnits.Millimeters reads key "PositionDisplayUnits_Millimeters". A missing key gives a null
         /// display name.
         /// </summary>
         private void IniyUUProperty(PropertyGridVM pg_vm, ModelBindingPropItem<ListItemModel> PosUU_prop, System.Array possibleUnits)

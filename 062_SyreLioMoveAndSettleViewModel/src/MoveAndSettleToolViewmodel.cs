@@ -13,9 +13,6 @@ using SyreLio.Activity.Model;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Core.Base.PropertyChanged.PropertyChangeTracker;
-using SyreLio.Core.Base.PropertyChanged.PropertyModificationTracker;
-using SyreLio.Core.Base.PropertyChanged.TreeNodeTracker;
 using SyreLio.Core.Model;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.Tree;
@@ -26,12 +23,12 @@ using SyreLio.MoveAndSettle.Model;
 using SyreLio.MoveAndSettle.ViewModel.Commands;
 using SyreLio.MoveAndSettle.ViewModel.Properties;
 using SyreLio.Recorder.Action;
+using RecorderToolAction = SyreLio.Recorder.Action.RecorderToolAction;
 using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Model.Setup;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Target.Model.TargetGroup;
 using SyreLio.Tools.Model;
 using SyreLio.Workspace.Model.WorkspaceTree;
 using SyreLio.Workspace.ViewModel;
@@ -934,14 +931,14 @@ namespace SyreLio.MoveAndSettle.ViewModel
             foreach (var gMASModelNode in selectedWSNode.Children)
             {
                 // Gather Gmas targets
-                if (gMASModelNode.NodeType == TreeNodeType.GMAS_TARGET ||
-                    gMASModelNode.NodeType == TreeNodeType.GMAS_TARGET_FROM_DRIVE_CATALOG)
+                if (gMASModelNode.NodeType == TreeNodeType.EtherCATNetwork ||
+                    gMASModelNode.NodeType == TreeNodeType.CANNetwork)
                 {
                     // Gather driveGroups and single AXIS ref target
                     foreach (WorkspaceTreeNodeModel driveNode in gMASModelNode.Children)
                     {
-                        if (driveNode.NodeType == TreeNodeType.SINGLE_DRIVE ||
-                            driveNode.NodeType == TreeNodeType.DRIVE_OBJECTS_GROUP)
+                        if (driveNode.NodeType == TreeNodeType.EtherCATNetworkDrive ||
+                            driveNode.NodeType == TreeNodeType.CANNetworkDrive)
                         {
                             isFlagTargetVisited = false;
                             // take only the selected targets in case of user selection.
@@ -958,7 +955,7 @@ namespace SyreLio.MoveAndSettle.ViewModel
             // Add driveGroups and single Axis from 'driveObjects'
             foreach (var driveObjectsNode in selectedWSNode.Children)
             {
-                if (driveObjectsNode.NodeType == TreeNodeType.DRIVE_OBJECTS)
+                if (driveObjectsNode.NodeType == TreeNodeType.GroupsRoot)
                 {
                     foreach (WorkspaceTreeNodeModel driveNode in driveObjectsNode.Children)
                     {
@@ -1070,8 +1067,8 @@ namespace SyreLio.MoveAndSettle.ViewModel
             };
 
             // Managed Drvie against GMAS group. In case GMAS group selected - H&OT is supported.
-            SelectionFilter.AllowedTypes.Add(TreeNodeType.SINGLE_DRIVE);
-            SelectionFilter.AllowedTypes.Add(TreeNodeType.ANALOG_GROUP);
+            SelectionFilter.AllowedTypes.Add(TreeNodeType.EtherCATNetworkDrive);
+            SelectionFilter.AllowedTypes.Add(TreeNodeType.GroupRoot);
         }
 
         protected override string GetSettingsNewFileName()

@@ -42,6 +42,8 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public bool PoweredOn;
         public bool Faulted;
         public bool EndMotionEvent = true;
+        /// <summary>Set once the last move has ended (a move is done at once), cleared by a velocity move.</summary>
+        public bool MoveEnded;
         public bool Repetitive;
         public bool StopEvent;
         public bool VirtualEncoder;

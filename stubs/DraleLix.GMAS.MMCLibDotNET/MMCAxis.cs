@@ -52,7 +52,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         internal static double ReadParameter(AxisRecord axis, uint number, int index)
         {
-            if (number == (uint)MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION)
+            if (number == (uint)MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION || number == (uint)MMC_PARAMETER_LIST_ENUM.MCL_MST_PARAM_GEN_ACTUAL_POS_UNITS)
             {
                 return axis.ActualPosition;
             }
@@ -93,10 +93,25 @@ namespace DraleLix.GMAS.MMCLibDotNET
             SetParameter(value, (uint)number, index);
         }
 
+        /// <summary>Bit 10 of a single axis's status register: its last motion command is done.</summary>
+        private const uint CommandExecutedBit = 0x400;
+
+        /// <summary>
+        /// Stored values, except that a single axis answers its axis state word and its status
+        /// register from its own state.
+        /// </summary>
         public uint GetBoolParameter(uint number, int index = 0)
         {
             lock (Memory.Sync)
             {
+                if (!State.IsGroup && number == (uint)NC_PARAM_NAMES_ENUM.NC_PARAM_AXIS_STATUS)
+                {
+                    return State.StatusRegister & ~(uint)MC_AXIS_STATUS_WORD_BITS.MC_STATUS_VALID_SW;
+                }
+                if (!State.IsGroup && number == (uint)NC_PARAM_NAMES_ENUM.NC_PARAM_STATUS_REGISTER)
+                {
+                    return State.MoveEnded ? CommandExecutedBit : 0;
+                }
                 int value;
                 return State.BoolParameters.TryGetValue(AxisRecord.Key(number, Math.Max(index, 0)), out value) ? (uint)value : 0;
             }
@@ -227,14 +242,43 @@ namespace DraleLix.GMAS.MMCLibDotNET
             {
                 throw new MMCException(LibraryErrors.Errors_OK, MMCErrors.NC_WRONG_NODE_STATE, 1, "axis is not powered on", AxisName);
             }
+            lock (Memory.Sync)
+            {
+                // The axis is at rest the moment its profile ends, so the motion time is the profile time.
+                double time = ProfileTime(Math.Abs(position - State.ActualPosition), Velocity, Acceleration, Deceleration);
+                State.Parameters[AxisRecord.Key((uint)MMC_PARAMETER_LIST_ENUM.MCL_GRP_PARAM_GEN_TARGET_TIME, 0)] = time;
+                State.Parameters[AxisRecord.Key((uint)MMC_PARAMETER_LIST_ENUM.MCL_GRP_PARAM_GEN_MOTION_TIME, 0)] = time;
+            }
             State.TargetPosition = position;
             State.ActualPosition = position;
             State.ActualVelocity = 0;
+            State.MoveEnded = true;
             Log("Move to " + position);
             if (State.EndMotionEvent)
             {
                 MMCConnection.RaiseEndMotion(ConnectionHandle, AxisReference);
             }
+        }
+
+        /// <summary>
+        /// Seconds a trapezoidal profile takes over the distance (triangular when it never reaches
+        /// the velocity); an acceleration or deceleration of 0 or less is taken as immediate.
+        /// </summary>
+        internal static double ProfileTime(double distance, double velocity, double acceleration, double deceleration)
+        {
+            if (distance <= 0 || velocity <= 0)
+            {
+                return 0;
+            }
+            double inverseAcc = acceleration > 0 ? 1 / acceleration : 0;
+            double inverseDec = deceleration > 0 ? 1 / deceleration : 0;
+            double rampsDistance = velocity * velocity * (inverseAcc + inverseDec) / 2;
+            if (rampsDistance <= distance)
+            {
+                return velocity * (inverseAcc + inverseDec) + (distance - rampsDistance) / velocity;
+            }
+            double peak = Math.Sqrt(2 * distance / (inverseAcc + inverseDec));
+            return peak * (inverseAcc + inverseDec);
         }
 
         /// <summary>Where the axis will be once its queued motion is done (a simulator queues motion).</summary>
@@ -257,6 +301,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         internal void StopMotion()
         {
+            State.MoveEnded = true;
             State.ActualVelocity = 0;
             State.Repetitive = false;
             State.TargetPosition = State.ActualPosition;
@@ -672,6 +717,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
             Velocity = velocity;
             State.ActualVelocity = velocity;
             State.TargetVelocity = velocity;
+            State.MoveEnded = false;
             Log("MoveVelocity " + velocity);
         }
 
@@ -759,13 +805,13 @@ namespace DraleLix.GMAS.MMCLibDotNET
             Log("UnLinkAxis");
         }
 
-        /// <summary>State of the cam coupling: table handle, slave position, master and slave distance left.</summary>
-        public short CamStatus(out uint tableHandle, out double slavePosition, out double masterRemaining, out double slaveRemaining)
+        /// <summary>State of the cam coupling: slave position, master position, position in the table and the table handle.</summary>
+        public short CamStatus(out uint slavePosition, out uint masterPosition, out uint tablePosition, out uint tableHandle)
         {
+            slavePosition = unchecked((uint)(long)State.ActualPosition);
+            masterPosition = State.CamTable == 0 ? 0 : unchecked((uint)(long)Memory.GetAxis(State.CamMaster).ActualPosition);
+            tablePosition = 0;
             tableHandle = State.CamTable;
-            slavePosition = State.ActualPosition;
-            masterRemaining = 0;
-            slaveRemaining = 0;
             return (short)(State.CamTable == 0 ? -1 : 0);
         }
 

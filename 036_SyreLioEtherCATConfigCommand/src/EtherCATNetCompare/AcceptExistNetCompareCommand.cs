@@ -24,7 +24,7 @@ namespace SyreLio.EtherCATConfig.Command.EtherCATNetCompare
 
             // A parameter of any other type is ignored.
             if (model != null)
-                model.Selectlist = Accept.Scanned;
+                model.Selectlist = Accept.Existing;
 
             return;
         }

@@ -24,7 +24,7 @@ namespace SyreLio.EtherCATConfig.Command.EtherCATNetCompare
             var actionNetCompareModel = parameter as EthetCATNetCompareModel;
             if (actionNetCompareModel!=null) 
             {
-                actionNetCompareModel.Selectlist = Accept.All;
+                actionNetCompareModel.Selectlist = Accept.Scaning;
             
             }
         }

@@ -153,9 +153,10 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
 
                 foreach (var item in allTargets)
                 {
-                    if (item.TargetType == TargetType.eCOMMUTATION_TARGET ||
-                        item.TargetType == TargetType.eVIRTUAL_MASTER_TARGET ||
-                        item.TargetType == TargetType.eGROUP_TARGET)
+                    if (item.TargetType == TargetType.DriveNGGMASNetwork ||
+                        item.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
+                        item.TargetType == TargetType.MpMotionViriualAxisGmas ||
+                        item.TargetType == TargetType.Group)
                     {
                         availableTargets.Add(item);
                     }
@@ -364,14 +365,14 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                 //setting velocity units for version 2.2 compatible - v2.3 is always order 1/s
                 if (testNode.Element("VelocityUserUnit") != null)
                 {
-                    // When VelocityUserUnit is missing, OrderPerS is used.
+                    // When VelocityUserUnit is missing, NoConversion is used.
                     singleTestModel.VelocityUserUnit =
                         (VelocityDisplayUnits) Enum.Parse(typeof (VelocityDisplayUnits),
                             testNode.Element("VelocityUserUnit").Value);
                 }
                 else
                 {
-                    singleTestModel.VelocityUserUnit = VelocityDisplayUnits.OrderPerS;
+                    singleTestModel.VelocityUserUnit = VelocityDisplayUnits.NoConversion;
                 }
 
                 (experimentSettings.ExperimentSettings as MoveAndSettleExperimentSettingsModel).TestModelsList.Add(singleTestModel);
@@ -473,7 +474,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                 // Example: a file group of 3 axes matches a configured group of the same name only
                 // if that group also has 3 axes.
                 var tempTarget =
-                        availbaleTargets.FirstOrDefault(t => t.Name == targetName && ((isGroup && t.TargetType == TargetType.eGROUP_TARGET && (t as GMASGroupTargetModel).Axes.Count == axesCount) || (!isGroup && t.TargetType != TargetType.eGROUP_TARGET)));
+                        availbaleTargets.FirstOrDefault(t => t.Name == targetName && ((isGroup && t.TargetType == TargetType.Group && (t as GMASGroupTargetModel).Axes.Count == axesCount) || (!isGroup && t.TargetType != TargetType.Group)));
 
 
                 if (tempTarget != null)
@@ -539,8 +540,9 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                 foreach (var item in children)
                 {
                     if (item.Name == axis)
-                        if ((!isgroup && (item.TargetType == TargetType.eCOMMUTATION_TARGET
-                            || item.TargetType == TargetType.eVIRTUAL_MASTER_TARGET)) || (isgroup && item.TargetType == TargetType.eGROUP_TARGET))
+                        if ((!isgroup && (item.TargetType == TargetType.DriveNGGMASNetwork
+                            || item.TargetType == TargetType.DriveSimpleIQGMASNetwork
+                            || item.TargetType == TargetType.MpMotionViriualAxisGmas)) || (isgroup && item.TargetType == TargetType.Group))
                         {
                             return item;
                         }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Input;
 using Common.Logging;
 using SyreLio.Core.Base;
-using SyreLio.Core.UI.WPF.Base;
 using SyreLio.Core.UI;
 using SyreLio.Controller.Action;
 using SyreLio.ExperimentBaseTool.Model;

@@ -7,7 +7,6 @@ using Common.Logging;
 using SyreLio.Core.Base;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Base.Collections;
-using SyreLio.Core.UI.WPF.ViewModels;
 using SyreLio.Controller.Action;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.ViewModel;
@@ -90,7 +89,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                 foreach (TargetModel target in experimentBaseModel.ExperimentSettings.BaseTargets)
                 {
                     // Each base target is stored by name, with a flag for the group target type.
-                    xBaseTargets.Add(new XElement("Target", target.Name, new XAttribute("IsGroup", target.TargetType == TargetType.GROUP)));
+                    xBaseTargets.Add(new XElement("Target", target.Name, new XAttribute("IsGroup", target.TargetType == TargetType.Group)));
                     AddTargetInUsed(targetsInUsed, target);
                 }
 
@@ -100,7 +99,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                 {
                     xAxesMotionParams.Add(new XElement("AxisMotionParams"
                         , new XAttribute("Name", item.Key.Name)
-                        , new XAttribute("IsGroup", item.Key.TargetType == TargetType.GROUP)
+                        , new XAttribute("IsGroup", item.Key.TargetType == TargetType.Group)
                         , new XElement("Acceleration", item.Value.Acceleration)
                         , new XElement("Deceleration", item.Value.Deceleration)
                         , new XElement("Velocity", item.Value.Velocity)
@@ -145,14 +144,14 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                         , SerilizeBasePoints(stepModel)
                         , new XElement("Index", stepModel.Index)
                         , new XElement("TestID", stepModel.SingleTestModel.Index)
-                        , new XElement("Target", stepModel.Target, new XAttribute("IsGroup", stepModel.Target != null && stepModel.Target.TargetType == TargetType.GROUP))));
+                        , new XElement("Target", stepModel.Target, new XAttribute("IsGroup", stepModel.Target != null && stepModel.Target.TargetType == TargetType.Group))));
                     AddTargetInUsed(targetsInUsed, stepModel.Target);
                 }
 
                 // Group targets also list their axis names, taken from the Axes keys.
                 foreach (TargetModel target in targetsInUsed)
                 {
-                    XElement xTarget = new XElement("Target", new XAttribute("Name", target.Name), new XAttribute("IsGroup", target.TargetType == TargetType.GROUP));
+                    XElement xTarget = new XElement("Target", new XAttribute("Name", target.Name), new XAttribute("IsGroup", target.TargetType == TargetType.Group));
                     if (target is GMASGroupTargetModel)
                     {
                         XElement xAxesName = new XElement("AxesName");

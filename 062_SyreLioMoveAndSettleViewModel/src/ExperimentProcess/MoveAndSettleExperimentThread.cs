@@ -169,7 +169,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess
 			{
 				// Each result gets its own clone, so changes to the settings during the run do not
 				// reach the results.
-				experimentData.ExperimentStepsResults.Add(new MoveAndSettleExpStepResultModel { ExpStepModel = (ExpStepModel)expStep.Clone() });
+				experimentData.ExperimentStepsResults.Add(new MoveAndSettleExpStepResultModel { ExpStepModel = (MoveAndSettleExpStepModel)expStep.Clone() });
 			}
 		}
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using SyreLio.Controller.Action;
+using SyreLio.Core.Base.Threading;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentCommandSteps;
@@ -54,7 +55,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
         private void ResetExperimentStepList()
         {
             // Result models are reset on the UI thread so that bound views see the changes.
-            Application.Current.Dispatcher.Invoke(
+            DispatchService.Invoke(
                 new System.Action(() =>
                 {
                     foreach (MoveAndSettleExpStepResultModel experimentStepResult in RuntimeModel.ExperimentModel.ExperimentData.ExperimentStepsResults)
@@ -125,7 +126,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
                     Delay = 0,
                     Low = 0,
                     High = 1,
-                    TrigMode = SyreLio.Recorder.Model.Setup.TriggerMode.ALWAYS,
+                    TrigMode = SyreLio.Recorder.Model.Setup.TriggerMode.Manual,
                     Type = TriggerSetupType.TargetMemory
                 },
                 TimeResolution = 1,
@@ -402,9 +403,9 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
                 Main.Model.MainModel.Instance.Workspace.Targets.GetMaestroChildren(maestro.Name, ref tempTargets);
                 foreach (var target in tempTargets)
                 {
-                    if (target.TargetType == TargetType.GMASAxis ||
-                        target.TargetType == TargetType.GMASServo ||
-                        target.TargetType == TargetType.GMASVirtual)
+                    if (target.TargetType == TargetType.DriveNGGMASNetwork ||
+                        target.TargetType == TargetType.DriveSimpleIQGMASNetwork ||
+                        target.TargetType == TargetType.MpMotionViriualAxisGmas)
                     {
                         myAxes.Add(target);
                     }
@@ -469,13 +470,13 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
 
         private void RegisterRecorderEvents()
         {
-            _recorderRuntimeModel.RecorderBL.RecordedDataAccepted += RecorderCompleted;
+            ((SyreLio.Recorder.Action.RecordingAction.GmasRecorderBL)_recorderRuntimeModel.RecorderBL).RecordedDataAccepted += RecorderCompleted;
             ((SyreLio.Recorder.Action.RecordingAction.GmasRecorderBL)_recorderRuntimeModel.RecorderBL).UpdateEvent += RecordingStatusUpdated;
         }
 
         private void UnRegisterRecorderEvents()
         {
-            _recorderRuntimeModel.RecorderBL.RecordedDataAccepted -= RecorderCompleted;
+            ((SyreLio.Recorder.Action.RecordingAction.GmasRecorderBL)_recorderRuntimeModel.RecorderBL).RecordedDataAccepted -= RecorderCompleted;
             ((SyreLio.Recorder.Action.RecordingAction.GmasRecorderBL)_recorderRuntimeModel.RecorderBL).UpdateEvent -= RecordingStatusUpdated;
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using SyreLio.Core.Base.Elements;
+using SyreLio.Core.Base.Threading;
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.Enums;
@@ -12,7 +13,6 @@ using SyreLio.MoveAndSettle.Model;
 using SyreLio.MoveAndSettle.Model.ExperimentProcess;
 using SyreLio.Target.Model.TargetDevices;
 using Common.Logging;
-using SyreLio.Core.UI.WPF.ProgressStatus;
 using System.Windows;
 using SyreLio.Target.Model;
 using DraleLix.GMAS.MMCLibDotNET.InternalArgs;
@@ -111,7 +111,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
                 // CurrentRepetition writes into a model the UI binds to, so it is set on the
                 // dispatcher. The loop variable is copied first so that the lambda gets this
                 // repetition's value.
-                Application.Current.Dispatcher.Invoke(() => { this.CurrentRepetition = repetitionNo; });
+                DispatchService.Invoke(() => { this.CurrentRepetition = repetitionNo; });
 
                 this.UpdateStatusMessage();
 
@@ -139,7 +139,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
 
             // Pass rate and test state are bound to the UI, so they are updated on the dispatcher
             // after all moves have finished.
-            Application.Current.Dispatcher.Invoke(() =>
+            DispatchService.Invoke(() =>
             {
                 this.UpdateStepModelAfterTargetMove(stepResultModel, motionTimeResults);
             });
@@ -169,7 +169,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
         protected override string GetStatusMassage()
         {
             return String.Format(Resources.StatusMassage_MoveTarget,
-                this.RuntimeModel.CurrentExperimentStep.ExpStepModel.Target.Name, this.CurrentRepetition);
+                ((MoveAndSettleExpStepModel)this.RuntimeModel.CurrentExperimentStep.ExpStepModel).Target.Name, this.CurrentRepetition);
         }
 
         private bool MoveAxisBackAndForth(MoveAndSettleExpStepResultModel stepResultModel, MoveAndSettleSingleTestModel testModel, AxisMotionParams axisMotionParams, List<double> motionTimeResults, List<double> settlingTimeResults, int repNumber)
@@ -486,7 +486,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
             // The minimum, maximum and average are bound to the UI, so they are set on the
             // dispatcher. The average is computed here, before the queued action runs. Min and Max
             // are computed inside the action, over a list that may have grown by then.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            DispatchService.BeginInvoke(new Action(() =>
             {
                 stepResultModel.MinMT = motionTimeResults.Min();
                 stepResultModel.MaxMT = motionTimeResults.Max();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
+using SyreLio.Core.Base.Threading;
 
 using SyreLio.ExperimentBaseTool.Model;
 using SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess;
@@ -25,7 +26,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
             IList<ICommandStep> subSteps = new List<ICommandStep>();
 
 			// Step state is bound to the UI, so it is changed on the dispatcher thread.
-			Application.Current.Dispatcher.Invoke(() => SetStepState(expStep, TestProcessState.Running));
+			DispatchService.Invoke(() => SetStepState(expStep, TestProcessState.Running));
 
 			((ProcessProgressManager)ExperimentExecutor.ProcessProgressManager).UpdateTestStart(expStep);
 
