@@ -93,6 +93,6 @@ namespace SyreLio.ECAMTableEditor.Model
         AddOrRemoveRowsFromUndoableAction,
         SelectedTableChanged,
         NumberOfPointsChanged,
-
+        LockCommonMasterPointsWhenRelativeMasterPoint,
     }
 }

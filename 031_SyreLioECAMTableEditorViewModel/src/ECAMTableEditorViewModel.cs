@@ -14,7 +14,6 @@ using SyreLio.Core.Base.Prism;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Model;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.Core.UI.Windows;
 using SyreLio.Core.UI.WPF;
 using SyreLio.ECAMTableEditor.Model;
 using SyreLio.ECAMTableEditor.Model.Data;
@@ -26,22 +25,20 @@ using SyreLio.ECAMTableEditor.ViewModel.Commands.Activation_Commands;
 using SyreLio.ErrorProcessing;
 using SyreLio.Main.Model;
 using SyreLio.Recorder.Model;
-using SyreLio.Recorder.ViewModel.Actions;
 using SyreLio.Settings.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.ErrorHandling;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Target.Model.UserUnits;
+using SyreLio.Target.Model.Config.Enums;
 using SyreLio.Tools.Model;
 using SyreLio.Core.UI.WPF.TableEditor;
 using SyreLio.View.Model.TableEditor;
-using SyreLio.ECAMTableEditor.Model.TableSettings.ECAMTableSettingsClone;
 using SyreLio.Core.Base.Undo;
 using SyreLio.View.Model.Commands;
 using DraleLix.GMAS.MMCLibDotNET;
 using System.Windows;
-using SyreLio.Target.Model.ErrorHandling.Logic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Design;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
@@ -52,7 +49,6 @@ using SyreLio.Core.Base.Strings;
 using SyreLio.ECAMTableEditor.ViewModel.Commands;
 using SyreLio.ECAMTableEditor.ViewModel.Properties;
 using SyreLio.Core.Base.Elements;
-using SyreLio.Recorder.Model.Advanced;
 
 namespace SyreLio.ECAMTableEditor.ViewModel
 {
@@ -171,14 +167,14 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                         ChangeCommonTablePoints();
                     }
                     break;
-                case ECAMGuiEventTypes.ActiveTableChanged:
+                case ECAMGuiEventTypes.CurrentSheetModelChanged:
                     if (Model != null && Model.CurrentSheetModel != null && Model.CurrentSheetModel.SelectedTable != null)
                         IsDriveRawDataView = Model.CurrentSheetModel.SelectedTable.IsRawDataView;
 
                     // The raw point count is refreshed for a new active table.
                     NotifyPropertyChanged("DriveRawNumberOfPoints");
                     break;
-                case ECAMGuiEventTypes.RefreshRounding:
+                case ECAMGuiEventTypes.NumberOfPointsChanged:
                     NotifyPropertyChanged("DriveRawNumberOfPoints");
                     break;
             }
@@ -211,19 +207,20 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             get
             {
                 // The tool settings are created once per settings model, with default folders, and
-                // stored under the tool ID for later reads.
+                // stored under the settings ID, where the workspace download page reads them too.
                 if (_settingsModel == null)
                 {
                     SettingsModel mainSettingsModel = EASApplicationContext.Instance.CurrentSettingsModel;
-                    if (mainSettingsModel.ToolSettings.ContainsKey(ID))
+                    string key = ECAMTableEditorTableSettingsModel.SettingsID;
+                    if (mainSettingsModel.ToolSettings.ContainsKey(key))
                     {
-                        _settingsModel = mainSettingsModel.ToolSettings[ID] as ECAMTableEditorTableSettingsModel;
+                        _settingsModel = mainSettingsModel.ToolSettings[key] as ECAMTableEditorTableSettingsModel;
                     }
                     else
                     {
                         _settingsModel = new ECAMTableEditorTableSettingsModel();
                         _settingsModel.ResetFolders(mainSettingsModel.UserFilesSettings);
-                        mainSettingsModel.ToolSettings[ID] = _settingsModel;
+                        mainSettingsModel.ToolSettings[key] = _settingsModel;
                     }
                 }
                 return _settingsModel;
@@ -383,7 +380,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
             Model.SelectedTarget = e.NewTarget;
 
-            if (Model.CurrentSheetModel != null && Model.CurrentSheetModel.SelectedTable != null && Model.CurrentSheetModel.TableType == TableTypes.Drive)
+            if (Model.CurrentSheetModel != null && Model.CurrentSheetModel.SelectedTable != null && Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
                 IsDriveRawDataView = Model.CurrentSheetModel.SelectedTable.IsRawDataView;
 
             RegisterTargetEvent(e.OldTarget, false);
@@ -489,7 +486,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             if (SelectedTarget == data.GmasTarget && Model.CurrentSheetModel.MasterAxis == data.AxisTarget &&
                 Model.CurrentSheetModel.SelectedTable.DataModel is GmasECAMTableDataModel)
             {
-                ECAMGlobalEventData.Publish(ECAMGlobalEventTypes.MasterCyclePeriodChanged, this);
+                ECAMGlobalEventData.Publish(ECAMGlobalEventTypes.ValidateCycleTime, this);
             }
 
         }
@@ -509,7 +506,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                     NotifyPropertyChanged("JerkChartEnabled");
 
                     if (Model != null && Model.CurrentSheetModel != null &&
-                        Model.CurrentSheetModel.TableType == TableTypes.Drive && RecorderViewModel != null &&
+                        Model.CurrentSheetModel.TableType == TableTypes.DriveECAM && RecorderViewModel != null &&
                         RecorderViewModel.ChartLayoutList[3] != null)
                     {
                         // Raw data has no jerk chart, so entering raw view remembers whether jerk
@@ -951,7 +948,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             if (_model.CurrentSheetModel == null || _model.CurrentSheetModel.SelectedTable == null)
                 return;
 
-            if (Model.CurrentSheetModel.TableType == TableTypes.Drive)
+            if (Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
             {
                 DriveRefreshTableData(_model.CurrentSheetModel.SelectedTable as DriveECAMTableModel);
             }
@@ -978,7 +975,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
             foreach (var table in _model.CurrentSheetModel.Tables)
             {
-                if (Model.CurrentSheetModel.TableType == TableTypes.Drive)
+                if (Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
                 {
                     DriveRefreshTableData(table as DriveECAMTableModel);
                 }
@@ -1283,7 +1280,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                 ChartData jerkChartData = this.Model.CurrentSheetModel.FirstTable.ChartsData.JerkChartData;
 
                 if (this.RecorderModel.DispData.RecordingData == null)
-                    this.RecorderModel.DispData.RecordingData = new RecordingData();
+                    this.RecorderModel.DispData.RecordingData = new SyreLio.Recorder.Model.RecordingData();
 
                 SetChartsAxesName();
 
@@ -1436,7 +1433,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
             // Axis units are compared only when a GMAS sheet shows all plots. A table without GMAS
             // settings counts as a unit mismatch on both axes.
-            if (this.Model.CurrentSheetModel.TableType == TableTypes.GMAS && selectedTableSettings != null &&
+            if (this.Model.CurrentSheetModel.TableType == TableTypes.GmasECAM && selectedTableSettings != null &&
                 this.Model.CurrentSheetModel.ViewAllTablePlots)
             {
                 foreach (var table in this.Model.CurrentSheetModel.Tables)
@@ -1458,7 +1455,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                 }
             }
 
-            if (this.Model.CurrentSheetModel.TableType == TableTypes.Drive)
+            if (this.Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
             {
                 this.RecorderViewModel.ChartLayoutList[0].ChartData.ChartPersistent.YAxisName = Properties.Resources.YAxisNameSlaveCnt;
                 this.RecorderViewModel.ChartLayoutList[1].ChartData.ChartPersistent.YAxisName = Properties.Resources.YAxisNameSlaveCntSec;
@@ -1494,7 +1491,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             {
                 // Drive sheets and sheets without a master axis label X in counts. Otherwise the X
                 // label takes the master's position units.
-                if (Model.CurrentSheetModel.TableType == TableTypes.Drive || Model.CurrentSheetModel.MasterAxis == null)
+                if (Model.CurrentSheetModel.TableType == TableTypes.DriveECAM || Model.CurrentSheetModel.MasterAxis == null)
                     this.RecorderViewModel.ChartLayoutList[0].ChartData.ChartPersistent.XAxisName = this.RecorderViewModel.ChartLayoutList[1].ChartData.ChartPersistent.XAxisName =
                     this.RecorderViewModel.ChartLayoutList[2].ChartData.ChartPersistent.XAxisName = this.RecorderViewModel.ChartLayoutList[3].ChartData.ChartPersistent.XAxisName = Properties.Resources.YAxisNameMasterCnt;
                 else
@@ -1858,7 +1855,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
         {
 
             // Only GMAS sheets carry user units.
-            if (Model.CurrentSheetModel == null || Model.CurrentSheetModel.TableType != TableTypes.GMAS || Model.CurrentSheetModel.SelectedTable == null)
+            if (Model.CurrentSheetModel == null || Model.CurrentSheetModel.TableType != TableTypes.GmasECAM || Model.CurrentSheetModel.SelectedTable == null)
                 return;
 
             GMASECAMTableSettings settings = Model.CurrentSheetModel.SelectedTable.Settings as GMASECAMTableSettings;
@@ -1917,7 +1914,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
         private void ChangeTable()
         {
             if (Model != null && Model.CurrentSheetModel != null && Model.CurrentSheetModel.SelectedTable != null &&
-                Model.CurrentSheetModel.TableType == TableTypes.Drive)
+                Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
                 IsDriveRawDataView = Model.CurrentSheetModel.SelectedTable.IsRawDataView;
             else
                 IsDriveRawDataView = false;
@@ -2132,7 +2129,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
                 bool isCurveStyleFixed = false;
 
-                CurveStyle CurveStyleValue = CurveStyle.PositionError;
+                CurveStyle CurveStyleValue = CurveStyle.LinearInterp;
 
                 foreach (var table in sheet.Tables)
                 {
@@ -3130,10 +3127,10 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                 // table type, so a GMAS sheet never downloads through the drive command or the
                 // reverse.
                 if (_actualDownloadCommand == null ||
-                    (_actualDownloadCommand is DriveDownloadCommand && Model.CurrentSheetModel.TableType == TableTypes.GMAS) ||
-                    (_actualDownloadCommand is GmasDownloadCommand && Model.CurrentSheetModel.TableType == TableTypes.Drive))
+                    (_actualDownloadCommand is DriveDownloadCommand && Model.CurrentSheetModel.TableType == TableTypes.GmasECAM) ||
+                    (_actualDownloadCommand is GmasDownloadCommand && Model.CurrentSheetModel.TableType == TableTypes.DriveECAM))
                 {
-                    if (Model.CurrentSheetModel.TableType == TableTypes.Drive)
+                    if (Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
                     {
                         _actualDownloadCommand = new DriveDownloadCommand(this);
                     }
@@ -3167,7 +3164,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
             // With common table points every GMAS table shares one data model, so the applied
             // state of the first table stands for all.
-            if (Model.CurrentSheetModel.TableType == TableTypes.GMAS && Model.CurrentSheetModel.CommonTablePoints)
+            if (Model.CurrentSheetModel.TableType == TableTypes.GmasECAM && Model.CurrentSheetModel.CommonTablePoints)
                 return !Model.CurrentSheetModel.Tables.First().IsApplied;
             else
                 return !Model.CurrentSheetModel.SelectedTable.IsApplied;
@@ -3480,7 +3477,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
             // Activation requires the data to be applied first. For shared table points the first
             // table's applied state is checked, as in download.
-            if (Model.CurrentSheetModel.TableType == TableTypes.GMAS && Model.CurrentSheetModel.CommonTablePoints)
+            if (Model.CurrentSheetModel.TableType == TableTypes.GmasECAM && Model.CurrentSheetModel.CommonTablePoints)
                 return Model.CurrentSheetModel.Tables.First().IsApplied;
             else
                 return Model.CurrentSheetModel.SelectedTable.IsApplied;
@@ -3491,7 +3488,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             // Activate or deactivate follows the current active state and the sheet's table type.
             if (Model.CurrentSheetModel.SelectedTable.IsECAMActive)
             {
-                if (Model.CurrentSheetModel.TableType == TableTypes.Drive)
+                if (Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
                 {
                     DriveDeactivateCommand.Execute(false);
                 }
@@ -3502,7 +3499,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             }
             else
             {
-                if (Model.CurrentSheetModel.TableType == TableTypes.Drive)
+                if (Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
                 {
                     DriveActivateCommand.Execute(false);
                 }
@@ -3551,7 +3548,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
         public bool SendSaveCommandToDriveCanExecute()
         {
             // Saving to flash applies only to connected drive sheets.
-            if (Model == null || Model.CurrentSheetModel == null || Model.CurrentSheetModel.TableType != TableTypes.Drive || SelectedTarget == null)
+            if (Model == null || Model.CurrentSheetModel == null || Model.CurrentSheetModel.TableType != TableTypes.DriveECAM || SelectedTarget == null)
                 return false;
 
             return SelectedTarget.Connected;
@@ -3714,7 +3711,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                 // A dirty drive table outside raw view must be generated before applying, so the
                 // tooltip names generate and apply.
                 if (Model != null && Model.CurrentSheetModel != null && Model.CurrentSheetModel.SelectedTable != null &&
-                    Model.CurrentSheetModel.SelectedTable.IsDataDirty && Model.CurrentSheetModel.TableType == TableTypes.Drive
+                    Model.CurrentSheetModel.SelectedTable.IsDataDirty && Model.CurrentSheetModel.TableType == TableTypes.DriveECAM
                     && !Model.CurrentSheetModel.SelectedTable.IsRawDataView)
                     return Properties.Resources.GenerateAndApplyButtonToolTipTitle;
                 return Properties.Resources.ApplyButtonToolTipTitle;
@@ -3726,7 +3723,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             get
             {
                 if (Model != null && Model.CurrentSheetModel != null && Model.CurrentSheetModel.SelectedTable != null &&
-                    Model.CurrentSheetModel.SelectedTable.IsDataDirty && Model.CurrentSheetModel.TableType == TableTypes.Drive
+                    Model.CurrentSheetModel.SelectedTable.IsDataDirty && Model.CurrentSheetModel.TableType == TableTypes.DriveECAM
                     && !Model.CurrentSheetModel.SelectedTable.IsRawDataView)
                     return Properties.Resources.GenerateAndApplyButtonToolTipDetails;
                 return Properties.Resources.ApplyButtonToolTipDetails;

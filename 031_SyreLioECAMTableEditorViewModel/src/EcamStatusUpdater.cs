@@ -95,11 +95,11 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             // hidden.
             if (toolModel != null && data.TargetModel != null && data.TargetModel == toolModel.SelectedTarget && toolModel.Visible)
             {
-                if (data.CommunicationEventType == SyreLio.Communication.Base.CommunicationEventType.Connected)
+                if (data.CommunicationEventType == SyreLio.Communication.Base.CommunicationEventType.Connect)
                 {
                     StartOrResume();
                 }
-                else if (data.CommunicationEventType == SyreLio.Communication.Base.CommunicationEventType.Disconnected && IsRunning)
+                else if (data.CommunicationEventType == SyreLio.Communication.Base.CommunicationEventType.Disconnect && IsRunning)
                 {
                     Pause();
                 }

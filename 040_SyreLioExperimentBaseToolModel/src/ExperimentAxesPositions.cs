@@ -65,7 +65,7 @@ namespace SyreLio.ExperimentBaseTool.Model
 
         public void OnPropertyChanged(string propertyName)
         {
-            Application.Current.Dispatcher.Invoke(() =>
+            SyreLio.Core.Base.Threading.DispatchService.Invoke(() =>
             {
                 if (PropertyChanged != null)
                 {
@@ -158,7 +158,7 @@ namespace SyreLio.ExperimentBaseTool.Model
         public void OnPropertyChanged(string propertyName)
         {
             // Invoking On Ui thread
-            Application.Current.Dispatcher.Invoke(() =>
+            SyreLio.Core.Base.Threading.DispatchService.Invoke(() =>
             {
                 if (this.PropertyChanged != null)
                 {

@@ -13,6 +13,27 @@ namespace SyreLio.Tuner.Model
         Duet,
         Other,
 		SynchronizedCurrent,
-		VPFAmplifier
+		VPFAmplifier,
+		Current,
+		Velocity,
+		Position,
+		DualLoop,
+		StepperGantry,
+		Torque,
+		Commutation,
+		BiSS,
+		SinCos,
+		VelocityWithBrakeMasterOnPosition,
+		FrequencyGenerator,
+		ExtTorque,
+		MainAxisTuning,
+		None,
+		PositionVelocity,
+		STEPPER_AS_CURRENT,
+		STEPPER_AS_VELOCITY,
+		StepDir,
+		StepDirPWM,
+		VectorControl,
+		XYZ
     }
 }

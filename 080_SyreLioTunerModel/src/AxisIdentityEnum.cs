@@ -6,6 +6,9 @@ namespace SyreLio.Tuner.Model
     public enum AxisIdentityEnum
     {
         Master,
-        Slave
+        Slave,
+        SensorLessStepper,
+        AxisObjectUsedAsXorTheta,
+        Yaw
     }
 }

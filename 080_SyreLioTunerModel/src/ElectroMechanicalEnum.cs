@@ -10,6 +10,12 @@ namespace SyreLio.Tuner.Model
         RotaryMotorLinearLoadScrew,
         RotaryMotorLinearLoadBeltOrRackPinion,
         LinearMotorLinearLoad,
-        LinearMotorLinearLoadWithGear
+        LinearMotorLinearLoadWithGear,
+        Backdrive,
+        Vertical_Load,
+        Wedge,
+        TransmissionLocked,
+        NoNoElectroMechanical,
+        LinearMotorHall
     }
 }

@@ -7,6 +7,9 @@ namespace SyreLio.Tuner.Model
     {
         Single,
         Dual,
-        NoFeedback
+        NoFeedback,
+        SingleOrDualLoops,
+        Motor_only,
+        INCREMENTAL_ENCODER_AS_PRIMARY
     }
 }

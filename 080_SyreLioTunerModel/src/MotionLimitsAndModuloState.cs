@@ -8,6 +8,7 @@ namespace SyreLio.Tuner.Model
         Error,
         MotionLimits,
         Modulo,
-        Modulo32bit
+        Modulo32bit,
+        DisableMode
     }
 }

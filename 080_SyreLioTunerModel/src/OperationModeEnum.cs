@@ -8,6 +8,16 @@ namespace SyreLio.Tuner.Model
         Position,
         Velocity,
         Current,
-        Stepper
+        Stepper,
+        Torque,
+        Custom,
+        FrictionIdentification,
+        Gantry,
+        HallSensor,
+        Invalid,
+        Manual,
+        Normal,
+        OPEN_LOOP,
+        Selective
     }
 }

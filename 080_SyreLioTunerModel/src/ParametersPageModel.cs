@@ -956,6 +956,14 @@ namespace SyreLio.Tuner.Model
             }
         }
 
+        /// <summary>
+        /// Raises PropertyChanged for the property that the expression reads, e.g. () => Model.
+        /// </summary>
+        public void RaisePropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            RaisePropertyChanged(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
+        }
+
         public virtual bool CanApply
         {
             get { return false; }

@@ -8,6 +8,12 @@ namespace SyreLio.Tuner.Model
         X1 = 0,
         X2 = 1,
         Y1 = 2,
-        Y2 = 3
+        Y2 = 3,
+        Master,
+        Aux,
+        Slave,
+        SensorLessStepper,
+        XorThetaAxis,
+        Yaw
     }
 }

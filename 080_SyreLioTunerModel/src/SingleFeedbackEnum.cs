@@ -11,6 +11,12 @@ namespace SyreLio.Tuner.Model
         LinearFeedbackOnMotor = 2,
         LinearFeedbackOnLoad = 3,
         RotaryFeedback = 4,
-        LinearFeedback = 5
+        LinearFeedback = 5,
+        SensorLessStepper,
+        No_Feedback,
+        Dual_Motor_side,
+        Motor_side,
+        NotSelected,
+        Load_side
     }
 }

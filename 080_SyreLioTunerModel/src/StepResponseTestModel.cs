@@ -8,6 +8,12 @@ namespace SyreLio.Tuner.Model
     {
         public TunerToolModel ToolModel { get; set; }
 
+        /// <summary>
+        /// The current levels the step runs between.
+        /// </summary>
+        public double StepMinValue { get; set; }
+        public double StepMaxValue { get; set; }
+
         public double[] TimeVector { get; set; }
         public double[] CurrentCommandVector { get; set; }
         public double[] CurrentPhaseAVector { get; set; }

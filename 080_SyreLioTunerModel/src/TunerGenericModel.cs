@@ -36,7 +36,7 @@ namespace SyreLio.Tuner.Model
 		/// <summary>
 		/// The current and all four velocity/position controllers start as fresh instances, so
 		/// these properties are non-null until a caller assigns null. The identification, design,
-		/// sensor and commutation members start as null.
+		/// sensor, commutation and velocity members are created by the constructor.
 		/// </summary>
 		private CurrentControllerClass _controller = new CurrentControllerClass();
 
@@ -65,6 +65,24 @@ namespace SyreLio.Tuner.Model
 		}
 
 		public bool PlantsChangingByFileLoading { get; set; }
+
+		public TunerGenericModel()
+		{
+			_sineTestModel = new SineTestModel();
+			_closeLoopIdentModel = new CurrentPlantClosedLoopIdentModel();
+			_openLoopIdentModel = new CurrentPlantOpenLoopIdentModel();
+			_identData = new CurrentIdentModel();
+			_currentDesignModel = new CurrentDesignModel();
+			_sensorCalibrationModel = new SensorCalibrationModel();
+			_sensorModel = new SensorModel();
+			_commutationModel = new CommutationModel();
+			_commutationDataModel = new CommutationDataModel();
+			_velocityGeneralData = new VelocityGeneralDataModel();
+			_velocityIdData = new VelocityFastIdDataModel();
+			_velocityFastIdModel = new VelocityFastIdModel();
+			_velocityPositionData = new VelocityPositionModel();
+			_velPosDesignDataModel = new VelPosDesignDataModel();
+		}
 
 		/// <summary>
 		/// Replaces only the main velocity and position controllers. The current controller and the

@@ -114,7 +114,7 @@ namespace SyreLio.Tuner.Model
 		/// <summary>
 		/// Gets selected current plants number.
 		/// </summary>
-		public int GetSelectedCurrentPlantsNumber(CurrentPlantIdentType[] plantTypes)
+		public int GetSelectedCurrentPlantsNumber(params CurrentPlantIdentType[] plantTypes)
 		{
 			// An empty plantTypes array gives 0; a null array throws.
 			return CurrentPlantIdents.Count(wrapper => wrapper.Checked && plantTypes.Contains(wrapper.Data.IdentType));
@@ -278,7 +278,7 @@ namespace SyreLio.Tuner.Model
 		/// Gets selected velocity plants number.
 		/// </summary>
 		/// <param name="plantTypes">The plant types of cloning operation.</param>
-		public int GetSelectedVelocityPlantsNumber(VelocityPlantIdentType[] plantTypes)
+		public int GetSelectedVelocityPlantsNumber(params VelocityPlantIdentType[] plantTypes)
 		{
 			return VelocityPlantIdents.Count(wrapper => wrapper.Checked && plantTypes.Contains(((VelPosBasePlantIdentClass)wrapper.Data).IdentType));
 		}

@@ -38,6 +38,13 @@ namespace SyreLio.Tuner.Model
 
         #endregion
 
+        public TunerToolModel()
+        {
+            ParamsModel = new TunerParamsModel();
+            GenericModel = new TunerGenericModel();
+            AppConfigModel = new ApplicationConfigModel();
+        }
+
         #region Publics
         private TunerParamsModel _tunerParamsModel;
         public TunerParamsModel ParamsModel

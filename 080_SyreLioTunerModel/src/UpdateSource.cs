@@ -13,5 +13,7 @@ namespace SyreLio.Tuner.Model
         TargetConnection = 3,
         CurrentPageChanged = 4,
         VisibilityChanged = 5,
+        VelocityPhaseCompensationPage,
+        Override
     }
 }

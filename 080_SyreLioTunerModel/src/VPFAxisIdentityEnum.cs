@@ -7,6 +7,12 @@ namespace SyreLio.Tuner.Model
     {
         Violin = 0,
         Piccolo = 1,
-        Flute = 2
+        Flute = 2,
+        Linear,
+        BASE_AXIS,
+        VPF,
+        Master,
+        Horizontal,
+        Radial
     }
 }

@@ -64,7 +64,7 @@ namespace SyreLio.Tuner.ViewModel
                                                                                 AxisControlEnum.Gantry,
                                                                                 AxisControlEnum.DualLoop,
                                                                                 AxisControlEnum.StepperGantry,
-                                                                                AxisControlEnum.VPF,
+                                                                                AxisControlEnum.VPFAmplifier,
                                                                                 AxisControlEnum.Position
                                                                            };
         /// <summary>
@@ -256,7 +256,7 @@ namespace SyreLio.Tuner.ViewModel
                     // decides the model value.
                     if (_singleFeedbackIsChecked)
                     {
-                        ConfigModel.FeedbackConfig = FeedbackEnum.SingleFeedback;
+                        ConfigModel.FeedbackConfig = FeedbackEnum.Single;
                         DualFeedbackIsChecked = false;
                         NoFeedbackIsChecked = false;
                     }
@@ -275,7 +275,7 @@ namespace SyreLio.Tuner.ViewModel
                     _dualFeedbackIsChecked = value;
                     if (_dualFeedbackIsChecked)
                     {
-                        ConfigModel.FeedbackConfig = FeedbackEnum.DualFeedback;
+                        ConfigModel.FeedbackConfig = FeedbackEnum.Dual;
                         SingleFeedbackIsChecked = false;
                         NoFeedbackIsChecked = false;
                     }
@@ -342,9 +342,9 @@ namespace SyreLio.Tuner.ViewModel
                 // rebuilt cannot wipe the stored feedback choice.
                 if (value != null && _selectedLoopFeedback != value)
                 {
-                    if (ConfigModel.FeedbackConfig == FeedbackEnum.SingleFeedback)
+                    if (ConfigModel.FeedbackConfig == FeedbackEnum.Single)
                         ConfigModel.SingleFeedbackConfig = (SingleFeedbackEnum)value;
-                    else if (ConfigModel.FeedbackConfig == FeedbackEnum.DualFeedback)
+                    else if (ConfigModel.FeedbackConfig == FeedbackEnum.Dual)
                         ConfigModel.DualFeedbackConfig = (DualFeedbackEnum)value;
                     _selectedLoopFeedback = value;
                     RaisePropertyChanged("SelectedLoopFeedback");
@@ -414,7 +414,7 @@ namespace SyreLio.Tuner.ViewModel
 
             OpModeTypes = new ObservableCollection<ComboObject>();
 
-            TunerPageID = TunerPageModelID.ApplicationConfiguration;
+            TunerPageID = TunerPageModelID.ApplicationSettings;
             // These are the model property names this page binds to drive parameters through the
             // base class.
             PropertyNames = new List<string> { "GearRatioNumerator", "GearRatioDenominator", "Transmission", "ApplyDS402UserUnits" };
@@ -492,14 +492,14 @@ namespace SyreLio.Tuner.ViewModel
                     SetupLoopFeedbackSelection();
                     break;
                 case "PossibleSingleFeedbackValues":
-                    if (ConfigModel.FeedbackConfig == FeedbackEnum.SingleFeedback)
+                    if (ConfigModel.FeedbackConfig == FeedbackEnum.Single)
                         SetupLoopFeedbackValues();
                     break;
                 case "DualFeedbackConfig":
                     SetupLoopFeedbackSelection();
                     break;
                 case "PossibleDualFeedbackValues":
-                    if (ConfigModel.FeedbackConfig == FeedbackEnum.DualFeedback)
+                    if (ConfigModel.FeedbackConfig == FeedbackEnum.Dual)
                         SetupLoopFeedbackValues();
                     break;
                 case "OperationModeConfig":
@@ -522,14 +522,14 @@ namespace SyreLio.Tuner.ViewModel
         }
 
         /// <summary>
-        /// This only reloads the page from parameters when the data source is the drive, a
-        /// reconnect, a motor selection or an external model. UI-sourced updates are skipped.
+        /// This only reloads the page from parameters when the data comes from the drive: a newly
+        /// selected target, a (re)connection or a revert. UI-sourced updates are skipped.
         /// CheckIsVPF and SetupAxisControlValues run before the model reload so firmware limits are
         /// applied first.
         /// </summary>
         public override void GetDriveData(UpdateSource source)
         {
-            if (source == UpdateSource.Drive || source == UpdateSource.DriveReconnected || source == UpdateSource.MotorSelect || source == UpdateSource.ExternalModelSet)
+            if (source == UpdateSource.SelectedTargetChanged || source == UpdateSource.TargetConnection || source == UpdateSource.RevertCalled)
             {
                 CheckIsVPF();
                 SetupAxisControlValues();
@@ -575,7 +575,7 @@ namespace SyreLio.Tuner.ViewModel
                     // ZI[15] is only taken when the page is in single feedback and the value is
                     // allowed. Otherwise a dual feedback code could be read as a single feedback
                     // enum.
-                    if (ConfigModel.FeedbackConfig == FeedbackEnum.SingleFeedback && ConfigModel.PossibleSingleFeedbackValues.Contains((SingleFeedbackEnum)args.NewValue))
+                    if (ConfigModel.FeedbackConfig == FeedbackEnum.Single && ConfigModel.PossibleSingleFeedbackValues.Contains((SingleFeedbackEnum)args.NewValue))
                         ConfigModel.SingleFeedbackConfig = (SingleFeedbackEnum)args.NewValue;
                     break;
                 case "ZI[16]":
@@ -623,11 +623,11 @@ namespace SyreLio.Tuner.ViewModel
         /// This reloads every page value from the best known parameter values. AxisControlConfig
         /// goes first so later handlers see the right control mode.
         /// </summary>
-        public void InitApplicationConfigModel(UpdateSource source = UpdateSource.UI)
+        public void InitApplicationConfigModel(UpdateSource source = UpdateSource.Unknown)
         {
             // On DriveReconnected, InitInProgress stays false. That lets the init-guarded side
             // effects, such as the XA/FF/CA writes and the ZI[16] write, run again.
-            ConfigModel.InitInProgress = source != UpdateSource.DriveReconnected;
+            ConfigModel.InitInProgress = source != UpdateSource.TargetConnection;
             ConfigModel.AxisControlConfig = (AxisControlEnum)ToolModel.GetBestParamValueAsInteger("ZI[10]");
             // This keeps the transition logic in OnAxisControlConfigChanged from treating the
             // loaded value as a user change from the old mode.
@@ -722,11 +722,11 @@ namespace SyreLio.Tuner.ViewModel
                         SafelyUpdateParamByFullName("XA[5]", 0);
                 }
 
-                if (ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+                if (ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
                 {
                     SafelyUpdateParamByFullName("XA[3]", 2000);
                 }
-                else if (_lastAxisControl == AxisControlEnum.VPF)
+                else if (_lastAxisControl == AxisControlEnum.VPFAmplifier)
                 {
                     // This follows the same rule as XA[5]: drop the pending 2000, or else write
                     // 600 to leave VPF.
@@ -856,7 +856,7 @@ namespace SyreLio.Tuner.ViewModel
                 ComboListGenerator.SetupComboBox(AxisIdentityTypes, typeof(PlanarAxisIdentityEnum), ModelResources.ResourceManager);
                 SelectedAxisIdentity = ConfigModel.PlanarAxisIdentity;
             }
-            else if (ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+            else if (ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
             {
                 AxisIdSelectionEnabled = true;
                 ComboListGenerator.SetupComboBox(AxisIdentityTypes, typeof(VPFAxisIdentityEnum), ModelResources.ResourceManager);
@@ -883,7 +883,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 SelectedAxisIdentity = ConfigModel.PlanarAxisIdentity;
             }
-            else if (ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+            else if (ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
             {
                 SelectedAxisIdentity = ConfigModel.VPFAxisIdentity;
             }
@@ -906,7 +906,7 @@ namespace SyreLio.Tuner.ViewModel
 
         private void CheckIsVPF()
         {
-            IsVPF = ConfigModel.AxisControlConfig == AxisControlEnum.VPF;
+            IsVPF = ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier;
         }
 
         /// <summary>
@@ -920,7 +920,7 @@ namespace SyreLio.Tuner.ViewModel
             LoopFeedbackIsEnabled = true;
             switch (ConfigModel.FeedbackConfig)
             {
-                case FeedbackEnum.SingleFeedback:
+                case FeedbackEnum.Single:
                     SingleFeedbackIsChecked = true;
                     if (ConfigModel.PossibleSingleFeedbackValues != null)
                     {
@@ -941,7 +941,7 @@ namespace SyreLio.Tuner.ViewModel
                     }
                     SelectedLoopFeedback = ConfigModel.SingleFeedbackConfig;
                     break;
-                case FeedbackEnum.DualFeedback:
+                case FeedbackEnum.Dual:
                     DualFeedbackIsChecked = true;
                     if (ConfigModel.PossibleDualFeedbackValues != null)
                     {
@@ -983,7 +983,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             switch (ConfigModel.FeedbackConfig)
             {
-                case FeedbackEnum.SingleFeedback:
+                case FeedbackEnum.Single:
                     if (!ConfigModel.PossibleSingleFeedbackValues.Contains(ConfigModel.SingleFeedbackConfig))
                     {
                         SetupLoopFeedbackValues();
@@ -993,7 +993,7 @@ namespace SyreLio.Tuner.ViewModel
                         SelectedLoopFeedback = ConfigModel.SingleFeedbackConfig;
                     }
                     break;
-                case FeedbackEnum.DualFeedback:
+                case FeedbackEnum.Dual:
                     if (!ConfigModel.PossibleDualFeedbackValues.Contains(ConfigModel.DualFeedbackConfig))
                     {
                         SetupLoopFeedbackValues();
@@ -1060,7 +1060,7 @@ namespace SyreLio.Tuner.ViewModel
                         DualFeedbackIsEnabled = true;
                     }
                     break;
-                case AxisControlEnum.VPF:
+                case AxisControlEnum.VPFAmplifier:
                     if (ConfigModel.VPFAxisIdentity == VPFAxisIdentityEnum.Linear)
                         SingleFeedbackIsChecked = true;
                     else

@@ -103,7 +103,7 @@ namespace SyreLio.Tuner.ViewModel
         /// </summary>
         private void Model_StatusChangedEvent(object sender, EventArgs e)
         {
-            if (_model.AutoTuningStatus == ProcessStatusEnum.InProgress)
+            if (_model.AutoTuningStatus == ProcessStatusEnum.Started)
             {
                 if (_emergencyStopSubscribed == false)
                 {
@@ -148,14 +148,14 @@ namespace SyreLio.Tuner.ViewModel
             var returnValue = false;
             if (Model != null)
             {
-                if (Model.AutoTuningStatus == ProcessStatusEnum.InProgress || Model.AutoTuningStatus == ProcessStatusEnum.Before)
+                if (Model.AutoTuningStatus == ProcessStatusEnum.Started || Model.AutoTuningStatus == ProcessStatusEnum.NotRun)
                 {
                     var dialogResult = MessagePanel.ShowWarningMessagePanel(Resources.AutomaticTuningInProgressCaption, Resources.AutomaticTuningInProgress, MessageBoxButtons.YesNo);
                     if (dialogResult == DialogResult.Yes)
                     {
                         // The status is tested again because the run can finish or abort while the
                         // modal warning is open, and closing an ended run would repeat the close.
-                        if (Model.AutoTuningStatus == ProcessStatusEnum.InProgress || Model.AutoTuningStatus == ProcessStatusEnum.Before)
+                        if (Model.AutoTuningStatus == ProcessStatusEnum.Started || Model.AutoTuningStatus == ProcessStatusEnum.NotRun)
                         {
                             AutoTuningCloseCommand.Execute(Model);
                             Model.End();
@@ -165,7 +165,7 @@ namespace SyreLio.Tuner.ViewModel
                     {
                         // Read after the dialog, so a run that ended while the user answered No no
                         // longer blocks leaving.
-                        returnValue = (Model.AutoTuningStatus == ProcessStatusEnum.InProgress || Model.AutoTuningStatus == ProcessStatusEnum.Before);
+                        returnValue = (Model.AutoTuningStatus == ProcessStatusEnum.Started || Model.AutoTuningStatus == ProcessStatusEnum.NotRun);
                     }
                 }
             }
@@ -197,7 +197,7 @@ namespace SyreLio.Tuner.ViewModel
         /// </summary>
         private void AutoTuningPageViewModel_TreeNodeSelectionChanging(object sender, Core.UI.Tree.TreeNodeModelCancelEventArgs e)
         {
-            if (Model.AutoTuningStatus == ProcessStatusEnum.InProgress)
+            if (Model.AutoTuningStatus == ProcessStatusEnum.Started)
             {
                 string caption = Resources.QuickTuningWizardCaption;
                 string message = Resources.AutomaticTuningRunningWarning;

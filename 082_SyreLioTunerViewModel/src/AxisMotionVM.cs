@@ -207,17 +207,17 @@ namespace SyreLio.Tuner.ViewModel
       switch (OperationModeConfig)
       {
         case OperationModeEnum.Torque:
-          MotionToolModel.UnitMode = UnitMode.Cur;
+          MotionToolModel.UnitMode = UnitMode.CurrentLoop;
           break;
         case OperationModeEnum.Velocity:
-          MotionToolModel.UnitMode = UnitMode.Ips;
+          MotionToolModel.UnitMode = UnitMode.VelocityLoop;
           break;
         case OperationModeEnum.Current:
-          MotionToolModel.UnitMode = UnitMode.Iac;
+          MotionToolModel.UnitMode = UnitMode.CurrentLoop;
           break;
         case OperationModeEnum.Position:
         default:
-          MotionToolModel.UnitMode = UnitMode.Pos;
+          MotionToolModel.UnitMode = UnitMode.PositionLoop;
           break;
       }
     }
@@ -233,13 +233,13 @@ namespace SyreLio.Tuner.ViewModel
           switch (OperationModeConfig)
           {
             case OperationModeEnum.Torque:
-              unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.Cur;
+              unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.CurrentLoop;
               break;
             case OperationModeEnum.Velocity:
-              unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.Ips;
+              unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.VelocityLoop;
               break;
             case OperationModeEnum.Current:
-              unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.Iac;
+              unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.CurrentLoop;
               break;
             default:
               unitModelIsValidated = false;
@@ -253,8 +253,8 @@ namespace SyreLio.Tuner.ViewModel
             MotionToolModel.SetTunerState();
           else
           {
-            if (MotionToolModel.DriveStatus == AxisState.MotorOn)
-              MotionToolModel.TunerState = AxisTunerState.Jogging;
+            if (MotionToolModel.DriveStatus == AxisState.Enable)
+              MotionToolModel.TunerState = AxisTunerState.EnableAndNotSameUM;
             else
               MotionToolModel.NeedUpdateTunerState = true;
           }
@@ -339,7 +339,7 @@ namespace SyreLio.Tuner.ViewModel
     {
       if (MotionToolModel.SelectedTarget is SingleAxisTargetModel)
       {
-        if (MotionToolModel.DriveStatus == AxisState.MotorOff)
+        if (MotionToolModel.DriveStatus == AxisState.Disabled)
         {
           SingleAxisTargetModel selAxis = MotionToolModel.SelectedTarget as SingleAxisTargetModel;
           bool unitModelIsValid = false;
@@ -349,20 +349,20 @@ namespace SyreLio.Tuner.ViewModel
           switch (OperationModeConfig)
           {
             case OperationModeEnum.Torque:
-              unitModelIsValid = currenUnitMode == UnitMode.Cur;
-              currenUnitMode = UnitMode.Cur;
+              unitModelIsValid = currenUnitMode == UnitMode.CurrentLoop;
+              currenUnitMode = UnitMode.CurrentLoop;
               break;
             case OperationModeEnum.Velocity:
-              unitModelIsValid = currenUnitMode == UnitMode.Ips;
-              currenUnitMode = UnitMode.Ips;
+              unitModelIsValid = currenUnitMode == UnitMode.VelocityLoop;
+              currenUnitMode = UnitMode.VelocityLoop;
               break;
             case OperationModeEnum.Current:
-              unitModelIsValid = currenUnitMode == UnitMode.Iac;
-              currenUnitMode = UnitMode.Iac;
+              unitModelIsValid = currenUnitMode == UnitMode.CurrentLoop;
+              currenUnitMode = UnitMode.CurrentLoop;
               break;
             default:
               unitModelIsValid = false;
-              currenUnitMode = UnitMode.Pos;
+              currenUnitMode = UnitMode.PositionLoop;
               break;
           }
 
@@ -397,9 +397,9 @@ namespace SyreLio.Tuner.ViewModel
         // DriveStatus is read again after the unit-mode step. In Cur mode the sine setup may run
         // before the motor goes on. In every other unit mode, CA[68]=0 is sent first, using the
         // configured drive timeout.
-        if (MotionToolModel.DriveStatus == AxisState.MotorOff)
+        if (MotionToolModel.DriveStatus == AxisState.Disabled)
         {
-          if (MotionToolModel.UnitMode == UnitMode.Cur)
+          if (MotionToolModel.UnitMode == UnitMode.CurrentLoop)
           {
             if (MotionToolModel.IsConfigSineOnMotorOn)
             {
@@ -547,10 +547,10 @@ namespace SyreLio.Tuner.ViewModel
       // saved and the speed restored, but no motion starts.
       switch (MotionToolModel.UnitMode)
       {
-        case UnitMode.Ips:
+        case UnitMode.VelocityLoop:
           joggingAction = ActionsRepository.Instance.GetIAction(typeof(VelocityJoggingLeftStartAction)) as IActionBaseExt<TargetModel>;
           break;
-        case UnitMode.Cur:
+        case UnitMode.CurrentLoop:
           joggingAction = ActionsRepository.Instance.GetIAction(typeof(JoggingLeftStartAction)) as IActionBaseExt<TargetModel>;
           break;
       }
@@ -575,10 +575,10 @@ namespace SyreLio.Tuner.ViewModel
       IActionBaseExt<TargetModel> joggingAction = null;
       switch (MotionToolModel.UnitMode)
       {
-        case UnitMode.Ips:
+        case UnitMode.VelocityLoop:
           joggingAction = ActionsRepository.Instance.GetIAction(typeof(VelocityJoggingRightStartAction)) as IActionBaseExt<TargetModel>;
           break;
-        case UnitMode.Cur:
+        case UnitMode.CurrentLoop:
           joggingAction = ActionsRepository.Instance.GetIAction(typeof(JoggingRightStartAction)) as IActionBaseExt<TargetModel>;
           break;
       }

@@ -112,14 +112,14 @@ namespace SyreLio.Tuner.ViewModel
         private void LoadSelectedOutput()
         {
             //By default no output
-            Model.SelectedOutput = Output1To4.NoOutput;
+            Model.SelectedOutput = Output1To4.None;
 
             //Go over the four ols and check which output is configured to Break
             for (int outputNum = 1; outputNum <= 4; outputNum++)
             {
                 var olParamName = string.Format("OL[{0}]", outputNum);
                 var olValue = ToolModel.GetBestParamValueAsInteger(olParamName);
-                if (olValue == (int)ConfigStateEnum.Brake)
+                if (olValue == (int)OutputFunctionalBehavior.Brake)
                 {
                     // This cast relies on Output1To4 values 1 to 4 matching the OL index numbers.
                     Model.SelectedOutput = (Output1To4)outputNum;
@@ -179,14 +179,14 @@ namespace SyreLio.Tuner.ViewModel
                     var oldValue = ToolModel.GetBestParamValueAsInteger(ol);
 
                     //Remove the old output
-                    if (oldValue == (int)ConfigStateEnum.Brake && outputNum != selectedOutput)
+                    if (oldValue == (int)OutputFunctionalBehavior.Brake && outputNum != selectedOutput)
                     {
-                        SafelyUpdateParamByFullName(ol, (int)ConfigStateEnum.Disable);
+                        SafelyUpdateParamByFullName(ol, (int)OutputFunctionalBehavior.GeneralPurpose);
                     }
                     //Set the new Output
-                    else if (oldValue != (int)ConfigStateEnum.Brake && outputNum == selectedOutput)
+                    else if (oldValue != (int)OutputFunctionalBehavior.Brake && outputNum == selectedOutput)
                     {
-                        SafelyUpdateParamByFullName(ol, (int)ConfigStateEnum.Brake);
+                        SafelyUpdateParamByFullName(ol, (int)OutputFunctionalBehavior.Brake);
                     }
                 }
             }

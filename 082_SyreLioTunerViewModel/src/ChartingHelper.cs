@@ -18,7 +18,7 @@ using Color = System.Drawing.Color;
 
 namespace SyreLio.Tuner.ViewModel
 {
-	public class ChartingHelper
+	public static class ChartingHelper
 	{
 		private static List<ChartData> chartsInResetZoom = new List<ChartData>();
 
@@ -43,7 +43,7 @@ namespace SyreLio.Tuner.ViewModel
 			}
 		}
 
-		public static void SetNicholsCharting(RecorderToolModel recorderModel)
+		public static void SetNicholsCharting(this RecorderToolModel recorderModel)
 		{
 			// Nichols uses chart 0 for phase against magnitude and hides chart 1; charts beyond
 			// index 1 are not touched.
@@ -66,7 +66,7 @@ namespace SyreLio.Tuner.ViewModel
 			velocityChartData.ChartPersistent.ChartType = ChartType.Nichols;
 		}
 
-		public static void SetBodeCharting(RecorderToolModel recorderModel, bool showAmplitude = false)
+		public static void SetBodeCharting(this RecorderToolModel recorderModel, bool showAmplitude = false)
 		{
 			var velocityChartData = recorderModel.DispData.ChartDataList[0];
 			var positionChartData = recorderModel.DispData.ChartDataList[1];
@@ -217,7 +217,7 @@ namespace SyreLio.Tuner.ViewModel
 			}
 		}
 
-		public static void SetChartDataLimits(ChartData chartData, bool dataOnly, bool checkSettings = false, DisplayData displayData = null)
+		public static void SetChartDataLimits(this ChartData chartData, bool dataOnly, bool checkSettings = false, DisplayData displayData = null)
 		{
 			chartData.ChartVolatile.XRange = chartData.ChartPersistent.XRange;
 			chartData.ChartVolatile.YRange = chartData.ChartPersistent.YRange;
@@ -265,12 +265,12 @@ namespace SyreLio.Tuner.ViewModel
 			chartData.ChartVolatile.RestartZoomList = new ObservableCollection<ZoomRect>(tmpRestartZoomList);
 		}
 
-		public static void AddSignalToChart(ChartData chartData, BasePlantWrapper plantWrapper, List<double> xValues, List<double> yValues, bool dataOnly, bool lineStyleDot)
+		public static void AddSignalToChart(this ChartData chartData, BasePlantWrapper plantWrapper, List<double> xValues, List<double> yValues, bool dataOnly, bool lineStyleDot)
 		{
 			AddSignalToChart(chartData, plantWrapper, xValues, yValues, null, dataOnly, lineStyleDot);
 		}
 
-		public static void AddSignalToChart(ChartData chartData, BasePlantWrapper plantWrapper, List<double> xValues, List<double> yValues, List<double> freqValues, bool dataOnly, bool lineStyleDot = false)
+		public static void AddSignalToChart(this ChartData chartData, BasePlantWrapper plantWrapper, List<double> xValues, List<double> yValues, List<double> freqValues, bool dataOnly, bool lineStyleDot = false)
 		{
 			string name = plantWrapper.Name;
 			var colorM = plantWrapper.Color;
@@ -278,12 +278,12 @@ namespace SyreLio.Tuner.ViewModel
 			AddSignalToChart(chartData, name, color, xValues, yValues, freqValues, dataOnly, lineStyleDot);
 		}
 
-		public static void AddSignalToChart(ChartData chartData, string name, System.Drawing.Color color, List<double> xValues, List<double> yValues, bool dataOnly, bool virtualSignal = false)
+		public static void AddSignalToChart(this ChartData chartData, string name, System.Drawing.Color color, List<double> xValues, List<double> yValues, bool dataOnly, bool virtualSignal = false)
 		{
 			AddSignalToChart(chartData, name, color, xValues, yValues, null, dataOnly, false, virtualSignal);
 		}
 
-		public static void AddSignalToChart(ChartData chartData, string name, Color color, List<double> xValues, List<double> yValues, List<double> freqValues, bool dataOnly, bool lineStyleDot, bool virtualSignal = false)
+		public static void AddSignalToChart(this ChartData chartData, string name, Color color, List<double> xValues, List<double> yValues, List<double> freqValues, bool dataOnly, bool lineStyleDot, bool virtualSignal = false)
 		{
 			SignalDisplayDataEx signalDisplayData = null;
 
@@ -326,7 +326,7 @@ namespace SyreLio.Tuner.ViewModel
 		}
 
 
-		public static void RemoveExtraSignalsFromChart(ChartData chartData, List<BasePlantWrapper> plants)
+		public static void RemoveExtraSignalsFromChart(this ChartData chartData, List<BasePlantWrapper> plants)
 		{
 			RiderData rightRider = chartData.ChartVolatile.CursorRight as RiderData;
 			RiderData leftRider = chartData.ChartVolatile.CursorLeft as RiderData;

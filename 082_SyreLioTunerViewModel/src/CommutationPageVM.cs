@@ -357,7 +357,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // Gantry slaves and VPF axes other than the base axis cannot run commutation from this
             // page, so it is disabled for them.
-            if (_configModel != null && (_configModel.AxisControlConfig == AxisControlEnum.GANTRY_SLAVE || (_configModel.AxisControlConfig == AxisControlEnum.VPF && _configModel.VPFAxisIdentity != VPFAxisIdentityEnum.BASE_AXIS)))
+            if (_configModel != null && (_configModel.AxisControlConfig == AxisControlEnum.Gantry || (_configModel.AxisControlConfig == AxisControlEnum.VPFAmplifier && _configModel.VPFAxisIdentity != VPFAxisIdentityEnum.BASE_AXIS)))
             {
                 Enabled = false;
             }
@@ -422,7 +422,7 @@ namespace SyreLio.Tuner.ViewModel
 
         private void VPFAxisIdentityChanged(object sender, EventArgs e)
         {
-            if (_configModel != null && (_configModel.AxisControlConfig == AxisControlEnum.GANTRY_SLAVE || (_configModel.AxisControlConfig == AxisControlEnum.VPF && _configModel.VPFAxisIdentity != VPFAxisIdentityEnum.BASE_AXIS)))
+            if (_configModel != null && (_configModel.AxisControlConfig == AxisControlEnum.Gantry || (_configModel.AxisControlConfig == AxisControlEnum.VPFAmplifier && _configModel.VPFAxisIdentity != VPFAxisIdentityEnum.BASE_AXIS)))
             {
                 Enabled = false;
             }
@@ -440,8 +440,8 @@ namespace SyreLio.Tuner.ViewModel
 
         protected override void GenericModel_StageEnded(object sender, StageEventArgs e)
         {
-            // When the auto-tuning stage reaches Done, the page leaves idle and is marked clean.
-            if (e.CurrentStage == AutoTuningStageEnum.Done)
+            // When the auto-tuning commutation stage ends, the page leaves idle and is marked clean.
+            if (e.CurrentStage == AutoTuningStageEnum.Commutation)
             {
                 IsIdle = false;
                 IsDirty = false;
@@ -531,7 +531,7 @@ namespace SyreLio.Tuner.ViewModel
             var val = ToolModel.GetBestParamValueAsInteger("CA[60]");
             // CA[60] is taken only if it is a defined YaskawaEncoderType. Otherwise the previous
             // type is kept.
-            if (EnumHelper.IsValidValue(typeof(YaskawaEncoderType), val))
+            if (SyreLio.Core.UI.DynamicProperty.EnumHelper.IsValidValue(typeof(YaskawaEncoderType), val))
             {
                 _yaskawaType = (YaskawaEncoderType)val;
                 Model.CommutationModel.YaskawaEncoderType = _yaskawaType;
@@ -614,7 +614,7 @@ namespace SyreLio.Tuner.ViewModel
             Application.Current.Dispatcher.Invoke(new VoidDelegate(delegate
             {
                 ContainsHalls = SelectedAutoPhasingMethod.Key == AutoPhasingID.DigitalHalls || CheckHallsOnlyUsedAsFeedback();
-                IsGantrySlaveCommMethod = SelectedAutoPhasingMethod.Key == AutoPhasingID.CommutationGantrySlave;
+                IsGantrySlaveCommMethod = SelectedAutoPhasingMethod.Key == AutoPhasingID.GantrySlave;
 
                 if (SC13Supported())
                 {
@@ -696,7 +696,7 @@ namespace SyreLio.Tuner.ViewModel
 
                     return Properties.Resources.DigitalHalls;
                 case AutoPhasingID.ClosedLoopDisplacement:
-                    if (ConfigModel.AxisControlConfig == AxisControlEnum.STEPPER_CLOSED_LOOP)
+                    if (ConfigModel.AxisControlConfig == AxisControlEnum.StepperWithFeedback)
                         return Properties.Resources.StepperClosedLoop;
                     break;
                 case AutoPhasingID.AnalogHalls:
@@ -739,14 +739,14 @@ namespace SyreLio.Tuner.ViewModel
             // gantry-master base axis offers only CommutationGantrySlave, with no inputs enabled.
             if (IsDC)
             {
-                Model.AutoPhasingMethodsItems.Add(new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.PositiveDC, GetDisplayName(AutoPhasingID.PositiveDC)));
+                Model.AutoPhasingMethodsItems.Add(new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.DcMotor, GetDisplayName(AutoPhasingID.DcMotor)));
                 Model.IsDisplacementEnabled = false;
                 Model.IsVelocityEnabled = false;
                 Model.IsCurrentLevelEnabled = true;
             }
-            else if (ConfigModel.AxisControlConfig == AxisControlEnum.GANTRY_MASTER && ConfigModel.AxisIdentity == AxisIdentityEnum.BASE_AXIS)
+            else if (ConfigModel.AxisControlConfig == AxisControlEnum.Gantry && ConfigModel.AxisIdentity == AxisIdentityEnum.Master)
             {
-                Model.AutoPhasingMethodsItems.Add(new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.CommutationGantrySlave, GetDisplayName(AutoPhasingID.CommutationGantrySlave)));
+                Model.AutoPhasingMethodsItems.Add(new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.GantrySlave, GetDisplayName(AutoPhasingID.GantrySlave)));
                 Model.IsDisplacementEnabled = false;
                 Model.IsVelocityEnabled = false;
                 Model.IsCurrentLevelEnabled = false;
@@ -759,9 +759,9 @@ namespace SyreLio.Tuner.ViewModel
 
                 // With an undefined commutation sensor no method is added, and the Undefined
                 // fallback below applies.
-                if (CommutationSensorID != SensorID.UndefinedSensor)
+                if (CommutationSensorID != SensorID.Undefined)
                 {
-                    if (ConfigModel.AxisControlConfig == AxisControlEnum.STEPPER_CLOSED_LOOP)
+                    if (ConfigModel.AxisControlConfig == AxisControlEnum.StepperWithFeedback)
                     {
                         Model.AutoPhasingMethodsItems.Add(new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.ClosedLoopDisplacement, GetDisplayName(AutoPhasingID.ClosedLoopDisplacement)));
                     }
@@ -888,7 +888,7 @@ namespace SyreLio.Tuner.ViewModel
                                 // Halls on the additional input give displacement methods only on
                                 // the first axis of a dual-loop setup. Otherwise the list stays
                                 // empty and falls back to Undefined.
-                                if (ConfigModel.AxisControlConfig == AxisControlEnum.DUAL_LOOP && ConfigModel.AxisIdentity == AxisIdentityEnum.FIRST_AXIS)
+                                if (ConfigModel.AxisControlConfig == AxisControlEnum.DualLoop && ConfigModel.AxisIdentity == AxisIdentityEnum.Master)
                                 {
                                     Model.AutoPhasingMethodsItems.Add(new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.Displacement, GetDisplayName(AutoPhasingID.Displacement)));
                                     Model.AutoPhasingMethodsItems.Add(new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.ClosedLoopDisplacement, GetDisplayName(AutoPhasingID.ClosedLoopDisplacement)));
@@ -1074,11 +1074,11 @@ namespace SyreLio.Tuner.ViewModel
 
             switch (Model.SelectedAutoPhasingMethod.Key)
             {
-                case AutoPhasingID.PositiveDC:
+                case AutoPhasingID.DcMotor:
                     AddIntPropItem("CA", 25, 0, 1);
                     break;
                 case AutoPhasingID.ClosedLoopDisplacement:
-                    if (ConfigModel.AxisControlConfig != AxisControlEnum.STEPPER_CLOSED_LOOP)
+                    if (ConfigModel.AxisControlConfig != AxisControlEnum.StepperWithFeedback)
                     {
                         AddFloatPropItem("SC", 1, 0, 100);
                         AddFloatPropItem("SC", 2, dutyCycleAuto ? 0f : 0.001f, 6);
@@ -1179,7 +1179,7 @@ namespace SyreLio.Tuner.ViewModel
                     AddIntPropItem("CA", 19, 0, int.MaxValue);
                     AddIntPropItem("CA", 25, 0, 1);
 
-                    if (ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+                    if (ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
                     {
                         // On a VPF axis, bit 3 of CA[28] is edited through the bitwise temporary
                         // parameter "VV", entry 3, and is displayed as CA[28].3.
@@ -1237,7 +1237,7 @@ namespace SyreLio.Tuner.ViewModel
                         AddFloatPropItem("FF", 4, -30, 30);
                     }
                     break;
-                case AutoPhasingID.CommutationGantrySlave:
+                case AutoPhasingID.GantrySlave:
                     AddIntPropItem("CA", 7, -512, 512);
                     break;
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SyreLio.Tuner.Model.CurrentPageModel;
-using SyreLio.Tuner.Model.CurrentScalingModel;
 using SyreLio.Recorder.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
@@ -13,7 +12,6 @@ using SyreLio.Tools.Model;
 using SyreLio.Tuner.Model.Velocity_Position;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.AdvancedFilters;
-using SyreLio.VM;
 using Microsoft.Practices.Prism.Events;
 using SyreLio.Tuner.A.AC;
 using System.Collections.ObjectModel;
@@ -21,13 +19,9 @@ using SyreLio.Tuner.A;
 using SyreLio.Communication.Base;
 using System.Windows.Input;
 using SyreLio.Settings.Model;
-using SyreLio.Core.Base.Charting;
 using SyreLio.Tuner.A.AB;
 using SyreLio.Recorder.Action;
-using SyreLio.Core.Events;
-using SyreLio.Core.Base.Plot.Enums;
-using SyreLio.Core.Base.Plot.Model;
-using SyreLio.Core.Base.Plot.ViewModel;
+using FilterType = SyreLio.Tuner.A.AB.FilterType;
 
 namespace SyreLio.Tuner.ViewModel
 {
@@ -152,7 +146,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 // Tuning is allowed only when connected, and either no scheduling is used or a
                 // nonzero scheduling index is selected. Model must be non-null here.
-                return IsConnected && (Model.SelectedScheduling == VelocityDesignScheduling.None || Model.SelectedScheduling2.Index != 0);
+                return IsConnected && (Model.SelectedScheduling == VelocityDesignScheduling.Off || Model.SelectedScheduling2.Index != 0);
             }
         }
 
@@ -364,7 +358,7 @@ namespace SyreLio.Tuner.ViewModel
                     // read later by VisibleChanged.
                     if (_toolModel.Visible && _toolModel.IsEnabled)
                     {
-                        WaitGetDriveData(UpdateSource.TargetChanged);
+                        WaitGetDriveData(UpdateSource.SelectedTargetChanged);
                     }
                 }
             }
@@ -378,7 +372,7 @@ namespace SyreLio.Tuner.ViewModel
             if (_toolModel.Visible && _toolModel.IsEnabled)
             {
 
-                WaitGetDriveData(UpdateSource.VisibleChanged);
+                WaitGetDriveData(UpdateSource.VisibilityChanged);
             }
             else
             {
@@ -395,11 +389,11 @@ namespace SyreLio.Tuner.ViewModel
             // event arrives.
             if (data.TargetModel != null && data.TargetModel == ToolModel.SelectedTarget)
             {
-                if (data.CommunicationEventType == CommunicationEventType.PlatformConnected || data.CommunicationEventType == CommunicationEventType.PlatformReconnected)
+                if (data.CommunicationEventType == CommunicationEventType.Connect)
                 {
                     if (_toolModel.Visible)
                     {
-                        WaitGetDriveData(UpdateSource.Reconnected);
+                        WaitGetDriveData(UpdateSource.TargetConnection);
                     }
                 }
                 else

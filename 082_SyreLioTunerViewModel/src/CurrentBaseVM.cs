@@ -1,9 +1,8 @@
-using SyreLio.Core.Base.Logging;
 using SyreLio.Core.Base.Threading;
 using SyreLio.Recorder.Model;
-using SyreLio.Tools.Command.Manager;
 using SyreLio.Tuner.A;
 using SyreLio.Tuner.A.AC;
+using SyreLio.Tuner.A.AG;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.CurrentPageModel;
@@ -147,25 +146,24 @@ namespace SyreLio.Tuner.ViewModel
                 chartData1.ChartVolatile.PropertyChanged -= OnChartVolatile_PropertyChanged;
                 chartData2.ChartVolatile.PropertyChanged -= OnChartVolatile_PropertyChanged;
 
-                // The CurrentPlotType cases do not map to the CurrentLoopPlotType of the same
-                // name; each page plot type is sent to a different loop plot type, so keep the
-                // pairs together when editing either enum.
+                // Each loop plot type goes to the loop plot of the same name; the controller and
+                // pre-filter plots go to the controller plot.
                 switch (Model.PlotType)
                 {
-                    case CurrentPlotType.ClosedLoopComplexSensitivity:
-                        RefreshCurrentLoopPlot(CurrentLoopPlotType.RobustnessComplementarySensitivity, dataOnly);
+                    case CurrentPlotType.OpenLoop:
+                        RefreshCurrentLoopPlot(CurrentLoopPlotType.OpenLoop, dataOnly);
                         break;
-                    case CurrentPlotType.ClosedLoopComplementarySensitivity:
-                        RefreshCurrentLoopPlot(CurrentLoopPlotType.ClosedLoopComplementarySensitivity, dataOnly);
+                    case CurrentPlotType.ClosedLoopWithPreFilter:
+                        RefreshCurrentLoopPlot(CurrentLoopPlotType.ClosedLoopWithPreFilter, dataOnly);
                         break;
-                    case CurrentPlotType.RobustnessComplementarySensitivity:
-                        RefreshCurrentLoopPlot(CurrentLoopPlotType.FlMagnitude, dataOnly);
+                    case CurrentPlotType.Plant:
+                        RefreshCurrentLoopPlot(CurrentLoopPlotType.Plant, dataOnly);
                         break;
-                    case CurrentPlotType.FlMagnitude:
-                        RefreshControllerPlot(CurrentControllerPlotType.FlMagnitude, dataOnly);
+                    case CurrentPlotType.Controller:
+                        RefreshControllerPlot(CurrentControllerPlotType.Controller, dataOnly);
                         break;
-                    case CurrentPlotType.FlTimeDomain:
-                        RefreshControllerPlot(CurrentControllerPlotType.FlTimeDomain, dataOnly);
+                    case CurrentPlotType.PreFilter:
+                        RefreshControllerPlot(CurrentControllerPlotType.PreFilter, dataOnly);
                         break;
                 }
 
@@ -195,7 +193,7 @@ namespace SyreLio.Tuner.ViewModel
             TunerToolModel.ParamsModel.CloneSelectedCurrentPlants(out clonedPlants, Model.RelevantPlantTypes);
             List<CurrentPlantIdentClass> clonedPlantsData = clonedPlants.AsEnumerable().Select(x => x.Data).ToList();
             List<CurrentPlantIdentClass> plants = clonedPlantsData.Where(x => x.IdentType == CurrentPlantIdentType.ExternalIdentification).ToList();
-            if (plants.Count > 0 && plotType != CurrentLoopPlotType.FlMagnitude) //No calculations for the plant plot (No controller).
+            if (plants.Count > 0 && plotType != CurrentLoopPlotType.Plant) //No calculations for the plant plot (No controller).
             {
                 int res = 0;
                 try
@@ -229,7 +227,7 @@ namespace SyreLio.Tuner.ViewModel
             }
             else
             {
-                RefreshCurrentLoopNicholsChart(clonedPlants, plantsData, plotType == CurrentLoopPlotType.RobustnessComplementarySensitivity, dataOnly);
+                RefreshCurrentLoopNicholsChart(clonedPlants, plantsData, plotType == CurrentLoopPlotType.OpenLoop, dataOnly);
             }
             // Chart names are only set on a full redraw; a data-only refresh keeps the current
             // names.
@@ -241,16 +239,16 @@ namespace SyreLio.Tuner.ViewModel
 
                 switch (plotType)
                 {
-                    case CurrentLoopPlotType.ClosedLoopComplexSensitivity:
+                    case CurrentLoopPlotType.ClosedLoop:
                         chartData1.ChartPersistent.Name = Resources.CurrentBodeClosedLoopMagnitude;
                         chartData2.ChartPersistent.Name = Resources.CurrentBodeClosedLoopPhase;
                         break;
-                    case CurrentLoopPlotType.ClosedLoopComplementarySensitivity:
+                    case CurrentLoopPlotType.ClosedLoopWithPreFilter:
                         chartData1.ChartPersistent.Name = Resources.CurrentBodeClosedLoopMagnitude;
                         chartData2.ChartPersistent.Name = Resources.CurrentBodeClosedLoopPhase;
                         break;
                     // The Nichols view has a single chart, so only the first chart gets a name.
-                    case CurrentLoopPlotType.RobustnessComplementarySensitivity:
+                    case CurrentLoopPlotType.OpenLoop:
                         if (Model.BodeChart)
                         {
                             chartData1.ChartPersistent.Name = Resources.CurrentBodeOpenLoopMagnitude;
@@ -261,7 +259,7 @@ namespace SyreLio.Tuner.ViewModel
                             chartData1.ChartPersistent.Name = Resources.CurrentBodeOpenLoopNichols;
                         }
                         break;
-                    case CurrentLoopPlotType.FlMagnitude:
+                    case CurrentLoopPlotType.Plant:
                         chartData1.ChartPersistent.Name = Resources.CurrentBodePlantMagnitude;
                         chartData2.ChartPersistent.Name = Resources.CurrentBodePlantPhase;
                         break;
@@ -290,7 +288,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 // On a data-only refresh the charts are kept, but signals for plants that are no
                 // longer selected are removed.
-                List<PlantIdentWrapperBase> availableExternalPlants = plants.Select<CurrentPlantIdentWrapper, PlantIdentWrapperBase>(x => x).ToList();
+                List<BasePlantWrapper> availableExternalPlants = plants.Select<CurrentPlantIdentWrapper, BasePlantWrapper>(x => x).ToList();
                 ChartingHelper.RemoveExtraSignalsFromChart(chartData1, availableExternalPlants);
                 ChartingHelper.RemoveExtraSignalsFromChart(chartData2, availableExternalPlants);
             }

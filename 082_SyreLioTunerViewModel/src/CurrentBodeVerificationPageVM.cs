@@ -9,9 +9,7 @@ using SyreLio.Tuner.A.AC;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.CurrentPageModel;
-using SyreLio.Tuner.Model.PositionControlLayer;
 using SyreLio.Tuner.ViewModel.Properties;
-using SyreLio.Tuner.Wizards;
 using SyreLio.Workspace.Model;
 using GalaSoft.MvvmLight.Command;
 using System;
@@ -46,7 +44,7 @@ namespace SyreLio.Tuner.ViewModel
                     this._model = value as CurrentBodeVerificationPageModel;
                     // This dereferences the new model before the null check below, so assigning
                     // null or a model of another type throws here.
-                    this._model.PlotType = CurrentPlotType.SIN;
+                    this._model.PlotType = CurrentPlotType.ClosedLoopWithPreFilter;
                     if (this._model != null)
                     {
                         this.RegisterModelEvents();
@@ -194,7 +192,7 @@ namespace SyreLio.Tuner.ViewModel
 
             this.Model = new CurrentBodeVerificationPageModel();
 
-            this.TunerPageID = TunerPageModelID.CURRENT_TUNING_VERIFICATION;
+            this.TunerPageID = TunerPageModelID.CurrentBodeVerification;
             this.PropertyNames = new List<string>() { "CurrentLevel", "StartFrequency", "EndFrequency", "NumberOfPoints" };
             this.SelectDefaultPhase();
             this.CancelBodeVerificationCommand = new RelayCommand(this.CancelBodeVerification);
@@ -207,7 +205,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // Charts are redrawn only when this page is shown and the update comes from the motion
             // state check; the motor type and frequency limit are refreshed for every source.
-            if (this.IsCurrentPage && source == UpdateSource.MOTION_STATE_CHECKED)
+            if (this.IsCurrentPage && source == UpdateSource.CurrentPageChanged)
             {
                 this.RefreshCharts(true);
             }
@@ -353,7 +351,7 @@ namespace SyreLio.Tuner.ViewModel
         private void CalculateMaxValidFrequency()
         {
             // Max velocity loop valid frequency is 0.8xNyquist
-            int ts = TunerParamsModel.GetSampleTime(Loop.VELOCITY, this.ToolModel.SelectedDrive);
+            int ts = TunerParamsModel.GetSampleTime(Loop.Velocity, this.ToolModel.SelectedDrive);
             // When the settings cancel the frequency limitation, only the 0.8 x Nyquist bound
             // applies and the 4000 Hz cap is dropped.
             bool cancelFreqLimit = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.CancelFrequencyLimitation;
@@ -399,7 +397,7 @@ namespace SyreLio.Tuner.ViewModel
                 // Handlers are detached from the old tool model first so that an old model does
                 // not keep calling into this page.
                 oldValue.TreeSelectionModels[0].TreeNodeSelectionChanging -= this.Target_TreeNodeSelectionChanging;
-                ((oldValue as TunerToolModel).GenericModel.CurrentControllerAndPlantChangedEvent -= ControllerAndPlantChanged);                
+                (oldValue as TunerToolModel).GenericModel.CurrentControllerAndPlantChangedEvent -= ControllerAndPlantChanged;                
             }
             this.ToolModel.TreeSelectionModels[0].TreeNodeSelectionChanging += this.Target_TreeNodeSelectionChanging;
             this.TunerToolModel.GenericModel.CurrentControllerAndPlantChangedEvent += ControllerAndPlantChanged;
@@ -465,7 +463,7 @@ namespace SyreLio.Tuner.ViewModel
             // for a position axis used as X or Theta with an incremental encoder as primary
             // feedback.
             this.Enabled = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.VelocityBodeVerificationSettings.ViewBodeVerification &&
-                (this.ConfigModel == null || this.ConfigModel.AxisControlConfig != AxisControlEnum.POSITION
+                (this.ConfigModel == null || this.ConfigModel.AxisControlConfig != AxisControlEnum.Position
                     || this.ConfigModel.AxisIdentity != AxisIdentityEnum.AxisObjectUsedAsXorTheta
                     || this.ConfigModel.FeedbackConfig != FeedbackEnum.INCREMENTAL_ENCODER_AS_PRIMARY);
         }

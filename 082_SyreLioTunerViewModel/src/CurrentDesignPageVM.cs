@@ -10,6 +10,7 @@ using SyreLio.Recorder.Model;
 using SyreLio.Tuner.A;
 using SyreLio.Tuner.A.AC;
 using SyreLio.Tuner.A.AE;
+using SyreLio.Tuner.A.AG;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.AutoTuning;
@@ -53,7 +54,7 @@ namespace SyreLio.Tuner.ViewModel
 
 			firstTimeInPage = true;
             
-			TunerPageID = TunerPageModelID.CURRENT_DESIGN_PAGE;
+			TunerPageID = TunerPageModelID.CurrentDesign;
 			Model = new CurrentDesignPageModel();
 			// The ParameterChanged subscription is made here, so edits are handled from the start.
 			// GetDriveData and ControllerAndPlantChangedEvent remove it and add it again.
@@ -95,7 +96,7 @@ namespace SyreLio.Tuner.ViewModel
 			
 			_model.RefreshControllerPresentation();
 			_model.RefreshAchievedPerfomance();
-			RefreshCharts(read_daata: true);
+			RefreshCharts(dataOnly: true);
 			
 			if (!GenericModel.PlantsChangingByFileLoading)
 				RegisterModelEvents();
@@ -157,7 +158,7 @@ namespace SyreLio.Tuner.ViewModel
 
 		protected override void ResetCalled(object sender, EventArgs e)
 		{
-			PlotType = CurrentPlotType.MAGNITUDE_AND_PHASE;
+			PlotType = CurrentPlotType.OpenLoop;
 			BodeChart = true;
 			Model.OnPlotChanged();
 		}
@@ -223,7 +224,7 @@ namespace SyreLio.Tuner.ViewModel
 					return;
 				}
 
-				PlotType = CurrentPlotType.OPEN_LOOP;
+				PlotType = CurrentPlotType.OpenLoop;
 				_model.BodeChart = false;
 
 				log.Debug("Current Design: Refresh Achieved Perfomance");
@@ -231,7 +232,7 @@ namespace SyreLio.Tuner.ViewModel
 				Model.OnPlotChanged();
 
 				log.Debug("Current Design: Refresh Charts");
-				RefreshCharts(read_daata: false);
+				RefreshCharts(dataOnly: false);
 
 			}
 			finally
@@ -325,7 +326,7 @@ namespace SyreLio.Tuner.ViewModel
 
 		protected override void GenericModel_StageEnded(object sender, StageEventArgs e)
 		{
-			if (e.CurrentStage == AutoTuningStageEnum.DESIGN)
+			if (e.CurrentStage == AutoTuningStageEnum.CurrentDesign)
 			{
 				IsDirty = false;
 				IsIdle = false;
@@ -379,7 +380,7 @@ namespace SyreLio.Tuner.ViewModel
 				if (_model.VerifyControllerPresentation())
 				{
 					_model.RefreshAchievedPerfomance();
-					RefreshCharts(read_daata: true);
+					RefreshCharts(dataOnly: true);
 				}
 
 				SafelyUpdateParamByFullName(ChangedParamName, value);
@@ -399,7 +400,7 @@ namespace SyreLio.Tuner.ViewModel
 				// Data-only refresh keeps the chart layout, so signals whose plants are no longer
 				// in the list are removed here; a full refresh resets the chart through
 				// SetNicholsCharting instead.
-				List<A23> signalNamesList = plants.Select(x => (A23)x).ToList();
+				List<BasePlantWrapper> signalNamesList = plants.Select(x => (BasePlantWrapper)x).ToList();
 				chartData.RemoveExtraSignalsFromChart(signalNamesList);
 			}
 
@@ -448,7 +449,7 @@ namespace SyreLio.Tuner.ViewModel
         protected override void RefreshControllerPlot(CurrentControllerPlotType plotType, bool dataOnly)
 		{
 			// An invalid controller shows an error and leaves the current charts untouched.
-			if(!Model.VerifyControllerPresentation())
+			if(!_model.VerifyControllerPresentation())
 			{
                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.INVALID_CURRENT_CONTROLLER, true, "ControllerParam", new string[0]);
 				return;
@@ -501,10 +502,10 @@ namespace SyreLio.Tuner.ViewModel
 			
 			switch(plotType)
 			{
-				case CurrentControllerPlotType.MAGNITUDE_AND_PHASE:
+				case CurrentControllerPlotType.Controller:
 					chartData.ChartPersistent.Name = Resources.CurrentControllerMagnitude;
 					break;
-				case CurrentControllerPlotType.PREFILTER:
+				case CurrentControllerPlotType.PreFilter:
 					chartData.ChartPersistent.Name = Resources.CurrentPreFilterMagnitude;
 					break;
 			}
@@ -558,10 +559,10 @@ namespace SyreLio.Tuner.ViewModel
 			{
 				switch (source)
 				{
-					case UpdateSource.CONNECT:
-				    case UpdateSource.DOWNLOAD:
-                    case UpdateSource.LOAD:
-						RefreshCharts(read_daata: true);
+					case UpdateSource.TargetConnection:
+				    case UpdateSource.RevertCalled:
+                    case UpdateSource.SelectedTargetChanged:
+						RefreshCharts(dataOnly: true);
 						break;
 				}
 			}
@@ -589,7 +590,7 @@ namespace SyreLio.Tuner.ViewModel
 
         public CurrentPlotType PlotType
         {
-            get { return _model == null ? CurrentPlotType.MAGNITUDE_AND_PHASE : _model.PlotType; }
+            get { return _model == null ? CurrentPlotType.OpenLoop : _model.PlotType; }
             set
             {
                 if (_model != null && _model.PlotType != value)

@@ -20,6 +20,7 @@ using SyreLio.Tuner.Command.CurrentLoop;
 using SyreLio.Tuner.A.AC;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.ViewModel.Properties;
+using SyreLio.Tuner.Model.AutoTuning;
 
 namespace SyreLio.Tuner.ViewModel
 {
@@ -114,7 +115,7 @@ namespace SyreLio.Tuner.ViewModel
         #region Constructor
         public CurrentIdentificationPageVM()
         {
-            TunerPageID = TunerPageModelID.CurrentIdentificationModel;
+            TunerPageID = TunerPageModelID.CurrentIdentification;
             PropertyNames = new List<string>() {"MaxCurrentLevel", "Summary"};
             ParamsNames = new List<string>();
         }
@@ -161,7 +162,7 @@ namespace SyreLio.Tuner.ViewModel
         /// </summary>
         protected override void GenericModel_StageEnded(object sender, StageEventArgs e)
         {
-            if (e.CurrentStage == AutoTuning.AutoTuningStageEnum.Plot)
+            if (e.CurrentStage == AutoTuningStageEnum.CurrentIdentification)
             {
                 IsDirty = false;
                 IsIdle = false;
@@ -277,20 +278,20 @@ namespace SyreLio.Tuner.ViewModel
             MotorTypeEnum motorType = (MotorTypeEnum)(ToolModel.GetBestParamValueAsInteger("CA[28]") & 7);
             // Runs the phase selection when the type changes, on first load, or when a brushed DC
             // motor's phase B choice no longer matches IsFlute.
-            if(motorType != _motorType || onLoad || (motorType == MotorTypeEnum.BrushedDCMotor && _model.PhaseB != IsFlute))
+            if(motorType != _motorType || onLoad || (motorType == MotorTypeEnum.RotaryBrush && _model.PhaseB != IsFlute))
             {
                 _motorType = motorType;
                 switch (_motorType)
                 {
                     // Motor types without Hall sensors identify phase B alone.
-                    case MotorTypeEnum.RotaryNoHall:
-                    case MotorTypeEnum.LinearNoHall:
+                    case MotorTypeEnum.RotaryStepper:
+                    case MotorTypeEnum.LinearStepper:
                         _model.PhaseA = false;
                         _model.PhaseB = true;
                         _model.PhaseC = false;                        
                         break;                    
-                    case MotorTypeEnum.BrushedDCMotor:
-                    case MotorTypeEnum.PMDCMotor:
+                    case MotorTypeEnum.RotaryBrush:
+                    case MotorTypeEnum.LinearDC:
                         _model.PhaseA = true;
                         // For brushed and PM DC motors, phase B follows IsFlute, while phases A
                         // and C are always tested.

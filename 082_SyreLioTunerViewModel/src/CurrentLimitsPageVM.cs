@@ -6,8 +6,6 @@ using SyreLio.Tuner.A.AC.Template;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.CurrentPageModel;
-using SyreLio.Tuner.Model.PositionControlLayer;
-using SyreLio.Tuner.Model.ProfilePreviewControl;
 using System;
 using System.Collections.Generic;
 
@@ -120,7 +118,7 @@ namespace SyreLio.Tuner.ViewModel
             : base()
         {
             this.Model = new CurrentLimitsPageModel();
-            this.TunerPageID = Tuner.TunerPageModelID.CURRENT_LIMITS;
+            this.TunerPageID = TunerPageModelID.CurrentLimits;
             this.PropertyNames = new List<string>() { "ContinuousCurrentDrive", "PeakCurrentDrive", "PeakCurrentDuration", "PWMLimit", "MaxYawCurrent", "AccelerationCurrentFeedForward", "HoldingTorqueInStandStill", "TorqueWhileAccelerating", "TorqueWhileInConstantSpeed", "VelocityCurrentFeedForward" };
         }
 
@@ -157,8 +155,8 @@ namespace SyreLio.Tuner.ViewModel
             {
                 // A position or planar position axis is given a PWM limit of 99; any other axis
                 // control mode is given 100.
-                this.model.PWMLimit = (this.ConfigModel.AxisControlConfig == AxisControlEnum.POSITION ||
-                    this.ConfigModel.AxisControlConfig == AxisControlEnum.PLANAR_POSITION) ? 99 : 100;                    
+                this.model.PWMLimit = (this.ConfigModel.AxisControlConfig == AxisControlEnum.Position ||
+                    this.ConfigModel.AxisControlConfig == AxisControlEnum.Planar) ? 99 : 100;                    
             }
         }
 
@@ -205,9 +203,9 @@ namespace SyreLio.Tuner.ViewModel
             // && binds tighter than ||, so this is true for a position axis used as X or Theta, or
             // a planar position axis that is the X or Theta axis.
             this.MaxYawCurrentVisible =
-                this.ConfigModel.AxisControlConfig == AxisControlEnum.POSITION &&
+                this.ConfigModel.AxisControlConfig == AxisControlEnum.Position &&
                 this.ConfigModel.AxisIdentity == AxisIdentityEnum.AxisObjectUsedAsXorTheta ||
-                this.ConfigModel.AxisControlConfig == AxisControlEnum.PLANAR_POSITION &&
+                this.ConfigModel.AxisControlConfig == AxisControlEnum.Planar &&
                 this.ConfigModel.PlanarAxisIdentity == PlanarAxisIdentityEnum.XorThetaAxis;
         }
 

@@ -55,7 +55,7 @@ namespace SyreLio.Tuner.ViewModel
 
         public CurrentMonitorPageVM()
         {
-            TunerPageID = TunerPageModelID.CURRENT_MONITOR_PAGE;
+            TunerPageID = TunerPageModelID.CurrentMonitor;
 
             _model = new CurrentMonitorPageModel();
             // Names of the model properties this page exposes.
@@ -171,13 +171,13 @@ namespace SyreLio.Tuner.ViewModel
                 return;
             }
 
-            if (ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+            if (ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
             {
                 // Entering VPF sets up emulation; leaving VPF clears it. Switches between other
                 // modes only update the enabled state.
                 UpdateVPFEmulationParameters();
             }
-            else if (lastAxisControl == AxisControlEnum.VPF)
+            else if (lastAxisControl == AxisControlEnum.VPFAmplifier)
             {
                 RemoveVPFEmulation();
             }
@@ -188,7 +188,7 @@ namespace SyreLio.Tuner.ViewModel
 
         private void UpdatePageEnabled()
         {
-            Enabled = ConfigModel == null ? false : ConfigModel.AxisControlConfig == AxisControlEnum.VPF;
+            Enabled = ConfigModel == null ? false : ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier;
         }
 
         private void UpdateVPFEmulationParameters()

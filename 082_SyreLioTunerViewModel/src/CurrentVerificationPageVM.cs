@@ -10,7 +10,6 @@ using Common.Logging;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.Model;
 using SyreLio.Core.Base;
-using SyreLio.Core.UI.Navigation;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Tuner.Command.CurrentLoop;
 using SyreLio.Tuner.CurrentPageModel.Model;
@@ -26,6 +25,7 @@ using System.Windows.Forms;
 
 using SyreLio.Tuner.ViewModel.Properties;
 using SyreLio.ErrorProcessing;
+using SyreLio.Core.Base.Strings;
 
 namespace SyreLio.Tuner.ViewModel
 {
@@ -272,7 +272,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             _stepModeEnabled = true;
             _sineModeEnabled = true;
-            TunerPageID = TunerPageModelID.CurrentMotorParameters0;
+            TunerPageID = TunerPageModelID.CurrentVerification;
 
             _model = new CurrentVerificationPageModel();
             _model.ParameterChanged += new ParameterChangedEventHandler(model_ParameterChanged);
@@ -392,7 +392,7 @@ namespace SyreLio.Tuner.ViewModel
             }
             // The sample time is read from the selected single-axis target. When the target is of
             // another kind, axisTarget is null and GetSampleTime is passed null.
-            int Ts = TunerParamsModel.GetSampleTime(Loop.Loop2, axisTarget);
+            int Ts = TunerParamsModel.GetSampleTime(Loop.Velocity, axisTarget);
 
             bool CancelFrequencyLimitation = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.CancelFrequencyLimitation;
 
@@ -561,8 +561,8 @@ namespace SyreLio.Tuner.ViewModel
             bool firmwareIsOldFormat = false;
             if (ToolModel != null && ToolModel.SelectedTarget != null && ToolModel.SelectedTarget is SingleAxisTargetModel && (ToolModel.SelectedTarget as SingleAxisTargetModel).FirmwareMainVersion != null)
             {
-                firmwareIsOldFormat = (ToolModel.SelectedTarget as SingleAxisTargetModel).FirmwareMainVersion < Strings.NotationConventions.SerialDataPollingFirmwareVersion;
-                _isXPChangeOKVersion = (ToolModel.SelectedTarget as SingleAxisTargetModel).FirmwareMainVersion >= Strings.NotationConventions.KVXPChangeMotorOnFirmwareVersion;
+                firmwareIsOldFormat = (ToolModel.SelectedTarget as SingleAxisTargetModel).FirmwareMainVersion < NotationConventions.SerialDataPollingFirmwareVersion;
+                _isXPChangeOKVersion = (ToolModel.SelectedTarget as SingleAxisTargetModel).FirmwareMainVersion >= NotationConventions.KVXPChangeMotorOnFirmwareVersion;
                 RaisePropertyChanged("XPCommandsEnabled");
             }
 
@@ -604,8 +604,8 @@ namespace SyreLio.Tuner.ViewModel
         {
             switch (_motorType)
             {
-                case MotorTypeEnum.BrushlessLinear:
-                case MotorTypeEnum.DCBrushLinear:
+                case MotorTypeEnum.LinearBrushless:
+                case MotorTypeEnum.LinearDC:
                     // On linear motors only phase B can be measured, so A and C are both disabled
                     // and deselected.
                     PhaseAEnabled = false;
@@ -624,8 +624,8 @@ namespace SyreLio.Tuner.ViewModel
                     _model.PhaseB = IsFlute;
                     PhaseCEnabled = true;
                     break;
-                case MotorTypeEnum.BrushlessRotary:
-                case MotorTypeEnum.DCBrushRotary:
+                case MotorTypeEnum.RotaryBrushless:
+                case MotorTypeEnum.RotaryBrush:
                     PhaseAEnabled = true;
                     PhaseBEnabled = true;
                     PhaseCEnabled = true;
@@ -664,8 +664,8 @@ namespace SyreLio.Tuner.ViewModel
                 StepModeEnabled = true;
                 switch (_motorType)
                 {
-                    case MotorTypeEnum.BrushlessLinear:
-                    case MotorTypeEnum.DCBrushLinear:
+                    case MotorTypeEnum.LinearBrushless:
+                    case MotorTypeEnum.LinearDC:
                         _model.PhaseA = false;
                         _model.PhaseB = true;
                         _model.PhaseC = false;
@@ -676,8 +676,8 @@ namespace SyreLio.Tuner.ViewModel
                         _model.PhaseB = false;
                         _model.PhaseC = true;
                         break;
-                    case MotorTypeEnum.BrushlessRotary:
-                    case MotorTypeEnum.DCBrushRotary:
+                    case MotorTypeEnum.RotaryBrushless:
+                    case MotorTypeEnum.RotaryBrush:
                         _model.PhaseA = true;
                         _model.PhaseB = true;
                         _model.PhaseC = true;

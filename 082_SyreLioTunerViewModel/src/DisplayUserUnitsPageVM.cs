@@ -181,7 +181,7 @@ namespace SyreLio.Tuner.ViewModel
             _possiblePositionDisplayUnits = new ObservableCollection<ComboObject>();
 
             Model = new DisplayUserUnitsPageModel();
-            TunerPageID = TunerPageModelID.DisplayUserUnits;
+            TunerPageID = TunerPageModelID.DispalyUserUnits;
             PropertyNames = new List<string>() { "PositionUnitFactor", "VelocityUnitFactor" };
 
             InitDisplayUnitsLists();
@@ -245,9 +245,9 @@ namespace SyreLio.Tuner.ViewModel
         void CheckDisplayUnitsEnabled()
         {
             // in case of ESTIMATION_ONLY and VELOCITY loop type the Feedback config page will be disabled so we check what we got from param[40]
-            if ((ConfigModel.FeedbackConfig != FeedbackEnum.Estimation_only) ||
-                ((ConfigModel.OperationModeConfig == OperationModeEnum.VELOCITY) &&
-                (ConfigModel.ElectroMechanicalConfig != ElectroMechanicalEnum.Resolver_Linear_Motor) &&
+            if ((ConfigModel.FeedbackConfig != FeedbackEnum.NoFeedback) ||
+                ((ConfigModel.OperationModeConfig == OperationModeEnum.Velocity) &&
+                (ConfigModel.ElectroMechanicalConfig != ElectroMechanicalEnum.LinearMotorLinearLoad) &&
                 (ConfigModel.ElectroMechanicalConfig != ElectroMechanicalEnum.Vertical_Load)))
             {
                 Enabled = true;
@@ -277,7 +277,7 @@ namespace SyreLio.Tuner.ViewModel
         private void CheckUnitCalculationEnabled()
         {
             // if both display units are the default ones, disable the calculation checkbox.
-            if (model.PositionDisplayUnits == PositionDisplayUnits.Default && model.VelocityDisplayUnits == VelocityDisplayUnits.Default)
+            if (model.PositionDisplayUnits == PositionDisplayUnits.NoConversion && model.VelocityDisplayUnits == VelocityDisplayUnits.NoConversion)
             {
                 UnitCalculationEnabled = false;
             }
@@ -302,28 +302,28 @@ namespace SyreLio.Tuner.ViewModel
             // cannot use EnumComboObject because it doesn't support inserting to a specific place in the list
 
             // Velocity Display Units
-            PossibleVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.Default, Resources.ResourceManager));
+            PossibleVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.NoConversion, Resources.ResourceManager));
             PossibleVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.EncoderIncrements, Resources.ResourceManager));
 
-            _linearVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.Mm_sec, Resources.ResourceManager));
+            _linearVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.MillimetersPerSec, Resources.ResourceManager));
             _linearVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.M_sec, Resources.ResourceManager));
-            _linearVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.Inch_sec, Resources.ResourceManager));
+            _linearVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.InchesPerSec, Resources.ResourceManager));
 
-            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.Deg_sec, Resources.ResourceManager));
-            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.Rad_sec, Resources.ResourceManager));
-            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.Rev_min, Resources.ResourceManager));
-            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.Rev_sec, Resources.ResourceManager));
+            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.DegreesPerSec, Resources.ResourceManager));
+            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.RadiansPerSec, Resources.ResourceManager));
+            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.RoundsPerMinute, Resources.ResourceManager));
+            _rotaryVelocityDisplayUnits.Add(new ComboObject(VelocityDisplayUnits.RoundsPerSec, Resources.ResourceManager));
 
             // Position Display Units
-            PossiblePositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Default, Resources.ResourceManager));
+            PossiblePositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.NoConversion, Resources.ResourceManager));
             PossiblePositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.EncoderIncrements, Resources.ResourceManager));
 
-            _linearPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Mm, Resources.ResourceManager));
+            _linearPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Millimeters, Resources.ResourceManager));
             _linearPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.M, Resources.ResourceManager));
-            _linearPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Inch, Resources.ResourceManager));
+            _linearPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Inches, Resources.ResourceManager));
 
-            _rotaryPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Deg, Resources.ResourceManager));
-            _rotaryPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Rad, Resources.ResourceManager));
+            _rotaryPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Degrees, Resources.ResourceManager));
+            _rotaryPositionDisplayUnits.Add(new ComboObject(PositionDisplayUnits.Radians, Resources.ResourceManager));
         }
 
         /// <summary>
@@ -333,25 +333,25 @@ namespace SyreLio.Tuner.ViewModel
         {
             switch (ConfigModel.ElectroMechanicalConfig)
             {
-                case ElectroMechanicalEnum.Regular_motor:
+                case ElectroMechanicalEnum.RotaryMotorRotaryLoad:
                 case ElectroMechanicalEnum.Backdrive:
                     if (_linearVelocityDisplayUnits.Any(x => (VelocityDisplayUnits)x.EnumValue == model.VelocityDisplayUnits))
                     {
-                        model.VelocityDisplayUnits = VelocityDisplayUnits.Default;
+                        model.VelocityDisplayUnits = VelocityDisplayUnits.NoConversion;
                     }
                     RemoveListValues(PossibleVelocityDisplayUnits, _linearVelocityDisplayUnits);
                     AddListValues(PossibleVelocityDisplayUnits, _rotaryVelocityDisplayUnits, 1);
 
                     if (_linearPositionDisplayUnits.Any(x => (PositionDisplayUnits)x.EnumValue == model.PositionDisplayUnits))
                     {
-                        model.PositionDisplayUnits = PositionDisplayUnits.Default;
+                        model.PositionDisplayUnits = PositionDisplayUnits.NoConversion;
                     }
                     RemoveListValues(PossiblePositionDisplayUnits, _linearPositionDisplayUnits);
                     AddListValues(PossiblePositionDisplayUnits, _rotaryPositionDisplayUnits, 1);
 
                     break;
-                case ElectroMechanicalEnum.Ball_Screw:
-                case ElectroMechanicalEnum.Belt_Driven:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadScrew:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadBeltOrRackPinion:
                     AddListValues(PossibleVelocityDisplayUnits, _linearVelocityDisplayUnits, 1);
                     AddListValues(PossibleVelocityDisplayUnits, _rotaryVelocityDisplayUnits, _linearVelocityDisplayUnits.Count);
 
@@ -359,18 +359,18 @@ namespace SyreLio.Tuner.ViewModel
                     AddListValues(PossiblePositionDisplayUnits, _rotaryPositionDisplayUnits, _linearVelocityDisplayUnits.Count);
 
                     break;
-                case ElectroMechanicalEnum.Resolver_Linear_Motor:
+                case ElectroMechanicalEnum.LinearMotorLinearLoad:
                 case ElectroMechanicalEnum.Vertical_Load:
                     if (_rotaryVelocityDisplayUnits.Any(x => (VelocityDisplayUnits)x.EnumValue == model.VelocityDisplayUnits))
                     {
-                        model.VelocityDisplayUnits = VelocityDisplayUnits.Default;
+                        model.VelocityDisplayUnits = VelocityDisplayUnits.NoConversion;
                     }
                     RemoveListValues(PossibleVelocityDisplayUnits, _rotaryVelocityDisplayUnits);
                     AddListValues(PossibleVelocityDisplayUnits, _linearVelocityDisplayUnits, 1);
 
                     if (_rotaryPositionDisplayUnits.Any(x => (PositionDisplayUnits)x.EnumValue == model.PositionDisplayUnits))
                     {
-                        model.PositionDisplayUnits = PositionDisplayUnits.Default;
+                        model.PositionDisplayUnits = PositionDisplayUnits.NoConversion;
                     }
                     RemoveListValues(PossiblePositionDisplayUnits, _rotaryPositionDisplayUnits);
                     AddListValues(PossiblePositionDisplayUnits, _linearPositionDisplayUnits, 1);
@@ -486,7 +486,7 @@ namespace SyreLio.Tuner.ViewModel
                 }
                 else
                 {
-                    model.PositionDisplayUnits = PositionDisplayUnits.Default;
+                    model.PositionDisplayUnits = PositionDisplayUnits.NoConversion;
                 }
             }
 
@@ -499,7 +499,7 @@ namespace SyreLio.Tuner.ViewModel
                 }
                 else
                 {
-                    model.VelocityDisplayUnits = VelocityDisplayUnits.Default;
+                    model.VelocityDisplayUnits = VelocityDisplayUnits.NoConversion;
                 }
             }
 
@@ -543,23 +543,23 @@ namespace SyreLio.Tuner.ViewModel
                     {
                         switch (model.PositionDisplayUnits)
                         {
-                            case PositionDisplayUnits.Default:
-                                model.VelocityDisplayUnits = VelocityDisplayUnits.Default;
+                            case PositionDisplayUnits.NoConversion:
+                                model.VelocityDisplayUnits = VelocityDisplayUnits.NoConversion;
                                 break;
-                            case PositionDisplayUnits.Mm:
-                                model.VelocityDisplayUnits = VelocityDisplayUnits.Mm_sec;
+                            case PositionDisplayUnits.Millimeters:
+                                model.VelocityDisplayUnits = VelocityDisplayUnits.MillimetersPerSec;
                                 break;
                             case PositionDisplayUnits.M:
                                 model.VelocityDisplayUnits = VelocityDisplayUnits.M_sec;
                                 break;
-                            case PositionDisplayUnits.Inch:
-                                model.VelocityDisplayUnits = VelocityDisplayUnits.Inch_sec;
+                            case PositionDisplayUnits.Inches:
+                                model.VelocityDisplayUnits = VelocityDisplayUnits.InchesPerSec;
                                 break;
-                            case PositionDisplayUnits.Deg:
-                                model.VelocityDisplayUnits = VelocityDisplayUnits.Deg_sec;
+                            case PositionDisplayUnits.Degrees:
+                                model.VelocityDisplayUnits = VelocityDisplayUnits.DegreesPerSec;
                                 break;
-                            case PositionDisplayUnits.Rad:
-                                model.VelocityDisplayUnits = VelocityDisplayUnits.Rad_sec;
+                            case PositionDisplayUnits.Radians:
+                                model.VelocityDisplayUnits = VelocityDisplayUnits.RadiansPerSec;
                                 break;
                             case PositionDisplayUnits.EncoderIncrements:
                                 model.PositionUnitFactor = 1;
@@ -730,7 +730,7 @@ namespace SyreLio.Tuner.ViewModel
                             case PositionDisplayUnits.M:
                                 positionFactor = positionFactor / 1000.0;
                                 break;
-                            case PositionDisplayUnits.Inch:
+                            case PositionDisplayUnits.Inches:
                                 positionFactor = positionFactor / 25400.0;
                                 break;
                         }
@@ -747,10 +747,10 @@ namespace SyreLio.Tuner.ViewModel
                     }
                     switch (model.PositionDisplayUnits)
                     {
-                        case PositionDisplayUnits.Deg:
+                        case PositionDisplayUnits.Degrees:
                             positionFactor = positionFactor * 360.0;
                             break;
-                        case PositionDisplayUnits.Rad:
+                        case PositionDisplayUnits.Radians:
                             positionFactor = positionFactor * (2.0 * Math.PI);
                             break;
                     }
@@ -758,7 +758,7 @@ namespace SyreLio.Tuner.ViewModel
 
                 SetUnitCalculationOnLoad(unitConversion);
 
-                if (model.PositionDisplayUnits != PositionDisplayUnits.Default)
+                if (model.PositionDisplayUnits != PositionDisplayUnits.NoConversion)
                 {
                     positionFactor = GetGearFactor(positionFactor, VelocityOrPosition.Position, unitConversion);
                 }
@@ -799,7 +799,7 @@ namespace SyreLio.Tuner.ViewModel
                             case VelocityDisplayUnits.M_sec:
                                 velocityFactor = velocityFactor / 1000.0;
                                 break;
-                            case VelocityDisplayUnits.Inch_sec:
+                            case VelocityDisplayUnits.InchesPerSec:
                                 velocityFactor = velocityFactor / 25400.0;
                                 break;
                         }
@@ -816,19 +816,19 @@ namespace SyreLio.Tuner.ViewModel
                     }
                     switch (model.VelocityDisplayUnits)
                     {
-                        case VelocityDisplayUnits.Deg_sec:
+                        case VelocityDisplayUnits.DegreesPerSec:
                             velocityFactor = velocityFactor * 360.0;
                             break;
-                        case VelocityDisplayUnits.Rad_sec:
+                        case VelocityDisplayUnits.RadiansPerSec:
                             velocityFactor = velocityFactor * 2.0 * Math.PI;
                             break;
-                        case VelocityDisplayUnits.Rev_min:
+                        case VelocityDisplayUnits.RoundsPerMinute:
                             velocityFactor = velocityFactor * 60.0;
                             break;
                     }
                 }
 
-                if (model.VelocityDisplayUnits != VelocityDisplayUnits.Default)
+                if (model.VelocityDisplayUnits != VelocityDisplayUnits.NoConversion)
                 {
                     velocityFactor = GetGearFactor(velocityFactor, VelocityOrPosition.Velocity, unitConversion);
                 }
@@ -846,8 +846,8 @@ namespace SyreLio.Tuner.ViewModel
         {
             RotaryOrLinear rotaryOrLin = RotaryOrLinear.Unknown;
 
-            if (ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.Ball_Screw ||
-                ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.Belt_Driven)
+            if (ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.RotaryMotorLinearLoadScrew ||
+                ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.RotaryMotorLinearLoadBeltOrRackPinion)
             {
                 // first get trough what type of motor the calculations are done
                 if (ConfigModel.FeedbackConfig == FeedbackEnum.Motor_only ||
@@ -906,7 +906,7 @@ namespace SyreLio.Tuner.ViewModel
             double factor;
             double couplerConversion = 0;
 
-            if (ConfigModel.FeedbackConfig == FeedbackEnum.Estimation_only)
+            if (ConfigModel.FeedbackConfig == FeedbackEnum.NoFeedback)
             {
                 if (Enabled)
                 {
@@ -921,9 +921,9 @@ namespace SyreLio.Tuner.ViewModel
             // get sensor type
             // Look at PL or DS according to activated sensor and axisObj
             int activeFeedbackNum = 0;
-            SensorID activeFeedback = SensorID.NoSensor;
+            SensorID activeFeedback = SensorID.Undefined;
             if ((ConfigModel.OperationModeConfig == OperationModeEnum.OPEN_LOOP) ||
-                 (ConfigModel.OperationModeConfig == OperationModeEnum.VELOCITY))
+                 (ConfigModel.OperationModeConfig == OperationModeEnum.Velocity))
             {
                 activeFeedbackNum = ToolModel.GetBestParamValueAsInteger("CA[45]");
                 if (activeFeedbackNum > 0)
@@ -931,13 +931,13 @@ namespace SyreLio.Tuner.ViewModel
                     activeFeedback = (SensorID)ToolModel.GetBestParamValueAsInteger("CA[4" + activeFeedbackNum + "]");
                 }
             }
-            if (activeFeedback != SensorID.NoSensor)
+            if (activeFeedback != SensorID.Undefined)
             {
                 couplerConversion = ToolModel.GetBestParamValueAsDouble("ZF[7]");
             }
             else
             {
-                if (ConfigModel.OperationModeConfig != OperationModeEnum.CURRENT)
+                if (ConfigModel.OperationModeConfig != OperationModeEnum.Current)
                 {
                     activeFeedbackNum = ToolModel.GetBestParamValueAsInteger("CA[46]");
                     if (activeFeedbackNum > 0)
@@ -945,7 +945,7 @@ namespace SyreLio.Tuner.ViewModel
                         activeFeedback = (SensorID)ToolModel.GetBestParamValueAsInteger("CA[4" + activeFeedbackNum + "]");
                     }
                 }
-                if (activeFeedback != SensorID.NoSensor)
+                if (activeFeedback != SensorID.Undefined)
                 {
                     couplerConversion = ToolModel.GetBestParamValueAsDouble("ZF[6]");
                 }
@@ -956,7 +956,7 @@ namespace SyreLio.Tuner.ViewModel
                     {
                         activeFeedback = (SensorID)ToolModel.GetBestParamValueAsInteger("CA[4" + activeFeedbackNum + "]");
                     }
-                    if (activeFeedback != SensorID.NoSensor)
+                    if (activeFeedback != SensorID.Undefined)
                     {
                         couplerConversion = ToolModel.GetBestParamValueAsDouble("ZF[5]");
                     }
@@ -1020,8 +1020,8 @@ namespace SyreLio.Tuner.ViewModel
         /// <returns></returns>
         private double GetGearFactor(double factor, VelocityOrPosition velOrPos, bool isLinearUnit)
         {
-            if ((ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.Regular_motor) ||
-                 (ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.Resolver_Linear_Motor))
+            if ((ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.RotaryMotorRotaryLoad) ||
+                 (ConfigModel.ElectroMechanicalConfig == ElectroMechanicalEnum.LinearMotorLinearLoad))
             {
                 return factor;
             }
@@ -1065,14 +1065,14 @@ namespace SyreLio.Tuner.ViewModel
 
             switch (ConfigModel.ElectroMechanicalConfig)
             {
-                case ElectroMechanicalEnum.Ball_Screw:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadScrew:
                     if (ConfigModel.ScrewPitch != 0)
                     {
                         gearRatio = gearRatio * double.Parse(ConfigModel.ScrewPitch.ToString()) * GetMTL(velOrPos);
                     }
                     break;
 
-                case ElectroMechanicalEnum.Belt_Driven:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadBeltOrRackPinion:
                     if (ConfigModel.BeltRadius != 0)
                     {
                         gearRatio = gearRatio * double.Parse(ConfigModel.BeltRadius.ToString()) * 2 * Math.PI * GetMTL(velOrPos);
@@ -1112,22 +1112,22 @@ namespace SyreLio.Tuner.ViewModel
 
             if (velOrPos == VelocityOrPosition.Velocity)
             {
-                if (model.VelocityDisplayUnits == VelocityDisplayUnits.Mm_sec)
+                if (model.VelocityDisplayUnits == VelocityDisplayUnits.MillimetersPerSec)
                 {
                     factor = 1 / 1E-3;
                 }
-                else if (model.VelocityDisplayUnits == VelocityDisplayUnits.Inch_sec)
+                else if (model.VelocityDisplayUnits == VelocityDisplayUnits.InchesPerSec)
                 {
                     factor = 1 / 25.4;
                 }
             }
             else
             {
-                if (model.PositionDisplayUnits == PositionDisplayUnits.Mm)
+                if (model.PositionDisplayUnits == PositionDisplayUnits.Millimeters)
                 {
                     factor = 1 / 1E-3;
                 }
-                else if (model.PositionDisplayUnits == PositionDisplayUnits.Inch)
+                else if (model.PositionDisplayUnits == PositionDisplayUnits.Inches)
                 {
                     factor = 1 / 25.4;
                 }
@@ -1144,8 +1144,8 @@ namespace SyreLio.Tuner.ViewModel
         {
             switch (ConfigModel.ElectroMechanicalConfig)
             {
-                case ElectroMechanicalEnum.Regular_motor:
-                case ElectroMechanicalEnum.Resolver_Linear_Motor:
+                case ElectroMechanicalEnum.RotaryMotorRotaryLoad:
+                case ElectroMechanicalEnum.LinearMotorLinearLoad:
                     if (ConfigModel.FeedbackConfig == FeedbackEnum.Motor_only)
                     {
                         // Once load the user units use the on load calculation.  
@@ -1156,8 +1156,8 @@ namespace SyreLio.Tuner.ViewModel
                         model.UnitCalculationOnLoad = false;
                     }
                     break;
-                case ElectroMechanicalEnum.Ball_Screw:
-                case ElectroMechanicalEnum.Belt_Driven:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadScrew:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadBeltOrRackPinion:
                     model.UnitCalculationOnLoad = useLinearUnit;
                     break;
                 default:

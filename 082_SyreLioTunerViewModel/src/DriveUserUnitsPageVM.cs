@@ -177,7 +177,7 @@ namespace SyreLio.Tuner.ViewModel
 
             Model = new DriveUserUnitsPageModel();
             // The page ID and the property names this page edits.
-            TunerPageID = TunerPageModelID.DRIVE_USER_UNITS_PAGE;
+            TunerPageID = TunerPageModelID.DriveUserUnits;
 
             PropertyNames = new List<string>
             {
@@ -261,8 +261,8 @@ namespace SyreLio.Tuner.ViewModel
 
                 int reg14 = ToolModel.GetBestParamValueAsInteger("OF[14]");
                 // OF[14]: bit 7 sets position polarity and bit 6 sets velocity polarity.
-                model.PositionPolarity = (ModelUtils.GetBit(reg14, 7)) ? Polarity.Inverted : Polarity.Regular;
-                model.VelocityPolarity = (ModelUtils.GetBit(reg14, 6)) ? Polarity.Inverted : Polarity.Regular;
+                model.PositionPolarity = (ModelUtils.GetBit(reg14, 7)) ? Polarity.Reversed : Polarity.Straight;
+                model.VelocityPolarity = (ModelUtils.GetBit(reg14, 6)) ? Polarity.Reversed : Polarity.Straight;
 
                 RegisterModelEvents();
             }

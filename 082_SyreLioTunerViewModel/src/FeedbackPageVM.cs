@@ -17,6 +17,7 @@ using System.Text;
 using SyreLio.Core.Base;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.WPF;
+using SyreLio.Core.Base.Strings;
 
 namespace SyreLio.Tuner.ViewModel
 {
@@ -224,7 +225,7 @@ namespace SyreLio.Tuner.ViewModel
             firstTimeInPage = true;
             model = new FeedbackPageModel();
             model.ParameterChanged += new Tuner.CurrentPageModel.Model.ParameterChangedEventHandler(model_ParameterChanged);
-            TunerPageID = TunerPageModelID.FeedbackPage;
+            TunerPageID = TunerPageModelID.FeedbackSettings;
             PropertyNames = new List<string> { MotorSensorProperties_PROP, LoadSensorProperties_PROP, SelectedSensorInSockets_PROP, "FF3" };
             
 
@@ -237,16 +238,16 @@ namespace SyreLio.Tuner.ViewModel
             SelectSenesorInSocketsCommand = new RelayCommand<SensorBaseModel>(SelectSensorInSocketsExec);
             KeyDownCommand = new RelayCommand<KeyEventArgs>(KeyDownCommandExecute);
 
-            Socket temp = new Socket(this) { SocketNum = SocketEnum.S1 };
+            Socket temp = new Socket(this) { SocketNum = SocketEnum.Socket1 };
             AddEvents(temp);
             Model.Sockets.Add(temp);
-            temp = new Socket(this) { SocketNum = SocketEnum.S2 };
+            temp = new Socket(this) { SocketNum = SocketEnum.Socket2 };
             AddEvents(temp);
             Model.Sockets.Add(temp);
-            temp = new Socket(this) { SocketNum = SocketEnum.S3 };
+            temp = new Socket(this) { SocketNum = SocketEnum.Socket3 };
             AddEvents(temp);
             Model.Sockets.Add(temp);
-            temp = new Socket(this) { SocketNum = SocketEnum.S4 };
+            temp = new Socket(this) { SocketNum = SocketEnum.Socket4 };
             AddEvents(temp);
             Model.Sockets.Add(temp);
 
@@ -469,7 +470,7 @@ namespace SyreLio.Tuner.ViewModel
             float factor = 1;
 
             if (Model.SensorGenericModel.CA18Factor != 0 &&
-                ConfigModel.OperationModeConfig == OperationModeEnum.PositionCommand &&
+                ConfigModel.OperationModeConfig == OperationModeEnum.Position &&
                 Model.LoadProperties.Sensor != null &&
                 Model.LoadProperties.IsEnabled &&
                 Model.MotorProperties.Sensor != null &&
@@ -504,13 +505,13 @@ namespace SyreLio.Tuner.ViewModel
             float denInCA18Factor = ConfigModel.GearRatioDenominator != 0 ? ConfigModel.GearRatioDenominator : 1;
             switch (ConfigModel.ElectroMechanicalConfig)
             {
-                case ElectroMechanicalEnum.Rotary:
+                case ElectroMechanicalEnum.RotaryMotorRotaryLoad:
                     CA18Factor = numInCA18Factor / denInCA18Factor;
                     break;
-                case ElectroMechanicalEnum.Ballscrew:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadScrew:
                     CA18Factor = ConfigModel.ScrewPitch * numInCA18Factor / denInCA18Factor;
                     break;
-                case ElectroMechanicalEnum.Belt:
+                case ElectroMechanicalEnum.RotaryMotorLinearLoadBeltOrRackPinion:
                     CA18Factor = (float)(2 * Math.PI * ConfigModel.BeltRadius * numInCA18Factor / denInCA18Factor);
                     break;
                 case ElectroMechanicalEnum.Wedge:
@@ -682,7 +683,7 @@ namespace SyreLio.Tuner.ViewModel
         /// specific socket, it writes only if that socket is the load socket. With no argument it
         /// always writes.
         /// </summary>
-        void UpdateHomeSocket(SocketEnum changedSocket = SocketEnum.None)
+        void UpdateHomeSocket(SocketEnum changedSocket = SocketEnum.NoSocket)
         {
             if (model.SensorGenericModel.OnInit)
                 return;
@@ -690,12 +691,12 @@ namespace SyreLio.Tuner.ViewModel
             if (!HomeSocketVisible)
                 return;
             
-            bool shouldUpdateVariable = changedSocket == SocketEnum.None;
+            bool shouldUpdateVariable = changedSocket == SocketEnum.NoSocket;
 
-            SocketEnum newHomeSocket = SocketEnum.None;
+            SocketEnum newHomeSocket = SocketEnum.NoSocket;
             if (ConfigModel.AxisControlConfig == AxisControlEnum.Gantry && ConfigModel.AxisIdentity == AxisIdentityEnum.Master)
             {
-                SocketEnum loadFeedbackSocket = ConfigModel.FeedbackConfig == FeedbackEnum.DualLoop ? SocketEnum.S4 : SocketEnum.S3;
+                SocketEnum loadFeedbackSocket = ConfigModel.FeedbackConfig == FeedbackEnum.Dual ? SocketEnum.Socket4 : SocketEnum.Socket3;
                 if (changedSocket == loadFeedbackSocket)
                     shouldUpdateVariable = true;
 
@@ -704,7 +705,7 @@ namespace SyreLio.Tuner.ViewModel
                 if (loadSensor != null && (loadSensor.SensorID == SensorID.GallerexInc4000Res
                     || loadSensor.SensorID == SensorID.GallerexInc10000Res || loadSensor.SensorID == SensorID.AnalogHall || 
                     (loadSensor.SensorID == SensorID.MS10000ABS && 
-                        (!ToolModel.SelectedDrive.Connected || ToolModel.SelectedDrive.FirmwareMainVersion >= Strings.NotationConventions.PanaInc10000ResFirmwareVersion))))
+                        (!ToolModel.SelectedDrive.Connected || ToolModel.SelectedDrive.FirmwareMainVersion >= NotationConventions.PanaInc10000ResFirmwareVersion))))
                 {
                     newHomeSocket = loadFeedbackSocket;
                 }
@@ -760,13 +761,13 @@ namespace SyreLio.Tuner.ViewModel
             
             // GS[2] is 64 when a digital pulse sensor is on the motor or load socket, and 0
             // otherwise.
-            if (IsDigitalPulseSensor(ControlFunctionEnum.MotorFeedback) || IsDigitalPulseSensor(ControlFunctionEnum.LoadFeedback))
+            if (IsDigitalPulseSensor(ControlFunctionEnum.Velocity) || IsDigitalPulseSensor(ControlFunctionEnum.Position))
             {
-                SafelyUpdateParamByFullName(Strings.ParameterNaming.FeedbackParams.GS_2.FullName, 64);
+                SafelyUpdateParamByFullName(ParameterNaming.FeedbackParams.GS_2.FullName, 64);
             }
             else
             {
-                SafelyUpdateParamByFullName(Strings.ParameterNaming.FeedbackParams.GS_2.FullName, 0);
+                SafelyUpdateParamByFullName(ParameterNaming.FeedbackParams.GS_2.FullName, 0);
             }
         }
 
@@ -804,7 +805,7 @@ namespace SyreLio.Tuner.ViewModel
             }
             else if (SelectedSocket.Sensor == null)
             {
-                SelectedSensorInSockets = SensorsVM[SensorID.None];
+                SelectedSensorInSockets = SensorsVM[SensorID.Undefined];
             }
             else
             {
@@ -927,9 +928,9 @@ namespace SyreLio.Tuner.ViewModel
 
             switch (source)
             {
-                case UpdateSource.Connection:
-                case UpdateSource.ClickOnPage:
-                case UpdateSource.RegainConnection:
+                case UpdateSource.TargetConnection:
+                case UpdateSource.CurrentPageChanged:
+                case UpdateSource.SelectedTargetChanged:
                     Model.SensorGenericModel.OnDriveUpdated();
                     break;
                 default:
@@ -987,18 +988,18 @@ namespace SyreLio.Tuner.ViewModel
 
             // FF3 is read back from the drive after the sockets are filled, which replaces any
             // value the factor handlers derived along the way.
-            this.Model.FF3 = ToolModel.GetBestParamValueAsFloat(Strings.ParameterNaming.FeedbackParams.FF3.FullName);
+            this.Model.FF3 = ToolModel.GetBestParamValueAsFloat(ParameterNaming.FeedbackParams.FF3.FullName);
 
             // The home socket is shown when no drive is connected or when the connected firmware
             // is new enough; it is also hidden while no drive is selected.
             HomeSocketVisible = 
                 ToolModel.SelectedDrive != null && 
                 (!ToolModel.SelectedDrive.Connected ||
-                    ToolModel.SelectedDrive.FirmwareMainVersion >= Strings.NotationConventions.HomeSocketFirmwareVersion);
+                    ToolModel.SelectedDrive.FirmwareMainVersion >= NotationConventions.HomeSocketFirmwareVersion);
 
             if (HomeSocketVisible)
             {
-                this.Model.HomeSocket = (SocketEnum)ToolModel.GetBestParamValueAsInteger(Strings.ParameterNaming.FeedbackParams.CA_110.FullName);
+                this.Model.HomeSocket = (SocketEnum)ToolModel.GetBestParamValueAsInteger(ParameterNaming.FeedbackParams.CA_110.FullName);
             }
 
             Model.SensorGenericModel.OnInit = false;
@@ -1018,9 +1019,9 @@ namespace SyreLio.Tuner.ViewModel
 
         void SetFilterIsVPF()
         {
-            MotorFilterList.IsVPF = ConfigModel.AxisControlConfig == AxisControlEnum.VPF;
+            MotorFilterList.IsVPF = ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier;
             Model.MotorProperties.RaisePropertyChanged("Sensor");
-            LoadFilterList.IsVPF = ConfigModel.AxisControlConfig == AxisControlEnum.VPF;
+            LoadFilterList.IsVPF = ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier;
             Model.LoadProperties.RaisePropertyChanged("Sensor");
         }
 
@@ -1141,7 +1142,7 @@ namespace SyreLio.Tuner.ViewModel
                         old == AxisControlEnum.Torque || ConfigModel.AxisControlConfig == AxisControlEnum.Torque ||
                         old == AxisControlEnum.Position || ConfigModel.AxisControlConfig == AxisControlEnum.Position ||
                         old == AxisControlEnum.BiSS || ConfigModel.AxisControlConfig == AxisControlEnum.BiSS ||
-                        old == AxisControlEnum.VPF || ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+                        old == AxisControlEnum.VPFAmplifier || ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
                 SetSensorsToDefault(true);
 
             SetFilterIsPlannar();
@@ -1179,8 +1180,8 @@ namespace SyreLio.Tuner.ViewModel
 
         void ConfigModel_OperationModeConfigChangedEvent(object sender, EventArgs e)
         {
-            if (ConfigModel.OperationModeConfig == OperationModeEnum.PositionCommand ||
-                _lastOperatiomMode == OperationModeEnum.PositionCommand)
+            if (ConfigModel.OperationModeConfig == OperationModeEnum.Position ||
+                _lastOperatiomMode == OperationModeEnum.Position)
                 UpdateVelPosFactor();
 
             _lastOperatiomMode = ConfigModel.OperationModeConfig;
@@ -1209,7 +1210,7 @@ namespace SyreLio.Tuner.ViewModel
                 case AxisControlEnum.Velocity:
                 case AxisControlEnum.Commutation:
                 case AxisControlEnum.VelocityWithBrakeMasterOnPosition:
-                    if (ConfigModel.OperationModeConfig == OperationModeEnum.PositionCommand)
+                    if (ConfigModel.OperationModeConfig == OperationModeEnum.Position)
                         SetFunctionListToDefault();
                     break;
                 case AxisControlEnum.BiSS:
@@ -1248,7 +1249,7 @@ namespace SyreLio.Tuner.ViewModel
                     }
                 }
 
-                if (ConfigModel.FeedbackConfig == FeedbackEnum.DualLoop)
+                if (ConfigModel.FeedbackConfig == FeedbackEnum.Dual)
                 {
                     if (Model.LoadProperties != null)
                         loadSensor = Model.LoadProperties.Sensor;
@@ -1267,12 +1268,12 @@ namespace SyreLio.Tuner.ViewModel
 
             foreach (FunctionToSocket item in Model.ControlsFunctionsList)
             {
-                if ((item.Function & ControlFunctionEnum.LoadFeedback) != 0)        
-                    item.ConnectedSocket = GetConnectedSocket(Strings.ParameterNaming.FeedbackParams.CA_46.FullName);
-                else if ((item.Function & ControlFunctionEnum.MotorFeedback) != 0)
-                    item.ConnectedSocket = GetConnectedSocket(Strings.ParameterNaming.FeedbackParams.CA_45.FullName);
+                if ((item.Function & ControlFunctionEnum.Position) != 0)        
+                    item.ConnectedSocket = GetConnectedSocket(ParameterNaming.FeedbackParams.CA_46.FullName);
+                else if ((item.Function & ControlFunctionEnum.Velocity) != 0)
+                    item.ConnectedSocket = GetConnectedSocket(ParameterNaming.FeedbackParams.CA_45.FullName);
                 else
-                    item.ConnectedSocket = GetConnectedSocket(Strings.ParameterNaming.FeedbackParams.CA_47.FullName);
+                    item.ConnectedSocket = GetConnectedSocket(ParameterNaming.FeedbackParams.CA_47.FullName);
             }
 
             SetSocketFunctionByFunctionList();
@@ -1307,25 +1308,25 @@ namespace SyreLio.Tuner.ViewModel
             if (ConfigModel.FeedbackConfig == FeedbackEnum.Single)
             {
                 if (ConfigModel.AxisControlConfig == AxisControlEnum.Position)
-                    Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.MotorFeedback | ControlFunctionEnum.LoadFeedback });
+                    Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Velocity | ControlFunctionEnum.Position });
 
                 return;
             }
-            bool isLinearMotor = Model.SensorGenericModel.MotorType == MotorTypeEnum.Linear;
+            bool isLinearMotor = Model.SensorGenericModel.MotorType == MotorTypeEnum.LinearBrushless;
             switch (ConfigModel.AxisControlConfig)
             {
                 case AxisControlEnum.Gantry:
-                    Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.LoadFeedback });
+                    Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Position });
                     // With SingleOrDualLoops, one entry carries both motor and load at index 0.
                     // Otherwise a separate motor entry is inserted before the load entry, so the
                     // motor entry always comes first.
                     if (ConfigModel.FeedbackConfig == FeedbackEnum.SingleOrDualLoops)
-                        Model.ControlsFunctionsList[0].Function |= ControlFunctionEnum.MotorFeedback;
+                        Model.ControlsFunctionsList[0].Function |= ControlFunctionEnum.Velocity;
                     else
-                        Model.ControlsFunctionsList.Insert(0, new FunctionToSocket { Function = ControlFunctionEnum.MotorFeedback });
+                        Model.ControlsFunctionsList.Insert(0, new FunctionToSocket { Function = ControlFunctionEnum.Velocity });
 
                     if (!isLinearMotor)
-                        Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.CommutationFeedback });
+                        Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Commutation });
 
                     break;
                 case AxisControlEnum.Planar:
@@ -1333,13 +1334,13 @@ namespace SyreLio.Tuner.ViewModel
                     {
                         case PlanarAxisIdentityEnum.Master:
                         case PlanarAxisIdentityEnum.Aux:
-                            Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.MotorFeedback | ControlFunctionEnum.LoadFeedback });
+                            Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Velocity | ControlFunctionEnum.Position });
                             if (!isLinearMotor)
-                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.CommutationFeedback });
+                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Commutation });
                             break;
                         case PlanarAxisIdentityEnum.Slave:
                             if(!isLinearMotor)
-                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.CommutationFeedback });
+                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Commutation });
                             break;
                         default:
                             break;
@@ -1352,40 +1353,40 @@ namespace SyreLio.Tuner.ViewModel
                 case AxisControlEnum.BiSS:
                     switch (ConfigModel.OperationModeConfig)
                     {
-                        case OperationModeEnum.PositionCommand:
+                        case OperationModeEnum.Position:
                         case OperationModeEnum.Invalid:
-                            Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.LoadFeedback });
+                            Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Position });
                             if (ConfigModel.FeedbackConfig == FeedbackEnum.SingleOrDualLoops && ConfigModel.AxisControlConfig != AxisControlEnum.VelocityWithBrakeMasterOnPosition)
-                                Model.ControlsFunctionsList[0].Function |= ControlFunctionEnum.MotorFeedback;
+                                Model.ControlsFunctionsList[0].Function |= ControlFunctionEnum.Velocity;
                             else
-                                Model.ControlsFunctionsList.Insert(0, new FunctionToSocket { Function = ControlFunctionEnum.MotorFeedback });
+                                Model.ControlsFunctionsList.Insert(0, new FunctionToSocket { Function = ControlFunctionEnum.Velocity });
 
                             if (!isLinearMotor)
-                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.CommutationFeedback });
+                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Commutation });
 
                             break;
-                        case OperationModeEnum.VelocityCommand:
-                            Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.LoadFeedback });
+                        case OperationModeEnum.Velocity:
+                            Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Position });
                             if (!isLinearMotor)
-                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.CommutationFeedback });
+                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Commutation });
                             break;
-                        case OperationModeEnum.TorqueCommand:
+                        case OperationModeEnum.Torque:
                             if (!isLinearMotor)
-                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.CommutationFeedback });
+                                Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Commutation });
                             break;
                     }
                     break;
-                case AxisControlEnum.VPF:
+                case AxisControlEnum.VPFAmplifier:
                     if (ConfigModel.VPFAxisIdentity == VPFAxisIdentityEnum.Master)
                     {
-                        Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.CommutationFeedback });
+                        Model.ControlsFunctionsList.Add(new FunctionToSocket { Function = ControlFunctionEnum.Commutation });
                     }
                     break;
                 default:
                     break;
             }
 
-            bool isCommutationFeedback = Model.ControlsFunctionsList.Any(f => (f.Function & ControlFunctionEnum.CommutationFeedback) != 0);
+            bool isCommutationFeedback = Model.ControlsFunctionsList.Any(f => (f.Function & ControlFunctionEnum.Commutation) != 0);
             // A linear motor has no commutation feedback to configure, and a function list with no
             // commutation entry leaves nothing to use CA[18], so its pending change and any failed
             // mark are dropped. During init the list may be partial, so this step runs only for
@@ -1402,7 +1403,7 @@ namespace SyreLio.Tuner.ViewModel
                     UnblockParamsChange();
                 }
 
-                ToolModel.ChangedParams.RemoveByFullName("CA[18]", updateParamsContainers: false);
+                ToolModel.ChangedParams.RemoveByFullName("CA[18]", isSilent: true);
 
                 if (update)
                     BlockParamsChange();
@@ -1419,19 +1420,19 @@ namespace SyreLio.Tuner.ViewModel
                 if (!isCommutationFeedback)
                         SafelyUpdateParamByFullName("CA[20]", 0);
 
-                if (!Model.ControlsFunctionsList.Any(f => (f.Function & ControlFunctionEnum.LoadFeedback) != 0))
+                if (!Model.ControlsFunctionsList.Any(f => (f.Function & ControlFunctionEnum.Position) != 0))
                 {
-                    ToolModel.ChangedParams.RemoveByFullName("CA[46]", updateParamsContainers: false);
+                    ToolModel.ChangedParams.RemoveByFullName("CA[46]", isSilent: true);
                 }
 
-                if (!Model.ControlsFunctionsList.Any(f => (f.Function & ControlFunctionEnum.MotorFeedback) != 0))
+                if (!Model.ControlsFunctionsList.Any(f => (f.Function & ControlFunctionEnum.Velocity) != 0))
                 {
-                    ToolModel.ChangedParams.RemoveByFullName("CA[45]", updateParamsContainers : false);
+                    ToolModel.ChangedParams.RemoveByFullName("CA[45]", isSilent: true);
                 }
 
                 if (!isCommutationFeedback)
                 {
-                    ToolModel.ChangedParams.RemoveByFullName("CA[47]", updateParamsContainers: false);
+                    ToolModel.ChangedParams.RemoveByFullName("CA[47]", isSilent: true);
                 }
             }
         }
@@ -1462,14 +1463,14 @@ namespace SyreLio.Tuner.ViewModel
             switch (ConfigModel.AxisControlConfig)
             {
                 case AxisControlEnum.Position:
-                    Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.MotorFeedback | ControlFunctionEnum.LoadFeedback)).ConnectedSocket = Model.Sockets[0];
+                    Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.Velocity | ControlFunctionEnum.Position)).ConnectedSocket = Model.Sockets[0];
                     break;
                 case AxisControlEnum.Gantry:
                     Socket s2 = Model.Sockets[1];
                     Socket s3 = Model.Sockets[2];
-                    if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.CommutationFeedback))
+                    if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.Commutation))
                     {
-                        Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.CommutationFeedback).ConnectedSocket = s3;
+                        Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.Commutation).ConnectedSocket = s3;
                     }
                     // Gantry defaults: commutation goes on S3. With a combined motor and load
                     // entry, a master uses S2 and a slave S3. With split loops, load goes on S3
@@ -1481,7 +1482,7 @@ namespace SyreLio.Tuner.ViewModel
                         {
                             otherSocket = s3;
                         }
-                        Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.MotorFeedback | ControlFunctionEnum.LoadFeedback)).ConnectedSocket = otherSocket;
+                        Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.Velocity | ControlFunctionEnum.Position)).ConnectedSocket = otherSocket;
                     }
                     else
                     {
@@ -1489,8 +1490,8 @@ namespace SyreLio.Tuner.ViewModel
                         {
                             otherSocket = Model.Sockets[3];
                         }
-                        Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.MotorFeedback).ConnectedSocket = otherSocket;
-                        Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.LoadFeedback).ConnectedSocket = s3;
+                        Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.Velocity).ConnectedSocket = otherSocket;
+                        Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.Position).ConnectedSocket = s3;
                     }
 
 
@@ -1500,23 +1501,23 @@ namespace SyreLio.Tuner.ViewModel
                         switch (ConfigModel.PlanarAxisIdentity)
                         {
                             case PlanarAxisIdentityEnum.Master:
-                                Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.MotorFeedback | ControlFunctionEnum.LoadFeedback)).ConnectedSocket = Model.Sockets[1];
-                                if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.CommutationFeedback))
+                                Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.Velocity | ControlFunctionEnum.Position)).ConnectedSocket = Model.Sockets[1];
+                                if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.Commutation))
                                 {
-                                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.CommutationFeedback).ConnectedSocket = Model.Sockets[2];
+                                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.Commutation).ConnectedSocket = Model.Sockets[2];
                                 }
                                 break;
                             case PlanarAxisIdentityEnum.Aux:
-                                Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.MotorFeedback | ControlFunctionEnum.LoadFeedback)).ConnectedSocket = Model.Sockets[2];
-                                if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.CommutationFeedback))
+                                Model.ControlsFunctionsList.First(function => function.Function == (ControlFunctionEnum.Velocity | ControlFunctionEnum.Position)).ConnectedSocket = Model.Sockets[2];
+                                if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.Commutation))
                                 {
-                                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.CommutationFeedback).ConnectedSocket = Model.Sockets[2];
+                                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.Commutation).ConnectedSocket = Model.Sockets[2];
                                 }
                                 break;
                             case PlanarAxisIdentityEnum.Slave:
-                                if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.CommutationFeedback))
+                                if (Model.ControlsFunctionsList.Any(function => function.Function == ControlFunctionEnum.Commutation))
                                 {
-                                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.CommutationFeedback).ConnectedSocket = Model.Sockets[2];
+                                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.Commutation).ConnectedSocket = Model.Sockets[2];
                                 }
                                 break;
                             default:
@@ -1530,18 +1531,18 @@ namespace SyreLio.Tuner.ViewModel
                 case AxisControlEnum.VelocityWithBrakeMasterOnPosition:
                     foreach (FunctionToSocket item in Model.ControlsFunctionsList)
                     {
-                        if ((item.Function & ControlFunctionEnum.LoadFeedback) != 0)
+                        if ((item.Function & ControlFunctionEnum.Position) != 0)
                         {
                             // In velocity command mode with dual loop, load moves to S2. Otherwise
                             // load, and any other non-motor function, uses S1.
-                            if (ConfigModel.FeedbackConfig == FeedbackEnum.DualLoop && ConfigModel.OperationModeConfig == OperationModeEnum.VelocityCommand)
+                            if (ConfigModel.FeedbackConfig == FeedbackEnum.Dual && ConfigModel.OperationModeConfig == OperationModeEnum.Velocity)
                                 item.ConnectedSocket = Model.Sockets[1];
                             else
                                 item.ConnectedSocket = Model.Sockets[0];
                         }
-                        else if ((item.Function & ControlFunctionEnum.MotorFeedback) != 0)
+                        else if ((item.Function & ControlFunctionEnum.Velocity) != 0)
                         {
-                            if (ConfigModel.AxisControlConfig != AxisControlEnum.VelocityWithBrakeMasterOnPosition || ConfigModel.FeedbackConfig == FeedbackEnum.DualLoop)
+                            if (ConfigModel.AxisControlConfig != AxisControlEnum.VelocityWithBrakeMasterOnPosition || ConfigModel.FeedbackConfig == FeedbackEnum.Dual)
                             {
                                 item.ConnectedSocket = Model.Sockets[1];
                             }
@@ -1559,18 +1560,18 @@ namespace SyreLio.Tuner.ViewModel
                 case AxisControlEnum.BiSS:
                     foreach (FunctionToSocket item in Model.ControlsFunctionsList)
                     {
-                        if ((item.Function & ControlFunctionEnum.LoadFeedback) != 0)
+                        if ((item.Function & ControlFunctionEnum.Position) != 0)
                         {
                             // BiSS uses the same pattern as the block above, shifted up one
                             // socket: it uses S2 and S3 instead of S1 and S2.
-                            if (ConfigModel.FeedbackConfig == FeedbackEnum.DualLoop && ConfigModel.OperationModeConfig == OperationModeEnum.VelocityCommand)
+                            if (ConfigModel.FeedbackConfig == FeedbackEnum.Dual && ConfigModel.OperationModeConfig == OperationModeEnum.Velocity)
                                 item.ConnectedSocket = Model.Sockets[2];
                             else
                                 item.ConnectedSocket = Model.Sockets[1];
                         }
-                        else if ((item.Function & ControlFunctionEnum.MotorFeedback) != 0)
+                        else if ((item.Function & ControlFunctionEnum.Velocity) != 0)
                         {
-                            if (ConfigModel.FeedbackConfig == FeedbackEnum.DualLoop)
+                            if (ConfigModel.FeedbackConfig == FeedbackEnum.Dual)
                             {
                                 item.ConnectedSocket = Model.Sockets[2];
                             }
@@ -1585,8 +1586,8 @@ namespace SyreLio.Tuner.ViewModel
                         }
                     }
                     break;
-                case AxisControlEnum.VPF:
-                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.CommutationFeedback).ConnectedSocket = Model.Sockets[0];
+                case AxisControlEnum.VPFAmplifier:
+                    Model.ControlsFunctionsList.First(function => function.Function == ControlFunctionEnum.Commutation).ConnectedSocket = Model.Sockets[0];
                     break;
                 default:
                     break;
@@ -1603,7 +1604,7 @@ namespace SyreLio.Tuner.ViewModel
             if (ToolModel.SelectedTarget == null)
                 return;
 
-            Socket socket = Model.Sockets.FirstOrDefault(s => (s.ControlFunctions & ControlFunctionEnum.CommutationFeedback) != ControlFunctionEnum.None);
+            Socket socket = Model.Sockets.FirstOrDefault(s => (s.ControlFunctions & ControlFunctionEnum.Commutation) != ControlFunctionEnum.None);
 
             bool change = ConfigModel.AxisIdentity == AxisIdentityEnum.Master &&
                 ConfigModel.AxisControlConfig == AxisControlEnum.Gantry &&
@@ -1615,7 +1616,7 @@ namespace SyreLio.Tuner.ViewModel
 
             if (change == gs3Value)
             {
-                ToolModel.ChangedParams.RemoveByFullName("GS[3]", updateParamsContainers: false);
+                ToolModel.ChangedParams.RemoveByFullName("GS[3]", isSilent: true);
             }
             else
             {
@@ -1632,7 +1633,7 @@ namespace SyreLio.Tuner.ViewModel
 
         void CheckPageEnabled()
         {
-            Enabled = !(ConfigModel.AxisControlConfig == AxisControlEnum.VPF);
+            Enabled = !(ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier);
         }
 
         /// <summary>
@@ -1650,10 +1651,10 @@ namespace SyreLio.Tuner.ViewModel
                     {
                         if ((AxisIdentityEnum)value == AxisIdentityEnum.Master)
                         {
-                            if (parmsContainer.GetValue(Strings.ParameterNaming.FeedbackParams.CA_47.Command, Strings.ParameterNaming.FeedbackParams.CA_47.Value, ref value))
+                            if (parmsContainer.GetValue(ParameterNaming.FeedbackParams.CA_47.Command, ParameterNaming.FeedbackParams.CA_47.Value, ref value))
                             {
                                 //Specific socket for specific feedback
-                                if (parmsContainer.GetValue(Strings.ParameterNaming.FeedbackParams.CA_40.Command, 40 + (int)value, ref value))
+                                if (parmsContainer.GetValue(ParameterNaming.FeedbackParams.CA_40.Command, 40 + (int)value, ref value))
                                 {
                                     if ((int)value == (int)SensorID.GallerexInc4000Res ||
                                            (int)value == (int)SensorID.GallerexInc10000Res)
@@ -1743,7 +1744,7 @@ namespace SyreLio.Tuner.ViewModel
                     foreach (Socket item in Model.Sockets)
                     {
                         analogUI = SensorsVM[SensorID.AnalogUI].Model as SensorBaseModel;
-                        if (item.SocketNum == SocketEnum.S2 && analogUI.SupportedByDriveVersion)
+                        if (item.SocketNum == SocketEnum.Socket2 && analogUI.SupportedByDriveVersion)
                         {
                             item.Sensor = analogUI;
                             item.Sensor.Init(true);
@@ -1756,7 +1757,7 @@ namespace SyreLio.Tuner.ViewModel
                 case AxisControlEnum.Position:
                     foreach (Socket item in Model.Sockets)
                     {
-                        if (item.SocketNum == SocketEnum.S1)
+                        if (item.SocketNum == SocketEnum.Socket1)
                         {
                             item.Sensor = SensorsVM[SensorID.BiSS].Model as SensorBaseModel;
                             item.Sensor.Init(true);
@@ -1768,7 +1769,7 @@ namespace SyreLio.Tuner.ViewModel
                     }
                     break;
 
-                case AxisControlEnum.VPF:
+                case AxisControlEnum.VPFAmplifier:
                     if (NeedToChange(changeLoadAndMotor, Model.Sockets[2]))
                         Model.Sockets[2].Sensor = null;
 
@@ -1822,7 +1823,7 @@ namespace SyreLio.Tuner.ViewModel
             Model.MotorProperties.RefreshSensor();
             Model.LoadProperties.RefreshSensor();
 
-            Socket socket = Model.Sockets.FirstOrDefault(s => (s.ControlFunctions & ControlFunctionEnum.CommutationFeedback) != ControlFunctionEnum.None);
+            Socket socket = Model.Sockets.FirstOrDefault(s => (s.ControlFunctions & ControlFunctionEnum.Commutation) != ControlFunctionEnum.None);
             if (socket != null && socket.Sensor != null)
                 Model.SensorGenericModel.ComplimentaryPort = SensorUtils.GetComplimentaryPortBySensorID(socket.Sensor.SensorID);
         }
@@ -1855,7 +1856,7 @@ namespace SyreLio.Tuner.ViewModel
 
         protected override void ParamUpdated(Target.Model.ParameterChangedEventArgs args)
         {
-            if (args.FullName == Strings.ParameterNaming.DriveParams.TS.FullName)
+            if (args.FullName == ParameterNaming.DriveParams.TS.FullName)
                 foreach (Socket socket in Model.Sockets)
                 {
                     if (socket.Sensor != null)
@@ -1864,7 +1865,7 @@ namespace SyreLio.Tuner.ViewModel
 
             if (IsCurrentPage && ToolModel.Visible && !ToolModel.ParamChangingByTool && ParamsNames.Contains(args.FullName))
             {
-                UpdatePage(UpdateSource.FullParamChange);
+                UpdatePage(UpdateSource.Unknown);
             }
 
             base.ParamUpdated(args);
@@ -1880,7 +1881,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             switch (args.FullName)
             {
-                case Strings.ParameterNaming.FeedbackParams.CA_28.FullName:
+                case ParameterNaming.FeedbackParams.CA_28.FullName:
                     if (ConfigModel.AxisControlConfig == AxisControlEnum.Commutation ||
                         ConfigModel.AxisControlConfig == AxisControlEnum.VelocityWithBrakeMasterOnPosition ||
                         ConfigModel.AxisControlConfig == AxisControlEnum.Velocity ||
@@ -1893,25 +1894,25 @@ namespace SyreLio.Tuner.ViewModel
                             }));
                     SetMotorType();
                     break;
-                case Strings.ParameterNaming.DriveParams.ZF_3.FullName:
+                case ParameterNaming.DriveParams.ZF_3.FullName:
                     Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>
                         {
                             SetMaxMotorSpeed(); 
                         }));
                     break;
-                case Strings.ParameterNaming.DriveParams.ZF_4.FullName:
+                case ParameterNaming.DriveParams.ZF_4.FullName:
                     SetMotorMagneticPitch();
                     break;
-                case Strings.ParameterNaming.FeedbackParams.CA_18.FullName:
+                case ParameterNaming.FeedbackParams.CA_18.FullName:
                     GetCA18Value();
                     break;
-                case Strings.ParameterNaming.FeedbackParams.CA_19.FullName:
+                case ParameterNaming.FeedbackParams.CA_19.FullName:
                     GetPolePairs();
                     break;
-                case Strings.ParameterNaming.CurrentLimitParams.MC.FullName:
+                case ParameterNaming.CurrentLimitParams.MC.FullName:
                     GetMaxCurrentLimitValue();
                     break;
-                case Strings.ParameterNaming.MiscParams.TT_6.FullName:
+                case ParameterNaming.MiscParams.TT_6.FullName:
                     GetIsCFMActive();
                     break;
             }
@@ -1920,43 +1921,43 @@ namespace SyreLio.Tuner.ViewModel
         void SetMotorType()
         {
             // Only the low three bits of CA[28] hold the motor type.
-            model.SensorGenericModel.MotorType = (MotorTypeEnum)(ToolModel.GetBestParamValueAsInteger(Strings.ParameterNaming.FeedbackParams.CA_28.FullName) & 7);
+            model.SensorGenericModel.MotorType = (MotorTypeEnum)(ToolModel.GetBestParamValueAsInteger(ParameterNaming.FeedbackParams.CA_28.FullName) & 7);
         }
 
         void SetMaxMotorSpeed()
         {
-            this.Model.SensorGenericModel.MaxMotorSpeed = ToolModel.GetBestParamValueAsFloat(Strings.ParameterNaming.DriveParams.ZF_3.FullName);
+            this.Model.SensorGenericModel.MaxMotorSpeed = ToolModel.GetBestParamValueAsFloat(ParameterNaming.DriveParams.ZF_3.FullName);
         }
 
         void GetPolePairs()
         {
-            this.Model.SensorGenericModel.PolePairsPerRevolution = ToolModel.GetBestParamValueAsInteger(Strings.ParameterNaming.FeedbackParams.CA_19.FullName);
+            this.Model.SensorGenericModel.PolePairsPerRevolution = ToolModel.GetBestParamValueAsInteger(ParameterNaming.FeedbackParams.CA_19.FullName);
         }
 
         void GetCA18Value()
         {
-            this.Model.SensorGenericModel.CA18 = ToolModel.GetBestParamValueAsInteger(Strings.ParameterNaming.FeedbackParams.CA_18.FullName);
+            this.Model.SensorGenericModel.CA18 = ToolModel.GetBestParamValueAsInteger(ParameterNaming.FeedbackParams.CA_18.FullName);
         }
 
         void GetMaxCurrentLimitValue()
         {
-            this.Model.SensorGenericModel.MaxCurrentLimit = ToolModel.GetBestParamValueAsFloat(Strings.ParameterNaming.CurrentLimitParams.MC.FullName);
+            this.Model.SensorGenericModel.MaxCurrentLimit = ToolModel.GetBestParamValueAsFloat(ParameterNaming.CurrentLimitParams.MC.FullName);
         }
 
         void GetIsCFMActive()
         {
-            this.Model.SensorGenericModel.CFM = (ToolModel.GetBestParamValueAsInteger(Strings.ParameterNaming.MiscParams.TT_6.FullName) == 1);
+            this.Model.SensorGenericModel.CFM = (ToolModel.GetBestParamValueAsInteger(ParameterNaming.MiscParams.TT_6.FullName) == 1);
         }
 
         void SetMotorMagneticPitch()
         {
-            float temp = ToolModel.GetBestParamValueAsFloat(Strings.ParameterNaming.DriveParams.ZF_4.FullName);
+            float temp = ToolModel.GetBestParamValueAsFloat(ParameterNaming.DriveParams.ZF_4.FullName);
             // MicronsPerCycle is recalculated only when the pitch really changes and TT[3] is 1,
             // using the pitch times 1000.
             if (temp != this.Model.SensorGenericModel.MotorMagneticPitch)
             {
                 this.Model.SensorGenericModel.MotorMagneticPitch = temp;
-                if (ToolModel.GetBestParamValueAsInteger(Strings.ParameterNaming.FeedbackParams.TT_3.FullName) == 1
+                if (ToolModel.GetBestParamValueAsInteger(ParameterNaming.FeedbackParams.TT_3.FullName) == 1
                     && !this.Model.SensorGenericModel.OnInit)
                 {
                     AnalogSinCosPortBSensorModel analogSinCosB = this.Model.CommutationSocket.Sensor as AnalogSinCosPortBSensorModel;
@@ -2069,9 +2070,9 @@ namespace SyreLio.Tuner.ViewModel
                 List<int> motorFeedbackConnectionSocketValues = new List<int> ();
                 StringBuilder senMessageErrorHandle = new StringBuilder();
 
-                if (ToolModel.ChangedParams.Contains(Strings.ParameterNaming.EncoderAlignment.EA_1.FullName))
+                if (ToolModel.ChangedParams.Contains(ParameterNaming.EncoderAlignment.EA_1.FullName))
                 {
-                    int eaValue = ToolModel.GetBestParamValueAsInteger(Strings.ParameterNaming.EncoderAlignment.EA_1.FullName);
+                    int eaValue = ToolModel.GetBestParamValueAsInteger(ParameterNaming.EncoderAlignment.EA_1.FullName);
                 }
 
                 // Socket assignments CA[41]..CA[44] are first zeroed on the drive and dropped from
@@ -2088,7 +2089,7 @@ namespace SyreLio.Tuner.ViewModel
                         string paraname = string.Format("CA[4{0}]", i);
                         motorFeedbackConnectionSocketValues.Add(ToolModel.GetBestParamValueAsInteger(paraname));
 
-                        ToolModel.ChangedParams.RemoveByFullName(paraname, updateParamsContainers: false);
+                        ToolModel.ChangedParams.RemoveByFullName(paraname, isSilent: true);
                         string msgErr;
                         if (!selectedDrive.SendParamCheckErr(paraname, 0, out msgErr, true, 1000))
                         {

@@ -58,7 +58,7 @@ namespace SyreLio.Tuner.ViewModel
             Path = System.IO.Path.GetDirectoryName(Main.Model.MainModel.Instance.Workspace.Path) + "\\Targets\\GantryParams.xml";
             _errorParams = new GantryParams();
 
-            TunerPageID = TunerPageModelID.Gantry;
+            TunerPageID = TunerPageModelID.GantryIdentification;
             FillAvailableControllerModes();
 
             PropertyNames = new List<string>
@@ -91,7 +91,7 @@ namespace SyreLio.Tuner.ViewModel
                 // The page is enabled only for a planar master axis or a planar macro master axis;
                 // any other case, or a null config model, disables it.
                 if ((_configModel.AxisControlConfig == AxisControlEnum.Planar && _configModel.AxisIdentity == AxisIdentityEnum.Master) ||
-                    (_configModel.AxisControlConfig == AxisControlEnum.PlanarMacro && _configModel.PlanarAxisIdentity == PlanarAxisIdentityEnum.Master))
+                    (_configModel.AxisControlConfig == AxisControlEnum.Planar && _configModel.PlanarAxisIdentity == PlanarAxisIdentityEnum.Master))
                 {
                     pageModel.Enabled = true;
                     return;
@@ -130,7 +130,7 @@ namespace SyreLio.Tuner.ViewModel
             // Offers every controller mode except Speed.
             foreach (ControllerMode controllerMode in Enum.GetValues(typeof(ControllerMode)))
             {
-                if (!ControllerMode.Speed.Equals(controllerMode))
+                if (!ControllerMode.VelocityCloseLoopController.Equals(controllerMode))
                     AvailableControllerModes.Add(controllerMode);
             }
         }

@@ -142,24 +142,24 @@ namespace SyreLio.Tuner.ViewModel
 
         public MotionLimitsPageVM()
         {
-            TunerPageID = TunerPageModelID.MotionLimitsPageV3;
+            TunerPageID = TunerPageModelID.VelocityAndPositionLimits;
 
             PropertyNames = new List<string> { "State", "StopDeceleration", "MaxVelocityCommand", "LowPositionCommand", "HighPositionCommand", "LowModulo", "HighModulo" };
 
             PossibleModuloOptions = new ObservableCollection<KeyValuePair<MotionLimitsAndModuloState, string>>();
-            PossibleModuloOptions.Add(new KeyValuePair<MotionLimitsAndModuloState, string>(MotionLimitsAndModuloState.MotionLimitsMode,
+            PossibleModuloOptions.Add(new KeyValuePair<MotionLimitsAndModuloState, string>(MotionLimitsAndModuloState.MotionLimits,
                 Resources.MotionLimitsAndModuloState_MotionLimits));
             PossibleModuloOptions.Add(new KeyValuePair<MotionLimitsAndModuloState, string>(MotionLimitsAndModuloState.DisableMode,
                 Resources.MotionLimitsAndModuloState_Modulo32bit));
-            PossibleModuloOptions.Add(new KeyValuePair<MotionLimitsAndModuloState, string>(MotionLimitsAndModuloState.Modulo32bitMode,
+            PossibleModuloOptions.Add(new KeyValuePair<MotionLimitsAndModuloState, string>(MotionLimitsAndModuloState.Modulo32bit,
                 Resources.MotionLimitsAndModuloState_Modulo));
 
             ModuloModes = new ObservableCollection<KeyValuePair<ModuloModeEnum, string>>();
             ModuloModes.Add(new KeyValuePair<ModuloModeEnum, string>(ModuloModeEnum.Normal,
                 Resources.ModuloModeEnum_Normal));
-            ModuloModes.Add(new KeyValuePair<ModuloModeEnum, string>(ModuloModeEnum.NegativeDirection,
+            ModuloModes.Add(new KeyValuePair<ModuloModeEnum, string>(ModuloModeEnum.Negative,
                 Resources.ModuloModeEnum_Negative));
-            ModuloModes.Add(new KeyValuePair<ModuloModeEnum, string>(ModuloModeEnum.PositiveDirection,
+            ModuloModes.Add(new KeyValuePair<ModuloModeEnum, string>(ModuloModeEnum.Positive,
                 Resources.ModuloModeEnum_Positive));
             ModuloModes.Add(new KeyValuePair<ModuloModeEnum, string>(ModuloModeEnum.Optimized,
                 Resources.ModuloModeEnum_Optimized));
@@ -189,7 +189,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // Manual mode counts as position mode when no drive is connected or its firmware is at
             // least VoltageCommandInitCurrentExpFirmwareVersion.
-            IsPositionMode = ConfigModel.OperationModeConfig == OperationModeEnum.PositionMode || 
+            IsPositionMode = ConfigModel.OperationModeConfig == OperationModeEnum.Position || 
                 (ConfigModel.OperationModeConfig == OperationModeEnum.Manual && 
                 (!ToolModel.SelectedDrive.Connected || ToolModel.SelectedDrive.FirmwareMainVersion >= NotationConventions.VoltageCommandInitCurrentExpFirmwareVersion));
             SetPageEnabled();
@@ -274,7 +274,7 @@ namespace SyreLio.Tuner.ViewModel
                 if ((lowModulo == highModulo && lowModulo == 0) ||
                 (lowModulo <= lowPositionCommand && highModulo >= highPositionCommand))
                 {
-                    model.State = MotionLimitsAndModuloState.MotionLimitsMode;
+                    model.State = MotionLimitsAndModuloState.MotionLimits;
                     return;
                 }
             }
@@ -282,7 +282,7 @@ namespace SyreLio.Tuner.ViewModel
             // XM[1]=0, XM[2]=3600 inside VL[3]=-1, VH[3]=3601.
             if (highModulo > lowModulo && lowModulo > lowPositionCommand && highModulo < highPositionCommand)
             {
-                model.State = MotionLimitsAndModuloState.Modulo32bitMode;
+                model.State = MotionLimitsAndModuloState.Modulo32bit;
                 return;
             }
 
@@ -310,7 +310,7 @@ namespace SyreLio.Tuner.ViewModel
             }
             switch (model.State)
             {
-                case MotionLimitsAndModuloState.MotionLimitsMode:
+                case MotionLimitsAndModuloState.MotionLimits:
                     if (ShowAdvanced)
                     {
                         model.IgnoreHardwareLimits = false;
@@ -330,7 +330,7 @@ namespace SyreLio.Tuner.ViewModel
                     model.HighModulo = model.HighPositionCommand + 1;
 
                     break;
-                case MotionLimitsAndModuloState.Modulo32bitMode:
+                case MotionLimitsAndModuloState.Modulo32bit:
                     if (ShowAdvanced)
                     {
                         model.IgnoreHardwareLimits = false;
@@ -394,26 +394,26 @@ namespace SyreLio.Tuner.ViewModel
             switch (ChangedParamName)
             {
                 case "VL[3]":
-                    if (model.State == MotionLimitsAndModuloState.MotionLimitsMode)
+                    if (model.State == MotionLimitsAndModuloState.MotionLimits)
                     {
                         // The cast assumes limit parameters are raised with boxed int values.
                         model.LowModulo = (int)value - 1;
                     }
                     break;
                 case "VH[3]":
-                    if (model.State == MotionLimitsAndModuloState.MotionLimitsMode)
+                    if (model.State == MotionLimitsAndModuloState.MotionLimits)
                     {
                         model.HighModulo = (int)value + 1;
                     }
                     break;
                 case "XM[1]":
-                    if (model.State == MotionLimitsAndModuloState.Modulo32bitMode)
+                    if (model.State == MotionLimitsAndModuloState.Modulo32bit)
                     {
                         model.LowPositionCommand = (int)value - 1;
                     }
                     break;
                 case "XM[2]":
-                    if (model.State == MotionLimitsAndModuloState.Modulo32bitMode)
+                    if (model.State == MotionLimitsAndModuloState.Modulo32bit)
                     {
                         model.HighPositionCommand = (int)value + 1;
                     }

@@ -287,7 +287,7 @@ namespace SyreLio.Tuner.ViewModel
             // flags and config. With VPF it holds exactly one entry, chosen by axis identity.
             MotorTypes.Clear();
 
-            if (ConfigModel != null && ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+            if (ConfigModel != null && ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
             {
                 switch (ConfigModel.VPFAxisIdentity)
                 {
@@ -472,7 +472,7 @@ namespace SyreLio.Tuner.ViewModel
 
             // Entering VPF mode rebuilds the choices to a single type and then resets the type,
             // pole pairs and current limits to match.
-            if (ConfigModel.AxisControlConfig == AxisControlEnum.VPF)
+            if (ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier)
             {
                 LoadMotorTypes();
                 SetDefaultMotorType();
@@ -530,7 +530,7 @@ namespace SyreLio.Tuner.ViewModel
                 (ElectroMechanicalEnum)ToolModel.GetBestParamValueAsInteger("ZI[13]");
 
             // Any value other than the two linear kinds counts as rotary.
-            bool isRotary = !(electroMechanical == ElectroMechanicalEnum.LinearMotor ||
+            bool isRotary = !(electroMechanical == ElectroMechanicalEnum.LinearMotorLinearLoad ||
                               electroMechanical == ElectroMechanicalEnum.LinearMotorHall);
 
             if (IsRotary != isRotary)
@@ -545,7 +545,7 @@ namespace SyreLio.Tuner.ViewModel
 
         private void SetIsVPF(bool onLoad = false)
         {
-            bool isVpf = ConfigModel.AxisControlConfig == AxisControlEnum.VPF;
+            bool isVpf = ConfigModel.AxisControlConfig == AxisControlEnum.VPFAmplifier;
             
             if (IsVPF != isVpf)
             {

@@ -9,7 +9,6 @@ using SyreLio.Tuner.A.AB;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.AdvancedFilters;
 using SyreLio.Tuner.Model.Velocity_Position;
-using SyreLio.Tuner.ViewModel.Base;
 using SyreLio.Tuner.ViewModel.Properties;
 using SyreLio.Core.Base.Strings;
 using ModelResources = SyreLio.Tuner.Model.Properties.Resources;
@@ -36,10 +35,10 @@ namespace SyreLio.Tuner.ViewModel
                     schedulingIndexes.Clear();
                     switch (_model.SelectedScheduling)
                     {
-                        case VelocityDesignScheduling.Speed:
-                        case VelocityDesignScheduling.Position:
-                        case VelocityDesignScheduling.ByPdoBits:
-                        case VelocityDesignScheduling.ByPdoBitsByHighBits:
+                        case VelocityDesignScheduling.BySpeed:
+                        case VelocityDesignScheduling.ByPosition:
+                        case VelocityDesignScheduling.ByPDOLowBits:
+                        case VelocityDesignScheduling.ByPDOHighBits:
                             AddAutoIndex(schedulingIndexes, _model.SelectedScheduling, isVerification);
                             // Indexes 1 to 63 match the 63 entries in each KG block read by
                             // LoadFineTuningParams.
@@ -51,14 +50,14 @@ namespace SyreLio.Tuner.ViewModel
                             break;
                         // Manual mode has no automatic entry at index 0, so the list starts at 1.
                         // The index shown is then set by LoadGS2Param from the GS[2] value.
-                        case VelocityDesignScheduling.Manually:
+                        case VelocityDesignScheduling.Manual:
                             for (int i = 1; i <= 63; i++)
                             {
                                 string key = string.Format(Resources.GSIndex, i);
                                 schedulingIndexes.Add(new ComboBoxItem { Key = key, DisplayName = key, Index = i });
                             }
                             break;
-                        case VelocityDesignScheduling.BestSetlling:
+                        case VelocityDesignScheduling.BestSettling:
                             AddAutoIndex(schedulingIndexes, _model.SelectedScheduling, isVerification);
                             // Best settling uses only the last three scheduling slots, 61 to 63,
                             // each under its own name, not a GS index label.
@@ -112,7 +111,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // Manual mode never gets the automatic entry. The caption depends only on the page:
             // "Automatic" on verification, "AutoFill" otherwise.
-            if (selectedScheduling != VelocityDesignScheduling.Manually)
+            if (selectedScheduling != VelocityDesignScheduling.Manual)
             {
                 if (isVerification)
                 {
@@ -162,7 +161,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // Manual scheduling picks its index from the GS value itself, so an index change from
             // automatic scheduling does not apply to it.
-            if (scheduling == VelocityDesignScheduling.Manually)
+            if (scheduling == VelocityDesignScheduling.Manual)
                 return;
 
             // The main selection follows the index only when its method is the one reported.
@@ -242,7 +241,7 @@ namespace SyreLio.Tuner.ViewModel
 
                 // In manual mode the GS[2] value itself is the index to show. When no item has
                 // that index, the selection becomes null.
-                if (model.SelectedScheduling == VelocityDesignScheduling.Manually)
+                if (model.SelectedScheduling == VelocityDesignScheduling.Manual)
                 {
                     model.SelectedScheduling2 = schedulingIndexes.FirstOrDefault(i => i.Index == gsVal);
                 }
@@ -278,7 +277,7 @@ namespace SyreLio.Tuner.ViewModel
                         if (isFromTuner)
                             selectedIndex = FiltersHelper.GetSelectedIndexByCategory(prop.CategoryID);
                         // In manual mode the device's GS value wins over any remembered index.
-                        if (selectedScheduling == VelocityDesignScheduling.Manually && selectedIndex != gsVal)
+                        if (selectedScheduling == VelocityDesignScheduling.Manual && selectedIndex != gsVal)
                             selectedIndex = gsVal;
                         // When the chosen index is not in the new list, the first entry is used,
                         // so SetValue below always finds a match.
@@ -296,7 +295,7 @@ namespace SyreLio.Tuner.ViewModel
                 {
                     // Manual mode is not sent as a GS value here. The GS value is written when an
                     // index is chosen.
-                    if (selectedScheduling != VelocityDesignScheduling.Manually)
+                    if (selectedScheduling != VelocityDesignScheduling.Manual)
                         model.OnModelPropertyChanged(prop.CategoryID, prop.Name, (int)selectedScheduling);
                 }
             }
@@ -327,7 +326,7 @@ namespace SyreLio.Tuner.ViewModel
                     int selectedGs = FiltersHelper.GetGSValue(item.CategoryID, toolModel);
                     // Best settling has only three indexes (standstill, settling and in motion),
                     // so only the two slots below num are filled, not 62.
-                    if (selectedGs == (int) VelocityDesignScheduling.BestSetlling)
+                    if (selectedGs == (int) VelocityDesignScheduling.BestSettling)
                         gsCategoryVal = 3;
                     int num;
                     if (Int32.TryParse(str, out num))
@@ -448,7 +447,7 @@ namespace SyreLio.Tuner.ViewModel
                                 schedulingProp.Value =
                                     schedulingProp.ValuesList.First(i => (VelocityDesignScheduling)i.Value == newSchedMethod);
                             }
-                            else if (newSchedMethod == VelocityDesignScheduling.Manually)
+                            else if (newSchedMethod == VelocityDesignScheduling.Manual)
                             {
                                 schedulingProp =
                                     model.SchedulingFiltersList.FirstOrDefault(p => (p is PropItem<ListItemModel>) &&
@@ -661,22 +660,22 @@ namespace SyreLio.Tuner.ViewModel
                             {
                                 new ListItemModel
                                     {
-                                        Value = VelocityDesignScheduling.Speed,
+                                        Value = VelocityDesignScheduling.BySpeed,
                                         DisplayName = Resources.VelocityDesignScheduling_BySpeed
                                     },
                                 new ListItemModel
                                     {
-                                        Value = VelocityDesignScheduling.Position,
+                                        Value = VelocityDesignScheduling.ByPosition,
                                         DisplayName = Resources.VelocityDesignScheduling_ByPosition
                                     },
                                 new ListItemModel
                                     {
-                                        Value = VelocityDesignScheduling.BestSetlling,
+                                        Value = VelocityDesignScheduling.BestSettling,
                                         DisplayName = Resources.VelocityDesignScheduling_BestSettling
                                     },
                                 new ListItemModel
                                     {
-                                        Value = VelocityDesignScheduling.Manually,
+                                        Value = VelocityDesignScheduling.Manual,
                                         DisplayName = Resources.VelocityDesignScheduling_Manual
                                     },
                             }
@@ -688,12 +687,12 @@ namespace SyreLio.Tuner.ViewModel
                 {
                     p.ValuesList.Add(new ListItemModel
                     {
-                        Value = VelocityDesignScheduling.ByPdoBits,
+                        Value = VelocityDesignScheduling.ByPDOLowBits,
                         DisplayName = Resources.VelocityDesignScheduling_ByPDOLowBits
                     });
                     p.ValuesList.Add(new ListItemModel
                     {
-                        Value = VelocityDesignScheduling.ByPdoBitsByHighBits,
+                        Value = VelocityDesignScheduling.ByPDOHighBits,
                         DisplayName = Resources.VelocityDesignScheduling_ByPDOHighBits
                     });
                 }
@@ -706,8 +705,8 @@ namespace SyreLio.Tuner.ViewModel
                 VelocityDesignScheduling selectedMethod = FiltersHelper.GetSchedulingMethod(gsVal);
                 // A GS value that maps to no method is shown as manual, so First always finds an
                 // entry.
-                if (selectedMethod == VelocityDesignScheduling.NoMethod)
-                    selectedMethod = VelocityDesignScheduling.Manually;
+                if (selectedMethod == VelocityDesignScheduling.Off)
+                    selectedMethod = VelocityDesignScheduling.Manual;
                 p.Value = p.ValuesList.First(x => (VelocityDesignScheduling)x.Value == selectedMethod);
             }
             else

@@ -11,7 +11,6 @@ using SyreLio.Tuner.Model.CurrentLoop;
 using SyreLio.Tuner.ViewModel.Properties;
 using SyreLio.Core.UI.DynamicDialog;
 using System.ComponentModel;
-using SyreLio.Core.Base.Helpers;
 using GalaSoft.MvvmLight.Command;
 
 namespace SyreLio.Tuner.ViewModel
@@ -335,23 +334,23 @@ namespace SyreLio.Tuner.ViewModel
             PlantsTree.Add(new PlantModel { Name = name, Text = name, Color = color, IsChecked = isChecked });
         }
 
-        private VelPlantIdentClass.PlantType[] GetVelocityRelevantPlantTypes()
+        private VelocityPlantIdentType[] GetVelocityRelevantPlantTypes()
         {
             switch(PlantsCurrType)
             {
                 case PlantsType.Gantry:
-                    return new[] { VelPlantIdentClass.PlantType.DesignGantry, VelPlantIdentClass.PlantType.Gantry };
+                    return new[] { VelocityPlantIdentType.DesignGantry, VelocityPlantIdentType.Gantry };
                 case PlantsType.VelocityVerification:
-                    return new[] { VelPlantIdentClass.PlantType.Verification };
+                    return new[] { VelocityPlantIdentType.Verification };
                 case PlantsType.VelocityVerificationWithDesign:
-                    return new[] { VelPlantIdentClass.PlantType.Initial, VelPlantIdentClass.PlantType.Design, VelPlantIdentClass.PlantType.Verification };
+                    return new[] { VelocityPlantIdentType.Initial, VelocityPlantIdentType.Design, VelocityPlantIdentType.Verification };
                 case PlantsType.PositionVerification:
-                    return new[] { VelPlantIdentClass.PlantType.VelCtrlPositionVerification };
+                    return new[] { VelocityPlantIdentType.VelCtrlPositionVerification };
                 case PlantsType.PositionVerificationWithDesign:
-                    return new[] { VelPlantIdentClass.PlantType.Initial, VelPlantIdentClass.PlantType.Design, VelPlantIdentClass.PlantType.VelCtrlPositionVerification };
+                    return new[] { VelocityPlantIdentType.Initial, VelocityPlantIdentType.Design, VelocityPlantIdentType.VelCtrlPositionVerification };
                 // Covers Velocity, which shows Initial and Design plants.
                 default:
-                    return new[] { VelPlantIdentClass.PlantType.Initial, VelPlantIdentClass.PlantType.Design };
+                    return new[] { VelocityPlantIdentType.Initial, VelocityPlantIdentType.Design };
             }
         }
 
@@ -387,8 +386,8 @@ namespace SyreLio.Tuner.ViewModel
                 {
                     // In the Velocity view, anything other than Initial or Design is hidden. Yes
                     // clears the whole list in place.
-                    if (VelocityPlantIdents.Any(x => ((VelPosBasePlantIdentClass) x.Data).IdentType != VelPlantIdentClass.PlantType.Initial && 
-                        ((VelPosBasePlantIdentClass) x.Data).IdentType != VelPlantIdentClass.PlantType.Design) &&
+                    if (VelocityPlantIdents.Any(x => ((VelPosBasePlantIdentClass) x.Data).IdentType != VelocityPlantIdentType.Initial && 
+                        ((VelPosBasePlantIdentClass) x.Data).IdentType != VelocityPlantIdentType.Design) &&
                         MessagePanel.ShowQuestionMessagePanel(Resources.RemoveAllPlantsTitle, Resources.RemoveAllVelocityPlantsText, System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                     {
                         VelocityPlantIdents.Clear();

@@ -156,7 +156,7 @@ namespace SyreLio.Tuner.ViewModel
 		/// </summary>
 		public ProtectionsPageVM()
 		{
-			TunerPageID = TunerPageModelID.ProtectionsPage;
+			TunerPageID = TunerPageModelID.Protections;
 			// The model property names this page handles, listed in the same order as the
 			// parameters read in GetDriveData.
 			PropertyNames = new List<string>
@@ -256,13 +256,13 @@ namespace SyreLio.Tuner.ViewModel
 		{
 			bool isTorqueConfig = ConfigModel.OperationModeConfig == OperationModeEnum.Torque;
 			bool isCustomConfig = ConfigModel.OperationModeConfig == OperationModeEnum.Custom;
-			IsStepperMode = ConfigModel.OperationModeConfig == OperationModeEnum.Steppers;
+			IsStepperMode = ConfigModel.OperationModeConfig == OperationModeEnum.Stepper;
 			// Position fields are off for Custom, Torque and Steppers. Custom still keeps velocity
 			// enabled, as the next line shows.
 			PositionEnabled = !isCustomConfig && !isTorqueConfig && !IsStepperMode;
 			VelocityEnabled = !isTorqueConfig && !IsStepperMode;
-			bool isConfigSuitableForYawProperties = (ConfigModel.AxisControlConfig == AxisControlEnum.DoubleLoopsControl && ConfigModel.AxisIdentity == AxisIdentityEnum.Yaw) ||
-				(ConfigModel.AxisControlConfig == AxisControlEnum.PlanarControl && ConfigModel.PlanarAxisIdentity == PlanarAxisIdentityEnum.Yaw);
+			bool isConfigSuitableForYawProperties = (ConfigModel.AxisControlConfig == AxisControlEnum.DualLoop && ConfigModel.AxisIdentity == AxisIdentityEnum.Yaw) ||
+				(ConfigModel.AxisControlConfig == AxisControlEnum.Planar && ConfigModel.PlanarAxisIdentity == PlanarAxisIdentityEnum.Yaw);
 			// Stepper mode always shows the yaw fields. Other modes show them only for a Yaw axis
 			// under double-loop control or a Yaw planar axis.
 			YawEnabled = IsStepperMode ? true : isConfigSuitableForYawProperties;

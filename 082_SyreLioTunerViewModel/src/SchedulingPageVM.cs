@@ -157,7 +157,7 @@ namespace SyreLio.Tuner.ViewModel
             posFilterSelectedItems = new List<object>();
 
             this._model = new SchedulingPageModel();
-            TunerPageID = TunerPageModelID.SpeedPositionPage;
+            TunerPageID = TunerPageModelID.Scheduling;
 
             // Names of model properties this page reports and validates.
             PropertyNames = new List<string>()
@@ -394,7 +394,7 @@ namespace SyreLio.Tuner.ViewModel
                 return;
             }
 
-            if (Model.SelectedScheduling == VelocityDesignScheduling.UserDefined)
+            if (Model.SelectedScheduling == VelocityDesignScheduling.Manual)
             {
                 Model.VelocityController.Scheduling = _model.SelectedPIPRow.RowIndex;
                 Model.PositionController.Scheduling = _model.SelectedPIPRow.RowIndex;
@@ -467,7 +467,7 @@ namespace SyreLio.Tuner.ViewModel
                 return;
 
             // User-defined scheduling has no shared row axis, so only the charts are redrawn.
-            if (scheduling == VelocityDesignScheduling.UserDefined)
+            if (scheduling == VelocityDesignScheduling.Manual)
             {
                 RefreshCharts(true);
                 return;
@@ -747,7 +747,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 filterParamsNumber = FiltersHelper.GetParamsCount(filterType.Value);
             }
-            else if (selectedScheduling != VelocityDesignScheduling.None)
+            else if (selectedScheduling != VelocityDesignScheduling.Off)
             {
                 filterParamsNumber = 3;
             }
@@ -843,12 +843,12 @@ namespace SyreLio.Tuner.ViewModel
                         index++;
                     }
                     break;
-                case VelocityDesignScheduling.Pos:
+                case VelocityDesignScheduling.ByPosition:
                     double minCulc, maxCulc;
                     CulcParamsForPosRange(out minCulc, out maxCulc);
                     UpdatePosValueInFilter(filterCollection, minCulc, maxCulc);
                     break;
-                case VelocityDesignScheduling.Vel:
+                case VelocityDesignScheduling.BySpeed:
                     double paramCulc, paramCulc2;
                     CulcParamsForSpeedRange(out paramCulc, out paramCulc2);
                     UpdateVelValueInFilter(filterCollection, paramCulc, paramCulc2);
@@ -1062,7 +1062,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 case 0:
                     CurrentScheduling = _model.SelectedScheduling;
-                    ParametersEnabled = _model.SelectedScheduling != VelocityDesignScheduling.None;
+                    ParametersEnabled = _model.SelectedScheduling != VelocityDesignScheduling.Off;
                     if (_model.SelectedPIPRow != null)
                     {
                         Model.VelPosDesignData.OnSelectedRowIndexChanged(_model.SelectedPIPRow.RowIndex, CurrentScheduling);
@@ -1104,22 +1104,22 @@ namespace SyreLio.Tuner.ViewModel
             double culc, culc2;
             CulcParamsForSpeedRange(out culc, out culc2);
 
-            if (_model.SelectedScheduling == VelocityDesignScheduling.Vel)
+            if (_model.SelectedScheduling == VelocityDesignScheduling.BySpeed)
             {
                 UpdateVelValueInFilter(_model.PIPFilter, culc, culc2);
             }
 
-            if (_model.FirstVelScheduling == VelocityDesignScheduling.Vel)
+            if (_model.FirstVelScheduling == VelocityDesignScheduling.BySpeed)
             {
                 UpdateVelValueInFilter(_model.VelFirstFilter, culc, culc2);
             }
 
-            if (_model.SecondVelScheduling == VelocityDesignScheduling.Vel)
+            if (_model.SecondVelScheduling == VelocityDesignScheduling.BySpeed)
             {
                 UpdateVelValueInFilter(_model.VelSecondFilter, culc, culc2);
             }
 
-            if (_model.FirstPosScheduling == VelocityDesignScheduling.Vel)
+            if (_model.FirstPosScheduling == VelocityDesignScheduling.BySpeed)
             {
                 UpdateVelValueInFilter(_model.PosFirstFilter, culc, culc2);
             }
@@ -1130,22 +1130,22 @@ namespace SyreLio.Tuner.ViewModel
             double min, max;
             CulcParamsForPosRange(out min, out max);
 
-            if (_model.SelectedScheduling == VelocityDesignScheduling.Pos)
+            if (_model.SelectedScheduling == VelocityDesignScheduling.ByPosition)
             {
                 UpdatePosValueInFilter(_model.PIPFilter, min, max);
             }
 
-            if (_model.FirstVelScheduling == VelocityDesignScheduling.Pos)
+            if (_model.FirstVelScheduling == VelocityDesignScheduling.ByPosition)
             {
                 UpdatePosValueInFilter(_model.VelFirstFilter, min, max);
             }
 
-            if (_model.SecondVelScheduling == VelocityDesignScheduling.Pos)
+            if (_model.SecondVelScheduling == VelocityDesignScheduling.ByPosition)
             {
                 UpdatePosValueInFilter(_model.VelSecondFilter, min, max);
             }
 
-            if (_model.FirstPosScheduling == VelocityDesignScheduling.Pos)
+            if (_model.FirstPosScheduling == VelocityDesignScheduling.ByPosition)
             {
                 UpdatePosValueInFilter(_model.PosFirstFilter, min, max);
             }

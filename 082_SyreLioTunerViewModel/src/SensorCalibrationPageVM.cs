@@ -258,7 +258,7 @@ namespace SyreLio.Tuner.ViewModel
             _moveDownStoppedCommand = CommandRepository.Instance.GetCommand(typeof(SensorMoveDownStoppedCommand));
             _holdCommand = CommandRepository.Instance.GetCommand(typeof(SensorHoldCommand));
             _releaseCommand = CommandRepository.Instance.GetCommand(typeof(SensorReleaseCommand));
-            TunerPageID = TunerPageModelID.SensorCalibrationPage;
+            TunerPageID = TunerPageModelID.SensorCalibration;
 
             Enabled = false;
             resolverParams = new List<string>();
@@ -291,8 +291,8 @@ namespace SyreLio.Tuner.ViewModel
 
         protected override void GenericModel_StageEnded(object sender, StageEventArgs e)
         {
-            // Finishing the resolver chart stage leaves nothing to apply and ends the idle wait.
-            if (e.CurrentStage == AutoTuningStageEnum.ResolverCharts)
+            // Finishing the sensor calibration stage leaves nothing to apply and ends the idle wait.
+            if (e.CurrentStage == AutoTuningStageEnum.SensorCalibration)
             {
                 IsDirty = false;
                 IsIdle = false;
@@ -457,7 +457,7 @@ namespace SyreLio.Tuner.ViewModel
             // identification, a parameter file load or a firmware load.
             if (data.TargetModel != null && ToolModel.Visible && IsCurrentPage)
             {
-                if (data.CommunicationEventType == CommunicationEventType.DriveIdentificationCompleted || data.CommunicationEventType == CommunicationEventType.ParametersFileLoaded || data.CommunicationEventType == CommunicationEventType.FirmwareLoaded)
+                if (data.CommunicationEventType == CommunicationEventType.TargetInitializationCompleted || data.CommunicationEventType == CommunicationEventType.ProjectLoaded || data.CommunicationEventType == CommunicationEventType.DownloadFinish)
                 {
                     GetPersonality();
                 }

@@ -54,7 +54,7 @@ namespace SyreLio.Tuner.ViewModel
         public SettlingWindowParametersPageVM()
             : base()
         {
-            TunerPageID = TunerPageModelID.SettlingWindowPage;
+            TunerPageID = TunerPageModelID.SettlingWindow;
             // Names of the four settling-window values this page handles.
             PropertyNames = new List<string>() { "TargetPositionWindow", "TargetPositionWindowTime", "TargetVelocityWindow", "TargetVelocityWindowTime" };
         }

@@ -4,7 +4,6 @@ using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Tuner.CurrentPageModel;
 using SyreLio.Tuner.Model;
 using SyreLio.Target.Model;
-using SyreLio.Target.Model.Component;
 using SyreLio.Tools.Model;
 using SyreLio.Core.Model;
 using SyreLio.Target.Model.TargetDevices;
@@ -14,10 +13,10 @@ using System.Linq;
 using SyreLio.Core.Base.Prism;
 using SyreLio.Tools.Command.Drive;
 using SyreLio.Controller.Command;
-using SyreLio.Controller.Action.Motion;
 using SyreLio.Tools.Model.Drive;
 using SyreLio.Recorder.Model;
 using SyreLio.Tuner.A.AB;
+using FilterType = SyreLio.Tuner.A.AB.FilterType;
 
 namespace SyreLio.Tuner.ViewModel
 {
@@ -115,7 +114,7 @@ namespace SyreLio.Tuner.ViewModel
         public StepperClosedLoopPageVM()
             : base()
         {
-            TunerPageID = TunerPageModelID.StepperClosedLoopPage;
+            TunerPageID = TunerPageModelID.StepperClosedLoop;
 
             Model = new StepperClosedLoopPageModel();
 
@@ -153,7 +152,7 @@ namespace SyreLio.Tuner.ViewModel
         private void AxisControlConfigChanged(object sender, EventArgs args)
         {
             // The page is usable only when the axis runs as a closed-loop stepper.
-            Enabled = ConfigModel.AxisControlConfig == AxisControlEnum.Stepper_Closed_Loop;
+            Enabled = ConfigModel.AxisControlConfig == AxisControlEnum.StepperWithFeedback;
         }
 
         protected override void OnToolModelChange(ParametersToolModelWithPages oldValue)

@@ -53,7 +53,7 @@ namespace SyreLio.Tuner.ViewModel
 			}
 			base.UpdatePage(source);
 			// Runs after base.UpdatePage and only for connect or disconnect updates.
-			if (source == UpdateSource.DriveConnected || source == UpdateSource.DriveDisconnected)
+			if (source == UpdateSource.TargetConnection)
 				OnConnectedChanged();
 		}
 

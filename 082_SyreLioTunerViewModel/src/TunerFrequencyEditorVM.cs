@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using SyreLio.Core.UI.WPF.Base;
-using SyreLio.Core.UI.WPF.Base.Ribbon;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.Velocity.Plants.Parameters;
 using SyreLio.Core.Base;
-using SyreLio.Tuner.Model.Velocity.VelocityView.FreqEditor;
 using GalaSoft.MvvmLight;
 using System.Windows.Input;
 using SyreLio.Core.Model;
@@ -21,7 +17,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // ToolModel must be a TunerToolModel; any other type makes every cast in this class
             // throw.
-            get { return ((TunerToolModel)ToolModel).AppConfigModel.FeedbackConfig == FeedbackEnum.DualFeedback; }
+            get { return ((TunerToolModel)ToolModel).AppConfigModel.FeedbackConfig == FeedbackEnum.Dual; }
         }
 
         public TunerFrequencyEditorVM(ICommand experimentCommand,bool isGantry) : base(experimentCommand)

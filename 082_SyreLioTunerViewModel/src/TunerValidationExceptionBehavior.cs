@@ -15,8 +15,6 @@ using SyreLio.Core.UI.WPF;
 using SyreLio.Core.UI.WPF.DoubleNumericUpDown;
 using SyreLio.Core.WPF;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.OpenLoopControl;
-using SyreLio.Tuner.Model.PositionLimits;
 using SyreLio.Tuner.Model.Velocity_Position;
 
 namespace SyreLio.Tuner.ViewModel

@@ -7,11 +7,7 @@ using SyreLio.Core.Base;
 using SyreLio.Core.Base.Threading;
 using SyreLio.Core;
 using SyreLio.Target.Model;
-using SyreLio.Tuner.ViewModel.Tuning;
 using SyreLio.Recorder.Action;
-using SyreLio.Tuner.ViewModel.Wpf.Charting;
-using SyreLio.Tuner.ViewModel.Wpf.Charting.Diagrams;
-using SyreLio.Tuner.ViewModel.Wpf.Charting.Diagrams.Components;
 using SyreLio.Tuner.A.AF;
 using SyreLio.Tuner.A.AG;
 using SyreLio.Tuner.Model.Velocity_Position;
@@ -56,7 +52,7 @@ namespace SyreLio.Tuner.ViewModel
 
         public VelocityPositionPlotType PlotType
         {
-            get { return Model != null ? Model.PlotType : VelocityPositionPlotType.VelocityPlantsWhole; }
+            get { return Model != null ? Model.PlotType : VelocityPositionPlotType.VelocityPlant; }
             set
             {
                 if (Model != null && value != Model.PlotType)
@@ -162,7 +158,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // PlotType and BodeChart each refresh the charts only when their value actually
             // changes; OnPlotChanged is then raised regardless.
-            PlotType = VelocityPositionPlotType.VelocityPlantsWhole;
+            PlotType = VelocityPositionPlotType.VelocityPlant;
             BodeChart = true;
             Model.OnPlotChanged();
         }
@@ -204,13 +200,13 @@ namespace SyreLio.Tuner.ViewModel
             // velocity and position each use their own loop's sample time.
             if (IsGantryPage)
             {
-                Model.VelocityController.SampleTime = TunerToolModel.GetSampleTime(Loop.GantryLoop);
-                Model.PositionController.SampleTime = TunerToolModel.GetSampleTime(Loop.GantryLoop);
+                Model.VelocityController.SampleTime = TunerToolModel.GetSampleTime(Loop.Gantry);
+                Model.PositionController.SampleTime = TunerToolModel.GetSampleTime(Loop.Gantry);
             }
             else
             {
-                Model.VelocityController.SampleTime = TunerToolModel.GetSampleTime(Loop.VelocityLoop);
-                Model.PositionController.SampleTime = TunerToolModel.GetSampleTime(Loop.PositionLoop);
+                Model.VelocityController.SampleTime = TunerToolModel.GetSampleTime(Loop.Velocity);
+                Model.PositionController.SampleTime = TunerToolModel.GetSampleTime(Loop.Position);
             }
         }
 
@@ -308,7 +304,7 @@ namespace SyreLio.Tuner.ViewModel
                 if (GenericModel.PlantsChangingByFileLoading)
                 {
                     UpdateDriveByControllerData();
-                    GetDriveData(UpdateSource.Default);
+                    GetDriveData(UpdateSource.Unknown);
                 }
 
                 RefreshCharts(true);
@@ -398,54 +394,54 @@ namespace SyreLio.Tuner.ViewModel
                 {
                     switch (Model.PlotType)
                     {
-                        case VelocityPositionPlotType.VelocityPlantsWhole:
+                        case VelocityPositionPlotType.VelocityPlant:
                             RefreshVelocityPlantsChart(true, dataOnly, _showAmplitude);
                             break;
-                        case VelocityPositionPlotType.VelocityPlantLoopA:
-                        case VelocityPositionPlotType.VelocityPlantLoopStayed:
+                        case VelocityPositionPlotType.VelocityOpenLoop:
+                        case VelocityPositionPlotType.VelocityClosedLoop:
                             RefreshVelocityLoopChart(dataOnly);
                             break;
-                        case VelocityPositionPlotType.VelocityControllA:
-                        case VelocityPositionPlotType.VelocityControllKp:
-                        case VelocityPositionPlotType.VelocityControllKi:
-                        case VelocityPositionPlotType.VelocityControllA1:
-                        case VelocityPositionPlotType.VelocityControllA2:
-                        case VelocityPositionPlotType.VelocityControllA3:
-                        case VelocityPositionPlotType.VelocityControllB:
-                        case VelocityPositionPlotType.VelocityControllB1:
-                        case VelocityPositionPlotType.VelocityControllB2:
-                        case VelocityPositionPlotType.VelocityControllB3:
-                        case VelocityPositionPlotType.VelocityControllC:
-                        case VelocityPositionPlotType.VelocityControllD:
+                        case VelocityPositionPlotType.VelocityControllerAndFilters:
+                        case VelocityPositionPlotType.VelocityController:
+                        case VelocityPositionPlotType.VelocityFilters:
+                        case VelocityPositionPlotType.VelocityFeedbackFilters:
+                        case VelocityPositionPlotType.VelocityFilter1:
+                        case VelocityPositionPlotType.VelocityFilter2:
+                        case VelocityPositionPlotType.VelocityFilter3:
+                        case VelocityPositionPlotType.VelocityFilter4:
+                        case VelocityPositionPlotType.VelocityScheduledFilter1:
+                        case VelocityPositionPlotType.VelocityScheduledFilter2:
+                        case VelocityPositionPlotType.VelocityFeedbackFilter1:
+                        case VelocityPositionPlotType.VelocityFeedbackFilter2:
                             RefreshVelocityControllerOrFilterChart(dataOnly);
                             break;
-                        case VelocityPositionPlotType.PositionPlantsWhole:
+                        case VelocityPositionPlotType.PositionPlant:
                             // The position plants chart is always drawn without amplitude,
                             // ignoring _showAmplitude.
                             RefreshPositionPlantsChart(false, dataOnly, false);
                             break;
-                        case VelocityPositionPlotType.PositionPlantLoopStayed:
-                        case VelocityPositionPlotType.PositionPlantLoopA:
+                        case VelocityPositionPlotType.PositionOpenLoop:
+                        case VelocityPositionPlotType.PositionClosedLoop:
                             RefreshPositionLoopChart(dataOnly);
                             break;
-                        case VelocityPositionPlotType.PositionControllA:
-                        case VelocityPositionPlotType.PositionControllKp:
-                        case VelocityPositionPlotType.PositionControllB:
-                        case VelocityPositionPlotType.PositionControllC:
-                        case VelocityPositionPlotType.PositionControllD:
+                        case VelocityPositionPlotType.PositionControllerAndFilters:
+                        case VelocityPositionPlotType.PositionFilters:
+                        case VelocityPositionPlotType.PositionFilter1:
+                        case VelocityPositionPlotType.PositionFilter2:
+                        case VelocityPositionPlotType.PositionScheduledFilter1:
                             RefreshPositionControllerOrFilterChart(dataOnly);
                             break;
-                        case VelocityPositionPlotType.VelocityPositionAdvanced:
-                        case VelocityPositionPlotType.VelocityPositionLoopStayed:
-                        case VelocityPositionPlotType.VelocityPositionLoop:
+                        case VelocityPositionPlotType.VelPosPlant:
+                        case VelocityPositionPlotType.VelPosVelMotorPlant:
+                        case VelocityPositionPlotType.VelPosICmdPlant:
                             RefreshVelPosChart();
                             break;
-                        case VelocityPositionPlotType.PositionPIDEquivalent:
-                        case VelocityPositionPlotType.PositionPIDEquivalentLoop:
+                        case VelocityPositionPlotType.PosOpenLoopPIDEquivalent:
+                        case VelocityPositionPlotType.PosClosedLoopPIDEquivalent:
                             RefreshPositionPIDEquivalentChart(dataOnly);
                             break;
-                        case VelocityPositionPlotType.PositionPIDEquivalentKp:
-                        case VelocityPositionPlotType.PositionPIDEquivalentKi:
+                        case VelocityPositionPlotType.PosPIDEquivalentController:
+                        case VelocityPositionPlotType.PosPIDEquivalentControllerAndFilters:
                             RefreshPositionPIDEquivalentControllerChart(dataOnly);
                             break;
                         default:

@@ -5,15 +5,11 @@ using System.Windows.Forms;
 using GalaSoft.MvvmLight.Command;
 using System.ComponentModel;
 using System.Windows.Input;
-using SyreLio.Communication.Base.Serial;
 using SyreLio.Core.Base;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
-using SyreLio.Core.Base.Validation;
-using SyreLio.Core.Base.WPF;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.DynamicDialog;
-using SyreLio.Core.UI.DynamicSettings.General;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Core.UI.WPF;
 using SyreLio.Core.UI.WPF.Converters;
@@ -31,6 +27,7 @@ using SyreLio.View.Model;
 using SyreLio.Workspace.Model;
 using SyreLio.Core.Model;
 using Task = System.Threading.Tasks.Task;
+using PlantType = SyreLio.Tuner.A.AG.VelocityPlantIdentType;
 
 namespace SyreLio.Tuner.ViewModel
 {
@@ -146,7 +143,7 @@ namespace SyreLio.Tuner.ViewModel
                         "Amplitude", "CurrentLimit", "StartFrequency", "EndFrequency", "NumberOfPoints", "VelocityOffset"
                     };
             // The loop combo offers only these two values, in this order.
-            Array values = new[] { Loop.PrimaryLoop, Loop.SecondaryLoop };
+            Array values = new[] { Loop.Velocity, Loop.Position };
             ComboListGenerator.SetupComboBox(LoopValues, Resources.ResourceManager, values);
             CancelBodeVerificationCommand = new RelayCommand(CancelBodeVerification);
             StopBodeVerificationCommand = new RelayCommand(StopBodeVerification);
@@ -160,9 +157,9 @@ namespace SyreLio.Tuner.ViewModel
 
         public override void GetDriveData(UpdateSource source)
         {
-            if (IsCurrentPage && source == UpdateSource.ChartsOnly)
+            if (IsCurrentPage && source == UpdateSource.CurrentPageChanged)
             {
-                RefreshCharts(updateTraces: true);
+                RefreshCharts(dataOnly: true);
             }
             // Plot type and frequency limits are refreshed on every data update, because the
             // selected drive, its firmware or its sample time may have changed.
@@ -207,17 +204,17 @@ namespace SyreLio.Tuner.ViewModel
                           PlotType == VelocityPositionPlotType.BodeAndPhase_FreqLoop ||
                           PlotType == VelocityPositionPlotType.PrimaryLoop || PlotType == VelocityPositionPlotType.Position)
                     {
-                        _model.LoopMode = Loop.SecondaryLoop;
+                        _model.LoopMode = Loop.Position;
                         
                     }
                     else
                     {
-                        _model.LoopMode = Loop.PrimaryLoop;
+                        _model.LoopMode = Loop.Velocity;
                     }
                     
                     break;
                 case "ShowDesign":
-                    RefreshCharts(updateTraces: true);
+                    RefreshCharts(dataOnly: true);
                     break;
                 case "IsInMotion":
                     // The emergency-stop subscription lasts only while the drive is in motion. It
@@ -231,7 +228,7 @@ namespace SyreLio.Tuner.ViewModel
 
         private void Model_FrequencyExperimentSucceeded(object sender, System.EventArgs e)
         {
-            RefreshCharts(updateTraces: true);
+            RefreshCharts(dataOnly: true);
         }
 
         private void Model_CancelFrequencyLimitChanged(object sender, System.EventArgs e)
@@ -278,7 +275,7 @@ namespace SyreLio.Tuner.ViewModel
             // Keeps PlotType valid for the current loop. The primary loop allows only Velocity or
             // VelocityBodeAndPhase, and falls back to Velocity. The secondary loop falls back to
             // BodeAndPhase. OnPlotChanged is raised only when a change was forced.
-            if (_model.LoopMode == Loop.PrimaryLoop)
+            if (_model.LoopMode == Loop.Velocity)
             {
                 if ((PlotType != VelocityPositionPlotType.VelocityBodeAndPhase && (PlotType != VelocityPositionPlotType.Velocity)))
                 {
@@ -354,7 +351,7 @@ namespace SyreLio.Tuner.ViewModel
             Enabled = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.VelocityBodeVerificationSettings.ViewBodeVerification &&
                                                     (ConfigModel == null ||
                                                         (ConfigModel.AxisControlConfig != AxisControlEnum.FrequencyGenerator ||
-                                                            ConfigModel.FeedbackConfig != FeedbackEnum.None)); //bodeverification doesn't work for motor velocity without feedback
+                                                            ConfigModel.FeedbackConfig != FeedbackEnum.NoFeedback)); //bodeverification doesn't work for motor velocity without feedback
         }
 
         private void UpdateLoopModeEnabled()
@@ -367,11 +364,11 @@ namespace SyreLio.Tuner.ViewModel
             {
                 if (ConfigModel.AxisControlConfig == AxisControlEnum.FrequencyGenerator)
                 {
-                    _model.LoopMode = Loop.SecondaryLoop;
+                    _model.LoopMode = Loop.Position;
                 }
                 else
                 {
-                    _model.LoopMode = Loop.PrimaryLoop;
+                    _model.LoopMode = Loop.Velocity;
                 }
             }
             
@@ -411,7 +408,7 @@ namespace SyreLio.Tuner.ViewModel
             // The sample time is in nanoseconds. The 10^6 factor and the division by 2*T give the
             // cap as a fraction (0.5, or 0.8 when the limitation is cancelled) of a frequency
             // derived from that sample time.
-            var sampleTimeNano = TunerParamsModel.GetSampleTime(Loop.PrimaryLoop, ToolModel.SelectedDrive);
+            var sampleTimeNano = TunerParamsModel.GetSampleTime(Loop.Velocity, ToolModel.SelectedDrive);
             bool cancel = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.CancelFrequencyLimitation;
             // Worked example: with a sample time of 100 ns, the limit is floor(1e6 * 0.5 / 200) =
             // 2500 Hz. With CancelFrequencyLimitation set, it is floor(1e6 * 0.8 / 200) = 4000 Hz.

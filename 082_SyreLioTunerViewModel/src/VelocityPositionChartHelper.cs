@@ -122,7 +122,7 @@ namespace SyreLio.Tuner.ViewModel
             int arrayCap = EASApplicationContext.Instance.DefaultSettingsModel.TuningWizardToolSettings.VelocityControllerMakerSettings.VelocityControllerFrequencyArrayCapacity;
 
             System.Windows.Media.Color color = default(System.Windows.Media.Color);
-            string name = VelocityPlantIdentWrapper.PreparePlantName(new List<string>(), ref color, null, null, false, false);
+            string name = VelocityPlantIdentWrapper.PreparePlantName(new List<string>(), out color, null, null, false, false);
             // This builds a single synthetic plant with no measured data. The cast of -1 gives it
             // an IdentType outside the named methods, so it is neither Combine nor Calculate.
             plants.Add(new VelocityPlantIdentWrapper(name, new VelocityPlantIdentClass()
@@ -172,7 +172,7 @@ namespace SyreLio.Tuner.ViewModel
                     ChartData phaseData = viewModel.Model.RecorderModel.DispData.ChartDataList[1];
                     switch (viewModel.Model.PlotType)
                     {
-                        case VelocityPositionPlotType.VelControllerAndFilters:
+                        case VelocityPositionPlotType.VelocityControllerAndFilters:
                             velData.ChartPersistent.Name = GetChartName(Properties.Resources.VelControllerAndFiltersMagnitude, viewModel.IsGantryPage);
                             phaseData.ChartPersistent.Name = GetChartName(Properties.Resources.VelControllerAndFiltersPhase, viewModel.IsGantryPage);
                             break;
@@ -367,7 +367,7 @@ namespace SyreLio.Tuner.ViewModel
             int arrayCap = EASApplicationContext.Instance.DefaultSettingsModel.TuningWizardToolSettings.VelocityControllerMakerSettings.VelocityControllerFrequencyArrayCapacity;
 
             System.Windows.Media.Color color = default(System.Windows.Media.Color);
-            string name = VelocityPlantIdentWrapper.PreparePlantName(new List<string>(), ref color, null, null, false, false);
+            string name = VelocityPlantIdentWrapper.PreparePlantName(new List<string>(), out color, null, null, false, false);
             VelocityPlantIdentClass plantData = new VelocityPlantIdentClass()
             {
                 IdentType = (VelocityAndPositionLoopTunerPlantIdentMethods)(-1),
@@ -420,7 +420,7 @@ namespace SyreLio.Tuner.ViewModel
                     ChartData phaseData = viewModel.Model.RecorderModel.DispData.ChartDataList[1];
                     switch (viewModel.Model.PlotType)
                     {
-                        case VelocityPositionPlotType.PosControllerAndFilters:
+                        case VelocityPositionPlotType.PositionControllerAndFilters:
                             posData.ChartPersistent.Name = GetChartName(Properties.Resources.PosControllerAndFiltersMagnitude, viewModel.IsGantryPage);
                             phaseData.ChartPersistent.Name = GetChartName(Properties.Resources.PosControllerAndFiltersPhase, viewModel.IsGantryPage);
                             break;
@@ -620,7 +620,7 @@ namespace SyreLio.Tuner.ViewModel
                     return;
                 }
             }
-            if (plantsCalculated.Count > 0 && plotType == VelocityPositionPlotType.PositionPIDEquivalentControllerOpenLoop)
+            if (plantsCalculated.Count > 0 && plotType == VelocityPositionPlotType.PosOpenLoopPIDEquivalent)
             {
                 try
                 {
@@ -651,7 +651,7 @@ namespace SyreLio.Tuner.ViewModel
                 ChartData posOpenLoopPhaseData = recorderModel.DispData.ChartDataList[1];
                 switch (plotType)
                 {
-                    case VelocityPositionPlotType.PositionPIDEquivalentControllerOpenLoop:
+                    case VelocityPositionPlotType.PosOpenLoopPIDEquivalent:
                         if (bodeChart)
                         {
                             posOpenLoopMagData.ChartPersistent.Name = GetChartName(Properties.Resources.PositionOpenLoopPIDMagnitude, isGantry);
@@ -674,7 +674,7 @@ namespace SyreLio.Tuner.ViewModel
             }
             if (bodeChart)
                 RefreshVelocityPositionLoopBodeChart(plants, plantsData, recorderModel, false, dataOnly, isVerificationPage: isVerification);
-            else if (plotType == VelocityPositionPlotType.PositionPIDEquivalentControllerOpenLoop)
+            else if (plotType == VelocityPositionPlotType.PosOpenLoopPIDEquivalent)
             {
                 RefreshVelocityPositionLoopNicholsChart(recorderModel, plants, plantsData, true, false, dataOnly, posGainMargin, posPhaseMargin, isVerification);
             }
@@ -693,7 +693,7 @@ namespace SyreLio.Tuner.ViewModel
             int arrayCap = EASApplicationContext.Instance.DefaultSettingsModel.TuningWizardToolSettings.VelocityControllerMakerSettings.VelocityControllerFrequencyArrayCapacity;
 
             System.Windows.Media.Color color = default(System.Windows.Media.Color);
-            string name = VelocityPlantIdentWrapper.PreparePlantName(new List<string>(), ref color, null, null, false, false);
+            string name = VelocityPlantIdentWrapper.PreparePlantName(new List<string>(), out color, null, null, false, false);
             VelocityPlantIdentClass plantData = new VelocityPlantIdentClass()
             {
                 IdentType = (VelocityAndPositionLoopTunerPlantIdentMethods)(-1),
@@ -743,11 +743,11 @@ namespace SyreLio.Tuner.ViewModel
                     ChartData phaseData = viewModel.Model.RecorderModel.DispData.ChartDataList[1];
                     switch (viewModel.Model.PlotType)
                     {
-                        case VelocityPositionPlotType.PositionPIDEquivalentController:
+                        case VelocityPositionPlotType.PosPIDEquivalentController:
                             posData.ChartPersistent.Name = GetChartName(Properties.Resources.PosPIDEquivalentControllerMagnitude, viewModel.IsGantryPage);
                             phaseData.ChartPersistent.Name = GetChartName(Properties.Resources.PosPIDEquivalentControllerPhase, viewModel.IsGantryPage);
                             break;
-                        case VelocityPositionPlotType.PositionPIDEquivalentControllerAndFilters:
+                        case VelocityPositionPlotType.PosPIDEquivalentControllerAndFilters:
                             posData.ChartPersistent.Name = GetChartName(Properties.Resources.PosPIDEquivalentControllerAndFiltersMagnitude, viewModel.IsGantryPage);
                             phaseData.ChartPersistent.Name = GetChartName(Properties.Resources.PosPIDEquivalentControllerAndFiltersPhase, viewModel.IsGantryPage);
                             break;
@@ -801,7 +801,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 // In data-only mode the chart layout is kept, and only signals that no longer
                 // match a current plant are removed.
-                List<A23> data = plants.Select(x => (A23)x).ToList();
+                List<BasePlantWrapper> data = plants.Select(x => (BasePlantWrapper)x).ToList();
                 ChartingHelper.RemoveExtraSignalsFromChart(magData, data);
                 ChartingHelper.RemoveExtraSignalsFromChart(phaseData, data);
                 ChartingHelper.RemoveExtraSignalsFromChart(amplitudeData, data);
@@ -840,14 +840,14 @@ namespace SyreLio.Tuner.ViewModel
                             isVerificationData = true;
 
                         //Show chart
-                        ChartingHelper.AddSignalToChart(magData, (A23)curPlant, new List<double>(freq), mag, null, dataOnly, isVerificationData: isVerificationData);
+                        ChartingHelper.AddSignalToChart(magData, (A23)curPlant, new List<double>(freq), mag, null, dataOnly, lineStyleDot: isVerificationData);
 
                         if (isVelocity)
                             mag = curPlantData.PlantResponse.Values.AsEnumerable().Select(x => x.Resp.Phase).ToList();
                         else
                             mag = curPlantData.PlantResponse.Values.AsEnumerable().Select(x => ((VelPlantFreqResponse)x).RespPosition.Phase).ToList();
 
-                        ChartingHelper.AddSignalToChart(phaseData, (A23)curPlant, new List<double>(freq), mag, null, dataOnly, isVerificationData: isVerificationData);
+                        ChartingHelper.AddSignalToChart(phaseData, (A23)curPlant, new List<double>(freq), mag, null, dataOnly, lineStyleDot: isVerificationData);
 
                         if (showAmplitude)
                         {
@@ -862,7 +862,7 @@ namespace SyreLio.Tuner.ViewModel
                                     mag.Add(curPlant.FrequencyTable.Table[key2]);
                                 }
                             }
-                            ChartingHelper.AddSignalToChart(amplitudeData, (A23)curPlant, new List<double>(freq), mag, null, dataOnly, isVerificationData: false);
+                            ChartingHelper.AddSignalToChart(amplitudeData, (A23)curPlant, new List<double>(freq), mag, null, dataOnly, lineStyleDot: false);
                         }
                     }
                 }
@@ -895,7 +895,7 @@ namespace SyreLio.Tuner.ViewModel
             }
             else
             {
-                List<A23> data = plants.Select(x => (A23)x).ToList();
+                List<BasePlantWrapper> data = plants.Select(x => (BasePlantWrapper)x).ToList();
                 ChartingHelper.RemoveExtraSignalsFromChart(chartData, data);
             }
             if (plants != null)
@@ -932,7 +932,7 @@ namespace SyreLio.Tuner.ViewModel
                         curPlantData.IdentType != VelocityAndPositionLoopTunerPlantIdentMethods.Calculate)
                         isVerificationData = true;
 
-                    ChartingHelper.AddSignalToChart(chartData, (A23)curPlant, new List<double>(phase), mag, curPlantData.PlantResponse.Keys.AsEnumerable().Select(x => x.F).ToList(), dataOnly, isVerificationData: isVerificationData);
+                    ChartingHelper.AddSignalToChart(chartData, (A23)curPlant, new List<double>(phase), mag, curPlantData.PlantResponse.Keys.AsEnumerable().Select(x => x.F).ToList(), dataOnly, lineStyleDot: isVerificationData);
                     idx++;
                 }
             }
@@ -962,7 +962,7 @@ namespace SyreLio.Tuner.ViewModel
                 // The restricted area is passed with Y as the data and X as the argument, the
                 // reverse of the plants' (phase, magnitude) order. It is flagged as verification
                 // data on every page.
-                ChartingHelper.AddSignalToChart(chartData, Properties.Resources.RestrictedAreaPlantName, Color.FromArgb(242, 227, 38), restrictedArea1Y.ToList().GetRange(0, actualRestrictedDataSize), restrictedArea1X.ToList().GetRange(0, actualRestrictedDataSize), dataOnly, isVerificationData: true);
+                ChartingHelper.AddSignalToChart(chartData, Properties.Resources.RestrictedAreaPlantName, Color.FromArgb(242, 227, 38), restrictedArea1Y.ToList().GetRange(0, actualRestrictedDataSize), restrictedArea1X.ToList().GetRange(0, actualRestrictedDataSize), dataOnly, virtualSignal: true);
             }
             ChartingHelper.SetChartDataLimits(chartData, dataOnly, false);
         }
@@ -980,11 +980,11 @@ namespace SyreLio.Tuner.ViewModel
                     magData.ChartPersistent.Name = GetChartName(Properties.Resources.VelPosPlantMagnitude, isGantry);
                     phaseData.ChartPersistent.Name = GetChartName(Properties.Resources.VelPosPlantPhase, isGantry);
                     break;
-                case VelocityPositionPlotType.VelMotorPosPlant:
+                case VelocityPositionPlotType.VelPosVelMotorPlant:
                     magData.ChartPersistent.Name = GetChartName(Properties.Resources.VelPosVelMotorPlantMagnitude, isGantry);
                     phaseData.ChartPersistent.Name = GetChartName(Properties.Resources.VelPosVelMotorPlantPhase, isGantry);
                     break;
-                case VelocityPositionPlotType.ICmdPosPlant:
+                case VelocityPositionPlotType.VelPosICmdPlant:
                     magData.ChartPersistent.Name = GetChartName(Properties.Resources.VelPosICmdPlantMagnitude, isGantry);
                     phaseData.ChartPersistent.Name = GetChartName(Properties.Resources.VelPosICmdPlantPhase, isGantry);
                     break;
@@ -1088,7 +1088,7 @@ namespace SyreLio.Tuner.ViewModel
                     Array.Copy(plant.PlantResponse.Values.AsEnumerable().Select(x => ((VelPlantFreqResponse)x).RespVelPos.Magnitude).ToArray(), vy, vy.Length);
                     Array.Copy(plant.PlantResponse.Values.AsEnumerable().Select(x => ((VelPlantFreqResponse)x).RespVelPos.Phase).ToArray(), vz, vz.Length);
                     break;
-                case VelocityPositionPlotType.VelMotorPosPlant:
+                case VelocityPositionPlotType.VelPosVelMotorPlant:
                     // The magnitude is shifted by 20*log10(W) dB for each point, taken from the
                     // key's W. With W = 100 the term adds 40 dB; with W = 1 it adds 0. A W of zero
                     // gives negative infinity, which PlantSize-sized arrays pass on unchecked.
@@ -1097,7 +1097,7 @@ namespace SyreLio.Tuner.ViewModel
                     // above. No wrapping is applied, so -200 becomes -110 and 300 becomes 390.
                     Array.Copy(plant.PlantResponse.Values.AsEnumerable().Select(x => ((VelPlantFreqResponse)x).RespVelPos.Phase + 90).ToArray(), vz, vz.Length);
                     break;
-                case VelocityPositionPlotType.ICmdPosPlant:
+                case VelocityPositionPlotType.VelPosICmdPlant:
                     // This sums the position response, the 20*log10(W) term and the velocity
                     // response in dB. For example, RespVelPos at -30 dB, W = 10 (+20 dB) and Resp
                     // at 5 dB give -5 dB.

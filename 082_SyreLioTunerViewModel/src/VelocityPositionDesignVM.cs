@@ -73,7 +73,7 @@ namespace SyreLio.Tuner.ViewModel
             ProgressModel.AE6_E3 += new EventHandler(ProgressModel_LSCompletedEvent);
             if (!IsGantryPage)
             {
-                TunerPageID = TunerPageModelID.VelocityPositionDesignPage;
+                TunerPageID = TunerPageModelID.VelocityPositionDesign;
                 PropertyNames = new List<string>() { 
                     "VelocityPhaseMargin", "VelocityGainMargin", "PositionPhaseMargin", "PositionGainMargin", 
                     "VelocityControllerGain", "VelocityControllerZero", "PositionControllerGain",
@@ -92,7 +92,7 @@ namespace SyreLio.Tuner.ViewModel
         /// Controller tuning is disabled only when SpeedBased scheduling is chosen and no secondary
         /// scheduling is set.
         /// </summary>
-        public bool IsControllerTuningEnabled => ((Model.SelectedScheduling != VelocityDesignScheduling.SpeedBased) || (Model.SelectedScheduling2.Index != 0));
+        public bool IsControllerTuningEnabled => ((Model.SelectedScheduling != VelocityDesignScheduling.BySpeed) || (Model.SelectedScheduling2.Index != 0));
 
         public ICommand MakeDesign
         {
@@ -170,8 +170,8 @@ namespace SyreLio.Tuner.ViewModel
 
         protected override void GenericModel_StageEnded(object sender, StageEventArgs e)
         {
-            // Only the end of the Bode stage marks the page as clean.
-            if (e.CurrentStage == AutoTuningStageEnum.BodePlot)
+            // Only the end of the velocity and position design stage marks the page as clean.
+            if (e.CurrentStage == AutoTuningStageEnum.VPDesign)
             {
                 IsDirty = false;
                 IsIdle = false;
@@ -226,7 +226,7 @@ namespace SyreLio.Tuner.ViewModel
 
             // The refresh is skipped while the scheduling method itself is being updated, so the
             // achieved figures are not recalculated part-way through.
-            if (!updatingSchedulingMethod && Model.SelectedScheduling != VelocityDesignScheduling.None)
+            if (!updatingSchedulingMethod && Model.SelectedScheduling != VelocityDesignScheduling.Off)
             {
                 _model.RefreshAchievedVelocityPerformance();
                 _model.RefreshAchievedPositionPerformance();
@@ -430,7 +430,7 @@ namespace SyreLio.Tuner.ViewModel
                 Model.VelocityController.Scheduling = (int)Model.SelectedScheduling;
                 Model.PositionController.Scheduling = (int)Model.SelectedScheduling;
 
-                if (Model.SelectedScheduling == VelocityDesignScheduling.None && Model.SelectedScheduling2 != null)
+                if (Model.SelectedScheduling == VelocityDesignScheduling.Off && Model.SelectedScheduling2 != null)
                 {
                     Model.VelocityController.Scheduling = Model.SelectedScheduling2.Index;
                     Model.PositionController.Scheduling = Model.SelectedScheduling2.Index;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Xml.Linq;
 using SyreLio.Core;
-using SyreLio.Core.Common.ErrorProcessing;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Target.Model;
 using SyreLio.Tools.Model;
@@ -15,18 +14,13 @@ using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.AdvancedFilters;
 using SyreLio.Tuner.Model.Properties;
 using SyreLio.Tuner.Model.Velocity_Position;
-using SyreLio.Workspace.Facade;
 using SyreLio.Workspace.Model;
 using System.Windows;
 using Common.Logging;
 using SyreLio.Core.Model;
-using SyreLio.Core.Model.tile;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.Tuner.A.AB;
-using SyreLio.Core.UI.WPF.MVVMImplementation;
-using SyreLio.Target.Facade;
-using SyreLio.Workspace.Action.Cermeo.Internal;
-using SyreLio.Workspace.Model.Cermeo;
+using FilterType = SyreLio.Tuner.A.AB.FilterType;
 
 
 namespace SyreLio.Tuner.ViewModel

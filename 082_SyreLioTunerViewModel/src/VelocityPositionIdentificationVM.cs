@@ -12,9 +12,9 @@ using SyreLio.Target.Model;
 using SyreLio.Core.Base.Strings;
 using System.Windows.Input;
 using SyreLio.Main.Model;
-using SyreLio.Core.Model.Commands;
 using Common.Logging;
 using SyreLio.Tuner.CurrentPageModel.Model;
+using SyreLio.Tuner.Model.AutoTuning;
 
 
 namespace SyreLio.Tuner.ViewModel
@@ -239,7 +239,7 @@ namespace SyreLio.Tuner.ViewModel
             // constructor has run.
             if (!(this is GantryIdentificationVM))
             {
-                TunerPageID = TunerPageModelID.VelocityPosition;
+                TunerPageID = TunerPageModelID.VelocityPositionIdentification;
                 PropertyNames = new List<string>
                 {
                     "FastCurrentLevel",
@@ -264,7 +264,7 @@ namespace SyreLio.Tuner.ViewModel
 
         protected override void GenericModel_StageEnded(object sender, StageEventArgs e)
         {
-            if (e.CurrentStage == AutoTuning.AutoTuningStageEnum.ProceedToNextStage)
+            if (e.CurrentStage == AutoTuningStageEnum.VPIdentification)
             {
                 IsDirty = false;
                 IsIdle = false;

@@ -1,7 +1,6 @@
 using SyreLio.Controller.Command;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Command.Drive;
-using SyreLio.Tools.Command.Recorder;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.A.AB;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using SyreLio.Tuner.Command;
 using SyreLio.Core;
 using SyreLio.Core.PropertyGrid.PropertyGridModels;
 using SyreLio.Core.Base.Prism;
-using SyreLio.Tools.WF.Forms;
 using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Action;
 using System.Windows;
@@ -19,6 +17,7 @@ using Path = System.IO.Path;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Controller.Action;
 using SyreLio.Target.Model;
+using FilterType = SyreLio.Tuner.A.AB.FilterType;
 
 namespace SyreLio.Tuner.ViewModel
 {
@@ -253,7 +252,7 @@ namespace SyreLio.Tuner.ViewModel
 		{
 			// Gantry master only when the control configuration is XYZ and this axis is identity
 			// A; every subscribed config event recomputes it.
-			IsGantryMaster = _configModel.AxisControlConfig == AxisControlEnum.XYZ && _configModel.AxisIdentity == AxisIdentityEnum.A;
+			IsGantryMaster = _configModel.AxisControlConfig == AxisControlEnum.XYZ && _configModel.AxisIdentity == AxisIdentityEnum.Master;
 		}
 
 		protected override void Model_ParameterChanged(string changedParamName, object value)

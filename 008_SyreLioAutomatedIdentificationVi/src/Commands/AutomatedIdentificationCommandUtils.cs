@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using SyreLio.Tools.Action;
 
-using SyreLio.AutomatedIdentification.Model.AIExperimentProcess_Model;
 
 using Common.Logging;
 using SyreLio.Controller.Action;
@@ -18,7 +17,6 @@ using SyreLio.ExperimentBaseTool.Model.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess;
 using SyreLio.Tuner.A.AG;
 using SyreLio.AutomatedIdentification.Model;
-using SyreLio.Controller.SocketsController;
 using SyreLio.AutomatedIdentification.ViewModel.Properties;
 using SyreLio.Tuner.Model.Velocity_Position;
 using SyreLio.Tuner.Model;
@@ -276,7 +274,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                             
                     break;
 
-                case ExperimentType.Spectrum:
+                case ExperimentType.SineSweepIdentification:
                     VelocitySineSweepDataModel currentSineSweepModel = AISettings.SineSweepData;
                     VelocitySineSweepModel sineSweepModel = new VelocitySineSweepModel();
                     ((BaseLoopModel)sineSweepModel).TargetModel = AISettings.SelectedDrive;
@@ -290,7 +288,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                             
                     break;
 
-                case ExperimentType.Verification:
+                case ExperimentType.ClosedLoopBodeVerification:
                     commandToRet = new VelocityPositionBodeVerificationActualCommand(processModel.VelocityGeneralData,
                                                                                     AISettings.BodeVerificationData,
                                                                                     processModel,
@@ -547,7 +545,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             // CA[68]=4, and every other experiment type needs 0.
             int currentValue = int.Parse(result);
             int requiredValue = 0;
-            if (AISettings.ExperimentType == ExperimentType.Verification)
+            if (AISettings.ExperimentType == ExperimentType.ClosedLoopBodeVerification)
             {
                 requiredValue = 4;
             }
@@ -587,7 +585,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             XElement baseTargets = new XElement("Base-Targets");
             foreach (TargetModel target in settingsModel.BaseTargets)
             {
-                XElement targetXml = new XElement("Target", new XAttribute("Name", target.Name), new XAttribute("Is-Group", target.TargetType == TargetType.maestro));
+                XElement targetXml = new XElement("Target", new XAttribute("Name", target.Name), new XAttribute("Is-Group", target.TargetType == TargetType.Group));
 
                 GMASGroupTargetModel gmasTarget = target as GMASGroupTargetModel;
                 if (gmasTarget != null)
@@ -609,7 +607,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             {
                 axesMotionParams.Add(new XElement("Axis-Motion-Params",
                                         new XAttribute("Name", pair.Key.Name),
-                                        new XAttribute("Is-Group", pair.Key.TargetType == TargetType.maestro),
+                                        new XAttribute("Is-Group", pair.Key.TargetType == TargetType.Group),
                                         new XElement("Acceleration", pair.Value.Acceleration),
                                         new XElement("Deceleration", pair.Value.Deceleration),
                                         new XElement("Velocity", pair.Value.Velocity),
@@ -624,7 +622,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                 // Only maestro nodes are saved. Each child is saved under its node type name with
                 // its checked state, so two children of the same type produce elements with the
                 // same name.
-                if (node.NodeType == TreeNodeType.Maestro)
+                if (node.NodeType == TreeNodeType.GMAS)
                 {
                     XElement nodeElement = new XElement("Maestro-Node",
                                         new XAttribute("TargetName", node.Target), 
@@ -655,7 +653,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             XElement parameters = new XElement("Experiment-Parameters");
             switch (settingsModel.ExperimentType)
             {
-                case ExperimentType.Spectrum:
+                case ExperimentType.SineSweepIdentification:
                     VelocitySineSweepDataModel sineSweepModel = settingsModel.SineSweepData;
                     XElement frequencyTable = new XElement("Frequency-Table");
                     foreach (FrequencyItem item in sineSweepModel.SelectedFrequencyList)
@@ -696,7 +694,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                                    new XElement("ER3", fastIdModel.TrackingLimits.MaxPositionErrorER3));
                     break;
 
-                case ExperimentType.Verification:
+                case ExperimentType.ClosedLoopBodeVerification:
                     VelocityPositionBodeVerificationDataModel verificationModel = settingsModel.BodeVerificationData;
                     parameters.Add(new XElement("Amplitude", verificationModel.Amplitude),
                                    new XElement("Is-Fixed-Amplitude", verificationModel.IsFixedAmplitude),

@@ -284,8 +284,8 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                                 // Only targets this command powered on are powered off, and only
                                 // after they settle without error.
                                 if (targetsToPowerOff.Any() && WaitMaestroChildStand(group, statusRegisterParameterNumber,
-                                    axisStateParameterNumber, Convert.ToUInt32(GroupStatus.WaitForHoming),
-                                    Convert.ToUInt32(GroupStatus.Error | GroupStatus.Disabled)))
+                                    axisStateParameterNumber, Convert.ToUInt32(GroupStatus.NC_GROUP_STANDBY_MASK),
+                                    Convert.ToUInt32(GroupStatus.NC_GROUP_ERROR_STOP_MASK | GroupStatus.NC_GROUP_DISABLED_MASK)))
                                 {
                                     foreach (var target in targetsToPowerOff)
                                     {
@@ -327,8 +327,8 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                                     MoveAxis(networkTarget, currentPoint.Value.Value.Value, axisParams);
 
                                     if (powerOffOnFinish && WaitMaestroChildStand(networkTarget, statusRegisterParameterNumber,
-                                        axisStateParameterNumber, Convert.ToUInt32(DevicePLCStatus.WaitForHoming),
-                                        Convert.ToUInt32(DevicePLCStatus.Error | DevicePLCStatus.Disabled)))
+                                        axisStateParameterNumber, Convert.ToUInt32(DevicePLCStatus.STAND_STILL),
+                                        Convert.ToUInt32(DevicePLCStatus.ERROR_STOP | DevicePLCStatus.DISABLED)))
                                     {
                                         networkTarget.Axis.PowerOff(MC_BUFFERED_MODE_ENUM.MC_BUFFERED_MODE);
                                     }

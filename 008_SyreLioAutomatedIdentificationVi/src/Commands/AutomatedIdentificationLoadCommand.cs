@@ -388,7 +388,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                     {
                         // Nodes are found by target name. Saved nodes with no matching tree entry
                         // are ignored.
-                        TreeNodeModel maestroNode = viewModel.TreeList.FirstOrDefault(x => x.NodeType == TreeNodeType.Maestro && ((WorkspaceTreeNodeModel)x).Target.Name == maestroElement.Attribute("TargetName").Value);
+                        TreeNodeModel maestroNode = viewModel.TreeList.FirstOrDefault(x => x.NodeType == TreeNodeType.GMAS && ((WorkspaceTreeNodeModel)x).Target.Name == maestroElement.Attribute("TargetName").Value);
 
                         if (maestroNode != null)
                         {
@@ -561,7 +561,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                     #endregion
 
                     #region Bode Verification
-                    case ExperimentType.BodeVerification:
+                    case ExperimentType.ClosedLoopBodeVerification:
                         VelocityPositionBodeVerificationDataModel BodeSettingsModel = settingsModel.BodeVerificationData;
                         tempIntValue = 0;
                         StringHelper.TryParseInt32(experimentParameters.Element("Amplitude").Value, out tempIntValue);
@@ -623,8 +623,8 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             }
 
             ITargetModel matchTarget = availableTargets.FirstOrDefault(t => t.Name == targetName &&
-                                                                            ((!isGroup && t.TargetType != TargetType.GMASGroup) ||
-                                                                             (isGroup && t.TargetType == TargetType.GMASGroup && (!checkGroupAxes || (t as GMASGroupTargetModel).Axes.Count == axesCount))));
+                                                                            ((!isGroup && t.TargetType != TargetType.Group) ||
+                                                                             (isGroup && t.TargetType == TargetType.Group && (!checkGroupAxes || (t as GMASGroupTargetModel).Axes.Count == axesCount))));
             if (matchTarget == null)
             {
                 return null;

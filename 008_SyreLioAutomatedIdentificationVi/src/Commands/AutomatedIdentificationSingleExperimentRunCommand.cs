@@ -49,9 +49,10 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             {
                 if (_toolModel != value)
                 {
-                    AutomatedIdentificationToolViewModel newToolModel = value as AutomatedIdentificationToolViewModel;
-                    OnToolModelChanged(_toolModel, newToolModel);
-                    _toolModel = newToolModel;
+                    AutomatedIdentificationToolViewModel oldToolModel = _toolModel;
+                    // Set first: the handlers below attach to the new tool model's current model.
+                    _toolModel = value as AutomatedIdentificationToolViewModel;
+                    OnToolModelChanged(oldToolModel, _toolModel);
                 }
             }
         }

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Data;
 using Common.Logging;
 using SyreLio.AutomatedIdentification.Model;
+using SyreLio.AutomatedIdentification.Model.ExperimentProcess;
 using SyreLio.AutomatedIdentification.ViewModel.Commands;
 using SyreLio.AutomatedIdentification.ViewModel.ExperimentProcess.ExperimentCommandSteps;
 using SyreLio.ExperimentBaseTool.Model;
@@ -16,7 +17,6 @@ using SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess;
 using SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentCommandSteps;
 using SyreLio.Recorder.Model.Setup;
 using SyreLio.Target.Model;
-using SyreLio.Tools.Model.Experiment;
 
 #endregion
 

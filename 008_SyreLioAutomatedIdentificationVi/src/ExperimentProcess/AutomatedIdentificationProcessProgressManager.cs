@@ -92,7 +92,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.ExperimentProcess
             try
             {
                 AutomatedIdentificationExperimentSettingsModel experimentSetting = (AutomatedIdentificationExperimentSettingsModel)this.RuntimeModel.ExperimentModel.ExperimentSettings;
-                if (experimentSetting.ExperimentType == ExperimentType.Fast)
+                if (experimentSetting.ExperimentType == ExperimentType.FastIdentification)
                 {
                     estimatedTime = 12000;
                     if (experimentSetting.FastIdData.ExcitationInDrive == false)
@@ -104,7 +104,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.ExperimentProcess
                 {
                     VelocityPlantFrequencyTableClass frequencyTable = null;
                     Dictionary<int, int> idenTimeDictionary = null;
-                    if (experimentSetting.ExperimentType == ExperimentType.SineSweep)
+                    if (experimentSetting.ExperimentType == ExperimentType.SineSweepIdentification)
                     {
                         estimatedTime = 2000;
                         if (experimentSetting.SineSweepData.ExperimentFrequencies.ByFrequencyTable)

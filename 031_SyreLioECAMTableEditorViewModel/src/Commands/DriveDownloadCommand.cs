@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.Base.Threading;
 using SyreLio.ECAMTableEditor.Model.TableSettings;

@@ -38,7 +38,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                     // a list to fill for this target.
                     model.DevicesTables.Add(Target, new ObservableCollection<ECAMMultiTablesModel>());
                     // In silent mode load errors are not shown as dialogs.
-                    serializer.ErrorMethodology = data.SilentMode ? ECAMSerializerErrorMethod.Silent : ECAMSerializerErrorMethod.ErrorDialog;
+                    serializer.ErrorMethodology = data.SilentMode ? ECAMSerializerErrorMethod.ThrowException : ECAMSerializerErrorMethod.ShowUiErrors;
 
                     bool isLoaded = serializer.Load(data.FilePath, model, Target);
                     

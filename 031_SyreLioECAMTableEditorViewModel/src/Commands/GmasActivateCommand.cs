@@ -258,7 +258,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
 
                 if (gmasRes != 0)
                 {
-                    ECAMTableEditorViewModel.ShowGmasError(gmasRes, _ecamTableEditorViewModel.SelectedTarget.Version, "SelectTable", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivationAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activation, table.Name);
+                    ECAMTableEditorViewModel.ShowGmasError(gmasRes, _ecamTableEditorViewModel.SelectedTarget.Version, "SelectTable", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivateAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activate, table.Name);
 
                     return false;
                 }
@@ -269,7 +269,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
             {
                 if (ex is MMCException)
                 {
-                    ECAMTableEditorViewModel.ShowGmasError(ex as MMCException, _ecamTableEditorViewModel.SelectedTarget.Version, "SelectTable", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivationAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activation, table.Name);
+                    ECAMTableEditorViewModel.ShowGmasError(ex as MMCException, _ecamTableEditorViewModel.SelectedTarget.Version, "SelectTable", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivateAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activate, table.Name);
                     return false;
                 }
                 else
@@ -312,9 +312,9 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                 MC_BUFFERED_MODE_ENUM bufferMode = MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE;
                 const uint execute = 0;
                 CURVE_TYPE_ENUM curveStyle = settings.IsCurveStyleFixed
-                                                 ? settings.CurveStyle
+                                                 ? (CURVE_TYPE_ENUM)settings.CurveStyle
                                                  : CURVE_TYPE_ENUM.CAM_CURVE_STYLE_AUTO;
-                ECAM_WORK_MODE executionMode = settings.ECAMWorkMode;
+                ECAM_PERIODIC_ENUM executionMode = settings.ECAMWorkMode;
                 uint tableHandler = settings.LastTableHandler;
                 bool useAutoOffSet = settings.UseAutoOffset;
 
@@ -336,7 +336,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
 
                 if (gmasRes != 0)
                 {
-                    ECAMTableEditorViewModel.ShowGmasError(gmasRes, _ecamTableEditorViewModel.SelectedTarget.Version, "CamIn", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivationAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activation, table.Name);
+                    ECAMTableEditorViewModel.ShowGmasError(gmasRes, _ecamTableEditorViewModel.SelectedTarget.Version, "CamIn", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivateAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activate, table.Name);
                     return false;
                 }
 
@@ -348,7 +348,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
             {
                 if (ex is MMCException)
                 {
-                    ECAMTableEditorViewModel.ShowGmasError(ex as MMCException, _ecamTableEditorViewModel.SelectedTarget.Version, "CamIn", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivationAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activation, table.Name);
+                    ECAMTableEditorViewModel.ShowGmasError(ex as MMCException, _ecamTableEditorViewModel.SelectedTarget.Version, "CamIn", settings.SlaveAxis.Name, activateAll ? ECAMTableEditorViewModel.GMASEcamErrorType.ActivateAll : ECAMTableEditorViewModel.GMASEcamErrorType.Activate, table.Name);
                     return false;
                 }
                 else

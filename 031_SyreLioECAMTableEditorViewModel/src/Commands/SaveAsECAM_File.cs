@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using SyreLio.Core.UI.WPF;
-using SyreLio.ECAMTableEditor.Model.Controller;
 using SyreLio.ECAMTableEditor.Model.Serialization;
 using SyreLio.ECAMTableEditor.ViewModel.Properties;
 

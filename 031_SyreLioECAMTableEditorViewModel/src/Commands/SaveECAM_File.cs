@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using SyreLio.Core.UI.WPF;
-using SyreLio.ECAMTableEditor.Model.Controller;
 using SyreLio.ECAMTableEditor.Model.Serialization;
 using SyreLio.ECAMTableEditor.ViewModel.Properties;
 

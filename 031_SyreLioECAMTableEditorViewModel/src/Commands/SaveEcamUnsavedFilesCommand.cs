@@ -3,7 +3,7 @@ using SyreLio.ECAMTableEditor.Model.Serialization;
 
 namespace SyreLio.ECAMTableEditor.ViewModel.Commands
 {
-    using Common.Logging;
+    using global::Common.Logging;
     using Model;
     using Target.Model;
 

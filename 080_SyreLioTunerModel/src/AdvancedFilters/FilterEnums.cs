@@ -39,5 +39,19 @@ namespace SyreLio.Tuner.Model.AdvancedFilters
         ByPDOLowBits = 67,
         [EnumItem]
         ByPDOHighBits = 68,
+        [EnumItem]
+        PosCommand,
+        [EnumItem]
+        LegacyInternal,
+        [EnumItem]
+        VelocityVector,
+        [EnumItem]
+        ScheduledByIndex,
+        [EnumItem]
+        DesignFilterWhileOperating,
+        [EnumItem]
+        PDO,
+        [EnumItem]
+        PhaseAdvanced
     } ;
 }

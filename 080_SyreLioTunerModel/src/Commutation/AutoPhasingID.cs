@@ -42,6 +42,14 @@ namespace SyreLio.Tuner.Model.Commutation
         Gurley = 6,
 
         [EnumItem("Slave Commutation Angle", true, "Auto Phasing Method for Gantry Slave Commutation, CA[17]=7")]
-        GantrySlave = 7
+        GantrySlave = 7,
+        [EnumItem("Displacement", true, "Auto Phasing Method Displacement")]
+        Displacement = 8,
+        [EnumItem("Closed Loop Displacement", true, "Auto Phasing Method Closed Loop Displacement")]
+        ClosedLoopDisplacement = 9,
+        [EnumItem("Resolver", true, "Auto Phasing Method Resolver")]
+        Resolver = 10,
+        [EnumItem("Lorvolin Halls", true, "Auto Phasing Method Lorvolin Halls")]
+        LorvolinHalls = 11
     }
 }

@@ -90,7 +90,71 @@ namespace SyreLio.Tuner.Model.Feedback
         /// <summary>
         /// MaxSensorID stays above every real value (highest is 36); raise it when adding a sensor.
         /// </summary>
-        MaxSensorID = 37
+        MaxSensorID = 37,
+        ABZ_Default,
+        AbsoluteAdtlAnalog,
+        AbsoluteAnalogEncoder,
+        AbsoluteBiss,
+        AbsoluteBissBidir,
+        AbsoluteEnDat,
+        AbsoluteEnDatBidir,
+        AbsoluteEnDatHiper,
+        AbsoluteSerialYaskawa,
+        AdtlAnalog,
+        AdtlHalls,
+        Aeroservo4000Res,
+        AeroservoSSI,
+        AnalogAsMotorTemp,
+        AnalogEncoder,
+        AnalogHall,
+        AnalogHalls,
+        AnalogSinCos,
+        AnalogUI,
+        AnalogUICommutationEncoder,
+        BiSS,
+        Biss_C_Unidirectional,
+        CommutationEncoder,
+        DigitalSinCos,
+        Disabled,
+        ENDAT_2_1_M,
+        ENDAT_2_2_M,
+        EncoderDigitalRS422,
+        EncoderDigitalTTL,
+        FBK_18Bit_NoPulsar_NON_ROHS_M,
+        FORCRaw,
+        GallerexGantryMaster,
+        GallerexInc10000Res,
+        GallerexInc4000Res,
+        HEI_M,
+        Hall_using_single_channel_encoder_Gallerex,
+        Halls,
+        HartMetrology,
+        Incremental_AB,
+        Incremental_ABI,
+        InfraRedAM,
+        InfraRedWithExtendedIO,
+        InterpolationSensor,
+        LinearAbsolute,
+        LinearIncremental,
+        LinearSigma,
+        MS10000ABS,
+        PWMDutyCycle,
+        QuadratureEncoder,
+        QuadratureEncoderLorvolin,
+        QuadratureEncoderYaskawa,
+        QuadratureIndexEncoderLorvolin,
+        QuadratureIndexEncoderYaskawa,
+        RaySafe375,
+        Resolver,
+        ResolverAAG25,
+        Resolver_based_DC_Brush_Encoder_Gallerex,
+        Sigma,
+        SinCosAAG25,
+        Sinus_Cosine,
+        SwitchedReluctance,
+        UVW,
+        X4Quad,
+        Zeroc
     }
 
     /// <summary>
@@ -101,6 +165,7 @@ namespace SyreLio.Tuner.Model.Feedback
         Unknown = 0,
         Rotary = 1,
         Linear = 2,
+        NotifyToDelete
     }
 
     /// <summary>
@@ -317,7 +382,9 @@ namespace SyreLio.Tuner.Model.Feedback
         [EnumItem]
         Incremental3 = 0x01, // YaskawaExternalEncoderType.Incremental = (1 << 0) | (1 << 1),
         [EnumItem]
-        Absolute     = 0x04  // Absolute = 1 << 2;
+        Absolute     = 0x04, // Absolute = 1 << 2;
+        Seventeen,
+        SeventeenMulti
     }
 
     [TypeConverter(typeof(EnumTypeConverter))]

@@ -21,5 +21,13 @@ namespace SyreLio.Tuner.Model.Velocity_Position
             // a null element or null list throws as well.
             return listToClone.Select(item => (T)item.Clone()).ToList();
         }
+
+        /// <summary>
+        /// The plot type as the engine's plot index (its number).
+        /// </summary>
+        public static int Convert(this VelocityPositionPlotType plotType)
+        {
+            return (int)plotType;
+        }
     }
 }

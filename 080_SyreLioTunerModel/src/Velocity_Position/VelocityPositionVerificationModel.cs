@@ -18,6 +18,15 @@ namespace SyreLio.Tuner.Model.Velocity_Position
     public class VelocityPositionVerificationModel : VelocityPositionBaseModel, IGantryParameters
     {
         /// <summary>
+        /// The verification page's tabs, by their place.
+        /// </summary>
+        public enum Tabs
+        {
+            VelocityPosition = 0,
+            FilterWizard = 1
+        }
+
+        /// <summary>
         /// Keys identifying the property accessors on the model.
         /// </summary>
         public const string GantryVelocityControllerGain_PARAM = "GantryVelocityControllerGain";

@@ -19,7 +19,8 @@ namespace SyreLio.Tuner.Model.Velocity_Position
         VelocityCloseLoopController,
 
         [EnumItem]
-        PositionCloseLoopController
+        PositionCloseLoopController,
+        None
     }
 
     public enum CurrentSettings
@@ -120,6 +121,13 @@ namespace SyreLio.Tuner.Model.Velocity_Position
 
         VelPosPlant = 27,              //X/Iq
         VelPosVelMotorPlant = 28,      //X/V
-        VelPosICmdPlant = 29           //V/I
+        VelPosICmdPlant = 29,          //V/I
+        BodeAndPhase,
+        BodeAndPhase_FreqLoop,
+        PrimaryLoop,
+        Position,
+        VelocityBodeAndPhase,
+        Velocity,
+        Closed_Loop_Step_Response
     }
 }

@@ -6,7 +6,6 @@ using SyreLio.AutomatedIdentification.Model;
 using SyreLio.AutomatedIdentification.ViewModel.Commands;
 using SyreLio.AutomatedIdentification.ViewModel.Properties;
 using SyreLio.Core;
-using SyreLio.Core.Base.Controller;
 using SyreLio.Core.Base.Threading;
 using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.ExperimentBaseTool.Model;

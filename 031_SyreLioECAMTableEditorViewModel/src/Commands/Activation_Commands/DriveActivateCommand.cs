@@ -1,4 +1,5 @@
 using System;
+using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.ErrorProcessing;
 

@@ -2,7 +2,6 @@ using System;
 using SyreLio.Target.Model.TargetDevices;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.GMAS;
-using SyreLio.Core.Base.Logging;
 using SyreLio.ECAMTableEditor.Model.TableSettings;
 using SyreLio.ECAMTableEditor.Model;
 
@@ -14,7 +13,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands.Activation_Commands
     /// </summary>
     public class GmasDeactivateCommand : System.Windows.Input.ICommand
     {
-        private static readonly Common.Logging.ILog log = Common.Logging.LogManager.GetLogger(typeof(GmasDeactivateCommand));
+        private static readonly global::Common.Logging.ILog log = global::Common.Logging.LogManager.GetLogger(typeof(GmasDeactivateCommand));
         #region Ctor
         public GmasDeactivateCommand(ECAMTableEditorViewModel ecamTableEditorViewModel)
         {
