@@ -733,10 +733,10 @@ namespace SyreLio.GMASEventLogger.ViewModel
 		{
 			switch (value.TargetType)
 			{
-			case TargetType.MAESTRO:
-			case TargetType.MAESTRO_ACCUMULATOR:
-			case TargetType.MAESTRO_FAS0:
-			case TargetType.MAESTRO_PWR:
+			case TargetType.GMAS:
+			case TargetType.GMASCAN:
+			case TargetType.PMAS:
+			case TargetType.PMASCAN:
 				var lineMaestroFiltersData = new MaestroFiltersData(value.Name, true);
 				value.NameChanged += this.target_NameChanged;
 				this.EventFiltersModel.MaestroList.Add(lineMaestroFiltersData);

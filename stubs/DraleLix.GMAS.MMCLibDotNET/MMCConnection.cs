@@ -169,11 +169,17 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public static void RegisterNodeInitFinishedCallback(int handle, NodeInitFinishedCallback callback) { Register(handle, callback); }
         public static void RegisterFBNotificationCallback(int handle, FBNotificationCallback callback) { Register(handle, callback); }
 
+        /// <summary>The controller sends an event only while its bit (the event's function id) is set in the connection's event mask.</summary>
+        private static bool Masked(int handle, MC_FUNC_IDS eventId)
+        {
+            return (Ctl(handle).EventMask & (1u << (int)eventId)) == 0;
+        }
+
         /// <summary>Tells the registered end-of-motion listener of a connection that an axis stopped.</summary>
         internal static void RaiseEndMotion(int handle, ushort axisRef)
         {
             var connection = GetConnection(handle);
-            var callback = connection == null ? null : connection.Callback<EndMotionCallback>();
+            var callback = connection == null || Masked(handle, MC_FUNC_IDS.MC_MOTION_ENDED_FUNC_ID) ? null : connection.Callback<EndMotionCallback>();
             if (callback != null)
             {
                 callback(axisRef, true);
@@ -183,7 +189,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
         internal static void RaiseEndHoming(int handle, ushort axisRef)
         {
             var connection = GetConnection(handle);
-            var callback = connection == null ? null : connection.Callback<EndHomingCallback>();
+            var callback = connection == null || Masked(handle, MC_FUNC_IDS.MC_HOME_ENDED_FUNC_ID) ? null : connection.Callback<EndHomingCallback>();
             if (callback != null)
             {
                 callback(axisRef, 0);

@@ -45,9 +45,11 @@ namespace DraleLix.GMAS.MMCLibDotNET
             result.ucMasterState = state;
             int n = Math.Min(count, slaves == null ? 0 : slaves.Length);
             result.usNumOfSlaves = (ushort)memory.AxesByRef.Values.Count(a => !a.IsGroup);
+            // The callers ask by slave number (0, 1, ...): slave n is the n-th single axis by
+            // reference, as in MmcNetworkInfo, so a number below the slave count is on the bus.
             for (int i = 0; i < n && i < result.pucAxesState.Length; i++)
             {
-                result.pucAxesState[i] = memory.AxesByRef.ContainsKey(slaves[i]) ? state : (byte)0;
+                result.pucAxesState[i] = slaves[i] < result.usNumOfSlaves ? state : (byte)0;
             }
             return result;
         }
