@@ -299,7 +299,11 @@ namespace SyreLio.Communication.Base
         /// <summary>
         /// EcatStateErrorFlag.
         /// </summary>
-        EcatStateErrorFlag = 16
+        EcatStateErrorFlag = 16,
+        /// <summary>
+        /// Offline: the slave is not on the bus.
+        /// </summary>
+        Offline = 32
     }
 
     /// <summary>

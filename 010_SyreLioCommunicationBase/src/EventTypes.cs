@@ -35,7 +35,11 @@ namespace SyreLio.Communication.Base
         ProjectClosed,
         TransferFinished,
         Executing,
-        MonitoringUpdated
+        MonitoringUpdated,
+        BeforeConfigurationStart,
+        ConfigurationEnd,
+        ConfigurationCancel,
+        ConfigurationError
 	}
 
     /// <summary>

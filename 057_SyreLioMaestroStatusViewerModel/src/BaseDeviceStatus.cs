@@ -325,7 +325,7 @@ namespace SyreLio.MaestroStatusViewer.Model
         /// </summary>
         public virtual void ResetDataToDefault()
         {
-            // 512 is 0x0200. When connected, GetAxisStatus maps it to MotorOff, and OnMotorOnOff
+            // 512 is 0x0200. When connected, GetAxisStatus maps it to Disabled, and OnMotorOnOff
             // treats that bit as "off", so a reset row reads as powered down.
             PlcStatus = 512;
             ActualPosition = 0.0;
@@ -689,7 +689,7 @@ namespace SyreLio.MaestroStatusViewer.Model
                     // This reads the target's live AxisStatus rather than the cached PlcStatus.
                     // Bit 0x0200 set means powered off, so it powers on; otherwise it powers off.
                     // Only 0x0200 is tested, not the 0x0400 bit that GetAxisStatus also maps to
-                    // MotorOff.
+                    // Disabled.
                     if ((NetworkTarget.AxisStatus & 0x0200) == 0x0200)
                     {
                         Axis.PowerOn(MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW);
@@ -1363,19 +1363,19 @@ namespace SyreLio.MaestroStatusViewer.Model
             //1. target is not availible
             if (NetworkTarget == null || !NetworkTarget.Connected)
             {
-                return AxisState.NotConnected;
+                return AxisState.Disconnected;
             }
 
             //2. motor off statuses
             if ((motionStatus & 0x0400) != 0)
             {
-                return AxisState.MotorOff;
+                return AxisState.Disabled;
             }
 
             // Either 0x0400 or 0x0200 means motor off, and both outrank the error bit 0x0100.
             if ((motionStatus & 0x0200) != 0)
             {
-                return AxisState.MotorOff;
+                return AxisState.Disabled;
             }
 
             //3. error status
@@ -1397,7 +1397,7 @@ namespace SyreLio.MaestroStatusViewer.Model
             }
 
             //5. motor is on
-            return AxisState.MotorOn;
+            return AxisState.Enable;
         }
 
         /// <summary>
@@ -1406,17 +1406,17 @@ namespace SyreLio.MaestroStatusViewer.Model
         /// <returns></returns>
         public bool GetMotorStatus(AxisState axisState)
         {
-            // Error and Warning count as motor on; only NotConnected, MotorOff and unlisted values
+            // Error and Warning count as motor on; only Disconnected, Disabled and unlisted values
             // count as off.
             switch (axisState)
             {
-                case AxisState.MotorOn:
+                case AxisState.Enable:
                 case AxisState.Warning:
                 case AxisState.Error:
                     return true;
 
-                case AxisState.NotConnected:
-                case AxisState.MotorOff:
+                case AxisState.Disconnected:
+                case AxisState.Disabled:
                     return false;
 
                 default:

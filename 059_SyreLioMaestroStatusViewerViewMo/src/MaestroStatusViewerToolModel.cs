@@ -344,7 +344,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
                 // On connect, the displayed window is rebuilt first because the bulk-read config
                 // is built from StatusCollectionDisplayed. The limits are then recomputed against
                 // the connected controller, and polling starts last.
-                case CommunicationEventType.Connected:
+                case CommunicationEventType.Connect:
                     UpdateDisplayedStatusCollection();
                     CheckDisplayedDevicesCommandAccessibility();
                     CheckResetOrderCommandAccessibility();
@@ -353,7 +353,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
                     UpdateMaxDevicesNumber();
                     StartTask(Maestro);
                     break;
-                case CommunicationEventType.Disconnected:
+                case CommunicationEventType.Disconnect:
                     CheckDisplayedDevicesCommandAccessibility();
                     CheckResetOrderCommandAccessibility();
                     CheckMaestroCommandsAccessibility();
@@ -377,8 +377,8 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
                 case CommunicationEventType.ConfigurationError:
                     StopTask(false);
                     break;
-                case CommunicationEventType.DownloadFilesEnd:
-                case CommunicationEventType.UploadFilesEnd:
+                case CommunicationEventType.DownloadFinish:
+                case CommunicationEventType.UploadFinish:
                     CheckDisplayedDevicesCommandAccessibility();
                     CheckResetOrderCommandAccessibility();
                     CheckMaestroCommandsAccessibility();
@@ -875,9 +875,9 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
 
         void PrepareBulkReadParams(MaestroTargetModel maestro)
         {
-            // Parameter lists exist only in Json bulk-read mode while connected. In every other
+            // Parameter lists exist only in two-buffer bulk-read mode while connected. In every other
             // case they are null.
-            if (maestro != null && maestro.Connected && maestro.GMASBulkReadWorkingMode == GmasBulkReadModes.Json)
+            if (maestro != null && maestro.Connected && maestro.GMASBulkReadWorkingMode == GmasBulkReadModes.TwoBuffers)
             {
                 // With no saved columns, the helper's default parameter set is used.
                 if (Settings == null || Settings.ColumnsCount == 0)
@@ -1156,12 +1156,12 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
         #region Change Columns Command
 
         /// <summary>
-        /// Columns can be edited only in Json bulk-read mode, because only that mode builds read
+        /// Columns can be edited only in two-buffer bulk-read mode, because only that mode builds read
         /// parameters from the columns.
         /// </summary>
         public bool IsChangeColumnsAccessible
         {
-            get { return Maestro != null && Maestro.GMASBulkReadWorkingMode == GmasBulkReadModes.Json; }
+            get { return Maestro != null && Maestro.GMASBulkReadWorkingMode == GmasBulkReadModes.TwoBuffers; }
         }
 
         public ObservableCollection<DataGridColumn> StatusCollectionColumns

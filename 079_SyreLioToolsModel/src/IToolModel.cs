@@ -52,7 +52,9 @@ namespace SyreLio.Tools.Model
         InMotion,
         AxisStateStarting,
         DataLoad,
-        NotInUse
+        NotInUse,
+        Error,
+        Warning
     }
 
     public delegate void SubToolModelsChangeHandler(object sender, SubToolModelsChangedEventArgs eventArgs);

@@ -14,24 +14,24 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Columns
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Anything that is not an EcatSlaveState, null included, falls back to UNKNOWN and so
+            // Anything that is not an EcatSlaveState, null included, falls back to EcatStateNotSet and so
             // to the undefined label.
-            var esms = value is EcatSlaveState ? (EcatSlaveState)value : EcatSlaveState.UNKNOWN;
+            var esms = value is EcatSlaveState ? (EcatSlaveState)value : EcatSlaveState.EcatStateNotSet;
             switch (esms)
             {
-                case EcatSlaveState.INIT:
+                case EcatSlaveState.EcatStateInit:
                     return Resources.EcatSlaveState_Init;
-                case EcatSlaveState.PREOP:
+                case EcatSlaveState.EcatStatePreop:
                     return Resources.EcatSlaveState_Pre_OP;
-                case EcatSlaveState.BOOT_STRAP:
+                case EcatSlaveState.EcatStateBoot:
                     return Resources.EcatSlaveState_Boot;
-                case EcatSlaveState.SAVEOP:
+                case EcatSlaveState.EcatStateSafe:
                     return Resources.EcatSlaveState_Safe_OP;
-                case EcatSlaveState.OP:
+                case EcatSlaveState.EcatStateOper:
                     return Resources.EcatSlaveState_OP;
-                case EcatSlaveState.ERROR:
+                case EcatSlaveState.EcatStateErrorFlag:
                     return Resources.EcatSlaveState_Error;
-                // UNKNOWN and any state not listed above land here.
+                // EcatStateNotSet and any state not listed above land here.
                 default:
                     return Resources.EcatSlaveState_Undefined;
             }

@@ -15,21 +15,21 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Columns
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var esms = value is EcatSlaveState ? (EcatSlaveState)value : EcatSlaveState.UNKNOWN;
+            var esms = value is EcatSlaveState ? (EcatSlaveState)value : EcatSlaveState.EcatStateNotSet;
             switch (esms)
             {
-                case EcatSlaveState.INIT:
-                case EcatSlaveState.BOOT_STRAP:
+                case EcatSlaveState.EcatStateInit:
+                case EcatSlaveState.EcatStateBoot:
                     return Brushes.DodgerBlue;
-                case EcatSlaveState.PREOP:
+                case EcatSlaveState.EcatStatePreop:
                     return Brushes.Orange;
-                case EcatSlaveState.SAVEOP:
-                // SAVEOP shares green with OP, so both count as running.
-                case EcatSlaveState.OP:
+                case EcatSlaveState.EcatStateSafe:
+                // EcatStateSafe shares green with EcatStateOper, so both count as running.
+                case EcatSlaveState.EcatStateOper:
                     return Brushes.Green;
-                case EcatSlaveState.ERROR:
+                case EcatSlaveState.EcatStateErrorFlag:
                     return Brushes.Red;
-                // Grey covers UNKNOWN, wrong types and null.
+                // Grey covers EcatStateNotSet, wrong types and null.
                 default:
                     return Brushes.Gray;
             }

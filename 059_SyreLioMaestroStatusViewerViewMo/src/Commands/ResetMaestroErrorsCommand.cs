@@ -1,4 +1,3 @@
-using SyreLio.Core.Base.Common;
 using SyreLio.Core.UI.WPF;
 using SyreLio.Workspace.Action;
 
