@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -17,6 +18,7 @@ using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tuner.Model.Velocity_Position;
+using SyreLio.Tuner.ViewModel;
 using SyreLio.Workspace.Model.WorkspaceTree;
 
 namespace SyreLio.AutomatedIdentification.ViewModel
@@ -44,6 +46,15 @@ namespace SyreLio.AutomatedIdentification.ViewModel
 
         #endregion
 
+        #region Events
+
+        /// <summary>
+        /// Raised when the selected result changes, with its plant's name and the one before.
+        /// </summary>
+        public event EventHandler<SelectedPlantChangedEventArgs> SelectedPlantChangedEvent;
+
+        #endregion
+
         #region Constructor
 
         public AutomatedIdentificationToolViewModel()
@@ -54,6 +65,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel
             EntireProgressTitle = Resources.EntireProgressTitle;
             CurrentPositionsTitle = Resources.CurrentPositionsTitle;
             TreeList = new BetterObservableCollectionUI<TreeNodeModel>();
+            FrequencyEditorVM = new AutomatedIdentificationFrequencyEditorVM(ExperimentStartCommand, this);
         }
 
         #endregion
@@ -150,11 +162,21 @@ namespace SyreLio.AutomatedIdentification.ViewModel
             {
                 if (_selectedStepResult != value)
                 {
+                    ExpStepResultModel oldResult = _selectedStepResult;
                     _selectedStepResult = value;
                     OnPropertyChanged("SelectedStepResult");
+                    if (SelectedPlantChangedEvent != null)
+                    {
+                        SelectedPlantChangedEvent(this, new SelectedPlantChangedEventArgs(GetPlantName(value), GetPlantName(oldResult)));
+                    }
                 }
             }
         }
+
+        /// <summary>
+        /// The frequency editor tab: the frequency list the sine sweep identification runs on.
+        /// </summary>
+        public AutomatedIdentificationFrequencyEditorVM FrequencyEditorVM { get; private set; }
 
         public VelocityPositionPlotType PlotType
         {
@@ -312,6 +334,19 @@ namespace SyreLio.AutomatedIdentification.ViewModel
             }
         }
 
+        /// <summary>
+        /// Selects the result of the plant with that name (none when no result has it).
+        /// </summary>
+        public void SelectPlant(string selectedPlantName, string unSelectedPlantName)
+        {
+            if (Model == null || Model.ExperimentData == null)
+            {
+                return;
+            }
+            SelectedStepResult = selectedPlantName == null ? null :
+                Model.ExperimentData.ExperimentStepsResults.FirstOrDefault(result => GetPlantName(result) == selectedPlantName);
+        }
+
         public void RegisterTreeSelectionEvent()
         {
             foreach (TreeNodeModel node in TreeList)
@@ -419,6 +454,15 @@ namespace SyreLio.AutomatedIdentification.ViewModel
             {
                 _registeredSettings.PropertyChanged += Settings_PropertyChanged;
             }
+            FrequencyEditorVM.Model = _registeredSettings == null ? null : _registeredSettings.SineSweepData;
+        }
+
+        protected override void OnExperimentProcessChanged(ExperimentProcessModel oldExperimentProcess, ExperimentProcessModel newExperimentProcess)
+        {
+            base.OnExperimentProcessChanged(oldExperimentProcess, newExperimentProcess);
+            AutomatedIdentificationExperimentProcessModel processModel = newExperimentProcess as AutomatedIdentificationExperimentProcessModel;
+            FrequencyEditorVM.GeneralModel = processModel == null ? null : processModel.VelocityGeneralData;
+            FrequencyEditorVM.RecorderModel = processModel == null ? null : processModel.RecorderModel;
         }
 
         /// <summary>
@@ -485,6 +529,12 @@ namespace SyreLio.AutomatedIdentification.ViewModel
                 OnPropertyChanged(propertyName);
                 OnPropertyChanged("ExperimentParametersValid");
             }
+        }
+
+        private static string GetPlantName(ExpStepResultModel result)
+        {
+            AutomatedIdentificationExpStepResultModel aiResult = result as AutomatedIdentificationExpStepResultModel;
+            return aiResult == null ? null : aiResult.PlantName;
         }
 
         private ExpStepModel NewStep()

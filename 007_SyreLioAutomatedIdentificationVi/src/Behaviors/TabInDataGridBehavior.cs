@@ -1,4 +1,4 @@
-using SyreLio.Core.UI.WPF;
+using SyreLio.Core.UI.WPF.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -107,12 +107,12 @@ namespace SyreLio.AutomatedIdentification.View.Behaviors
                     if (nextRow != null)
                     {
                         //get first cell container
-                        DataGridCellsPresenter cellsPresenter = DataGridUtils.GetVisualChild<DataGridCellsPresenter>(nextRow);
+                        DataGridCellsPresenter cellsPresenter = VisualUtils.GetVisualChild<DataGridCellsPresenter>(nextRow);
                         if (cellsPresenter == null)
                         {
                             AssociatedObject.UpdateLayout();
                             cellsPresenter =
-                               DataGridUtils.GetVisualChild<DataGridCellsPresenter>(nextRow);
+                               VisualUtils.GetVisualChild<DataGridCellsPresenter>(nextRow);
                         }
                         if (cellsPresenter != null)
                         {

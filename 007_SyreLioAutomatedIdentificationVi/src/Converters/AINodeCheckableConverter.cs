@@ -31,9 +31,9 @@ namespace SyreLio.AutomatedIdentification.View.Converters
                 validTypes.Add(TreeNodeType.Device);
                 validTypes.Add(TreeNodeType.Weak);
                 validTypes.Add(TreeNodeType.Gas);
-                validTypes.Add(TreeNodeType.Gmas);
+                validTypes.Add(TreeNodeType.GMAS);
                 validTypes.Add(TreeNodeType.Motor);
-                validTypes.Add(TreeNodeType.Maestro);
+                validTypes.Add(TreeNodeType.GMAS);
             }
             else
             {

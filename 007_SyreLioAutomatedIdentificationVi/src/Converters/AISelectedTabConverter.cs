@@ -26,8 +26,8 @@ namespace SyreLio.AutomatedIdentification.View.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A non-int value falls back to History.
-            AITabEnum tab = AITabEnum.History;
+            // A non-int value falls back to the first tab, as Convert does.
+            AITabEnum tab = AITabEnum.ProcSettings;
             if (value is int)
             {
                 int index = (int)value;

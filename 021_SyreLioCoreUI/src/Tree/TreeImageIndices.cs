@@ -109,6 +109,12 @@ namespace SyreLio.Core.UI.Tree
         iPMAS_Disconnected_ethercat, // 63
         iSlave,                     // 64
         iGMAS_Good,                 // 65
-        iGMAS_Bad_Param             // 66
+        iGMAS_Bad_Param,            // 66
+
+        // Controller network axis status (group axes dialog)
+        StatusError,                // 67
+        StatusIdle,                 // 68
+        StatusErrorWarning,         // 69
+        StatusActive                // 70
     }
 }

@@ -79,6 +79,15 @@ namespace SyreLio.Core.UI.Tree
         /// <summary>
         /// The kind a diagnostics menu entry names when it applies to every node.
         /// </summary>
-        Diagnostics
+        Diagnostics,
+
+        // The kinds the automated identification tree's check converter names.
+        Plant,
+        Weak,
+        Gas,
+        Motor,
+        Non,
+        Disconnect,
+        Disable
     }
 }
