@@ -27,10 +27,10 @@ namespace SyreLio.GmasConfigurator.Model
             var names = new List<string>();
             foreach (var t in targets)
             {
-                // Analog in/out, virtual targets and the target being edited are left out of the
-                // list.
-                if (t.TargetType != TargetType.GallerexMaestroAnalogIn && t.TargetType != TargetType.GallerexMaestroAnalogOut
-                    && t.TargetType != TargetType.Virtual && !t.Name.Equals(selectedTargetName))
+                // Analog in/out (IO) nodes, virtual drives and the target being edited are left out
+                // of the list.
+                if (t.TargetType != TargetType.DriveIOGMASNetwork
+                    && !(t is GMASNetworkTargetModel axis && axis.IsVirtualDrive) && !t.Name.Equals(selectedTargetName))
                     names.Add(t.Name);
             }
 

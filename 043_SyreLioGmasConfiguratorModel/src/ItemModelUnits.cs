@@ -137,9 +137,9 @@ namespace SyreLio.GmasConfigurator.Model
             {
                 _velocityUnitsRatio = value;
                 RaisePropertyChanged("VelocityUnitsRatio");
-                // The same ratio goes out as USER_UNITS_VELOCITY in Velocity or Torque mode and as
-                // USER_UNITS_KINEMATICS in every other mode.
-                if (PIModes == MaestroPIModes.Velocity || PIModes == MaestroPIModes.Torque)
+                // The same ratio goes out as USER_UNITS_VELOCITY under PI manager 2 or 3 (the
+                // firmware that names it so) and as USER_UNITS_KINEMATICS under any other mode.
+                if (PIModes == MaestroPIModes.PI_Manager2 || PIModes == MaestroPIModes.PI_Manager3)
                     OnParameterChanged(Label, "USER_UNITS_VELOCITY", _velocityUnitsRatio);
                 else OnParameterChanged(Label, "USER_UNITS_KINEMATICS", _velocityUnitsRatio);
             }

@@ -66,26 +66,26 @@ namespace SyreLio.GmasConfigurator.ViewModel
             // reorders the lists shown to the user.
             _possiblePositionUnits = new[]
             {
-                PositionDisplayUnits.Unknown,
-                PositionDisplayUnits.Drive,
-                PositionDisplayUnits.Motor,
-                PositionDisplayUnits.Load,
-                PositionDisplayUnits.Qc,
-                PositionDisplayUnits.Diff,
-                PositionDisplayUnits.Mac,
+                PositionDisplayUnits.NoConversion,
+                PositionDisplayUnits.Micrometers,
+                PositionDisplayUnits.Millimeters,
+                PositionDisplayUnits.Inches,
+                PositionDisplayUnits.Degrees,
+                PositionDisplayUnits.Radians,
+                PositionDisplayUnits.Other,
             };
 
             _possibleVelocityUnits = new[]
             {
-                VelocityDisplayUnits.Unknown,
-                VelocityDisplayUnits.Fb2,
-                VelocityDisplayUnits.Ref,
-                VelocityDisplayUnits.Motor,
-                VelocityDisplayUnits.Load,
-                VelocityDisplayUnits.Trajectory,
-                VelocityDisplayUnits.Feedforward,
-                VelocityDisplayUnits.Reference,
-                VelocityDisplayUnits.Coupled
+                VelocityDisplayUnits.NoConversion,
+                VelocityDisplayUnits.MicrometersPerSec,
+                VelocityDisplayUnits.MillimetersPerSec,
+                VelocityDisplayUnits.InchesPerSec,
+                VelocityDisplayUnits.DegreesPerSec,
+                VelocityDisplayUnits.RadiansPerSec,
+                VelocityDisplayUnits.RoundsPerMinute,
+                VelocityDisplayUnits.RoundsPerSec,
+                VelocityDisplayUnits.Other
             };
 
             // ID must be set before the unit lists are built so the page is identified by its

@@ -6,9 +6,9 @@ using Common.Logging;
 using SyreLio.Controller.Command;
 using SyreLio.GmasConfigurator.ViewModel.Model;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
-using SyreLio.GmasConfigurator.ViewModel.Utilities;
 using GalaSoft.MvvmLight.Command;
 using System.Collections.ObjectModel;
+using SyreLio.Core.Base.Threading;
 
 namespace SyreLio.GmasConfigurator.ViewModel
 {
@@ -147,7 +147,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
 
             // The command is looked up by type name; if it is not registered, nothing is written
             // and only the button state is refreshed.
-            ICommand command = CommandRepository.Instance.GetCommand(typeof(WriteParametersCommand).Name);
+            ICommand command = CommandRepository.Instance.GetCommand("WriteParametersCommand");
             if (command != null)
                 command.Execute(this);
 
@@ -167,7 +167,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
         /// </summary>
         public void CanUpdate()
         {
-            Application.Current.Dispatcher.Invoke(new Action(()=> 
+            DispatchService.Invoke(new Action(()=> 
             { 
                 try
                 {

@@ -12,6 +12,7 @@ using System.Windows.Input;
 using SyreLio.Controller.Command;
 using System.Windows;
 using SyreLio.GmasConfigurator.ViewModel.Model;
+using SyreLio.Core.Base.Threading;
 
 namespace SyreLio.GmasConfigurator.ViewModel
 {
@@ -562,10 +563,10 @@ namespace SyreLio.GmasConfigurator.ViewModel
                     Mouse.OverrideCursor = null;
                 }
             };
-            // Dispatcher.Invoke runs the read on the UI thread and blocks the caller until it
+            // DispatchService.Invoke runs the read on the UI thread and blocks the caller until it
             // finishes. The wait cursor is therefore shown for exactly the length of the read, and
             // the finally block restores it even on failure.
-            Application.Current.Dispatcher.Invoke(action);
+            DispatchService.Invoke(action);
         }
         protected virtual void ToolModel_SelectedTargetChanged(object sender, TargetSelectionEventArgs eventArgs)
         {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Model.Elements;
 using SyreLio.Target.Model;
-using SyreLio.Target.Model.CANDevices;
 using Common.Logging;
 namespace SyreLio.GmasConfigurator.ViewModel
 {

@@ -22,6 +22,7 @@ using SyreLio.Workspace.Action;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
 using Microsoft.Practices.Prism.Events;
+using SyreLio.Core.Base.Threading;
 
 namespace SyreLio.GmasConfigurator.ViewModel
 {
@@ -527,7 +528,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
         {
             // Invoke runs synchronously on the UI thread, so callers on other threads block until
             // the flags are set.
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            DispatchService.Invoke(new Action(() =>
             {
 
                 // A hidden tool leaves CanApply, CanRevert and the dirty flags as they were;
@@ -560,7 +561,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
                         // With a group selected on the GroupUnits page, pending edits may be
                         // stored under the names of that group's axis references, so those are
                         // checked too.
-                        if (SelectedTarget != null && SelectedTarget.TargetType == TargetType.Gmas
+                        if (SelectedTarget != null && SelectedTarget.TargetType == TargetType.Group
                             && CurrentGmasConfiguratorPage.ID == GmasConfiguratorPageModelID.GroupUnits)
                         {
                             var axesInGroup = GetAxisInGroup();
@@ -642,7 +643,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
 
             if (data.TargetModel.Equals(GmasTarget))
             {
-                if (data.CommunicationEventType == CommunicationEventType.TargetConnected || data.CommunicationEventType == CommunicationEventType.TargetUpdated)
+                if (data.CommunicationEventType == CommunicationEventType.Connect || data.CommunicationEventType == CommunicationEventType.RefreshValue)
                 {
                     if (SelectedTarget.IsMaestro())
                     {
@@ -667,7 +668,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
                         }
                         else
                         {
-                            if (data.CommunicationEventType == CommunicationEventType.TargetUpdated &&
+                            if (data.CommunicationEventType == CommunicationEventType.RefreshValue &&
                                 GmasTarget.ParameterContainer != null && GmasTarget.ParameterContainer.Parameters != null)
                             {
                                 // On TargetUpdated the cached device values are dropped so they
@@ -696,9 +697,9 @@ namespace SyreLio.GmasConfigurator.ViewModel
 
                 if (Visible)
                 {
-                    if (data.CommunicationEventType == CommunicationEventType.TargetConnected
-                       || data.CommunicationEventType == CommunicationEventType.TargetDisconnected
-                       || data.CommunicationEventType == CommunicationEventType.TargetUpdated)
+                    if (data.CommunicationEventType == CommunicationEventType.Connect
+                       || data.CommunicationEventType == CommunicationEventType.Disconnect
+                       || data.CommunicationEventType == CommunicationEventType.RefreshValue)
                     {
                         UpdateAfterConnectionChanged();
                     }
@@ -708,7 +709,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
 
         private void UpdateAfterConnectionChanged()
         {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
+            DispatchService.Invoke(new Action(() =>
             {
                 UpdateApplyRevert();
                 if (CurrentGmasConfiguratorPage != null)
@@ -1112,12 +1113,12 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 // These checks run in sequence, and each NecessaryPagesEnabled call resets the
                 // enabled state of every page, so a target that matches more than one check keeps
                 // the pages of the last match.
-                if (eventArgs.NewTarget.TargetType == TargetType.VirtualMaestro || eventArgs.NewTarget.TargetType == TargetType.VirtualMaestroGallerexDrive)
+                if (eventArgs.NewTarget.TargetType == TargetType.DriveNGGMASNetwork || eventArgs.NewTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork)
                 {
                     NecessaryPagesEnabled(TypePageEnum.Axis);
                 }
 
-                if (eventArgs.NewTarget.TargetType == TargetType.Gmas)
+                if (eventArgs.NewTarget.TargetType == TargetType.Group)
                 {
                     NecessaryPagesEnabled(TypePageEnum.Group);
                 }

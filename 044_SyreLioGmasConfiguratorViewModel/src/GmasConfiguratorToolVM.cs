@@ -5,23 +5,18 @@ using System.Windows.Interop;
 using Common.Logging;
 using SyreLio.Communication;
 using SyreLio.Communication.Base;
-using SyreLio.Communication.DynamicStructures;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Base;
-using SyreLio.Core.Base.ProcessAsyncAction;
-using SyreLio.Core.Base.Properties;
 using SyreLio.Core.Controls;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.WPF.TreeWithPages;
 using SyreLio.ErrorProcessing;
 using SyreLio.GmasConfigurator.Model;
 using SyreLio.GmasConfigurator.ViewModel.Model;
-using SyreLio.GmasConfigurator.ViewModel.Utilities;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
-using SyreLio.Transaction;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.Runtime.CompilerServices;
@@ -29,10 +24,8 @@ using System;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using SyreLio.GmasConfigurator.ViewModel.ProcessAsyncAction;
 using System.ComponentModel;
 using System.Windows.Documents;
-using SyreLio.GmasConfigurator.ViewModel.DriveControl;
 
 namespace SyreLio.GmasConfigurator.ViewModel
 {
@@ -194,7 +187,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
 
         private void OnCmdApplay()
         {
-            ICommand command = CommandRepository.Instance.GetCommand(typeof(GmasConfiguratorApplyCommand).Name);
+            ICommand command = CommandRepository.Instance.GetCommand("GmasConfiguratorApplyCommand");
             if (command != null)
                 command.Execute(GmasConfiguratorToolModel);
             
@@ -211,7 +204,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
 
         private void OnCmdRevert()
         {
-            ICommand command = CommandRepository.Instance.GetCommand(typeof(GmasConfiguratorRevertCommand).Name);
+            ICommand command = CommandRepository.Instance.GetCommand("GmasConfiguratorRevertCommand");
             if (command != null)
                 command.Execute(GmasConfiguratorToolModel);
             

@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using SyreLio.Tools.Model;
 using Common.Logging;
-using SyreLio.Workspace.Model.Elements;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Target.Model;
 using DraleLix.GMAS.MMCLibDotNET.Personality;
-using SyreLio.Target.Model.CANDevices;
-using SyreLio.Controller.Command.Model;
 using SyreLio.Main.Model;
 namespace SyreLio.GmasConfigurator.ViewModel
 {

@@ -3,8 +3,6 @@ using System.Collections.ObjectModel;
 using SyreLio.Controller.Command;
 using SyreLio.Core;
 using SyreLio.Core.Base.Utils;
-using SyreLio.Core.Base.Utils.Components;
-using SyreLio.Core.Logging;
 using SyreLio.Core.WPF;
 using SyreLio.GmasConfigurator.Model;
 using SyreLio.GmasConfigurator.ViewModel.Model;

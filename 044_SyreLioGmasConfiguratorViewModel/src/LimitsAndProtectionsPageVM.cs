@@ -1,6 +1,5 @@
 using SyreLio.Controller.Command;
 using SyreLio.GmasConfigurator.ViewModel.Model;
-using SyreLio.GmasConfigurator.ViewModel.Utilities;
 using GalaSoft.MvvmLight.Command;
 using Common.Logging;
 

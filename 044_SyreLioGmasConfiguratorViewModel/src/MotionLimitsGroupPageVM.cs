@@ -1,6 +1,5 @@
 using Common.Logging;
 using SyreLio.Controller.Command;
-using SyreLio.Core.Common;
 using System.Windows.Input;
 
 namespace SyreLio.GmasConfigurator.ViewModel

@@ -4,7 +4,6 @@ using Common.Logging;
 using SyreLio.Controller.Command;
 using SyreLio.GmasConfigurator.ViewModel.Model;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
-using SyreLio.GmasConfigurator.ViewModel.Utilities;
 using GalaSoft.MvvmLight.Command;
 using System.Collections.ObjectModel;
 
@@ -126,7 +125,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
         /// </summary>
         private void OncmdObtainFromDrive()
         {
-            ICommand command = CommandRepository.Instance.GetCommand(typeof(ModuloObtainFromDriveCommand).Name);
+            ICommand command = CommandRepository.Instance.GetCommand("ModuloObtainFromDriveCommand");
             if (command != null)
                 command.Execute(this);
 

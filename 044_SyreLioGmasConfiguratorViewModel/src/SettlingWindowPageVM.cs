@@ -1,15 +1,11 @@
 using System.Runtime.CompilerServices;
 using Common.Logging;
 using SyreLio.Controller.Command;
-using SyreLio.GmasConfigurator.ViewModel.Utilities;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using SyreLio.Core.Base.Properties;
 using SyreLio.GmasConfigurator.Model;
-using SyreLio.Communication.DynamicStructures;
 using SyreLio.GmasConfigurator.ViewModel.Model;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
-using SyreLio.GmasConfigurator.ViewModel.DriveControl;
 
 namespace SyreLio.GmasConfigurator.ViewModel
 {

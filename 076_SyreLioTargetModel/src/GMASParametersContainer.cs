@@ -550,6 +550,9 @@ namespace SyreLio.Target.Model
                                 }
                             }
                         }
+
+                        // The local copy follows the value written, as for drive object parameters.
+                        this.UpdateParamByFullName(axisName, param.ParameterName, value, param, maestroTarget.TargetType);
                     }
                 }
 

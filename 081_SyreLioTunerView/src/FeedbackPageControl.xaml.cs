@@ -3,13 +3,7 @@ using System.Windows.Controls;
 using SyreLio.Core.UI.WPF.TreeWithPages;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.ViewModel;
-using SyreLio.Tuner.ViewModel.FeedbackPage;
 using SyreLio.Tuner.View.Feedback;
-using EmvmVM;
-using Target.Model;
-using DraleLix.Common.EASComponents;
-using SyreLio.Core.UI.WPF.ToolWindow;
-using SyreLio.Core.UI.WPF.TreeUtilities;
 
 
 namespace SyreLio.Tuner.View

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using SyreLio.Recorder.View;
-using SyreLio.Tools.Model.Recorder;
 using SyreLio.Tuner.View.AutoTuning;
 using SyreLio.Core.UI.WPF.TreeWithPages;
 using SyreLio.Core.Model;

@@ -1,11 +1,9 @@
 using SyreLio.Core.UI.WPF.TreeWithPages;
 using SyreLio.Tools.Model;
-using SyreLio.Tools.Model.Presentation.Pages;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
-using SyreLio.Tools.Model.Recorder;
 using SyreLio.Recorder.View;
 using SyreLio.View.Tools;
 

@@ -4,11 +4,6 @@ using System.Windows.Controls;
 using SyreLio.Core.UI.WPF.TreeWithPages;
 using SyreLio.Tuner.Model;
 using SyreLio.Tools.Model;
-using SyreLio.Tools.Model.Recorder;
-using SyreLio.Tools.Model.Presentation.Pages;
-using SyreLio.Tuner.ViewModel.VelocityPositionDesignViewModeles;
-using SyreLio.Core.Model.BodeDataToolModel;
-using SyreLio.Tools.Model.Bode.VelocityPositionDesign;
 using SyreLio.Core.Base;
 using SyreLio.Recorder.View;
 

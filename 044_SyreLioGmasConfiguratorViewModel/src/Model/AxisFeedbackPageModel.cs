@@ -1,4 +1,3 @@
-using SyreLio.Core.Base.MotionControl.Controller.Parameters;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Base.Utils;
 using SyreLio.GmasConfigurator.Model;
@@ -46,7 +45,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
 		public double PositionUnitsRatio
 		{
 			get => _positionUnitsRatio;
-			// No equality check: every assignment, including the forced 1 for encoder counts,
+			// No equality check: every assignment, including the forced 1 for NoConversion (raw counts),
 			// sends USER_UNITS_POSITION again.
 			set
 			{
@@ -158,22 +157,22 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
 				{
 					_positionUnitsIndex = value;
 					OnPropertyChanged(nameof(PositionUnitsIndex));
-					OnParameterChanged(Constants.PositionUnitsIndex, _positionUnitsIndex);
+					OnParameterChanged("UU_ENUM_POS", _positionUnitsIndex);
 					ToolModel.PositionUnitsIndex = _positionUnitsIndex;
 
-					// Position values up to radian map one to one onto velocity values, so the
-					// cast keeps both units in the same family; with values above radian the
+					// Position values up to Radians map one to one onto velocity values, so the
+					// cast keeps both units in the same family; with values above Radians the
 					// velocity unit stays as it is.
-					if (_positionUnitsIndex <= PositionDisplayUnits.radian)
+					if (_positionUnitsIndex <= PositionDisplayUnits.Radians)
 					{ // change velocity units according to position, motor can't be position in encoder increments and velocity in pulse/prime mapper units
 							// Setting the property, not the field, sends UU_ENUM_VEL and applies
-							// the encoder-count ratio lock as well.
+							// the NoConversion ratio lock as well.
 							VelocityUnitsIndex = (VelocityDisplayUnits) _positionUnitsIndex;
 					}
 
-					// Raw encoder counts need no scaling, so the ratio is forced to 1 and locked;
+					// Raw counts (NoConversion) need no scaling, so the ratio is forced to 1 and locked;
 					// any other unit unlocks it without restoring the old ratio.
-					if (_positionUnitsIndex == PositionDisplayUnits.Encoder_Counts)
+					if (_positionUnitsIndex == PositionDisplayUnits.NoConversion)
 					{
 						PositionUnitsRatio = 1; PositionUnitsRatioEnabled = false;
 					}
@@ -197,8 +196,8 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
 					OnParameterChanged("UU_ENUM_VEL", _velocityUnitsIndex);
 					ToolModel.VelocityUnitsIndex = _velocityUnitsIndex;
 
-					// Same lock for velocity: counts per second keeps a ratio of 1.
-					if (_velocityUnitsIndex == VelocityDisplayUnits.Encoder_Counts_sec)
+					// Same lock for velocity: NoConversion (counts per second) keeps a ratio of 1.
+					if (_velocityUnitsIndex == VelocityDisplayUnits.NoConversion)
 					{
 						VelocityUnitsRatio = 1; VelocityUnitsRatioEnabled = false;
 					}

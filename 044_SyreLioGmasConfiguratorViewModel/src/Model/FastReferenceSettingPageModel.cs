@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows.Forms;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.PI;
-using SyreLio.Gmas.Model;
 using SyreLio.GmasConfigurator.ViewModel.Properties;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Target.Model;
@@ -603,7 +601,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                 // If no target matches, the list holds only "Not set".
                 if (GetAxisReference(axis, out axisReference) && axisReference == FastReferenceAxesOptionsIndex)
                 {
-                    if (axis.TargetType == TargetType.GmasPathGroup)
+                    if (axis.TargetType == TargetType.Group)
                     {
                         FastReferenceParameterOptions.Add
                             (new KeyValuePair<FastReferenceParameterEnum, string>
@@ -615,7 +613,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                                      (FastReferenceParameterEnum.Velocity, Resources.Velocity));
                         }
                     }
-                    if ((axis.TargetType == TargetType.GMASDrive) || (axis.TargetType == TargetType.GallerexMaestroNetworkAxis))
+                    if ((axis.TargetType == TargetType.GMASDrive) || (axis.TargetType == TargetType.DriveNGGMASNetwork) || (axis.TargetType == TargetType.DriveSimpleIQGMASNetwork))
                     {
                         FastReferenceParameterOptions.Add
                             (new KeyValuePair<FastReferenceParameterEnum, string>
@@ -794,7 +792,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                 if (GetAxisReference(axis, out axisReference) && axisReference == FastReferenceAxesOptionsIndex)
                 {
                     originIndex = true;
-                    if (axis.TargetType == TargetType.GmasPathGroup)
+                    if (axis.TargetType == TargetType.Group)
                     {
                         virtualGroup = true;
                     }
@@ -836,7 +834,8 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
             axisReference = (ushort)targetModel.ID;
             switch (targetModel.TargetType)
             {
-                case TargetType.GallerexMaestroNetworkAxis:
+                case TargetType.DriveNGGMASNetwork:
+                case TargetType.DriveSimpleIQGMASNetwork:
                     if (targetModel is GMASNetworkTargetModel)
                     {
                         GMASNetworkTargetModel axis = targetModel as GMASNetworkTargetModel;
@@ -846,7 +845,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                         }
                     }
                     break;
-                case TargetType.GmasPathGroup:
+                case TargetType.Group:
                     if (targetModel is GMASGroupTargetModel)
                     {
                         GMASGroupTargetModel group = targetModel as GMASGroupTargetModel;

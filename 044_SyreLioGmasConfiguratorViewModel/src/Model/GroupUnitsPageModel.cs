@@ -196,7 +196,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
           _positionUnitsIndex = value;
           OnPropertyChanged("PositionUnitsIndex");
 
-          if (_positionUnitsIndex != PositionDisplayUnits.UserUnits)
+          if (_positionUnitsIndex != PositionDisplayUnits.Undefined)
           {
             // Set while items are updated so GetUnitsIndex and GetUnitsIndexNew return early
             // instead of recomputing the group from half-updated axes. It is only cleared in the
@@ -208,9 +208,9 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
               item.PositionUnitsIndex = _positionUnitsIndex;
             }
 
-            // Enum values up to PosUnit32bit are also treated as valid velocity values by a direct
+            // Enum values up to Radians are also treated as valid velocity values by a direct
             // cast, so the two enums must share numbering in that range.
-            if (_positionUnitsIndex <= PositionDisplayUnits.PosUnit32bit) //when change position to Maestro units velocity also
+            if (_positionUnitsIndex <= PositionDisplayUnits.Radians) //when change position to Maestro units velocity also
             {
               VelocityUnitsIndex = (VelocityDisplayUnits)_positionUnitsIndex;
             }
@@ -224,9 +224,9 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
           }
         }
 
-        // QC and UserUnits have no ratio, so it is reset to 1 and the field locked; this runs even
+        // NoConversion and Undefined (axes differ) have no ratio, so it is reset to 1 and the field locked; this runs even
         // when the index is unchanged.
-        if (_positionUnitsIndex == PositionDisplayUnits.QC || _positionUnitsIndex == PositionDisplayUnits.UserUnits)
+        if (_positionUnitsIndex == PositionDisplayUnits.NoConversion || _positionUnitsIndex == PositionDisplayUnits.Undefined)
         {
           _positionUnitsRatio = 1.0;
           this.PositionUnitsRatioEnabled = false;
@@ -250,7 +250,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
           _velocityUnitsIndex = value;
           OnPropertyChanged("VelocityUnitsIndex");
 
-          if (_velocityUnitsIndex != VelocityDisplayUnits.UserUnits)
+          if (_velocityUnitsIndex != VelocityDisplayUnits.Undefined)
           {
             _updateGroup = true;
             this.ToolModel.VelocityUnitsIndex = _velocityUnitsIndex;
@@ -271,9 +271,9 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
           }
         }
 
-        // Fraction and UserUnits have no ratio, so it is reset to 1 and the field locked; this
+        // NoConversion and Undefined (axes differ) have no ratio, so it is reset to 1 and the field locked; this
         // runs even when the index is unchanged.
-        if (_velocityUnitsIndex == VelocityDisplayUnits.Fraction || _velocityUnitsIndex == VelocityDisplayUnits.UserUnits)
+        if (_velocityUnitsIndex == VelocityDisplayUnits.NoConversion || _velocityUnitsIndex == VelocityDisplayUnits.Undefined)
         {
           _velocityUnitsRatio = 1.0;
           this.VelocityUnitsRatioEnabled = false;
@@ -326,7 +326,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
 
       foreach (TargetModel target in targetModelsCollection)
       {
-        if (target.TargetType == TargetType.GMASGroupsReferenceTarget)
+        if (target.TargetType == TargetType.GroupReference)
         {
           GMASGroupsReferenceTargetModel targetModel = target as GMASGroupsReferenceTargetModel;
           if (targetModel != null)
@@ -387,10 +387,10 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
       int count = this.ItemsUnits.Count;
       for (int i = 1; i < count; i++)
       {
-        // Axes with different indexes show the group as UserUnits with ratio 1.
+        // Axes with different indexes show the group as Undefined with ratio 1.
         if (positionUnitsIndex != this.ItemsUnits[i].PositionUnitsIndex)
         {
-          positionUnitsIndex = PositionDisplayUnits.UserUnits;
+          positionUnitsIndex = PositionDisplayUnits.Undefined;
           positionUnitsRatio = 1;
           break;
         }
@@ -407,7 +407,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
       {
         if (velocityUnitsIndex != this.ItemsUnits[i].VelocityUnitsIndex)
         {
-          velocityUnitsIndex = VelocityDisplayUnits.UserUnits;
+          velocityUnitsIndex = VelocityDisplayUnits.Undefined;
           velocityUnitssRatio = 1;
           break;
         }
@@ -444,7 +444,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
       {
         if (posUnitIndex != this.ItemsUnits[i].PositionUnitsIndex)
         {
-          posUnitIndex = PositionDisplayUnits.UserUnits;
+          posUnitIndex = PositionDisplayUnits.Undefined;
           break;
         }
       }
@@ -453,7 +453,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
       {
         if (velUnitIndex != this.ItemsUnits[i].VelocityUnitsIndex)
         {
-          velUnitIndex = VelocityDisplayUnits.UserUnits;
+          velUnitIndex = VelocityDisplayUnits.Undefined;
           break;
         }
       }
@@ -466,7 +466,7 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
     {
       this.SafelyUpdateParamByFullName(axesName, changedParamName, value);
 
-      // Each axis edit recomputes the group selection, which shows UserUnits once axes differ.
+      // Each axis edit recomputes the group selection, which shows Undefined once axes differ.
       this.GetUnitsIndex();
     }
 

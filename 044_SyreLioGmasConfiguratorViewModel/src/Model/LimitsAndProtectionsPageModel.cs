@@ -3,8 +3,6 @@ using SyreLio.Core.Base;
 using SyreLio.GmasConfigurator.Model;
 using SyreLio.Tools.Model;
 using SyreLio.Workspace.Model;
-using Feedback = SyreLio.Core.Base.Feedback;
-using ErrorsProcessingParams = SyreLio.ErrorProcessing.ErrorsProcessingParams;
 
 namespace SyreLio.GmasConfigurator.ViewModel.Model
 {

@@ -8,8 +8,6 @@ using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using Common.Logging;
 using SyreLio.Workspace.Model;
-using Feedback = SyreLio.Core.Base.Feedback;
-using ErrorsProcessingParams = SyreLio.ErrorProcessing.ErrorsProcessingParams;
 
 namespace SyreLio.GmasConfigurator.ViewModel.Model
 {

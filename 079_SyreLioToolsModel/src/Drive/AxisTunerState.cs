@@ -21,5 +21,7 @@ namespace SyreLio.Tools.Model.Drive
         Enable,
         Disconnected,
         EnableAndNotSameUM,
+        EnablingMotor,
+        NotEnabledByFieldbus,
     }
 }

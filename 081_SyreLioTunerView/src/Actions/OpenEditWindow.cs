@@ -1,8 +1,5 @@
-using SyreLio.Core.Base.Commands;
-using SyreLio.Core.Base.Services;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.WPF;
-using SyreLio.Core.UI.WPF.Commands;
 using SyreLio.Tuner.A.AB;
 using SyreLio.Tuner.Model.AdvancedFilters;
 using SyreLio.Tuner.ViewModel;

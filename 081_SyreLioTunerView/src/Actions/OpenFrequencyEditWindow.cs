@@ -1,8 +1,6 @@
-using SyreLio.Core.Base.Services;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.NotifyDirty;
 using SyreLio.Recorder.Model;
-using SyreLio.Tuner.Model.Graph;
 using SyreLio.Tuner.Model.Velocity_Position;
 using SyreLio.Tuner.ViewModel;
 using System;

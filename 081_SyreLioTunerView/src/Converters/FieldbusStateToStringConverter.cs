@@ -23,11 +23,11 @@ namespace SyreLio.Tuner.View.Converters
 
             switch (tunerState)
             {
-                case AxisTunerState.ServoOn:
+                case AxisTunerState.Enable:
                 case AxisTunerState.EnablingMotor:
                     toolTip = Resources.DisableMotorToolTipText;
                     break;
-                case AxisTunerState.ServoOff:
+                case AxisTunerState.Disabled:
                     toolTip = Resources.EnableMotorToolTipText;
                     break;
                 case AxisTunerState.NotEnabledByFieldbus:

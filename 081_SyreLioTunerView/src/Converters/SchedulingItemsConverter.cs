@@ -33,13 +33,13 @@ namespace SyreLio.Tuner.View.Converters
 
           switch (designScheduling.GetValueOrDefault())
           {
-            case VelocityDesignScheduling.Unscheduled:
+            case VelocityDesignScheduling.Off:
               returnValue.Add(new ComboBoxItem() { Key = "GS Index 0", DisplayName = "GS Index 0", Index = 0 });
               break;
 
-            case VelocityDesignScheduling.Velocity:
-            case VelocityDesignScheduling.PositionFeedback:
-            case VelocityDesignScheduling.PositionCommand:
+            case VelocityDesignScheduling.BySpeed:
+            case VelocityDesignScheduling.ByPosition:
+            case VelocityDesignScheduling.PosCommand:
             case VelocityDesignScheduling.PositionDual:
             // Unknown modes get the same list as the scheduled modes: Auto Fill at index 0, then
             // indexes 1 to 63, for 64 items.
@@ -54,7 +54,7 @@ namespace SyreLio.Tuner.View.Converters
               break;
 
             // After Auto Fill, only the three fixed indexes 61, 62 and 63 are offered.
-            case VelocityDesignScheduling.ExternalVelocity:
+            case VelocityDesignScheduling.BestSettling:
               returnValue.Add(new ComboBoxItem() { Key = "Auto Fill", DisplayName = "Auto Fill", Index = 0 });
               returnValue.Add(new ComboBoxItem() { Key = "Stand Still – 61", DisplayName = "Stand Still – 61", Index = 61 });
               returnValue.Add(new ComboBoxItem() { Key = "Settling – 62", DisplayName = "Settling – 62", Index = 62 });
@@ -62,7 +62,7 @@ namespace SyreLio.Tuner.View.Converters
               break;
 
             // This list has no Auto Fill entry, so its first item is index 1.
-            case VelocityDesignScheduling.BankSwitching:
+            case VelocityDesignScheduling.Manual:
               for (int i = 1; i <= 63; i++)
               {
                 returnValue.Add(new ComboBoxItem() { Key = "GS Index " + i, DisplayName = "GS Index " + i, Index = i });

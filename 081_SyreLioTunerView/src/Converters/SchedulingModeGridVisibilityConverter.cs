@@ -14,12 +14,12 @@ namespace SyreLio.Tuner.View.Converters
 
       if (value != null)
       {
-        VelocityDesignScheduling integratorType = VelocityDesignScheduling.Unscheduled;
+        VelocityDesignScheduling integratorType = VelocityDesignScheduling.Off;
         // Parsing by name accepts both the enum and its string form. The TryParse result is
         // ignored, and on failure the out value is default(VelocityDesignScheduling).
         Enum.TryParse(value.ToString(), out integratorType);
 
-        if (integratorType != VelocityDesignScheduling.Unscheduled)
+        if (integratorType != VelocityDesignScheduling.Off)
         {
           returnValue = Visibility.Visible;
         }

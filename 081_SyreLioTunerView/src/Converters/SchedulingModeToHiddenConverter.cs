@@ -7,7 +7,7 @@ namespace SyreLio.Tuner.View.Converters
   /// <summary>
   /// Visible when the value's text equals the parameter's text, compared case-sensitively;
   /// otherwise Hidden, which keeps the layout space. Unlike SchedulingModeVisibilityConverter,
-  /// Unscheduled can match.
+  /// Off can match.
   /// </summary>
   public class SchedulingModeToHiddenConverter : IValueConverter
   {

@@ -6,7 +6,7 @@ using System.Windows.Data;
 namespace SyreLio.Tuner.View.Converters
 {
   /// <summary>
-  /// Shows an element when the scheduling mode is not Unscheduled and either matches the parameter
+  /// Shows an element when the scheduling mode is not Off and either matches the parameter
   /// by name or the parameter is "All".
   /// </summary>
   public class SchedulingModeVisibilityConverter : IValueConverter
@@ -17,7 +17,7 @@ namespace SyreLio.Tuner.View.Converters
 
       if (value != null && parameter != null)
       {
-        if (value != null && value.ToString() != VelocityDesignScheduling.Unscheduled.ToString() && parameter != null)
+        if (value != null && value.ToString() != VelocityDesignScheduling.Off.ToString() && parameter != null)
         {
           // "All" matches only when the parameter is a string. Names are compared
           // case-sensitively.

@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 namespace SyreLio.Tuner.View.Converters
 {
     /// <summary>
-    /// Chooses a system picture; Master and Planar axes override the motor type, others use the
+    /// Chooses a system picture; Gantry and Planar axes override the motor type, others use the
     /// electromechanical type.
     /// </summary>
     public class SystemImageConverter : IMultiValueConverter
@@ -19,7 +19,7 @@ namespace SyreLio.Tuner.View.Converters
             {
                 switch ((AxisControlEnum)values[0])
                 {
-                    case AxisControlEnum.Master:
+                    case AxisControlEnum.Gantry:
                        imageName = "GantrySystem";
                        break;
                     case AxisControlEnum.Planar:
@@ -28,22 +28,22 @@ namespace SyreLio.Tuner.View.Converters
                     default:
                         switch ((ElectroMechanicalEnum)values[1])
                         {
-                            case ElectroMechanicalEnum.Rotary:
+                            case ElectroMechanicalEnum.RotaryMotorRotaryLoad:
                                 imageName = "RotaryMotor";
                                 break;
-                            case ElectroMechanicalEnum.RotarywithGear:
+                            case ElectroMechanicalEnum.RotaryMotorRotaryLoadWithGear:
                                 imageName = "RotaryMotorWithGear";
                                 break;
-                            case ElectroMechanicalEnum.RotarywithBelt:
+                            case ElectroMechanicalEnum.RotaryMotorLinearLoadBeltOrRackPinion:
                                 imageName = "RotaryMotorWithBelt";
                                 break;
-                            case ElectroMechanicalEnum.RotarywithLeadScrew:
+                            case ElectroMechanicalEnum.RotaryMotorLinearLoadScrew:
                                 imageName = "RotaryMotorWithLeadScrew";
                                 break;
-                            case ElectroMechanicalEnum.Linear:
+                            case ElectroMechanicalEnum.LinearMotorLinearLoad:
                                 imageName = "LinearMotor";
                                 break;
-                            case ElectroMechanicalEnum.LinearWedge:
+                            case ElectroMechanicalEnum.Wedge:
                                 imageName = "LinearMotorWedge";
                                 break;
                         }

@@ -35,14 +35,14 @@ namespace SyreLio.Tuner.View.Converters
         // Any controller mode other than these two motion-control modes gives false.
         switch ((ControllerMode)value)
         {
-          case ControllerMode.MotionControlPosition:
+          case ControllerMode.PositionCloseLoopController:
             if (parameters.Contains("Position"))
             {
               returnValue = true;
             }
 
             break;
-          case ControllerMode.MotionControlVelocity:
+          case ControllerMode.VelocityCloseLoopController:
             if (parameters.Contains("Velocity"))
             {
               returnValue = true;

@@ -13,7 +13,6 @@ namespace SyreLio.Tuner.View.Feedback
     using SyreLio.Tuner.Model.Feedback.PulseAndDirection;
     using SyreLio.Tuner.Model.Feedback.SerialAbsolute;
     using SyreLio.Tuner.ViewModel.Properties;
-    using SyreLio.View.Tools.Converters;
 
     /// <summary>
     /// Class to create dictionary between Sensor models and their ViewModels
@@ -37,7 +36,7 @@ namespace SyreLio.Tuner.View.Feedback
             ModelBindingPropItem<ListItemModel> resolutionComboBox;
 
             // AxisFeedback
-            dictionaryTemp.Add(SensorID.AxisFeedback, new PropertyGridVM());
+            dictionaryTemp.Add(SensorID.Undefined, new PropertyGridVM());
 
             // AnalogInputNumber1
             propertyVM = new PropertyGridVM();
@@ -188,7 +187,7 @@ namespace SyreLio.Tuner.View.Feedback
             sensorModel.SetUnMatchSensors(
                 new List<SensorID>
                 {
-                        SensorID.MainProfiler
+                        SensorID.CopyMainProfile
                 });
             propertyVM.Model = sensorModel;
 
@@ -214,7 +213,7 @@ namespace SyreLio.Tuner.View.Feedback
             propertyVM.Handlers = GetHandlers1();
             // Profiler-type entries have only the common items, the FIR window and the resolution
             // items, plus GetHandlers1.
-            dictionaryTemp.Add(SensorID.MainProfiler, propertyVM);
+            dictionaryTemp.Add(SensorID.CopyMainProfile, propertyVM);
 
             // Port A 
             propertyVM = new PropertyGridVM();
@@ -300,12 +299,11 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Sensor Models
             sensorModel = new FastReferenceSensorModel();
-            // This model's unmatched list names FullReference1InMotor, the key it is stored under,
-            // not an ID derived from the class name.
+            // This model's unmatched list names FastReference, the key it is stored under.
             sensorModel.SetUnMatchSensors(
                 new List<SensorID>
                 {
-                        SensorID.FullReference1InMotor
+                        SensorID.FastReference
                 });
             propertyVM.Model = sensorModel;
 
@@ -329,9 +327,8 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Handlers
             propertyVM.Handlers = GetHandlers1();
-            // FastReferenceSensorModel is registered under FullReference1InMotor. Lookups must use
-            // that ID.
-            dictionaryTemp.Add(SensorID.FullReference1InMotor, propertyVM);
+            // FastReferenceSensorModel is registered under FastReference. Lookups must use that ID.
+            dictionaryTemp.Add(SensorID.FastReference, propertyVM);
 
             // Gantry Master
             propertyVM = new PropertyGridVM();
@@ -563,8 +560,8 @@ namespace SyreLio.Tuner.View.Feedback
                                           {
                                                new ResolutionVisibilityHandler(), new SensorTypeVisibilityHandler(), new UseDigitalHallsVisibilityHandler(), new ResolverFrequencyValuesHandler(), 
                                           };
-            // The resolver block is stored under ResolverSinCos, not under a PortB key.
-            dictionaryTemp.Add(SensorID.ResolverSinCos, propertyVM);
+            // The resolver block is stored under ResolverPortB.
+            dictionaryTemp.Add(SensorID.ResolverPortB, propertyVM);
 
             // Serial Exclusive
             propertyVM = new PropertyGridVM();
@@ -729,8 +726,8 @@ namespace SyreLio.Tuner.View.Feedback
             // handlers above if the list is processed in order.
             propertyVM.Handlers.Add(versionDependentHandler);
 
-            // Stored under SerialAbsoluteIncrementalLorvolinPortA.
-            dictionaryTemp.Add(SensorID.SerialAbsoluteIncrementalLorvolinPortA, propertyVM);
+            // Stored under SerialPanasoniIncremental.
+            dictionaryTemp.Add(SensorID.SerialPanasoniIncremental, propertyVM);
 
             // PortA SerialYaskawa
             propertyVM = new PropertyGridVM();
@@ -771,7 +768,7 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Communication Frequency
             propertyVM.PropertiesList.Add(
-                new PropItem<ClockFrequency> { Name = "ClockFrequency", DisplayName = FeedbackResources.ClockFrequencyDisplayName, Value = ClockFrequency.Clock_4Mhz, Type = EPropertyType.ComboBox, Category = FeedbackResources.SensorParametersCategory, IsReadOnly = true });
+                new PropItem<ClockFrequency> { Name = "ClockFrequency", DisplayName = FeedbackResources.ClockFrequencyDisplayName, Value = ClockFrequency.F4000, Type = EPropertyType.ComboBox, Category = FeedbackResources.SensorParametersCategory, IsReadOnly = true });
 
             // Input Glitch Filter
             resolutionComboBox = GetModelBindingPropItem<ListItemModel>(
@@ -952,8 +949,8 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Biss general
             AddHighBitsMaskValuesHandler(propertyVM.Handlers);
-            // Stored under SerialAbsoluteBissGeneralPortA.
-            dictionaryTemp.Add(SensorID.SerialAbsoluteBissGeneralPortA, propertyVM);
+            // Stored under SerialAbsoluteBiSSGeneralPortA.
+            dictionaryTemp.Add(SensorID.SerialAbsoluteBiSSGeneralPortA, propertyVM);
 
             // PortA Biss
             propertyVM = new PropertyGridVM();
@@ -1082,8 +1079,8 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Appended last, after the version-dependent handler.
             AddHighBitsMaskValuesHandler(propertyVM.Handlers);
-            // Stored under SerialAbsoluteBissCPortA.
-            dictionaryTemp.Add(SensorID.SerialAbsoluteBissCPortA, propertyVM);
+            // Stored under SerialAbsoluteBiSSPortA.
+            dictionaryTemp.Add(SensorID.SerialAbsoluteBiSSPortA, propertyVM);
 
             // PortA EnDat
             propertyVM = new PropertyGridVM();
@@ -1126,8 +1123,8 @@ namespace SyreLio.Tuner.View.Feedback
             // frequency in MHz with three decimals.
             resolutionComboBox.ValuesList = new BetterObservableCollection<ListItemModel>
             {
-                        new ListItemModel { Value = ClockFrequency.Clock_1_25Mhz, DisplayName = "1.250" },
-                        new ListItemModel { Value = ClockFrequency.Clock_2_5Mhz, DisplayName = "2.500" }
+                        new ListItemModel { Value = ClockFrequency.F1250, DisplayName = "1.250" },
+                        new ListItemModel { Value = ClockFrequency.F2500, DisplayName = "2.500" }
             };
             // Added before the glitch filter items.
             propertyVM.PropertiesList.Add(resolutionComboBox);
@@ -1163,8 +1160,8 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Handlers
             propertyVM.Handlers = GetSerialAbsolute_Handlers();
-            // Stored under EnDatPortA.
-            dictionaryTemp.Add(SensorID.EnDatPortA, propertyVM);
+            // Stored under SerialAbsoluteEnDatPortA.
+            dictionaryTemp.Add(SensorID.SerialAbsoluteEnDatPortA, propertyVM);
 
             // PortA EnDat_2_2
             propertyVM = new PropertyGridVM();
@@ -1207,8 +1204,8 @@ namespace SyreLio.Tuner.View.Feedback
             // lacks.
             resolutionComboBox.ValuesList = new BetterObservableCollection<ListItemModel>
             {
-                        new ListItemModel { Value = ClockFrequency.Clock_2_5Mhz, DisplayName = "2.500" },
-                        new ListItemModel { Value = ClockFrequency.Clock_5_Mhz, DisplayName = "5.000" }
+                        new ListItemModel { Value = ClockFrequency.F2500, DisplayName = "2.500" },
+                        new ListItemModel { Value = ClockFrequency.F5000, DisplayName = "5.000" }
             };
             // Added before the glitch filter items.
             propertyVM.PropertiesList.Add(resolutionComboBox);
@@ -1248,8 +1245,8 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Handlers
             propertyVM.Handlers = GetSerialAbsolute_Handlers();
-            // Stored under EnDatPortA22, with the same handler helper as plain EnDat.
-            dictionaryTemp.Add(SensorID.EnDatPortA22, propertyVM);
+            // Stored under SerialAbsoluteEnDat22, with the same handler helper as plain EnDat.
+            dictionaryTemp.Add(SensorID.SerialAbsoluteEnDat22, propertyVM);
 
             // PortA Hiperface
             propertyVM = new PropertyGridVM();
@@ -1261,30 +1258,30 @@ namespace SyreLio.Tuner.View.Feedback
             var hiperfaceSensorModel = sensorModel as SerialAbsoluteHiperfaceSensorModel;
             // Hiperface lists its conflicts explicitly. They cover the PortA and PortB
             // incremental, analog, resolver and serial absolute sensors, including
-            // HiperfaceAbsolute itself.
+            // SerialAbsoluteHiperface itself.
             hiperfaceSensorModel.SetUnMatchSensors(new List<SensorID>()
             {
                 SensorID.EncoderQuadPortB,
                 SensorID.EncoderQuadPortA,
                 SensorID.EncoderQuadPortARestricted,
                 SensorID.AnalogSinCosPortB,
-                SensorID.SerialAbsoluteBissCPortA,
+                SensorID.SerialAbsoluteBiSSPortA,
                 SensorID.SerialAbsoluteLorvolinPortA,
-                SensorID.SerialAbsoluteEnDatPortA_Managed,
-                SensorID.EnDatPortA,
+                SensorID.SerialAbsoluteMitutoyoPortA,
+                SensorID.SerialAbsoluteEnDatPortA,
                 SensorID.SerialAbsoluteTamagawaPortA,
                 SensorID.PulseAndDirectionPortB,
                 SensorID.PulseAndDirectionPortA,
                 SensorID.VirtualAbsoluteGurleyPortB,
                 SensorID.SerialAbsoluteSSIPortA,
                 SensorID.SerialAbsoluteYaskawaPortA,
-                SensorID.ResolverSinCos,
+                SensorID.ResolverPortB,
                 SensorID.SerialAbsoluteSolneraPortA,
-                SensorID.SerialAbsoluteBissGeneralPortA,
+                SensorID.SerialAbsoluteBiSSGeneralPortA,
                 SensorID.SerialAbsoluteSanyoPortA,
-                SensorID.HiperfaceAbsolute,
-                SensorID.EnDatPortA22,
-                SensorID.SerialAbsoluteIncrementalLorvolinPortA
+                SensorID.SerialAbsoluteHiperface,
+                SensorID.SerialAbsoluteEnDat22,
+                SensorID.SerialPanasoniIncremental
             });
             // The same instance is attached whether it is referenced as sensorModel or as
             // hiperfaceSensorModel.
@@ -1357,8 +1354,8 @@ namespace SyreLio.Tuner.View.Feedback
 
             // Handlers
             AddHighBitsMaskValuesHandler(propertyVM.Handlers);
-            // Stored under HiperfaceAbsolute.
-            dictionaryTemp.Add(SensorID.HiperfaceAbsolute, propertyVM);
+            // Stored under SerialAbsoluteHiperface.
+            dictionaryTemp.Add(SensorID.SerialAbsoluteHiperface, propertyVM);
 
             // Solnera
             propertyVM = new PropertyGridVM();
@@ -1554,8 +1551,8 @@ namespace SyreLio.Tuner.View.Feedback
             // Sanyo offers 2.5 MHz and 4 MHz.
             resolutionComboBox.ValuesList = new BetterObservableCollection<ListItemModel>
             {
-                        new ListItemModel { Value = ClockFrequency.Clock_2_5Mhz, DisplayName = "2.500" },
-                        new ListItemModel { Value = ClockFrequency.Clock_4Mhz, DisplayName = "4.000" }
+                        new ListItemModel { Value = ClockFrequency.F2500, DisplayName = "2.500" },
+                        new ListItemModel { Value = ClockFrequency.F4000, DisplayName = "4.000" }
             };
             // Added before the two glitch filter items.
             propertyVM.PropertiesList.Add(resolutionComboBox);
@@ -1658,15 +1655,15 @@ namespace SyreLio.Tuner.View.Feedback
               false);
             // The 312 kHz item is kept in a variable because the same instance goes into both the
             // choice list and SSIClockFrequencyValuesHandler.
-            var clock312 = new ListItemModel { Value = ClockFrequency.Clock_312Khz, DisplayName = "0.312" };
+            var clock312 = new ListItemModel { Value = ClockFrequency.F0312, DisplayName = "0.312" };
             // Creating a new item here instead of using clock312 would give the handler an object
             // that is not in this list.
             resolutionComboBox.ValuesList = new BetterObservableCollection<ListItemModel>
              {
                   clock312,
-                         new ListItemModel { Value = ClockFrequency.Clock_625Khz, DisplayName = "0.625" },
-                        new ListItemModel { Value = ClockFrequency.Clock_1_25Mhz, DisplayName = "1.250" },
-                        new ListItemModel { Value = ClockFrequency.Clock_2_5Mhz, DisplayName = "2.500" }
+                         new ListItemModel { Value = ClockFrequency.F0625, DisplayName = "0.625" },
+                        new ListItemModel { Value = ClockFrequency.F1250, DisplayName = "1.250" },
+                        new ListItemModel { Value = ClockFrequency.F2500, DisplayName = "2.500" }
              };
             // Four clocks are offered, from 0.312 to 2.5 MHz.
             propertyVM.PropertiesList.Add(resolutionComboBox);
@@ -1808,8 +1805,8 @@ namespace SyreLio.Tuner.View.Feedback
             // ID.
             sensorModel.SetUnMatchSensors(new List<SensorID>
             {
-                SensorID.SerialExclusive2In1,
-                SensorID.SerialExclusive3In1
+                SensorID.SerialExclusive2,
+                SensorID.SerialExclusive3
             });
             // Model is attached after its unmatched set.
             propertyVM.Model = sensorModel;
@@ -1870,8 +1867,8 @@ namespace SyreLio.Tuner.View.Feedback
                                         {
                                             new ResolutionVisibilityHandler(), new SensorTypeVisibilityHandler(), new InputGlitchFilterValuesHandler(), new FirstClockDelayValuesHandler()
                                         };
-            // Stored under SerialExclusive2In1.
-            dictionaryTemp.Add(SensorID.SerialExclusive2In1, propertyVM);
+            // Stored under SerialExclusive2.
+            dictionaryTemp.Add(SensorID.SerialExclusive2, propertyVM);
 
             // Serial Exclusive 3
             propertyVM = new PropertyGridVM();
@@ -1882,21 +1879,21 @@ namespace SyreLio.Tuner.View.Feedback
             // sensor and both serial exclusive variants.
             sensorModel.SetUnMatchSensors(new List<SensorID>
             {
-                SensorID.SerialAbsoluteBissCPortA,
+                SensorID.SerialAbsoluteBiSSPortA,
                 SensorID.SerialAbsoluteLorvolinPortA,
-                SensorID.SerialAbsoluteEnDatPortA_Managed,
-                SensorID.EnDatPortA,
+                SensorID.SerialAbsoluteMitutoyoPortA,
+                SensorID.SerialAbsoluteEnDatPortA,
                 SensorID.SerialAbsoluteTamagawaPortA,
                 SensorID.VirtualAbsoluteGurleyPortB,
                 SensorID.SerialAbsoluteSSIPortA,
                 SensorID.SerialAbsoluteYaskawaPortA,
                 SensorID.SerialAbsoluteSolneraPortA,
-                SensorID.SerialAbsoluteBissGeneralPortA,
+                SensorID.SerialAbsoluteBiSSGeneralPortA,
                 SensorID.SerialAbsoluteSanyoPortA,
-                SensorID.EnDatPortA22,
-                SensorID.SerialAbsoluteIncrementalLorvolinPortA,
-                SensorID.SerialExclusive2In1,
-                SensorID.SerialExclusive3In1
+                SensorID.SerialAbsoluteEnDat22,
+                SensorID.SerialPanasoniIncremental,
+                SensorID.SerialExclusive2,
+                SensorID.SerialExclusive3
             });
             // Model is attached after its unmatched set.
             propertyVM.Model = sensorModel;
@@ -1979,8 +1976,8 @@ namespace SyreLio.Tuner.View.Feedback
                                         };
             // Appended last, after the inline handlers.
             AddHighBitsMaskValuesHandler(propertyVM.Handlers);
-            // Stored under SerialExclusive3In1.
-            dictionaryTemp.Add(SensorID.SerialExclusive3In1, propertyVM);
+            // Stored under SerialExclusive3.
+            dictionaryTemp.Add(SensorID.SerialExclusive3, propertyVM);
 
             // SocketProfiler
             propertyVM = new PropertyGridVM();
@@ -2097,23 +2094,23 @@ namespace SyreLio.Tuner.View.Feedback
             {
                 SensorID.EncoderQuadPortB,
                 SensorID.AnalogSinCosPortB,
-                SensorID.SerialAbsoluteBissCPortA,
+                SensorID.SerialAbsoluteBiSSPortA,
                 SensorID.SerialAbsoluteLorvolinPortA,
-                SensorID.SerialAbsoluteEnDatPortA_Managed,
-                SensorID.EnDatPortA,
+                SensorID.SerialAbsoluteMitutoyoPortA,
+                SensorID.SerialAbsoluteEnDatPortA,
                 SensorID.SerialAbsoluteTamagawaPortA,
                 SensorID.PulseAndDirectionPortB,
                 SensorID.VirtualAbsoluteGurleyPortB,
                 SensorID.SerialAbsoluteSSIPortA,
                 SensorID.SerialAbsoluteYaskawaPortA,
-                SensorID.ResolverSinCos,
+                SensorID.ResolverPortB,
                 SensorID.SerialAbsoluteSolneraPortA,
-                SensorID.SerialAbsoluteBissGeneralPortA,
+                SensorID.SerialAbsoluteBiSSGeneralPortA,
                 SensorID.SerialAbsoluteSanyoPortA,
-                SensorID.HiperfaceAbsolute,
-                SensorID.EnDatPortA22,
-                SensorID.SerialAbsoluteIncrementalLorvolinPortA,
-                SensorID.SerialExclusive3In1
+                SensorID.SerialAbsoluteHiperface,
+                SensorID.SerialAbsoluteEnDat22,
+                SensorID.SerialPanasoniIncremental,
+                SensorID.SerialExclusive3
             });
             // Model is attached after its unmatched set.
             propertyVM.Model = sensorModel;
@@ -2233,7 +2230,7 @@ namespace SyreLio.Tuner.View.Feedback
                     "PWMSignals", "PWMSignals", FeedbackResources.PWMSignalsDisplayName, EPropertyType.Value, FeedbackResources.SensorParametersCategory, false);
             // The list holds a single entry.
             resolutionComboBox.ValuesList = new BetterObservableCollection<ListItemModel>();
-            resolutionComboBox.ValuesList.Add(new ListItemModel { Value = PWMSignals.PWMOnly, DisplayName = FeedbackResources.PWMSignals_PWM_Only });
+            resolutionComboBox.ValuesList.Add(new ListItemModel { Value = PWMSignals.PWM_Only, DisplayName = FeedbackResources.PWMSignals_PWM_Only });
             // Read-only is set before the item is added.
             resolutionComboBox.IsReadOnly = true;
             // This item is added before the PWM pin item.

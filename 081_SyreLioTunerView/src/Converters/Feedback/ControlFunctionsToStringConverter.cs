@@ -30,11 +30,11 @@ namespace SyreLio.Tuner.View.Converters.Feedback
          else
          {
 
-            if ((values & (int)ControlFunctionEnum.PositionControl) != 0)
+            if ((values & (int)ControlFunctionEnum.Position) != 0)
                retVal = Resources.PositionControlFunction + " + ";
-            if ((values & (int)ControlFunctionEnum.VelocityControl) != 0)
+            if ((values & (int)ControlFunctionEnum.Velocity) != 0)
                retVal += Resources.VelocityControlFunction + " + ";
-            if ((values & (int)ControlFunctionEnum.CommutationControl) != 0)
+            if ((values & (int)ControlFunctionEnum.Commutation) != 0)
                retVal += Resources.CommutationControlFunction;
 
             // Strips the trailing " + " left when the last flag present is not commutation.

@@ -35,49 +35,49 @@ namespace SyreLio.Tuner.View.Converters.Feedback
         {
             switch (sensorID)
             {
-                case SensorID.SSIAbsolute:
+                case SensorID.SerialAbsoluteSSIPortA:
                 case SensorID.NikonABoost:
                 case SensorID.NikonASerial:
-                case SensorID.TamagawaSerialAbsolute:
-                case SensorID.HiperfaceAbsolute:
-                case SensorID.LorvolinAbsolute:
-                case SensorID.EntDAT2Absolute:
+                case SensorID.SerialAbsoluteTamagawaPortA:
+                case SensorID.SerialAbsoluteHiperface:
+                case SensorID.SerialAbsoluteLorvolinPortA:
+                case SensorID.SerialAbsoluteEnDatPortA:
                 case SensorID.RenishawSSI:
-                case SensorID.GenericEnDat22:
-                case SensorID.SanyoDenkiRS485:
+                case SensorID.SerialAbsoluteEnDat22:
+                case SensorID.SerialAbsoluteSanyoPortA:
                 case SensorID.OnGoingSerialType6:
                 case SensorID.OnGoingSerialType7:
                    // These are the serial sensors that share the common serial picture.
                    return "Serial";
-                case SensorID.BISSAbsolute:
+                case SensorID.SerialAbsoluteBiSSPortA:
                 case SensorID.NikonMSerial:
                 case SensorID.SpecialB:
                 case SensorID.AsynchronousSerial:
-                case SensorID.GenericAbsoluteSerial:
+                case SensorID.SerialAbsoluteBiSSGeneralPortA:
                 case SensorID.HeidehainFanucSerialInterface:
                 case SensorID.MitsubishiSerialInterface:
-                case SensorID.YaskawaSerialInterface:
+                case SensorID.SerialAbsoluteYaskawaPortA:
 
                     // These serial types get the separate exclusive serial picture.
                     return "SerialExclusive";
-                case SensorID.Encoder:
-                case SensorID.Encoder12Bit:
-                case SensorID.IncrementalEncoder:
+                case SensorID.EncoderQuadPortB:
+                case SensorID.EncoderQuadPortARestricted:
+                case SensorID.EncoderQuadPortA:
                     return "Quad";
-                case SensorID.PulseOnTimer2:
-                case SensorID.PulseOnTimer3:
+                case SensorID.PulseAndDirectionPortB:
+                case SensorID.PulseAndDirectionPortA:
                     return "PulseAndDirection";
-                case SensorID.AnalogFeedback1:
+                case SensorID.AnalogInputNumber1:
                     return "AnalogInput";
-                case SensorID.Gurley:
+                case SensorID.VirtualAbsoluteGurleyPortB:
                     return "Gurley";
                 case SensorID.GantryMaster:
                     return "GantryMaster";
-                case SensorID.ResolverEncoder:
+                case SensorID.ResolverPortB:
                     return "Resolver";
-                case SensorID.Sin_Cos:
+                case SensorID.AnalogSinCosPortB:
                     return "SinCos";
-                case SensorID.Hall:
+                case SensorID.HallsOnlyPortA:
                     return "HallsOnly";
                 default:
                     return "";
