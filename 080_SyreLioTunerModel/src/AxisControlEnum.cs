@@ -34,6 +34,11 @@ namespace SyreLio.Tuner.Model
 		StepDir,
 		StepDirPWM,
 		VectorControl,
-		XYZ
+		XYZ,
+		XY,
+		CommutationAndRotaryPosition,
+		RotaryIxIy,
+		LinearHalLineInterpolationAndPositionController,
+		CommutationHalls
     }
 }

@@ -18,6 +18,9 @@ namespace SyreLio.Tuner.Model
         Manual,
         Normal,
         OPEN_LOOP,
-        Selective
+        Selective,
+        Dummy,
+        MotionControlPWMSignMagnitude,
+        MotionControlPWMOutputFrequency
     }
 }

@@ -19,6 +19,14 @@ namespace SyreLio.Tuner.Model
         Emulation = 15,
         Gantry = 16,
         STOIndication = 17,
-        DaisyChain = 18
+        DaisyChain = 18,
+        EntDAT2MultiTurn = 19,
+        NikonABSMultiTurn = 20,
+        TamagawaABSExtended = 21,
+        TamagawaABSReceived = 22,
+        TamagawaABSStatus = 23,
+        TamagawaABSTurnCounter = 24,
+        TamagawaABSEncoderStatus = 25,
+        ErrorBitMask = 26
     }
 }

@@ -654,7 +654,7 @@ namespace SyreLio.Tuner.Model
         {
             // Invoke runs synchronously on the UI thread, because CanApply and CanRevert feed
             // bound WPF commands and the caller may be on a background thread.
-            Application.Current.Dispatcher.Invoke(new VoidDelegate(delegate()
+            SyreLio.Core.Base.Threading.DispatchService.Invoke(new Action(delegate()
             {
                 if (!Visible)
                     return;

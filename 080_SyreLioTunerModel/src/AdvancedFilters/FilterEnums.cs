@@ -52,6 +52,10 @@ namespace SyreLio.Tuner.Model.AdvancedFilters
         [EnumItem]
         PDO,
         [EnumItem]
-        PhaseAdvanced
+        PhaseAdvanced,
+        [EnumItem]
+        PositionDual,
+        [EnumItem]
+        VelocityPlantModel
     } ;
 }

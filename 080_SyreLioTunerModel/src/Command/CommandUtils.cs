@@ -1,13 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.Linq;
 using System.Numerics;
 using System.Threading;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.Common.EASComponents.Recording;
 using DraleLix.Drive.EASComponents.Recording;
+using SyreLio.Core.UI.WPF.ProgressDialog;
 using SyreLio.ErrorProcessing;
+using SignalKey = SyreLio.Recorder.Model.Setup.SignalKey;
+using SignalSetup = SyreLio.Recorder.Model.Setup.SignalSetup;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tuner.Model;
 using SyreLio.Tuner.A;
 
 namespace SyreLio.Tuner.Command
@@ -96,6 +102,73 @@ namespace SyreLio.Tuner.Command
         public static bool SendMotorCommand(int motorOn, SingleAxisTargetModel target)
         {
             return SendCommand(target, "MO=" + motorOn);
+        }
+
+        /// <summary>
+        /// Switches the motor on (1) or off (0); a refusal goes to progress when one is given, else
+        /// to the user. Switching off is checked by reading MO back unless verification says not.
+        /// </summary>
+        public static bool SendMotorCommand(int motorOn, SingleAxisTargetModel target, IProgressAccessor progress, MotorSafetyVerification verification)
+        {
+            if (!SendCommand(target, "MO=" + motorOn, progress))
+                return false;
+            if (motorOn != (int)MotorCommand.MotorOff || verification == MotorSafetyVerification.DoNotVerifyMotorOff)
+                return true;
+
+            string response;
+            DeviceErrorMessage deviceError;
+            return target.SendCommandCheckErr("MO", out response, out deviceError) && response.Trim() == "0";
+        }
+
+        /// <summary>
+        /// Sets the drive's unit mode of operation (ZI[16], as the tools read it).
+        /// </summary>
+        public static bool UnitModeOfOperation(OperationModeEnum mode, SingleAxisTargetModel target, IProgressAccessor progress)
+        {
+            return SendCommand(target, "ZI[16]=" + (int)mode, progress);
+        }
+
+        private static bool SendCommand(SingleAxisTargetModel target, string command, IProgressAccessor progress)
+        {
+            if (progress == null)
+                return SendCommand(target, command);
+
+            string response;
+            DeviceErrorMessage deviceError;
+            if (target == null)
+                return false;
+            if (!target.SendCommandCheckErr(command, out response, out deviceError))
+            {
+                progress.SetError(command + ": " + (deviceError != null ? deviceError.ErrorMessage : string.Empty));
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Adds the signal that key names in the recorder's signal list to chart chartIndex of the
+        /// recording setup, drawn in color, and a place for its samples to the recording data; the
+        /// upload fills the data in the order the signals were added. False when the recorder does
+        /// not know the signal.
+        /// </summary>
+        public static bool AddSignal(SignalKey key, SyreLio.Recorder.Model.Setup.RecordingSetup setup, SyreLio.Recorder.Model.RecordingData data,
+            Dictionary<SignalKey, SignalSetup> signalSetups, Color color, int chartIndex)
+        {
+            SignalSetup known;
+            if (signalSetups == null || !signalSetups.TryGetValue(key, out known))
+                return false;
+
+            SignalSetup signal = new SignalSetup
+            {
+                Target = setup.Target,
+                AxisOrSocketIndex = known.AxisOrSocketIndex,
+                MetaData = known.MetaData,
+                Name = known.Name,
+                LineColor = color
+            };
+            setup.AddSignalSetup(chartIndex, signal);
+            data.SignalDataList.Add(new SyreLio.Recorder.Model.SignalData(known.MetaData) { Name = known.Name });
+            return true;
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
-using System.Windows.Input;
-using SyreLio.Target.Model.TargetDevices;
+using System.Linq;
+using System.Text.RegularExpressions;
 using SyreLio.Tuner.Model;
 
 namespace SyreLio.Tuner.Command
@@ -9,33 +9,45 @@ namespace SyreLio.Tuner.Command
     /// Writes every parameter of the tool's current page to its drive, changed or not, each with
     /// the value the tool holds for it; the page's own changes count as applied afterwards.
     /// </summary>
-    public class DownloadPageCommand : ICommand
+    public class DownloadPageCommand : ForceDownloadCommand
     {
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// The sensor type of a socket, CA[41] to CA[44] for sockets 1 to 4.
+        /// </summary>
+        private static readonly Regex SocketParam = new Regex(@"^CA\[4[1-4]\]$");
 
-        public bool CanExecute(object parameter)
+        /// <summary>
+        /// True for pages whose sockets must start afresh: the socket sensor types among the
+        /// page's parameters are written 0 before the download, so the drive sees them change.
+        /// </summary>
+        protected virtual bool NeedResetSocketParams
         {
-            ParametersToolModelWithPages toolModel = parameter as ParametersToolModelWithPages;
-            SingleAxisTargetModel target = toolModel != null ? toolModel.SelectedDrive : null;
-            return target != null && target.Connected && toolModel.CurrentParametersPage != null
-                && toolModel.CurrentParametersPage.ParamsNames != null;
+            get { return false; }
         }
 
-        public void Execute(object parameter)
+        protected override bool CanDownload()
         {
-            if (!CanExecute(parameter))
-                return;
+            return base.CanDownload() && ToolModel.CurrentParametersPage != null
+                && ToolModel.CurrentParametersPage.ParamsNames != null;
+        }
 
-            ParametersToolModelWithPages toolModel = (ParametersToolModelWithPages)parameter;
-            foreach (string name in toolModel.CurrentParametersPage.ParamsNames)
+        protected override void HandleChangedParams()
+        {
+            ParamsToDownload.AddRange(ToolModel.CurrentParametersPage.ParamsNames.Distinct());
+        }
+
+        protected override void ForceDownload()
+        {
+            if (NeedResetSocketParams)
             {
-                object value;
-                if (toolModel.GetBestParamValue(name, out value) && value != null)
+                foreach (string name in ParamsToDownload.Where(name => SocketParam.IsMatch(name)))
                 {
-                    toolModel.SendParamCheckErr(name, value, true);
+                    ToolModel.SendParamCheckErr(name, 0, true);
                 }
             }
-            toolModel.Apply();
+
+            base.ForceDownload();
+            ToolModel.Apply();
         }
     }
 }

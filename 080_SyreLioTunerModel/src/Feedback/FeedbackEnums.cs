@@ -154,7 +154,28 @@ namespace SyreLio.Tuner.Model.Feedback
         SwitchedReluctance,
         UVW,
         X4Quad,
-        Zeroc
+        Zeroc,
+        NikonABoost,
+        NikonASerial,
+        RenishawSSI,
+        OnGoingSerialType6,
+        OnGoingSerialType7,
+        NikonMSerial,
+        SpecialB,
+        AsynchronousSerial,
+        HeidehainFanucSerialInterface,
+        MitsubishiSerialInterface,
+        GallerexThirdPartyFeedbackEncoder,
+        EncoderWith2Halls,
+        TyFiveBitEncoder,
+        FffEncoder,
+        BISSC0,
+        DIGITAL,
+        SFDSP,
+        EmbeddedMiniCurrent,
+        ExternalMiniCurrent,
+        ExternalMiniCurrentOffsetSubtraction,
+        ExternalMiniCurrentSlitOffsetSubtraction
     }
 
     /// <summary>
