@@ -45,7 +45,7 @@ namespace SyreLio.ApplicationTools.ViewModel
             // values.
             base.UpdatePage(source);
 
-            if (source == UpdateSource.EntryToTool || source == UpdateSource.ConnectionChanged)
+            if (source == UpdateSource.VisibilityChanged || source == UpdateSource.TargetConnection)
             {
                 OnConnectedChanged();
             }

@@ -9,7 +9,6 @@ using System.Windows;
 using SyreLio.ApplicationTools.Model;
 using SyreLio.ApplicationTools.Model.Emulation;
 using SyreLio.Core.Base.Strings;
-using SyreLio.Core.Base.Tuples;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.WPF;
@@ -274,7 +273,7 @@ namespace SyreLio.ApplicationTools.ViewModel
             // records its value.
             _lastGlitchFilter = -1;
             // These wave types are offered when the firmware does not support PWM emulation.
-            _noPWMTypes = new[]{EmulationWaveType.Disable, EmulationWaveType.PulseAndDirection, EmulationWaveType.Pulse, EmulationWaveType.UVW };
+            _noPWMTypes = new[]{EmulationWaveType.Disabled, EmulationWaveType.Pulse_Direction, EmulationWaveType.Quadrature, EmulationWaveType.Up_Down };
             ApplicationToolsPageID = ApplicationToolsPageID.Emulation;
             Model = new EmulationPageModel();
             PropertyNames = new List<string>{"EmulationPulseWidth", "Numerator",
@@ -311,9 +310,9 @@ namespace SyreLio.ApplicationTools.ViewModel
             UnRegisterModelEvents();
             switch (source)
             {
-                case UpdateSource.Initial:
-                case UpdateSource.ComingFromFeedbackPage:
-                case UpdateSource.Feedback:
+                case UpdateSource.SelectedTargetChanged:
+                case UpdateSource.CurrentPageChanged:
+                case UpdateSource.TargetConnection:
                     FillPossibleWaveTypes();
                     break;
             }
@@ -338,10 +337,10 @@ namespace SyreLio.ApplicationTools.ViewModel
                 // An out-of-range value from the drive falls back to a defined enum member, so the
                 // combo boxes always show a valid selection.
                 if (!Enum.IsDefined(typeof(PWMSource), model.PWMSource))
-                    model.PWMSource = PWMSource.VelocityPosInt;
+                    model.PWMSource = PWMSource.VelocityCommand;
                 model.PWMPeriod = (PWMPeriod)ToolModel.GetBestParamValueAsInteger("EA[10]");
                 if (!Enum.IsDefined(typeof(PWMPeriod), model.PWMPeriod))
-                    model.PWMPeriod = PWMPeriod.Short;
+                    model.PWMPeriod = PWMPeriod.P1000;
                 model.VelocityMin = ToolModel.GetBestParamValueAsInteger("EA[12]");
                 model.VelocityMax = ToolModel.GetBestParamValueAsInteger("EA[13]");
                 model.CurrentMin = ToolModel.GetBestParamValueAsInteger("EA[14]");
@@ -369,11 +368,11 @@ namespace SyreLio.ApplicationTools.ViewModel
             if (model.UseEmulationForCapture && _captureSensor == 0)
                 model.UseEmulationForCapture = false;
 
-            PulseWidthEnabled = model.EmulationWaveType == EmulationWaveType.Pulse || model.EmulationWaveType == EmulationWaveType.UVW;
-            EmulationEnabled = model.EmulationWaveType != EmulationWaveType.Disable && model.EmulationWaveType != EmulationWaveType.EncoderCapture;
-            IsPWMMode = model.EmulationWaveType == EmulationWaveType.PWM_Brushless ||
-                        model.EmulationWaveType == EmulationWaveType.PWM_DC;
-            IsVelocityPWM = Model.PWMSource == PWMSource.Velocity || Model.PWMSource == PWMSource.VelocityPosInt;
+            PulseWidthEnabled = model.EmulationWaveType == EmulationWaveType.Quadrature || model.EmulationWaveType == EmulationWaveType.Up_Down;
+            EmulationEnabled = model.EmulationWaveType != EmulationWaveType.Disabled && model.EmulationWaveType != EmulationWaveType.External;
+            IsPWMMode = model.EmulationWaveType == EmulationWaveType.PWM_100 ||
+                        model.EmulationWaveType == EmulationWaveType.PWM_50;
+            IsVelocityPWM = Model.PWMSource == PWMSource.Velocity || Model.PWMSource == PWMSource.VelocityCommand;
 
             LoadOutputModels();
         }
@@ -391,7 +390,7 @@ namespace SyreLio.ApplicationTools.ViewModel
             {
                 // The full list is rebuilt only if the PWM entries are missing, so an existing
                 // list is not refilled on every update.
-                if (!EmulationWaveTypes.Any(x => (EmulationWaveType)x.EnumValue == EmulationWaveType.PWM_Brushless))
+                if (!EmulationWaveTypes.Any(x => (EmulationWaveType)x.EnumValue == EmulationWaveType.PWM_100))
                     ComboListGenerator.SetupComboBox<EmulationWaveType>(EmulationWaveTypes, typeof(EmulationWaveType), Properties.Resources.ResourceManager);
 
             }
@@ -399,7 +398,7 @@ namespace SyreLio.ApplicationTools.ViewModel
             {
                 // For older firmware, the list is cut down to the types without PWM. This happens
                 // if the list is short or still contains PWM_Brushless.
-                if (EmulationWaveTypes.Count < _noPWMTypes.Length || EmulationWaveTypes.Any(x => (EmulationWaveType)x.EnumValue == EmulationWaveType.PWM_Brushless))
+                if (EmulationWaveTypes.Count < _noPWMTypes.Length || EmulationWaveTypes.Any(x => (EmulationWaveType)x.EnumValue == EmulationWaveType.PWM_100))
                     ComboListGenerator.SetupComboBox<EmulationWaveType>(EmulationWaveTypes, Properties.Resources.ResourceManager, _noPWMTypes);
 
             }
@@ -411,8 +410,8 @@ namespace SyreLio.ApplicationTools.ViewModel
             {
                 logicLevel = ToolModel.GetBestParamValueAsInteger("OL[" + outputModel.OutputNumber + "]");
                 outputModel.LogicLevel = IOHelper.IsHighLogicLevel(logicLevel)
-                    ? IOEnums.LogicLevel.High
-                    : IOEnums.LogicLevel.Low;
+                    ? IOEnums.LogicLevel.HighLevel
+                    : IOEnums.LogicLevel.LowLevel;
                 int goValue = ToolModel.GetBestParamValueAsInteger(string.Format("GO[{0}]", outputModel.OutputNumber));
                 // A positive GO value is mapped to a behaviour with an offset of 10. A value of 0
                 // or less takes the behaviour from the OL logic level instead.
@@ -438,13 +437,13 @@ namespace SyreLio.ApplicationTools.ViewModel
             if (isFeedbackBuffering && WorkingModeEnabled)
                 model.WorkingMode = EmulationWorkingMode.FeedbackBuffering;
             else
-                model.WorkingMode = EmulationWorkingMode.Free;
+                model.WorkingMode = EmulationWorkingMode.Emulation;
         }
 
         private void FindCaptureSensor()
         {
             _captureSensor = 0;
-            if (model.UseEmulationForCapture && model.EmulationWaveType != EmulationWaveType.Disable)
+            if (model.UseEmulationForCapture && model.EmulationWaveType != EmulationWaveType.Disabled)
             {
                 for (var i = 1; i <= 4; i++)
                 {
@@ -452,7 +451,7 @@ namespace SyreLio.ApplicationTools.ViewModel
                     // slots. The first slot holding an encoder port sensor becomes the capture
                     // sensor.
                     var sensor = ToolModel.GetBestParamValueAsInteger("CA[4" + i + "]");
-                    if (sensor == (int)SensorID.EncoderPort2 || sensor == (int)SensorID.EncoderPort1)
+                    if (sensor == (int)SensorID.EncoderQuadPortB || sensor == (int)SensorID.EncoderQuadPortA)
                     {
                         _captureSensor = sensor;
                         break;
@@ -461,9 +460,9 @@ namespace SyreLio.ApplicationTools.ViewModel
                 // Each encoder port has its own glitch filter parameter: CA[50] for EncoderPort2
                 // and CA[51] for EncoderPort1. The GlitchFilter handler and ParamUpdated follow
                 // the same mapping.
-                if (_captureSensor == (int) (SensorID.EncoderPort2))
+                if (_captureSensor == (int) (SensorID.EncoderQuadPortB))
                     model.GlitchFilter = ToolModel.GetBestParamValueAsInteger("CA[50]");
-                else if (_captureSensor == (int) (SensorID.EncoderPort1))
+                else if (_captureSensor == (int) (SensorID.EncoderQuadPortA))
                     model.GlitchFilter = ToolModel.GetBestParamValueAsInteger("CA[51]");
             }
         }
@@ -478,7 +477,7 @@ namespace SyreLio.ApplicationTools.ViewModel
             {
                 relevantSockets = Sockets.Where(x => x.IsForFeedbackBuffering).ToList();
             }
-            else if (model.EmulationWaveType == EmulationWaveType.PWM_Brushless || model.EmulationWaveType == EmulationWaveType.PWM_DC)
+            else if (model.EmulationWaveType == EmulationWaveType.PWM_100 || model.EmulationWaveType == EmulationWaveType.PWM_50)
             {
                 relevantSockets = Sockets.ToList();
                 if (model.PWMSource != PWMSource.Velocity)
@@ -495,7 +494,7 @@ namespace SyreLio.ApplicationTools.ViewModel
             if (!relevantSockets.Any(x => x.SocketNum == socket))
             {
                 if (onLoad)
-                    model.EmulationWaveType = EmulationWaveType.Disable;
+                    model.EmulationWaveType = EmulationWaveType.Disabled;
                 if (relevantSockets.Count > 0)
                     socket = relevantSockets[0].SocketNum;
                 else
@@ -552,21 +551,21 @@ namespace SyreLio.ApplicationTools.ViewModel
                     // Entering feedback buffering turns off free wave generation, then picks the
                     // socket list again for the new mode.
                     if (model.WorkingMode == EmulationWorkingMode.FeedbackBuffering)
-                        model.EmulationWaveType = EmulationWaveType.Disable;
+                        model.EmulationWaveType = EmulationWaveType.Disabled;
                     SetSensor();
                     break;
                 case "PWMSource":
                     SetSensor();
                     IsVelocityPWM = this.Model.PWMSource == PWMSource.Velocity ||
-                                    this.Model.PWMSource == PWMSource.VelocityPosInt;
+                                    this.Model.PWMSource == PWMSource.VelocityCommand;
                     break;
                 case "EmulationWaveType":
                     UpdateGO();
-                    PulseWidthEnabled = model.EmulationWaveType == EmulationWaveType.Pulse || model.EmulationWaveType == EmulationWaveType.UVW;
-                    EmulationEnabled = model.EmulationWaveType != EmulationWaveType.Disable &&
-                                       model.EmulationWaveType != EmulationWaveType.EncoderCapture;
-                    IsPWMMode = model.EmulationWaveType == EmulationWaveType.PWM_Brushless ||
-                                model.EmulationWaveType == EmulationWaveType.PWM_DC;
+                    PulseWidthEnabled = model.EmulationWaveType == EmulationWaveType.Quadrature || model.EmulationWaveType == EmulationWaveType.Up_Down;
+                    EmulationEnabled = model.EmulationWaveType != EmulationWaveType.Disabled &&
+                                       model.EmulationWaveType != EmulationWaveType.External;
+                    IsPWMMode = model.EmulationWaveType == EmulationWaveType.PWM_100 ||
+                                model.EmulationWaveType == EmulationWaveType.PWM_50;
                     // Once emulation is off or in capture mode, the capture option is cleared.
                     if (!EmulationEnabled)
                     {
@@ -582,7 +581,7 @@ namespace SyreLio.ApplicationTools.ViewModel
                 case "Numerator":
                     CalculateRatio();
                     CalculatePulseWidth();
-                    if (model.EmulationWaveType == EmulationWaveType.PulseAndDirection)
+                    if (model.EmulationWaveType == EmulationWaveType.Pulse_Direction)
                         CalculateGlitchFilter();
                     break;
                 case "Denominator":
@@ -591,7 +590,7 @@ namespace SyreLio.ApplicationTools.ViewModel
                     CalculateDenominator();
                     CalculateRatio();
                     CalculatePulseWidth();
-                    if (model.EmulationWaveType == EmulationWaveType.PulseAndDirection)
+                    if (model.EmulationWaveType == EmulationWaveType.Pulse_Direction)
                         CalculateGlitchFilter();
                     break;
                 case "UseEmulationForCapture":
@@ -604,7 +603,7 @@ namespace SyreLio.ApplicationTools.ViewModel
                         for (var i = 1; i <= 4; i++)
                         {
                             var sensor = ToolModel.GetBestParamValueAsInteger("CA[4" + i + "]");
-                            if (sensor == (int)SensorID.EncoderPort2 || sensor == (int)SensorID.EncoderPort1)
+                            if (sensor == (int)SensorID.EncoderQuadPortB || sensor == (int)SensorID.EncoderQuadPortA)
                             {
                                 SafelyUpdateParamByFullName("CA[4" + i + "]", 0);
                                 break;
@@ -613,9 +612,9 @@ namespace SyreLio.ApplicationTools.ViewModel
                     }
                     break;
                 case "GlitchFilter":
-                    if (_captureSensor == (int)SensorID.EncoderPort2)
+                    if (_captureSensor == (int)SensorID.EncoderQuadPortB)
                         SafelyUpdateParamByFullName("CA[50]",model.GlitchFilter);
-                    else if (_captureSensor == (int)SensorID.EncoderPort1)
+                    else if (_captureSensor == (int)SensorID.EncoderQuadPortA)
                         SafelyUpdateParamByFullName("CA[51]",model.GlitchFilter);
                     break;
             }
@@ -663,7 +662,7 @@ namespace SyreLio.ApplicationTools.ViewModel
             for (var i = 1; i <= 4; i++)
             {
                 var sensor = (SensorID)ToolModel.GetBestParamValueAsInteger("CA[4" + i + "]");
-                if (sensor == SensorID.NoSensor)
+                if (sensor == SensorID.Undefined)
                 {
                     if(freeSensor == 0)
                         freeSensor = i;
@@ -672,10 +671,10 @@ namespace SyreLio.ApplicationTools.ViewModel
                 switch (
                     SensorUtils.GetPortBySensorID(sensor))
                 {
-                    case DrivePort.Port1:
+                    case DrivePort.A:
                         emulationPort = true;
                         break;
-                    case DrivePort.Port2:
+                    case DrivePort.B:
                         measurementPort = true;
                         break;
                     default:
@@ -687,9 +686,9 @@ namespace SyreLio.ApplicationTools.ViewModel
                 // The capture sensor gets Port1 if that port is free, otherwise Port2. If neither
                 // port is free, capture is turned back off and an error is shown.
                 if (!emulationPort)
-                    _captureSensor = (int)SensorID.EncoderPort1;
+                    _captureSensor = (int)SensorID.EncoderQuadPortA;
                 else if (!measurementPort)
-                    _captureSensor = (int)SensorID.EncoderPort2;
+                    _captureSensor = (int)SensorID.EncoderQuadPortB;
                 else
                 {
                     _captureSensor = 0;
@@ -715,7 +714,7 @@ namespace SyreLio.ApplicationTools.ViewModel
         private void CalculateGlitchFilter(bool update = true)
         {
             // A glitch filter is only needed while emulation feeds a capture input.
-            if (model.EmulationWaveType == EmulationWaveType.Disable || !model.UseEmulationForCapture)
+            if (model.EmulationWaveType == EmulationWaveType.Disabled || !model.UseEmulationForCapture)
                 return;
             double glitchFilter = 0;
             var dir = ToolModel.GetBestParamValueAsInteger("CA[45]");
@@ -764,9 +763,9 @@ namespace SyreLio.ApplicationTools.ViewModel
         private void UpdateGO()
         {
             int controllerOutputFunction;
-            if (model.WorkingMode == EmulationWorkingMode.Free)
+            if (model.WorkingMode == EmulationWorkingMode.Emulation)
             {
-                if (model.EmulationWaveType == EmulationWaveType.Disable)
+                if (model.EmulationWaveType == EmulationWaveType.Disabled)
                     controllerOutputFunction = (int) ControllerOutputFunctions.Free;
                 else
                     controllerOutputFunction = (int) ControllerOutputFunctions.OutputGeneration;
@@ -776,7 +775,7 @@ namespace SyreLio.ApplicationTools.ViewModel
 
                 // In buffering mode, the output function follows the port of the chosen socket's
                 // sensor: Hall emulation for Port1, encoder emulation otherwise.
-                if (SensorUtils.GetPortBySensorID((SensorID)ToolModel.GetBestParamValueAsInteger("CA[4" + model.Sensor + "]")) == DrivePort.Port1)
+                if (SensorUtils.GetPortBySensorID((SensorID)ToolModel.GetBestParamValueAsInteger("CA[4" + model.Sensor + "]")) == DrivePort.A)
                     controllerOutputFunction = (int)ControllerOutputFunctions.HallEmulation;
                 else
                     controllerOutputFunction = (int)ControllerOutputFunctions.EncoderEmulation;
@@ -818,9 +817,9 @@ namespace SyreLio.ApplicationTools.ViewModel
                         {
                             // Empty slots and encoder port sensors used for capture are not
                             // sources for emulation, so their name and buffering flag are cleared.
-                            case SensorID.NoSensor:
-                            case SensorID.EncoderPort2:
-                            case SensorID.EncoderPort1:
+                            case SensorID.Undefined:
+                            case SensorID.EncoderQuadPortB:
+                            case SensorID.EncoderQuadPortA:
                                 break;
                             default:
                                 hasSensorForEmulation = true;
@@ -849,10 +848,10 @@ namespace SyreLio.ApplicationTools.ViewModel
                 case SensorID.EncoderWith2Halls:
                 case SensorID.Halls:
                 case SensorID.Resolver:
-                case SensorID.SinCos:
+                case SensorID.AnalogSinCos:
                 case SensorID.TyFiveBitEncoder:
-                case SensorID.EnDatAbsoluteEncoder:
-                case SensorID.BissC:
+                case SensorID.AbsoluteEnDat:
+                case SensorID.Biss_C_Unidirectional:
                 case SensorID.FffEncoder:
                     return true;
                 default:
@@ -967,11 +966,11 @@ namespace SyreLio.ApplicationTools.ViewModel
                         UpdateAfterFeedbackChanged();
                     else if (args.Index == 45 || args.Index == 46)
                         CalculateGlitchFilter();
-                    else if (args.Index == 50 && _captureSensor == (int)SensorID.EncoderPort2)
+                    else if (args.Index == 50 && _captureSensor == (int)SensorID.EncoderQuadPortB)
                     {
                         model.GlitchFilter = (int) args.NewValue;
                     }
-                    else if (args.Index == 51 && _captureSensor == (int)SensorID.EncoderPort1)
+                    else if (args.Index == 51 && _captureSensor == (int)SensorID.EncoderQuadPortA)
                     {
                         model.GlitchFilter = (int) args.NewValue;
                     }
@@ -1073,7 +1072,7 @@ namespace SyreLio.ApplicationTools.ViewModel
                     model.UseEmulationForCapture = false;
                 // Buffering mode is dropped if no socket supports it any longer.
                 if (model.WorkingMode == EmulationWorkingMode.FeedbackBuffering && !WorkingModeEnabled)
-                    model.WorkingMode = EmulationWorkingMode.Free;
+                    model.WorkingMode = EmulationWorkingMode.Emulation;
                 CalculateGlitchFilter();
             }
         }

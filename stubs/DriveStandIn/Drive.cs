@@ -5,8 +5,9 @@
 // when refused ("EC" then reads that code). Only the commands the program's callers send are
 // known. What the jobs read back is computed from what the drive was told: the position moves
 // towards its target at SP counts/s after "BG" (no ramps), the status register follows "MO", the
-// recorder samples the position, and a program downloaded after "DL" can be run ("XQ"), halted
-// and killed. The error codes are the stand-in's own.
+// recorder samples the position, a program downloaded after "DL" can be run ("XQ"), halted
+// and killed, and the output-compare tables GV and GW are the arrays their table select names
+// (NT, the cogging table, among them). The error codes are the stand-in's own.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -24,9 +25,12 @@ namespace DriveStandIn
 
         /// <summary>The commands the program sends to a drive.</summary>
         private static readonly HashSet<string> Known = new HashSet<string>((
-            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ET FF FP FS FT GS HM HP ID IL JV KG KI KL KP " +
-            "KR KV LD LP LS MF MO MR MS NF OV PA PB PL PO PR PS PU PX RA RC RG RH RL RM RP RR RS RV SD SE SF SN SP " +
-            "SR ST SV TC TS TW UM VP VR VX WS XA XP XQ ZI").Split(' '));
+            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ET FF FP FS FT GO GS GV GW HM HP ID IL JV KG KI " +
+            "KL KP KR KV LD LP LS MF MO MR MS NF NT OC OL OV PA PB PL PO PR PS PU PX RA RC RG RH RL RM RP RR RS RV SD " +
+            "SE SF SN SP SR ST SV TC TS TW UI UM VP VR VX WS XA XP XQ ZI ZX").Split(' '));
+
+        /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
+        private static readonly string[] CompareTables = { null, "ZX", "NT", "ET", "UI", "BH" };
 
         /// <summary>Values a drive holds before anything is written: a Gold product word and version, 50 us sample time.</summary>
         private static readonly Dictionary<string, string> Defaults = new Dictionary<string, string>
@@ -130,6 +134,8 @@ namespace DriveStandIn
                     throw new Refusal(UnknownCommand);
                 key = name + "[" + index + "]";
                 rest = rest.Substring(close + 1);
+                if (name == "GV" || name == "GW")
+                    key = VirtualArrayElement(name, index, key);
             }
             if (rest.Length == 0)
                 return Read(key, _clock.Elapsed.TotalSeconds);
@@ -239,6 +245,17 @@ namespace DriveStandIn
             }
             _values[key] = value;
             return string.Empty;
+        }
+
+        /// <summary>
+        /// "GV[n]" and "GW[n]", the tables of output compare 1 and 2, are element n of the table
+        /// that OC[7] and OC[27] select (1 ZX, 2 NT, 3 ET, 4 UI, 5 BH); with none selected they are
+        /// arrays of their own.
+        /// </summary>
+        private string VirtualArrayElement(string name, int index, string key)
+        {
+            int table = (int)Value(name == "GV" ? "OC[7]" : "OC[27]");
+            return table > 0 && table < CompareTables.Length ? CompareTables[table] + "[" + index + "]" : key;
         }
 
         /// <summary>"XQ" (or "XQ##label"): runs the downloaded program.</summary>

@@ -46,7 +46,7 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
             ErrorProcessing.DeviceErrorMessage errorMessage;
             // This drive command must succeed first; on failure its error is shown and nothing
             // else runs.
-            if (!toolModel.SelectedDrive.SendCommandCheckErr("NF[3]=0", out errors, out errorMessage, ok_limit: 500))
+            if (!toolModel.SelectedDrive.SendCommandCheckErr("NF[3]=0", out errors, out errorMessage, timeout: 500))
             {
                 ErrorDispatchingService.Instance.ShowErrorMessage(errorMessage);
                 return;

@@ -15,8 +15,6 @@ using SyreLio.Core.UI;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.Command;
 using SyreLio.Tuner.Model;
-using SyreLio.Tuner.Model.BL;
-using SyreLio.Target.Model.TunerHelpers;
 using Common.Logging;
 
 namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
@@ -75,7 +73,7 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
                 return;
 
             // Refused while the fieldbus is in OP state.
-            if (target != null && target.FieldbusState == FieldbusState.OpState)
+            if (target != null && target.FieldbusState == (byte)FieldbusState.OP)
             {
                 ErrorDispatchingService.Instance.ShowErrorMessage(
                     MessageCategoryEnum.SoftErrDialog, true, "CoggingWhileOPState");
@@ -91,8 +89,8 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
                         MessageCategoryEnum.SoftErrDialog, false, "CoggingCurrentUnitMode");
                 return;
             }
-            else if (unitModeOfOperation != OperationModeEnum.CurrentMode &&
-                     unitModeOfOperation != OperationModeEnum.TorqueMode)
+            else if (unitModeOfOperation != OperationModeEnum.Current &&
+                     unitModeOfOperation != OperationModeEnum.Torque)
             {
                 ErrorDispatchingService.Instance.ShowErrorMessage(
                     MessageCategoryEnum.SoftErrDialog, true, "CoggingBadUnitMode");

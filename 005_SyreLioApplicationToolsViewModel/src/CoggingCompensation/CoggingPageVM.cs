@@ -1,6 +1,5 @@
 using SyreLio.ApplicationTools.Model;
 using SyreLio.ApplicationTools.Model.CoggingCompensation;
-using SyreLio.ApplicationTools.ViewModel.Validation;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Recorder.Model;
 using SyreLio.Target.Model;
@@ -190,7 +189,7 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
 
         public override void GetDriveData(UpdateSource source)
         {
-            if (source == UpdateSource.DEVICE_READ || source == UpdateSource.PAGE_ENTER)
+            if (source == UpdateSource.TargetConnection || source == UpdateSource.CurrentPageChanged)
             {
                 if (IsConnected)
                 {

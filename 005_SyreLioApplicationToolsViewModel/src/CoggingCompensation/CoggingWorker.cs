@@ -11,6 +11,7 @@ using SyreLio.Settings.Model;
 using SyreLio.Tuner.Command;
 using SyreLio.Tuner.Model;
 using DraleLix.Common.EASComponents.Recording;
+using RecordingData = SyreLio.Recorder.Model.RecordingData;
 using System;
 using System.IO;
 using System.Linq;
@@ -628,7 +629,7 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
             recordingSetup.TriggerSetup.Delay = 0;
             recordingSetup.TriggerSetup.Low = 0;
             recordingSetup.TriggerSetup.High = 1;
-            recordingSetup.TriggerSetup.TrigMode = TriggerMode.SINGLE;
+            recordingSetup.TriggerSetup.TrigMode = TriggerMode.Single;
             recordingSetup.TriggerSetup.SlopeType = TriggerSlope.NONE;
             recordingSetup.TriggerSetup.Type = TriggerSetupType.IMMEDIATE;
 
@@ -650,10 +651,10 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
             recordingSetup.ClearRequired = true;
 
             // 9 => FieldAngle
-            Tuner.Command.CommandUtils.AddSignal(Recorder.Model.Setup.SignalKey.FieldAngle, recordingSetup, recordingData, setupDictionary, System.Drawing.Color.Green, 0);
+            Tuner.Command.CommandUtils.AddSignal(Tuner.Command.CommandUtils.FieldAngleSignal, recordingSetup, recordingData, setupDictionary, System.Drawing.Color.Green, 0);
 
             // 6 => CurrentCommand
-            Tuner.Command.CommandUtils.AddSignal(Recorder.Model.Setup.SignalKey.CurrentCommand, recordingSetup, recordingData, setupDictionary, System.Drawing.Color.Blue, 1);
+            Tuner.Command.CommandUtils.AddSignal(Tuner.Command.CommandUtils.CurrentCommandSignal, recordingSetup, recordingData, setupDictionary, System.Drawing.Color.Blue, 1);
 
 
             recorderModel.DispData.RecordingData = recordingData;

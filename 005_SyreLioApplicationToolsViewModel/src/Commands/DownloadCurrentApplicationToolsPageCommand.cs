@@ -13,7 +13,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
             {
                // Only the reference pulse and electronic gearing pages need their socket
                // parameters reset.
-               return ToolModel.CurrentParametersPage.ID == (int)ApplicationToolsPageID.RefPulse || ToolModel.CurrentParametersPage.ID == (int)ApplicationToolsPageID.ElectronicGearing;
+               return ToolModel.CurrentParametersPage.ID == (int)ApplicationToolsPageID.ExternalRefMasterSensorSettings || ToolModel.CurrentParametersPage.ID == (int)ApplicationToolsPageID.ExternalRefGeneralSettings;
             }
         }
 
@@ -39,7 +39,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
         protected override bool CanDownload()
         {
             // The ECAM check runs only when the ECAM assistance page is the one being downloaded.
-            if (ToolModel.CurrentParametersPage.ID == (int)ApplicationToolsPageID.EcamAssistance && !(ToolModel as ApplicationToolsToolModel).CanApplyEcamTable(false))
+            if (ToolModel.CurrentParametersPage.ID == (int)ApplicationToolsPageID.ExternalRefEcamTableConfiguration && !(ToolModel as ApplicationToolsToolModel).CanApplyEcamTable(false))
                 return false;
             return base.CanDownload();
         }

@@ -6,7 +6,7 @@ using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.Model;
-using ModelResources = SyreLio.ApplicationTools.Model.Resources.Resources;
+using ModelResources = SyreLio.ApplicationTools.Model.Properties.Resources;
 using SyreLio.ApplicationTools.Model.OutputCompare;
 
 namespace SyreLio.ApplicationTools.ViewModel.Commands
@@ -86,12 +86,12 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                     actual++;
                     switch (_model.Mode)
                     {
-                        case OutputCompareMode.TableSinglePos:
+                        case OutputCompareMode.TablePositionTime:
 
                             cmd = OutputCompareUtils.GetVirtualArrayCommand(_model, entry.Index);
                             _model.SendCommandSetValue(cmd, entry.Pos1);
                             break;
-                        case OutputCompareMode.TableDoublePos:
+                        case OutputCompareMode.TablePosOnPosOff:
 
                             cmd = OutputCompareUtils.GetVirtualArrayCommand(_model, entry.Index);
                             _model.SendCommandSetValue(cmd, entry.Pos1);

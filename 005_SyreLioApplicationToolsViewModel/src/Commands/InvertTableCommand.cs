@@ -44,7 +44,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                     // Index of the last entry; -1 for an empty table, in which case the loops do
                     // not run.
                     int max = model.TableItems.Count()-1;
-                    if (model.Mode==OutputCompareMode.TableSinglePos)
+                    if (model.Mode==OutputCompareMode.TablePositionTime)
                     {
                         // Swaps mirrored pairs up to the middle; with an odd count the center
                         // entry is left in place.
@@ -52,17 +52,17 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                         {
                             var item1 = model.TableItems[i];
                             var item2 = model.TableItems[max - i];
-                            SwapData(OutputCompareMode.TableSinglePos, item1, item2);
+                            SwapData(OutputCompareMode.TablePositionTime, item1, item2);
                         }
                         model.InvalidatePoints();
                     }
-                    else if (model.Mode == OutputCompareMode.TableDoublePos)
+                    else if (model.Mode == OutputCompareMode.TablePosOnPosOff)
                     {
                         for (int i = 0; i < model.TableItems.Count / 2; i++)
                         {
                             var item1 = model.TableItems[i];
                             var item2 = model.TableItems[max - i];
-                            SwapData(OutputCompareMode.TableDoublePos, item1, item2);
+                            SwapData(OutputCompareMode.TablePosOnPosOff, item1, item2);
                         }
                         // Reversing a double table also swaps Pos1 and Pos2 within an entry, so
                         // the odd center entry still needs its own swap. For five entries, entry 2
@@ -70,7 +70,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                         if (model.TableItems.Count%2==1)
                         {
                             var itemCenter = model.TableItems[(model.TableItems.Count)/2];
-                            SwapData(OutputCompareMode.TableDoublePos, itemCenter, itemCenter);
+                            SwapData(OutputCompareMode.TablePosOnPosOff, itemCenter, itemCenter);
                         }
                         model.InvalidatePoints();
                     }
@@ -96,13 +96,13 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                 else
                 {
 
-                    if (outputCompareMode==OutputCompareMode.TableSinglePos)
+                    if (outputCompareMode==OutputCompareMode.TablePositionTime)
                     {
                         int tmp = item1.Pos1;
                         item1.Pos1 = item2.Pos1;
                         item2.Pos1 = tmp;
                     }
-                    else if (outputCompareMode == OutputCompareMode.TableDoublePos)
+                    else if (outputCompareMode == OutputCompareMode.TablePosOnPosOff)
                     {
                         // Crosswise swap: item1 takes item2's positions in reverse order and item2
                         // takes item1's reversed, so the whole sequence of positions is reversed.

@@ -6,7 +6,7 @@ using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.Model;
-using ModelResources = SyreLio.ApplicationTools.Model.Resources.Resources;
+using ModelResources = SyreLio.ApplicationTools.Model.Properties.Resources;
 using SyreLio.ApplicationTools.Model.OutputCompare;
 
 namespace SyreLio.ApplicationTools.ViewModel.Commands
@@ -87,11 +87,11 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                     actual++;
                     switch (_model.Mode)
                     {
-                        case OutputCompareMode.TableSinglePos:
+                        case OutputCompareMode.TablePositionTime:
                             cmd = OutputCompareUtils.GetVirtualArrayCommand(_model,entry.Index);
                             entry.Pos1 = _model.SendCommandReturnInt(cmd);
                             break;
-                        case OutputCompareMode.TableDoublePos:
+                        case OutputCompareMode.TablePosOnPosOff:
                             int index = 0;
                             index = entry.Index;
                             cmd = OutputCompareUtils.GetVirtualArrayCommand(_model, index);

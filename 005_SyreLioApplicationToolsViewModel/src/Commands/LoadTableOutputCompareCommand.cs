@@ -1,16 +1,11 @@
 using System.IO;
 using SyreLio.ApplicationTools.Model;
 using SyreLio.ApplicationTools.ViewModel.OutputCompare;
-using SyreLio.ComponentsTestWindow;
 using SyreLio.Controller.Action;
-using SyreLio.Controller.Model;
 using SyreLio.Core.Model;
-using SyreLio.GallerexCommands.Actions.Commands;
-using SyreLio.GallerexCommands.Actions.Core;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Target.Model.TargetDevices.Modules;
 using SyreLio.Tools.Model;
 using Microsoft.Practices.Prism.Commands;
 using System;
@@ -21,7 +16,7 @@ using System.Linq;
 using SyreLio.Tuner.Model;
 using System.Windows.Forms;
 using SyreLio.ApplicationTools.Model.OutputCompare;
-using ModelResources = SyreLio.ApplicationTools.Model.Resources.Resources;
+using ModelResources = SyreLio.ApplicationTools.Model.Properties.Resources;
 using Common.Logging;
 using SyreLio.Core.UI.DynamicDialog;
 
@@ -121,7 +116,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                             }
                         }
                     }
-                    if (model.Mode == OutputCompareMode.TableSinglePos)
+                    if (model.Mode == OutputCompareMode.TablePositionTime)
                     {
                         for (int i = 0; i < numbers.Count; i++)
                         {
@@ -130,7 +125,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                             model.SetTableEntryChngedEvent(entry);
                         }
                     }
-                    else if (model.Mode == OutputCompareMode.TableDoublePos)
+                    else if (model.Mode == OutputCompareMode.TablePosOnPosOff)
                     {
                         // Values are taken in pairs; Index advances by two per entry, matching the
                         // two drive slots each entry uses. For firstIdx 10 the indexes are 10, 12,
@@ -145,7 +140,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                     {
                         var count = collection.Count;
                         // Capacity is counted in drive slots, so double entries count twice.
-                        if (model.Mode == OutputCompareMode.TableDoublePos)
+                        if (model.Mode == OutputCompareMode.TablePosOnPosOff)
                             count *= 2;
                         if (count > model.MaxTableIndx)
                         {
@@ -171,13 +166,13 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
         private int GetLastIndex(System.Collections.ObjectModel.ObservableCollection<TableEntry> collection, OutputCompareModel model)
         {
             int answer = 0;
-            if (model.Mode == OutputCompareMode.TableSinglePos)
+            if (model.Mode == OutputCompareMode.TablePositionTime)
             {
                 // Last slot used: for firstIdx 10 and three double entries, 10 - 1 + 6 = 15. An
                 // empty collection throws here, and the catch logs it.
                 answer = collection[0].Index - 1 + collection.Count;
             }
-            else if (model.Mode == OutputCompareMode.TableDoublePos)
+            else if (model.Mode == OutputCompareMode.TablePosOnPosOff)
             {
                 answer = collection[0].Index - 1 + collection.Count * 2;
             }

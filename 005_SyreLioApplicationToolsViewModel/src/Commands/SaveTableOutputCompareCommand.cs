@@ -1,15 +1,10 @@
 using System.IO;
 using SyreLio.ApplicationTools.Model;
 using SyreLio.ApplicationTools.ViewModel.OutputCompare;
-using SyreLio.ComponentsTestWindow;
 using SyreLio.Controller.Action;
-using SyreLio.Controller.Model;
 using SyreLio.Core.Model;
-using SyreLio.GallerexCommands.Actions.Commands;
-using SyreLio.GallerexCommands.Actions.Core;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
-using SyreLio.Target.Model.TargetDevices.Modules;
 using SyreLio.Tools.Model;
 using Microsoft.Practices.Prism.Commands;
 using System;
@@ -67,13 +62,13 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
             sb.AppendFormat("First Index:{0}\n",model.TableFirstIndex);
             foreach (var item in model.TableItems)
             {
-                if (model.Mode==OutputCompareMode.TableSinglePos)
+                if (model.Mode==OutputCompareMode.TablePositionTime)
                 {
                     // Argument {0} (Index) is not written; on load, indexes are rebuilt from the
                     // first index and each row's position in the file.
                     sb.AppendFormat("{1}\n", item.Index, item.Pos1);
                 }
-                else if (model.Mode == OutputCompareMode.TableDoublePos)
+                else if (model.Mode == OutputCompareMode.TablePosOnPosOff)
                 {
                     sb.AppendFormat("{1},{2}\n", item.Index, item.Pos1, item.Pos2);
                 }

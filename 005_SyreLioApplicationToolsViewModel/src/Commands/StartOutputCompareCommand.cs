@@ -1,8 +1,6 @@
 using SyreLio.ApplicationTools.Model;
 using SyreLio.ApplicationTools.ViewModel.OutputCompare;
 using SyreLio.Core.UI.WPF;
-using SyreLio.GallerexCommands.Actions.Commands;
-using SyreLio.GallerexCommands.Actions.Core;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

@@ -1,7 +1,5 @@
 using SyreLio.ApplicationTools.Model;
 using SyreLio.ApplicationTools.ViewModel.OutputCompare;
-using SyreLio.GallerexCommands.Actions.Commands;
-using SyreLio.GallerexCommands.Actions.Core;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;

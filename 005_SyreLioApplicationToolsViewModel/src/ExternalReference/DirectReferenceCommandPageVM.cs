@@ -39,7 +39,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
         {
             _model = new DirectReferenceCommandPageModel();
             _injectionPointOptions = new ObservableCollection<Core.Base.Utils.ComboObject>();
-            ApplicationToolsPageID = ApplicationToolsPageID.DirectReferenceCommandPage;
+            ApplicationToolsPageID = ApplicationToolsPageID.ExternalRefDirecteRefCommand;
 
             // Update PropertyNames
             PropertyNames = new List<string>() { "Numerator", "Denominator", "InjectionPoint", SensorProperties_PROP };
@@ -103,9 +103,9 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             // loaded injection point.
             UpdateParamsByInjectionPoint(_model.InjectionPoint);
 
-            SensorFilterList.IsCurrent = (_model.InjectionPoint == InjectionPoint.InnerControlLoop);
-            SensorFilterList.IsPositionUnits = (_model.InjectionPoint == InjectionPoint.DirectRefAsPositionToPositionCommand ||
-                _model.InjectionPoint == InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand);
+            SensorFilterList.IsCurrent = (_model.InjectionPoint == InjectionPoint.Current);
+            SensorFilterList.IsPositionUnits = (_model.InjectionPoint == InjectionPoint.Position ||
+                _model.InjectionPoint == InjectionPoint.Yaw);
 
             UpdateInjectionPointOptions();
             RegisterModelEvents();
@@ -115,8 +115,8 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             // being read while disconnected, and the refresh does not come from a write-all.
             if (!Enum.IsDefined(typeof(InjectionPoint), _model.InjectionPoint))
             {
-                bool isReadAll = (source == UpdateSource.ReadAll && !ToolModel.SelectedTarget.Connected);
-                if (ToolModel.Visible && IsCurrentPage && !isReadAll && (source != UpdateSource.WriteAll))
+                bool isReadAll = (source == UpdateSource.TargetConnection && !ToolModel.SelectedTarget.Connected);
+                if (ToolModel.Visible && IsCurrentPage && !isReadAll && (source != UpdateSource.RevertCalled))
                 {
                     UpdateInjectionPointByModeOfOperation();
                 }
@@ -196,9 +196,9 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             if (!string.IsNullOrEmpty(ParamName) && paramValue != 0)
             {
                 // Turning the direct reference off selects the emulated sensor.
-                if (e.NewInjectionPoint == InjectionPoint.NoDirectRef)
+                if (e.NewInjectionPoint == InjectionPoint.None)
                 {
-                    SelectedSensor = SensorsVM[SensorID.Emulated].Model as SensorBaseModel;
+                    SelectedSensor = SensorsVM[SensorID.EmulationFeedbackQuadPortA].Model as SensorBaseModel;
                 }
                 SafelyUpdateParamByFullName(ParamName, 0);
             }
@@ -220,9 +220,9 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                 SafelyUpdateParamByFullName(ParamName, paramValue);
             }
 
-            SensorFilterList.IsCurrent = (e.NewInjectionPoint == InjectionPoint.InnerControlLoop);
-            SensorFilterList.IsPositionUnits = (e.NewInjectionPoint == InjectionPoint.DirectRefAsPositionToPositionCommand ||
-                e.NewInjectionPoint == InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand);
+            SensorFilterList.IsCurrent = (e.NewInjectionPoint == InjectionPoint.Current);
+            SensorFilterList.IsPositionUnits = (e.NewInjectionPoint == InjectionPoint.Position ||
+                e.NewInjectionPoint == InjectionPoint.Yaw);
 
             SafelyUpdateParamByFullName("FF[1]", 0);
         }
@@ -305,41 +305,41 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             OperationModeEnum modeOfOperation = (OperationModeEnum)ToolModel.GetBestParamValueAsInteger("ZI[16]");
             bool cam3Configured = (ToolModel.GetBestParamValueAsInteger("CA[82]") == 1);
 
-            AddInjectionPointOption(InjectionPoint.NoDirectRef);
+            AddInjectionPointOption(InjectionPoint.None);
 
             switch (modeOfOperation)
             {
                 case OperationModeEnum.MotionControlPWMOutputFrequency:
                 case OperationModeEnum.MotionControlPWMSignMagnitude:
-                    AddInjectionPointOption(InjectionPoint.InnerControlLoop);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsPositionToPositionCommand);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsVelocityToVelocityCommand);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand);
+                    AddInjectionPointOption(InjectionPoint.Current);
+                    RemoveInjectionPointOption(InjectionPoint.Position);
+                    RemoveInjectionPointOption(InjectionPoint.Velocity);
+                    RemoveInjectionPointOption(InjectionPoint.Yaw);
                     break;
-                case OperationModeEnum.PrimaryOutputCurrent:
-                    AddInjectionPointOption(InjectionPoint.InnerControlLoop);
-                    AddInjectionPointOption(InjectionPoint.DirectRefAsVelocityToVelocityCommand);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsPositionToPositionCommand);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand);
+                case OperationModeEnum.Current:
+                    AddInjectionPointOption(InjectionPoint.Current);
+                    AddInjectionPointOption(InjectionPoint.Velocity);
+                    RemoveInjectionPointOption(InjectionPoint.Position);
+                    RemoveInjectionPointOption(InjectionPoint.Yaw);
                     break;
-                case OperationModeEnum.DualLoopPositionControl:
-                    AddInjectionPointOption(InjectionPoint.InnerControlLoop);
-                    AddInjectionPointOption(InjectionPoint.DirectRefAsVelocityToVelocityCommand);
-                    AddInjectionPointOption(InjectionPoint.DirectRefAsPositionToPositionCommand);
+                case OperationModeEnum.Position:
+                    AddInjectionPointOption(InjectionPoint.Current);
+                    AddInjectionPointOption(InjectionPoint.Velocity);
+                    AddInjectionPointOption(InjectionPoint.Position);
                     if (cam3Configured)
                     {
-                        AddInjectionPointOption(InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand);
+                        AddInjectionPointOption(InjectionPoint.Yaw);
                     }
                     else
                     {
-                        RemoveInjectionPointOption(InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand);
+                        RemoveInjectionPointOption(InjectionPoint.Yaw);
                     }
                     break;
                 default:
-                    RemoveInjectionPointOption(InjectionPoint.InnerControlLoop);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsVelocityToVelocityCommand);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsPositionToPositionCommand);
-                    RemoveInjectionPointOption(InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand);
+                    RemoveInjectionPointOption(InjectionPoint.Current);
+                    RemoveInjectionPointOption(InjectionPoint.Velocity);
+                    RemoveInjectionPointOption(InjectionPoint.Position);
+                    RemoveInjectionPointOption(InjectionPoint.Yaw);
                     break;
             }
 
@@ -358,7 +358,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             if (InjectionPointOptions.Where(x => (InjectionPoint)x.EnumValue == injPoint).Count() == 0)
             {
                 ComboObject prevInjPoint = InjectionPointOptions.LastOrDefault();
-                if ((prevInjPoint == null) || ((InjectionPoint)prevInjPoint.EnumValue == InjectionPoint.NoDirectRef) || ((int)(InjectionPoint)prevInjPoint.EnumValue < (int)injPoint))
+                if ((prevInjPoint == null) || ((InjectionPoint)prevInjPoint.EnumValue == InjectionPoint.None) || ((int)(InjectionPoint)prevInjPoint.EnumValue < (int)injPoint))
                 {
                     InjectionPointOptions.Add(new ComboObject(injPoint, Properties.Resources.ResourceManager));
                 }
@@ -387,17 +387,17 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             OperationModeEnum modeOfOperation = (OperationModeEnum)ToolModel.GetBestParamValueAsInteger("ZI[16]");
             switch (modeOfOperation)
             {
-                case OperationModeEnum.PrimaryOutputCurrent:
-                    Model.InjectionPoint = InjectionPoint.DirectRefAsVelocityToVelocityCommand;
+                case OperationModeEnum.Current:
+                    Model.InjectionPoint = InjectionPoint.Velocity;
                     break;
-                case OperationModeEnum.DualLoopPositionControl:
-                    Model.InjectionPoint = InjectionPoint.DirectRefAsPositionToPositionCommand;
+                case OperationModeEnum.Position:
+                    Model.InjectionPoint = InjectionPoint.Position;
                     break;
                 case OperationModeEnum.MotionControlPWMSignMagnitude:
-                    Model.InjectionPoint = InjectionPoint.DirectRefAsPositionToPositionCommand;
+                    Model.InjectionPoint = InjectionPoint.Position;
                     break;
                 case OperationModeEnum.MotionControlPWMOutputFrequency:
-                    Model.InjectionPoint = InjectionPoint.InnerControlLoop;
+                    Model.InjectionPoint = InjectionPoint.Current;
                     break;
                 default:
                     break;
@@ -412,13 +412,13 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
         {
             switch (injectionPoint)
             {
-                case InjectionPoint.DirectRefAsPositionToPositionCommand:
+                case InjectionPoint.Position:
                     return PositionParamName;
-                case InjectionPoint.DirectRefAsVelocityToVelocityCommand:
+                case InjectionPoint.Velocity:
                     return VelocityParamName;
-                case InjectionPoint.InnerControlLoop:
+                case InjectionPoint.Current:
                     return CurrentParamName;
-                case InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand:
+                case InjectionPoint.Yaw:
                     return YawParamName;
                 default:
                     return string.Empty;
@@ -435,31 +435,31 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
         {
             switch (injectionPoint)
             {
-                case InjectionPoint.NoDirectRef:
+                case InjectionPoint.None:
                     sensorPositionUpdater.ParamToRead = null;
                     ParamName = string.Empty;
                     break;
-                case InjectionPoint.DirectRefAsPositionToPositionCommand:
+                case InjectionPoint.Position:
                     sensorPositionUpdater.ParamToRead = "FP";
                     ParamName = PositionParamName;
-                    _sensorGenericModel.AnalogInput1SignalTypeByInjectionPoint = AnalogInputSignalType.PositionShift;
+                    _sensorGenericModel.AnalogInput1SignalTypeByInjectionPoint = AnalogInputSignalType.Position;
                     break;
-                case InjectionPoint.DirectRefAsVelocityToVelocityCommand:
+                case InjectionPoint.Velocity:
                     sensorPositionUpdater.ParamToRead = "FV";
                     ParamName = VelocityParamName;
                     _sensorGenericModel.AnalogInput1SignalTypeByInjectionPoint = AnalogInputSignalType.Velocity;
-                    _sensorGenericModel.PWMReferenceUnitsByInjectionPoint = PWMReferenceUnits.VelocityLoop;
+                    _sensorGenericModel.PWMReferenceUnitsByInjectionPoint = PWMReferenceUnits.Velocity;
                     break;
-                case InjectionPoint.InnerControlLoop:
+                case InjectionPoint.Current:
                     sensorPositionUpdater.ParamToRead = null;
                     ParamName = CurrentParamName;
                     _sensorGenericModel.AnalogInput1SignalTypeByInjectionPoint = AnalogInputSignalType.Current;
                     _sensorGenericModel.PWMReferenceUnitsByInjectionPoint = PWMReferenceUnits.Current;
                     break;
-                case InjectionPoint.DirectRefAsPositionAndYawToPositionOnlyCommand:
+                case InjectionPoint.Yaw:
                     sensorPositionUpdater.ParamToRead = "FP";
                     ParamName = YawParamName;
-                    _sensorGenericModel.AnalogInput1SignalTypeByInjectionPoint = AnalogInputSignalType.PositionShift;
+                    _sensorGenericModel.AnalogInput1SignalTypeByInjectionPoint = AnalogInputSignalType.Position;
                     break;
             }
         }

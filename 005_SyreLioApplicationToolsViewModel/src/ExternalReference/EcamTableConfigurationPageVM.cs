@@ -43,7 +43,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
         {
             _model = new EcamTableConfigurationPageModel();
             isFirstTableFill = true;
-            ApplicationToolsPageID = SyreLio.ApplicationTools.Model.ApplicationToolsPageID.ECAMTable;
+            ApplicationToolsPageID = SyreLio.ApplicationTools.Model.ApplicationToolsPageID.ExternalRefEcamTableConfiguration;
             PropertyNames = new List<string>()
 			{
 				"FirstIndex",
@@ -117,8 +117,8 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             
             // The rows are rebuilt only when a whole project or target changes. Otherwise the
             // settings are refreshed and ParamUpdated handles single changes.
-            if (source == UpdateSource.ProjectLoad || source == UpdateSource.ProjectManualRestore || 
-                source == UpdateSource.ProjectUpgraded || source == UpdateSource.NewTargetConnected)
+            if (source == UpdateSource.SelectedTargetChanged || source == UpdateSource.RevertCalled || 
+                source == UpdateSource.TargetConnection)
             {
                 FillEditTable();
             }

@@ -29,7 +29,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             : base()
         {
             _model = new GenralSettingPageModel();
-            ApplicationToolsPageID = ApplicationToolsPageID.GeneralSettings;
+            ApplicationToolsPageID = ApplicationToolsPageID.ExternalRefGeneralSettings;
             PropertyNames = new List<string>() {
                 "Numerator", "Denominator", "VelocityFreq", "VelocityDamp", "AccelerationFreq", "AccelerationDamp"
             };
@@ -106,12 +106,12 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             var page = ToolModel.PageDictionary["MasterSensorSetting"] as ParametersPageModel;
             if (page != null)
                 page.Enabled = Model.MasterReferenceSource !=
-                    MasterReferenceSourceEnum.GALLEREX_Master_Controller;
+                    MasterReferenceSourceEnum.MainProfiler;
 
             page = ToolModel.PageDictionary["EcamTableConfiguration"] as ParametersPageModel;
             if (page != null)
                 page.Enabled = Model.WorkingMode !=
-                    WorkingModeEnum.Fixed_Gearing_Ratio;
+                    WorkingModeEnum.Follower;
 
             RegisterModelEvents();
             // This runs after the events are re-attached, so a change of SelectedSensor is
@@ -154,11 +154,11 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                     if (page != null)
                     {
                         page.Enabled = Model.MasterReferenceSource !=
-                        MasterReferenceSourceEnum.GALLEREX_Master_Controller;
+                        MasterReferenceSourceEnum.MainProfiler;
                         // Switching to the master controller frees the master sensor socket in
                         // CA[79]. ResetCA79 decides whether the sensor type in that socket is
                         // cleared too.
-                        if (Model.MasterReferenceSource == MasterReferenceSourceEnum.GALLEREX_Master_Controller)
+                        if (Model.MasterReferenceSource == MasterReferenceSourceEnum.MainProfiler)
                             ResetCA79();
                     }
                     break;
@@ -166,7 +166,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                     var pg = ToolModel.PageDictionary["EcamTableConfiguration"] as ParametersPageModel;
                     if (pg != null)
                         pg.Enabled = Model.WorkingMode !=
-                            WorkingModeEnum.Fixed_Gearing_Ratio;
+                            WorkingModeEnum.Follower;
                     break;
                 case "AutoEnableAtPowerOn":
                     // Enabling auto-enable queues FF[1] as 0. Disabling it drops that pending
@@ -373,7 +373,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
         {
             // This starts from UnSelected, so a missing, non-numeric or out-of-range CA[79] leaves
             // no sensor selected. Only sockets 1 to 4 are valid.
-            Model.SelectedSensor = SensorID.UnSelected;
+            Model.SelectedSensor = SensorID.Undefined;
             object value;
             if (!GetBestParamValue("CA[79]", out value)) return;
             int socket;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using SyreLio.ApplicationTools.Model;
+using SyreLio.Core.Base.Strings;
 using SyreLio.Core.Model;
 using SyreLio.Core.UI.DynamicDialog;
 using SyreLio.Core.WPF;
@@ -24,11 +25,11 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
 
         public MasterSensorSettingPageVM():base()
         {
-            ApplicationToolsPageID = ApplicationToolsPageID.MasterSensorSetting;
+            ApplicationToolsPageID = ApplicationToolsPageID.ExternalRefMasterSensorSettings;
             if (ToolModel != null)
             {
                 // With no tool model yet, no socket is preselected.
-                SensorProperties.SelectedSocket = Sockets.Where(soc => soc.SocketNum ==
+                SensorProperties.SelectedSocket = Sockets.Where(soc => (int)soc.SocketNum ==
                     ToolModel.GetBestParamValueAsInteger(CA79ParamName)).FirstOrDefault();
                 RefreshSensors();
             }

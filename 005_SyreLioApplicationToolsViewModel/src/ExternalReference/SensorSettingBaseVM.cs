@@ -1,4 +1,3 @@
-using SyreLio.Core.MessageBox;
 using SyreLio.Core.PropertyGrid;
 using SyreLio.ErrorProcessing;
 using SyreLio.Target.Model;
@@ -223,7 +222,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
 
             ClearFailedParams();
 
-            if (SelectedSensor != null && SelectedSensor.SensorID == SensorID.TMAX)
+            if (SelectedSensor != null && SelectedSensor.SensorID == SensorID.PWMDutyCyclePortA)
             {
                 // When every pin reported by GetIllegalPins is illegal, nothing is written and the
                 // apply fails early, before the tool and drive flags are set.
@@ -450,7 +449,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             // tool itself is writing them.
             if (IsCurrentPage && ToolModel.Visible && !ToolModel.ParamChangingByTool && ParamsNames.Contains(args.FullName)) 
             {
-                UpdatePage(UpdateSource.TargetRefresh);
+                UpdatePage(UpdateSource.Unknown);
             }
 
             base.ParamUpdated(args);
@@ -530,7 +529,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
 
                 case AxisControlEnum.RotaryIxIy:
                 case AxisControlEnum.LinearHalLineInterpolationAndPositionController:
-                case AxisControlEnum.OpenLoopSteppingMotor:
+                case AxisControlEnum.StepperNoFeedback:
                 case AxisControlEnum.CommutationHalls:
                 {
                     int motorType = ToolModel.GetBestParamValueAsInteger("CA[28]");
@@ -808,9 +807,9 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             }
             _sensorGenericModel.OnInit = true;
 
-            if (source == UpdateSource.ToolOpen ||
-                source == UpdateSource.TargetChanged ||
-                source == UpdateSource.TargetConnected)
+            if (source == UpdateSource.VisibilityChanged ||
+                source == UpdateSource.SelectedTargetChanged ||
+                source == UpdateSource.TargetConnection)
             {
                 _sensorGenericModel.OnDriveUpdated();
             }
@@ -826,8 +825,8 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                 {
                     // Conflicts are checked only on the current page, when the drive is on and the
                     // source is not a plain refresh.
-                    bool driveIsOff = source == UpdateSource.TargetConnected && !ToolModel.SelectedTarget.Connected;
-                    bool needToChange = !driveIsOff && source != UpdateSource.JustRefresh && IsCurrentPage;
+                    bool driveIsOff = source == UpdateSource.TargetConnection && !ToolModel.SelectedTarget.Connected;
+                    bool needToChange = !driveIsOff && source != UpdateSource.Unknown && IsCurrentPage;
                     if (needToChange)
                     {
                         CheckExistsSocket(param);

@@ -100,7 +100,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                     }
                     // A sensor is rejected when any other populated socket holds a sensor it is
                     // marked as incompatible with.
-                    if (socket.SocketNum != SocketEnum.None && socket.Sensor != null && socket.Sensor.SensorID == unmatchSensorID)
+                    if (socket.SocketNum != SocketEnum.NoSocket && socket.Sensor != null && socket.Sensor.SensorID == unmatchSensorID)
                     {
                         return false;
                     }

@@ -176,7 +176,7 @@ namespace SyreLio.ApplicationTools.ViewModel.OutputCompare
 				AddRow(ws, i++, "Convert Table", model.ConvertTablePositions ? 1 : 0, model.GetCommandString("ConvertTablePositions"));
 				AddRow(ws, i++, "Direction", (int)model.AxisDirection, model.GetCommandString("AxisDirection"));
 
-				if (model.Mode == OutputCompareMode.TableMode)
+				if (model.Mode == OutputCompareMode.TablePositionTime)
 				{
 					// The 13 field rows fill rows 2 to 14, and i is now 15. Skipping 5 puts the
 					// table header on row 20. The empty rows between them end the field loop in
@@ -190,7 +190,7 @@ namespace SyreLio.ApplicationTools.ViewModel.OutputCompare
 						AddRow(ws, i++, entry.Index, entry.Pos1);
 					}
 				}
-				else if (model.Mode == OutputCompareMode.TableInChunks)
+				else if (model.Mode == OutputCompareMode.TablePosOnPosOff)
 				{
 					i += 5;
 					AddRow(ws, i++, "Index", "Pos On", "Pos Off");
@@ -218,25 +218,25 @@ namespace SyreLio.ApplicationTools.ViewModel.OutputCompare
             string cellName = GetCellName(fieldNameColumn, line);
             // Every call sets the column widths again. B is set to 25 and each value column used
             // to 20.
-            ws.Cell(cellName).Value = val;
+            ws.Cell(cellName).Value = XLCellValue.FromObject(val);
             ws.Cell(cellName).WorksheetColumn().Width = 25;
             //Write value 1
             cellName = GetCellName(fieldValueColumn, line);
             ws.Cell(cellName).WorksheetColumn().Width = 20;
-            ws.Cell(cellName).Value = val1;
+            ws.Cell(cellName).Value = XLCellValue.FromObject(val1);
             if (val2 != null)
             {
                 //Write value 2
                 cellName = GetCellName(fieldValue2Column, line);
                 ws.Cell(cellName).WorksheetColumn().Width = 20;
-                ws.Cell(cellName).Value = val2;
+                ws.Cell(cellName).Value = XLCellValue.FromObject(val2);
             }
             if (val3 != null)
             {
                 //Write value 3
                 cellName = GetCellName(fieldValue2Column, line);
                 ws.Cell(cellName).WorksheetColumn().Width = 20;
-                ws.Cell(cellName).Value = val3;
+                ws.Cell(cellName).Value = XLCellValue.FromObject(val3);
             }
         }
 
@@ -445,11 +445,11 @@ namespace SyreLio.ApplicationTools.ViewModel.OutputCompare
         {
             // In TableMode each row takes one index: with TableFirstIndex 10, rows 0, 1 and 2 get
             // 10, 11 and 12.
-            if (model.Mode == OutputCompareMode.TableMode)
+            if (model.Mode == OutputCompareMode.TablePositionTime)
             {
                 return model.TableFirstIndex + i;
             }
-            else if (model.Mode == OutputCompareMode.TableInChunks)
+            else if (model.Mode == OutputCompareMode.TablePosOnPosOff)
             {
                 // In TableInChunks each row covers an on/off pair, so it takes two indexes: with
                 // TableFirstIndex 10, rows 0, 1 and 2 get 10, 12 and 14.

@@ -198,7 +198,7 @@ namespace SyreLio.ApplicationTools.ViewModel.OutputCompare
             Model.Model1.RaiseAllPropertyChanged();
             Model.Model2.RaiseAllPropertyChanged();
 
-            if (source == UpdateSource.Online || source == UpdateSource.GetAll)
+            if (source == UpdateSource.TargetConnection || source == UpdateSource.SelectedTargetChanged)
             {
                 if (drive != null && drive.Connected)
                 {

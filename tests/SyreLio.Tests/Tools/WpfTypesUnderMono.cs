@@ -6,12 +6,13 @@ namespace SyreLio.Tests.Tools
 {
     /// <summary>
     /// Mono has no PresentationFramework or PresentationCore. Tool and settings models only name
-    /// System.Windows.Window and WindowState, property items (017) Data.IValueConverter, and
-    /// EtherCAT slave slots (035) PresentationCore's DragDropEffects, the motion commands (078)
-    /// Input.Keyboard.Modifiers (no key held), and the recorder model (069) Media.SolidColorBrush of
-    /// Colors.White and Input.CommandManager.InvalidateRequerySuggested, so those in in-memory
-    /// assemblies let them load. They are registered when the test assembly loads, before any test
-    /// method names a model type.
+    /// System.Windows.Window and WindowState, property items (017) Data.IValueConverter, the table
+    /// editor view models (088) the assembly attribute ThemeInfo, and EtherCAT slave slots (035)
+    /// PresentationCore's DragDropEffects, the motion commands (078) Input.Keyboard.Modifiers (no
+    /// key held), and the recorder model (069) Media.SolidColorBrush of Colors.White and
+    /// Input.CommandManager.InvalidateRequerySuggested, so those in in-memory assemblies let them
+    /// load. They are registered when the test assembly loads, before any test method names a
+    /// model type.
     /// </summary>
     static class WpfTypesUnderMono
     {
@@ -33,6 +34,15 @@ namespace SyreLio.Tests.Tools
                 converter.DefineMethod(name, MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot,
                     typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(System.Globalization.CultureInfo) });
             converter.CreateType();
+            var location = module.DefineEnum("System.Windows.ResourceDictionaryLocation", TypeAttributes.Public, typeof(int));
+            location.DefineLiteral("None", 0); location.DefineLiteral("SourceAssembly", 1); location.DefineLiteral("ExternalAssembly", 2);
+            var locationType = location.CreateType();
+            var themeInfo = module.DefineType("System.Windows.ThemeInfoAttribute", TypeAttributes.Public | TypeAttributes.Sealed, typeof(Attribute));
+            var il = themeInfo.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { locationType, locationType }).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, typeof(Attribute).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null));
+            il.Emit(OpCodes.Ret);
+            themeInfo.CreateType();
             _framework = builder;
             var core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
             var coreModule = core.DefineDynamicModule("PresentationCore");
@@ -42,7 +52,7 @@ namespace SyreLio.Tests.Tools
             var keyboard = coreModule.DefineType("System.Windows.Input.Keyboard", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
             var modifierKeys = typeof(System.Windows.Input.ModifierKeys);
             var getModifiers = keyboard.DefineMethod("get_Modifiers", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, modifierKeys, Type.EmptyTypes);
-            var il = getModifiers.GetILGenerator();
+            il = getModifiers.GetILGenerator();
             il.Emit(OpCodes.Ldc_I4_0);
             il.Emit(OpCodes.Ret);
             keyboard.DefineProperty("Modifiers", PropertyAttributes.None, modifierKeys, null).SetGetMethod(getModifiers);
