@@ -62,14 +62,14 @@ namespace SyreLio.GmasConfigurator.Commands
         /// </returns>
         public bool CanExecute(object parameter)
         {
-            // Enabled only for a GmasTarget node whose parent GMAS node exists and is not
+            // Enabled only for a network drive node whose parent GMAS node exists and is not
             // connected.
             var node = parameter as WorkspaceTreeNodeModel;
             if (node == null)
             {
                 return false;
             }
-            if (node.NodeType != TreeNodeType.GmasTarget)
+            if (node.NodeType != TreeNodeType.EtherCATNetworkDrive)
             {
                 return false;
             }
@@ -444,8 +444,8 @@ namespace SyreLio.GmasConfigurator.Commands
                         continue;
                     }
 
-                    // True only when the selected target is a CAN axis.
-                    bool isNewTarget = toolModel.SelectedTarget.TargetType == TargetType.GMAS_CAN_AXIS;
+                    // True only when the selected target is a group.
+                    bool isNewTarget = toolModel.SelectedTarget.TargetType == TargetType.Group;
 
                     var val = toolModel.GmasTarget.GetBestParameterValue(
                         toolModel.SelectedTarget.Name,

@@ -23,6 +23,7 @@ using System.Windows;
 using System.Windows.Input;
 using Common.Logging;
 using DraleLix.Common.EASComponents.Personality;
+using TragetViewModel = SyreLio.GmasConfigurator.Model.TragetViewModel;
 
 
 namespace SyreLio.GmasConfigurator.Commands
@@ -46,7 +47,7 @@ namespace SyreLio.GmasConfigurator.Commands
         private GmasConfiguratorToolModel _toolModel;
         private GmasConfiguratorPageVM _page;
         /// <summary>
-        /// Enabled only for a product node whose parent GMAS node exists and is not connected.
+        /// Enabled only for a network drive node whose parent GMAS node exists and is not connected.
         /// </summary>
         public bool CanExecute(object parameter)
         {            
@@ -55,7 +56,7 @@ namespace SyreLio.GmasConfigurator.Commands
             {
                 return false;
             }
-            if (node.NodeType != Core.UI.Tree.TreeNodeType.ProductNode)
+            if (node.NodeType != Core.UI.Tree.TreeNodeType.EtherCATNetworkDrive)
             {
                 return false;
             }
@@ -196,7 +197,7 @@ namespace SyreLio.GmasConfigurator.Commands
                         Log.Error("No in GmasPersonality parameters-" + pair.Key);
                         continue;
                     }
-                    parameterType = ParametersGroupType.PersonalityParam;
+                    parameterType = ParametersGroupType.GmasPersonality;
                 }
 
                 var error = new GMAS_ERROR();
@@ -362,8 +363,8 @@ namespace SyreLio.GmasConfigurator.Commands
                     }
                 }
 
-                // The ring-to-motor flag is set only when the selected target is a CAN_MCB.
-                bool isSetRingToMotor = toolModel.SelectedTarget.TargetType == Target.Model.TargetType.CAN_MCB;
+                // Read as a group only when the selected target is a group.
+                bool isSetRingToMotor = toolModel.SelectedTarget.TargetType == Target.Model.TargetType.Group;
 
                 object obj = toolModel.GmasTarget.GetBestParameterValue(toolModel.SelectedTarget.Name, param, isSetRingToMotor);
 

@@ -64,9 +64,9 @@ namespace SyreLio.GmasConfigurator.Commands
             {
                     Communication.GMAS.GMAS_ERROR mErr = new Communication.GMAS.GMAS_ERROR();
                     COMMAND_RESULT res = maestroCom.LoadParametersBase(ref mErr);
-                    // Only ERR_FIRST leads to a dialog. If the error ID cannot be mapped, the
-                    // failure is not reported.
-                    if (res == COMMAND_RESULT.ERR_FIRST)
+                    // Only an error the controller returned leads to a dialog. If the error ID
+                    // cannot be mapped, the failure is not reported.
+                    if (res == COMMAND_RESULT.OBJECT_RETURNED_ERROR)
                     {
                         DeviceErrorMessage message;
                         bool isSucceeded = DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(mErr.errorID, param.GmasTarget.Version, out message);
@@ -79,8 +79,8 @@ namespace SyreLio.GmasConfigurator.Commands
 
                     // The reset and refresh run even after a failed load, so pending edits are
                     // discarded either way.
-                    _toolModel.ResetParams();
-                    _toolModel.RefreshPageModelsStates(UpdateSource.FromAllPages);
+                    param.ResetParams();
+                    param.RefreshPageModelsStates(UpdateSource.FromAllPages);
 
             }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Common.Logging;
 using SyreLio.Communication.GMAS;
-using SyreLio.Communication.GMAS.GMASMessages;
 using SyreLio.Core.Base.Strings;
 using SyreLio.GmasConfigurator.ViewModel;
 using SyreLio.Target.Model.TargetDevices;
@@ -71,7 +70,7 @@ namespace SyreLio.GmasConfigurator.Commands
                 string currParam = paramNames[i];
                 // With the PI_MANAGER2 feature, USER_UNITS_KINEMATICS is looked up, read and
                 // stored under USER_UNITS_VELOCITY instead.
-                if (currParam.Equals("USER_UNITS_KINEMATICS") && _toolModel.GmasTarget.IsContainsFeature(Strings.NotationConventions.MaestroFeatureVersion_PI_MANAGER2)) currParam = "USER_UNITS_VELOCITY";
+                if (currParam.Equals("USER_UNITS_KINEMATICS") && _toolModel.GmasTarget.IsContainsFeature(NotationConventions.MaestroFeatureVersion_PI_MANAGER2)) currParam = "USER_UNITS_VELOCITY";
                 object prevValue = null;
                 // A pending edit for this group is shown instead of reading the device.
                 if (_toolModel.ChangedParams.GetValueByFullName(groupName, currParam, ref prevValue))
@@ -106,8 +105,8 @@ namespace SyreLio.GmasConfigurator.Commands
                         Log.Error("No in GmasPersonality parameters-" + currParam);
                         continue;
                     }
-                    // Only EASComDevice targets are read little-endian.
-                    bool isLittleEndian = (_toolModel.SelectedTarget.TargetType == SyreLio.Target.Model.TargetType.EASComDevice) ;
+                    // A group target is read as a group.
+                    bool isLittleEndian = (_toolModel.SelectedTarget.TargetType == SyreLio.Target.Model.TargetType.Group) ;
                     object value = maestroTarget.GetBestParameterValue(groupName, currMaestroParameter, isLittleEndian);
                     // A null result leaves the field's value and background untouched.
                     if (value == null)

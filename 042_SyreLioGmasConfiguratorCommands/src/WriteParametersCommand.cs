@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Common.Logging;
 using SyreLio.Communication.Base;
 using SyreLio.Controls.Model;
-using SyreLio.Controls.Model.Controls;
 using SyreLio.ErrorProcessing;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.GmasConfigurator.Commands.Properties;

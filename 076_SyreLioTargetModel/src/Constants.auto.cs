@@ -28,7 +28,11 @@ namespace SyreLio.Target.Model
 		Global,
 		Axis,
 		Vector,
-		DriveObject
+		DriveObject,
+		// Where the controller configurator found a parameter: the target's extra parameters
+		// or the controller personality.
+		ExtraParameters,
+		GmasPersonality
 	}
 
 	/// <summary>

@@ -174,6 +174,61 @@ namespace DraleLix.GMAS.MMCLibDotNET
         {
             LastCommand = command;
         }
+
+        private Dictionary<long, double> _flashGlobals;
+        private Dictionary<long, uint> _flashGlobalBools;
+        private Dictionary<string, AxisRecord> _flashAxes;
+
+        /// <summary>Keeps the parameters as they are now, as the controller's flash does.</summary>
+        public void SaveToFlash()
+        {
+            lock (Sync)
+            {
+                _flashGlobals = new Dictionary<long, double>(GlobalParameters);
+                _flashGlobalBools = new Dictionary<long, uint>(GlobalBoolParameters);
+                _flashAxes = new Dictionary<string, AxisRecord>(StringComparer.OrdinalIgnoreCase);
+                foreach (var axis in AxesByName.Values)
+                {
+                    var saved = new AxisRecord { Name = axis.Name };
+                    Replace(saved.Parameters, axis.Parameters);
+                    Replace(saved.BoolParameters, axis.BoolParameters);
+                    _flashAxes.Add(axis.Name, saved);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Puts back the parameters last saved to flash; an axis that had none saved loses its
+        /// own. With nothing saved yet, the parameters stay as they are.
+        /// </summary>
+        public void LoadFromFlash()
+        {
+            lock (Sync)
+            {
+                if (_flashGlobals == null)
+                {
+                    return;
+                }
+                Replace(GlobalParameters, _flashGlobals);
+                Replace(GlobalBoolParameters, _flashGlobalBools);
+                foreach (var axis in AxesByName.Values)
+                {
+                    AxisRecord saved;
+                    _flashAxes.TryGetValue(axis.Name, out saved);
+                    Replace(axis.Parameters, saved != null ? saved.Parameters : new Dictionary<long, double>());
+                    Replace(axis.BoolParameters, saved != null ? saved.BoolParameters : new Dictionary<long, int>());
+                }
+            }
+        }
+
+        private static void Replace<T>(Dictionary<long, T> target, Dictionary<long, T> source)
+        {
+            target.Clear();
+            foreach (var pair in source)
+            {
+                target.Add(pair.Key, pair.Value);
+            }
+        }
     }
 
     /// <summary>Open connections: a handle stands for one in-memory controller.</summary>

@@ -307,12 +307,16 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         public static void LoadParams(int handle)
         {
-            Ctl(handle).Log("LoadParams");
+            var c = Ctl(handle);
+            c.Log("LoadParams");
+            c.LoadFromFlash();
         }
 
         public static void SaveParams(int handle)
         {
-            Ctl(handle).Log("SaveParams");
+            var c = Ctl(handle);
+            c.Log("SaveParams");
+            c.SaveToFlash();
         }
 
         #endregion
