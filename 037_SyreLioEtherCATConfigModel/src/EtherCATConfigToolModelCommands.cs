@@ -436,6 +436,7 @@ namespace SyreLio.EtherCATConfig.Model
         public void InvokeDeleteAllInitUserCommandEvent()
         {
             Raise(DeleteAllInitUserCommandEvent, EventArgs.Empty);
+            OnUserCommandCollectionChanged();
         }
 
         public void InvokeApplyInitUserCommandEvent()

@@ -78,12 +78,6 @@ namespace SyreLio.EtherCATConfig.Model
         /// <summary>The page shown.</summary>
         public EtherCATConfigPageModelID SelectIndexPageID { get; set; }
 
-        /// <summary>Whether the start-up commands page is shown (the ribbon's commands for it apply).</summary>
-        public bool IsInitCommandSelection { get; set; }
-
-        /// <summary>Whether the FMMU page is shown (the ribbon's commands for it apply).</summary>
-        public bool IsFmmuCommandSelection { get; set; }
-
         /// <summary>Whether the controller's image lists features, so that process image values are read the new way.</summary>
         public bool GmasImageNew { get; set; }
 
@@ -171,6 +165,10 @@ namespace SyreLio.EtherCATConfig.Model
         {
             var handler = InitialinitCommandsEvent;
             if (handler != null) handler(this, e);
+            if (e != null && e.SlaveConfig != null && e.SlaveConfig == SelectedSlaveConfig)
+            {
+                OnUserCommandCollectionChanged();
+            }
         }
 
         public void InvokeQuickSettingsSelectedDeviceTypeEvent(EventArgs e)

@@ -354,6 +354,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
             {
                 OnActiveProjectChanged();
             }
+            FireProgrammingModelEvent(ProgrammingModelEventType.ProjectCreated, project);
         }
 
         /// <summary>
@@ -428,6 +429,10 @@ namespace SyreLio.GmasIEC61131Programming.Model
             if (wasActive)
             {
                 OnActiveProjectChanged();
+            }
+            if (Projects.Count == 0)
+            {
+                FireProgrammingModelEvent(ProgrammingModelEventType.LastProjectRemoved);
             }
         }
 
@@ -1037,6 +1042,14 @@ namespace SyreLio.GmasIEC61131Programming.Model
         public void FireChangeContext(object context)
         {
             FireProgrammingModelEvent(ProgrammingModelEventType.Context, context);
+        }
+
+        /// <summary>
+        /// Asks the editor showing the context (a program) to refresh its editor context.
+        /// </summary>
+        public void FireUpdateEditorContext(object context)
+        {
+            FireProgrammingModelEvent(ProgrammingModelEventType.UpdateEditorContext, context);
         }
 
         public void FireFindText(string text)

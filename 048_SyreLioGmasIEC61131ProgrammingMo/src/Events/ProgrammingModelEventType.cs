@@ -164,6 +164,14 @@ namespace SyreLio.GmasIEC61131Programming.Model.Events
         /// <summary>
         /// A breakpoint of the project was set or removed.
         /// </summary>
-        BreakpointChanged
+        BreakpointChanged,
+        /// <summary>
+        /// A project was added to the projects list.
+        /// </summary>
+        ProjectCreated,
+        /// <summary>
+        /// The last project was removed from the projects list.
+        /// </summary>
+        LastProjectRemoved
     }
 }

@@ -105,7 +105,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands
             return result;
         }
 
-        public static object AddString(string text, object parameter)
+        public static object[] AddString(string text, object parameter)
         {
             return AddObject(text, parameter);
         }

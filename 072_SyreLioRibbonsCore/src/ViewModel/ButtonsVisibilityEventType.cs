@@ -23,5 +23,11 @@ namespace SyreLio.Ribbons.Core.ViewModel
         NoGoldHostConnected,
         AtLeastOneNgSuitableForDlFwConnected,
         NoNgSuitableForDlFwConnected,
+        // Raised on every connect and disconnect (not only the first and the last) of a Gold
+        // drive on a controller's EtherCAT network and of a SimplIQ drive connected directly.
+        GoldConnectedEcat,
+        GoldDisconnectedEcat,
+        SimpliqConnectedUsb,
+        SimpliqDisconnectedUsb,
     }
 }

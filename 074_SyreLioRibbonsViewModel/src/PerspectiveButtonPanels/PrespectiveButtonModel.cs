@@ -16,6 +16,7 @@ using SyreLio.Tools.Model;
 using System.Resources;
 
 using Res = SyreLio.Tools.Model.Properties.Resources;
+using Toolset = SyreLio.Activity.Model.Toolset;
 using GalaSoft.MvvmLight.Command;
 using System.Windows.Input;
 using System.Windows;

@@ -8,12 +8,8 @@ using SyreLio.Tuner.Command;
 using SyreLio.ApplicationTools.ViewModel.Commands;
 using SyreLio.Controller.Action;
 using SyreLio.Ribbons.Core.ViewModel;
-using SyreLio.Ribbons.Core.ViewModel.RibbonCommands;
 using SyreLio.ApplicationTools.ViewModel.OutputCompare;
 using SyreLio.ApplicationTools.ViewModel.CoggingCompensation;
-using SyreLio.Tuner.ViewModel.Commands;
-using SyreLio.Ribbons.Core.ViewModel.Commands;
-using SyreLio.Ribbons.Core.Model.RibbonModels;
 using SyreLio.Tuner.Model;
 using SyreLio.Controller.Command;
 using SyreLio.Tools.Action.ParameterExplorer;
@@ -164,7 +160,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         private void ForceUploadExec()
         {
-            Tuner.Command.ForceUploadCommand cmd = new Tuner.Command.ForceUploadCommand();
+            SyreLio.Tuner.Command.ForceUploadCommand cmd = new SyreLio.Tuner.Command.ForceUploadCommand();
             // Throws if no tool model is assigned; the button visibility and binding are expected
             // to prevent that.
             cmd.Execute(_toolModel);
@@ -193,7 +189,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         private void ResetExec()
         {
-            Tuner.Command.ResetCommand cmd = new Tuner.Command.ResetCommand();
+            SyreLio.Tuner.Command.ResetCommand cmd = new SyreLio.Tuner.Command.ResetCommand();
             cmd.Execute(_toolModel);
         }
 

@@ -388,9 +388,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             // Reapplies only when the plot type or chart flag differs, so a repeated click does
             // not rebuild the plot list. The open-loop response is shown on the Nichols chart, so
             // BodeChart is cleared.
-            if (_toolModel.PlotType != VelocityPositionPlotType.PositionOpenLoopResponse || _toolModel.BodeChart == true)
+            if (_toolModel.PlotType != VelocityPositionPlotType.Position || _toolModel.BodeChart == true)
             {
-                _toolModel.PlotType = VelocityPositionPlotType.PositionOpenLoopResponse;
+                _toolModel.PlotType = VelocityPositionPlotType.Position;
                 _toolModel.BodeChart = false;
                 ApplyPlot();
             }
@@ -408,9 +408,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         {
             // The mirror of the PO command: the closed-loop response always uses the Bode chart,
             // so BodeChart is set. The plot is rebuilt only when either value actually differs.
-            if (_toolModel.PlotType != VelocityPositionPlotType.PositionCloseLoopResponse || _toolModel.BodeChart == false)
+            if (_toolModel.PlotType != VelocityPositionPlotType.BodeAndPhase || _toolModel.BodeChart == false)
             {
-                _toolModel.PlotType = VelocityPositionPlotType.PositionCloseLoopResponse;
+                _toolModel.PlotType = VelocityPositionPlotType.BodeAndPhase;
                 _toolModel.BodeChart = true;
                 ApplyPlot();
             }
@@ -529,7 +529,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             PlantsControlVM.SelectedPlantChangedEvent += PlantControl_SelectedPlantChanged;
             // The ribbon starts in identification mode. ApplyExperimentType switches the plant
             // type once the settings are known.
-            PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.VelocityComponent;
+            PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.Velocity;
 
             ExperimentStartText = Resources.ExperimentStartButtonText;
             ExperimentStartToolTipText = Resources.ExperimentStartButtonToolTip;
@@ -699,15 +699,15 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             // falls back to the velocity component and the Identify captions.
             ApplyPlot();
 
-            if (this._toolModel.AutomatedIdentificationSettings.ExperimentType == ExperimentType.Verification)
+            if (this._toolModel.AutomatedIdentificationSettings.ExperimentType == ExperimentType.ClosedLoopBodeVerification)
             {
-                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.FullSystem;
+                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.PositionVerification;
                 SingleExperimentText = Resources.Verify;
                 SingleExperimentTooltip = Resources.VerifyTooltip;
             }
             else
             {
-                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.VelocityComponent;
+                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.Velocity;
                 SingleExperimentText = Resources.Identify;
                 SingleExperimentTooltip = Resources.IdentifyTooltip;
             }
@@ -810,20 +810,20 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             // Verification offers four position plots in a fixed order. That order must match the
             // indices in GetSelectedIndexByPlotType, for example PositionCloseLoopResponse is at
             // index 2. Identification offers only VelocityIdentification, on the Bode chart.
-            if (this._toolModel.AutomatedIdentificationSettings.ExperimentType == ExperimentType.Verification)
+            if (this._toolModel.AutomatedIdentificationSettings.ExperimentType == ExperimentType.ClosedLoopBodeVerification)
             {
                 // The Bode and Nichols toggles mirror the tool's BodeChart flag, so exactly one of
                 // them is set.
                 BodeSelected = this._toolModel.BodeChart;
                 NicholsSelected = !this._toolModel.BodeChart;
-                var values = new[] { VelocityPositionPlotType.PositionOpenLoopResponse, VelocityPositionPlotType.PositionOpenLoopIdentification, VelocityPositionPlotType.PositionCloseLoopResponse, VelocityPositionPlotType.PositionCloseLoopIdentification };
+                var values = new[] { VelocityPositionPlotType.Position, VelocityPositionPlotType.PrimaryLoop, VelocityPositionPlotType.BodeAndPhase, VelocityPositionPlotType.BodeAndPhase_FreqLoop };
                 var index = this.GetSelectedIndexByPlotType(this._toolModel.PlotType);
                 this.SetupList(values, Resources.ResourceManager, index);
             }
             else
             {
                 BodeSelected = true;
-                var values = new[] { VelocityPositionPlotType.VelocityIdentification };
+                var values = new[] { VelocityPositionPlotType.VelocityPlant };
                 this.SetupList(values, Resources.ResourceManager);
             }
 
@@ -854,7 +854,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             // Only the open-loop plots allow choosing Nichols. Every other plot forces Bode and
             // locks the toggles.
-            if (plotType != VelocityPositionPlotType.PositionOpenLoopResponse && plotType != VelocityPositionPlotType.PositionOpenLoopIdentification)
+            if (plotType != VelocityPositionPlotType.Position && plotType != VelocityPositionPlotType.PrimaryLoop)
             {
                 BodeSelected = true;
                 BodeNicholsEnabled = false;
@@ -905,13 +905,13 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         {
             switch (plotType)
             {
-                case VelocityPositionPlotType.PositionOpenLoopResponse:
+                case VelocityPositionPlotType.Position:
                     return 0;
-                case VelocityPositionPlotType.PositionOpenLoopIdentification:
+                case VelocityPositionPlotType.PrimaryLoop:
                     return 1;
-                case VelocityPositionPlotType.PositionCloseLoopResponse:
+                case VelocityPositionPlotType.BodeAndPhase:
                     return 2;
-                case VelocityPositionPlotType.PositionCloseLoopIdentification:
+                case VelocityPositionPlotType.BodeAndPhase_FreqLoop:
                     return 3;
                 // An unknown plot type falls back to index 2, which is PositionCloseLoopResponse
                 // in the verification list.

@@ -14,7 +14,6 @@ using SyreLio.Core.Base.Prism;
 using SyreLio.Tools.Model;
 using SyreLio.Workspace.Model;
 using GalaSoft.MvvmLight.Command;
-using SyreLio.Core.UI.Graphics;
 using SyreLio.Ribbons.ViewModel.Properties;
 using SyreLio.Core.Programs;
 using SyreLio.Target.Model;
@@ -735,13 +734,13 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         /// <summary>
         /// May be raised off the UI thread, so the bound text properties are set through
-        /// DispatchService. Any state other than Debugging restores the default start text.
+        /// DispatchService. Any state other than StopOnBreakpoint restores the default start text.
         /// </summary>
         void DebugSM_OnStateChanged(DebugStates oldState, DebugStates newState, string name)
         {
             DispatchService.Invoke(() =>
             {
-                if (newState == DebugStates.Debugging)
+                if (newState == DebugStates.StopOnBreakpoint)
                 {
                     StartDebuggingText = Resources.DriveProgrammingRibbon_startDebuggingButtonContinueText;
                     StartDebuggingToolTipText =

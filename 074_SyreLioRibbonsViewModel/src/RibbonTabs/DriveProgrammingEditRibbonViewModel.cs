@@ -7,7 +7,6 @@ using SyreLio.DriveProgramming.Command;
 using SyreLio.DriveProgramming.Model;
 using SyreLio.DriveProgramming.Model.Interface;
 using SyreLio.Ribbons.Core.ViewModel;
-using SyreLio.Target.EventsWrapping;
 using SyreLio.Target.Model;
 using SyreLio.Tools.Model;
 using GalaSoft.MvvmLight.Command;

@@ -314,7 +314,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 // For Independent tables, Deactivate All is enabled only while some table is
                 // active. For every other type it stays enabled, just as
                 // DeactivateCommandCanExecute always allows it for Associated sheets.
-                if (_toolModel.Model.CurrentSheetModel.TableType == TableTypes.Independent)
+                if (_toolModel.Model.CurrentSheetModel.TableType == TableTypes.DriveECAM)
                 {
                     DeactivateAllButtonIsEnabled = _toolModel.Model.CurrentSheetModel.IsOneOfTheTablesActive;
                 }
@@ -360,7 +360,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     // On an active-table change, the table buttons are rebound to the commands of
                     // the current sheet. Each setter raises PropertyChanged, so the bound buttons
                     // pick up the new sheet's commands.
-                    case ECAMGuiEventTypes.NotifyActiveTableChange:
+                    case ECAMGuiEventTypes.CurrentSheetModelChanged:
                         if ((this._toolModel != null) && (this._toolModel.Model != null) && (this._toolModel.Model.CurrentSheetModel != null))
                         {
                             this.TableManagementButtonsIsEnabled = true;
@@ -522,7 +522,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             {
                 return false;
             }
-            if (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.Associated)
+            if (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.GmasECAM)
             {
                 if (this._toolModel.Model.CurrentSheetModel.CommonTablePoints == true)
                 {
@@ -578,7 +578,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             {
                 return false;
             }
-            if (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.Associated)
+            if (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.GmasECAM)
             {
                 if (!this._toolModel.Model.CurrentSheetModel.Tables.Any(t => t.IsECAMActive == false))
                 {
@@ -611,7 +611,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             {
                 return false;
             }
-            if (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.Associated)
+            if (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.GmasECAM)
             {
                 return true;
             }
@@ -634,7 +634,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         {
             get
             {
-                if ((this._toolModel != null) && (this._toolModel.Model != null) && (this._toolModel.Model.CurrentSheetModel != null) && (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.Independent))
+                if ((this._toolModel != null) && (this._toolModel.Model != null) && (this._toolModel.Model.CurrentSheetModel != null) && (this._toolModel.Model.CurrentSheetModel.TableType == TableTypes.DriveECAM))
                 {
                     return "EASII_Infrastructure_Ribbon_DriveECAMTableEditorTab";
                 }

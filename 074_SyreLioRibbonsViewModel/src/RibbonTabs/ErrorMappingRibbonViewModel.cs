@@ -742,7 +742,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     // A one-dimensional GMAS table has nothing to transpose or widen, so Add
                     // Column and Transpose are disabled. Every other dimension and every non-GMAS
                     // model enables them.
-                    if (tableDimesions == DimensionEnum.ONE && tableDimesions != null)
+                    if (tableDimesions == DimensionEnum.D1 && tableDimesions != null)
                     {
                         TableAddColumnAndTransposeIsEnabled = false;
                     }
@@ -962,12 +962,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     // Set before and cleared after the property changes, inside the same UI-thread
                     // call, so only commands fired by these assignments are ignored.
                     _changedEnableDisable = true;
-                    if (_currentDeviceEditingModel.IsEnableAll == GmasEnableEnum.EnableAll)
+                    if (_currentDeviceEditingModel.IsEnableAll == GmasEnableEnum.ActivateAll)
                     {
                         IsDeviceActivate = true;
                         IsDeviceDeactivate = false;
                     }
-                    else if (_currentDeviceEditingModel.IsEnableAll == GmasEnableEnum.DisableAll)
+                    else if (_currentDeviceEditingModel.IsEnableAll == GmasEnableEnum.DeactivateAll)
                     {
                         IsDeviceActivate = false;
                         IsDeviceDeactivate = true;

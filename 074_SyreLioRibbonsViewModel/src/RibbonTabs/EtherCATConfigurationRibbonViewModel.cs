@@ -10,12 +10,10 @@ using SyreLio.EtherCATConfig.Command;
 using SyreLio.EtherCATConfig.Command.MenuCommands;
 using SyreLio.Controller.Command;
 using System.IO;
-using SyreLio.Ribbons.Core.Messengers;
 using SyreLio.Core.Model;
 using SyreLio.EtherCATConfig.Command.InitCommands;
 using SyreLio.Ribbons.ViewModel.Properties;
 using SyreLio.EtherCATConfig.Command.Fmmu;
-using SyreLio.EtherCATConfig.Command.BackupRestore;
 namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 {
     /// <summary>
@@ -549,7 +547,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         private void SubscribeToolModelEvents()
         {
-            _etherCatToolModel.OnlineMasterChanged += new EventHandler<EventArgs>(etherCATToolModel_OnlineMasterChanged);
+            _etherCatToolModel.OnlineMasterChanged += new EventHandler(etherCATToolModel_OnlineMasterChanged);
             _etherCatToolModel.HasInitCommandSelectionChangedEvent += new EventHandler(etherCATToolModel_HasInitCommandSelectionChangedEvent);
             _etherCatToolModel.InitCommandSelectionChangedEvent += new EventHandler(etherCATToolModel_InitCommandSelectionChangedEvent);
             _etherCatToolModel.UserCommandCollectionChanged += new EventHandler(etherCATToolModel_UserCommandCollectionChanged);
@@ -563,7 +561,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         /// </summary>
         private void UnsubscribeToolModelEvents()
         {
-            _etherCatToolModel.OnlineMasterChanged -= new EventHandler<EventArgs>(etherCATToolModel_OnlineMasterChanged);
+            _etherCatToolModel.OnlineMasterChanged -= new EventHandler(etherCATToolModel_OnlineMasterChanged);
             _etherCatToolModel.HasInitCommandSelectionChangedEvent -= new EventHandler(etherCATToolModel_HasInitCommandSelectionChangedEvent);
             _etherCatToolModel.InitCommandSelectionChangedEvent -= new EventHandler(etherCATToolModel_InitCommandSelectionChangedEvent);
             _etherCatToolModel.UserCommandCollectionChanged -= new EventHandler(etherCATToolModel_UserCommandCollectionChanged);

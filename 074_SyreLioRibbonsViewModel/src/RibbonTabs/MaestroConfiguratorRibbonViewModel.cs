@@ -263,18 +263,18 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 // set; other targets only refresh the import source list.
                 if (data.TargetModel.Equals(_toolModel.GmasTarget))
                 {
-                    // RecordsInitialized enables the buttons as Connected does, so they also come
+                    // TargetInitializationCompleted enables the buttons as Connect does, so they also come
                     // on once the records are loaded.
-                    if (data.CommunicationEventType == CommunicationEventType.Connected || data.CommunicationEventType == CommunicationEventType.RecordsInitialized)
+                    if (data.CommunicationEventType == CommunicationEventType.Connect || data.CommunicationEventType == CommunicationEventType.TargetInitializationCompleted)
                     {
                         SetButton(true);
                     }
-                    else if (data.CommunicationEventType == CommunicationEventType.Disconnected)
+                    else if (data.CommunicationEventType == CommunicationEventType.Disconnect)
                     {
                         SetButton(false);
                     }
                 }
-                else if (data.TargetModel.TargetType == TargetType.Gmas || data.TargetModel.TargetType == TargetType.Drive)
+                else if (data.TargetModel.TargetType == TargetType.GMAS || data.TargetModel.TargetType == TargetType.DriveNG)
                 {
                     InitComboBox();
                 }
@@ -293,8 +293,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             if (enable)
             {
                 // Apply to axis, apply all to axis and per-axis reset only make sense on a
-                // velocity or position loop controller target.
-                if (ToolModel.SelectedTarget.TargetType == TargetType.VelocityLoopController || ToolModel.SelectedTarget.TargetType == TargetType.PositionLoopController)
+                // controller axis target (a Gold or SimplIQ drive of its network).
+                if (ToolModel.SelectedTarget.TargetType == TargetType.DriveNGGMASNetwork || ToolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork)
                 {
                     // A direct cast: a CurrentPage of another type throws, and a null page leaves
                     // ApplyToAxisIsEnabled false.
@@ -318,7 +318,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     ApplyAllToAxisIsEnabled = false;
                     // Off a loop controller, axis reset stays enabled only for a target group;
                     // this overrides the value set at the top of the method.
-                    ResetAxisIsEnabled = ToolModel.SelectedTarget.TargetType == TargetType.TargetGroup; 
+                    ResetAxisIsEnabled = ToolModel.SelectedTarget.TargetType == TargetType.Group; 
                 }
             }
             else
@@ -394,7 +394,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 }
                 if (ToolModel.SelectedTarget != null && ToolModel.SelectedTarget.Connected)
                 {
-                    if (ToolModel.SelectedTarget.TargetType == TargetType.VelocityLoopController || ToolModel.SelectedTarget.TargetType == TargetType.PositionLoopController)
+                    if (ToolModel.SelectedTarget.TargetType == TargetType.DriveNGGMASNetwork || ToolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQGMASNetwork)
                     {
                         ApplyToAxisIsEnabled = true;
                     }
@@ -533,12 +533,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     var page = _toolModel.CurrentGmasConfiguratorPage as AxisFeedbackPageModel;
                     if (page != null)
                     {
-                        page.PositionUnitsIndex = SourceDrive.DisplayUnitsModel.PositionUnits;
+                        page.PositionUnitsIndex = (GmasConfigurator.Model.PositionDisplayUnits)SourceDrive.DisplayUnitsModel.PositionUnits;
                         // A factor below 1 is stored as 1, so the imported ratio is never less
                         // than 1. For example, a drive factor of 0 or 0.5 becomes 1, and a factor
                         // of 2.5 stays 2.5.
                         page.PositionUnitsRatio = SourceDrive.DisplayUnitsModel.PositionUnitsFactor < 1 ? 1 : SourceDrive.DisplayUnitsModel.PositionUnitsFactor;
-                        page.VelocityUnitsIndex = SourceDrive.DisplayUnitsModel.VelocityUnits;
+                        page.VelocityUnitsIndex = (GmasConfigurator.Model.VelocityDisplayUnits)SourceDrive.DisplayUnitsModel.VelocityUnits;
                         page.VelocityUnitsRatio = SourceDrive.DisplayUnitsModel.VelocityUnitsFactor < 1 ? 1 : SourceDrive.DisplayUnitsModel.VelocityUnitsFactor;
                     }
                 }
@@ -549,9 +549,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     var page = _toolModel.CurrentGmasConfiguratorPage as GroupUnitsPageModel;
                     if (page != null)
                     {
-                        page.PositionUnitsIndex = SourceDrive.DisplayUnitsModel.PositionUnits;
+                        page.PositionUnitsIndex = (GmasConfigurator.Model.PositionDisplayUnits)SourceDrive.DisplayUnitsModel.PositionUnits;
                         page.PositionUnitsRatio = SourceDrive.DisplayUnitsModel.PositionUnitsFactor < 1 ? 1 : SourceDrive.DisplayUnitsModel.PositionUnitsFactor;
-                        page.VelocityUnitsIndex = SourceDrive.DisplayUnitsModel.VelocityUnits;
+                        page.VelocityUnitsIndex = (GmasConfigurator.Model.VelocityDisplayUnits)SourceDrive.DisplayUnitsModel.VelocityUnits;
                         page.VelocityUnitsRatio = SourceDrive.DisplayUnitsModel.VelocityUnitsFactor < 1 ? 1 : SourceDrive.DisplayUnitsModel.VelocityUnitsFactor;
                     }
                 }
@@ -620,7 +620,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                                 // A target group may have no changes under its own name while its
                                 // member axes do, so each axis in the group is checked against the
                                 // Axis Feedback page's parameter names.
-                                if (_toolModel != null && _toolModel.SelectedTarget != null && _toolModel.SelectedTarget.TargetType == TargetType.TargetGroup)
+                                if (_toolModel != null && _toolModel.SelectedTarget != null && _toolModel.SelectedTarget.TargetType == TargetType.Group)
                                 {
                                     var names = _toolModel.GetAxisInGroup();
                                     foreach (var name in names)

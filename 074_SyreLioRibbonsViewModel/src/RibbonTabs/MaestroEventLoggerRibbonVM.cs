@@ -25,7 +25,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
 		#region IToolRibbonTab
 
-		public Tools.Model.IToolModel ToolModel
+		public global::SyreLio.Tools.Model.IToolModel ToolModel
 		{
 			get { return _gmasEventLoggerToolModel; }
 			set

@@ -5,8 +5,6 @@ using SyreLio.GmasIEC61131Programming.Helper.Tools;
 using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming;
 using System.Collections.Generic;
-using SyreLio.Workspace.Model.Models;
-using SyreLio.Main.Repository;
 
 namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 {
@@ -46,7 +44,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         #region IToolRibbonTab
 
-        public Tools.Model.IToolModel ToolModel
+        public global::SyreLio.Tools.Model.IToolModel ToolModel
         {
             get { return toolModel; }
             set

@@ -6,7 +6,6 @@ using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming;
-using SyreLio.Main.Repository;
 
 namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 {
@@ -52,7 +51,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 		/// <summary>
 		/// Gets or sets the tool model.
 		/// </summary>
-		public Tools.Model.IToolModel ToolModel
+		public global::SyreLio.Tools.Model.IToolModel ToolModel
 		{
 			get { return toolModel; }
 			set

@@ -479,7 +479,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     selectedCount = _toolModel.ScriptModel.SelectedCommands.Count;
                     if (selectedCount > 0)
                     {
-                        foreach (var cmd in _toolModel.ScriptModel.SelectedCommands)
+                        foreach (ScriptCommand cmd in _toolModel.ScriptModel.SelectedCommands)
                         {
                             // IndexOf gives -1 for a selected command that is not in CommandList,
                             // and that -1 would sort first.
@@ -557,7 +557,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     // Stop is also offered for a paused script on this tool's device, because a
                     // paused state is not counted as running.
                     _toolModel.StopButtonEnabled = haveRunningScriptThisTool ||
-                                                   (_toolModel.SelectedGmasTarget == _toolModel.RuntimeModel.SelectedGmasTarget && state == GmasScriptRunningState.Paused && _toolModel.HaveScript);
+                                                   (_toolModel.SelectedGmasTarget == _toolModel.RuntimeModel.SelectedGmasTarget && state == GmasScriptRunningState.Pause && _toolModel.HaveScript);
 
                     _toolModel.PauseButtonEnabled = haveRunningScriptThisTool && _toolModel.HaveScript;
 
@@ -573,7 +573,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     // this tool's device it is also blocked while the runtime is paused.
                     _toolModel.RunToCursorButtonEnabled = haveSelectedTarget && selectedCount == 1 && firstSelectedIndex > 0 && canLoadCommand != false &&
                                                           (_toolModel.SelectedGmasTarget != _toolModel.RuntimeModel.SelectedGmasTarget ||
-                                                          (_toolModel.SelectedGmasTarget == _toolModel.RuntimeModel.SelectedGmasTarget && state != GmasScriptRunningState.Paused)) && _toolModel.HaveScript;
+                                                          (_toolModel.SelectedGmasTarget == _toolModel.RuntimeModel.SelectedGmasTarget && state != GmasScriptRunningState.Pause)) && _toolModel.HaveScript;
 
                     // The Run group stays enabled while any of its three cursor or step buttons is
                     // enabled.
@@ -581,10 +581,10 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                         !_toolModel.RunToCursorButtonEnabled)
                         _toolModel.RunEnabled = false;
                     else _toolModel.RunEnabled = true;
-                    // The conditional operator binds looser than &&, so the value is Current only
+                    // The conditional operator binds looser than &&, so the value is IsRunning only
                     // when the runtime holds this same script model and is running.
                     _toolModel.IsRunCurrentTarget = (_toolModel.ScriptModel == _toolModel.RuntimeModel.ScriptModel) &&
-                                                    runningState ? IsRunningState.Current : IsRunningState.NotCurrent;
+                                                    runningState ? IsRunningState.IsRunning : IsRunningState.NotRunning;
                 }
             }
             });

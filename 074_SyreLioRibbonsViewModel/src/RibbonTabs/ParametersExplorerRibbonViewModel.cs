@@ -737,11 +737,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         {
             System.Windows.Application.Current.Dispatcher.Invoke(delegate
             {
-                if (type == SyreLio.Communication.Base.CommunicationEventType.CommunicationEstablished)
+                if (type == SyreLio.Communication.Base.CommunicationEventType.Connect)
                 {
                     EnabledByConnectedTarget(toolModel.SelectedTarget, true);
                 }
-                else if (type == SyreLio.Communication.Base.CommunicationEventType.ConnectionClosed)
+                else if (type == SyreLio.Communication.Base.CommunicationEventType.Disconnect)
                 {
                     EnabledByConnectedTarget(toolModel.SelectedTarget, false);
                 }

@@ -105,11 +105,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             {
                 if (isUpload)
                 {
-                    cmd.Execute(UploadDownloadWorkingMode.Gmas_Upload);
+                    cmd.Execute(UploadDownloadWorkingMode.UploadGmasParameters);
                 }
                 else
                 {
-                    cmd.Execute(UploadDownloadWorkingMode.Gmas_Download);
+                    cmd.Execute(UploadDownloadWorkingMode.DownloadGmasParameters);
                 }
             }
         }
@@ -143,7 +143,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 
                 // Both dialogs receive Gmas_Upload whatever isUpload is. The direction is carried
                 // only by which dialog command is looked up.
-                cmd.Execute(UploadDownloadWorkingMode.Gmas_Upload);
+                cmd.Execute(UploadDownloadWorkingMode.UploadGmasParameters);
             }
         }
 
@@ -164,16 +164,16 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 switch (param)
                 {
                     case EnumParametersButtons.UploadTextual:
-                        cmd.Execute(UploadDownloadWorkingMode.Gold_Upload_Textual);
+                        cmd.Execute(UploadDownloadWorkingMode.UploadDriveParametersTextualGold);
                         break;
                     case EnumParametersButtons.UploadBinary:
-                        cmd.Execute(UploadDownloadWorkingMode.Gold_Upload_Binary);
+                        cmd.Execute(UploadDownloadWorkingMode.UploadDriveParametersBinaryGold);
                         break;
                     case EnumParametersButtons.DownloadTextual:
-                        cmd.Execute(UploadDownloadWorkingMode.Gold_Download_Textual);
+                        cmd.Execute(UploadDownloadWorkingMode.DowloadDriveParametersTextualGold);
                         break;
                     case EnumParametersButtons.DownloadBinary:
-                        cmd.Execute(UploadDownloadWorkingMode.Gold_Download_Binary);
+                        cmd.Execute(UploadDownloadWorkingMode.DowloadDriveParametersBinaryGold);
                         break;
                 }
             }
@@ -195,16 +195,16 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 switch (param)
                 {
                     case EnumParametersButtons.UploadTextual:
-                        cmd.Execute(UploadDownloadWorkingMode.SimpleIQ_Upload_Textual);
+                        cmd.Execute(UploadDownloadWorkingMode.UploadDriveParametersTextualSimpliq);
                         break;
                     case EnumParametersButtons.UploadBinary:
-                        cmd.Execute(UploadDownloadWorkingMode.SimpleIQ_Upload_Binary);
+                        cmd.Execute(UploadDownloadWorkingMode.UploadDriveParametersBinarySimpliq);
                         break;
                     case EnumParametersButtons.DownloadTextual:
-                        cmd.Execute(UploadDownloadWorkingMode.SimpleIQ_Download_Textual);
+                        cmd.Execute(UploadDownloadWorkingMode.DowloadDriveParametersTextualSimpliq);
                         break;
                     case EnumParametersButtons.DownloadBinary:
-                        cmd.Execute(UploadDownloadWorkingMode.SimpleIQ_Download_Binary);
+                        cmd.Execute(UploadDownloadWorkingMode.DowloadDriveParametersBinarySmpliq);
                         break;
                 }
             }
@@ -337,35 +337,35 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 // Disable/Enable buttons by device family
                 switch (args.visibilityEventType)
                 {
-                    case ButtonsVisibilityEventType.FirstGmasConnected:
+                    case ButtonsVisibilityEventType.AtLeastOneGmasConnected:
                         GmasCanExecCommands(true);
                         break;
-                    case ButtonsVisibilityEventType.LastGmasDisconnected:
+                    case ButtonsVisibilityEventType.NoGmasConnected:
                         GmasCanExecCommands(false);
                         break;
-                    case ButtonsVisibilityEventType.FirstGoldConnected:
+                    case ButtonsVisibilityEventType.AtLeastOneNGConnected:
                         GoldCanExecCommands(true);
                         break;
-                    case ButtonsVisibilityEventType.LastGoldDisconnected:
+                    case ButtonsVisibilityEventType.NoNGConnected:
                         GoldCanExecCommands(false);
                         break;
 
-                    case ButtonsVisibilityEventType.FirstSimpliqHostConnected:
+                    case ButtonsVisibilityEventType.AtLeastOneSimpliqHostConnected:
                         SimpleIQHostCanExecCommands(true);
                         break;
-                    case ButtonsVisibilityEventType.LastSimpliqHostDisconnected:
+                    case ButtonsVisibilityEventType.NoSimpliqHostConnected:
                         SimpleIQHostCanExecCommands(false);
                         break;
-                    case ButtonsVisibilityEventType.FirstDGoldHostConnected:
+                    case ButtonsVisibilityEventType.AtLeastOneGoldHostConnected:
                         GoldHostCanExecCommands(true);
                         break;
-                    case ButtonsVisibilityEventType.LastDGoldHostDisconnected:
+                    case ButtonsVisibilityEventType.NoGoldHostConnected:
                         GoldHostCanExecCommands(false);
                         break;
-                    case ButtonsVisibilityEventType.FirstSimpliqConnected:
+                    case ButtonsVisibilityEventType.AtLeastOneSimpliqConnected:
                         SimpleIQCanExecCommands(true);
                         break;
-                    case ButtonsVisibilityEventType.LastSimpliqDisconnected:
+                    case ButtonsVisibilityEventType.NoSimpliqConnected:
                         SimpleIQCanExecCommands(false);
                         break;
 

@@ -108,7 +108,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             // Sheets can be created only while the simulation is stopped.
             if (_toolModel != null && _toolModel.PathSimulationViewModel != null && _toolModel.PathSimulationViewModel.RuntimeModel != null)
             {
-                if (_toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.Stop)
+                if (_toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.NotRunning)
                     return true;
             }
             return false;
@@ -486,7 +486,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             if (_toolModel != null
                 && _toolModel.PathSimulationViewModel != null
                 && _toolModel.PathSimulationViewModel.RuntimeModel != null
-                && _toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.Stop
+                && _toolModel.PathSimulationViewModel.RuntimeModel.IsRunning == IsRunningState.NotRunning
                 && _toolModel.SelectedMaestroTab != null)
             {
                 return true;

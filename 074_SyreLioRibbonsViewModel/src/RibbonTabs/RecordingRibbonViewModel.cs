@@ -79,17 +79,18 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     // leaving the gallery as it was.
                     switch (_recorderToolModel.SelectedTarget.TargetType)
                     {
-                        case TargetType.DigitalDrive:
-                        case TargetType.AnalogDrive:
-                        case TargetType.OptimuDrive:
-                        case TargetType.MinasMan:
+                        case TargetType.DriveNG:
+                        case TargetType.DriveSimpleIQ:
+                        case TargetType.DrivePlatinum:
+                        case TargetType.DriveNGGMASHost:
+                        case TargetType.DriveSimpleIQGMASHost:
                             presetsFolderPath = Path.Combine(gallerexConfigurationFolder, "DrivePresets");
                             fileExtention = ".rcnf";
                             break;
-                        case TargetType.Maestro:
-                        case TargetType.NonPhysicalMaestro:
-                        case TargetType.SingleProcessNonPhysicalTargetDevice:
-                        case TargetType.Gate:
+                        case TargetType.GMAS:
+                        case TargetType.GMASCAN:
+                        case TargetType.PMAS:
+                        case TargetType.PMASCAN:
                             {
                                 presetsFolderPath = Path.Combine(gallerexConfigurationFolder, "GMASPresets");
                                 fileExtention = ".gcnf";
@@ -133,7 +134,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         private bool ChangeTriggerCanExec(TriggerMode trigMode)
         {
             bool baseRes = CommandsCanExec();
-            if (trigMode == TriggerMode.Maestro)
+            if (trigMode == TriggerMode.Automatic)
                 return baseRes && _recorderToolModel.SelectedTarget.IsMaestro();
             else
                 return baseRes;
@@ -279,7 +280,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             // This is computed before the mode is assigned, because afterwards the old mode can no
             // longer be read. Signals are refreshed only when switching into Maestro mode from
             // another mode, not when Maestro is picked again.
-            bool target_rebuild_command_exec = triggerMode == TriggerMode.Maestro && !(_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Maestro);
+            bool target_rebuild_command_exec = triggerMode == TriggerMode.Automatic && !(_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic);
             try
             {
                 // The setter may throw for a mode the target rejects. In that case the error panel
@@ -356,17 +357,18 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 {
                     switch (_recorderToolModel.SelectedTarget.TargetType)
                     {
-                        case TargetType.DigitalDrive:
-                        case TargetType.AnalogDrive:
-                        case TargetType.OptimuDrive:
-                        case TargetType.MinasMan:
+                        case TargetType.DriveNG:
+                        case TargetType.DriveSimpleIQ:
+                        case TargetType.DrivePlatinum:
+                        case TargetType.DriveNGGMASHost:
+                        case TargetType.DriveSimpleIQGMASHost:
                             presetsFolderPath = Path.Combine(gallerexConfigurationFolder, "DrivePresets");
                             fileExtention = ".rcnf";
                             break;
-                        case TargetType.Maestro:
-                        case TargetType.NonPhysicalMaestro:
-                        case TargetType.SingleProcessNonPhysicalTargetDevice:
-                        case TargetType.Gate:
+                        case TargetType.GMAS:
+                        case TargetType.GMASCAN:
+                        case TargetType.PMAS:
+                        case TargetType.PMASCAN:
                             {
                                 presetsFolderPath = Path.Combine(gallerexConfigurationFolder, "GMASPresets");
                                 fileExtention = ".gcnf";
@@ -512,17 +514,18 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 _recorderToolModel.CurrentRecordingSetup.LengthBuffer.Length > 0 && RecordTimeSelectedIndex < _recorderToolModel.CurrentRecordingSetup.LengthBuffer.Length)
             {
                 // The stored length is the selected LengthBuffer entry scaled by the trigger and
-                // target type. It uses a factor of 1 when the trigger is Drive or the target is a
+                // target type. It uses a factor of 1 when the trigger is DefinedSamples or the target is a
                 // drive type, and 0.5 otherwise. For example, an entry of 4000 gives 4000 on a
-                // drive target and 2000 on a Maestro with a non-Drive trigger. The (int) cast
+                // drive target and 2000 on a Maestro with another trigger. The (int) cast
                 // drops the fraction, so an odd entry such as 4001 on the 0.5 path gives 2000.
                 _recorderToolModel.CurrentRecordingSetup.RecordingLength = (int) (
                     _recorderToolModel.CurrentRecordingSetup.LengthBuffer[RecordTimeSelectedIndex] *
-                            (_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Drive ||
-                            _recorderToolModel.SelectedTarget.TargetType == TargetType.AnalogDrive ||
-                            _recorderToolModel.SelectedTarget.TargetType == TargetType.DigitalDrive ||
-                            _recorderToolModel.SelectedTarget.TargetType == TargetType.OptimuDrive ||
-                            _recorderToolModel.SelectedTarget.TargetType == TargetType.MinasMan 
+                            (_recorderToolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.DefinedSamples ||
+                            _recorderToolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQ ||
+                            _recorderToolModel.SelectedTarget.TargetType == TargetType.DriveNG ||
+                            _recorderToolModel.SelectedTarget.TargetType == TargetType.DrivePlatinum ||
+                            _recorderToolModel.SelectedTarget.TargetType == TargetType.DriveNGGMASHost ||
+                            _recorderToolModel.SelectedTarget.TargetType == TargetType.DriveSimpleIQGMASHost
                                 ? 1 : 0.5));//the gate creates "double" length
             }
         }

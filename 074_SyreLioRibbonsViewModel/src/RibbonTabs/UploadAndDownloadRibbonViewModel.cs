@@ -113,7 +113,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.UploadUserFile);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.UploadGmasUserFile);
             }
         }
         public void DownloadUserFileCommandExec()
@@ -122,7 +122,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadUserFile);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadGmasUserFile);
             }
         }
 
@@ -132,7 +132,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFirmware);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadGmasFirmware);
             }
         }
 
@@ -142,7 +142,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.UploadPersonality);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.UploadDrivePersonalityGold);
             }
         }
 
@@ -153,7 +153,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadPAL_Gold_USB);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadDrivePal);
             }
         }
 
@@ -163,7 +163,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadPAL_Gold_FOE);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFoePal);
             }
         }
 
@@ -173,7 +173,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFirmwareLocal);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadDriveFirmwareGold);
             }
         }
 
@@ -183,7 +183,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFirmwareFOE);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFoeFirmware);
             }
         }
 
@@ -194,7 +194,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.UploadPersonalitySimpliQ);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.UploadDrivePersonalitySimpliq);
             }
         }
 
@@ -204,7 +204,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadFirmwareSimpliQ);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.DownloadDriveFirmwareSimpliq);
             }
         }
        #region WFD
@@ -217,7 +217,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownload_Configure);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownloadConfigure);
             }
         }
 
@@ -227,7 +227,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownload_Export);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownloadExport);
             }
         }
 
@@ -237,7 +237,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownload_Import);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownloadImport);
             }
         }
 
@@ -247,7 +247,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
             if (command != null)
             {
-                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownload_Download);
+                command.Execute(UploadsAndDownloads.Model.UploadDownloadWorkingMode.WorkspaceFilesDownloadDownload);
             }
         }
     #endregion
@@ -421,12 +421,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             {
                 #region USB
 
-                case ButtonsVisibilityEventType.USBConnected:
+                case ButtonsVisibilityEventType.AtLeastOneGmasConnected:
                     {
                         GmasCanExec(true, false);
                         break;
                     }
-                case ButtonsVisibilityEventType.USBDisconnected:
+                case ButtonsVisibilityEventType.NoGmasConnected:
                     {
                         GmasCanExec(false, false);
                         break;
@@ -434,12 +434,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 #endregion
                 #region FOE
 
-                case ButtonsVisibilityEventType.FOEConnected:
+                case ButtonsVisibilityEventType.AtLeastOneGmasEtherCATConnected:
                     {
                         GmasCanExec(true, true);
                         break;
                     }
-                case ButtonsVisibilityEventType.FOEDisconnected:
+                case ButtonsVisibilityEventType.NoGmasEtherCATConnected:
                     {
                         GmasCanExec(false, true);
 
@@ -450,11 +450,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
                 // Connect and disconnect share one path because the checks below recompute from
                 // what is connected now rather than from the event direction.
-                case ButtonsVisibilityEventType.GoldConnectedUsb:
-                case ButtonsVisibilityEventType.GoldDisconnectedUsb:
+                case ButtonsVisibilityEventType.AtLeastOneNGConnected:
+                case ButtonsVisibilityEventType.NoNGConnected:
                    
-                case ButtonsVisibilityEventType.DGoldEcatConnected:
-                case ButtonsVisibilityEventType.DGoldEcatDisconnected:
+                case ButtonsVisibilityEventType.AtLeastOneGoldHostConnected:
+                case ButtonsVisibilityEventType.NoGoldHostConnected:
                     {
                         CheckIfWeCanUploadPersonality();
                         // Personality is checked first, then firmware and PAL, which also
@@ -465,12 +465,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 #endregion
                 #region SimpliqHost
 
-                case ButtonsVisibilityEventType.SimpliqHostConnected:
+                case ButtonsVisibilityEventType.AtLeastOneSimpliqHostConnected:
                     {
                         SimpliqHostPanelvisibility(true);
                         break;
                     }
-                case ButtonsVisibilityEventType.SimpliqHostDisconnected:
+                case ButtonsVisibilityEventType.NoSimpliqHostConnected:
                     {
                         SimpliqHostPanelvisibility(false);
 
@@ -481,20 +481,20 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
                 // A platform drive affects personality upload here, and firmware download only
                 // through the Gold checks.
-                case ButtonsVisibilityEventType.PlatformConnected:
-                case ButtonsVisibilityEventType.PlatformDisconnected:             
+                case ButtonsVisibilityEventType.AtLeastOnePlatConnected:
+                case ButtonsVisibilityEventType.NoPlatConnected:             
 
                     {
                         CheckIfWeCanUploadPersonality();
                         break;
                     }
 
-                case ButtonsVisibilityEventType.SimpliqConnected:
+                case ButtonsVisibilityEventType.AtLeastOneSimpliqConnected:
                     {
                         SimpliqPanelvisibility(true);
                        break;
                     }
-                case ButtonsVisibilityEventType.SimpliqDisconnected:
+                case ButtonsVisibilityEventType.NoSimpliqConnected:
                     {
                         SimpliqPanelvisibility(false);
                         break;

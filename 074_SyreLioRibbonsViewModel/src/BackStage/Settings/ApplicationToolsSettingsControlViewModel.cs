@@ -1,7 +1,6 @@
 using SyreLio.Core.Model;
 using SyreLio.Ribbons.ViewModel.Properties;
 using SyreLio.Settings.Model.ToolSettings;
-using SyreLio.Settings.Model.ToolSettings.PlotForm;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.IO;

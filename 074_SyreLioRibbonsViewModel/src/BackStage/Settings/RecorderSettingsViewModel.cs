@@ -1,7 +1,6 @@
 using System;
 using SyreLio.ApplicationTools.ViewModel;
 using SyreLio.Core.Model;
-using SyreLio.Ribbons.ViewModel.BackStage.SettingsPage;
 using SyreLio.Settings.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Tools.Model;

@@ -1,6 +1,5 @@
 using System;
 using SyreLio.Core.Model;
-using SyreLio.Ribbons.ViewModel.BackStage.SettingsPage;
 using SyreLio.Settings.Model;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Tools.Model;

@@ -1,7 +1,5 @@
 using System.Linq;
 using log4net;
-using SyreLio.Settings.Model.Settings.Utilities;
-using SyreLio.Settings.Model.Settings;
 using SyreLio.Settings.Model;
 using SyreLio.Core.UI.WPF.UploadTxtParametersFilter;
 using DraleLix.Drive.EASComponents.Personality;

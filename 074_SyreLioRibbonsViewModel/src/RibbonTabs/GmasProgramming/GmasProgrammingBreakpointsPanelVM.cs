@@ -145,7 +145,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
 
             // Only breakpoint-selection events replace CommandData, so other events leave the last
             // selection in place for the commands.
-            if (eventType == ProgrammingModelEventType.BreakpointSelectionChanged)
+            if (eventType == ProgrammingModelEventType.Context)
             {
                 CommandData = parameters;
             }
@@ -162,7 +162,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
             // project is modified again; every other event refreshes only while unlocked.
             switch (eventType)
             {
-                case ProgrammingModelEventType.BreakpointSelectionChanged:
+                case ProgrammingModelEventType.Context:
                     // Context must be refreshed before the panel text, because the text is chosen
                     // by the type of Context.
                     UpdateContext();
@@ -173,14 +173,14 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
                         UpdateAccessibility();
                     break;
 
-                case ProgrammingModelEventType.RunSelectionChanged:
+                case ProgrammingModelEventType.ProjectRunning:
                     // Clearing the flag first makes the following refresh, and later events, see
                     // the panel as locked.
                     AccessibleForProgrammingEvents = false;
                     UpdateAccessibility();
                     break;
 
-                case ProgrammingModelEventType.ActiveProjectWasModified:
+                case ProgrammingModelEventType.ProjectEditing:
                     AccessibleForProgrammingEvents = true;
                     UpdateAccessibility();
                     break;

@@ -140,8 +140,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
             Text = Properties.Resources.ProgrammingToolStripPanelBuildName;
             // build mode collection
             BuildModes = new ObservableCollection<ProjectConfiguration>(){
-                ProjectConfiguration.Simulation,
-                ProjectConfiguration.Hardware
+                ProjectConfiguration.Debug,
+                ProjectConfiguration.Release
             };
 
             // saves project
@@ -258,11 +258,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
 
         private void UpdateBuildMode()
         {
-            // With no active project the combo falls back to Hardware, so it never shows an empty
+            // With no active project the combo falls back to Release, so it never shows an empty
             // selection.
             SelectedBuildMode = ToolModel != null && ToolModel.ActiveProject != null
                 ? ToolModel.ActiveProject.ProjectConfiguration
-                : ProjectConfiguration.Hardware;
+                : ProjectConfiguration.Release;
         }
 
         #endregion ActiveProjectChanged
@@ -282,12 +282,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         {
             // Run selection disables everything, combo included, until ActiveProjectWasModified
             // unlocks the panel again; other events refresh only while unlocked.
-            if (ProgrammingModelEventType.RunSelectionChanged == eventType)
+            if (ProgrammingModelEventType.ProjectRunning == eventType)
             {
                 AccessibleForProgrammingEvents = false;
                 AccessDenied();
             }
-            else if (ProgrammingModelEventType.ActiveProjectWasModified == eventType)
+            else if (ProgrammingModelEventType.ProjectEditing == eventType)
             {
                 AccessibleForProgrammingEvents = true;
                 UpdateAccessibility();

@@ -635,7 +635,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
             ProgrammingModelEventType eventType = (ProgrammingModelEventType)parameters[0];
             switch (eventType)
             {
-                case CommandIEC.ProgrammingGmasEvents.RefreshCommandsState:
+                case ProgrammingModelEventType.Context:
                     CommandData = parameters;
                     break;
             }
@@ -648,7 +648,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         {
             switch (eventType)
             {
-                case CommandIEC.ProgrammingGmasEvents.RefreshCommandsState:
+                case ProgrammingModelEventType.Context:
                     // UpdateContext must run before UpdatePanelText, because the text and tooltip
                     // are built from the Context that UpdateContext reads from CommandData.
                     UpdateContext();
@@ -658,13 +658,13 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
                     if (AccessibleForProgrammingEvents)
                         UpdateAccessibility();
                     break;
-                case CommandIEC.ProgrammingGmasEvents.ProgrammingAccessDenied:
+                case ProgrammingModelEventType.AccessDenied:
                     // The flag is set before AccessDenied so that later refreshes and
                     // post-processing skip UpdateAccessibility until access is granted again.
                     AccessibleForProgrammingEvents = false;
                     AccessDenied();
                     break;
-                case CommandIEC.ProgrammingGmasEvents.ProgrammingAccessGranted:
+                case ProgrammingModelEventType.AccessAllowed:
                     AccessibleForProgrammingEvents = true;
                     UpdateAccessibility();
                     break;

@@ -246,7 +246,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
             // always put the event id first.
             var eventId = (ProgrammingModelEventType) parameters[0];
 
-            if (eventId == ProgrammingModelEventType.AttachTextEditor)
+            if (eventId == ProgrammingModelEventType.Context)
             {
                 // The whole parameter array is kept as CommandData; UpdateContext later reads the
                 // editor context from it, and every forwarded command receives it as its
@@ -255,7 +255,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
                 return;
             }
 
-            if (eventId == ProgrammingModelEventType.FindTextFound)
+            if (eventId == ProgrammingModelEventType.FindText)
             {
                 // FindTextFound carries the found text at index 3, so a shorter array is ignored
                 // rather than indexed out of range.
@@ -269,7 +269,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         {
             switch (eventType)
             {
-                case ProgrammingModelEventType.AttachTextEditor:
+                case ProgrammingModelEventType.Context:
                     // UpdateContext must run before UpdatePanelText and UpdateAccessibility,
                     // because both read Context to choose the title and the target commands.
                     UpdateContext();
@@ -280,14 +280,14 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
                         UpdateAccessibility();
                     break;
 
-                case ProgrammingModelEventType.ReadAccessDenied:
+                case ProgrammingModelEventType.AccessDenied:
                     // The flag is set before AccessDenied so that later events skip
                     // UpdateAccessibility until access is granted again.
                     AccessibleForProgrammingEvents = false;
                     AccessDenied();
                     break;
 
-                case ProgrammingModelEventType.ReadAccessGranted:
+                case ProgrammingModelEventType.AccessAllowed:
                     AccessibleForProgrammingEvents = true;
                     UpdateAccessibility();
                     break;

@@ -143,7 +143,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         {
             ProgrammingModelEventType eventType = (ProgrammingModelEventType)parameters[0];
 
-            if (eventType == ProgrammingModelEventType.ActiveModelNameChanged)
+            if (eventType == ProgrammingModelEventType.Context)
             {
                 // The whole array is kept because UpdateContext later reads the context object
                 // from it at index 3.
@@ -153,7 +153,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
 
             // A remote edit carries the text at index 3; shorter payloads are ignored so the cast
             // cannot go out of range.
-            if (eventType == ProgrammingModelEventType.FindTextRemoteEdit)
+            if (eventType == ProgrammingModelEventType.FindText)
             {
                 if (parameters.Length < 4)
                 {
@@ -172,7 +172,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         {
             switch (eventType)
             {
-                case ProgrammingModelEventType.ActiveModelNameChanged:
+                case ProgrammingModelEventType.Context:
                     this.UpdateContext();
                     this.UpdatePanelText();
 
@@ -184,12 +184,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
                     }
 
                     break;
-                case ProgrammingModelEventType.EditingExtraResourceStart:
+                case ProgrammingModelEventType.AccessDenied:
                     this.AccessibleForProgrammingEvents = false;
                     this.AccessDenied();
                     break;
                 // Clearing the flag first lets later events refresh the enabled state again.
-                case ProgrammingModelEventType.EditingExtraResourceEnd:
+                case ProgrammingModelEventType.AccessAllowed:
                     this.AccessibleForProgrammingEvents = true;
                     this.UpdateAccessibility();
                     break;

@@ -302,14 +302,14 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         /// </summary>
         public override void ProgrammingModelEvent(ProgrammingModelEventType eventType)
         {
-            if (eventType == ProgrammingModelEventType.EditingExtraResourceStart)
+            if (eventType == ProgrammingModelEventType.AccessDenied)
             {
                 this.AccessibleForProgrammingEvents = false;
                 this.AccessDenied();
                 return;
             }
 
-            if (eventType == ProgrammingModelEventType.EditingExtraResourceEnd)
+            if (eventType == ProgrammingModelEventType.AccessAllowed)
             {
                 this.AccessibleForProgrammingEvents = true;
                 this.UpdateAccessibility();

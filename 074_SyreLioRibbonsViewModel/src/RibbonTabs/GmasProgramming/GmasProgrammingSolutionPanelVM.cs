@@ -149,36 +149,36 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
             switch (eventType)
             {
                 //disable events
-                case ProgrammingModelEventType.BeginCompilation:
+                case ProgrammingModelEventType.AccessDenied:
                     // Clear the flag before AccessDenied so that any event arriving during
                     // compilation sees the panel as locked.
                     AccessibleForProgrammingEvents = false;
                     AccessDenied();
                     break;
                 //enable events
-                case ProgrammingModelEventType.EndCompilation:
+                case ProgrammingModelEventType.AccessAllowed:
                     // Set the flag first, because UpdateAccessibility may still deny access if
                     // command data is empty.
                     AccessibleForProgrammingEvents = true;
                     UpdateAccessibility();
                     break;
                 //depend on 'AccessibleForProgrammingEvents' events
-                case ProgrammingModelEventType.ShowProject:
-                case ProgrammingModelEventType.ProjectOpen:
+                case ProgrammingModelEventType.BuildTree:
+                case ProgrammingModelEventType.ReopenProjectsItem:
                 case ProgrammingModelEventType.ProjectSave:
-                case ProgrammingModelEventType.ProjectStateChanged:
+                case ProgrammingModelEventType.ProjectUpToDate:
                     if (AccessibleForProgrammingEvents)
                     {
                         UpdateAccessibility();
                     }
                     break;
                 //disable events
-                case ProgrammingModelEventType.ProjectClose:
+                case ProgrammingModelEventType.CloseAllProjectEditors:
                 // Closing, deleting or renaming a module disables the panel without checking the
                 // flag. Only a later event that runs UpdateAccessibility turns it back on.
-                case ProgrammingModelEventType.ModuleClose:
-                case ProgrammingModelEventType.ModuleDelete:
-                case ProgrammingModelEventType.ModuleRename:
+                case ProgrammingModelEventType.CloseProgramEditor:
+                case ProgrammingModelEventType.RemoveProjectsItem:
+                case ProgrammingModelEventType.RenameProjectsTreeItem:
                     AccessDenied();
                     break;
                 default:

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Resources;
 using SyreLio.Ribbons.ViewModel.Properties;
 using SyreLio.Tuner.ViewModel;
-using SyreLio.Core.WPF.Controls;
 
 namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
 {
@@ -251,7 +250,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             // Any plot type other than Bode forces the Bode check on and disables both chart
             // buttons, since the choice between Bode and Nichols only applies to the Bode plot
             // type.
-            if (plotType != CurrentPlotType.Bode)
+            if (plotType != CurrentPlotType.OpenLoop)
             {
                 BodeIsChecked = true;
                 _bodeCommandCanExec = false;

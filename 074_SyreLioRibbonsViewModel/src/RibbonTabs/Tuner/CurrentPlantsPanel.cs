@@ -169,11 +169,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             // Page IDs that have no case here leave PlantsCurrType as it was.
             switch (ToolModel.CurrentTunerPage.TunerPageID)
             {
-                case TunerPageModelID.CurrentDesign3rd:
-                case TunerPageModelID.CurrentHighSpeed3rd:
-                    PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.Default;
+                case TunerPageModelID.CurrentDesign:
+                case TunerPageModelID.CurrentIdentification:
+                    PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.CurrentIdentification;
                     break;
-                case TunerPageModelID.CurrentBodeVerificationPage:
+                case TunerPageModelID.CurrentBodeVerification:
                     (pageModel as ValidationViewModelBase).PropertyChanged += PageModel_PropertyChanged;
                     SetBodeVerificationPlantType();
                     break;
@@ -198,11 +198,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             // The design view shows second-order plants and the other view shows measured ones.
             if (bodeVerificationModel.ShowDesign)
             {
-                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.SecondOrder;
+                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.CurrentAll;
             }
             else
             {
-                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.Measured;
+                PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.CurrentVerification;
             }
         }
     }

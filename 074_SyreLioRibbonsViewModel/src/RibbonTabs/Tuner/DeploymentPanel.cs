@@ -239,7 +239,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
 
         private void CommunicationEventHandler(CommunicationEventData data)
         {
-            if (data.CommunicationEventType == CommunicationEventType.Connection)
+            if (data.CommunicationEventType == CommunicationEventType.Connect)
             {
                 EnableApplyRevertAllButtons();
             }

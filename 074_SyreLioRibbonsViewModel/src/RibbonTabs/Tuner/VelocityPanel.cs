@@ -267,9 +267,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             {
                 // Nothing is reapplied when the page already shows percent speed on a Nichols
                 // chart. Vo and Po select Nichols (BodeChart false), while Vc and Pc select Bode.
-                if (currentPage.PlotType != VelocityPositionPlotType.SPEED_BY_PERCENT || currentPage.BodeChart)
+                if (currentPage.PlotType != VelocityPositionPlotType.Velocity || currentPage.BodeChart)
                 {
-                    currentPage.PlotType = VelocityPositionPlotType.SPEED_BY_PERCENT;
+                    currentPage.PlotType = VelocityPositionPlotType.Velocity;
                     currentPage.BodeChart = false;
                     // ApplyPlot rebuilds the list and the checked states from the values just set
                     // on the page.
@@ -286,9 +286,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             {
                 // Current plots are always shown as Bode. These commands reapply the plot only if
                 // either the type or the chart differs.
-                if (currentPage.PlotType != VelocityPositionPlotType.CURRENT_BY_PERCENT || !currentPage.BodeChart)
+                if (currentPage.PlotType != VelocityPositionPlotType.VelocityBodeAndPhase || !currentPage.BodeChart)
                 {
-                    currentPage.PlotType = VelocityPositionPlotType.CURRENT_BY_PERCENT;
+                    currentPage.PlotType = VelocityPositionPlotType.VelocityBodeAndPhase;
                     currentPage.BodeChart = true;
                     this.ApplyPlot();
                 }
@@ -301,9 +301,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(((ParametersToolModelWithPages)this.ToolModel).CurrentPage);
             if (currentPage != null)
             {
-                if (currentPage.PlotType != VelocityPositionPlotType.SPEED_BY_COUNT || currentPage.BodeChart)
+                if (currentPage.PlotType != VelocityPositionPlotType.Position || currentPage.BodeChart)
                 {
-                    currentPage.PlotType = VelocityPositionPlotType.SPEED_BY_COUNT;
+                    currentPage.PlotType = VelocityPositionPlotType.Position;
                     currentPage.BodeChart = false;
                     this.ApplyPlot();
                 }
@@ -316,9 +316,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(((ParametersToolModelWithPages)this.ToolModel).CurrentPage);
             if (currentPage != null)
             {
-                if (currentPage.PlotType != VelocityPositionPlotType.CURRENT_BY_COUNT || !currentPage.BodeChart)
+                if (currentPage.PlotType != VelocityPositionPlotType.BodeAndPhase || !currentPage.BodeChart)
                 {
-                    currentPage.PlotType = VelocityPositionPlotType.CURRENT_BY_COUNT;
+                    currentPage.PlotType = VelocityPositionPlotType.BodeAndPhase;
                     currentPage.BodeChart = true;
                     this.ApplyPlot();
                 }
@@ -422,30 +422,30 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                 this.BodeIsChecked = (((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).BodeChart;
                 this.NicholsIsChecked = !(((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).BodeChart;
                 Array types;
-                // Count-based plot types are offered only in torque mode. With Single_Dual, the
+                // Count-based plot types are offered only in torque mode. With DualLoop, the
                 // percent types are left out.
                 if (ToolModel.AppConfigModel.OperationModeConfig == OperationModeEnum.Torque)
                 {
-                    if (ToolModel.AppConfigModel.AxisControlConfig == AxisControlEnum.Single_Dual)
+                    if (ToolModel.AppConfigModel.AxisControlConfig == AxisControlEnum.DualLoop)
                     {
                         types = new VelocityPositionPlotType[]
                             {
-                                VelocityPositionPlotType.SPEED_BY_COUNT,
-                                VelocityPositionPlotType.SPEED_BY_COUNT_PIEZO,
-                                VelocityPositionPlotType.CURRENT_BY_COUNT,
-                                VelocityPositionPlotType.CURRENT_BY_COUNT_PIEZO
+                                VelocityPositionPlotType.Position,
+                                VelocityPositionPlotType.PrimaryLoop,
+                                VelocityPositionPlotType.BodeAndPhase,
+                                VelocityPositionPlotType.BodeAndPhase_FreqLoop
                             };
                     }
                     else
                     {
                         types = new VelocityPositionPlotType[]
                             {
-                                VelocityPositionPlotType.SPEED_BY_PERCENT,
-                                VelocityPositionPlotType.CURRENT_BY_PERCENT,
-                                VelocityPositionPlotType.SPEED_BY_COUNT,
-                                VelocityPositionPlotType.SPEED_BY_COUNT_PIEZO,
-                                VelocityPositionPlotType.CURRENT_BY_COUNT,
-                                VelocityPositionPlotType.CURRENT_BY_COUNT_PIEZO
+                                VelocityPositionPlotType.Velocity,
+                                VelocityPositionPlotType.VelocityBodeAndPhase,
+                                VelocityPositionPlotType.Position,
+                                VelocityPositionPlotType.PrimaryLoop,
+                                VelocityPositionPlotType.BodeAndPhase,
+                                VelocityPositionPlotType.BodeAndPhase_FreqLoop
                             };
                     }
                 }
@@ -453,8 +453,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                 {
                     types = new VelocityPositionPlotType[]
                             {
-                                VelocityPositionPlotType.SPEED_BY_PERCENT,
-                                VelocityPositionPlotType.CURRENT_BY_PERCENT
+                                VelocityPositionPlotType.Velocity,
+                                VelocityPositionPlotType.VelocityBodeAndPhase
                             };
                 }
                 int selection = GetSelectedIndexByPlotType((((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).PlotType);
@@ -476,22 +476,22 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         /// <summary>
         /// Maps a plot type to its position in the list that ApplyPlot builds for the verification
         /// page. These indices must follow the order of those arrays. For example, with
-        /// Single_Dual, CURRENT_BY_COUNT is the third entry, so it maps to 2. A type not in the
+        /// DualLoop, BodeAndPhase is the third entry, so it maps to 2. A type not in the
         /// chosen switch falls back to index 1.
         /// </summary>
         private int GetSelectedIndexByPlotType(VelocityPositionPlotType plotType)
         {
-            if (ToolModel.AppConfigModel.AxisControlConfig == AxisControlEnum.Single_Dual)
+            if (ToolModel.AppConfigModel.AxisControlConfig == AxisControlEnum.DualLoop)
             {
                 switch (plotType)
                 {
-                    case VelocityPositionPlotType.SPEED_BY_COUNT:
+                    case VelocityPositionPlotType.Position:
                         return 0;
-                    case VelocityPositionPlotType.SPEED_BY_COUNT_PIEZO:
+                    case VelocityPositionPlotType.PrimaryLoop:
                         return 1;
-                    case VelocityPositionPlotType.CURRENT_BY_COUNT:
+                    case VelocityPositionPlotType.BodeAndPhase:
                         return 2;
-                    case VelocityPositionPlotType.CURRENT_BY_COUNT_PIEZO:
+                    case VelocityPositionPlotType.BodeAndPhase_FreqLoop:
                         return 3;
                 }
             }
@@ -502,17 +502,17 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                 // same types.
                 switch (plotType)
                 {
-                    case VelocityPositionPlotType.SPEED_BY_PERCENT:
+                    case VelocityPositionPlotType.Velocity:
                         return 0;
-                    case VelocityPositionPlotType.CURRENT_BY_PERCENT:
+                    case VelocityPositionPlotType.VelocityBodeAndPhase:
                         return 1;
-                    case VelocityPositionPlotType.SPEED_BY_COUNT:
+                    case VelocityPositionPlotType.Position:
                         return 2;
-                    case VelocityPositionPlotType.SPEED_BY_COUNT_PIEZO:
+                    case VelocityPositionPlotType.PrimaryLoop:
                         return 3;
-                    case VelocityPositionPlotType.CURRENT_BY_COUNT:
+                    case VelocityPositionPlotType.BodeAndPhase:
                         return 4;
-                    case VelocityPositionPlotType.CURRENT_BY_COUNT_PIEZO:
+                    case VelocityPositionPlotType.BodeAndPhase_FreqLoop:
                         return 5;
                 }
             }
@@ -536,7 +536,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             bool percents = plotsAllowed;
             bool counts = ToolModel.AppConfigModel.OperationModeConfig == OperationModeEnum.Torque;
             bool velocity = !(((ParametersToolModelWithPages)this.ToolModel).CurrentPage is VelocityPositionBodeVerificationVM)
-                                || ToolModel.AppConfigModel.AxisControlConfig != AxisControlEnum.Single_Dual;
+                                || ToolModel.AppConfigModel.AxisControlConfig != AxisControlEnum.DualLoop;
             // The combo selection is written back to the page only when there is a real choice. A
             // one-entry list never overwrites the page's plot type.
             if (plotsAllowed)
@@ -555,9 +555,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             this._poCommandCanExec = percents && counts;
             this._pcCommandCanExec = plotsAllowed && counts;
             // Only speed plots let the user choose between Bode and Nichols.
-            if (selectedPlotType == VelocityPositionPlotType.SPEED_BY_PERCENT ||
-                selectedPlotType == VelocityPositionPlotType.SPEED_BY_COUNT ||
-                selectedPlotType == VelocityPositionPlotType.SPEED_BY_COUNT_PIEZO)
+            if (selectedPlotType == VelocityPositionPlotType.Velocity ||
+                selectedPlotType == VelocityPositionPlotType.Position ||
+                selectedPlotType == VelocityPositionPlotType.PrimaryLoop)
             {
                 //Bode and Nichols should be available for speed plots
                 this._bodeCommandCanExec = percents;

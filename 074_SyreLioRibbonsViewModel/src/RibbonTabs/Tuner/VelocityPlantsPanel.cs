@@ -193,20 +193,20 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             // Any other page ID leaves the current type unchanged.
             switch (ToolModel.CurrentTunerPage.TunerPageID)
             {
-                case TunerPageModelID.VelOpenLoopCommissioning:
-                case TunerPageModelID.VelCloseLoopCommissioning:
-                    this.PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.Closed;
+                case TunerPageModelID.GantryIdentification:
+                case TunerPageModelID.GantryDesign:
+                    this.PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.Gantry;
                     break;
-                case TunerPageModelID.VelBodeVerification:
+                case TunerPageModelID.VelocityPositionBodeVerification:
                     // Subscribed only on the Bode verification page, so that later LoopMode or
                     // ShowDesign edits keep the type current. The handler is removed on the next
                     // page change.
                     pageModel.PropertyChanged += PageModel_PropertyChanged;
                     SetBodeVerificationPlantType();
                     break;
-                case TunerPageModelID.VelAutoIden:
-                case TunerPageModelID.VelAutoTuning:
-                case TunerPageModelID.VelManualTuning:
+                case TunerPageModelID.VelocityPositionIdentification:
+                case TunerPageModelID.AutoTuning:
+                case TunerPageModelID.VelocityPositionDesign:
                     PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.Velocity;
                     break;
             }
@@ -230,20 +230,20 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         }
 
         /// <summary>
-        /// Picks one of four types from loop mode and design flag. For example, Open with
-        /// ShowDesign gives DesignVelocityOpen, and any non-Open mode without design gives
-        /// VelocityClosed. The cast requires pageModel to be the Bode verification model.
+        /// Picks one of four types from loop mode and design flag. For example, Velocity with
+        /// ShowDesign gives VelocityVerificationWithDesign, and any other mode without design gives
+        /// PositionVerification. The cast requires pageModel to be the Bode verification model.
         /// </summary>
         private void SetBodeVerificationPlantType()
         {
             VelocityPositionBodeVerificationModel model = (VelocityPositionBodeVerificationModel)pageModel;
-            if (model.LoopMode == Loop.Open)
+            if (model.LoopMode == Loop.Velocity)
             {
-                PlantsControlVM.PlantsCurrType = model.ShowDesign ? PlantsControlViewModel.PlantsType.DesignVelocityOpen : PlantsControlViewModel.PlantsType.VelocityOpen;
+                PlantsControlVM.PlantsCurrType = model.ShowDesign ? PlantsControlViewModel.PlantsType.VelocityVerificationWithDesign : PlantsControlViewModel.PlantsType.VelocityVerification;
             }
             else
             {
-                PlantsControlVM.PlantsCurrType = model.ShowDesign ? PlantsControlViewModel.PlantsType.DesignVelocityClosed : PlantsControlViewModel.PlantsType.VelocityClosed;
+                PlantsControlVM.PlantsCurrType = model.ShowDesign ? PlantsControlViewModel.PlantsType.PositionVerificationWithDesign : PlantsControlViewModel.PlantsType.PositionVerification;
             }
         }
     }
