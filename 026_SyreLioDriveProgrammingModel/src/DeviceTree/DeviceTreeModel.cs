@@ -107,8 +107,8 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
                 return;
             }
 
-            if (e.DragNodeModel.NodeType != TreeNodeType.SolutionsTreeNode ||
-                e.DropNodeModel.NodeType != TreeNodeType.DeviceTreeNode)
+            if (e.DragNodeModel.NodeType != TreeNodeType.TreeNodeProjectItem ||
+                e.DropNodeModel.NodeType != TreeNodeType.Target)
             {
                 return;
             }
@@ -142,8 +142,8 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
                 e.Cancel = true;
                 return;
             }
-            if (e.DragNodeModel.NodeType != TreeNodeType.SolutionsTreeNode ||
-                e.DropNodeModel.NodeType != TreeNodeType.DeviceTreeNode)
+            if (e.DragNodeModel.NodeType != TreeNodeType.TreeNodeProjectItem ||
+                e.DropNodeModel.NodeType != TreeNodeType.Target)
             {
                 e.Cancel = true;
                 return;
@@ -188,7 +188,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
             // other case returns an empty string, meaning no image.
             switch (nodeModel.NodeType)
             {
-                case TreeNodeType.DeviceTreeNode:
+                case TreeNodeType.Target:
                     DeviceTreeNodeModel node = (DeviceTreeNodeModel)nodeModel;
                     if (node.Connected)
                     {
@@ -246,14 +246,14 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
             if (node.Connected)
             {
                 if (node.MotorOn)
-                    return TreeImageIndices.DriveOn.ToString();
+                    return TreeImageIndices.DriveOnlineMotorOn.ToString();
                 else
-                    return TreeImageIndices.DriveOff.ToString();
+                    return TreeImageIndices.DriveOnlineMotorOff.ToString();
             }
             if(node.Target.IsDisconnectedDueToCommunicationFault)
-                 return TreeImageIndices.CommunicationFault.ToString();
+                 return TreeImageIndices.DriveDissconnectedDueToCommError.ToString();
             else
-                return TreeImageIndices.DriveNotConnected.ToString();
+                return TreeImageIndices.DriveOffline.ToString();
         }
 
         public override DriveUPtoolModel ToolModel
@@ -533,10 +533,10 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
             DeviceTreeNodeModel node = null;
 
             // Only these four target types get a device node. Other targets are skipped here.
-            if (target.TargetType == TargetType.DriveETG ||
-                target.TargetType == TargetType.DriveCAN ||
-                target.TargetType == TargetType.ControllerMcv400 ||
-                target.TargetType == TargetType.ControllerMcvMicro)
+            if (target.TargetType == TargetType.DriveNG ||
+                target.TargetType == TargetType.DriveSimpleIQ ||
+                target.TargetType == TargetType.MAC ||
+                target.TargetType == TargetType.MicroMac)
             {
                 node = CreateNode(target);
 
@@ -664,18 +664,18 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
         /// </returns>
         private TreeNodeType GetNodeType(TargetModel target)
         {
-            // Target types not listed here map to Undefined.
-            TreeNodeType nodeType = TreeNodeType.Undefined;
+            // Target types not listed here map to Unknown.
+            TreeNodeType nodeType = TreeNodeType.Unknown;
             switch (target.TargetType)
             {
-                case TargetType.ControllerMcv400:
-                case TargetType.ControllerMcvMicro:
-                    nodeType = TreeNodeType.MCController;
+                case TargetType.MAC:
+                case TargetType.MicroMac:
+                    nodeType = TreeNodeType.GMAS;
                     break;
 
-                case TargetType.DriveCAN:
-                case TargetType.DriveETG:
-                    nodeType = TreeNodeType.Drive;
+                case TargetType.DriveSimpleIQ:
+                case TargetType.DriveNG:
+                    nodeType = TreeNodeType.SingleDrive;
                     break;
             }
 
@@ -778,13 +778,13 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
                 case TreeNodeType.Gateway:
                     node = new DeviceTreeNodeModel { NodeType = nodeType, Text = Resources.WorkspacTree_Gateway };
                     break;
-                case TreeNodeType.CAN:
+                case TreeNodeType.CANNetwork:
                     node = new DeviceTreeNodeModel { NodeType = nodeType, Text = Resources.WorkspacTree_CANNetwork };
                     break;
-                case TreeNodeType.EtherCAT:
+                case TreeNodeType.EtherCATNetwork:
                     node = new DeviceTreeNodeModel { NodeType = nodeType, Text = Resources.WorkspacTree_EtherCATNetwork };
                     break;
-                case TreeNodeType.Groups:
+                case TreeNodeType.GroupsRoot:
                     node = new DeviceTreeNodeModel { NodeType = nodeType, Text = Resources.WorkspacTree_Groups };
                     break;
             }
@@ -813,7 +813,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
             DeviceTreeNodeModel node = new DeviceTreeNodeModel();
             node.Target = target;
             node.RelationshipModel = null;
-            node.NodeType = TreeNodeType.DeviceTreeNode;
+            node.NodeType = TreeNodeType.Target;
             node.Text = target.Name;
             node.TreeModel = this;
 
@@ -845,7 +845,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
             // Project nodes have no target, so target lookups such as GetChildNode never match
             // them.
             node.Target = null;
-            node.NodeType = TreeNodeType.SolutionRelationLocalTreeNode;
+            node.NodeType = TreeNodeType.DriveProject;
             node.TreeModel = this;
             node.Enabled = CanSelectNode(node);
             // A relationship without a project leaves the node text unset.
@@ -873,7 +873,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
         {
             DeviceTreeNodeModel node = new DeviceTreeNodeModel();
             node.Target = null;
-            node.NodeType = TreeNodeType.SolutionRelationLocalTreeNode;
+            node.NodeType = TreeNodeType.DriveProject;
             node.TreeModel = this;
             node.Text = model.ProjectName;
 

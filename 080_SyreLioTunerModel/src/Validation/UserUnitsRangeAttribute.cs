@@ -51,8 +51,8 @@ namespace SyreLio.Tuner.Model.Validation
             // A zero factor collapses the range to 0..0, but only the displayed limits change;
             // base.IsValid still checks against the raw Minimum and Maximum. Example: range
             // 0..1000 with factor 4 is shown as 0..250.
-            this._actualMinimum = factor == 0 ? 0 : (double)this.Minimum / factor;
-            this._actualMaximum = factor == 0 ? 0 : (double)this.Maximum / factor;
+            this._actualMinimum = factor == 0 ? 0 : Convert.ToDouble(this.Minimum) / factor;
+            this._actualMaximum = factor == 0 ? 0 : Convert.ToDouble(this.Maximum) / factor;
             // The default range text is set only once per attribute instance, so a message changed
             // later is not overwritten.
             if (!CustomErrorMessageSet)

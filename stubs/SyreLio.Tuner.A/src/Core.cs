@@ -68,6 +68,15 @@ namespace SyreLio.Tuner.A
         }
 
         internal FilterStruct[] FilterStructs() => Filters.Select(f => f?.ConvertToStruct() ?? new FilterStruct()).ToArray();
+
+        internal void FromStruct(double kp, int sampleTime, int scheduling, double[] kpScheduled, FilterStruct[] filters)
+        {
+            Kp = kp;
+            SampleTime = sampleTime;
+            Scheduling = scheduling;
+            if (kpScheduled != null) KpScheduled = (double[])kpScheduled.Clone();
+            for (int i = 0; i < Math.Min(filters?.Length ?? 0, Filters.Length); i++) Filters[i] = FilterClass.ConvertFromStruct(filters[i]);
+        }
     }
 
     public class BaseExtendedController : BaseControllerClass

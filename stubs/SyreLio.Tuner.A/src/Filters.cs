@@ -38,6 +38,9 @@ namespace SyreLio.Tuner.A.AB
 
         internal FilterStruct ConvertToStruct() =>
             new FilterStruct { Type = (int)Type, Params = Params == null ? new double[4] : (double[])Params.Clone() };
+
+        internal static FilterClass ConvertFromStruct(FilterStruct data) =>
+            new FilterClass { Type = (FilterType)data.Type, Params = data.Params == null ? new double[4] : (double[])data.Params.Clone() };
     }
 
     public struct FilterStruct

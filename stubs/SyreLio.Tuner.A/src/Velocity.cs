@@ -113,6 +113,22 @@ namespace SyreLio.Tuner.A.AG
             Responses = Points.SelectMany(p => new[] { p.Value.Resp, p.Value.RespVelPos, p.Value.RespPosition })
                               .SelectMany(r => new[] { r.Magnitude, r.Phase }).ToArray()
         };
+
+        /// <summary>The plant a struct of ConvertToStruct holds.</summary>
+        public static VelocityPlantIdentClass ConvertFromStruct(VelocityPlantIdentStruct data)
+        {
+            var plant = new VelocityPlantIdentClass
+            {
+                IdentType = (VelocityAndPositionLoopTunerPlantIdentMethods)data.IdentMethod,
+                SampleTime = data.SampleTime, DualLoop = data.DualLoop, Gain = data.Gain, TimeConstant = data.TimeConstant
+            };
+            ((VelPosBasePlantIdentClass)plant).IdentType = (VelocityPlantIdentType)data.PlantType;
+            double[] f = data.Frequencies ?? new double[0], r = data.Responses ?? new double[0];
+            Func<int, FrequencyResponse> resp = i => new FrequencyResponse { Magnitude = r[i], Phase = r[i + 1] };
+            for (int i = 0; i < f.Length && 6 * i + 5 < r.Length; i++)
+                plant.PlantResponse[f[i]] = new VelPlantFreqResponse { Resp = resp(6 * i), RespVelPos = resp(6 * i + 2), RespPosition = resp(6 * i + 4) };
+            return plant;
+        }
     }
 
     public struct VelocityPlantIdentStruct
@@ -141,6 +157,13 @@ namespace SyreLio.Tuner.A.AG
             foreach (double f in frequencies) Table[f] = amplitude;
         }
 
+        /// <summary>The table a struct of ConvertToStruct holds.</summary>
+        public VelocityPlantFrequencyTableClass(VelocityPlantFrequencyTable table)
+        {
+            double[] f = table.Frequencies ?? new double[0], a = table.Amplitudes ?? new double[0];
+            for (int i = 0; i < Math.Min(f.Length, a.Length); i++) Table[f[i]] = a[i];
+        }
+
         public SortedDictionary<double, double> Table { get; } = new SortedDictionary<double, double>();
 
         public VelocityPlantFrequencyTable ConvertToStruct() =>
@@ -165,6 +188,14 @@ namespace SyreLio.Tuner.A.AG
             Kp = Kp, Ki = Ki, SampleTime = SampleTime, Scheduling = Scheduling,
             KpScheduled = (double[])KpScheduled.Clone(), KiScheduled = (double[])KiScheduled.Clone(), Filters = FilterStructs()
         };
+
+        public static VelocityControllerClass ConvertFromStruct(VelocityControllerStruct data)
+        {
+            var controller = new VelocityControllerClass { Ki = data.Ki };
+            controller.FromStruct(data.Kp, data.SampleTime, data.Scheduling, data.KpScheduled, data.Filters);
+            if (data.KiScheduled != null) controller.KiScheduled = (double[])data.KiScheduled.Clone();
+            return controller;
+        }
 
         /// <summary>Controller and forward filters at w, with the gains for the scheduling index.</summary>
         internal Complex Forward(double w, int schedulingIndex) =>
@@ -197,6 +228,13 @@ namespace SyreLio.Tuner.A.AF
         {
             Kp = Kp, SampleTime = SampleTime, Scheduling = Scheduling, KpScheduled = (double[])KpScheduled.Clone(), Filters = FilterStructs()
         };
+
+        public static PositionControllerClass ConvertFromStruct(PositionControllerStruct data)
+        {
+            var controller = new PositionControllerClass();
+            controller.FromStruct(data.Kp, data.SampleTime, data.Scheduling, data.KpScheduled, data.Filters);
+            return controller;
+        }
 
         internal Complex Forward(double w, int schedulingIndex) => Pick(Kp, KpScheduled, Scheduling, schedulingIndex) * Num.Filters(Filters, w);
     }
