@@ -5,9 +5,10 @@
 // when refused ("EC" then reads that code). Only the commands the program's callers send are
 // known. What the jobs read back is computed from what the drive was told: the position moves
 // towards its target at SP counts/s after "BG" (no ramps), the status register follows "MO", the
-// recorder samples the position, a program downloaded after "DL" can be run ("XQ"), halted
+// recorder samples the position, velocity or current command its signals name, a program downloaded after "DL" can be run ("XQ"), halted
 // and killed, and the output-compare tables GV and GW are the arrays their table select names
-// (NT, the cogging table, among them). The error codes are the stand-in's own.
+// (NT, the cogging table, among them). The auxiliary position PY reads as the position: the
+// stand-in's load follows its motor. The error codes are the stand-in's own.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -25,8 +26,8 @@ namespace DriveStandIn
 
         /// <summary>The commands the program sends to a drive.</summary>
         private static readonly HashSet<string> Known = new HashSet<string>((
-            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ET FF FP FS FT GO GS GV GW HM HP ID IL JV KG KI " +
-            "KL KP KR KV LD LP LS MF MO MR MS NF NT OC OL OV PA PB PL PO PR PS PU PX RA RC RG RH RL RM RP RR RS RV SD " +
+            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP ID IL JV KG KI " +
+            "KL KP KR KV LD LP LS MF MO MR MS NF NT OC OL OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
             "SE SF SN SP SR ST SV TC TS TW UI UM VP VR VX WS XA XP XQ ZI ZX").Split(' '));
 
         /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
@@ -152,6 +153,7 @@ namespace DriveStandIn
                     return _motorOn ? "1" : "0";
                 case "PX":
                 case "PU":
+                case "PY":
                     return Whole(Position(now));
                 case "VX":
                     return Whole(Velocity(now));
@@ -241,7 +243,7 @@ namespace DriveStandIn
                     _recordStep = Value("TS") * Math.Max(1, Value("RG")) / 1e6;
                     break;
                 case "BH":
-                    return RecordedSamples();
+                    return RecordedSamples((int)Number(value));
             }
             _values[key] = value;
             return string.Empty;
@@ -342,12 +344,16 @@ namespace DriveStandIn
         }
 
         /// <summary>
-        /// "BH=mask": samples RP[8] to RP[9] of the recording, each signal holding the position at
-        /// every TS * RG: a 20-hex-digit header (type 0, 8 digits a sample, count, RG, factor 1.0)
-        /// and each sample as 8 hex digits.
+        /// "BH=mask": samples RP[8] to RP[9] of the recorded signal that the mask's bit n picks
+        /// (the signal RV[n+1] names), taken at every TS * RG: a 20-hex-digit header (type 0, 8
+        /// digits a sample, count, RG, factor 1.0) and each sample as 8 hex digits.
         /// </summary>
-        private string RecordedSamples()
+        private string RecordedSamples(int mask)
         {
+            int bit = 0;
+            while (bit < 31 && mask >> bit > 1)
+                bit++;
+            int signal = (int)Value("RV[" + (bit + 1) + "]") & 0xFFFF;
             if (_recordStart < 0)
                 throw new Refusal(NoRecording);
             int first = (int)Value("RP[8]");
@@ -356,8 +362,26 @@ namespace DriveStandIn
             var text = new System.Text.StringBuilder();
             text.Append("0008").Append(count.ToString("X4", Invariant)).Append(((int)Value("RG")).ToString("X4", Invariant)).Append("3F800000");
             for (int k = first; k <= last; k++)
-                text.Append(((int)Math.Round(Position(_recordStart + k * _recordStep))).ToString("X8", Invariant));
+                text.Append(((int)Math.Round(Sample(signal, _recordStart + k * _recordStep))).ToString("X8", Invariant));
             return text.ToString();
+        }
+
+        /// <summary>
+        /// Signal 4 is the velocity, 6 the current command, any other the position. The stand-in's
+        /// motor changes speed at once (it has no inertia), so its current only holds the speed
+        /// against a friction that grows with it: 1 for every 1000 counts/s.
+        /// </summary>
+        private double Sample(int signal, double t)
+        {
+            switch (signal)
+            {
+                case 4:
+                    return Velocity(t);
+                case 6:
+                    return Velocity(t) / 1000;
+                default:
+                    return Position(t);
+            }
         }
 
         #endregion

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
+using GalaSoft.MvvmLight.Command;
 using SyreLio.Core.Base.EventsArgs;
 using SyreLio.ErrorMapping.Model;
 using SyreLio.ErrorMapping.Model.Editing;
+using SyreLio.ErrorMapping.Model.Experiment;
 using SyreLio.ErrorMapping.ViewModel.Commands;
 using SyreLio.Recorder.Model;
 using SyreLio.Target.Model;
@@ -15,7 +17,9 @@ namespace SyreLio.ErrorMapping.ViewModel
     /// <summary>
     /// Tool model of the error mapping tool. It holds the mapping of the selected device (the
     /// drive's table, or the six GMAS tables), builds each table's points whenever its parameters
-    /// change, tracks unsaved changes and keeps the mapping in its file.
+    /// change, tracks unsaved changes and keeps the mapping in its file. It holds the experiment
+    /// that measures the tables and the verification of them, and the commands that apply the
+    /// mapping to the target or take it back from there.
     /// </summary>
     public class ErrorMapingToolViewModel : ToolModel, IErrorMappingToolModel
     {
@@ -31,6 +35,7 @@ namespace SyreLio.ErrorMapping.ViewModel
         private SelectedTabViewModel _selectedView;
         private RecorderToolModel _editingChartModel;
         private string _mappingFilePath;
+        private string _experimentFilePath;
 
         private ErrorMappingEditingModel _trackedEditingModel;
         private GMASErrorMappingEditingModel _trackedGmasDevice;
@@ -61,6 +66,15 @@ namespace SyreLio.ErrorMapping.ViewModel
         {
             RunTimeModel = new ErrorMappingRuntimeModel();
             FileMapSaveAsCommand = new FileMappingSaveAsCommand();
+            ExperimentLoadCmd = new ExperimentAndVerificationLoadCommand();
+            DeviceUploadCommand = new DeviceUploadCommand();
+            ApplyCommand = new RelayCommand(() => new DeviceDownloadCommand().Execute(this));
+            RevertCommand = new RelayCommand(() =>
+            {
+                var revert = new DeviceUploadCommand();
+                revert.IsRevert = true;
+                revert.Execute(this);
+            });
             SelectedView = new SelectedTabViewModel();
             NewMapping();
         }
@@ -127,6 +141,22 @@ namespace SyreLio.ErrorMapping.ViewModel
                 {
                     _mappingFilePath = value;
                     OnPropertyChanged("MappingFilePath");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The file the experiment's settings were loaded from or last saved to; null before.
+        /// </summary>
+        public string ExperimentFilePath
+        {
+            get { return _experimentFilePath; }
+            set
+            {
+                if (_experimentFilePath != value)
+                {
+                    _experimentFilePath = value;
+                    OnPropertyChanged("ExperimentFilePath");
                 }
             }
         }
@@ -208,6 +238,26 @@ namespace SyreLio.ErrorMapping.ViewModel
         /// </summary>
         public ICommand FileMapSaveAsCommand { get; private set; }
 
+        /// <summary>
+        /// Asks for an experiment file and loads the experiment's settings from it.
+        /// </summary>
+        public ICommand ExperimentLoadCmd { get; private set; }
+
+        /// <summary>
+        /// Reads the mapping the target holds; set its IsRevert to have it replace the mapping.
+        /// </summary>
+        public ICommand DeviceUploadCommand { get; private set; }
+
+        /// <summary>
+        /// Writes the mapping to the target (it needs no parameter).
+        /// </summary>
+        public ICommand ApplyCommand { get; private set; }
+
+        /// <summary>
+        /// Replaces the mapping with the one the target holds (it needs no parameter).
+        /// </summary>
+        public ICommand RevertCommand { get; private set; }
+
         public bool IsAutoUpload
         {
             get { return _isAutoUpload; }
@@ -262,21 +312,14 @@ namespace SyreLio.ErrorMapping.ViewModel
         /// </summary>
         public void NewMapping()
         {
-            var model = new ErrorMappingModel();
             if (IsDrive)
             {
-                var drive = new DriveErrorMappingEditingModel();
-                model.DeviceEditingModel = drive;
-                model.EditingModelSelected = drive;
+                ShowDevice(new DriveErrorMappingEditingModel(), null);
             }
             else
             {
-                var gmas = new GMASErrorMappingEditingModel();
-                model.DeviceEditingModel = gmas;
-                model.EditingModelSelected = gmas.GmasSelectedTable;
+                ShowDevice(new GMASErrorMappingEditingModel(), null);
             }
-            MappingFilePath = null;
-            Model = model;
         }
 
         /// <summary>
@@ -284,18 +327,33 @@ namespace SyreLio.ErrorMapping.ViewModel
         /// </summary>
         public void OpenMapping(string path)
         {
-            IDeviceErrorMappingEditingModel device = ErrorMappingUtility.LoadMappingFile(path);
+            ShowDevice(ErrorMappingUtility.LoadMappingFile(path), path);
+        }
+
+        /// <summary>
+        /// Shows the device's mapping, kept in the given file (null for none); IsDrive follows
+        /// the device. The experiment's settings stay; a drive's experiment measures the table's
+        /// points until others are set.
+        /// </summary>
+        public void ShowDevice(IDeviceErrorMappingEditingModel device, string path)
+        {
             var model = new ErrorMappingModel();
             model.DeviceEditingModel = device;
             var drive = device as DriveErrorMappingEditingModel;
             if (drive != null)
             {
                 model.EditingModelSelected = drive;
+                if (drive.ExperimentErrorTableModel == null)
+                {
+                    DriveErrorTableModel table = drive.ErrorTableModel;
+                    drive.ExperimentErrorTableModel = ErrorMappingUtility.CreateExperimentPoints(table.IntervalToCalculate, table.StartPosition, table.NumberOfPoint);
+                }
             }
             else
             {
                 model.EditingModelSelected = ((GMASErrorMappingEditingModel)device).GmasSelectedTable;
             }
+            model.ExperimentModel = Model != null && Model.ExperimentModel != null ? Model.ExperimentModel : NewExperiment();
             IsDrive = drive != null;
             MappingFilePath = path;
             Model = model;
@@ -322,6 +380,64 @@ namespace SyreLio.ErrorMapping.ViewModel
                     table.UpdateChangedParamsAndIsChanged(table.HasChangedParams, false);
                 }
             }
+        }
+
+        /// <summary>
+        /// Loads the experiment's settings from the file (a drive's experiment points too), as a
+        /// new experiment that has not run.
+        /// </summary>
+        public void OpenExperiment(string path)
+        {
+            ExperimentDataModel experiment = NewExperiment();
+            ErrorMappingUtility.LoadExperimentFile(path, experiment, Model.DeviceEditingModel as DriveErrorMappingEditingModel);
+            experiment.ErrorCorrectionTableParametersFirst.EditingModelParameters = Model.EditingModelSelected;
+            ExperimentFilePath = path;
+            Model.ExperimentModel = experiment;
+        }
+
+        /// <summary>
+        /// Writes the experiment's settings to the file, which becomes its file.
+        /// </summary>
+        public void SaveExperiment(string path)
+        {
+            ErrorMappingUtility.SaveExperimentFile(path, Model.ExperimentModel, Model.DeviceEditingModel as DriveErrorMappingEditingModel);
+            ExperimentFilePath = path;
+        }
+
+        /// <summary>
+        /// Writes the points of the last verification and the error left at each to the file,
+        /// as the controller reads a table; nothing when there was no verification.
+        /// </summary>
+        public void SaveVerificationPoints(string path)
+        {
+            string text = ErrorMappingUtility.TableText(Model.VerificationEditingModel);
+            if (text != null)
+            {
+                System.IO.File.WriteAllText(path, text);
+            }
+        }
+
+        /// <summary>
+        /// An experiment that has not run: one run of one sample at each point, no dwell, the
+        /// measurement taken as it is.
+        /// </summary>
+        private static ExperimentDataModel NewExperiment()
+        {
+            var experiment = new ExperimentDataModel();
+            experiment.AxisMotionParams = new ExperimentAxisMotionParams();
+            experiment.ErrorCorrectionTableParametersFirst = new ExperimentTableParameters();
+            experiment.ExperimentState = ExperimentStates.Idle;
+            experiment.VerificationState = ExperimentStates.Idle;
+            return experiment;
+        }
+
+        /// <summary>
+        /// Raises ExperimentEnded; the run that ended is RunTimeModel.
+        /// </summary>
+        internal void OnExperimentEnded()
+        {
+            if (ExperimentEnded != null)
+                ExperimentEnded(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -422,6 +538,12 @@ namespace SyreLio.ErrorMapping.ViewModel
                 gmas.TableDimensionsChangedEvent += GmasTable_DimensionsChanged;
             }
             TrackDriveCells(drive == null ? null : drive.ListDimension);
+            if (Model != null)
+            {
+                Model.ExperimentModelSelected = Model.EditingModelSelected;
+                if (Model.ExperimentModel != null)
+                    Model.ExperimentModel.ErrorCorrectionTableParametersFirst.EditingModelParameters = Model.EditingModelSelected;
+            }
             UpdateSelectedViewModel();
         }
 
@@ -515,7 +637,7 @@ namespace SyreLio.ErrorMapping.ViewModel
         /// The selected view works on the table of the tab shown: the edited table on the mapping
         /// tab, the experiment's table on the experiment tab, the verified table elsewhere.
         /// </summary>
-        private void UpdateSelectedViewModel()
+        internal void UpdateSelectedViewModel()
         {
             if (SelectedView == null || Model == null)
             {

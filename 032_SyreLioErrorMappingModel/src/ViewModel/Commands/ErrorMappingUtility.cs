@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using SyreLio.ErrorMapping.Model;
 using SyreLio.ErrorMapping.Model.Editing;
+using SyreLio.ErrorMapping.Model.Experiment;
 
 namespace SyreLio.ErrorMapping.ViewModel.Commands
 {
@@ -13,7 +15,7 @@ namespace SyreLio.ErrorMapping.ViewModel.Commands
     /// Builds the point grids of the correction tables from their parameters, and keeps a mapping
     /// in a file: one XML file per device, holding the drive's table or the six GMAS tables A to
     /// F, each with its parameters and its values. For the controller such a file is converted
-    /// into one text file per table.
+    /// into one text file per table. An experiment's settings are kept in a file of their own.
     /// </summary>
     public static class ErrorMappingUtility
     {
@@ -23,6 +25,7 @@ namespace SyreLio.ErrorMapping.ViewModel.Commands
         private const string ValuesElement = "Values";
         private const string DriveDevice = "Drive";
         private const string GmasDevice = "GMAS";
+        private const string ExperimentElement = "ErrorMappingExperiment";
 
         #region Tables
 
@@ -250,23 +253,11 @@ namespace SyreLio.ErrorMapping.ViewModel.Commands
             if ((string)root.Attribute("Device") == DriveDevice)
             {
                 XElement element = root.Element(TableElement);
-                var drive = new DriveErrorMappingEditingModel();
-                drive.ModuloPosition = Number(element, "ModuloPosition");
-                drive.ModuloMode = (bool)element.Attribute("ModuloMode");
-                drive.Socket = (int)element.Attribute("Socket");
-                drive.ArrayMapped = (ArrayMappedEnum)Enum.Parse(typeof(ArrayMappedEnum), (string)element.Attribute("ArrayMapped"));
-                drive.FromIndex = (int)element.Attribute("FromIndex");
-                DriveErrorTableModel table = drive.ErrorTableModel;
-                table.Interval = Number(element, "Interval");
-                table.StartPosition = Number(element, "Start");
-                table.NumberOfPoint = (int)element.Attribute("Points");
-                drive.IsEnable = (bool)element.Attribute("Enable");
-
-                drive.ListDimension = CreateDriveTable(table, null);
-                SetValues(drive.ListDimension, element);
-                drive.SelectedListDimension = drive.ListDimension;
-                drive.IsChangedTarget = false;
-                return drive;
+                return CreateDriveModel(Number(element, "Interval"), Number(element, "Start"), (int)element.Attribute("Points"),
+                    (int)element.Attribute("FromIndex"), (int)element.Attribute("Socket"),
+                    (ArrayMappedEnum)Enum.Parse(typeof(ArrayMappedEnum), (string)element.Attribute("ArrayMapped")),
+                    (bool)element.Attribute("ModuloMode"), Number(element, "ModuloPosition"), (bool)element.Attribute("Enable"),
+                    Numbers((string)element.Element(ValuesElement)));
             }
 
             var gmas = new GMASErrorMappingEditingModel();
@@ -329,38 +320,256 @@ namespace SyreLio.ErrorMapping.ViewModel.Commands
             Directory.CreateDirectory(outputFolder);
             foreach (GMASErrorTableModel table in gmas.GmasCollection)
             {
-                Dimension3 points = table.Table3Dimension;
-                if (points == null || points.Count == 0 || points[0].Count == 0)
+                string text = TableText(table);
+                if (text == null)
                 {
                     continue;
                 }
 
-                var text = new StringBuilder();
-                int dimensions = table.ErrorTableModel.Count;
-                text.AppendLine(dimensions.ToString(CultureInfo.InvariantCulture));
-                text.AppendLine(Line(points[0][0].Headers));
-                if (dimensions > 1)
-                {
-                    text.AppendLine(Line(points[0].Headers));
-                }
-                if (dimensions > 2)
-                {
-                    text.AppendLine(Line(points.Headers));
-                }
-                foreach (Dimension2 slice in points)
-                {
-                    foreach (Dimension1 row in slice)
-                    {
-                        text.AppendLine(Line(row.Select(cell => cell.Value)));
-                    }
-                }
-
                 string file = Path.Combine(outputFolder,
                     string.Format("{0}_{1}.txt", Path.GetFileNameWithoutExtension(filePath), table.CharIndexTable));
-                File.WriteAllText(file, text.ToString());
+                File.WriteAllText(file, text);
                 files.Add(file);
             }
             return files;
+        }
+
+        /// <summary>
+        /// The table as the controller reads it: a line with the number of dimensions, one line of
+        /// positions per dimension (X, Y, Z), then the values, one line per X row, Y rows of each
+        /// Z slice in turn. A drive's table is one dimension. Null while the table has no points.
+        /// </summary>
+        public static string TableText(ErrorMappingEditingModel table)
+        {
+            var text = new StringBuilder();
+            var drive = table as DriveErrorMappingEditingModel;
+            if (drive != null)
+            {
+                if (drive.ListDimension == null)
+                {
+                    return null;
+                }
+                text.AppendLine("1");
+                text.AppendLine(Line(drive.ListDimension.Headers));
+                text.AppendLine(Line(drive.ListDimension.Select(cell => cell.Value)));
+                return text.ToString();
+            }
+
+            var gmas = table as GMASErrorTableModel;
+            Dimension3 points = gmas == null ? null : gmas.Table3Dimension;
+            if (points == null || points.Count == 0 || points[0].Count == 0)
+            {
+                return null;
+            }
+            int dimensions = gmas.ErrorTableModel.Count;
+            text.AppendLine(dimensions.ToString(CultureInfo.InvariantCulture));
+            text.AppendLine(Line(points[0][0].Headers));
+            if (dimensions > 1)
+            {
+                text.AppendLine(Line(points[0].Headers));
+            }
+            if (dimensions > 2)
+            {
+                text.AppendLine(Line(points.Headers));
+            }
+            foreach (Dimension2 slice in points)
+            {
+                foreach (Dimension1 row in slice)
+                {
+                    text.AppendLine(Line(row.Select(cell => cell.Value)));
+                }
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// Gives the GMAS table the points and values of a text that TableText wrote: its number
+        /// of dimensions, each dimension's start, interval and number of points (the positions
+        /// without the zero padding ones when the table pads) and all its values.
+        /// </summary>
+        public static void ReadTableText(GMASErrorTableModel table, string text)
+        {
+            List<List<double>> lines = text.Split('\n').Select(Numbers).Where(line => line.Count > 0).ToList();
+            int dimensions = (int)lines[0][0];
+            table.TableDimensions = (DimensionEnum)(dimensions - 1);
+            SetGmasDimensionCount(table);
+            for (int i = 0; i < dimensions; i++)
+            {
+                List<double> positions = lines[1 + i];
+                if (table.ZeroPadding)
+                {
+                    positions = positions.Skip(1).Take(positions.Count - 2).ToList();
+                }
+                GmasErrorDimensionTableModel dimension = table.ErrorTableModel[i];
+                if (positions.Count > 1)
+                {
+                    dimension.Interval = positions[1] - positions[0];
+                }
+                dimension.StartPosition = positions[0];
+                dimension.NumberOfPoint = positions.Count;
+            }
+
+            table.UnregisterTableValuesChanges();
+            table.Table3Dimension = CreateGmasTable(table, null);
+            if (table.Table3Dimension != null)
+            {
+                SetValues(table.Table3Dimension.SelectMany(d2 => d2).SelectMany(d1 => d1).ToList(),
+                    lines.Skip(1 + dimensions).SelectMany(line => line).ToList());
+            }
+            table.RegisterTableValuesChanges();
+        }
+
+        /// <summary>
+        /// A drive mapping with the table's parameters and values (points without a value stay
+        /// 0), nothing marked changed.
+        /// </summary>
+        internal static DriveErrorMappingEditingModel CreateDriveModel(double interval, double start, int points, int fromIndex,
+            int socket, ArrayMappedEnum arrayMapped, bool moduloMode, double moduloPosition, bool enable, IList<double> values)
+        {
+            var drive = new DriveErrorMappingEditingModel();
+            drive.ModuloPosition = moduloPosition;
+            drive.ModuloMode = moduloMode;
+            drive.Socket = socket;
+            drive.ArrayMapped = arrayMapped;
+            drive.FromIndex = fromIndex;
+            DriveErrorTableModel table = drive.ErrorTableModel;
+            table.Interval = interval;
+            table.StartPosition = start;
+            table.NumberOfPoint = points;
+            drive.IsEnable = enable;
+
+            drive.ListDimension = CreateDriveTable(table, null);
+            SetValues(drive.ListDimension, values);
+            drive.SelectedListDimension = drive.ListDimension;
+            drive.IsChangedTarget = false;
+            return drive;
+        }
+
+        /// <summary>
+        /// The points an experiment on a drive measures when it does not take the table's own:
+        /// a table of the experiment tab, whose interval is the real distance of two points.
+        /// </summary>
+        public static DriveErrorTableModel CreateExperimentPoints(double interval, double start, int points)
+        {
+            var table = new DriveErrorTableModel { SelectedTab = TabEnum.Experiment };
+            table.InsertValuesFlag = false;
+            table.NumberOfPoint = points;
+            table.Interval = interval;
+            table.StartPosition = start;
+            table.EndPosition = start + (points - 1) * interval;
+            table.SetFlagsToInsert();
+            return table;
+        }
+
+        /// <summary>
+        /// A table to verify the given one with: the same points, all 0.
+        /// </summary>
+        public static ErrorMappingEditingModel CreateVerificationTable(ErrorMappingEditingModel table)
+        {
+            var drive = table as DriveErrorMappingEditingModel;
+            if (drive != null)
+            {
+                DriveErrorTableModel points = drive.ErrorTableModel;
+                return CreateDriveModel(points.Interval, points.StartPosition, points.NumberOfPoint, drive.FromIndex,
+                    drive.Socket, drive.ArrayMapped, drive.ModuloMode, drive.ModuloPosition, false, new double[0]);
+            }
+
+            var gmas = (GMASErrorTableModel)table;
+            var copy = new GMASErrorTableModel();
+            copy.CharIndexTable = gmas.CharIndexTable;
+            copy.TableDimensions = gmas.TableDimensions;
+            SetGmasDimensionCount(copy);
+            copy.ZeroPadding = gmas.ZeroPadding;
+            copy.TargetAxisName = gmas.TargetAxisName;
+            for (int i = 0; i < gmas.ErrorTableModel.Count; i++)
+            {
+                copy.ErrorTableModel[i].Interval = gmas.ErrorTableModel[i].Interval;
+                copy.ErrorTableModel[i].StartPosition = gmas.ErrorTableModel[i].StartPosition;
+                copy.ErrorTableModel[i].NumberOfPoint = gmas.ErrorTableModel[i].NumberOfPoint;
+                copy.ErrorTableModel[i].TargetAxisName = gmas.ErrorTableModel[i].TargetAxisName;
+            }
+            copy.Table3Dimension = CreateGmasTable(copy, null);
+            return copy;
+        }
+
+        /// <summary>
+        /// Writes the experiment's settings to the file, replacing it: its runs, samples, dwell
+        /// time, allowed error, the axis motion, how the measurement is read and converted, and,
+        /// for a drive, the points it measures when it does not take the table's own.
+        /// </summary>
+        public static void SaveExperimentFile(string path, ExperimentDataModel experiment, DriveErrorMappingEditingModel drive)
+        {
+            ExperimentAxisMotionParams motion = experiment.AxisMotionParams;
+            ExperimentTableParameters table = experiment.ErrorCorrectionTableParametersFirst;
+            var root = new XElement(ExperimentElement,
+                new XAttribute("Runs", experiment.NumberOfRuns),
+                new XAttribute("Samples", Text(experiment.SamplesNumber)),
+                new XAttribute("DwellTime", Text(experiment.DwellTime)),
+                new XAttribute("AllowedError", Text(experiment.AllowedError)),
+                new XAttribute("OnTableGridPoints", experiment.OnTableGridPoints),
+                new XAttribute("Velocity", Text(motion.Velocity)),
+                new XAttribute("Acceleration", Text(motion.Acceleration)),
+                new XAttribute("Deceleration", Text(motion.Deceleration)),
+                new XAttribute("Jerk", Text(motion.Jerk)),
+                new XAttribute("ConversionFactor", Text(table.ConversionFactor)),
+                new XAttribute("ConnectionType", table.ConnectionType),
+                new XAttribute("Offset", Text(table.ErrCorrValueOffset)),
+                new XAttribute("Position", table.Position),
+                new XAttribute("GmasNetworkDrive", table.GmasNetworkDriveName ?? string.Empty),
+                new XAttribute("DirectAccessDrive", table.DirectAccessDriveName ?? string.Empty),
+                new XAttribute("Command", table.CommandText ?? string.Empty));
+            if (drive != null && drive.ExperimentErrorTableModel != null)
+            {
+                DriveErrorTableModel points = drive.ExperimentErrorTableModel;
+                root.Add(new XElement(TableElement,
+                    new XAttribute("Interval", Text(points.Interval)),
+                    new XAttribute("Start", Text(points.StartPosition)),
+                    new XAttribute("Points", points.NumberOfPoint)));
+            }
+            new XDocument(root).Save(path);
+        }
+
+        /// <summary>
+        /// Reads a file written by SaveExperimentFile into the experiment (and the drive's
+        /// experiment points, when the file holds them and a drive is given).
+        /// </summary>
+        public static void LoadExperimentFile(string path, ExperimentDataModel experiment, DriveErrorMappingEditingModel drive)
+        {
+            XElement root = XDocument.Load(path).Root;
+            if (root == null || root.Name != ExperimentElement)
+            {
+                throw new InvalidDataException(string.Format("{0} is no error mapping experiment file.", path));
+            }
+
+            experiment.NumberOfRuns = (int)root.Attribute("Runs");
+            experiment.SamplesNumber = Number(root, "Samples");
+            experiment.DwellTime = Number(root, "DwellTime");
+            experiment.OnTableGridPoints = (bool)root.Attribute("OnTableGridPoints");
+            ExperimentAxisMotionParams motion = experiment.AxisMotionParams;
+            motion.Velocity = Number(root, "Velocity");
+            motion.Acceleration = Number(root, "Acceleration");
+            motion.Deceleration = Number(root, "Deceleration");
+            motion.Jerk = (float)Number(root, "Jerk");
+            ExperimentTableParameters table = experiment.ErrorCorrectionTableParametersFirst;
+            table.ConversionFactor = Number(root, "ConversionFactor");
+            table.ConnectionType = (ConnectionTypeEnum)Enum.Parse(typeof(ConnectionTypeEnum), (string)root.Attribute("ConnectionType"));
+            table.ErrCorrValueOffset = Number(root, "Offset");
+            table.Position = (PositionEnum)Enum.Parse(typeof(PositionEnum), (string)root.Attribute("Position"));
+            table.GmasNetworkDriveName = NameOrNull((string)root.Attribute("GmasNetworkDrive"));
+            table.DirectAccessDriveName = NameOrNull((string)root.Attribute("DirectAccessDrive"));
+            table.CommandText = NameOrNull((string)root.Attribute("Command"));
+            experiment.AllowedError = Number(root, "AllowedError");
+
+            XElement points = root.Element(TableElement);
+            if (drive != null && points != null)
+            {
+                drive.ExperimentErrorTableModel = CreateExperimentPoints(Number(points, "Interval"), Number(points, "Start"), (int)points.Attribute("Points"));
+            }
+        }
+
+        private static string NameOrNull(string name)
+        {
+            return string.IsNullOrEmpty(name) ? null : name;
         }
 
         private static XElement ValuesOf(IEnumerable<CellData> cells)
@@ -370,16 +579,25 @@ namespace SyreLio.ErrorMapping.ViewModel.Commands
 
         private static void SetValues(IList<CellData> cells, XElement table)
         {
+            SetValues(cells, Numbers((string)table.Element(ValuesElement)));
+        }
+
+        private static void SetValues(IList<CellData> cells, IList<double> values)
+        {
             if (cells == null)
             {
                 return;
             }
-            string[] values = ((string)table.Element(ValuesElement) ?? string.Empty)
-                .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < cells.Count && i < values.Length; i++)
+            for (int i = 0; i < cells.Count && i < values.Count; i++)
             {
-                cells[i].Value = double.Parse(values[i], CultureInfo.InvariantCulture);
+                cells[i].Value = values[i];
             }
+        }
+
+        private static List<double> Numbers(string line)
+        {
+            return (line ?? string.Empty).Split(new[] { ' ', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(value => double.Parse(value, CultureInfo.InvariantCulture)).ToList();
         }
 
         private static string Line(IEnumerable<double> values)
