@@ -409,12 +409,17 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         public void UploadSDO(ushort index, byte subIndex, out float value, int timeout) { uint raw; UploadSDO(index, subIndex, out raw, timeout); value = BitConverter.ToSingle(BitConverter.GetBytes(raw), 0); }
 
-        /// <summary>Writes an object of the node's dictionary.</summary>
+        /// <summary>
+        /// Writes an object of the node's dictionary. The drive's status word (0x6041) tells the
+        /// controller of a drive fault: the axis is faulted while its fault bit (0x8) is set.
+        /// </summary>
         public void DownloadSDO(ushort index, byte subIndex, uint value, int timeout)
         {
             lock (Memory.Sync)
             {
                 Memory.ObjectDictionary[SdoKey(index, subIndex)] = value;
+                if (index == 0x6041 && subIndex == 0)
+                    State.Faulted = (value & 0x8) != 0;
             }
         }
 

@@ -487,6 +487,7 @@ namespace SyreLio.Activity.Model.Toolset
 		public List<ToolLayout> PossibleLayouts
 		{
 			get { return _layouts; }
+			set { _layouts = value ?? new List<ToolLayout>(); }
 		}
 
 		/// <summary>
@@ -495,7 +496,7 @@ namespace SyreLio.Activity.Model.Toolset
 		public IList<string> AvailableTools
 		{
 			get { return _availableToolIDs; }
-
+			set { _availableToolIDs = value == null ? new List<string>() : new List<string>(value); }
 		}
 
 		/// <summary>

@@ -25,7 +25,14 @@ namespace SyreLio.Tests.Tools
             if (Type.GetType("Mono.Runtime") == null || _framework != null) return;
             var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
             var module = builder.DefineDynamicModule("PresentationFramework");
-            module.DefineType("System.Windows.Window", TypeAttributes.Public).CreateType();
+            // The configurator's tool model (044) keeps its page's content as a FrameworkElement.
+            var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public);
+            element.DefineDefaultConstructor(MethodAttributes.Public);
+            // A floating tool window (the cam editor's recorder closes its own when hidden) is never opened.
+            var window = module.DefineType("System.Windows.Window", TypeAttributes.Public, element.CreateType());
+            window.DefineDefaultConstructor(MethodAttributes.Public);
+            window.DefineMethod("Close", MethodAttributes.Public, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
+            window.CreateType();
             var state = module.DefineEnum("System.Windows.WindowState", TypeAttributes.Public, typeof(int));
             state.DefineLiteral("Normal", 0); state.DefineLiteral("Minimized", 1); state.DefineLiteral("Maximized", 2);
             state.CreateType();
@@ -43,6 +50,15 @@ namespace SyreLio.Tests.Tools
             il.Emit(OpCodes.Call, typeof(Attribute).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null));
             il.Emit(OpCodes.Ret);
             themeInfo.CreateType();
+            // The status viewer's tool model (059) keeps its grid's columns as DataGridColumns.
+            module.DefineType("System.Windows.Controls.DataGridColumn", TypeAttributes.Public | TypeAttributes.Abstract).CreateType();
+            // The IEC 61131 commands (051) keep a multi-value converter for their parameters.
+            var multiConverter = module.DefineType("System.Windows.Data.IMultiValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
+            multiConverter.DefineMethod("Convert", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot,
+                typeof(object), new[] { typeof(object[]), typeof(Type), typeof(object), typeof(System.Globalization.CultureInfo) });
+            multiConverter.DefineMethod("ConvertBack", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot,
+                typeof(object[]), new[] { typeof(object), typeof(Type[]), typeof(object), typeof(System.Globalization.CultureInfo) });
+            multiConverter.CreateType();
             _framework = builder;
             var core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
             var coreModule = core.DefineDynamicModule("PresentationCore");
@@ -60,22 +76,65 @@ namespace SyreLio.Tests.Tools
             // The recorder's charts (069) start with a white plot area, and its tool model asks
             // WPF to look again at which commands can run when a recording starts or stops.
             var color = coreModule.DefineType("System.Windows.Media.Color", TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.SequentialLayout, typeof(ValueType));
-            color.DefineField("_argb", typeof(int), FieldAttributes.Private);
-            var colorType = color.CreateType();
-            var colors = coreModule.DefineType("System.Windows.Media.Colors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            var getWhite = colors.DefineMethod("get_White", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, colorType, Type.EmptyTypes);
-            il = getWhite.GetILGenerator();
-            il.DeclareLocal(colorType);
+            var argb = color.DefineField("_argb", typeof(int), FieldAttributes.Private);
+            // The event logger's colours (045) are made from red, green and blue, and kept as their "#AARRGGBB" text.
+            var fromRgb = color.DefineMethod("FromRgb", MethodAttributes.Public | MethodAttributes.Static, color, new[] { typeof(byte), typeof(byte), typeof(byte) });
+            il = fromRgb.GetILGenerator();
+            il.DeclareLocal(color);
+            il.Emit(OpCodes.Ldloca_S, (byte)0);
+            il.Emit(OpCodes.Ldc_I4, unchecked((int)0xFF000000));
+            il.Emit(OpCodes.Ldarg_0); il.Emit(OpCodes.Ldc_I4_S, (byte)16); il.Emit(OpCodes.Shl); il.Emit(OpCodes.Or);
+            il.Emit(OpCodes.Ldarg_1); il.Emit(OpCodes.Ldc_I4_8); il.Emit(OpCodes.Shl); il.Emit(OpCodes.Or);
+            il.Emit(OpCodes.Ldarg_2); il.Emit(OpCodes.Or);
+            il.Emit(OpCodes.Stfld, argb);
             il.Emit(OpCodes.Ldloc_0);
             il.Emit(OpCodes.Ret);
-            colors.DefineProperty("White", PropertyAttributes.None, colorType, null).SetGetMethod(getWhite);
+            var toText = color.DefineMethod("ToString", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig, typeof(string), Type.EmptyTypes);
+            il = toText.GetILGenerator();
+            il.Emit(OpCodes.Ldstr, "#");
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Ldflda, argb);
+            il.Emit(OpCodes.Ldstr, "X8");
+            il.Emit(OpCodes.Call, typeof(int).GetMethod("ToString", new[] { typeof(string) }));
+            il.Emit(OpCodes.Call, typeof(string).GetMethod("Concat", new[] { typeof(string), typeof(string) }));
+            il.Emit(OpCodes.Ret);
+            var colorType = color.CreateType();
+            var colors = coreModule.DefineType("System.Windows.Media.Colors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            // The tuner's plants (080, Tuner.A) are drawn in colours of their own.
+            foreach (var name in new[] { "White", "Blue", "Red", "Green", "DarkOrange", "Purple", "Teal", "Brown", "Magenta" })
+            {
+                var getColor = colors.DefineMethod("get_" + name, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, colorType, Type.EmptyTypes);
+                il = getColor.GetILGenerator();
+                il.DeclareLocal(colorType);
+                il.Emit(OpCodes.Ldloc_0);
+                il.Emit(OpCodes.Ret);
+                colors.DefineProperty(name, PropertyAttributes.None, colorType, null).SetGetMethod(getColor);
+            }
             colors.CreateType();
-            var brush = coreModule.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public);
+            // The tuner's sensor calibration tree (080) draws its items with Brushes.Blue, Purple and Green.
+            var baseBrush = coreModule.DefineType("System.Windows.Media.Brush", TypeAttributes.Public | TypeAttributes.Abstract);
+            baseBrush.DefineDefaultConstructor(MethodAttributes.Family);
+            var baseBrushType = baseBrush.CreateType();
+            var brush = coreModule.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public, baseBrushType);
             il = brush.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new[] { colorType }).GetILGenerator();
             il.Emit(OpCodes.Ldarg_0);
-            il.Emit(OpCodes.Call, typeof(object).GetConstructor(Type.EmptyTypes));
+            il.Emit(OpCodes.Call, baseBrushType.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null));
             il.Emit(OpCodes.Ret);
-            brush.CreateType();
+            var brushType = brush.CreateType();
+            var brushes = coreModule.DefineType("System.Windows.Media.Brushes", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            foreach (var name in new[] { "Blue", "Purple", "Green" })
+            {
+                var get = brushes.DefineMethod("get_" + name, MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, brushType, Type.EmptyTypes);
+                il = get.GetILGenerator();
+                il.DeclareLocal(colorType);
+                il.Emit(OpCodes.Ldloc_0);
+                il.Emit(OpCodes.Newobj, brushType.GetConstructor(new[] { colorType }));
+                il.Emit(OpCodes.Ret);
+                brushes.DefineProperty(name, PropertyAttributes.None, brushType, null).SetGetMethod(get);
+            }
+            brushes.CreateType();
+            // A tree (021) hands its key presses on as KeyEventArgs (the trees the activities show, 039, 051).
+            coreModule.DefineType("System.Windows.Input.KeyEventArgs", TypeAttributes.Public, typeof(EventArgs)).CreateType();
             var commands = coreModule.DefineType("System.Windows.Input.CommandManager", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
             commands.DefineMethod("InvalidateRequerySuggested", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
             commands.CreateType();

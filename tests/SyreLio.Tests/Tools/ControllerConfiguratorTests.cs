@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using SyreLio.Communication.Base;
+using SyreLio.Controller.Action;
+using SyreLio.Controller.Command;
+using SyreLio.GmasConfigurator.Commands;
+using SyreLio.GmasConfigurator.ViewModel;
+using SyreLio.GmasConfigurator.ViewModel.Model;
+using SyreLio.Main.Model;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tools.Action.ParameterExplorer;
+using SyreLio.Tools.Model;
+using SyreLio.Workspace.Action;
+using Xunit;
+
+namespace SyreLio.Tests.Tools
+{
+    /// <summary>
+    /// The controller configurator on an axis of the controller stand-in. The save to flash and
+    /// load from flash are called as their commands call them after their message windows (WPF,
+    /// which can't open under Mono): CommonFunctions.SaveParameters and GmasLoadParameters.
+    /// </summary>
+    public class ControllerConfiguratorTests
+    {
+        [Fact]
+        public void AnAxisLimitIsAppliedReadBackSavedToFlashAndLoadedBack()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "configurator-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            GmasConfiguratorToolModel tool = null;
+            try
+            {
+                var workspace = MainModel.Instance.Workspace;
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+                var controller = (MaestroTargetModel)workspace.Targets.Single();
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                var axis = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+                ProgramDataFolder.WriteControllerPersonality();
+                controller.Parameters.ResID = "0";
+                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+
+                // The tool on the axis, showing its motion limits page, as the configurator's tree does.
+                tool = (GmasConfiguratorToolModel)ToolModelFactory.Instance.GetToolModel("GmasConfiguratorToolModel");
+                tool.SelectedTarget = axis;
+                tool.CurrentPage = tool.PageDictionary["MotionLimitsModulus"];
+                tool.Visible = true;
+                var page = (GmasConfiguratorPageVM)tool.CurrentPage;
+                var limits = (MotionLimitsModulusPageModel)page.Model;
+                double saved = Read(page, limits) + 1234.5;
+
+                limits.PositionLimitHigh = saved;
+                var apply = CommandRepository.Instance.GetCommand("GmasConfiguratorApplyCommand");
+                Assert.True(apply.CanExecute(tool));
+                apply.Execute(tool);
+                Assert.False(apply.CanExecute(tool));
+                Assert.Equal(saved, Reread(tool, page, limits));
+
+                // Saved to flash, changed again, then loaded back from flash.
+                Assert.True(CommonFunctions.SaveParameters(controller));
+                limits.PositionLimitHigh = saved + 1;
+                apply.Execute(tool);
+                Assert.Equal(saved + 1, Reread(tool, page, limits));
+                ((GmasConfiguratorLoadGmasCommand)CommandRepository.Instance.GetCommand("GmasConfiguratorLoadGmasCommand")).GmasLoadParameters(tool, tool.GmasTarget);
+                Assert.Equal(saved, Reread(tool, page, limits));
+            }
+            finally
+            {
+                if (tool != null) tool.Visible = false;
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>The page read from the controller as the page does when it is shown.</summary>
+        static double Read(GmasConfiguratorPageVM page, MotionLimitsModulusPageModel limits)
+        {
+            limits.ParamChangingByGmasConfigurator = true;
+            CommandRepository.Instance.GetCommand("ReadParametersCommand").Execute(page);
+            limits.ParamChangingByGmasConfigurator = false;
+            return limits.PositionLimitHigh;
+        }
+
+        /// <summary>Read again from the controller itself: the values the controller model keeps are dropped first.</summary>
+        static double Reread(GmasConfiguratorToolModel tool, GmasConfiguratorPageVM page, MotionLimitsModulusPageModel limits)
+        {
+            tool.GmasTarget.ParameterContainer.ClearAll(true);
+            limits.ParamChangingByGmasConfigurator = true;
+            limits.PositionLimitHigh = -1;
+            limits.ParamChangingByGmasConfigurator = false;
+            return Read(page, limits);
+        }
+    }
+}

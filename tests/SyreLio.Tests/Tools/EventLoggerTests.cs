@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SyreLio.Communication.Base;
+using SyreLio.Controller.Action;
+using SyreLio.GMASEventLogger.Model;
+using SyreLio.GMASEventLogger.ViewModel;
+using SyreLio.Main.Model;
+using SyreLio.Settings.Model.ToolSettings;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Workspace.Action;
+using Xunit;
+using BufferMode = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
+
+namespace SyreLio.Tests.Tools
+{
+    /// <summary>
+    /// The event logger's receiver, the one its tool model holds, on the controller stand-in. The
+    /// tool model itself (its table view, CollectionViewSource) and the filter dialog's view model
+    /// are WPF and can't be made under Mono: the dialog's Save is followed as it is written.
+    /// </summary>
+    public class EventLoggerTests
+    {
+        [Fact]
+        public void ControllerEventsReachTheLoggerFilteredAsTheFilterDialogSetsThem()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "events-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            // The logger starts from its default filters, with none saved.
+            string saved = Path.Combine(Path.GetDirectoryName(ProgramDataFolder.Personalities), "EventLogger.xml");
+            File.Delete(saved);
+            var receiver = new MaestroEventReceiver();
+            var settings = (MaestroEventLoggerToolSettingsModel)receiver.SettingsModel;
+            try
+            {
+                var workspace = MainModel.Instance.Workspace;
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+                var controller = (MaestroTargetModel)workspace.Targets.Single();
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+                ProgramDataFolder.WriteControllerPersonality();
+                controller.Parameters.ResID = "0";
+                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+
+                settings.IsTraceMaestroEvents = false;
+                var handedOn = new List<int>();
+                receiver.EventReceivedEvent += (s, e) => { lock (handedOn) handedOn.Add(((MaestroEventDataEventArgs)e).Data.EventId); };
+                receiver.LogActivate = true;
+                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+
+                // The settings ask the controller for motion ended (6) and home ended (11) events;
+                // the logger's own filters start with motion ended hidden.
+                foreach (var line in settings.EventFiltersLineList.Where(l => l.NumberEvent == 6 || l.NumberEvent == 11))
+                    line.SelectEvent = true;
+                settings.OnSettingsSaved();
+                drive.Axis.PowerOn(BufferMode.MC_ABORTING_MODE);
+                drive.Axis.HomeDS402();
+                drive.Axis.MoveAbsolute(100, BufferMode.MC_ABORTING_MODE);
+                Assert.Equal(new[] { 51, 11 }, receiver.EventList.Select(e => e.EventId));
+
+                // Motion ended shown, as the filter dialog's Save hands its edited copy over.
+                var filters = (EventFiltersModel)receiver.EventFiltersModel.Clone();
+                filters.EventFilters[6].SelectEvent = true;
+                receiver.EventFiltersModel = filters;
+                receiver.SaveEventLoggerList();
+                drive.Axis.MoveAbsolute(200, BufferMode.MC_ABORTING_MODE);
+                drive.Axis.PowerOff(BufferMode.MC_ABORTING_MODE);
+
+                var events = receiver.EventList;
+                Assert.Equal(new[] { 51, 11, 6 }, events.Select(e => e.EventId));
+                Assert.Equal(new[] { controller.Name }, events.Select(e => e.GmasName).Distinct());
+                Assert.Equal(drive.Name, events[2].AxisName);
+                Assert.True(SpinWait.SpinUntil(() => { lock (handedOn) return handedOn.Count == 3; }, TimeSpan.FromSeconds(5)));
+                Assert.Equal(new[] { 51, 11, 6 }, handedOn);
+                // The dialog's filters were saved: a logger started later reads them.
+                Assert.True(new MaestroEventReceiver().EventFiltersModel.EventFilters[6].SelectEvent);
+            }
+            finally
+            {
+                receiver.LogActivate = false;
+                settings.CreateEventFilters();
+                File.Delete(saved);
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
