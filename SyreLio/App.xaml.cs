@@ -41,6 +41,12 @@ namespace SyreLio
             ToolModelFactory.Initialize(ApplicationRepository.ApplicationContext);
             ToolViewFactory.Initialize(ApplicationRepository.ApplicationContext);
 
+            // Each activity and its toolsets exist before the settings load, since a toolset takes
+            // its saved perspective from settings set after it is made.
+            foreach (Type activityType in ActivityModelRepository.Instance.ActivitiesTypes)
+            {
+                IActivityModel activity = ActivityModelRepository.Instance[activityType];
+            }
             ActionsRepository.Instance.GetIAction(typeof(DeserilizeSettingsModelAction)).Execute();
             ActionsRepository.Instance.GetIAction(typeof(LoadTerminalCommands)).Execute();
 
