@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Numerics;
-using System.Threading;
 using SyreLio.AutomatedIdentification.Model;
 using SyreLio.Recorder.Model;
 using SyreLio.Target.Model.TargetDevices;
@@ -22,13 +20,6 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands.ActualCommands
     /// </summary>
     public class VelocitySineSweepActualCommand : VelocityActualCommand
     {
-        /// <summary>
-        /// Excitation periods the drive measures over, and the shortest and longest wait (ms).
-        /// </summary>
-        private const int MeasuredPeriods = 5;
-        private const int MinWait = 50;
-        private const int MaxWait = 5000;
-
         private readonly VelocitySineSweepDataModel _sineSweepData;
         private readonly VelocitySineSweepModel _sineSweepModel;
 
@@ -71,7 +62,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands.ActualCommands
                     }
 
                     VelPlantFreqResponse response;
-                    if (Measure(target, frequency, table.Table[frequency], out response))
+                    if (SyreLio.Tuner.Command.VelocityPosition.VelocitySineSweepExperimentCommand.Measure(target, frequency, table.Table[frequency], out response))
                     {
                         if (sweep.IsNeedUnwrap)
                         {
@@ -128,48 +119,6 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands.ActualCommands
                 }
             }
             return table;
-        }
-
-        /// <summary>
-        /// Runs the sine at one frequency and reads the drive's measured components; false when the
-        /// drive refuses or measures no current.
-        /// </summary>
-        private static bool Measure(SingleAxisTargetModel target, double frequency, double amplitude, out VelPlantFreqResponse response)
-        {
-            response = null;
-            if (!CommandUtils.SendCommands(target, "SE[2]=" + frequency, "SE[3]=" + amplitude, "SE[5]=1"))
-            {
-                return false;
-            }
-            Thread.Sleep((int)Math.Min(Math.Max(MeasuredPeriods * 1000 / frequency, MinWait), MaxWait));
-
-            double[] values = new double[6];
-            for (int i = 0; i < values.Length; i++)
-            {
-                string text;
-                string error;
-                if (!target.SendCommandCheckErr("WS[" + (91 + i) + "]", out text, out error)
-                    || !double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out values[i]))
-                {
-                    return false;
-                }
-            }
-
-            Complex current = new Complex(values[0], values[1]);
-            Complex position = new Complex(values[2], values[3]);
-            Complex velocity = new Complex(values[4], values[5]);
-            if (current.Magnitude < 1e-12 || velocity.Magnitude < 1e-12)
-            {
-                return false;
-            }
-
-            response = new VelPlantFreqResponse
-            {
-                Resp = CommandUtils.ToResponse(velocity / current),
-                RespVelPos = CommandUtils.ToResponse(position / velocity),
-                RespPosition = CommandUtils.ToResponse(position / current)
-            };
-            return true;
         }
     }
 }

@@ -130,7 +130,7 @@ namespace SyreLio.Tuner.Command.VelocityPosition
         /// Runs the sine at one frequency and reads the drive's measured components; false when the
         /// drive refuses or measures no current.
         /// </summary>
-        private static bool Measure(SingleAxisTargetModel target, double frequency, double amplitude, out VelPlantFreqResponse response)
+        public static bool Measure(SingleAxisTargetModel target, double frequency, double amplitude, out VelPlantFreqResponse response)
         {
             response = null;
             if (!CommandUtils.SendCommands(target, "SE[2]=" + frequency, "SE[3]=" + amplitude, "SE[5]=1"))
