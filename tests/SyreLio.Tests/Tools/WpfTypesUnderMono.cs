@@ -1,6 +1,14 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 
 namespace SyreLio.Tests.Tools
 {
@@ -59,6 +67,13 @@ namespace SyreLio.Tests.Tools
             multiConverter.DefineMethod("ConvertBack", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot,
                 typeof(object[]), new[] { typeof(object), typeof(Type[]), typeof(object), typeof(System.Globalization.CultureInfo) });
             multiConverter.CreateType();
+            // The experiments' settings (040) and threads (008) keep their targets in the collections' default views.
+            var viewSource = module.DefineType("System.Windows.Data.CollectionViewSource", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+            il = viewSource.DefineMethod("GetDefaultView", MethodAttributes.Public | MethodAttributes.Static, typeof(System.ComponentModel.ICollectionView), new[] { typeof(object) }).GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, typeof(CollectionView).GetMethod("DefaultOf"));
+            il.Emit(OpCodes.Ret);
+            viewSource.CreateType();
             _framework = builder;
             var core = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
             var coreModule = core.DefineDynamicModule("PresentationCore");
@@ -141,6 +156,73 @@ namespace SyreLio.Tests.Tools
             _core = core;
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
                 e.Name.StartsWith("PresentationFramework,") ? _framework : e.Name.StartsWith("PresentationCore,") ? _core : null;
+        }
+    }
+}
+
+namespace SyreLio.Tests.Tools
+{
+    /// <summary>
+    /// The default view that the in-memory CollectionViewSource hands out: the collection's items,
+    /// in the order of its sort descriptions (property paths), and no current item, filter or groups.
+    /// </summary>
+    public class CollectionView : System.ComponentModel.ICollectionView
+    {
+        static readonly ConditionalWeakTable<object, CollectionView> Views = new ConditionalWeakTable<object, CollectionView>();
+        readonly IEnumerable _source;
+        readonly SortDescriptionCollection _sorts = new SortDescriptionCollection();
+
+        CollectionView(IEnumerable source) { _source = source; }
+
+        public static System.ComponentModel.ICollectionView DefaultOf(object source)
+        {
+            return source == null ? null : Views.GetValue(source, s => new CollectionView((IEnumerable)s));
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            IEnumerable<object> items = _source.Cast<object>();
+            foreach (var sort in _sorts)
+            {
+                var path = sort.PropertyName;
+                Func<object, object> key = item => path.Split('.').Aggregate(item, (o, name) => o == null ? null : o.GetType().GetProperty(name).GetValue(o));
+                var ordered = items as IOrderedEnumerable<object>;
+                items = sort.Direction == ListSortDirection.Ascending
+                    ? (ordered != null ? ordered.ThenBy(key) : items.OrderBy(key))
+                    : (ordered != null ? ordered.ThenByDescending(key) : items.OrderByDescending(key));
+            }
+            return items.ToList().GetEnumerator();
+        }
+
+        public SortDescriptionCollection SortDescriptions { get { return _sorts; } }
+        public IEnumerable SourceCollection { get { return _source; } }
+        public bool IsEmpty { get { return !_source.Cast<object>().Any(); } }
+        public bool Contains(object item) { return _source.Cast<object>().Contains(item); }
+        public void Refresh() { }
+        public IDisposable DeferRefresh() { return new System.IO.MemoryStream(); }
+        public bool CanFilter { get { return false; } }
+        public bool CanGroup { get { return false; } }
+        public bool CanSort { get { return true; } }
+        public CultureInfo Culture { get; set; }
+        public object CurrentItem { get { return null; } }
+        public int CurrentPosition { get { return -1; } }
+        public Predicate<object> Filter { get { return null; } set { throw new NotSupportedException(); } }
+        public ObservableCollection<GroupDescription> GroupDescriptions { get { return null; } }
+        public ReadOnlyObservableCollection<object> Groups { get { return null; } }
+        public bool IsCurrentAfterLast { get { return false; } }
+        public bool IsCurrentBeforeFirst { get { return true; } }
+        public bool MoveCurrentTo(object item) { return false; }
+        public bool MoveCurrentToFirst() { return false; }
+        public bool MoveCurrentToLast() { return false; }
+        public bool MoveCurrentToNext() { return false; }
+        public bool MoveCurrentToPosition(int position) { return false; }
+        public bool MoveCurrentToPrevious() { return false; }
+        public event EventHandler CurrentChanged { add { } remove { } }
+        public event CurrentChangingEventHandler CurrentChanging { add { } remove { } }
+        public event NotifyCollectionChangedEventHandler CollectionChanged
+        {
+            add { var changing = _source as INotifyCollectionChanged; if (changing != null) changing.CollectionChanged += value; }
+            remove { var changing = _source as INotifyCollectionChanged; if (changing != null) changing.CollectionChanged -= value; }
         }
     }
 }
