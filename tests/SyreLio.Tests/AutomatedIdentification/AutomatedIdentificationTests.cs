@@ -8,23 +8,25 @@ using SyreLio.AutomatedIdentification.ViewModel;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
 using SyreLio.Main.Model;
+using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
-using SyreLio.Tuner.Model.Velocity_Position;
 using SyreLio.Workspace.Model.WorkspaceTree;
 using Xunit;
-using SyreLio.Target.Model.TargetDevices;
 
 namespace SyreLio.Tests.AutomatedIdentification
 {
     /// <summary>
     /// A fast identification configured in the automated identification tool on a drive of the
-    /// stand-in, run by the tool's single experiment button; its plant reaches the experiment's model.
+    /// stand-in and run by the tool's single experiment button.
     /// </summary>
     public class AutomatedIdentificationTests
     {
-        [Fact]
-        public void AFastIdentificationRunOnTheDriveAddsItsPlantToTheExperiment()
+        /// <summary>
+        /// Runs <paramref name="test"/> with the tool open on a connected drive of the workspace,
+        /// the drive checked as the experiment's target and a fast identification step added.
+        /// </summary>
+        static void WithFastIdentification(Action<AutomatedIdentificationToolViewModel, SingleAxisTargetModel, ICommandWithToolModel> test)
         {
             Definitions.Load();
             // The tool reads its axes' positions on a background worker that runs as long as the
@@ -55,18 +57,10 @@ namespace SyreLio.Tests.AutomatedIdentification
                     Assert.Same(drive, Assert.Single(tool.Model.ExperimentSettings.BaseTargets));
                     tool.AddExpStepCommand.Execute(null);
                     tool.AutomatedIdentificationSettings.ExperimentType = ExperimentType.FastIdentification;
-
-                    var process = (AutomatedIdentificationExperimentProcessModel)tool.Model.ExperimentProcess;
-                    var completed = new ManualResetEventSlim();
-                    process.VelocityGeneralData.ExperimentCompletedEvent += (s, e) => completed.Set();
                     var run = (ICommandWithToolModel)CommandRepository.Instance.GetCommand("AutomatedIdentificationSingleExperimentRunCommand");
                     run.ToolModel = tool;
                     Assert.True(run.CanExecute(null));
-                    run.Execute(null);
-
-                    Assert.True(completed.Wait(TimeSpan.FromSeconds(60)));
-                    var plant = Assert.Single(process.VelocityGeneralData.VelocityPlantIdents);
-                    Assert.Equal(1000, plant.Data.Gain, 6);
+                    test(tool, drive, run);
                 }
                 finally
                 {
@@ -77,6 +71,45 @@ namespace SyreLio.Tests.AutomatedIdentification
                     SynchronizationContext.SetSynchronizationContext(context);
                 }
             }
+        }
+
+        [Fact]
+        public void AFastIdentificationRunOnTheDriveAddsItsPlantToTheExperiment()
+        {
+            WithFastIdentification((tool, drive, run) =>
+            {
+                var process = (AutomatedIdentificationExperimentProcessModel)tool.Model.ExperimentProcess;
+                var completed = new ManualResetEventSlim();
+                process.VelocityGeneralData.ExperimentCompletedEvent += (s, e) => completed.Set();
+
+                run.Execute(null);
+
+                Assert.True(completed.Wait(TimeSpan.FromSeconds(60)));
+                // The stand-in's motor turns 1000 counts/s for each unit of current command.
+                var plant = Assert.Single(process.VelocityGeneralData.VelocityPlantIdents);
+                Assert.Equal(1000, plant.Data.Gain, 6);
+            });
+        }
+
+        /// <summary>
+        /// A drive that is no longer connected is refused before anything runs: the command hands
+        /// "DeviceIsNotConnected" to the error service (whose window is WPF: under Mono it fails
+        /// there, before it opens) and the experiment gets no plant.
+        /// </summary>
+        [Fact]
+        public void ARunOnADisconnectedDriveIsRefused()
+        {
+            WithFastIdentification((tool, drive, run) =>
+            {
+                drive.Disconnect();
+
+                var refused = Record.Exception(() => run.Execute(null));
+
+                Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*\n[^\n]*ValidateDrive", refused.StackTrace);
+                var process = (AutomatedIdentificationExperimentProcessModel)tool.Model.ExperimentProcess;
+                Assert.False(process.SingleExperimentRunning);
+                Assert.Empty(process.VelocityGeneralData.VelocityPlantIdents);
+            });
         }
     }
 }
