@@ -96,8 +96,8 @@ namespace SyreLio.Tuner.Command.CurrentLoop
         }
 
         /// <summary>
-        /// The plant seen in a recording of current command and active current, at log-spaced
-        /// frequencies up to half the Nyquist frequency; gain is its response at the lowest one and
+        /// The plant seen in a recording of current command and active current, at the log-spaced
+        /// frequencies up to half the Nyquist frequency that the recording excites; gain is its response at the lowest one and
         /// the time constant comes from the frequency where it has fallen by 3 dB.
         /// </summary>
         private static CurrentPlantIdentClass Identify(double[] command, double[] current, double sampleTime, ActivePhaseEnum phase)
@@ -108,12 +108,17 @@ namespace SyreLio.Tuner.Command.CurrentLoop
             double[] output = current.Take(samples).ToArray();
             foreach (double f in CommandUtils.LogFrequencies(2.0 / (samples * sampleTime), 0.25 / sampleTime, Points))
             {
-                plant.PlantResponse[new Freq(f)] = new CurrentPlantFreqResponse { Resp = CommandUtils.Response(input, output, f, sampleTime) };
+                FrequencyResponse resp = CommandUtils.Response(input, output, f, sampleTime);
+                if (!double.IsNaN(resp.Magnitude))
+                    plant.PlantResponse[new Freq(f)] = new CurrentPlantFreqResponse { Resp = resp };
             }
-            double gain = Math.Pow(10, plant.PlantResponse.First().Value.Resp.Magnitude / 20);
-            plant.Gain = gain;
-            var corner = plant.PlantResponse.FirstOrDefault(p => Math.Pow(10, p.Value.Resp.Magnitude / 20) < gain / Math.Sqrt(2));
-            plant.TimeConstant = corner.Value != null ? 1 / (2 * Math.PI * corner.Key.F) : 0;
+            if (plant.PlantSize > 0)
+            {
+                double gain = Math.Pow(10, plant.PlantResponse.First().Value.Resp.Magnitude / 20);
+                plant.Gain = gain;
+                var corner = plant.PlantResponse.FirstOrDefault(p => Math.Pow(10, p.Value.Resp.Magnitude / 20) < gain / Math.Sqrt(2));
+                plant.TimeConstant = corner.Value != null ? 1 / (2 * Math.PI * corner.Key.F) : 0;
+            }
             return plant;
         }
 

@@ -81,8 +81,8 @@ namespace SyreLio.Tuner.Command.VelocityPosition
 
         /// <summary>
         /// The plant seen in a recording of current command (input) and velocity (output): its
-        /// response at the identification frequencies, up to the identification bandwidth and
-        /// below half the Nyquist frequency, with the position responses of an integrating axis.
+        /// response at the identification frequencies that the recording excites, up to the
+        /// identification bandwidth and below half the Nyquist frequency, with the position responses of an integrating axis.
         /// Gain is the response at the lowest frequency and the time constant comes from the
         /// frequency where it has fallen by 3 dB.
         /// </summary>
@@ -106,6 +106,10 @@ namespace SyreLio.Tuner.Command.VelocityPosition
             foreach (double f in CommandUtils.LogFrequencies(minFrequency, maxFrequency, points))
             {
                 FrequencyResponse resp = CommandUtils.Response(input, output, f, sampleTime);
+                // A frequency the excitation holds nothing at (a step at a multiple of four
+                // samples, at a quarter of the sample rate) tells nothing of the plant.
+                if (double.IsNaN(resp.Magnitude))
+                    continue;
                 Complex velPos = 1 / (Complex.ImaginaryOne * 2 * Math.PI * f);
                 plant.PlantResponse[new Freq(f)] = new VelPlantFreqResponse
                 {
