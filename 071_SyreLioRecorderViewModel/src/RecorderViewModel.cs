@@ -656,9 +656,11 @@ namespace SyreLio.Recorder.ViewModel
             {
                 if (!string.IsNullOrEmpty(chartData.ChartPersistent.XAxisName) && chartData.ChartVolatile.Visible)
                 {
-                    // The key is always present because this loop uses the same filter as the
-                    // counting loop.
-                    chartData.ChartVolatile.ExistSameXAxisName = seenXAxisNames[chartData.ChartPersistent.XAxisName] > 1;
+                    // Background refreshes (the path editor's other tabs) may change a chart's
+                    // X-axis name or visibility between the two loops; a name not counted is unique.
+                    int seen;
+                    seenXAxisNames.TryGetValue(chartData.ChartPersistent.XAxisName, out seen);
+                    chartData.ChartVolatile.ExistSameXAxisName = seen > 1;
                 }
             }
         }
