@@ -162,6 +162,14 @@ namespace DraleLix.Drive.EASComponents
             return value.ToString(Invariant);
         }
 
+        /// <summary>
+        /// "R" keeps every digit, so the text reads back to the same number.
+        /// </summary>
+        public static string ToString(double value)
+        {
+            return value.ToString("R", Invariant);
+        }
+
         public static ushort ParseUint16(string value)
         {
             return ushort.Parse(value, NumberStyles.Integer, Invariant);

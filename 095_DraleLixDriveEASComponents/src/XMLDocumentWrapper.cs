@@ -9,7 +9,7 @@ namespace DraleLix.Drive.EASComponents
     /// <summary>
     /// XmlDocument bound to a file path. Subclasses supply the root element for new documents.
     /// </summary>
-    abstract class XmlDocumentWrapper : XmlDocument
+    public abstract class XmlDocumentWrapper : XmlDocument
     {
 
         protected abstract XmlElement CreateXmlRoot();
