@@ -31,10 +31,24 @@ namespace SyreLio.DriveProgramming.Command
                 return;
             }
 
+            CreateNewProject(toolModel, dialog);
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return parameter is DriveUPtoolModel;
+        }
+
+        /// <summary>
+        /// Creates the project that the created dialog describes, with its empty program when asked,
+        /// writes it and adds it to the solution. Returns null when the project is refused.
+        /// </summary>
+        public static DriveProjectModel CreateNewProject(DriveUPtoolModel toolModel, INewProjectViewModel dialog)
+        {
             DriveProjectModel project = CreateProject(toolModel, dialog, null);
             if (project == null)
             {
-                return;
+                return null;
             }
 
             if (dialog.CreateEmptyProgram)
@@ -48,11 +62,7 @@ namespace SyreLio.DriveProgramming.Command
 
             project.SaveModel();
             AddToSolution(toolModel, project);
-        }
-
-        public override bool CanExecute(object parameter)
-        {
-            return parameter is DriveUPtoolModel;
+            return project;
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace SyreLio.Tests.Start
             "GmasScriptIndependentCommandRepository GoToLineViewModel GoToLineWindow ImportEtherCATConfigFileCommand InvertTableCommand " +
             "KinematicNames LoadTableFromDriveCommand LoadTableOutputCompareCommand LoadWorkspaceCommand ModbusLoadCommand " +
             "ModbusSaveCommand ModuloObtainFromDriveCommand MoveAndSettleExperimentPauseCommand MoveAndSettleExperimentRunCommand " +
-            "MoveAndSettleExperimentSmoothStopCommand MoveAndSettleExperimentStopCommand NewEtherCATConfigCommand NewWorkspaceCommand " +
+            "MoveAndSettleExperimentSmoothStopCommand MoveAndSettleExperimentStopCommand NewEtherCATConfigCommand NewProjectView NewProjectViewModel NewWorkspaceCommand " +
             "OpModeCommand OpenDataTypesEditorIECCommand OpenDictionaryEditorIECCommand OpenGlobalDefinesEditorIECCommand " +
             "OpenGraphicEditorIECCommand OpenProfilesEditorIECCommand OpenProgramEditorIECCommand PauseDebuggingProjectIECCommand " +
             "PreOpModeCommand ProceedKeyDownCommand ReadGroupParametersCommand ReadParametersCommand RecordVariablesMappingView " +
