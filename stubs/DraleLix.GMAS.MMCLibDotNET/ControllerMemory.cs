@@ -128,6 +128,13 @@ namespace DraleLix.GMAS.MMCLibDotNET
             Address = address;
             // The stand-in controller is an EtherCAT one (connection type 1).
             GlobalBoolParameters[AxisRecord.Key((uint)MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_CONNECTION_TYPE_PARAM, 0)] = 1;
+            // Its firmware's personality (Personality/Personality.xml), which the program uploads.
+            using (var stream = typeof(ControllerMemory).Assembly.GetManifestResourceStream("DraleLix.GMAS.MMCLibDotNET.Personality.xml"))
+            {
+                var personality = new byte[stream.Length];
+                stream.Read(personality, 0, personality.Length);
+                Files["personality"] = personality;
+            }
         }
 
         public uint NewTableHandle()

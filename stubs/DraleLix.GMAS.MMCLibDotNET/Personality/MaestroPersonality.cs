@@ -92,12 +92,13 @@ namespace DraleLix.GMAS.MMCLibDotNET.Personality
     }
 
     /// <summary>
-    /// The controller personality. The stand-in reads an XML file: a root element (attribute
-    /// Version) holding ParameterGroup (Number, Name), Parameter (Name, Number, ValueType, ArraySize,
+    /// The controller personality. The stand-in reads an XML file: a root element, Root (attribute
+    /// Version), holding ParameterGroup (Number, Name), Parameter (Name, Number, ValueType, ArraySize,
     /// Min, Max, Default, Group, Display, Scope = Axis|Global|Vector, Description, ReadOnly),
-    /// Feature (Name, Version), Signal (Index, Size, Type, Name, Group, Unit, Protocols, Scope =
-    /// Axis|Group|IO|Global) and Error (List = Emergency|DriveAbort|System, Code, Text, Resolution)
-    /// elements.
+    /// Feature (Name, Version) and Signal (Index, Size, Type, Name, Group, Unit, Protocols, Scope =
+    /// Axis|Group|IO|Global) elements, and the error lists Errors (the controller's codes, read by
+    /// the program's own reader too: 076's RecordVectorsList), EmergencyErrors and
+    /// DriveAbortErrors, each entry with ID, Text and Resolution elements.
     /// </summary>
     public class MaestroPersonality : PersonalityBase
     {
@@ -211,18 +212,28 @@ namespace DraleLix.GMAS.MMCLibDotNET.Personality
                     signals.RecCategoriesList[signal.NameGroup] = signals.RecCategoriesList.Count;
                 }
             }
-            foreach (var e in root.Descendants("Error"))
-            {
-                int code = (int?)e.Attribute("Code") ?? 0;
-                var item = new ErrorItem(code, (string)e.Attribute("Text"), (string)e.Attribute("Resolution"));
-                switch ((string)e.Attribute("List"))
-                {
-                    case "Emergency": EmergencyErrorList[code] = item; break;
-                    case "DriveAbort": DriveAbortErrorList[code] = item; break;
-                    default: ErrorsList[code] = item; break;
-                }
-            }
+            ReadErrors(root.Element("Errors"), ErrorsList);
+            ReadErrors(root.Element("EmergencyErrors"), EmergencyErrorList);
+            ReadErrors(root.Element("DriveAbortErrors"), DriveAbortErrorList);
             return true;
+        }
+
+        /// <summary>Each child holds ID, Text and, optionally, Resolution elements; the first entry for an ID is kept.</summary>
+        private static void ReadErrors(XElement list, Dictionary<int, ErrorItem> errors)
+        {
+            if (list == null)
+            {
+                return;
+            }
+            foreach (var e in list.Elements())
+            {
+                int code;
+                if (e.Element("ID") == null || e.Element("Text") == null || !int.TryParse(e.Element("ID").Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out code) || errors.ContainsKey(code))
+                {
+                    continue;
+                }
+                errors[code] = new ErrorItem(code, e.Element("Text").Value, (string)e.Element("Resolution"));
+            }
         }
     }
 }
