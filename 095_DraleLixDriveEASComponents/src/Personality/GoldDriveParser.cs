@@ -71,6 +71,10 @@ namespace DraleLix.Drive.EASComponents.Personality
                 var content = dataBlock.TrimStart(' ', '\r', '\n', '\t', ';');
                 if (content.StartsWith("enum") || content.StartsWith("struct") || content.StartsWith("typedef"))
                     blockType = content.Replace("enum", "").Replace("struct", "").Replace("typedef", "").Trim();
+                // A body with no header before it, such as the rest after the user parameters when
+                // they are the last block, is skipped.
+                else if (blockType == null)
+                    continue;
                 else if (blockType.Contains("CUserParameters"))
                 {
                     var lines = dataBlock.Split('\r', '\n');
