@@ -46,9 +46,8 @@ namespace SyreLio.Tests.EtherCAT
                 var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
 
                 // The controller's firmware (the stand-in's 2.0.0.0) has the process image manager,
-                // as its personality, uploaded at an earlier connection, says. The workspace holds
+                // as its personality, which the connect uploads, says. The workspace holds
                 // the controller's resources (none yet), so connecting opens no conflict dialog.
-                ProgramDataFolder.WriteControllerPersonality();
                 controller.Parameters.ResID = "0";
                 controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
                 ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);

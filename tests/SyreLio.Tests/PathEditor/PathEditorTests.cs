@@ -39,7 +39,6 @@ namespace SyreLio.Tests.PathEditor
             var controller = (MaestroTargetModel)workspace.Targets.Single();
             ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
             drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-            ProgramDataFolder.WriteControllerPersonality();
             controller.Parameters.ResID = "0";
             controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
             ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);

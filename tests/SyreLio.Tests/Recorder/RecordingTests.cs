@@ -143,7 +143,6 @@ namespace SyreLio.Tests.Recorder
             var controller = (MaestroTargetModel)workspace.Targets.Single();
             Action<IActionBaseExt<string>>(typeof(CreateGoldDriveMaestroNetworkTargetAction)).Execute(controller.Name);
             drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-            ProgramDataFolder.WriteControllerPersonality();
             controller.Parameters.ResID = "0";
             controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
             Action<IActionBaseExt<TargetModel>>(typeof(ConnectAnyTargetAction)).Execute(controller);

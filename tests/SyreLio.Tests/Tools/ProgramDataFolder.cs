@@ -19,23 +19,6 @@ namespace SyreLio.Tests.Tools
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SyreLio", "Application Studio", "Personalities"); }
         }
 
-        /// <summary>
-        /// The personality that the controller stand-in (firmware 2.0.0.0) uploads when it is first
-        /// connected: it has the process image manager, two axis recorder signals and the axes'
-        /// motion limits and software position limits.
-        /// </summary>
-        public static void WriteControllerPersonality()
-        {
-            File.WriteAllText(Path.Combine(Personalities, "GmasPersonality_2.0.0.0.xml"),
-                "<Personality Version='2.0.0.0'><Feature Name='PI_MANAGER2' Version='2.0'/>" +
-                "<Signal Index='1' Size='8' Type='1' Name='Actual Position' Group='Motion' Protocols='0' Scope='Axis'/>" +
-                "<Signal Index='2' Size='8' Type='1' Name='Target Position' Group='Motion' Protocols='0' Scope='Axis'/>" +
-                "<Parameter Name='MAX_VEL' Default='10000' Scope='Axis'/><Parameter Name='MAX_AC' Default='100000' Scope='Axis'/>" +
-                "<Parameter Name='MAX_DC' Default='100000' Scope='Axis'/>" +
-                "<Parameter Name='SW_LIM_LOW' Number='20' ArraySize='0' Default='-100000' Scope='Axis'/>" +
-                "<Parameter Name='SW_LIM_HIGH' Number='21' ArraySize='0' Default='100000' Scope='Axis'/></Personality>");
-        }
-
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()
         {

@@ -5,26 +5,25 @@ using DraleLix.Drive.EASComponents.ProductInfo;
 using DriveStandIn;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.Drive;
+using SyreLio.Controller.Action;
+using SyreLio.Controls.Model;
 using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Workspace.Action;
 using Xunit;
 
 namespace SyreLio.Tests.Tools
 {
     /// <summary>
     /// A Gold drive of the stand-in, connected as ConnectSingleAxisTargetAction's worker does it
-    /// (connect, product info, personality): the action itself waits on its loading window, which
-    /// is WPF and can't open under Mono. The personality is the one UploadsAndDownloadsTests gives
-    /// the same drive version (the repository keeps the first it reads).
+    /// (connect, product info, personality: uploaded from the drive by the upload action when none
+    /// is kept for its version, then loaded): the action itself waits on its loading window, which
+    /// is WPF and can't open under Mono.
     /// </summary>
     static class StandInDrive
     {
-        const string Personality = "<ROOT><version>1.0.0.0</version><version.h>struct CUserParameters\n{\n" +
-            "int32 AC; // Code=AC, Edit=Yes, View=Yes\nint32 SP; // Code=SP, Edit=Yes, View=Yes\n};\nenum EUnused\n{\n};\n" +
-            "</version.h><Text_10>1, Unknown command</Text_10></ROOT>";
-
         public static SingleAxisTargetModel Connect(string name, DriveListener listener)
         {
             if (EASApplicationContext.Instance.ExtraParamsModel == null)
@@ -39,9 +38,24 @@ namespace SyreLio.Tests.Tools
             Assert.True(drive.Connect());
             ProductInfoLoadErrors loaded;
             drive.ProductInfo = ((ISingleAxisCommunication)drive.Communication).GetProductInfo(out loaded);
-            File.WriteAllText(PersonalityUtils.GetPersonalityFilePath(drive), Personality);
-            ((SingleAxisCommunication)drive.Communication).DriveConnection.PersonalityModel = (DrivePersonalityModel)PersonalitiesRepository.Instance.GetPersonality(drive);
+            var deviceType = PersonalityUtils.GetTargetDeviceType(drive);
+            if (!File.Exists(PersonalityUtils.GetPersonalityFilePath(drive)))
+            {
+                var upload = UploadPersonality(drive);
+                Assert.True(upload.IsSucceeded, upload.Error);
+                PersonalitiesRepository.Instance.RemovePersonality(deviceType, drive.FirmwareVersion);
+            }
+            ((SingleAxisCommunication)drive.Communication).DriveConnection.PersonalityModel = (DrivePersonalityModel)PersonalitiesRepository.Instance.GetPersonality(deviceType, drive.FirmwareVersion);
             return drive;
+        }
+
+        /// <summary>The worker's upload of the drive's personality to the file kept for its version.</summary>
+        public static UploadSingleAxisPersonalityModel UploadPersonality(SingleAxisTargetModel drive)
+        {
+            var model = new UploadSingleAxisPersonalityModel { Path = PersonalityUtils.GetPersonalityFilePath(drive), Target = drive };
+            var action = typeof(ConnectSingleAxisTargetAction).Assembly.GetType("SyreLio.Workspace.Action.UploadSingleAxisPersonalityAction");
+            ((IActionBaseExt<UploadSingleAxisPersonalityModel>)ActionsRepository.Instance.GetIAction(action)).Execute(model);
+            return model;
         }
 
         /// <summary>The drive's answer to a read of <paramref name="name"/>.</summary>

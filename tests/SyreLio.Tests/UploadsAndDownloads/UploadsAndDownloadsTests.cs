@@ -1,18 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using DraleLix.Drive.EASComponents.Personality;
-using DraleLix.Drive.EASComponents.ProductInfo;
+using System.Xml.Linq;
 using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using DriveStandIn;
-using SyreLio.Communication.Base;
-using SyreLio.Communication.Drive;
 using SyreLio.Controller.Command;
-using SyreLio.Core.Model;
-using SyreLio.Settings.Model;
-using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
 using SyreLio.UploadsAndDownloads.Model;
 using SyreLio.UploadsAndDownloads.ViewModel.Commands;
 using Xunit;
@@ -20,32 +14,11 @@ using Xunit;
 namespace SyreLio.Tests.UploadsAndDownloads
 {
     /// <summary>
-    /// The drives are connected as ConnectSingleAxisTargetAction's worker does it (connect, product
-    /// info, personality): the action itself waits on its loading window (Window.ShowDialog), which
-    /// is WPF and can't open under Mono. The dialogs' settings are set as their view models save them.
+    /// The drives are connected as the program's connect does it (Tools/StandInDrive). The dialogs'
+    /// settings are set as their view models save them.
     /// </summary>
     public class UploadsAndDownloadsTests
     {
-        /// <summary>The personality a Gold drive of the stand-in uploads when it is first connected: two editable parameters.</summary>
-        const string Personality = "<ROOT><version>1.0.0.0</version><version.h>struct CUserParameters\n{\n" +
-            "int32 AC; // Code=AC, Edit=Yes, View=Yes\nint32 SP; // Code=SP, Edit=Yes, View=Yes\n};\nenum EUnused\n{\n};\n" +
-            "</version.h><Text_10>1, Unknown command</Text_10></ROOT>";
-
-        static SingleAxisTargetModel Connected(string name, DriveListener listener)
-        {
-            var drive = new SingleAxisTargetModel(name)
-            {
-                TargetType = TargetType.DriveNG,
-                CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo("127.0.0.1", "127.0.0.1", listener.Port.ToString())
-            };
-            Assert.True(drive.Connect());
-            ProductInfoLoadErrors loaded;
-            drive.ProductInfo = ((ISingleAxisCommunication)drive.Communication).GetProductInfo(out loaded);
-            File.WriteAllText(PersonalityUtils.GetPersonalityFilePath(drive), Personality);
-            ((SingleAxisCommunication)drive.Communication).DriveConnection.PersonalityModel = (DrivePersonalityModel)PersonalitiesRepository.Instance.GetPersonality(drive);
-            return drive;
-        }
-
         /// <summary>Runs the dialog's command; the row leaves its "Waiting" note once the command's worker starts.</summary>
         static void Run(UpDownloadModelBase model)
         {
@@ -59,10 +32,6 @@ namespace SyreLio.Tests.UploadsAndDownloads
         public void ParametersUploadedFromOneDriveAreDownloadedToAnother()
         {
             Definitions.Load();
-            if (EASApplicationContext.Instance.ExtraParamsModel == null)
-                EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
-            if (EASApplicationContext.Instance.ExtraGoldTextualParamsModel == null)
-                EASApplicationContext.Instance.ExtraGoldTextualParamsModel = new ExtraGoldTextualParamsModel { ExtraGoldTextualParams = new Dictionary<string, string>() };
             string folder = Path.Combine(Path.GetTempPath(), "parameters-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             using (var listener1 = new DriveListener(0, "1"))
@@ -71,8 +40,8 @@ namespace SyreLio.Tests.UploadsAndDownloads
                 SingleAxisTargetModel d1 = null, d2 = null;
                 try
                 {
-                    d1 = Connected("D1", listener1);
-                    d2 = Connected("D2", listener2);
+                    d1 = StandInDrive.Connect("D1", listener1);
+                    d2 = StandInDrive.Connect("D2", listener2);
                     string response, error;
                     Assert.True(d1.SendCommandCheckErr("AC=1234", out response, out error, 1000));
                     Assert.True(d1.SendCommandCheckErr("SP=777", out response, out error, 1000));
@@ -100,6 +69,45 @@ namespace SyreLio.Tests.UploadsAndDownloads
                 {
                     if (d1 != null) d1.Disconnect();
                     if (d2 != null) d2.Disconnect();
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The binary image of the parameters the drive saved to flash, with the parameters file for
+        /// the field bus that the upload writes beside it, read through the drive's personality.
+        /// </summary>
+        [Fact]
+        public void TheParametersImageOfADriveHoldsWhatItSavedToFlash()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "parameters-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (var listener = new DriveListener(0, "1"))
+            {
+                SingleAxisTargetModel drive = null;
+                try
+                {
+                    drive = StandInDrive.Connect("D1", listener);
+                    string response, error;
+                    Assert.True(drive.SendCommandCheckErr("SP=777", out response, out error, 1000));
+
+                    var up = new UpDownloadModelBase(UploadDownloadWorkingMode.UploadDriveParametersBinaryGold);
+                    up.TargetsData.Add(new ProcessStatus(drive, up));
+                    up.Path = Path.Combine(folder, "p.gimg");
+                    Assert.True(up.IsPathValid);
+                    up.SettingsObject = new UploadBinSettings { SaveToFlash = true, CreateFoEXml = true };
+                    Run(up);
+
+                    Assert.Equal("USER_PARAM_DATA", XDocument.Load(up.Path).Root.Element("TYPE").Value);
+                    var commands = XDocument.Load(Path.Combine(folder, "FoePrmp.xml")).Root.Element("Command");
+                    Assert.Equal("777", commands.Element("SP_1").Element("Value").Value);
+                    Assert.Equal("0", commands.Element("AC_1").Element("Value").Value);
+                }
+                finally
+                {
+                    if (drive != null) drive.Disconnect();
                     Directory.Delete(folder, true);
                 }
             }

@@ -1,0 +1,129 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Threading;
+using DraleLix.Common.EASComponents.Personality;
+using DraleLix.Drive.EASComponents.Personality;
+using DriveStandIn;
+using SyreLio.Communication.Base;
+using SyreLio.Communication.Drive;
+using SyreLio.Controller.Action;
+using SyreLio.Main.Model;
+using SyreLio.Recorder.Action.RecorderToolAction;
+using SyreLio.Recorder.Model;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
+using SyreLio.Tools.Model;
+using SyreLio.Workspace.Action;
+using Xunit;
+
+namespace SyreLio.Tests.Workspace
+{
+    /// <summary>
+    /// The devices' personalities, taken from the devices by the program's upload actions when the
+    /// program keeps none for their firmware: a drive's as ConnectSingleAxisTargetAction's worker
+    /// takes it (Tools/StandInDrive), the controller's on connect. Each test first removes the kept
+    /// file, which an earlier connection may have uploaded.
+    /// </summary>
+    public class PersonalityUploadTests
+    {
+        [Fact]
+        public void ADrivesPersonalityIsUploadedAndItsParametersAndErrorTextsReadFromIt()
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                SingleAxisTargetModel drive = null;
+                try
+                {
+                    drive = StandInDrive.Connect("Uploaded", listener);
+                    drive.Disconnect();
+                    File.Delete(PersonalityUtils.GetPersonalityFilePath(drive));
+                    drive = StandInDrive.Connect("Uploaded", listener);
+
+                    Assert.True(File.Exists(PersonalityUtils.GetPersonalityFilePath(drive)));
+                    var personality = ((SingleAxisCommunication)drive.Communication).DriveConnection.PersonalityModel;
+                    var speed = (DriveParameterModel)personality.ParametersDictionary["SP"];
+                    Assert.Equal(typeof(int), speed.ParamType);
+                    Assert.Equal(10000, speed.DefaultValue);
+                    Assert.True(speed.Edit);
+                    Assert.Equal("Velocity", personality.SignalsMetaData[4].Name);
+
+                    // A command the drive refuses is told with the drive's own text for its code.
+                    string response, error;
+                    Assert.False(drive.SendCommandCheckErr("ZZ", out response, out error, 1000));
+                    Assert.EndsWith("Unknown command", error);
+                }
+                finally
+                {
+                    if (drive != null) drive.Disconnect();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The drive goes away after its connection: the upload's first read gets no answer, and
+        /// the upload fails with the program's text for a communication failure (its resource
+        /// table holds no text for it) and leaves no personality file.
+        /// </summary>
+        [Fact]
+        public void AnUploadFromADriveThatIsNotThereFailsWithTheCommunicationFailure()
+        {
+            Definitions.Load();
+            SingleAxisTargetModel drive;
+            using (var listener = new DriveListener(0, "1"))
+                drive = StandInDrive.Connect("Gone", listener);
+            try
+            {
+                string file = PersonalityUtils.GetPersonalityFilePath(drive);
+                File.Delete(file);
+
+                var upload = StandInDrive.UploadPersonality(drive);
+
+                Assert.False(upload.IsSucceeded);
+                var texts = new ResourceManager("DraleLix.Drive.EASComponents.Properties.LibraryErrorDescriptions", typeof(DrivePersonalityModel).Assembly);
+                Assert.Equal(texts.GetString("CommunicationFailure"), upload.Error);
+                Assert.False(File.Exists(file));
+            }
+            finally { drive.Disconnect(); }
+        }
+
+        [Fact]
+        public void TheControllersPersonalityIsUploadedOnConnectAndItsRecorderSignalsAndErrorTextsTakenFromIt()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "personality-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var workspace = MainModel.Instance.Workspace;
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+                var controller = (MaestroTargetModel)workspace.Targets.Single();
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                var axis = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+                File.Delete(Path.Combine(ProgramDataFolder.Personalities, "GmasPersonality_2.0.0.0.xml"));
+                PersonalitiesRepository.Instance.RemovePersonality(DeviceType.Maestro, "2.0.0.0");
+                controller.Parameters.ResID = "0";
+                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+
+                // The upload finishes on the library's thread, after the connect has returned.
+                Assert.True(SpinWait.SpinUntil(() => controller.GetErrorText("-3").Contains("Wrong node state"), TimeSpan.FromSeconds(5)));
+                var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
+                tool.SelectedTarget = controller;
+                ((IActionBaseExt<RecorderToolModel>)ActionsRepository.Instance.GetIAction(typeof(InitRecorderToolAction))).Execute(tool);
+                Assert.Contains("Actual Position", tool.GmasAxes[axis].SignalSetups.Select(s => s.Name));
+            }
+            finally
+            {
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
