@@ -1,0 +1,61 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using SyreLio.Core.Model;
+using SyreLio.GMASEventLogger.ViewModel;
+using SyreLio.Tools.Model;
+
+namespace SyreLio.View.Tools.EventLogger
+{
+    /// <summary>
+    /// Interaction logic for MaestroEventLoggerToolView.xaml: the controller event logger's tool
+    /// view. Its DataContext is the tool model; the ribbon's event filters command asks the model,
+    /// and the model asks this view, to open the event filters dialog.
+    /// </summary>
+    public partial class MaestroEventLoggerToolView : UserControl, IToolView, IHelpService
+    {
+        private MaestroEventLoggerToolModel _toolModel;
+
+        public MaestroEventLoggerToolView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// A model of another type leaves the view with none.
+        /// </summary>
+        public IToolModel ToolModel
+        {
+            get { return _toolModel; }
+            set
+            {
+                if (_toolModel != null)
+                {
+                    _toolModel.ConfigureEventFiltersDialogEvent -= ToolModel_ConfigureEventFiltersDialogEvent;
+                }
+
+                _toolModel = value as MaestroEventLoggerToolModel;
+                DataContext = _toolModel;
+
+                if (_toolModel != null)
+                {
+                    _toolModel.ConfigureEventFiltersDialogEvent += ToolModel_ConfigureEventFiltersDialogEvent;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The dialog edits a copy of the receiver's filters; its OK button saves them.
+        /// </summary>
+        private void ToolModel_ConfigureEventFiltersDialogEvent(object sender, EventArgs e)
+        {
+            var dialog = new EventFiltersDialog { DataContext = new FilterDialogViewMode(), Owner = Window.GetWindow(this) };
+            dialog.ShowDialog();
+        }
+
+        public string HelpKey
+        {
+            get { return ((IHelpService)ToolModel).HelpKey; }
+        }
+    }
+}
