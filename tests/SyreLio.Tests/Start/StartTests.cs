@@ -120,6 +120,36 @@ namespace SyreLio.Tests.Start
         }
 
         /// <summary>
+        /// The toolset shows a tool in the view ToolViewFactory makes for it: the view that
+        /// ToolModelViewMap names for the tool's id. Every tool of the definitions maps to a defined
+        /// view whose class is built; a view can't be made here only for want of WPF.
+        /// </summary>
+        [Fact]
+        public void MapsEveryToolToAViewThatIsBuilt()
+        {
+            Definitions.Load();
+            object map = ClassFactory.Instance.GetObject("ToolModelViewMap");
+            var views = (Dictionary<string, string>)map.GetType().GetProperty("Map").GetValue(map, null);
+
+            foreach (var definition in DefinedObjects())
+            {
+                Type type = TypeUnderMono((string)definition.Attribute("type"));
+                if (type == null || !typeof(IToolModel).IsAssignableFrom(type))
+                    continue;
+                string tool = (string)definition.Attribute("id");
+                string view;
+                Assert.True(views.TryGetValue(tool, out view), string.Format("'{0}' maps to no view", tool));
+                try
+                {
+                    Assert.NotNull(ClassFactory.Instance.Factory.GetObject(view));
+                }
+                catch (ObjectCreationException e) when (NeedsWpf(e))
+                {
+                }
+            }
+        }
+
+        /// <summary>
         /// The defined type, or null where it can't load here (WPF views and windows: Mono has no
         /// PresentationFramework), found as the definitions' reader finds it and set up as its
         /// creation sets it up.
