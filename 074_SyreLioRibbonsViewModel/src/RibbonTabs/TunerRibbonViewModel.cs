@@ -108,7 +108,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         /// <summary>
         /// One-time init
         /// </summary>
-        public void Init()
+        public override void Init()
         {
             if (RibbonPanels!=null)
             {
