@@ -89,6 +89,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tools
             StopTraceCommand = new RelayCommand(StopTraceExec);
             ClearCommand = new RelayCommand(ClearExec);
             SaveTraceCommand = new RelayCommand(SaveTraceExec);
+            ShowExtendedCommand = new RelayCommand(ShowExtendedExec);
 
             ShowTargetPanel = true;
             StartTraceButtonIsVisible = true;
