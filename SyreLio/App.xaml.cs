@@ -22,9 +22,10 @@ namespace SyreLio
     {
         /// <summary>
         /// The action that makes each activity current, by the activity's class name (the name the
-        /// settings keep).
+        /// settings keep): the start runs the one the settings name, the main window's activity
+        /// buttons run the others.
         /// </summary>
-        private static readonly Dictionary<string, Type> ActivitySelectionActions = new Dictionary<string, Type>
+        internal static readonly Dictionary<string, Type> ActivitySelectionActions = new Dictionary<string, Type>
         {
             { typeof(SystemConfigActivityModel).Name, typeof(SystemConfigurationActivitySelectionAction) },
             { typeof(DriveSetupAndMotionActivityModel).Name, typeof(DriveSetupAndMotionActivitySelectionAction) },
