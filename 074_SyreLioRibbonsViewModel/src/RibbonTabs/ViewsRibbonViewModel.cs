@@ -392,12 +392,33 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs {
         #region Override Methods
 
         public override void OnToolsetChanged(Activity.Model.Toolset.IToolsetModel oldToolset, Activity.Model.Toolset.IToolsetModel newToolset) {
+            if (newToolset != null) {
+                // The layout buttons are the new toolset's before its perspective selects one of
+                // them.
+                DisplayViews = CreateDisplayViews(newToolset.PossibleLayouts);
+            }
             base.OnToolsetChanged(oldToolset, newToolset);
             if (newToolset != null) {
                 // A null new toolset leaves the previous tool list in place.
                 ChangeAssignmentComboBoxList(newToolset.AvailableTools);
             }
 
+        }
+
+        /// <summary>
+        /// One main view per number of tools the layouts show, in the toolset's order: the single
+        /// tool layout alone, each other number with its layouts in the drop-down.
+        /// </summary>
+        private static List<MainViewVM> CreateDisplayViews(IList<ToolLayout> possibleLayouts) {
+            var displayViews = new List<MainViewVM>();
+            if (possibleLayouts == null) {
+                return displayViews;
+            }
+            foreach (var layouts in possibleLayouts.GroupBy(ToolsLayoutCount.GetMaxToolcount)) {
+                List<ViewVM> views = layouts.Select(layout => new ViewVM { Layout = layout }).ToList();
+                displayViews.Add(new MainViewVM { DisplayView = views[0], OtherViews = layouts.Key == 1 ? null : views });
+            }
+            return displayViews;
         }
 
         /// <summary>
