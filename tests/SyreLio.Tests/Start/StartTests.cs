@@ -10,6 +10,7 @@ using SyreLio.Activity.Action;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Base;
+using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Tools.Model;
 using SyreLio.View.Main.Actions;
 using Xunit;
@@ -73,6 +74,108 @@ namespace SyreLio.Tests.Start
             typeof(DriveProgrammingSelectionAction), typeof(GmasSetupAndMotionActivitySelectionAction), typeof(GmasProgrammingActivitySelectionAction)
         };
 
+        /// <summary>
+        /// The action types that the parts' code asks ActionsRepository.Instance.GetIAction(typeof(...))
+        /// for, as they stand in 001-102, by namespace and assembly.
+        /// </summary>
+        private static readonly Dictionary<string, string> ActionsTheCodeAsksFor = new Dictionary<string, string>
+        {
+            { "SyreLio.Activity.Action.Toolset, SyreLio.Activity.Action",
+                "ChangeToolsetAction" },
+            { "SyreLio.EtherCATDiagnostics.Action, SyreLio.EtherCATDiagnostics.Action",
+                "EtherCATDiagnosticsAction EtherCATPIBulkReadAction EtherCATRefreshProcessImageValuesAction " +
+                "EtherCATResetDiagnosticsAction EtherCATStatisticsAction EtherCATUpdateOutValueAction" },
+            { "SyreLio.Perspectives.Action, SyreLio.Perspectives.Action",
+                "AssignToolAction MoveToolsetsAction ResetPerspectiveAction SetLayoutAction" },
+            { "SyreLio.Recorder.Action.AnalysisActions, SyreLio.Recorder.Action",
+                "AbsAnalysisAction AddAndSubtractAnalysisAction AverageAnalysisAction DifferentiateAnalysisAction " +
+                "ExtractBitAnalysisAction FftAnalysisAction InitializeAnalysisModelDescriptorGeneralDataAction " +
+                "InitializeAnalysisModelDescriptorOnSignalDataAction " +
+                "InitializeAnalysisModelDescriptorOnSignalSetupAction IntegrateAnalysisAction MaskAnalysisAction " +
+                "MaxAnalysisAction MinAnalysisAction MultiplyAndDivideAnalysisAction StatisticAnalysisAction " +
+                "StepAnalysisAction" },
+            { "SyreLio.Recorder.Action.RecorderToolAction, SyreLio.Recorder.Action",
+                "AdjustRecorderAvailableDurationsAction AdjustRecorderBufferLengthAction AdjustZoomOfChartsAction " +
+                "AutoClearSaveScopeAction AutoSaveOnRecorderStopAction AutoSaveScopeAction AutoScopeAction " +
+                "CalculateRiderNicholsInformationAction CalculateStatisticMinMaxIndexes " +
+                "CalculateValuesAndStatisticsAction ChangeCursorColorAction ChartChangeBackgroundAction " +
+                "ClearRecorderDataAction ConnectRidersAction ConnectXYAction FinalizeAutoRecordingAction " +
+                "InitAvailableResolutionsAction InitRecorderTargetAndSignals InitRecorderToolAction " +
+                "InitializeSignalsSetupEditorAction LoadRecorderConfigurationFromPathAction " +
+                "LoadRecorderConfiguratonAction LoadRecorderOldConfiguratonAction LoadRecordingSetupForCurrentTarget " +
+                "LoadScopeAction NewScopeAction PrepareSaveScopeDataForEdvAction RefreshSignalsAction " +
+                "RemoveCursorOnActiveChartAction RemoveRiderOnActiveChartAction ResetViewStateAction " +
+                "SaveRecorderConfigurationPresetAction SaveRecorderConfiguratonAction " +
+                "SaveRecordingSetupForCurrentTarget SaveScopeAction SaveScopeAsSdvAction SaveSignalsSetupAction " +
+                "SetChartDataLimitsAction SetChartDataLimitsExtAction SetChartScratchLimitsAction " +
+                "SetCursorOnActiveChartAction SetRiderOnActiveChartAction SetupRecordingSignalsAction " +
+                "UnZoomAllChartsAction UpdateSignalInChartsFromChartPropertiesAction " +
+                "UpdateSignalInChartsFromEditorAction" },
+            { "SyreLio.Recorder.Action.RecordingAction, SyreLio.Recorder.Action",
+                "StartRecordingAction" },
+            { "SyreLio.Tools.Action, SyreLio.Tools.Action",
+                "CompareCommand DeleteAllAction DeleteAxisMotionViewAction DriveLoadMultiAxisMotionAction " +
+                "DriveSaveMultiAxisMotionAction FilterCommand GetDataAction GmasLoadMultiAxisMotionAction " +
+                "GmasSaveMultiAxisMotionAction PlayAction ResetNumOfAxisAction SetNumOfAxisAction StopAction " +
+                "UpdateDataAction WriteToGmasAction" },
+            { "SyreLio.Tools.Action.CustomCommands, SyreLio.Tools.Action",
+                "AddCommandAction ClearCommandMacrosAction CopyCommandsToClipboardAction CustomCommandsExecAction " +
+                "CutCommandsAction DeleteCommandsAction DeleteStatusMonitorRowsAction DeselectAllCommandsAction " +
+                "DeselectAllStatusMonitorAction EditCustomCommandsAction ExecutionCustomCommandAction " +
+                "InsertStatusMonitorRowAction LoadAndPlayCommandsFromFileAction LoadCommandsFromFileAction " +
+                "LoadStatusMonitorFileAction MoveDownCommandAction MoveDownStatusMonitorAction MoveUpCommandAction " +
+                "MoveUpStatusMonitorAction PasteCommandsAction SaveAllCommandsToFileAction SaveAsAction " +
+                "SaveStatusMonitorFileAction SaveTerminalCommandsToFileAction SaveTerminalTraceAction " +
+                "SelectAllCommandsAction SelectAllStatusMonitorAction ShowExtendedPrametersAction StartTraceAction" },
+            { "SyreLio.Tools.Action.DriveCommands, SyreLio.Tools.Action",
+                "ConfigureAxisHomingDS402ParametersAction ConfigureAxisMotionParametersAction DriveStopAction " +
+                "HomeDS402Action HomingAction JoggingLeftStartAction JoggingRightStartAction JoggingStopAction " +
+                "MotorOnOffAction PositionAbsoluteBeginMotionAction PositionRelativeLeftBeginMotionAction " +
+                "PositionRelativeRightBeginMotionAction SaveAxisMotionParametersToDriveModel " +
+                "SaveAxisPositionAbsolute0ParametersToDriveModel SaveAxisPositionAbsolute1ParametersToDriveModel " +
+                "SaveAxisPositionAbsolute2ParametersToDriveModel SaveAxisPositionRelativeToDriveModel " +
+                "SaveAxisUnitModeToDriveModel SaveTorqueCommand1ToDriveModel SaveTorqueCommand2ToDriveModel " +
+                "SaveTorqueCommand3ToDriveModel SaveTorqueCommand4ToDriveModel SaveTorqueCommand5ToDriveModel " +
+                "SetUnitModeAction SineResetAction SineTesterConfigureAction SineTesterStartAction " +
+                "SineTesterStopAction StepperJoggingLeftStartAction StepperJoggingRightStartAction " +
+                "StepperPositionAbsoluteBeginMotionAction StepperRelativeLeftBeginMotionAction " +
+                "StepperRelativeRightBeginMotionAction StopHomeDS402Action StopRepetitiveAction TorqueCommandAction " +
+                "VelocityJoggingLeftStartAction VelocityJoggingRightStartAction" },
+            { "SyreLio.Tools.Action.GMAS, SyreLio.Tools.Action",
+                "AxisHomeAction AxisHomeDS402Action AxisJoggingLeftAction AxisJoggingRightAction " +
+                "AxisMoveAbsoluteAction AxisMoveRelativeLeftAction AxisMoveRelativeRightAction AxisMoveTorqueAction " +
+                "AxisOnOffAction AxisResetAction AxisSetModeAction AxisStopAction AxisZeroPositionAction " +
+                "ConfigureGmasGroupParametersAction ConfigureGmasHoming402ParametersAction " +
+                "ConfigureGmasMotionParametersAction GmasSetDefaultAxesAction " +
+                "UpdateGroupMotionToolWithCommandParameters" },
+            { "SyreLio.Tools.Action.GmasParameterExplorer, SyreLio.Tools.Action",
+                "CreateGMASGridTreeAction LoadGmasParametersFromFileAction SaveAsGmasParametersToFileAction " +
+                "SaveGmasParametersToFileAction" },
+            { "SyreLio.Tools.Action.ModbusConfiguration, SyreLio.Tools.Action",
+                "CloseServicesAction" },
+            { "SyreLio.Tools.Action.ParameterExplorer, SyreLio.Tools.Action",
+                "FillDriveValuesAction FillDriveValuesFromFileAction FillExpandedRows " +
+                "FillGmasSystemValuesFromFileAction FillGmasValuesFromFileAction FillSystemDriveValuesFromFileAction " +
+                "LoadDriveAction LoadDriveDataAction LoadGmasAction LoadGmasDataAction LoadParametersFromFileAction " +
+                "NextDifferenceAction PrevDifferentAction SaveAsDriveParametersAction " +
+                "SaveAsSystemParametersToFileAction SaveDriveAction SaveDriveParametersAction SaveGmasAction " +
+                "SaveSystemParametersToFileAction SearchNextAction SearchPrevAction ValueFromFileAction" },
+            { "SyreLio.View.Main.Actions, SyreLio.View.Main.Actions",
+                "SaveTerminalCommandsAction SerilizeSettingsModelAction" },
+            { "SyreLio.Workspace.Action, SyreLio.Workspace.Action",
+                "ChangeToMaestroOperationModeAction ChangeToMaestroPreOpModeAction ConnectGatewaysAction " +
+                "ConnectMaestroAfterConfigAction ConnectSingleAxisTargetAction ConnectToMaestroAction " +
+                "CreateGoldDriveTargetAction DisconnectAnyTargetAction DisconnectGatewaysAction " +
+                "DownloadMaestroResourceAction FetchMaestroTargetsAction GetNetwotkTargetParamsAction " +
+                "LoadAllMaestroMotionParametersAction LoadMaestroResourceFileAction LoadSelectionsTargetAction " +
+                "LoadWorkspaceAction ResetMaestroAction SaveSettingsAction SaveTargetSelectionAction " +
+                "SaveWorkspaceAction SaveWorkspaceAsAction SaveWorkspaceExpandAction SelectWorkspaceAction " +
+                "UploadMaestroPersonalityAction UploadMaestroResourceAction UploadSingleAxisPersonalityAction " +
+                "UseWorkspaceAsDefaultAction WriteDriveCommandsToFileAction" },
+            { "SyreLio.Workspace.Action.TargetCreation, SyreLio.Workspace.Action",
+                "CreateDriveMaestroGatewayTargetAction" },
+        };
+
         private static IEnumerable<XElement> DefinedObjects()
         {
             return XDocument.Load("services.xml").Root.Elements().Where(e => e.Name.LocalName == "object");
@@ -117,6 +220,93 @@ namespace SyreLio.Tests.Start
                 Assert.True(names.Contains(id), string.Format("'{0}' is not defined", id));
             foreach (var type in ActionsTheStartRuns)
                 Assert.True(ActionsRepository.Instance.GetIAction(type) != null, string.Format("{0} is not defined", type.Name));
+            foreach (var actions in ActionsTheCodeAsksFor)
+            {
+                string[] namespaceAndAssembly = actions.Key.Split(',');
+                foreach (var name in actions.Value.Split(' '))
+                {
+                    Type type = Type.GetType(namespaceAndAssembly[0] + "." + name + "," + namespaceAndAssembly[1], true);
+                    Assert.True(ActionsRepository.Instance.GetIAction(type) != null, string.Format("{0} is not defined", type.Name));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The ribbon builds a tab only for a tab view model (072's RibbonViewModelBase) whose ViewType
+        /// is a view holding the tab item under its ViewKey, and a tool's panel only for a panel view
+        /// model (DynamicToolVM) with a ViewType. The views are WPF UserControls, which can't load
+        /// under Mono: a view that needs WPF is built; one whose type can't be found is not.
+        /// </summary>
+        [Fact]
+        public void EveryRibbonViewModelNamesABuiltView()
+        {
+            var faults = new List<string>();
+            foreach (var definition in DefinedObjects())
+            {
+                string id = (string)definition.Attribute("id");
+                // Found without being set up: a tab view model whose fields are WPF types (the
+                // recording tab's) can't be set up here but is still one.
+                Type type = Type.GetType((string)definition.Attribute("type"), false);
+                bool tab = DerivesFrom(type, typeof(RibbonViewModelBase));
+                if (!tab && !DerivesFrom(type, typeof(DynamicToolVM)))
+                    continue;
+                string view = PropertyValue(definition, "ViewType");
+                if (string.IsNullOrEmpty(view))
+                    faults.Add(id + " names no ViewType");
+                else if (!IsBuilt(view))
+                    faults.Add(string.Format("{0}'s ViewType {1} is not built", id, view));
+                else if (tab && string.IsNullOrEmpty(PropertyValue(definition, "ViewKey")))
+                    faults.Add(id + " names no ViewKey");
+            }
+            Assert.True(faults.Count == 0, "Ribbon view models without their view: " + string.Join("; ", faults));
+        }
+
+        /// <summary>
+        /// Follows the base classes, which needs no layout of the type's fields (IsAssignableFrom does,
+        /// and fails on WPF ones); false for a type whose base class needs WPF (a view).
+        /// </summary>
+        private static bool DerivesFrom(Type type, Type baseType)
+        {
+            try
+            {
+                for (; type != null; type = type.BaseType)
+                    if (type == baseType)
+                        return true;
+            }
+            catch (TypeLoadException)
+            {
+            }
+            catch (IOException)
+            {
+            }
+            return false;
+        }
+
+        private static string PropertyValue(XElement definition, string name)
+        {
+            return definition.Elements().Where(e => e.Name.LocalName == "property" && (string)e.Attribute("name") == name)
+                .Select(e => (string)e.Attribute("value")).FirstOrDefault();
+        }
+
+        /// <summary>Whether the class is built: it loads, or fails to load only for want of WPF.</summary>
+        private static bool IsBuilt(string typeName)
+        {
+            try
+            {
+                return Type.GetType(typeName, true) != null;
+            }
+            catch (Exception e) when (NeedsWpf(e))
+            {
+                return true;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
