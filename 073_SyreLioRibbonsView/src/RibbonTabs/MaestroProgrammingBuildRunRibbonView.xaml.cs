@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace SyreLio.Ribbons.View.RibbonTabs
+{
+    public partial class MaestroProgrammingBuildRunRibbonView : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; the tab's buttons act through its view model.
+        /// </summary>
+        public MaestroProgrammingBuildRunRibbonView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace SyreLio.Ribbons.View.RibbonTabs
+{
+    public partial class MaestroProgrammingEditRibbonView : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; the tab's buttons act through its view model.
+        /// </summary>
+        public MaestroProgrammingEditRibbonView()
+        {
+            InitializeComponent();
+        }
+    }
+}
