@@ -5,7 +5,7 @@
 // when refused ("EC" then reads that code). Only the commands the program's callers send are
 // known. What the jobs read back is computed from what the drive was told: the position moves
 // towards its target at SP counts/s after "BG" (no ramps), the status register follows "MO", the
-// recorder samples the position, velocity or current command its signals name, a program downloaded after "DL" can be run ("XQ"), halted
+// recorder samples the signals it is told to (the motor's current and feedback in DriveMotor.cs), a program downloaded after "DL" can be run ("XQ"), halted
 // and killed, and the output-compare tables GV and GW are the arrays their table select names
 // (NT, the cogging table, among them). The auxiliary position PY reads as the position: the
 // stand-in's load follows its motor. The error codes are the stand-in's own.
@@ -17,7 +17,7 @@ using System.Linq;
 
 namespace DriveStandIn
 {
-    public sealed class Drive
+    public sealed partial class Drive
     {
         public const int UnknownCommand = 1;
         public const int MotorMustBeOn = 2;
@@ -121,7 +121,7 @@ namespace DriveStandIn
                 throw new Refusal(UnknownCommand);
             string name = command.Substring(0, 2).ToUpperInvariant();
             string rest = command.Substring(2);
-            if (!Known.Contains(name))
+            if (!Known.Contains(name) && !MotorCommands.Contains(name))
                 throw new Refusal(UnknownCommand);
             if (name == "XQ")
                 return Run();
@@ -157,6 +157,8 @@ namespace DriveStandIn
                     return Whole(Position(now));
                 case "VX":
                     return Whole(Velocity(now));
+                case "IQ":
+                    return ActiveCurrent(now).ToString(Invariant);
                 case "SR":
                     return StatusRegister(now).ToString(Invariant);
                 case "MS":
@@ -244,6 +246,9 @@ namespace DriveStandIn
                     break;
                 case "BH":
                     return RecordedSamples((int)Number(value));
+                case "TC":
+                    TorqueCommand(now, Number(value));
+                    break;
             }
             _values[key] = value;
             return string.Empty;
@@ -345,8 +350,8 @@ namespace DriveStandIn
 
         /// <summary>
         /// "BH=mask": samples RP[8] to RP[9] of the recorded signal that the mask's bit n picks
-        /// (the signal RV[n+1] names), taken at every TS * RG: a 20-hex-digit header (type 0, 8
-        /// digits a sample, count, RG, factor 1.0) and each sample as 8 hex digits.
+        /// (the signal RV[n+1] names), taken at every TS * RG: a 20-hex-digit header (the signal's
+        /// type, 8 digits a sample, count, RG, factor 1.0) and each sample as 8 hex digits.
         /// </summary>
         private string RecordedSamples(int mask)
         {
@@ -360,28 +365,24 @@ namespace DriveStandIn
             int last = Math.Min((int)Value("RP[9]"), _recordLength - 1);
             int count = Math.Max(0, last - first + 1);
             var text = new System.Text.StringBuilder();
-            text.Append("0008").Append(count.ToString("X4", Invariant)).Append(((int)Value("RG")).ToString("X4", Invariant)).Append("3F800000");
+            text.Append(SampleType(signal).ToString("X2", Invariant)).Append("08").Append(count.ToString("X4", Invariant)).Append(((int)Value("RG")).ToString("X4", Invariant)).Append("3F800000");
             for (int k = first; k <= last; k++)
-                text.Append(((int)Math.Round(Sample(signal, _recordStart + k * _recordStep))).ToString("X8", Invariant));
+                text.Append(SampleText(signal, Sample(signal, _recordStart + k * _recordStep)));
             return text.ToString();
         }
 
         /// <summary>
-        /// Signal 4 is the velocity, 6 the current command, any other the position. The stand-in's
-        /// motor changes speed at once (it has no inertia), so its current only holds the speed
-        /// against a friction that grows with it: 1 for every 1000 counts/s.
+        /// Signal 4 is the velocity, the motor's current and feedback signals are in DriveMotor.cs,
+        /// any other is the position. The stand-in's motor changes speed at once (it has no
+        /// inertia), so its current only holds the speed against a friction that grows with it: 1
+        /// for every 1000 counts/s.
         /// </summary>
         private double Sample(int signal, double t)
         {
-            switch (signal)
-            {
-                case 4:
-                    return Velocity(t);
-                case 6:
-                    return Velocity(t) / 1000;
-                default:
-                    return Position(t);
-            }
+            double sample;
+            if (signal == 4)
+                return Velocity(t);
+            return MotorSample(signal, t, out sample) ? sample : Position(t);
         }
 
         #endregion
