@@ -8,8 +8,12 @@ namespace DraleLix.Common.EASComponents.Personality
         None = Undefined,
         Unknown = Undefined,
 
-        /// <summary>A single axis drive of any family.</summary>
-        Drive = 1,
+        /// <summary>
+        /// A single axis drive: the callers that ask the personalities repository for a drive's
+        /// personality by this kind (or its other spellings) get the Gold drive's, so it is one
+        /// kind with Gold.
+        /// </summary>
+        Drive = Gold,
         DRIVE = Drive,
         SingleAxis = Drive,
         SINGLE_AXIS_DRIVE = Drive,
