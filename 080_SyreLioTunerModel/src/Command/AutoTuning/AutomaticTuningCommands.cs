@@ -76,11 +76,11 @@ namespace SyreLio.Tuner.Command.AutoTuning
             {
                 case AutoTuningStageEnum.CurrentIdentification:
                     int plants = toolModel.ParamsModel.CurrentPlantIdents.Count;
-                    new CurrentExperimentCommand().Execute(new CurrentIdentificationPageModel { CurrentIdData = generic.CurrentIdentData, ToolModel = toolModel });
+                    new CurrentExperimentCommand().Execute(new CurrentIdentificationPageModel { CurrentIdData = generic.CurrentIdentData, GenericModel = generic, ToolModel = toolModel });
                     return toolModel.ParamsModel.CurrentPlantIdents.Count > plants;
 
                 case AutoTuningStageEnum.CurrentDesign:
-                    CurrentDesignPageModel design = new CurrentDesignPageModel { ToolModel = toolModel };
+                    CurrentDesignPageModel design = new CurrentDesignPageModel { GenericModel = generic, ToolModel = toolModel };
                     new MakeDesignCommand().Execute(design);
                     return generic.CurrentDesignData.DesignProcessOK
                         && toolModel.SendParamCheckErr("KP[1]", (float)generic.Controller.Kp)

@@ -71,7 +71,7 @@ namespace SyreLio.Tuner.Command.CurrentLoop
                 }
 
                 CurrentPlantIdentClass plant = Identify(data[0], data[1], sampleTime, (ActivePhaseEnum)phase);
-                if (plant.PlantResponse.Values.Any(r => double.IsNaN(r.Resp.Magnitude) || double.IsNaN(r.Resp.Phase)))
+                if (plant.PlantSize == 0 || plant.PlantResponse.Values.Any(r => double.IsNaN(r.Resp.Magnitude) || double.IsNaN(r.Resp.Phase)))
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Tuner, true, "CalcPlant");
                     continue;
@@ -98,14 +98,17 @@ namespace SyreLio.Tuner.Command.CurrentLoop
         /// <summary>
         /// The plant seen in a recording of current command and active current, at the log-spaced
         /// frequencies up to half the Nyquist frequency that the recording excites; gain is its response at the lowest one and
-        /// the time constant comes from the frequency where it has fallen by 3 dB.
+        /// the time constant comes from the frequency where it has fallen by 3 dB. The response is
+        /// read from the changes between samples: the step's change is an impulse, which holds
+        /// every frequency wherever in the recording the step falls, and the current's changes are
+        /// the plant's answer to it.
         /// </summary>
         private static CurrentPlantIdentClass Identify(double[] command, double[] current, double sampleTime, ActivePhaseEnum phase)
         {
             CurrentPlantIdentClass plant = new CurrentPlantIdentClass { IdentType = CurrentPlantIdentType.Plant, ActivePhase = phase };
             int samples = Math.Min(command.Length, current.Length);
-            double[] input = command.Take(samples).ToArray();
-            double[] output = current.Take(samples).ToArray();
+            double[] input = Enumerable.Range(1, samples - 1).Select(k => command[k] - command[k - 1]).ToArray();
+            double[] output = Enumerable.Range(1, samples - 1).Select(k => current[k] - current[k - 1]).ToArray();
             foreach (double f in CommandUtils.LogFrequencies(2.0 / (samples * sampleTime), 0.25 / sampleTime, Points))
             {
                 FrequencyResponse resp = CommandUtils.Response(input, output, f, sampleTime);
