@@ -22,7 +22,9 @@ namespace SyreLio.Tests.Tools
     static class StandInDrive
     {
         const string Personality = "<ROOT><version>1.0.0.0</version><version.h>struct CUserParameters\n{\n" +
-            "int32 AC; // Code=AC, Edit=Yes, View=Yes\nint32 SP; // Code=SP, Edit=Yes, View=Yes\n};\nenum EUnused\n{\n};\n" +
+            "int32 AC; // Code=AC, Edit=Yes, View=Yes\nint32 SP; // Code=SP, Edit=Yes, View=Yes\nint32 CA[71]; // Code=CA, Edit=Yes, View=Yes\n" +
+            "float CL[3]; // Code=CL, Edit=Yes, View=Yes\nint32 DC; // Code=DC, Edit=Yes, View=Yes\nint32 SD; // Code=SD, Edit=Yes, View=Yes\n" +
+            "int32 UM; // Code=UM, Edit=Yes, View=Yes\n};\nenum EUnused\n{\n};\n" +
             "</version.h><Text_10>1, Unknown command</Text_10></ROOT>";
 
         public static SingleAxisTargetModel Connect(string name, DriveListener listener)

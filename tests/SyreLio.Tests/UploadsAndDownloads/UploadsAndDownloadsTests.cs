@@ -26,9 +26,11 @@ namespace SyreLio.Tests.UploadsAndDownloads
     /// </summary>
     public class UploadsAndDownloadsTests
     {
-        /// <summary>The personality a Gold drive of the stand-in uploads when it is first connected: two editable parameters.</summary>
+        /// <summary>The personality a Gold drive of the stand-in uploads when it is first connected: the editable parameters the tests' jobs read.</summary>
         const string Personality = "<ROOT><version>1.0.0.0</version><version.h>struct CUserParameters\n{\n" +
-            "int32 AC; // Code=AC, Edit=Yes, View=Yes\nint32 SP; // Code=SP, Edit=Yes, View=Yes\n};\nenum EUnused\n{\n};\n" +
+            "int32 AC; // Code=AC, Edit=Yes, View=Yes\nint32 SP; // Code=SP, Edit=Yes, View=Yes\nint32 CA[71]; // Code=CA, Edit=Yes, View=Yes\n" +
+            "float CL[3]; // Code=CL, Edit=Yes, View=Yes\nint32 DC; // Code=DC, Edit=Yes, View=Yes\nint32 SD; // Code=SD, Edit=Yes, View=Yes\n" +
+            "int32 UM; // Code=UM, Edit=Yes, View=Yes\n};\nenum EUnused\n{\n};\n" +
             "</version.h><Text_10>1, Unknown command</Text_10></ROOT>";
 
         static SingleAxisTargetModel Connected(string name, DriveListener listener)

@@ -1,0 +1,112 @@
+using System.Globalization;
+using System.Linq;
+using DriveStandIn;
+using SyreLio.Controller.Command;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
+using SyreLio.Tools.Model;
+using SyreLio.Tuner.Command;
+using SyreLio.Tuner.Command.CurrentLoop;
+using SyreLio.Tuner.CurrentPageModel.Model;
+using SyreLio.Tuner.Model;
+using Xunit;
+
+namespace SyreLio.Tests.Tuner
+{
+    /// <summary>
+    /// The current loop tuned on a drive of the stand-in. The tuner's page view models are built by
+    /// its WPF view (TunerToolView hands the tool to TunerToolVM.InitPages), so the test makes the
+    /// identification and design page models as InitPages and the page view models do, runs the
+    /// commands their buttons run, and does what CurrentDesignPageVM does when the design is done:
+    /// the controller shown on the page, its parameter changes handed to the tool.
+    /// </summary>
+    public class CurrentLoopTuningTests
+    {
+        static TunerToolModel Tuner(SingleAxisTargetModel drive)
+        {
+            var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
+            tool.SelectedTarget = drive;
+            return tool;
+        }
+
+        static CurrentIdentificationPageModel IdentificationPage(TunerToolModel tool)
+        {
+            return new CurrentIdentificationPageModel { CurrentIdData = tool.GenericModel.CurrentIdentData, GenericModel = tool.GenericModel, ToolModel = tool };
+        }
+
+        static double Read(SingleAxisTargetModel drive, string name)
+        {
+            return double.Parse(StandInDrive.Read(drive, name), NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void ACurrentLoopIdentifiedFromAStepGetsItsControllerWrittenToTheDrive()
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                var drive = StandInDrive.Connect("Tuned", listener);
+                drive.CheckCommunicationVersion();
+                try
+                {
+                    var tool = Tuner(drive);
+                    // The continuous current limit, set on the current limits page and applied.
+                    tool.SafelyUpdateParamByFullName("CL[1]", 10);
+                    CommandRepository.Instance.GetCommand(typeof(ApplyAllCommand)).Execute(tool);
+                    var identification = IdentificationPage(tool);
+                    identification.MaxCurrentLevel = 50;
+
+                    new CurrentExperimentCommand().Execute(identification);
+
+                    // Each phase the page chooses; the stand-in's active current follows its
+                    // command with a lag of 0.5 ms.
+                    var plants = tool.ParamsModel.CurrentPlantIdents;
+                    Assert.Equal(new[] { "PhaseA 1", "PhaseB 1", "PhaseC 1" }, plants.Select(p => p.Name));
+                    Assert.All(plants, p => Assert.Equal(1, p.Data.Gain, 0.01));
+                    Assert.All(plants, p => Assert.Equal(0.5e-3, p.Data.TimeConstant, 0.05e-3));
+
+                    var design = new CurrentDesignPageModel { GenericModel = tool.GenericModel, ToolModel = tool };
+                    design.ParameterChanged += (name, value) => tool.SafelyUpdateParamByFullName(name, value);
+                    tool.GenericModel.CurrentDesignData.MakeDesignDoneEvent += (sender, e) => design.RefreshControllerPresentation();
+                    new MakeDesignCommand().Execute(design);
+                    double kp = tool.GenericModel.Controller.Kp, ki = tool.GenericModel.Controller.Ki;
+                    Assert.True(tool.GenericModel.CurrentDesignData.DesignProcessOK);
+                    Assert.True(kp > 0 && ki > 0);
+
+                    CommandRepository.Instance.GetCommand(typeof(ApplyAllCommand)).Execute(tool);
+                    Assert.Equal(kp, Read(drive, "KP[1]"), kp * 1e-5);
+                    Assert.Equal(ki, Read(drive, "KI[1]"), ki * 1e-5);
+                }
+                finally { drive.Disconnect(); }
+            }
+        }
+
+        /// <summary>
+        /// With no continuous current limit on the drive the identification steps the current
+        /// command by nothing: the recording excites no frequency, and the plant with no point is
+        /// refused as an invalid one: the command hands "CalcPlant" to the error service (whose
+        /// window is WPF: under Mono it fails there, before it opens) and no plant is added.
+        /// </summary>
+        [Fact]
+        public void AnIdentificationWithNothingRecordedIsRefused()
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                var drive = StandInDrive.Connect("Tuned", listener);
+                try
+                {
+                    var tool = Tuner(drive);
+                    var identification = IdentificationPage(tool);
+                    identification.MaxCurrentLevel = 50;
+
+                    var refused = Record.Exception(() => new CurrentExperimentCommand().Execute(identification));
+
+                    Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*codeID[^\n]*\n[^\n]*CurrentExperimentCommand\.Execute", refused.StackTrace);
+                    Assert.Empty(tool.ParamsModel.CurrentPlantIdents);
+                }
+                finally { drive.Disconnect(); }
+            }
+        }
+    }
+}
