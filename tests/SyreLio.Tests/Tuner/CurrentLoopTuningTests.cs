@@ -46,6 +46,8 @@ namespace SyreLio.Tests.Tuner
             using (var listener = new DriveListener(0, "1"))
             {
                 var drive = StandInDrive.Connect("Tuned", listener);
+                // The connect worker's version check, which Connect leaves out: the parameters'
+                // types come from the personality of the version it reads.
                 drive.CheckCommunicationVersion();
                 try
                 {
@@ -94,6 +96,7 @@ namespace SyreLio.Tests.Tuner
             using (var listener = new DriveListener(0, "1"))
             {
                 var drive = StandInDrive.Connect("Tuned", listener);
+                drive.CheckCommunicationVersion();
                 try
                 {
                     var tool = Tuner(drive);

@@ -31,6 +31,8 @@ namespace SyreLio.Tests.Tuner
             using (var listener = new DriveListener(0, "1"))
             {
                 var drive = StandInDrive.Connect("Calibrated", listener);
+                // The connect worker's version check, which Connect leaves out: the parameters'
+                // types come from the personality of the version it reads.
                 drive.CheckCommunicationVersion();
                 // The ranges of the page's entries come from the settings (the page reads them when
                 // it is made).
