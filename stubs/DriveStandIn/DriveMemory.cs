@@ -7,7 +7,8 @@
 // which the personality file names Text_10); the first binary section follows them. At 0x090000
 // the flash copy of the parameters, as "SV" last saved them: a 6-byte header (length in 16-bit
 // words, 0x55AA, checksum) and, for each parameter of version.h in its order, a field of its type
-// left empty and one holding its value. Anything else reads as erased flash.
+// left empty and one holding its value, or, for an array, a field for each of its elements (0 to
+// its size less one). Anything else reads as erased flash.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,18 +22,26 @@ namespace DriveStandIn
         private const int ParametersStart = 0x090000, ParametersEnd = 0x09FFFF;
         private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
-        /// <summary>The parameters the drive keeps as plain values, in the order of its flash copy: type, name and description.</summary>
+        /// <summary>
+        /// The parameters the drive keeps as plain values, in the order of its flash copy: type,
+        /// name, description and, for an array, its size.
+        /// </summary>
         private static readonly string[][] UserParameters =
         {
             new[] { "int32", "AC", "Acceleration" },
             new[] { "int32", "DC", "Deceleration" },
             new[] { "int32", "SP", "Speed of a point-to-point motion" },
+            new[] { "int32", "CA", "Commutation and feedback", "71" },
+            new[] { "float", "CL", "Current limits", "3" },
+            new[] { "int32", "SD", "Stop deceleration" },
+            new[] { "int32", "UM", "Unit mode" },
         };
 
         /// <summary>The signals the recorder samples (see Sample), by number.</summary>
         private static readonly Dictionary<int, string> RecorderSignals = new Dictionary<int, string>
         {
-            { 1, "Position" }, { 4, "Velocity" }, { 6, "Current command" },
+            { 1, "Position" }, { 4, "Velocity" }, { CurrentCommandSignal, "Current command" }, { ActiveCurrentSignal, "Active current" },
+            { FieldAngleSignal, "Field angle" }, { HallsSignal, "Digital halls" }, { SinSignal, "Encoder sine" }, { CosSignal, "Encoder cosine" },
         };
 
         private static readonly Dictionary<int, string> ErrorTexts = new Dictionary<int, string>
@@ -74,14 +83,15 @@ namespace DriveStandIn
             foreach (var parameter in UserParameters)
             {
                 string value;
-                versionH.AppendFormat("{0} {1}; // Code={1}, Help={2}, Edit=Yes, View=Yes{3}\n", parameter[0], parameter[1], parameter[2],
+                versionH.AppendFormat("{0} {1}{2}; // Code={1}, Help={3}, Edit=Yes, View=Yes{4}\n", parameter[0], parameter[1],
+                    parameter.Length > 3 ? "[" + parameter[3] + "]" : string.Empty, parameter[2],
                     Defaults.TryGetValue(parameter[1], out value) ? ", Default=" + value : string.Empty);
             }
             versionH.Append("};\n");
             var texts = new Dictionary<int, string>
             {
                 { 1, versionH.ToString() },
-                { 6, string.Join("\n", RecorderSignals.Select(s => "{" + s.Key + ",1,4," + s.Value + "}")) },
+                { 6, string.Join("\n", RecorderSignals.Select(s => "{" + s.Key + "," + SampleType(s.Key) + ",4," + s.Value + "}")) },
                 { 8, string.Join("\n", ErrorTexts.Select(e => e.Key + ", " + e.Value)) },
             };
 
@@ -121,11 +131,14 @@ namespace DriveStandIn
             var data = new List<byte>();
             foreach (var parameter in UserParameters)
             {
-                string value;
-                if (_saved == null || !_saved.TryGetValue(parameter[1], out value))
-                    value = Defaults.TryGetValue(parameter[1], out value) ? value : "0";
+                if (parameter.Length > 3)
+                {
+                    for (int element = 0; element < int.Parse(parameter[3], Invariant); element++)
+                        data.AddRange(SavedField(parameter[0], parameter[1] + "[" + element + "]"));
+                    continue;
+                }
                 data.AddRange(new byte[4]);
-                data.AddRange(BitConverter.GetBytes((int)Number(value)));
+                data.AddRange(SavedField(parameter[0], parameter[1]));
             }
             ushort sum = 0;
             for (int k = 0; k < data.Count; k += 2)
@@ -135,6 +148,15 @@ namespace DriveStandIn
             header.AddRange(BitConverter.GetBytes((ushort)0x55AA));
             header.AddRange(BitConverter.GetBytes((ushort)(~sum + 1)));
             return header.Concat(data).ToArray();
+        }
+
+        /// <summary>The saved value of a parameter (or its default, or 0) as a field of its type.</summary>
+        private byte[] SavedField(string type, string key)
+        {
+            string value;
+            if (_saved == null || !_saved.TryGetValue(key, out value))
+                value = Defaults.TryGetValue(key, out value) ? value : "0";
+            return type == "float" ? BitConverter.GetBytes((float)Number(value)) : BitConverter.GetBytes((int)Number(value));
         }
     }
 }
