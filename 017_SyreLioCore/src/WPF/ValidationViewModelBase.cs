@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
@@ -107,13 +108,25 @@ namespace SyreLio.Core.WPF
 
             var results = new List<ValidationResult>();
             var context = new ValidationContext(this, null, null) { MemberName = propertyName };
-            if (Validator.TryValidateProperty(property.GetValue(this, null), context, results))
+            bool valid;
+            try
+            {
+                valid = Validator.TryValidateProperty(property.GetValue(this, null), context, results);
+            }
+            catch (InvalidOperationException)
+            {
+                // DataAnnotations throws on a failed check whose message is empty: it is the
+                // property's error all the same, named by the property.
+                valid = false;
+            }
+
+            if (valid)
             {
                 errors.Remove(propertyName);
             }
             else
             {
-                errors[propertyName] = string.Join("\n", results.Select(r => r.ErrorMessage));
+                errors[propertyName] = results.Count > 0 ? string.Join("\n", results.Select(r => r.ErrorMessage)) : propertyName;
             }
         }
     }
