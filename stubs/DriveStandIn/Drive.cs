@@ -33,10 +33,13 @@ namespace DriveStandIn
         /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
         private static readonly string[] CompareTables = { null, "ZX", "NT", "ET", "UI", "BH" };
 
-        /// <summary>Values a drive holds before anything is written: a Gold product word and version, 50 us sample time.</summary>
+        /// <summary>
+        /// Values a drive holds before anything is written: a Gold product word, a current version
+        /// (the newest the program compares with), 50 us sample time.
+        /// </summary>
         private static readonly Dictionary<string, string> Defaults = new Dictionary<string, string>
         {
-            { "WS[30]", "268698624" }, { "AA[1]", "A" }, { "VR", "Gold 1.0.0.0" }, { "TS", "50" }, { "UM", "5" },
+            { "WS[30]", "268698624" }, { "AA[1]", "A" }, { "VR", "Gold 1.1.12.0" }, { "TS", "50" }, { "UM", "5" },
             { "SP", "10000" }, { "RG", "1" }, { "RL", "1000" },
         };
 

@@ -35,6 +35,12 @@ namespace DriveStandIn
             new[] { "float", "CL", "Current limits", "3" },
             new[] { "int32", "SD", "Stop deceleration" },
             new[] { "int32", "UM", "Unit mode" },
+            new[] { "int32", "SF", "Smoothing factor" },
+            new[] { "float", "FF", "Current feed forward", "6" },
+            new[] { "int32", "RM", "Reference mode" },
+            new[] { "int32", "MR", "Repetitive motion", "5" },
+            new[] { "float", "SC", "Commutation search", "14" },
+            new[] { "int32", "IL", "Input logic", "7" },
         };
 
         /// <summary>The signals the recorder samples (see Sample), by number.</summary>

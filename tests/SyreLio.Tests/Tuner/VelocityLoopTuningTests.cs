@@ -49,6 +49,7 @@ namespace SyreLio.Tests.Tuner
             using (var listener = new DriveListener(0, "1"))
             {
                 var drive = StandInDrive.Connect("Tuned", listener);
+                drive.CheckCommunicationVersion();
                 // The identification records 1024 samples from its start; every 20th cycle makes
                 // that about a second, so that the jog starts inside it however loaded the machine is.
                 var settings = EASApplicationContext.Instance.DefaultSettingsModel.TuningWizardToolSettings.VelocityLoopFastIdSettings;
