@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using DriveStandIn;
 using SyreLio.Controller.Command;
+using SyreLio.Core.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
@@ -48,12 +49,15 @@ namespace SyreLio.Tests.Tuner
                 drive.CheckCommunicationVersion();
                 try
                 {
+                    // The displacement the tuner's settings give, in electrical cycles (none are
+                    // loaded here): one and a half, taken at the drive's speed (10000 counts/s)
+                    // inside the 0.1 s recorded each way.
+                    var settings = EASApplicationContext.Instance.DefaultSettingsModel.TuningWizardToolSettings.CommutationAndSensorCalibrationSettings;
+                    double displacement = settings.Displacement;
+                    settings.Displacement = 1.5;
                     var page = Page(drive);
+                    settings.Displacement = displacement;
                     page.SelectedAutoPhasingMethod = new KeyValuePair<AutoPhasingID, string>(AutoPhasingID.DigitalHalls, "Digital Halls");
-                    // The displacement the settings give (none are loaded here): one and a half
-                    // electrical cycles, taken at the drive's speed (10000 counts/s) inside the
-                    // 0.1 s recorded each way.
-                    page.CommutationModel.ExperimentalDisplacement = 768;
 
                     // The hold switches the motor on: auto phasing moves the held axis.
                     CommandRepository.Instance.GetCommand(typeof(HoldCommand)).Execute(page);
