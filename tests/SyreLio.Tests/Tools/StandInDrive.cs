@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using DraleLix.Drive.EASComponents.Personality;
 using DraleLix.Drive.EASComponents.ProductInfo;
@@ -11,6 +12,8 @@ using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tools.Model;
+using SyreLio.Tuner.Model;
 using SyreLio.Workspace.Action;
 using Xunit;
 
@@ -64,6 +67,20 @@ namespace SyreLio.Tests.Tools
             string response, error;
             Assert.True(drive.SendCommandCheckErr(name, out response, out error, 1000));
             return response;
+        }
+
+        /// <summary>The drive's answer to a read of <paramref name="name"/>, as a number.</summary>
+        public static double ReadNumber(SingleAxisTargetModel drive, string name)
+        {
+            return double.Parse(Read(drive, name), NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The tuner's tool model from the definitions, with the drive as its target.</summary>
+        public static TunerToolModel Tuner(SingleAxisTargetModel drive)
+        {
+            var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
+            tool.SelectedTarget = drive;
+            return tool;
         }
     }
 }

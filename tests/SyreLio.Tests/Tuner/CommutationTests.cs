@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using System.Globalization;
 using DriveStandIn;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
-using SyreLio.Tools.Model;
 using SyreLio.Tuner.Command.Commutation;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.Model.Commutation;
@@ -23,14 +21,13 @@ namespace SyreLio.Tests.Tuner
     {
         static CommutationPageModel Page(SingleAxisTargetModel drive)
         {
-            var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
-            tool.SelectedTarget = drive;
+            var tool = StandInDrive.Tuner(drive);
             return new CommutationPageModel { GenericModel = tool.GenericModel, ToolModel = tool };
         }
 
         static int Read(SingleAxisTargetModel drive, string name)
         {
-            return int.Parse(StandInDrive.Read(drive, name), CultureInfo.InvariantCulture);
+            return (int)StandInDrive.ReadNumber(drive, name);
         }
 
         /// <summary>Distance from a to b along a cycle of 512 counts, -256 to 255.</summary>

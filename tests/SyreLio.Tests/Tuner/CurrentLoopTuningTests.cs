@@ -1,10 +1,7 @@
-using System.Globalization;
 using System.Linq;
 using DriveStandIn;
 using SyreLio.Controller.Command;
-using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
-using SyreLio.Tools.Model;
 using SyreLio.Tuner.Command;
 using SyreLio.Tuner.Command.CurrentLoop;
 using SyreLio.Tuner.CurrentPageModel.Model;
@@ -22,21 +19,9 @@ namespace SyreLio.Tests.Tuner
     /// </summary>
     public class CurrentLoopTuningTests
     {
-        static TunerToolModel Tuner(SingleAxisTargetModel drive)
-        {
-            var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
-            tool.SelectedTarget = drive;
-            return tool;
-        }
-
         static CurrentIdentificationPageModel IdentificationPage(TunerToolModel tool)
         {
             return new CurrentIdentificationPageModel { CurrentIdData = tool.GenericModel.CurrentIdentData, GenericModel = tool.GenericModel, ToolModel = tool };
-        }
-
-        static double Read(SingleAxisTargetModel drive, string name)
-        {
-            return double.Parse(StandInDrive.Read(drive, name), NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         [Fact]
@@ -51,7 +36,7 @@ namespace SyreLio.Tests.Tuner
                 drive.CheckCommunicationVersion();
                 try
                 {
-                    var tool = Tuner(drive);
+                    var tool = StandInDrive.Tuner(drive);
                     // The continuous current limit, set on the current limits page and applied.
                     tool.SafelyUpdateParamByFullName("CL[1]", 10);
                     CommandRepository.Instance.GetCommand(typeof(ApplyAllCommand)).Execute(tool);
@@ -76,8 +61,8 @@ namespace SyreLio.Tests.Tuner
                     Assert.True(kp > 0 && ki > 0);
 
                     CommandRepository.Instance.GetCommand(typeof(ApplyAllCommand)).Execute(tool);
-                    Assert.Equal(kp, Read(drive, "KP[1]"), kp * 1e-5);
-                    Assert.Equal(ki, Read(drive, "KI[1]"), ki * 1e-5);
+                    Assert.Equal(kp, StandInDrive.ReadNumber(drive, "KP[1]"), kp * 1e-5);
+                    Assert.Equal(ki, StandInDrive.ReadNumber(drive, "KI[1]"), ki * 1e-5);
                 }
                 finally { drive.Disconnect(); }
             }
@@ -99,7 +84,7 @@ namespace SyreLio.Tests.Tuner
                 drive.CheckCommunicationVersion();
                 try
                 {
-                    var tool = Tuner(drive);
+                    var tool = StandInDrive.Tuner(drive);
                     var identification = IdentificationPage(tool);
                     identification.MaxCurrentLevel = 50;
 

@@ -1,10 +1,7 @@
-using System.Globalization;
 using DriveStandIn;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
-using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
-using SyreLio.Tools.Model;
 using SyreLio.Tuner.Command.SensorCalibration;
 using SyreLio.Tuner.Model;
 using Xunit;
@@ -19,11 +16,6 @@ namespace SyreLio.Tests.Tuner
     /// </summary>
     public class SensorCalibrationTests
     {
-        static double Read(SingleAxisTargetModel drive, string name)
-        {
-            return double.Parse(StandInDrive.Read(drive, name), NumberStyles.Float, CultureInfo.InvariantCulture);
-        }
-
         [Fact]
         public void ASinCosEncoderCalibratedFromAMoveGetsItsCorrectionsWrittenToTheDrive()
         {
@@ -42,8 +34,7 @@ namespace SyreLio.Tests.Tuner
                 settings.MaxVelocity = 50;
                 try
                 {
-                    var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
-                    tool.SelectedTarget = drive;
+                    var tool = StandInDrive.Tuner(drive);
                     var page = new SensorCalibrationPageModel { SensorCalibrationModel = tool.GenericModel.SensorCalibrationData, GenericModel = tool.GenericModel, ToolModel = tool };
                     // Eight electrical cycles (512 counts each) at 40 a second: the move takes the
                     // 0.2 s that the calibration records (4000 samples of 50 us).
@@ -59,11 +50,11 @@ namespace SyreLio.Tests.Tuner
                     // the samples recorded before the move starts take off them (a few counts a
                     // millisecond). The profile the calibration moved with is undone.
                     Assert.True(tool.GenericModel.SensorData.IsSucceeded);
-                    Assert.Equal(2047.0, Read(drive, "CA[11]"), 75.0);
-                    Assert.Equal(2047.0, Read(drive, "CA[12]"), 75.0);
-                    Assert.Equal(32768.0, Read(drive, "CA[13]"), 3000.0);
-                    Assert.Equal(0.0, Read(drive, "CA[9]"), 1000.0);
-                    Assert.Equal(5, Read(drive, "UM"));
+                    Assert.Equal(2047.0, StandInDrive.ReadNumber(drive, "CA[11]"), 75.0);
+                    Assert.Equal(2047.0, StandInDrive.ReadNumber(drive, "CA[12]"), 75.0);
+                    Assert.Equal(32768.0, StandInDrive.ReadNumber(drive, "CA[13]"), 3000.0);
+                    Assert.Equal(0.0, StandInDrive.ReadNumber(drive, "CA[9]"), 1000.0);
+                    Assert.Equal(5, StandInDrive.ReadNumber(drive, "UM"));
                 }
                 finally
                 {

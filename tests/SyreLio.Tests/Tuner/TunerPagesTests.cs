@@ -2,7 +2,6 @@ using System.Linq;
 using DriveStandIn;
 using SyreLio.Core.Base;
 using SyreLio.Tests.Tools;
-using SyreLio.Tools.Model;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model;
 using SyreLio.Tuner.ViewModel;
@@ -27,8 +26,7 @@ namespace SyreLio.Tests.Tuner
                 drive.CheckCommunicationVersion();
                 try
                 {
-                    var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
-                    tool.SelectedTarget = drive;
+                    var tool = StandInDrive.Tuner(drive);
                     var viewModel = (TunerToolVM)ClassFactory.Instance.GetObject("ExpertTunningToolViewModel");
 
                     viewModel.InitPages(tool);

@@ -1,11 +1,8 @@
-using System.Globalization;
 using System.Linq;
 using DriveStandIn;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
-using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
-using SyreLio.Tools.Model;
 using SyreLio.Tuner.Command;
 using SyreLio.Tuner.Command.VelocityPosition;
 using SyreLio.Tuner.Model;
@@ -23,23 +20,11 @@ namespace SyreLio.Tests.Tuner
     /// </summary>
     public class VelocityLoopTuningTests
     {
-        static TunerToolModel Tuner(SingleAxisTargetModel drive)
-        {
-            var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
-            tool.SelectedTarget = drive;
-            return tool;
-        }
-
         static VelocityPositionDesignModel DesignPage(TunerToolModel tool)
         {
             var design = new VelocityPositionDesignModel { VelPosDesignData = tool.GenericModel.VelPosDesignData, ToolModel = tool };
             design.ParameterChanged += (name, value) => tool.SafelyUpdateParamByFullName(name, value);
             return design;
-        }
-
-        static double Read(SingleAxisTargetModel drive, string name)
-        {
-            return double.Parse(StandInDrive.Read(drive, name), NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         [Fact]
@@ -57,7 +42,7 @@ namespace SyreLio.Tests.Tuner
                 settings.FastVelocityDesimation = 20;
                 try
                 {
-                    var tool = Tuner(drive);
+                    var tool = StandInDrive.Tuner(drive);
                     var identification = new VelocityPositionIdentificationModel
                     {
                         FastIdData = tool.GenericModel.VelocityIdData,
@@ -80,8 +65,8 @@ namespace SyreLio.Tests.Tuner
                     Assert.True(kp > 0 && ki > 0);
 
                     CommandRepository.Instance.GetCommand(typeof(ApplyAllCommand)).Execute(tool);
-                    Assert.Equal(kp, Read(drive, "KP[2]"), kp * 1e-5);
-                    Assert.Equal(ki, Read(drive, "KI[2]"), ki * 1e-5);
+                    Assert.Equal(kp, StandInDrive.ReadNumber(drive, "KP[2]"), kp * 1e-5);
+                    Assert.Equal(ki, StandInDrive.ReadNumber(drive, "KI[2]"), ki * 1e-5);
                 }
                 finally
                 {
@@ -105,7 +90,7 @@ namespace SyreLio.Tests.Tuner
                 var drive = StandInDrive.Connect("Tuned", listener);
                 try
                 {
-                    var tool = Tuner(drive);
+                    var tool = StandInDrive.Tuner(drive);
                     var design = DesignPage(tool);
                     double kp = design.VelocityController.Kp, ki = design.VelocityController.Ki;
 
