@@ -295,7 +295,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                 ((AutomatedIdentificationExperimentProcessModel)e.OldValue).SingleExperimentRunningChanged -= ExperimentProcess_StateChanged;
             }
 
-            if (_toolModel != null && _toolModel.Model.ExperimentProcess != null)
+            if (_toolModel != null && _toolModel.Model != null && _toolModel.Model.ExperimentProcess != null)
             {
                 _toolModel.Model.ExperimentProcess.ThreadRunningChanged += ExperimentProcess_StateChanged;
                 _toolModel.Model.ExperimentProcess.StateChanged += ExperimentProcess_StateChanged;

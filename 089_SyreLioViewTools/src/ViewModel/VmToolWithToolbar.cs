@@ -78,9 +78,22 @@ namespace SyreLio.View.Tools.ViewModel
 
         public ToolSelectorVM ToolSelectorVM { get; private set; }
 
+        /// <summary>
+        /// The items' commands that keep a tool model get this one, and each such item is given
+        /// its command again, so its own setup sees the tool model too.
+        /// </summary>
         public void ChangeToolModel(IToolModel toolModel)
         {
             _toolModel = toolModel;
+            foreach (var button in _extraItems.OfType<ToolbarButtonVM>())
+            {
+                var command = button.Command as ICommandWithToolModel;
+                if (command != null)
+                {
+                    command.ToolModel = toolModel;
+                    button.Command = command;
+                }
+            }
             RaisePropertyChanged("ToolModel");
         }
 

@@ -5,12 +5,13 @@ using System.Threading;
 using DriveStandIn;
 using SyreLio.AutomatedIdentification.Model;
 using SyreLio.AutomatedIdentification.ViewModel;
-using SyreLio.Controller.Command;
+using SyreLio.Core.Base;
 using SyreLio.Core.Model;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
+using SyreLio.View.Tools.ViewModel;
 using SyreLio.Workspace.Model.WorkspaceTree;
 using Xunit;
 
@@ -18,15 +19,18 @@ namespace SyreLio.Tests.AutomatedIdentification
 {
     /// <summary>
     /// A fast identification configured in the automated identification tool on a drive of the
-    /// stand-in and run by the tool's single experiment button.
+    /// stand-in and run by the single experiment button of the tool's toolbar.
     /// </summary>
     public class AutomatedIdentificationTests
     {
         /// <summary>
         /// Runs <paramref name="test"/> with the tool open on a connected drive of the workspace,
-        /// the drive checked as the experiment's target and a fast identification step added.
+        /// the drive checked as the experiment's target and a fast identification step added. The
+        /// tool's toolbar (its view model from the definitions) is given the tool model as the
+        /// toolset gives its slot's, while the tool has no drive yet; <paramref name="test"/> gets
+        /// the single run's button.
         /// </summary>
-        static void WithFastIdentification(Action<AutomatedIdentificationToolViewModel, SingleAxisTargetModel, ICommandWithToolModel> test)
+        static void WithFastIdentification(Action<AutomatedIdentificationToolViewModel, SingleAxisTargetModel, Action> test)
         {
             Definitions.Load();
             // The tool reads its axes' positions on a background worker that runs as long as the
@@ -40,6 +44,10 @@ namespace SyreLio.Tests.AutomatedIdentification
             {
                 workspace.RemoveAllTargets();
                 workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                var tool = (AutomatedIdentificationToolViewModel)ToolModelFactory.Instance.GetToolModel("AutomatedIdentificationToolModel");
+                var toolbar = (VmToolWithToolbar)ClassFactory.Instance.GetObject("AutomatedIdentificationToolbar");
+                toolbar.ChangeToolModel(tool);
+                var single = toolbar.ExtraItems.OfType<StartSingleExperimentVMCommand>().Single();
                 var drive = StandInDrive.Connect("Identified", listener);
                 drive.CheckCommunicationVersion();
                 workspace.AddTarget(drive, false);
@@ -50,17 +58,16 @@ namespace SyreLio.Tests.AutomatedIdentification
                 settings.FastVelocityDesimation = 20;
                 try
                 {
-                    var tool = (AutomatedIdentificationToolViewModel)ToolModelFactory.Instance.GetToolModel("AutomatedIdentificationToolModel");
                     tool.SelectedTarget = drive;
                     Assert.Same(drive, tool.SelectedDrive);
                     tool.TreeList.OfType<WorkspaceTreeNodeModel>().Single(node => node.Target == drive).IsChecked = true;
                     Assert.Same(drive, Assert.Single(tool.Model.ExperimentSettings.BaseTargets));
                     tool.AddExpStepCommand.Execute(null);
                     tool.AutomatedIdentificationSettings.ExperimentType = ExperimentType.FastIdentification;
-                    var run = (ICommandWithToolModel)CommandRepository.Instance.GetCommand("AutomatedIdentificationSingleExperimentRunCommand");
-                    run.ToolModel = tool;
-                    Assert.True(run.CanExecute(null));
-                    test(tool, drive, run);
+                    // The button's own setup follows the tool's model to its experiment type.
+                    Assert.Equal("AutomatedIdentification_Identify", single.ToolTip);
+                    Assert.True(single.Command.CanExecute(toolbar.ToolModel));
+                    test(tool, drive, () => single.Command.Execute(toolbar.ToolModel));
                 }
                 finally
                 {
@@ -82,7 +89,7 @@ namespace SyreLio.Tests.AutomatedIdentification
                 var completed = new ManualResetEventSlim();
                 process.VelocityGeneralData.ExperimentCompletedEvent += (s, e) => completed.Set();
 
-                run.Execute(null);
+                run();
 
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(60)));
                 // The stand-in's motor turns 1000 counts/s for each unit of current command.
@@ -103,7 +110,7 @@ namespace SyreLio.Tests.AutomatedIdentification
             {
                 drive.Disconnect();
 
-                var refused = Record.Exception(() => run.Execute(null));
+                var refused = Record.Exception(() => run());
 
                 Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*\n[^\n]*ValidateDrive", refused.StackTrace);
                 var process = (AutomatedIdentificationExperimentProcessModel)tool.Model.ExperimentProcess;

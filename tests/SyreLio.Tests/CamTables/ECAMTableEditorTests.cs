@@ -8,6 +8,8 @@ using SyreLio.ECAMTableEditor.ViewModel.Commands;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
+using SyreLio.View.Model.TableEditor;
+using SyreLio.View.Tools.ViewModel;
 using Xunit;
 
 namespace SyreLio.Tests.CamTables
@@ -57,6 +59,39 @@ namespace SyreLio.Tests.CamTables
                 tool.Visible = false;
                 if (loaded != null) loaded.Visible = false;
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The chart layout button of the editor's toolbar (its view model from the definitions,
+        /// given the tool model as the toolset gives its slot's), run as the button runs it,
+        /// switches the editor's charts between two columns (the editor's start) and one; its icon
+        /// follows.
+        /// </summary>
+        [Fact]
+        public void TheToolbarsChartLayoutButtonSwitchesTheChartsBetweenOneAndTwoColumns()
+        {
+            Definitions.Load();
+            var tool = EditorOn(new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS });
+            try
+            {
+                var toolbar = (VmToolWithToolbar)ClassFactory.Instance.GetObject("ECAMTableEditorToolbar");
+                toolbar.ChangeToolModel(tool);
+                var layout = toolbar.ExtraItems.OfType<ChartLayoutToolbarButtonVM>().Single();
+                Assert.True(layout.Command.CanExecute(toolbar.ToolModel));
+                Assert.Equal(2, tool.RecorderModel.ColumnsCount);
+                Assert.Equal("Resources\\double_screen1.png", layout.IconPath);
+
+                layout.Command.Execute(toolbar.ToolModel);
+                Assert.Equal(1, tool.RecorderModel.ColumnsCount);
+                Assert.Equal("Resources\\double_screen2.png", layout.IconPath);
+
+                layout.Command.Execute(toolbar.ToolModel);
+                Assert.Equal(2, tool.RecorderModel.ColumnsCount);
+            }
+            finally
+            {
+                tool.Visible = false;
             }
         }
 
