@@ -37,8 +37,8 @@ namespace SyreLio.Workspace.Action
                 return;
             }
 
-            // Other node types open the workspace directory itself.
-            if (tnode.NodeType == SyreLio.Core.UI.Tree.TreeNodeType.Target)
+            // Nodes without a target open the workspace directory itself.
+            if (tnode.Target != null)
             {
                 rootPath = Path.Combine(rootPath, "Targets");
                 rootPath = Path.Combine(rootPath, tnode.Target.Name);

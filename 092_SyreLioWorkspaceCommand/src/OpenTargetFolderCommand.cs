@@ -13,7 +13,7 @@ namespace SyreLio.Workspace.Command
 {
 
     /// <summary>
-    /// Command for a workspace-tree node that runs its Action only for nodes of type Target.
+    /// Command for a workspace-tree node that runs its Action only for nodes with a target.
     /// </summary>
     public class OpenTargetFolderCommand : ICommand
     {
@@ -34,7 +34,7 @@ namespace SyreLio.Workspace.Command
             }
 
        
-            if (wtn.NodeType == TreeNodeType.Target)
+            if (wtn.Target != null)
                 return true;
 
             return false;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Common.Logging;
+using GalaSoft.MvvmLight.Command;
 using SyreLio.Core.UI;
 using SyreLio.Core.UI.Tree;
 using SyreLio.Main.Model;
@@ -38,10 +39,16 @@ namespace SyreLio.Workspace.ViewModel
         public event EventTreeLoaded TreeLoaded;
 
         /// <summary>
+        /// Run by the view on a right-click: gives the node the tree's menu items that it shows.
+        /// </summary>
+        public RelayCommand<TreeNodeModel> UpdateContextMenuCommand { get; set; }
+
+        /// <summary>
         /// Builds the tree of the application's current workspace.
         /// </summary>
         public WorkspaceTreeModel()
         {
+            UpdateContextMenuCommand = new RelayCommand<TreeNodeModel>(UpdateContextMenuExecute);
             PropertyChanged += WorkspaceTreeModel_PropertyChanged;
             Workspace = MainModel.Instance.Workspace;
         }

@@ -582,6 +582,9 @@ namespace SyreLio.Activity.Model.Toolset
 			{
 				InitToolModels();
 			}
+			// Each tree model takes the items of the context menu list at its index.
+			for (int i = 0; _treeModels != null && TreeContextMenus != null && i < Math.Min(_treeModels.Count, TreeContextMenus.Count); i++)
+				_treeModels[i].ContextMenuList = new System.Collections.ObjectModel.ObservableCollection<MenuItemModel>(TreeContextMenus[i].Items);
 			// The first slot is the main tool; its tree selection models are handed to the tree
 			// models by index, and its selection is copied to the other panels.
 			if (_tools.Count > 0 && _tools[0] != null && _treeModels != null)
