@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using SyreLio.Activity.Action;
+using SyreLio.Activity.Action.Toolset;
+using SyreLio.Activity.Model;
+using SyreLio.Activity.Model.Toolset;
+using SyreLio.Communication.Base;
+using SyreLio.Controller.Action;
+using SyreLio.Core.UI.ContextMenus;
+using SyreLio.Main.Model;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Workspace.Action;
+using SyreLio.Workspace.Model.WorkspaceTree;
+using SyreLio.Workspace.ViewModel;
+using Xunit;
+
+namespace SyreLio.Tests.Workspace
+{
+    /// <summary>
+    /// A right-click on a node of the workspace tree of the system configuration toolset: the tree's
+    /// menu comes from the definitions through the toolset, and each item runs as the menu runs it.
+    /// </summary>
+    public class WorkspaceTreeContextMenuTests
+    {
+        [Fact]
+        public void TheMenuOfTheWorkspaceAControllerAndItsDriveRunsTheirJobsOnTheRightClickedNode()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "tree-menu-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var workspace = MainModel.Instance.Workspace;
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGmasCANTargetAction)).Execute();
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(workspace.Targets.Single().Name);
+                // Opened as the start opens the workspace the settings name.
+                ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
+                workspace.RemoveAllTargets();
+                workspace.PathToLoad = workspace.Path;
+                ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
+                var controller = workspace.Targets.OfType<MaestroTargetModel>().Single();
+                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+                controller.Parameters.ResID = "0";
+                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+
+                ActionsRepository.Instance.GetIAction(typeof(SystemConfigurationActivitySelectionAction)).Execute();
+                IToolsetModel toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "SystemConfiguration");
+                ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
+                Assert.Same(toolset, MainModel.Instance.CurrentActivity.CurrentToolset);
+                var tree = (WorkspaceTreeModel)toolset.TreeModels[0];
+                WorkspaceTreeNodeModel controllerNode = tree.GetTreeNode(controller), driveNode = tree.GetTreeNode(drive);
+                Func<WorkspaceTreeNodeModel, string[]> rightClick = node =>
+                {
+                    tree.UpdateContextMenuCommand.Execute(node);
+                    return node.ContextMenuList.Select(i => i.Name).ToArray();
+                };
+                Func<WorkspaceTreeNodeModel, string, MenuItemModel> item = (node, name) => node.ContextMenuList.Single(i => i.Name == name);
+
+                // The opened workspace became the default; its node's item stops that.
+                Assert.Contains("SystemConfig_DontUseWorkspaceAsDefault", rightClick((WorkspaceTreeNodeModel)tree.Root));
+                item((WorkspaceTreeNodeModel)tree.Root, "SystemConfig_DontUseWorkspaceAsDefault").MenuItemCommand.Execute(null);
+                Assert.Null(MainModel.Instance.SettingsModel.FileLocationsSettings.DefaultWorkspace);
+                Assert.Contains("SystemConfig_UseWorkspaceAsDefault", rightClick((WorkspaceTreeNodeModel)tree.Root));
+
+                // Disconnected: the items that need a connection are not shown.
+                var shown = rightClick(controllerNode);
+                Assert.Equal(new[] { "SystemConfig_AddGoldDrive", "SystemConfig_AddSimplIQDrive", "ConnectDevice", "SystemConfiguration_GMAS_ConnectGmasAndGateways",
+                    "SystemConfiguration_GMAS_AddIODeviceToCANNetwork", "SystemConfiguration_GMAS_AddVirtualDevice", "SystemConfiguration_GMAS_AddGroup",
+                    "RemoveTarget", "SystemConfig_OpenTargetFolder" }, shown);
+                Assert.True(item(controllerNode, "SystemConfiguration_GMAS_ConnectGmasAndGateways").Enabled);
+
+                item(controllerNode, "SystemConfiguration_GMAS_ConnectGmasAndGateways").MenuItemCommand.Execute(null);
+                Assert.True(controller.Connected);
+                shown = rightClick(controllerNode);
+                Assert.Contains("SystemConfiguration_GMAS_DisconnectGmasAndGateways", shown);
+                Assert.False(item(controllerNode, "SystemConfiguration_GMAS_ConnectGmasAndGateways").Enabled);
+                Assert.DoesNotContain("SystemConfiguration_ResetAllAxesErrorCommand", shown);
+
+                // The drive reports a fault to the controller; its status as the bulk reading thread reads it.
+                drive.MmcNode.DownloadSDO(0x6041, 0, 0x8u, 0);
+                drive.AxisStatus = drive.MmcNode.ReadStatus();
+                Assert.Contains("SystemConfiguration_ResetAllAxesErrorCommand", rightClick(controllerNode));
+                item(controllerNode, "SystemConfiguration_ResetAllAxesErrorCommand").MenuItemCommand.Execute(null);
+                Assert.Equal(0u, drive.MmcNode.ReadStatus() & 0x400);
+
+                item(controllerNode, "SystemConfiguration_GMAS_DisconnectGmasAndGateways").MenuItemCommand.Execute(null);
+                Assert.False(controller.Connected);
+                Assert.Contains("SystemConfiguration_ChangeAxisToVirtualCaption", rightClick(driveNode));
+                item(driveNode, "SystemConfiguration_ChangeAxisToVirtualCaption").MenuItemCommand.Execute(null);
+                Assert.Equal(NNC.Vdm, drive.Parameters.Nnc);
+            }
+            finally
+            {
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
