@@ -818,6 +818,10 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
                 if (_toolModel != null)
                 {
+                    // Run, Stop and Step can run only once they are given the tool, whose state they watch.
+                    ((ICommandWithToolModel)CommandRepository.Instance.GetCommand(typeof(RunScriptCommand))).ToolModel = _toolModel;
+                    ((ICommandWithToolModel)CommandRepository.Instance.GetCommand(typeof(StopScriptCommand))).ToolModel = _toolModel;
+                    ((ICommandWithToolModel)CommandRepository.Instance.GetCommand(typeof(StepScriptCommand))).ToolModel = _toolModel;
                     // The buttons are computed once for the new model before any of its events are
                     // hooked, so the tab does not wait for the first change.
                     UpdateButtons();

@@ -8,9 +8,10 @@ using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
 using SyreLio.GmasScriptManager.Command;
-using SyreLio.GmasScriptManager.Command.RunCommands;
 using SyreLio.GmasScriptManager.Model;
 using SyreLio.Main.Model;
+using SyreLio.Ribbons.Core.ViewModel;
+using SyreLio.Ribbons.ViewModel.RibbonTabs;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
@@ -28,7 +29,7 @@ namespace SyreLio.Tests.ScriptManager
     public class ControllerScriptTests
     {
         [Fact]
-        public void AScriptOfPowerOnAndMoveAbsoluteRunsOnTheControllerAndMovesTheAxis()
+        public void TheTabsRunStepAndStopButtonsRunAScriptOnTheController()
         {
             Definitions.Load();
             string folder = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N"));
@@ -56,8 +57,7 @@ namespace SyreLio.Tests.ScriptManager
                 int mode;
                 Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.GetGMASOperationMode(out mode, ref error));
                 controller.IsOperationalMode = mode == 0;
-                double start;
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out start, ref error));
+                double start = Position(comm, drive);
 
                 // The tool on the controller, as its view sets it up: the controller's axes, the
                 // running thread on the tool's runtime, and the panel following run and stop.
@@ -72,24 +72,49 @@ namespace SyreLio.Tests.ScriptManager
                 tool.StopRunning += delegate { };
                 Assert.Same(drive, tool.SelectedAxisTarget);
 
-                // The two commands picked from the axis commands and added, then the move's target.
+                // The script manager's tab, handed the tool as the ribbon container hands it. The tab
+                // then works out its buttons on WPF's dispatcher (Application.Current), which Mono
+                // lacks: that step stops here, after the tab has handed the tool to its commands.
+                var ribbon = (MaestroScriptManagerRibbonViewModel)RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).Single();
+                var wpf = Record.Exception(() => ribbon.ToolModel = tool);
+                Assert.Contains("System.Windows.Application", wpf.Message);
+
+                // Run on an empty script does nothing.
+                ribbon.RunScriptCommand.Execute(null);
+                Assert.Equal(GmasScriptRunningState.Stop, tool.RuntimeModel.RunningState);
+                Assert.False(tool.IsRunning);
+
+                // Power on and two moves picked from the axis commands and added, then the moves' targets.
                 var add = CommandRepository.Instance.GetCommand(typeof(AddScriptCommandCommand));
-                tool.AvailableCommand = tool.AxisCommandRepository.FindCommandByID("PowerOnCommand");
-                add.Execute(tool);
-                tool.AvailableCommand = tool.AxisCommandRepository.FindCommandByID("MoveAbsoluteCommand");
-                add.Execute(tool);
-                Assert.Equal(new[] { "Power On", "Move Absolute" }, tool.ScriptModel.CommandList.Select(c => c.Name));
-                tool.ScriptModel.CommandList[1].PropertyList.Single(p => p.Name == "Position").SetValue(start + 250.0);
+                foreach (var id in new[] { "PowerOnCommand", "MoveAbsoluteCommand", "MoveAbsoluteCommand" })
+                {
+                    tool.AvailableCommand = tool.AxisCommandRepository.FindCommandByID(id);
+                    add.Execute(tool);
+                }
+                var lines = tool.ScriptModel.CommandList;
+                Assert.Equal(new[] { "Power On", "Move Absolute", "Move Absolute" }, lines.Select(c => c.Name));
+                lines[1].PropertyList.Single(p => p.Name == "Position").SetValue(start + 250.0);
+                lines[2].PropertyList.Single(p => p.Name == "Position").SetValue(start + 500.0);
 
-                var run = CommandRepository.Instance.GetCommand(typeof(RunScriptCommand));
-                ((ICommandWithToolModel)run).ToolModel = tool;
-                Assert.True(run.CanExecute(tool));
-                run.Execute(tool);
+                ribbon.RunScriptCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop, TimeSpan.FromSeconds(20)));
+                Assert.Equal(start + 500.0, Position(comm, drive));
 
-                double position;
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out position, ref error));
-                Assert.Equal(start + 250.0, position);
+                // Step runs the first line and pauses on the next.
+                ribbon.StepOverScriptCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Pause, TimeSpan.FromSeconds(20)));
+                Assert.Same(lines[0], tool.RuntimeModel.LastExecutedCommand);
+                Assert.Same(lines[1], tool.ScriptModel.CurrentCommand);
+
+                // Run goes on from there; Stop, pressed as the script reaches its last move, ends it
+                // before that move.
+                tool.ScriptModel.CurrentCommandChangedEvent += (s, e) =>
+                {
+                    if (tool.ScriptModel.CurrentCommand == lines[2]) ribbon.StopScriptCommand.Execute(null);
+                };
+                ribbon.RunScriptCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop, TimeSpan.FromSeconds(20)));
+                Assert.Equal(start + 250.0, Position(comm, drive));
             }
             finally
             {
@@ -98,6 +123,14 @@ namespace SyreLio.Tests.ScriptManager
                 MainModel.Instance.Workspace.RemoveAllTargets();
                 Directory.Delete(folder, true);
             }
+        }
+
+        private static double Position(IGMASCommunication comm, GMASNetworkTargetModel drive)
+        {
+            double position;
+            var error = new GMAS_ERROR();
+            Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out position, ref error));
+            return position;
         }
     }
 }
