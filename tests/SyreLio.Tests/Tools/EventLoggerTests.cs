@@ -3,14 +3,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using SyreLio.Activity.Model;
 using SyreLio.Communication.Base;
 using SyreLio.Controller.Action;
 using SyreLio.GMASEventLogger.Model;
 using SyreLio.GMASEventLogger.ViewModel;
 using SyreLio.Main.Model;
+using SyreLio.Ribbons.Core.ViewModel;
+using SyreLio.Ribbons.ViewModel.RibbonTabs;
 using SyreLio.Settings.Model.ToolSettings;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tools.Model;
 using SyreLio.Workspace.Action;
 using Xunit;
 using BufferMode = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
@@ -19,11 +23,57 @@ namespace SyreLio.Tests.Tools
 {
     /// <summary>
     /// The event logger's receiver, the one its tool model holds, on the controller stand-in. The
-    /// tool model itself (its table view, CollectionViewSource) and the filter dialog's view model
-    /// are WPF and can't be made under Mono: the dialog's Save is followed as it is written.
+    /// tool model fills its table on WPF's dispatcher, which Mono lacks, so the tests read what is
+    /// logged from the receiver; the filter dialog's view model is WPF and can't be made under
+    /// Mono: the dialog's Save is followed as it is written.
     /// </summary>
     public class EventLoggerTests
     {
+        [Fact]
+        public void TheControllerToolsOfferTheEventLoggerWhoseTabStartsLogging()
+        {
+            Definitions.Load();
+            var toolset = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)].GetToolsets().First(t => t.Name == "GmasMultiAxesMotion");
+            Assert.Contains("MaestroEventLoggerToolModel", toolset.AvailableTools);
+            string folder = Path.Combine(Path.GetTempPath(), "events-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var tool = (MaestroEventLoggerToolModel)ToolModelFactory.Instance.GetToolModel("MaestroEventLoggerToolModel");
+            var ribbon = (MaestroEventLoggerRibbonVM)RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).Single();
+            // The settings trace the events (their default, so Activate asks nothing), here into the test's folder.
+            var settings = (MaestroEventLoggerToolSettingsModel)tool.SettingsModel;
+            settings.IsTraceMaestroEvents = true;
+            settings.TraceFilePath = Path.Combine(folder, "Maestro Events.mev");
+            try
+            {
+                var workspace = MainModel.Instance.Workspace;
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+                var controller = (MaestroTargetModel)workspace.Targets.Single();
+                controller.Parameters.ResID = "0";
+                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+
+                // As the ribbon container hands the tab its tool; then the tab's Activate button.
+                ((IToolRibbonTab)ribbon).ToolModel = tool;
+                Assert.True(ribbon.ActivateCommand.CanExecute(null));
+                ribbon.ActivateCommand.Execute(null);
+                Assert.True(tool.LogActivate);
+                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+
+                // The controller's connection (event 51) is logged.
+                Assert.Contains(MaestroEventLoggerToolModel.EventReceiver.EventList, e => e.EventId == 51 && e.GmasName == controller.Name);
+            }
+            finally
+            {
+                ribbon.DeactivateCommand.Execute(null);
+                tool.Deactivate();
+                settings.TraceFilePath = null;
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
         [Fact]
         public void ControllerEventsReachTheLoggerFilteredAsTheFilterDialogSetsThem()
         {
