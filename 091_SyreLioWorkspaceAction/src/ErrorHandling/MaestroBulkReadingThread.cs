@@ -35,7 +35,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
 
         #endregion Constructors
 
-        #region Properties (5)
+        #region Properties (6)
 
         public static MaestroBulkReadingThread Instance
         {
@@ -58,6 +58,12 @@ namespace SyreLio.Workspace.Action.ErrorHandling
         {
             get { return errorProcessor; }
             set { errorProcessor = value; }
+        }
+
+        public IActionBaseExt<MaestroTargetModel> MaestroRefreshAction
+        {
+            get { return _maestroRefreshAction; }
+            set { _maestroRefreshAction = value; }
         }
 
         private TargetModelsCollection GmasTrgCollection

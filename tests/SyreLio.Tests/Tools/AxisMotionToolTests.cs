@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
@@ -12,7 +14,9 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Command.GMAS;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.MultiAxesMotion;
+using SyreLio.View.Model.GMAS;
 using SyreLio.Workspace.Action;
+using SyreLio.Workspace.Action.ErrorHandling;
 using Xunit;
 
 namespace SyreLio.Tests.Tools
@@ -22,34 +26,14 @@ namespace SyreLio.Tests.Tools
         [Fact]
         public void AnAxisOfTheControllerIsSwitchedOnAndMovedByTheMotionToolsCommands()
         {
-            Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "motion-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            try
+            Run((tool, controller, drive) =>
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
-                var comm = (IGMASCommunication)controller.Communication;
-                var error = new GMAS_ERROR();
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ChangeToOperationMode(ref error));
-                // The in-memory controller lasts the whole run: an earlier test may have left the axis on.
-                drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
-
                 // The tool's axis panel on the drive, as the motion view sets it up.
-                var tool = (GmasMultiAxesMotionToolModel)ToolModelFactory.Instance.GetToolModel("GmasMultiAxesMotionToolModel");
-                tool.SelectedTarget = controller;
                 tool.AddAxisMotionTool();
                 var panel = tool.DesignList.OfType<GmasAxisMotionToolModel>().Last();
                 panel.StatusToolModel.SelectedTarget = drive;
-
+                var comm = (IGMASCommunication)controller.Communication;
+                var error = new GMAS_ERROR();
                 var onOff = CommandRepository.Instance.GetCommand(typeof(AxisOnOffCommand));
                 var moveRight = CommandRepository.Instance.GetCommand(typeof(AxisMoveRelativeRightCommand));
                 drive.RefreshLastErrorMessage();
@@ -75,6 +59,92 @@ namespace SyreLio.Tests.Tools
                     Assert.Contains("HandlerError", refused.StackTrace);
                 Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out position, ref error));
                 Assert.Equal(start + 100, position);
+            });
+        }
+
+        /// <summary>
+        /// The tool shown with its view model (made as the motion view makes it) joins the
+        /// controller's bulk reading, which alone brings the axis's position and state to the panel.
+        /// Once the controller is disconnected, the reading drops it: the axis moving on (through
+        /// another connection to the controller) no longer reaches the panel.
+        /// </summary>
+        [Fact]
+        public void TheBulkReadingBringsTheMovedAxisToTheToolsPanel()
+        {
+            Run((tool, controller, drive) =>
+            {
+                var view = new GmasMultiAxesMotionToolViewModel { ToolModel = tool };
+                tool.Visible = true;
+                try
+                {
+                    // Shown, the tool lays out a panel for each axis of the controller.
+                    var panel = tool.DesignList.OfType<GmasAxisMotionToolModel>().Single(p => p.StatusToolModel.SelectedTarget == drive);
+                    var error = new GMAS_ERROR();
+                    double start;
+                    Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out start, ref error));
+                    var status = panel.StatusToolModel;
+                    Assert.True(SpinWait.SpinUntil(() => status.AxisStatus == AxisState.Disabled, TimeSpan.FromSeconds(5)));
+                    view.AxisOnOffCommand.Execute(panel);
+                    ((GmasAxisMotionModel)drive.MotionParameters).RelativePosition = 100;
+                    drive.MotionParameters.Speed = 1000;
+                    view.AxisMoveRelativeRightCommand.Execute(panel);
+
+                    Assert.True(SpinWait.SpinUntil(() => status.Position == start + 100 && status.AxisStatus == AxisState.Enable, TimeSpan.FromSeconds(5)));
+
+                    ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(DisconnectAnyTargetAction))).Execute(controller);
+                    int handle;
+                    MMCConnection.ConnectRPC(IPAddress.Loopback, IPAddress.Loopback, 5001, out handle);
+                    try
+                    {
+                        var axis = new MMCSingleAxis(drive.Name, handle);
+                        axis.MoveRelative(100, DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
+                        Assert.Equal(start + 200, axis.GetParameter(MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0));
+                        int passes = 0;
+                        MaestroBulkReadingThread.ReadingChangeEventHandler counted = () => Interlocked.Increment(ref passes);
+                        MaestroBulkReadingThread.Instance.ReadingChangeEvent += counted;
+                        Assert.True(SpinWait.SpinUntil(() => passes >= 2, TimeSpan.FromSeconds(5)));
+                        MaestroBulkReadingThread.Instance.ReadingChangeEvent -= counted;
+                        Assert.Equal(start + 100, status.Position);
+                    }
+                    finally { MMCConnection.CloseConnection(handle); }
+                }
+                finally { tool.Visible = false; }
+            });
+        }
+
+        /// <summary>
+        /// A connected, operational controller of the stand-in with one drive in the open workspace,
+        /// and the motion tool on the controller.
+        /// </summary>
+        static void Run(Action<GmasMultiAxesMotionToolModel, MaestroTargetModel, GMASNetworkTargetModel> test)
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "motion-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var workspace = MainModel.Instance.Workspace;
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                // The workspace is open, as the program opens one at its start.
+                ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
+                workspace.PathToLoad = workspace.Path;
+                ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
+                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
+                var controller = (MaestroTargetModel)workspace.Targets.Single();
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+                controller.Parameters.ResID = "0";
+                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                var error = new GMAS_ERROR();
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
+                // The in-memory controller lasts the whole run: an earlier test may have left the axis on.
+                drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
+
+                var tool = (GmasMultiAxesMotionToolModel)ToolModelFactory.Instance.GetToolModel("GmasMultiAxesMotionToolModel");
+                tool.SelectedTarget = controller;
+                test(tool, controller, drive);
             }
             finally
             {
