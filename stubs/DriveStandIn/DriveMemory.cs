@@ -89,7 +89,7 @@ namespace DriveStandIn
             foreach (var parameter in UserParameters)
             {
                 string value;
-                versionH.AppendFormat("{0} {1}{2}; // Code={1}, Help={3}, Edit=Yes, View=Yes{4}\n", parameter[0], parameter[1],
+                versionH.AppendFormat("{0} {1}{2}; // Code={1}, Help={3}, Group=User parameters, Edit=Yes, View=Yes{4}\n", parameter[0], parameter[1],
                     parameter.Length > 3 ? "[" + parameter[3] + "]" : string.Empty, parameter[2],
                     Defaults.TryGetValue(parameter[1], out value) ? ", Default=" + value : string.Empty);
             }

@@ -250,9 +250,11 @@ namespace SyreLio.Tools.Action.ParameterExplorer
         return;
       }
 
-      // FillDriveValuesAction copies the uploaded values into the explorer model; it runs on this
-      // worker thread.
-      IActionBaseExt<ParametersExplorerModel> action = ActionsRepository.Instance.GetIAction(typeof(FillDriveValuesAction)) as IActionBaseExt<ParametersExplorerModel>;
+      // As for a controller, the tree is built from the drive's personality (with the uploaded
+      // values) when there is none yet or the personality changed; otherwise FillDriveValuesAction
+      // copies the uploaded values into its rows. Both run on this worker thread.
+      bool build = driveModel.Data.Count == 0 || PersonalitiesRepository.Instance.GetPersonality(target).Version != driveModel.LastUploadVersion;
+      IActionBaseExt<ParametersExplorerModel> action = ActionsRepository.Instance.GetIAction(build ? typeof(CreateDriveTreeGridAction) : typeof(FillDriveValuesAction)) as IActionBaseExt<ParametersExplorerModel>;
       action.Execute(model);
       driveModel.OnDriveLoad = (false);
 
