@@ -78,6 +78,8 @@ namespace SyreLio.Tools.Action.ParameterExplorer
       }
       else
       {
+        // As for a controller, the grid is given the tree the worker filled.
+        model.SelectedModel.Model = new ParametersModel.TreeGridModel(model.SelectedModel.Data);
         MainModel.Instance.StatusModel.Info(Action.Properties.Resource.LoadedCompleted);
 
       }

@@ -53,8 +53,9 @@ namespace SyreLio.Tests.ParameterExplorer
                     Assert.Empty(model.Data);
                     ((IActionBaseExt<ParametersExplorerModel>)ActionsRepository.Instance.GetIAction(typeof(LoadDriveDataAction))).Execute(tool);
 
-                    Assert.True(SpinWait.SpinUntil(() => !model.OnDriveLoad && Rows(model.Data).Any(), TimeSpan.FromSeconds(30)));
-                    var rows = Rows(model.Data).Where(r => !r.IsInfo).ToList();
+                    // The grid shows the tree it is given when the load completes.
+                    Assert.True(SpinWait.SpinUntil(() => model.Model != null, TimeSpan.FromSeconds(30)));
+                    var rows = Rows((IList)model.Model.GetChildren(null)).Where(r => !r.IsInfo).ToList();
                     Assert.Equal(1234, Convert.ToInt32(rows.Single(r => r.Name == "AC").Value));
                     Assert.All(rows, r => Assert.Equal(StandInDrive.ReadNumber(drive, r.Name), Convert.ToDouble(r.Value)));
                 }

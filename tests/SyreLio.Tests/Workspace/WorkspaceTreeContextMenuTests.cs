@@ -1,11 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using SyreLio.Activity.Action;
 using SyreLio.Activity.Action.Toolset;
 using SyreLio.Activity.Model;
 using SyreLio.Activity.Model.Toolset;
+using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.Base;
+using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using SyreLio.Core.UI.ContextMenus;
 using SyreLio.Main.Model;
@@ -80,10 +83,12 @@ namespace SyreLio.Tests.Workspace
                 Assert.False(item(controllerNode, "SystemConfiguration_GMAS_ConnectGmasAndGateways").Enabled);
                 Assert.DoesNotContain("SystemConfiguration_ResetAllAxesErrorCommand", shown);
 
-                // The drive reports a fault to the controller; its status as the bulk reading thread reads it.
+                // In OP mode (set on the controller: the mode item asks a WPF confirmation first),
+                // the bulk reading brings the status of the drive that reports a fault.
+                var error = new GMAS_ERROR();
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
                 drive.MmcNode.DownloadSDO(0x6041, 0, 0x8u, 0);
-                drive.AxisStatus = drive.MmcNode.ReadStatus();
-                Assert.Contains("SystemConfiguration_ResetAllAxesErrorCommand", rightClick(controllerNode));
+                Assert.True(SpinWait.SpinUntil(() => rightClick(controllerNode).Contains("SystemConfiguration_ResetAllAxesErrorCommand"), TimeSpan.FromSeconds(10)));
                 item(controllerNode, "SystemConfiguration_ResetAllAxesErrorCommand").MenuItemCommand.Execute(null);
                 Assert.Equal(0u, drive.MmcNode.ReadStatus() & 0x400);
 
