@@ -155,7 +155,7 @@ namespace SyreLio.DriveProgramming.Command
             {
                 return false;
             }
-            if ((toolModel.RightClickSelectionResults == null) || (toolModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.Project))
+            if ((toolModel.RightClickSelectionResults == null) || (toolModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.TreeNodeProjectItem))
             {
                 return false;
             }

@@ -31,7 +31,7 @@ namespace SyreLio.DriveProgramming.Command
         protected DriveProjectModel GetProjectModel(DriveUPtoolModel toolModel)
         {
             DriveProjectModel project = null;
-            if (toolModel.RightClickSelectionResults != null && toolModel.RightClickSelectionResults.SelectedNodeType == TreeNodeType.Project)
+            if (toolModel.RightClickSelectionResults != null && toolModel.RightClickSelectionResults.SelectedNodeType == TreeNodeType.TreeNodeProjectItem)
             {
                 project = toolModel.Solution.GetProjectByName(toolModel.RightClickSelectionResults.SelectedNodeName);
             }

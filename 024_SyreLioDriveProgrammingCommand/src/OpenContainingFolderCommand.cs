@@ -31,14 +31,15 @@ namespace SyreLio.DriveProgramming.Command
             DriveProjectModel project = null;
             switch (editorModel.RightClickSelectionResults.SelectedNodeType)
             {
-                case TreeNodeType.Project:
+                case TreeNodeType.TreeNodeProjectItem:
                     project = editorModel.Solution.GetProjectByName(editorModel.RightClickSelectionResults.SelectedNodeName);
                     if (project != null)
                     {
                         OpenFolder(project.ProjectDirectory);
                     }
                     break;
-                case TreeNodeType.Program:
+                case TreeNodeType.TreeNodeDownloadedProg:
+                case TreeNodeType.TreeNodeCurrentDownloadedProg:
                     // For a program node, the project comes from the parent node name. The folder
                     // comes from that project's active program path, not from the clicked node.
                     project = editorModel.Solution.GetProjectByName(editorModel.RightClickSelectionResults.ParentNodeName);
@@ -78,7 +79,8 @@ namespace SyreLio.DriveProgramming.Command
             }
 
             // Enabled only for project and program nodes, the two cases the switch handles.
-            if (editorModel.RightClickSelectionResults == null || (editorModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.Project && editorModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.Program))
+            if (editorModel.RightClickSelectionResults == null || (editorModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.TreeNodeProjectItem &&
+                editorModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.TreeNodeDownloadedProg && editorModel.RightClickSelectionResults.SelectedNodeType != TreeNodeType.TreeNodeCurrentDownloadedProg))
             {
                 return false;
             }

@@ -80,6 +80,8 @@ namespace SyreLio.DriveProgramming.Model.SolutionTree
                 {
                     _toolModel.UserProgramModel.OnModelLoaded += UserProgramModel_OnModelLoaded;
                 }
+                // The tree shows the tool model's solution.
+                Solution = _toolModel != null ? _toolModel.Solution : null;
             }
         }
 
