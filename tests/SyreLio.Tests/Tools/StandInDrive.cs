@@ -29,15 +29,17 @@ namespace SyreLio.Tests.Tools
     {
         public static SingleAxisTargetModel Connect(string name, DriveListener listener)
         {
+            return Connect(new SingleAxisTargetModel(name) { TargetType = TargetType.DriveNG }, listener);
+        }
+
+        /// <summary>Connects a drive target of the program (a workspace's) to the stand-in.</summary>
+        public static SingleAxisTargetModel Connect(SingleAxisTargetModel drive, DriveListener listener)
+        {
             if (EASApplicationContext.Instance.ExtraParamsModel == null)
                 EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
             if (EASApplicationContext.Instance.ExtraGoldTextualParamsModel == null)
                 EASApplicationContext.Instance.ExtraGoldTextualParamsModel = new ExtraGoldTextualParamsModel { ExtraGoldTextualParams = new Dictionary<string, string>() };
-            var drive = new SingleAxisTargetModel(name)
-            {
-                TargetType = TargetType.DriveNG,
-                CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo("127.0.0.1", "127.0.0.1", listener.Port.ToString())
-            };
+            drive.CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo("127.0.0.1", "127.0.0.1", listener.Port.ToString());
             Assert.True(drive.Connect());
             ProductInfoLoadErrors loaded;
             drive.ProductInfo = ((ISingleAxisCommunication)drive.Communication).GetProductInfo(out loaded);
