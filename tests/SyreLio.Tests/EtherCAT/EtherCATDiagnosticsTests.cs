@@ -2,10 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using DraleLix.GMAS.MMCLibDotNET;
+using SyreLio.Activity.Model;
+using SyreLio.Activity.Model.Toolset;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using SyreLio.EtherCAT.ConfigurationFile;
+using SyreLio.EtherCATConfig.ViewModel.EtherCATTree;
 using SyreLio.EtherCATDiagnostics.Action;
 using SyreLio.EtherCATDiagnostics.Model;
 using SyreLio.Main.Model;
@@ -29,8 +32,12 @@ namespace SyreLio.Tests.EtherCAT
             "<Outputs Size='4'><Variable VarType='5' BitSize='32' BitOffs='0' Index='24698' SubIndex='0' VarOffset='0' DisplayName='Target position'/></Outputs>" +
             "</slave></GallerexPI></GallerexSpecialResources></EtherCATConfig>";
 
-        [Fact]
-        public void RefreshReadsTheMasterStateAndProcessImageAndAnEnteredOutputReachesTheController()
+        /// <summary>
+        /// A workspace with a controller of the stand-in (connected) and its drive, and the diagnostics tool
+        /// that makeTool gives on that controller with its EtherCAT configuration; then the job, then the
+        /// workspace is cleared.
+        /// </summary>
+        static void OnTheController(Func<EtherCATDiagnosticsToolModel> makeTool, Action<MaestroTargetModel, GMASNetworkTargetModel, EtherCATDiagnosticsToolModel> job)
         {
             Definitions.Load();
             string folder = Path.Combine(Path.GetTempPath(), "ecat-diagnostics-" + Guid.NewGuid().ToString("N"));
@@ -52,21 +59,36 @@ namespace SyreLio.Tests.EtherCAT
                 controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
                 ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
                 Assert.True(controller.Connected);
-                var error = new GMAS_ERROR();
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
 
                 // The EtherCAT configuration in the controller's resources folder, read as the
                 // diagnostics view does when the controller is chosen.
                 string resources = Path.Combine(folder, "Targets", controller.Name, "Resources");
                 Directory.CreateDirectory(resources);
                 File.WriteAllText(Path.Combine(resources, "Config.xml"), Config);
-                var tool = new EtherCATDiagnosticsToolModel();
+                var tool = makeTool();
                 var config = new ConfigXml(resources, true);
                 Assert.True(config.FromXML(false));
                 tool.TargetsConfigXmlDictionary.Add(controller.Name, config);
                 Assert.True(tool.InitiateMasterTarget(controller));
                 tool.SelectedTarget = controller;
                 Assert.Same(drive, tool.MasterModel.SlavesList[0].TargetModel);
+                job(controller, drive, tool);
+            }
+            finally
+            {
+                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void RefreshReadsTheMasterStateAndProcessImageAndAnEnteredOutputReachesTheController()
+        {
+            OnTheController(() => new EtherCATDiagnosticsToolModel(), (controller, drive, tool) =>
+            {
+                var error = new GMAS_ERROR();
+                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
 
                 // A value the controller holds for the drive's output.
                 drive.MmcNode.WritePIVar(0, new PI_VAR_UNION { _int32 = -250 }, VAR_TYPE.INT32);
@@ -96,12 +118,58 @@ namespace SyreLio.Tests.EtherCAT
                 Assert.Equal("1500", row.NewValue);
                 drive.MmcNode.ReadPIVar(0, PIVarDirection.OUT, VAR_TYPE.INT32, ref held);
                 Assert.Equal(1500, held._int32);
+            });
+        }
+
+        /// <summary>
+        /// The docked diagnostics tree's context menu, from the definitions through its toolset, made active as
+        /// its activity makes it when it becomes current (the ribbon's answer to that change needs WPF). Under
+        /// Mono the OP mode switch's wait window (WPF) can't be made: the run stops there, after the switch.
+        /// </summary>
+        [Fact]
+        public void TheControllerNodesOpModeItemPutsTheControllerInOpAndAnItemRunOnTheDrivesNodeDoesNothing()
+        {
+            IToolsetModel toolset = null;
+            try
+            {
+                OnTheController(() =>
+                {
+                    toolset = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)].GetToolsets().Single(t => t.Name == "EtherCATDiagnostics");
+                    toolset.Activate();
+                    return (EtherCATDiagnosticsToolModel)toolset.MainTool;
+                }, (controller, drive, tool) =>
+                {
+                    var comm = (IGMASCommunication)controller.Communication;
+                    var error = new GMAS_ERROR();
+                    int mode;
+                    // In PreOP, as the workspace tree's item leaves it (the controller may hold OP from before).
+                    ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToMaestroPreOpModeAction))).Execute(controller);
+                    // The toolset's tree, built as the diagnostics view builds it.
+                    var tree = (EtherCATDiagnosticTreeModel)toolset.TreeModels[0];
+                    tree.ApplyTree("New", tool.TargetsConfigXmlDictionary);
+                    tree.BuildTree();
+                    var controllerNode = tree.Root.Children.Single();
+                    var driveNode = controllerNode.Children.Single();
+                    tree.UpdateContextMenuCommand.Execute(controllerNode);
+                    var opMode = controllerNode.ContextMenuList.Single();
+                    Assert.Equal("EtherCATDiagnostics_GMAS_SetOPMode", opMode.Name);
+
+                    // The item is for the controller's node: on the drive's it is not shown, and run there it does nothing.
+                    tree.UpdateContextMenuCommand.Execute(driveNode);
+                    Assert.Empty(driveNode.ContextMenuList);
+                    opMode.MenuItemCommand.Execute(null);
+                    Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.GetGMASOperationMode(out mode, ref error));
+                    Assert.Equal(1, mode);
+
+                    tree.UpdateContextMenuCommand.Execute(controllerNode);
+                    Assert.IsType<TypeLoadException>(Assert.ThrowsAny<Exception>(() => opMode.MenuItemCommand.Execute(null)).GetBaseException());
+                    Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.GetGMASOperationMode(out mode, ref error));
+                    Assert.Equal(0, mode);
+                });
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                if (toolset != null) toolset.Deactivate();
             }
         }
     }

@@ -40,6 +40,11 @@ namespace SyreLio.Tests.Tools
             var window = module.DefineType("System.Windows.Window", TypeAttributes.Public, element.CreateType());
             window.DefineDefaultConstructor(MethodAttributes.Public);
             window.DefineMethod("Close", MethodAttributes.Public, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
+            // The controller's switch to OP mode (091) waits behind a modal window; the run stops where that window is made.
+            var showDialog = window.DefineMethod("ShowDialog", MethodAttributes.Public, typeof(bool?), Type.EmptyTypes).GetILGenerator();
+            showDialog.DeclareLocal(typeof(bool?));
+            showDialog.Emit(OpCodes.Ldloc_0);
+            showDialog.Emit(OpCodes.Ret);
             window.CreateType();
             var state = module.DefineEnum("System.Windows.WindowState", TypeAttributes.Public, typeof(int));
             state.DefineLiteral("Normal", 0); state.DefineLiteral("Minimized", 1); state.DefineLiteral("Maximized", 2);
