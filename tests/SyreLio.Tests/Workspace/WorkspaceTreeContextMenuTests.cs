@@ -47,6 +47,10 @@ namespace SyreLio.Tests.Workspace
                 controller.Parameters.ResID = "0";
                 controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
 
+                // The start's settings step gives the activity its current toolset, the first where the settings name none.
+                var activity = ActivityModelRepository.Instance[typeof(SystemConfigActivityModel)];
+                if (activity.CurrentToolset == null)
+                    activity.CurrentToolset = activity.GetToolsets()[0];
                 ActionsRepository.Instance.GetIAction(typeof(SystemConfigurationActivitySelectionAction)).Execute();
                 IToolsetModel toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "SystemConfiguration");
                 ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
