@@ -11,7 +11,6 @@ using SyreLio.EtherCAT.ConfigurationFile;
 using SyreLio.EtherCATConfig.ViewModel.EtherCATTree;
 using SyreLio.EtherCATDiagnostics.Action;
 using SyreLio.EtherCATDiagnostics.Model;
-using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
@@ -40,24 +39,14 @@ namespace SyreLio.Tests.EtherCAT
         static void OnTheController(Func<EtherCATDiagnosticsToolModel> makeTool, Action<MaestroTargetModel, GMASNetworkTargetModel, EtherCATDiagnosticsToolModel> job)
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "ecat-diagnostics-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("ecat-diagnostics");
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-
+                GMASNetworkTargetModel drive;
+                var controller = StandInController.Add(folder, out drive);
                 // The controller's firmware (the stand-in's 2.0.0.0) has the process image manager,
-                // as its personality, which the connect uploads, says. The workspace holds
-                // the controller's resources (none yet), so connecting opens no conflict dialog.
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                // as its personality, which the connect uploads, says.
+                StandInController.Connect(controller);
                 Assert.True(controller.Connected);
 
                 // The EtherCAT configuration in the controller's resources folder, read as the
@@ -76,9 +65,7 @@ namespace SyreLio.Tests.EtherCAT
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
 
@@ -87,8 +74,7 @@ namespace SyreLio.Tests.EtherCAT
         {
             OnTheController(() => new EtherCATDiagnosticsToolModel(), (controller, drive, tool) =>
             {
-                var error = new GMAS_ERROR();
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
+                StandInController.ToOperationMode(controller);
 
                 // A value the controller holds for the drive's output.
                 drive.MmcNode.WritePIVar(0, new PI_VAR_UNION { _int32 = -250 }, VAR_TYPE.INT32);

@@ -2,20 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using SyreLio.Communication.Base;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
-using SyreLio.Core.UI.WPF.TableEditor;
 using SyreLio.GmasScriptManager.Model;
-using SyreLio.Main.Model;
 using SyreLio.PathEditor.Model;
 using SyreLio.PathEditor.ViewModel;
 using SyreLio.PathEditor.ViewModel.Commands;
-using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
 using Xunit;
 
 namespace SyreLio.Tests.PathEditor
@@ -32,16 +27,8 @@ namespace SyreLio.Tests.PathEditor
         /// </summary>
         static PathEditorToolViewModel ToolOnTheController(string folder, out GMASNetworkTargetModel drive, out ICommandWithToolModel run)
         {
-            var workspace = MainModel.Instance.Workspace;
-            workspace.RemoveAllTargets();
-            workspace.Path = Path.Combine(folder, "New.GallerexWS");
-            ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-            var controller = (MaestroTargetModel)workspace.Targets.Single();
-            ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-            drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-            controller.Parameters.ResID = "0";
-            controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-            ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+            var controller = StandInController.Add(folder, out drive);
+            StandInController.Connect(controller);
 
             var tool = (PathEditorToolViewModel)ToolModelFactory.Instance.GetToolModel("PathEditorToolModel");
             tool.SettingsModel.LoadSavePath = folder;
@@ -56,8 +43,7 @@ namespace SyreLio.Tests.PathEditor
         public void APathOfThreePointsIsSavedLoadedBackAndRunOnTheController()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "path-editor-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("path-editor");
             try
             {
                 GMASNetworkTargetModel drive;
@@ -96,9 +82,7 @@ namespace SyreLio.Tests.PathEditor
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
 
@@ -110,8 +94,7 @@ namespace SyreLio.Tests.PathEditor
         public void AnEmptySheetIsNotRun()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "path-editor-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("path-editor");
             try
             {
                 GMASNetworkTargetModel drive;
@@ -130,9 +113,7 @@ namespace SyreLio.Tests.PathEditor
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
     }

@@ -7,16 +7,13 @@ using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
-using SyreLio.Main.Model;
 using SyreLio.Recorder.Action.RecorderToolAction;
 using SyreLio.Recorder.Action.RecordingAction;
 using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Model.Setup;
-using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
 using Xunit;
 using BufferMode = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
@@ -33,8 +30,7 @@ namespace SyreLio.Tests.Recorder
         public void TwoSignalsOfAnAxisAreRecordedWhileItMovesThenSavedAndLoadedBack()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "recording-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("recording");
             try
             {
                 GMASNetworkTargetModel drive;
@@ -89,9 +85,7 @@ namespace SyreLio.Tests.Recorder
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
 
@@ -104,8 +98,7 @@ namespace SyreLio.Tests.Recorder
         public void StartingWithNoSignalChosenShowsTheEmptySignalListMessage()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "recording-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("recording");
             try
             {
                 GMASNetworkTargetModel drive;
@@ -119,9 +112,7 @@ namespace SyreLio.Tests.Recorder
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
 
@@ -136,18 +127,9 @@ namespace SyreLio.Tests.Recorder
         /// </summary>
         static RecorderToolModel RecorderOnTheController(string folder, out GMASNetworkTargetModel drive)
         {
-            var workspace = MainModel.Instance.Workspace;
-            workspace.RemoveAllTargets();
-            workspace.Path = Path.Combine(folder, "New.GallerexWS");
-            ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-            var controller = (MaestroTargetModel)workspace.Targets.Single();
-            Action<IActionBaseExt<string>>(typeof(CreateGoldDriveMaestroNetworkTargetAction)).Execute(controller.Name);
-            drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-            controller.Parameters.ResID = "0";
-            controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-            Action<IActionBaseExt<TargetModel>>(typeof(ConnectAnyTargetAction)).Execute(controller);
-            var error = new GMAS_ERROR();
-            Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
+            var controller = StandInController.Add(folder, out drive);
+            StandInController.Connect(controller);
+            StandInController.ToOperationMode(controller);
 
             var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
             tool.SelectedTarget = controller;

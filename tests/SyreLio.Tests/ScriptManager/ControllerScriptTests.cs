@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
-using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
 using SyreLio.GmasScriptManager.Command;
 using SyreLio.GmasScriptManager.Model;
@@ -14,8 +12,8 @@ using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Ribbons.ViewModel.RibbonTabs;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
 using Xunit;
 
 namespace SyreLio.Tests.ScriptManager
@@ -32,27 +30,17 @@ namespace SyreLio.Tests.ScriptManager
         public void TheTabsRunStepAndStopButtonsRunAScriptOnTheController()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("script");
             var thread = new GmasScriptRunningThread();
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-
-                // The workspace holds the controller's resources (none yet): no conflict dialog.
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                GMASNetworkTargetModel drive;
+                var controller = StandInController.Add(folder, out drive);
+                StandInController.Connect(controller);
                 Assert.True(controller.Connected);
+                StandInController.ToOperationMode(controller);
                 var comm = (IGMASCommunication)controller.Communication;
                 var error = new GMAS_ERROR();
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.ChangeToOperationMode(ref error));
                 // As the bulk reading thread does when the controller reports mode 0.
                 int mode;
                 Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.GetGMASOperationMode(out mode, ref error));
@@ -64,7 +52,7 @@ namespace SyreLio.Tests.ScriptManager
                 var tool = (GmasScriptManagerToolModel)ToolModelFactory.Instance.GetToolModel("GmasScriptManagerToolModel");
                 tool.SelectedTarget = controller;
                 var axes = new TargetModelsCollection();
-                workspace.Targets.GetMaestroChildren(controller.Name, ref axes);
+                MainModel.Instance.Workspace.Targets.GetMaestroChildren(controller.Name, ref axes);
                 tool.UpdateAxisTargets(axes);
                 tool.Visible = true;
                 thread.Start(tool.RuntimeModel);
@@ -119,9 +107,7 @@ namespace SyreLio.Tests.ScriptManager
             finally
             {
                 thread.Stop();
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
 

@@ -1,18 +1,15 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.Base;
-using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using SyreLio.Main.Model;
 using SyreLio.MaestroStatusViewer.Model;
 using SyreLio.MaestroStatusViewer.ViewModel;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
 using Xunit;
 
 namespace SyreLio.Tests.StatusViewer
@@ -71,23 +68,14 @@ namespace SyreLio.Tests.StatusViewer
         static void Run(Action<MaestroStatusViewerToolModel, MaestroTargetModel, GMASNetworkTargetModel> test)
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "status-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("status");
             MaestroStatusViewerToolModel tool = null;
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
-                var error = new GMAS_ERROR();
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
+                GMASNetworkTargetModel drive;
+                var controller = StandInController.Add(folder, out drive);
+                StandInController.Connect(controller);
+                StandInController.ToOperationMode(controller);
                 // The in-memory controller lasts the whole run: an earlier test may have left the axis on or faulted.
                 drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
                 drive.Axis.Reset();
@@ -102,9 +90,7 @@ namespace SyreLio.Tests.StatusViewer
             finally
             {
                 if (tool != null) tool.StopTask(true);
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
     }

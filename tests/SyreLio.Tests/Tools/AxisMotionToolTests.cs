@@ -119,8 +119,7 @@ namespace SyreLio.Tests.Tools
         static void Run(Action<GmasMultiAxesMotionToolModel, MaestroTargetModel, GMASNetworkTargetModel> test)
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "motion-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("motion");
             try
             {
                 var workspace = MainModel.Instance.Workspace;
@@ -130,15 +129,11 @@ namespace SyreLio.Tests.Tools
                 ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
                 workspace.PathToLoad = workspace.Path;
                 ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
-                var error = new GMAS_ERROR();
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
+                // Add finds the opened workspace empty and in the folder already.
+                GMASNetworkTargetModel drive;
+                var controller = StandInController.Add(folder, out drive);
+                StandInController.Connect(controller);
+                StandInController.ToOperationMode(controller);
                 // The in-memory controller lasts the whole run: an earlier test may have left the axis on.
                 drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
 
@@ -148,9 +143,7 @@ namespace SyreLio.Tests.Tools
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
     }

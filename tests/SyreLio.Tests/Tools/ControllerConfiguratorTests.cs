@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using SyreLio.Communication.Base;
@@ -7,12 +6,10 @@ using SyreLio.Controller.Command;
 using SyreLio.GmasConfigurator.Commands;
 using SyreLio.GmasConfigurator.ViewModel;
 using SyreLio.GmasConfigurator.ViewModel.Model;
-using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.ParameterExplorer;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
 using Xunit;
 
 namespace SyreLio.Tests.Tools
@@ -28,21 +25,13 @@ namespace SyreLio.Tests.Tools
         public void AnAxisLimitIsAppliedReadBackSavedToFlashAndLoadedBack()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "configurator-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("configurator");
             GmasConfiguratorToolModel tool = null;
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var axis = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                GMASNetworkTargetModel axis;
+                var controller = StandInController.Add(folder, out axis);
+                StandInController.Connect(controller);
 
                 // The tool on the axis, showing its motion limits page, as the configurator's tree does.
                 tool = (GmasConfiguratorToolModel)ToolModelFactory.Instance.GetToolModel("GmasConfiguratorToolModel");
@@ -71,9 +60,7 @@ namespace SyreLio.Tests.Tools
             finally
             {
                 if (tool != null) tool.Visible = false;
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
 

@@ -4,18 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using SyreLio.Activity.Model;
-using SyreLio.Communication.Base;
 using SyreLio.Controller.Action;
 using SyreLio.GMASEventLogger.Model;
 using SyreLio.GMASEventLogger.ViewModel;
-using SyreLio.Main.Model;
 using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Ribbons.ViewModel.RibbonTabs;
 using SyreLio.Settings.Model.ToolSettings;
-using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
 using Xunit;
 using BufferMode = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
@@ -35,8 +31,7 @@ namespace SyreLio.Tests.Tools
             Definitions.Load();
             var toolset = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)].GetToolsets().First(t => t.Name == "GmasMultiAxesMotion");
             Assert.Contains("MaestroEventLoggerToolModel", toolset.AvailableTools);
-            string folder = Path.Combine(Path.GetTempPath(), "events-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("events");
             var tool = (MaestroEventLoggerToolModel)ToolModelFactory.Instance.GetToolModel("MaestroEventLoggerToolModel");
             var ribbon = (MaestroEventLoggerRibbonVM)RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).Single();
             // The settings trace the events (their default, so Activate asks nothing), here into the test's folder.
@@ -45,20 +40,14 @@ namespace SyreLio.Tests.Tools
             settings.TraceFilePath = Path.Combine(folder, "Maestro Events.mev");
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+                var controller = StandInController.Add(folder);
 
                 // As the ribbon container hands the tab its tool; then the tab's Activate button.
                 ((IToolRibbonTab)ribbon).ToolModel = tool;
                 Assert.True(ribbon.ActivateCommand.CanExecute(null));
                 ribbon.ActivateCommand.Execute(null);
                 Assert.True(tool.LogActivate);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                StandInController.Connect(controller);
 
                 // The controller's connection (event 51) is logged.
                 Assert.Contains(MaestroEventLoggerToolModel.EventReceiver.EventList, e => e.EventId == 51 && e.GmasName == controller.Name);
@@ -68,9 +57,7 @@ namespace SyreLio.Tests.Tools
                 ribbon.DeactivateCommand.Execute(null);
                 tool.Deactivate();
                 settings.TraceFilePath = null;
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
 
@@ -78,8 +65,7 @@ namespace SyreLio.Tests.Tools
         public void ControllerEventsReachTheLoggerFilteredAsTheFilterDialogSetsThem()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "events-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("events");
             // The logger starts from its default filters, with none saved.
             string saved = Path.Combine(Path.GetDirectoryName(ProgramDataFolder.Personalities), "EventLogger.xml");
             File.Delete(saved);
@@ -87,21 +73,14 @@ namespace SyreLio.Tests.Tools
             var settings = (MaestroEventLoggerToolSettingsModel)receiver.SettingsModel;
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+                GMASNetworkTargetModel drive;
+                var controller = StandInController.Add(folder, out drive);
 
                 settings.IsTraceMaestroEvents = false;
                 var handedOn = new List<int>();
                 receiver.EventReceivedEvent += (s, e) => { lock (handedOn) handedOn.Add(((MaestroEventDataEventArgs)e).Data.EventId); };
                 receiver.LogActivate = true;
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                StandInController.Connect(controller);
 
                 // The settings ask the controller for motion ended (6) and home ended (11) events;
                 // the logger's own filters start with motion ended hidden.
@@ -135,9 +114,7 @@ namespace SyreLio.Tests.Tools
                 receiver.LogActivate = false;
                 settings.CreateEventFilters();
                 File.Delete(saved);
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
     }

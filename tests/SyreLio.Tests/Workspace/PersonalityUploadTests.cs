@@ -6,17 +6,14 @@ using System.Threading;
 using DraleLix.Common.EASComponents.Personality;
 using DraleLix.Drive.EASComponents.Personality;
 using DriveStandIn;
-using SyreLio.Communication.Base;
 using SyreLio.Communication.Drive;
 using SyreLio.Controller.Action;
-using SyreLio.Main.Model;
 using SyreLio.Recorder.Action.RecorderToolAction;
 using SyreLio.Recorder.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
 using Xunit;
 
 namespace SyreLio.Tests.Workspace
@@ -94,22 +91,14 @@ namespace SyreLio.Tests.Workspace
         public void TheControllersPersonalityIsUploadedOnConnectAndItsRecorderSignalsAndErrorTextsTakenFromIt()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "personality-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("personality");
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGmasEtherCATTargetAction)).Execute();
-                var controller = (MaestroTargetModel)workspace.Targets.Single();
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var axis = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
+                GMASNetworkTargetModel axis;
+                var controller = StandInController.Add(folder, out axis);
                 File.Delete(Path.Combine(ProgramDataFolder.Personalities, "GmasPersonality_2.0.0.0.xml"));
                 PersonalitiesRepository.Instance.RemovePersonality(DeviceType.Maestro, "2.0.0.0");
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
-                ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ConnectAnyTargetAction))).Execute(controller);
+                StandInController.Connect(controller);
 
                 // The upload finishes on the library's thread, after the connect has returned.
                 Assert.True(SpinWait.SpinUntil(() => controller.GetErrorText("-3").Contains("Wrong node state"), TimeSpan.FromSeconds(5)));
@@ -120,9 +109,7 @@ namespace SyreLio.Tests.Workspace
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
     }

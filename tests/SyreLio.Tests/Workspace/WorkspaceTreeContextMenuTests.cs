@@ -6,14 +6,13 @@ using SyreLio.Activity.Action;
 using SyreLio.Activity.Action.Toolset;
 using SyreLio.Activity.Model;
 using SyreLio.Activity.Model.Toolset;
-using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.Base;
-using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using SyreLio.Core.UI.ContextMenus;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
 using SyreLio.Workspace.Action;
 using SyreLio.Workspace.Model.WorkspaceTree;
 using SyreLio.Workspace.ViewModel;
@@ -31,8 +30,7 @@ namespace SyreLio.Tests.Workspace
         public void TheMenuOfTheWorkspaceAControllerAndItsDriveRunsTheirJobsOnTheRightClickedNode()
         {
             Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "tree-menu-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
+            string folder = StandInController.Folder("tree-menu");
             try
             {
                 var workspace = MainModel.Instance.Workspace;
@@ -47,8 +45,7 @@ namespace SyreLio.Tests.Workspace
                 ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
                 var controller = workspace.Targets.OfType<MaestroTargetModel>().Single();
                 var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
-                controller.Parameters.ResID = "0";
-                controller.CommunicationInfo = CommunicationInfo.CreateGmasTCPCommunication(string.Empty, SenderTypes.IPMulti, "127.0.0.1", "127.0.0.1", 5001);
+                StandInController.Reach(controller);
 
                 // The start's settings step gives the activity its current toolset before it can be selected.
                 var activity = ActivityModelRepository.Instance[typeof(SystemConfigActivityModel)];
@@ -89,8 +86,7 @@ namespace SyreLio.Tests.Workspace
 
                 // In OP mode (set on the controller: the mode item asks a WPF confirmation first),
                 // the bulk reading brings the status of the drive that reports a fault.
-                var error = new GMAS_ERROR();
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ChangeToOperationMode(ref error));
+                StandInController.ToOperationMode(controller);
                 drive.MmcNode.DownloadSDO(0x6041, 0, 0x8u, 0);
                 Assert.True(SpinWait.SpinUntil(() => rightClick(controllerNode).Contains("SystemConfiguration_ResetAllAxesErrorCommand"), TimeSpan.FromSeconds(10)));
                 item(controllerNode, "SystemConfiguration_ResetAllAxesErrorCommand").MenuItemCommand.Execute(null);
@@ -104,9 +100,7 @@ namespace SyreLio.Tests.Workspace
             }
             finally
             {
-                foreach (var target in MainModel.Instance.Workspace.Targets.ToList()) target.Disconnect();
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
+                StandInController.Clear(folder);
             }
         }
     }
