@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Activity.Model;
 using SyreLio.Activity.Model.Toolset;
@@ -136,9 +137,13 @@ namespace SyreLio.Tests.EtherCAT
                     tree.BuildTree();
                     var controllerNode = tree.Root.Children.Single();
                     var driveNode = controllerNode.Children.Single();
-                    tree.UpdateContextMenuCommand.Execute(controllerNode);
+                    // The controller's mode as the bulk reading brings it after the switch.
+                    Assert.True(SpinWait.SpinUntil(() =>
+                    {
+                        tree.UpdateContextMenuCommand.Execute(controllerNode);
+                        return controllerNode.ContextMenuList.Select(i => i.Name).SequenceEqual(new[] { "EtherCATDiagnostics_GMAS_SetOPMode" });
+                    }, TimeSpan.FromSeconds(10)));
                     var opMode = controllerNode.ContextMenuList.Single();
-                    Assert.Equal("EtherCATDiagnostics_GMAS_SetOPMode", opMode.Name);
 
                     // The item is for the controller's node: on the drive's it is not shown, and run there it does nothing.
                     tree.UpdateContextMenuCommand.Execute(driveNode);

@@ -34,17 +34,15 @@ namespace SyreLio.Tests.ScriptManager
             var thread = new GmasScriptRunningThread();
             try
             {
+                StandInController.Open(folder);
                 GMASNetworkTargetModel drive;
                 var controller = StandInController.Add(folder, out drive);
                 StandInController.Connect(controller);
                 Assert.True(controller.Connected);
                 StandInController.ToOperationMode(controller);
                 var comm = (IGMASCommunication)controller.Communication;
-                var error = new GMAS_ERROR();
-                // As the bulk reading thread does when the controller reports mode 0.
-                int mode;
-                Assert.Equal(COMMAND_RESULT.COMMAND_OK, comm.GetGMASOperationMode(out mode, ref error));
-                controller.IsOperationalMode = mode == 0;
+                // The bulk reading brings the controller's mode.
+                Assert.True(SpinWait.SpinUntil(() => controller.IsOperationalMode, TimeSpan.FromSeconds(10)));
                 double start = Position(comm, drive);
 
                 // The tool on the controller, as its view sets it up: the controller's axes, the

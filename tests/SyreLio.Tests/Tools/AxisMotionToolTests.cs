@@ -122,13 +122,7 @@ namespace SyreLio.Tests.Tools
             string folder = StandInController.Folder("motion");
             try
             {
-                var workspace = MainModel.Instance.Workspace;
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                // The workspace is open, as the program opens one at its start.
-                ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
-                workspace.PathToLoad = workspace.Path;
-                ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
+                StandInController.Open(folder);
                 // Add finds the opened workspace empty and in the folder already.
                 GMASNetworkTargetModel drive;
                 var controller = StandInController.Add(folder, out drive);

@@ -27,6 +27,20 @@ namespace SyreLio.Tests.Tools
             return folder;
         }
 
+        /// <summary>
+        /// A new empty workspace in the folder, opened as the program opens one at its start: the
+        /// controllers' bulk reading reads the targets of an open workspace only.
+        /// </summary>
+        public static void Open(string folder)
+        {
+            var workspace = MainModel.Instance.Workspace;
+            workspace.RemoveAllTargets();
+            workspace.Path = Path.Combine(folder, "New.GallerexWS");
+            ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
+            workspace.PathToLoad = workspace.Path;
+            ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
+        }
+
         /// <summary>The open workspace emptied and kept in the folder, with an EtherCAT controller set to reach the stand-in.</summary>
         public static MaestroTargetModel Add(string folder)
         {
