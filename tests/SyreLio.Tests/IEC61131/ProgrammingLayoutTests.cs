@@ -2,29 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using SyreLio.Controller.Action;
 using SyreLio.GmasIEC61131Programming.Model;
-using SyreLio.Main.Model;
 using SyreLio.Tools.Model;
-using SyreLio.Workspace.Action;
+using SyreLio.Tests.Tools;
 using Xunit;
 
 namespace SyreLio.Tests.IEC61131
 {
     public class ProgrammingLayoutTests
     {
-        /// <summary>A new workspace, saved and opened as the workspace actions do.</summary>
-        static string OpenNewWorkspace(string folder)
-        {
-            var workspace = MainModel.Instance.Workspace;
-            workspace.RemoveAllTargets();
-            workspace.Path = Path.Combine(folder, "New.GallerexWS");
-            ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
-            workspace.PathToLoad = workspace.Path;
-            ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
-            return workspace.Path;
-        }
-
         static ProgrammingModel NewTool()
         {
             return (ProgrammingModel)ToolModelFactory.Instance.GetToolModel("GmasProgrammingToolModel");
@@ -38,7 +24,7 @@ namespace SyreLio.Tests.IEC61131
             Directory.CreateDirectory(folder);
             try
             {
-                OpenNewWorkspace(folder);
+                StandInController.Open(folder);
                 string projectFolder = Path.Combine(folder, "Line1");
                 var tool = NewTool();
                 var project = new ProjectModel(projectFolder);
@@ -87,7 +73,7 @@ namespace SyreLio.Tests.IEC61131
             Directory.CreateDirectory(folder);
             try
             {
-                OpenNewWorkspace(folder);
+                StandInController.Open(folder);
                 var layout = NewTool().LayoutModel;
                 Assert.False(File.Exists(layout.LayoutParametersFile));
                 Assert.Equal(0.75, layout.GetOutputSplitterDistanceData());
