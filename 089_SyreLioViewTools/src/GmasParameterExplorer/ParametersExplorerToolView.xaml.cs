@@ -1,5 +1,8 @@
+using System.Collections;
 using System.Windows.Controls;
+using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
+using SyreLio.Tools.Command.ParameterExplorer;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.GmasParameterExplorer;
 
@@ -28,6 +31,25 @@ namespace SyreLio.View.Tools.GmasParameterExplorer
         public string HelpKey
         {
             get { return ((IHelpService)ToolModel).HelpKey; }
+        }
+
+        /// <summary>
+        /// The grid's selected nodes are the rows that the tab's commands write.
+        /// </summary>
+        private void parametersTree_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var model = DataContext as ParametersExplorerModel;
+            if (model != null && model.SelectedModel != null)
+                model.SelectedModel.SelectedItems = new ArrayList(parametersTree.SelectedItems);
+        }
+
+        /// <summary>
+        /// A committed edit is written to the device or the file of the selected rows.
+        /// </summary>
+        private void parametersTree_RowEditEnding(object sender, DataGridRowEditEndingEventArgs e)
+        {
+            if (e.EditAction == DataGridEditAction.Commit)
+                CommandRepository.Instance.GetCommand(typeof(UpdateParameterCommand)).Execute(DataContext);
         }
     }
 }
