@@ -23,6 +23,7 @@ namespace DriveStandIn
         public const int MotorMustBeOn = 2;
         public const int NoProgram = 3;
         public const int NoRecording = 4;
+        public const int OutOfRange = 5;
 
         /// <summary>The commands the program sends to a drive.</summary>
         private static readonly HashSet<string> Known = new HashSet<string>((
@@ -255,6 +256,9 @@ namespace DriveStandIn
                     TorqueCommand(now, Number(value));
                     break;
             }
+            double[] limits;
+            if (Limits.TryGetValue(key, out limits) && (Number(value) < limits[0] || Number(value) > limits[1]))
+                throw new Refusal(OutOfRange);
             _values[key] = value;
             return string.Empty;
         }

@@ -43,6 +43,15 @@ namespace DriveStandIn
             new[] { "int32", "IL", "Input logic", "7" },
         };
 
+        /// <summary>
+        /// The ranges of the parameters whose writes the drive checks (a value outside is refused):
+        /// its accelerations and decelerations.
+        /// </summary>
+        private static readonly Dictionary<string, double[]> Limits = new Dictionary<string, double[]>
+        {
+            { "AC", new[] { 0, 1e9 } }, { "DC", new[] { 0, 1e9 } }, { "SD", new[] { 0, 1e9 } },
+        };
+
         /// <summary>The signals the recorder samples (see Sample), by number.</summary>
         private static readonly Dictionary<int, string> RecorderSignals = new Dictionary<int, string>
         {
@@ -53,7 +62,7 @@ namespace DriveStandIn
         private static readonly Dictionary<int, string> ErrorTexts = new Dictionary<int, string>
         {
             { UnknownCommand, "Unknown command" }, { MotorMustBeOn, "Motor must be on" },
-            { NoProgram, "No program" }, { NoRecording, "No recording" },
+            { NoProgram, "No program" }, { NoRecording, "No recording" }, { OutOfRange, "Out of range" },
         };
 
         private static byte[] _personalityFlash;

@@ -15,6 +15,7 @@ using SyreLio.Tools.Command.ParameterExplorer;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.GmasParameterExplorer;
 using Xunit;
+using Writes = SyreLio.Tools.Command.ParamaterExplorer.CommonFunctions;
 
 namespace SyreLio.Tests.ParameterExplorer
 {
@@ -22,48 +23,120 @@ namespace SyreLio.Tests.ParameterExplorer
     /// The parameter explorer on a drive of the stand-in, connected as the program's connect does it
     /// (Tools/StandInDrive, then the connect worker's version check), with the command and the
     /// action that the explorer's tab runs for "go to target" and "upload snapshot" (the tab itself
-    /// answers communication events on the WPF dispatcher, which Mono lacks).
+    /// answers communication events on the WPF dispatcher, which Mono lacks), and the write that
+    /// its view's committed edits run.
     /// </summary>
     public class ParameterExplorerTests
     {
         [Fact]
         public void TheDrivesSnapshotBuildsATreeOfItsParametersWithTheirValues()
         {
+            Run(drive =>
+            {
+                string response, error;
+                Assert.True(drive.SendCommandCheckErr("AC=1234", out response, out error, 1000));
+
+                var rows = Rows(Explorer(drive)).Where(r => !r.IsInfo).ToList();
+                Assert.Equal(1234, Convert.ToInt32(rows.Single(r => r.Name == "AC").Value));
+                Assert.All(rows, r => Assert.Equal(StandInDrive.ReadNumber(drive, r.Name), Convert.ToDouble(r.Value)));
+            });
+        }
+
+        /// <summary>
+        /// Values edited in the grid are written as UpdateParameterCommand hands on the rows of the
+        /// grid's selected nodes (the grid and its nodes are WPF): the drive takes them.
+        /// </summary>
+        [Fact]
+        public void EditedRowsAreWrittenToTheDrive()
+        {
+            Run(drive =>
+            {
+                var tool = Explorer(drive);
+                var dc = Rows(tool).Single(r => r.Name == "DC");
+                var sp = Rows(tool).Single(r => r.Name == "SP");
+                dc.Value = "39000";
+                sp.Value = "4321";
+
+                Writes.UpdateParameters(tool, new List<IChildrenContainer> { dc, sp });
+
+                Assert.Equal(39000, StandInDrive.ReadNumber(drive, "DC"));
+                Assert.Equal(4321, StandInDrive.ReadNumber(drive, "SP"));
+            });
+        }
+
+        /// <summary>
+        /// A value out of the drive's range is refused: the row goes back to the drive's value, the
+        /// next row is still written, and the error goes to the error service (whose window is WPF:
+        /// under Mono it fails there).
+        /// </summary>
+        [Fact]
+        public void AValueTheDriveRefusesIsNotKept()
+        {
+            Run(drive =>
+            {
+                string response, error;
+                Assert.True(drive.SendCommandCheckErr("DC=61750", out response, out error, 1000));
+                var tool = Explorer(drive);
+                var dc = Rows(tool).Single(r => r.Name == "DC");
+                var sp = Rows(tool).Single(r => r.Name == "SP");
+                dc.Value = "-39000";
+                sp.Value = "4321";
+
+                var refused = Record.Exception(() => Writes.UpdateParameters(tool, new List<IChildrenContainer> { dc, sp }));
+
+                Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*\n[^\n]*CommonFunctions\.UpdateDrive", refused.StackTrace);
+                Assert.Equal(61750, Convert.ToInt32(dc.Value));
+                Assert.Equal(61750, StandInDrive.ReadNumber(drive, "DC"));
+                Assert.Equal(4321, StandInDrive.ReadNumber(drive, "SP"));
+            });
+        }
+
+        /// <summary>
+        /// The test on a drive of the stand-in, connected, in the drive set-up activity (current, as
+        /// the start makes the one its settings name; the settings step gives it its first toolset).
+        /// </summary>
+        static void Run(Action<SingleAxisTargetModel> test)
+        {
             Definitions.Load();
-            // The drive set-up activity is current, as the start makes the one its settings name
-            // (the settings step gives it its first toolset).
             var activity = ActivityModelRepository.Instance[typeof(DriveSetupAndMotionActivityModel)];
             if (activity.CurrentToolset == null)
                 activity.CurrentToolset = activity.GetToolsets()[0];
             ActionsRepository.Instance.GetIAction(typeof(DriveSetupAndMotionActivitySelectionAction)).Execute();
             using (var listener = new DriveListener(0, "1"))
             {
-                SingleAxisTargetModel drive = null;
+                var drive = StandInDrive.Connect("D1", listener);
                 try
                 {
-                    drive = StandInDrive.Connect("D1", listener);
                     drive.CheckCommunicationVersion();
-                    string response, error;
-                    Assert.True(drive.SendCommandCheckErr("AC=1234", out response, out error, 1000));
-
-                    var tool = (ParametersExplorerModel)ToolModelFactory.Instance.GetToolModel("ParametersExplorerModel");
-                    tool.SelectedTarget = drive;
-                    CommandRepository.Instance.GetCommand(typeof(ChangeToSelectedTargetCommand)).Execute(tool);
-                    var model = (DriveParametersModel)tool.SelectedModel;
-                    Assert.Empty(model.Data);
-                    ((IActionBaseExt<ParametersExplorerModel>)ActionsRepository.Instance.GetIAction(typeof(LoadDriveDataAction))).Execute(tool);
-
-                    // The grid shows the tree it is given when the load completes.
-                    Assert.True(SpinWait.SpinUntil(() => model.Model != null, TimeSpan.FromSeconds(30)));
-                    var rows = Rows((IList)model.Model.GetChildren(null)).Where(r => !r.IsInfo).ToList();
-                    Assert.Equal(1234, Convert.ToInt32(rows.Single(r => r.Name == "AC").Value));
-                    Assert.All(rows, r => Assert.Equal(StandInDrive.ReadNumber(drive, r.Name), Convert.ToDouble(r.Value)));
+                    test(drive);
                 }
                 finally
                 {
-                    if (drive != null) drive.Disconnect();
+                    drive.Disconnect();
                 }
             }
+        }
+
+        /// <summary>
+        /// The explorer on the drive, as its tab goes to the target and uploads its snapshot; the
+        /// grid is given the tree when the load completes.
+        /// </summary>
+        static ParametersExplorerModel Explorer(SingleAxisTargetModel drive)
+        {
+            var tool = (ParametersExplorerModel)ToolModelFactory.Instance.GetToolModel("ParametersExplorerModel");
+            tool.SelectedTarget = drive;
+            CommandRepository.Instance.GetCommand(typeof(ChangeToSelectedTargetCommand)).Execute(tool);
+            var model = (DriveParametersModel)tool.SelectedModel;
+            Assert.Empty(model.Data);
+            ((IActionBaseExt<ParametersExplorerModel>)ActionsRepository.Instance.GetIAction(typeof(LoadDriveDataAction))).Execute(tool);
+            Assert.True(SpinWait.SpinUntil(() => model.Model != null, TimeSpan.FromSeconds(30)));
+            return tool;
+        }
+
+        /// <summary>The rows of the tree that the grid shows.</summary>
+        static List<TargetRow> Rows(ParametersExplorerModel tool)
+        {
+            return Rows((IList)tool.SelectedModel.Model.GetChildren(null)).ToList();
         }
 
         static IEnumerable<TargetRow> Rows(IList children)
