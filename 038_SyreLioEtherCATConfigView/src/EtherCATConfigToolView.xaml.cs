@@ -7,14 +7,16 @@ namespace SyreLio.EtherCATConfig.View
     using SyreLio.Core.Model;
     using SyreLio.Core.UI.WPF.ViewModel;
     using SyreLio.EtherCATConfig.Model;
+    using SyreLio.EtherCATConfig.View.Mailbox;
     using SyreLio.EtherCATConfig.ViewModel;
+    using SyreLio.EtherCATConfig.ViewModel.Mailbox;
     using SyreLio.Tools.Model;
     using SyreLio.View.Tools;
 
     /// <summary>
     /// Interaction logic for EtherCATConfigToolView.xaml: the EtherCAT configuration tool's view.
     /// Its DataContext is the configuration view model, which gets the tool model; the dialogs that
-    /// view model opens (IsOpen) are shown here as modal windows.
+    /// view model opens (IsOpen) are shown here as modal windows, the mailbox wait window aside.
     /// </summary>
     public partial class EtherCATConfigToolView : UserControl, IToolView, IHelpService
     {
@@ -51,6 +53,57 @@ namespace SyreLio.EtherCATConfig.View
             {
                 this.WatchDialog(this.viewModel.EtherCATNetCompareVM, () => new EtherCATNetCompareView());
             }
+            else if (e.PropertyName == "ManageUserInitVM")
+            {
+                this.WatchDialog(this.viewModel.ManageUserInitVM, () => new ManageTemplateView());
+            }
+            else if (e.PropertyName == "ManageFmmuInputVM")
+            {
+                this.WatchDialog(this.viewModel.ManageFmmuInputVM, () => new ManageTemplateView());
+            }
+            else if (e.PropertyName == "ManageFmmuOutputVM")
+            {
+                this.WatchDialog(this.viewModel.ManageFmmuOutputVM, () => new ManageTemplateView());
+            }
+            else if (e.PropertyName == "MailboxWaitedDialogVM")
+            {
+                this.WatchWaitDialog(this.viewModel.MailboxWaitedDialogVM);
+            }
+        }
+
+        /// <summary>
+        /// The mailbox read's wait window: shown, without blocking the read that goes on on this
+        /// thread, when its view model opens, and closed when the read ends (IsOpen cleared).
+        /// </summary>
+        private void WatchWaitDialog(MailboxWaitedDialogViewModel dialog)
+        {
+            if (dialog == null)
+            {
+                return;
+            }
+
+            Window window = null;
+            dialog.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName != "IsOpen")
+                {
+                    return;
+                }
+
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    if (dialog.IsOpen && window == null)
+                    {
+                        window = new MailboxWaitedDialogView { DataContext = dialog, Owner = Window.GetWindow(this) };
+                        window.Closed += (s, a) => window = null;
+                        window.Show();
+                    }
+                    else if (!dialog.IsOpen && window != null)
+                    {
+                        window.Close();
+                    }
+                }));
+            };
         }
 
         private void WatchDialog(OpenDialogViewModel dialog, Func<Window> createWindow)

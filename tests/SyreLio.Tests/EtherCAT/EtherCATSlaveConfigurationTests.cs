@@ -2,12 +2,17 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using SyreLio.Activity.Action;
+using SyreLio.Activity.Action.Toolset;
+using SyreLio.Activity.Model;
+using SyreLio.Activity.Model.Toolset;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
 using SyreLio.EtherCATConfig.Command;
 using SyreLio.EtherCATConfig.Command.InitCommands;
 using SyreLio.EtherCATConfig.Model;
+using SyreLio.EtherCATConfig.ViewModel;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
@@ -41,9 +46,10 @@ namespace SyreLio.Tests.EtherCAT
             "<Mailbox><Protocol>CoE</Protocol></Mailbox></Slave>" +
             "</Config><GallerexSpecialResources/></EtherCATConfig>";
 
-        // A start-up command template the user keeps: object 0x6060 set to 8 from PreOp to SafeOp.
+        // A start-up command template the user keeps for that device: object 0x6060 set to 8 from
+        // PreOp to SafeOp.
         const string Template =
-            "<Template><InitUserList><InitCmd CompleteAccess='0'><Transition>PS</Transition><Comment>set mode</Comment>" +
+            "<Template><DeviceList><Device><VendorName>Test Vendor</VendorName><ProductCode>4660</ProductCode><RevisionNo>2</RevisionNo></Device></DeviceList><InitUserList><InitCmd CompleteAccess='0'><Transition>PS</Transition><Comment>set mode</Comment>" +
             "<Timeout>100</Timeout><Ccs>1</Ccs><Index>24672</Index><SubIndex>0</SubIndex><Data>08</Data></InitCmd></InitUserList></Template>";
 
         [Fact]
@@ -61,13 +67,32 @@ namespace SyreLio.Tests.EtherCAT
                 var slave = tool.ConfigMain.SlaveConfigList.Single();
                 Assert.Equal("Test IO 8", slave.SlaveMain.Device.Name);
 
-                // The start-up commands page: the user's template applied to the selected slave.
+                // The start-up commands page: the user's template for the selected slave's device
+                // applied through the template dialog.
                 string templates = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SyreLio", "Application Studio", "EtherCATTemplates", "InitCommandTemplates");
                 Directory.CreateDirectory(templates);
                 File.WriteAllText(Path.Combine(templates, "Mode.tmic"), Template);
                 tool.SelectedSlaveConfig = slave;
-                var manage = new ManageUserInitModel { EtherCATConfigToolModel = tool, SelectedItems = "Mode" };
-                CommandRepository.Instance.GetCommand(typeof(ApplyManageTemplateUserInitCommand)).Execute(manage);
+                // The tool's view model, as its view makes it while the configuration toolset is
+                // shown (as starting an edit shows it, after the WPF main window is brought up).
+                var activity = ActivityModelRepository.Instance[typeof(SystemConfigActivityModel)];
+                if (activity.CurrentToolset == null)
+                    activity.CurrentToolset = activity.GetToolsets()[0];
+                ActionsRepository.Instance.GetIAction(typeof(SystemConfigurationActivitySelectionAction)).Execute();
+                IToolsetModel toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "EtherCATConfig");
+                ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
+                var view = new EtherCATConfigViewModel { ToolModel = tool };
+                // The tab's manage-templates button, as its handler runs it (the tab sets its
+                // buttons' states on the WPF dispatcher, which Mono lacks), opens the dialog's view
+                // model; the dialog lists the templates of the slave's device once set up, and its
+                // apply button runs on the chosen one.
+                new ManageTemplateUserInitCommand().Execute(tool);
+                var manage = view.ManageUserInitVM;
+                Assert.True(manage.IsOpen);
+                Assert.True(manage.Init());
+                Assert.Equal(new[] { "Mode" }, manage.Model.NameList);
+                manage.Model.SelectedItems = "Mode";
+                manage.ApplyManageTemplateUserInitCommand.Execute(manage.Model);
 
                 CommandRepository.Instance.GetCommand(typeof(SaveEtherCATConfigFileCommand)).Execute(tool);
                 var saved = XDocument.Load(Path.Combine(tool.PathFolderGMASResource, "Config.xml")).Root.Element("Config").Elements("Slave").Single();
