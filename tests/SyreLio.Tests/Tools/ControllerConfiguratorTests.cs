@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SyreLio.Communication.Base;
@@ -24,22 +26,8 @@ namespace SyreLio.Tests.Tools
         [Fact]
         public void AnAxisLimitIsAppliedReadBackSavedToFlashAndLoadedBack()
         {
-            Definitions.Load();
-            string folder = StandInController.Folder("configurator");
-            GmasConfiguratorToolModel tool = null;
-            try
+            OnTheLimitsPage((controller, axis, tool, page, limits) =>
             {
-                GMASNetworkTargetModel axis;
-                var controller = StandInController.Add(folder, out axis);
-                StandInController.Connect(controller);
-
-                // The tool on the axis, showing its motion limits page, as the configurator's tree does.
-                tool = (GmasConfiguratorToolModel)ToolModelFactory.Instance.GetToolModel("GmasConfiguratorToolModel");
-                tool.SelectedTarget = axis;
-                tool.CurrentPage = tool.PageDictionary["MotionLimitsModulus"];
-                tool.Visible = true;
-                var page = (GmasConfiguratorPageVM)tool.CurrentPage;
-                var limits = (MotionLimitsModulusPageModel)page.Model;
                 double saved = Read(page, limits) + 1234.5;
 
                 limits.PositionLimitHigh = saved;
@@ -56,6 +44,57 @@ namespace SyreLio.Tests.Tools
                 Assert.Equal(saved + 1, Reread(tool, page, limits));
                 ((GmasConfiguratorLoadGmasCommand)CommandRepository.Instance.GetCommand("GmasConfiguratorLoadGmasCommand")).GmasLoadParameters(tool, tool.GmasTarget);
                 Assert.Equal(saved, Reread(tool, page, limits));
+            });
+        }
+
+        [Fact]
+        public void TheModuloRangeIsObtainedFromTheAxisDriveAndApplied()
+        {
+            OnTheLimitsPage((controller, axis, tool, page, limits) =>
+            {
+                // The drive's position range (object 0x607B, its low and high ends), as set on the drive.
+                axis.Axis.DownloadSDO(0x607B, 1, -3600, 5000);
+                axis.Axis.DownloadSDO(0x607B, 2, 3600, 5000);
+                Read(page, limits);
+
+                // The page's Obtain-from-drive button.
+                Assert.True(page.CmdObtainFromDrive.CanExecute(null));
+                page.CmdObtainFromDrive.Execute(null);
+                Assert.Equal(-3600, limits.Lowmodulo);
+                Assert.Equal(3600, limits.Himodulo);
+                Assert.True(tool.ChangedParams.ContainsAtLeastOne(axis.Name, new List<string> { "MODULO_LOW", "MODULO_HIGH" }));
+
+                // Applied, the range is the controller's.
+                var apply = CommandRepository.Instance.GetCommand("GmasConfiguratorApplyCommand");
+                Assert.True(apply.CanExecute(tool));
+                apply.Execute(tool);
+                Reread(tool, page, limits);
+                Assert.Equal(-3600, limits.Lowmodulo);
+                Assert.Equal(3600, limits.Himodulo);
+            });
+        }
+
+        /// <summary>
+        /// The tool on an axis of the connected stand-in, showing its motion limits page as the
+        /// configurator's tree does; then the job, then the workspace is cleared.
+        /// </summary>
+        static void OnTheLimitsPage(Action<MaestroTargetModel, GMASNetworkTargetModel, GmasConfiguratorToolModel, MotionLimitsModulusPageVM, MotionLimitsModulusPageModel> job)
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("configurator");
+            GmasConfiguratorToolModel tool = null;
+            try
+            {
+                GMASNetworkTargetModel axis;
+                var controller = StandInController.Add(folder, out axis);
+                StandInController.Connect(controller);
+
+                tool = (GmasConfiguratorToolModel)ToolModelFactory.Instance.GetToolModel("GmasConfiguratorToolModel");
+                tool.SelectedTarget = axis;
+                tool.CurrentPage = tool.PageDictionary["MotionLimitsModulus"];
+                tool.Visible = true;
+                var page = (MotionLimitsModulusPageVM)tool.CurrentPage;
+                job(controller, axis, tool, page, (MotionLimitsModulusPageModel)page.Model);
             }
             finally
             {
@@ -79,6 +118,7 @@ namespace SyreLio.Tests.Tools
             tool.GmasTarget.ParameterContainer.ClearAll(true);
             limits.ParamChangingByGmasConfigurator = true;
             limits.PositionLimitHigh = -1;
+            limits.Lowmodulo = limits.Himodulo = 0;
             limits.ParamChangingByGmasConfigurator = false;
             return Read(page, limits);
         }
