@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Controls;
 using SyreLio.Core.Model;
 using SyreLio.ECAMTableEditor.Model;
+using SyreLio.ECAMTableEditor.Model.Data.DataModels;
 using SyreLio.ECAMTableEditor.ViewModel;
 using SyreLio.Tools.Model;
 using SyreLio.View.Tools;
@@ -58,18 +59,22 @@ namespace SyreLio.ECAMTableEditor.View
         }
 
         /// <summary>
-        /// The row commands (insert, delete, cut, copy) act on the table's selected rows.
+        /// The row commands (insert, delete, cut, copy) act on the table's selected rows: a drive
+        /// table's raw rows in its raw view, which the raw grid shows.
         /// </summary>
         private void PointsGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            var grid = (DataGrid)sender;
             var sheet = _toolModel != null ? _toolModel.Model.CurrentSheetModel : null;
-            if (e.OriginalSource != pointsGrid || sheet == null || sheet.SelectedTable == null)
+            if (e.OriginalSource != grid || sheet == null || sheet.SelectedTable == null)
             {
                 return;
             }
 
-            sheet.SelectedTable.DataModel.SelectedIndex = pointsGrid.SelectedIndex;
-            sheet.SelectedTable.DataModel.SelectedItems = pointsGrid.SelectedItems.Cast<object>().ToArray();
+            var driveTable = sheet.SelectedTable as DriveECAMTableModel;
+            IECAMDataModel rows = grid == rawPointsGrid && driveTable != null ? driveTable.RawDataModel : sheet.SelectedTable.DataModel;
+            rows.SelectedIndex = grid.SelectedIndex;
+            rows.SelectedItems = grid.SelectedItems.Cast<object>().ToArray();
         }
 
         public string HelpKey

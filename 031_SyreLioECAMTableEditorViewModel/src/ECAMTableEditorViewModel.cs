@@ -3049,9 +3049,11 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
                         driveTable.RawDataModel.TableRows[tableRowIndex].SlavePos = pos;
                         // With a fixed gap the drive stores no master positions, so they are
-                        // rebuilt from the gap. For example, row 3 with gap 100 gets master
-                        // position 300.
-                        driveTable.RawDataModel.TableRows[tableRowIndex].MasterPos = tableRowIndex * driveTable.RawDataModel.MasterGap;
+                        // rebuilt from the gap, the last one shortened by the last gap
+                        // shortening read above (the table takes its shortening from its last
+                        // point). For example, row 3 with gap 100 gets master position 300.
+                        driveTable.RawDataModel.TableRows[tableRowIndex].MasterPos = tableRowIndex * driveTable.RawDataModel.MasterGap
+                            - (tableRowIndex == numOfPoints - 1 ? settings.LastGapShortening : 0);
                         tableRowIndex++;
                     }
                 }

@@ -1,12 +1,17 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Input;
+using DriveStandIn;
 using SyreLio.Core.Base;
+using SyreLio.ECAMTableEditor.Model;
+using SyreLio.ECAMTableEditor.Model.TableSettings;
 using SyreLio.ECAMTableEditor.ViewModel;
 using SyreLio.ECAMTableEditor.ViewModel.Commands;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
 using SyreLio.View.Model.TableEditor;
 using SyreLio.View.Tools.ViewModel;
@@ -95,8 +100,115 @@ namespace SyreLio.Tests.CamTables
             }
         }
 
-        /// <summary>The editor on a controller, as the tool view shows it: a new sheet with one table.</summary>
-        static ECAMTableEditorViewModel EditorOn(MaestroTargetModel target)
+        /// <summary>
+        /// A drive's table of the test's own, in its raw view as the view's choice sets it: its
+        /// points and settings entered in the view's fields, applied by the Apply button (its
+        /// command's worker), then uploaded back by the Upload button on a second editor.
+        /// </summary>
+        [Fact]
+        public void ADriveTableAppliedToTheDriveIsUploadedBackEqual()
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                var drive = StandInDrive.Connect("Cams", listener);
+                var tool = EditorOn(drive);
+                ECAMTableEditorViewModel back = null;
+                try
+                {
+                    var table = (DriveECAMTableModel)tool.Model.CurrentSheetModel.SelectedTable;
+                    var settings = (DriveECAMTableSettings)table.Settings;
+                    tool.IsDriveRawDataView = true;
+                    table.RawDataModel.MasterGap = 100;
+                    tool.AddCommand.Execute(null);
+                    tool.AddCommand.Execute(null);
+                    tool.AddCommand.Execute(null);
+                    double[] slaves = { 0, 250, -125.5, 40 };
+                    for (int i = 0; i < slaves.Length; i++)
+                        table.RawDataModel.TableRows[i].SlavePos = slaves[i];
+                    settings.IsPeriodicalWorkMode = true;
+                    settings.InputRatioNumerator = 3;
+                    settings.InputRatioDenominator = 2;
+                    settings.FirstIndex = 10;
+                    settings.StartingPosition = 50;
+                    settings.LastGapShortening = 20;
+                    settings.IsQuadraticInterpolationType = true;
+                    settings.IsIncrementalIndexSearchMode = false;
+                    Assert.Equal(13, settings.LastIndex);
+
+                    Apply(tool, table);
+                    Assert.Equal("250", StandInDrive.Read(drive, "ET[11]"));
+
+                    tool.Visible = false;
+                    back = EditorOn(drive);
+                    back.DriveUploadCommand.Execute(null);
+                    var read = (DriveECAMTableModel)back.Model.CurrentSheetModel.SelectedTable;
+                    var readSettings = (DriveECAMTableSettings)read.Settings;
+                    Assert.True(back.IsDriveRawDataView);
+                    Assert.Equal(slaves, read.RawDataModel.TableRows.Select(r => r.SlavePos));
+                    Assert.Equal(new double[] { 0, 100, 200, 280 }, read.RawDataModel.TableRows.Select(r => r.MasterPos));
+                    Assert.Equal(new object[] { true, 3, 2, 10, 13, 50, 20, true, false, 100, true },
+                        new object[] { readSettings.IsPeriodicalWorkMode, readSettings.InputRatioNumerator, readSettings.InputRatioDenominator,
+                            readSettings.FirstIndex, readSettings.LastIndex, readSettings.StartingPosition, readSettings.LastGapShortening,
+                            readSettings.IsQuadraticInterpolationType, readSettings.IsIncrementalIndexSearchMode,
+                            read.RawDataModel.MasterGap, read.RawDataModel.IsMasterGapFixed });
+                }
+                finally
+                {
+                    tool.Visible = false;
+                    if (back != null) back.Visible = false;
+                    drive.Disconnect();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A last index set below the first in its field is applied as it is (the apply checks only
+        /// that the last index is within the drive's table), and the upload refuses it: it hands
+        /// "DriveUploadWrongIndexes" to the error service (whose window is WPF: under Mono it fails
+        /// there) and reads no point.
+        /// </summary>
+        [Fact]
+        public void ADriveTableWhoseFirstIndexIsPastItsLastIsNotUploaded()
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                var drive = StandInDrive.Connect("Cams", listener);
+                var tool = EditorOn(drive);
+                try
+                {
+                    var table = (DriveECAMTableModel)tool.Model.CurrentSheetModel.SelectedTable;
+                    tool.IsDriveRawDataView = true;
+                    ((DriveECAMTableSettings)table.Settings).FirstIndex = 20;
+                    ((DriveECAMTableSettings)table.Settings).LastIndex = 5;
+                    Apply(tool, table);
+                    tool.AddCommand.Execute(null);
+
+                    // The button's command runs its method through reflection, which wraps what it throws.
+                    var refused = Record.Exception(() => tool.DriveUploadCommand.Execute(null)).InnerException;
+
+                    Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*codeID[^\n]*\n[^\n]*DriveUpload", refused.StackTrace);
+                    Assert.Equal(2, table.RawDataModel.TableRows.Count);
+                }
+                finally
+                {
+                    tool.Visible = false;
+                    drive.Disconnect();
+                }
+            }
+        }
+
+        /// <summary>The Apply button's command, run until its worker marks the table applied.</summary>
+        static void Apply(ECAMTableEditorViewModel tool, ECAMTableModel table)
+        {
+            Assert.True(tool.DownloadCommand.CanExecute(null));
+            tool.DownloadCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => table.IsApplied && !tool.LoadingFlag, TimeSpan.FromSeconds(30)));
+        }
+
+        /// <summary>The editor on a target, as the tool view shows it: a new sheet with one table.</summary>
+        static ECAMTableEditorViewModel EditorOn(TargetModel target)
         {
             var tool = (ECAMTableEditorViewModel)ToolModelFactory.Instance.GetToolModel("ECAMTableEditorToolModel");
             tool.SelectedTarget = target;
