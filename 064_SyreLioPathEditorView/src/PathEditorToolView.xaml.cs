@@ -1,4 +1,7 @@
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
+using SyreLio.Core.UI.WPF.TableEditor;
 using SyreLio.Core.Model;
 using SyreLio.PathEditor.Model;
 using SyreLio.PathEditor.ViewModel;
@@ -58,6 +61,27 @@ namespace SyreLio.PathEditor.View
             if (_toolModel != null && _toolModel.Model != null && sheet != null && sheet != _toolModel.Model.SelectedTable)
             {
                 _toolModel.Model.SelectedTable = sheet;
+            }
+        }
+
+        /// <summary>
+        /// The selected sheet closes once the tool has offered to save it (its closing command may
+        /// cancel); the first sheet left is then shown.
+        /// </summary>
+        private void CloseSheetButton_Click(object sender, RoutedEventArgs e)
+        {
+            var sheet = sheetsList.SelectedItem as TableEditingBaseModel;
+            if (_toolModel == null || sheet == null)
+            {
+                return;
+            }
+
+            var closing = new ClosingSheetsEventArgs(new[] { sheet });
+            _toolModel.OnClosingTablesCommand.Execute(closing);
+            if (!closing.Cancel)
+            {
+                _toolModel.Model.TablesList.Remove(sheet);
+                _toolModel.Model.SelectedTable = _toolModel.Model.TablesList.FirstOrDefault();
             }
         }
 

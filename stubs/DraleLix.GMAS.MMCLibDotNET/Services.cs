@@ -527,11 +527,12 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 double distance = Math.Sqrt(Enumerable.Range(0, n).Sum(i => (to[i] - from[i]) * (to[i] - from[i])));
                 double v = move.Item3 > 0 ? move.Item3 : _config.MaxVel;
                 double a = _config.MaxAC > 0 ? _config.MaxAC : double.PositiveInfinity;
+                var direction = Enumerable.Range(0, n).Select(i => distance > 0 ? (to[i] - from[i]) / distance : 0).ToArray();
                 foreach (var s in Profile(distance, v, a, dt))
                 {
                     double ratio = distance > 0 ? s[0] / distance : 1;
                     var position = Enumerable.Range(0, n).Select(i => from[i] + (to[i] - from[i]) * ratio).ToArray();
-                    _samples.Add(new[] { position[0], s[1], s[2] }.Concat(position).ToArray());
+                    _samples.Add(new[] { position[0], s[1], s[2] }.Concat(position).Concat(direction).ToArray());
                 }
                 for (int i = 0; i < n; i++)
                 {
@@ -588,21 +589,29 @@ namespace DraleLix.GMAS.MMCLibDotNET
             return 0;
         }
 
+        /// <summary>
+        /// A sample holds the first axis's position, the path's velocity and acceleration, each
+        /// axis's position and each axis's share of the path; a group axis's velocity and
+        /// acceleration are the path's times its share, its jerk is 0 (the profile is trapezoidal).
+        /// </summary>
         private static double Channel(PROF_SIM_RECORDER_VALS_ENUM value, double[] sample)
         {
             switch (value)
             {
+                case PROF_SIM_RECORDER_VALS_ENUM.PROF_SIM_RECORDER_DESIRED_POS:
+                    return sample[0];
                 case PROF_SIM_RECORDER_VALS_ENUM.PROF_SIM_RECORDER_DESIRED_VEL:
-                case PROF_SIM_RECORDER_VALS_ENUM.PROF_SIM_RECORDER_DESIRED_VEL_X:
                     return sample[1];
                 case PROF_SIM_RECORDER_VALS_ENUM.PROF_SIM_RECORDER_DESIRED_ACC:
-                case PROF_SIM_RECORDER_VALS_ENUM.PROF_SIM_RECORDER_DESIRED_ACDC_X:
                     return sample[2];
                 case PROF_SIM_RECORDER_VALS_ENUM.PROF_SIM_RECORDER_DESIRED_DEC:
                     return -sample[2];
-                default:
-                    return sample[0];
             }
+            int axes = (sample.Length - 3) / 2, axis = ((int)value - 4) / 4, kind = ((int)value - 4) % 4;
+            if (axis >= axes)
+                return 0;
+            double share = sample[3 + axes + axis];
+            return kind == 0 ? sample[3 + axis] : kind == 1 ? sample[1] * share : kind == 2 ? sample[2] * share : 0;
         }
     }
 

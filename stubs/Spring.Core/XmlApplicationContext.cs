@@ -277,7 +277,7 @@ namespace Spring.Context.Support
                 : GenericArguments(target, typeof(IEnumerable<>))?[0] ?? typeof(object);
             var items = element.Elements().Select(e => ResolveElement(e, elementType)).ToList();
 
-            if (target.IsArray)
+            if (target.IsArray || target == typeof(Array))
             {
                 var array = Array.CreateInstance(elementType, items.Count);
                 for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);

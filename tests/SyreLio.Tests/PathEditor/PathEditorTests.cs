@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
+using SyreLio.Main.Model;
 using SyreLio.GmasScriptManager.Model;
 using SyreLio.PathEditor.Model;
 using SyreLio.PathEditor.ViewModel;
@@ -11,6 +12,8 @@ using SyreLio.PathEditor.ViewModel.Commands;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
+using SyreLio.Workspace.Action;
+using SyreLio.Workspace.Action.TargetCreation;
 using Xunit;
 
 namespace SyreLio.Tests.PathEditor
@@ -29,7 +32,11 @@ namespace SyreLio.Tests.PathEditor
         {
             var controller = StandInController.Add(folder, out drive);
             StandInController.Connect(controller);
+            return ToolOn(controller, folder, out run);
+        }
 
+        static PathEditorToolViewModel ToolOn(MaestroTargetModel controller, string folder, out ICommandWithToolModel run)
+        {
             var tool = (PathEditorToolViewModel)ToolModelFactory.Instance.GetToolModel("PathEditorToolModel");
             tool.SettingsModel.LoadSavePath = folder;
             tool.SelectedTarget = controller;
@@ -79,6 +86,59 @@ namespace SyreLio.Tests.PathEditor
                 Assert.Equal(250, positions.Max());
                 Assert.Equal(175, positions.Last());
                 Assert.Equal(175, runtime.LevelStartPositions[drive.Name]);
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
+
+        /// <summary>
+        /// A group of the controller's two drives, made by the workspace's actions as its menu
+        /// items run them, moved by a row of the sheet: the positions the view's fields show for
+        /// the row's move (its axes', read from its command) are set and applied to the row, and
+        /// the sheet is simulated. The simulation needs no connection.
+        /// </summary>
+        [Fact]
+        public void AGroupMovesPositionsAppliedToItsRowAreSimulated()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("path-editor");
+            try
+            {
+                GMASNetworkTargetModel drive;
+                var controller = StandInController.Add(folder, out drive);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateTargetGroupAction))).Execute(controller.Name);
+                var workspace = MainModel.Instance.Workspace.Targets;
+                var group = workspace.OfType<GMASGroupTargetModel>().Single();
+                var axes = workspace.OfType<GMASNetworkTargetModel>().Select(axis => axis.Name).ToList();
+                foreach (string axis in axes)
+                    ((IActionBaseExt<Tuple<string, string, string>>)ActionsRepository.Instance.GetIAction(typeof(CreateGroupChildTargetAction))).Execute(Tuple.Create(controller.Name, group.Name, axis));
+                ICommandWithToolModel run;
+                var tool = ToolOn(controller, folder, out run);
+                var simulation = tool.PathSimulationViewModel;
+                tool.AddRowCommand.Execute(null);
+                var row = (PathSimulationTableRowModel)tool.SelectedMaestroTab.TableRows.Last();
+                row.Target = group;
+                row.SelectedMotionCommand = "MoveLinearAbsoluteCommand";
+
+                simulation.InitPositionsByFBCommand.Execute(row);
+                Assert.Equal(axes, simulation.Positions.Select(p => p.Name));
+                simulation.Positions[0].Value = 300;
+                simulation.Positions[1].Value = -150;
+                simulation.ApplyPositionArrayCommand.Execute(row);
+                Assert.Equal(new double[] { 300, -150 }, row.Positions.Take(2));
+
+                ((PathSimulGeneralSettingsModel)tool.SelectedMaestroTab.Settings).CycleTime = 1000;
+                Assert.True(run.CanExecute(tool));
+                run.Execute(tool);
+                var runtime = simulation.RuntimeModel;
+                Assert.True(SpinWait.SpinUntil(() => runtime.IsRunning == IsRunningState.NotRunning, TimeSpan.FromSeconds(30)));
+                Assert.Equal(300, runtime.LevelStartPositions[axes[0]]);
+                Assert.Equal(-150, runtime.LevelStartPositions[axes[1]]);
+                var tabs = tool.SelectedMaestroTab.AxesRecorderTabs;
+                Assert.Equal(-150, tabs.Single(t => t.Axis.Name == axes[1]).ChartData.Position.SignalData.DataCollection.GetYList().Last());
             }
             finally
             {
