@@ -59,6 +59,7 @@ namespace SyreLio.Tests.EtherCAT
             string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
+            IToolsetModel previous = null;
             try
             {
                 bool read;
@@ -80,6 +81,7 @@ namespace SyreLio.Tests.EtherCAT
                     activity.CurrentToolset = activity.GetToolsets()[0];
                 ActionsRepository.Instance.GetIAction(typeof(SystemConfigurationActivitySelectionAction)).Execute();
                 IToolsetModel toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "EtherCATConfig");
+                previous = activity.CurrentToolset;
                 ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
                 var view = new EtherCATConfigViewModel { ToolModel = tool };
                 // The tab's manage-templates button, as its handler runs it (the tab sets its
@@ -105,6 +107,10 @@ namespace SyreLio.Tests.EtherCAT
             }
             finally
             {
+                // The activity goes back to its toolset, so that no later test meets the
+                // configuration's ribbon state.
+                if (previous != null)
+                    ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(previous);
                 EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
                 MainModel.Instance.Workspace.RemoveAllTargets();
                 Directory.Delete(folder, true);
