@@ -28,7 +28,7 @@ namespace DriveStandIn
         private static readonly HashSet<string> Known = new HashSet<string>((
             "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP ID IL JV KG KI " +
             "KL KP KR KV LD LP LS MF MO MR MS NF NT OC OL OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
-            "SE SF SN SP SR ST SV TC TS TW UI UL UM VP VR VX WS XA XP XQ ZI ZX").Split(' '));
+            "SE SF SN SP SR ST SV TC TS TW UI UL UM VP VR VX WI WS XA XP XQ ZI ZX").Split(' '));
 
         /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
         private static readonly string[] CompareTables = { null, "ZX", "NT", "ET", "UI", "BH" };

@@ -84,5 +84,41 @@ namespace SyreLio.Tests.Tools
             tool.SelectedTarget = drive;
             return tool;
         }
+
+        /// <summary>
+        /// Runs <paramref name="test"/> with the drive set-up activity current (as the start makes the
+        /// one its settings name; the settings step gives it its first toolset) and, in the workspace,
+        /// a connected drive of the stand-in for each name; then the drives are disconnected and the
+        /// workspace cleared.
+        /// </summary>
+        public static void InWorkspace(System.Action<SyreLio.Activity.Model.Toolset.IToolsetModel, SingleAxisTargetModel[]> test, params string[] names)
+        {
+            Definitions.Load();
+            var activity = SyreLio.Activity.Model.ActivityModelRepository.Instance[typeof(SyreLio.Activity.Model.DriveSetupAndMotionActivityModel)];
+            if (activity.CurrentToolset == null)
+                activity.CurrentToolset = activity.GetToolsets()[0];
+            ActionsRepository.Instance.GetIAction(typeof(SyreLio.Activity.Action.DriveSetupAndMotionActivitySelectionAction)).Execute();
+            var workspace = SyreLio.Main.Model.MainModel.Instance.Workspace;
+            workspace.RemoveAllTargets();
+            var listeners = new List<DriveListener>();
+            var drives = new List<SingleAxisTargetModel>();
+            try
+            {
+                foreach (string name in names)
+                {
+                    listeners.Add(new DriveListener(0, (listeners.Count + 1).ToString()));
+                    drives.Add(Connect(name, listeners[listeners.Count - 1]));
+                    drives[drives.Count - 1].CheckCommunicationVersion();
+                    workspace.AddTarget(drives[drives.Count - 1], false);
+                }
+                test(activity.CurrentToolset, drives.ToArray());
+            }
+            finally
+            {
+                drives.ForEach(d => d.Disconnect());
+                listeners.ForEach(l => l.Dispose());
+                workspace.RemoveAllTargets();
+            }
+        }
     }
 }
