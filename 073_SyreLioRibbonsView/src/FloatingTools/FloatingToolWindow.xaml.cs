@@ -149,6 +149,7 @@ namespace SyreLio.Ribbons.View.FloatingTools
             }
 
             vm.ToolModel.Visible = false;
+            vm.ToolModel.Deactivate();
 
             if (_toolView != null)
             {

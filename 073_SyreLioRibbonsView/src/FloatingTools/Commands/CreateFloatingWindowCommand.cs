@@ -5,6 +5,7 @@ using System.Windows.Input;
 using SyreLio.Controller.Action;
 using SyreLio.Core.Model;
 using SyreLio.ErrorProcessing;
+using SyreLio.Main.Model;
 using SyreLio.Ribbons.ViewModel.FloatingTools;
 using SyreLio.Settings.Model;
 using SyreLio.Tools.Model;
@@ -128,8 +129,10 @@ namespace SyreLio.Ribbons.View.FloatingTools.Commands
 
             floatingWindow.Show();
 
-            // Marked visible only after the window is shown.
+            // Marked visible only after the window is shown, then activated as a docked tool is,
+            // with the current toolset's selection.
             toolModel.Visible = true;
+            MainModel.Instance.CurrentActivity.CurrentToolset.ActivateTool(toolModel);
         }
 
         private Window GetParentWindow(IToolView selectedTool)
