@@ -343,6 +343,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
         {
             switch (type)
             {
+                case TypeOfChanges.change:
                 case TypeOfChanges.Added:
                     {
                         // The relationship is stored on the device node before the project child

@@ -89,13 +89,17 @@ namespace SyreLio.Tests.DriveProgramming
                 Assert.Contains("DriveUP_AttachProject", rightClick(projectNode));
                 Assert.True(item(projectNode, "DriveUP_AttachProject").Enabled);
                 Assert.True(item(projectNode, "DriveUP_ChangeEntryPoint").Enabled);
-                // Linked as the attach item links it once its list closes on the drive.
+                Assert.Contains("DriveUP_LinkProject", rightClick(driveNode));
+                Assert.True(item(driveNode, "DriveUP_LinkProject").Enabled);
+                // Linked as the link item links it to the right-clicked drive once its list closes on the project.
                 tool.UserProgramModel.LinkProjectToTarget(drive.Name, project.GetLink());
+                Assert.Equal("Axis", driveNode.Children.Single().Text);
 
                 Assert.Contains("DriveUP_DetachProject", rightClick(driveNode));
                 Assert.True(item(driveNode, "DriveUP_DetachProject").Enabled);
                 item(driveNode, "DriveUP_DetachProject").MenuItemCommand.Execute(null);
                 Assert.Null(tool.UserProgramModel.GetModelByTargetName(drive.Name).Project);
+                Assert.Empty(driveNode.Children);
                 item(driveNode, "DriveUP_DisConnectDrive").MenuItemCommand.Execute(null);
                 Assert.False(drive.Connected);
             }
