@@ -483,6 +483,7 @@ namespace SyreLio.Target.Model
                 // qualifies if its DeviceType is CAN or TCPCAN.
                 if (target.CommunicationInfo.Type == SenderTypes.CAN ||
                     target.CommunicationInfo.Type == SenderTypes.GMASTCPCAN ||
+                    target.CommunicationInfo.Type == SenderTypes.GMASTCPCAN_NG ||
                     (checkTargetDeviceTypeWhenOffline &&
                      target.CommunicationInfo.Type == SenderTypes.Offline &&
                      (target.DeviceType == DeviceTypeEnum.GMASTCPCAN ||

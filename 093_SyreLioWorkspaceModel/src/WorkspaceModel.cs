@@ -256,7 +256,7 @@ namespace SyreLio.Workspace.Model
 
         /// <summary>
         /// Adds the target unless one with its dictionary name is there (then -1). With an IP
-        /// address, a target without IP settings is reached through that gateway (iPHost, the
+        /// address, a target with no communication is reached through that gateway (iPHost, the
         /// local side, defaults to iP). Returns the target's index.
         /// </summary>
         public int AddTargetInList(TargetModel value, bool saveResID, bool setChangedProperty = true, IPAddress iP = null, IPAddress iPHost = null, ushort ipPort = 0)
@@ -266,7 +266,7 @@ namespace SyreLio.Workspace.Model
                 return -1;
             }
 
-            if (iP != null && (value.CommunicationInfo == null || value.CommunicationInfo.IpInfo == null))
+            if (iP != null && (value.CommunicationInfo == null || value.CommunicationInfo.Type == SenderTypes.Offline))
             {
                 value.CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo(iP, iPHost ?? iP, ipPort);
             }

@@ -99,6 +99,8 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public readonly Dictionary<long, byte[]> PIVariables = new Dictionary<long, byte[]>();
         /// <summary>CANopen object dictionaries of the nodes, by node, index and sub-index.</summary>
         public readonly Dictionary<long, long> ObjectDictionary = new Dictionary<long, long>();
+        /// <summary>The drives on the controller's CAN bus that raw CAN frames reached, by node.</summary>
+        public readonly Dictionary<ushort, CanDrive> CanDrives = new Dictionary<ushort, CanDrive>();
         public readonly List<string> RunningPrograms = new List<string>();
         public readonly HashSet<string> ExecutableFiles = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         /// <summary>Set on the memory of a profiler simulator: motion is recorded, not made at once.</summary>

@@ -551,33 +551,19 @@ namespace DraleLix.GMAS.MMCLibDotNET
         }
 
         /// <summary>
-        /// A raw CAN exchange with the node: SDO requests are served from the node's object
-        /// dictionary kept by the stand-in, anything else is acknowledged without data.
+        /// A raw CAN exchange with the node: the controller passes the frame to the drive on its
+        /// CAN bus (CanDrive.cs) and hands back the frame the drive answers.
         /// </summary>
         public void SendAndReceiveCANRawData(int cob, byte length, byte[] data, out InternalArgs.SendReceiveCANRawData reply)
         {
-            reply = new InternalArgs.SendReceiveCANRawData { Data = new byte[8], DataLength = 0 };
-            if ((cob & 0x780) == 0x600 && data != null && data.Length >= 4)
+            lock (Memory.Sync)
             {
-                ushort index = (ushort)(data[1] | (data[2] << 8));
-                byte subIndex = data[3];
-                int command = data[0] & 0xE0;
-                reply.Data[1] = data[1];
-                reply.Data[2] = data[2];
-                reply.Data[3] = subIndex;
-                reply.DataLength = 8;
-                if (command == 0x40)
-                {
-                    uint value;
-                    UploadSDO(index, subIndex, out value, 0);
-                    reply.Data[0] = 0x43;
-                    BitConverter.GetBytes(value).CopyTo(reply.Data, 4);
-                }
-                else if (command == 0x20 && data.Length >= 8)
-                {
-                    DownloadSDO(index, subIndex, BitConverter.ToUInt32(data, 4), 0);
-                    reply.Data[0] = 0x60;
-                }
+                CanDrive drive;
+                if (!Memory.CanDrives.TryGetValue(AxisReference, out drive))
+                    Memory.CanDrives.Add(AxisReference, drive = new CanDrive(Memory, AxisReference));
+                byte replyLength;
+                reply = new InternalArgs.SendReceiveCANRawData { Data = drive.Exchange(this, cob, length, data, out replyLength) };
+                reply.DataLength = replyLength;
             }
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using System.Windows.Input;
+using SyreLio.Core.Base;
 using SyreLio.Controller.Action;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
@@ -101,6 +103,7 @@ namespace SyreLio.Workspace.Action.TargetCreation
                     maestroTrg.CommunicationInfo.IpInfo.Address != null &&
                     maestroTrg.CommunicationInfo.IpInfo.HostAddress != null)
                 {
+                    ((ICommand)ClassFactory.Instance.GetObject("CreateMaestroCanGatewayCommInfoFromParentCommand")).Execute(newTarget);
                     ((WorkspaceModel)workspaceModel).AddTargetInList(newTarget, true, false, maestroTrg.CommunicationInfo.IpInfo.Address, maestroTrg.CommunicationInfo.IpInfo.HostAddress, 0);
                 }
                 else

@@ -35,11 +35,17 @@ namespace SyreLio.Tests.Tools
         /// <summary>Connects a drive target of the program (a workspace's) to the stand-in.</summary>
         public static SingleAxisTargetModel Connect(SingleAxisTargetModel drive, DriveListener listener)
         {
+            drive.CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo("127.0.0.1", "127.0.0.1", listener.Port.ToString());
+            return Connect(drive);
+        }
+
+        /// <summary>Connects a drive target on the communication it has (a gateway's, through a controller of the stand-in).</summary>
+        public static SingleAxisTargetModel Connect(SingleAxisTargetModel drive)
+        {
             if (EASApplicationContext.Instance.ExtraParamsModel == null)
                 EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
             if (EASApplicationContext.Instance.ExtraGoldTextualParamsModel == null)
                 EASApplicationContext.Instance.ExtraGoldTextualParamsModel = new ExtraGoldTextualParamsModel { ExtraGoldTextualParams = new Dictionary<string, string>() };
-            drive.CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo("127.0.0.1", "127.0.0.1", listener.Port.ToString());
             Assert.True(drive.Connect());
             ProductInfoLoadErrors loaded;
             drive.ProductInfo = ((ISingleAxisCommunication)drive.Communication).GetProductInfo(out loaded);

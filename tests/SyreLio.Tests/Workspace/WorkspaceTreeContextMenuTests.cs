@@ -47,15 +47,7 @@ namespace SyreLio.Tests.Workspace
                 var drive = workspace.Targets.OfType<GMASNetworkTargetModel>().Single();
                 StandInController.Reach(controller);
 
-                // The start's settings step gives the activity its current toolset before it can be selected.
-                var activity = ActivityModelRepository.Instance[typeof(SystemConfigActivityModel)];
-                if (activity.CurrentToolset == null)
-                    activity.CurrentToolset = activity.GetToolsets()[0];
-                ActionsRepository.Instance.GetIAction(typeof(SystemConfigurationActivitySelectionAction)).Execute();
-                IToolsetModel toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "SystemConfiguration");
-                ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
-                Assert.Same(toolset, MainModel.Instance.CurrentActivity.CurrentToolset);
-                var tree = (WorkspaceTreeModel)toolset.TreeModels[0];
+                var tree = Tree();
                 WorkspaceTreeNodeModel controllerNode = tree.GetTreeNode(controller), driveNode = tree.GetTreeNode(drive);
                 Func<WorkspaceTreeNodeModel, string[]> rightClick = node =>
                 {
@@ -102,6 +94,20 @@ namespace SyreLio.Tests.Workspace
             {
                 StandInController.Clear(folder);
             }
+        }
+
+        /// <summary>The workspace tree of the system configuration toolset, made current as the activity's button and the toolset's choice do.</summary>
+        internal static WorkspaceTreeModel Tree()
+        {
+            // The start's settings step gives the activity its current toolset before it can be selected.
+            var activity = ActivityModelRepository.Instance[typeof(SystemConfigActivityModel)];
+            if (activity.CurrentToolset == null)
+                activity.CurrentToolset = activity.GetToolsets()[0];
+            ActionsRepository.Instance.GetIAction(typeof(SystemConfigurationActivitySelectionAction)).Execute();
+            IToolsetModel toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "SystemConfiguration");
+            ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
+            Assert.Same(toolset, MainModel.Instance.CurrentActivity.CurrentToolset);
+            return (WorkspaceTreeModel)toolset.TreeModels[0];
         }
     }
 }
