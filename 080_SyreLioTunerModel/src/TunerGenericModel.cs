@@ -282,7 +282,7 @@ namespace SyreLio.Tuner.Model
 
 		#region UserUnitsSection
 
-		SyreLio.Target.Model.UserUnits.DriveDisplayUnitsModel _displayUnitsModel;
+		SyreLio.Target.Model.UserUnits.DriveDisplayUnitsModel _displayUnitsModel = new SyreLio.Target.Model.UserUnits.DriveDisplayUnitsModel();
 
 		public SyreLio.Target.Model.UserUnits.DriveDisplayUnitsModel DisplayUnitsModel
 		{

@@ -27,20 +27,20 @@ namespace DriveStandIn
         /// <summary>The commands the program sends to a drive.</summary>
         private static readonly HashSet<string> Known = new HashSet<string>((
             "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP ID IL JV KG KI " +
-            "KL KP KR KV LD LP LS MF MO MR MS NF NT OC OL OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
-            "SE SF SN SP SR ST SV TC TS TW UI UL UM VP VR VX WS XA XP XQ ZI ZX").Split(' '));
+            "KL KP KR KV LD LP LS MC MF MO MR MS NF NT OC OL OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
+            "SE SF SN SP SR ST SV TC TS TT TW UI UL UM VH VL VP VR VX WS XA XM XP XQ ZF ZI ZX").Split(' '));
 
         /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
         private static readonly string[] CompareTables = { null, "ZX", "NT", "ET", "UI", "BH" };
 
         /// <summary>
         /// Values a drive holds before anything is written: a Gold product word, a current version
-        /// (the newest the program compares with), 50 us sample time.
+        /// (the newest the program compares with), 50 us sample time, a maximum current of 20 A.
         /// </summary>
         private static readonly Dictionary<string, string> Defaults = new Dictionary<string, string>
         {
             { "WS[30]", "268698624" }, { "AA[1]", "A" }, { "VR", "Gold 1.1.12.0" }, { "TS", "50" }, { "UM", "5" },
-            { "SP", "10000" }, { "RG", "1" }, { "RL", "1000" },
+            { "SP", "10000" }, { "RG", "1" }, { "RL", "1000" }, { "MC", "20" },
         };
 
         private const ushort ProgramDownload = 6;

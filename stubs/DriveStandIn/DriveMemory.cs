@@ -41,6 +41,12 @@ namespace DriveStandIn
             new[] { "int32", "MR", "Repetitive motion", "5" },
             new[] { "float", "SC", "Commutation search", "14" },
             new[] { "int32", "IL", "Input logic", "7" },
+            new[] { "float", "ZF", "Motor data and user floats", "18" },
+            new[] { "int32", "TT", "Motor and brake settings", "7" },
+            new[] { "int32", "VL", "Low limits", "4" },
+            new[] { "int32", "VH", "High limits", "4" },
+            new[] { "int32", "XM", "Modulo range", "3" },
+            new[] { "float", "MC", "Maximum current" },
         };
 
         /// <summary>The signals the recorder samples (see Sample), by number.</summary>

@@ -411,7 +411,7 @@ namespace SyreLio.Tuner.Model.Velocity_Position
             }
 
             // An empty plant list or a rejected controller stops before A25_M1 runs.
-            if (velocityPlants.Count == 0 || !this.VerifyVelocityControllerData(controller))
+            if (axisNum == 0 || !this.VerifyVelocityControllerData(controller))
             {
                 return false;
             }

@@ -8,12 +8,14 @@ using SyreLio.Communication.Base;
 using SyreLio.Communication.Drive;
 using SyreLio.Controller.Action;
 using SyreLio.Controls.Model;
+using SyreLio.Core.Base;
 using SyreLio.Core.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.Model;
+using SyreLio.Tuner.ViewModel;
 using SyreLio.Workspace.Action;
 using Xunit;
 
@@ -82,6 +84,19 @@ namespace SyreLio.Tests.Tools
         {
             var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
             tool.SelectedTarget = drive;
+            return tool;
+        }
+
+        /// <summary>
+        /// The tuning tool with its pages, as its tool view hands it to its view model
+        /// (TunerToolView.ToolModel: InitPages, then the tool and its tree).
+        /// </summary>
+        public static TunerToolModel WithPages(TunerToolModel tool)
+        {
+            var viewModel = (TunerToolVM)ClassFactory.Instance.GetObject("ExpertTunningToolViewModel");
+            viewModel.InitPages(tool);
+            viewModel.ToolModel = tool;
+            viewModel.InitializeTree();
             return tool;
         }
     }

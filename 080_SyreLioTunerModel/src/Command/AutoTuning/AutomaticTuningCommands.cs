@@ -93,9 +93,13 @@ namespace SyreLio.Tuner.Command.AutoTuning
                 case AutoTuningStageEnum.Commutation:
                     bool phased = false;
                     EventHandler done = (s, e) => phased = true;
+                    CommutationPageModel commutation = new CommutationPageModel { GenericModel = generic, ToolModel = toolModel };
+                    // Auto phasing moves the held motor, as the page's hold button leaves it.
+                    new HoldCommand().Execute(commutation);
                     generic.CommutationData.AutoPhasingDoneEvent += done;
-                    new AutoPhasingCommand().Execute(new CommutationPageModel { GenericModel = generic, ToolModel = toolModel });
+                    new AutoPhasingCommand().Execute(commutation);
                     generic.CommutationData.AutoPhasingDoneEvent -= done;
+                    new ReleaseCommand().Execute(commutation);
                     return phased;
 
                 case AutoTuningStageEnum.VPIdentification:
