@@ -1,6 +1,10 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using SyreLio.Core.Model;
 using SyreLio.ExperimentBaseTool.Model;
+using SyreLio.MoveAndSettle.Model;
 using SyreLio.MoveAndSettle.ViewModel;
 using SyreLio.Tools.Model;
 
@@ -8,7 +12,8 @@ namespace SyreLio.View.Tools.MoveAndSettle
 {
     /// <summary>
     /// Interaction logic for MoveAndSettleToolView.xaml: the move-and-settle tool's view. The tool
-    /// model is its own view model and the view's DataContext.
+    /// model is its own view model and the view's DataContext. When the tool raises
+    /// IsEditTestsOpening, the view opens the tests editor on the tool's tests.
     /// </summary>
     public partial class MoveAndSettleToolView : UserControl, IToolView, IHelpService
     {
@@ -27,9 +32,35 @@ namespace SyreLio.View.Tools.MoveAndSettle
             get { return _toolModel; }
             set
             {
+                if (_toolModel != null)
+                {
+                    _toolModel.PropertyChanged -= ToolModel_PropertyChanged;
+                }
                 _toolModel = value as MoveAndSettleToolViewModel;
+                if (_toolModel != null)
+                {
+                    _toolModel.PropertyChanged += ToolModel_PropertyChanged;
+                }
                 DataContext = _toolModel;
             }
+        }
+
+        /// <summary>
+        /// Opens the tests editor, modal, on the tool's tests, the test of the first selected step
+        /// (the first test when none) and the experiment's settings.
+        /// </summary>
+        private void ToolModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "IsEditTestsOpening" || !_toolModel.IsEditTestsOpening)
+            {
+                return;
+            }
+
+            var settings = (MoveAndSettleExperimentSettingsModel)_toolModel.Model.ExperimentSettings;
+            var step = _toolModel.SelectedExpStepRows.OfType<MoveAndSettleExpStepModel>().FirstOrDefault();
+            var dialog = new EditTestsDialog(new EditTestsViewModel(settings.TestModelsList, step == null ? null : step.SingleTestModel, settings));
+            dialog.Owner = Window.GetWindow(this);
+            dialog.ShowDialog();
         }
 
         /// <summary>

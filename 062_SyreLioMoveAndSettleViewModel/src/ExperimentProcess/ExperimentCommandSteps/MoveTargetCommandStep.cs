@@ -303,7 +303,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
                     this.ExperimentExecutor.ProcessProgressManager.UpdateActivityStart(groupTarget, ExperimentActivityType.TargetMotion, this.CurrentRepetition, isBackDirection);
 
                 var moveCommandStep =
-                    new SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentCommandSteps.MoveGroupCommandStep(relPositions,groupTarget, axisMotionParams)
+                    new SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentCommandSteps.MoveGroupCommandStep(relPositions,groupTarget, axisMotionParams, true)
                     {
                         ReferWarningAsError = true
                     };
@@ -371,7 +371,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
                     this.ExperimentExecutor.ProcessProgressManager.UpdateActivityStart(axis, ExperimentActivityType.TargetMotion, this.CurrentRepetition, isBackDirection);
 
                 var moveCommandStep =
-                    new MoveAxisCommandStep(relPosition, axis, axisMotionParams)
+                    new MoveAxisCommandStep(relPosition, axis, axisMotionParams, true)
                     {
                         ReferWarningAsError = true
                     };
