@@ -9,8 +9,8 @@ namespace SyreLio.View.Tools.EventLogger
 {
     /// <summary>
     /// Interaction logic for MaestroEventLoggerToolView.xaml: the controller event logger's tool
-    /// view. Its DataContext is the tool model; the ribbon's event filters command asks the model,
-    /// and the model asks this view, to open the event filters dialog.
+    /// view. Its DataContext is the tool model; the ribbon's event filters and colours commands ask
+    /// the model, and the model asks this view, to open the event filters or colours dialog.
     /// </summary>
     public partial class MaestroEventLoggerToolView : UserControl, IToolView, IHelpService
     {
@@ -32,6 +32,7 @@ namespace SyreLio.View.Tools.EventLogger
                 if (_toolModel != null)
                 {
                     _toolModel.ConfigureEventFiltersDialogEvent -= ToolModel_ConfigureEventFiltersDialogEvent;
+                    _toolModel.ConfigureColorsDialogEvent -= ToolModel_ConfigureColorsDialogEvent;
                 }
 
                 _toolModel = value as MaestroEventLoggerToolModel;
@@ -40,6 +41,7 @@ namespace SyreLio.View.Tools.EventLogger
                 if (_toolModel != null)
                 {
                     _toolModel.ConfigureEventFiltersDialogEvent += ToolModel_ConfigureEventFiltersDialogEvent;
+                    _toolModel.ConfigureColorsDialogEvent += ToolModel_ConfigureColorsDialogEvent;
                 }
             }
         }
@@ -50,6 +52,15 @@ namespace SyreLio.View.Tools.EventLogger
         private void ToolModel_ConfigureEventFiltersDialogEvent(object sender, EventArgs e)
         {
             var dialog = new EventFiltersDialog { DataContext = new FilterDialogViewMode(), Owner = Window.GetWindow(this) };
+            dialog.ShowDialog();
+        }
+
+        /// <summary>
+        /// The dialog edits a copy of the receiver's colours; its OK button saves them.
+        /// </summary>
+        private void ToolModel_ConfigureColorsDialogEvent(object sender, EventArgs e)
+        {
+            var dialog = new EventColorsDialog { DataContext = new ColorDialogViewModel(), Owner = Window.GetWindow(this) };
             dialog.ShowDialog();
         }
 

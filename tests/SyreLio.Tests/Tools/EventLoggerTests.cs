@@ -117,5 +117,42 @@ namespace SyreLio.Tests.Tools
                 StandInController.Clear(folder);
             }
         }
+
+        /// <summary>
+        /// The tab's colours button asks the tool's view to open the colours dialog, a WPF window:
+        /// the test makes the dialog's model as the view does.
+        /// </summary>
+        [Fact]
+        public void ACategorysColourChangedInTheColoursDialogIsTheLoggersAndIsKept()
+        {
+            Definitions.Load();
+            string saved = Path.Combine(Path.GetDirectoryName(ProgramDataFolder.Personalities), "EventLogger.xml");
+            File.Delete(saved);
+            var tool = (MaestroEventLoggerToolModel)ToolModelFactory.Instance.GetToolModel("MaestroEventLoggerToolModel");
+            var ribbon = (MaestroEventLoggerRibbonVM)RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).Single();
+            ((IToolRibbonTab)ribbon).ToolModel = tool;
+            ColorDialogViewModel dialog = null;
+            tool.ConfigureColorsDialogEvent += (sender, e) => dialog = new ColorDialogViewModel();
+            var colours = MaestroEventLoggerToolModel.EventReceiver.ColorsModel;
+            try
+            {
+                ribbon.ConfigureColorsCommand.Execute(null);
+
+                // The log is coloured by category; the dialog edits a copy until it is saved.
+                Assert.True(dialog.SetCategoryColor);
+                dialog.ColorTree.Children.Single().Single(c => c.Name == "Motion").Value = "#FF102030";
+                Assert.Equal("#FF8593CA", colours.GetColor(null, "Motion"));
+                dialog.SaveCommand.Execute(null);
+
+                Assert.Equal("#FF102030", MaestroEventLoggerToolModel.EventReceiver.ColorsModel.GetColor(null, "Motion"));
+                Assert.Equal("#FF102030", new MaestroEventReceiver().ColorsModel.GetColor(null, "Motion"));
+            }
+            finally
+            {
+                MaestroEventLoggerToolModel.EventReceiver.ColorsModel = colours;
+                tool.Deactivate();
+                File.Delete(saved);
+            }
+        }
     }
 }
