@@ -5,7 +5,7 @@
 // when refused ("EC" then reads that code). Only the commands the program's callers send are
 // known. What the jobs read back is computed from what the drive was told: the position moves
 // towards its target at SP counts/s after "BG" (no ramps), the status register follows "MO", the
-// recorder samples the signals it is told to (the motor's current and feedback in DriveMotor.cs), a program downloaded after "DL" can be run ("XQ"), halted
+// recorder samples the signals it is told to (the motor's current and feedback in DriveMotor.cs) from the trigger it is given, a program downloaded after "DL" can be run ("XQ"), halted
 // and killed, and the output-compare tables GV and GW are the arrays their table select names
 // (NT, the cogging table, among them). The auxiliary position PY reads as the position: the
 // stand-in's load follows its motor. The error codes are the stand-in's own.
@@ -54,7 +54,7 @@ namespace DriveStandIn
         private bool _motorOn;
         private int _lastError;
         private string _motionMode = "PA";
-        private double _recordStart = -1, _recordStep;
+        private double _recordStart = -1, _recordStep, _armedAt = -1;
         private int _recordLength, _recordValue;
         private byte[] _program;
         private int _programStatus;
@@ -126,6 +126,7 @@ namespace DriveStandIn
             string rest = command.Substring(2);
             if (!Known.Contains(name) && !MotorCommands.Contains(name))
                 throw new Refusal(UnknownCommand);
+            CheckTrigger(_clock.Elapsed.TotalSeconds);
             if (name == "XQ")
                 return Run();
 
@@ -246,6 +247,7 @@ namespace DriveStandIn
                     _recordStart = _recordValue > 0 ? now : -1;
                     _recordLength = (int)Value("RL");
                     _recordStep = Value("TS") * Math.Max(1, Value("RG")) / 1e6;
+                    Arm(now);
                     break;
                 case "BH":
                     return RecordedSamples((int)Number(value));
@@ -331,7 +333,7 @@ namespace DriveStandIn
             Move(now, target > position ? speed : target < position ? -speed : 0, target);
         }
 
-        /// <summary>Bit 4 motor on, bit 14 moving, bits 16-17 recorder (both: recording, 17 alone: done).</summary>
+        /// <summary>Bit 4 motor on, bit 14 moving, bits 16-17 recorder (both: recording, 17 alone: done, 16 alone: waiting for its trigger).</summary>
         private int StatusRegister(double now)
         {
             int status = 0;
@@ -341,6 +343,8 @@ namespace DriveStandIn
                 status |= 1 << 14;
             if (_recordStart >= 0)
                 status |= Recording(now) ? 3 << 16 : 2 << 16;
+            else if (_armedAt >= 0)
+                status |= 1 << 16;
             return status;
         }
 
@@ -374,6 +378,50 @@ namespace DriveStandIn
             for (int k = first; k <= last; k++)
                 text.Append(SampleText(signal, Sample(signal, _recordStart + k * _recordStep)));
             return text.ToString();
+        }
+
+        /// <summary>
+        /// "RR=3" with a slope in RP[3] (2 rising to a level, 3 falling to it, 4 leaving the window
+        /// between two) waits for the trigger on the signal RV[16] names: its levels are FT[1] and
+        /// FT[2] for a floating-point signal, RP[4] and RP[5] for another. Any other start records
+        /// at once.
+        /// </summary>
+        private void Arm(double now)
+        {
+            int slope = (int)Value("RP[3]");
+            _armedAt = _recordValue == 3 && slope >= 2 && slope <= 4 && _recordStep > 0 ? now : -1;
+            if (_armedAt >= 0)
+                _recordStart = -1;
+        }
+
+        /// <summary>
+        /// The armed recorder checks its trigger signal at each sample step since it was armed; the
+        /// recording starts RP[2] percent of its length before the sample that fires it.
+        /// </summary>
+        private void CheckTrigger(double now)
+        {
+            if (_armedAt < 0)
+                return;
+            int signal = (int)Value("RV[16]") & 0xFFFF, slope = (int)Value("RP[3]");
+            bool floating = SampleType(signal) == 1;
+            double level = Value(floating ? "FT[1]" : "RP[4]"), low = Value(floating ? "FT[2]" : "RP[5]");
+            for (; _armedAt + _recordStep <= now; _armedAt += _recordStep)
+            {
+                double before = TriggerSample(signal, _armedAt), after = TriggerSample(signal, _armedAt + _recordStep);
+                bool rises = before < level && after >= level, falls = before > level && after <= level;
+                if (slope == 2 ? rises : slope == 3 ? falls : (before <= level && after > level) || (before >= low && after < low))
+                {
+                    _recordStart = _armedAt + _recordStep - Math.Round(Value("RP[2]") / 100 * _recordLength) * _recordStep;
+                    _armedAt = -1;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>A sample as the recorder takes it: a signal that is not floating-point is a whole number.</summary>
+        private double TriggerSample(int signal, double t)
+        {
+            return SampleType(signal) == 1 ? Sample(signal, t) : Math.Round(Sample(signal, t));
         }
 
         /// <summary>

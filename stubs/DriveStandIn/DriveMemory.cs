@@ -4,8 +4,9 @@
 // binary section, counted from the first text; erased, 0xFF, where a section is absent), from
 // 0x010100 the personality's texts, each ending in a zero byte: version.h (the parameters the drive
 // keeps), Vectors.ini (the signals its recorder samples) and its error texts (the eighth text,
-// which the personality file names Text_10); the first binary section follows them. At 0x090000
-// the flash copy of the parameters, as "SV" last saved them: a 6-byte header (length in 16-bit
+// which the personality file names Text_10); the first binary section follows them. Each signal
+// of Vectors.ini is a user's (not a developer's) signal, listed under a group. At 0x090000 the
+// flash copy of the parameters, as "SV" last saved them: a 6-byte header (length in 16-bit
 // words, 0x55AA, checksum) and, for each parameter of version.h in its order, a field of its type
 // left empty and one holding its value, or, for an array, a field for each of its elements (0 to
 // its size less one). Anything else reads as erased flash.
@@ -49,6 +50,12 @@ namespace DriveStandIn
             { 1, "Position" }, { 4, "Velocity" }, { CurrentCommandSignal, "Current command" }, { ActiveCurrentSignal, "Active current" },
             { FieldAngleSignal, "Field angle" }, { HallsSignal, "Digital halls" }, { SinSignal, "Encoder sine" }, { CosSignal, "Encoder cosine" },
         };
+
+        /// <summary>The group a recorder signal is listed under (Vectors.ini: index, type, size, name, user, group).</summary>
+        private static string SignalGroup(int signal)
+        {
+            return signal <= 4 ? "Motion" : SampleType(signal) == 1 ? "Current" : "Feedback";
+        }
 
         private static readonly Dictionary<int, string> ErrorTexts = new Dictionary<int, string>
         {
@@ -97,7 +104,7 @@ namespace DriveStandIn
             var texts = new Dictionary<int, string>
             {
                 { 1, versionH.ToString() },
-                { 6, string.Join("\n", RecorderSignals.Select(s => "{" + s.Key + "," + SampleType(s.Key) + ",4," + s.Value + "}")) },
+                { 6, string.Join("\n", RecorderSignals.Select(s => "{" + s.Key + "," + SampleType(s.Key) + ",4," + s.Value + ",User," + SignalGroup(s.Key) + "}")) },
                 { 8, string.Join("\n", ErrorTexts.Select(e => e.Key + ", " + e.Value)) },
             };
 

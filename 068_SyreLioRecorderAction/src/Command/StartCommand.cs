@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using SyreLio.Controller.Action;
 using SyreLio.Core.UI.WPF;
+using SyreLio.Recorder.Action.RecorderToolAction;
 using SyreLio.Recorder.Action.RecordingAction;
 using SyreLio.Recorder.Model;
 using SyreLio.Target.Model;
@@ -66,13 +67,16 @@ namespace SyreLio.Recorder.Command
         #endregion
 
         /// <summary>
-        /// Runs the start recording action on the tool's recorder.
+        /// Builds the recording's signals from the setup, as the move-and-settle experiment's start
+        /// step does, then runs the start recording action on the tool's recorder.
         /// </summary>
         protected virtual void StartRecording(RecorderToolModel recorderToolModel)
         {
+            IActionBaseExt<RecorderToolModel> setupSignals = ActionsRepository.Instance.GetIAction(typeof(SetupRecordingSignalsAction)) as IActionBaseExt<RecorderToolModel>;
             IActionBaseExt<IRecorderBL> action = ActionsRepository.Instance.GetIAction(typeof(StartRecordingAction)) as IActionBaseExt<IRecorderBL>;
             if (action != null)
             {
+                setupSignals.Execute(recorderToolModel);
                 action.Execute(recorderToolModel.RecorderBL);
             }
         }

@@ -32,16 +32,21 @@ namespace DraleLix.Common.EASComponents.Recording
         TargetMemory = 12,
     }
 
-    /// <summary>Trigger edge; values match the recorder setup's own slope enum (Positive = 2).</summary>
+    /// <summary>
+    /// Trigger edge; values match the recorder setup's own slope enum (Positive = 2). The trigger
+    /// dialog's names are the same slopes: HIGH a level the signal rises to (saved as High, which
+    /// the drive's recorder sends for Positive), LOW one it falls to (Low, for Negative), UNION
+    /// both levels (for Window).
+    /// </summary>
     public enum TriggerSlope
     {
         NONE = 0,
-        HIGH = 1,
         Positive = 2,
+        HIGH = Positive,
         Negative = 3,
+        LOW = Negative,
         Window = 4,
-        LOW = 5,
-        UNION = 6,
+        UNION = Window,
     }
 
     /// <summary>Steps a recording goes through, reported to the recorder views.</summary>

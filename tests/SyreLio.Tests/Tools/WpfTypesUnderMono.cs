@@ -17,7 +17,8 @@ namespace SyreLio.Tests.Tools
     /// System.Windows.Window and WindowState, property items (017) Data.IValueConverter, the table
     /// editor view models (088) the assembly attribute ThemeInfo, and EtherCAT slave slots (035)
     /// PresentationCore's DragDropEffects, the motion commands (078) Input.Keyboard.Modifiers (no
-    /// key held), and the recorder model (069) Media.SolidColorBrush of Colors.White and
+    /// key held), the recording tab (074) Controls.SelectionChangedEventArgs, and the recorder
+    /// model (069) Media.SolidColorBrush of Colors.White and
     /// Input.CommandManager.InvalidateRequerySuggested, so those in in-memory assemblies let them
     /// load. They are registered when the test assembly loads, before any test method names a
     /// model type.
@@ -65,6 +66,8 @@ namespace SyreLio.Tests.Tools
             themeInfo.CreateType();
             // The status viewer's tool model (059) keeps its grid's columns as DataGridColumns.
             module.DefineType("System.Windows.Controls.DataGridColumn", TypeAttributes.Public | TypeAttributes.Abstract).CreateType();
+            // The recording tab (074) keeps a command of the resolution list's selection changes.
+            module.DefineType("System.Windows.Controls.SelectionChangedEventArgs", TypeAttributes.Public, typeof(EventArgs)).CreateType();
             // The IEC 61131 commands (051) keep a multi-value converter for their parameters.
             var multiConverter = module.DefineType("System.Windows.Data.IMultiValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
             multiConverter.DefineMethod("Convert", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.HideBySig | MethodAttributes.NewSlot,
@@ -168,14 +171,16 @@ namespace SyreLio.Tests.Tools
 namespace SyreLio.Tests.Tools
 {
     /// <summary>
-    /// The default view that the in-memory CollectionViewSource hands out: the collection's items,
-    /// in the order of its sort descriptions (property paths), and no current item, filter or groups.
+    /// The default view that the in-memory CollectionViewSource hands out: the collection's items
+    /// that its filter passes (the recorder's trigger dialog, 071, filters its signals), in the
+    /// order of its sort descriptions (property paths), and no current item or groups.
     /// </summary>
     public class CollectionView : System.ComponentModel.ICollectionView
     {
         static readonly ConditionalWeakTable<object, CollectionView> Views = new ConditionalWeakTable<object, CollectionView>();
         readonly IEnumerable _source;
         readonly SortDescriptionCollection _sorts = new SortDescriptionCollection();
+        Predicate<object> _filter;
 
         CollectionView(IEnumerable source) { _source = source; }
 
@@ -186,7 +191,7 @@ namespace SyreLio.Tests.Tools
 
         public IEnumerator GetEnumerator()
         {
-            IEnumerable<object> items = _source.Cast<object>();
+            IEnumerable<object> items = _source.Cast<object>().Where(item => _filter == null || _filter(item));
             foreach (var sort in _sorts)
             {
                 var path = sort.PropertyName;
@@ -201,17 +206,17 @@ namespace SyreLio.Tests.Tools
 
         public SortDescriptionCollection SortDescriptions { get { return _sorts; } }
         public IEnumerable SourceCollection { get { return _source; } }
-        public bool IsEmpty { get { return !_source.Cast<object>().Any(); } }
+        public bool IsEmpty { get { return !this.Cast<object>().Any(); } }
         public bool Contains(object item) { return _source.Cast<object>().Contains(item); }
         public void Refresh() { }
         public IDisposable DeferRefresh() { return new System.IO.MemoryStream(); }
-        public bool CanFilter { get { return false; } }
+        public bool CanFilter { get { return true; } }
         public bool CanGroup { get { return false; } }
         public bool CanSort { get { return true; } }
         public CultureInfo Culture { get; set; }
         public object CurrentItem { get { return null; } }
         public int CurrentPosition { get { return -1; } }
-        public Predicate<object> Filter { get { return null; } set { throw new NotSupportedException(); } }
+        public Predicate<object> Filter { get { return _filter; } set { _filter = value; } }
         public ObservableCollection<GroupDescription> GroupDescriptions { get { return null; } }
         public ReadOnlyObservableCollection<object> Groups { get { return null; } }
         public bool IsCurrentAfterLast { get { return false; } }

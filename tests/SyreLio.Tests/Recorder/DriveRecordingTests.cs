@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Input;
+using DraleLix.Common.EASComponents.Recording;
+using DriveStandIn;
+using SyreLio.Controller.Action;
+using SyreLio.Recorder.Action.RecorderToolAction;
+using SyreLio.Recorder.Action.RecordingAction;
+using SyreLio.Recorder.Model;
+using SyreLio.Recorder.Model.Setup;
+using SyreLio.Recorder.ViewModel;
+using SyreLio.Ribbons.Core.ViewModel;
+using SyreLio.Ribbons.ViewModel.RibbonTabs;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
+using SyreLio.Tools.Model;
+using Xunit;
+
+namespace SyreLio.Tests.Recorder
+{
+    /// <summary>
+    /// The recorder on a drive of the stand-in, from its recording tab: its trigger, edited in the
+    /// trigger dialog's model, and its resolution. The tab's trigger button opens the dialog, a
+    /// WPF window: the tests make its model as the button and the dialog do.
+    /// </summary>
+    public class DriveRecordingTests
+    {
+        [Fact]
+        public void ARecordingStartsWhenThePositionRisesToTheLevelSavedInTheTriggerDialog()
+        {
+            OnTheDrive((drive, tool, tab) =>
+            {
+                // The position, rising to 500, with a quarter of the recording before it.
+                var dialog = SaveTrigger(tool, 500, "25");
+                Assert.True(dialog.IsCloseDialog);
+
+                tab.StartRecordCommand.Execute(null);
+                Assert.True(tool.IsInRecording);
+                Thread.Sleep(100);
+                Assert.True(tool.SelectedTarget.IsInRecordingMode);
+                MoveTo1000(drive);
+                Assert.True(SpinWait.SpinUntil(() => !tool.SelectedTarget.IsInRecordingMode, TimeSpan.FromSeconds(10)));
+
+                var position = tool.DispData.ChartDataList[0].SignalDisplayDataList.Single().SignalData.DataCollection.GetYList();
+                Assert.Equal(400, position.Count);
+                Assert.Equal(100, position.FindIndex(p => p >= 500));
+                Assert.True(position[0] > 0);
+            });
+        }
+
+        /// <summary>
+        /// Nothing checks a level against its signal: one past what a position can hold is saved
+        /// and sent as it is, the drive waits for it, and the tab's stop ends the recording with
+        /// nothing recorded.
+        /// </summary>
+        [Fact]
+        public void ALevelBeyondItsSignalIsKeptAndTheRecordingWaitsForItUntilStopped()
+        {
+            OnTheDrive((drive, tool, tab) =>
+            {
+                SaveTrigger(tool, 1e10, "0");
+                Assert.Equal(1e10, tool.CurrentRecordingSetup.TriggerSetup.High);
+
+                tab.StartRecordCommand.Execute(null);
+                MoveTo1000(drive);
+                Assert.True(SpinWait.SpinUntil(() => StandInDrive.ReadNumber(drive, "PX") == 1000, TimeSpan.FromSeconds(5)));
+                Thread.Sleep(100);
+                Assert.True(tool.SelectedTarget.IsInRecordingMode);
+
+                tab.StopRecordCommand.Execute(null);
+                Assert.False(tool.SelectedTarget.IsInRecordingMode);
+                Assert.Equal(0, (int)StandInDrive.ReadNumber(drive, "SR") >> 16 & 3);
+                Assert.Empty(tool.DispData.RecordingData.SignalDataList.Single().DataCollection.GetYList());
+            });
+        }
+
+        /// <summary>
+        /// The tab's resolution list selects the setup's gap (1, 2, 4, ... samples apart); its
+        /// selection change adjusts the durations offered.
+        /// </summary>
+        [Fact]
+        public void TheResolutionChosenOnTheTabSetsTheDurationsOffered()
+        {
+            OnTheDrive((drive, tool, tab) =>
+            {
+                var setup = tool.CurrentRecordingSetup;
+                var durations = setup.AvailableDurationsList.ToList();
+                Assert.Equal(0, setup.RecorderGapIndex);
+
+                // The command is typed by WPF's selection change, which the tests don't
+                // reference: it is taken by its name, as the view's binding takes it.
+                setup.RecorderGapIndex = 2;
+                ((ICommand)tab.GetType().GetProperty("AdjustRecordTimeListCommand").GetValue(tab)).Execute(null);
+                Assert.Equal(durations.Select(d => d * 4), setup.AvailableDurationsList);
+            });
+        }
+
+        static T Action<T>(Type type) where T : class
+        {
+            return (T)ActionsRepository.Instance.GetIAction(type);
+        }
+
+        /// <summary>
+        /// A drive of the stand-in with the recorder tool on it as its view model sets it up (the
+        /// tool initialised for the drive and the drive's recorder logic) and its recording tab,
+        /// recording the position in chart 1 over 400 samples.
+        /// </summary>
+        static void OnTheDrive(Action<SingleAxisTargetModel, RecorderToolModel, RecordingRibbonViewModel> test)
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                var drive = StandInDrive.Connect("Recorded", listener);
+                try
+                {
+                    var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
+                    tool.SelectedTarget = drive;
+                    Action<IActionBaseExt<RecorderToolModel>>(typeof(InitRecorderToolAction)).Execute(tool);
+                    tool.RecorderBL = new NGRecorderBL { ToolModel = tool, DataCopyAction = Action<IActionBaseExt<RecorderToolModel>>(typeof(NewScopeAction)) };
+                    var tab = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<RecordingRibbonViewModel>().Single();
+                    ((IToolRibbonTab)tab).ToolModel = tool;
+
+                    var editor = new SignalsSetupEditorModel(tool);
+                    Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(editor);
+                    editor.SignalsSetupList[0] = new List<SignalSetupBase> { editor.SignalMetaDataList.Values.Single(s => s.Name == "Position") };
+                    Action<IActionBaseExt<SignalsSetupEditorModel>>(typeof(SaveSignalsSetupAction)).Execute(editor);
+                    tool.CurrentRecordingSetup.RecordingLength = 400;
+                    test(drive, tool, tab);
+                }
+                finally { drive.Disconnect(); }
+            }
+        }
+
+        /// <summary>
+        /// The trigger dialog's model as the tab's trigger button makes it: the position chosen in
+        /// its tree, rising to the level, the delay typed, saved.
+        /// </summary>
+        static TriggerEditViewModel SaveTrigger(RecorderToolModel tool, double level, string delay)
+        {
+            var model = new SignalsSetupEditorBaseModel(tool);
+            Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(model);
+            var dialog = new TriggerEditViewModel(model);
+            dialog.SignalMetaDataSelected = dialog.SignalMetaDataList.SelectMany(g => g.ChildrenCollectionView.Cast<object>()).OfType<SignalSetup>().Single(s => s.Name == "Position");
+            dialog.SetSlopeTypeCommand.Execute(TriggerSlope.HIGH);
+            dialog.SlopeLevel = level;
+            dialog.Delay = delay;
+            dialog.SaveTriggersCommand.Execute(null);
+            return dialog;
+        }
+
+        static void MoveTo1000(SingleAxisTargetModel drive)
+        {
+            foreach (var command in new[] { "MO=1", "PA=1000", "BG" })
+                StandInDrive.Read(drive, command);
+        }
+    }
+}
