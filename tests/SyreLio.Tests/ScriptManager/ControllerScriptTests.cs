@@ -82,8 +82,12 @@ namespace SyreLio.Tests.ScriptManager
                 lines[1].PropertyList.Single(p => p.Name == "Position").SetValue(start + 250.0);
                 lines[2].PropertyList.Single(p => p.Name == "Position").SetValue(start + 500.0);
 
+                // The running thread parks on its next pass after the stop, resetting the script;
+                // a button pressed before that would be parked with it.
+                int resets = 0;
+                tool.RuntimeModel.ResetCompletedEvent += delegate { Interlocked.Increment(ref resets); };
                 ribbon.RunScriptCommand.Execute(null);
-                Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop, TimeSpan.FromSeconds(20)));
+                Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop && resets > 0, TimeSpan.FromSeconds(20)));
                 Assert.Equal(start + 500.0, Position(comm, drive));
 
                 // Step runs the first line and pauses on the next.
@@ -91,6 +95,7 @@ namespace SyreLio.Tests.ScriptManager
                 Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Pause, TimeSpan.FromSeconds(20)));
                 Assert.Same(lines[0], tool.RuntimeModel.LastExecutedCommand);
                 Assert.Same(lines[1], tool.ScriptModel.CurrentCommand);
+                Thread.Sleep(200); // the thread's pass that parks it on the pause
 
                 // Run goes on from there; Stop, pressed as the script reaches its last move, ends it
                 // before that move.
