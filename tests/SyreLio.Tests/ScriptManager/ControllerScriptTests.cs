@@ -6,6 +6,7 @@ using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Command;
 using SyreLio.GmasScriptManager.Command;
+using SyreLio.GmasScriptManager.Command.RunCommands;
 using SyreLio.GmasScriptManager.Model;
 using SyreLio.Main.Model;
 using SyreLio.Ribbons.Core.ViewModel;
@@ -32,10 +33,10 @@ namespace SyreLio.Tests.ScriptManager
             Definitions.Load();
             string folder = StandInController.Folder("script");
             var thread = new GmasScriptRunningThread();
+            GMASNetworkTargetModel drive = null;
             try
             {
                 StandInController.Open(folder);
-                GMASNetworkTargetModel drive;
                 var controller = StandInController.Add(folder, out drive);
                 StandInController.Connect(controller);
                 Assert.True(controller.Connected);
@@ -99,9 +100,13 @@ namespace SyreLio.Tests.ScriptManager
 
                 // Run goes on from there; Stop, pressed as the script reaches its last move, ends it
                 // before that move.
+                // (The button is pressed once the run has enabled it.)
+                var stop = CommandRepository.Instance.GetCommand(typeof(StopScriptCommand));
                 tool.ScriptModel.CurrentCommandChangedEvent += (s, e) =>
                 {
-                    if (tool.ScriptModel.CurrentCommand == lines[2]) ribbon.StopScriptCommand.Execute(null);
+                    if (tool.ScriptModel.CurrentCommand != lines[2]) return;
+                    SpinWait.SpinUntil(() => stop.CanExecute(tool), TimeSpan.FromSeconds(5));
+                    ribbon.StopScriptCommand.Execute(null);
                 };
                 ribbon.RunScriptCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop, TimeSpan.FromSeconds(20)));
@@ -110,6 +115,8 @@ namespace SyreLio.Tests.ScriptManager
             finally
             {
                 thread.Stop();
+                // The stand-in controller outlives the test: its drive, powered on by the script, is powered off.
+                drive?.Axis?.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
                 StandInController.Clear(folder);
             }
         }
