@@ -117,7 +117,11 @@ namespace SyreLio.Tests.Recorder
                 {
                     var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
                     tool.SelectedTarget = drive;
+                    // As the recorder's view sets the tool up once the drive's project is loaded: with no
+                    // setup loaded, so the drive's sampling time and the durations are read.
+                    tool.AllowSaveRecordingSetups = false;
                     Action<IActionBaseExt<RecorderToolModel>>(typeof(InitRecorderToolAction)).Execute(tool);
+                    tool.AllowSaveRecordingSetups = true;
                     tool.RecorderBL = new NGRecorderBL { ToolModel = tool, DataCopyAction = Action<IActionBaseExt<RecorderToolModel>>(typeof(NewScopeAction)) };
                     var tab = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<RecordingRibbonViewModel>().Single();
                     ((IToolRibbonTab)tab).ToolModel = tool;
