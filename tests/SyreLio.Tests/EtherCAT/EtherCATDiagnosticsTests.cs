@@ -18,6 +18,7 @@ using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
 using SyreLio.Workspace.Action;
 using Xunit;
+using BufferMode = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
 namespace SyreLio.Tests.EtherCAT
 {
@@ -129,8 +130,16 @@ namespace SyreLio.Tests.EtherCAT
                     var comm = (IGMASCommunication)controller.Communication;
                     var error = new GMAS_ERROR();
                     int mode;
-                    // In PreOP, as the workspace tree's item leaves it (the controller may hold OP from before).
-                    ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToMaestroPreOpModeAction))).Execute(controller);
+                    // In PreOP, as the workspace tree's item leaves it. The controller may hold OP from before, with
+                    // its drive powered on: the item switches once the bulk reading shows the motor off.
+                    drive.Axis.PowerOff(BufferMode.MC_ABORTING_MODE);
+                    var preOp = (IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToMaestroPreOpModeAction));
+                    Assert.True(SpinWait.SpinUntil(() =>
+                    {
+                        preOp.Execute(controller);
+                        Thread.Sleep(50);
+                        return comm.GetGMASOperationMode(out mode, ref error) == COMMAND_RESULT.COMMAND_OK && mode == 1;
+                    }, TimeSpan.FromSeconds(10)));
                     // The toolset's tree, built as the diagnostics view builds it.
                     var tree = (EtherCATDiagnosticTreeModel)toolset.TreeModels[0];
                     tree.ApplyTree("New", tool.TargetsConfigXmlDictionary);

@@ -16,6 +16,7 @@ using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
 using Xunit;
+using BufferMode = DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM;
 
 namespace SyreLio.Tests.ScriptManager
 {
@@ -116,7 +117,7 @@ namespace SyreLio.Tests.ScriptManager
             {
                 thread.Stop();
                 // The stand-in controller outlives the test: its drive, powered on by the script, is powered off.
-                drive?.Axis?.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
+                drive?.Axis?.PowerOff(BufferMode.MC_ABORTING_MODE);
                 StandInController.Clear(folder);
             }
         }
