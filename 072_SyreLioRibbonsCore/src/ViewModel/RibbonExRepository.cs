@@ -16,6 +16,8 @@ namespace SyreLio.Ribbons.Core.ViewModel
         private static RibbonExRepository _instance;
         private static object syncRoot = new object();
         private IDictionary<string, List<Type>> _ribbonTypesByToolID;
+        // The ribbon of each type whose Init runs: a GetRibbon of that type reached from its Init gets it.
+        private readonly Dictionary<Type, RibbonViewModelBase> _ribbonsBeingMade = new Dictionary<Type, RibbonViewModelBase>();
 
         private RibbonExRepository()
         {
@@ -53,7 +55,7 @@ namespace SyreLio.Ribbons.Core.ViewModel
             if (type == null)
                 return null;
 
-            if (Ribbons.TryGetValue(type, out ribbon) && ribbon.IsSingletoneRibbon)
+            if (Ribbons.TryGetValue(type, out ribbon) && ribbon.IsSingletoneRibbon || _ribbonsBeingMade.TryGetValue(type, out ribbon))
                 return ribbon;
 
             ribbon = CreateRibbon(type);
@@ -98,11 +100,21 @@ namespace SyreLio.Ribbons.Core.ViewModel
             return ribbons;
         }
 
-        private static RibbonViewModelBase CreateRibbon(Type type)
+        private RibbonViewModelBase CreateRibbon(Type type)
         {
             RibbonViewModelBase ribbon = type == null ? null : ClassFactory.Instance.GetObject(type) as RibbonViewModelBase;
             if (ribbon != null)
-                ribbon.Init();
+            {
+                _ribbonsBeingMade[type] = ribbon;
+                try
+                {
+                    ribbon.Init();
+                }
+                finally
+                {
+                    _ribbonsBeingMade.Remove(type);
+                }
+            }
 
             return ribbon;
         }
