@@ -42,6 +42,7 @@ namespace SyreLio.Tests.Recorder
                 Assert.True(tool.SelectedTarget.IsInRecordingMode);
                 MoveTo1000(drive);
                 Assert.True(SpinWait.SpinUntil(() => !tool.SelectedTarget.IsInRecordingMode, TimeSpan.FromSeconds(10)));
+                Assert.True(tab.StartRecordCommand.CanExecute(null));
 
                 var position = tool.DispData.ChartDataList[0].SignalDisplayDataList.Single().SignalData.DataCollection.GetYList();
                 Assert.Equal(400, position.Count);
@@ -103,26 +104,27 @@ namespace SyreLio.Tests.Recorder
         }
 
         /// <summary>
-        /// A drive of the stand-in with the recorder tool on it as its view model sets it up (the
-        /// tool initialised for the drive and the drive's recorder logic) and its recording tab,
-        /// recording the position in chart 1 over 400 samples.
+        /// A drive of the stand-in selected in the recorder tool from the definitions, shown and
+        /// active, whose view model (made as its view makes it) sets it up for the drive, and its
+        /// recording tab, recording the position in chart 1 over 400 samples. The tool keeps the
+        /// drive's setup beside the open workspace, a new one in the test's folder.
         /// </summary>
         static void OnTheDrive(Action<SingleAxisTargetModel, RecorderToolModel, RecordingRibbonViewModel> test)
         {
             Definitions.Load();
+            string folder = StandInController.Folder("recording");
+            StandInController.Open(folder);
             using (var listener = new DriveListener(0, "1"))
             {
                 var drive = StandInDrive.Connect("Recorded", listener);
+                var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
                 try
                 {
-                    var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
+                    new RecorderViewModel().ToolModel = tool;
+                    tool.Visible = true;
+                    tool.Activate();
                     tool.SelectedTarget = drive;
-                    // As the recorder's view sets the tool up once the drive's project is loaded: with no
-                    // setup loaded, so the drive's sampling time and the durations are read.
-                    tool.AllowSaveRecordingSetups = false;
-                    Action<IActionBaseExt<RecorderToolModel>>(typeof(InitRecorderToolAction)).Execute(tool);
-                    tool.AllowSaveRecordingSetups = true;
-                    tool.RecorderBL = new NGRecorderBL { ToolModel = tool, DataCopyAction = Action<IActionBaseExt<RecorderToolModel>>(typeof(NewScopeAction)) };
+                    Assert.IsType<NGRecorderBL>(tool.RecorderBL);
                     var tab = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<RecordingRibbonViewModel>().Single();
                     ((IToolRibbonTab)tab).ToolModel = tool;
 
@@ -133,7 +135,12 @@ namespace SyreLio.Tests.Recorder
                     tool.CurrentRecordingSetup.RecordingLength = 400;
                     test(drive, tool, tab);
                 }
-                finally { drive.Disconnect(); }
+                finally
+                {
+                    tool.Deactivate();
+                    drive.Disconnect();
+                    StandInController.Clear(folder);
+                }
             }
         }
 

@@ -11,6 +11,9 @@ using SyreLio.Recorder.Action.RecorderToolAction;
 using SyreLio.Recorder.Action.RecordingAction;
 using SyreLio.Recorder.Model;
 using SyreLio.Recorder.Model.Setup;
+using SyreLio.Recorder.ViewModel;
+using SyreLio.Ribbons.Core.ViewModel;
+using SyreLio.Ribbons.ViewModel.RibbonTabs;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
@@ -31,10 +34,11 @@ namespace SyreLio.Tests.Recorder
         {
             Definitions.Load();
             string folder = StandInController.Folder("recording");
+            RecorderToolModel tool = null;
             try
             {
                 GMASNetworkTargetModel drive;
-                var tool = RecorderOnTheController(folder, out drive);
+                tool = RecorderOnTheController(folder, out drive);
                 var signals = tool.GmasAxes[drive].SignalSetups;
 
                 // The signals editor: chart 1 shows the axis's actual and target positions.
@@ -47,8 +51,9 @@ namespace SyreLio.Tests.Recorder
 
                 int progress = 0;
                 ((GmasRecorderBL)tool.RecorderBL).UpdateEvent += (step, total, current) => progress = current;
-                Action<IActionBaseExt<RecorderToolModel>>(typeof(SetupRecordingSignalsAction)).Execute(tool);
-                Action<IActionBaseExt<IRecorderBL>>(typeof(StartRecordingAction)).Execute(tool.RecorderBL);
+                var tab = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<RecordingRibbonViewModel>().Single();
+                ((IToolRibbonTab)tab).ToolModel = tool;
+                tab.StartRecordCommand.Execute(null);
                 Assert.True(tool.IsInRecording);
 
                 // Once the first samples are in, the axis moves 100 further.
@@ -60,7 +65,7 @@ namespace SyreLio.Tests.Recorder
                 drive.Axis.MoveAbsolute(start + 100, BufferMode.MC_ABORTING_MODE);
                 drive.Axis.PowerOff(BufferMode.MC_ABORTING_MODE);
                 Assert.True(SpinWait.SpinUntil(() => !tool.SelectedTarget.IsInRecordingMode, TimeSpan.FromSeconds(10)));
-                tool.RecorderBL.StopRecording();
+                Assert.True(tab.StartRecordCommand.CanExecute(null));
 
                 var shown = tool.DispData.ChartDataList[0].SignalDisplayDataList;
                 Assert.Equal(signals.Select(s => s.Name), shown.Select(s => s.Name));
@@ -85,6 +90,7 @@ namespace SyreLio.Tests.Recorder
             }
             finally
             {
+                tool?.Deactivate();
                 StandInController.Clear(folder);
             }
         }
@@ -99,10 +105,11 @@ namespace SyreLio.Tests.Recorder
         {
             Definitions.Load();
             string folder = StandInController.Folder("recording");
+            RecorderToolModel tool = null;
             try
             {
                 GMASNetworkTargetModel drive;
-                var tool = RecorderOnTheController(folder, out drive);
+                tool = RecorderOnTheController(folder, out drive);
 
                 var refused = Record.Exception(() => Action<IActionBaseExt<IRecorderBL>>(typeof(StartRecordingAction)).Execute(tool.RecorderBL));
 
@@ -112,6 +119,7 @@ namespace SyreLio.Tests.Recorder
             }
             finally
             {
+                tool?.Deactivate();
                 StandInController.Clear(folder);
             }
         }
@@ -122,8 +130,9 @@ namespace SyreLio.Tests.Recorder
         }
 
         /// <summary>
-        /// A connected controller with one axis, and the recorder tool on it as its view model sets
-        /// it up: the tool initialised for the controller and the controller's recorder logic.
+        /// A connected controller with one axis, selected in the recorder tool from the definitions,
+        /// shown and active, whose view model (made as its view makes it) sets it up for the
+        /// controller.
         /// </summary>
         static RecorderToolModel RecorderOnTheController(string folder, out GMASNetworkTargetModel drive)
         {
@@ -132,9 +141,11 @@ namespace SyreLio.Tests.Recorder
             StandInController.ToOperationMode(controller);
 
             var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
+            new RecorderViewModel().ToolModel = tool;
+            tool.Visible = true;
+            tool.Activate();
             tool.SelectedTarget = controller;
-            Action<IActionBaseExt<RecorderToolModel>>(typeof(InitRecorderToolAction)).Execute(tool);
-            tool.RecorderBL = new GmasRecorderBL { ToolModel = tool, DataCopyAction = Action<IActionBaseExt<RecorderToolModel>>(typeof(NewScopeAction)) };
+            Assert.IsType<GmasRecorderBL>(tool.RecorderBL);
             return tool;
         }
     }
