@@ -2,8 +2,10 @@
 // that every stand-in call reads from and writes to, in place of the real device.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace DraleLix.GMAS.MMCLibDotNET
 {
@@ -112,6 +114,10 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public byte OperationMode = 1;
         public bool IecRunning;
         public string Version = "2.0.0.0";
+        /// <summary>Its firmware's extension to the version and its build date and time, which the extended version tells.</summary>
+        public string VersionExtension = "standin";
+        public string BuildDate = "Mar 12 2024";
+        public string BuildTime = "09:41:27";
         public uint HardwareVersion = 1;
         public uint[] RecordingSignals = new uint[0];
         public uint RecordingGap = 1;
@@ -137,6 +143,12 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 stream.Read(personality, 0, personality.Length);
                 Files["personality"] = personality;
             }
+        }
+
+        /// <summary>The parameters its personality lists (the Parameter elements of Personality.xml).</summary>
+        public IEnumerable<XElement> PersonalityParameters
+        {
+            get { return XDocument.Load(new MemoryStream(Files["personality"])).Root.Elements("Parameter"); }
         }
 
         public uint NewTableHandle()

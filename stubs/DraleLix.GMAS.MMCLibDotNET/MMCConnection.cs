@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 
 namespace DraleLix.GMAS.MMCLibDotNET
 {
@@ -237,11 +238,25 @@ namespace DraleLix.GMAS.MMCLibDotNET
             return ReadGlobalBoolParameter(handle, (uint)parameter, index, enable);
         }
 
+        /// <summary>The controller's code for a parameter value out of the limits its personality gives.</summary>
+        private const MMCErrors ValueOutOfRange = (MMCErrors)(-4);
+
+        /// <summary>A global parameter that its personality lists takes only a value within the limits it gives.</summary>
+        private static void CheckGlobalValue(ControllerMemory c, uint parameterNumber, double value)
+        {
+            var parameter = c.PersonalityParameters.FirstOrDefault(p => ((string)p.Attribute("Scope") ?? "Global").Contains("Global") && (uint?)p.Attribute("Number") == parameterNumber);
+            if (parameter != null && (value < ((double?)parameter.Attribute("Min") ?? double.MinValue) || value > ((double?)parameter.Attribute("Max") ?? double.MaxValue)))
+            {
+                throw new MMCException(LibraryErrors.Errors_OK, ValueOutOfRange, 1, "value " + value + " out of the range of global parameter " + parameterNumber);
+            }
+        }
+
         public static void WriteGlobalParameter(int handle, double value, uint parameterNumber, int index, byte enable)
         {
             var c = Ctl(handle);
             lock (c.Sync)
             {
+                CheckGlobalValue(c, parameterNumber, value);
                 c.GlobalParameters[Key(parameterNumber, index)] = value;
                 c.Log("WriteGlobalParameter " + parameterNumber + "[" + index + "] = " + value);
             }
@@ -257,6 +272,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
             var c = Ctl(handle);
             lock (c.Sync)
             {
+                CheckGlobalValue(c, parameterNumber, value);
                 c.GlobalBoolParameters[Key(parameterNumber, index)] = value;
                 c.Log("WriteGlobalBoolParameter " + parameterNumber + "[" + index + "] = " + value);
             }
@@ -330,9 +346,15 @@ namespace DraleLix.GMAS.MMCLibDotNET
             version = c.Version;
         }
 
+        /// <summary>
+        /// The extended version: its version's four digits with its extension, then its build date
+        /// and time.
+        /// </summary>
         public static void GetVersionEx(int handle, out string version)
         {
-            version = Ctl(handle).Version;
+            var c = Ctl(handle);
+            version = string.Format("version: {0}{1}, creation date: {2}, creation time: {3}, built for the stand-in",
+                c.Version.Replace(".", string.Empty), c.VersionExtension, c.BuildDate, c.BuildTime);
         }
 
         public static void GetAxisReferenceByCanID(int handle, byte canId, out ushort reference)
@@ -679,7 +701,51 @@ namespace DraleLix.GMAS.MMCLibDotNET
 
         public static bool UploadParametersSnapshotFile(int handle, string folder, string file, GMASStartOperationCallback onStart, GMASProgressOperationCallback onProgress, GMASFinishOperationCallback onFinish)
         {
-            return Transfer(handle, LoadType.PARAMETERS_SNAPSHOT, onStart, onProgress, onFinish, c => Fetch(c, "parameters", folder, file));
+            return Transfer(handle, LoadType.PARAMETERS_SNAPSHOT, onStart, onProgress, onFinish, c =>
+            {
+                if (!string.IsNullOrEmpty(folder))
+                {
+                    Directory.CreateDirectory(folder);
+                }
+                Snapshot(c, handle).Save(Path.Combine(folder ?? string.Empty, file));
+                return Error.NoError;
+            });
+        }
+
+        /// <summary>
+        /// The parameter snapshot: the global and axis parameters its personality lists, each with
+        /// its current value, in the form of the program's parameter files. Under root, a
+        /// FILE_DESCRIPTION whose version is its version's four digits with its extension and build
+        /// date, and an MMC_PARAMETERS_FILE of RESOURCES (the global ones of type MMC, each axis one
+        /// of type 4), each holding MMC_PARAMETERS/REG_PARAMETERS with an element a parameter and
+        /// its value in VAL. A parameter of ValueType 0 is a whole number (of the boolean lists).
+        /// </summary>
+        private static XDocument Snapshot(ControllerMemory c, int handle)
+        {
+            var parameters = c.PersonalityParameters.ToList();
+            var file = new XElement("MMC_PARAMETERS_FILE", Resources("Global", "MMC", parameters, "Global",
+                (number, whole) => whole ? (c.GlobalBoolParameters.TryGetValue(Key(number, 0), out var flag) ? flag : 0)
+                    : (c.GlobalParameters.TryGetValue(Key(number, 0), out var value) ? value : 0)));
+            foreach (var axis in c.AxesByName.Values.Where(a => !a.IsGroup))
+            {
+                file.Add(Resources(axis.Name, "4", parameters, "Axis",
+                    (number, whole) => whole ? new MMCSingleAxis(axis.Name, handle).GetBoolParameter(number) : MMCAxis.ReadParameter(axis, number, 0)));
+            }
+            var description = new XElement("FILE_DESCRIPTION", new XAttribute("name", "parameters"),
+                new XAttribute("version", c.Version.Replace(".", string.Empty) + c.VersionExtension + " " + c.BuildDate));
+            return new XDocument(new XElement("root", description, file));
+        }
+
+        private static XElement Resources(string name, string type, List<XElement> parameters, string scope, Func<uint, bool, double> read)
+        {
+            var values = new XElement("REG_PARAMETERS");
+            foreach (var parameter in parameters.Where(p => ((string)p.Attribute("Scope") ?? "Global").Contains(scope)))
+            {
+                double value = read((uint?)parameter.Attribute("Number") ?? 0, (string)parameter.Attribute("ValueType") == "0");
+                values.Add(new XElement((string)parameter.Attribute("Name"), new XAttribute("VAL", value.ToString("R", System.Globalization.CultureInfo.InvariantCulture))));
+            }
+            return new XElement("RESOURCES", new XAttribute("NAME", name), new XAttribute("TYPE", type),
+                new XElement("MMC_PARAMETERS", values, new XElement("ARR_PARAMETERS")));
         }
 
         public static bool UploadUserFile(int handle, string folder, string file, GMASStartOperationCallback onStart, GMASProgressOperationCallback onProgress, GMASFinishOperationCallback onFinish)

@@ -96,12 +96,13 @@ namespace SyreLio.Tests.Workspace
             {
                 GMASNetworkTargetModel axis;
                 var controller = StandInController.Add(folder, out axis);
-                File.Delete(Path.Combine(ProgramDataFolder.Personalities, "GmasPersonality_2.0.0.0.xml"));
-                PersonalitiesRepository.Instance.RemovePersonality(DeviceType.Maestro, "2.0.0.0");
+                foreach (var kept in Directory.GetFiles(ProgramDataFolder.Personalities, "GmasPersonality_*.xml")) File.Delete(kept);
                 StandInController.Connect(controller);
 
-                // The upload finishes on the library's thread, after the connect has returned.
+                // The upload finishes on the library's thread, after the connect has returned; the
+                // recorder then reads the personality kept under the controller's version.
                 Assert.True(SpinWait.SpinUntil(() => controller.GetErrorText("-3").Contains("Wrong node state"), TimeSpan.FromSeconds(5)));
+                PersonalitiesRepository.Instance.RemovePersonality(DeviceType.Maestro, controller.Version);
                 var tool = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
                 tool.SelectedTarget = controller;
                 ((IActionBaseExt<RecorderToolModel>)ActionsRepository.Instance.GetIAction(typeof(InitRecorderToolAction))).Execute(tool);
