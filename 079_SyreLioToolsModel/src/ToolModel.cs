@@ -74,7 +74,7 @@ namespace SyreLio.Tools.Model
         /// <summary>
         /// The selection models the toolset hands to its tree models, by index.
         /// </summary>
-        protected readonly IList<TreeSelectionModel> _treeSelectionModels = new List<TreeSelectionModel>();
+        protected IList<TreeSelectionModel> _treeSelectionModels = new List<TreeSelectionModel>();
 
         #endregion
 
@@ -513,9 +513,13 @@ namespace SyreLio.Tools.Model
             }
         }
 
+        /// <summary>
+        /// A plain tree selection unless the tool's definition gives its own (the workspace tree's).
+        /// </summary>
         public IList<TreeSelectionModel> TreeSelectionModels
         {
             get { return _treeSelectionModels; }
+            set { _treeSelectionModels = value; }
         }
 
         /// <summary>

@@ -402,7 +402,7 @@ namespace SyreLio.Activity.Model.Toolset
 					{
 						toolModel.SelectedTarget = targetModel;
 					}
-					else
+					else if (!toolModel.SelectedTargets.Contains(targetModel))
 					{
 						toolModel.SelectedTargets.Add(targetModel);
 						toolModel.RaiseSelectedTargetsChanged();
@@ -622,6 +622,13 @@ namespace SyreLio.Activity.Model.Toolset
 				MainTool.SelectedTargetChanged -= new SyreLio.Target.Model.TargetSelectionChangeHandler(MainTool_SelectedTargetChanged);
 				MainTool.SelectedTargetsChanged -= new EventHandler(MainTool_SelectedTargetsChanged);
 				MainTool.SubToolModelsChanged -= new SubToolModelsChangeHandler(MainToolSubToolModelChange);
+			}
+			// The main tool's workspace tree selection tells its targets' changes to all tools.
+			foreach (var targetSelection in MainTool.TreeSelectionModels.OfType<ISelectionProvider<SyreLio.Target.Model.TargetModel>>())
+			{
+				targetSelection.UnregisterHandlers(treeTargetSelection_SelectionChanged, null);
+				if (subscribe)
+					targetSelection.RegisterHandler(treeTargetSelection_SelectionChanged);
 			}
 		}
 

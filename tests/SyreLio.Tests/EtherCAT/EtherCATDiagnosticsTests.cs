@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using DraleLix.GMAS.MMCLibDotNET;
+using SyreLio.Activity.Action;
 using SyreLio.Activity.Model;
 using SyreLio.Activity.Model.Toolset;
 using SyreLio.Communication.Base;
@@ -12,6 +13,8 @@ using SyreLio.EtherCAT.ConfigurationFile;
 using SyreLio.EtherCATConfig.ViewModel.EtherCATTree;
 using SyreLio.EtherCATDiagnostics.Action;
 using SyreLio.EtherCATDiagnostics.Model;
+using SyreLio.EtherCATDiagnostics.ViewModel;
+using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
@@ -67,6 +70,55 @@ namespace SyreLio.Tests.EtherCAT
             }
             finally
             {
+                StandInController.Clear(folder);
+            }
+        }
+
+        /// <summary>
+        /// The diagnostics tool opened from the floating tools tab while the controller activity is current:
+        /// made, activated with the current toolset's selection and marked visible as the floating command
+        /// does, with its view's model made as its view makes it (the window and the view are WPF). Its tree
+        /// holds the controller and the slaves of its EtherCAT configuration.
+        /// </summary>
+        [Fact]
+        public void TheFloatingDiagnosticsTreeShowsTheSlavesOfTheControllersConfiguration()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("ecat-floating");
+            EtherCATDiagnosticsToolModel tool = null;
+            try
+            {
+                GMASNetworkTargetModel feeder;
+                var controller = StandInController.Add(folder, out feeder);
+                StandInController.Connect(controller);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                var stacker = MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>().Single(d => d != feeder);
+                string resources = Path.Combine(folder, "Targets", controller.Name, "Resources");
+                Directory.CreateDirectory(resources);
+                File.WriteAllText(Path.Combine(resources, "Config.xml"), "<EtherCATConfig><Config><Master/>" +
+                    "<Slave><Info><Name>Feeder</Name><PhysAddr>1001</PhysAddr><AutoIncAddr>0</AutoIncAddr><ProductName>Gold</ProductName></Info></Slave>" +
+                    "<Slave><Info><Name>Stacker</Name><PhysAddr>1002</PhysAddr><AutoIncAddr>-1</AutoIncAddr><ProductName>Gold</ProductName></Info></Slave>" +
+                    "</Config></EtherCATConfig>");
+                var activity = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)];
+                if (activity.CurrentToolset == null)
+                    activity.CurrentToolset = activity.GetToolsets()[0];
+                ActionsRepository.Instance.GetIAction(typeof(GmasSetupAndMotionActivitySelectionAction)).Execute();
+
+                tool = (EtherCATDiagnosticsToolModel)ToolModelFactory.Instance.GetToolModel("EtherCATDiagnosticsToolModel");
+                tool.IsFloating = true;
+                var view = new EtherCatDiagnosticsViewModel { ToolModel = tool };
+                MainModel.Instance.CurrentActivity.CurrentToolset.ActivateTool(tool);
+                tool.Visible = true;
+
+                var controllerNode = view.EtherCatDiagnosticsTreeModel.Root.Children.Single();
+                Assert.Same(controller, ((EtherCATTreeNodeModel)controllerNode).Target);
+                Assert.Equal(new[] { "Feeder=" + feeder.Name, "Stacker=" + stacker.Name },
+                    controllerNode.Children.Cast<EtherCATTreeNodeModel>().Select(n => n.Text + "=" + n.Target.Name));
+            }
+            finally
+            {
+                // As the floating window's closing does.
+                if (tool != null) MainModel.Instance.CurrentActivity.CurrentToolset.DeactivateTool(tool);
                 StandInController.Clear(folder);
             }
         }

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using SyreLio.Activity.Action;
+using SyreLio.Activity.Action.Toolset;
+using SyreLio.Activity.Model;
+using SyreLio.Activity.Model.Toolset;
 using SyreLio.Communication.Base;
 using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
@@ -12,6 +16,7 @@ using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Action.ParameterExplorer;
 using SyreLio.Tools.Model;
+using SyreLio.Workspace.ViewModel;
 using Xunit;
 
 namespace SyreLio.Tests.Tools
@@ -85,12 +90,17 @@ namespace SyreLio.Tests.Tools
             GmasConfiguratorToolModel tool = null;
             try
             {
+                // The configurator of the controller activity's toolset, after the start (workspace
+                // open, activity current), given the axis picked in its workspace tree.
+                StandInController.Open(folder);
                 GMASNetworkTargetModel axis;
                 var controller = StandInController.Add(folder, out axis);
                 StandInController.Connect(controller);
-
-                tool = (GmasConfiguratorToolModel)ToolModelFactory.Instance.GetToolModel("GmasConfiguratorToolModel");
-                tool.SelectedTarget = axis;
+                var toolset = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)].GetToolsets().Single(t => t.Name == "GmasConfigurator");
+                ActionsRepository.Instance.GetIAction(typeof(GmasSetupAndMotionActivitySelectionAction)).Execute();
+                ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
+                tool = (GmasConfiguratorToolModel)toolset.MainTool;
+                ((WorkspaceTreeModel)toolset.TreeModels[0]).GetTreeNode(axis).Selected = true;
                 tool.CurrentPage = tool.PageDictionary["MotionLimitsModulus"];
                 tool.Visible = true;
                 var page = (MotionLimitsModulusPageVM)tool.CurrentPage;

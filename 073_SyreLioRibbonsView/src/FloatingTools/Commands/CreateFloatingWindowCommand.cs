@@ -129,10 +129,10 @@ namespace SyreLio.Ribbons.View.FloatingTools.Commands
 
             floatingWindow.Show();
 
-            // Marked visible only after the window is shown, then activated as a docked tool is,
-            // with the current toolset's selection.
-            toolModel.Visible = true;
+            // Once the window is shown the tool is activated with the current toolset's selection,
+            // then marked visible, as a docked tool is.
             MainModel.Instance.CurrentActivity.CurrentToolset.ActivateTool(toolModel);
+            toolModel.Visible = true;
         }
 
         private Window GetParentWindow(IToolView selectedTool)
