@@ -82,7 +82,8 @@ namespace SyreLio.Tools.Model
 
         public ToolModel()
         {
-            _treeSelectionModels.Add(new TreeSelectionModel());
+            // Named, as the toolset view keeps the node picked in a tree under its selection's name.
+            _treeSelectionModels.Add(new TreeSelectionModel { SelectionModelName = GetType().Name });
         }
 
         #endregion
