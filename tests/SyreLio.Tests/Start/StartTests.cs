@@ -188,6 +188,10 @@ namespace SyreLio.Tests.Start
 
             foreach (var definition in DefinedObjects())
             {
+                // A Windows Forms control that an object makes leaves the thread a Forms context that
+                // nothing pumps here: a model kept after the test (the event logger's receiver) made
+                // in it would wait on it for ever, so each object is made with none.
+                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
                 string id = (string)definition.Attribute("id");
                 Type type = TypeUnderMono((string)definition.Attribute("type"));
                 if (type == null)
