@@ -96,7 +96,11 @@ namespace SyreLio.Tests.Tools
                 GMASNetworkTargetModel axis;
                 var controller = StandInController.Add(folder, out axis);
                 StandInController.Connect(controller);
-                var toolset = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)].GetToolsets().Single(t => t.Name == "GmasConfigurator");
+                // The start's settings step gives the activity its current toolset before it can be selected.
+                var activity = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)];
+                if (activity.CurrentToolset == null)
+                    activity.CurrentToolset = activity.GetToolsets()[0];
+                var toolset = activity.GetToolsets().Single(t => t.Name == "GmasConfigurator");
                 ActionsRepository.Instance.GetIAction(typeof(GmasSetupAndMotionActivitySelectionAction)).Execute();
                 ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
                 tool = (GmasConfiguratorToolModel)toolset.MainTool;
