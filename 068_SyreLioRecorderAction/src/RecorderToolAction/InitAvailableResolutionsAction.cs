@@ -84,7 +84,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // The cycle time is in microseconds, so 250 gives 0.00025 s.
             double samplingTime = usCycleTime * 1e-06;
             
-            if (toolModel.RecorderToolMode == RecorderToolMode.Connect)
+            if (toolModel.RecorderToolMode == RecorderToolMode.Connect || toolModel.RecorderToolMode == RecorderToolMode.Ngp)
             {
                 toolModel.RecordingSetups[toolModel.SelectedTarget].SamplingTime = samplingTime;
             }

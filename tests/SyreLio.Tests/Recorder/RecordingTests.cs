@@ -46,7 +46,7 @@ namespace SyreLio.Tests.Recorder
                 Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(editor);
                 editor.SignalsSetupList[0] = signals.Cast<SignalSetupBase>().ToList();
                 Action<IActionBaseExt<SignalsSetupEditorModel>>(typeof(SaveSignalsSetupAction)).Execute(editor);
-                tool.CurrentRecordingSetup.SamplingTime = 0.001;
+                Assert.DoesNotContain(0.0, tool.CurrentRecordingSetup.AvailableDurationsList);
                 tool.CurrentRecordingSetup.RecordingLength = 400;
 
                 int progress = 0;
@@ -76,6 +76,8 @@ namespace SyreLio.Tests.Recorder
                 Assert.Equal(start, actual.First());
                 Assert.Equal(start + 100, actual.Last());
                 Assert.Equal(start + 100, target.Last());
+                var time = shown[0].SignalData.DataCollection.GetXList();
+                Assert.Equal(tool.SelectedTarget.Parameters.CycleTime * 1e-6 * tool.CurrentRecordingSetup.TimeResolution, time[1] - time[0], 9);
 
                 string file = Path.Combine(folder, "x.edv");
                 Action<IActionBaseExt<RecorderToolModel>>(typeof(PrepareSaveScopeDataForEdvAction)).Execute(tool);
@@ -137,6 +139,7 @@ namespace SyreLio.Tests.Recorder
         static RecorderToolModel RecorderOnTheController(string folder, out GMASNetworkTargetModel drive)
         {
             var controller = StandInController.Add(folder, out drive);
+            controller.Parameters.CycleTime = 1000; // as the System Configuration properties panel gives an EtherCAT controller
             StandInController.Connect(controller);
             StandInController.ToOperationMode(controller);
 
