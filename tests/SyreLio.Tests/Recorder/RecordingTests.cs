@@ -46,6 +46,7 @@ namespace SyreLio.Tests.Recorder
                 Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(editor);
                 editor.SignalsSetupList[0] = signals.Cast<SignalSetupBase>().ToList();
                 Action<IActionBaseExt<SignalsSetupEditorModel>>(typeof(SaveSignalsSetupAction)).Execute(editor);
+                tool.CurrentRecordingSetup.RecorderGapIndex = 1; // the tab's resolution: 2 ms on a cycle of 1000 µs
                 Assert.DoesNotContain(0.0, tool.CurrentRecordingSetup.AvailableDurationsList);
                 tool.CurrentRecordingSetup.RecordingLength = 400;
 
