@@ -116,7 +116,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public string Version = "2.0.0.0";
         /// <summary>Its firmware's extension to the version and its build date and time, which the extended version tells.</summary>
         public string VersionExtension = "standin";
-        public string BuildDate = "Mar 12 2024";
+        public string BuildDate = "Mar 12 2012";
         public string BuildTime = "09:41:27";
         public uint HardwareVersion = 1;
         public uint[] RecordingSignals = new uint[0];

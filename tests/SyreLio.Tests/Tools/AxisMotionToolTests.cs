@@ -64,7 +64,8 @@ namespace SyreLio.Tests.Tools
 
         /// <summary>
         /// The tool shown with its view model (made as the motion view makes it) joins the
-        /// controller's bulk reading, which alone brings the axis's position and state to the panel.
+        /// controller's bulk reading, which alone brings each axis's position and state to its
+        /// panel: one axis moved right, the other to a negative position.
         /// Once the controller is disconnected, the reading drops it: the axis moving on (through
         /// another connection to the controller) no longer reaches the panel.
         /// </summary>
@@ -79,17 +80,25 @@ namespace SyreLio.Tests.Tools
                 {
                     // Shown, the tool lays out a panel for each axis of the controller.
                     var panel = tool.DesignList.OfType<GmasAxisMotionToolModel>().Single(p => p.StatusToolModel.SelectedTarget == drive);
+                    var second = MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>().Single(d => d != drive);
+                    var secondPanel = tool.DesignList.OfType<GmasAxisMotionToolModel>().Single(p => p.StatusToolModel.SelectedTarget == second);
                     var error = new GMAS_ERROR();
                     double start;
                     Assert.Equal(COMMAND_RESULT.COMMAND_OK, ((IGMASCommunication)controller.Communication).ReadParameterFromAxis(drive.Name, MMC_PARAMETER_LIST_ENUM.MMC_ACTUAL_POSITION, 0, out start, ref error));
                     var status = panel.StatusToolModel;
-                    Assert.True(SpinWait.SpinUntil(() => status.AxisStatus == AxisState.Disabled, TimeSpan.FromSeconds(5)));
+                    var secondStatus = secondPanel.StatusToolModel;
+                    Assert.True(SpinWait.SpinUntil(() => status.AxisStatus == AxisState.Disabled && secondStatus.AxisStatus == AxisState.Disabled, TimeSpan.FromSeconds(5)));
                     view.AxisOnOffCommand.Execute(panel);
+                    view.AxisOnOffCommand.Execute(secondPanel);
                     ((GmasAxisMotionModel)drive.MotionParameters).RelativePosition = 100;
                     drive.MotionParameters.Speed = 1000;
                     view.AxisMoveRelativeRightCommand.Execute(panel);
+                    ((GmasAxisMotionModel)second.MotionParameters).AbsolutePosition2 = -1208;
+                    second.MotionParameters.Speed = 1000;
+                    view.AxisMoveAbsolute2Command.Execute(secondPanel);
 
-                    Assert.True(SpinWait.SpinUntil(() => status.Position == start + 100 && status.AxisStatus == AxisState.Enable, TimeSpan.FromSeconds(5)));
+                    Assert.True(SpinWait.SpinUntil(() => status.Position == start + 100 && status.AxisStatus == AxisState.Enable
+                        && secondStatus.Position == -1208 && secondStatus.AxisStatus == AxisState.Enable, TimeSpan.FromSeconds(5)));
 
                     ((IActionBaseExt<TargetModel>)ActionsRepository.Instance.GetIAction(typeof(DisconnectAnyTargetAction))).Execute(controller);
                     int handle;
@@ -113,7 +122,7 @@ namespace SyreLio.Tests.Tools
         }
 
         /// <summary>
-        /// A connected, operational controller of the stand-in with one drive in the open workspace,
+        /// A connected, operational controller of the stand-in with two drives in the open workspace,
         /// and the motion tool on the controller.
         /// </summary>
         static void Run(Action<GmasMultiAxesMotionToolModel, MaestroTargetModel, GMASNetworkTargetModel> test)
@@ -126,10 +135,14 @@ namespace SyreLio.Tests.Tools
                 // Add finds the opened workspace empty and in the folder already.
                 GMASNetworkTargetModel drive;
                 var controller = StandInController.Add(folder, out drive);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                // The added drive gave the controller a new resource ID; Reach gives it the stand-in's again.
+                StandInController.Reach(controller);
                 StandInController.Connect(controller);
                 StandInController.ToOperationMode(controller);
-                // The in-memory controller lasts the whole run: an earlier test may have left the axis on.
-                drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
+                // The in-memory controller lasts the whole run: an earlier test may have left the axes on.
+                foreach (var axis in MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>())
+                    axis.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
 
                 var tool = (GmasMultiAxesMotionToolModel)ToolModelFactory.Instance.GetToolModel("GmasMultiAxesMotionToolModel");
                 tool.SelectedTarget = controller;
