@@ -384,6 +384,8 @@ namespace SyreLio.Activity.Model.Toolset
 		{
 			foreach (IToolModel toolModel in _tools)
 			{
+				if (toolModel == null)
+					continue;
 				if (e.Item == null)
 				{
 					toolModel.SelectedTarget = null;
@@ -527,7 +529,13 @@ namespace SyreLio.Activity.Model.Toolset
 			IToolModel oldToolModel = Tools[index];
 			if (oldToolModel != null && toolModel.ID == oldToolModel.ID)
 				return;
+			// In an active toolset the first panel's new tool takes over as main tool (Deactivate, Activate).
+			bool handOverMainTool = index == 0 && _isActive;
+			if (handOverMainTool)
+				Deactivate();
 			Tools[index] = toolModel;
+			if (handOverMainTool)
+				Activate();
 			CurrentPerspective.AssignTool(index, toolModel.Name);
 			Tools[index].Visible = true;
 

@@ -1,7 +1,10 @@
+using System;
 using System.Linq;
 using SyreLio.Activity.Model.Toolset;
+using SyreLio.Controller.Action;
+using SyreLio.Core.UI.ToolContainer;
 using SyreLio.Core.UI.Tree;
-using SyreLio.Main.Model;
+using SyreLio.Perspectives.Action;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
@@ -32,37 +35,60 @@ namespace SyreLio.Tests.Workspace
         }
 
         /// <summary>
+        /// The status monitor put in the third panel from the Views tab, after its layout button gave
+        /// the current toolset three panels: the second stays empty.
+        /// </summary>
+        [Fact]
+        public void APickSetsTheTargetOfEveryToolShownPastAnEmptyPanel()
+        {
+            InDomainOfItsOwn(() => InOpenWorkspace((toolset, tree, drives) =>
+            {
+                ((SetLayoutAction)ActionsRepository.Instance.GetIAction(typeof(SetLayoutAction))).Execute(ToolLayout.TripleHorizontalSplittedBottom);
+                ((AssignToolAction)ActionsRepository.Instance.GetIAction(typeof(AssignToolAction))).Execute(new AssignToolProperties("StatusMonitorToolModel", 2));
+                tree.GetTreeNode(drives[0]).Selected = true;
+                Assert.Null(toolset.Tools[1]);
+                Assert.All(toolset.Tools.Where(t => t != null), tool => Assert.Same(drives[0], tool.SelectedTarget));
+            }));
+        }
+
+        /// <summary>
         /// The drive multi-axes motion tool, whose tree picks several drives, put in the first panel of
-        /// the drive activity's motion toolset as the Views tab puts it, and the toolset made active as
-        /// the activity makes it when it becomes current (the ribbon's answer to these changes of the
-        /// current toolset needs WPF).
+        /// the current toolset by the Views tab's assignment.
         /// </summary>
         [Fact]
         public void EachNodePickedInAMultiSelectTreeJoinsTheToolsSelectedTargets()
         {
-            InOpenWorkspace((tuning, tree, drives) =>
+            InDomainOfItsOwn(() => InOpenWorkspace((toolset, tree, drives) =>
             {
-                var motion = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "Motion");
-                motion.AssignTool(ToolModelFactory.Instance.GetToolModel("DriveMultiAxesMotionToolModel"), 0);
-                motion.Activate();
-                try
-                {
-                    var tool = (DriveMultiAxesMotionToolModel)motion.MainTool;
-                    TreeNodeModel first = tree.GetTreeNode(drives[0]), second = tree.GetTreeNode(drives[1]);
+                ((AssignToolAction)ActionsRepository.Instance.GetIAction(typeof(AssignToolAction))).Execute(new AssignToolProperties("DriveMultiAxesMotionToolModel", 0));
+                var tool = (DriveMultiAxesMotionToolModel)toolset.MainTool;
+                TreeNodeModel first = tree.GetTreeNode(drives[0]), second = tree.GetTreeNode(drives[1]);
 
-                    // As the tree passes on its selected nodes, with the one picked last.
-                    tree.ApplySelection(new[] { first }, first);
-                    tree.ApplySelection(new[] { first, second }, second);
+                // As the tree passes on its selected nodes, with the one picked last.
+                tree.ApplySelection(new[] { first }, first);
+                tree.ApplySelection(new[] { first, second }, second);
 
-                    Assert.Equal(drives, tool.SelectedTargets);
-                    Assert.Equal(new[] { "Drive01", "Drive02" }, tool.AxesList.Skip(1).Select(a => a.Name));
-                }
-                finally
-                {
-                    motion.Deactivate();
-                    motion.ResetPerspective();
-                }
-            });
+                Assert.Equal(drives, tool.SelectedTargets);
+                Assert.Equal(new[] { "Drive01", "Drive02" }, tool.AxesList.Skip(1).Select(a => a.Name));
+            }));
+        }
+
+        /// <summary>
+        /// A ribbon made in the tests' domain (the start test makes each defined object) follows the
+        /// current toolset for as long as the domain lives, and the tools tab's removal of a panel needs
+        /// WPF: a test that changes the current toolset's tools runs in a domain of its own.
+        /// </summary>
+        static void InDomainOfItsOwn(CrossAppDomainDelegate test)
+        {
+            var domain = AppDomain.CreateDomain("TargetPick", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(test);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         /// <summary>
