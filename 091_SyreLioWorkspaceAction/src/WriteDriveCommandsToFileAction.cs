@@ -99,24 +99,8 @@ namespace SyreLio.Workspace.Action
         /// <param name="e"></param>
         private void WriteCommandsToFile(object sender, DoWorkEventArgs e)
         {
-            // Target types not listed in the switch fall back to the single-axis drive
-            // personality.
-            DeviceType deviceType = DeviceType.SINGLE_AXIS_DRIVE;
-
-            switch (_singleAxisTargetModel.TargetType)
-            {
-                case TargetType.DriveNG:
-                case TargetType.DriveNGGMASHost:
-                case TargetType.DriveNGGMASNetwork:
-                    deviceType = DeviceType.ECONOMIC_DRIVE;
-                    break;
-
-                case TargetType.DriveSimpleIQ:
-                case TargetType.DriveSimpleIQGMASHost:
-                case TargetType.DriveSimpleIQGMASNetwork:
-                    deviceType = DeviceType.SINGLE_AXIS_DRIVE;
-                    break;
-            }
+            // Each drive asks for the personality of its own kind, as the rest of the program does.
+            DeviceType deviceType = PersonalityUtils.GetTargetDeviceType(_singleAxisTargetModel);
 
             // The personality is chosen by device type and firmware version; if none matches,
             // nothing is written, although the completed handler still raises the finish event.

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using SyreLio.Core.Base.EventsArgs;
+using SyreLio.ErrorProcessing;
 using SyreLio.ErrorMapping.Model;
 using SyreLio.ErrorMapping.Model.Editing;
 using SyreLio.ErrorMapping.Model.Experiment;
@@ -323,11 +324,22 @@ namespace SyreLio.ErrorMapping.ViewModel
         }
 
         /// <summary>
-        /// Shows the mapping read from the file; IsDrive follows the file's device.
+        /// Shows the mapping read from the file; IsDrive follows the file's device. A file that
+        /// can't be read is refused with the error message, and the tool keeps its mapping.
         /// </summary>
         public void OpenMapping(string path)
         {
-            ShowDevice(ErrorMappingUtility.LoadMappingFile(path), path);
+            IDeviceErrorMappingEditingModel device;
+            try
+            {
+                device = ErrorMappingUtility.LoadMappingFile(path);
+            }
+            catch (Exception ex)
+            {
+                ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.ErrorMapping, true, "LoadFile", path, string.Empty, ex.Message);
+                return;
+            }
+            ShowDevice(device, path);
         }
 
         /// <summary>

@@ -56,6 +56,14 @@ namespace SyreLio.Tests.ErrorMapping
                 Assert.Equal(points.Headers, read.Headers);
                 Assert.Equal(points.Select(p => p.Value), read.Select(p => p.Value));
 
+                // A file cut short is refused with the error message (whose window is WPF: under
+                // Mono it fails there), and the tool keeps its mapping.
+                var model = opened.Model;
+                File.WriteAllText(file, File.ReadAllText(file).Substring(0, 100));
+                var refused = Record.Exception(() => opened.OpenMapping(file));
+                Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*\n[^\n]*ErrorMapingToolViewModel\.OpenMapping", refused.StackTrace);
+                Assert.Same(model, opened.Model);
+
                 // Nothing is unsaved now: saving all writes nothing.
                 File.Delete(file);
                 saveAll.Execute(tool);

@@ -14,6 +14,7 @@ using SyreLio.Tools.Action.ParameterExplorer;
 using SyreLio.Tools.Command.ParameterExplorer;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.GmasParameterExplorer;
+using SyreLio.Workspace.Action;
 using Xunit;
 using Writes = SyreLio.Tools.Command.ParamaterExplorer.CommonFunctions;
 
@@ -88,6 +89,28 @@ namespace SyreLio.Tests.ParameterExplorer
                 Assert.Equal(61750, Convert.ToInt32(dc.Value));
                 Assert.Equal(61750, StandInDrive.ReadNumber(drive, "DC"));
                 Assert.Equal(4321, StandInDrive.ReadNumber(drive, "SP"));
+            });
+        }
+
+        /// <summary>
+        /// Save as on the drive, as its tab's action runs once its dialog gives the path: the file
+        /// holds the drive's parameters, read from the personality of the drive's own kind.
+        /// </summary>
+        [Fact]
+        public void SaveAsWritesTheDrivesParametersToTheFile()
+        {
+            Run(drive =>
+            {
+                string response, error, path = System.IO.Path.GetTempFileName();
+                Assert.True(drive.SendCommandCheckErr("XM[1]=-4321", out response, out error, 1000));
+                var tool = Explorer(drive);
+                var saved = new ManualResetEventSlim();
+                var prop = new UploadSingleAxisParametersProperties { TargetModel = tool.SelectedTarget, Path = path };
+                prop.OnFinished += (s, e) => saved.Set();
+                ((WriteDriveCommandsToFileAction)ActionsRepository.Instance.GetIAction(typeof(WriteDriveCommandsToFileAction))).Execute(prop);
+                Assert.True(saved.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Contains("XM[1]=-4321", System.IO.File.ReadAllLines(path));
+                System.IO.File.Delete(path);
             });
         }
 
