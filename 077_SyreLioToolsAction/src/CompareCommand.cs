@@ -154,7 +154,7 @@ namespace SyreLio.Tools.Action
                 // An entry is shown only when its Different flags overlap the selected display
                 // flags. The full list is kept in ComparisonResult so the filter can be reapplied
                 // without reading the files again.
-                param.ComparationDisplay = new ObservableCollection<Compare>(comparisonResult.Where(compare => (compare.Different & param.DifferenceTypeDisplay) != Difference.Equal).ToList());
+                param.ComparationDisplay = new ObservableCollection<Compare>(comparisonResult.Where(compare => (compare.Different & param.DifferenceTypeDisplay) != 0).ToList());
             }
         }
 

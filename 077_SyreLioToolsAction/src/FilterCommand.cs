@@ -20,7 +20,7 @@ namespace SyreLio.Tools.Action
                 param.ComparationDisplay =
                     new ObservableCollection<Compare>(
                             param.ComparisonResult.Where(
-                                compare => (compare.Different & param.DifferenceTypeDisplay) != Difference.Equal)
+                                compare => (compare.Different & param.DifferenceTypeDisplay) != 0)
                             .ToList());
             }
         }
