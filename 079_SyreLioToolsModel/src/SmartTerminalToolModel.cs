@@ -284,12 +284,21 @@ namespace SyreLio.Tools.Model
 
         private void OnLoadAndPlay()
         {
-
+            if (LoadAndPlayEvent != null)
+            {
+                LoadAndPlayEvent();
+            }
         }
 
+        /// <summary>
+        /// While the trace is on, the trace text follows what the terminal shows.
+        /// </summary>
         private void OnTerminalTextChangedEvent()
         {
-
+            if (IsTraceModeActivated)
+            {
+                TerminalTraceText = TerminalText;
+            }
         }
         #endregion
 
@@ -299,6 +308,11 @@ namespace SyreLio.Tools.Model
         /// Asks the view to open the command list in the script editor.
         /// </summary>
         public event ModelEventHandler EditCustomCommandsEvent;
+
+        /// <summary>
+        /// Asks the view to send the command that LoadAndPlayTerminalFile put in the command list.
+        /// </summary>
+        public event ModelEventHandler LoadAndPlayEvent;
 
         public event EventHandler ClearRichTextBoxEvent;
         public void OnClearRichTextBox_Changed()

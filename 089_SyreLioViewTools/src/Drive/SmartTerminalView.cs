@@ -33,6 +33,7 @@ namespace SyreLio.View.Tools.Drive
                 {
                     _toolModel.EchoBufferChanged -= ToolModel_EchoBufferChanged;
                     _toolModel.ClearRichTextBoxEvent -= ToolModel_ClearRichTextBoxEvent;
+                    _toolModel.LoadAndPlayEvent -= ToolModel_LoadAndPlayEvent;
                     _toolModel.PropertyChanged -= ToolModel_PropertyChanged;
                 }
 
@@ -43,14 +44,14 @@ namespace SyreLio.View.Tools.Drive
                 {
                     _toolModel.EchoBufferChanged += ToolModel_EchoBufferChanged;
                     _toolModel.ClearRichTextBoxEvent += ToolModel_ClearRichTextBoxEvent;
+                    _toolModel.LoadAndPlayEvent += ToolModel_LoadAndPlayEvent;
                     _toolModel.PropertyChanged += ToolModel_PropertyChanged;
                 }
             }
         }
 
         /// <summary>
-        /// Sends the command line through the terminal's command interpreter; each reply comes back
-        /// as an echo.
+        /// Sends the command line as the terminal's typed line; each reply comes back as an echo.
         /// </summary>
         public void SendCommandLine()
         {
@@ -59,20 +60,37 @@ namespace SyreLio.View.Tools.Drive
                 return;
             }
 
+            string line = _commandTextBox.Text;
+            _commandTextBox.Clear();
+            SendLine(line);
+        }
+
+        /// <summary>
+        /// Runs the line as the terminal's typed line: it is put after the prompt as the last line of
+        /// the tool's TerminalText, where RunCustomCommandsAction reads it, keeps it in the history
+        /// (and the trace) and sends it.
+        /// </summary>
+        private void SendLine(string line)
+        {
             if (_toolModel.EchoCommand)
             {
-                AppendLine(_commandTextBox.Text);
+                AppendLine(line);
             }
 
-            _toolModel.CurrentCommandLine = _commandTextBox.Text;
-            _toolModel.CommandCount++;
-            _commandTextBox.Clear();
-
-            var action = ActionsRepository.Instance.GetIAction(typeof(CustomCommandsExecAction)) as CustomCommandsExecAction;
+            _toolModel.TerminalText = _outputTextBox.Text + _toolModel.CurrentCommandAxis + ">" + line;
+            var action = ActionsRepository.Instance.GetIAction(typeof(RunCustomCommandsAction)) as RunCustomCommandsAction;
             if (action != null)
             {
                 action.Execute(_toolModel);
             }
+        }
+
+        /// <summary>
+        /// The command that Load and Play made from its file is sent as a typed line.
+        /// </summary>
+        private void ToolModel_LoadAndPlayEvent()
+        {
+            SendLine(_toolModel.CommandModel.Commands[_toolModel.CommandModel.Commands.Count - 1].CommandBody);
         }
 
         private void ToolModel_EchoBufferChanged()
@@ -116,7 +134,7 @@ namespace SyreLio.View.Tools.Drive
             _outputTextBox.AppendText(text + Environment.NewLine);
             if (_toolModel != null)
             {
-                _toolModel.SetTerminalText(_outputTextBox.Text, false);
+                _toolModel.SetTerminalText(_outputTextBox.Text, true);
             }
         }
 
