@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using SyreLio.Core.UI.WPF.TreeGrid.Tree;
 using SyreLio.Tools.Model;
+using SyreLio.View.Model;
 
 namespace SyreLio.View.Tools
 {
@@ -53,6 +54,28 @@ namespace SyreLio.View.Tools
         }
 
         public Object Results = new Object();
+
+        /// <summary>
+        /// The grid's selected rows go to the grid model, which keeps the data units among them
+        /// for Delete.
+        /// </summary>
+        private void dataTree_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((ModbusGridTreeModel)DataContext).ChangeSelectedItems.Execute(dataTree.SelectedItems);
+        }
+
+        /// <summary>
+        /// A value cell's edit works on a copy of the row, the one the write action sends; a header
+        /// row has no value to edit.
+        /// </summary>
+        private void dataTree_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
+        {
+            e.Cancel = !(((TreeNode)e.Row.Item).Tag is IModbusDataUnit);
+            if (!e.Cancel)
+            {
+                ((ModbusGridTreeModel)DataContext).CopyEditedItem.Execute(null);
+            }
+        }
 
         private void dataTree_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {

@@ -17,7 +17,8 @@ namespace SyreLio.Tests.Tools
     /// System.Windows.Window and WindowState, property items (017) Data.IValueConverter, the table
     /// editor view models (088) the assembly attribute ThemeInfo, and EtherCAT slave slots (035)
     /// PresentationCore's DragDropEffects, the motion commands (078) Input.Keyboard.Modifiers (no
-    /// key held), the recording tab (074) Controls.SelectionChangedEventArgs, and the recorder
+    /// key held), the recording tab (074) Controls.SelectionChangedEventArgs, the Modbus grid
+    /// model (088) Controls.DataGrid (its rows keep their grid), and the recorder
     /// model (069) Media.SolidColorBrush of Colors.White and
     /// Input.CommandManager.InvalidateRequerySuggested, so those in in-memory assemblies let them
     /// load. They are registered when the test assembly loads, before any test method names a
@@ -66,6 +67,9 @@ namespace SyreLio.Tests.Tools
             themeInfo.CreateType();
             // The status viewer's tool model (059) keeps its grid's columns as DataGridColumns.
             module.DefineType("System.Windows.Controls.DataGridColumn", TypeAttributes.Public | TypeAttributes.Abstract).CreateType();
+            // The Modbus tool's grid model (088) takes the grid's rows, tree nodes (022) that keep
+            // their grid, a DataGrid.
+            module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public, element.CreateType()).CreateType();
             // The recording tab (074) keeps a command of the resolution list's selection changes.
             module.DefineType("System.Windows.Controls.SelectionChangedEventArgs", TypeAttributes.Public, typeof(EventArgs)).CreateType();
             // The IEC 61131 commands (051) keep a multi-value converter for their parameters.
