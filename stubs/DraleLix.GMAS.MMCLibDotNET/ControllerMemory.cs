@@ -88,6 +88,8 @@ namespace DraleLix.GMAS.MMCLibDotNET
         public readonly Dictionary<ushort, AxisRecord> AxesByRef = new Dictionary<ushort, AxisRecord>();
         /// <summary>Files kept on the controller, by kind ("user", "resource", "ecat", ...) and name.</summary>
         public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>When each file was last written to the controller, by the same key.</summary>
+        public readonly Dictionary<string, DateTime> FileTimes = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
         public readonly List<string> ErrorLog = new List<string>();
         public readonly Dictionary<uint, List<double[]>> Tables = new Dictionary<uint, List<double[]>>();
         public readonly Dictionary<NC_ERROR_TABLE_NUMBER, ErrorCorrTable> ErrorTables = new Dictionary<NC_ERROR_TABLE_NUMBER, ErrorCorrTable>();
@@ -271,6 +273,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 }
                 int handle = Interlocked.Increment(ref _nextHandle);
                 ByHandle.Add(handle, controller);
+                TelnetShell.Serve(controller);
                 return handle;
             }
         }
@@ -290,7 +293,12 @@ namespace DraleLix.GMAS.MMCLibDotNET
         {
             lock (ByHandle)
             {
-                ByHandle.Remove(handle);
+                ControllerMemory controller;
+                if (ByHandle.TryGetValue(handle, out controller) && ByHandle.Remove(handle) && !ByHandle.ContainsValue(controller))
+                {
+                    // Its telnet session is served while a connection to it is open.
+                    TelnetShell.Stop(controller);
+                }
             }
         }
 

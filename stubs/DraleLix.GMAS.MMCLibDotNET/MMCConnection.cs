@@ -596,6 +596,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 return Error.FileNotFound;
             }
             c.Files[kind + "/" + Path.GetFileName(localFile)] = File.ReadAllBytes(localFile);
+            c.FileTimes[kind + "/" + Path.GetFileName(localFile)] = DateTime.Now;
             c.Files[kind] = File.ReadAllBytes(localFile);
             return Error.NoError;
         }
@@ -665,10 +666,15 @@ namespace DraleLix.GMAS.MMCLibDotNET
             return Transfer(handle, type, onStart, onProgress, onFinish, c =>
             {
                 var error = Store(c, "foe", file);
+                if (error == Error.NoError)
+                {
+                    TakePal(c, file, nodeCount, nodes);
+                }
                 if (error == Error.NoError && onFoeStatus != null)
                 {
-                    // One report when the transfer is through: every node done, no node error.
-                    var status = new FOEStatus { ucProgress = 100, ucNumOfSlaves = nodeCount };
+                    // One report when the transfer is through: every node done (what is left
+                    // counts down to 0), no node error.
+                    var status = new FOEStatus { ucProgress = 0, ucNumOfSlaves = nodeCount };
                     for (int i = 0; i < nodeCount && nodes != null && i < nodes.Length; i++)
                     {
                         status.pstSlavesErrorID[i].usSlaveID = nodes[i];
@@ -677,6 +683,30 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 }
                 return error;
             });
+        }
+
+        /// <summary>
+        /// A PAL file (its line naming FoEPalDownload__CommServer tells its version, the five
+        /// characters after "PAL Ver") becomes each node's PAL: its VP command answers that version.
+        /// Slave n is the n-th single axis by reference, as the network statistics number them.
+        /// </summary>
+        private static void TakePal(ControllerMemory c, string file, byte nodeCount, ushort[] nodes)
+        {
+            var line = File.ReadLines(file).LastOrDefault(l => l.Contains("FoEPalDownload__CommServer"));
+            int at = line == null ? -1 : line.IndexOf("PAL Ver", StringComparison.Ordinal);
+            double version;
+            if (at < 0 || line.Length < at + 12 || !double.TryParse(line.Substring(at + 7, 5).Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out version))
+            {
+                return;
+            }
+            var slaves = c.AxesByRef.Values.Where(a => !a.IsGroup).OrderBy(a => a.Reference).ToList();
+            for (int i = 0; i < nodeCount && nodes != null && i < nodes.Length; i++)
+            {
+                if (nodes[i] < slaves.Count)
+                {
+                    c.DriveCommands[slaves[nodes[i]].Reference + ":VP"] = version;
+                }
+            }
         }
 
         public static bool UploadResourceFile(int handle, string folder, string file, GMASStartOperationCallback onStart, GMASProgressOperationCallback onProgress, GMASFinishOperationCallback onFinish)

@@ -16,7 +16,7 @@ namespace SyreLio.Tests.Tools
     /// Mono has no PresentationFramework or PresentationCore. Tool and settings models only name
     /// System.Windows.Window and WindowState, property items (017) Data.IValueConverter, the table
     /// editor view models (088) the assembly attribute ThemeInfo, and EtherCAT slave slots (035)
-    /// PresentationCore's DragDropEffects, the motion commands (078) Input.Keyboard.Modifiers (no
+    /// PresentationCore's DragDropEffects, the upload and download dialogs (085) its Visibility, the motion commands (078) Input.Keyboard.Modifiers (no
     /// key held), the recording tab (074) Controls.SelectionChangedEventArgs, and the recorder
     /// model (069) Media.SolidColorBrush of Colors.White and
     /// Input.CommandManager.InvalidateRequerySuggested, so those in in-memory assemblies let them
@@ -88,6 +88,10 @@ namespace SyreLio.Tests.Tools
             var effects = coreModule.DefineEnum("System.Windows.DragDropEffects", TypeAttributes.Public, typeof(int));
             effects.DefineLiteral("None", 0); effects.DefineLiteral("Copy", 1); effects.DefineLiteral("Move", 2); effects.DefineLiteral("Link", 4);
             effects.CreateType();
+            // The upload and download dialogs' view models (085) keep their window's visibility.
+            var visibility = coreModule.DefineEnum("System.Windows.Visibility", TypeAttributes.Public, typeof(byte));
+            visibility.DefineLiteral("Visible", (byte)0); visibility.DefineLiteral("Hidden", (byte)1); visibility.DefineLiteral("Collapsed", (byte)2);
+            visibility.CreateType();
             var keyboard = coreModule.DefineType("System.Windows.Input.Keyboard", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
             var modifierKeys = typeof(System.Windows.Input.ModifierKeys);
             var getModifiers = keyboard.DefineMethod("get_Modifiers", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, modifierKeys, Type.EmptyTypes);

@@ -1,14 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using DriveStandIn;
+using SyreLio.Controller.Action;
 using SyreLio.Controller.Command;
+using SyreLio.Main.Model;
+using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.UploadsAndDownloads.Model;
+using SyreLio.UploadsAndDownloads.ViewModel;
 using SyreLio.UploadsAndDownloads.ViewModel.Commands;
+using SyreLio.Workspace.Action;
 using Xunit;
 
 namespace SyreLio.Tests.UploadsAndDownloads
@@ -110,6 +117,100 @@ namespace SyreLio.Tests.UploadsAndDownloads
                     if (drive != null) drive.Disconnect();
                     Directory.Delete(folder, true);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The upload dialog lists the controller's user files over its telnet session; the file
+        /// picked there comes back as it went down.
+        /// </summary>
+        [Fact]
+        public void AUserFileDownloadedToTheControllerIsListedForTheUploadAndComesBackTheSame()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("userfile");
+            try
+            {
+                var controller = StandInController.Add(folder);
+                StandInController.Connect(controller);
+                string file = Path.Combine(folder, "Cycle.txt");
+                File.WriteAllText(file, "MoveAbsolute a01 1000\r\nMoveAbsolute a02 -250\r\n");
+
+                // As the launcher joins a dialog: its model, the controllers it may act on, the view model that selects the first.
+                var down = new UpDownloadModelBase(UploadDownloadWorkingMode.DownloadGmasUserFile);
+                down.AvailableTargets = new List<TargetModel> { controller };
+                new SingleActionViewModel { Model = down };
+                down.Path = file;
+                Assert.True(down.IsPathValid);
+                Run(down);
+
+                var up = new UpDownloadModelBase(UploadDownloadWorkingMode.UploadGmasUserFile);
+                up.AvailableTargets = new List<TargetModel> { controller };
+                var dialog = new SingleActionUploadGmasUserFileViewModel { Model = up };
+                Assert.True(SpinWait.SpinUntil(() => !dialog.IsLoading && dialog.Files.Count > 0, TimeSpan.FromSeconds(10)));
+                var listed = dialog.Files.Single(f => f.FileName == "Cycle.txt");
+                Assert.Equal(new FileInfo(file).Length + "B", listed.FileSzie);
+                dialog.SelectedFile = listed;
+                string back = Path.Combine(folder, "back");
+                Directory.CreateDirectory(back);
+                up.Path = back;
+                Assert.True(dialog.IsActionAvailable);
+                Run(up);
+                Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(back, "Cycle.txt")));
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
+
+        /// <summary>
+        /// A PAL file over FoE to both drives of the controller: both rows end done, and each drive
+        /// tells the file's version.
+        /// </summary>
+        [Fact]
+        public void AnFoePalDownloadToBothDrivesEndsWithBothDoneAndTheirVersionTheFiles()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("foe-pal");
+            try
+            {
+                GMASNetworkTargetModel a01;
+                var controller = StandInController.Add(folder, out a01);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                // The added drive gave the controller a new resource ID; Reach gives it the stand-in's again.
+                StandInController.Reach(controller);
+                StandInController.Connect(controller);
+                StandInController.ToOperationMode(controller);
+                var drives = MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>().ToList();
+                foreach (var drive in drives)
+                    drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
+                string pal = Path.Combine(folder, "Gold.pbin");
+                File.WriteAllText(pal, "FoEPalDownload__CommServer_G_Gold_Drive_Pal PAL Ver 31.8 \r\n");
+
+                var model = new UpDownloadFoeModel(UploadDownloadWorkingMode.DownloadFoePal);
+                model.AvailableTargets = new List<TargetModel> { controller }.Concat(drives).ToList();
+                var dialog = new FoeActionViewModel { Model = model };
+                model.Path = pal;
+                Assert.True(model.IsPathValid);
+                Assert.Equal(2, model.TargetsData.Count);
+                Assert.True(dialog.IsActionAvailable);
+                Run(model);
+
+                Assert.True(SpinWait.SpinUntil(() => model.SelectedGMAS.ProcessStage != ProcessStage.Running, TimeSpan.FromSeconds(30)));
+                Assert.Equal(ProcessStage.Idle, model.SelectedGMAS.ProcessStage);
+                foreach (var row in model.TargetsData)
+                {
+                    Assert.Equal(ProcessStage.Idle, row.ProcessStage);
+                    Assert.Equal(100, row.Progress);
+                    string version;
+                    ((GMASNetworkTargetModel)row.Target).SendCommand("VP", out version);
+                    Assert.Equal("31", version);
+                }
+            }
+            finally
+            {
+                StandInController.Clear(folder);
             }
         }
 
