@@ -49,6 +49,11 @@ namespace DraleLix.Common.EASComponents.Personality
         MAESTRO = GMAS,
         MMC_DEVICE_TYPE_MAESTRO = GMAS,
         DotNet_GMAS_Maestro = GMAS,
+        /// <summary>
+        /// The controller too: the script manager asks the personalities repository for its
+        /// controller's personality by this kind and takes it as the controller's.
+        /// </summary>
+        EAS = GMAS,
 
         CONTROLLER = 21,
         Controller = 22,
@@ -62,7 +67,6 @@ namespace DraleLix.Common.EASComponents.Personality
         Ecat = 30,
         Emsk = 31,
         FLT = 32,
-        EAS = 33,
         Guide = 34,
         Touch = 35,
         TocoloPC = 36,
