@@ -190,7 +190,9 @@ namespace DriveStandIn
                     Move(now, 0, null);
                     _motorOn = false;
                     _programStatus = 0;
-                    return Read("LD", now);
+                    // Its factory values: those it holds before anything is written.
+                    _values = new Dictionary<string, string>();
+                    return string.Empty;
                 case "HP":
                     if (_programStatus == 1)
                         _programStatus = 4;

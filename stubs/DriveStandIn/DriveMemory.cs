@@ -47,6 +47,7 @@ namespace DriveStandIn
             new[] { "int32", "VL", "Low limits", "4" },
             new[] { "int32", "VH", "High limits", "4" },
             new[] { "int32", "XM", "Modulo range", "3" },
+            new[] { "int32", "ZI", "User units", "25" },
             new[] { "float", "MC", "Maximum current" },
         };
 

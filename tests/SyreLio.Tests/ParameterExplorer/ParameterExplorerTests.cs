@@ -91,6 +91,29 @@ namespace SyreLio.Tests.ParameterExplorer
             });
         }
 
+        /// <summary>The explorer's reset to defaults (RS): the drive's factory values come back, not those saved in its flash.</summary>
+        [Fact]
+        public void ResetToDefaultsBringsBackTheFactoryValues()
+        {
+            Run(drive =>
+            {
+                string response, error;
+                Assert.True(drive.SendCommandCheckErr("SP=4321", out response, out error, 1000));
+                Assert.True(drive.SendCommandCheckErr("AC=1234", out response, out error, 1000));
+                Assert.True(drive.SendCommandCheckErr("SV", out response, out error, 1000));
+                var tool = (ParametersExplorerModel)ToolModelFactory.Instance.GetToolModel("ParametersExplorerModel");
+                tool.SelectedTarget = drive;
+                CommandRepository.Instance.GetCommand(typeof(ChangeToSelectedTargetCommand)).Execute(tool);
+
+                var reset = CommandRepository.Instance.GetCommand(typeof(ResetToDefaultCommand));
+                Assert.True(reset.CanExecute(tool));
+                reset.Execute(tool);
+
+                Assert.Equal(10000, StandInDrive.ReadNumber(drive, "SP"));
+                Assert.Equal(0, StandInDrive.ReadNumber(drive, "AC"));
+            });
+        }
+
         /// <summary>
         /// The test on a drive of the stand-in, connected, in the drive set-up activity (current, as
         /// the start makes the one its settings name; the settings step gives it its first toolset).
