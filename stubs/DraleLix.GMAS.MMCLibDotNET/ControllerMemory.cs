@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Xml.Linq;
@@ -151,6 +152,29 @@ namespace DraleLix.GMAS.MMCLibDotNET
             get { return XDocument.Load(new MemoryStream(Files["personality"])).Root.Elements("Parameter"); }
         }
 
+        /// <summary>
+        /// Gives the parameters of a scope ("Axis" or "Global") that its personality numbers the
+        /// defaults it lists: those of ValueType 0 as whole numbers, the others as numbers.
+        /// </summary>
+        public void SetDefaults(string scope, Action<long, double> number, Action<long, double> whole)
+        {
+            foreach (var parameter in PersonalityParameters)
+            {
+                if (!((string)parameter.Attribute("Scope") ?? "Global").Contains(scope) || parameter.Attribute("Number") == null)
+                {
+                    continue;
+                }
+                ((string)parameter.Attribute("ValueType") == "0" ? whole : number)(AxisRecord.Key((uint)parameter.Attribute("Number"), 0), (double?)parameter.Attribute("Default") ?? 0);
+            }
+        }
+
+        /// <summary>Clears its fatal error: the fatal flag and the master's error flag.</summary>
+        public void ClearFatalError()
+        {
+            GlobalBoolParameters.Remove(AxisRecord.Key((uint)MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_BOOLEAN_PARAMETER_IS_FATAL_ERROR, 0));
+            GlobalBoolParameters.Remove(AxisRecord.Key((uint)MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_PARAM_MASTER_ERROR, 0));
+        }
+
         public uint NewTableHandle()
         {
             return _nextTable++;
@@ -283,6 +307,18 @@ namespace DraleLix.GMAS.MMCLibDotNET
                 int handle = Interlocked.Increment(ref _nextHandle);
                 ByHandle.Add(handle, new ControllerMemory(IPAddress.None) { IsSimulator = true });
                 return handle;
+            }
+        }
+
+        /// <summary>A restarting controller drops every connection to it; new ones open as before.</summary>
+        public static void Drop(ControllerMemory controller)
+        {
+            lock (ByHandle)
+            {
+                foreach (var handle in ByHandle.Where(pair => pair.Value == controller).Select(pair => pair.Key).ToList())
+                {
+                    ByHandle.Remove(handle);
+                }
             }
         }
 

@@ -142,6 +142,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
             {
                 State.Parameters.Clear();
                 State.BoolParameters.Clear();
+                Memory.SetDefaults("Axis", (key, value) => State.Parameters[key] = value, (key, value) => State.BoolParameters[key] = (int)value);
                 Log("SetDefaultParameters");
             }
         }

@@ -290,6 +290,9 @@ namespace DraleLix.GMAS.MMCLibDotNET
             {
                 c.GlobalParameters.Clear();
                 c.GlobalBoolParameters.Clear();
+                // Its connection type (EtherCAT) is its hardware's, which no reset changes.
+                c.GlobalBoolParameters[Key((uint)MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_CONNECTION_TYPE_PARAM, 0)] = 1;
+                c.SetDefaults("Global", (key, value) => c.GlobalParameters[key] = value, (key, value) => c.GlobalBoolParameters[key] = (uint)value);
                 c.Log("SetDefaultParametersGlobal");
             }
         }
@@ -398,8 +401,13 @@ namespace DraleLix.GMAS.MMCLibDotNET
                     axis.PoweredOn = false;
                     axis.ActualVelocity = 0;
                 }
+                // A restart: it comes back in its power-on mode, without its fatal error, and drops its connections.
+                c.OperationMode = 1;
+                c.ConfigMode = false;
+                c.ClearFatalError();
                 c.Log("ResetControl");
             }
+            ControllerRegistry.Drop(c);
         }
 
         public static void ResetSystemErrors(int handle)
@@ -408,6 +416,7 @@ namespace DraleLix.GMAS.MMCLibDotNET
             lock (c.Sync)
             {
                 c.ErrorLog.Clear();
+                c.ClearFatalError();
                 foreach (var axis in c.AxesByRef.Values)
                 {
                     axis.Faulted = false;

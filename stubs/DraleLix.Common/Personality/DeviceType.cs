@@ -57,7 +57,7 @@ namespace DraleLix.Common.EASComponents.Personality
         MOTION_DEVICE = 25,
         Motion = 26,
         Recorder = 27,
-        MasterEthercatLegacy = 28,
+        MasterEthercatLegacy = GMAS,
         MasterPegasus = 29,
         Ecat = 30,
         Emsk = 31,

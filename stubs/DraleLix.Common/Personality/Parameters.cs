@@ -52,7 +52,18 @@ namespace DraleLix.Common.EASComponents.Personality
         public int SignalSize { get; set; }
         /// <summary>1 for a floating point signal, 0 for an integer one.</summary>
         public int SignalType { get; set; }
-        public string Name { get; set; }
+        /// <summary>Its name; the first one it is given is its base name too, unless a base name was set.</summary>
+        public string Name
+        {
+            get { return _name; }
+            set
+            {
+                _name = value;
+                BaseName = BaseName ?? value;
+            }
+        }
+        private string _name;
+        /// <summary>Its name without the units the program adds to it.</summary>
         public string BaseName { get; set; }
         public string NameUser { get; set; }
         public string NameGroup { get; set; }

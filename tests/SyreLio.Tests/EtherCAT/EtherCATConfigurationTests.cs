@@ -1,15 +1,57 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Reflection;
 using System.Xml;
+using SyreLio.Communication.GMAS;
+using SyreLio.Controller.Command;
+using SyreLio.Core.Model;
 using SyreLio.EtherCAT.ConfigurationFile;
 using SyreLio.Tests.Tools;
+using SyreLio.Workspace.Command;
+using SyreLio.Workspace.Model.WorkspaceTree;
 using Xunit;
 
 namespace SyreLio.Tests.EtherCAT
 {
     public class EtherCATConfigurationTests
     {
+        /// <summary>
+        /// The workspace tree's Create new EtherCAT configuration on a connected controller. Its
+        /// Execute asks first (Yes) and waits behind a waiting window (both WPF), so its worker's
+        /// DoWork runs here: past the controller's personality and its change to configuration
+        /// mode it gives the controller its addresses, and fails under Mono at the subnet mask
+        /// (the Windows IP helper).
+        /// </summary>
+        [Fact]
+        public void ANewConfigurationIsStartedOnAConnectedController()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("ecat-new");
+            var controller = StandInController.Add(folder);
+            try
+            {
+                StandInController.Connect(controller);
+                var command = CommandRepository.Instance.GetCommand("NewEtherCATConfigCommand");
+                Assert.True(command.CanExecute(new WorkspaceTreeNodeModel { Target = controller }));
+
+                var stopped = Record.Exception(() => typeof(EtherCATConfigWorkspaceCommand).GetMethod("DoWork", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, null));
+
+                Assert.Matches(@"GetSubnetMask[^\n]*\n[^\n]*EtherCATConfigWorkspaceCommand\.DoWork", stopped.InnerException.StackTrace);
+                Assert.Equal("127.0.0.2", controller.StartIPAddress);
+            }
+            finally
+            {
+                // As the configuration's exit and the working mode's change do: the reading threads
+                // back on, the controller out of configuration mode.
+                var settings = EASApplicationContext.Instance.CurrentSettingsModel.GeneralSettings;
+                settings.IsBusDiagnosticEnable = settings.IsSRReadingThreadEnable = settings.IsBulkReadingThreadEnable = true;
+                var error = new GMAS_ERROR();
+                ((IGMASCommunication)controller.Communication)?.DisableEthercatConfigMode(ref error);
+                StandInController.Clear(folder);
+            }
+        }
+
         [Fact]
         public void InitCmdWrittenToConfigFileIsReadBack()
         {

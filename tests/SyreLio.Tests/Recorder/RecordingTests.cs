@@ -99,6 +99,43 @@ namespace SyreLio.Tests.Recorder
         }
 
         /// <summary>
+        /// The controller's recording set-up (its signals, resolution and length) saved as the
+        /// recorder keeps it for its target and loaded back as it loads it for the current target:
+        /// the signals are the target's again.
+        /// </summary>
+        [Fact]
+        public void ASetupSavedForTheControllerIsLoadedBackWithItsSignals()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("recording");
+            RecorderToolModel tool = null;
+            try
+            {
+                GMASNetworkTargetModel drive;
+                tool = RecorderOnTheController(folder, out drive);
+                var editor = new SignalsSetupEditorModel(tool);
+                Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(editor);
+                editor.SignalsSetupList[0] = tool.GmasAxes[drive].SignalSetups.Cast<SignalSetupBase>().ToList();
+                Action<IActionBaseExt<SignalsSetupEditorModel>>(typeof(SaveSignalsSetupAction)).Execute(editor);
+                tool.CurrentRecordingSetup.RecorderGapIndex = 1;
+                tool.CurrentRecordingSetup.RecordingLength = 400;
+                var signals = tool.CurrentRecordingSetup.SignalData.SelectMany(chart => chart.Value).Select(s => s.Name).ToList();
+                Assert.Equal(2, signals.Count);
+
+                Action<IActionBaseExt<RecordingSetup>>(typeof(SaveRecordingSetupForCurrentTarget)).Execute(tool.CurrentRecordingSetup);
+                Action<IActionBaseExt<RecorderToolModel>>(typeof(LoadRecordingSetupForCurrentTarget)).Execute(tool);
+
+                Assert.Equal(400, tool.CurrentRecordingSetup.RecordingLength);
+                Assert.Equal(signals, tool.CurrentRecordingSetup.SignalData.SelectMany(chart => chart.Value).Select(s => s.Name));
+            }
+            finally
+            {
+                tool?.Deactivate();
+                StandInController.Clear(folder);
+            }
+        }
+
+        /// <summary>
         /// With no signal chosen the recording does not start and the action hands the code
         /// "recordingEmptySignalList" to the error service, whose message window is WPF: under Mono
         /// it fails there, before it opens.

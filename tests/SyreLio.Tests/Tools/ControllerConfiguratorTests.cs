@@ -80,6 +80,43 @@ namespace SyreLio.Tests.Tools
         }
 
         /// <summary>
+        /// The modulo mode (an enum: written as a whole number) and, on the limits and protections
+        /// page, the maximum velocity applied and read back; then the controller reset to its
+        /// defaults as Reset controller does after its question (WPF): the axis reads its
+        /// personality's defaults.
+        /// </summary>
+        [Fact]
+        public void ModuloAndMaximumVelocityAreAppliedReadBackAndResetToThePersonalitysDefaults()
+        {
+            OnTheLimitsPage((controller, axis, tool, page, limits) =>
+            {
+                Read(page, limits);
+                limits.ModuloOptionsUnitsIndex = ModulooptionsEnum.ModuloGMASOnly;
+                var apply = CommandRepository.Instance.GetCommand("GmasConfiguratorApplyCommand");
+                apply.Execute(tool);
+                Reread(tool, page, limits);
+                Assert.Equal(ModulooptionsEnum.ModuloGMASOnly, limits.ModuloOptionsUnitsIndex);
+
+                tool.CurrentPage = tool.PageDictionary["LimitsAndProtections"];
+                var protections = (GmasConfiguratorPageVM)tool.CurrentPage;
+                var velocity = (LimitsAndProtectionsPageModel)protections.Model;
+                Reread(tool, protections);
+                velocity.MaxVelocity = 25000;
+                apply.Execute(tool);
+                Reread(tool, protections);
+                Assert.Equal(25000, velocity.MaxVelocity);
+
+                controller.ClearAllParamers();
+                Reread(tool, protections);
+                Assert.Equal(10000, velocity.MaxVelocity);
+                tool.CurrentPage = page;
+                Assert.Equal(100000, Reread(tool, page, limits));
+                Assert.Equal(-100000, limits.PositionLimitLow);
+                Assert.Equal(ModulooptionsEnum.NoModulo, limits.ModuloOptionsUnitsIndex);
+            });
+        }
+
+        /// <summary>
         /// The tool on an axis of the connected stand-in, showing its motion limits page as the
         /// configurator's tree does; then the job, then the workspace is cleared.
         /// </summary>
@@ -124,6 +161,15 @@ namespace SyreLio.Tests.Tools
             CommandRepository.Instance.GetCommand("ReadParametersCommand").Execute(page);
             limits.ParamChangingByGmasConfigurator = false;
             return limits.PositionLimitHigh;
+        }
+
+        /// <summary>A page read again from the controller itself, as Reread below.</summary>
+        static void Reread(GmasConfiguratorToolModel tool, GmasConfiguratorPageVM page)
+        {
+            tool.GmasTarget.ParameterContainer.ClearAll(true);
+            page.Model.ParamChangingByGmasConfigurator = true;
+            CommandRepository.Instance.GetCommand("ReadParametersCommand").Execute(page);
+            page.Model.ParamChangingByGmasConfigurator = false;
         }
 
         /// <summary>Read again from the controller itself: the values the controller model keeps are dropped first.</summary>

@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using DraleLix.GMAS.MMCLibDotNET;
+using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
 using SyreLio.Workspace.Action;
 using Xunit;
 
@@ -37,6 +40,39 @@ namespace SyreLio.Tests.Workspace
                 Assert.Equal(controller.TargetType, opened.TargetType);
             }
             finally { Directory.Delete(folder, true); }
+        }
+
+        /// <summary>
+        /// A connected controller in a fatal error, reset by the critical error reset as the firmware
+        /// download runs it (the tree's item runs it behind a loading window, WPF): the fatal flag
+        /// that the controller reports stays cleared.
+        /// </summary>
+        [Fact]
+        public void AControllersCriticalErrorResetStaysReset()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("critical-error");
+            try
+            {
+                var controller = StandInController.Add(folder);
+                StandInController.Connect(controller);
+                var communication = (GMASCommunicationTCP)controller.Communication;
+                communication.WriteGlobalBoolParameterBase(1, MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_BOOLEAN_PARAMETER_IS_FATAL_ERROR, 0, 1);
+
+                var reset = new ResetMaestroCriticalErrorAction { ShowErrorMessage = false };
+                reset.Execute(controller);
+
+                Assert.Equal(string.Empty, reset.ErrorMessage);
+                Assert.False(controller.IsFatalError);
+                uint fatal;
+                var error = new GMAS_ERROR();
+                communication.ReadGlobalBoolParameter(MMC_BOOLEAN_PARAMETER_LIST_ENUM.MMC_BOOLEAN_PARAMETER_IS_FATAL_ERROR, 0, out fatal, ref error);
+                Assert.Equal(0u, fatal);
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
         }
     }
 }
