@@ -27,9 +27,9 @@ namespace DriveStandIn
 
         /// <summary>The commands the program sends to a drive.</summary>
         private static readonly HashSet<string> Known = new HashSet<string>((
-            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP ID IL JV KG KI " +
-            "KL KP KR KV LD LP LS MC MF MO MR MS NF NT OC OL OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
-            "SE SF SN SP SR ST SV TC TS TT TW UI UL UM VH VL VP VR VX WI WS XA XM XP XQ ZF ZI ZX").Split(' '));
+            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP ID IL IP JV KG KI " +
+            "KL KP KR KV LD LP LS MC MF MO MR MS NF NT OC OL OP OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
+            "SE SF SN SP SR ST SV SW TC TS TT TW UI UL UM VH VL VP VR VU VX WI WS XA XM XP XQ ZF ZI ZX").Split(' '));
 
         /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
         private static readonly string[] CompareTables = { null, "ZX", "NT", "ET", "UI", "BH" };
@@ -161,13 +161,19 @@ namespace DriveStandIn
                 case "PY":
                     return Whole(Position(now));
                 case "VX":
+                case "VU":
                     return Whole(Velocity(now));
                 case "IQ":
                     return ActiveCurrent(now).ToString(Invariant);
                 case "SR":
                     return StatusRegister(now).ToString(Invariant);
+                // The status word: bit 4 motor on, bit 14 moving; the motion status: 3 motor off, 2 moving, 0 at rest.
+                case "SW":
+                    return ((_motorOn ? 1 << 4 : 0) | (Velocity(now) != 0 ? 1 << 14 : 0)).ToString(Invariant);
+                case "OV[2]":
+                    return OperationMode().ToString(Invariant);
                 case "MS":
-                    return !_motorOn ? "1" : Velocity(now) != 0 ? "2" : "0";
+                    return !_motorOn ? "3" : Velocity(now) != 0 ? "2" : "0";
                 case "EC":
                     return _lastError.ToString(Invariant);
                 case "PS":
@@ -350,6 +356,24 @@ namespace DriveStandIn
             else if (_armedAt >= 0)
                 status |= 1 << 16;
             return status;
+        }
+
+        /// <summary>
+        /// "OV[2]", the mode of operation of the unit mode UM: torque (4) in the current loop (1),
+        /// profile velocity (3) in the velocity loop (2), point to point (1) in the position and
+        /// stepper modes.
+        /// </summary>
+        private int OperationMode()
+        {
+            switch ((int)Value("UM"))
+            {
+                case 1:
+                    return 4;
+                case 2:
+                    return 3;
+                default:
+                    return 1;
+            }
         }
 
         #endregion

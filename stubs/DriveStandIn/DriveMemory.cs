@@ -37,6 +37,7 @@ namespace DriveStandIn
             new[] { "int32", "SD", "Stop deceleration" },
             new[] { "int32", "UM", "Unit mode" },
             new[] { "int32", "SF", "Smoothing factor" },
+            new[] { "float", "SE", "Sine excitation", "9" },
             new[] { "float", "FF", "Current feed forward", "6" },
             new[] { "int32", "RM", "Reference mode" },
             new[] { "int32", "MR", "Repetitive motion", "5" },

@@ -15,13 +15,16 @@ namespace Gallerex.Spring.Data
         SinusoidalCommutation = 12,
     }
 
-    /// <summary>Point-to-point motion status a drive reports (an int, hence constants).</summary>
+    /// <summary>
+    /// Point-to-point motion status a drive reports as "MS" (an int, hence constants): 0 at rest
+    /// at its target, 1 standing still, 2 moving, 3 motor off.
+    /// </summary>
     public static class DriveMotionStatuses
     {
-        public const int MsPtpDisabled = 0;
+        public const int MsPtpDisabled = 3;
         public const int MsPtpEnabled = 1;
         public const int MsPtpInProgress = 2;
-        public const int MsPtpOperational = 3;
+        public const int MsPtpOperational = 0;
     }
 
     /// <summary>State of the user program in the drive.</summary>

@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using System.Threading;
+using SyreLio.Activity.Action.Toolset;
+using SyreLio.Activity.Model.Toolset;
+using SyreLio.Controller.Action;
+using SyreLio.Main.Model;
+using SyreLio.Tools.Model;
+using SyreLio.Tools.Model.Drive;
+using SyreLio.View.Model.Drive;
+using SyreLio.Workspace.ViewModel;
+using Xunit;
+using Texts = SyreLio.Tools.Model.Properties.Resources;
+
+namespace SyreLio.Tests.Tools
+{
+    /// <summary>
+    /// The drive activity's Motion toolset (the single-axis motion tool in its first panel, the
+    /// recorder in the second) on a drive of the stand-in picked in its workspace tree. The tool's
+    /// view (Drive/SingleAxisMotionView) is WPF: the test makes its view model as the view does and
+    /// shows the tool as the toolset's view does. Picked, the tool reads the drive, its sine
+    /// excitation SE among it, and then lists the drive's modes on WPF's dispatcher
+    /// (Application.Current.Dispatcher.Invoke(Action)): Mono's WindowsBase has no Invoke(Action),
+    /// which in-memory types can't add, so under Mono the pick stops there, before the view model's
+    /// reading and the recorder are handed the drive; the tool shown again reads it.
+    /// </summary>
+    public class SingleAxisMotionToolTests
+    {
+        [Fact]
+        public void APickedDriveIsMovedByTheToolsCommandsAndTheToolFollowsItsPositionAndStatus()
+        {
+            // The toolset made current changes what the ribbons follow: a domain of its own.
+            var domain = AppDomain.CreateDomain("SingleAxisMotion", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(PickMoveAndFollow);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void PickMoveAndFollow()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("single-axis-motion");
+            try
+            {
+                StandInController.Open(folder);
+                StandInDrive.InWorkspace((first, drives) =>
+                {
+                    var toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "Motion");
+                    ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
+                    var tool = (SingleAxisMotionToolModel)toolset.MainTool;
+                    var view = new SingleAxisMotionViewModel { ToolModel = tool };
+                    tool.Visible = true;
+
+                    var picked = Record.Exception(() => ((WorkspaceTreeModel)toolset.TreeModels[0]).GetTreeNode(drives[0]).Selected = true);
+                    Assert.Contains("System.Windows.Application", picked.Message);
+                    Assert.Contains("InitDriveAvailableValues", picked.StackTrace);
+                    Assert.Same(drives[0], tool.SelectedTarget);
+                    tool.Visible = false;
+                    tool.Visible = true;
+
+                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(5)));
+                    view.DriveOnOffCommand.Execute(tool);
+                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Enable && tool.StatusTxt == Texts.DriveMotionStatus_TargetReached, TimeSpan.FromSeconds(5)));
+                    tool.Speed = 2500;
+                    tool.AbsolutePosition1 = 12500;
+                    view.DriveMoveAbsolute1.Execute(tool);
+                    Assert.True(SpinWait.SpinUntil(() => tool.StatusTxt == Texts.InMotion_Text && tool.Velocity == 2500, TimeSpan.FromSeconds(5)));
+                    Assert.True(SpinWait.SpinUntil(() => tool.Position == 12500 && tool.StatusTxt == Texts.DriveMotionStatus_TargetReached, TimeSpan.FromSeconds(15)));
+                    view.DriveOnOffCommand.Execute(tool);
+                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(5)));
+                }, "Drive01");
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
+    }
+}
