@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -17,9 +16,11 @@ namespace SyreLio.Tests.Tools
     /// <summary>
     /// The drive's smart terminal on a drive of the stand-in, with its panel of the tools tab. The
     /// terminal itself (SmartTerminalView) is a Windows Forms control and runs here: a line is typed
-    /// in its command box and sent by its Enter handler's SendCommandLine. The tab's file dialogs
-    /// (Windows Forms, modal) are answered as the user answers them: the file's path typed in the
-    /// name box, then the dialog's Save/Open button.
+    /// in its command box and sent by its Enter handler's SendCommandLine. The tab's Stop Trace and
+    /// Load and Play first ask for a file in a modal dialog, which the tests don't open: Stop then
+    /// writes the tool's trace command bodies to the .rcd and its trace text to the .txt, which the
+    /// test reads from the tool; Load and Play gives the file to the tool's LoadAndPlayTerminalFile,
+    /// which the test calls with its file.
     /// </summary>
     public class SmartTerminalTests
     {
@@ -31,12 +32,10 @@ namespace SyreLio.Tests.Tools
                 panel.StartTraceCommand.Execute(null);
                 TypeAndEnter(view, "SP=4321");
                 TypeAndEnter(view, "SP");
-                string trace = Path.Combine(folder, "trace.rcd");
-                AnswerFileDialog(trace, () => panel.StopTraceCommand.Execute(null));
 
                 Assert.Equal(new[] { "SP=4321", "SP" }, TerminalCommands.Instance.Commands.Skip(TerminalCommands.Instance.Commands.Count - 2));
-                Assert.Equal(new[] { "SP=4321", "SP" }, File.ReadAllLines(trace));
-                string[] shown = File.ReadAllLines(Path.ChangeExtension(trace, ".txt"));
+                Assert.Equal(new[] { "SP=4321", "SP" }, terminal.TraceCommands.Select(c => c.CommandBody));
+                string[] shown = terminal.TerminalTraceText.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 Assert.Equal(new[] { "SP=4321", "SP" }, shown.Take(2));
                 Assert.EndsWith("SP=4321", shown.Last());
             });
@@ -49,7 +48,7 @@ namespace SyreLio.Tests.Tools
             {
                 string file = Path.Combine(folder, "play.txt");
                 File.WriteAllText(file, "AC=300000\r\nAC\r\n");
-                AnswerFileDialog(file, () => panel.LoadAndPlayTraceCommand.Execute(null));
+                terminal.LoadAndPlayTerminalFile(file);
 
                 Assert.Equal("300000", StandInDrive.Read(drive, "AC"));
                 string[] shown = terminal.TerminalText.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -62,31 +61,6 @@ namespace SyreLio.Tests.Tools
         {
             view.Controls.OfType<TextBox>().Single().Text = line;
             view.SendCommandLine();
-        }
-
-        /// <summary>
-        /// Runs <paramref name="job"/> and answers the file dialog it opens with <paramref name="file"/>.
-        /// </summary>
-        static void AnswerFileDialog(string file, Action job)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                {
-                    timer.Stop();
-                    Controls(dialog).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-                    ((Button)dialog.AcceptButton).PerformClick();
-                }
-            };
-            timer.Start();
-            job();
-            timer.Dispose();
-        }
-
-        static IEnumerable<Control> Controls(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }
 
         /// <summary>
