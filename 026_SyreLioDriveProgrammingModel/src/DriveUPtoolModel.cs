@@ -7,6 +7,7 @@ using global::Common.Logging;
 using DraleLix.Drive.EASComponents.DriveCompiler;
 using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using SyreLio.Core.Base.Interfaces;
+using SyreLio.Core.Base.Prism;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Messages;
 using SyreLio.Core.Programs;
@@ -136,6 +137,12 @@ namespace SyreLio.DriveProgramming.Model
             _buildSM.Start(BuildStates.Idle, new SmPayload(null));
 
             Solution = new SolutionModel();
+            _userProgramModel.OnDriveProjectRelationsipChanged += (type, link) =>
+            {
+                if (_activeTarget != null && link != null && link.Target == _activeTarget.Name)
+                    ActivateLinkedProject();
+            };
+            Messenger.Instance.GetEvent<CommunicationEvent>().Subscribe(OnCommunicationEvent);
         }
 
         #region Properties
@@ -197,7 +204,8 @@ namespace SyreLio.DriveProgramming.Model
         }
 
         /// <summary>
-        /// The drive the programs run on and are debugged on. Setting another raises
+        /// The drive the programs run on and are debugged on. Setting another reads its program
+        /// status, makes the project linked to it the active project and raises
         /// OnActiveDeviceChanged.
         /// </summary>
         public TargetModel ActiveTarget
@@ -208,6 +216,8 @@ namespace SyreLio.DriveProgramming.Model
                 if (_activeTarget == value)
                     return;
                 _activeTarget = value;
+                ReadProgramStatus();
+                ActivateLinkedProject();
                 OnPropertyChanged("ActiveTarget");
                 if (OnActiveDeviceChanged != null)
                     OnActiveDeviceChanged(value);
@@ -400,6 +410,41 @@ namespace SyreLio.DriveProgramming.Model
                 SubscribeToTreeSelectionModelsEventsEvent(selectionModels, subscribe);
         }
 
+        /// <summary>
+        /// The handlers take the solution tree's selection first and the device tree's second; the
+        /// toolset gives the tool's own selection to its first tree, the device tree.
+        /// </summary>
+        protected override void SubscribeToTreeSelectionModelsEvents(bool subscribe)
+        {
+            base.SubscribeToTreeSelectionModelsEvents(subscribe);
+            if (TreeSelectionModels.Count > 0)
+                CallSubscribeToTreeSelectionModelsEvents(new SyreLio.Core.UI.Tree.TreeSelectionModel[] { null, TreeSelectionModels[0] }, subscribe);
+        }
+
+        /// <summary>
+        /// The active project is the one linked to the active drive, none when it has none.
+        /// </summary>
+        private void ActivateLinkedProject()
+        {
+            ActiveProject = _activeTarget != null ? DriveProgrammingUtils.GetLinkedProjectOfTarget(this, _activeTarget) : null;
+        }
+
+        /// <summary>
+        /// The active drive's program status, as the drive tells it.
+        /// </summary>
+        private void ReadProgramStatus()
+        {
+            SingleAxisTargetModel target = ActiveSingleAxisTargetModel;
+            if (target != null && target.Connected)
+                target.ReadParameter(SingleAxisTargetModel.PARAM_PROGRAM_STATUS);
+        }
+
+        private void OnCommunicationEvent(CommunicationEventData data)
+        {
+            if (data.TargetModel != null && data.TargetModel == _activeTarget && data.CommunicationEventType == SyreLio.Communication.Base.CommunicationEventType.Connect)
+                ReadProgramStatus();
+        }
+
         #endregion
 
         #region Breakpoints
@@ -516,7 +561,8 @@ namespace SyreLio.DriveProgramming.Model
 
         /// <summary>
         /// Compiler callback: forwards the response, shows it in the output, and moves the build
-        /// machine when the compile ends.
+        /// machine when the compile ends (on its finish, once). A success stamps the project's
+        /// compile time; a compile with errors ends back in Idle without one.
         /// </summary>
         public void OnCompilerResponse(CompileResponse response)
         {
@@ -532,12 +578,12 @@ namespace SyreLio.DriveProgramming.Model
                     _buildSM.ChangeState(BuildStates.CompilingError);
                     break;
                 case ResponseType.Success:
-                case ResponseType.Finish:
-                case ResponseType.NothingToBuild:
                     DriveProjectModel project = GetProjectModelByName(response.Message) ?? ActiveProject;
-                    if (response.Response != ResponseType.NothingToBuild && project != null)
+                    if (project != null)
                         project.CompilationTime = DateTime.Now;
-                    _buildSM.ChangeState(BuildStates.CompilingFinish);
+                    break;
+                case ResponseType.Finish:
+                    _buildSM.ChangeState(_buildSM.IsCurrentState(BuildStates.CompilingError) ? BuildStates.Idle : BuildStates.CompilingFinish);
                     break;
             }
         }
@@ -615,23 +661,22 @@ namespace SyreLio.DriveProgramming.Model
 
         #region Output
 
+        // The output's handlers (the view model's) add the message to the output.
+
         public void InvokeOutputMessage(string message)
         {
-            _outputModel.AddMessage(message);
             if (OnOutputStringMessage != null)
                 OnOutputStringMessage(message);
         }
 
         public void InvokeOutputMessage(CompilingMessage message)
         {
-            _outputModel.AddMessage(message);
             if (OnOutputCompileMessage != null)
                 OnOutputCompileMessage(message);
         }
 
         public void InvokeOutputMessage(BaseMessage message)
         {
-            _outputModel.AddMessage(message);
             if (OnOutputBaseMessage != null)
                 OnOutputBaseMessage(message);
         }

@@ -345,6 +345,8 @@ namespace DriveStandIn
                 status |= 1 << 4;
             if (Velocity(now) != 0)
                 status |= 1 << 14;
+            if (_programStatus == 1)
+                status |= 1 << 12;
             if (_recordStart >= 0)
                 status |= Recording(now) ? 3 << 16 : 2 << 16;
             else if (_armedAt >= 0)

@@ -4,12 +4,16 @@ namespace SyreLio.Core.Programs
 {
     /// <summary>
     /// State of the user program on a drive, as its status reports it (the drive's codes are
-    /// cast to this enum). Upper-case names are synonyms of the others.
+    /// cast to this enum): the auto phasing states below -1 (a drive without a program tells -2),
+    /// stopped 0, running 1. InvalidProgramStatus is the program's own, before the drive told any;
+    /// Done, a run that ended, is stopped. Upper-case names are synonyms of the others.
     /// </summary>
     public enum ProgramStatus
     {
-        InvalidProgramStatus = -2,
+        InvalidProgramStatus = -4,
         INVALID_NUMBER_OF_SECTIONS = InvalidProgramStatus,
+        FeedbackAutoPhasing = -3,
+        PowerAutoPhasing = -2,
         Unknown = -1,
         UNKNOWN = Unknown,
         Stopped = 0,
@@ -20,11 +24,9 @@ namespace SyreLio.Core.Programs
         Running = 1,
         RUN = Running,
         RUNNING = Running,
-        FeedbackAutoPhasing = 2,
-        PowerAutoPhasing = 3,
         Halted = 4,
         ProgramStoppedOnError = 5,
-        Done = 6
+        Done = Stopped
     }
 
     /// <summary>

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DriveStandIn;
+using SyreLio.Activity.Action;
+using SyreLio.Activity.Model;
+using SyreLio.Activity.Model.Toolset;
+using SyreLio.Controller.Action;
+using SyreLio.Core.Base;
+using SyreLio.Core.Base.Utils;
+using SyreLio.Core.Programs;
+using SyreLio.DriveProgramming.Command;
+using SyreLio.DriveProgramming.Model;
+using SyreLio.DriveProgramming.Model.DeviceTree;
+using SyreLio.DriveProgramming.Model.SolutionTree;
+using SyreLio.DriveProgramming.ViewModel;
+using SyreLio.Main.Model;
+using SyreLio.Ribbons.Core.ViewModel;
+using SyreLio.Ribbons.ViewModel.RibbonTabs;
+using SyreLio.Target.Model;
+using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
+using SyreLio.Workspace.Action;
+using Xunit;
+
+namespace SyreLio.Tests.DriveProgramming
+{
+    /// <summary>
+    /// The Build/Run tab of the drive programming toolset on a project of the new-project dialog's
+    /// model, linked to a drive of the stand-in that is picked in the device tree. The tool's view
+    /// (WPF) is followed through its view model, made as the view makes it, handed the tool before
+    /// the toolset view activates the tool.
+    /// </summary>
+    public class DriveProgramBuildRunTests
+    {
+        static DriveProgrammingViewModel _view;
+
+        [Fact]
+        public void APickedDriveBuildsItsProjectOnceAndRunsIt()
+        {
+            OnAPickedDrive((tool, tab, drive, project) =>
+            {
+                File.WriteAllLines(project.ActiveProgramPath, new[] { "int count", "count = = 5" });
+                Assert.True(tab.BuildCommand.CanExecute(null));
+                var states = Build(tool, tab);
+                Assert.Contains(BuildStates.CompilingError, states);
+                Assert.DoesNotContain(BuildStates.Downloading, states);
+                Assert.True(tool.IsCompilationNeeded(project, drive));
+                Assert.Equal("-2", StandInDrive.Read(drive, "PS"));
+
+                File.WriteAllLines(project.ActiveProgramPath, new[] { "int count", "count = 5" });
+                states = Build(tool, tab);
+                Assert.Single(states, BuildStates.Downloading);
+                Assert.Contains(BuildStates.DownloadingFinished, states);
+                Assert.False(tool.IsCompilationNeeded(project, drive));
+                Assert.Equal("0", StandInDrive.Read(drive, "PS"));
+
+                Assert.True(tab.StartRunningCommand.CanExecute(null));
+                tab.StartRunningCommand.Execute(null);
+                // The program's reading of the drive's status register.
+                Assert.True(TargetModelUtils.CheckDriveStatus(drive, null));
+                Assert.Equal(ProgramStatus.Running, drive.CurrentStatus.ProgramStatus);
+                Assert.False(tab.StartRunningCommand.CanExecute(null));
+
+                tab.StopProgramOrDebuggingCommand.Execute(null);
+                Assert.True(TargetModelUtils.CheckDriveStatus(drive, null));
+                Assert.Equal(ProgramStatus.Stopped, drive.CurrentStatus.ProgramStatus);
+                Assert.Equal("0", StandInDrive.Read(drive, "PS"));
+                Assert.True(tab.StartRunningCommand.CanExecute(null));
+                Assert.True(tab.BuildCommand.CanExecute(null));
+            });
+        }
+
+        /// <summary>
+        /// Runs the tab's Build and returns the build machine's states until it is idle again.
+        /// </summary>
+        internal static List<BuildStates> Build(DriveUPtoolModel tool, DriveProgrammingBuildRunRibbonViewModel tab)
+        {
+            var states = new List<BuildStates>();
+            var idle = new ManualResetEventSlim();
+            StateMachine<SmPayload, BuildStates>.StateChange follow = (from, to, name) =>
+            {
+                lock (states) states.Add(to);
+                if (to == BuildStates.Idle) idle.Set();
+            };
+            tool.BuildSM.OnStateChanged += follow;
+            try
+            {
+                tab.BuildCommand.Execute(null);
+                Assert.True(idle.Wait(TimeSpan.FromMinutes(1)));
+                lock (states) return new List<BuildStates>(states);
+            }
+            finally { tool.BuildSM.OnStateChanged -= follow; }
+        }
+
+        /// <summary>
+        /// A drive of a workspace opened as the start opens one, connected to the stand-in, with the
+        /// drive programming toolset current; a project made with the new-project dialog's model,
+        /// linked to the drive as the link item links it, and the drive picked in the device tree.
+        /// </summary>
+        internal static void OnAPickedDrive(Action<DriveUPtoolModel, DriveProgrammingBuildRunRibbonViewModel, SingleAxisTargetModel, DriveProjectModel> test)
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "drive-build-run-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var workspace = MainModel.Instance.Workspace;
+            using (var listener = new DriveListener(0, "1"))
+            {
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveTargetAction)).Execute();
+                ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
+                workspace.RemoveAllTargets();
+                workspace.PathToLoad = workspace.Path;
+                ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
+                var drive = StandInDrive.Connect(workspace.Targets.OfType<SingleAxisTargetModel>().Single(), listener);
+
+                var activity = ActivityModelRepository.Instance[typeof(DriveProgrammingActivityModel)];
+                if (activity.CurrentToolset == null)
+                    activity.CurrentToolset = activity.GetToolsets()[0];
+                ActionsRepository.Instance.GetIAction(typeof(DriveProgrammingSelectionAction)).Execute();
+                IToolsetModel toolset = MainModel.Instance.CurrentActivity.CurrentToolset;
+                var tool = (DriveUPtoolModel)toolset.MainTool;
+                var devices = (DeviceTreeModel)toolset.TreeModels[0];
+                // As the toolset view does: the tool's view (made once, as the tool) gets the trees
+                // and the tool, which it hands to its view model, and then the tool is activated.
+                devices.ToolModel = tool;
+                ((SolutionTreeModel)toolset.TreeModels[1]).ToolModel = tool;
+                if (_view == null || _view.ToolModel != tool)
+                {
+                    _view = new DriveProgrammingViewModel();
+                    _view.WatchViewModel = new WatchViewModel(_view);
+                    _view.ToolModel = tool;
+                }
+                toolset.ActivateTool(tool);
+                var tab = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<DriveProgrammingBuildRunRibbonViewModel>().Single();
+                ((IToolRibbonTab)tab).ToolModel = tool;
+                try
+                {
+                    var dialog = (NewProjectViewModel)ClassFactory.Instance.GetObject("NewProjectViewModel");
+                    dialog.Location = folder;
+                    dialog.CreateFolder = true;
+                    dialog.CreateEmptyProgram = true;
+                    dialog.CompilationMode = CompilationMode.Release;
+                    dialog.ProjectName = "Spooler";
+                    ((System.Windows.Input.ICommand)dialog.cmdCreate).Execute(null);
+                    var project = NewProjectCommand.CreateNewProject(tool, dialog);
+                    tool.UserProgramModel.LinkProjectToTarget(drive.Name, project.GetLink());
+
+                    // As the WPF tree's click does: the node's model is marked selected.
+                    devices.GetTreeNode(drive).Selected = true;
+                    Assert.Same(drive, tool.ActiveTarget);
+                    Assert.Same(project, tool.ActiveProject);
+                    test(tool, tab, drive, project);
+                }
+                finally
+                {
+                    foreach (var target in workspace.Targets.ToList()) target.Disconnect();
+                    toolset.DeactivateTool(tool);
+                    workspace.RemoveAllTargets();
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+    }
+}
