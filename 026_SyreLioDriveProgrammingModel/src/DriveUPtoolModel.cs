@@ -7,7 +7,6 @@ using global::Common.Logging;
 using DraleLix.Drive.EASComponents.DriveCompiler;
 using DraleLix.Drive.EASComponents.UploadsAndDownloads;
 using SyreLio.Core.Base.Interfaces;
-using SyreLio.Core.Base.Prism;
 using SyreLio.Core.Base.Utils;
 using SyreLio.Core.Messages;
 using SyreLio.Core.Programs;
@@ -142,7 +141,13 @@ namespace SyreLio.DriveProgramming.Model
                 if (_activeTarget != null && link != null && link.Target == _activeTarget.Name)
                     ActivateLinkedProject();
             };
-            Messenger.Instance.GetEvent<CommunicationEvent>().Subscribe(OnCommunicationEvent);
+            ConnectActionEndedEventData.Subscribe(OnConnectActionEnded);
+            // A drive taken out of the workspace (or left by a workspace that closes) is no longer the active drive.
+            MainModel.Instance.Workspace.RemoveTargetEvent += (s, e) =>
+            {
+                if (e.Target != null && e.Target == _activeTarget)
+                    ActiveTarget = null;
+            };
         }
 
         #region Properties
@@ -439,9 +444,9 @@ namespace SyreLio.DriveProgramming.Model
                 target.ReadParameter(SingleAxisTargetModel.PARAM_PROGRAM_STATUS);
         }
 
-        private void OnCommunicationEvent(CommunicationEventData data)
+        private void OnConnectActionEnded(ConnectActionEndedEventData data)
         {
-            if (data.TargetModel != null && data.TargetModel == _activeTarget && data.CommunicationEventType == SyreLio.Communication.Base.CommunicationEventType.Connect)
+            if (data.Target != null && data.Target == _activeTarget)
                 ReadProgramStatus();
         }
 

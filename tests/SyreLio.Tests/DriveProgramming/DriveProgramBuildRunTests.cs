@@ -37,6 +37,10 @@ namespace SyreLio.Tests.DriveProgramming
     {
         static DriveProgrammingViewModel _view;
 
+        /// <summary>
+        /// The drive, without a program, tells -2 (power auto phasing), from which Build starts and
+        /// asks nothing; the status register's program bit shows the run when the program reads it.
+        /// </summary>
         [Fact]
         public void APickedDriveBuildsItsProjectOnceAndRunsIt()
         {
@@ -96,11 +100,12 @@ namespace SyreLio.Tests.DriveProgramming
         }
 
         /// <summary>
-        /// A drive of a workspace opened as the start opens one, connected to the stand-in, with the
-        /// drive programming toolset current; a project made with the new-project dialog's model,
+        /// The drive programming toolset current, and a drive of a workspace opened as the start
+        /// opens one, connected to the stand-in; a project made with the new-project dialog's model,
         /// linked to the drive as the link item links it, and the drive picked in the device tree.
+        /// The tool, its view and its solution live on from test to test, as in the program.
         /// </summary>
-        internal static void OnAPickedDrive(Action<DriveUPtoolModel, DriveProgrammingBuildRunRibbonViewModel, SingleAxisTargetModel, DriveProjectModel> test)
+        internal static void OnAPickedDrive(Action<DriveUPtoolModel, DriveProgrammingBuildRunRibbonViewModel, SingleAxisTargetModel, DriveProjectModel> test, string name = "Spooler", CompilationMode mode = CompilationMode.Release)
         {
             Definitions.Load();
             string folder = Path.Combine(Path.GetTempPath(), "drive-build-run-" + Guid.NewGuid().ToString("N"));
@@ -108,15 +113,6 @@ namespace SyreLio.Tests.DriveProgramming
             var workspace = MainModel.Instance.Workspace;
             using (var listener = new DriveListener(0, "1"))
             {
-                workspace.RemoveAllTargets();
-                workspace.Path = Path.Combine(folder, "New.GallerexWS");
-                ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveTargetAction)).Execute();
-                ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
-                workspace.RemoveAllTargets();
-                workspace.PathToLoad = workspace.Path;
-                ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
-                var drive = StandInDrive.Connect(workspace.Targets.OfType<SingleAxisTargetModel>().Single(), listener);
-
                 var activity = ActivityModelRepository.Instance[typeof(DriveProgrammingActivityModel)];
                 if (activity.CurrentToolset == null)
                     activity.CurrentToolset = activity.GetToolsets()[0];
@@ -139,12 +135,20 @@ namespace SyreLio.Tests.DriveProgramming
                 ((IToolRibbonTab)tab).ToolModel = tool;
                 try
                 {
+                    workspace.RemoveAllTargets();
+                    workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                    ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveTargetAction)).Execute();
+                    ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
+                    workspace.RemoveAllTargets();
+                    workspace.PathToLoad = workspace.Path;
+                    ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
+                    var drive = StandInDrive.Connect(workspace.Targets.OfType<SingleAxisTargetModel>().Single(), listener);
                     var dialog = (NewProjectViewModel)ClassFactory.Instance.GetObject("NewProjectViewModel");
                     dialog.Location = folder;
                     dialog.CreateFolder = true;
                     dialog.CreateEmptyProgram = true;
-                    dialog.CompilationMode = CompilationMode.Release;
-                    dialog.ProjectName = "Spooler";
+                    dialog.CompilationMode = mode;
+                    dialog.ProjectName = name;
                     ((System.Windows.Input.ICommand)dialog.cmdCreate).Execute(null);
                     var project = NewProjectCommand.CreateNewProject(tool, dialog);
                     tool.UserProgramModel.LinkProjectToTarget(drive.Name, project.GetLink());
@@ -157,7 +161,13 @@ namespace SyreLio.Tests.DriveProgramming
                 }
                 finally
                 {
-                    foreach (var target in workspace.Targets.ToList()) target.Disconnect();
+                    foreach (var target in workspace.Targets.ToList())
+                    {
+                        target.Disconnect();
+                        // As the detach item takes the project off the drive.
+                        tool.UserProgramModel.UnlinkProjectFromTarget(target.Name);
+                    }
+                    tool.Solution.RemoveProject(tool.Solution.GetProjectByName(name));
                     toolset.DeactivateTool(tool);
                     workspace.RemoveAllTargets();
                     Directory.Delete(folder, true);
