@@ -310,7 +310,7 @@ namespace SyreLio.DriveProgramming.Model
 
         /// <summary>
         /// The project the editor's file belongs to: the one set on the editor model, else the
-        /// first project that holds the file.
+        /// first project whose program the file is.
         /// </summary>
         public DriveProjectModel GetProjectModel(IProgramEditorModel editorModel)
         {
@@ -320,8 +320,7 @@ namespace SyreLio.DriveProgramming.Model
                 return editorModel.ActiveProject;
             if (_solution == null)
                 return null;
-            return _solution.ProjectList.FirstOrDefault(p => p.PathesToProgram != null &&
-                p.PathesToProgram.Any(path => string.Equals(path, editorModel.FilePath, StringComparison.OrdinalIgnoreCase)));
+            return _solution.ProjectList.FirstOrDefault(p => string.Equals(p.ActiveProgramPath, editorModel.FilePath, StringComparison.OrdinalIgnoreCase));
         }
 
         public IProgramEditorModel GetProgramEditorModel(string file)

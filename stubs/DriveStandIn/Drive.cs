@@ -121,6 +121,8 @@ namespace DriveStandIn
 
         private string Execute(string command)
         {
+            if (command.StartsWith("DB##", StringComparison.OrdinalIgnoreCase))
+                return Debug(command.Substring(2));
             if (command.Length < 2 || !char.IsLetter(command[0]) || !char.IsLetter(command[1]))
                 throw new Refusal(UnknownCommand);
             string name = command.Substring(0, 2).ToUpperInvariant();
@@ -129,7 +131,7 @@ namespace DriveStandIn
                 throw new Refusal(UnknownCommand);
             CheckTrigger(_clock.Elapsed.TotalSeconds);
             if (name == "XQ")
-                return Run();
+                return Run(rest);
 
             string key = name;
             if (rest.StartsWith("[", StringComparison.Ordinal))
@@ -276,12 +278,13 @@ namespace DriveStandIn
             return table > 0 && table < CompareTables.Length ? CompareTables[table] + "[" + index + "]" : key;
         }
 
-        /// <summary>"XQ" (or "XQ##label"): runs the downloaded program.</summary>
-        private string Run()
+        /// <summary>"XQ" (or "XQ##label"): runs the downloaded program (from the label's line, DriveDebugger.cs).</summary>
+        private string Run(string label)
         {
             if (_program == null)
                 throw new Refusal(NoProgram);
             _programStatus = 1;
+            Start(label);
             return string.Empty;
         }
 

@@ -78,6 +78,42 @@ namespace SyreLio.Tests.DriveProgramming
         }
 
         /// <summary>
+        /// A breakpoint set from the tab on a line of the program built to the drive: debugging halts
+        /// on it, Step Over goes to the next line, Stop ends the session.
+        /// </summary>
+        [Fact]
+        public void DebuggingHaltsOnTheBreakpointAndStepsOverToTheNextLine()
+        {
+            OnAPickedDrive((tool, tab, drive, project) =>
+            {
+                File.WriteAllLines(project.ActiveProgramPath, new[] { "##Spool", "int turns", "turns = 1", "turns = turns + 1", "turns = turns * 2", "turns = 0", "return" });
+                // As the entry point item sets it once its list closes on the label.
+                project.EntryPoint = "Spool";
+                Assert.Single(Build(tool, tab), BuildStates.Downloading);
+                // As the editor's tab on top and a click in its margin on line 4 hand them to the tool.
+                tool.OnSelectedTabChanged(tool.ProgramTabsModel.AddFile(project.ActiveProgramPath));
+                tool.CurrentEditorLine = 4;
+                Assert.True(tab.SetBreakpointCommand.CanExecute(null));
+                tab.SetBreakpointCommand.Execute(null);
+                tool.CurrentEditorLine = -1;
+                Assert.Equal(4, project.Breakpoints.Single().Line);
+
+                Assert.True(tab.StartDebuggingCommand.CanExecute(null));
+                tab.StartDebuggingCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => tool.DebugModel.CurrentLine == 4, TimeSpan.FromSeconds(30)));
+                Assert.Equal(DebuggerStatuses.Stepover, tool.DebugModel.DebuggerStatus);
+
+                Assert.True(tab.StepOverCommand.CanExecute(null));
+                tab.StepOverCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => tool.DebugModel.CurrentLine == 5, TimeSpan.FromSeconds(10)));
+
+                tab.StopProgramOrDebuggingCommand.Execute(null);
+                Assert.False(tool.DebugModel.IsRunning());
+                Assert.Equal("0", StandInDrive.Read(drive, "PS"));
+            }, "Winder", CompilationMode.Debug);
+        }
+
+        /// <summary>
         /// Runs the tab's Build and returns the build machine's states until it is idle again.
         /// </summary>
         internal static List<BuildStates> Build(DriveUPtoolModel tool, DriveProgrammingBuildRunRibbonViewModel tab)
