@@ -136,6 +136,18 @@ namespace SyreLio.DriveProgramming.Model
             _buildSM.Start(BuildStates.Idle, new SmPayload(null));
 
             Solution = new SolutionModel();
+            _userProgramModel.OnDriveProjectRelationsipChanged += (type, link) =>
+            {
+                if (_activeTarget != null && link != null && link.Target == _activeTarget.Name)
+                    ActivateLinkedProject();
+            };
+            ConnectActionEndedEventData.Subscribe(OnConnectActionEnded);
+            // A drive taken out of the workspace (or left by a workspace that closes) is no longer the active drive.
+            MainModel.Instance.Workspace.RemoveTargetEvent += (s, e) =>
+            {
+                if (e.Target != null && e.Target == _activeTarget)
+                    ActiveTarget = null;
+            };
         }
 
         #region Properties
@@ -197,7 +209,8 @@ namespace SyreLio.DriveProgramming.Model
         }
 
         /// <summary>
-        /// The drive the programs run on and are debugged on. Setting another raises
+        /// The drive the programs run on and are debugged on. Setting another reads its program
+        /// status, makes the project linked to it the active project and raises
         /// OnActiveDeviceChanged.
         /// </summary>
         public TargetModel ActiveTarget
@@ -208,6 +221,8 @@ namespace SyreLio.DriveProgramming.Model
                 if (_activeTarget == value)
                     return;
                 _activeTarget = value;
+                ReadProgramStatus();
+                ActivateLinkedProject();
                 OnPropertyChanged("ActiveTarget");
                 if (OnActiveDeviceChanged != null)
                     OnActiveDeviceChanged(value);
@@ -295,7 +310,7 @@ namespace SyreLio.DriveProgramming.Model
 
         /// <summary>
         /// The project the editor's file belongs to: the one set on the editor model, else the
-        /// first project that holds the file.
+        /// first project whose program the file is.
         /// </summary>
         public DriveProjectModel GetProjectModel(IProgramEditorModel editorModel)
         {
@@ -305,8 +320,7 @@ namespace SyreLio.DriveProgramming.Model
                 return editorModel.ActiveProject;
             if (_solution == null)
                 return null;
-            return _solution.ProjectList.FirstOrDefault(p => p.PathesToProgram != null &&
-                p.PathesToProgram.Any(path => string.Equals(path, editorModel.FilePath, StringComparison.OrdinalIgnoreCase)));
+            return _solution.ProjectList.FirstOrDefault(p => string.Equals(p.ActiveProgramPath, editorModel.FilePath, StringComparison.OrdinalIgnoreCase));
         }
 
         public IProgramEditorModel GetProgramEditorModel(string file)
@@ -398,6 +412,41 @@ namespace SyreLio.DriveProgramming.Model
         {
             if (SubscribeToTreeSelectionModelsEventsEvent != null)
                 SubscribeToTreeSelectionModelsEventsEvent(selectionModels, subscribe);
+        }
+
+        /// <summary>
+        /// The handlers take the solution tree's selection first and the device tree's second; the
+        /// toolset gives the tool's own selection to its first tree, the device tree.
+        /// </summary>
+        protected override void SubscribeToTreeSelectionModelsEvents(bool subscribe)
+        {
+            base.SubscribeToTreeSelectionModelsEvents(subscribe);
+            if (TreeSelectionModels.Count > 0)
+                CallSubscribeToTreeSelectionModelsEvents(new SyreLio.Core.UI.Tree.TreeSelectionModel[] { null, TreeSelectionModels[0] }, subscribe);
+        }
+
+        /// <summary>
+        /// The active project is the one linked to the active drive, none when it has none.
+        /// </summary>
+        private void ActivateLinkedProject()
+        {
+            ActiveProject = _activeTarget != null ? DriveProgrammingUtils.GetLinkedProjectOfTarget(this, _activeTarget) : null;
+        }
+
+        /// <summary>
+        /// The active drive's program status, as the drive tells it.
+        /// </summary>
+        private void ReadProgramStatus()
+        {
+            SingleAxisTargetModel target = ActiveSingleAxisTargetModel;
+            if (target != null && target.Connected)
+                target.ReadParameter(SingleAxisTargetModel.PARAM_PROGRAM_STATUS);
+        }
+
+        private void OnConnectActionEnded(ConnectActionEndedEventData data)
+        {
+            if (data.Target != null && data.Target == _activeTarget)
+                ReadProgramStatus();
         }
 
         #endregion
@@ -516,7 +565,8 @@ namespace SyreLio.DriveProgramming.Model
 
         /// <summary>
         /// Compiler callback: forwards the response, shows it in the output, and moves the build
-        /// machine when the compile ends.
+        /// machine when the compile ends (on its finish, once). A success stamps the project's
+        /// compile time; a compile with errors ends back in Idle without one.
         /// </summary>
         public void OnCompilerResponse(CompileResponse response)
         {
@@ -532,12 +582,12 @@ namespace SyreLio.DriveProgramming.Model
                     _buildSM.ChangeState(BuildStates.CompilingError);
                     break;
                 case ResponseType.Success:
-                case ResponseType.Finish:
-                case ResponseType.NothingToBuild:
                     DriveProjectModel project = GetProjectModelByName(response.Message) ?? ActiveProject;
-                    if (response.Response != ResponseType.NothingToBuild && project != null)
+                    if (project != null)
                         project.CompilationTime = DateTime.Now;
-                    _buildSM.ChangeState(BuildStates.CompilingFinish);
+                    break;
+                case ResponseType.Finish:
+                    _buildSM.ChangeState(_buildSM.IsCurrentState(BuildStates.CompilingError) ? BuildStates.Idle : BuildStates.CompilingFinish);
                     break;
             }
         }
@@ -615,23 +665,22 @@ namespace SyreLio.DriveProgramming.Model
 
         #region Output
 
+        // The output's handlers (the view model's) add the message to the output.
+
         public void InvokeOutputMessage(string message)
         {
-            _outputModel.AddMessage(message);
             if (OnOutputStringMessage != null)
                 OnOutputStringMessage(message);
         }
 
         public void InvokeOutputMessage(CompilingMessage message)
         {
-            _outputModel.AddMessage(message);
             if (OnOutputCompileMessage != null)
                 OnOutputCompileMessage(message);
         }
 
         public void InvokeOutputMessage(BaseMessage message)
         {
-            _outputModel.AddMessage(message);
             if (OnOutputBaseMessage != null)
                 OnOutputBaseMessage(message);
         }
