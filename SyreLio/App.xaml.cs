@@ -11,6 +11,7 @@ using SyreLio.Core.UI;
 using SyreLio.Tools.Model;
 using SyreLio.View.Main.Actions;
 using SyreLio.View.Tools;
+using SyreLio.Workspace.Action.ErrorHandling;
 
 namespace SyreLio
 {
@@ -50,6 +51,8 @@ namespace SyreLio
             }
             ActionsRepository.Instance.GetIAction(typeof(DeserilizeSettingsModelAction)).Execute();
             ActionsRepository.Instance.GetIAction(typeof(LoadTerminalCommands)).Execute();
+            // The connected drives' status registers are read while the settings enable it.
+            SRReading.GetInstance();
 
             var window = new MainWindow();
             MainWindowHolder.Instance.MainWindow = window;

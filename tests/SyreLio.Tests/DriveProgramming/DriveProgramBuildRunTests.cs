@@ -23,6 +23,7 @@ using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Workspace.Action;
+using SyreLio.Workspace.Action.ErrorHandling;
 using Xunit;
 
 namespace SyreLio.Tests.DriveProgramming
@@ -63,14 +64,12 @@ namespace SyreLio.Tests.DriveProgramming
 
                 Assert.True(tab.StartRunningCommand.CanExecute(null));
                 tab.StartRunningCommand.Execute(null);
-                // The program's reading of the drive's status register.
-                Assert.True(TargetModelUtils.CheckDriveStatus(drive, null));
-                Assert.Equal(ProgramStatus.Running, drive.CurrentStatus.ProgramStatus);
+                // The status register's program bit, as the start's reading of it brings it.
+                Assert.True(SpinWait.SpinUntil(() => drive.CurrentStatus.ProgramStatus == ProgramStatus.Running, TimeSpan.FromSeconds(15)));
                 Assert.False(tab.StartRunningCommand.CanExecute(null));
 
                 tab.StopProgramOrDebuggingCommand.Execute(null);
-                Assert.True(TargetModelUtils.CheckDriveStatus(drive, null));
-                Assert.Equal(ProgramStatus.Stopped, drive.CurrentStatus.ProgramStatus);
+                Assert.True(SpinWait.SpinUntil(() => drive.CurrentStatus.ProgramStatus == ProgramStatus.Stopped, TimeSpan.FromSeconds(15)));
                 Assert.Equal("0", StandInDrive.Read(drive, "PS"));
                 Assert.True(tab.StartRunningCommand.CanExecute(null));
                 Assert.True(tab.BuildCommand.CanExecute(null));
@@ -144,6 +143,8 @@ namespace SyreLio.Tests.DriveProgramming
         internal static void OnAPickedDrive(Action<DriveUPtoolModel, DriveProgrammingBuildRunRibbonViewModel, SingleAxisTargetModel, DriveProjectModel> test, string name = "Spooler", CompilationMode mode = CompilationMode.Release)
         {
             Definitions.Load();
+            // The start reads the status registers of the drives that connect after it.
+            SRReading.GetInstance();
             string folder = Path.Combine(Path.GetTempPath(), "drive-build-run-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var workspace = MainModel.Instance.Workspace;
@@ -179,6 +180,8 @@ namespace SyreLio.Tests.DriveProgramming
                     workspace.PathToLoad = workspace.Path;
                     ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
                     var drive = StandInDrive.Connect(workspace.Targets.OfType<SingleAxisTargetModel>().Single(), listener);
+                    // The connect action's last step: the drive tells it is connected.
+                    drive.InvokeCommunicationEvent(new SyreLio.Communication.Base.CommunicationEventArgs(SyreLio.Communication.Base.CommunicationEventType.Connect));
                     var dialog = (NewProjectViewModel)ClassFactory.Instance.GetObject("NewProjectViewModel");
                     dialog.Location = folder;
                     dialog.CreateFolder = true;
