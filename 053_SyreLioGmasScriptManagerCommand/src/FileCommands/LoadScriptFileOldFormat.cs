@@ -643,10 +643,7 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
                     _loadPropItemsUtils.SetPropItem(propItemCommad, w.Logic.ToString(), "", null, null, w.Name, "");
                 }
 
-                // The property name "Infinitive" is used here and in the parameter-condition wait,
-                // while the state wait uses "Infinite". A template property with a different name
-                // is simply skipped.
-                propItemCommad = scriptCommand.PropertyList.FirstOrDefault(p => p.Name == "Infinitive");
+                propItemCommad = scriptCommand.PropertyList.FirstOrDefault(p => p.Name == "Infinite");
 
                 if (propItemCommad != null && w.Infinit != null)
                 {
@@ -1036,7 +1033,7 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
                     _loadPropItemsUtils.SetPropItem(propItemCommad, w.TimeWait.ToString(), "", null, null, w.Name, "");
                 }
 
-                propItemCommad = scriptCommand.PropertyList.FirstOrDefault(p => p.Name == "Infinitive");
+                propItemCommad = scriptCommand.PropertyList.FirstOrDefault(p => p.Name == "Infinite");
 
                 if (propItemCommad != null)
                 {

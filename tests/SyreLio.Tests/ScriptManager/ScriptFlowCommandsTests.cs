@@ -125,14 +125,17 @@ namespace SyreLio.Tests.ScriptManager
                     "<Jump line=\"1\"><Name>Jump1</Name><Enable>1</Enable><LabelKey>Skip</LabelKey></Jump>" +
                     "<Wait_Time line=\"2\"><Name>Wait1</Name><TimeWait>250</TimeWait><Enable>1</Enable></Wait_Time>" +
                     "<Label line=\"3\"><Name>Skip</Name></Label>" +
+                    "<Wait_OpMode line=\"4\"><Name>Wait2</Name><TimeWait>700</TimeWait><Logic>1</Logic><Infinit>1</Infinit><Enable>1</Enable><OperationalMode>PROFILE_POSITION</OperationalMode>" +
+                    "<ConnectionInfo><AxisName>" + drive.Name + "</AxisName><AxisType>SingleAxis</AxisType></ConnectionInfo></Wait_OpMode>" +
                     "</Script>");
 
                 var lines = LoadScript.CreateScriptFromPath(tool, path).CommandList;
-                Assert.Equal(3, lines.Count);
+                Assert.Equal(4, lines.Count);
                 var jump = Assert.IsType<JumpCommand>(lines[0]);
                 Assert.Equal(new[] { "WaitTimeCommand", "Wait Time" }, new[] { lines[1].ID, lines[1].Name });
                 Assert.Equal(250, Property(lines[1], "WaitTime").GetValue());
                 Assert.Same(jump.LabelCommand, lines[2]);
+                Assert.Equal(new object[] { "WaitOpModeCommand", true }, new[] { lines[3].ID, Property(lines[3], "Infinite").GetValue() });
             }
             finally
             {
