@@ -401,8 +401,9 @@ namespace DraleLix.GMAS.MMCLibDotNET
                     axis.PoweredOn = false;
                     axis.ActualVelocity = 0;
                 }
-                // A restart: it comes back in its power-on mode, without its fatal error, and drops its connections.
-                c.OperationMode = 1;
+                // A restart: it comes back into operation with its EtherCAT network, out of configuration mode,
+                // without its fatal error, and drops its connections.
+                c.OperationMode = 0;
                 c.ConfigMode = false;
                 c.ClearFatalError();
                 c.Log("ResetControl");
