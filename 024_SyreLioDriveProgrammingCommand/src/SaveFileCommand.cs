@@ -5,17 +5,19 @@ namespace SyreLio.DriveProgramming.Command
     using SyreLio.DriveProgramming.Model.Interface;
 
     /// <summary>
-    /// Saves a program editor: the one passed in, or the active editor of the tool model passed in.
-    /// Enabled while that editor has unsaved changes.
+    /// Saves a program editor: the one passed in, or the active editor of the tool model passed in,
+    /// whose project the save marks modified. Enabled while that editor has unsaved changes.
     /// </summary>
     public class SaveFileCommand : CommandImpl
     {
         public override void Execute(object parameter)
         {
             IProgramEditorModel editor = GetEditor(parameter);
-            if (editor != null)
+            DriveUPtoolModel toolModel = parameter as DriveUPtoolModel;
+            if (editor != null && editor.Save() && toolModel != null && toolModel.GetProjectModel(editor) != null)
             {
-                editor.Save();
+                // A saved edit of a project's program is a modification of that project.
+                toolModel.GetProjectModel(editor).ModificationTime = System.DateTime.Now;
             }
         }
 

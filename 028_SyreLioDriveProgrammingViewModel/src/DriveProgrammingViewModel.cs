@@ -233,6 +233,8 @@ namespace SyreLio.DriveProgramming.ViewModel
                 _toolModel.OnDownloadProgress += DownloadProgress;
                 _toolModel.OnDownloadFinished += DownloadFinished;
                 _toolModel.OnDownloadFailed += DownloadFailed;
+                _toolModel.Solution.OnProjectRemoved += Solution_OnProjectRemoved;
+                _toolModel.Solution.OnProjectAdded += Solution_OnProjectAdded;
                 // The debugger handlers are removed before being added, so a repeated registration
                 // still leaves one handler each.
                 _toolModel.OnDebugModel_DebuggerMessageReceived -= _toolModel_OnDebugModel_DebuggerMessageReceived;
@@ -347,6 +349,8 @@ namespace SyreLio.DriveProgramming.ViewModel
                 _toolModel.OnDownloadProgress -= DownloadProgress;
                 _toolModel.OnDownloadFinished -= DownloadFinished;
                 _toolModel.OnDownloadFailed -= DownloadFailed;
+                _toolModel.Solution.OnProjectRemoved -= Solution_OnProjectRemoved;
+                _toolModel.Solution.OnProjectAdded -= Solution_OnProjectAdded;
                 _toolModel.OnDebugModel_DebuggerMessageReceived -= _toolModel_OnDebugModel_DebuggerMessageReceived;
                 _toolModel.OnDebugModel_DebuggerStatusChanged -= _toolModel_OnDebugModel_DebuggerStatusChanged;
 

@@ -77,6 +77,60 @@ namespace SyreLio.Tests.DriveProgramming
         }
 
         /// <summary>
+        /// After a good build, a line changed in the program's editor and saved from the Edit tab
+        /// makes the project need a compile: the drive's program no longer is its source's.
+        /// </summary>
+        [Fact]
+        public void AnEditSavedFromTheEditTabNeedsACompile()
+        {
+            OnAPickedDrive((tool, tab, drive, project) =>
+            {
+                File.WriteAllLines(project.ActiveProgramPath, new[] { "int count", "count = 5" });
+                Assert.Single(Build(tool, tab), BuildStates.Downloading);
+                Assert.False(tool.IsCompilationNeeded(project, drive));
+                Assert.True(tool.CheckDriveProgramCorrespondToSourceCode());
+
+                var edit = EditTab(tool);
+                // As the editor's tab on top hands its model to the tool, and the edited text to its model.
+                var editor = tool.ProgramTabsModel.AddFile(project.ActiveProgramPath);
+                tool.OnSelectedTabChanged(editor);
+                editor.EditorContent = "int count\r\ncount = 6\r\n";
+                Assert.True(edit.SaveFileCommand.CanExecute(null));
+                edit.SaveFileCommand.Execute(null);
+                Assert.Equal("count = 6", File.ReadAllLines(project.ActiveProgramPath)[1]);
+                Assert.True(tool.IsCompilationNeeded(project, drive));
+                Assert.False(tool.CheckDriveProgramCorrespondToSourceCode());
+            });
+        }
+
+        /// <summary>
+        /// The project removed from the Edit tab leaves the solution, and its drive is linked to it
+        /// no more.
+        /// </summary>
+        [Fact]
+        public void AProjectRemovedFromTheEditTabLeavesNoDriveLinkedToIt()
+        {
+            OnAPickedDrive((tool, tab, drive, project) =>
+            {
+                var edit = EditTab(tool);
+                Assert.True(edit.RemoveProjectCommand.CanExecute(null));
+                edit.RemoveProjectCommand.Execute(null);
+                Assert.Null(tool.Solution.GetProjectByName(project.ProjectName));
+                Assert.DoesNotContain(tool.UserProgramModel.TargetProjectRelationships.Values, link => link.Project != null && link.Project.ProjectName == project.ProjectName);
+            }, "Reel");
+        }
+
+        /// <summary>
+        /// The Edit tab of the tool, handed the tool as the ribbon container hands it when it shows.
+        /// </summary>
+        static DriveProgrammingEditRibbonViewModel EditTab(DriveUPtoolModel tool)
+        {
+            var edit = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<DriveProgrammingEditRibbonViewModel>().Single();
+            ((IToolRibbonTab)edit).ToolModel = tool;
+            return edit;
+        }
+
+        /// <summary>
         /// A breakpoint set from the tab on a line of the program built to the drive: debugging halts
         /// on it, Step Over goes to the next line, Stop ends the session.
         /// </summary>
