@@ -140,6 +140,8 @@ namespace SyreLio.Tests.Tools
                 StandInController.Reach(controller);
                 StandInController.Connect(controller);
                 StandInController.ToOperationMode(controller);
+                // The bulk reading brings the operational mode, which the tool's panels wait for.
+                Assert.True(SpinWait.SpinUntil(() => controller.IsOperationalMode, TimeSpan.FromSeconds(10)));
                 // The in-memory controller lasts the whole run: an earlier test may have left the axes on.
                 foreach (var axis in MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>())
                     axis.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
