@@ -348,7 +348,7 @@ namespace DriveStandIn
             Move(now, target > position ? speed : target < position ? -speed : 0, target);
         }
 
-        /// <summary>Bit 4 motor on, bit 14 moving, bits 16-17 recorder (both: recording, 17 alone: done, 16 alone: waiting for its trigger).</summary>
+        /// <summary>Bit 4 motor on, bit 12 a program running (halted by its debugger too), bit 14 moving, bits 16-17 recorder (both: recording, 17 alone: done, 16 alone: waiting for its trigger).</summary>
         private int StatusRegister(double now)
         {
             int status = 0;
@@ -356,7 +356,7 @@ namespace DriveStandIn
                 status |= 1 << 4;
             if (Velocity(now) != 0)
                 status |= 1 << 14;
-            if (_programStatus == 1)
+            if (_programStatus == 1 || _programStatus == HaltedProgram)
                 status |= 1 << 12;
             if (_recordStart >= 0)
                 status |= Recording(now) ? 3 << 16 : 2 << 16;

@@ -113,6 +113,55 @@ namespace SyreLio.Tests.DriveProgramming
         }
 
         /// <summary>
+        /// Start Debugging pressed right after a run is stopped, while the status register reading
+        /// still holds the run: the session halts on its breakpoint and stays there past the next
+        /// reading, which sees a halted program as a running one.
+        /// </summary>
+        [Fact]
+        public void DebuggingStartedRightAfterAStoppedRunStaysOnItsBreakpointPastTheNextReading()
+        {
+            OnAPickedDrive((tool, tab, drive, project) =>
+            {
+                File.WriteAllLines(project.ActiveProgramPath, new[] { "##Spool", "int turns", "turns = 1", "turns = turns + 1", "turns = turns * 2", "turns = 0", "return" });
+                project.EntryPoint = "Spool";
+                Assert.Single(Build(tool, tab), BuildStates.Downloading);
+                tool.OnSelectedTabChanged(tool.ProgramTabsModel.AddFile(project.ActiveProgramPath));
+                tool.CurrentEditorLine = 4;
+                tab.SetBreakpointCommand.Execute(null);
+                tool.CurrentEditorLine = -1;
+
+                tab.StartRunningCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => drive.CurrentStatus.ProgramStatus == ProgramStatus.Running, TimeSpan.FromSeconds(15)));
+                tab.StopProgramOrDebuggingCommand.Execute(null);
+                Assert.True(tab.StartDebuggingCommand.CanExecute(null));
+                tab.StartDebuggingCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => tool.DebugModel.CurrentLine == 4, TimeSpan.FromSeconds(30)));
+
+                // A reading past the halt: the one that brings the motor switched on in the status register.
+                var read = new ManualResetEventSlim();
+                System.ComponentModel.PropertyChangedEventHandler seen = (sender, e) =>
+                {
+                    if (e.PropertyName == "StatusRegister" && (drive.CurrentStatus.StatusRegister & 1 << 4) != 0) read.Set();
+                };
+                drive.PropertyChanged += seen;
+                try
+                {
+                    StandInDrive.Read(drive, "MO=1");
+                    Assert.True(read.Wait(TimeSpan.FromSeconds(30)));
+                }
+                finally { drive.PropertyChanged -= seen; }
+                Assert.Equal(ProgramStatus.Running, drive.CurrentStatus.ProgramStatus);
+                Assert.True(tool.DebugModel.IsRunning());
+                Assert.Equal(DebuggerStatuses.Stepover, tool.DebugModel.DebuggerStatus);
+                Assert.Equal("4", StandInDrive.Read(drive, "PS"));
+
+                tab.StopProgramOrDebuggingCommand.Execute(null);
+                Assert.False(tool.DebugModel.IsRunning());
+                StandInDrive.Read(drive, "MO=0");
+            }, "Reeler", CompilationMode.Debug);
+        }
+
+        /// <summary>
         /// Runs the tab's Build and returns the build machine's states until it is idle again.
         /// </summary>
         internal static List<BuildStates> Build(DriveUPtoolModel tool, DriveProgrammingBuildRunRibbonViewModel tab)
