@@ -50,6 +50,7 @@ namespace DriveStandIn
             new[] { "int32", "XM", "Modulo range", "3" },
             new[] { "int32", "ZI", "User units", "25" },
             new[] { "float", "MC", "Maximum current" },
+            new[] { "int32", "OP", "Output port" },
         };
 
         /// <summary>

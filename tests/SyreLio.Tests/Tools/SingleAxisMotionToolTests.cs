@@ -80,5 +80,56 @@ namespace SyreLio.Tests.Tools
                 StandInController.Clear(folder);
             }
         }
+
+        [Fact]
+        public void AnOutputSetOnThePickedDriveIsShownByTheToolsReading()
+        {
+            var domain = AppDomain.CreateDomain("SingleAxisMotionOutputs", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(PickAndReadOutputs);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void PickAndReadOutputs()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("single-axis-outputs");
+            try
+            {
+                StandInController.Open(folder);
+                StandInDrive.InWorkspace((first, drives) =>
+                {
+                    var toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "Motion");
+                    ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
+                    var tool = (SingleAxisMotionToolModel)toolset.MainTool;
+                    var view = new SingleAxisMotionViewModel { ToolModel = tool };
+                    tool.Visible = true;
+                    // Under Mono the pick stops at WPF's dispatcher (see above); the tool shown again reads the drive.
+                    Record.Exception(() => ((WorkspaceTreeModel)toolset.TreeModels[0]).GetTreeNode(drives[0]).Selected = true);
+                    tool.Visible = false;
+                    tool.Visible = true;
+                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled, TimeSpan.FromSeconds(15)));
+                    Assert.Equal(0, tool.OB3);
+
+                    // Output 3 (bit 2 of OP) switched on with the tool's output, as its check box does.
+                    tool.OB3 = 1;
+                    Assert.Equal("4", StandInDrive.Read(drives[0], "OP"));
+                    // The drive switched on by the tool is seen by its reading, and the output stays shown.
+                    view.DriveOnOffCommand.Execute(tool);
+                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Enable, TimeSpan.FromSeconds(15)));
+                    Assert.NotEqual(0, tool.OB3);
+                    Assert.Equal("4", StandInDrive.Read(drives[0], "OP"));
+                }, "Drive01");
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
     }
 }
