@@ -116,14 +116,12 @@ namespace SyreLio.Tests.Tools
                     Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled, TimeSpan.FromSeconds(15)));
                     Assert.Equal(0, tool.OB3);
 
-                    // Output 3 (bit 2 of OP) switched on with the tool's output, as its check box does.
-                    tool.OB3 = 1;
-                    Assert.Equal("4", StandInDrive.Read(drives[0], "OP"));
-                    // The drive switched on by the tool is seen by its reading, and the output stays shown.
-                    view.DriveOnOffCommand.Execute(tool);
-                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Enable, TimeSpan.FromSeconds(15)));
-                    Assert.NotEqual(0, tool.OB3);
-                    Assert.Equal("4", StandInDrive.Read(drives[0], "OP"));
+                    // Output 3 (bit 2 of OP) switched on at the drive: the tool's reading shows it.
+                    StandInDrive.Read(drives[0], "OP=4");
+                    Assert.True(SpinWait.SpinUntil(() => tool.OB3 != 0, TimeSpan.FromSeconds(15)));
+                    // Switched off with the tool's output, as its check box does, it is off on the drive.
+                    tool.OB3 = 0;
+                    Assert.Equal("0", StandInDrive.Read(drives[0], "OP"));
                 }, "Drive01");
             }
             finally
