@@ -28,7 +28,7 @@ namespace DriveStandIn
         /// <summary>The commands the program sends to a drive.</summary>
         private static readonly HashSet<string> Known = new HashSet<string>((
             "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP ID IL IP JV KG KI " +
-            "KL KP KR KV LD LP LS MC MF MO MR MS NF NT OC OL OP OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
+            "KL KP KR KV LD LP LS MC MF MO MR MS NF NT OB OC OL OP OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
             "SE SF SN SP SR ST SV SW TC TS TT TW UI UL UM VH VL VP VR VU VX WI WS XA XM XP XQ ZF ZI ZX").Split(' '));
 
         /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
@@ -142,6 +142,8 @@ namespace DriveStandIn
                     throw new Refusal(UnknownCommand);
                 key = name + "[" + index + "]";
                 rest = rest.Substring(close + 1);
+                if (name == "OB")
+                    return Output(index, rest);
                 if (name == "GV" || name == "GW")
                     key = VirtualArrayElement(name, index, key);
             }
@@ -272,6 +274,18 @@ namespace DriveStandIn
             if (Limits.TryGetValue(key, out limits) && (Number(value) < limits[0] || Number(value) > limits[1]))
                 throw new Refusal(OutOfRange);
             _values[key] = value;
+            return string.Empty;
+        }
+
+        /// <summary>"OB[n]": output n, bit n-1 of its outputs "OP"; "OB[n]=v" sets or clears that bit.</summary>
+        private string Output(int index, string rest)
+        {
+            int outputs = (int)Value("OP"), bit = 1 << (index - 1);
+            if (rest.Length == 0)
+                return (outputs & bit) != 0 ? "1" : "0";
+            if (rest[0] != '=')
+                throw new Refusal(UnknownCommand);
+            _values["OP"] = (Number(rest.Substring(1)) != 0 ? outputs | bit : outputs & ~bit).ToString(Invariant);
             return string.Empty;
         }
 

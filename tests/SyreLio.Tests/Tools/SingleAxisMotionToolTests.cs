@@ -116,8 +116,8 @@ namespace SyreLio.Tests.Tools
                     Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled, TimeSpan.FromSeconds(15)));
                     Assert.Equal(0, tool.OB3);
 
-                    // Output 3 (bit 2 of OP) switched on at the drive: the tool's reading shows it.
-                    StandInDrive.Read(drives[0], "OP=4");
+                    // Output 3 (bit 2 of OP) switched on at the drive (OB[3]=1): the tool's reading shows it.
+                    StandInDrive.Read(drives[0], "OB[3]=1");
                     Assert.True(SpinWait.SpinUntil(() => tool.OB3 != 0, TimeSpan.FromSeconds(15)));
                     // Switched off with the tool's output, as its check box does, it is off on the drive.
                     tool.OB3 = 0;
