@@ -46,8 +46,8 @@ namespace SyreLio.DriveProgramming.Command
         }
 
         /// <summary>
-        /// Writes the open editor of the project's program (when changed) and the project file
-        /// (when dirty).
+        /// Writes the open editor of the project's program (when changed), which marks the project
+        /// modified, and the project file (when dirty).
         /// </summary>
         protected static void SaveProject(DriveUPtoolModel toolModel, DriveProjectModel project)
         {
@@ -56,9 +56,10 @@ namespace SyreLio.DriveProgramming.Command
                 return;
             }
             IProgramEditorModel editor = toolModel.GetProgramEditorModel(project.ActiveProgramPath);
-            if (editor != null && editor.IsChanged)
+            if (editor != null && editor.IsChanged && editor.Save())
             {
-                editor.Save();
+                // A saved edit of a project's program is a modification of that project.
+                project.ModificationTime = System.DateTime.Now;
             }
             project.SaveModel();
         }
