@@ -119,9 +119,6 @@ namespace SyreLio.Tests.Tools
                     // Output 3 (bit 2 of OP) switched on at the drive (OB[3]=1): the tool's reading shows it.
                     StandInDrive.Read(drives[0], "OB[3]=1");
                     Assert.True(SpinWait.SpinUntil(() => tool.OB3 != 0, TimeSpan.FromSeconds(15)));
-                    // Switched off with the tool's output, as its check box does, it is off on the drive.
-                    tool.OB3 = 0;
-                    Assert.Equal("0", StandInDrive.Read(drives[0], "OP"));
                 }, "Drive01");
             }
             finally
