@@ -44,10 +44,7 @@ namespace SyreLio.Tests.Tools
         /// <summary>Connects a drive target on the communication it has (a gateway's, through a controller of the stand-in).</summary>
         public static SingleAxisTargetModel Connect(SingleAxisTargetModel drive)
         {
-            if (EASApplicationContext.Instance.ExtraParamsModel == null)
-                EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
-            if (EASApplicationContext.Instance.ExtraGoldTextualParamsModel == null)
-                EASApplicationContext.Instance.ExtraGoldTextualParamsModel = new ExtraGoldTextualParamsModel { ExtraGoldTextualParams = new Dictionary<string, string>() };
+            Definitions.Load();
             Assert.True(drive.Connect());
             ProductInfoLoadErrors loaded;
             drive.ProductInfo = ((ISingleAxisCommunication)drive.Communication).GetProductInfo(out loaded);

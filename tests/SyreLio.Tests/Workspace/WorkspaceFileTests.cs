@@ -18,8 +18,7 @@ namespace SyreLio.Tests.Workspace
         [Fact]
         public void DriveAndControllerTargetsAreWrittenAndReadBack()
         {
-            if (EASApplicationContext.Instance.ExtraParamsModel == null)
-                EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
+            Definitions.Load();
             string folder = Path.Combine(Path.GetTempPath(), "workspace-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try
@@ -51,8 +50,7 @@ namespace SyreLio.Tests.Workspace
         [Fact]
         public void OldWorkspaceFileIsReadTargetByTarget()
         {
-            if (EASApplicationContext.Instance.ExtraParamsModel == null)
-                EASApplicationContext.Instance.ExtraParamsModel = new ExtraPersonalityParamsModel();
+            Definitions.Load();
             string path = Path.GetTempFileName();
             File.WriteAllText(path, "<Workspace><Targets>" +
                 "<Target Name='Drive01' Type='EASSingleAxis'/>" +
