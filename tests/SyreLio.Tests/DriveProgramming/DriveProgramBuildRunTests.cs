@@ -139,17 +139,7 @@ namespace SyreLio.Tests.DriveProgramming
         {
             OnAPickedDrive((tool, tab, drive, project) =>
             {
-                File.WriteAllLines(project.ActiveProgramPath, new[] { "##Spool", "int turns", "turns = 1", "turns = turns + 1", "turns = turns * 2", "turns = 0", "return" });
-                // As the entry point item sets it once its list closes on the label.
-                project.EntryPoint = "Spool";
-                Assert.Single(Build(tool, tab), BuildStates.Downloading);
-                // As the editor's tab on top and a click in its margin on line 4 hand them to the tool.
-                tool.OnSelectedTabChanged(tool.ProgramTabsModel.AddFile(project.ActiveProgramPath));
-                tool.CurrentEditorLine = 4;
-                Assert.True(tab.SetBreakpointCommand.CanExecute(null));
-                tab.SetBreakpointCommand.Execute(null);
-                tool.CurrentEditorLine = -1;
-                Assert.Equal(4, project.Breakpoints.Single().Line);
+                BuildWithABreakpointOnLine4(tool, tab, project);
 
                 Assert.True(tab.StartDebuggingCommand.CanExecute(null));
                 tab.StartDebuggingCommand.Execute(null);
@@ -167,6 +157,25 @@ namespace SyreLio.Tests.DriveProgramming
         }
 
         /// <summary>
+        /// A program from its label Spool built to the drive, and a breakpoint set from the tab on its
+        /// line 4.
+        /// </summary>
+        static void BuildWithABreakpointOnLine4(DriveUPtoolModel tool, DriveProgrammingBuildRunRibbonViewModel tab, DriveProjectModel project)
+        {
+            File.WriteAllLines(project.ActiveProgramPath, new[] { "##Spool", "int turns", "turns = 1", "turns = turns + 1", "turns = turns * 2", "turns = 0", "return" });
+            // As the entry point item sets it once its list closes on the label.
+            project.EntryPoint = "Spool";
+            Assert.Single(Build(tool, tab), BuildStates.Downloading);
+            // As the editor's tab on top and a click in its margin on line 4 hand them to the tool.
+            tool.OnSelectedTabChanged(tool.ProgramTabsModel.AddFile(project.ActiveProgramPath));
+            tool.CurrentEditorLine = 4;
+            Assert.True(tab.SetBreakpointCommand.CanExecute(null));
+            tab.SetBreakpointCommand.Execute(null);
+            tool.CurrentEditorLine = -1;
+            Assert.Equal(4, project.Breakpoints.Single().Line);
+        }
+
+        /// <summary>
         /// Start Debugging pressed right after a run is stopped, while the status register reading
         /// still holds the run: the session halts on its breakpoint and stays there past the next
         /// reading, which sees a halted program as a running one.
@@ -176,13 +185,7 @@ namespace SyreLio.Tests.DriveProgramming
         {
             OnAPickedDrive((tool, tab, drive, project) =>
             {
-                File.WriteAllLines(project.ActiveProgramPath, new[] { "##Spool", "int turns", "turns = 1", "turns = turns + 1", "turns = turns * 2", "turns = 0", "return" });
-                project.EntryPoint = "Spool";
-                Assert.Single(Build(tool, tab), BuildStates.Downloading);
-                tool.OnSelectedTabChanged(tool.ProgramTabsModel.AddFile(project.ActiveProgramPath));
-                tool.CurrentEditorLine = 4;
-                tab.SetBreakpointCommand.Execute(null);
-                tool.CurrentEditorLine = -1;
+                BuildWithABreakpointOnLine4(tool, tab, project);
 
                 tab.StartRunningCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => drive.CurrentStatus.ProgramStatus == ProgramStatus.Running, TimeSpan.FromSeconds(15)));

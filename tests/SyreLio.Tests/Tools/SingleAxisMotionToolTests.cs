@@ -5,6 +5,7 @@ using SyreLio.Activity.Action.Toolset;
 using SyreLio.Activity.Model.Toolset;
 using SyreLio.Controller.Action;
 using SyreLio.Main.Model;
+using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tools.Model;
 using SyreLio.Tools.Model.Drive;
 using SyreLio.View.Model.Drive;
@@ -29,11 +30,49 @@ namespace SyreLio.Tests.Tools
         [Fact]
         public void APickedDriveIsMovedByTheToolsCommandsAndTheToolFollowsItsPositionAndStatus()
         {
-            // The toolset made current changes what the ribbons follow: a domain of its own.
+            InADomainOfItsOwn(PickMoveAndFollow);
+        }
+
+        static void PickMoveAndFollow()
+        {
+            OnThePickedDrive((tool, view, drive) =>
+            {
+                view.DriveOnOffCommand.Execute(tool);
+                Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Enable && tool.StatusTxt == Texts.DriveMotionStatus_TargetReached, TimeSpan.FromSeconds(5)));
+                tool.Speed = 2500;
+                tool.AbsolutePosition1 = 12500;
+                view.DriveMoveAbsolute1.Execute(tool);
+                Assert.True(SpinWait.SpinUntil(() => tool.StatusTxt == Texts.InMotion_Text && tool.Velocity == 2500, TimeSpan.FromSeconds(5)));
+                Assert.True(SpinWait.SpinUntil(() => tool.Position == 12500 && tool.StatusTxt == Texts.DriveMotionStatus_TargetReached, TimeSpan.FromSeconds(15)));
+                view.DriveOnOffCommand.Execute(tool);
+                Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(5)));
+            });
+        }
+
+        [Fact]
+        public void AnOutputSetOnThePickedDriveIsShownByTheToolsReading()
+        {
+            InADomainOfItsOwn(PickAndReadOutputs);
+        }
+
+        static void PickAndReadOutputs()
+        {
+            OnThePickedDrive((tool, view, drive) =>
+            {
+                Assert.Equal(0, tool.OB3);
+                // Output 3 (bit 2 of OP) switched on at the drive (OB[3]=1): the tool's reading shows it.
+                StandInDrive.Read(drive, "OB[3]=1");
+                Assert.True(SpinWait.SpinUntil(() => tool.OB3 != 0, TimeSpan.FromSeconds(15)));
+            });
+        }
+
+        /// <summary>The toolset made current changes what the ribbons follow: a domain of its own.</summary>
+        static void InADomainOfItsOwn(CrossAppDomainDelegate test)
+        {
             var domain = AppDomain.CreateDomain("SingleAxisMotion", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.DoCallBack(PickMoveAndFollow);
+                domain.DoCallBack(test);
             }
             finally
             {
@@ -41,7 +80,12 @@ namespace SyreLio.Tests.Tools
             }
         }
 
-        static void PickMoveAndFollow()
+        /// <summary>
+        /// The Motion toolset made current, its tool shown with its view model, a drive of the
+        /// stand-in picked in its workspace tree (under Mono the tool shown again reads it), and
+        /// the tool's reading showing the drive disabled.
+        /// </summary>
+        static void OnThePickedDrive(Action<SingleAxisMotionToolModel, SingleAxisMotionViewModel, SingleAxisTargetModel> test)
         {
             Definitions.Load();
             string folder = StandInController.Folder("single-axis-motion");
@@ -63,62 +107,8 @@ namespace SyreLio.Tests.Tools
                     tool.Visible = false;
                     tool.Visible = true;
 
-                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(5)));
-                    view.DriveOnOffCommand.Execute(tool);
-                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Enable && tool.StatusTxt == Texts.DriveMotionStatus_TargetReached, TimeSpan.FromSeconds(5)));
-                    tool.Speed = 2500;
-                    tool.AbsolutePosition1 = 12500;
-                    view.DriveMoveAbsolute1.Execute(tool);
-                    Assert.True(SpinWait.SpinUntil(() => tool.StatusTxt == Texts.InMotion_Text && tool.Velocity == 2500, TimeSpan.FromSeconds(5)));
-                    Assert.True(SpinWait.SpinUntil(() => tool.Position == 12500 && tool.StatusTxt == Texts.DriveMotionStatus_TargetReached, TimeSpan.FromSeconds(15)));
-                    view.DriveOnOffCommand.Execute(tool);
-                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(5)));
-                }, "Drive01");
-            }
-            finally
-            {
-                StandInController.Clear(folder);
-            }
-        }
-
-        [Fact]
-        public void AnOutputSetOnThePickedDriveIsShownByTheToolsReading()
-        {
-            var domain = AppDomain.CreateDomain("SingleAxisMotionOutputs", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.DoCallBack(PickAndReadOutputs);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        static void PickAndReadOutputs()
-        {
-            Definitions.Load();
-            string folder = StandInController.Folder("single-axis-outputs");
-            try
-            {
-                StandInController.Open(folder);
-                StandInDrive.InWorkspace((first, drives) =>
-                {
-                    var toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "Motion");
-                    ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(ChangeToolsetAction))).Execute(toolset);
-                    var tool = (SingleAxisMotionToolModel)toolset.MainTool;
-                    var view = new SingleAxisMotionViewModel { ToolModel = tool };
-                    tool.Visible = true;
-                    // Under Mono the pick stops at WPF's dispatcher (see above); the tool shown again reads the drive.
-                    Record.Exception(() => ((WorkspaceTreeModel)toolset.TreeModels[0]).GetTreeNode(drives[0]).Selected = true);
-                    tool.Visible = false;
-                    tool.Visible = true;
-                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled, TimeSpan.FromSeconds(15)));
-                    Assert.Equal(0, tool.OB3);
-
-                    // Output 3 (bit 2 of OP) switched on at the drive (OB[3]=1): the tool's reading shows it.
-                    StandInDrive.Read(drives[0], "OB[3]=1");
-                    Assert.True(SpinWait.SpinUntil(() => tool.OB3 != 0, TimeSpan.FromSeconds(15)));
+                    Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(15)));
+                    test(tool, view, drives[0]);
                 }, "Drive01");
             }
             finally
