@@ -27,8 +27,8 @@ namespace DriveStandIn
 
         /// <summary>The commands the program sends to a drive.</summary>
         private static readonly HashSet<string> Known = new HashSet<string>((
-            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP ID IL IP JV KG KI " +
-            "KL KP KR KV LD LP LS MC MF MO MR MS NF NT OB OC OL OP OV PA PB PC PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
+            "AA AC BG BH BU BZ CA CC CL CP CW DC DF DL DV EC EE EI EM ER ET FF FP FS FT GO GS GV GW HM HP HT ID IL IP JV KG KI " +
+            "KL KP KR KV LD LP LS MC MF MO MR MS NF NT OB OC OL OP OV PA PB PC PE PL PO PR PS PU PX PY RA RC RG RH RL RM RP RR RS RV SD " +
             "SE SF SN SP SR ST SV SW TC TS TT TW UI UL UM VH VL VP VR VU VX WI WS XA XM XP XQ ZF ZI ZX").Split(' '));
 
         /// <summary>The tables an output compare's virtual array (GV, GW) can stand for, by its table select value.</summary>
