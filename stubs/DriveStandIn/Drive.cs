@@ -208,6 +208,7 @@ namespace DriveStandIn
                         _programStatus = 4;
                     return string.Empty;
                 case "KL":
+                case "KL[2]":
                     _programStatus = 0;
                     return string.Empty;
                 case "CP":
