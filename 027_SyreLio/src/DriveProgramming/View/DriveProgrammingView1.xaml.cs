@@ -71,6 +71,8 @@ namespace SyreLio.DriveProgramming.View
             // even before a tool model is set. OnGoToLine does nothing until a tool model with an
             // active editor model exists.
             Messenger.Instance.GetEvent<GoToLineNotification>().Subscribe(OnGoToLine);
+            // Ctrl+S in an editor publishes SaveFileNotification with that editor.
+            Messenger.Instance.GetEvent<SaveFileNotification>().Subscribe(OnSaveFile);
         }
 
         #endregion
@@ -629,6 +631,7 @@ namespace SyreLio.DriveProgramming.View
                         page.Editor.OnMarginClick -= Editor_OnMarginClick;
                         page.Editor.OnTooltipRequest -= Editor_OnTooltipRequest;
                         page.Editor.OnFindInFile -= Editor_OnFindInFile;
+                        page.Editor.TextChanged -= Editor_TextChanged;
                     }
                 }
 
@@ -866,6 +869,7 @@ namespace SyreLio.DriveProgramming.View
                                         editor.CanUndoRedoChanged += new EventHandler(Editor_CanUndoRedoChanged);
                                         editor.OnFindInFile += new EventHandler(Editor_OnFindInFile);
                                         editor.OnMarginClick += new MarginClick(Editor_OnMarginClick);
+                                        editor.TextChanged += Editor_TextChanged;
 
                                         Avelon.Editor avelonEditor = editor as Avelon.Editor;
                                         if (avelonEditor != null)
@@ -1023,6 +1027,34 @@ namespace SyreLio.DriveProgramming.View
                 programEditorModel.CanRedo = avelonEditor.Document.UndoStack.CanRedo;
             }
         }
+        private void Editor_TextChanged(object sender, EventArgs e)
+        {
+            // The model of the file follows its editor's text as typed, so saving, building and
+            // find in files see what was typed.
+            IEditor editor = sender as IEditor;
+            IProgramEditorModel programEditorModel = editor != null ? editorViewControl1.GetEditorModel(editor) : null;
+            if (programEditorModel != null)
+            {
+                programEditorModel.EditorContent = editor.Text;
+            }
+        }
+
+        private void OnSaveFile(IEditor editor)
+        {
+            // Saves the active editor's file as the Edit tab's Save File does. An editor of
+            // another view, or one that is not the active one, is left to its own view.
+            if (_toolModel == null || editor == null || editorViewControl1.GetEditorModel(editor) != _toolModel.ActiveEditorModel)
+            {
+                return;
+            }
+
+            ICommand command = CommandRepository.Instance.GetCommand(typeof(SaveFileCommand));
+            if (command != null && command.CanExecute(ToolModel))
+            {
+                command.Execute(ToolModel);
+            }
+        }
+
         private void Editor_CanUndoRedoChanged(object sender, EventArgs e)
         {
             IProgramEditorModel programEditorModel = ProgrammingToolModel.ProgramTabsModel.GetEditorModel(ProgrammingToolModel.ProgramTabsModel.TopFile);
