@@ -81,12 +81,12 @@ namespace SyreLio.Tests.Tools
 
         /// <summary>
         /// The modulo mode (an enum: written as a whole number) and, on the limits and protections
-        /// page, the maximum velocity applied and read back; then the controller reset to its
+        /// page, the maximum velocity, acceleration and deceleration applied and read back; then the controller reset to its
         /// defaults as Reset controller does after its question (WPF): the axis reads its
         /// personality's defaults.
         /// </summary>
         [Fact]
-        public void ModuloAndMaximumVelocityAreAppliedReadBackAndResetToThePersonalitysDefaults()
+        public void ModuloAndMotionLimitsAreAppliedReadBackAndResetToThePersonalitysDefaults()
         {
             OnTheLimitsPage((controller, axis, tool, page, limits) =>
             {
@@ -102,9 +102,13 @@ namespace SyreLio.Tests.Tools
                 var velocity = (LimitsAndProtectionsPageModel)protections.Model;
                 Reread(tool, protections);
                 velocity.MaxVelocity = 25000;
+                velocity.MaxAC = 20000;
+                velocity.MAX_DC = 30000;
                 apply.Execute(tool);
                 Reread(tool, protections);
                 Assert.Equal(25000, velocity.MaxVelocity);
+                Assert.Equal(20000, velocity.MaxAC);
+                Assert.Equal(30000, velocity.MAX_DC);
 
                 controller.ClearAllParamers();
                 Reread(tool, protections);
