@@ -148,7 +148,7 @@ namespace SyreLio.Activity.Model.Toolset
 			// 2, since its only other twin may then need to drop back to -1.
 			if (e.NewItem == null && (e.OldItem == null || e.OldItem.DisplayNameNumber != 2))
 				return;
-			if (e.OldItem == null || e.Action == CollectionItemAction.Replace)
+			if (e.OldItem == null)
 				return;
 			// Swapping in a tool with the same ID keeps the number of the one it replaces, so the
 			// numbering of the group stays unchanged.
@@ -313,7 +313,7 @@ namespace SyreLio.Activity.Model.Toolset
 			while (_tools.Count < maxToolCount)
 			{
 
-				string toolId = ToolModelFactory.ConvertToolNameToToolID(_perspective.Tools[_tools.Count]);
+				string toolId = _tools.Count < _perspective.Tools.Count ? ToolModelFactory.ConvertToolNameToToolID(_perspective.Tools[_tools.Count]) : null;
 				if (!String.IsNullOrEmpty(toolId))
 				{
 					IToolModel toolModel = ToolModelFactory.Instance.GetToolModel(toolId);
