@@ -172,7 +172,7 @@ namespace SyreLio.ApplicationTools.Model
         public bool CanApplyEcamTable(bool checkChangedParams)
         {
             //If target motor is enabled and RM (DSPL[32]) param is 1 (indicating follower motor) we will warn the user (message) before applying (in emulation)
-            if (SelectedDrive.CurrentStatus.MotorIsEnabled && (SelectedDrive.GetBestParamValueAsInteger("RM") == 1))
+            if ((SelectedDrive != null) && SelectedDrive.CurrentStatus.MotorIsEnabled && (SelectedDrive.GetBestParamValueAsInteger("RM") == 1))
             {
                 // With checkChangedParams set, the question is asked only when the tool's own RM
                 // value is also 1; RM=0 is sent either way once the drive reports a running
