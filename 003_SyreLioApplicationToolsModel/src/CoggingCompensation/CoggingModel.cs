@@ -280,7 +280,7 @@ namespace SyreLio.ApplicationTools.Model.CoggingCompensation
                 return;
             }
             double t = MoveTime;
-            double x = Movement;
+            double x = Math.Abs((double)Movement);
             double a = AccDec;
             if ((t > 0) && (a > (4 * x / (t * t))))
             {

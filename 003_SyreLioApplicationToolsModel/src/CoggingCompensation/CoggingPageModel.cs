@@ -275,7 +275,7 @@ namespace SyreLio.ApplicationTools.Model.CoggingCompensation
         {
             // Lowest acceleration allowed for the move: 16x/(3t^2) is above the 4x/t^2 that
             // UpdateVelocity needs. Example: x=10000, t=5 gives about 2134.
-            MinAccDec = (Int32)Math.Ceiling(16 * Movement / (3 * MoveTime * MoveTime));
+            MinAccDec = (Int32)Math.Ceiling(16 * Math.Abs((Double)Movement) / (3 * MoveTime * MoveTime));
         }
 
         /// <summary>

@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using DriveStandIn;
 using SyreLio.ApplicationTools.Model;
+using SyreLio.ApplicationTools.ViewModel.CoggingCompensation;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.Model;
@@ -99,6 +101,30 @@ namespace SyreLio.Tests.ApplicationTools
                 }
                 finally { drive.Disconnect(); }
             }
+        }
+
+        /// <summary>
+        /// A backward move, which the movement's range allows, is the forward move in the other
+        /// direction: the page's lowest acceleration and the speed the drive gets (SP) are those
+        /// of the same move forward.
+        /// </summary>
+        [Fact]
+        public void ABackwardMoveTakesTheAccelerationAndSpeedOfTheSameMoveForward()
+        {
+            Definitions.Load();
+            var tool = (ApplicationToolsToolModel)ToolModelFactory.Instance.GetToolModel("ApplicationToolsToolModel");
+            var page = tool.Pages.OfType<CoggingPageVM>().Single().Model;
+            page.MoveTime = 4;
+            page.AccDec = 5000;
+            page.Movement = 12000;
+            double forwardMinAccDec = page.MinAccDec;
+            int forwardSpeed = tool.CoggingModel.Velocity;
+
+            page.Movement = -12000;
+
+            Assert.Equal(4000, forwardMinAccDec);
+            Assert.Equal(forwardMinAccDec, page.MinAccDec);
+            Assert.Equal(forwardSpeed, tool.CoggingModel.Velocity);
         }
     }
 }
