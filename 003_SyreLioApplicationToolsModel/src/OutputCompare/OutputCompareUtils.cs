@@ -267,7 +267,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
                         // GV order is: P1on, P1off, P2on, P2off, .....
                         // model order: P1on, P2on,.... Soo indx/2
                         mindx = (indx - model.TableFirstIndex) / 2;
-                        if (mindx >= 0 && mindx < model.TableItems.Count)
+                        if (indx >= model.TableFirstIndex && mindx < model.TableItems.Count)
                         {
                             // An even offset from TableFirstIndex is the on position and an odd
                             // offset is the off position.
