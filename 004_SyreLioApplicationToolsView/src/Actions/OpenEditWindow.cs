@@ -56,7 +56,7 @@ namespace SyreLio.ApplicationTools.View.Actions
 				evm.SelectedToRow = SelectedRows[SelectedRows.Count - 1] as TableRow;
 				// The first and last selected items need not be in table order. Swapping keeps
 				// From at or before To by RowIndex, so rows 7 and 3 become 3 and 7.
-				if (evm.SelectedFromRow.RowIndex > evm.SelectedToRow.RowIndex)
+				if (evm.SelectedFromRow != null && evm.SelectedToRow != null && evm.SelectedFromRow.RowIndex > evm.SelectedToRow.RowIndex)
 				{
 					var tmp = evm.SelectedFromRow;
 					evm.SelectedFromRow = evm.SelectedToRow;
