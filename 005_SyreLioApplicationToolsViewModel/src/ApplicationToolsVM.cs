@@ -185,7 +185,8 @@ namespace SyreLio.ApplicationTools.ViewModel
         // download is enabled if the drive is connected and no tuning is in progress
         private bool CanCmdDownload()
         {
-            return ApplicationToolsToolModel.SelectedDrive != null &&
+            return ApplicationToolsToolModel != null &&
+                   ApplicationToolsToolModel.SelectedDrive != null &&
                    ApplicationToolsToolModel.SelectedDrive.Connected &&
                    !ApplicationToolsToolModel.SelectedDrive.TuningInProgress;
         }
