@@ -292,7 +292,7 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
         {
             // Movement values are read on the first entry only; later refreshes come from
             // DEVICE_READ and PAGE_ENTER in GetDriveData.
-            if (firstTimeInPage)
+            if (firstTimeInPage && IsConnected)
             {
                 firstTimeInPage = false;
 
