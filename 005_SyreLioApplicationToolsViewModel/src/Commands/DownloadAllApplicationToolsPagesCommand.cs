@@ -19,6 +19,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
         /// </summary>
         protected override void HandleChangedParams()
         {
+            _enableRM = false;
              if (ToolModel.SelectedDrive.CurrentStatus.MotorIsEnabled &&
                 ToolModel.ChangedParams.Contains("RM") &&
                 ToolModel.GetBestParamValueAsInteger("RM") == 1)
