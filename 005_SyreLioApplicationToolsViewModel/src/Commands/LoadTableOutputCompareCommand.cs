@@ -132,7 +132,7 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                         // 14.
                         for (int i = 0; i < numbers.Count; i += 2)
                         {
-                            TableEntry entry = new TableEntry() { Index = i + firstIdx, Pos1 = numbers[i], Pos2 = numbers[i + 1] };
+                            TableEntry entry = new TableEntry() { Index = i + firstIdx, Pos1 = numbers[i], Pos2 = i + 1 < numbers.Count ? numbers[i + 1] : 0 };
                             collection.Add(entry);
                             model.SetTableEntryChngedEvent(entry);
                         }
