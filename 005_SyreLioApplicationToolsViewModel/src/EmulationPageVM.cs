@@ -627,7 +627,7 @@ namespace SyreLio.ApplicationTools.ViewModel
                 // VH[2] is read as the velocity in drive units. It is scaled to DS402 units when
                 // those are in use, so the pulse width matches the units the ratio applies to.
                 double vn = ToolModel.GetBestParamValueAsInteger("VH[2]");
-                if (ToolModel.SelectedDrive.DS402UnitsModel.UseDS402Units)
+                if (ToolModel.SelectedDrive != null && ToolModel.SelectedDrive.DS402UnitsModel.UseDS402Units)
                     vn *= ToolModel.SelectedDrive.DS402UnitsModel.VelocityUnitsFactor;
                 var PW = 0.0;
                 if ((CalculatedRatio != 0) && (vn != 0))
@@ -728,7 +728,7 @@ namespace SyreLio.ApplicationTools.ViewModel
                 {
                     velocity *= ToolModel.GetBestParamValueAsInteger("FF[3]");
                 }
-                if (ToolModel.SelectedDrive.DS402UnitsModel.UseDS402Units)
+                if (ToolModel.SelectedDrive != null && ToolModel.SelectedDrive.DS402UnitsModel.UseDS402Units)
                     velocity *= ToolModel.SelectedDrive.DS402UnitsModel.VelocityUnitsFactor;
                 // The filter follows the expected pulse rate: velocity times the emulation ratio
                 // times 10. For example, 10000 * 1.0 * 10 = 100000, which the clamp below raises
@@ -880,9 +880,9 @@ namespace SyreLio.ApplicationTools.ViewModel
                         {
                             // Save value
                             string goParamFullName = "GO[" + goIndex + "]";
-                            int inSaving = 0;
-                            if (ToolModel.ChangedParams.Contains(goParamFullName))
-                                inSaving =ToolModel.GetBestParamValueAsInteger(goParamFullName);
+                            if (!ToolModel.ChangedParams.Contains(goParamFullName))
+                                continue;
+                            int inSaving = ToolModel.GetBestParamValueAsInteger(goParamFullName);
                             // Reset to zero (to make sure a change has been made)
                             ToolModel.SendParamCheckErr(goParamFullName, 0, false);
                             // Update back
