@@ -875,6 +875,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             _sensorGenericModel.MaxMotorSpeed = ToolModel.GetBestParamValueAsFloat("ZF[3]");
             _sensorGenericModel.MotorMagneticPitch = ToolModel.GetBestParamValueAsFloat("ZF[4]");
 
+            CheckSocketComm();
             SetCommutationSocketInGenericModel();
 
             _sensorGenericModel.OnInit = false;
