@@ -499,7 +499,19 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                         powerOnChildrenTasks.Add(task);
                     }
 
-                    Task.WaitAll(powerOnChildrenTasks.ToArray());
+                    try
+                    {
+                        Task.WaitAll(powerOnChildrenTasks.ToArray());
+                    }
+                    catch (AggregateException aggEx)
+                    {
+                        var mmcEx = aggEx.Flatten().InnerExceptions.OfType<MMCException>().FirstOrDefault();
+                        if (mmcEx != null)
+                        {
+                            throw mmcEx;
+                        }
+                        throw;
+                    }
                     if (!allSuccedded)
                     {
                         return false;
