@@ -34,7 +34,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                 }
                 // Only a target with pending changes triggers the prompt; choosing Cancel leaves
                 // the current settings untouched.
-                if (viewModel.SelectedTargetVM.HasChanges)
+                if (viewModel.SelectedTargetVM != null && viewModel.SelectedTargetVM.HasChanges)
                 {
                     if (MessagePanel.ShowWarningMessagePanel(Properties.Resources.NewFileTitle, Properties.Resources.LoseUnsavedChangesMessge, System.Windows.Forms.MessageBoxButtons.OKCancel) == System.Windows.Forms.DialogResult.Cancel)
                     {
