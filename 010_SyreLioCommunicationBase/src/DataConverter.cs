@@ -53,10 +53,10 @@ namespace SyreLio.Communication.Base
             tempBytes.Initialize();
             for (int i = 0; i < length; i += 2)
             {
-                // Initialize does nothing on a byte array, so both bytes are overwritten in the
-                // else branch; in the odd-length branch byte 1 keeps the value from the previous
-                // pair.
+                // Initialize does nothing on a byte array, so byte 1 is cleared explicitly; an odd
+                // final byte is then read as the low byte of a word, as in the byte[] overload.
                 tempBytes.Initialize();
+                tempBytes[1] = 0;
                 if (((i + 1) >= length))
                 {
                     tempBytes[0] = (byte)strData[i];
