@@ -287,7 +287,10 @@ namespace SyreLio.Communication.Base
             catch { }
 
             // The support files are always taken from the dspcompiler folder under
-            // LocalApplicationData.
+            // LocalApplicationData; without that folder nothing is written, as in the static
+            // version.
+            if (!Directory.Exists(System.IO.Path.Combine(appData, "dspcompiler")))
+                return;
             var files = Directory.GetFiles(System.IO.Path.Combine(appData, "dspcompiler"));
             int i;
             for (i = 0; i < files.Length; i++)
