@@ -37,8 +37,8 @@ namespace SyreLio.Communication.Drive
 
 
 		/// <summary>
-		/// Not an ordering: returns 0 only for equal CAN_ID, 3 for any difference, and negative
-		/// codes when obj is null or not an IIPCANBaseInfo, so sorting with it is unreliable.
+		/// Orders by CAN_ID, returning 0 only for equal CAN_ID; returns negative codes
+		/// when obj is null or not an IIPCANBaseInfo.
 		/// </summary>
 		public int CompareTo(object obj)
 		{
@@ -58,7 +58,7 @@ namespace SyreLio.Communication.Drive
 				return -2;
 			}
 			if (this.CAN_ID != other.CAN_ID) 
-				return 3;
+				return this.CAN_ID.CompareTo(other.CAN_ID);
 
 			return 0;
 		}
