@@ -67,11 +67,11 @@ namespace SyreLio.Communication.Drive
                    port = string.Empty;
             ushort canid = 0;
             
-            // These two reads step past the root element into its first child; TYPE must be that
+            // These calls step past the root element into its first child; TYPE must be that
             // first child or the type is not recognised.
             reader.Read();
             //XmlNodeType.None is for the root node
-            reader.Read();
+            reader.MoveToContent();
             //XmlNodeType.Element is for the sub-tree node
             if (reader.NodeType == XmlNodeType.Element)
             {
