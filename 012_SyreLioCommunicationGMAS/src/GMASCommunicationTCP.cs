@@ -423,6 +423,13 @@ namespace SyreLio.Communication.GMAS
 				// The handle is always cleared, so later axis lookups fail with -12 instead of
 				// using a closed connection.
 				ConnectionHandle = 0;
+				lock (getAxisLock)
+				{
+					_axes.Clear();
+					_axisByRef.Clear();
+				}
+				_bulkReader = null;
+				_bulkReaderEX = null;
 			}
 		}
 
