@@ -759,12 +759,12 @@ namespace SyreLio.Communication.GMAS
         }
 
         /// <summary>
-        /// This reads the value through GetPollDelay.
+        /// This reads the value through GetRetryCnt.
         /// </summary>
         public bool GetRetryCnt(out int count)
         {
             int status;
-            this.mdbMaster.GetPollDelay(ref this.hndl, out count, out status);
+            this.mdbMaster.GetRetryCnt(ref this.hndl, out count, out status);
             this.AnalizeRetunValue(status);
             if (status != 0) return false;
 

@@ -120,6 +120,12 @@ namespace MODBUSMASTERLib
             protocol.RetryCnt = count;
         }
 
+        public void GetRetryCnt(ref uint hndl, out int count, out int status)
+        {
+            var protocol = Find(hndl, out status);
+            count = protocol?.RetryCnt ?? 0;
+        }
+
         // Bit tables: coils (read/write) and discrete inputs (read only).
 
         public void ReadCoils(ref uint hndl, int slaveAddr, int startRef, int refCnt, out string values, out int status)
