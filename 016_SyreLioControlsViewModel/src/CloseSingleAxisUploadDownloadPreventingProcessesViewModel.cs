@@ -245,6 +245,8 @@ namespace SyreLio.Controls.ViewModel
             // Reset so that each call gets the full budget: one tick per second for 30 ticks,
             // about 30 seconds, before it gives up.
             currentIteration = 0;
+            if (this.timer != null)
+                this.timer.Stop();
             this.timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += CheckIfAllTargetsFinishedClosingRecorder;
