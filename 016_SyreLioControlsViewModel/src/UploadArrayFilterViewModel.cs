@@ -255,11 +255,12 @@ namespace SyreLio.Controls.ViewModel
 
             bool isChanged = true;
 
-            // Only CustomLastIndex is compared. With All selected and MaxIndex 10, stepping a last
-            // index to 9 switches the state to Custom. Moving only a first index does not.
+            // With All selected, stepping a last index below MaxIndex (10 to 9, say) or a first
+            // index above MinIndex switches the state to Custom. With Ignore, only CustomLastIndex
+            // is compared.
             foreach (ArrayFiltersWrapper arrayFilter in ArrayFilters)
             {
-                if(ArrayState == ArrayState.All && arrayFilter.MaxIndex != arrayFilter.CustomLastIndex)
+                if(ArrayState == ArrayState.All && (arrayFilter.MaxIndex != arrayFilter.CustomLastIndex || arrayFilter.MinIndex != arrayFilter.CustomFirstIndex))
                 {
                     isChanged = false;
                 }
