@@ -80,9 +80,9 @@ namespace SyreLio.Core.PropertyGrid
 				DataGridCell cell = presenter.Parent as DataGridCell;
 				if (cell != null)
 				{
-					// This is a direct cast, so a cell whose DataContext is not a TreeNode throws
-					// here instead of falling through to the empty template.
-					TreeNode node = (TreeNode)cell.DataContext;
+					// A cell whose DataContext is not a TreeNode falls through to the empty
+					// template.
+					TreeNode node = cell.DataContext as TreeNode;
 					if (node != null)
 					{
 						// Checking for property
