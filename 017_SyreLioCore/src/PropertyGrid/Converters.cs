@@ -24,7 +24,9 @@ namespace SyreLio.Core.PropertyGrid
 
                 // When the node has no own index, its position is counted from its parent row. For
                 // example, a parent at row 4 and the node at row 7 give index 2.
-                if (tree == null || item == null || item.Node.Index == -1)
+                if (tree == null || item == null)
+                    return values;
+                else if (item.Node.Index == -1)
                     return tree.Items.IndexOf(item.Node) - tree.Items.IndexOf(item.Node.Parent) - 1;
                 else
                     return item.Node.Index;
@@ -73,6 +75,7 @@ namespace SyreLio.Core.PropertyGrid
             Binding b = new Binding("[" + e.NewValue + "]");
             b.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
             b.Mode = BindingMode.TwoWay;
+            cb.Click -= CheckedChanged;
             cb.Click += CheckedChanged;
             cb.SetBinding(CheckBox.IsCheckedProperty, b);
         }
