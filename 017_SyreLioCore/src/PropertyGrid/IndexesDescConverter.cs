@@ -8,7 +8,8 @@ namespace SyreLio.Core.PropertyGrid
 {
     /// <summary>
     /// Values are the element index, a flag to show descriptions, and the index-to-text map. It
-    /// gives "[2]" by default, or "[2] - text" when the flag is set and the map is not empty.
+    /// gives "[2]" by default, or "[2] - text" when the flag is set and the map has an entry for
+    /// the index.
     /// </summary>
     public class IndexesDescConverter : IMultiValueConverter
     {
@@ -27,10 +28,11 @@ namespace SyreLio.Core.PropertyGrid
             bool showIndexDescription = (bool)values[1];
             Dictionary<int, string> indexDescriptions = values[2] as Dictionary<int, string>;
 
-            if (showIndexDescription && indexDescriptions != null && indexDescriptions.Count > 0)
+            string description;
+            if (showIndexDescription && indexDescriptions != null && indexDescriptions.Count > 0 && indexDescriptions.TryGetValue(index, out description))
             {
-                // The indexer throws if the map is non-empty but has no entry for this index.
-                retVal = string.Format("[{0}] - {1}", index, indexDescriptions[index]);
+                // An index with no entry in the map keeps the plain form.
+                retVal = string.Format("[{0}] - {1}", index, description);
             }
 
             return retVal;
