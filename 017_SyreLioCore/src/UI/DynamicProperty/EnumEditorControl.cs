@@ -21,6 +21,7 @@ namespace SyreLio.Core.UI.DynamicProperty
         private int _noneIndex = -1;
         private bool _noFire = false;
         private bool _flag = false;
+        private int _value = 0;
         #endregion
 
         public EnumEditorControl()
@@ -32,6 +33,7 @@ namespace SyreLio.Core.UI.DynamicProperty
         {
             _editorService = editorService;
             _type = context.PropertyDescriptor.PropertyType;
+            _value = value;
 
             if (context.PropertyDescriptor.PropertyType.GetCustomAttributes(typeof(FlagsAttribute), false).Length > 0)
                 _flag = true;
@@ -136,6 +138,8 @@ namespace SyreLio.Core.UI.DynamicProperty
             else
             {
                 EnumItemData item = (EnumItemData)lstEnumValue.SelectedItem;
+                if (item == null)
+                    return Enum.ToObject(_type, _value);
                 return StringHelper.ParseEnum(_type, item.Name);
             }
         }
