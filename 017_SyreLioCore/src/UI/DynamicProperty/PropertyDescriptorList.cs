@@ -150,9 +150,14 @@ namespace SyreLio.Core.UI.DynamicProperty
 				}
 			}
 
-			// If either side lacks an order, the pair is compared by name, culture-sensitive.
+			// Properties without an order come after ordered ones; two unordered ones are compared by name, culture-sensitive.
 			if (xSortOrder == -1 || ySortOrder == -1)
 			{
+				if (xSortOrder != ySortOrder)
+				{
+					return xSortOrder == -1 ? 1 : -1;
+				}
+
 				return x.Name.CompareTo(y.Name);
 			}
 
