@@ -91,6 +91,7 @@ namespace SyreLio.Core.UI.Skinnable
 				if (value != null)
 				{
 					value.Dock = DockStyle.Fill;
+					InnerPanel.Controls.Remove(pane);
 					InnerPanel.Controls.Add(value);
 				}
 				else
