@@ -31,7 +31,7 @@ namespace SyreLio.Core.WPF
         {
             if (Value != null)
             {
-                var increment = Value*_upDownSencitivity;
+                var increment = Math.Abs(Value.Value)*_upDownSencitivity;
                 if (Math.Abs((double) increment) < 1e-11)
                 {
                     increment = 1e-11;
