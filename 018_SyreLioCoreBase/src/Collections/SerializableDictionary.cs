@@ -32,10 +32,11 @@ namespace SyreLio.Core.Base.Collections
             {
                 reader.ReadStartElement(s_Item);
                 object keyObj = XmlSerializerHelper.ReadItem(s_Key, reader);
-                TKey key = (TKey)keyObj;
-                object valueObj = XmlSerializerHelper.ReadItem(s_Value, reader);
-                TValue value = (TValue)valueObj;
-                if (key != null && value != null)
+                TKey key = keyObj != null ? (TKey)keyObj : default(TKey);
+                // WriteXml writes no value element for a null value.
+                object valueObj = reader.IsStartElement(s_Value) ? XmlSerializerHelper.ReadItem(s_Value, reader) : null;
+                TValue value = valueObj != null ? (TValue)valueObj : default(TValue);
+                if (keyObj != null && valueObj != null)
                     this.Add(key, value);
                 else
                     log.Warn(String.Format("Fail to load item key is '{0}'", keyObj));
