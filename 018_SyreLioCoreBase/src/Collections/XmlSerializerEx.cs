@@ -48,8 +48,11 @@ namespace SyreLio.Core.Base.Collections
             TextWriter Writer = null;
             try
             {
+                string data = SerializeObjectToString(obj);
+                if (string.IsNullOrEmpty(data))
+                    return false;
                 Writer = new StreamWriter(path, false);
-                Writer.Write(SerializeObjectToString(obj));
+                Writer.Write(data);
                 Writer.Flush();
             }
             catch
