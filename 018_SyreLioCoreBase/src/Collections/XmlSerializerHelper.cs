@@ -20,6 +20,12 @@ namespace SyreLio.Core.Base.Collections
         {
             if (type != null)
             {
+                if (type.IsGenericType && !type.IsGenericTypeDefinition)
+                {
+                    return type.GetGenericTypeDefinition().FullName + "[" +
+                        String.Join(",", type.GetGenericArguments().Select(a => "[" + GetTypeString(a) + "]").ToArray()) +
+                        "], " + type.Assembly.GetName().Name;
+                }
                 string[] ar = type.AssemblyQualifiedName.Split(',');
                 if (ar.Length > 1)
                 {
@@ -133,13 +139,18 @@ namespace SyreLio.Core.Base.Collections
                 if (itemType != null && IsTypeSerializable(itemType))
                 {
                     object item = ReadItemCore(itemType, reader);
+                    // A failed read leaves the content unread; skip it to reach the end element.
+                    while (!reader.EOF && reader.NodeType != XmlNodeType.EndElement)
+                        reader.Skip();
                     reader.ReadEndElement();
                     return item;
                 }
                 else
                 {
                     log.Warn(String.Format("Element Type Not found '{0}'", elementName));
-                    ReadDummyElement(reader);
+                    while (!reader.EOF && reader.NodeType != XmlNodeType.EndElement)
+                        reader.Skip();
+                    reader.ReadEndElement();
                     return null;
                 }
             }
@@ -187,8 +198,10 @@ namespace SyreLio.Core.Base.Collections
                 XmlSerializer ser = new XmlSerializer(itemType);
                 ser.Serialize(writer, item);
             }
-            catch
+            catch (Exception ex)
             {
+                log.Error(String.Format("Can't serialize object of Type = {0}", itemType.FullName), ex);
+                throw;
             }
             finally
             {
