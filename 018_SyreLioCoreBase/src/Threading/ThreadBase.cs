@@ -59,6 +59,7 @@ namespace SyreLio.Core.Base.Threading
         {
             if (_thread == null)
             {
+                _abortFlag = false;
                 // A supplied DoWorkDelegate replaces the whole loop, and with it pause, timeout
                 // and self-removal from ActiveThreadPool.
                 _thread = new Thread(_doWorkDelegate ?? DoWork)
@@ -89,8 +90,11 @@ namespace SyreLio.Core.Base.Threading
         {
             if (_thread != null)
             {
+                Thread thread = _thread;
                 AbortFlag = true;
-                _thread.Join();
+                Resume();
+                WakeThreadFromSleep();
+                thread.Join();
                 log.Info(i => i($"Thread {(String.IsNullOrEmpty(Name) ? GetType().ToString() : Name)} stopped"));
             }
         }
