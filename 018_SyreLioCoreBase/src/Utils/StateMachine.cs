@@ -256,7 +256,30 @@ namespace SyreLio.Core.Base.Utils
 
                 if (tmp != null)
                 {
-                    return CanChangeState(newState);
+                    if (IsValidState(newState) == false)
+                    {
+                        return false;
+                    }
+
+                    StateHolder<TPayload, TStats> myNewState = _states[newState];
+                    bool result = true;
+
+                    if (tmp.CanChangeTo != null)
+                    {
+                        result = tmp.CanChangeTo(newState, Payload);
+                    }
+
+                    if ((result == true) && (myNewState.CanChange != null))
+                    {
+                        result = myNewState.CanChange(Payload);
+                    }
+
+                    if (result == true)
+                    {
+                        result = tmp.CanChangeToState(newState);
+                    }
+
+                    return result;
                 }
             }
 
