@@ -163,18 +163,20 @@ namespace SyreLio.Core.Model
 		{
             Status = status;
 			Message = message;
+            _resetTimer.Stop();
             //Start the timer to reset the status back to whatever the normal default state is
             _resetTimer.Start();       		
         }
 
         /// <summary>
-        /// Not timed by itself, but a reset already started by an earlier PostMessage still fires
-        /// and overwrites it.
+        /// Not timed: a reset already started by an earlier PostMessage is stopped, so it does
+        /// not overwrite this message.
         /// </summary>
         public void PostPersistentMessage(StatusEnum status, string message)
         {
             Status = status;
             Message = message;            
+            _resetTimer.Stop();
         }
 
         public void OkMsg(string message)
@@ -240,6 +242,7 @@ namespace SyreLio.Core.Model
         {
             Status = status;
             Message = FormatMessageKeys(messageKey, msgKeys);
+            _resetTimer.Stop();
             //Start the timer to reset the status back to whatever the normal default state is
             _resetTimer.Start();
         }
@@ -248,6 +251,7 @@ namespace SyreLio.Core.Model
         {
             Status = status;
             Message = FormatMessageKeys(messageKey, msgKeys);
+            _resetTimer.Stop();
         }
 
         public void OkMsg(string messageKey, params string[] msgKeys)
