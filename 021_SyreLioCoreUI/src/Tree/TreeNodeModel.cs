@@ -110,6 +110,7 @@ namespace SyreLio.Core.UI.Tree
                 if (_expanded != value)
                 {
                     _expanded = value;
+                    OnExpandedChanged(EventArgs.Empty);
                     OnPropertyChanged("Expanded");
                 }
             }
