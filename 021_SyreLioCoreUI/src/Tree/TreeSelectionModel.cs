@@ -231,8 +231,8 @@ namespace SyreLio.Core.UI.Tree
         /// <returns></returns>
         public override bool CanPreviewSelectedItem(TreeNodeModelSelectedChangingEventArgs args)
         {
-            // Selected is passed as false even though the node is about to be selected.
-            TreeNodeModelCancelEventArgs e = new TreeNodeModelCancelEventArgs( args.NewSelectedNode, false);
+            // Selected is passed as true because the node is about to be selected.
+            TreeNodeModelCancelEventArgs e = new TreeNodeModelCancelEventArgs( args.NewSelectedNode, true);
             this.OnTreeNodeSelectionChanging(e);
             args.Cancel = e.Cancel;
 

@@ -26,5 +26,18 @@ namespace SyreLio.Tests.CoreUI
             selection.UnselectItem(drive);
             Assert.Same(drive, selection.SelectedItem);
         }
+
+        [Fact]
+        public void PreviewTellsObserversTheNodeIsBeingSelected()
+        {
+            var drive = new TreeNodeModel { NodeType = TreeNodeType.DirectAccessDrive };
+            var selection = new TreeSelectionModel();
+            bool? seen = null;
+            selection.TreeNodeSelectionChanging += (s, e) => seen = e.Selected;
+
+            selection.CanPreviewSelectedItem(new TreeNodeModelSelectedChangingEventArgs { NewSelectedNode = drive });
+            Assert.True(seen);
+            Assert.True(drive.Selected);
+        }
     }
 }
