@@ -45,14 +45,14 @@ namespace SyreLio.Core.UI.WPF.AttachProperties
             if (!(e.NewValue is bool)) return;
             if ((bool)e.NewValue)//判断值是否true
             {
-                textBox.AddHandler(FrameworkElement.KeyDownEvent,
+                textBox.AddHandler(FrameworkElement.PreviewKeyDownEvent,
                     new RoutedEventHandler(TextBox_KeyDownEvent));
             }
             else
             {
                 // A new delegate for the same static method compares equal to the one added, so
                 // this removes the earlier handler.
-                textBox.RemoveHandler(FrameworkElement.KeyDownEvent,
+                textBox.RemoveHandler(FrameworkElement.PreviewKeyDownEvent,
                     new RoutedEventHandler(TextBox_KeyDownEvent));
             }
         }
@@ -63,12 +63,12 @@ namespace SyreLio.Core.UI.WPF.AttachProperties
         /// <param name="args"></param>
         private static void TextBox_KeyDownEvent(object sender, RoutedEventArgs args)
         {
-            // Key.Return and Key.Enter are the same enum value. KeyDownEvent always carries
+            // Key.Return and Key.Enter are the same enum value. PreviewKeyDownEvent always carries
             // KeyEventArgs, so the cast does not yield null.
             if ((args as KeyEventArgs).Key == Key.Return)//按下是Return，也是Entry
             {
-                // Marking the event handled keeps ordinary KeyDown handlers further up the route
-                // from receiving Enter.
+                // Marking the preview handled keeps the TextBox from inserting a newline and
+                // ordinary KeyDown handlers further up the route from receiving Enter.
                 args.Handled = true;//关闭冒泡
             }
         }
