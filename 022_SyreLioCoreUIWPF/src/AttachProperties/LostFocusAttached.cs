@@ -72,7 +72,7 @@ namespace SyreLio.Core.UI.WPF.AttachProperties
             // Buttons.
             var button = sender as Button;
             //赋值false
-            button.SetValue(LostFocusAttached.IsLostFocusProperty, false);
+            button.SetCurrentValue(LostFocusAttached.IsLostFocusProperty, false);
         }
     }
 }
