@@ -23,6 +23,7 @@ namespace SyreLio.Core.UI.WPF.Behaviors
         {
             base.OnDetaching();
             AssociatedObject.SelectionChanged -= AssociatedObject_SelectionChanged;
+            AssociatedObject.Loaded -= AssociatedObject_Loaded;
         }
 
         #region Private
