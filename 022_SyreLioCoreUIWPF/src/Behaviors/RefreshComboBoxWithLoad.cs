@@ -155,6 +155,7 @@ namespace SyreLio.Core.UI.WPF.Behaviors
 			if (_oldcol != null)
 				_oldcol.CollectionChanged -= NotifyCollectionChanged;
 			this.AssociatedObject.Loaded -= Load;
+			this.AssociatedObject.Unloaded -= AssociatedObject_Unloaded;
 			this.AssociatedObject.ItemContainerGenerator.ItemsChanged -= ItemsChanged;
 		}
 	}
