@@ -39,9 +39,9 @@ namespace SyreLio.Core.UI.WPF.Behaviors
 			}
 
 			var selectedItem = this.AssociatedObject.SelectedItem as IPageModel;
-			// Selects only when the item is enabled and the current page is an IPageModel that
-			// agrees to be left.
-			if (tvi.IsEnabled && selectedItem != null && selectedItem.CanLeavePage())
+			// Selects only when the item is enabled and there is no current page or the current
+			// page agrees to be left.
+			if (tvi.IsEnabled && (selectedItem == null || selectedItem.CanLeavePage()))
 			{
 				tvi.IsSelected = true;
 			}
