@@ -57,12 +57,12 @@ namespace SyreLio.Core.UI.WPF
             // The property is registered as float[]. Any other IList<float> that is assigned reads
             // back as null.
             get { return GetValue(XValuesProperty) as float[]; }
-            set { SetValue(XValuesProperty, value); }
+            set { SetValue(XValuesProperty, value as float[]); }
         }
         public IList<float> YValues
         {
             get { return GetValue(YValuesProperty) as float[]; }
-            set { SetValue(YValuesProperty, value); }
+            set { SetValue(YValuesProperty, value as float[]); }
         }
         public ObservableCollection<float> ZValues
         {
@@ -260,10 +260,10 @@ namespace SyreLio.Core.UI.WPF
             {
                 try
                 {
-                    // PointCount, not XValues.Count, sets how many values are passed to the chart.
+                    // PointCount, capped at XValues.Count, sets how many values are passed to the chart.
                     // A failing set is ignored, so the chart keeps whatever values it had for that
                     // array.
-                    Api.PEvsetW(_pe3dChart.PeSpecial.HObject, XValuesArrayItem, this.XValues.ToArray(), this.PointCount);
+                    Api.PEvsetW(_pe3dChart.PeSpecial.HObject, XValuesArrayItem, this.XValues.ToArray(), Math.Min(this.PointCount, this.XValues.Count));
                 }
                 catch (Exception)
                 {
@@ -273,7 +273,7 @@ namespace SyreLio.Core.UI.WPF
             {
                 try
                 {
-                    Api.PEvsetW(_pe3dChart.PeSpecial.HObject, YValuesArrayItem, this.YValues.ToArray(), this.PointCount);
+                    Api.PEvsetW(_pe3dChart.PeSpecial.HObject, YValuesArrayItem, this.YValues.ToArray(), Math.Min(this.PointCount, this.YValues.Count));
                 }
                 catch (Exception)
                 {
@@ -283,7 +283,7 @@ namespace SyreLio.Core.UI.WPF
             {
                 try
                 {
-                    Api.PEvsetW(_pe3dChart.PeSpecial.HObject, ZValuesArrayItem, this.ZValues.ToArray(), this.PointCount);
+                    Api.PEvsetW(_pe3dChart.PeSpecial.HObject, ZValuesArrayItem, this.ZValues.ToArray(), Math.Min(this.PointCount, this.ZValues.Count));
                 }
                 catch (Exception)
                 {
