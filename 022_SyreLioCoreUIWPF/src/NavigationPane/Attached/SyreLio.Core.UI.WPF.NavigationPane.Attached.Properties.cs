@@ -304,7 +304,7 @@ namespace SyreLio.Core.UI.WPF.NavigationPane.Attached
             FrameworkElement control = d as FrameworkElement;
             if (control != null)
             {
-                if (control.Name == null)
+                if (string.IsNullOrEmpty(control.Name))
                     return;
                 if (e.NewValue is bool)
                 {
