@@ -59,8 +59,11 @@ namespace SyreLio.Core.UI.WPF.ValidationRules
             else
             {
                 PropertyInfo min = validationContext.ObjectType.GetProperty(MinPropertyName);                
-                // The named property must exist and hold a double, or this throws.
-                actualMinValue = (double)min.GetValue(validationContext.ObjectInstance, null);
+                // The named property must exist and hold a double or a float, or this throws.
+                var minValue = min.GetValue(validationContext.ObjectInstance, null);
+                actualMinValue = minValue is float
+                    ? double.Parse(((float)minValue).ToString("0.####################"))
+                    : (double)minValue;
             }
 
             double actualMaxValue;
