@@ -144,9 +144,12 @@ namespace SyreLio.Core.UI.WPF.ValidationRules
                 return new ValidationResult(this.ErrorMessage);
             }
 
-            // ErrorMessage is cleared on success so a stale range text from an earlier failure
+            // A default ErrorMessage is cleared on success so a stale range text from an earlier failure
             // does not linger on this shared attribute instance.
-            this.ErrorMessage = null;
+            if (!this.CustomErrorMessageSet)
+            {
+                this.ErrorMessage = null;
+            }
             return ValidationResult.Success;
         }
     }
