@@ -46,9 +46,8 @@ namespace SyreLio.DriveProgramming.Debugger.SimpleIQDebugger
                 {
                     return false;
                 }
-                // Only cnt*8 characters are required, but each entry then reads 16, so a reply
-                // shorter than cnt*16 throws in Substring.
-                if (t.Length < cnt * 8)
+                // Each entry reads 16 characters, so cnt*16 characters are required.
+                if (t.Length < cnt * 16)
                 {
                     return false;
                 }
