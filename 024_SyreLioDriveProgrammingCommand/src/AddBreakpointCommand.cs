@@ -82,11 +82,10 @@ namespace SyreLio.DriveProgramming.Command
                                 return;
                             }
                             // When the parser left bpLine unchanged, the editor line is used
-                            // instead, so the zero-based and one-based conventions differ between
-                            // the two paths.
+                            // instead, converted to the same zero-based convention.
                             if (bpLine == -1)
                             {
-                                bpLine = editorLineNumber;
+                                bpLine = editorLineNumber - 1;
                             }
                             // The drive only gets the breakpoint when it is connected, a debugger
                             // session exists, and that session belongs to the selected, active
@@ -99,8 +98,12 @@ namespace SyreLio.DriveProgramming.Command
 
                     }
 
-                    // bpLine is zero-based from the parser, so one is added for the project's
-                    // one-based list; for example, parser line 11 is stored as line 12.
+                    if (bpLine == -1)
+                    {
+                        bpLine = DriveProgrammingUtils.GetCurrentEditorCurrentLineNumber(toolModel) - 1;
+                    }
+                    // bpLine is zero-based (from the parser or the caret), so one is added for the
+                    // project's one-based list; for example, parser line 11 is stored as line 12.
                     projectModel.AddBreakpoint(toolModel.SelectedProject.ActiveProgramPath, bpLine + 1);
                 }
             }

@@ -70,6 +70,34 @@ namespace SyreLio.Tests.DriveProgramming
             finally { Directory.Delete(folder, true); }
         }
 
+        /// <summary>
+        /// A breakpoint set on a program compiled with no drive active stands on the caret's line.
+        /// </summary>
+        [Fact]
+        public void ABreakpointWithNoDriveActiveStandsOnTheCaretLine()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "drive-program-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var tool = ToolWithProgram(folder, "int count", "count = 5", "count = 6");
+                var project = tool.ActiveProject;
+                project.Mode = SyreLio.Core.Programs.CompilationMode.Debug;
+                Compile(tool);
+                Assert.True(File.Exists(DriveProgrammingUtils.GetImagePath(project, null)));
+
+                // As the editor's tab on top and a click in its margin on line 2 hand them to the tool.
+                tool.OnSelectedTabChanged(tool.ProgramTabsModel.AddFile(project.ActiveProgramPath));
+                tool.CurrentEditorLine = 2;
+                var add = new SyreLio.DriveProgramming.Command.AddBreakpointCommand();
+                Assert.True(add.CanExecute(tool));
+                add.Execute(tool);
+                Assert.Equal(2, Assert.Single(project.Breakpoints).Line);
+            }
+            finally { Directory.Delete(folder, true); }
+        }
+
         [Fact]
         public void AProgramWithABadLineReportsThatLine()
         {
