@@ -54,9 +54,12 @@ namespace SyreLio.DriveProgramming.Command
                             if (driveModel.ActiveTarget != null)
                             {
                                 targetType = driveModel.ActiveTarget.TargetType;
-                                // An active target of any other type throws here; the catch below
-                                // logs it and no build starts.
-                                personality = (DrivePersonalityModel)PersonalitiesRepository.Instance.GetPersonality((SingleAxisTargetModel)driveModel.ActiveTarget);
+                                // Only a single-axis target has its own personality.
+                                SingleAxisTargetModel singleAxisTarget = driveModel.ActiveTarget as SingleAxisTargetModel;
+                                if (singleAxisTarget != null)
+                                {
+                                    personality = (DrivePersonalityModel)PersonalitiesRepository.Instance.GetPersonality(singleAxisTarget);
+                                }
                             }
 
                             // Simulated targets compile without a personality.
@@ -186,8 +189,8 @@ namespace SyreLio.DriveProgramming.Command
             }
 
             SingleAxisTargetModel target = driveModel.ActiveTarget as SingleAxisTargetModel;
-            // Without a single-axis target, compiling is allowed and uses the offline branch of
-            // Execute.
+            // Without a single-axis target, compiling is allowed; Execute then builds without a
+            // target's own personality (none for a simulated target, the default one offline).
             if (target == null)
             {
                 return true;
