@@ -667,7 +667,7 @@ namespace SyreLio.DriveProgramming.Editing.Avelon
             // Five characters from the start of the line are selected to mark it. On a line
             // shorter than that the selection runs into the next line.
             var lineOffset = this.Document.GetOffset(line, 0);
-            this.Select(lineOffset, 5);
+            this.Select(lineOffset, Math.Min(5, this.Document.TextLength - lineOffset));
         }
 
         #endregion
