@@ -57,13 +57,13 @@ namespace SyreLio.Editing
 
         public object Clone()
         {
-            // The copy keeps the border, file and line but not Enabled, so a clone always starts
-            // disabled.
+            // The copy keeps the border, file, line and enabled state.
             Breakpoint bp = new Breakpoint()
                                 {
                                     BorderColor = this.BorderColor, 
                                     fileName = this.fileName, 
-                                    line = this.Line
+                                    line = this.Line,
+                                    Enabled = this.Enabled
                                };
             return bp;
         }
