@@ -456,7 +456,7 @@ namespace SyreLio.DriveProgramming.Model
           // all breakpoints and would also clear _runToCursorLine.
           StartDebugSession(target, project);
           _runToCursorLine = validLine;
-          AddBreakpoint(validLine + 1);
+          AddBreakpoint(validLine);
           break;
         // Already running: nothing is sent, yet the call reports success.
         case DebuggerStatuses.Running:

@@ -157,6 +157,37 @@ namespace SyreLio.Tests.DriveProgramming
         }
 
         /// <summary>
+        /// Run to Cursor pressed on line 4 of a program built to the drive, after a debug session on
+        /// it was stopped: the session it starts halts on that line, not on the next one.
+        /// </summary>
+        [Fact]
+        public void RunToCursorAfterAStoppedSessionHaltsOnTheCursorLine()
+        {
+            OnAPickedDrive((tool, tab, drive, project) =>
+            {
+                File.WriteAllLines(project.ActiveProgramPath, new[] { "##Spool", "int turns", "turns = 1", "turns = turns + 1", "turns = turns * 2", "turns = 0", "return" });
+                project.EntryPoint = "Spool";
+                Assert.Single(Build(tool, tab), BuildStates.Downloading);
+                tab.StartDebuggingCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => tool.DebugModel.IsRunning(), TimeSpan.FromSeconds(30)));
+                tab.StopProgramOrDebuggingCommand.Execute(null);
+                Assert.Equal(DebuggerStatuses.NotRunning, tool.DebugModel.DebuggerStatus);
+
+                // As the editor's tab on top and its caret on line 4 hand them to the tool.
+                tool.OnSelectedTabChanged(tool.ProgramTabsModel.AddFile(project.ActiveProgramPath));
+                tool.CurrentEditorLine = 4;
+                Assert.True(tab.RunToCursorCommand.CanExecute(null));
+                tab.RunToCursorCommand.Execute(null);
+                tool.CurrentEditorLine = -1;
+                Assert.True(SpinWait.SpinUntil(() => tool.DebugModel.CurrentLine > 0, TimeSpan.FromSeconds(30)));
+                Assert.Equal(4, tool.DebugModel.CurrentLine);
+
+                tab.StopProgramOrDebuggingCommand.Execute(null);
+                Assert.False(tool.DebugModel.IsRunning());
+            }, "Runner", CompilationMode.Debug);
+        }
+
+        /// <summary>
         /// A program from its label Spool built to the drive, and a breakpoint set from the tab on its
         /// line 4.
         /// </summary>
