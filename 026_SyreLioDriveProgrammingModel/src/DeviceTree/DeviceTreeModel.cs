@@ -124,6 +124,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
             // A project cannot be attached to the active target while its debug session is
             // running. The error names the project currently linked to that target.
             if (ToolModel != null &&
+                ToolModel.ActiveTarget != null &&
                 ToolModel.ActiveTarget.Name == dnode.Target.Name &&
                 ToolModel.DebugModel.IsRunning())
             {
@@ -250,7 +251,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
                 else
                     return TreeImageIndices.DriveOnlineMotorOff.ToString();
             }
-            if(node.Target.IsDisconnectedDueToCommunicationFault)
+            if(node.Target != null && node.Target.IsDisconnectedDueToCommunicationFault)
                  return TreeImageIndices.DriveDissconnectedDueToCommError.ToString();
             else
                 return TreeImageIndices.DriveOffline.ToString();
@@ -571,8 +572,6 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
                     node.AddChild(ChildNode);
                 }
             }
-            OnTreeNodeAdded(new TreeNodeModelEventArgs(node, false));
-            OnTreeNodeExpanded(new TreeNodeModelExpandEventArgs(node, true));
         }
 
         public void AddProjectToTarget(DeviceTreeNodeModel dropNode, DriveProjectModel dragModel)
