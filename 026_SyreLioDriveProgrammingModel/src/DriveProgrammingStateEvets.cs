@@ -326,7 +326,12 @@ namespace SyreLio.DriveProgramming.Model
             // A download follows the compile only when a Build stored a download target; a compile
             // on its own goes back to Idle.
             if (_downloadTarget != null)               // target for download exist so go to download
-                _smBuild.ChangeState(BuildStates.Downloading);
+            {
+                // A refused download (drive no longer connected) drops the target, so a later
+                // compile does not download.
+                if (!_smBuild.ChangeState(BuildStates.Downloading))
+                    _downloadTarget = null;
+            }
             else
                 _smBuild.ChangeState(BuildStates.Idle);
 
@@ -406,6 +411,7 @@ namespace SyreLio.DriveProgramming.Model
         internal void DownloadFailed_OnEnter(SmPayload payload)
         {
             log.Error("download failed");
+            _downloadTarget = null;
             _smBuild.ChangeState(BuildStates.Idle);
         }
         #endregion download
@@ -443,6 +449,7 @@ namespace SyreLio.DriveProgramming.Model
                 {
                     // Project NOT compiled. Start Debugging failed
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.MAJOR, true, "StartDebugNeedBuild");
+                    _downloadTarget = null;
                     // The message is the start-debug one, shown here for a build blocked by
                     // recording or data load.
                     _toolModel.BuildSM.ChangeState(BuildStates.Idle);
