@@ -794,6 +794,7 @@ namespace SyreLio.DriveProgramming.Model
                 {
                     XmlSerializer ser = new XmlSerializer(typeof(DriveProjectModel));
                     dpm = (DriveProjectModel)ser.Deserialize(xr);
+                    dpm.ProjectDirectory = Path.GetDirectoryName(pathes);
                     // Properties are copied through their setters, so change events fire and the
                     // model is marked dirty; the IsDirty reset after the using block clears that.
                     CopyFrom(dpm);
