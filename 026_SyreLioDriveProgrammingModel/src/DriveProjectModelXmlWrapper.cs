@@ -74,15 +74,15 @@ namespace SyreLio.DriveProgramming.Model
                                     }
                                     else
                                     {
-                                        // A relative path is resolved against the process working
-                                        // directory, not the project file's folder.
-                                        ProgramPath = System.IO.Path.GetFullPath( attr.Value);
+                                        // A relative path is resolved against the project file's folder.
+                                        ProgramPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(_projectPath)), attr.Value));
                                     }
 
                                     foreach (XmlNode childNode in prgNode.ChildNodes)
                                     {
                                         // Every child attribute named Line counts as a breakpoint,
                                         // kept as its raw text.
+                                        if (childNode.Attributes == null) continue;
                                         foreach (XmlAttribute xatr in childNode.Attributes)
                                         {
                                             if (xatr.Name == "Line")
