@@ -108,7 +108,15 @@ namespace SyreLio.DriveProgramming.Model
                 {
                     using (var r = XmlReader.Create(fname))
                     {
+                        r.MoveToContent();
+                        var compilationTime = r.GetAttribute("CompilationTime");
+                        var loadTime = r.GetAttribute("LoadTime");
                         returnValue = serializer.Deserialize(r) as DriveProjectRelationshipModel;
+                        // The Project element is read after the attributes and resets both times.
+                        if (returnValue != null && compilationTime != null)
+                            returnValue.CompilationTime = XmlConvert.ToDateTime(compilationTime, XmlDateTimeSerializationMode.RoundtripKind);
+                        if (returnValue != null && loadTime != null)
+                            returnValue.LoadTime = XmlConvert.ToDateTime(loadTime, XmlDateTimeSerializationMode.RoundtripKind);
                         r.Close();
                     }
                 }
