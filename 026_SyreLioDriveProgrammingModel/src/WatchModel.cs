@@ -47,7 +47,17 @@ namespace SyreLio.DriveProgramming.Model
         public SerializableList<WatchPair> WacthList
         {
             get { return _watchList; }
-            set { _watchList = value; }
+            set
+            {
+                _watchList = value;
+                if (_watchList == null) return;
+                foreach (WatchPair pair in _watchList)
+                {
+                    if (pair == null) continue;
+                    pair.OnWatchPairChanged -= new WatchPair.WatchPairChanged(pair_OnWatchPairChanged);
+                    pair.OnWatchPairChanged += new WatchPair.WatchPairChanged(pair_OnWatchPairChanged);
+                }
+            }
         }
 
         #region IWatchModel Members
