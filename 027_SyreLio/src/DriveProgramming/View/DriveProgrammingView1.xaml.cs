@@ -338,10 +338,11 @@ namespace SyreLio.DriveProgramming.View
                 programTabsModel.OnProgramTabsModelLoaded -= _viewModel_OnProgrammingTabsModelLoaded;
                 programTabsModel.OnFileRemoved -= _viewModel_OnProgrammingTabsModelEditorRemoved;
 
-                // Clears IsRegistered so the editor-added handler hooks CurrentLineChangeEvent
-                // again the next time the model is registered.
+                // Unhooks CurrentLineChangeEvent and clears IsRegistered, so it is hooked again
+                // the next time the model is registered.
                 foreach (IProgramEditorModel programEditorModel in programTabsModel.EditorModelMap.Keys)
                 {
+                    programEditorModel.CurrentLineChangeEvent -= programEditorModel_CurrentLineChangeEvent;
                     programEditorModel.IsRegistered = false;
                 }
             }
@@ -413,11 +414,18 @@ namespace SyreLio.DriveProgramming.View
                 
                 if (!string.IsNullOrEmpty(textFromClipboard))
                 {
-                    // A selection is cut before the insert, so the pasted text replaces it. Note
-                    // that this also puts the selection on the clipboard.
+                    // A selection is cut before the insert, so the pasted text replaces it. The
+                    // clipboard text is put back afterwards.
                     if (!string.IsNullOrEmpty(ActiveEditor.SelectedText))
                     {
                         ActiveEditor.Cut();
+                        try
+                        {
+                            System.Windows.Clipboard.SetText(textFromClipboard);
+                        }
+                        catch
+                        {
+                        }
                     }
 
                     ActiveEditor.InsertText(textFromClipboard);
@@ -648,6 +656,7 @@ namespace SyreLio.DriveProgramming.View
                     if (!programEditorModel.IsRegistered)
                     {
                         programEditorModel.IsRegistered = true;
+                        programEditorModel.CurrentLineChangeEvent += programEditorModel_CurrentLineChangeEvent;
                     }
                     // Opens each file by its path, which goes through the path overload. That
                     // overload can add the file to the tabs model if it isn't there yet.
@@ -760,6 +769,7 @@ namespace SyreLio.DriveProgramming.View
                     // Opening the file has to run on the UI thread. This handler may be called
                     // from the debugger thread.
                     DispatchService.Invoke(openDocument);
+                    editor = programmingToolModel.GetEditor(file);
                 }
 
                 if (programmingToolModel != null && programmingToolModel.ActiveEditorModel != null)
@@ -767,8 +777,8 @@ namespace SyreLio.DriveProgramming.View
                     programmingToolModel.RefreshBreakpoints(programmingToolModel.SelectedProject);
 
                     // Shows the hit line by raising a breakpoint event with status Hit.
-                    // editor_OnBreakpointAdded then sets the break line. The editor is the one
-                    // fetched before any open, so it can be null for a file that was just opened.
+                    // editor_OnBreakpointAdded then sets the break line. The editor is fetched
+                    // again after a file is opened here.
                     if (line > 0 && editor != null)
                     {
                         programmingToolModel.FireBreakpointAdded(editor, new Breakpoint(line, file, BreakpointStatus.Hit));
@@ -945,8 +955,12 @@ namespace SyreLio.DriveProgramming.View
                 }
             }
 
-            // When there is no tool model, driveProjectModel stays null here and this call would
-            // throw.
+            // When there is no tool model, driveProjectModel stays null here and nothing is done.
+            if (driveProjectModel == null)
+            {
+                return;
+            }
+
             if (!driveProjectModel.IsBreakpointOnLine(line))
             {
                 command = CommandRepository.Instance.GetCommand(typeof(AddBreakpointCommand));
