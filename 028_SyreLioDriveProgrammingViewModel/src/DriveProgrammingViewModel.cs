@@ -1309,7 +1309,7 @@ namespace SyreLio.DriveProgramming.ViewModel
 
         /// <summary>
         /// Only messages whose ToString text starts with "Drive Error" go to the output pane.
-        /// OutputModel is not null-checked here.
+        /// Nothing is written while no tool model is set.
         /// </summary>
         private void OnBaseMessage(BaseMessage data)
         {
@@ -1318,7 +1318,7 @@ namespace SyreLio.DriveProgramming.ViewModel
                 string dataString = data.ToString();
                 if (!String.IsNullOrEmpty(dataString))
                 {
-                    if (dataString.StartsWith("Drive Error"))
+                    if (dataString.StartsWith("Drive Error") && OutputModel != null)
                     {
                         OutputModel.AddMessage(data);
                     }
