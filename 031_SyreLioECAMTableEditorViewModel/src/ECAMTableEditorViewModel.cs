@@ -2606,7 +2606,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                 return;
             IECAMDataModel model = GetCurrentDataModel();
 
-            model.DeleteRows(Model.CurrentSheetModel.SelectedTable.Settings);
+            model.DeleteRows(Model.CurrentSheetModel.SelectedTable.Settings, false, null);
 
             RefreshSelectedTableData();
         }

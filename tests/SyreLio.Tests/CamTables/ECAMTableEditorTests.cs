@@ -58,6 +58,10 @@ namespace SyreLio.Tests.CamTables
                 var read = loaded.Model.CurrentSheetModel.Tables[0].DataModel.TableRows;
                 Assert.Equal(rows.TableRows.Select(r => r.MasterPos), read.Select(r => r.MasterPos));
                 Assert.Equal(rows.TableRows.Select(r => r.SlavePos), read.Select(r => r.SlavePos));
+
+                // Remove all, as its button runs it, empties the table.
+                loaded.RemoveAllCommand.Execute(null);
+                Assert.Empty(read);
             }
             finally
             {

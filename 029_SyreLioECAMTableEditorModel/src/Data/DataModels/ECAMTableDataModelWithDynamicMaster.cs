@@ -323,8 +323,10 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
 
             for (int i = 0; i < MasterPoints.Points.Count; i++)
             {
-                AddRow(null,-1,false);
+                AddTableRow();
             }
+            if (TableRows.Count > 0)
+                TableRows[0].IsFirstLine = true;
             SyncMasterInTableRows();
             
         }
@@ -548,7 +550,7 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
    
 
         /// <summary>
-        /// Only a null indexes deletes all rows; calling with no indexes passes an empty array.
+        /// A null indexes deletes all rows; an empty array deletes none.
         /// </summary>
         public virtual void DeleteRows(GeneralSettingsModel settings, bool ignoreUndo = false, params int[] indexes)
         {
@@ -589,7 +591,7 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
             // Reversed so the saved rows run in ascending order, matching an undo that starts at
             // the lowest index.
             oldData.Reverse();
-            if (!ignoreUndo)
+            if (!ignoreUndo && indexes.Length > 0)
             {
                 var cm = new AddRemoveRowsUndoableAction(false, indexes.Min(), oldData.ToArray());
                 UndoModel.AddUndoCommand(cm);
