@@ -245,6 +245,9 @@ namespace SyreLio.ECAMTableEditor.Model
                         var settingsModel1 = CurrentSheetModel.Tables[0].Settings as GMASECAMTableSettings;
                         if (settingsModel1 == null)
                             break;
+                        var dataModel1 = CurrentSheetModel.Tables[0].DataModel as GmasECAMTableDataModel;
+                        if (dataModel1 != null)
+                            dataModel1.ChangeAllCurveStyles(settingsModel1);
                         // Starts at 1 because table 0 is the source.
                         for (int i = 1; i < CurrentSheetModel.Tables.Count; i++)
                         {
@@ -255,9 +258,10 @@ namespace SyreLio.ECAMTableEditor.Model
                                 settingsModel.CurveStyle = settingsModel1.CurveStyle;
                                 settingsModel.IsCurveStyleFixed = settingsModel1.IsCurveStyleFixed;
                                 settingsModel.IgnoreEvents = false;
-                                var dataModel = CurrentSheetModel.SelectedTable.DataModel as GmasECAMTableDataModel;
-                                if (dataModel != null)
-                                    dataModel.ChangeAllCurveStyles(CurrentSheetModel.SelectedTable.Settings as GMASECAMTableSettings);
+                                var dataModel = CurrentSheetModel.Tables[i].DataModel as GmasECAMTableDataModel;
+                                // A table sharing table 0's data model was already changed above.
+                                if (dataModel != null && dataModel != dataModel1)
+                                    dataModel.ChangeAllCurveStyles(settingsModel);
                             }
                         }
                     }
