@@ -110,6 +110,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                                 // current.
                                 LoadTables(tableCount, wb, multiTableModel);
                                 FinishLoad(mainModel, path, activeTable, viewAllTablePlots);
+                                success = true;
                             }
                         }
                         else // no "General" sheet --> Invalid file
@@ -123,18 +124,36 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                 catch (NotValidExcelFileException nvf)
                 {
                     log.Error(nvf.ToString());
+                    if (mainModel.CurrentSheetModel != null && mainModel.CurrentSheetModel != lastWS)
+                    {
+                        mainModel.DevicesTables[target].Remove(mainModel.CurrentSheetModel);
+                        if (lastWS != null && !mainModel.DevicesTables[target].Contains(lastWS))
+                        {
+                            mainModel.DevicesTables[target].Add(lastWS);
+                        }
+                    }
                     mainModel.CurrentSheetModel = lastWS; //restore the last model to current
                     SyreLio.Core.UI.DynamicDialog.MessagePanel.ShowErrorMessagePanel(Resource1.ErrorDialogTitle, nvf.Message, System.Windows.Forms.MessageBoxButtons.OK);
                 }
                 catch (IOException io)
                 {
                     log.Error(io.ToString());
+                    mainModel.CurrentSheetModel = lastWS;
                     MessagePanel.ShowErrorMessagePanel(Resource1.ErrorDialogTitle, io.Message, System.Windows.Forms.MessageBoxButtons.OK);
                 }
                 catch (Exception e)
                 {
                     // Other exceptions are only logged. No message is shown to the user.
                     log.Error(string.Format("Fail to load '{0}'\n{1}", path, e.ToString()));
+                    if (mainModel.CurrentSheetModel != null && mainModel.CurrentSheetModel != lastWS)
+                    {
+                        mainModel.DevicesTables[target].Remove(mainModel.CurrentSheetModel);
+                        if (lastWS != null && !mainModel.DevicesTables[target].Contains(lastWS))
+                        {
+                            mainModel.DevicesTables[target].Add(lastWS);
+                        }
+                    }
+                    mainModel.CurrentSheetModel = lastWS;
                 }
             }
 
