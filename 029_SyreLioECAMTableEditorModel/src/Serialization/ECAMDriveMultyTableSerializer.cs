@@ -9,6 +9,7 @@ using SyreLio.Target.Model;
 using SyreLio.View.Model.TableEditor;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -227,9 +228,9 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                         double masterPos;
                         // A field that fails to parse becomes 0 instead of stopping the load; a
                         // record with no comma throws an index error.
-                        double.TryParse(arrLine[0], out masterPos);
+                        double.TryParse(arrLine[0], NumberStyles.Float, CultureInfo.InvariantCulture, out masterPos);
                         double slavePos;
-                        double.TryParse(arrLine[1], out slavePos);
+                        double.TryParse(arrLine[1], NumberStyles.Float, CultureInfo.InvariantCulture, out slavePos);
 
                         xy.Add(new Tuple<double, double>(masterPos, slavePos));
 
@@ -423,7 +424,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                 {
                     // Each point is written as a newline-tab pair followed by "master, slave";
                     // LoadRawTableData splits on exactly that pair.
-                    strData.AppendFormat("\n\t{0}, {1}", column.MasterPos, column.SlavePos);
+                    strData.AppendFormat(CultureInfo.InvariantCulture, "\n\t{0}, {1}", column.MasterPos, column.SlavePos);
                 }
 
                 // The builder is empty only when there are no rows, and Save already skips tables
@@ -485,7 +486,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                 {
                     // The curve style is written as its integer value, and ReadTableCurveData
                     // reads it back with int.Parse.
-                    o = string.Format("{0}, {1}, {2}, {3}", drive_data.MasterPos.Position, drive_data.SlavePos, (int)drive_data.CurveStyle, drive_data.PhasePitch);
+                    o = string.Format(CultureInfo.InvariantCulture, "{0}, {1}, {2}, {3}", drive_data.MasterPos.Position, drive_data.SlavePos, (int)drive_data.CurveStyle, drive_data.PhasePitch);
                 }
             }
             return o;
