@@ -225,6 +225,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
 
                                     LoadTables(numberOfTables, workbook, mainModel.CurrentSheetModel, target);
                                     FinishLoad(mainModel, path, activeTableName , viewAllTables);
+                                    res = true;
                                 }
                                 finally
                                 {
@@ -250,15 +251,25 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                 catch (IOException ex)
                 {
                     log.Error(ex.ToString());
+                    mainModel.CurrentSheetModel = currentTable;
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.IO_Error, true , "LoadFile" , ex.Message);
                 }
                 catch (Exception ex)
                 {
                     log.Error(string.Format("Fail to load '{0}'\n{1}", path, ex.ToString()));
+                    if (mainModel.CurrentSheetModel != null && mainModel.CurrentSheetModel != currentTable)
+                    {
+                        mainModel.DevicesTables[target].Remove(mainModel.CurrentSheetModel);
+                        if (currentTable != null && !mainModel.DevicesTables[target].Contains(currentTable))
+                        {
+                            mainModel.DevicesTables[target].Add(currentTable);
+                        }
+                    }
+                    mainModel.CurrentSheetModel = currentTable;
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.IO_Error, true , "LoadFile" , ex.Message);
                 }
             }
-            // res is never set, so this returns false even after a successful load.
+            // res is set only after a successful load.
             return res;
         }
 
@@ -348,8 +359,8 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                 }
             }
             LoadTableActivation(ws, table, settings , targetModel);
-            // With common table points, only the first table reads positions. Later tables return
-            // here before the work-mode settings and index fix-up below.
+            // With common table points, only the first table reads positions. Later tables read
+            // their work-mode settings and return here before the index fix-up below.
             if (multiTables.CommonTablePoints)
             {
                 if (multiTables.TableCount == 1)
@@ -358,6 +369,10 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                 }
                 else
                 {
+                    cell = ws.GetRightCellByName("ECAM-Work-Mode");
+                    settings.ECAMWorkMode = SerializationUtils.GetWorkMode(cell.GetValueAsString());
+                    cell = ws.GetRightCellByName("Use-Auto-Offset");
+                    settings.UseAutoOffset = cell.GetValueAsBool();
                     return;
                 }
             }

@@ -56,5 +56,40 @@ namespace SyreLio.Tests.CamTables
                 Directory.Delete(folder, true);
             }
         }
+
+        /// <summary>
+        /// A GMAS sheet saved as an Excel workbook is loaded back and the load reports success, as
+        /// the open command and the cam file generation check it.
+        /// </summary>
+        [Fact]
+        public void XlsxTableIsLoadedBackAndTheLoadReportsSuccess()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "cam-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var sheet = new ECAMMultiTablesModel(TableTypes.GmasECAM);
+                var table = sheet.Tables[0];
+                table.DataModel.AddRowsWithData(table.Settings, new[] { "\t0\t0\t0", "\t16\t5\t1", "\t32\t-4\t0" }, -1, true);
+                string xlsx = Path.Combine(folder, "Cams.xlsx");
+                Assert.True(new ECAMGMASExcelSerializer().Save(xlsx, sheet));
+
+                var target = new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS };
+                var model = new ECAMMainModel(target, folder);
+                model.DevicesTables.Add(target, new ObservableCollection<ECAMMultiTablesModel>());
+                string error;
+                var serializer = SerializationUtils.GetSerializer(xlsx, target, out error);
+                serializer.ErrorMethodology = ECAMSerializerErrorMethod.ThrowException;
+                Assert.True(serializer.Load(xlsx, model, target));
+
+                var rows = model.CurrentSheetModel.Tables[0].DataModel.TableRows;
+                Assert.Equal(new double[] { 0, 16, 32 }, rows.Select(r => r.MasterPos));
+                Assert.Equal(new double[] { 0, 5, -4 }, rows.Select(r => r.SlavePos));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
