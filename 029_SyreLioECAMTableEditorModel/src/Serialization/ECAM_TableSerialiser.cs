@@ -100,8 +100,8 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
 
 
         /// <summary>
-        /// Returns false on every path, even after a load that succeeds, and any exception is
-        /// swallowed.
+        /// Returns true after a load that succeeds; a failed load logs its exception and returns
+        /// false.
         /// </summary>
         public override bool Load(string path, ECAMMainModel mainModel, TargetModel target)
         {
@@ -218,10 +218,11 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                     }
 
                 }
+                return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                log.Error(ex.Message, ex);
             }
             return false;
         }
@@ -245,11 +246,11 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                     // the slave.
                     if (double.IsNaN(point1) && !settings.IsMasterGapFixed)
                     {
-                        double.TryParse(word, out point1);
+                        double.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out point1);
                     }
                     else if (double.IsNaN(point2))
                     {
-                        double.TryParse(word, out point2);
+                        double.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out point2);
                     }
                     else
                     {
