@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using SyreLio.Core.Base.Elements;
 using SyreLio.Core.Base.Utils;
@@ -408,10 +409,10 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
         protected override object GetDataValue(ECAMTableModel table, int i)
         {
             GMASECAMTableRowModel row = table.DataModel.TableRows[i] as GMASECAMTableRowModel;
-            // Numbers are written with the current culture and no fixed precision, unlike the text
-            // format. A culture that uses a comma as its decimal separator would clash with the ",
+            // Numbers are written with the invariant culture and no fixed precision, unlike the text
+            // format. The invariant culture keeps the decimal separator apart from the ",
             // " separator.
-            string rowString = string.Format("{0}, {1}, {2}", row.MasterPos.Position, row.SlavePos, (int) row.CurveStyle);
+            string rowString = string.Format(CultureInfo.InvariantCulture, "{0}, {1}, {2}", row.MasterPos.Position, row.SlavePos, (int) row.CurveStyle);
             return rowString;
         }
 

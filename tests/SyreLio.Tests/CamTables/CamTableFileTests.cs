@@ -1,6 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using SyreLio.ECAMTableEditor.Model;
 using SyreLio.ECAMTableEditor.Model.Data;
 using SyreLio.ECAMTableEditor.Model.Serialization;
@@ -53,6 +56,48 @@ namespace SyreLio.Tests.CamTables
             }
             finally
             {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// A .gcx saved and opened where the decimal separator is a comma keeps its fractional
+        /// points and master speed.
+        /// </summary>
+        [Fact]
+        public void GcxTableSavedUnderACommaDecimalCultureIsLoadedBackEqual()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "cam-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                var sheet = new ECAMMultiTablesModel(TableTypes.GmasECAM);
+                var table = sheet.Tables[0];
+                table.DataModel.AddRowsWithData(table.Settings, new[] { "\t0\t0\t0", "\t16\t0\t1", "\t32\t0\t0" }, -1, true);
+                table.DataModel.TableRows[1].SlavePos = 2.5;
+                table.DataModel.TableRows[2].SlavePos = -4.25;
+                sheet.MasterSpeed = 1.5;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                string gcx = Path.Combine(folder, "Cams.gcx");
+                Assert.True(new GMAS_MultiTableXML_Serializer().Save(gcx, sheet));
+
+                var target = new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS };
+                var model = new ECAMMainModel(target, folder);
+                model.DevicesTables.Add(target, new ObservableCollection<ECAMMultiTablesModel>());
+                string error;
+                var serializer = SerializationUtils.GetSerializer(gcx, target, out error);
+                serializer.ErrorMethodology = ECAMSerializerErrorMethod.ThrowException;
+                Assert.True(serializer.Load(gcx, model, target));
+
+                var rows = model.CurrentSheetModel.Tables[0].DataModel.TableRows;
+                Assert.Equal(new[] { 0, 2.5, -4.25 }, rows.Select(r => r.SlavePos));
+                Assert.Equal(1, (int)((GMASECAMTableRowModel)rows[1]).CurveStyle);
+                Assert.Equal(1.5, model.CurrentSheetModel.MasterSpeed);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
                 Directory.Delete(folder, true);
             }
         }
