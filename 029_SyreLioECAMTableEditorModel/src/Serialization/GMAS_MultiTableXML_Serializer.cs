@@ -288,8 +288,9 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                 if (generalSettings != null)
                 {
                     string masterAxisName = XmlUtils.GetElementStringValue(generalSettings, "Master-Axis");
-                    // CurrentSheetModel is used here before its null check below.
-                    mainModel.CurrentSheetModel.MasterAxis = GetGmasNetworkChild(targetModel, masterAxisName);
+                    // With no current sheet (no tables were loaded) the master axis is not applied.
+                    if (mainModel.CurrentSheetModel != null)
+                        mainModel.CurrentSheetModel.MasterAxis = GetGmasNetworkChild(targetModel, masterAxisName);
 
                     masterUnitsELement = generalSettings.Element("Master-Units");
                     string masterUnits = string.Empty;

@@ -10,6 +10,7 @@ using SyreLio.Target.Model;
 using SyreLio.View.Model.TableEditor;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -132,9 +133,12 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                         }
 
                         bool viewAllTablePlots = GetViewAllTablePlots(doc);
-                        // This line assumes CurrentSheetModel is set; if the table count was not
-                        // positive and the current sheet was cleared above, it is null here.
-                        mainModel.CurrentSheetModel.MasterSpeed = GetMasterSpeed(doc);
+                        // If the table count was not positive and the current sheet was cleared
+                        // above, it is null here and the master speed is not applied.
+                        if (mainModel.CurrentSheetModel != null)
+                        {
+                            mainModel.CurrentSheetModel.MasterSpeed = GetMasterSpeed(doc);
+                        }
 
                         // Activation settings also look tables up by name, so they must be loaded
                         // after the tables exist.
@@ -189,7 +193,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
 
                 if (element != null)
                 {
-                    double.TryParse(element.Value, out masterSpeed);
+                    double.TryParse(element.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out masterSpeed);
                 }
 
             }
@@ -364,9 +368,9 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
 
             if ((vals.Count() >= 1) && !string.IsNullOrEmpty(vals[0]))
             {
-                // Parsing uses the current culture, and text that is not a number throws; only a
+                // Parsing uses the invariant culture, and text that is not a number throws; only a
                 // missing or empty field raises the resource message.
-                masterPos = double.Parse(vals[0]);
+                masterPos = double.Parse(vals[0], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -375,7 +379,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
 
             if ((vals.Count() >= 2) && !string.IsNullOrEmpty(vals[1]))
             {
-                slavePos = double.Parse(vals[1]);
+                slavePos = double.Parse(vals[1], CultureInfo.InvariantCulture);
             }
             else
             {
