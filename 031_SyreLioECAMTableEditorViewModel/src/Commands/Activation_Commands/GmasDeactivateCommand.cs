@@ -122,8 +122,9 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands.Activation_Commands
 
                     // Without common points the table is unloaded right after deactivation,
                     // whether or not that deactivation succeeded.
+                    var camTableHandler = settings.LastTableHandler;
                     DeactivateTable(_ecamTableEditorViewModel.Model.CurrentSheetModel.SelectedTable, settings, camTable, true, _ecamTableEditorViewModel.Model.CurrentSheetModel.SelectedTable.Name);
-                    UnloadTable(settings.LastTableHandler, camTable, (settings.SlaveAxis as GMASNetworkTargetModel).Axis.AxisName, _ecamTableEditorViewModel.Model.CurrentSheetModel.SelectedTable.Name);
+                    UnloadTable(camTableHandler, camTable, (settings.SlaveAxis as GMASNetworkTargetModel).Axis.AxisName, _ecamTableEditorViewModel.Model.CurrentSheetModel.SelectedTable.Name);
 
                 }
             }
