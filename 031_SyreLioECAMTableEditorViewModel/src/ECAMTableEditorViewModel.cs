@@ -3044,7 +3044,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                         double pos = 0;
                         // A reply that does not parse as a number becomes 0 rather than stopping
                         // the upload.
-                        if (!double.TryParse(result, out pos))
+                        if (!double.TryParse(result, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pos))
                             pos = 0;
 
                         driveTable.RawDataModel.TableRows[tableRowIndex].SlavePos = pos;
@@ -3071,7 +3071,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                         }
 
                         double pos = 0;
-                        if (!double.TryParse(result, out pos))
+                        if (!double.TryParse(result, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pos))
                             pos = 0;
 
                         driveTable.RawDataModel.TableRows[tableRowIndex].MasterPos = pos;
@@ -3091,7 +3091,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                         }
 
                         double pos = 0;
-                        if (!double.TryParse(result, out pos))
+                        if (!double.TryParse(result, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pos))
                             pos = 0;
 
                         driveTable.RawDataModel.TableRows[tableRowIndex].SlavePos = pos;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.Base.Threading;
@@ -288,9 +289,9 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                 for (index = settings.FirstIndex; index <= settings.LastIndex; index++)
                 {
                     double SlavePos = table.RawDataModel.TableRows[index - settings.FirstIndex].SlavePos;
-                    // ToString uses the current culture, so the decimal separator depends on the
-                    // machine's regional settings.
-                    value = SlavePos.ToString();
+                    // ToString uses the invariant culture, so the decimal separator does not depend
+                    // on the machine's regional settings.
+                    value = SlavePos.ToString(CultureInfo.InvariantCulture);
                     command = string.Format("ET[{0}]={1}", index, value);
                     bool ok = target.SendCommandCheckErr(command, out res, out error, TimeOut);
                     if (!ok)
@@ -308,7 +309,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
             for (index = settings.FirstIndex; index < settings.FirstIndex + Math.Ceiling((settings.LastIndex - settings.FirstIndex) / RATIO); index++)
             {
                 double MasterPos = table.RawDataModel.TableRows[index - settings.FirstIndex].MasterPos;
-                value = MasterPos.ToString();
+                value = MasterPos.ToString(CultureInfo.InvariantCulture);
                 command = string.Format("ET[{0}]={1}", index, value);
                 bool ok = target.SendCommandCheckErr(command, out res, out error, TimeOut);
                 if (!ok)
@@ -324,7 +325,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                 // Row numbering starts again at 0 for the slave half, so both halves read from the
                 // first rows.
                 double SlavePos = table.RawDataModel.TableRows[i - index].SlavePos;
-                value = SlavePos.ToString();
+                value = SlavePos.ToString(CultureInfo.InvariantCulture);
                 command = string.Format("ET[{0}]={1}", i, value);
                 bool ok = target.SendCommandCheckErr(command, out res, out error, TimeOut);
                 if (!ok)
