@@ -208,7 +208,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
         /// <summary>
         /// Loads the table's cam file, already on the controller's file system, into a table handle
         /// and stores that handle in LastTableHandler. Returns false on a controller error code or
-        /// MMCException. Other exceptions are only logged, and the method still returns true.
+        /// any exception. Exceptions other than MMCException are only logged.
         /// </summary>
         private bool LoadTable(IGMASCommunication comm, ECAMTableModel table)
         {
@@ -275,6 +275,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                 else
                 {
                     log.Error(ex);
+                    return false;
                 }
             }
 
@@ -283,8 +284,9 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
 
         /// <summary>
         /// Issues CamIn from the slave axis to the sheet's master axis, using the handle stored in
-        /// the table's settings. Only a zero result marks the table as ECAM active. As with
-        /// LoadTable, exceptions other than MMCException are logged and the method returns true.
+        /// the table's settings. Only a zero result marks the table as ECAM active. Returns false
+        /// on a controller error code or any exception; exceptions other than MMCException are
+        /// only logged.
         /// </summary>
         private bool ActivateTable(IGMASCommunication comm, ECAMTableModel table)
         {
@@ -354,6 +356,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                 else
                 { 
                     log.Error(ex);
+                    return false;
                 }
             }
 
