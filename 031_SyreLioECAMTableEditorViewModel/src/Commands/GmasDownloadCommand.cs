@@ -121,11 +121,12 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
         }
 
         /// <summary>
-        /// Releases the wait in DownloadTableToGmas. The reported error is not stored here, so
-        /// lastFinishError keeps whatever value it already held.
+        /// Releases the wait in DownloadTableToGmas. The reported error is stored in
+        /// lastFinishError before the wait is released.
         /// </summary>
         public void FinishEvent(int comHandle, LoadType type, Error error)
         {
+            lastFinishError = error;
             mre.Set();
         }
 
