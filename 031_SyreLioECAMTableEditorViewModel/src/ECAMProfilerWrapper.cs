@@ -321,8 +321,8 @@ namespace SyreLio.ECAMTableEditor.ViewModel
         {
             int offset = table.TableRows.Count() * 32;
             // The third point is 1 master unit past the last row and holds the slave at its last
-            // value. Scale and offset are not applied to it.
-            var number = BitConverter.GetBytes(table.TableRows.Last().MasterPos + 1);
+            // value. Both are read from the last row as already scaled and offset.
+            var number = BitConverter.GetBytes(BitConverter.ToDouble(bytes, offset - 32) + 1);
             bytes[offset] = number[0];
             bytes[1 + offset] = number[1];
             bytes[2 + offset] = number[2];
@@ -332,7 +332,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             bytes[6 + offset] = number[6];
             bytes[7 + offset] = number[7];
 
-            number = BitConverter.GetBytes(table.TableRows.Last().SlavePos);
+            number = BitConverter.GetBytes(BitConverter.ToDouble(bytes, offset - 24));
             bytes[8 + offset] = number[0];
             bytes[9 + offset] = number[1];
             bytes[10 + offset] = number[2];
