@@ -164,7 +164,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                     if (!Model.CurrentSheetModel.SelectedTable.IsFirstTable && Model.CurrentSheetModel.CommonMasterPoints)
                     {
                         Model.CurrentSheetModel.CommonMasterPoints = false;
-                        ChangeCommonTablePoints();
+                        ChangeCommonMasterPoints();
                     }
                     break;
                 case ECAMGuiEventTypes.CurrentSheetModelChanged:
@@ -3152,10 +3152,10 @@ namespace SyreLio.ECAMTableEditor.ViewModel
         /// </summary>
         private bool DownloadCommandCanExecute()
         {
-            // A sheet with no tables and no selection passes this check. The lines below then read
-            // the selected table.
+            // A sheet with no selected table fails this check, since the lines below read the
+            // selected table.
             if (SelectedTarget == null || Model.CurrentSheetModel == null ||
-                (Model.CurrentSheetModel.SelectedTable == null && Model.CurrentSheetModel.Tables.Count > 0))
+                Model.CurrentSheetModel.SelectedTable == null)
                 return false;
 
             if (Model.CurrentSheetModel.SelectedTable.IsECAMActive)
