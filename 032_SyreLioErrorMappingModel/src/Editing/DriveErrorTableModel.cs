@@ -233,12 +233,14 @@ namespace SyreLio.ErrorMapping.Model.Editing
                     }
                     else
                     {
-                        // The exponent is chosen so that the current point count covers the
-                        // rollover, rounded up one step when (points-1)*2^exp falls short.
-                        double calcPta = (int)(this.RollOverPosition / (this.NumberOfPoint - 1));
+                        // The exponent is chosen so that the current point count, at most
+                        // MaxNumberOfPoints, covers the rollover, rounded up one step when
+                        // (points-1)*2^exp falls short.
+                        int points = Math.Min(this.NumberOfPoint, this.MaxNumberOfPoints);
+                        double calcPta = (int)(this.RollOverPosition / (points - 1));
                         int inervalStep = (int)Math.Round(Math.Log(calcPta, 2));
 
-                        if (((this.NumberOfPoint - 1) * (Math.Pow(2, inervalStep))) < this.RollOverPosition)
+                        if (((points - 1) * (Math.Pow(2, inervalStep))) < this.RollOverPosition)
                         {
                             inervalStep += 1;
                         }
