@@ -340,6 +340,13 @@ namespace SyreLio.ErrorMapping.Model.Editing
         /// </summary>
         private void ArrangeLockedParams(LockErrTblEnum ParamToLock)  
         {
+            if (ParamToLock == FirstLockParam || ParamToLock == SecondLockParam)
+            {
+                FirstLockParam = ParamToLock == FirstLockParam ? SecondLockParam : FirstLockParam;
+                SecondLockParam = ParamToLock;
+                return;
+            }
+
             switch (FirstLockParam)
             {
                 case LockErrTblEnum.NumberOfPoints:                 
@@ -533,7 +540,7 @@ namespace SyreLio.ErrorMapping.Model.Editing
         #region CalculateInterval
         protected virtual void CalculateInterval()
         {
-            if (_numberOfPoint != 0 && _endPosition != 0)
+            if (_numberOfPoint > 1 && _endPosition != 0)
                 Interval = (_endPosition - _startPosition) / (_numberOfPoint - 1);
         }
         #endregion

@@ -74,5 +74,24 @@ namespace SyreLio.Tests.ErrorMapping
                 File.Delete(file);
             }
         }
+
+        /// <summary>
+        /// On the tool's table A, the start position (locked with the interval at the start) is
+        /// unlocked and locked again in the edit window: both locks hold.
+        /// </summary>
+        [Fact]
+        public void ALockTakenOffAndPutBackKeepsBothLocks()
+        {
+            Definitions.Load();
+            var tool = (ErrorMapingToolViewModel)ToolModelFactory.Instance.GetToolModel("ErrorMappingToolModel");
+            var x = ((GMASErrorTableModel)tool.Model.EditingModelSelected).ErrorTableModel[0];
+            Assert.True(x.LockedStartPosition && x.LockedInterval);
+
+            x.LockedStartPosition = false;
+            x.LockedStartPosition = true;
+            Assert.True(x.LockedStartPosition);
+            Assert.True(x.LockedInterval);
+            Assert.False(x.LockedNumberOfPoints || x.LockedEndPosition);
+        }
     }
 }
