@@ -82,6 +82,8 @@ namespace SyreLio.ErrorMapping.Model.Editing
                 table.IsChanged_ChangedEvent += TableIsChanged_Changed;
                 table.IsEnable_ChangedEvent += TableIsEnable_ChangedEvent;
                 table.RegisterCollectionChanged();
+                if (tableToRemove.IsEnable != table.IsEnable)
+                    TableIsEnable_ChangedEvent(table, EventArgs.Empty);
                 // The new table takes its slot's index so the selection check below compares the
                 // right index.
                 table.CharIndexTable = charIndexTable;
