@@ -298,8 +298,7 @@ namespace SyreLio.ErrorMapping.Model.Editing
         #region registration values change
         /// <summary>
         /// Keeps cell subscriptions in step when rows are added to or removed from a 2D slice. New
-        /// rows get a row handler but no cell handlers, because only cells that arrive later
-        /// through a row change get subscribed.
+        /// rows get a row handler and handlers for the cells they already hold.
         /// </summary>
         private void Dimension2_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -308,6 +307,10 @@ namespace SyreLio.ErrorMapping.Model.Editing
                 foreach (Dimension1 item in e.OldItems)
                 {
                     item.CollectionChanged -= ListDimension_CollectionChanged;
+                    foreach (CellData cell in item)
+                    {
+                        cell.PropertyChanged -= item_PropertyChanged;
+                    }
                 }
             }
             if (e.NewItems != null)
@@ -315,6 +318,10 @@ namespace SyreLio.ErrorMapping.Model.Editing
                 foreach (Dimension1 item in e.NewItems)
                 {
                     item.CollectionChanged += ListDimension_CollectionChanged;
+                    foreach (CellData cell in item)
+                    {
+                        cell.PropertyChanged += item_PropertyChanged;
+                    }
                 }
             }
         }
