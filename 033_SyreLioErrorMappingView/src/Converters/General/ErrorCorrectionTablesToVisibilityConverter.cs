@@ -19,7 +19,7 @@ namespace SyreLio.ErrorMapping.View.Converters.General
             {
                 return Visibility.Collapsed;
             }
-            if (values[0] is bool? && !((bool?) values[0] ?? false))
+            if ((values[0] == null || values[0] is bool?) && !((bool?) values[0] ?? false))
             {
                 // A non-null values[1] that is not a boxed int throws here.
                 if (values[1] == null || (int)values[1] == 1)
