@@ -29,7 +29,7 @@ namespace SyreLio.ErrorMapping.View
         /// </summary>
         private void ErrorMappingEditingView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (this.DataContext != null)
+            if (this.DataContext is ErrorMapingToolViewModel)
             {
                 (this.DataContext as ErrorMapingToolViewModel).ExperimentEnded += new System.EventHandler(On_ExperimentEnded);
             }
