@@ -226,7 +226,7 @@ namespace SyreLio.ErrorMapping.View.ExperimentMotionGrid
                 {
                     // The first x header is also GridStartPositonCols, so this resolves to 0 for
                     // any header value; e.g. x[0]=20, XInterval=10 gives 2-2=0.
-                    LastCol = Math.Abs((int)x[0]) / Math.Abs((int)XInterval) - GridStartPositonCols / Math.Abs((int)XInterval);
+                    LastCol = (int)x[0] / Math.Abs((int)XInterval) - GridStartPositonCols / Math.Abs((int)XInterval);
                 }
             }
             #endregion
@@ -257,7 +257,7 @@ namespace SyreLio.ErrorMapping.View.ExperimentMotionGrid
                 if (y.Count != 0 && (int)YInterval != 0)
                 {
                     // Same as the column case: LastRow resolves to 0.
-                    LastRow = Math.Abs((int)y[0]) / Math.Abs((int)YInterval) - GridStartPositonRows / Math.Abs((int)YInterval);
+                    LastRow = (int)y[0] / Math.Abs((int)YInterval) - GridStartPositonRows / Math.Abs((int)YInterval);
                 }
             }
             #endregion
