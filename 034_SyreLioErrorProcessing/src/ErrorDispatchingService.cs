@@ -197,7 +197,6 @@ namespace SyreLio.ErrorProcessing
                     deviceErrorMessage.IsError = message.IsError;
                     deviceErrorMessage.IsClose = message.IsClose;
                 }
-                InternalErrorMessageFactory.Instance.ReturnErrorMessage(message);
             }));
         }
 
