@@ -162,8 +162,8 @@ namespace SyreLio.ErrorProcessing
         }
         
         /// <summary>
-        /// Copies a device error into a pooled message. IsRtfResolutionFile is not set here, so a
-        /// reused message keeps its earlier value.
+        /// Copies a device error into a pooled message. IsRtfResolutionFile is cleared, since the
+        /// device resolution is plain text.
         /// </summary>
         public InternalErrorMessage BorrowErrorMessage(DeviceErrorMessage errorMessage)
         {
@@ -230,6 +230,8 @@ namespace SyreLio.ErrorProcessing
             message.IsError = isError;
             message.CodeID = codeID;
             message.ResetButtonRequired = false;
+            message.IsOkCancelMessage = false;
+            message.IsRtfResolutionFile = false;
 
             ResourceManager RM = null;
             if (this.Resources.ContainsKey(category))
@@ -333,6 +335,7 @@ namespace SyreLio.ErrorProcessing
             message.IsOkCancelMessage = errorMessage.IsOkCancelMessage;
             message.OkCancelMessage = errorMessage.OkCancelMessage;
             message.ResetButtonRequired = errorMessage.ResetButtonRequired;
+            message.IsRtfResolutionFile = false;
         }
         #endregion
     }
