@@ -251,7 +251,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                         {
                             var newVersion = GetVersion(Path.Combine(folder, installedEsiXml.ESIFileName));
                             var oldVersion = GetVersion(Path.Combine(folder, listInter[key]));
-                            if (installedEsiXml.DeviceList.ContainsKey(key))
+                            if (installedEsiXml.DeviceList.ContainsKey(deviceEtherCAT.Key))
                             {
                                 if (newVersion > oldVersion)
                                 {
@@ -369,7 +369,9 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             if (toLine == null) return -1;
             var indexOf = toLine.IndexOf("GallerexSubVer ", StringComparison.Ordinal);
             sr.Close();
+            if (indexOf < 0) return -1;
             var indexOfEnd = toLine.IndexOf("--", indexOf + "GallerexSubVer ".Length, StringComparison.Ordinal);
+            if (indexOfEnd < 0) return -1;
             var version = toLine.Substring(indexOf + "GallerexSubVer ".Length, indexOfEnd - "GallerexSubVer ".Length - indexOf);
             int result;
             if (int.TryParse(version, out result))
@@ -388,7 +390,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             XmlNode xmlGallerexSpecia;
 
             var etherCATConfig = GetEtherCATConfigXMLWrapper(fileCofig, out xmlGallerexSpecia);
-            if (etherCATConfig == null)
+            if (etherCATConfig == null || xmlGallerexSpecia == null)
                 return false;
             Master.FromXml(etherCATConfig, xmlGallerexSpecia);
 
@@ -888,8 +890,8 @@ namespace SyreLio.EtherCAT.ConfigurationFile
         }
 
         /// <summary>
-        /// Writes the whole configuration. The existing file is deleted first, the document is
-        /// built and saved as a sibling .tmp file, and then it is copied to the target with
+        /// Writes the whole configuration. The document is built and saved as a sibling .tmp
+        /// file, then the existing file is deleted and the temp file is copied to the target with
         /// &amp;lt; and &amp;gt; unescaped. For example "D:\p\Config.xml" is built as
         /// "D:\p\Config.tmp". Any exception is shown as a save error and gives false.
         /// </summary>
@@ -898,8 +900,6 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             try
             {
                 if (fileCofig == null) fileCofig = Path.Combine(_pathFolder, "Config.xml");
-                // Remove File
-                if (File.Exists(fileCofig)) File.Delete(fileCofig);
 
                 var folder = Path.Combine(new[] {Path.GetDirectoryName(fileCofig)});
                 if (!Directory.Exists(folder))
@@ -938,8 +938,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                         GallerexPIValue.ToXml(etherCATConfig, resRootNode, maestroControl2);
                     }
 
-                    // The DC section reads Device.Dc for every slave, so every slave must have a
-                    // resolved Device at this point.
+                    // The DC section reads Device.Dc for every slave that has a resolved Device.
                     GallerexDcToXml(etherCATConfig, resRootNode, slaveList);
                     GallerexInitToXml(etherCATConfig, resRootNode, slaveList);
 
@@ -1026,6 +1025,8 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     xmlConfig.AppendChild(externalDriversNode);
 
                     etherCATConfig.Save(System.Text.Encoding.ASCII);
+                    // Remove File
+                    if (File.Exists(fileCofig)) File.Delete(fileCofig);
                     // The text is saved with its markup escaped, and this copy turns &lt; and &gt;
                     // back into < and > in the final file.
                     UpdateLtGt(fileCofig, newFileTemp);
@@ -1065,7 +1066,8 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "Slave", "");
                 xmlWrapper.AppendObjectAttribute(xmlSlave, "ID", -slaveConfig.SlaveMain.AutoIncAddr);
 
-                slaveConfig.SlaveMain.Device.Dc.ToXmlConfig(xmlWrapper, xmlSlave);
+                if (slaveConfig.SlaveMain.Device != null)
+                    slaveConfig.SlaveMain.Device.Dc.ToXmlConfig(xmlWrapper, xmlSlave);
                 gallerexDc.AppendChild(xmlSlave);
             }
             xmlNode.AppendChild(gallerexDc);

@@ -139,6 +139,33 @@ namespace SyreLio.Tests.EtherCAT
             }
         }
 
+        [Fact]
+        public void SavingASlaveWithoutItsDescriptionKeepsTheConfigurationFile()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
+            try
+            {
+                bool read;
+                var tool = ConfigurationToolReading(folder, "<EtherCATInfo><Vendor>", out read);
+                Assert.Null(tool.ConfigMain.SlaveConfigList.Single().SlaveMain.Device);
+
+                string file = Path.Combine(tool.PathFolderGMASResource, "Config.xml");
+                // A failed save shows its error window (WPF, which Mono lacks); the file must stay.
+                Record.Exception(() => tool.ConfigMain.ToXML(tool.ConfigMain.SlaveConfigList, (MaestroTargetModel)tool.GMASTarget, file));
+                var slave = XDocument.Load(file).Root.Element("Config").Elements("Slave").Single();
+                Assert.Equal("i01", (string)slave.Element("Info").Element("Name"));
+            }
+            finally
+            {
+                EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
         /// <summary>
         /// A controller of a new workspace with the configuration in its resources folder, the
         /// description file in the user's slave library (a folder of the test's), and the tool on
