@@ -138,7 +138,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             // FmmuMBoxState set.
             var ownerPhysAddrMailboxState = new List<int>();
             // Order matters: inputs come first, and the mailbox-state offset below is computed
-            // from the LRD logical address, so the LRD pass must have finished. Both passes share
+            // from the summed LRD command lengths, so the LRD pass must have finished. Both passes share
             // currentFrame, so the first LWR command may join the frame holding the last LRD
             // command.
             CreateFrames(false, ref currentFrame, ref logAdrLRD, ownerPhysAddrMailboxState); //create LRD commands (input)
@@ -153,7 +153,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     Comment = "mailbox state",
                     Addr = 4194304,
                     DataLength = 1,
-                    InputOffset = logAdrLRD - LogAdrLRDStart + lengthAll,
+                    InputOffset = lengthAll,
                     Cnt = ownerPhysAddrMailboxState.Count, OwnerPhysAddrList = ownerPhysAddrMailboxState,
                     State3 = "PREOP"
                 };
