@@ -128,13 +128,15 @@ namespace SyreLio.EtherCAT.Slave_XML
             // Assumes the Name attribute is present; a missing one throws here.
             if (nameOpMode.Equals(StrUserDefined))
             {
-                // The user-defined settings load into a copy of the selected mode. The copy is not
-                // stored back, so ActiveOpMode stays the listed mode.
+                // The user-defined settings load into a copy of the selected mode. The copy becomes
+                // the active mode and keeps the listed mode as its OpModeSelect.
                 var clone = ActiveOpMode.Clone();
                 clone.Name = StrUserDefined;
                 clone.Desc = StrUserDefined;
+                clone.NameOpModeSelect = opModeSelect;
                 UserDefined = true;
                 clone.FromXmlConfig(node, cycleTime);
+                ActiveOpMode = clone;
                 return;
             }
             UserDefined = false;

@@ -7,6 +7,7 @@ using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Command;
 using SyreLio.Core.Model;
 using SyreLio.EtherCAT.ConfigurationFile;
+using SyreLio.EtherCAT.Slave_XML;
 using SyreLio.Tests.Tools;
 using SyreLio.Workspace.Command;
 using SyreLio.Workspace.Model.WorkspaceTree;
@@ -50,6 +51,26 @@ namespace SyreLio.Tests.EtherCAT
                 ((IGMASCommunication)controller.Communication)?.DisableEthercatConfigMode(ref error);
                 StandInController.Clear(folder);
             }
+        }
+
+        [Fact]
+        public void AUserDefinedDcModeIsReadBackFromTheConfigFile()
+        {
+            var description = new XmlDocument();
+            description.LoadXml("<Dc><OpMode><Name>DC</Name><Desc>DC-Synchron</Desc><AssignActivate>#x300</AssignActivate></OpMode></Dc>");
+            var dc = new DcEtherCAT();
+            dc.FromXml(description.DocumentElement);
+
+            // The slave's DC section of a configuration saved with user-defined settings.
+            var config = new XmlDocument();
+            config.LoadXml("<Slave ID='0'><ActiveOpMode Name='User defined' OpModeSelect='DC'/><AssignActivate>#x700</AssignActivate></Slave>");
+            dc.FromXmlConfig(null, config.DocumentElement, 1000);
+
+            Assert.True(dc.UserDefined);
+            Assert.Equal(DcEtherCAT.StrUserDefined, dc.ActiveOpMode.Name);
+            Assert.Equal(0x700, dc.ActiveOpMode.AssignActivate);
+            Assert.Equal("DC", dc.ActiveOpMode.NameOpModeSelect);
+            Assert.Equal(0x300, dc.OpModeList["DC"].AssignActivate);
         }
 
         [Fact]
