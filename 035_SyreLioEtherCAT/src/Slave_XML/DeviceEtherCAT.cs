@@ -451,7 +451,8 @@ namespace SyreLio.EtherCAT.Slave_XML
             xmlWrapper.AppendObjectAttribute(xmlNodeDevice, "Physics", Physics);
 
 
-            var xmlNodeType = xmlWrapper.CreateNode(XmlNodeType.Element, "Type", Type);
+            var xmlNodeType = xmlWrapper.CreateNode(XmlNodeType.Element, "Type", null);
+            xmlNodeType.InnerText = Type;
             xmlWrapper.AppendObjectAttribute(xmlNodeType, "ProductCode", ProductCode);
             xmlWrapper.AppendObjectAttribute(xmlNodeType, "RevisionNo", RevisionNo);
             xmlNodeDevice.AppendChild(xmlNodeType);
