@@ -11,7 +11,7 @@ namespace SyreLio.EtherCAT.Slave_XML
         public Dictionary<int, CategoryEtherCAT> CategoryList { get; set; }
 
         /// <summary>
-        /// CategoryList is rebuilt on every call. It is filled from the OpMode children, keyed by
+        /// CategoryList is rebuilt on every call. It is filled from the Category children, keyed by
         /// each one's CatNo.
         /// </summary>
         public void FromXml(XmlNode node)
@@ -30,7 +30,7 @@ namespace SyreLio.EtherCAT.Slave_XML
 
             //Categories
             CategoryList = new Dictionary<int, CategoryEtherCAT>();
-            XmlNodeList nodeList = node.SelectNodes("OpMode");
+            XmlNodeList nodeList = node.SelectNodes("Category");
             CategoryEtherCAT category;
             if (nodeList != null)
             {
@@ -38,9 +38,10 @@ namespace SyreLio.EtherCAT.Slave_XML
                 {
                     category = new CategoryEtherCAT();
                     category.FromXml(tempNode1);
-                    // Two entries with the same CatNo, or two without a CatNo (both 0), make Add
-                    // throw ArgumentException.
-                    CategoryList.Add(category.CatNo, category);
+                    // With the same CatNo twice, or two entries without a CatNo (both 0), the
+                    // first one wins.
+                    if (!CategoryList.ContainsKey(category.CatNo))
+                        CategoryList.Add(category.CatNo, category);
                 }
             }
         }       

@@ -74,6 +74,18 @@ namespace SyreLio.Tests.EtherCAT
         }
 
         [Fact]
+        public void AnEepromWithTwoCategoriesOfOneNumberIsRead()
+        {
+            var eeprom = new XmlDocument();
+            eeprom.LoadXml("<Eeprom><ByteSize>2048</ByteSize><Category><CatNo>1</CatNo><Data>01</Data></Category><Category><CatNo>1</CatNo><Data>02</Data></Category></Eeprom>");
+            var read = new EepromEtherCAT();
+            read.FromXml(eeprom.DocumentElement);
+
+            Assert.Equal(2048, read.ByteSize);
+            Assert.Equal("01", read.CategoryList[1].Data);
+        }
+
+        [Fact]
         public void InitCmdWrittenToConfigFileIsReadBack()
         {
             string folder = Path.Combine(Path.GetTempPath(), "ethercat-test-" + Guid.NewGuid().ToString("N"));
