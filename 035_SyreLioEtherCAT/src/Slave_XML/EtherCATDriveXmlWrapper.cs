@@ -63,9 +63,18 @@ namespace SyreLio.EtherCAT.Slave_XML
             // ReSharper disable LoopCanBeConvertedToQuery
             foreach (var device in DeviceList.Values)
             {
-                // Matches only when product code and revision are both exact; the first such
+                // Prefers a device whose product code and revision are both exact; the first such
                 // device wins.
                 if (driveInfo.Product == device.ProductCode && driveInfo.Revision == device.RevisionNo)
+                {
+                    deviceOut = device;
+                    return true;
+                }
+            }
+            // Otherwise accept a device added with the same product code, whatever its revision.
+            foreach (var device in DeviceList.Values)
+            {
+                if (driveInfo.Product == device.ProductCode)
                 {
                     deviceOut = device;
                     return true;
