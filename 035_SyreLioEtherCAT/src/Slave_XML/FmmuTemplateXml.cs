@@ -227,9 +227,9 @@ namespace SyreLio.EtherCAT.Slave_XML {
 
                             XmlNode fmmuTemplate = wrapper.SelectSingleNode(wrapper.RootString);
                             if (fmmuTemplate == null) {
-                                // A file without the root element ends the whole scan with true,
-                                // so the files after it in the folder are not loaded.
-                                return true;
+                                // A file without the root element is skipped, and the scan goes
+                                // on with the files after it in the folder.
+                                continue;
                             }
 
                             wrapper.FromXml(fmmuTemplate);
@@ -291,7 +291,7 @@ namespace SyreLio.EtherCAT.Slave_XML {
 
                             XmlNode fmmuTemplate = wrapper.SelectSingleNode(wrapper.RootString);
                             if (fmmuTemplate == null) {
-                                return true;
+                                continue;
                             }
 
                             wrapper.FromXml(fmmuTemplate);
