@@ -179,8 +179,8 @@ namespace SyreLio.EtherCAT.Slave_XML
         }
 
         /// <summary>
-        /// The extension check ignores case. A matching file without a Template root stops the scan
-        /// of the rest of the folder. Any exception ends it too and is logged, keeping templates
+        /// The extension check ignores case. A matching file without a Template root is skipped.
+        /// Any exception ends the scan and is logged, keeping templates
         /// already added.
         /// </summary>
         private static bool AddInList(string devicesFolderPath, string xmlExt, List<InitUserTemplateXml> listWrapper)
@@ -199,7 +199,7 @@ namespace SyreLio.EtherCAT.Slave_XML
                             var xmlRoot = template.SelectSingleNode(template.RootString);
                             if (xmlRoot == null)
                             {
-                                return true;
+                                continue;
                             }
                             template.FromXml(xmlRoot);
                             // Sets the name from the file name again, so the file's contents never
