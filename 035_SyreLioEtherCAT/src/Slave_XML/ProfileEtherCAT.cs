@@ -18,7 +18,7 @@ namespace SyreLio.EtherCAT.Slave_XML
 
         /// <summary>
         /// Both dictionaries stay null when Dictionary, or its DataTypes or Objects child, is
-        /// missing. ToXml then throws on them.
+        /// missing. ToXml then writes them as empty.
         /// </summary>
         public void FromXml(XmlNode node)
         {
@@ -78,7 +78,7 @@ namespace SyreLio.EtherCAT.Slave_XML
             var xmlNodeDictionary = xmlWrapper.CreateNode(XmlNodeType.Element, "Dictionary", null);
             var xmlNodeDataTypes = xmlWrapper.CreateNode(XmlNodeType.Element, "DataTypes", null);
 
-            foreach (var item in DataTypesList.Values)
+            foreach (var item in (DataTypesList ?? new Dictionary<string, DataTypeEtherCAT>()).Values)
             {
                 item.ToXml(xmlWrapper, xmlNodeDataTypes);
             }
@@ -87,7 +87,7 @@ namespace SyreLio.EtherCAT.Slave_XML
             var xmlNodeObjects = xmlWrapper.CreateNode(XmlNodeType.Element, "Objects", null);
 
 
-            foreach (var item in ObjectsList.Values)
+            foreach (var item in (ObjectsList ?? new Dictionary<string, ObjectEtherCAT>()).Values)
             {
                 item.ToXml(xmlWrapper, xmlNodeObjects);
             }
