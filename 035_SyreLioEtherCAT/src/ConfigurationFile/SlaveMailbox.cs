@@ -272,9 +272,13 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 };
                 initCmd.Transitions.Add(item.Value.Transition);
 
-                // Key is the index as 4 hex digits, then ":", then the subindex. Dictionary.Add
-                // throws if two source entries produce the same key.
+                // Key is the index as 4 hex digits, then ":", then the subindex. An object written
+                // more than once (such as a PDO assignment's count, cleared before its entries and
+                // set after them) keeps every command, in order, the later ones keyed "#2", "#3"...
                 string key = EtherCATDriveXmlWrapper.ToStringHex(initCmd.Index, 4) + ":" + initCmd.SubIndex;
+                string indexKey = key;
+                for (int n = 2; InitCmdsListESI.ContainsKey(key); n++)
+                    key = indexKey + "#" + n;
 
                 InitCmdsListESI.Add(key, initCmd);
             }
@@ -581,8 +585,10 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                                             }
                                             break;
                                         case "ESI":
-                                            // ESI entries use Add with no duplicate check, so a
-                                            // repeated key throws.
+                                            // A repeated object is kept in order, as when it was
+                                            // read from the device description.
+                                            for (int n = 2; InitCmdsListESI.ContainsKey(key); n++)
+                                                key = EtherCATDriveXmlWrapper.ToStringHex(initCmd.Index, 4) + ":" + initCmd.SubIndex + "#" + n;
                                             InitCmdsListESI.Add(key, initCmd);
                                             break;
                                         case "User added":

@@ -573,8 +573,14 @@ namespace SyreLio.EtherCAT.Slave_XML
                     initCmd.FromXml(nodeInitCmd);
                     // The key packs Index and SubIndex into one number, for example Index 0x1C12
                     // (7186) and SubIndex 1 give 718601. Two commands with the same Index and
-                    // SubIndex give the same key, and Dictionary.Add then throws.
-                    InitCmdList.Add(initCmd.Index * 100 + initCmd.SubIndex, initCmd);
+                    // SubIndex give the same packed number; a later one is then stored under that
+                    // number shifted up in steps of 2^32, above every packed key.
+                    long key = initCmd.Index * 100 + initCmd.SubIndex;
+                    while (InitCmdList.ContainsKey(key))
+                    {
+                        key += 1L << 32;
+                    }
+                    InitCmdList.Add(key, initCmd);
                 }
             }
 
