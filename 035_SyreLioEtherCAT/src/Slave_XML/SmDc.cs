@@ -45,7 +45,7 @@ namespace SyreLio.EtherCAT.Slave_XML
             {
                 ShiftTime = XmlUtils.GetInt(tempNode.InnerText) / 1000;
                 ShiftTimeMinAfterSync = XmlUtils.GetInt(XmlUtils.GetAttributeText(tempNode, "MinAfterSync"));
-                ShiftTimeMinBeforeFrame = XmlUtils.GetInt(XmlUtils.GetAttributeText(tempNode, "BeforeFrame"));
+                ShiftTimeMinBeforeFrame = XmlUtils.GetInt(XmlUtils.GetAttributeText(tempNode, "MinBeforeFrame"));
             }
 
             //PDOs
