@@ -75,18 +75,20 @@ namespace SyreLio.EtherCAT.Slave_XML
         }
 
         /// <summary>
-        /// The Sm node is created but never appended to xmlNodeDevices. MaxSize is passed as a
+        /// The Sm node is created and appended to xmlNodeDevices. MaxSize is passed as a
         /// nullable value and may be null.
         /// </summary>
         public void ToXml(EtherCATDriveXmlWrapper xmlWrapper, XmlNode xmlNodeDevices)
         {
-            XmlNode xmlNodeSm = xmlWrapper.CreateNode(XmlNodeType.Element, "Sm", Name);
+            XmlNode xmlNodeSm = xmlWrapper.CreateNode(XmlNodeType.Element, "Sm", null);
+            xmlNodeSm.InnerText = Name;
             xmlWrapper.AppendObjectAttribute(xmlNodeSm, "MinSize", MinSize);
             xmlWrapper.AppendObjectAttribute(xmlNodeSm, "MaxSize", MaxSize);
             xmlWrapper.AppendObjectAttribute(xmlNodeSm, "DefaultSize", DefaultSize);
             xmlWrapper.AppendObjectAttribute(xmlNodeSm, "ControlByte", ControlByte);
             xmlWrapper.AppendObjectAttribute(xmlNodeSm, "StartAddress", StartAddress);
             xmlWrapper.AppendObjectAttribute(xmlNodeSm, "Enable", Enable ? "1" : "0");
+            xmlNodeDevices.AppendChild(xmlNodeSm);
         }
     }
 }
