@@ -195,8 +195,11 @@ namespace SyreLio.EtherCATConfig.Command
 					for (int i = _masterDiagnost.wMainSlaveCount; i < _updateMainSlaveCount; i++)
 					{
 						var drive = GetDriveInfoFromSlave(i);
-						_driveInfoByid[i] = drive;
-						var message = string.Format(Resources.Slave__0___Phys__adr_____1___Pos_____2___is_offline, drive.Name, 1001 + i, i);
+						if (drive != null)
+						{
+							_driveInfoByid[i] = drive;
+						}
+						var message = string.Format(Resources.Slave__0___Phys__adr_____1___Pos_____2___is_offline, drive?.Name, 1001 + i, i);
 						ECATToolModel.EtherCATErrors.ShowtextOutput(message);
 					}
 					// Lowering the reference count here means the next growth reports only the
