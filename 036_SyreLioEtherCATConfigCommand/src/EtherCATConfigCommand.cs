@@ -784,6 +784,7 @@ namespace SyreLio.EtherCATConfig.Command
             string strNewESIFileRequired = string.Empty;
             string strOldEsi = string.Empty;
             string oldWarnStr = string.Empty;
+            DeviceEtherCAT oldSelectedDevice = null;
             if (driveList.Count > 0)
             {
                 int countSlave=driveList.Count;
@@ -910,6 +911,11 @@ namespace SyreLio.EtherCATConfig.Command
                                         return 2; // true;
                                     }
                                     oldWarnStr = key;
+                                    oldSelectedDevice = device;
+                                }
+                                else
+                                {
+                                    device = oldSelectedDevice;
                                 }
                                 esiFile = esiFileList;
                                 break;
@@ -1254,7 +1260,11 @@ namespace SyreLio.EtherCATConfig.Command
                 bDone = 1;
                 if (allConfigXmlFile.Length > 0)
                 {
-                    LoadConfigFromString(allConfigXmlFile.ToString(), bDone, bStart, ref plCookie, cnt, pMasterHandle);
+                    if (!LoadConfigFromString(allConfigXmlFile.ToString(), bDone, bStart, ref plCookie, cnt, pMasterHandle))
+                    {
+                        xmlFile.Close();
+                        return false;
+                    }
                 }
                 xmlFile.Close();
                 EtherCAT_Utils.TraceOperation(cnt, Resources.Download_Configuration_File_Done, Resources.Starting);
@@ -1930,7 +1940,10 @@ namespace SyreLio.EtherCATConfig.Command
             worker.ReportProgress(50, StartEditEtherCATConfigState.AfterConfig);
             lock (WorkerLock)
             {
-                Monitor.Wait(WorkerLock);
+                while (!worker.CancellationPending)
+                {
+                    Monitor.Wait(WorkerLock);
+                }
             }
         }
 
@@ -2003,6 +2016,17 @@ namespace SyreLio.EtherCATConfig.Command
                                 Resources.Cannot_Change_To_Configuration_Mode);
                             if (messageResult == DialogResult.No)
                             {
+                                return false;
+                            }
+                            result = communication.EnableEthercatConfigMode(ref error);
+                            if (result == COMMAND_RESULT.OBJECT_RETURNED_ERROR && error.errorID != GMAS_COMMAND_ERROR.GERR_ALREADY_IN_THIS_MODE)
+                            {
+                                DeviceErrorMessage retryMessage;
+                                if (SyreLio.Target.Model.ErrorHandling.DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(
+                                    error.errorID, EtherCATToolModel.GMASTarget.Version, out retryMessage))
+                                {
+                                    ErrorDispatchingService.Instance.ShowErrorMessage(retryMessage);
+                                }
                                 return false;
                             }
                         }
