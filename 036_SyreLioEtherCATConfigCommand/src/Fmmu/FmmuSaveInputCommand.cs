@@ -43,7 +43,7 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
                 return;
             }
             // SelectedSlaveConfig is not checked here; if it is null, the dereference below throws
-            // and is only logged.
+            // and is logged and shown.
             _slaveConfig = _etherCATToolModel.SelectedSlaveConfig;
             SaveTemplate();
         }
@@ -98,7 +98,7 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
                     return;
                 }
 
-                // The old file is removed only after a Yes; the new one is then written in its
+                // The old file is replaced only after a Yes; the new one is then written in its
                 // place.
                 if (File.Exists(presetPath))
                 {
@@ -108,7 +108,6 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
 
                     if (overWriteResult != DialogResult.Yes)
                         return;
-                    File.Delete(presetPath);
                 }
                 var device = _slaveConfig.SlaveMain.Device;
                 // Input layouts come from the 0x1C13 assignment and are resolved against
@@ -132,6 +131,10 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
                     }
                 }
                 var vendorName =  _slaveConfig.SlaveMain.VendorName;
+                // The old file is removed only once the new content is gathered, because the
+                // wrapper would load and extend a file that still exists.
+                if (File.Exists(presetPath))
+                    File.Delete(presetPath);
                 var inputFmmu = new FmmuTemplateXml(presetPath);
                 inputFmmu.ToXML(pdoList, variableList, device, InOutputType.Input, vendorName);
                 
@@ -140,6 +143,8 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
             catch (Exception ex)
             {
                 Log.Error(string.Format("exception in saving preset exception= {0}", ex));
+                MessagePanel.ShowMessagePanel(Resources.EtherCAT_Configuration, ex.Message,
+                                              MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }
