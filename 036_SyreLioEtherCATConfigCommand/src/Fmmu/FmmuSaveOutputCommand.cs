@@ -47,7 +47,7 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
                 return;
             }
             // SelectedSlaveConfig is not checked here; if it is null, the dereference below throws
-            // and is only logged.
+            // and is logged and shown.
             _slaveConfig = _etherCATToolModel.SelectedSlaveConfig;
             SaveTemplate();
         }
@@ -101,7 +101,7 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
                     return;
                 }
 
-                // An existing template is deleted only after the user answers Yes; any other
+                // An existing template is replaced only after the user answers Yes; any other
                 // answer keeps it and stops the save.
                 if (File.Exists(presetPath))
                 {
@@ -111,7 +111,6 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
 
                     if (overWriteResult != DialogResult.Yes)
                         return;
-                    File.Delete(presetPath);
                 }
                 var device = _slaveConfig.SlaveMain.Device;
                 // Output layouts are read from the 0x1C12 assignment and resolved against the
@@ -135,6 +134,10 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
                     }
                 }
                 var vendorName =  _slaveConfig.SlaveMain.VendorName;
+                // The old file is removed only once the new content is gathered, because the
+                // wrapper would load and extend a file that still exists.
+                if (File.Exists(presetPath))
+                    File.Delete(presetPath);
                 var outputFmmu = new FmmuTemplateXml(presetPath);
                 outputFmmu.ToXML(pdoList, variableList, device, InOutputType.Output, vendorName);
                 outputFmmu.Save();
@@ -142,6 +145,8 @@ namespace SyreLio.EtherCATConfig.Command.Fmmu
             catch (Exception ex)
             {
                 Log.Error(string.Format("exception in saving preset exception= {0}", ex));
+                MessagePanel.ShowMessagePanel(Resources.EtherCAT_Configuration, ex.Message,
+                                              MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
