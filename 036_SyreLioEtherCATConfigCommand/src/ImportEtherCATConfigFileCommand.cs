@@ -80,8 +80,18 @@ namespace SyreLio.EtherCATConfig.Command
                                     destFileName),
                                     "Import ESI File"))
                             {
-                                // Declining the overwrite returns here, so the StatusICommand
-                                // write-back below is skipped.
+                                // Declining the overwrite reports false to the parameter before
+                                // returning here.
+                                if (parameter is EtherCATConfigToolModel)
+                                {
+                                    ((EtherCATConfigToolModel)parameter).StatusICommand = statusICommand;
+                                }
+
+                                if (parameter is PathAndStatus)
+                                {
+                                    ((PathAndStatus)parameter).StatusICommand = statusICommand;
+                                }
+
                                 return;
                             }
 
