@@ -90,8 +90,9 @@ namespace SyreLio.EtherCATConfig.Command.InitCommands
                     fileName = Path.Combine(userInitCommandPath, dlg.NameTextBox + ".tmic");
                 }
 
-                // Overwriting needs an explicit Yes; the old file is deleted before the new one is
-                // written.
+                // Overwriting needs an explicit Yes; the new file is written beside the old one and
+                // only then takes its place.
+                string savePath = fileName;
                 if (File.Exists(fileName))
                 {
                     DialogResult result = Core.UI.DynamicDialog.MessagePanel.ShowMessagePanel(Resources.EtherCAT_Configuration,
@@ -101,17 +102,21 @@ namespace SyreLio.EtherCATConfig.Command.InitCommands
                     {
                         return;
                     }
-                    File.Delete(fileName);
+                    savePath = fileName + ".tmp";
+                    if (File.Exists(savePath))
+                        File.Delete(savePath);
                 }
 
                 DeviceEtherCAT device = _slaveConfig.SlaveMain.Device;
                 Dictionary<string, InitCmdsMailbox> mailboxCommands = _slaveConfig.SlaveMailbox.InitCmdsListUser;
                 string vendorName = _slaveConfig.SlaveMain.VendorName;
-                var userInitXml = new InitUserTemplateXml(fileName);
+                var userInitXml = new InitUserTemplateXml(savePath);
                 // Vendor, product code and revision are stored with the commands so an import can
                 // check them against the target slave.
                 userInitXml.ToXML(mailboxCommands, device, vendorName);
                 userInitXml.Save();
+                if (savePath != fileName)
+                    File.Replace(savePath, fileName, null);
             }
             catch (Exception ex)
             {
