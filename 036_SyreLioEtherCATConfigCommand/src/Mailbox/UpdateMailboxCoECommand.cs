@@ -14,6 +14,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
     {
         private static readonly ILog Logm = LogManager.GetLogger(typeof(UpdateMailboxCoECommand));
         protected BackgroundWorker Worker;
+        private bool _workerReleased;
 
         #region ICommand member iomplementation
 
@@ -96,6 +97,10 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
                 Worker.ProgressChanged += WorkerProgressChanged;
                 Worker.RunWorkerCompleted += RunWorkerCompleted;
             }
+            lock (_workerLock)
+            {
+                _workerReleased = false;
+            }
             Worker.RunWorkerAsync();
             UpdateAll = true;
             Logm.Debug("End StartProgressBackground"); 
@@ -113,7 +118,10 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
             {
                 // Monitor.Wait releases the lock while waiting, so the pulse from the UI thread
                 // can acquire it.
-                Monitor.Wait(_workerLock);
+                while (!_workerReleased)
+                {
+                    Monitor.Wait(_workerLock);
+                }
             }
         }
 
@@ -151,6 +159,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
             // would never complete.
             lock (_workerLock)
             {
+                _workerReleased = true;
                 Monitor.Pulse(_workerLock);
             }
         }

@@ -497,8 +497,12 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
             lock (_workerLock)
             {
                 // Parks the worker thread so IsBusy stays true for the whole run, which blocks new
-                // runs. If Pulse happens before Wait, this thread waits forever.
-                Monitor.Wait(_workerLock);
+                // runs. It parks until StopProgressBackground has requested cancellation, so a
+                // Pulse sent before Wait is not lost.
+                while (!Worker.CancellationPending)
+                {
+                    Monitor.Wait(_workerLock);
+                }
             }
         }
 
