@@ -216,8 +216,10 @@ namespace SyreLio.EtherCATConfig.Command
                     return string.Empty;
 
                 int lastVersion = line.IndexOf(@"--", firstVersion + VERSION_TEXT.Length, StringComparison.Ordinal);
+                if (lastVersion == -1)
+                    return string.Empty;
                 // The length is the distance from the end of the marker text to the "--". With no
-                // "--" after the marker, lastVersion is -1 and Substring throws.
+                // "--" after the marker, no version is returned.
                 string version = line.Substring(firstVersion + VERSION_TEXT.Length, lastVersion - VERSION_TEXT.Length - firstVersion);
                 return version;
             }
@@ -422,7 +424,7 @@ namespace SyreLio.EtherCATConfig.Command
                 // A last part that does not parse leaves lastIp at its default value, so the
                 // comparison uses that value.
                 StringHelper.TryParseInt32(startIP[3], out var lastIp);
-                if (gatewayNumber == lastIp)
+                if (gatewayNumber == lastIp || gatewayNumber == 0)
                 {
                     EtherCATToolModel.ConfigMain.Master.CreateGateway = true;
                     EtherCATToolModel.ConfigMain.Master.EoeIpAddressFunc = TypeSetEoeIpStartAddress.Automatically
