@@ -186,8 +186,13 @@ namespace SyreLio.EtherCATConfig.Command
                 SLC.SlaveMain.RequestedState = EtherCATState.OPERATIONAL;
             }
 
-            if (!SetMasterState(state))
+            // This step only serves to read modular device information, so a slave that does not
+            // reach Operational in time does not stop the start; the configured state is checked below.
+            if (!SetMasterState(state, false))
+            {
+                EtherCATToolModel.StatusICommand = false;
                 return;
+            }
 
             // When modular device information changed the configuration, the master is stopped and
             // the configuration is downloaded again and restarted so that the controller runs the
@@ -241,7 +246,10 @@ namespace SyreLio.EtherCATConfig.Command
             }
 
             if (!SetMasterState(state))
+            {
+                EtherCATToolModel.StatusICommand = false;
                 return;
+            }
 
             TimeSpan timeSpan2 =  DateTime.Now - previous2;
             int time2 = (int)timeSpan2.TotalMilliseconds;
@@ -262,9 +270,10 @@ namespace SyreLio.EtherCATConfig.Command
 
         /// <summary>
         /// Requests a master state and polls every 30 ms for up to 300 tries (about 9 s); a timeout
-        /// is only logged and still returns true, and only a communication error returns false.
+        /// is logged and returns false unless failOnTimeout is false. A communication error
+        /// always returns false.
         /// </summary>
-        private bool SetMasterState(byte state)
+        private bool SetMasterState(byte state, bool failOnTimeout = true)
         {
             DateTime previous = DateTime.Now;
             int retValue = 0;
@@ -298,9 +307,10 @@ namespace SyreLio.EtherCATConfig.Command
             }
             while (state != currentState && count < 300);
 
-            if (count >= 300)
+            if (state != currentState)
             {
                 Log.Error("Error timeout in SetMasterState");
+                return !failOnTimeout;
             }
             else
             {
