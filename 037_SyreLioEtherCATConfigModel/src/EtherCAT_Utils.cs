@@ -657,9 +657,9 @@ namespace SyreLio.EtherCATConfig.Model
                         tempSize = rxSize;
                         if (tempSize % alignment != 0)
                         {
-                            // The padding length is the remainder itself. For example, 20 bits
-                            // with 16-bit alignment gives a 4-bit padding PDO.
-                            RxTxPdoEtherCAT alRxPdo = AddAlignment(tempSize % alignment, rxSm, rxSu, pair, "MDP_Rx");
+                            // The padding length fills up to the next alignment. For example, 20 bits
+                            // with 16-bit alignment gives a 12-bit padding PDO.
+                            RxTxPdoEtherCAT alRxPdo = AddAlignment(alignment - (tempSize % alignment), rxSm, rxSu, pair, "MDP_Rx");
                             // The padding PDO index comes from the group's RxPdo value for both
                             // directions. A second group with the same value makes Add throw on
                             // the duplicate key.
@@ -669,7 +669,7 @@ namespace SyreLio.EtherCATConfig.Model
                         if (alignment != 0 && tempSize % alignment != 0)
                         {
 
-                            RxTxPdoEtherCAT alTxPdo = AddAlignment(tempSize % alignment, txSm, txSu, pair, "MDP_Tx");
+                            RxTxPdoEtherCAT alTxPdo = AddAlignment(alignment - (tempSize % alignment), txSm, txSu, pair, "MDP_Tx");
                             slaveConfig.SlaveMain.Device.TxPdoList.Add(alTxPdo.Index, alTxPdo);
                         }
                     }
