@@ -155,7 +155,7 @@ namespace SyreLio.EtherCATConfig.Model
             set
             {
                 _isShowValuesInHex = value;
-                OnPropertyChanged("isShowValuesInHex");
+                OnPropertyChanged("IsShowValuesInHex");
             }
         }
 
