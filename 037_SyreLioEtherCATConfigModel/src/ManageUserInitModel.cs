@@ -12,7 +12,7 @@ namespace SyreLio.EtherCATConfig.Model
     /// Holds the display strings for the selected slave's vendor, product code and revision,
     /// refreshed whenever EtherCATConfigToolModel is assigned.
     /// </summary>
-    public class ManageUserInitModel
+    public class ManageUserInitModel : INotifyPropertyChanged
     { 
         public event PropertyChangedEventHandler PropertyChanged;
         private ObservableCollection<string> _nameList = new AsyncObservableCollection<string>();
