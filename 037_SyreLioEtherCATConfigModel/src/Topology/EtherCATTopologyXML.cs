@@ -290,8 +290,8 @@ namespace SyreLio.EtherCATConfig.Model.Topology
         {
             string val = GetEtherCATSlavePortNodeAttribute(index, portIndex, "Type");
             // Type is written with ToString, which gives the enum name unless the value has no
-            // name, so int.Parse works only for numeric text such as the 0 written for null ports.
-            return !string.IsNullOrEmpty(val) ? (EtherCATPortType)int.Parse(val) : EtherCATPortType.NotImplement;
+            // name; Enum.Parse reads both names and numeric text such as the 0 written for null ports.
+            return !string.IsNullOrEmpty(val) ? (EtherCATPortType)Enum.Parse(typeof(EtherCATPortType), val) : EtherCATPortType.NotImplement;
         }
 
         public bool GetEtherCATSlavePortConnected(int index, int portIndex)
