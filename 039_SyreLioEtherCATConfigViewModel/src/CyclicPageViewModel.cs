@@ -130,11 +130,12 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     EnabledView = !etherCATToolModel.OnlineMaster;
                     this.changedConfigurationValid = false;
                     SetCmdList(etherCATToolModel.ConfigMain.SlaveConfigList);
+                    this.changedConfigurationValid = true;
                 }
                 else
                 {
-                    // Hiding the page arms the change flag, so SetChangedConfigurationParameter
-                    // marks the configuration as changed only after the page has been hidden once.
+                    // Hiding the page arms the change flag as well, so SetChangedConfigurationParameter
+                    // marks the configuration as changed.
                     this.changedConfigurationValid = true;
                 }
             }
