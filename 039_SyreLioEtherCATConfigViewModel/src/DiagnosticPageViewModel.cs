@@ -36,6 +36,11 @@ namespace SyreLio.EtherCATConfig.ViewModel
         /// </summary>
         private readonly BackgroundWorker worker;
 
+        /// <summary>
+        /// Set when the page is shown again while a cancelled run is still finishing.
+        /// </summary>
+        private bool restartPending;
+
         #endregion Variable
 
         private ObservableCollection<TableDiagnosticLine> tableDiagnosticLineList =
@@ -121,6 +126,10 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     Log.Debug("RunWorkerAsync");
                     worker.RunWorkerAsync();
                 }
+                if (visible && etherCATToolModel.OnlineMaster && worker.IsBusy && worker.CancellationPending)
+                {
+                    restartPending = true;
+                }
                 if (!visible && worker.IsBusy )
                 {
                     // This only requests cancellation. The loop sees it at its next check, so one
@@ -165,6 +174,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             // Cancellation support must be on, or CancelAsync throws InvalidOperationException.
             worker = new BackgroundWorker { WorkerSupportsCancellation = true };
             worker.DoWork += WorkerDoWork;
+            worker.RunWorkerCompleted += WorkerRunWorkerCompleted;
         }
 
         #endregion Constructors
@@ -228,6 +238,17 @@ namespace SyreLio.EtherCATConfig.ViewModel
             Log.Debug("Stop WorkerDoWork");
         }
 
+        private void WorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            bool restart = restartPending;
+            restartPending = false;
+            if (restart && visible && etherCATToolModel.OnlineMaster && !worker.IsBusy)
+            {
+                Log.Debug("RunWorkerAsync");
+                worker.RunWorkerAsync();
+            }
+        }
+
         private void Run()
         {
             int err = 0;
@@ -256,6 +277,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         public void StopBackgroundWorker()
         {
             // Does not wait for the loop to stop.
+            restartPending = false;
             if (worker.IsBusy)
             {
                 worker.CancelAsync();
