@@ -52,8 +52,12 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 {
                     if (etherCATToolModel.OnlineMaster)
                     {
-                        Log.Debug("RunWorkerAsync");
-                        worker.RunWorkerAsync();
+                        // A worker still finishing is restarted from WorkerRunCompleted.
+                        if (!worker.IsBusy)
+                        {
+                            Log.Debug("RunWorkerAsync");
+                            worker.RunWorkerAsync();
+                        }
                     }
                 }
                 else
@@ -126,6 +130,16 @@ namespace SyreLio.EtherCATConfig.ViewModel
             // InvalidOperationException.
             worker = new BackgroundWorker { WorkerSupportsCancellation = true };
             worker.DoWork += WorkerDoWork;
+            worker.RunWorkerCompleted += WorkerRunCompleted;
+        }
+
+        private void WorkerRunCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error == null && visible && etherCATToolModel.OnlineMaster && !worker.IsBusy)
+            {
+                Log.Debug("RunWorkerAsync");
+                worker.RunWorkerAsync();
+            }
         }
 
 
@@ -374,9 +388,9 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public void SetParametersPortDiagnosticsA()
         {
-            // Assigning a new collection raises PropertyChanged, so the view rebinds before the
-            // items are added.
-            PropertyListPortDiagnosticsA=new ObservableCollection<IPropItem>();
+            // The new collection is filled first and PropertyChanged is raised once all items are
+            // added.
+            propertyListPortDiagnosticsA=new ObservableCollection<IPropItem>();
 
 
 
@@ -444,6 +458,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 Value = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortA_ForwardedRXError, DiagData)
             };
             PropertyListPortDiagnosticsA.Add(forwardedRxError);
+            OnPropertyChanged("PropertyListPortDiagnosticsA");
 
            
 
@@ -451,7 +466,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         public void SetParametersPortDiagnosticsB()
         {
-            PropertyListPortDiagnosticsB = new ObservableCollection<IPropItem>();
+            propertyListPortDiagnosticsB = new ObservableCollection<IPropItem>();
 
 
 
@@ -520,6 +535,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 Value = EtherCAT_Utils.GetDiagnosticValue(DiagnosticsBuffData.PortB_ForwardedRXError, DiagData)
             };
             PropertyListPortDiagnosticsB.Add(forwardedRxError);
+            OnPropertyChanged("PropertyListPortDiagnosticsB");
 
 
 

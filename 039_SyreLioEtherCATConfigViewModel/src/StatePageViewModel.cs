@@ -33,6 +33,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         private bool _isAcknowledgeError;
         private System.Threading.EventWaitHandle workerCompleted_wh;
         private readonly BackgroundWorker _worker;
+        private bool _restartWorker;
 
         public EtherCATConfigToolModel EtherCATToolModel
         {
@@ -83,6 +84,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
                 if (!_visible && _etherCATToolModel.OnlineMaster) // Stopping the worker
                 {
+                    _restartWorker = false;
                     if (_worker.IsBusy)
                     {   
                         _worker.CancelAsync();
@@ -97,6 +99,11 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     if (!_worker.IsBusy)
                     {
                         _worker.RunWorkerAsync();
+                    }
+                    else
+                    {
+                        // A worker still finishing is restarted from WorkerRunWorkerCompleted.
+                        _restartWorker = true;
                     }
                 }            
             }
@@ -131,6 +138,17 @@ namespace SyreLio.EtherCATConfig.ViewModel
             workerCompleted_wh = new ManualResetEvent(false);
             _worker = new BackgroundWorker() { WorkerSupportsCancellation = true };
             _worker.DoWork += WorkerDoWork;
+            _worker.RunWorkerCompleted += WorkerRunWorkerCompleted;
+        }
+
+        private void WorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            bool restart = _restartWorker;
+            _restartWorker = false;
+            if (restart && _visible && _etherCATToolModel.OnlineMaster && !_worker.IsBusy)
+            {
+                _worker.RunWorkerAsync();
+            }
         }
 
         public ICommand ResertAllCommandSlave { get; set; }
@@ -301,6 +319,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
         {
             // This only requests cancellation and returns without waiting. The loop notices within
             // one 10 ms step.
+            _restartWorker = false;
             if (_worker.IsBusy)
             {
                 _worker.CancelAsync();
