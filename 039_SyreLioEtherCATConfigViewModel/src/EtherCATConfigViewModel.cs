@@ -1394,10 +1394,15 @@ namespace SyreLio.EtherCATConfig.ViewModel
             {
                 // Tab positions count only the pages SetPageListByToolModel actually added, but
                 // the cases below are numbered as if every optional page were present. Without a
-                // mailbox, every tab after position 2 moves up by one; for example, offline tab 3
-                // becomes case 4, the distributed clocks slave page. The cases that look at device
-                // features need SelectedSlaveConfig to be set.
-                if (selectedIndex > 2 && !toolModel.SelectedSlaveConfig.SlaveMain.Device.Mailbox.Exists)
+                // mailbox, every tab from position 2 on moves up by one; for example, offline tab 3
+                // becomes case 4, the distributed clocks slave page. Without sync managers (no FMMU
+                // page), every tab from position 1 on moves up by one first. The cases that look at
+                // device features need SelectedSlaveConfig to be set.
+                if (selectedIndex >= 1 && toolModel.SelectedSlaveConfig.SlaveMain.Device.SmList.Count == 0)
+                {
+                    selectedIndex++;
+                }
+                if (selectedIndex >= 2 && !toolModel.SelectedSlaveConfig.SlaveMain.Device.Mailbox.Exists)
                 {
                     selectedIndex++;   
                 }
@@ -1456,16 +1461,22 @@ namespace SyreLio.EtherCATConfig.ViewModel
             {
                 // The full online layout is slave 0, state 1, diagnostic 2, FMMU 3, mailbox 4,
                 // init commands 5, distributed clocks 6, memory 7, EEPROM 8. Without a mailbox,
-                // tab 5 becomes case 6 and tab 7 becomes case 8.
-                if (selectedIndex > 4 && !toolModel.SelectedSlaveConfig.SlaveMain.Device.Mailbox.Exists)
+                // every tab from position 4 on moves up by one; for example, tab 4 becomes case 5.
+                // Without sync managers (no FMMU page), every tab from position 3 on moves up by
+                // one first.
+                if (selectedIndex >= 3 && toolModel.SelectedSlaveConfig.SlaveMain.Device.SmList.Count == 0)
+                {
+                    selectedIndex++;
+                }
+                if (selectedIndex >= 4 && !toolModel.SelectedSlaveConfig.SlaveMain.Device.Mailbox.Exists)
                 {
                     selectedIndex++;
                 }
                 // This second shift is for a device without distributed clocks and applies to the
                 // index already shifted above. With a mailbox and no DC support, tab 7 becomes
-                // case 8, the EEPROM page. Both shifts must stay in this order and in step with
-                // the Add order in SetPageListByToolModel.
-                if (selectedIndex > 6 && !toolModel.SelectedSlaveConfig.SlaveMain.Device.IsDc)
+                // case 8, the EEPROM page, and tab 6 becomes case 7, the memory page. Both shifts
+                // must stay in this order and in step with the Add order in SetPageListByToolModel.
+                if (selectedIndex >= 6 && !toolModel.SelectedSlaveConfig.SlaveMain.Device.IsDc)
                 {
                     selectedIndex++;
                 }
@@ -1521,6 +1532,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
                         break;
                     case 5:
+                        this.initCommandsPageViewModel.Visible = visible;
                         if (visible)
                         {
                             this.SelectIndexPageID = this.initCommandsPageViewModel.ID;
