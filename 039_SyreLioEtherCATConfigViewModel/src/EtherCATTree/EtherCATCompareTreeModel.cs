@@ -59,8 +59,8 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             _treeRepositoryExisting = new TreeRepository(){ToolModel = ToolModel};//创建界面布局List
             _categoriesExisting = new List<TreeCaption>();
 
-            // Stops adding children at the first slave whose vendor id is zero or whose device
-            // description cannot be found. The tree then holds only the slaves before that one.
+            // Skips each slave whose vendor id is zero or whose device description cannot be
+            // found. The tree still holds all the other slaves.
             GetCategoriesExisting(driveListConfig,listDifference,minNumber);
 
             _treeRepositoryExisting.Categories = _categoriesExisting;
@@ -185,7 +185,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                 if (value.Value.VendorId == 0)
                 {
                     Log.Error("VendorId is null");
-                    return;
+                    continue;
                 }
 
                 string slaveKey = Utility.GetSlaveKey(value.Value.Product, value.Value.Revision);
@@ -202,7 +202,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                 if (device == null)
                 {
                     Log.Error("device is null");
-                    return;
+                    continue;
                 }
 
                 // Junction slaves and drives currently produce identical nodes. The branch keeps
