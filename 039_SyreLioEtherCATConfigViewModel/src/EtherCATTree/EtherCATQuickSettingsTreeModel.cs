@@ -132,6 +132,8 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
             // The library root is always the single first category that GetCategories adds.
             controlLibroot = categories[0];
             listXmlWrapper = ConfigXml.ListXmlWrapper;
+            HashSet<TreeLevel1Caption> seenVendors = new HashSet<TreeLevel1Caption>();
+            HashSet<TreeLevel2Caption> seenDevices = new HashSet<TreeLevel2Caption>();
             foreach (EtherCATDriveXmlWrapper ec1 in listXmlWrapper)
             {
                 if (SlaveVendorExist(ec1.Vendor.Name))
@@ -149,6 +151,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                     }
                     if (!VendorEqual)
                         return false;
+                    seenVendors.Add(vendor);
 
                     foreach (DeviceEtherCAT dev in ec1.DeviceList.Values)
                     {
@@ -168,6 +171,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                             }
                             if (!productEqual)
                                 return false;
+                            seenDevices.Add(deviceCaption);
 
                             // The counts are compared first, so a removed slave is caught even
                             // when all the remaining names are still present.
@@ -194,6 +198,10 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
                     }
                 }
             }
+            if (seenVendors.Count != controlLibroot.Items.Count())
+                return false;
+            if (seenDevices.Count != controlLibroot.Items.Cast<TreeLevel1Caption>().Sum(v => v.Items.Count()))
+                return false;
             return true;
         }
         /// <summary>
