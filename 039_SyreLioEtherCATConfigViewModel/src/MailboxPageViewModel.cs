@@ -614,7 +614,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     if (!_slaveConfig.SlaveMailbox.EoEMac)
                     {
                         // Devices without EoEMac show a placeholder in place of the derived MAC.
-                        MacId = "0.0.0.0";
+                        MacId = "00-00-00-00-00-00";
                     }
                 }
             }

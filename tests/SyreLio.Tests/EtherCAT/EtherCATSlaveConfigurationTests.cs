@@ -166,6 +166,37 @@ namespace SyreLio.Tests.EtherCAT
             }
         }
 
+        [Fact]
+        public void TheMailboxPageOfASlaveWithoutEoEMacKeepsTheEoEDataLayout()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
+            try
+            {
+                bool read;
+                var tool = ConfigurationToolReading(folder, Description, out read);
+                Assert.True(read);
+                tool.SelectedSlaveConfig = tool.ConfigMain.SlaveConfigList.Single();
+                // The mailbox page shown for the slave, which has no stored EoE data and no EoE MAC.
+                var page = new MailboxPageViewModel { EtherCATToolModel = tool };
+                page.Visible = true;
+
+                // The header, then twelve MAC hex digits, then the IP address 0.0.0.0.
+                string data = page.GetData();
+                Assert.Equal("3F000000", data.Substring(0, 8));
+                Assert.Equal("000000000000", data.Substring(8, 12));
+                Assert.Equal("00000000", data.Substring(20, 8));
+            }
+            finally
+            {
+                EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
+                MainModel.Instance.Workspace.RemoveAllTargets();
+                Directory.Delete(folder, true);
+            }
+        }
+
         /// <summary>
         /// A controller of a new workspace with the configuration in its resources folder, the
         /// description file in the user's slave library (a folder of the test's), and the tool on
