@@ -221,7 +221,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
              {
                  Category = Resources.MasterPageViewModel_EoE_IP_parameters,
                  DisplayName = Resources.MasterPageViewModel_EoE_IP_Start_Address,
-                 IsReadOnly = masterMain.EoeIpAddressFunc == 0,
+                 IsReadOnly = etherCATToolModel.OnlineMaster || !masterMain.CreateGateway || masterMain.EoeIpAddressFunc == 0,
                  Name = "EoEIpStartAddress",
                  Type = EPropertyType.IpAddress,
                  Value = masterMain.EoEIpStartAddress,
@@ -345,8 +345,9 @@ namespace SyreLio.EtherCATConfig.ViewModel
             masterMain = etherCATToolModel.ConfigMain.Master;
             hostNameProperty.SetValue(masterMain.HostName);
 
-            // The gateway flag is taken from this view model rather than from masterMain. The two
-            // stay equal only because the CreateGateway setter writes through.
+            // The gateway flag is taken again from masterMain so the view model follows the
+            // current configuration.
+            CreateGateway = masterMain.CreateGateway;
             createGatewayProperty.SetValue(CreateGateway);
             createGatewayProperty.IsReadOnly = etherCATToolModel.OnlineMaster;
 
@@ -354,9 +355,9 @@ namespace SyreLio.EtherCATConfig.ViewModel
             setEoeIpStartAddressFuncProperty.IsReadOnly = etherCATToolModel.OnlineMaster || !masterMain.CreateGateway;
 
             eoEIpStartAddressProperty.SetValue(masterMain.EoEIpStartAddress);
-            // Unlike the other editable items, the start address lock depends only on the function
-            // being 0 and not on the online state.
-            eoEIpStartAddressProperty.IsReadOnly = masterMain.EoeIpAddressFunc == 0;
+            // The start address is locked while online, without a gateway, or with the function
+            // at 0.
+            eoEIpStartAddressProperty.IsReadOnly = etherCATToolModel.OnlineMaster || !masterMain.CreateGateway || masterMain.EoeIpAddressFunc == 0;
 
             initialMasterStateProperty.SetValue(masterMain.InitialMasterState);
             initialMasterStateProperty.IsReadOnly = etherCATToolModel.OnlineMaster;
