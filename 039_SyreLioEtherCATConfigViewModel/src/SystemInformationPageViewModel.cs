@@ -31,6 +31,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 		private EtherCATConfigToolModel etherCATToolModel;
 		private bool visible;
 		private readonly BackgroundWorker worker;
+		private bool restartWorker;
 		private double busLoadNum;
 		private int cpuLoadNum;
 
@@ -56,6 +57,17 @@ namespace SyreLio.EtherCATConfig.ViewModel
 			// InvalidOperationException.
 			this.worker = new BackgroundWorker { WorkerSupportsCancellation = true };
 		    this.worker.DoWork += new DoWorkEventHandler(this.WorkerDoWork);		
+			this.worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.WorkerRunWorkerCompleted);
+		}
+
+		private void WorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			bool restart = this.restartWorker;
+			this.restartWorker = false;
+			if (restart && this.visible && this.etherCATToolModel.OnlineMaster && !this.worker.IsBusy)
+			{
+				this.worker.RunWorkerAsync();
+			}
 		}
 
 		public void SetParametersEthemetLink()
@@ -266,12 +278,17 @@ namespace SyreLio.EtherCATConfig.ViewModel
 					if (this.etherCATToolModel.OnlineMaster && !this.worker.IsBusy)
 					{
 						this.worker.RunWorkerAsync(); 
-					}					
+					}
+					else if (this.worker.IsBusy)
+					{
+						this.restartWorker = true;
+					}
 				}
 				else
 				{
 					// Hiding the page only requests cancellation. The running pass still completes
 					// its current poll.
+					this.restartWorker = false;
 					if (this.worker.IsBusy)
 					{
 						this.worker.CancelAsync();					
@@ -360,6 +377,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
 	    {
 		    // This only requests a stop. The loop exits at its next cancellation check, and this
 		    // method does not wait for it.
+		    this.restartWorker = false;
 		    if (this.worker.IsBusy)
 	        {
 	            this.worker.CancelAsync();
