@@ -284,6 +284,11 @@ namespace SyreLio.ExperimentBaseTool.Model
         /// resized.
         /// </summary>
         private ObservableCollection<double> _distance = new ObservableCollection<double>{0.0};
+
+        public SingleTestModel()
+        {
+            _distance.CollectionChanged += Distance_CollectionChanged;
+        }
         /// <summary>
         /// Расстояние перемещения
         /// </summary>
