@@ -125,6 +125,9 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
                 return false;
             }
 
+            AxisPosition startAxisPosition = RuntimeModel.ExperimentAxesPositions.AxesPositions.FirstOrDefault(_axisPosition => _axisPosition.Target == _target);
+            double? startPosition = startAxisPosition != null && startAxisPosition.HasPos ? (double?)startAxisPosition.Position : null;
+
             if (!TryMove())
             {
                 return false;
@@ -137,14 +140,15 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
             do
             {
                 // On pause the drive is stopped and the thread blocks until the reset event is
-                // signalled; the move is re-issued only if the state has returned to Running.
+                // signalled; the move is re-issued only if the state has returned to Running, a
+                // relative move as an absolute one to the target it had from its start position.
                 if (GetExperimentState() == ExperimentState.Paused)
                 {
                     Stop();
 
                     RuntimeModel.ResetEvent.WaitOne();
 
-                    if (GetExperimentState() == ExperimentState.Running && !TryMove())
+                    if (GetExperimentState() == ExperimentState.Running && !TryResumeMove(startPosition))
                     {
                         return false;
                     }
@@ -244,6 +248,27 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
             while (axisState != 0);
 
             return true;
+        }
+
+        private bool TryResumeMove(double? startPosition)
+        {
+            if (!IsRelatiivePosition || !startPosition.HasValue)
+            {
+                return TryMove();
+            }
+
+            double relativePosition = _position;
+            _position = startPosition.Value + relativePosition;
+            IsRelatiivePosition = false;
+            try
+            {
+                return TryMove();
+            }
+            finally
+            {
+                _position = relativePosition;
+                IsRelatiivePosition = true;
+            }
         }
     }
 }
