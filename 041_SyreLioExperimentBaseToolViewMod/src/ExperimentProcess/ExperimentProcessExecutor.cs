@@ -114,21 +114,22 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess
             // Starts as true so that a step which neither returns false nor throws reports
             // success; an exception replaces it with the result of ExperimentUtils.HandleError.
             bool ret = true;
+            // The current flags are captured before the per-call overrides are applied, so
+            // that the values in force before this call can be put back after the step
+            // executes.
+            bool prevCanPause = CanPause;
+            bool prevCanStop = CanStop;
+            bool prevRunAnyway = RunAnyway;
             try
             {
                 LogRunCommandStep(commandStep, true);
-                // The current flags are captured before the per-call overrides are applied, so
-                // that the values in force before this call can be put back after the step
-                // executes.
-                bool prevCanPause = CanPause;
-                bool prevCanStop = CanStop;
-                bool prevRunAnyway = RunAnyway;
                 handleCanPauseBeforeExecute(canPause, canStop, runAnyway);
                 // With RunAnyway set, the pause/stop check is skipped entirely and the step
                 // executes even if the experiment has been stopped. Otherwise this call blocks
                 // while the experiment is paused and gives up once it is stopped.
                 if (!RunAnyway && !this.TryContinueProcess(RuntimeModel))
                 {
+                    handleCanPauseAfterExecute(prevCanPause, prevCanStop, prevRunAnyway);
                     return false;
                 }
 
@@ -140,6 +141,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess
             }
             catch (Exception e)
             {
+                handleCanPauseAfterExecute(prevCanPause, prevCanStop, prevRunAnyway);
                 ret = ExperimentUtils.HandleError(e, RuntimeModel, commandStep);
             }
 
@@ -308,14 +310,21 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess
             }
 
             // When not waiting, the method returns as soon as the tasks are started. The flags are
-            // then restored and the result is read while steps may still be running.
+            // then restored once all tasks finish, and the result is read while steps may still be running.
             if (waitUntilAllCommandsCompleted)
             {
             Task.WaitAll(tasks.ToArray());
             }
 
             LogRunCommandSteps(commandSteps, false, true);
-            handleCanPauseAfterExecute(prevCanPause, prevCanStop, prevRunAnyway);
+            if (waitUntilAllCommandsCompleted)
+            {
+                handleCanPauseAfterExecute(prevCanPause, prevCanStop, prevRunAnyway);
+            }
+            else
+            {
+                Task.WhenAll(tasks).ContinueWith(_ => handleCanPauseAfterExecute(prevCanPause, prevCanStop, prevRunAnyway));
+            }
 
             return allCommandsSucceeded;
         }
