@@ -173,6 +173,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess
 
                         runtimeModel.ExperimentModel.ExperimentProcess.IsStopping = false;
                         errorObj.IsError = true;
+                        isHandled = true;
                         ErrorDispatchingService.Instance.ShowErrorMessage(errorObj);
                         log.Error("Experiment Failure, the exception: ", ex);
                     }
