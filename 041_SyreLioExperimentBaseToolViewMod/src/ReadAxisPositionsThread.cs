@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Threading;
 using System.Windows;
 using SyreLio.ExperimentBaseTool.Model;
@@ -86,7 +87,15 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
                 if (ExperimentAxesPositions != null && ExperimentAxesPositions.AxesPositions != null)
                     foreach (var axisPosition in ExperimentAxesPositions.AxesPositions)
                     {
-                        ReadAxisPosition(axisPosition);
+                        try
+                        {
+                            ReadAxisPosition(axisPosition);
+                        }
+                        catch (Exception)
+                        {
+                            if (axisPosition != null)
+                                axisPosition.HasPos = false;
+                        }
                     }
             }
         }
@@ -121,11 +130,11 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
                         if (singleAxis.SendCommandCheckErr("PU", out posRes, out posError, 1000))
                         {
                             double pos;
-                            // Platinum replies are parsed as double and all others as Int32, both
-                            // with the current culture. An unparsable reply throws out of the pass
-                            // and leaves Position and HasPos unchanged.
+                            // Platinum replies are parsed as double with the invariant culture and
+                            // all others as Int32 with the current culture. An unparsable reply
+                            // throws, and the caller then clears HasPos.
                             if (singleAxis.IsPlatinum)
-                                pos = Double.Parse(posRes);
+                                pos = Double.Parse(posRes, CultureInfo.InvariantCulture);
                             else
                                 pos = Int32.Parse(posRes);
                             axisPosition.Position = pos;
