@@ -263,8 +263,8 @@ namespace SyreLio.GmasConfigurator.Commands
                 }
 
 
-                // errorID stays 0 unless the write throws MMCException, and 0 is what selects the
-                // success branch below.
+                // errorID stays 0 unless the write throws MMCException; the success branch below
+                // needs errorID 0 and a write that returned true.
                 var error = new GMAS_ERROR();
                 bool resultWrite = true;
                 try
@@ -290,14 +290,14 @@ namespace SyreLio.GmasConfigurator.Commands
                     error.errorID = (int)ex.MMCError;
                 }
 
-                if (error.errorID != 0)
+                if (error.errorID != 0 || !resultWrite)
                 {
                     // Axis_ is a format string: {0} takes the axis name, {1} the parameter
                     // description.
                     string nameAxAndParam = string.Format(Properties.Resource.Axis_, nameAxes, parameter.Description);
                     _isError = true;
                     // Array parameters are reported per element.
-                    if (parameter.ArraySize > 1)
+                    if (parameter.ArraySize > 1 && resultWrite)
                     {
                         for (int i = 0; i < gErrs.Length; i++)
                         {
