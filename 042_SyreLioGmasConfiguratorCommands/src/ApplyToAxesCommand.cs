@@ -262,6 +262,7 @@ namespace SyreLio.GmasConfigurator.Commands
                 }
                 else if (!invalidValue)
                 {
+                    _isError = true;
                     string axisPrefix = string.Format(Resource.Axis_, axisName, param.Description);
                     _axesErrorList.Add(axisPrefix + "Error");
                 }
