@@ -111,7 +111,7 @@ namespace SyreLio.GmasConfigurator.Commands
                     if (ret is string)
                     {
                         _pageModel.SetValue(axis + ":" + parametersNames[j], Convert.ToDouble(ret));
-                        _pageModel.SetBackground(parametersNames[j], colorBackground);
+                        _pageModel.SetBackground(axis + ":" + parametersNames[j], colorBackground);
                     }
                     else if (ret is SyreLio.Communication.GMAS.GMAS_ERROR)
                     {
