@@ -37,6 +37,7 @@ namespace SyreLio.GmasConfigurator.Commands
         private MaestroTargetModel _maestro;
         private string _targetName;
         private EtherCATConfigXMLWrapper _etherCATConfigXMLWrapper;
+        private bool _ltGtFailed;
 
         public int Value605A { get; set; }
 
@@ -56,6 +57,7 @@ namespace SyreLio.GmasConfigurator.Commands
 
         protected BackgroundWorker Worker;
         private readonly object _workerLock = new object();
+        private bool _downloadDone;
 
         /// <summary>
         /// Builds "&lt;workspace folder&gt;\Targets\&lt;name&gt;\Resources". It is called with the
@@ -109,6 +111,11 @@ namespace SyreLio.GmasConfigurator.Commands
                 // download reads the same Resources folder.
                 _etherCATConfigXMLWrapper.Save();
                 UpdateLtGt();
+                if (_ltGtFailed)
+                {
+                    return false;
+                }
+
                 // If a download is still running, the XML has already been saved and rewritten,
                 // but no new download starts and false is returned.
                 if (StartProgressBackground())
@@ -128,6 +135,7 @@ namespace SyreLio.GmasConfigurator.Commands
         /// </summary>
         private void UpdateLtGt()
         {
+            _ltGtFailed = false;
             string filePath = Path.Combine(this._pathFolderMaestroResource, "Config.xml");
             string dir = Path.GetDirectoryName(filePath);
             string file = Path.GetFileNameWithoutExtension(filePath);
@@ -176,6 +184,7 @@ namespace SyreLio.GmasConfigurator.Commands
                     true,
                     "corrupted",
                     filePath);
+                _ltGtFailed = true;
             }
         }
 
@@ -342,11 +351,15 @@ namespace SyreLio.GmasConfigurator.Commands
             _etherCATConfigXMLWrapper.AppendNode(xmlNode, "Index", index.ToString(CultureInfo.InvariantCulture));
             _etherCATConfigXMLWrapper.AppendNode(xmlNode, "SubIndex", "0");
 
-            // Always formats eight hex digits and swaps the four byte pairs so the lowest byte
-            // comes first. For example, 100000 becomes "000186A0", which becomes "A0860100".
+            // Formats eight hex digits and writes the bytes lowest first: four bytes for the two
+            // deceleration objects, two bytes for the others. For example, 100000 becomes
+            // "000186A0", which becomes "A0860100".
             string stringValue = StringHelper.ToString(value, "X8");
-            string stringValueInverted = stringValue.Substring(6, 2) + stringValue.Substring(4, 2)
-                                         + stringValue.Substring(2, 2) + stringValue.Substring(0, 2);
+            string stringValueInverted = stringValue.Substring(6, 2) + stringValue.Substring(4, 2);
+            if (index == 0x6084 || index == 0x6085)
+            {
+                stringValueInverted += stringValue.Substring(2, 2) + stringValue.Substring(0, 2);
+            }
 
             _etherCATConfigXMLWrapper.AppendNode(xmlNode, "Data", stringValueInverted);
 
@@ -618,6 +631,11 @@ namespace SyreLio.GmasConfigurator.Commands
         /// </summary>
         protected void WorkerDoWork(object sender, DoWorkEventArgs e)
         {
+            lock (this._workerLock)
+            {
+                this._downloadDone = false;
+            }
+
             UpDownloadModel = new UpDownloadModel { Target = _maestro, Path = this._pathFolderMaestroResource };
 
             this.RegisterModelEvents();
@@ -628,12 +646,20 @@ namespace SyreLio.GmasConfigurator.Commands
             {
                 downloadMaestroResourceAction.Execute(UpDownloadModel);
             }
+            else
+            {
+                this.UnRegisterModelEvents();
+                return;
+            }
 
-            // Blocks here until StopProgressBackground pulses the lock from the success or failure
-            // handler. This keeps the worker busy for the whole download.
+            // Blocks here until StopProgressBackground marks the download done from the success or
+            // failure handler. This keeps the worker busy for the whole download.
             lock (this._workerLock)
             {
-                Monitor.Wait(this._workerLock);
+                while (!this._downloadDone)
+                {
+                    Monitor.Wait(this._workerLock);
+                }
             }
         }
 
@@ -668,6 +694,7 @@ namespace SyreLio.GmasConfigurator.Commands
             // WorkerDoWork.
             lock (this._workerLock)
             {
+                this._downloadDone = true;
                 Monitor.Pulse(this._workerLock);
             }
         }
