@@ -65,7 +65,7 @@ namespace SyreLio.GmasConfigurator.Commands
                 Log.Error("maestro target returned is not MaestroTargetModel"); return;
             }
             GMASCommunicationTCP comm = (maestro.Communication as GMASCommunicationTCP);
-            if (maestro.Communication == null || !(maestro.Communication is GMASCommunication))
+            if (comm == null)
             {
                 Log.Debug("maestro.Communication is null"); return;
             }
