@@ -361,9 +361,9 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 if (gmasConfiguratorPageVM != null && gmasConfiguratorPageVM.ParamNames != null)
                 {
                     gmasConfiguratorPageVM.ApplyChangedParams();
-                    // The dirty flag is checked against the selected target's name, while
-                    // UpdateApplyRevert uses "Global" for the controller itself.
-                    gmasConfiguratorPageVM.IsDirty = ChangedParams.ContainsAtLeastOne(SelectedTarget.Name, gmasConfiguratorPageVM.Model.ParamNames);
+                    // The dirty flag is checked against the group parameters name, which is
+                    // "Global" for the controller itself, as in UpdateApplyRevert.
+                    gmasConfiguratorPageVM.IsDirty = ChangedParams.ContainsAtLeastOne(GetGroupParametersName(SelectedTarget), gmasConfiguratorPageVM.Model.ParamNames);
                 }
             }
             UpdateApplyRevert();
@@ -519,9 +519,12 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 n--;
             }
 
-            // Unlike GetNextPage, this returns the last candidate seen without rechecking it; when
-            // the loop is skipped from the start, the result is null.
-            return page;
+            // Rechecked after the loop because when nothing matches, page holds the last candidate
+            // tried, which may be null, disabled or not navigable.
+            if (page != null && page.Enabled && page.Navigable)
+                return page;
+            else
+                return null;
         }
 
         public void UpdateApplyRevert()
@@ -595,7 +598,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 {
                     if (gmasConfiguratorPageVM != null && gmasConfiguratorPageVM.Model != null)
                     {
-                        gmasConfiguratorPageVM.IsDirty = ChangedParams.ContainsAtLeastOne(SelectedTarget.Name, gmasConfiguratorPageVM.Model.ParamNames);
+                        gmasConfiguratorPageVM.IsDirty = ChangedParams.ContainsAtLeastOne(GetGroupParametersName(SelectedTarget), gmasConfiguratorPageVM.Model.ParamNames);
                     }
                 }
             }
@@ -742,7 +745,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
             // removed instead and false is returned.
             if (GetBestParamValue(paramName, out paramValue) && ValuesEquals(paramValue, value))
             {
-                ChangedParams.RemoveByFullName(SelectedTarget.Name, paramName, false);
+                ChangedParams.RemoveByFullName(name, paramName, false);
                 ParamsModel.FailedParamsNames.Remove(paramName);
                 ParamsModel.OnFailedParamsChanged();
                 return false;
@@ -1234,9 +1237,9 @@ namespace SyreLio.GmasConfigurator.ViewModel
         /// <param name="typePage">type Page for enable</param>
         private void NecessaryPagesEnabled(TypePageEnum typePage)
         {
-            // Clearing the ordered list leaves Next and Prev with nothing to walk until Pages is
-            // assigned again.
+            // The ordered list is rebuilt from Pages so Next and Prev keep walking the page tree.
             _orderedPages.Clear();
+            BuildOrderedPages(_pages, false);
             if (_pages != null)
             {
                 foreach (GmasConfiguratorPageVM pageVM in _pages)
@@ -1321,7 +1324,8 @@ namespace SyreLio.GmasConfigurator.ViewModel
         public void ResetParams()
         {
             ChangedParams.ClearAll(false);
-            CurrentGmasConfiguratorPage.ClearFailedParams();
+            if (CurrentGmasConfiguratorPage != null)
+                CurrentGmasConfiguratorPage.ClearFailedParams();
             ParamsModel.InvalidParamsNames.Clear();
         }
 
