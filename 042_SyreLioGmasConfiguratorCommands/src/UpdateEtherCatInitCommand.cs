@@ -767,7 +767,9 @@ namespace SyreLio.GmasConfigurator.Commands
             // resources are downloaded.
             _targetName = toolModel.SelectedTarget.Name;
             _maestro = toolModel.GmasTarget;
-            Value605A = model.QuickStopBehaviourSourceIndex;
+            // The page holds the quick-stop choice as a position in its list; the mode is its key.
+            int quickStopIndex = model.QuickStopBehaviourSourceIndex;
+            Value605A = quickStopIndex >= 0 && quickStopIndex < model.QuickStopBehaviourSource.Count ? model.QuickStopBehaviourSource[quickStopIndex].Key : quickStopIndex;
             Value6085 = model.DriveQuickStopDeceleration;
             Value6084 = model.DriveProfileDeceleration;
             Value2F75 = model.NumberofMissedSetPointsBeforeQuickStop;

@@ -724,9 +724,9 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
         }
 
         /// <summary>
-        /// The view binds this as a position in QuickStopBehaviourSource, and the same number is
+        /// The view binds this as a position in QuickStopBehaviourSource, and the matching key is
         /// sent as 0x605A. The extra options show only when global policies are enabled and the
-        /// value is 5 or more. Example: 6 with global enabled gives "Visible", and 2 gives
+        /// key is 5 or more. Example: 6 with global enabled gives "Visible", and 2 gives
         /// "Hidden".
         /// </summary>
         public int QuickStopBehaviourSourceIndex
@@ -735,8 +735,9 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
             set 
             { 
                 _quickStopBehaviourSourceIndex = value;
+                int key = value >= 0 && value < _quickStopBehaviourSource.Count ? _quickStopBehaviourSource[value].Key : value;
                 OnPropertyChanged("QuickStopBehaviourSourceIndex");
-                // This check must come first. Without it, a value of 5 or 6 would show the extra
+                // This check must come first. Without it, a key of 5 or 6 would show the extra
                 // options even while global policies are disabled.
                 if (!_globalErrorPoliciesEnabled)
                 {
@@ -744,12 +745,12 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                 }
                 else
                 {
-                    NotAllPoliciesVisibility = _quickStopBehaviourSourceIndex >= 5 ? "Visible" : "Hidden" ;
+                    NotAllPoliciesVisibility = key >= 5 ? "Visible" : "Hidden" ;
                 }
 
                 // Sent after the visibility update, so the view has already changed before the
                 // parameter goes out.
-                OnParameterChanged("0x605A", value);
+                OnParameterChanged("0x605A", key);
             }
         }
 

@@ -121,6 +121,24 @@ namespace SyreLio.Tests.Tools
         }
 
         /// <summary>
+        /// The error policies page lists the quick-stop modes 0, 1, 2, 5 and 6: its fourth choice
+        /// (position 3) is mode 5, and mode 5 is what the page sends for object 0x605A.
+        /// </summary>
+        [Fact]
+        public void TheFourthQuickStopChoiceIsSentAsItsMode()
+        {
+            OnTheLimitsPage((controller, axis, tool, page, limits) =>
+            {
+                tool.CurrentPage = tool.PageDictionary["ErrorPolicies"];
+                var policies = (ErrorPoliciesPageModel)((GmasConfiguratorPageVM)tool.CurrentPage).Model;
+                object mode = null;
+                policies.ParameterChanged += (name, value) => { if (name == "0x605A") mode = value; };
+                policies.QuickStopBehaviourSourceIndex = 3;
+                Assert.Equal(5, mode);
+            });
+        }
+
+        /// <summary>
         /// The tool on an axis of the connected stand-in, showing its motion limits page as the
         /// configurator's tree does; then the job, then the workspace is cleared.
         /// </summary>
