@@ -314,10 +314,10 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                 _fastReferenceValue = value;
 
                 int fastRefResult;
-                // This setter parses the text as hexadecimal. UpdateValueAndLowHigh then writes
+                // This setter parses the text as decimal. UpdateValueAndLowHigh then writes
                 // the value back as decimal text. On a failed parse, the raw text is kept and
                 // nothing else changes.
-                if (!StringHelper.TryParseHexInt32(_fastReferenceValue, out fastRefResult))
+                if (!StringHelper.TryParseInt32(_fastReferenceValue, out fastRefResult))
                 {
                     return;
                 }

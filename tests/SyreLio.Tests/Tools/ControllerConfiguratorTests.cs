@@ -139,6 +139,23 @@ namespace SyreLio.Tests.Tools
         }
 
         /// <summary>
+        /// The fast reference page shows its combined value as decimal text (axis times 65536 plus
+        /// parameter), and text typed there is read the same way.
+        /// </summary>
+        [Fact]
+        public void TheFastReferenceTypedIsReadAsTheDecimalItShows()
+        {
+            OnTheLimitsPage((controller, axis, tool, page, limits) =>
+            {
+                tool.CurrentPage = tool.PageDictionary["FastReferenceSetting"];
+                var fastReference = (FastReferenceSettingPageModel)((GmasConfiguratorPageVM)tool.CurrentPage).Model;
+                fastReference.FastReferenceValue = "65538";
+                Assert.Equal(65538, fastReference.FastReferenceValueD);
+                Assert.Equal("65538", fastReference.FastReferenceValue);
+            });
+        }
+
+        /// <summary>
         /// The tool on an axis of the connected stand-in, showing its motion limits page as the
         /// configurator's tree does; then the job, then the workspace is cleared.
         /// </summary>
