@@ -199,8 +199,8 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
           if (_positionUnitsIndex != PositionDisplayUnits.Undefined)
           {
             // Set while items are updated so GetUnitsIndex and GetUnitsIndexNew return early
-            // instead of recomputing the group from half-updated axes. It is only cleared in the
-            // velocity setter, so the guard stays on if velocity is not changed afterwards.
+            // instead of recomputing the group from half-updated axes. It is cleared once the items
+            // and the velocity index have been updated.
             _updateGroup = true;
             this.ToolModel.PositionUnitsIndex = _positionUnitsIndex;
             foreach (var item in this.ItemsUnits)
@@ -214,6 +214,8 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
             {
               VelocityUnitsIndex = (VelocityDisplayUnits)_positionUnitsIndex;
             }
+
+            _updateGroup = false;
           }
           else
           {
