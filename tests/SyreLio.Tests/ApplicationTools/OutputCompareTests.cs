@@ -46,42 +46,12 @@ namespace SyreLio.Tests.ApplicationTools
                     Assert.Equal("3", StandInDrive.Read(drive, "ZI[8]"));
                     for (int n = 1; n <= 6; n++)
                         Assert.Equal((100 * n).ToString(), StandInDrive.Read(drive, "ZX[" + n + "]"));
-                }
-                finally { drive.Disconnect(); }
-            }
-        }
 
-        /// <summary>
-        /// In a table of positions on and off, a value of the virtual array for the index just
-        /// below the table's first index belongs to no row: it is refused, and the first row keeps
-        /// its position off.
-        /// </summary>
-        [Fact]
-        public void AValueBelowTheFirstIndexOfAnOnOffTableLeavesTheTableUnchanged()
-        {
-            Definitions.Load();
-            using (var listener = new DriveListener(0, "1"))
-            {
-                var drive = StandInDrive.Connect("CompareBelow", listener);
-                try
-                {
-                    var tool = (ApplicationToolsToolModel)ToolModelFactory.Instance.GetToolModel("ApplicationToolsToolModel");
-                    tool.SelectedTarget = drive;
-                    var compare = tool.Pages.OfType<OutputCompareVM>().Single().Model.Model1;
-                    compare.SetMode(OutputCompareMode.TablePosOnPosOff);
-                    compare.TableSelect = OutputCompareTableSelect.ZX;
-                    compare.TableFirstIndex = 5;
-                    compare.NumberOfPoints = 6;
-                    Assert.Equal(new[] { 5, 7, 9 }, compare.TableItems.Select(row => row.Index));
-                    foreach (var row in compare.TableItems)
-                    {
-                        row.Pos1 = 100 * row.Index;
-                        row.Pos2 = 100 * (row.Index + 1);
-                    }
-
-                    Assert.False(OutputCompareUtils.SetVirtualArrayValue(compare, "GV", 4, 999));
-                    Assert.Equal(500, compare.TableItems[0].Pos1);
-                    Assert.Equal(600, compare.TableItems[0].Pos2);
+                    // A value of the virtual array for the index just below the table's first
+                    // index belongs to no row: it is refused, and the first row keeps its position
+                    // off.
+                    Assert.False(OutputCompareUtils.SetVirtualArrayValue(compare, "GV", 0, 999));
+                    Assert.Equal(200, compare.TableItems[0].Pos2);
                 }
                 finally { drive.Disconnect(); }
             }

@@ -29,14 +29,7 @@ namespace SyreLio.Tests.CamTables
                 string gcx = Path.Combine(folder, "Cams.gcx");
                 Assert.True(new GMAS_MultiTableXML_Serializer().Save(gcx, sheet));
 
-                // Loaded the way GenerateCamFiles does: serializer picked by extension, into a fresh main model.
-                var target = new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS };
-                var model = new ECAMMainModel(target, folder);
-                model.DevicesTables.Add(target, new ObservableCollection<ECAMMultiTablesModel>());
-                string error;
-                var serializer = SerializationUtils.GetSerializer(gcx, target, out error);
-                serializer.ErrorMethodology = ECAMSerializerErrorMethod.ThrowException;
-                Assert.True(serializer.Load(gcx, model, target));
+                var model = Opened(gcx, folder);
 
                 var loaded = model.CurrentSheetModel.Tables[0];
                 Assert.Equal(table.Name, loaded.Name);
@@ -82,13 +75,7 @@ namespace SyreLio.Tests.CamTables
                 string gcx = Path.Combine(folder, "Cams.gcx");
                 Assert.True(new GMAS_MultiTableXML_Serializer().Save(gcx, sheet));
 
-                var target = new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS };
-                var model = new ECAMMainModel(target, folder);
-                model.DevicesTables.Add(target, new ObservableCollection<ECAMMultiTablesModel>());
-                string error;
-                var serializer = SerializationUtils.GetSerializer(gcx, target, out error);
-                serializer.ErrorMethodology = ECAMSerializerErrorMethod.ThrowException;
-                Assert.True(serializer.Load(gcx, model, target));
+                var model = Opened(gcx, folder);
 
                 var rows = model.CurrentSheetModel.Tables[0].DataModel.TableRows;
                 Assert.Equal(new[] { 0, 2.5, -4.25 }, rows.Select(r => r.SlavePos));
@@ -119,13 +106,7 @@ namespace SyreLio.Tests.CamTables
                 string xlsx = Path.Combine(folder, "Cams.xlsx");
                 Assert.True(new ECAMGMASExcelSerializer().Save(xlsx, sheet));
 
-                var target = new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS };
-                var model = new ECAMMainModel(target, folder);
-                model.DevicesTables.Add(target, new ObservableCollection<ECAMMultiTablesModel>());
-                string error;
-                var serializer = SerializationUtils.GetSerializer(xlsx, target, out error);
-                serializer.ErrorMethodology = ECAMSerializerErrorMethod.ThrowException;
-                Assert.True(serializer.Load(xlsx, model, target));
+                var model = Opened(xlsx, folder);
 
                 var rows = model.CurrentSheetModel.Tables[0].DataModel.TableRows;
                 Assert.Equal(new double[] { 0, 16, 32 }, rows.Select(r => r.MasterPos));
@@ -135,6 +116,22 @@ namespace SyreLio.Tests.CamTables
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        /// <summary>
+        /// The file opened the way GenerateCamFiles does: the serializer picked by its extension,
+        /// into a fresh main model; the load reports success.
+        /// </summary>
+        static ECAMMainModel Opened(string file, string folder)
+        {
+            var target = new MaestroTargetModel("Maestro01") { TargetType = TargetType.GMAS };
+            var model = new ECAMMainModel(target, folder);
+            model.DevicesTables.Add(target, new ObservableCollection<ECAMMultiTablesModel>());
+            string error;
+            var serializer = SerializationUtils.GetSerializer(file, target, out error);
+            serializer.ErrorMethodology = ECAMSerializerErrorMethod.ThrowException;
+            Assert.True(serializer.Load(file, model, target));
+            return model;
         }
     }
 }
