@@ -120,63 +120,25 @@ namespace SyreLio.Tests.EtherCAT
         [Fact]
         public void ADescriptionFileThatIsNoXmlStopsTheConfigurationBeingRead()
         {
-            Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
-            try
+            WithConfigurationRead("<EtherCATInfo><Vendor>", (tool, read) =>
             {
-                bool read;
-                var tool = ConfigurationToolReading(folder, "<EtherCATInfo><Vendor>", out read);
                 Assert.False(read);
                 Assert.Null(tool.ConfigMain.SlaveConfigList.Single().SlaveMain.Device);
-            }
-            finally
-            {
-                EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
-            }
-        }
 
-        [Fact]
-        public void SavingASlaveWithoutItsDescriptionKeepsTheConfigurationFile()
-        {
-            Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
-            try
-            {
-                bool read;
-                var tool = ConfigurationToolReading(folder, "<EtherCATInfo><Vendor>", out read);
-                Assert.Null(tool.ConfigMain.SlaveConfigList.Single().SlaveMain.Device);
-
+                // Saving the slave without its description keeps the configuration file: a failed
+                // save shows its error window (WPF, which Mono lacks), and the file must stay.
                 string file = Path.Combine(tool.PathFolderGMASResource, "Config.xml");
-                // A failed save shows its error window (WPF, which Mono lacks); the file must stay.
                 Record.Exception(() => tool.ConfigMain.ToXML(tool.ConfigMain.SlaveConfigList, (MaestroTargetModel)tool.GMASTarget, file));
                 var slave = XDocument.Load(file).Root.Element("Config").Elements("Slave").Single();
                 Assert.Equal("i01", (string)slave.Element("Info").Element("Name"));
-            }
-            finally
-            {
-                EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary = library;
-                MainModel.Instance.Workspace.RemoveAllTargets();
-                Directory.Delete(folder, true);
-            }
+            });
         }
 
         [Fact]
         public void TheMailboxPageOfASlaveWithoutEoEMacKeepsTheEoEDataLayout()
         {
-            Definitions.Load();
-            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
-            try
+            WithConfigurationRead(Description, (tool, read) =>
             {
-                bool read;
-                var tool = ConfigurationToolReading(folder, Description, out read);
                 Assert.True(read);
                 tool.SelectedSlaveConfig = tool.ConfigMain.SlaveConfigList.Single();
                 // The mailbox page shown for the slave, which has no stored EoE data and no EoE MAC.
@@ -188,6 +150,25 @@ namespace SyreLio.Tests.EtherCAT
                 Assert.Equal("3F000000", data.Substring(0, 8));
                 Assert.Equal("000000000000", data.Substring(8, 12));
                 Assert.Equal("00000000", data.Substring(20, 8));
+            });
+        }
+
+        /// <summary>
+        /// Runs a check on the configuration tool reading the controller's configuration with the
+        /// given description file, then puts the user's slave library back and clears the
+        /// workspace.
+        /// </summary>
+        static void WithConfigurationRead(string description, Action<EtherCATConfigToolModel, bool> check)
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string library = EASApplicationContext.Instance.CurrentSettingsModel.UserFilesSettings.EtherCATSlaveUserLibrary;
+            try
+            {
+                bool read;
+                var tool = ConfigurationToolReading(folder, description, out read);
+                check(tool, read);
             }
             finally
             {
