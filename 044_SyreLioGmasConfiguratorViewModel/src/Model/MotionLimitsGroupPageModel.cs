@@ -4,6 +4,7 @@ using SyreLio.Core.Base;
 using SyreLio.GmasConfigurator.Model;
 using SyreLio.Tools.Model;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using Common.Logging;
@@ -70,9 +71,9 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                         }
                         else if (tmpArray[tmpKey] is String)
                         {
-                            // The string is parsed with the current culture. A non-numeric string
+                            // The string is parsed with the invariant culture. A non-numeric string
                             // throws FormatException out of the setter.
-                            item.ValueLow = Convert.ToDouble(tmpArray[tmpKey++]);
+                            item.ValueLow = Convert.ToDouble(tmpArray[tmpKey++], CultureInfo.InvariantCulture);
                         }
                         else
                         {
@@ -177,9 +178,9 @@ namespace SyreLio.GmasConfigurator.ViewModel.Model
                         }
                         else if (tmpArray[tmpKey] is String)
                         {
-                            // The string is parsed with the current culture. A non-numeric string
+                            // The string is parsed with the invariant culture. A non-numeric string
                             // throws FormatException.
-                            item.ValueHigh = Convert.ToDouble(tmpArray[tmpKey++]);
+                            item.ValueHigh = Convert.ToDouble(tmpArray[tmpKey++], CultureInfo.InvariantCulture);
                         }
                         else
                         {
