@@ -217,8 +217,8 @@ namespace SyreLio.GMASEventLogger.Model.Data
         public bool FromString(string str)
         {
             // Both separators are accepted, so lines from ToString and ToLogExelString both read
-            // back. Empty parts are dropped before counting.
-            var splitedStr = str.Split(new[] { " : ", " , " }, StringSplitOptions.RemoveEmptyEntries);
+            // back. Empty parts are kept, so every field stays in its place.
+            var splitedStr = str.Split(new[] { " : ", " , " }, StringSplitOptions.None);
 
             for (int i = 0; i < splitedStr.Length; i++)
             {
@@ -231,9 +231,15 @@ namespace SyreLio.GMASEventLogger.Model.Data
                         GmasName = splitedStr[1];
                         break;
                     case 2:
-                        // A part that is not a number throws FormatException here. ErrorId below
+                        // A part that is not a number is logged and reported as failure. ErrorId below
                         // uses TryParse and falls back to 0.
-                        EventId = int.Parse(splitedStr[2]);
+                        int eventId;
+                        if (!int.TryParse(splitedStr[2], out eventId))
+                        {
+                            Log.Error("str-" + str);
+                            return false;
+                        }
+                        EventId = eventId;
                         break;
                     case 3:
                         EventName = splitedStr[3];
