@@ -133,8 +133,7 @@ namespace SyreLio.GMASEventLogger.Model
         public override int GetHashCode()
         {
             int hashCode = 0;
-            hashCode += string.IsNullOrEmpty(Key) ? 0 : Key.GetHashCode();
-            hashCode += string.IsNullOrEmpty(Value) ? 0 : Value.GetHashCode();
+            hashCode += string.IsNullOrEmpty(Value) ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(Value);
             return hashCode;
         }
 

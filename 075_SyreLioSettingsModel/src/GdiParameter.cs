@@ -185,8 +185,7 @@ namespace SyreLio.Settings.Model
         public override int GetHashCode()
         {
             int hash = 0;
-            hash += String.IsNullOrEmpty(this.ExtendedKey) ? 0 : this.ExtendedKey.GetHashCode();
-            hash += String.IsNullOrEmpty(this.Value) ? 0 : this.Value.GetHashCode();
+            hash += String.IsNullOrEmpty(this.Value) ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.Value);
 
             return hash;
         }
