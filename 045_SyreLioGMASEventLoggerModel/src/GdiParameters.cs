@@ -142,13 +142,13 @@ namespace SyreLio.GMASEventLogger.Model
         }
                 
         /// <summary>
-        /// Expects "#AARRGGBB" and skips the two alpha digits. A shorter string makes Substring
-        /// throw, and non-hex digits make Parse throw. Text without a leading '#' gives black and
-        /// returns false, but an empty Value throws.
+        /// Expects "#AARRGGBB" and skips the two alpha digits, or "#RRGGBB". Another shorter string
+        /// makes Substring throw, and non-hex digits make Parse throw. Text without a leading '#',
+        /// or an empty Value, gives black and returns false.
         /// </summary>
         public bool ParseValueHex(out uint r, out uint g, out uint b)
         {
-            if (!this.Value.Substring(0, 1).Equals("#"))
+            if (string.IsNullOrEmpty(this.Value) || !this.Value.Substring(0, 1).Equals("#"))
             {
                 r = 0;
                 g = 0;
@@ -156,9 +156,10 @@ namespace SyreLio.GMASEventLogger.Model
                 return false;// not a hex
             }
             string _r, _g, _b;
-            _r = this.Value.Substring(3, 2);
-            _g = this.Value.Substring(5, 2);
-            _b = this.Value.Substring(7, 2);
+            int start = this.Value.Length == 7 ? 1 : 3;
+            _r = this.Value.Substring(start, 2);
+            _g = this.Value.Substring(start + 2, 2);
+            _b = this.Value.Substring(start + 4, 2);
             r = string.IsNullOrEmpty(_r) ? 0 : uint.Parse(_r, System.Globalization.NumberStyles.HexNumber, CultureInfo.InvariantCulture);
             g = string.IsNullOrEmpty(_g) ? 0 : uint.Parse(_g, System.Globalization.NumberStyles.HexNumber, CultureInfo.InvariantCulture);
             b = string.IsNullOrEmpty(_b) ? 0 : uint.Parse(_b, System.Globalization.NumberStyles.HexNumber, CultureInfo.InvariantCulture);
