@@ -165,7 +165,7 @@ namespace SyreLio.GMASEventLogger.ViewModel.Commands
                 return;//if the user canceled
             }
             //Write data on LOG file as exel format
-            using (var writer = new StreamWriter(fileFullname, true, Encoding.ASCII))
+            using (var writer = new StreamWriter(fileFullname, false, Encoding.ASCII))
             {
                 foreach (var item in _toolModel.TableEventLoggerLineList)
                 {
