@@ -187,6 +187,8 @@ namespace SyreLio.GMASEventLogger.ViewModel
                     // cause one refresh.
                     if (DateColumnSortDirection == null)
                     {
+                        _dateColumnSortDirection = ListSortDirection.Descending;
+                        OnPropertyChanged("DateColumnSortDirection");
                         using (TableEventLoggerLineCollectionView.DeferRefresh())
                         {
                             TableEventLoggerLineCollectionView.SortDescriptions.Clear();
@@ -568,9 +570,9 @@ namespace SyreLio.GMASEventLogger.ViewModel
                     break;
                 }
             }
-            if (i == -1)
+            if (i < 0)
             {
-                for (i = eventDataList.Count - 1; i >= SelectedIndex; i--)
+                for (i = eventDataList.Count - 1; i >= Math.Max(SelectedIndex, 0); i--)
                 {
                     if (eventDataList[i].Search(text, matchCaseSearch, wholeWordSearch))
                     {

@@ -6,6 +6,7 @@ using System.Threading;
 using SyreLio.Activity.Model;
 using SyreLio.Controller.Action;
 using SyreLio.GMASEventLogger.Model;
+using SyreLio.GMASEventLogger.Model.Data;
 using SyreLio.GMASEventLogger.ViewModel;
 using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Ribbons.ViewModel.RibbonTabs;
@@ -38,6 +39,7 @@ namespace SyreLio.Tests.Tools
             var settings = (MaestroEventLoggerToolSettingsModel)tool.SettingsModel;
             settings.IsTraceMaestroEvents = true;
             settings.TraceFilePath = Path.Combine(folder, "Maestro Events.mev");
+            MaestroEventLoggerToolModel opened = null;
             try
             {
                 var controller = StandInController.Add(folder);
@@ -51,11 +53,22 @@ namespace SyreLio.Tests.Tools
 
                 // The controller's connection (event 51) is logged.
                 Assert.Contains(MaestroEventLoggerToolModel.EventReceiver.EventList, e => e.EventId == 51 && e.GmasName == controller.Name);
+
+                // A tool opened now shows the log so far; its tab's search back with no row
+                // selected goes round from the end and finds the row.
+                opened = (MaestroEventLoggerToolModel)ToolModelFactory.Instance.GetToolModel("MaestroEventLoggerToolModel");
+                var openedRibbon = (MaestroEventLoggerRibbonVM)RibbonExRepository.Instance.GetRibbonsByToolID(opened.ID).Single();
+                ((IToolRibbonTab)openedRibbon).ToolModel = opened;
+                opened.SelectedIndex = -1;
+                openedRibbon.SearchText = controller.Name;
+                openedRibbon.PrevCommand.Execute(null);
+                Assert.Equal(controller.Name, opened.TableEventLoggerLineCollectionView.Cast<MaestroEventData>().ElementAt(opened.SelectedIndex).GmasName);
             }
             finally
             {
                 ribbon.DeactivateCommand.Execute(null);
                 tool.Deactivate();
+                opened?.Deactivate();
                 settings.TraceFilePath = null;
                 StandInController.Clear(folder);
             }
