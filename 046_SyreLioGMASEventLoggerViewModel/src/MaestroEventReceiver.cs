@@ -552,8 +552,7 @@ namespace SyreLio.GMASEventLogger.ViewModel
 				ICommunication communication = obj.Communication;
 				ICommunicationInfo info = communication.GetInfo();
 				// The sender is matched to a workspace target by IP address; only connected
-				// Maestro targets count. If none matches, maestroTargetModel stays null and the
-				// per-event handlers dereference it.
+				// Maestro targets count. If none matches, the event is ignored.
 				string addressCan = info.IpInfo.Address.ToString();
 				WorkspaceModel workspace = MainModel.GetInstance().Workspace;
 				foreach (TargetModel target in workspace.Targets)
@@ -564,6 +563,11 @@ namespace SyreLio.GMASEventLogger.ViewModel
 						name = target.Name;
 						break;
 					}
+				}
+
+				if (maestroTargetModel == null)
+				{
+					return;
 				}
 
 				this._log.Debug($"Maestro Name={name}  FunctionID={(MC_FUNC_IDS)obj.FunctionID}");
