@@ -68,7 +68,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
 
         public Boolean ImportVariables(String value)
         {
-            // When the value differs only in letter case, the setter skips it, so the previous
+            // When the value equals the current text, the setter skips it, and the same
             // text is imported.
             Variables = value;
             return ImportVariables();
@@ -168,8 +168,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
             get { return variables; }
             set
             {
-                // Case-insensitive, so edits that only change letter case are not stored.
-                if (String.Compare(variables, value, StringComparison.InvariantCultureIgnoreCase) == 0)
+                // Case-sensitive, so edits that only change letter case are stored.
+                if (String.Compare(variables, value, StringComparison.Ordinal) == 0)
                 {
                     return;
                 }
