@@ -170,7 +170,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
 
         public override int GetHashCode()
         {
-            return (int)ID;
+            return Name == null ? 0 : StringComparer.InvariantCulture.GetHashCode(Name);
         }
 
         public static bool operator ==(EnumItem objA, EnumItem objB)
@@ -198,7 +198,33 @@ namespace SyreLio.GmasIEC61131Programming.Model
         {
             if (!Equals(obj))
             {
-                return 1;
+                var item = obj as EnumItem;
+                if (item == null)
+                {
+                    return 1;
+                }
+
+                int result = String.Compare(Name, item.Name, StringComparison.InvariantCulture);
+                if (result != 0)
+                {
+                    return result;
+                }
+
+                if (Values == null || item.Values == null)
+                {
+                    return Values == null ? -1 : 1;
+                }
+
+                for (int i = 0; i < Math.Min(Values.Count, item.Values.Count); i++)
+                {
+                    result = String.CompareOrdinal(Values[i], item.Values[i]);
+                    if (result != 0)
+                    {
+                        return result;
+                    }
+                }
+
+                return Values.Count.CompareTo(item.Values.Count);
                 }
 
             return 0;
