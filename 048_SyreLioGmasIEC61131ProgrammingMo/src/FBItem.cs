@@ -1006,7 +1006,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
 
         public override int GetHashCode()
         {
-            return (int)ID;
+            return Name == null ? 0 : StringComparer.InvariantCulture.GetHashCode(Name);
         }
 
         #endregion
