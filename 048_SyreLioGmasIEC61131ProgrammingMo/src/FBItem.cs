@@ -1035,14 +1035,19 @@ namespace SyreLio.GmasIEC61131Programming.Model
         #region Implementation of IComparable
 
         /// <summary>
-        /// Returns 0 for an item that Equals accepts and 1 for any other object.
+        /// Returns 0 for an item that Equals accepts; others are ordered by Name, and null and
+        /// non-item objects sort first.
         /// </summary>
         public int CompareTo(object obj)
         {
-            if (!Equals(obj))
-                return 1;//not the same
+            if (Equals(obj))
+                return 0;//the same
 
-            return 0;//the same
+            var item = obj as FBItem;
+            if (ReferenceEquals(item, null))
+                return 1;
+
+            return string.Compare(Name, item.Name, StringComparison.InvariantCulture);
         }
 
         #endregion

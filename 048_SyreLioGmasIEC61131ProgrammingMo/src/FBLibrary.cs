@@ -416,10 +416,13 @@ namespace SyreLio.GmasIEC61131Programming.Model
 
         public int CompareTo(object obj)
         {
-            // Returns 1 for any unequal object, including null, and never a negative value, so it
-            // signals equality only and gives no ordering.
-            if (!this.Equals(obj)) return 1;
-            return 0;
+            // Orders libraries by Name, then Type; null and non-library objects sort first.
+            if (this.Equals(obj)) return 0;
+            var other = obj as FBLibrary;
+            if (ReferenceEquals(other, null)) return 1;
+            int result = String.Compare(Name, other.Name, StringComparison.InvariantCulture);
+            if (result != 0) return result;
+            return Type.CompareTo(other.Type);
         }
 
         #endregion
