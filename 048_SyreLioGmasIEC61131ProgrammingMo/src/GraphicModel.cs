@@ -88,9 +88,15 @@ namespace SyreLio.GmasIEC61131Programming.Model
             // To copy a file we need the project to be closed
             var handle = destinationProject.Handle;
             destinationProject.CloseProject();
-            // Overwrite is allowed because the target path belongs to the graphic just created.
-            File.Copy(sourceGraphic.Path, newGraphicImageWriePathh, true);
-            destinationProject.OpenProject(handle);
+            try
+            {
+                // Overwrite is allowed because the target path belongs to the graphic just created.
+                File.Copy(sourceGraphic.Path, newGraphicImageWriePathh, true);
+            }
+            finally
+            {
+                destinationProject.OpenProject(handle);
+            }
 
             // The graphic is looked up again by name after the reopen instead of returning
             // destinationGraphic.
