@@ -57,11 +57,11 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 return toolTip;
             }
 
-            // Each field adds " Name - firstDescription; ", so FieldDescription must have at least
-            // one element.
+            // Each field adds " Name - firstDescription; ", with an empty description when
+            // FieldDescription has no element.
             return profile.Fields.Aggregate(
                 toolTip,
-                (current, @field) => current + " " + @field.Value.Name + " - " + @field.Value.FieldDescription[0] + "; ");
+                (current, @field) => current + " " + @field.Value.Name + " - " + @field.Value.FieldDescription.FirstOrDefault() + "; ");
 
         }
 
