@@ -292,8 +292,9 @@ namespace SyreLio.GmasIEC61131Programming.Model
                     Project        = program.Project;
                     Enabled        = program.Enabled;
                     // The ExecutionStyle setter recomputes Section from the derived style and the
-                    // language.
+                    // language, so the program's own section is restored afterwards.
                     ExecutionStyle = GetExecutionStyle(program);
+                    Section        = program.ProgramSection;
 
                     ProgramSchedule = program.GetProgramSchedule();
                     Parameters      = ProgramParameters.ObtainParameters(program);
