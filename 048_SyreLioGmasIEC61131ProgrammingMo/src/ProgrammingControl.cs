@@ -61,9 +61,9 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 {
                     var project = ProgrammingModel.GetProjectByID(id);
                     if (isdatabase)
-                        DatabaseEventProcessing(project, (uint)(int)msg.WParam, (uint)(int)msg.LParam);
+                        DatabaseEventProcessing(project, (uint)msg.WParam.ToInt64(), (uint)msg.LParam.ToInt64());
                     else
-                        MiddlewareEventProcessing(project, (uint)(int)msg.WParam, (uint)(int)msg.LParam);
+                        MiddlewareEventProcessing(project, (uint)msg.WParam.ToInt64(), (uint)msg.LParam.ToInt64());
                 }
             }
             base.WndProc(ref msg);
