@@ -1518,6 +1518,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
             Programs.Remove(oldName);
             if (!RenameProgramInDB(oldName, newName))
             {
+                Programs.Add(program);
                 return false;
             }
             program.UpdateProgramPath();
@@ -1814,7 +1815,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
             for (uint i = 0; i < nbPrograms; i++)
             {
                 ProgramModel prog = GetProgramByID(programsID[i]);
-                if (IsDataTypeObject(prog.Name))
+                if (prog == null || IsDataTypeObject(prog.Name))
                 {
                     continue;
                 }
@@ -2253,6 +2254,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
             Graphics.Remove(graphic);
             if (!RenameGraphicInDB(graphic.GraphicID, newNameWithExtension))
             {
+                Graphics.Add(graphic);
                 return false;
             }
             if (!graphic.RefreshFromDatabase())
