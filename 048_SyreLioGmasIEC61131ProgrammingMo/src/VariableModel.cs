@@ -372,6 +372,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
 
             IntPtr varName = DBSrv.GetVarDesc(prj.DatabaseClient, prj.DatabaseProject, grpID, varID, ref typeID, ref dim, ref stringLength, ref attribute);
             string dimStr = dim > 0 ? DBSrv.GetProperty(prj.DatabaseClient, prj.DatabaseProject, varID, 3u) : string.Empty;
+            uint typeAttribute = attribute;
 
             VariableModel fb = new VariableModel(Marshal.PtrToStringAnsi(varName))
                                    {
@@ -380,7 +381,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                                        GroupID = grpID,
                                        GroupName = groupName,
                                        TypeID = typeID,
-                                       TypeName = Marshal.PtrToStringAnsi(DBSrv.GetTypeDesc(prj.DatabaseClient, prj.DatabaseProject, typeID, ref attribute)),
+                                       TypeName = Marshal.PtrToStringAnsi(DBSrv.GetTypeDesc(prj.DatabaseClient, prj.DatabaseProject, typeID, ref typeAttribute)),
                                        Dimension = dim,
 									   Dimensions = dimStr,
                                        StringLength = stringLength,
@@ -1284,12 +1285,12 @@ namespace SyreLio.GmasIEC61131Programming.Model
             // read back by GetProfileFields.
             if (ProfileFields != null && ProfileFields.Count > 0)
             {
-                profileFields = "(";
+                profileFields += "(";
+                int startLength = profileFields.Length;
                 foreach (var profileField in ProfileFields)
                 {
-                    // The string starts as "(" with length 1, so the tab separator is added only
-                    // from the second field on.
-                    if (profileFields.Length > 1)
+                    // The tab separator is added only from the second field on.
+                    if (profileFields.Length > startLength)
                     {
                         profileFields += "\t";
                     }
@@ -1306,12 +1307,13 @@ namespace SyreLio.GmasIEC61131Programming.Model
             string profileFields = MustBeEmbedded 
                 ? "<syb>("
                 : "(";
+            int startLength = profileFields.Length;
 
             if (profile != null && profile.Fields != null)
             {
                 foreach (var field in profile.Fields)
                 {
-                    if (profileFields.Length > 1)
+                    if (profileFields.Length > startLength)
                     {
                         profileFields += "\t";
                     }
