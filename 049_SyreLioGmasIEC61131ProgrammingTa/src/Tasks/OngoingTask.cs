@@ -121,7 +121,14 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
 
         protected virtual void ContinueCurrentStep()
         {
-            var elapsed = StopTimer();
+            int elapsed;
+            lock (Locker)
+            {
+                // Only one caller may continue a waiting step; late ticks after finishing are ignored.
+                if (CurrentStep == null || !timer.Enabled) return;
+
+                elapsed = StopTimer();
+            }
             // The remaining budget is the step's timeout minus the time already waited, e.g. 5000
             // - 1200 leaves 3800 ms.
             var newTimeout = CurrentStep.Timeout - elapsed;
