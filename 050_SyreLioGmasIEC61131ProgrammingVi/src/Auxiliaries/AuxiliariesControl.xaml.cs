@@ -154,6 +154,10 @@ namespace SyreLio.GmasIEC61131Programming.View.Auxiliaries
         {
             // Runs on every DataContext change. Both panels are rebuilt, and the handlers below
             // are added again without removing the earlier ones.
+            if (ViewModel == null)
+            {
+                return;
+            }
             InitDictionary();
             InitDepositary();
 
