@@ -109,7 +109,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Menu
             set
             {
                 command = value;
-                commandName = (Command == null) ? NoCommandTag : Command.GetType().Name;
+                commandName = (command == null) ? NoCommandTag : command.GetType().Name;
             }
         }
         /// <summary>
@@ -285,7 +285,10 @@ namespace SyreLio.GmasIEC61131Programming.View.Menu
         public void ReadXml(XmlReader reader)
         {
             if (reader.IsEmptyElement)
+            {
+                reader.Read();
                 return;
+            }
             // Move to envelope node
             if (!reader.Read())
                 throw new XmlException("Error in Deserialization of MenuItemModel");
