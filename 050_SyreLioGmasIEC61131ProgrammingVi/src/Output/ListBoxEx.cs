@@ -29,6 +29,7 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
         private const int LB_SETCURSEL = 0x0186;
         private const int LB_GETCURSEL = 0x0188;
         private const int LB_GETTEXT = 0x0189;
+        private const int LB_GETTEXTLEN = 0x018A;
         private const int LB_GETCOUNT = 0x018B;
 
         private int itemsTimeout = ItemsTimeoutBackground;
@@ -260,8 +261,9 @@ namespace SyreLio.GmasIEC61131Programming.View.Output
             IntPtr hWnd,
             int index
         ) {
-            // The buffer holds 4096 characters.
-            StringBuilder sb = new StringBuilder(4096);
+            // The buffer holds at least 4096 characters, or the item's length plus terminator.
+            int length = CWnd.SendMessage(hWnd, LB_GETTEXTLEN, index, IntPtr.Zero);
+            StringBuilder sb = new StringBuilder(Math.Max(4096, length + 1));
             CWnd.SendMessage(hWnd, LB_GETTEXT, index, sb);
             return sb.ToString();
         }

@@ -320,6 +320,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
         const int LB_GETCURSEL = 0x0188;
         const int LB_GETCOUNT = 0x018B;
         const int LB_GETTEXT = 0x0189;
+        const int LB_GETTEXTLEN = 0x018A;
         public static int GetListBoxSelectedItem(IntPtr hWnd)
         {
             return CWnd.SendMessage(hWnd, LB_GETCURSEL, 0, IntPtr.Zero);
@@ -332,8 +333,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Editor
 
         public static string GetListBoxItemText(IntPtr hWnd, int index)
         {
-            // Text longer than this 4096-character buffer does not fit.
-            StringBuilder buffer = new StringBuilder(4 * 1024);
+            // The buffer holds at least 4096 characters, or the item's length plus terminator.
+            int length = CWnd.SendMessage(hWnd, LB_GETTEXTLEN, index, IntPtr.Zero);
+            StringBuilder buffer = new StringBuilder(Math.Max(4 * 1024, length + 1));
             CWnd.SendMessage(hWnd, LB_GETTEXT, index, buffer);
             return buffer.ToString();
         }

@@ -279,7 +279,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
         /// </summary>
         public static string GetListBoxItemText(IntPtr hWnd, Int32 index)
         {
-            var sb = new StringBuilder(4096);
+            var sb = new StringBuilder(Math.Max(4096, CWnd.SendMessage(hWnd, 0x18A, index, IntPtr.Zero) + 1));
             CWnd.SendMessage(hWnd, 0x189, index, sb);
             return sb.ToString();
         }
