@@ -251,7 +251,11 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                     continue;
 
                 String szTypeName;
-                if (CheckLine(szLine, lineY, charX, out szTypeName)) return szTypeName;
+                if (CheckLine(szLine, (UInt32)i, charX, out szTypeName))
+                {
+                    GotoXY(charX, lineY);
+                    return szTypeName;
+                }
             }
 
             return String.Empty;
@@ -278,8 +282,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                     return true;
                 }
 
-                // The caret goes to the character just before '(' on the caret line, which is not
-                // necessarily the line that was checked, then back to the saved position.
+                // The caret goes to the character just before '(' on the given line, then back to
+                // the given character on that line.
                 GotoXY((UInt32)(index - 1), linePrev);
                 
                 value = GetTypeName();
