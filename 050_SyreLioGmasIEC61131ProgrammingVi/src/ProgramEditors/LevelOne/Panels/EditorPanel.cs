@@ -281,11 +281,17 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 							}
 							break;
 						case 12:
-							// This relies on an earlier row change having set SelectedGraphic and
-							// created the wrapper. The old subscription is dropped before the
-							// properties are refreshed from the editor, and a new wrapper is then
-							// attached.
-							propertiesChangedEventWrraper.Deregister();
+							// Nothing is done while no graphic is selected. The old subscription,
+							// if any, is dropped before the properties are refreshed from the
+							// editor, and a new wrapper is then attached.
+							if (EditorViewModel.Component.SelectedGraphic == null)
+							{
+								break;
+							}
+							if (propertiesChangedEventWrraper != null)
+							{
+								propertiesChangedEventWrraper.Deregister();
+							}
 							EditorViewModel.Component.SelectedGraphic.Properties = InnerEditor.GetProperties();
 							propertiesChangedEventWrraper = new EventWrapper(EditorViewModel.Component.SelectedGraphic, this);
 							break;
