@@ -153,9 +153,9 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 		protected void OpenProgram()
 		{
 			// Before the editor window exists (see OnLoad), this only records that a load is
-			// pending; with no defines file on disk, the default text is queued in initialText so
-			// OnLoad writes it.
-			if (InnerEditor == null) { needLoad = IsDefFileExists(); if (!needLoad) { initialText = DefaultText(); needLoad = true; } return; }
+			// pending; with no defines file on disk and no passed-in text, the default text is
+			// queued in initialText so OnLoad writes it.
+			if (InnerEditor == null) { needLoad = IsDefFileExists(); if (!needLoad) { if (string.IsNullOrEmpty(initialText)) initialText = DefaultText(); needLoad = true; } return; }
 
 			if (ProjectModel != null)
 			{
