@@ -729,6 +729,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             }
 
             this.needLoadProgram = false;
+            this.OpenProgram();
         }
 
         private void OnResize(object sender, EventArgs e)
