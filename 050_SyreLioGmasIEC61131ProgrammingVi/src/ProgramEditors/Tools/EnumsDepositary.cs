@@ -169,7 +169,11 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
 		{
 			CloseFindModeless();
 
-			if (IsEmptyEnumDictionary()) return;
+			if (IsEmptyEnumDictionary())
+			{
+				treeView.Nodes.Clear();
+				return;
+			}
 
 			// Order matters: capture the old tree's state under the old filter before the rebuild
 			// clears the nodes, then restore for the new filter.

@@ -163,6 +163,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             CloseFindModeless();
             if (IsEmptyFbDictionary())
             {
+                treeView.Nodes.Clear();
                 return;
             }
 
