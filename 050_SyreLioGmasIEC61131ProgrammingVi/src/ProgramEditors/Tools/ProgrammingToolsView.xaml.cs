@@ -26,6 +26,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
 
         #endregion
 
+        private ProgrammingToolsViewModel controlsCreatedFor;
+
         public ProgrammingToolsViewModel ViewModel
         {
             get { return DataContext as ProgrammingToolsViewModel; }
@@ -37,10 +39,11 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
         /// </summary>
         private void OnControlLoaded(object sender, RoutedEventArgs e)
         {
-            if (ViewModel == null)
+            if (ViewModel == null || ViewModel == controlsCreatedFor)
             {
                 return;
             }
+            controlsCreatedFor = ViewModel;
             ViewModel.CreateControls();
         }
     }
