@@ -131,11 +131,9 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView {
                     return;  
                 }
 
-                // A define that is not "Global" is looked up through msg.Program, the same value
-                // already tested above. This point is only reached when that value was null or
-                // whitespace, so what happens depends on how GetProgram treats such a name; when
-                // it returns null the message is dropped without any page opening.
-                ProgramModel programModel = ProgrammingModel.Projects.GetProgram(msg.Project, program);
+                // A define that is not "Global" is looked up as a program by the define name;
+                // when GetProgram returns null the message is dropped without any page opening.
+                ProgramModel programModel = ProgrammingModel.Projects.GetProgram(msg.Project, define);
                 if (programModel != null) {
                     var tabViewModel = FindProgramPage(programModel);
                     if (tabViewModel != null) {
