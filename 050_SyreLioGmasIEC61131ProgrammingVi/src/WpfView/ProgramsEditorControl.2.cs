@@ -95,6 +95,12 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 return;
             }
 
+            // A single replace needs the open editor. Without one, nothing is done.
+            if (graphic.EditorContext == null)
+            {
+                return;
+            }
+
             // Unlike Replace All, this path does not clear the cross-reference pane. Earlier
             // results stay listed above the new ones.
             SaveGraphic(graphic);

@@ -668,6 +668,12 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 return;
             }
 
+            // A single replace needs the open editor. Without one, nothing is done.
+            if (program.EditorContext == null)
+            {
+                return;
+            }
+
             // A single replace acts on the open editor at its current match, after saving the
             // program.
             SaveProgram(program);
