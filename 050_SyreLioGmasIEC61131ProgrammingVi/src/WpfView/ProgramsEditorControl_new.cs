@@ -662,7 +662,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                     else if (editor.InnerModel is GraphicModel)
                     {
                         GraphicModel graphic = editor.InnerModel as GraphicModel;
-                        if (!temporaryClosedTabPages.ContainsKey(graphic.NameWithoutExtension))
+                        if (!temporaryClosedTabPages.ContainsKey(graphic.Name))
                         {
                             temporaryClosedTabPages.Add(graphic.Name, tabPage.Value.GetType());
 
