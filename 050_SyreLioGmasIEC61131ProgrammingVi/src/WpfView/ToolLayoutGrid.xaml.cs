@@ -38,40 +38,40 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
   DependencyProperty.Register("FourthTool", typeof(FrameworkElement), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
 
       public static readonly DependencyProperty RightPanelWidthProperty =
-     DependencyProperty.Register("RightPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+     DependencyProperty.Register("RightPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty LeftPanelWidthProperty =
-    DependencyProperty.Register("LeftPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+    DependencyProperty.Register("LeftPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty RightTopPanelWidthProperty =
-     DependencyProperty.Register("RightTopPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+     DependencyProperty.Register("RightTopPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty LeftTopPanelWidthProperty =
-    DependencyProperty.Register("LeftTopPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+    DependencyProperty.Register("LeftTopPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty RightBottomPanelWidthProperty =
-   DependencyProperty.Register("RightBottomPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+   DependencyProperty.Register("RightBottomPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty LeftBottomPanelWidthProperty =
- DependencyProperty.Register("LeftBottomPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+ DependencyProperty.Register("LeftBottomPanelWidth", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty TopPanelHeightProperty =
-  DependencyProperty.Register("TopPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+  DependencyProperty.Register("TopPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty BottomPanelHeightProperty =
-DependencyProperty.Register("BottomPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+DependencyProperty.Register("BottomPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty TopLeftPanelHeightProperty =
-DependencyProperty.Register("TopLeftPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+DependencyProperty.Register("TopLeftPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty BottomLeftPanelHeightProperty =
-DependencyProperty.Register("BottomLeftPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+DependencyProperty.Register("BottomLeftPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty TopRightPanelHeightProperty =
-DependencyProperty.Register("TopRightPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+DependencyProperty.Register("TopRightPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       public static readonly DependencyProperty BottomRightPanelHeightProperty =
-DependencyProperty.Register("BottomRightPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(null), OnValidateTool);
+DependencyProperty.Register("BottomRightPanelHeight", typeof(GridLength), typeof(ToolLayoutGrid), new FrameworkPropertyMetadata(GridLength.Auto), OnValidateTool);
 
       /// <summary>
       /// Makes WPF look up the default style keyed by ToolLayoutGrid rather than one keyed by a
