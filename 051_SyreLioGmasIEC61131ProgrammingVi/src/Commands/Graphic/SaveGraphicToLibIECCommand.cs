@@ -54,8 +54,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Graphic
             programmingModel.FireSaveFile(graphic);
 
             var libraryPath = ShowGraphicLibPathDialog(programmingModel, graphic);
-            // An empty path means the dialog was cancelled or the name was rejected; nothing is
-            // copied then.
+            // An empty path means the dialog was cancelled or the name or library was rejected;
+            // nothing is copied then.
             if (string.IsNullOrEmpty(libraryPath))
             {
                 return;
@@ -193,9 +193,14 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Graphic
                 name += GraphicModel.Extension;
             }
 
-            // If the library path lookup fails it returns empty, and the result is then just the
-            // file name.
-            return Path.Combine(GetGraphicLibraryPath(comboBox.Text), name);
+            // If the library path lookup fails it returns empty, and empty is returned then.
+            var libraryPath = GetGraphicLibraryPath(comboBox.Text);
+            if (string.IsNullOrEmpty(libraryPath))
+            {
+                return string.Empty;
+            }
+
+            return Path.Combine(libraryPath, name);
         }
 
         /// <summary>
