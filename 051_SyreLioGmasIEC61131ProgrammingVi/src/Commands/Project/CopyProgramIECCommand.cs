@@ -176,6 +176,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return;
             }
 
+            string rawValue = value;
             value = GraphicModel.PrepareNameWithoutExtension(value);
             if (value.Length > ProjectModel.MaxPouNameLength)
             {
@@ -189,7 +190,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return;
             }
 
-            if (value.IndexOfAny(new[] { ' ', '\t', '-', '+', '*', '/', '\\', '\'', '\"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';' }) != -1)
+            if (rawValue.IndexOfAny(new[] { ' ', '\t', '-', '+', '*', '/', '\\', '\'', '\"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';' }) != -1)
             {
                 errorProvider.Error = String.Format(Properties.Resources.Program_name_have_invalid_symbol, value);
                 return;

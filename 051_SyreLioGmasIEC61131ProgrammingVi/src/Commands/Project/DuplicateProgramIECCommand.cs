@@ -125,8 +125,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return;
             }
 
-            // The extension is removed before checking. A dot left in the remaining name is
-            // rejected by the symbol rule below.
+            // The extension is removed before the length and letter checks. The symbol rule
+            // below checks the name as typed, so any dot is rejected.
+            string rawValue = value;
             value = GraphicModel.PrepareNameWithoutExtension(value);
             if (value.Length > ProjectModel.MaxPouNameLength)
             {
@@ -140,7 +141,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return;
             }
 
-            if (value.IndexOfAny(new[] { ' ', '\t', '-', '+', '*', '/', '\\', '\'', '\"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';' }) != -1)
+            if (rawValue.IndexOfAny(new[] { ' ', '\t', '-', '+', '*', '/', '\\', '\'', '\"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';' }) != -1)
             {
                 errorProvider.Error = String.Format(Properties.Resources.Program_name_have_invalid_symbol, value);
                 return;

@@ -213,8 +213,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 errorProvider.Error = Properties.Resources.ValidateName_Program_name_is_empty;
                 return;
             }
-            // Length, first character and symbols are checked on the prepared name, not the raw
+            // Length and first character are checked on the prepared name, symbols on the raw
             // input.
+            string rawValue = value;
             value = GraphicModel.PrepareNameWithoutExtension(value);
 
             if (value.Length > ProjectModel.MaxPouNameLength)
@@ -228,7 +229,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 errorProvider.Error = String.Format(Properties.Resources.Program_name_must_to_start_from_letter, value);
                 return;
             }
-            if (value.IndexOfAny(new[] { ' ', '\t', '-', '+', '*', '/', '\\', '\'', '"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';' }) != -1)
+            if (rawValue.IndexOfAny(new[] { ' ', '\t', '-', '+', '*', '/', '\\', '\'', '"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';' }) != -1)
             {
                 errorProvider.Error = String.Format(Properties.Resources.Program_name_have_invalid_symbol, value);
                 return;

@@ -168,8 +168,9 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return;
             }
 
-            // Length, character and duplicate checks apply to the prepared name, not to the raw
-            // text; the blank check above guarantees value[0] has text to read from.
+            // Length, first letter and duplicate checks apply to the prepared name, the symbol
+            // check to the raw text; the blank check above guarantees value[0] has text to read from.
+            string rawValue = value;
             value = GraphicModel.PrepareNameWithoutExtension(value);
 
             if (value.Length > ProjectModel.MaxPouNameLength)
@@ -186,7 +187,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 
             // Spaces, tabs, operators, brackets, quotes and punctuation, including '.', are
             // rejected anywhere in the name.
-            if (value.IndexOfAny(new [] {' ', '\t', '-', '+', '*', '/', '\\', '\'', '"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';'}) > -1)
+            if (rawValue.IndexOfAny(new [] {' ', '\t', '-', '+', '*', '/', '\\', '\'', '"', '&', '~', '^', '<', '>', '[', ']', '(', ')', '!', '?', '.', ',', ':', ';'}) > -1)
             {
                 errorProvider.Error = String.Format(Resources.Program_name_have_invalid_symbol, value);
                 return;
