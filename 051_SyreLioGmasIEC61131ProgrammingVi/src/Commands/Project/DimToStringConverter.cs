@@ -26,17 +26,17 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Empty, blank or unparsable text becomes 0, so clearing the cell resets the
-            // dimension; the boxed value is int here but uint when parsing succeeds.
+            // dimension; the boxed value is always uint.
             var str = value as string;
             if (string.IsNullOrWhiteSpace(str))
-                return 0;
+                return 0u;
             str = str.Trim();
             if (string.IsNullOrWhiteSpace(str))
-                return 0;
+                return 0u;
 
             uint tmp;
             if (!UInt32.TryParse(str, out tmp))
-                return 0;
+                return 0u;
             return tmp;
         }
         #endregion
