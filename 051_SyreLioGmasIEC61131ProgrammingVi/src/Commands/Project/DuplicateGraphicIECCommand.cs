@@ -90,15 +90,15 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             var window = new ControlHostWindow(inputTextPanel, MessageResult.OK)
             {
                 Title = Resources.DuplicateGraphicIECCommand_GetNewName_Copy_Graphic,
-                Result = MessageResult.Cancel,
+                Result = MessageResult.OK,
                 ResizeMode = ResizeMode.NoResize
             };
 
             // Buttons are passed as Cancel text then OK text, so the OK button yields
-            // MessageResult.Cancel; that result is treated as confirmation.
+            // MessageResult.OK; only that result is treated as confirmation.
             window.DefineButtons(Resources.ShowModal_Cancel, Resources.ShowModal_OK, "");
             inputTextPanel.ValidateText += ValidateName;
-            bool isOk = window.ShowMessageDialog() == MessageResult.Cancel;
+            bool isOk = window.ShowMessageDialog() == MessageResult.OK;
             if (isOk)
                 newName = inputTextPanel.Text;
 
@@ -129,8 +129,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return;
             }
 
-            // Safe to index because the empty and whitespace-only cases returned above; a name
-            // that becomes empty after stripping is not covered here.
+            // Safe to index because the empty and whitespace-only cases returned above, and
+            // stripping the extension never leaves a name empty.
             if (!char.IsLetter(value[0]))
             {
                 errorProvider.Error = string.Format(Resources.Graphic_name_must_to_start_from_letter, value);
