@@ -83,8 +83,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
         }
 
         /// <summary>
-        /// Moves the project folder to the new name and relinks targets; on any failure after
-        /// removal the first project becomes active instead.
+        /// Moves the project folder to the new name and relinks targets; a failed move reopens the
+        /// project from its old folder, and a failed reopen makes the first project active instead.
         /// </summary>
         private void RenameProject(ProjectModel oldProject, ProjectProperties projectProperties, ProgrammingModel programmingModel )
         {
@@ -118,9 +118,18 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             }
             catch (Exception exception)
             {
-                // If the move fails the project has already been removed and unlinked and is not
-                // added back.
+                // If the move fails the project is added back from its old folder, relinked and its
+                // editors restored.
                 MessageModelHelper.ShowErrorMessage(Resources.RenameProject_Can_t_move_Project + oldName + " :\n" + exception.Message, "EAS II");
+
+                if (programmingModel.AddProjectFromDir(oldFolder, "") != null)
+                {
+                    programmingModel.LinkProjectToTargets(linkedTargetsIds, oldFolder);
+                    programmingModel.SaveLinksToTargets();
+                    programmingModel.ActiveProjectName = oldName;
+                    programmingModel.FireBuildTree();
+                    programmingModel.FireRestoreTemporaryClosedProjectEditors(programmingModel.ActiveProject);
+                }
 
                 IsOk = false;
                 return;
