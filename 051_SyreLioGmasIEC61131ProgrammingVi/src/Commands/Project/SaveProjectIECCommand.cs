@@ -81,8 +81,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                 return false;
             }
 
-            // The connection check is made on the active project, not on the resolved project.
-            return tool.ActiveProject.IsProjectNotConnected;
+            // The connection check is made on the resolved project.
+            return prj.IsProjectNotConnected;
         }
         #endregion
     }
