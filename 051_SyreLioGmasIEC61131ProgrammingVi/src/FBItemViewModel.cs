@@ -386,7 +386,10 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel
                 if (NeedUpdateParams())
                 {
                     SubscribeToNotification();
-                    StartRuntimeTimer();
+                    if (!IsRuntimeTimerStarted())
+                    {
+                        StartRuntimeTimer();
+                    }
                 }
             }
             else
