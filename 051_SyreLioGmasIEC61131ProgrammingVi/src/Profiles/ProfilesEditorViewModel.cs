@@ -144,6 +144,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Profiles
             // DispatcherTimer ticks on the dispatcher thread that created it, so ReadRuntimeValues
             // can set bound properties directly. An interval of 100 ms gives about ten reads per
             // second.
+            this.StopRuntimeTimer();
             this.runtimeTimer = new DispatcherTimer
             {
                 Interval = new TimeSpan(0, 0, 0, 0, RuntimeTimeout)
