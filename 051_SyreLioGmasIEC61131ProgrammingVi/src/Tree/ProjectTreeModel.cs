@@ -433,6 +433,11 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
                 return;
             }
             var folderNode = PrepareFolder(reader, rootNode);
+            reader.MoveToElement();
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
             ReadFolderContent(reader, folderNode);
         }
 
