@@ -122,8 +122,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
         public IGMASCommunication Communication
         {
-            // This cast only succeeds if the Content object also implements IGMASCommunication.
-            get { return (IGMASCommunication)Content; }
+            // Returns the target's communication, or null when there is no target.
+            get { return Target != null ? Target.Communication as IGMASCommunication : null; }
         }
 
         public bool Connected
