@@ -18,10 +18,9 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 			uint[] tab_u32_id = new uint[dwNb];
 			int i = 0;
 
-			// The id array is sized by the count for dwMask, but this call always passes 4095u;
-			// when dwMask selects fewer blocks than 4095u does, the native side may write past the
-			// array, so keep the mask and the count in step.
-			DBReg.GetBlocks(4095u, tab_u32_id);
+			// The id array is sized by the count for dwMask, and the same mask is passed here,
+			// so the mask and the count stay in step.
+			DBReg.GetBlocks(dwMask, tab_u32_id);
 
 			// The count is cast to int for the loop; a count above int.MaxValue would make the
 			// loop skip every entry.
