@@ -599,7 +599,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 			{
 				DBVar v = new DBVar() ;
 				lstVar.Add(v) ;
-				GetVarDesc(arrVars[dwFirst], ref v) ;
+				GetVarDesc(arrVars[i], ref v) ;
 			}
 			return lstVar.Count ;
 		}
