@@ -59,8 +59,9 @@ namespace SyreLio.GmasScriptManager.Command
                     if (selectedCommand is LabelCommand && !model.ScriptModel.SelectedCommands.Contains((selectedCommand as LabelCommand).RelatedCommand))
                     {
                         MainModel.Instance.StatusModel.Error(Resources.DuplicateCommandError);
-                        // This return skips resetting UndoRedoMode, so it stays true after the
-                        // error.
+                        // UndoRedoMode is reset before this return, so it does not stay true after
+                        // the error.
+                        model.UndoRedoMode = false;
                         return;
                     }
                 }

@@ -84,6 +84,19 @@ namespace SyreLio.Tests.ScriptManager
                 Property(lines[6], "ConditionParameterValue").SetValue(start + 300.0);
                 Property(lines[7], "Position").SetValue(start + 600.0);
 
+                // Duplicating the loop's end line without its loop is refused; an edit after that can
+                // still be undone, by either duplicate of the menu.
+                foreach (var duplicate in new[] { typeof(DuplicateScriptCommandCommand), typeof(DuplicateAfterScriptCommandCommand) })
+                {
+                    tool.ScriptModel.SelectedCommands = new[] { lines[5] };
+                    CommandRepository.Instance.GetCommand(duplicate).Execute(tool);
+                    Assert.Equal(9, lines.Count);
+                    Property(lines[7], "Position").SetValue(start);
+                    tool.ScriptModel.UndoRedoManager.Undo(tool);
+                    Assert.Equal(start + 600.0, Property(lines[7], "Position").GetValue());
+                }
+                tool.ScriptModel.SelectedCommands = new object[0];
+
                 int moves = 0, resets = 0;
                 tool.ScriptModel.CurrentCommandChangedEvent += delegate { if (tool.ScriptModel.CurrentCommand?.ID == "MoveAbsoluteCommand") moves++; };
                 tool.RuntimeModel.ResetCompletedEvent += delegate { Interlocked.Increment(ref resets); };
@@ -100,6 +113,7 @@ namespace SyreLio.Tests.ScriptManager
                 ribbon.RunScriptCommand.Execute(null);
                 Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop && resets > 0, TimeSpan.FromSeconds(20)));
                 Assert.Equal(start + 300.0, Position(comm, drive));
+
             }
             finally
             {
