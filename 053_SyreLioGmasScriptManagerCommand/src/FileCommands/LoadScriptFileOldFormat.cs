@@ -1110,9 +1110,9 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
 
                 if (propItemPN != null)
                 {
-                    // ParameterNumber is written with fixed value and name arguments. The
-                    // GetParameter number and name stored in the step are not used for it.
-                    _loadPropItemsUtils.SetPropItem(propItemPN, "75", "FB_DEPTH", null, null, w.Name, "");
+                    // ParameterNumber is written with the number and name stored in the step's
+                    // first GetParameter.
+                    _loadPropItemsUtils.SetPropItem(propItemPN, w.GetParameter.ToList()[0].ParameterNumber.ToString(), w.GetParameter.ToList()[0].ParameterName.ToString(), null, null, w.Name, "");
                 }
 
                 // The command is passed to the factory a second time, built from the already
