@@ -25,7 +25,7 @@ namespace SyreLio.GmasScriptManager.Command.FileCommands
         public void Execute(object parameter)
         {
             GmasScriptManagerToolModel gmasScriptManagerToolModel = parameter as GmasScriptManagerToolModel;
-            if (gmasScriptManagerToolModel != null && !String.IsNullOrEmpty(gmasScriptManagerToolModel.ScriptFilePath))
+            if (gmasScriptManagerToolModel != null)
             {
                 string ScriptFullFileName;
 
