@@ -154,7 +154,7 @@ namespace SyreLio.GmasScriptManager.Command
 
         private void RunCommand()
         {
-            int index = -1;
+            int index = _runtimeModel.CurrentCommandIndex;
             ScriptCommand scriptCommand = _runtimeModel.ScriptModel.CurrentCommand;
             try
             {
