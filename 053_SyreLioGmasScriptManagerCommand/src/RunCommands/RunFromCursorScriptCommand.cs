@@ -48,8 +48,8 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 else
                 {
                     // The start point is the editor's current line, found by its position in the
-                    // runtime's script list.
-                    runtimeModel.CurrentCommandIndex = runtimeModel.ScriptModel.CommandList.IndexOf(runtimeModel.ScriptModel.CurrentCommand);
+                    // editor's script list.
+                    runtimeModel.CurrentCommandIndex = toolModel.ScriptModel.CommandList.IndexOf(toolModel.ScriptModel.CurrentCommand);
                 }
 
                 toolModel.RuntimeModel.ScriptModel = toolModel.ScriptModel;
