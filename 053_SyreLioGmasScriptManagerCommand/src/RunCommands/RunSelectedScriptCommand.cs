@@ -42,11 +42,16 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 var scriptModel = toolModel.ScriptModel;
 
                 List<int> selectedCommandsIndices = new List<int>();
-                // At least one line must be selected. With an empty selection, the read of the
-                // first index below throws.
+                // At least one line must be selected. With an empty selection, the command
+                // does not start the runtime.
                 foreach (ScriptCommand cmd in scriptModel.SelectedCommands)
                 {
                     selectedCommandsIndices.Add(scriptModel.CommandList.IndexOf(cmd));
+                }
+
+                if (selectedCommandsIndices.Count == 0)
+                {
+                    return;
                 }
 
                 // Since the selected commands might be orginisdet in a random way (as selected by the user)
