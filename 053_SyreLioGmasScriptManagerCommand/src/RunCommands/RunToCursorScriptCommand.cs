@@ -58,13 +58,13 @@ namespace SyreLio.GmasScriptManager.Command.RunCommands
                 bool single = toolModel.ScriptModel.SelectedCommands != null && 
                               toolModel.ScriptModel.SelectedCommands.Count == 1;
 
-                // This checks the runtime's current index, not the selected line. At index 0 the
-                // command does nothing.
-                bool notFirst = runtimeModel.CurrentCommandIndex > 0;
+                // The selected line is where the run stops; it must not be the first line.
+                var selected = single ? toolModel.ScriptModel.SelectedCommands[0] as SyreLio.GmasScriptManager.Model.Commands.ScriptCommand : null;
+                bool notFirst = toolModel.ScriptModel.CommandList.IndexOf(selected) > 0;
                 if (canExecute && single && notFirst && isStopped)
                 {
                     // The pause point is set before the run starts, so the runtime can stop on it.
-                    runtimeModel.CommandToPauseOn = toolModel.ScriptModel.CurrentCommand;
+                    runtimeModel.CommandToPauseOn = selected;
                     if (runtimeModel.RunningState ==SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Stop ||
                         runtimeModel.RunningState == SyreLio.GmasScriptManager.Model.GmasScriptRunningState.Error ||
                         toolModel.ScriptModel.CurrentCommand == null)

@@ -84,6 +84,15 @@ namespace SyreLio.Tests.ScriptManager
                 lines[1].PropertyList.Single(p => p.Name == "Position").SetValue(start + 250.0);
                 lines[2].PropertyList.Single(p => p.Name == "Position").SetValue(start + 500.0);
 
+                // Run to cursor on the selected first move runs the power on and pauses there.
+                tool.ScriptModel.SelectedCommands = new[] { lines[1] };
+                ribbon.RunToCursorScriptCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Pause, TimeSpan.FromSeconds(20)));
+                Assert.Same(lines[1], tool.ScriptModel.CurrentCommand);
+                Assert.Equal(start, Position(comm, drive));
+                tool.ScriptModel.SelectedCommands = new object[0];
+                Thread.Sleep(200); // the thread's pass that parks it on the pause
+
                 // The running thread parks on its next pass after the stop, resetting the script;
                 // a button pressed before that would be parked with it.
                 int resets = 0;
