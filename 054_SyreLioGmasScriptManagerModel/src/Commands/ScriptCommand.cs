@@ -427,6 +427,10 @@ namespace SyreLio.GmasScriptManager.Model.Commands
             clone._propItemModelValueChangedEvent = null;
             clone._arrayListPropItemChanged = null;
             clone._scriptArrayPropItemChangedHandler = null;
+            clone._changedHandler = null;
+            clone._commentChange = null;
+            clone._ValidChangedHandler = null;
+            clone._IsCommentedChangedHandler = null;
             // Assigning through the setter hooks the clone's handlers onto the new items. Its
             // unregister step runs on the list still shared with the original, but it removes only
             // delegates bound to the clone, so the original's hooks remain.
