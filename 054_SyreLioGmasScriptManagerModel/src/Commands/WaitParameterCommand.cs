@@ -61,9 +61,9 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                    return (varParameterValue <= varWaitedValue);
 
                case "and":
-                   // "and" truncates both values to a byte, so only the low eight bits are tested:
-                   // 0x105 and 0x04 give 0x05 & 0x04, which is nonzero and true.
-                   return ((((byte)varParameterValue) & ((byte)varWaitedValue)) != 0);
+                   // "and" truncates both values to whole numbers and tests the bits they share:
+                   // 0x105 and 0x04 give 0x105 & 0x04, which is nonzero and true.
+                   return ((((long)varParameterValue) & ((long)varWaitedValue)) != 0);
                
                default:
                    // An unknown operator counts as satisfied, so the wait ends straight away.

@@ -114,6 +114,18 @@ namespace SyreLio.Tests.ScriptManager
                 Assert.True(SpinWait.SpinUntil(() => tool.RuntimeModel.RunningState == GmasScriptRunningState.Stop && resets > 0, TimeSpan.FromSeconds(20)));
                 Assert.Equal(start + 300.0, Position(comm, drive));
 
+                // A wait on a bit above the low byte: the axis at 0x100, and'ed with 0x100.
+                put("MoveAbsoluteCommand", null);
+                put("WaitParameterCommand", null);
+                Property(lines[9], "Position").SetValue(256.0);
+                Pick(Property(lines[10], "ParameterNumber"), "ACTUAL_POSITION");
+                Pick(Property(lines[10], "Operation"), "and");
+                Property(lines[10], "WaitedValue").SetValue(256.0);
+                Property(lines[10], "Timeout").SetValue(1000);
+                resets = 0;
+                ribbon.RunScriptCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => GmasScriptRuntimeModel.IsStoppedState(tool.RuntimeModel.RunningState) && resets > 0, TimeSpan.FromSeconds(20)));
+                Assert.Equal(GmasScriptRunningState.Stop, tool.RuntimeModel.RunningState);
             }
             finally
             {
