@@ -199,14 +199,14 @@ namespace SyreLio.GmasScriptManager.Model
                     log.Error(String.Format("Exception in GmasScriptRelationsModel.SaveModel({0})",
                         filePath),
                         ex);
+                    return false;
                 }
                 finally
                 {
                     writer.Close();
                 }
             }
-            // Returns true even when Serialize threw and was only logged, so true does not prove
-            // the file holds valid content.
+            // Reached only when Serialize completed without throwing; a failure returns false above.
             return true;
         }
 
