@@ -14,8 +14,8 @@ namespace SyreLio.GmasScriptManager.Model.PropertyHandlers
             refresh = false;
 
             IPropItem isFromLoadScriptPropertyNumAxes = propertyList.FirstOrDefault(x => x.Name == "IsFromLoadScriptProperty");
-            // While the flag is true, this handler leaves the axis groups alone; the flag is set
-            // at the end of every other run.
+            // While the flag is true, this handler leaves the axis groups alone; every other run
+            // leaves the flag false.
             var isFromLoadScript = isFromLoadScriptPropertyNumAxes != null && (bool)isFromLoadScriptPropertyNumAxes.GetValue();
             if (isFromLoadScript)
             {
@@ -74,7 +74,7 @@ namespace SyreLio.GmasScriptManager.Model.PropertyHandlers
 
             if (isFromLoadScriptPropertyNumAxes != null && !(bool)isFromLoadScriptPropertyNumAxes.GetValue())
             {
-                isFromLoadScriptPropertyNumAxes.SetValue(true);
+                isFromLoadScriptPropertyNumAxes.SetValue(false);
             }
         }
 
