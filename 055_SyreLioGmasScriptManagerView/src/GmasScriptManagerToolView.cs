@@ -118,9 +118,8 @@ namespace SyreLio.GmasScriptManager.View
         /// </summary>
         private void OnConnectActionEnded(ConnectActionEndedEventData data)
         {
-            // This reads ToolModel without a null check, so it assumes a model has been assigned
-            // before any connect completes.
-            if ((ToolModel.Visible) &&
+            // A connect that completes while no model is assigned is ignored.
+            if ((ToolModel != null) && (ToolModel.Visible) &&
                 (data.Target != null) && (data.Target == ToolModel.SelectedTarget))
             {
                 FillAxisTargets();
