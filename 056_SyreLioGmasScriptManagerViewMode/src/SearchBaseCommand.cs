@@ -179,7 +179,7 @@ namespace SyreLio.GmasScriptManager.ViewModel
             {
                 // find the parent and get the siblings
                 var parent = GetParentNode(selectedItem, rootItem);
-                if (parent.Children != null)
+                if (IsHeader(parent))
                 {
                     var sibling = GetNextRow(parent.Children, parent, selectedItem);
                     if (sibling != null)
