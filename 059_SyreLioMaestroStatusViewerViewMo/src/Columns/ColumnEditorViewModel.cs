@@ -636,6 +636,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Columns
                     MaestroStatusViewerErrors.IdLoadConfigurationFile, fileName);
                 return;
             }
+            var previousColumns = CurrentColumns.ToList();
             try
             {
                 var newSettings = MaestroStatusViewerSettings.Deserialize(fileName);
@@ -665,9 +666,12 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Columns
             {
                 MaestroStatusViewerErrors.ShowErrorMessage(
                     MaestroStatusViewerErrors.IdLoadConfigurationFile, $"{fileName} - {e.Message}");
-                // The error is shown and then the exception propagates to the command caller.
-                // CurrentColumns may already be cleared or partly filled at that point.
-                throw;
+                // The error is shown and the previous columns are put back.
+                CurrentColumns.Clear();
+                foreach (var column in previousColumns)
+                {
+                    CurrentColumns.Add(column);
+                }
             }
         }
 
