@@ -747,7 +747,6 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Columns
             </VisualStateGroup>
         </VisualStateManager.VisualStateGroups>
 
-        <ContentPresenter Margin=""2"" HorizontalAlignment=""Center"" VerticalAlignment=""Center"" RecognizesAccessKey=""True""/>
         <Border  x:Name=""Border""  CornerRadius=""0"" BorderThickness=""1"">
             <Border.Background>
                 <LinearGradientBrush EndPoint=""0.5,1"" StartPoint=""0.5,0"">
