@@ -1085,7 +1085,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
         /// </summary>
         void OnSetDisplayedDevices()
         {
-            if (Maestro.Connected)
+            if (IsConnected)
                 StopTask(false);
             //
             if (!SetDisplayedDevicesCommandEnabled)
@@ -1098,7 +1098,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
             //
             Settings = GetCurrentSettings();
             //
-            if (Maestro.Connected)
+            if (IsConnected)
                 StartTask(Maestro);
         }
 
@@ -1129,7 +1129,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
         /// </summary>
         void OnResetOrder()
         {
-            if (Maestro.Connected)
+            if (IsConnected)
                 StopTask(false);
             //
             StartingDeviceNumber = 1;
@@ -1139,7 +1139,7 @@ namespace SyreLio.MaestroStatusViewer.ViewModel
             //
             Settings = GetCurrentSettings();
             //
-            if (Maestro.Connected)
+            if (IsConnected)
                 StartTask(Maestro);
         }
 
