@@ -60,7 +60,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                     {
                         String path = filePathModel.FullPath;
                         String extension = Path.GetExtension(filePathModel.FileName);
-                        if (!string.IsNullOrEmpty(extension) && !File.Exists(filePathModel.FileName))
+                        if (!string.IsNullOrEmpty(extension) && File.Exists(path))
                         {
                             log.Info(string.Format("Save File {0}", path));
                             MoveAndSettleSaveUtils utils = new MoveAndSettleSaveUtils();
