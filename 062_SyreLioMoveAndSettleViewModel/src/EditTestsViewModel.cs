@@ -89,7 +89,15 @@ namespace SyreLio.MoveAndSettle.ViewModel
             {
                 if (_selectedTestsRows != value)
                 {
+                    if (_selectedTestsRows != null)
+                    {
+                        _selectedTestsRows.CollectionChanged -= SelectedTestsRows_CollectionChanged;
+                    }
                     _selectedTestsRows = value;
+                    if (_selectedTestsRows != null)
+                    {
+                        _selectedTestsRows.CollectionChanged += SelectedTestsRows_CollectionChanged;
+                    }
                     OnPropertyChanged("SelectedTestsRows");
                     SetSelectedTestProperties();
                 }
@@ -241,6 +249,7 @@ namespace SyreLio.MoveAndSettle.ViewModel
             {
                 this.TestModelsList.Remove(testModel);
             }
+            this.SelectedTestsRows.Clear();
             if (this.TestModelsList.Count > 0)
             {
                 // After the removal, the first remaining test is added to the selection.
@@ -258,6 +267,7 @@ namespace SyreLio.MoveAndSettle.ViewModel
             // The undo step gets a copy of the list, so clearing the live list does not empty it.
             this.UndoManager.AddUndoCommand(new DeleteRowsUndoableAction(this.TestModelsList.ToList()));
             this.TestModelsList.Clear();
+            this.SelectedTestsRows.Clear();
         }
         #endregion
 
