@@ -46,12 +46,13 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess
 		protected override bool OnResumeRunning()
 		{
 			MoveAndSettleExperimentRuntimeModel runtimeModel = RuntimeModel as MoveAndSettleExperimentRuntimeModel;
-			if (base.OnResumeRunning() && !OpenRawDataFile(runtimeModel))
+			bool baseResumed = base.OnResumeRunning();
+			if (baseResumed && !OpenRawDataFile(runtimeModel))
 			{
 				runtimeModel.ExperimentModel.ExperimentProcess.ExperimentState = ExperimentState.Failed;
 				return false;
 			}
-			return true;
+			return baseResumed;
 		}
 
 		protected override void OnStopRunning()
