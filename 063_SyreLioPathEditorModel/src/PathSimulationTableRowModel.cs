@@ -605,11 +605,11 @@ namespace SyreLio.PathEditor.Model
                     if (MotionCommand != null)
                     {
                         // Acceleration and velocity write back to Acceleration and Velocity first,
-                        // then to TorqueAcceleration or TorqueVelocity.
+                        // then to AccelerationTorque or VelocityTorque.
                         var accValue = MotionCommand.PropertyList["Acceleration"] as IPropItem;
                         if (accValue == null)
                         {
-                            accValue = MotionCommand.PropertyList["TorqueAcceleration"] as IPropItem;
+                            accValue = MotionCommand.PropertyList["AccelerationTorque"] as IPropItem;
                         }
 
                         if (accValue != null)
@@ -642,7 +642,7 @@ namespace SyreLio.PathEditor.Model
                         var velValue = MotionCommand.PropertyList["Velocity"] as IPropItem;
                         if (velValue == null)
                         {
-                            velValue = MotionCommand.PropertyList["TorqueVelocity"] as IPropItem;
+                            velValue = MotionCommand.PropertyList["VelocityTorque"] as IPropItem;
                         }
 
                         if (velValue != null)
@@ -678,8 +678,10 @@ namespace SyreLio.PathEditor.Model
         {
             bool localIgnoreChange = IgnoreChanges;
             IgnoreChanges = true;
-            // Throws NullReferenceException when nobody has subscribed to TargetBecameInValid.
-            TargetTurnedInValid(this, EventArgs.Empty);
+            // Raised only when someone has subscribed to TargetBecameInValid.
+            var localTargetTurnedInValid = TargetTurnedInValid;
+            if (localTargetTurnedInValid != null)
+                localTargetTurnedInValid(this, EventArgs.Empty);
             IgnoreChanges = localIgnoreChange;
             // Set after the flag is restored, otherwise the Target setter would ignore it.
             Target = invalidTarget;

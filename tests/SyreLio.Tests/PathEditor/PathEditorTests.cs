@@ -139,6 +139,16 @@ namespace SyreLio.Tests.PathEditor
                 Assert.Equal(-150, runtime.LevelStartPositions[axes[1]]);
                 var tabs = tool.SelectedMaestroTab.AxesRecorderTabs;
                 Assert.Equal(-150, tabs.Single(t => t.Axis.Name == axes[1]).ChartData.Position.SignalData.DataCollection.GetYList().Last());
+
+                // A third axis joins the group: when the controller is chosen again, the row keeps
+                // the group's name but is marked invalid, its axes no longer matching.
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                string third = workspace.OfType<GMASNetworkTargetModel>().Select(axis => axis.Name).Except(axes).Single();
+                ((IActionBaseExt<Tuple<string, string, string>>)ActionsRepository.Instance.GetIAction(typeof(CreateGroupChildTargetAction))).Execute(Tuple.Create(controller.Name, group.Name, third));
+                tool.SelectedTarget = null;
+                tool.SelectedTarget = controller;
+                Assert.True(row.IsInValidTarget);
+                Assert.Equal(group.Name, ((InvalidTarget)row.Target).SourceName);
             }
             finally
             {
