@@ -60,13 +60,13 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                 // nothing was loaded.
                 viewModel.PathSimulationViewModel.OnLoadFromFile = true;
 
-                // Only the exact lowercase extensions ".xlsx" and ".psx" are loaded; any other
+                // Only the extensions ".xlsx" and ".psx", in any case, are loaded; any other
                 // extension leaves the model null and adds no table.
-                if (Path.GetExtension(this.FilePath) == ".xlsx")
+                if (string.Equals(Path.GetExtension(this.FilePath), ".xlsx", System.StringComparison.OrdinalIgnoreCase))
                 {
                     mainTableModel = new PathSimulationModel().Load(this.FilePath, viewModel.SelectedTarget, viewModel.PathSimulationViewModel, out isExceptionThrown);
                 }
-                else if (Path.GetExtension(this.FilePath) == ".psx")
+                else if (string.Equals(Path.GetExtension(this.FilePath), ".psx", System.StringComparison.OrdinalIgnoreCase))
                 {
                     mainTableModel = new SavePathSimulationUtils().LoadPathSimulationFile(this.FilePath, viewModel.SelectedTarget, viewModel.PathSimulationViewModel, out isExceptionThrown);
                 }

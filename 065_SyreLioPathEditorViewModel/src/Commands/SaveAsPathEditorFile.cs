@@ -55,9 +55,9 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                         // The folder is remembered as soon as a name is picked, even if the save
                         // then fails.
                         viewModel.SettingsModel.LoadSavePath = Path.GetDirectoryName(saveFileDialog.FileName);
-                        // Only the exact ".xlsx" extension saves as a spreadsheet; every other
+                        // The ".xlsx" extension, in any case, saves as a spreadsheet; every other
                         // name is written in the native format.
-                        if (Path.GetExtension(fileName) == ".xlsx")
+                        if (string.Equals(Path.GetExtension(fileName), ".xlsx", System.StringComparison.OrdinalIgnoreCase))
                         {
                             string outputResult;
                             new SavePathSimulationUtils().SaveXlsx(fileName, viewModel, out outputResult);

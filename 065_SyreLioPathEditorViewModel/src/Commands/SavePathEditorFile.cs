@@ -82,9 +82,9 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                     }
 
                     bool isGoodSave = false;
-                    // The comparison is case-sensitive, so a path ending in ".XLSX" goes to the
-                    // tool's own file format.
-                    if(Path.GetExtension(filepath) == ".xlsx")
+                    // The comparison ignores case, so a path ending in ".XLSX" is also saved as a
+                    // spreadsheet.
+                    if(string.Equals(Path.GetExtension(filepath), ".xlsx", StringComparison.OrdinalIgnoreCase))
                     {
                         string errMessage;
                         new SavePathSimulationUtils().SaveXlsx(filepath, pathEditor, out errMessage);

@@ -49,9 +49,8 @@ namespace SyreLio.PathEditor.ViewModel.Commands
             }
 
             bool isSave;
-            // This extension test is case-sensitive, while the .psx check in
-            // SavePathSimulationFile ignores case.
-            if (Path.GetExtension(filePath) == ".xlsx")
+            // This extension test ignores case, as the .psx check in SavePathSimulationFile does.
+            if (string.Equals(Path.GetExtension(filePath), ".xlsx", StringComparison.OrdinalIgnoreCase))
             {
                 string error;
                 SaveXlsx(filePath, toolModel, out error);
@@ -276,7 +275,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
 
         public void SaveXlsx(string fileName, PathEditorToolViewModel toolModel, out string error)
         {
-            if (toolModel != null && toolModel.Model != null && System.IO.Path.GetExtension(fileName) == ".xlsx")
+            if (toolModel != null && toolModel.Model != null && string.Equals(System.IO.Path.GetExtension(fileName), ".xlsx", StringComparison.OrdinalIgnoreCase))
             {
                 // The spreadsheet is written by PathSimulationModel from the tool's whole model,
                 // not from the table passed to SavePathSimulationTable.
