@@ -175,10 +175,10 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                 var mtabs = mainViewModel.ModelForTargets.Select(y => y.Value.TablesList.Sum(x => x.AllPointsCount)).Sum() - mainViewModel.SelectedMaestroTab.AllPointsCount;
 
                 simulationVm.RuntimeModel.AllTablesPointsCnt = mtabs;
-                // The run stops here only when the count equals exactly 7,500,000. In that case
+                // The run stops here when the count reaches 7,500,000 or more. In that case
                 // IsRunning is set back to No before the error is shown, so the command can be
                 // executed again.
-                if (simulationVm.RuntimeModel.AllTablesPointsCnt == 7500 * 1000)
+                if (simulationVm.RuntimeModel.AllTablesPointsCnt >= 7500 * 1000)
                 {
                     simulationVm.RuntimeModel.IsRunning = IsRunningState.NotRunning;
 
