@@ -748,14 +748,20 @@ namespace SyreLio.PathEditor.ViewModel.Commands
             string commandName = "";
             bool err = false;
             DeviceErrorMessage deviceErrorMessage;
-            // Error codes that the personality cannot convert are neither shown nor logged here,
-            // but their callers still end the run.
+            // Error codes that the personality cannot convert are shown as a general failure,
+            // and their callers still end the run.
             bool converted = DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(errorID, runtimeModel.SelectedGmasTarget.Version, out deviceErrorMessage);
 
             err = converted;
             if (err)
             {
                 HandleError(deviceErrorMessage, commandName);
+            }
+            else
+            {
+                log.Error("Simulation Failure, unconverted error: " + errorID);
+                ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.InvalidInputValues, true, "GeneralFailureRun");
+                IsRunSucceed = false;
             }
         }
 
