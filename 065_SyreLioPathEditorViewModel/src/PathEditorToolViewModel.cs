@@ -714,12 +714,13 @@ namespace SyreLio.PathEditor.ViewModel
                     PT_TableEditingModel pathTableEditingModel = SelectedMaestroTab as PT_TableEditingModel;
                     if (pathTableEditingModel != null)
                     {
-                        // With constant time spacing, row Index i is expected at (i-1)*TimeGap.
+                        // With constant time spacing in absolute mode, row Index i is expected at
+                        // (i-1)*TimeGap; in relative mode every row is expected to hold TimeGap.
                         // For example, gap 0.5 puts row 3 at 1.0. A user edit that breaks this
                         // switches the spline to VariableTime. TimeGapChangingTime stops the bulk
                         // rewrite in PT_TableModel_TimeGapChanged from triggering the switch.
                         if (!pathTableEditingModel.TimeGapChangingTime && pathTableEditingModel.SplineType == PT_SplineTypeEnum.FixedTime
-                            && row.Time != (row.Index - 1) * pathTableEditingModel.TimeGap)
+                            && row.Time != (pathTableEditingModel.AbsoluteTime ? (row.Index - 1) * pathTableEditingModel.TimeGap : pathTableEditingModel.TimeGap))
                             pathTableEditingModel.SplineType = PT_SplineTypeEnum.VariableTime;
                     }
                     CheckTimePosConsistent(row);
@@ -1800,6 +1801,7 @@ namespace SyreLio.PathEditor.ViewModel
             List<TableRowModel> rows = SelectedMaestroTab.TableRows.ToList<TableRowModel>();
             SelectedMaestroTab.UndoManager.AddUndoCommand(new DeleteRowsUndoableAction(rows));
             SelectedMaestroTab.TableRows.Clear();
+            SelectedRows.Clear();
         }
 
         public RelayCommand DeleteRowsCommand
@@ -1841,6 +1843,7 @@ namespace SyreLio.PathEditor.ViewModel
             // is selected. For example, deleting row 3 of 5 selects the former row 4. If the
             // deletion reached the end, the search walks back to the new last row. An emptied
             // table selects nothing.
+            SelectedRows.Clear();
             index--;
             bool found = false;
             while (!found && index > -1)

@@ -170,6 +170,16 @@ namespace SyreLio.Tests.PathEditor
                 GMASNetworkTargetModel drive;
                 ICommandWithToolModel run;
                 var tool = ToolOnTheController(folder, out drive, out run);
+                // Deleting the selected row selects the row after it only, as the view's selection
+                // then shows; deleting all rows leaves nothing selected and the sheet empty.
+                for (int i = 0; i < 3; i++)
+                    tool.AddRowCommand.Execute(null);
+                var rows = tool.SelectedMaestroTab.TableRows.ToList();
+                tool.SelectedRows.Add(rows[1]);
+                tool.DeleteRowsCommand.Execute(null);
+                Assert.Same(rows[2], Assert.Single(tool.SelectedRows));
+                tool.DeleteAllRowsCommand.Execute(null);
+                Assert.Empty(tool.SelectedRows);
                 bool completed = false;
                 tool.PathSimulationViewModel.RunCompletedEvent += delegate { completed = true; };
 
