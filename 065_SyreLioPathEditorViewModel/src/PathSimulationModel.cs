@@ -322,6 +322,11 @@ namespace SyreLio.PathEditor.ViewModel
                             }
                         }
                     }
+                    else
+                    {
+                        // A row without a command is followed directly by the next row.
+                        numCell++;
+                    }
                 }
             }
         }
@@ -789,24 +794,24 @@ namespace SyreLio.PathEditor.ViewModel
                     else
                     {
                         string startPos = pathDataCellRight.GetValueAsString();
-                        int pos;
-                        // The single start position is parsed as a whole number. Text that doesn't
+                        double pos;
+                        // The single start position is parsed as a number. Text that doesn't
                         // parse leaves StartPosition as it was.
-                        if (Int32.TryParse(startPos, out pos))
+                        if (Double.TryParse(startPos, out pos))
                         {
                             newTableRow.StartPosition = (double)pos;
                         }
                     }
                 }
 
-                // The row below is either a command properties header or the next table row. An
-                // empty column A means there is no command block.
+                // The row below is either a command properties header or the next table row. A
+                // column A without the "Command Properties" text means there is no command block.
                 cell = cell.CellBelow();
 
                 //line action
 
                 string motionCommand = cell.GetValueAsString();
-                if (!String.IsNullOrEmpty(motionCommand))
+                if (!String.IsNullOrEmpty(motionCommand) && motionCommand.IndexOf("Command Properties", StringComparison.Ordinal) >= 0)
                 {//not empty line for action 
                     int indexOfEndTag = motionCommand.IndexOf("Command Properties", StringComparison.Ordinal);
                     // Keeps the text before "Command Properties" as the method name. Save writes
