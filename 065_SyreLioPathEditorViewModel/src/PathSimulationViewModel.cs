@@ -230,7 +230,7 @@ namespace SyreLio.PathEditor.ViewModel
 
             if (e.PropertyName == "UseTargetCycleTime")
             {
-                if (settings.UseTargetCycleTime)
+                if (settings.UseTargetCycleTime && SelectedMaestro != null)
                 {
                     // This dereferences SelectedMaestro.
                     settings.CycleTime = SelectedMaestro.Parameters.CycleTime;
@@ -937,6 +937,8 @@ namespace SyreLio.PathEditor.ViewModel
         /// </summary>
         public IUndoableAction EndChainChange(IUndoableAction undoableAction)
         {
+            if (!_chain_changing)
+                _chainChanges = new List<IUndoableAction>();
             if (_chainChanges != null && undoableAction != null)
                 _chainChanges.Insert(0, undoableAction);
 
