@@ -84,10 +84,12 @@ namespace SyreLio.Perspectives.Model
                 if (_tools.Count < newMax)
                 {
                     PerspectiveToolsList tools = _tools;
+                    SubscribeToToolsListEvents(false);
                     // The new list starts with four empty slots and the old entries are copied
                     // over by index. For example, two old tools fill slots 0 and 1, and slots 2
                     // and 3 stay empty.
                     _tools = new PerspectiveToolsList(4);
+                    SubscribeToToolsListEvents(true);
                     for (int i = 0; i < tools.Count; i++)
                     {
                         _tools[i] = tools[i];
@@ -239,7 +241,9 @@ namespace SyreLio.Perspectives.Model
             _posTop = other.TopSplitterPosition;
             // The tools are copied into a new list, so later edits to the other perspective's list
             // do not show up here. A null list from the other perspective gives an empty list.
+            SubscribeToToolsListEvents(false);
             _tools = new PerspectiveToolsList(other.Tools);
+            SubscribeToToolsListEvents(true);
 
             _updating = false;
 
