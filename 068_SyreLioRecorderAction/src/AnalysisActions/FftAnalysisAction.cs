@@ -40,7 +40,7 @@ namespace SyreLio.Recorder.Action.AnalysisActions
                     indexStart = i;
                 }
                 // No indexStart check here, so indexEnd can be set before the start is found and
-                // the loop then stops early; an end below the start gives a negative length below.
+                // the loop then stops early; an end below the start is raised to the start below.
                 if (analysisModel.EndIndex < list.DataCollection.GetX(i))
                 {
                     indexEnd = i - 1;
@@ -60,11 +60,13 @@ namespace SyreLio.Recorder.Action.AnalysisActions
             {
                 indexEnd = list.DataCollection.Count - 1;
             }
+            indexEnd = Math.Max(indexEnd, indexStart);
 
             // fftLen becomes the smallest power of two above half the range length, e.g. a span of
-            // 100 samples gives fftLen 64; it never exceeds the copied count, so
-            // CalculateVectorFft never reads past tmpList.
+            // 100 samples gives fftLen 64, and an empty span gives 0; it never exceeds the copied
+            // count, so CalculateVectorFft never reads past tmpList.
             for (fftLen = 1; fftLen <= Math.Abs(indexEnd - indexStart) / 2; fftLen *= 2) ;
+            fftLen = Math.Min(fftLen, indexEnd - indexStart);
             var tmpList = new List<double>();
             var temp1 = new double[indexEnd - indexStart];
             // Copies indexEnd - indexStart samples, so the sample at indexEnd itself is left out.
