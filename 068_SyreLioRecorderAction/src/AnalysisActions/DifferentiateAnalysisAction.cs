@@ -93,6 +93,13 @@ namespace SyreLio.Recorder.Action.AnalysisActions
                 collection2 = analysisModel.XValues;
             }
 
+            if (collection1 == null || collection2 == null)
+            {
+                this._analysisModel.ResultSignal.DataCollection.SetData(new List<double>(), new List<double>());
+                this._analysisModel = null;
+                return;
+            }
+
             // Collection one is passed as the first argument and two as the second, so the result
             // is the change in collection one over the change in collection two.
             this.CalculateVector(-1, collection1, collection2, ref analysisYValues);

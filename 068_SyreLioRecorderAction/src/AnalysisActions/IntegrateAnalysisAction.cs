@@ -101,6 +101,13 @@ namespace SyreLio.Recorder.Action.AnalysisActions
                 }
             }
 
+            if (XValues == null || YValues == null)
+            {
+                _analysisModel.ResultSignal.DataCollection.SetData(new List<double>(), new List<double>());
+                _analysisModel = null;
+                return;
+            }
+
             // Both XValues and YValues must be non-null here; CalculateVector indexes yValues with
             // the length of xValues, so YValues must be at least as long.
             CalculateVector(-1, XValues, YValues, ref NewYValues);
