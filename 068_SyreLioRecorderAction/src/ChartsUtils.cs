@@ -334,6 +334,11 @@ namespace SyreLio.Recorder.Action
 
                     if (analyticsSetupModel.Type == AnalysisType.FFT)
                     {
+                        if (analysisModel.CollectionOne.Count == 0)
+                        {
+                            continue;
+                        }
+
                         analysisModel.StartIndex = 0;
                         // FFT runs over the whole first input signal. This requires CollectionOne
                         // to hold at least one signal.
