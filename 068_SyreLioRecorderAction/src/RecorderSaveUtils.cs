@@ -444,6 +444,11 @@ namespace SyreLio.Recorder.Action
                 else
                 {
                     metaData = new SignalMetaData();
+                    int cat;
+                    if (signalMetadata.Element("Cat") != null && int.TryParse(signalMetadata.Element("Cat").Value, out cat))
+                    {
+                        metaData.Cat = cat;
+                    }
                 }
 
                 metaData.Name = signalMetadata.Element("Name").Value;
