@@ -60,9 +60,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                             num = 0;
                         }
                     }
-                    // SignalData is read here even when it was null above, and with no match the
+                    // The caption is set only when SignalData is present, and with no match the
                     // frequency at index 0 is shown.
-                    if (signalDisplayDataTemp.SignalData.FrequencyValues != null)
+                    if (signalDisplayDataTemp.SignalData != null && signalDisplayDataTemp.SignalData.FrequencyValues != null)
                     {
                         chartData.ChartVolatile.XAxisCaptionAddition = string.Format(Resources.Nichols_Xaxis_caption, 
                             Math.Abs(chartData.ChartVolatile.CursorLeft.Position.X- chartData.ChartVolatile.CursorRight.Position.X), 
