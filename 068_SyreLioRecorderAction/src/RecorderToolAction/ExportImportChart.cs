@@ -747,7 +747,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 chartData = null;
                 dispNumber = displaySignalBaseData.Display_No;
                 // Display rows refer to charts by number. If no chart with that number was
-                // declared in Chart Properties, chartData stays null.
+                // declared in Chart Properties, a chart of that number is made.
                 if (ChartDataList.ContainsKey(dispNumber - 1))
                 {
                     if (ChartDataList[dispNumber - 1] != null)
@@ -759,6 +759,11 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                         chartData = new ChartData(dispNumber - 1);
                         ChartDataList[chartData.Index] = chartData;
                     }
+                }
+                else
+                {
+                    chartData = new ChartData(dispNumber - 1);
+                    ChartDataList.Add(chartData.Index, chartData);
                 }
 
                 displayData = new SignalDisplayDataEx();
@@ -1023,6 +1028,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 if (sgnls == 0) { SetError(FileName); return false; }
                 sizeVector[0] = sgnls;
                 vector_array = new double[vectorMax * sgnls];
+                sizes = new int[sgnls];
                 // Each name gets two extra characters in the resized buffer. Earlier contents are
                 // not kept because the second LoadSDV call refills it.
                 if (nameList.Length < (sgnls * (lengthNames + 2)))
