@@ -68,10 +68,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             recordingSetup.TriggerSetup.Delay = Int32.Parse(driveElement.Element("DelayText").Attribute("Value").Value.Replace("%", ""));
 
             // parse trigger high
-            recordingSetup.TriggerSetup.High = Double.Parse(driveElement.Element("LevelHigh").Attribute("Value").Value);
+            recordingSetup.TriggerSetup.High = Double.Parse(driveElement.Element("LevelHigh").Attribute("Value").Value, CultureInfo.InvariantCulture);
 
             // parse trigger low
-            recordingSetup.TriggerSetup.Low = Double.Parse(driveElement.Element("LevelLow").Attribute("Value").Value);
+            recordingSetup.TriggerSetup.Low = Double.Parse(driveElement.Element("LevelLow").Attribute("Value").Value, CultureInfo.InvariantCulture);
 
             // parse trigger mode
             recordingSetup.TriggerSetup.TrigMode = ParseTriggerMode(driveElement.Element("ModeIndex").Attribute("Value").Value);
@@ -202,7 +202,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 {
                     ParseGMASSignalName(childSignal.Attribute("Name").Value, out signalName, out axisName);
                     // SingleOrDefault throws if two axes share the name. A missing axis leaves
-                    // setup as it was from the previous iteration or from the trigger lookup.
+                    // setup null, so the signal is reported as not loaded.
+                    setup = null;
                     var signalTarget = recorderModel.GmasAxes.SingleOrDefault(s => s.Key.Name == axisName).Key;
                     if (signalTarget != null)
                     {
