@@ -66,7 +66,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             recordingDataModel.SaveIndexValuesInFile = EASApplicationContext.Instance.CurrentSettingsModel.RecorderToolSettingsModel.SaveIndexValuesInFile;
             recordingDataModel.ChartDataList = new List<RecordingChartData>();
             List<SignalData> newSignalsData = new List<SignalData>();
-            // Maps each saved ID to its copied SignalData. It is used to spot signals shared by
+            // Maps each saved ID to its source SignalData. It is used to spot signals shared by
             // several charts so they are written once.
             _sourceSignalDataMap = new Dictionary<int, SignalData>();
             _signalDisplayWithAnalysis = new Dictionary<AnalysisModel, List<SignalDisplayData>>();
@@ -155,7 +155,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                         {
                             // An FFT signal's X values are frequencies. An existing frequency axis
                             // with the same values is reused instead of being stored twice.
-                            var sdc = recordingDataModel.SignalsDataCollections.FirstOrDefault(x => x.SignalDataList.Values.Any(s => s.Values.SequenceEqual(toCpyXList) && _sourceSignalDataMap[x.XAxisSignalID].DataCollection.GetYList().SequenceEqual(toCpyXList) &&
+                            var sdc = recordingDataModel.SignalsDataCollections.FirstOrDefault(x => x.SignalDataList.Values.Any(s => s.Values.SequenceEqual(toCpyXList) && _sourceSignalDataMap.ContainsKey(x.XAxisSignalID) && _sourceSignalDataMap[x.XAxisSignalID].DataCollection.GetYList().SequenceEqual(toCpyXList) &&
                             recordingDataModel.SignalsNameList.ContainsKey(s.SignalRecordingId) && recordingDataModel.SignalsNameList[s.SignalRecordingId] == Properties.Resources.XAXIS_NAME_Frequency));
 
                             if (sdc != null)
@@ -168,9 +168,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                                 // be saved like any other axis.
                                 var signalData = new SignalData();
                                 signalData.Name = Properties.Resources.XAXIS_NAME_Frequency;
-                                signalData.DataCollection.SetData(toCpyXList, toCpyYList);
+                                signalData.DataCollection.SetData(toCpyXList, toCpyXList);
                                 signalData.SignalMetaData = new SignalMetaData();
-                                CopyValues(recordingDataModel, signalData, null, toCpyXList, toCpyYList, newSignalsData, liveScopeChartData, false, saveSignalData);
+                                CopyValues(recordingDataModel, signalData, null, toCpyXList, toCpyXList, newSignalsData, liveScopeChartData, false, saveSignalData);
                                 _signalID++;
                             }
                         }
@@ -387,7 +387,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 // Name and source are recorded for every saved signal, so later charts can find
                 // and share it.
                 recordingDataModel.SignalsNameList[signalKey] = signalName;
-                _sourceSignalDataMap[signalKey] = signalDataToSave;
+                _sourceSignalDataMap[signalKey] = signalData;
             }
         }
 

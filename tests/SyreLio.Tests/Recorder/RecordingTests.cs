@@ -45,6 +45,8 @@ namespace SyreLio.Tests.Recorder
                 var editor = new SignalsSetupEditorModel(tool);
                 Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(editor);
                 editor.SignalsSetupList[0] = signals.Cast<SignalSetupBase>().ToList();
+                // Chart 2 shows the actual position too: it is recorded and saved once.
+                editor.SignalsSetupList[1] = new[] { (SignalSetupBase)signals.First() }.ToList();
                 Action<IActionBaseExt<SignalsSetupEditorModel>>(typeof(SaveSignalsSetupAction)).Execute(editor);
                 tool.CurrentRecordingSetup.RecorderGapIndex = 1; // the tab's resolution: 2 ms on a cycle of 1000 µs
                 Assert.DoesNotContain(0.0, tool.CurrentRecordingSetup.AvailableDurationsList);
@@ -82,7 +84,9 @@ namespace SyreLio.Tests.Recorder
 
                 string file = Path.Combine(folder, "x.edv");
                 Action<IActionBaseExt<RecorderToolModel>>(typeof(PrepareSaveScopeDataForEdvAction)).Execute(tool);
-                Assert.True(new SaveRecording().Save(tool.RecordingDataModelQueue.Dequeue(), file));
+                var saved = tool.RecordingDataModelQueue.Dequeue();
+                Assert.Single(saved.SignalsNameList.Values, name => name == shown[0].Name);
+                Assert.True(new SaveRecording().Save(saved, file));
                 var loaded = (RecorderToolModel)ToolModelFactory.Instance.GetToolModel("RecorderToolModel");
                 new LoadScopeActionEx { ToolModel = loaded }.Execute(file);
 
@@ -90,6 +94,7 @@ namespace SyreLio.Tests.Recorder
                 Assert.Equal(shown.Select(s => s.Name), read.Select(s => s.Name));
                 for (int i = 0; i < shown.Count; i++)
                     Assert.Equal(shown[i].SignalData.DataCollection.GetYList(), read[i].SignalData.DataCollection.GetYList());
+                Assert.Equal(actual, loaded.DispData.ChartDataList[1].SignalDisplayDataList.Single().SignalData.DataCollection.GetYList());
             }
             finally
             {
