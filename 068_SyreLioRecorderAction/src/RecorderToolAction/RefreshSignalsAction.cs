@@ -294,8 +294,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                             if (!modifiedSignalNames.Contains(signals[i].MetaData.Name))
                             {
                                 modifiedSignalNames.Add(signals[i].MetaData.Name);
-                                removeSignals.Add(signals[i]);
                             }
+
+                            removeSignals.Add(signals[i]);
                         }
                     }
                     else
@@ -378,7 +379,18 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 {
                     // A PI trigger without a name is matched by alias and index. Otherwise it is
                     // matched by name and index.
-                    if (string.IsNullOrEmpty(triggerSignalToCheck.PIData.Name))
+                    var piTarget = toolModel.CurrentRecordingSetup.TriggerSetup.Target;
+                    if (piTarget == null || !toolModel.GmasAxes.ContainsKey(piTarget))
+                    {
+                        piTarget = toolModel.GmasAxes.Keys.FirstOrDefault(k => k.Name == toolModel.CurrentRecordingSetup.TriggerSetup.TargetName);
+                        toolModel.CurrentRecordingSetup.TriggerSetup.Target = piTarget;
+                    }
+
+                    if (piTarget == null)
+                    {
+                        remove = true;
+                    }
+                    else if (string.IsNullOrEmpty(triggerSignalToCheck.PIData.Name))
                     {
                         var signalSetups = toolModel.GmasAxes[toolModel.CurrentRecordingSetup.TriggerSetup.Target].SignalSetups;
                         remove =
