@@ -186,9 +186,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 {
                     var xList = exportImportCharts[i].LoadedSignals[j].DataCollection.GetXList();
                     var yList = exportImportCharts[i].LoadedSignals[j].DataCollection.GetYList();
-                    // RemoveRange throws when a signal holds fewer than lengthToRemove samples.
-                    xList.RemoveRange(0, lengthToRemove);
-                    yList.RemoveRange(0, lengthToRemove);
+                    // A signal holding fewer than lengthToRemove samples is emptied.
+                    xList.RemoveRange(0, Math.Min(lengthToRemove, xList.Count));
+                    yList.RemoveRange(0, Math.Min(lengthToRemove, yList.Count));
                     if (i + 1 < exportImportCharts.Count)
                     {
                         var len = Math.Min(lengthToRemove, exportImportCharts[i + 1].LoadedSignals[j].DataCollection.Count);
