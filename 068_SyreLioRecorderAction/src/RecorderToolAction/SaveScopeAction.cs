@@ -87,9 +87,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                                 return;
                             }
 
-                            // Existing files with similar names are deleted from InitialDirectory,
-                            // which can be a different folder from the one the user picked.
-                            SaveAutoRecordingUtils.DeleteAuto(fileName, dlg.InitialDirectory);
+                            // Existing files with similar names are deleted from the folder the user picked.
+                            SaveAutoRecordingUtils.DeleteAuto(fileName, path);
                         }
                     };
                     dlg.OverwritePrompt = false;
@@ -212,21 +211,29 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
             // Suffixes count down, so the first ordered file gets the highest number. With three
             // files, "run.csv" becomes run_3, run_2 and run_1.
-            if (orderedFiles.Count > 1)
+            try
             {
-                for (int i = 0; i < orderedFiles.Count; i++)
+                if (orderedFiles.Count > 1)
                 {
-                    string fileNameToSave = Path.Combine(toolModel.RecorderFolder,
-                                                         fileName.Insert(fileName.LastIndexOf("."),
-                                                                         "_" + (orderedFiles.Count - i)));
-                    // Existing files are overwritten without asking.
-                    File.Copy(orderedFiles[i], fileNameToSave, true);
+                    for (int i = 0; i < orderedFiles.Count; i++)
+                    {
+                        string fileNameToSave = Path.Combine(toolModel.RecorderFolder,
+                                                             fileName.Insert(fileName.LastIndexOf("."),
+                                                                             "_" + (orderedFiles.Count - i)));
+                        // Existing files are overwritten without asking.
+                        File.Copy(orderedFiles[i], fileNameToSave, true);
+                    }
+                }
+                else if (orderedFiles.Count == 1)
+                {
+                    string fileNameToSave = Path.Combine(toolModel.RecorderFolder, fileName);
+                    File.Copy(orderedFiles[0], fileNameToSave, true);
                 }
             }
-            else if (orderedFiles.Count == 1)
+            catch (Exception ex)
             {
-                string fileNameToSave = Path.Combine(toolModel.RecorderFolder, fileName);
-                File.Copy(orderedFiles[0], fileNameToSave, true);
+                SendMessageAndLog(Properties.Resources.Save_Scope_Action, string.Empty, ex, ex is UnauthorizedAccessException);
+                return;
             }
 
             SaveAutoRecordingUtils.IsFirstSave = false;
