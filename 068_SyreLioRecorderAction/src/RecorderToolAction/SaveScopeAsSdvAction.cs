@@ -59,6 +59,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         
         private string SaveScopeTxt(RecorderToolModel toolModel, string fileName)
         {
+            StreamWriter sw = null;
             try
             {
                 if (ChartDataList == null)
@@ -66,7 +67,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 var tempFolder = Path.GetTempPath();
                 // The path is fixed, so concurrent exports overwrite the same temp file.
                 var saveFilePath = tempFolder + "Scope.txt";
-                StreamWriter sw = new StreamWriter(saveFilePath);
+                sw = new StreamWriter(saveFilePath);
                 // print the file name
                 sw.WriteLine("FileName");
                 sw.WriteLine(fileName);
@@ -87,7 +88,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 // at least two samples.
                 double recGap = Math.Abs(firstChart.SignalDisplayDataList[0].SignalData.DataCollection.GetX(0) -
                                                      firstChart.SignalDisplayDataList[0].SignalData.DataCollection.GetX(1));
-                sw.WriteLine(recGap);
+                sw.WriteLine(recGap.ToString(CultureInfo.InvariantCulture));
 
                 // print the number of charts
                 sw.WriteLine("DisplaysNumber");
@@ -137,9 +138,6 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                         name = name.Replace('(', '_');
                         name = name.Replace(')', '_');
                         sw.WriteLine(name);
-                        // The header gives the full sample count even when fewer samples are
-                        // written below.
-                        sw.WriteLine("Vectors-" + signalDisplayDataEx.SignalData.DataCollection.Count);
                         // In circular-buffer recording mode the number of samples is capped at the
                         // configured maximum for continuous recording.
                         var maxSamples =
@@ -150,6 +148,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                                     EASApplicationContext.Instance.DefaultSettingsModel.RecorderGeneralSettings
                                         .MaxContinuousRecordedSamples)
                                 : signalDisplayDataEx.SignalData.DataCollection.Count;
+                        // The header gives the number of samples written below.
+                        sw.WriteLine("Vectors-" + maxSamples.ToString(CultureInfo.InvariantCulture));
                         for (int i = 0; i < maxSamples; i++)
                             sw.WriteLine(signalDisplayDataEx.SignalData.DataCollection
                                 .GetY(i).ToString(CultureInfo.InvariantCulture));
@@ -160,6 +160,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             }
             catch
             {
+                if (sw != null)
+                    sw.Close();
                 return "";
             }
         }
