@@ -42,21 +42,25 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             }
 
             //X signals
+            var xAxisTargets = editorModel is SignalsSetupEditorModelForNonSetTarget
+                ? new RecordingSetup[] { recorder.GmasGeneralRecordingSetup.SingleAxisSetup, ss }
+                : new RecordingSetup[] { ss };
+            foreach (var xAxisTarget in xAxisTargets)
             foreach (var chart in editorModel.XAxisSignals.Keys)
             {
                 // X-axis signals are added only after SaveSetupList, which resets XAxisSignals, so
-                // they are not wiped; in the non-set-target case they go only to the group setup,
-                // since ss was last assigned there.
+                // they are not wiped; in the non-set-target case they go to both the single-axis
+                // and the group setups.
                 var deveSignalSetup = editorModel.XAxisSignals[chart] as SignalSetup;
                 // Developer signals get an ID from the count the setup already holds, so the ID
                 // depends on the signals added above.
                 if (deveSignalSetup != null && deveSignalSetup.MetaData != null && deveSignalSetup.MetaData.NameUser == "Developer")
                 {
-                    deveSignalSetup.DeveloperID = ss.GetDeveloperSignalCount(deveSignalSetup);
+                    deveSignalSetup.DeveloperID = xAxisTarget.GetDeveloperSignalCount(deveSignalSetup);
                 }
                 // Dictionary.Add throws if the chart key is already present; the dictionary was
                 // freshly created by SaveSetupList, so each chart key appears once.
-                ss.XAxisSignals.Add(chart, editorModel.XAxisSignals[chart]);
+                xAxisTarget.XAxisSignals.Add(chart, editorModel.XAxisSignals[chart]);
             }
 
             //Adjust buffers
