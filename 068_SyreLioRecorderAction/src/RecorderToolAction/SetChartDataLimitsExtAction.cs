@@ -196,6 +196,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction {
 			// Time charts are stretched to at least the display time in scope mode, or to the
 			// whole recording duration otherwise.
 			if (chartData.ChartPersistent.XAxisSignal == null &&
+				chartData.ChartPersistent.ChartType != ChartType.Polar &&
 				!chartData.ChartPersistent.IsFrequencyChart &&
 				recordingSetup != null) {
 				if (recordingSetup.TriggerSetup != null && recordingSetup.TriggerSetup.TrigMode == TriggerMode.Oscilloscope)
