@@ -13,8 +13,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction {
     public class SetChartScratchLimitsAction : IActionBaseExt<ChartData> {
 
         public void Execute(ChartData chartData) {
-            // Only the first signal is checked for data, so any later signal must also hold
-            // samples or Min/Max will throw.
+            // Only the first signal is checked for data here; later signals without samples
+            // are skipped below.
             if (chartData.SignalDisplayDataList != null && chartData.SignalDisplayDataList.Count > 0 && chartData.SignalDisplayDataList[0].SignalData != null && 
                     chartData.SignalDisplayDataList[0].SignalData.DataCollection.Count > 0)
             {
@@ -42,6 +42,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction {
                 
                 foreach (var signalDisplayData in chartData.SignalDisplayDataList)
                 {
+                    if (signalDisplayData.SignalData == null || signalDisplayData.SignalData.DataCollection.Count == 0)
+                    {
+                        continue;
+                    }
                     if (chartData.ChartPersistent.ChartType != ChartType.Polar)
                     {
                         //X calculation
