@@ -165,9 +165,10 @@ namespace SyreLio.Recorder.Action.RecordingAction
 
                 DateTime dt = DateTime.Now; //현재 처리시간
 
-                if (_copyWorker.CancellationPending)
+                if (_copyWorker.CancellationPending
+                    && (_isAutoSingleStoping || (RecordedDataQueue.Count == 0 && (_lastData == null || _lastData.Count == 0))))
                 {
-                    return;
+                    break;
                 }
 
                 if (CopyDataToModel() == false)
@@ -236,7 +237,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
         /// </summary>
         private bool CopyDataToModel()
         {
-            if (_copyWorker.CancellationPending)
+            if (_copyWorker.CancellationPending && _isAutoSingleStoping)
             {
                 return false;
             }
@@ -329,6 +330,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 List<List<double>> tempDataBeforeSave = new List<List<double>>();
 
                 timeList.RemoveRange(0, recordCountBeforeSave);
+                totalCount += timeListBeforeSave.Count;
                 
                 for (int i = 0; i < _currentCapacity; i++)
                 {
@@ -379,7 +381,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
         /// </summary>
         private bool CopyDataToGUI(bool needSave = false)
         {
-            if (_copyWorker.CancellationPending)
+            if (_copyWorker.CancellationPending && _isAutoSingleStoping)
             {
                 return false;
             }
