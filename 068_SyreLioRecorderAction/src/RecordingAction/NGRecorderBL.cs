@@ -784,7 +784,13 @@ namespace SyreLio.Recorder.Action.RecordingAction
                     if ((int)e.Result == 0 && _recorderActive)
                     {
                         _oneCycleCompleted = true;
-                        InitRecorderAuto();
+                        if (!InitRecorderAuto())
+                        {
+                            _recorderActive = false;
+                            _target.IsInRecordingMode = false;
+                            ToolModel.IsTargetLocked = false;
+                            _recWaiting = null;
+                        }
                     }
                     else
                     {
