@@ -282,7 +282,7 @@ namespace SyreLio.Recorder.Model
                         {
                             // Position read at dispatch time so the series lands at the same place
                             // as its signal.
-                            int index = SignalDisplayDataList.IndexOf(signal);
+                            int index = DataPositionOf(signal);
                             if (ChartPersistent != null)
                                 signal.SignalData.DataCollection.SetXAxis(ChartPersistent.XAxisSignal);
                             Data.Insert(index, signal.SignalData.DataCollection.GetDisplayData());
@@ -306,7 +306,7 @@ namespace SyreLio.Recorder.Model
             SignalDisplayDataEx _signal = sender as SignalDisplayDataEx;
             if (_signal == null)
                 return;
-            // Signals no longer in this chart are ignored; the position is taken before dispatch.
+            // Signals no longer in this chart are ignored; the position in Data is found inside the dispatch.
             Int32 _index = SignalDisplayDataList.IndexOf(_signal);
             if (_index == -1)
                 return;
@@ -322,11 +322,12 @@ namespace SyreLio.Recorder.Model
                                     _signal.SignalData.DataCollection.SetXAxis(ChartPersistent.XAxisSignal);
 
                                 // Replace the series in its slot when one exists, otherwise insert
-                                // it at the signal's position.
-                                if (_index < Data.Count)
-                                    Data[_index] = _signal.SignalData.DataCollection.GetDisplayData();
+                                // it at the signal's position among signals with data.
+                                int _position = DataPositionOf(_signal);
+                                if (_position < Data.Count && Data.Count >= DataPositionOf(null))
+                                    Data[_position] = _signal.SignalData.DataCollection.GetDisplayData();
                                 else
-                                    Data.Insert(_index, _signal.SignalData.DataCollection.GetDisplayData());
+                                    Data.Insert(_position, _signal.SignalData.DataCollection.GetDisplayData());
                             });
                         break;
                     }
@@ -453,6 +454,21 @@ namespace SyreLio.Recorder.Model
                     (ChartVolatile.CursorLeft as RiderData).SignalDisplayData = (ChartVolatile.CursorRight as RiderData).SignalDisplayData = signal;
                 }
             }
+        }
+        /// <summary>
+        /// Counts the signals with SignalData ahead of the given signal; with null, counts all.
+        /// </summary>
+        private int DataPositionOf(SignalDisplayDataEx signal)
+        {
+            int position = 0;
+            foreach (var s in SignalDisplayDataList)
+            {
+                if (s == signal)
+                    break;
+                if (s.SignalData != null)
+                    position++;
+            }
+            return position;
         }
         #endregion Methods
         #region INotifyPropertyChanged
