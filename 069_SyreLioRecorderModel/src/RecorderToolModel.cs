@@ -794,6 +794,7 @@ namespace SyreLio.Recorder.Model
 
         public void ReadXml(XmlReader reader)
         {
+            reader.Skip();
         }
 
         /// <summary>
