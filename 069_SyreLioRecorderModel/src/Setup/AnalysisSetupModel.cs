@@ -57,6 +57,8 @@ namespace SyreLio.Recorder.Model.Setup
                 Offset = this.Offset,
                 StartIndex = this.StartIndex,
                 EndIndex = this.EndIndex,
+                IncludeAxisXIntoCollectionOne = this.IncludeAxisXIntoCollectionOne,
+                IncludeAxisXIntoCollectionTwo = this.IncludeAxisXIntoCollectionTwo,
             };
             foreach (SignalSetup csetup in CollectionOne)
             {
