@@ -133,6 +133,8 @@ namespace SyreLio.Recorder.Model.Setup
                     if (_recorderGapIndex > -1)
                     {
                         TimeResolution = EASApplicationContext.Instance.DefaultSettingsModel.RecorderGeneralSettings.RecorderGAPsList[_recorderGapIndex];
+                        _recordingDuration = SamplingTime * TimeResolution * (_recordingLength - 1);
+                        NotifyPropertyChanged("RecordingDuration");
                     }
                     NotifyPropertyChanged("RecorderGapIndex");
                     RefreshDisplayTime();

@@ -89,10 +89,14 @@ namespace SyreLio.Tests.Recorder
                 var setup = tool.CurrentRecordingSetup;
                 var durations = setup.AvailableDurationsList.ToList();
                 Assert.Equal(0, setup.RecorderGapIndex);
+                double duration = setup.RecordingDuration;
+
+                setup.RecorderGapIndex = 2;
+                // The same 400 samples, 4 times as far apart, last 4 times as long.
+                Assert.Equal(duration * 4, setup.RecordingDuration, 9);
 
                 // The command is typed by WPF's selection change, which the tests don't
                 // reference: it is taken by its name, as the view's binding takes it.
-                setup.RecorderGapIndex = 2;
                 ((ICommand)tab.GetType().GetProperty("AdjustRecordTimeListCommand").GetValue(tab)).Execute(null);
                 Assert.Equal(durations.Select(d => d * 4), setup.AvailableDurationsList);
             });
