@@ -277,13 +277,14 @@ namespace SyreLio.Recorder.View
         {
             e.Effects = DragDropEffects.Copy;
             // A dragged list is refused as a whole if any entry is already present, or if only one
-            // signal is allowed and the collection already has one. A single SignalSetup is
-            // refused on the same terms, and also when the data holds neither format.
+            // signal is allowed and the collection would then hold more than one. A single
+            // SignalSetup is refused when the collection already has one, if it is already
+            // present, and also when the data holds neither format.
             if (e.Data.GetData(typeof(IList)) != null)
             {
                 foreach (AnalyzedSignalDescriptor signal in e.Data.GetData(typeof(IList)) as IList)
                 {
-                    if ((((AnalysisSignalViewModel)DataContext).SingleSignalAllowedOnly && ((AnalysisSignalViewModel)DataContext).CollectionOne.Count > 0)
+                    if ((((AnalysisSignalViewModel)DataContext).SingleSignalAllowedOnly && ((AnalysisSignalViewModel)DataContext).CollectionOne.Count + (e.Data.GetData(typeof(IList)) as IList).Count > 1)
                         || IsCollectionOneContainsItem(signal))
                     {
                         e.Effects = DragDropEffects.None;
@@ -385,7 +386,7 @@ namespace SyreLio.Recorder.View
                 foreach (AnalyzedSignalDescriptor signal in e.Data.GetData(typeof(IList)) as IList)
                 {
                     if (IsCollectionTwoContainsItem(signal) 
-                        || (((AnalysisSignalViewModel)DataContext).SingleSignalAllowedOnly && ((AnalysisSignalViewModel)DataContext).CollectionTwo.Count > 0))
+                        || (((AnalysisSignalViewModel)DataContext).SingleSignalAllowedOnly && ((AnalysisSignalViewModel)DataContext).CollectionTwo.Count + (e.Data.GetData(typeof(IList)) as IList).Count > 1))
                     {
                         e.Effects = DragDropEffects.None;
                         break;
@@ -427,7 +428,8 @@ namespace SyreLio.Recorder.View
 
         /// <summary>
         /// Works out whether each Add button is enabled. Both start enabled unless only one signal
-        /// is allowed and that collection is non-empty. Then any selected signal already present
+        /// is allowed and that collection is non-empty; each also starts disabled then
+        /// when several list entries are selected. Then any selected signal already present
         /// disables the matching button, and an empty selection disables both.
         /// </summary>
         private void setButtonsEnable()
@@ -436,8 +438,8 @@ namespace SyreLio.Recorder.View
             {
                 return;
             }
-            btnAddToCollectionOne.IsEnabled = !AnalysisModel.SingleSignalAllowedOnly || ((AnalysisSignalViewModel)DataContext).CollectionOne.Count == 0;
-            btnAddToCollectionTwo.IsEnabled = !AnalysisModel.SingleSignalAllowedOnly || ((AnalysisSignalViewModel)DataContext).CollectionTwo.Count == 0;
+            btnAddToCollectionOne.IsEnabled = !AnalysisModel.SingleSignalAllowedOnly || (((AnalysisSignalViewModel)DataContext).CollectionOne.Count == 0 && (AnalysisModel.ShowAllSignals || signalsListView.SelectedItems.Count <= 1));
+            btnAddToCollectionTwo.IsEnabled = !AnalysisModel.SingleSignalAllowedOnly || (((AnalysisSignalViewModel)DataContext).CollectionTwo.Count == 0 && (AnalysisModel.ShowAllSignals || signalsListView.SelectedItems.Count <= 1));
 
             // ShowAllSignals decides which source is active: the tree of SignalSetup items or the
             // list of ready descriptors. The Add handlers follow the same split.
