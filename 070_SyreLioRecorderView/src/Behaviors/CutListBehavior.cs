@@ -62,6 +62,7 @@ namespace SyreLio.Recorder.View.Behaviors
             if (childPanel != null)
             {
                 childPanel.SizeChanged += childPanel_SizeChanged;
+                AssociatedObject.SizeChanged += childPanel_SizeChanged;
             }
 
         }
@@ -72,6 +73,7 @@ namespace SyreLio.Recorder.View.Behaviors
             // The panel handler is removed too, so the behavior does not keep the panel alive
             // after detaching.
             AssociatedObject.Loaded -= AssociatedObject_Loaded;
+            AssociatedObject.SizeChanged -= childPanel_SizeChanged;
             if (childPanel != null)
             {
                 childPanel.SizeChanged -= childPanel_SizeChanged;
