@@ -139,9 +139,16 @@ namespace SyreLio.Recorder.View.Behaviors
 
             // A leaf item has no ItemsSource, so the drop target becomes the tree item that
             // contains it.
-            if (parent.ItemsSource == null)
+            if (parent != null && parent.ItemsSource == null)
             {
                 parent = FindVisualParent<TreeViewItem>(VisualTreeHelper.GetParent(parent));
+            }
+
+            if (parent == null)
+            {
+                e.Effects = DragDropEffects.None;
+                canDropOver = false;
+                return;
             }
 
             // Chart nodes keep their signals in SignalDescriptorsList rather than in the item's
@@ -349,9 +356,14 @@ namespace SyreLio.Recorder.View.Behaviors
         {
             TreeViewItem parent = FindVisualParent<TreeViewItem>((UIElement)e.OriginalSource);
 
-            if (parent.ItemsSource == null)
+            if (parent != null && parent.ItemsSource == null)
             {
                 parent = FindVisualParent<TreeViewItem>(VisualTreeHelper.GetParent(parent));
+            }
+
+            if (parent == null)
+            {
+                return;
             }
 
             bool isRemoveFromParent;
