@@ -191,7 +191,12 @@ namespace SyreLio.Recorder.View.Behaviors
 
             // Only the old rider is passed for removal; the new one is subscribed only when
             // ConnectRiders is set and it is not this cursor's own data.
-            RegisterUnRegisterMainRiderPositionChanged(cursorBehavior, e.OldValue as RiderData);
+            RiderData oldRider = e.OldValue as RiderData;
+            if (oldRider != null)
+            {
+                oldRider.PositionChanged -= cursorBehavior.MainRider_PositionChanged;
+            }
+            RegisterUnRegisterMainRiderPositionChanged(cursorBehavior, oldRider);
 
         }
 
