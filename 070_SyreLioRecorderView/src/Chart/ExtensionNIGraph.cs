@@ -346,9 +346,9 @@ namespace SyreLio.Recorder.View.Chart
             plot.Renderer = new LinePlotRenderer();
 
             // Bind plotting properties
-            this.Bind("LineColor", bindingSource, plot.Renderer, LinePlotRenderer.StrokeProperty, new ColorToBrushConverter());
-            this.Bind("LineSize", bindingSource, plot.Renderer, LinePlotRenderer.StrokeThicknessProperty, new LineWidthToThicknessConverter());
-            this.Bind("LineType", bindingSource, plot.Renderer, LinePlotRenderer.StrokeDashArrayProperty, new LineStyleGallerexToDashArrayConverter());
+            this.Bind("LineColor", bindingSource, plot.Renderer, LinePlotRenderer.StrokeProperty, new ColorToBrushConverter(), BindingMode.OneWay);
+            this.Bind("LineSize", bindingSource, plot.Renderer, LinePlotRenderer.StrokeThicknessProperty, new LineWidthToThicknessConverter(), BindingMode.OneWay);
+            this.Bind("LineType", bindingSource, plot.Renderer, LinePlotRenderer.StrokeDashArrayProperty, new LineStyleGallerexToDashArrayConverter(), BindingMode.OneWay);
 
             return plot;
         }
@@ -414,10 +414,10 @@ namespace SyreLio.Recorder.View.Chart
         private Label CreateLabel(object bindingSource)
         {
             var label = new Label();
-            this.Bind("Name", bindingSource, label, Label.ContentProperty);
-            this.Bind("LineColor", bindingSource, label, Label.ForegroundProperty, new ColorToBrushConverter());
+            this.Bind("Name", bindingSource, label, Label.ContentProperty, null, BindingMode.OneWay);
+            this.Bind("LineColor", bindingSource, label, Label.ForegroundProperty, new ColorToBrushConverter(), BindingMode.OneWay);
             // The label is never wider than the graph.
-            this.Bind("ActualWidth", this, label, Label.MaxWidthProperty);
+            this.Bind("ActualWidth", this, label, Label.MaxWidthProperty, null, BindingMode.OneWay);
 
             return label;
         }
@@ -493,8 +493,8 @@ namespace SyreLio.Recorder.View.Chart
             canvasNichols = new Canvas();
 
            // The canvas follows the plot area size so the converters' pixel positions fill it.
-           Bind("ActualWidth", this.PlotArea, canvasNichols, Canvas.WidthProperty);
-           Bind("ActualHeight", this.PlotArea, canvasNichols, Canvas.HeightProperty);
+           Bind("ActualWidth", this.PlotArea, canvasNichols, Canvas.WidthProperty, null, BindingMode.OneWay);
+           Bind("ActualHeight", this.PlotArea, canvasNichols, Canvas.HeightProperty, null, BindingMode.OneWay);
 
             // With separate scales the default y axis has been removed, so this picks up the first
             // signal's axis.
@@ -639,7 +639,7 @@ namespace SyreLio.Recorder.View.Chart
         #region Helper Methods
         private void Bind(string path, object source, DependencyObject target, DependencyProperty dp, IValueConverter converter = null, BindingMode mode = BindingMode.TwoWay)
         {
-            Binding binding = new Binding(path) { Source = source, Mode = BindingMode.OneWay };
+            Binding binding = new Binding(path) { Source = source, Mode = mode };
             if (converter != null)
             {
                 binding.Converter = converter;
