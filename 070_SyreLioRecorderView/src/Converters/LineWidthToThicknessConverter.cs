@@ -17,13 +17,13 @@ namespace SyreLio.Recorder.View.Converters
         {
             double ret = 1;
             LineWidth lineWidth;
-            // Unparsable input gives thickness 1.0 as a double, but parsed input is returned as an
-            // int.
+            // Unparsable input gives thickness 1.0 as a double, and parsed input is also returned as a
+            // double.
             if (value == null || !Enum.TryParse(value.ToString(), out lineWidth))
             {
                 return ret;
             }
-            return (int)lineWidth;
+            return (double)(int)lineWidth;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
