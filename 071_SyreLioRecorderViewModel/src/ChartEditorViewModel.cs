@@ -649,6 +649,7 @@ namespace SyreLio.Recorder.ViewModel
                                 axisDescriptor.Items.RemoveAt(0);
                             SignalDisplayDescriptor signalDescriptor = new SignalDisplayDescriptor(Resources.XAXIS_NAME_TIME, "black", LineStyleGallerex.Solid, LineWidth.Width2);
                             axisDescriptor.Items.Add(signalDescriptor);
+                            CheckMatchAxesScale(axisDescriptor.Items);
                         }
                     }
                     return;
