@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using DraleLix.Common.EASComponents.Recording;
+using SyreLio.Core.Base.Threading;
 using SyreLio.Recorder.Model;
 using GalaSoft.MvvmLight.Command;
 
@@ -357,7 +358,7 @@ namespace SyreLio.Recorder.ViewModel
         /// </summary>
         private void SignalDisplayDataList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (Dispatcher.CurrentDispatcher.CheckAccess())
+            if (DispatchService.CheckAccess())
             {
                 switch (e.Action)
                 {
@@ -399,7 +400,7 @@ namespace SyreLio.Recorder.ViewModel
             {
                 // When called off the dispatcher thread, the same call is queued with the same
                 // arguments.
-                Dispatcher.CurrentDispatcher.BeginInvoke((Action<object, NotifyCollectionChangedEventArgs>)SignalDisplayDataList_CollectionChanged, sender, e);
+                DispatchService.BeginInvoke(() => SignalDisplayDataList_CollectionChanged(sender, e));
             }
         }
 
@@ -410,7 +411,7 @@ namespace SyreLio.Recorder.ViewModel
             {
                 return;
             }
-            if (Dispatcher.CurrentDispatcher.CheckAccess())
+            if (DispatchService.CheckAccess())
             {
                 switch (e.PropertyName)
                 {
@@ -452,7 +453,7 @@ namespace SyreLio.Recorder.ViewModel
             }
             else
             {
-                Dispatcher.CurrentDispatcher.BeginInvoke((Action<object, PropertyChangedEventArgs>)signalDisplayData_PropertyChanged, sender, e);
+                DispatchService.BeginInvoke(() => signalDisplayData_PropertyChanged(sender, e));
             }            
         }
 
@@ -675,14 +676,14 @@ namespace SyreLio.Recorder.ViewModel
             // Additional viewers never add rows to the value or statistics tables.
             if (!IsAdditionalViewer)
             {
-                if (Dispatcher.CurrentDispatcher.CheckAccess())
+                if (DispatchService.CheckAccess())
                 {
                    _chartData.SignalValuesModel.SetSignalName(signalDisplayData.Name,signalDisplayData.LineColor);
                    _chartData.SignalStatisticsModel.SetSignalName(signalDisplayData.Name, signalDisplayData.LineColor);
                 }
                 else
                 {
-                    Dispatcher.CurrentDispatcher.BeginInvoke((Action<SignalDisplayDataEx>) SetSignalsValuesNames, signalDisplayData);
+                    DispatchService.BeginInvoke(() => SetSignalsValuesNames(signalDisplayData));
                 }
             }
         }
