@@ -298,7 +298,7 @@ namespace SyreLio.Recorder.ViewModel
             private bool ZoomToMarkersCanExecute()
             {
                 // Enabled only while both cursors exist, so both positions can be read.
-                return ChartData.ChartVolatile.CursorLeft != null && ChartData.ChartVolatile.CursorRight != null;
+                return ChartData != null && ChartData.ChartVolatile.CursorLeft != null && ChartData.ChartVolatile.CursorRight != null;
             }
 
             /// <summary>
@@ -382,7 +382,7 @@ namespace SyreLio.Recorder.ViewModel
             /// <returns></returns>
             private bool UnzoomAllCanExecute()
             {
-                return ChartData.ChartVolatile.UnzoomAllEnabled;
+                return this.ChartData != null ? this.ChartData.ChartVolatile.UnzoomAllEnabled : false;
             }
 
             /// <summary>
@@ -414,6 +414,8 @@ namespace SyreLio.Recorder.ViewModel
             /// <returns></returns>
             private bool MoveLeftCanExecute()
             {
+                if (ChartData == null)
+                    return false;
                 Range<double> XRange = ChartData.ChartVolatile.XRange;
                 // Left is enabled only while the visible range starts after the start of the
                 // persistent range. For example, with a persistent range of 0..10, a visible range
@@ -446,6 +448,8 @@ namespace SyreLio.Recorder.ViewModel
             /// <returns></returns>
             private bool MoveRightCanExecute()
             {
+                if (ChartData == null)
+                    return false;
                 Range<double> XRange = ChartData.ChartVolatile.XRange;
                 // Mirror of MoveLeft. With a persistent range of 0..10, a visible range of 2..5
                 // allows it and 7..10 does not.
