@@ -326,6 +326,9 @@ namespace SyreLio.Recorder.ViewModel
         /// </summary>
         private void SavePresetExecute()
         {
+            if (SelectedPreset == null)
+                return;
+
             // Export requires a selected target.
             if(ToolModel.SelectedTarget == null)
             {
