@@ -31,13 +31,16 @@ namespace SyreLio.Recorder.ViewModel
         public ValuesAndStatisticCalculationThread BorrowValuesAndStatisticCalculationThread(RecorderViewModel viewModel)
         {
             ValuesAndStatisticCalculationThread thread = null;
-            if (_valuesAndStatisticCalculationThreadPool.Count > 0)
+            lock (syncRoot)
             {
-                thread = _valuesAndStatisticCalculationThreadPool.Pop();
-            }
-            else
-            {
-                thread = new ValuesAndStatisticCalculationThread();
+                if (_valuesAndStatisticCalculationThreadPool.Count > 0)
+                {
+                    thread = _valuesAndStatisticCalculationThreadPool.Pop();
+                }
+                else
+                {
+                    thread = new ValuesAndStatisticCalculationThread();
+                }
             }
             thread.ViewModel = viewModel; 
             return thread;
@@ -50,7 +53,10 @@ namespace SyreLio.Recorder.ViewModel
             {
                 // Detaching means a pooled worker keeps no reference to the screen it last served.
                 thread.ViewModel = null;
-                _valuesAndStatisticCalculationThreadPool.Push(thread);
+                lock (syncRoot)
+                {
+                    _valuesAndStatisticCalculationThreadPool.Push(thread);
+                }
             }
         }
     }
