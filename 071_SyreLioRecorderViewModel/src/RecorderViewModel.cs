@@ -8,6 +8,7 @@ using System.ComponentModel;
 using Microsoft.Practices.Prism.Events;
 
 using SyreLio.Core.Base.Prism;
+using SyreLio.Core.Base.Threading;
 using SyreLio.Core.Model;
 
 using SyreLio.Target.Model;
@@ -409,9 +410,9 @@ namespace SyreLio.Recorder.ViewModel
         {
             if (this.ToolModel.RecorderToolMode == RecorderToolMode.Ngp)
             {
-                if (!Dispatcher.CurrentDispatcher.CheckAccess())
+                if (!DispatchService.CheckAccess())
                 {
-                    Dispatcher.CurrentDispatcher.BeginInvoke((System.Action<bool>)this.InitRecorder, loadRecordingSetup);
+                    DispatchService.BeginInvoke(() => this.InitRecorder(loadRecordingSetup));
                     return;
                 }
 
@@ -478,7 +479,7 @@ namespace SyreLio.Recorder.ViewModel
 
                 //We did not load other setup thus we just turn off loading the recording duration
                 //from recording setup to ability user to change duration and continue recording
-                if ((loadRecordingSetup == false) && (recorderGapIndex == _toolModel.CurrentRecordingSetup.RecorderGapIndex))
+                if ((loadRecordingSetup == false) && (_toolModel.CurrentRecordingSetup != null) && (recorderGapIndex == _toolModel.CurrentRecordingSetup.RecorderGapIndex))
                 {
                     _toolModel.CurrentRecordingSetup.RecordingDuration = recordingDuration;
                 }
@@ -882,7 +883,7 @@ namespace SyreLio.Recorder.ViewModel
         #region Event Handlers
         void _toolModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (Dispatcher.CurrentDispatcher.CheckAccess())
+            if (DispatchService.CheckAccess())
             {
                 switch (e.PropertyName)
                 {
@@ -913,7 +914,7 @@ namespace SyreLio.Recorder.ViewModel
             }
             else
             {
-                Dispatcher.CurrentDispatcher.BeginInvoke((PropertyChangedEventHandler)this._toolModel_PropertyChanged, sender, e);
+                DispatchService.BeginInvoke(() => this._toolModel_PropertyChanged(sender, e));
             }
         }
 

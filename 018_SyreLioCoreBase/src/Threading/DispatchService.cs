@@ -31,6 +31,16 @@ namespace SyreLio.Core.Base.Threading
             }
         }
 
+        /// <summary>
+        /// True on the UI thread, or with no running WPF application (where work runs on the caller's
+        /// thread).
+        /// </summary>
+        public static bool CheckAccess()
+        {
+            var dispatcher = UiDispatcher;
+            return dispatcher == null || dispatcher.CheckAccess();
+        }
+
         public static void BeginInvoke(Action action)
         {
             var dispatcher = UiDispatcher;
