@@ -419,7 +419,7 @@ namespace SyreLio.Recorder.ViewModel
 
                 if (_chartSelectedStandard is AnalysisSetupModel)
                 {
-                    AnalysisModelDescriptor = _analysesViewModels[_chartSelected as AnalysisSetupModel];
+                    AnalysisModelDescriptor = _analysesViewModels[_chartSelectedStandard as AnalysisSetupModel];
                 }
                 else
                 {
