@@ -324,11 +324,11 @@ namespace SyreLio.Recorder.ViewModel
                         {
                             // Axis numbers are shown 1-based and socket numbers as stored, the
                             // same as in the tree.
-                            if (setup.MetaData.AxisRelated)
+                            if (setup.MetaData != null && setup.MetaData.AxisRelated)
                             {
                                 return string.Format(SyreLio.Recorder.Action.Properties.Resources.AxisRelatedSignalNameFormat, setup.AxisOrSocketIndex + 1, signalsName);
                             }
-                            else if (setup.MetaData.SocketRelated)
+                            else if (setup.MetaData != null && setup.MetaData.SocketRelated)
                             {
                                 return string.Format(SyreLio.Recorder.Action.Properties.Resources.SocketRelatedSignalNameFormat, setup.AxisOrSocketIndex, signalsName);
                             }
