@@ -49,7 +49,7 @@ namespace SyreLio.Ribbons.Core.View.Behavior
         static void VisibilityToolsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DynamicToolsRibbonBehavior sender = d as DynamicToolsRibbonBehavior;
-            if (sender != null && e.NewValue != e.OldValue)
+            if (sender != null && e.NewValue != e.OldValue && sender.AssociatedObject != null)
             {
                 ObservableCollection<DynamicToolVM> oldList = e.OldValue as ObservableCollection<DynamicToolVM>;
                 if (oldList != null)
@@ -85,10 +85,14 @@ namespace SyreLio.Ribbons.Core.View.Behavior
             //and not to the associated object directly. Thats way we must register to Collection changed event.
             if (VisibilityTools != null)
             {
-                // Covers a collection that was set before attaching. Because
-                // VisibilityToolsChanged also subscribes, a list assigned before attach is
-                // subscribed twice.
+                // Covers a collection that was set before attaching. VisibilityToolsChanged
+                // only subscribes while attached, so the list is subscribed once.
                 VisibilityTools.CollectionChanged += toolsList_CollectionChanged;
+                foreach (DynamicToolVM dynamicToolVM in VisibilityTools)
+                {
+                    AddNewGroupBox(dynamicToolVM);
+                }
+                RefreshReduceOrder();
             }
 
         }
