@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -112,7 +113,7 @@ namespace SyreLio.Ribbons.View.Behavior
             // duration is restored after the combo box clears its text.
             if (comboBox.SelectedItem == null)
             {
-                Action action = () => { textBox.Text = string.Format(Resources.RecordTimeFormat, RecordingDuration); };
+                Action action = () => { if (textBox != null) textBox.Text = string.Format(Resources.RecordTimeFormat, RecordingDuration); };
 
                 Dispatcher.CurrentDispatcher.BeginInvoke(action);
             }
@@ -169,7 +170,7 @@ namespace SyreLio.Ribbons.View.Behavior
 
             // Text that does not parse leaves the duration unchanged; the field is then
             // reformatted from the stored value either way.
-            if (updateSource && double.TryParse(textBox.Text, out value))
+            if (updateSource && double.TryParse(textBox.Text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
             {
                 RecordingDuration = value;
             }
