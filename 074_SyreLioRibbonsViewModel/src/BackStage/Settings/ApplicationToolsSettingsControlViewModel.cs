@@ -60,9 +60,10 @@ namespace SyreLio.Ribbons.ViewModel.BackStage.Settings
         {
             if (Model != null)
             {
-                // After this assignment Model is the shared settings object itself, not a copy.
+                // The saved object becomes the shared settings; the page then continues on a fresh copy.
                 EASApplicationContext.Instance.CurrentSettingsModel.ApplicationToolsToolSettings = Model;
                 Model.OnSettingsSaved();
+                Model = Model.Clone() as ApplicationToolsToolSettingsModel;
             }
         }
 
