@@ -169,10 +169,10 @@ namespace SyreLio.Ribbons.ViewModel.BackStage.Settings
                             string[] files = Directory.GetFiles(folder);
                             foreach (string file in files)
                             {
-                                // Every file in the log folder whose extension is not
-                                // .drivecommandstracelog is deleted, not only rolled backups, so
-                                // the log must sit in its own folder.
-                                if (Path.GetExtension(file).ToLower() != ".drivecommandstracelog")
+                                // Only rolled backups, whose names start with the log's file name
+                                // and whose extension is not .drivecommandstracelog, are deleted.
+                                if (Path.GetFileName(file).StartsWith(Path.GetFileName(filename), StringComparison.OrdinalIgnoreCase)
+                                    && Path.GetExtension(file).ToLower() != ".drivecommandstracelog")
                                     File.Delete(file);
                             }
                         }
