@@ -33,14 +33,16 @@ namespace SyreLio.Ribbons.ViewModel
         /// </summary>
         private bool selectionChanged = false;
 
+        private BackStageViewModel backstageViewModel;
+
         #region Overrides of RibbonWithBackstageVM
 
         public override BackStageViewModel BackstageViewModel
         {
             get
             {
-                // Each read builds a new instance, so two reads never return the same object.
-                return new MainBackStageViewModel();
+                // Built on first read and reused, so every read returns the same object.
+                return backstageViewModel ?? (backstageViewModel = new MainBackStageViewModel());
             }
         }
 
