@@ -40,7 +40,7 @@ namespace SyreLio.Ribbons.ViewModel.PerspectiveButtonPanels
             {
                 _otherViews = value;
                 OnPropertyChanged("OtherViews");
-                    
+                OnPropertyChanged("HasDropDownItems");
             }
         }
 
