@@ -234,7 +234,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         /// </summary>
         void SearchComboBoxKeyDownExec(KeyEventArgs e)
         {
-            if(e.Key == Key.Return)
+            if(e.Key == Key.Return && FindCanExec())
             {
                 Search();
             }

@@ -481,8 +481,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         private void SearchComboBoxKeyDownExec(KeyEventArgs e)
         {
-            // Only Return starts a search; other keys in the search box are ignored.
-            if (e.Key == Key.Return)
+            // Only Return starts a search, and only when a search can run; other keys in the
+            // search box are ignored.
+            if (e.Key == Key.Return && FindCanExec())
             {
                 Search();
             }
