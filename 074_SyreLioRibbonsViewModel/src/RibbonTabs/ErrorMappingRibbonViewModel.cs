@@ -1013,12 +1013,19 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             if (e.OldValue != null)
             {
                 e.OldValue.ExperimentModelChangedEvent -= Model_ExperimentModelChangedEvent;
+                if (e.OldValue.ExperimentModel != null)
+                {
+                    e.OldValue.ExperimentModel.StateChanged -= ExperimentModel_StateChanged;
+                }
             }
             EnableExperimentButtons();
             if (_toolModel.Model != null)
             {
                 _toolModel.Model.ExperimentModelChangedEvent += Model_ExperimentModelChangedEvent;
-
+                if (_toolModel.Model.ExperimentModel != null)
+                {
+                    _toolModel.Model.ExperimentModel.StateChanged += ExperimentModel_StateChanged;
+                }
             }
         }
         private void ExperimentModel_StateChanged(object sender, EventArgs e)
