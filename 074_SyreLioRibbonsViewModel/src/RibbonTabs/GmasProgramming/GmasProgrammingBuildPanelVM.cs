@@ -309,8 +309,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         private void CheckAccessibility()
         {
             // The combo is enabled by the same check that guards changing the configuration.
-            BuildModeComboIsEnabled =
-                IsCommandCanBeExecuted(typeof(ChangeProjectConfiguraionIECCommand));
+            BuildModeComboIsEnabled = BuildModeCanExec();
 
             RaiseCanExecuteChanged();
         }
