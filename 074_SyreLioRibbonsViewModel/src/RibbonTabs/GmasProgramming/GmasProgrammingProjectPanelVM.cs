@@ -293,7 +293,10 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         {
             this.UpdatePanelText();
             this.FireUpdateToolTipText();
-            this.UpdateAccessibility();
+            if (this.AccessibleForProgrammingEvents)
+            {
+                this.UpdateAccessibility();
+            }
         }
 
         /// <summary>

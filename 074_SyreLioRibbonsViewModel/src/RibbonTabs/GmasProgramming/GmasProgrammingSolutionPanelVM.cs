@@ -129,14 +129,17 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         }
 
         /// <summary>
-        /// The tooltip is refreshed first and then the panel accessibility. This runs regardless of
-        /// AccessibleForProgrammingEvents, so a project switch during compilation can re-enable the
-        /// panel.
+        /// The tooltip is refreshed first and then the panel accessibility. Accessibility is only
+        /// recomputed while AccessibleForProgrammingEvents is set, so a project switch during
+        /// compilation keeps the panel locked.
         /// </summary>
         public override void ActiveProjectChanged()
         {
             FireUpdateToolTipText();
-            UpdateAccessibility();
+            if (AccessibleForProgrammingEvents)
+            {
+                UpdateAccessibility();
+            }
         }
 
         /// <summary>
