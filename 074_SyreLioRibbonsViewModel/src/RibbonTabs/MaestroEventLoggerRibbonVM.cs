@@ -255,7 +255,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
         private void TextBoxKeyDownExec(KeyEventArgs e)
 		{			
 			// Return runs the same path as Next, so the text is recorded and searched forward.
-			if (e.Key == Key.Return)
+			if (e.Key == Key.Return && NextCanExec())
 			{
 				NextExec();
 			}
