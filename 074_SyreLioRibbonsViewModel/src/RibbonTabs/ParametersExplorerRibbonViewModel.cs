@@ -442,6 +442,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
                 if (toolModel.SelectedModel != null)
                 {
+                    GmasParametersModel gmasModel = toolModel.SelectedModel as GmasParametersModel;
+                    if (gmasModel != null)
+                        gmasModel.IsValidChanged -= gmasModel_IsValidChanged;
                     toolModel.SelectedModel.DataChanged -= selectedModel_DataChanged;
                     toolModel.SelectedModel.CompareChanged -= SelectedModel_CompareChanged;
                     toolModel.SelectedModel.SelectedItemsChanged -= selectedModel_SelectedItemsChanged;
@@ -468,6 +471,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 
                 if (toolModel.SelectedModel != null)
                 {
+                    GmasParametersModel gmasModel = toolModel.SelectedModel as GmasParametersModel;
+                    if (gmasModel != null)
+                        gmasModel.IsValidChanged += gmasModel_IsValidChanged;
                     toolModel.SelectedModel.SelectedItemsChanged += selectedModel_SelectedItemsChanged;
                     toolModel.SelectedModel.DataChanged += selectedModel_DataChanged;
                     toolModel.SelectedModel.CompareChanged += SelectedModel_CompareChanged;
