@@ -302,10 +302,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 SimpleIQHostCanExecCommands(!_isOnEtherCATConfiguration && _buttonsVisibility.AtLeastOneSimpliqHostConnected());
 
                 //Gold Host
-                GoldHostCanExecCommands(!_isOnEtherCATConfiguration && _buttonsVisibility.AtLeastOneDGoldHostConnected());
+                _canExecUploadDownloadGoldParameters = !_isOnEtherCATConfiguration &&
+                    (_buttonsVisibility.AtLeastOneGoldConnected() || _buttonsVisibility.AtLeastOneDGoldHostConnected());
 
                 // SimpleIQ
-                SimpleIQCanExecCommands(!_isOnEtherCATConfiguration && _buttonsVisibility.AtLeastOneSimpliqConnected());
+                _canExecUploadDownloadSimpleIQParameters = !_isOnEtherCATConfiguration &&
+                    (_buttonsVisibility.AtLeastOneSimpliqConnected() || _buttonsVisibility.AtLeastOneSimpliqHostConnected());
 
                 // Same union as in OnButtonsVisibilityChange, here also gated by the EtherCAT
                 // flag. Keep the two device lists in step.
