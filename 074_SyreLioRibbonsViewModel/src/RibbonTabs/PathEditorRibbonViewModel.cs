@@ -213,6 +213,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     {
                         if (row.MotionCommand != null)
                         {
+                            row.MotionCommand.IsCommented = row.Comment;
                             if (row.Comment)// add comment command 
                             {
                                 // A commented row is still exported, only flagged, so it keeps its
@@ -226,10 +227,10 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                                 // including, the current row. One wait is added for each distinct
                                 // axis they target, and then the wait row's own command is added.
                                 // The range is chosen by Index, so it can also take in commented
-                                // rows and rows with no command. Such a row would throw on
-                                // .MotionCommand here.
+                                // rows. Rows with no command are left out of the range.
                                 var rowsForWait = vm.TableModel.TableRows.Where(r => r.Index >= waitFromIndex &&
-                                                                                     r.Index < row.Index);
+                                                                                     r.Index < row.Index &&
+                                                                                     (r as SyreLio.PathEditor.Model.PathSimulationTableRowModel).MotionCommand != null);
                                 // A wait row with no rows before it adds no wait and leaves
                                 // waitFromIndex where it was.
                                 if (rowsForWait != null && rowsForWait.Count() > 0)
