@@ -413,21 +413,10 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                     name = Path.Combine(presetsFolderPath, vm.NameTextBox + fileExtention);
                     if (this._recorderToolModel.SelectedTarget != null)
                     {
-                        string extentionFile;
-                        // The expected extension here depends only on whether the target is a
-                        // MaestroTargetModel, while the folder was chosen by tuner mode or target
-                        // type. When the two disagree, for example a Maestro in tuner mode, the
-                        // save returns silently without writing.
-                        if (this._recorderToolModel.SelectedTarget is MaestroTargetModel)
-                        {
-                            extentionFile = ".gcnf";
-                        }
-                        else
-                        {
-                            extentionFile = ".rcnf";
-                        }
+                        // The expected extension is the one chosen together with the folder, by
+                        // tuner mode or target type, so the file is saved where the gallery looks.
                         var ex = Path.GetExtension(name);
-                        if (ex != extentionFile)
+                        if (ex != fileExtention)
                         {
                             return;
                         }
