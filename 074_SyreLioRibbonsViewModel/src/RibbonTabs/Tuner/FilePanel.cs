@@ -176,7 +176,21 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                     _saveInDeviceCommandCanExec = b;
                     _downloadParameterCommandCanExec = b;
                     _uploadParameterCommandCanExec = b;
+                    RaiseCanExecuteChanged(LoadInDeviceCommand);
+                    RaiseCanExecuteChanged(SaveInDeviceCommand);
+                    RaiseCanExecuteChanged(ResetFactoryDefaultsCommand);
+                    RaiseCanExecuteChanged(UploadParameterCommand);
+                    RaiseCanExecuteChanged(DownloadParameterCommand);
                 });
+        }
+
+        private static void RaiseCanExecuteChanged(ICommand command)
+        {
+            var relay = command as RelayCommand;
+            if (relay != null)
+            {
+                relay.RaiseCanExecuteChanged();
+            }
         }
     }
 }
