@@ -1,6 +1,9 @@
 using System.Linq;
 using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Ribbons.ViewModel.RibbonTabs;
+using SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner;
+using SyreLio.Tools.Model;
+using SyreLio.Tuner.Model;
 using Xunit;
 
 namespace SyreLio.Tests.Ribbons
@@ -20,6 +23,25 @@ namespace SyreLio.Tests.Ribbons
 
             Assert.Equal(8, ribbon.RibbonPanels.Count);
             Assert.All(ribbon.RibbonPanels.Values, panel => Assert.True(panel.IsVisibility, panel.Name));
+        }
+
+        [Fact]
+        public void ThePlantsAndClearButtonsDoNothingOnAPageWithoutThem()
+        {
+            Definitions.Load();
+            var ribbon = (TunerRibbonViewModel)RibbonExRepository.Instance.GetRibbonsByToolID("ExpertTuningToolModel").Single();
+            var tool = (TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel");
+            var plants = ribbon.RibbonPanels.Values.OfType<VelocityPlantsPanel>().Single();
+            var currentPlants = ribbon.RibbonPanels.Values.OfType<CurrentPlantsPanel>().Single();
+            var velocity = ribbon.RibbonPanels.Values.OfType<VelocityPanel>().Single();
+            plants.ToolModel = tool;
+            currentPlants.ToolModel = tool;
+            velocity.ToolModel = tool;
+
+            plants.LoadPlantsCommand.Execute(null);
+            plants.SaveAllPlantsCommand.Execute(null);
+            currentPlants.SaveAllPlantsCommand.Execute(null);
+            velocity.ClearControllerCommand.Execute(null);
         }
     }
 }

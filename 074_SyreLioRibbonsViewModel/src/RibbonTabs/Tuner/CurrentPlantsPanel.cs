@@ -83,12 +83,17 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
 		#region SaveAllPlantsCommand
 		private void SaveAllPlantsCommandExec()
 		{
+            // Requires the current page to be a CurrentBaseVM. Otherwise nothing is saved.
+            CurrentBaseVM page = ToolModel.CurrentPage as CurrentBaseVM;
+            if (page == null)
+            {
+                return;
+            }
+
 			ToolModel.AllFocused = true;
 
 			ICommand command = CommandRepository.Instance.GetCommand(typeof(SavePlantsCommand));
-            // Requires the current page to be a CurrentBaseVM; any other page gives a null
-            // reference here.
-            CurrentBasePageModel _pageModel = (ToolModel.CurrentPage as CurrentBaseVM).Model;
+            CurrentBasePageModel _pageModel = page.Model;
 			command.Execute(_pageModel);
 
 			ToolModel.AllFocused = false;

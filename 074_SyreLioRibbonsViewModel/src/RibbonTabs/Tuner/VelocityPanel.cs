@@ -218,9 +218,14 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         private void ClearControllerCommandExec()
         {
             // Passes the current page's model to the shared ClearControllerCommand. The
-            // can-execute check always returns true, so availability depends on visibility alone.
-            VelocityPositionBaseModel model = (((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).Model;
-            CommandRepository.Instance.GetCommand(typeof(ClearControllerCommand)).Execute(model);
+            // can-execute check always returns true, so availability depends on visibility alone;
+            // on a page that is not a VelocityPositionBaseVM nothing is cleared.
+            VelocityPositionBaseVM page = ((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM;
+            if (page == null)
+            {
+                return;
+            }
+            CommandRepository.Instance.GetCommand(typeof(ClearControllerCommand)).Execute(page.Model);
         }
 
         private void BodeCommandExec()

@@ -80,21 +80,31 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         {
             LoadVelocityPlantsCommand lvpc = (LoadVelocityPlantsCommand)CommandRepository.Instance.GetCommand(typeof(LoadVelocityPlantsCommand));
 
-            // Requires the current page to be a VelocityPositionBaseVM. Otherwise the "as" cast
-            // yields null before Model is read.
-            VelocityPositionBaseModel model = (((ParametersToolModelWithPages)ToolModel).CurrentPage as VelocityPositionBaseVM).Model;
+            // Requires the current page to be a VelocityPositionBaseVM. Otherwise nothing is loaded.
+            VelocityPositionBaseVM page = ((ParametersToolModelWithPages)ToolModel).CurrentPage as VelocityPositionBaseVM;
+            if (page == null)
+            {
+                return;
+            }
+            VelocityPositionBaseModel model = page.Model;
             lvpc.Execute(model);
         }
 
         private void SaveAllPlantsCommandExec()
         {
+            VelocityPositionBaseVM page = ((ParametersToolModelWithPages)ToolModel).CurrentPage as VelocityPositionBaseVM;
+            if (page == null)
+            {
+                return;
+            }
+
             // AllFocused is set to true only while the save command executes and is cleared right
             // after it.
             ToolModel.AllFocused = true;
 
             SaveVelocityPlantsCommand svpc = (SaveVelocityPlantsCommand)CommandRepository.Instance.GetCommand(typeof(SaveVelocityPlantsCommand));
 
-            VelocityPositionBaseModel model = (((ParametersToolModelWithPages)ToolModel).CurrentPage as VelocityPositionBaseVM).Model;
+            VelocityPositionBaseModel model = page.Model;
             svpc.Execute(model);
 
             ToolModel.AllFocused = false;
