@@ -81,9 +81,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs {
                     _perspective.LayoutChanged += LayoutChanged;
                 }
 
-                // Runs even when the value is null, and PerspectiveChanged reads
-                // CurrentPerspective.ToolLayout, so a non-null perspective is expected here.
-                PerspectiveChanged();
+                // Runs only for a non-null value, since PerspectiveChanged reads
+                // CurrentPerspective.ToolLayout.
+                if (_perspective != null) {
+                    PerspectiveChanged();
+                }
             }
         }
 
@@ -320,9 +322,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs {
             // Assigning targets exactly one panel, the first selected index.
             if (PrespectiveButtonModel.GetSelectedCheckBox().Count == 1)
             {
-                // The warning can only appear when the text is empty and no item's ToString() is
-                // empty; in every other case the assign action runs with SelectedToolAssignment.
-                if(ToolAssignmentText == string.Empty)
+                // The warning appears when no tool is selected or the text matches no item's
+                // ToString(); otherwise the assign action runs with SelectedToolAssignment.
+                if(SelectedToolAssignment == null || ToolAssignmentText != string.Empty)
                 {
                     bool found = false;
                     foreach (ToolID_Text toolID_Text in ToolAssignmentItems)
@@ -342,7 +344,6 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs {
 
                 var assignToolAction = ActionsRepository.Instance.GetIAction(typeof (AssignToolAction)) as AssignToolAction;
                 if (assignToolAction != null) {
-                    // SelectedToolAssignment is read without a null check.
                     assignToolAction.Execute(new AssignToolProperties(SelectedToolAssignment.ID, PrespectiveButtonModel.GetSelectedCheckBox()[0]));
                 }
             }
@@ -350,8 +351,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs {
 
         /// <summary>
         /// Picks a view matching the current layout. For OneTool it sets MainSelectedView directly,
-        /// which selects its displayed view; selectedView stays null, so the loop visits every
-        /// entry, the last match wins, and SelectedView is then set to null.
+        /// which selects its displayed view, and keeps that view in selectedView, so the first
+        /// match wins.
         /// </summary>
         private void ResetSelectedView()
         {
@@ -364,6 +365,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs {
                     if(DisplayViews[i].DisplayView != null && DisplayViews[i].DisplayView.Layout == ToolLayout.OneTool)
                     {
                         MainSelectedView = DisplayViews[i];
+                        selectedView = DisplayViews[i].DisplayView;
                     }
                 }
             }
