@@ -87,6 +87,10 @@ namespace SyreLio.Settings.Model
             }
     
             Type paramType = GetType(key);
+            if (paramType == null)
+            {
+                return result;
+            }
             var typeConverter = TypeDescriptor.GetConverter(paramType);
             if (typeConverter.CanConvertFrom(typeof(string)))
             {
