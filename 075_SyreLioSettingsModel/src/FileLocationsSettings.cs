@@ -45,7 +45,7 @@ namespace SyreLio.Settings.Model
                 char[] sChr = _dSPCompiler.ToCharArray();
                 // A value without a trailing backslash gets one appended, e.g. "C:\dsp" becomes
                 // "C:\dsp\".
-                if (sChr[sChr.Length - 1] != '\\')
+                if (sChr.Length > 0 && sChr[sChr.Length - 1] != '\\')
                 {
                     _dSPCompiler += @"\";
                     return;
@@ -53,17 +53,18 @@ namespace SyreLio.Settings.Model
 
                 // Only the end of the value is scanned; the loop stops at the first character that
                 // is not part of a backslash pair.
-                for (int i = sChr.Length - 1; i >= 0; i--)
+                int len = sChr.Length;
+                for (int i = sChr.Length - 1; i > 0; i--)
                 {
                     if (sChr[i] == '\\' && sChr[i - 1] == '\\')
                     {
-                        sChr[i] = '\0';
+                        len = i;
                         continue;
                     }
                     break;
                 }
 
-                _dSPCompiler = new string(sChr);
+                _dSPCompiler = new string(sChr, 0, len);
 
             }
         }

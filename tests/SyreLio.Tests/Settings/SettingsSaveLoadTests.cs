@@ -22,6 +22,7 @@ namespace SyreLio.Tests.Settings
                 var saved = new SettingsModel();
                 saved.ActivityType = "Tuning";
                 saved.GeneralSettings.IgnoreGMASWarnings = !saved.GeneralSettings.IgnoreGMASWarnings;
+                saved.FileLocationsSettings.DSPCompiler = @"C:\dsp\\";
                 using (var writer = File.CreateText("SettingsModelProperties.xml"))
                     new XmlSerializer(typeof(SettingsModel)).Serialize(writer, saved);
 
@@ -30,6 +31,7 @@ namespace SyreLio.Tests.Settings
                 Assert.NotSame(saved, EASApplicationContext.Instance.CurrentSettingsModel);
                 Assert.Equal("Tuning", EASApplicationContext.Instance.CurrentSettingsModel.ActivityType);
                 Assert.Equal(saved.GeneralSettings.IgnoreGMASWarnings, EASApplicationContext.Instance.CurrentSettingsModel.GeneralSettings.IgnoreGMASWarnings);
+                Assert.Equal(@"C:\dsp\", EASApplicationContext.Instance.CurrentSettingsModel.FileLocationsSettings.DSPCompiler);
             }
             finally
             {
