@@ -41,7 +41,7 @@ namespace SyreLio.Settings.Model
       get
       {
         double width = ActualWidth;
-        // The stored size stays 0 until a switch to Maximized has been seen.
+        // The stored size stays 0 until a switch to Maximized, or a percent set while maximized, has been seen.
         if (WindowState == System.Windows.WindowState.Maximized)
         {
           width = _lastNormalWidth;
@@ -50,7 +50,14 @@ namespace SyreLio.Settings.Model
         return width * 100 / System.Windows.SystemParameters.VirtualScreenWidth;
       }
       // Converts back to pixels: 25 on a 1920-wide virtual screen gives 480.
-      set { ActualWidth = value * System.Windows.SystemParameters.VirtualScreenWidth / 100; }
+      set
+      {
+        ActualWidth = value * System.Windows.SystemParameters.VirtualScreenWidth / 100;
+        if (_windowState == System.Windows.WindowState.Maximized)
+        {
+          _lastNormalWidth = ActualWidth;
+        }
+      }
     }
 
     [XmlAttribute]
@@ -67,7 +74,14 @@ namespace SyreLio.Settings.Model
         }
         return height * 100 / System.Windows.SystemParameters.VirtualScreenHeight;
       }
-      set { ActualHeight = value * System.Windows.SystemParameters.VirtualScreenHeight / 100; }
+      set
+      {
+        ActualHeight = value * System.Windows.SystemParameters.VirtualScreenHeight / 100;
+        if (_windowState == System.Windows.WindowState.Maximized)
+        {
+          _lastNormalHeight = ActualHeight;
+        }
+      }
     }
 
     [XmlAttribute]
