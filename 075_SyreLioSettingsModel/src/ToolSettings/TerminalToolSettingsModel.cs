@@ -2,6 +2,7 @@ namespace SyreLio.Settings.Model.ToolSettings
 {
     using SyreLio.Core.Base.CustomCommands;
     using System;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
   
     using System.Xml.Serialization;
@@ -55,9 +56,13 @@ namespace SyreLio.Settings.Model.ToolSettings
             // The existing collection is cleared and refilled rather than replaced, so anything
             // bound to it keeps the same instance; each Clear and Add raises its own
             // CollectionChanged. A null argument throws only after the list is already cleared.
+            IEnumerable<CustomCommand> source = ReferenceEquals(commands, _commandsSet)
+                ? new List<CustomCommand>(commands)
+                : (IEnumerable<CustomCommand>)commands;
+
             _commandsSet.Clear(); 
 
-            foreach (CustomCommand item in commands)
+            foreach (CustomCommand item in source)
             {
                 // Commands with a null or empty body are dropped; a body of only spaces is kept.
                 if (!string.IsNullOrEmpty(item.CommandBody))
