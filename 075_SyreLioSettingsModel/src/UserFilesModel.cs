@@ -81,6 +81,7 @@ namespace SyreLio.Settings.Model
             // the default constructor.
             if (userFilesModel != null)
             {
+                _userFilesPath = userFilesModel._userFilesPath;
                 EtherCATSlaveUserLibrary = userFilesModel.EtherCATSlaveUserLibrary;
                 MoveAndSettleFolder = userFilesModel.MoveAndSettleFolder;
                 EtherCATConfigSettingsFolder = userFilesModel.EtherCATConfigSettingsFolder;
@@ -158,10 +159,9 @@ namespace SyreLio.Settings.Model
             {
                 if (_terminalFolder == null)
                 {
-                    // Reads the backing field and not UserFilesPath, so if this is read before the
-                    // path is set, the cached value starts with an empty segment, e.g. "\Tool
-                    // Settings\Terminal".
-                    _terminalFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    // Goes through UserFilesPath, so the default documents path is filled in first
+                    // if none was set.
+                    _terminalFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Terminal");
                 }
 
@@ -179,7 +179,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_statusMonitorFolder == null)
                 {
-                    _statusMonitorFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _statusMonitorFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Status Monitor");
                 }
 
@@ -197,7 +197,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_recorderSettingsFolder == null)
                 {
-                    _recorderSettingsFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _recorderSettingsFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Recorder Settings");
                 }
 
@@ -215,7 +215,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_multiAxesMotionFolder == null)
                 {
-                    _multiAxesMotionFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _multiAxesMotionFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Multi Axes Motion");
                 }
 
@@ -233,7 +233,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_modbusConfigurationFolder == null)
                 {
-                    _modbusConfigurationFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _modbusConfigurationFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Modbus Configuration");
                 }
 
@@ -251,7 +251,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_gmasAxesMotionFolder == null)
                 {
-                    _gmasAxesMotionFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _gmasAxesMotionFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "GMAS Axes Motion");
                 }
 
@@ -269,7 +269,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_driveCommandMacrosFolder == null)
                 {
-                    _driveCommandMacrosFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _driveCommandMacrosFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Drive Command Macros");
                 }
 
@@ -287,7 +287,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_driveParametersFolder == null)
                 {
-                    _driveParametersFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _driveParametersFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Drive Parameters");
                 }
                 return _driveParametersFolder;
@@ -304,7 +304,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_driveUserProjectsFolder == null)
                 {
-                    _driveUserProjectsFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _driveUserProjectsFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Drive User Projects");
                 }
                 return _driveUserProjectsFolder;
@@ -321,7 +321,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_gmasParametersFolder == null)
                 {
-                    _gmasParametersFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _gmasParametersFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "GMAS Parameters");
                 }
                 return _gmasParametersFolder;
@@ -338,8 +338,8 @@ namespace SyreLio.Settings.Model
             {
                 if (_applicationParametersFolder == null)
                 {
-                    // Goes through UserFilesPath, unlike most siblings, so the default documents
-                    // path is filled in first if none was set.
+                    // Goes through UserFilesPath, so the default documents path is filled in first
+                    // if none was set.
                     _applicationParametersFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Workspace Parameters");
                 }
@@ -357,7 +357,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_gmasScriptsFolder == null)
                 {
-                    _gmasScriptsFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _gmasScriptsFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "GMAS Scripts");
                 }
                 return _gmasScriptsFolder;
@@ -373,7 +373,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_workspaceFilesDownloadFolder == null)
                 {
-                    _workspaceFilesDownloadFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _workspaceFilesDownloadFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Workspace Files Download");
                 }
                 return _workspaceFilesDownloadFolder;
@@ -391,7 +391,7 @@ namespace SyreLio.Settings.Model
                 {
                     // Builds the same default as WorkspaceFilesDownloadFolder, so exports and
                     // downloads share one folder unless one of them is set explicitly.
-                    _workspaceFilesExportFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _workspaceFilesExportFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Workspace Files Download");
                 }
                 return _workspaceFilesExportFolder;
@@ -452,7 +452,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_iec61131ProjectsFolder == null)
                 {
-                    _iec61131ProjectsFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _iec61131ProjectsFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "IEC61131 Projects");
                 }
                 return _iec61131ProjectsFolder;
@@ -469,7 +469,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_recorderFolder == null)
                 {
-                    _recorderFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _recorderFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Recorder");
                 }
                 return _recorderFolder;
@@ -485,7 +485,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_tuningWizardFolder == null)
                 {
-                    _tuningWizardFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _tuningWizardFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Tuning Wizard");
                     // Announced on first read, when the value is cached, so subscribers learn the
                     // default even if nothing sets it.
@@ -513,10 +513,8 @@ namespace SyreLio.Settings.Model
             {
                 if (_applicationToolsFolder == null)
                 {
-                    _applicationToolsFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _applicationToolsFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Application Tools");
-                    // Built from the backing field, so if nothing has set the user files path yet,
-                    // the announced path has no root.
                     Messenger.Instance.GetEvent<ApplicationToolsFolderEvent>().Publish(new FolderEventData(_applicationToolsFolder));
                 }
                 return _applicationToolsFolder;
@@ -537,7 +535,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_workspacesFolder == null)
                 {
-                    _workspacesFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _workspacesFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Workspaces");
                 }
                 return _workspacesFolder;
@@ -587,7 +585,7 @@ namespace SyreLio.Settings.Model
                 // the field starts as string.Empty and not null.
                 if (string.IsNullOrEmpty(_maestroStatusViewerFolder))
                 {
-                    _maestroStatusViewerFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _maestroStatusViewerFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Maestro Status Viewer");
                 }
                 return _maestroStatusViewerFolder;
@@ -606,7 +604,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_etherCATConfigSettingsFolder == null)
                 {
-                    _etherCATConfigSettingsFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _etherCATConfigSettingsFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "EtherCAT Configuration");
                 }
 
@@ -624,7 +622,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_maestroEventLoggerSettingsFolder == null)
                 {
-                    _maestroEventLoggerSettingsFolder = string.Format("{0}\\{1}\\{2}", _userFilesPath,
+                    _maestroEventLoggerSettingsFolder = string.Format("{0}\\{1}\\{2}", UserFilesPath,
                         "Tool Settings", "Maestro Event Logger");
                 }
 
@@ -642,7 +640,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_moveAndSettleFolder == null)
                 {
-                    _moveAndSettleFolder = string.Format("{0}\\{1}", _userFilesPath, "Move & Settle");
+                    _moveAndSettleFolder = string.Format("{0}\\{1}", UserFilesPath, "Move & Settle");
                 }
                 return _moveAndSettleFolder;
             }
@@ -658,7 +656,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_automatedIdentificationFolder == null)
                 {
-                    _automatedIdentificationFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _automatedIdentificationFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Automated Identification");
                 }
                 return _automatedIdentificationFolder;
@@ -674,7 +672,7 @@ namespace SyreLio.Settings.Model
             {
                 if (_pathEditorFolder == null)
                 {
-                    _pathEditorFolder = string.Format("{0}\\{1}", _userFilesPath,
+                    _pathEditorFolder = string.Format("{0}\\{1}", UserFilesPath,
                         "Path Editor");
                 }
                 return _pathEditorFolder;
@@ -721,7 +719,7 @@ namespace SyreLio.Settings.Model
         public string GetToolUserSettingsFolder(string toolID)
         {
             if (ToolUserSettingsFolders != null && ToolUserSettingsFolders.ContainsKey(toolID))
-                return string.Format("{0}\\{1}", _userFilesPath, ToolUserSettingsFolders[toolID]);
+                return string.Format("{0}\\{1}", UserFilesPath, ToolUserSettingsFolders[toolID]);
             return null;
         }
 
