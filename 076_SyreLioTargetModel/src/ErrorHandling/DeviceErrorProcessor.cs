@@ -510,10 +510,9 @@ namespace SyreLio.Target.Model.ErrorHandling
                     return false;
                 }
 
-                // No null check is made here. A non-network axis becomes null and is passed on as
-                // axisTarget.
+                // A non-network axis becomes null and is skipped, but still uses up its index.
                 GMASNetworkTargetModel maestruAxisTarget = target.Axes[i] as GMASNetworkTargetModel;
-                if (!MaestroAxisErrorAnalyzeLogic(bulkRead.Preset_5[i].ucCommError.ucVar, bulkRead.Preset_5[i].usLastEmcyErrorCode.usVar,
+                if (maestruAxisTarget != null && !MaestroAxisErrorAnalyzeLogic(bulkRead.Preset_5[i].ucCommError.ucVar, bulkRead.Preset_5[i].usLastEmcyErrorCode.usVar,
                     bulkRead.Preset_5[i].ulAxisStatus, maestruAxisTarget, target.Version, target))
                 {
                     log.Warn("MaestroAxisErrorAnalyzeLogic failed");
@@ -619,11 +618,11 @@ namespace SyreLio.Target.Model.ErrorHandling
                         {
                             error_status = true;
                             // If the last message already holds an MF code containing this value
-                            // and has non-empty text, it is reused. The analysis is not run again,
-                            // and the stored message stays as it is.
+                            // as a whole number and has non-empty text, it is reused. The analysis
+                            // is not run again, and the stored message stays as it is.
                             if (!(axisTarget.LastErrorMessage.CodeID != null && 
                                 axisTarget.LastErrorMessage.CodeID.IndexOf("MF") != -1 
-                                && axisTarget.LastErrorMessage.CodeID.IndexOf(mf.ToString()) != -1 &&
+                                && System.Text.RegularExpressions.Regex.IsMatch(axisTarget.LastErrorMessage.CodeID, "(?<![0-9])" + mf + "(?![0-9])") &&
                                 axisTarget.LastErrorMessage.ErrorMessage != "" && axisTarget.LastErrorMessage.Details
                                 != "" && axisTarget.LastErrorMessage.CodeID != ""))
                             {
