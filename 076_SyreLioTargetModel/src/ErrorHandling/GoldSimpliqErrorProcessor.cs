@@ -107,7 +107,7 @@ namespace SyreLio.Target.Model.ErrorHandling
 
                             foreach (Tuple<uint, string, bool, string, bool> err in errors)
                             {
-                                if (IsAnalogEncoder(err.Item1))
+                                if (IsAnalogEncoder(encoderErrorCodeBitMask[err.Item1 - 1]))
                                 {
                                     error = SyreLio.Target.Model.Properties.DriveMotion.GOLD_MF_1E;
                                     details = err.Item2;
