@@ -263,7 +263,13 @@ namespace SyreLio.Target.Model.ErrorHandling
                 // drive personality is used.
                 personality = PersonalitiesRepository.Instance.GetPersonality(DeviceType.Drive, "Default") as DrivePersonalityModel;
             }
-            GetErrorDetailsMfCommand(personality, target, errMsg, res);
+            if (personality == null)
+            {
+                log.Fatal("[PlatDriveErrorProcessor] Personality is null");
+                PleaseSeeTheDocumentation(errMsg, "MF", res.ToString());
+            }
+            else
+                GetErrorDetailsMfCommand(personality, target, errMsg, res);
 
             error = errMsg.ErrorMessage;
             details = errMsg.Details;
