@@ -74,9 +74,9 @@ namespace SyreLio.Target.Model.ErrorHandling
                             bool resetRequired;
                             string error1 = AnalyzeFeedbackError(encoderErrorCodeBitMask[iarr], iarr + 1, ee1Mask, target, out isError, out res1, out resetRequired);
 
-                            // A null result means the encoder type is inactive, unknown or has no
-                            // bit set, so that socket is left out of the list.
-                            if (error1 != null)
+                            // A null or empty result means the encoder type is inactive, unknown or
+                            // has no bit set, so that socket is left out of the list.
+                            if (!string.IsNullOrEmpty(error1))
                             {
                                 errors.Add(new Tuple<uint, string, bool, string, bool>((uint)(iarr + 1), error1, isError, res1, resetRequired));
                             }

@@ -45,6 +45,7 @@ namespace SyreLio.Target.Model.ErrorHandling.SensorsErrorBitMask
             if (strError != String.Empty)
                 strError = GoldFeedbackErrors.TheFollowingErrorsOccurred + " " + strError;
 
+            isError = strError != String.Empty;
             return strError;
         }
 
