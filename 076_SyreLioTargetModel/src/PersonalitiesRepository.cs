@@ -146,7 +146,10 @@ namespace SyreLio.Target.Model
         public void SetPersonality(DeviceType deviceType, string version, PersonalityBase personality)
         {
             var key = new KeyValuePair<DeviceType, string>(deviceType, version);
-            _personalitiesCollection[key] = personality;
+            lock (getPersonalityLock)
+            {
+                _personalitiesCollection[key] = personality;
+            }
         }
 
         /// <summary>
@@ -155,18 +158,24 @@ namespace SyreLio.Target.Model
         public void RemovePersonalityIfNull(DeviceType deviceType, string version)
         {
             var key = new KeyValuePair<DeviceType, string>(deviceType, version);
-            if (_personalitiesCollection.ContainsKey(key) && _personalitiesCollection[key] == null)
+            lock (getPersonalityLock)
             {
-                _personalitiesCollection.Remove(key);
+                if (_personalitiesCollection.ContainsKey(key) && _personalitiesCollection[key] == null)
+                {
+                    _personalitiesCollection.Remove(key);
+                }
             }
         }
 
         public void RemovePersonality(DeviceType deviceType, string version)
         {
             KeyValuePair<DeviceType, string> key = new KeyValuePair<DeviceType, string>(deviceType, version);
-            if (_personalitiesCollection.ContainsKey(key))
+            lock (getPersonalityLock)
             {
-                _personalitiesCollection.Remove(key);
+                if (_personalitiesCollection.ContainsKey(key))
+                {
+                    _personalitiesCollection.Remove(key);
+                }
             }
         }
 
