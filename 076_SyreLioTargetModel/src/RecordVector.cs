@@ -195,9 +195,24 @@ namespace SyreLio.Target.Model
             // User Name
             XmlNode childusername = xmldocument.CreateNode(XmlNodeType.Element, "NameUser", string.Empty);
             childusername.InnerText = NameUser;
-            // NameUnit, InAxes, InGroup and InIO are not written, so after a save and reload they
-            // return to their defaults: empty, true, true and 0.
             xmlnode.AppendChild(childusername);
+
+            // Unit and flags
+            var attribunit = xmldocument.CreateAttribute("unit");
+            attribunit.Value = NameUnit ?? string.Empty;
+            var attribaxes = xmldocument.CreateAttribute("In_Axes");
+            attribaxes.Value = InAxes.ToString();
+            var attribgroup = xmldocument.CreateAttribute("In_Group");
+            attribgroup.Value = InGroup.ToString();
+            var attribio = xmldocument.CreateAttribute("In_IO");
+            attribio.Value = StringHelper.ToString(InIO);
+            if (xmlnode.Attributes != null)
+            {
+                xmlnode.Attributes.Append(attribunit);
+                xmlnode.Attributes.Append(attribaxes);
+                xmlnode.Attributes.Append(attribgroup);
+                xmlnode.Attributes.Append(attribio);
+            }
 
 
             return xmlnode;
