@@ -79,8 +79,8 @@ namespace SyreLio.Target.Model
         /// </summary>
         public void Save()
         {
-            // Every failure, including a locked or unwritable file, is swallowed, so a failed save
-            // leaves no trace for the caller.
+            // Every failure, including a locked or unwritable file, is logged and passed on to the
+            // caller.
             try
             {
                 // The old file is removed first because a read-only attribute would block
@@ -108,9 +108,11 @@ namespace SyreLio.Target.Model
                 tw.Flush();
                 tw.Close();
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-                // File is Open- No Worry. Not our Problem....
+                // The file could not be written; report it to the caller.
+                Log.Error("Exception when saving record vectors list ", exception);
+                throw;
             }
         }
 
@@ -179,6 +181,8 @@ namespace SyreLio.Target.Model
             // here, unlike Add which replaces.
             foreach (XmlNode childNode in nodeList.ChildNodes)
             {
+                if (childNode.NodeType != XmlNodeType.Element)
+                    continue;
                 var item = new RecordVectors(childNode);
                 RecVectorsList.Add(item.Name, item);
             }
