@@ -21,9 +21,16 @@ namespace SyreLio.Target.Model.TargetDevices
         public void ReadXml(XmlReader reader)
         {
             Clear();
+            reader.MoveToContent();
+            bool isEmptyElement = reader.IsEmptyElement;
+            reader.ReadStartElement();
+            if (isEmptyElement)
+            {
+                return;
+            }
             // Reads consecutive sibling "Axis" elements and stops at the first element with
             // another name.
-            while (reader.Name == "Axis")
+            while (reader.MoveToContent() == XmlNodeType.Element && reader.Name == "Axis")
             {
                 string name = string.Empty;
                 int number = 0;
@@ -48,6 +55,7 @@ namespace SyreLio.Target.Model.TargetDevices
                     reader.Read();
                 }
             }
+            reader.ReadEndElement();
         }
 
 

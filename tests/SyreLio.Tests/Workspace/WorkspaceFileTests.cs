@@ -3,11 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
+using SyreLio.Controller.Action;
 using SyreLio.Core.Model;
+using SyreLio.Main.Model;
 using SyreLio.Settings.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
+using SyreLio.Workspace.Action;
+using SyreLio.Workspace.Action.TargetCreation;
 using SyreLio.Workspace.Model;
 using Xunit;
 
@@ -45,6 +49,41 @@ namespace SyreLio.Tests.Workspace
                 Assert.IsType<SingleAxisTargetModel>(loaded.Targets.Single(t => t.Name == "Drive01"));
             }
             finally { Directory.Delete(folder, true); }
+        }
+
+        /// <summary>
+        /// A group of the controller's two drives, made by the workspace's actions as its menu items
+        /// run them, keeps its axes when the workspace is saved and opened again.
+        /// </summary>
+        [Fact]
+        public void AGroupIsWrittenAndReadBackWithItsAxes()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("workspace-test");
+            try
+            {
+                GMASNetworkTargetModel drive;
+                var controller = StandInController.Add(folder, out drive);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateTargetGroupAction))).Execute(controller.Name);
+                var workspace = MainModel.Instance.Workspace;
+                string group = workspace.Targets.OfType<GMASGroupTargetModel>().Single().Name;
+                var axes = workspace.Targets.OfType<GMASNetworkTargetModel>().Select(axis => axis.Name).ToList();
+                foreach (string axis in axes)
+                    ((IActionBaseExt<Tuple<string, string, string>>)ActionsRepository.Instance.GetIAction(typeof(CreateGroupChildTargetAction))).Execute(Tuple.Create(controller.Name, group, axis));
+
+                ActionsRepository.Instance.GetIAction(typeof(SaveWorkspaceAction)).Execute();
+                workspace.PathToLoad = workspace.Path;
+                ActionsRepository.Instance.GetIAction(typeof(LoadWorkspaceAction)).Execute();
+
+                var loaded = workspace.Targets.OfType<GMASGroupTargetModel>().Single(g => g.Name == group);
+                Assert.Equal(axes, loaded.Axes.Values.OrderBy(a => a.NumberAxis).Select(a => a.Name));
+                Assert.Equal(axes, workspace.Targets.OfType<GMASNetworkTargetModel>().Select(axis => axis.Name));
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
         }
 
         [Fact]
