@@ -343,14 +343,14 @@ namespace SyreLio.Target.Model.TargetDevices
         {
             if (Groups != null)
             {
-                // A group shows a unit only while all of its attached axes agree on it. Any
-                // mismatch switches that unit to Asterisk.
-                var groupPositionDisplayUnits = PositionDisplayUnits.NoConversion;
-                var groupVelocityDisplayUnits = VelocityDisplayUnits.NoConversion;
-                var isFirst = true;
                 GMASNetworkTargetModel axis;
                 foreach (var group in Groups)
                 {
+                    // A group shows a unit only while all of its attached axes agree on it. Any
+                    // mismatch switches that unit to Asterisk.
+                    var groupPositionDisplayUnits = PositionDisplayUnits.NoConversion;
+                    var groupVelocityDisplayUnits = VelocityDisplayUnits.NoConversion;
+                    var isFirst = true;
                     foreach (var group_ref in group.Axes.Values)
                     {
                         axis = Axes.FirstOrDefault(x => x.Name == group_ref.Name) as GMASNetworkTargetModel;
@@ -2063,7 +2063,7 @@ namespace SyreLio.Target.Model.TargetDevices
                 gmasBaseComm.GroupParametersChanged -= maestroCommunication_GroupParametersChanged;
 
                 gmasBaseComm.SetDefaultParametersGlobalBase();
-                foreach (GMASNetworkTargetModel node in this.Axes)
+                foreach (GMASNetworkTargetModel node in this.Axes.OfType<GMASNetworkTargetModel>())
                 {
                     var mmcnode = GMASParametersContainer.GetMMCNode(node);
                     gmasBaseComm.SetDefaultParametersBase(mmcnode);
