@@ -438,6 +438,8 @@ namespace SyreLio.Target.Model.TargetDevices
             string response;
             string error;
 
+            try
+            {
             switch (args.Name)
             {
                 case "AC":
@@ -671,7 +673,11 @@ namespace SyreLio.Target.Model.TargetDevices
                     break;
             }
 
-            _updateFromParamsContainer = false;
+            }
+            finally
+            {
+                _updateFromParamsContainer = false;
+            }
         }
 
 /// <summary>
@@ -1046,7 +1052,10 @@ private bool IsDCMotor()
 
         protected override void OnDispose()
         {
-            _currentStatus.PropertyChanged -= new PropertyChangedEventHandler(OnCurrentStatusChanged);
+            if (_currentStatus != null)
+            {
+                _currentStatus.PropertyChanged -= new PropertyChangedEventHandler(OnCurrentStatusChanged);
+            }
             _upToDateParamsContainer.ParameterUpdatedEvent -= _paramsContainer_ParameterUpdatedEvent;
             base.OnDispose();
             this.Disconnect();
@@ -3839,9 +3848,9 @@ private bool IsDCMotor()
         {
             get
             {
-                if (Communication.IsOnline() == false)
+                if (Communication == null || Communication.IsOnline() == false)
                 {
-                    return NotationConventions.Online;
+                    return NotationConventions.Offline;
                 }
                 var info = Communication.GetInfo() as CommunicationInfo;
                 return info == null ? string.Empty : info.LastError;
