@@ -389,7 +389,7 @@ namespace SyreLio.Target.Model
             targets.Clear();
             foreach (var target in this)
             {
-                if (target is SingleAxisTargetModel)
+                if (target.Selected)
                     targets.Add(target);
             }
         }
