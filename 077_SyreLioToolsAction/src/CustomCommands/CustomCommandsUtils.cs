@@ -213,8 +213,8 @@ namespace SyreLio.Tools.Action.CustomCommands
         }
 
         /// <summary>
-        /// Writes the grid as UTF-16 indented XML. Any exception is logged and swallowed, so the
-        /// caller cannot tell that the save failed. On failure the writer is not closed.
+        /// Writes the grid as UTF-16 indented XML. Any exception is logged and rethrown to the
+        /// caller. On failure the writer is not closed.
         /// </summary>
         public static void SaveStatusMonitorToFile(string path, StatusMonitorToolModel toolModel)
         {
@@ -237,7 +237,7 @@ namespace SyreLio.Tools.Action.CustomCommands
             {
 
                 log.Error(String.Format("Exception while trying to save status monitor scripts - path {0}",path),ex);
-                return;
+                throw;
             }
 
         }

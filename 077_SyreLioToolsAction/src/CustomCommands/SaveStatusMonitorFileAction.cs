@@ -5,6 +5,7 @@ namespace SyreLio.Tools.Action.CustomCommands
     using SyreLio.Controller.Action;
     using SyreLio.Core.Base.Strings;
     using SyreLio.Core.UI.DynamicDialog;
+    using SyreLio.ErrorProcessing;
     using SyreLio.Tools.Action.Properties;
     using SyreLio.Tools.Model;
     using System;
@@ -74,7 +75,14 @@ namespace SyreLio.Tools.Action.CustomCommands
                 if(saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     param.SettingsModel.LoadSavePath = Path.GetDirectoryName(saveFileDialog.FileName);
-                    CustomCommandsUtils.SaveStatusMonitorToFile(saveFileDialog.FileName, param as StatusMonitorToolModel);
+                    try
+                    {
+                        CustomCommandsUtils.SaveStatusMonitorToFile(saveFileDialog.FileName, param as StatusMonitorToolModel);
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.FileError, true, "SaveFile", ex.Message);
+                    }
                 }
             }
         }

@@ -99,6 +99,21 @@ namespace SyreLio.Tests.Tools
         }
 
         /// <summary>
+        /// A file that cannot be written (its folder is gone) fails the save, so the tab's save can
+        /// tell the user rather than report nothing.
+        /// </summary>
+        [Fact]
+        public void ASaveThatCannotWriteTheFileFails()
+        {
+            Run((tool, drive) =>
+            {
+                Insert(tool, drive, "AC");
+                string file = Path.Combine(Path.GetTempPath(), "monitor-" + Guid.NewGuid().ToString("N"), "monitor.smc");
+                Assert.ThrowsAny<Exception>(() => CustomCommandsUtils.SaveStatusMonitorToFile(file, tool));
+            });
+        }
+
+        /// <summary>
         /// A connected drive of the stand-in in the workspace, and the monitor shown and activated on
         /// the drive activity's current toolset.
         /// </summary>
