@@ -11,7 +11,7 @@ namespace SyreLio.Tools.Action.CustomCommands
     #endregion
 
     /// <summary>
-    /// Saves all commands to the current scripts file, or asks for a file through Save As when none
+    /// Saves all commands to the tool's script file, or asks for a file through Save As when none
     /// is set.
     /// </summary>
     [ActionModel(typeof(SaveAllCommandsToFileActionModel))]
@@ -42,7 +42,7 @@ namespace SyreLio.Tools.Action.CustomCommands
                         MessageBox.Show(Resource.EmptyCommandsError);
                         return;
                     }
-                    customCommandstoolModel.CommandModel.SerializeAll(EASApplicationContext.Instance.CurrentSettingsModel.FileLocationsSettings.ScriptsFile);
+                    customCommandstoolModel.CommandModel.SerializeAll(customCommandstoolModel.CommandModel.ScriptFilePath);
                 }
                 else
                 {

@@ -70,8 +70,8 @@ namespace SyreLio.Tools.Action.CustomCommands
                         param.SettingsModel.LoadSavePath = Path.GetDirectoryName(fileDialog.FileName);
                     }
                     string fileName = fileDialog.FileName;
-                    // ScriptsFile is pointed at this partial file, which the next Save All will
-                    // overwrite with all commands.
+                    // ScriptsFile is pointed at this partial file; Save All writes to the tool's
+                    // own ScriptFilePath.
                     EASApplicationContext.Instance.CurrentSettingsModel.FileLocationsSettings.ScriptsFile = fileName;
                     (param as CommandSendingToolModel).CommandModel.SerializeSelection(fileName);
                 }
