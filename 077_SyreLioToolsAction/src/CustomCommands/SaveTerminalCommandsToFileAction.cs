@@ -65,9 +65,14 @@ namespace SyreLio.Tools.Action.CustomCommands
                     writer.Close();
                     char[] seps = { '\n' };
                     string[] terminalTextArray = toolModel.TerminalTraceText.Split(seps, System.StringSplitOptions.RemoveEmptyEntries);
-                    // The second file replaces ".rcd" with ".txt"; if the chosen name has no
-                    // ".rcd", the same file is overwritten by the trace text.
-                    writer = new StreamWriter(fileName.Replace(".rcd", ".txt"));
+                    // The second file changes the extension to ".txt"; if the chosen name already
+                    // ends in ".txt", ".txt" is appended so the commands file is kept.
+                    string textFileName = Path.ChangeExtension(fileName, ".txt");
+                    if (string.Equals(textFileName, fileName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        textFileName = fileName + ".txt";
+                    }
+                    writer = new StreamWriter(textFileName);
                     foreach (string val in terminalTextArray)
                     {
                             writer.WriteLine(val);
