@@ -141,9 +141,13 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            // Int32.Parse throws on a non-numeric reply; only the send result is checked, not the
-            // reply format.
-            int seCurrent = Int32.Parse(response);
+            // A reply that is not an integer counts as a failed read.
+            int seCurrent;
+            if (!Int32.TryParse(response, out seCurrent))
+            {
+                SineTester.SineSweepStage = SineCommands.Disabled;
+                return;
+            }
 
             if (!TargetModel.SendCommandCheckErr("CA[42]", out response, out errorCodeString,
                 EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout))
@@ -152,7 +156,12 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            int seVelocity = Int32.Parse(response);
+            int seVelocity;
+            if (!Int32.TryParse(response, out seVelocity))
+            {
+                SineTester.SineSweepStage = SineCommands.Disabled;
+                return;
+            }
 
             if (!TargetModel.SendCommandCheckErr("CA[43]", out response, out errorCodeString,
                 EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout))
@@ -161,7 +170,12 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            int sePosition = Int32.Parse(response);
+            int sePosition;
+            if (!Int32.TryParse(response, out sePosition))
+            {
+                SineTester.SineSweepStage = SineCommands.Disabled;
+                return;
+            }
 
             if (!TargetModel.SendCommandCheckErr("CA[44]", out response, out errorCodeString,
                 EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout))
@@ -170,7 +184,12 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            int seTime = Int32.Parse(response);
+            int seTime;
+            if (!Int32.TryParse(response, out seTime))
+            {
+                SineTester.SineSweepStage = SineCommands.Disabled;
+                return;
+            }
 
             if (!TargetModel.SendCommandCheckErr("CA[68]", out response, out errorCodeString,
                 EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout))
@@ -179,7 +198,12 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            int ca68 = Int32.Parse(response);
+            int ca68;
+            if (!Int32.TryParse(response, out ca68))
+            {
+                SineTester.SineSweepStage = SineCommands.Disabled;
+                return;
+            }
 
             if (!TargetModel.SendCommandCheckErr("CA[69]", out response, out errorCodeString,
                 EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout))
@@ -188,7 +212,12 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            int ca69 = Int32.Parse(response);
+            int ca69;
+            if (!Int32.TryParse(response, out ca69))
+            {
+                SineTester.SineSweepStage = SineCommands.Disabled;
+                return;
+            }
 
             // This is the third channel read, taken from the firmware-dependent name rather than a
             // fixed "CA[70]", although the local is named ca70.
@@ -199,7 +228,12 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            int ca70 = Int32.Parse(response);
+            int ca70;
+            if (!Int32.TryParse(response, out ca70))
+            {
+                SineTester.SineSweepStage = SineCommands.Disabled;
+                return;
+            }
 
             // The array order matters: a channel value of n picks sensors[n - 1], so 1 is current,
             // 2 velocity, 3 position and 4 time.
