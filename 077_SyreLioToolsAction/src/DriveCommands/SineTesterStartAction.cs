@@ -32,8 +32,8 @@ namespace SyreLio.Tools.Action.DriveCommands
             var targetModel = model.SelectedTarget as SingleAxisTargetModel;
             if (targetModel == null || targetModel.Connected == false) return;
 
-            // In unit mode 5 a socket number that is already set is looked up again.
-            if (targetModel.UnitMode == 5 && targetModel.FreeSocketNumber > 0)
+            // In unit mode 5 the socket number is looked up, whether or not one is already set.
+            if (targetModel.UnitMode == 5)
             {
                 targetModel.FindFreeSocketNumber();
             }
