@@ -32,11 +32,11 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
 
-            // The "as" cast gives null for a target of another type, and the Connected check below
-            // would then throw.
+            // The "as" cast gives null for a target of another type, and the check below then
+            // returns without stopping.
             SingleAxisTargetModel targetModel = axisMotionToolModel.SelectedTarget as SingleAxisTargetModel;
 
-            if (!targetModel.Connected)
+            if ((targetModel == null) || !targetModel.Connected)
             {
                 return;
             }
