@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SyreLio.Core.Base.Strings;
 
 namespace SyreLio.Tools.Action.DriveCommands
@@ -40,8 +41,8 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return;
             }
             // Command and Value are joined with no separator, e.g. "PA=" and 1500 give "PA=1500".
-            // Value is a double formatted with the current culture.
-            if (!SendCommandCheckErr(string.Concat(Command, Value)))
+            // Value is a double formatted with the invariant culture.
+            if (!SendCommandCheckErr(string.Concat(Command, Value.ToString(CultureInfo.InvariantCulture))))
             {
                 return;
             }
@@ -57,11 +58,11 @@ namespace SyreLio.Tools.Action.DriveCommands
                 // Only mode 2 needs the end positions; the nonzero check adds nothing beyond it.
                 if (_targetModel.RepetitiveMode != 0 && _targetModel.RepetitiveMode == 2) //Position Move
                 {
-                    if (!SendCommandCheckErr(string.Format("MR[3]={0}", _targetModel.MR_PositionAbsolute1)))
+                    if (!SendCommandCheckErr(string.Format(CultureInfo.InvariantCulture, "MR[3]={0}", _targetModel.MR_PositionAbsolute1)))
                     {
                         return;
                     }
-                    if (!SendCommandCheckErr(string.Format("MR[4]={0}", _targetModel.MR_PositionAbsolute2)))
+                    if (!SendCommandCheckErr(string.Format(CultureInfo.InvariantCulture, "MR[4]={0}", _targetModel.MR_PositionAbsolute2)))
                     {
                         return;
                     }
