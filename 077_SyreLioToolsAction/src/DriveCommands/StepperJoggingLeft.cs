@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Common.Logging;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Core.Base.Strings;
@@ -42,7 +43,7 @@ namespace SyreLio.Tools.Action.DriveCommands
                 return false;
             }
 
-            success = SendCommandCheckErr(string.Format("{0}={1}", param2, value2));
+            success = SendCommandCheckErr(string.Format(CultureInfo.InvariantCulture, "{0}={1}", param2, value2));
             if (!success)
             {
                 return false;
@@ -113,7 +114,7 @@ namespace SyreLio.Tools.Action.DriveCommands
                 RunStepperJogingBg("PA", param2, val, -1 * _targetModel.PTPProfilerSpeed);
             
             } else if(_targetModel.ProductFamily == DriveHardwareType.SimpleIQ)  {
-                RunStepperJogingBgSimpleIQ("JV=" + -1 * _targetModel.PTPProfilerSpeed);
+                RunStepperJogingBgSimpleIQ("JV=" + (-1 * _targetModel.PTPProfilerSpeed).ToString(CultureInfo.InvariantCulture));
             }
         }
         #endregion
@@ -154,7 +155,7 @@ namespace SyreLio.Tools.Action.DriveCommands
                 RunStepperJogingBg("PA", param2, val, _targetModel.PTPProfilerSpeed);
             } else if(_targetModel.ProductFamily == DriveHardwareType.SimpleIQ) {
 
-                RunStepperJogingBgSimpleIQ("JV=" + _targetModel.PTPProfilerSpeed);
+                RunStepperJogingBgSimpleIQ("JV=" + _targetModel.PTPProfilerSpeed.ToString(CultureInfo.InvariantCulture));
             }
         }
         #endregion
