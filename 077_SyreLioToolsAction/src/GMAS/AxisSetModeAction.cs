@@ -38,6 +38,7 @@ namespace SyreLio.Tools.Action.GMAS
                 // than a tool exception.
                 var target = (GMASNetworkTargetModel)_toolModel.SelectedTarget;
                 int lastMmcErrorCode = 0;
+                bool modeApplied = false;
                 try
                 {
                     if (_toolModel is GmasAxisCommandsModel)
@@ -56,6 +57,7 @@ namespace SyreLio.Tools.Action.GMAS
                             lastMmcErrorCode = (target.Axis as MMCSingleAxis).SetOpMode((_toolModel as GmasAxisStatusModel).MotionMode);
                         }
                     }
+                    modeApplied = lastMmcErrorCode == 0;
                     if (target != null && target.Axis != null)
                     {
                         var logger = LogManager.GetLogger(typeof (GmasAxisCommandsModel));
@@ -68,13 +70,13 @@ namespace SyreLio.Tools.Action.GMAS
                 }
                 finally
                 {
-                    // The cached mode is overwritten even if SetOpMode failed or threw, so it
-                    // reflects the request, not the drive.
-                    if (_toolModel is GmasAxisCommandsModel)
+                    // The cached mode is overwritten only if SetOpMode did not fail or throw, so it
+                    // reflects the drive.
+                    if (modeApplied && _toolModel is GmasAxisCommandsModel)
                     {
                         target.MotionMode = (_toolModel as GmasAxisCommandsModel).MotionMode;
                     }
-                    else
+                    else if (modeApplied)
                     {
                         target.MotionMode = (_toolModel as GmasAxisStatusModel).MotionMode;
                     }
