@@ -1087,10 +1087,10 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                         headerGmasParameterRow.Children = new List<object>();
                         parametersHeaderUnit.Children.Add(headerGmasParameterRow);
                         (headerGmasParameterRow as IParentContainer).Parent = parametersHeaderUnit as IParentContainer;
-                        // Without uploaded data the default rows are numbered 0 to ArraySize - 2,
-                        // unlike the uploaded branch that starts at 1; both produce ArraySize - 1
+                        // Without uploaded data the default rows are numbered 1 to ArraySize - 1,
+                        // like the uploaded branch that starts at 1; both produce ArraySize - 1
                         // rows.
-                        for (int i = 0; i < item.ArraySize - 1; i++)
+                        for (int i = 1; i < item.ArraySize; i++)
                         {
                             GmasRow gmr = new GmasRow(item.ValueType == "0", item.Min)
                             {
