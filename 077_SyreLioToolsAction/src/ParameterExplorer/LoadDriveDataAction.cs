@@ -112,11 +112,13 @@ namespace SyreLio.Tools.Action.ParameterExplorer
         state = drivesArrayFilter.ArrayStateSimpleIQ;
       }
 
-      // OnFirstSetting fills the defaults in the settings model, but the local list was read
-      // before it and is iterated unchanged.
+      // OnFirstSetting fills the defaults in the settings model, and the list and state are read
+      // again because the earlier references do not see them.
       if (drivesFilterFromSettings == null || drivesFilterFromSettings.Count == 0)
       {
         drivesArrayFilter.OnFirstSetting();
+        drivesFilterFromSettings = target.IsGoldOrPlatDrive() ? drivesArrayFilter.ArrayFiltersGold : drivesArrayFilter.ArrayFiltersSimpleIQ;
+        state = target.IsGoldOrPlatDrive() ? drivesArrayFilter.ArrayStateGold : drivesArrayFilter.ArrayStateSimpleIQ;
       }
 
       foreach (SyreLio.Settings.Model.ToolSettings.ArrayFiltersWrapper filter in drivesFilterFromSettings)
@@ -227,8 +229,9 @@ namespace SyreLio.Tools.Action.ParameterExplorer
 
       IDriveErrorObject errorObject;
       // On a failed start the pulse comes before the Wait below; Monitor keeps no signal, so the
-      // wait depends on a later event to wake it.
-      if (!receivedData.Start(out errorObject))
+      // wait is skipped.
+      bool started = receivedData.Start(out errorObject);
+      if (!started)
       {
         lock (lockObject)
         {
@@ -240,7 +243,11 @@ namespace SyreLio.Tools.Action.ParameterExplorer
       lock (lockObject)
       {
         // Blocks the worker until DriveEvent reports finish, failure or a close request.
-        Monitor.Wait(lockObject);
+        OPERATION_STATUS status = ((IUploadDownloadModel)receivedData).OperationStatus;
+        if (started && !driveModel.RequestClose && status != OPERATION_STATUS.OPERATION_FINISH && status != OPERATION_STATUS.OPERATION_FAIL)
+        {
+          Monitor.Wait(lockObject);
+        }
       }
 
       // A close request skips filling the explorer and makes the completion handler report
