@@ -108,9 +108,8 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                     {
                         if (!t.ParameterContainer.Parameters.ContainsKey(children[i].Name))
                         {
-                            // This tests children[0], not children[i], so whether stale nodes are
-                            // removed depends on the first node's IsInfo.
-                            if (!(children[0] as ParametersExplorerHeader).IsInfo)
+                            // Info nodes are kept; other stale nodes are removed.
+                            if (!(children[i] as ParametersExplorerHeader).IsInfo)
                             {
                                 children.Remove(children[i]);
                                 continue;
@@ -138,6 +137,13 @@ namespace SyreLio.Tools.Action.ParameterExplorer
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             _model.SelectedModel.Model = new ParametersModel.TreeGridModel(_model.SelectedModel.Data);
+
+            if (e.Error != null)
+            {
+                GmasParametersModel maestroModel = _model.SelectedModel as GmasParametersModel;
+                maestroModel.OnGmasLoad = false;
+                return;
+            }
 
             MainModel.Instance.StatusModel.Info(Properties.Resource.LoadedCompleted);
         }
