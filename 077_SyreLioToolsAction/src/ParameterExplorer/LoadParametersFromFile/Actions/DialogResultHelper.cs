@@ -28,9 +28,8 @@ namespace SyreLio.Tools.Action.ParameterExplorer.LoadParametersFromFile.Actions
         private static void OnDialogResultChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
 
-            // Only true closes the dialog; false is ignored, and a null NewValue would throw when
-            // unboxed.
-            if ((bool)e.NewValue)
+            // Only true closes the dialog; false and null are ignored.
+            if (e.NewValue as bool? == true)
             {
                 (d as Window).DialogResult = true;
             }
