@@ -255,9 +255,9 @@ namespace SyreLio.Tools.Action.ParameterExplorer.LoadParametersFromFile
         {
             if (base.CheckParametersFile())
             {
-                // Model.Data holds the device headers themselves, so these casts depend on what
-                // the parser adds there.
-                foreach (ParametersExplorerHeader editHeader in Model.Data)
+                // DisplayData holds the type headers, and each one's children are the device
+                // headers added by the parser.
+                foreach (ParametersExplorerHeader editHeader in DisplayData)
                 {
                     foreach (SystemParametersExplorerHeader systemHeader in editHeader.Children)
                     {
