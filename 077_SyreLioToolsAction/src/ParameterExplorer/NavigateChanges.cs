@@ -75,7 +75,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                     TargetRow targetRwoOfTmp = row as TargetRow;
                     // A nested match is returned only after its header has been loaded and
                     // expanded, so the found row is visible when selected.
-                    if (row != null && Expand(tmp as ParametersExplorerHeader) && targetRwoOfTmp != null && IsMatch(targetRwoOfTmp))
+                    if (row != null && (!(tmp is ParametersExplorerHeader) || Expand(tmp as ParametersExplorerHeader)) && targetRwoOfTmp != null && IsMatch(targetRwoOfTmp))
                     {
                         return row;
                     }
@@ -140,9 +140,9 @@ namespace SyreLio.Tools.Action.ParameterExplorer
         /// </summary>
         protected IChildrenContainer GetNextRow(IList children, IChildrenContainer parentItem, TreeNode selectedItem, int mone, int to)
         {
-            int currentIndex = 0;
-            // When the selected node itself lives at this level, currentIndex stays 0 and the scan
-            // starts at 0 + mone. For the backward walk that index is -1, which equals "to", so
+            int currentIndex = mone > 0 ? -1 : 0;
+            // When the selected node itself lives at this level, the forward scan starts at index 0.
+            // For the backward walk the start index is -1, which equals "to", so
             // nothing is scanned.
             if (parentItem != selectedItem.Tag)
             {
@@ -182,7 +182,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                     {
                         TargetRow targetRwoOfTmp = row as TargetRow;
                         ParametersExplorerHeader header = children[i] as ParametersExplorerHeader;
-                        if (Expand(header) && targetRwoOfTmp != null && IsMatch(targetRwoOfTmp))
+                        if ((header == null || Expand(header)) && targetRwoOfTmp != null && IsMatch(targetRwoOfTmp))
                         {
                             return row;
                         }
