@@ -98,7 +98,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                         DriveParametersFileAction.CreatGmasNodes(gmasParametersContainerW, finalDocument, xmlnode1);
                     }                   
                 }
-                else
+                else if (model != null)
                 {
                     // A non-GMAS model is treated as a FileParametersModel whose values contain
                     // the "% Drive FW Version" key.
