@@ -166,7 +166,17 @@ namespace SyreLio.Tools.Action.ParameterExplorer
 
 				if (f.FileName.EndsWith(".xml"))
 				{
-					XmlNode AfileToLoad = SystemFile(f.FileName, true, param.SelectedTarget.Name, param.SelectedTarget.Version);
+					XmlNode AfileToLoad;
+					try
+					{
+						AfileToLoad = SystemFile(f.FileName, true, param.SelectedTarget.Name, param.SelectedTarget.Version);
+					}
+					catch
+					{
+						ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Informative, true, "failedToLoadParameters", f.FileName);
+
+						return;
+					}
 
 					if (AfileToLoad == null)
 					{
