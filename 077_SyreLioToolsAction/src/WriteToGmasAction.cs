@@ -71,6 +71,10 @@ namespace SyreLio.Tools.Action
                             param.SelectedGmas.SelectedItem.SetValue(param.SelectedGmas.EditedItem.GetValue());
                         }
                     }
+                    if (!result)
+                    {
+                        ErrorMessage();
+                    }
                 }
                 catch
                 {
