@@ -18,9 +18,14 @@ namespace SyreLio.Tools.Command.Drive
 		public void Execute(object parameter)
 		{
 		    var drive = parameter as AxisMotionToolModel;
+            if (drive == null)
+                return;
+            var target = drive.SelectedTarget as SingleAxisTargetModel;
+            if (target == null)
+                return;
 
             // Shows the selected single-axis target's last error through the shared error service.
-            var err = (drive.SelectedTarget as SingleAxisTargetModel).LastErrorMessage;
+            var err = target.LastErrorMessage;
             ErrorDispatchingService.Instance.ShowErrorMessage(err);
         }
 	}

@@ -66,6 +66,19 @@ namespace SyreLio.Tests.Tools
             });
         }
 
+        /// <summary>The tool's see-error button, with no drive picked in the tool, shows nothing.</summary>
+        [Fact]
+        public void SeeErrorWithNoDrivePickedShowsNothing()
+        {
+            Definitions.Load();
+            var tool = (SingleAxisMotionToolModel)ToolModelFactory.Instance.GetToolModel("SingleAxisMotionToolModel");
+            var view = new SingleAxisMotionViewModel { ToolModel = tool };
+
+            view.DriveSeeErrorCommand.Execute(tool);
+
+            Assert.Null(tool.SelectedTarget);
+        }
+
         /// <summary>The toolset made current changes what the ribbons follow: a domain of its own.</summary>
         static void InADomainOfItsOwn(CrossAppDomainDelegate test)
         {
