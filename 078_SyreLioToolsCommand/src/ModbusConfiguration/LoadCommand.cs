@@ -70,9 +70,13 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                             {
                                 using (var reader = new XamlXmlReader(xamlFileStream))
                                 {
-                                    loadedModbus = XamlServices.Load(reader) as ModbusConfigurationGmasModel;
+                                    loadedModbus = XamlServices.Load(reader) as ModbusConfigurationGmasModel ?? modbusPartialForDeserialization;
                                     reader.Close();
                                 }
+                            }
+                            if (loadedModbus == modbusPartialForDeserialization)
+                            {
+                                throw new InvalidDataException(offlineModbusPath);
                             }
                             loadedModbus.RefreshAfterLoadedFromXml = true;
                             modbusPartialForDeserialization.Target = null;
