@@ -61,7 +61,14 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
 
                         using (XamlXmlReader r = new XamlXmlReader(openDialog.FileName))
                         {
-                            modelFromFile = XamlServices.Load(r) as ModbusConfigurationGmasModel;
+                            var loaded = XamlServices.Load(r) as ModbusConfigurationGmasModel;
+
+                            if (loaded == null)
+                            {
+                                throw new InvalidDataException();
+                            }
+
+                            modelFromFile = loaded;
                         }
 
                         temp.Target = null;
@@ -77,6 +84,10 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                             MessagePanel.ShowErrorMessagePanel(
                                 Properties.Resources.LoadFailed, Properties.Resources.LoadFailedMessage,
                                 System.Windows.Forms.MessageBoxButtons.OK);
+
+                            modelFromFile.Target = null;
+                            Mouse.OverrideCursor = null;
+                            return;
                         }
                     }
 
