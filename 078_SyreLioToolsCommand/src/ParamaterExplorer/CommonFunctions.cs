@@ -52,15 +52,23 @@ namespace SyreLio.Tools.Command.ParamaterExplorer
                                 {
                                     // A false return means the controller reported a library-level
                                     // error, so the remaining rows are not sent. A true return
-                                    // with a non-null exception counts one failed parameter; other
-                                    // rows still go on.
-                                    if (UpdateMaestro(row, maestroTarget, maestroRow, parentName, error, out exeption))
+                                    // with a non-null exception, or with new text in error, counts
+                                    // one failed parameter; other rows still go on.
+                                    MMCException rowException;
+                                    int errorLength = error.Length;
+                                    if (UpdateMaestro(row, maestroTarget, maestroRow, parentName, error, out rowException))
                                     {
-                                        if (exeption != null)
+                                        if (rowException != null || error.Length != errorLength)
+                                        {
+                                            exeption = rowException;
                                             exeptionCount++;
+                                        }
                                     }
                                     else
+                                    {
+                                        exeption = rowException;
                                         break;
+                                    }
                                 }
                             }
                         }
@@ -70,7 +78,7 @@ namespace SyreLio.Tools.Command.ParamaterExplorer
                     // it can be shown as a single device error. With several failures only the
                     // text gathered in error is shown. A break leaves the count unchanged, so the
                     // message set by BuildExceptionMessage still reaches the else branch.
-                    if (exeptionCount == 1)
+                    if (exeptionCount == 1 && exeption != null)
                     {
                         DeviceErrorMessage message;
                         bool handled = DeviceErrorProcessor.Instance.CreateMaestroError(exeption, maestroTarget.Version, out message);
@@ -301,10 +309,10 @@ namespace SyreLio.Tools.Command.ParamaterExplorer
                                 row.ArrIndex == -1 ? -1 : row.ArrIndex - 1, maestroRow.ParameterNumber,
                                 maestroRow.ParameterType, parentName, (row.Parent as IChildrenContainer).Name);
             }
-            catch (MMCException e)
+            catch (Exception e)
             {
                 log.Error(e.ToString());
-                exeption = e;
+                exeption = e as MMCException;
                 hebreak = BuildExceptionMessage(row, maestroTarget, error, e, string.Format(Resources.UpdateFailedError, row.Name, row.Value));
                 // On failure the row is reset to the value held in the uploaded parameter
                 // container, so the grid again matches the controller. For array rows the element
@@ -330,10 +338,6 @@ namespace SyreLio.Tools.Command.ParamaterExplorer
                 {
                     log.Error($"Key not found: '{parentName}'");
                 }
-            }
-            catch (Exception e)
-            {
-                log.Error(e.ToString());
             }
 
             return !hebreak;

@@ -74,6 +74,16 @@ namespace SyreLio.Tests.ParameterExplorer
                 uint kept;
                 communication.ReadGlobalBoolParameter((DraleLix.GMAS.MMCLibDotNET.MMC_BOOLEAN_PARAMETER_LIST_ENUM)IecRuntime, 0, out kept, ref error);
                 Assert.Equal(1u, kept);
+
+                // The refused row written with an accepted one after it: the accepted one is
+                // written, and the refused one's error still reaches the error service.
+                iec.Value = "2";
+                lowRow.Value = "-99.5";
+                refused = Record.Exception(() => Writes.UpdateParameters(tool, new List<IChildrenContainer> { iec, lowRow }));
+                Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*\n[^\n]*CommonFunctions\.UpdateParameters", refused.StackTrace);
+                Assert.Equal(1, Convert.ToInt32(iec.Value));
+                communication.ReadParameterFromAxis(axis.Name, LowLimit, 0, out value, ref error);
+                Assert.Equal(-99.5, value);
             }
             finally
             {
