@@ -25,7 +25,7 @@ namespace SyreLio.Tools.Command.ParameterExplorer
             model = parameter as ParametersExplorerModel;
             // Parameter must be a ParametersExplorerModel. Read-only rows, rows without a file
             // value and nodes whose Tag is not a TargetRow keep their current value.
-            if (model.SelectedModel.SelectedItems != null)
+            if (model.SelectedModel != null && model.SelectedModel.SelectedItems != null)
             {
                 TargetRow row;
                 foreach (TreeNode node in model.SelectedModel.SelectedItems)

@@ -22,7 +22,7 @@ namespace SyreLio.Tools.Command.ParameterExplorer
         public void Execute(object parameter)
         {
             ParametersExplorerModel model = parameter as ParametersExplorerModel;
-            if (model == null)
+            if (model == null || model.SelectedModel == null)
             {
                 return;
             }

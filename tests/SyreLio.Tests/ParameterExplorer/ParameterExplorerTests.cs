@@ -92,6 +92,18 @@ namespace SyreLio.Tests.ParameterExplorer
             });
         }
 
+        /// <summary>The tab's copy from file, run before a target is chosen in the explorer, changes nothing.</summary>
+        [Fact]
+        public void CopyFromFileWithNoTargetChosenDoesNothing()
+        {
+            Definitions.Load();
+            var tool = (ParametersExplorerModel)ToolModelFactory.Instance.GetToolModel("ParametersExplorerModel");
+
+            CommandRepository.Instance.GetCommand(typeof(CopyValueFromFileCommand)).Execute(tool);
+
+            Assert.Null(tool.SelectedModel);
+        }
+
         /// <summary>The explorer's reset to defaults (RS): the drive's factory values come back, not those saved in its flash.</summary>
         [Fact]
         public void ResetToDefaultsBringsBackTheFactoryValues()
