@@ -187,9 +187,9 @@ namespace SyreLio.Tools.Model.CustomCommands
             CommandModel.CurrentCellEdit = 0;
 
             // Nothing moves when everything, or nothing, is selected, or when the block already
-            // spans from the first row to the last.
+            // starts at the first row.
             if (CommandModel.IsAllSelect || CommandModel.SelectionSize() == 0 ||
-                (CommandModel.GetFirstSelectedIndx()==0 && CommandModel.GetLastSelectedIndx() == CommandModel.Commands.Count-1))
+                CommandModel.GetFirstSelectedIndx()==0)
                 return;
             if (CommandModel.isSingleLine())
             {
@@ -222,8 +222,7 @@ namespace SyreLio.Tools.Model.CustomCommands
 
                 for (int i = 0; i < commands.Count; i++)
                 {
-                    // A block starting at row 0 would give a negative index; in that case, or past
-                    // the end, the rows are appended.
+                    // Past the end of the list the rows are appended.
                     if ((firstIndx-1+i >= CommandModel.Commands.Count) || (firstIndx-1+i < 0))
                         CommandModel.Commands.Add(commands[j++]);
                     else

@@ -62,5 +62,23 @@ namespace SyreLio.Tests.Tools
                 }
             }, "Drive01");
         }
+
+        /// <summary>
+        /// Its grid (Drive/CommandMacrosDataGridView) selects rows, and Ctrl+Up runs the move-up
+        /// action on the tool.
+        /// </summary>
+        [Fact]
+        public void MovingUpRowsFromTheFirstRowKeepsTheirOrder()
+        {
+            Definitions.Load();
+            var tool = (DriveCustomCmdToolModel)ToolModelFactory.Instance.GetToolModel("DriveCustomCmdToolModel");
+            var rows = tool.CommandModel.Commands.ToList();
+            rows[0].IsSelected = true;
+            rows[1].IsSelected = true;
+
+            ((IActionBaseExt<IToolModel>)ActionsRepository.Instance.GetIAction(typeof(MoveUpCommandAction))).Execute(tool);
+
+            Assert.Equal(rows, tool.CommandModel.Commands);
+        }
     }
 }
