@@ -58,7 +58,7 @@ namespace SyreLio.Tools.Model.Drive
                 if (_reactiveCurrent != (float)Math.Round(value, 2))
                 {
                     _reactiveCurrent = (float)Math.Round(value, 2);
-                    NotifyPropertyChanged("reactiveCurrent");
+                    NotifyPropertyChanged("ReactiveCurrent");
                 }
             }
         }
