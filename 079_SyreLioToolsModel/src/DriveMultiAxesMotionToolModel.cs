@@ -149,9 +149,12 @@ namespace SyreLio.Tools.Model
 
 
             // Nothing was added or removed, so the panels keep their targets; the no-relate flag
-            // stays set on this path.
+            // is turned back off on this path.
             if(orderedTopRemovedTargets.Count == 0 && orderedBottomRemovedTargets.Count == 0)
+            {
+                SetNoRelateTargetSelectionChanging(false);
                 return;
+            }
 
 
             // Snapshot of each panel's target name taken before AxesList changes, with None for
