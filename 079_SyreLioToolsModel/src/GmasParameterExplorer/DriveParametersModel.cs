@@ -159,7 +159,12 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
 					ParametersExplorerHeader parametersExplorerHeader = childrenContainer as ParametersExplorerHeader;
 					if (!parametersExplorerHeader.IsInfo)
 					{
-						(childrenContainer as ParametersExplorerHeader).Loaded = this.FillValues(childrenContainer.Children);
+						bool loaded = this.FillValues(childrenContainer.Children);
+						(childrenContainer as ParametersExplorerHeader).Loaded = loaded;
+						if (!loaded)
+						{
+							result = false;
+						}
 					}
 				}
 			}
