@@ -27,12 +27,13 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
                     allAxes.Add(connectionInfo);
                 }
 
-                foreach (ConnectionInfo currentAxisInfo in allAxes)
+                for (int i = 0; i < allAxes.Count; i++)
                 {
-                    ConnectionInfo axis1 = currentAxisInfo;
-                    // The reference is refreshed through a local copy, so an axis the helper
-                    // replaces is not stored back in allAxes.
+                    ConnectionInfo axis1 = allAxes[i];
+                    // The reference is refreshed through a local copy, and an axis the helper
+                    // replaces is stored back in allAxes.
                     CommunicationHelper.GetUpdatedAxisReference(ref axis1, GMASCommunication);
+                    allAxes[i] = axis1;
                 }
             }
         }
