@@ -46,7 +46,7 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
             }
             else
             {
-                correctness |= Correctness.WrongValue;
+                correctness = (correctness & ~Correctness.Correct) | Correctness.WrongValue;
             }
             return correctness;
         }
