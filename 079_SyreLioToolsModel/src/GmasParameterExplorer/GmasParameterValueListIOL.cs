@@ -120,8 +120,8 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
             XmlDeclaration xmldecl;
             xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
 
-            // Appends to the same document that Load filled, so saving after a load adds a second
-            // declaration and root, and XmlDocument throws.
+            // Clears whatever Load or an earlier Save left in the document before writing anew.
+            doc.RemoveAll();
             doc.AppendChild(xmldecl);
 
             XmlNode root;
