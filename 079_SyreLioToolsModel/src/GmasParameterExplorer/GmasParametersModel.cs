@@ -170,22 +170,24 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
 		}
 		private void ParameterContainer_ParameterChangedEvent(object sender, GmasParameterConatinerChangedEventArgs e)
 		{
-			// Searches only two levels below the matching group. If the name is never found, the
-			// group node itself stays selected.
+			// Searches only two levels below the matching group. If the name is never found,
+			// nothing is updated.
 			IChildrenContainer childrenContainer = this.Data.FirstOrDefault((IChildrenContainer child) => child.Name == e.GroupName);
 			if (childrenContainer != null)
 			{
+				IChildrenContainer foundContainer = null;
 				foreach (IChildrenContainer childrenContainer2 in childrenContainer.Children)
 				{
 					foreach (IChildrenContainer childrenContainer3 in childrenContainer2.Children)
 					{
 						if (childrenContainer3.Name == e.ParameterName)
 						{
-							childrenContainer = childrenContainer3;
+							foundContainer = childrenContainer3;
 							break;
 						}
 					}
 				}
+				childrenContainer = foundContainer;
 				if (childrenContainer != null)
 				{
 					// A negative index means a scalar parameter. Otherwise the index selects a
