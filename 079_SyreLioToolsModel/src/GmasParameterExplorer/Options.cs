@@ -61,21 +61,21 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
 
             bool parsed;
 
-            // SelectSingleNode on the document with a bare name matches only a root element of
-            // that name, so each option is read only when it is the document element.
-            var rootItem = doc.SelectSingleNode("SaveAbsentParametersofData");
+            // Each option is looked up by element name anywhere in the document, so it is read
+            // whether or not it sits under an enclosing root element.
+            var rootItem = doc.SelectSingleNode("//SaveAbsentParametersofData");
             if (rootItem != null && bool.TryParse(rootItem.InnerText, out parsed))
             {
                 SaveAbsentParametersofData = parsed;
             }
 
-            rootItem = doc.SelectSingleNode("SaveAbsentParametersofPersonality");
+            rootItem = doc.SelectSingleNode("//SaveAbsentParametersofPersonality");
             if (rootItem != null && bool.TryParse(rootItem.InnerText, out parsed))
             {
                 SaveAbsentParametersofPersonality = parsed;
             }
 
-            rootItem = doc.SelectSingleNode("SaveDefectParameters");
+            rootItem = doc.SelectSingleNode("//SaveDefectParameters");
             if (rootItem != null && bool.TryParse(rootItem.InnerText, out parsed))
             {
                 SaveDefectParameters = parsed;
@@ -106,8 +106,13 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
         /// </summary>
         public void Save()
         {
-            // The node from GetXmlNode is appended to the same document each time, so a second
-            // Save on a document that already has a root element will fail.
+            // The node from GetXmlNode is appended to the same document each time, so any root
+            // element already in the document is removed first.
+            if (doc.DocumentElement != null)
+            {
+                doc.RemoveChild(doc.DocumentElement);
+            }
+
             doc.AppendChild(GetXmlNode(doc));
             doc.Save(filename);
         }
