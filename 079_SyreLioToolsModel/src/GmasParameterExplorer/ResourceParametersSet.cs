@@ -122,7 +122,7 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
                 {
                     // Child nodes without a VAL attribute, comments included, are skipped instead
                     // of failing the read.
-                    if (node.Attributes["VAL"] != null)
+                    if (node.Attributes != null && node.Attributes["VAL"] != null)
                     {
                         GmasParameterValue regParam = GmasRegParameterValue.FromXmlNode(node);
                         regParam.Resource = resourceName;
@@ -142,7 +142,7 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
                 foreach (XmlNode node in nodeList.ChildNodes)
                 {
                     // Only children that have a SIZE attribute are read as array parameters.
-                    if (node.Attributes["SIZE"] != null)
+                    if (node.Attributes != null && node.Attributes["SIZE"] != null)
                     {
                         GmasParameterValue arrParam = GmasArrParameterValue.FromXmlNode(node);
                         arrParam.Resource = resourceName;
