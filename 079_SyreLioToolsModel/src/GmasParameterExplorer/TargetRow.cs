@@ -314,6 +314,11 @@ namespace SyreLio.Tools.Model.GmasParameterExplorer
                 IsDifferent = ValueFromFile != null; ;
                 return;
             }
+            if (Value.ToString() == string.Empty || ValueFromFile.ToString() == string.Empty)
+            {
+                IsDifferent = Value.ToString() != ValueFromFile.ToString();
+                return;
+            }
             // Values are compared after rounding to five significant digits, so small differences
             // count as equal. For example, 1.23456 and 1.23457 both give "1.2346E+0", and 100000
             // and 100004 both give "1E+5".
