@@ -438,8 +438,8 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                     // Both
                     case GMAS_MotionMode.OPM402_BOTH_POS_VELTRQ_MOTION_MODE:
                         {
-                            // This combined mode allows jogging only, not Move.
-                            IsMoveEnable = false;
+                            // This combined mode allows both Move and jogging.
+                            IsMoveEnable = true;
                             IsJoggingEnable = true;
                             break;
                         }
