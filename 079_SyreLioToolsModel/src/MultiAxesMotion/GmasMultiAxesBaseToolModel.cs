@@ -341,12 +341,23 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
         private void GmasMultiAxesBaseToolModel_CommunicationEvent(CommunicationEventData data)
         {
             // Only an Operational event from the currently selected controller triggers a refresh.
-            // Every column is assumed to be a GmasAxisMotionToolModel.
+            // Status models refresh directly, and tool models refresh through their StatusToolModel.
             if (data.TargetModel != null && data.TargetModel == SelectedTarget && data.CommunicationEventType == CommunicationEventType.Operational)
             {
                 foreach (var item in DesignList)
                 {
-                    (item as GmasAxisMotionToolModel).StatusToolModel.RefreshParametersOnce();
+                    var statusModel = item as GmasAxisStatusModel;
+                    if (statusModel != null)
+                    {
+                        statusModel.RefreshParametersOnce();
+                        continue;
+                    }
+
+                    var toolModel = item as GmasAxisMotionToolModel;
+                    if (toolModel != null)
+                    {
+                        toolModel.StatusToolModel.RefreshParametersOnce();
+                    }
                 }
             }
         }
