@@ -69,7 +69,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                 {
                     // Names are compared ignoring case under the invariant culture. An axis that
                     // appears in several columns is added once per column.
-                    if (string.Compare(item.SelectedTarget.Name, axis.Name, StringComparison.InvariantCultureIgnoreCase) == 0)
+                    if (item.SelectedTarget != null && string.Compare(item.SelectedTarget.Name, axis.Name, StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
                         var axesMotion = item as GmasAxisMotionBaseToolModel;
                         if (axesMotion != null)
@@ -758,7 +758,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                     if ((axisInput != null))
                     {
                         var axe =
-                            DesignList.Where(a => a.SelectedTarget.Name == axisInput.Name)
+                            DesignList.Where(a => a.SelectedTarget != null && a.SelectedTarget.Name == axisInput.Name)
                                       .FirstOrDefault() as GmasAxisMotionBaseToolModel;
 
                         if (axe != null)

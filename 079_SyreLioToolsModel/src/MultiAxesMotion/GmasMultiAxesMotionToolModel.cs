@@ -669,9 +669,8 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
             GmasAxisMotionToolModel groupMotion = sender as GmasAxisMotionToolModel;
             for (int i = 0; i < groupMotion.GroupCommandsToolModel.Position1.Count; i++)
             {
-                // Every panel in DesignList must have a SelectedTarget here, since a panel without
-                // one throws during the name match.
-                GmasAxisMotionToolModel axis = DesignList.Where(a => a.SelectedTarget.Name == groupMotion.GroupCommandsToolModel.Position1[i].Name).FirstOrDefault() as GmasAxisMotionToolModel;
+                // Panels in DesignList without a SelectedTarget are skipped during the name match.
+                GmasAxisMotionToolModel axis = DesignList.Where(a => a.SelectedTarget != null && a.SelectedTarget.Name == groupMotion.GroupCommandsToolModel.Position1[i].Name).FirstOrDefault() as GmasAxisMotionToolModel;
                 if (axis != null)
                 {
                     groupMotion.GroupCommandsToolModel.Position1[i].Value = (axis.CommandsToolModel.MotionParameters as GmasAxisMotionModel).AbsolutePosition1;
@@ -680,7 +679,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
 
             for (int i = 0; i < groupMotion.GroupCommandsToolModel.Position2.Count; i++)
             {
-                GmasAxisMotionToolModel axis = DesignList.Where(a => a.SelectedTarget.Name == groupMotion.GroupCommandsToolModel.Position2[i].Name).FirstOrDefault() as GmasAxisMotionToolModel;
+                GmasAxisMotionToolModel axis = DesignList.Where(a => a.SelectedTarget != null && a.SelectedTarget.Name == groupMotion.GroupCommandsToolModel.Position2[i].Name).FirstOrDefault() as GmasAxisMotionToolModel;
                 if (axis != null)
                 {
                     groupMotion.GroupCommandsToolModel.Position2[i].Value = (axis.CommandsToolModel.MotionParameters as GmasAxisMotionModel).AbsolutePosition2;
@@ -690,7 +689,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
 
             for (int i = 0; i < groupMotion.GroupCommandsToolModel.Distance.Count; i++)
             {
-                GmasAxisMotionToolModel axis = DesignList.Where(a => a.SelectedTarget.Name == groupMotion.GroupCommandsToolModel.Distance[i].Name).FirstOrDefault() as GmasAxisMotionToolModel;
+                GmasAxisMotionToolModel axis = DesignList.Where(a => a.SelectedTarget != null && a.SelectedTarget.Name == groupMotion.GroupCommandsToolModel.Distance[i].Name).FirstOrDefault() as GmasAxisMotionToolModel;
                 if (axis != null)
                 {
                     groupMotion.GroupCommandsToolModel.Distance[i].Value = (axis.CommandsToolModel.MotionParameters as GmasAxisMotionModel).RelativePosition;

@@ -224,8 +224,8 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
             {
                 if (axis.Name != Resources.NoneName)
                 {
-                    // Assumes every shown column has a selected target; a null one throws here.
-                    bool isAxisLinkAlreadyExist = DesignList.Where(a => a.SelectedTarget.Name == axis.Name).FirstOrDefault() != null;
+                    // Columns without a selected target are skipped.
+                    bool isAxisLinkAlreadyExist = DesignList.Where(a => a.SelectedTarget != null && a.SelectedTarget.Name == axis.Name).FirstOrDefault() != null;
                     if (!isAxisLinkAlreadyExist)
                     {
                         newTarget = axis;
