@@ -41,7 +41,7 @@ namespace SyreLio.Tools.Model
             var returnValue = new List<DataUnit<Byte>>();
             for (int i = 0; i < 16; i++ )
             {
-                returnValue.Add(new BitDataUnit() { IsReadOnly = true, TypeName = Resources.Bit_Prefix, Adress = 
+                returnValue.Add(new BitDataUnit() { Region = region, IsReadOnly = true, TypeName = Resources.Bit_Prefix, Adress = 
                     adress, BitIndex = i, Alias = childAlias + Resources.Line + Resources.Bit_Prefix + Resources.Line + (i + 1)});
             }
 			return returnValue;

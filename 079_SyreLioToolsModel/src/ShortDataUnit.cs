@@ -34,6 +34,7 @@ namespace SyreLio.Tools.Model
             {
                 returnValue.Add(new ShortDataUnit()
                     {
+                        Region = region,
                         Adress = adress + i,
                         ChildAlias = childAlias + Resources.Line + Resources.Register_Prefix + Resources.Line + (i + 1),
                         Alias = childAlias + Resources.Line + Resources.Register_Prefix + Resources.Line + (i + 1),
