@@ -127,9 +127,9 @@ namespace SyreLio.Tools.Model
                     
                     // The description lookup uses the first two characters in upper case, e.g.
                     // "mf[24]" gives the key "MF".
-                    string key = _singalText;
-                    if (_singalText.Count() > 2)
-                        key = _singalText.Substring(0, 2);
+                    string key = _singalText ?? string.Empty;
+                    if (key.Count() > 2)
+                        key = key.Substring(0, 2);
                     key = key.ToUpper();
 
                     // if signal exists updated description
