@@ -448,7 +448,7 @@ namespace SyreLio.Tools.Model
                 }
 
                 if (_statusMonitorGrid[i].TargetName != NotationConventions.NoneAstr ||
-                    _statusMonitorGrid[i].Signal != NotationConventions.None)
+                    (!string.IsNullOrEmpty(_statusMonitorGrid[i].Signal) && _statusMonitorGrid[i].Signal != NotationConventions.None))
                 {
                     index = -1;
                 }
