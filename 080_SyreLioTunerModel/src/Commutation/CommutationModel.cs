@@ -253,7 +253,7 @@ namespace SyreLio.Tuner.Model.Commutation
 			// it is on.
 			if (!this.TargetModel.GetMotorStatus())
 			{
-				if (this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.PhaseAdvancedFirmwareVersion && !this.TargetModel.SendCommandCheckErr("RM=0", out text, out deviceErrorMessage, 500))
+				if (this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.RefererenceModeFirmwareVersion && !this.TargetModel.SendCommandCheckErr("RM=0", out text, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
@@ -562,8 +562,8 @@ namespace SyreLio.Tuner.Model.Commutation
 						});
 						// ChangeComSocketDir is set only when the first socket, which is used for
 						// pole pair detection, actually changes direction. If CA[53+n] could not
-						// be read, the unboxing cast throws.
-						if (current == sockets[0] && (int)valueOfParam != num)
+						// be read, it counts as 0, so writing 1 is a change.
+						if (current == sockets[0] && (valueOfParam == null || (int)valueOfParam != num))
 						{
 							this.ChangeComSocketDir = 1;
 						}
