@@ -233,17 +233,20 @@ namespace SyreLio.Tuner.Model.CurrentLoop
             CurrentControllerParams.UpdateParamWithNumber("UM", 3);// Trajectory mode
             CurrentControllerParams.UpdateParamWithNumber("TW[80]", 0);// Trajectory offset
 
-            // CA[68], CA[69] and MR[1] are sent even when they were not backed up on Dalvedex
-            // firmware.
-            CurrentControllerParams.UpdateParamWithNumber("CA[68]", 0);// Positive Peak current
-            CurrentControllerParams.UpdateParamWithNumber("CA[69]", 0);// Negative Peak currents
+            // CA[68], CA[69] and MR[1] are sent only when they were backed up, which is not the
+            // case on Dalvedex firmware.
+            if (!DalvedexFirmwareVersion)
+            {
+                CurrentControllerParams.UpdateParamWithNumber("CA[68]", 0);// Positive Peak current
+                CurrentControllerParams.UpdateParamWithNumber("CA[69]", 0);// Negative Peak currents
+            }
 
             if (_targetModel.FirmwareMainVersion >= NotationConventions.RefererenceModeFirmwareVersion)
             {
                 CurrentControllerParams.UpdateParamWithNumber("RM", 0);
             }
 
-            if (TargetModel.NGDriveType != default(HardwareType))
+            if (TargetModel.NGDriveType != default(HardwareType) && !DalvedexFirmwareVersion)
             {
                 //Disable the Regen Resistor
                 CurrentControllerParams.UpdateParamWithNumber("MR[1]", 0);
