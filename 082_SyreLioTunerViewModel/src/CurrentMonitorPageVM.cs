@@ -77,6 +77,8 @@ namespace SyreLio.Tuner.ViewModel
             Model.MC = ToolModel.GetBestParamValueAsFloat("MC");
             // TT[6] equal to 1 is read as CFM on; any other value is off.
             Model.CFM = ToolModel.GetBestParamValueAsInteger("TT[6]") == 1;
+            // The CFM setter keeps the offset, so it is recomputed here from the limits read.
+            Model.CalculateOffsetValue();
 
             RegisterModelEvents();
         }
