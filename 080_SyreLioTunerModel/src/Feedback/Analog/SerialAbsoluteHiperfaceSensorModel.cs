@@ -122,7 +122,8 @@ namespace SyreLio.Tuner.Model.Feedback.Analog
                         string cA58Str = string.Empty;
                         string actionStr = string.Empty;
                         // Each fix removes the excess from one setting; it is offered only if it
-                        // keeps that setting in range (factor at least 5, mask at most 8).
+                        // keeps that setting in range (factor at least 5, mask at most 8 and, on
+                        // rotary sensors, at most the multiturn bits).
                         int fixCA31 = MultiplicationFactor - (peak - 32);
                         int fixCA58 = (int)HighBitsMask + (peak - 32);
                         if (fixCA31 >= 5)
@@ -130,7 +131,7 @@ namespace SyreLio.Tuner.Model.Feedback.Analog
                             cA31Str = string.Format(Resources.FixCA31, fixCA31);
                             buttonsList.Add(new DialogButtonModel(Resources.ChangeCA31, DialogResult.Yes));
                         }
-                        if (fixCA58 <= 8)
+                        if (fixCA58 <= 8 && (IsLinear || fixCA58 <= RotaryMultiturnResolution))
                         {
                             cA58Str = string.Format(Resources.FixCA58, fixCA58);
                             buttonsList.Add(new DialogButtonModel(Resources.ChangeCA58, DialogResult.No));
