@@ -32,7 +32,8 @@ namespace SyreLio.Tuner.Model.Feedback.Handlers
                 var current = sensor.ReferenceUnits == PWMReferenceUnits.Current;
                 // Offline or without a page model the firmware is assumed to support it, so
                 // current fields are not hidden.
-                var fwSupportsIacalc = sensor.PageModel == null || !((TargetModel)sensor.PageModel.ToolModel.SelectedDrive).Connected ||
+                var fwSupportsIacalc = sensor.PageModel == null || sensor.PageModel.ToolModel.SelectedDrive == null ||
+                                       !((TargetModel)sensor.PageModel.ToolModel.SelectedDrive).Connected ||
                                        sensor.DriveVersion >= NotationConventions.ErrorBitMaskFirmwareVersion;
 
                 //If there is IACALCVALUE, show current params. Otherwise show velocity params.
