@@ -88,7 +88,10 @@ namespace SyreLio.Tuner.Model.Feedback
                 
                 // The value goes to the socket rather than the field, so RefreshSensor below reads
                 // it back and raises SensorChanged only if the reference differs.
-                DefaultSocket.Sensor = value;
+                if (DefaultSocket != null)
+                {
+                    DefaultSocket.Sensor = value;
+                }
 
                 RefreshSensor();
 
