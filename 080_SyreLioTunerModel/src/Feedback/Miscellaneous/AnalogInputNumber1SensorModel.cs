@@ -31,8 +31,8 @@ namespace SyreLio.Tuner.Model.Feedback.Miscellaneous
             // Reads the saved setting at construction and follows later saves through the event
             // below.
             _cancelFrequencyLimit = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.CancelFrequencyLimitation;
-            // This subscription is to an application-wide object and is never removed here, so
-            // that object keeps every instance alive.
+            // This subscription is to an application-wide object; it is removed in
+            // UnregisterGenericModelEvents and restored in RegisterGenericModelEvents.
             EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.SettingsSavedEvent += TuningWizardToolSettings_SettingsSavedEvent;
         }
         #endregion
@@ -352,6 +352,10 @@ namespace SyreLio.Tuner.Model.Feedback.Miscellaneous
             GenericModel.MaxCurrentLimitChanged += GenericModel_MaxCurrentLimitChanged;
             GenericModel.CFMChanged += GenericModel_CFMChanged;
             GenericModel.AnalogInput1SignalTypeByInjectionPointChanged += GenericModel_AnalogInput1SignalTypeByInjectionPointChanged;
+
+            EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.SettingsSavedEvent -= TuningWizardToolSettings_SettingsSavedEvent;
+            EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.SettingsSavedEvent += TuningWizardToolSettings_SettingsSavedEvent;
+            CancelFrequencyLimit = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.CancelFrequencyLimitation;
         }
 
         protected override void UnregisterGenericModelEvents()
@@ -361,6 +365,8 @@ namespace SyreLio.Tuner.Model.Feedback.Miscellaneous
             GenericModel.MaxCurrentLimitChanged -= GenericModel_MaxCurrentLimitChanged;
             GenericModel.CFMChanged -= GenericModel_CFMChanged;
             GenericModel.AnalogInput1SignalTypeByInjectionPointChanged -= GenericModel_AnalogInput1SignalTypeByInjectionPointChanged;
+
+            EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.SettingsSavedEvent -= TuningWizardToolSettings_SettingsSavedEvent;
         }
 
         #endregion
