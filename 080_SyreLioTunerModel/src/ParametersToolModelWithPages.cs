@@ -71,7 +71,7 @@ namespace SyreLio.Tuner.Model
             set
             {
                 // Setting Pages rebuilds the flat list and the name map, and selects the first
-                // top-level page if no page is current yet.
+                // page that is not a group if no page is current yet.
                 _pages = value;
                 BuildOrderedPages(_pages, true);
             }
@@ -228,9 +228,13 @@ namespace SyreLio.Tuner.Model
                 }
                 index--;
             }
-            // Unlike GetNextPage, this returns the last page it looked at even when that page is
-            // disabled or not navigable, or null if there was nothing before it.
-            return pageModel;
+            // Checked again because the loop can end without a match while pageModel still holds
+            // the last page it looked at.
+            if (pageModel != null && pageModel.Enabled && pageModel.Navigable)
+            {
+                return pageModel;
+            }
+            return null;
         }
 
         public void OnCurrentPageChange()
@@ -397,10 +401,9 @@ namespace SyreLio.Tuner.Model
                 {
                     AddToOrderedPages(page);
                 }
-                // Pages[0] is the first top-level page, which is a group when it has children, so
-                // the CurrentPage setter ignores it.
+                // Group pages are skipped, since the CurrentPage setter ignores them.
                 if (CurrentPage == null)
-                    CurrentPage = Pages[0];
+                    CurrentPage = _orderedPages.FirstOrDefault(p => p.Pages == null || p.Pages.Count == 0);
 
             }
         }
@@ -566,12 +569,12 @@ namespace SyreLio.Tuner.Model
 
         public bool SafelyUpdateParam(string paramName, int indx, object value)
         {
-            // Only the plain name is upper-cased; an indexed name keeps its original case, for
-            // example "kp" with index 2 becomes "kp[2]".
+            // The name is upper-cased, also when indexed, for example "kp" with index 2 becomes
+            // "KP[2]".
             string fullParamName = paramName.ToUpper();
             if (indx >= 0)
             {
-                fullParamName = string.Format("{0}[{1}]", paramName, indx);
+                fullParamName = string.Format("{0}[{1}]", fullParamName, indx);
             }
             return SafelyUpdateParamByFullName(fullParamName, value);
 
