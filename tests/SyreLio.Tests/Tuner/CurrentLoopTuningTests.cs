@@ -69,6 +69,35 @@ namespace SyreLio.Tests.Tuner
         }
 
         /// <summary>
+        /// The verification page's sine test at 60 Hz records its three periods: at the drive's
+        /// 50 us sample time they take 1000 samples, each one kept (600 would cover 1.8 periods).
+        /// </summary>
+        [Fact]
+        public void ASineTestRecordsThreePeriodsOfItsFrequency()
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                var drive = StandInDrive.Connect("Tuned", listener);
+                drive.CheckCommunicationVersion();
+                try
+                {
+                    var tool = StandInDrive.WithPages(StandInDrive.Tuner(drive));
+                    var verification = (CurrentVerificationPageModel)((CurrentVerificationPageVM)tool.PageDictionary["CurrentVerification"]).Model;
+                    verification.Frequency = 60;
+
+                    new SineTestCommand().Execute(verification);
+                    new StopTestCommand().Execute(verification);
+
+                    var setup = verification.RecorderModel.RecordingSetups[drive];
+                    Assert.Equal(1, setup.TimeResolution);
+                    Assert.Equal(1000, setup.RecordingLength);
+                }
+                finally { drive.Disconnect(); }
+            }
+        }
+
+        /// <summary>
         /// With no continuous current limit on the drive the identification steps the current
         /// command by nothing: the recording excites no frequency, and the plant with no point is
         /// refused as an invalid one: the command hands "CalcPlant" to the error service (whose

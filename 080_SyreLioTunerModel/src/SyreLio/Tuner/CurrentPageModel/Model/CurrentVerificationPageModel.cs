@@ -358,6 +358,8 @@ namespace SyreLio.Tuner.CurrentPageModel.Model
             // test. oldModel is not used.
             newModel.SineTestModel.Frequency = Frequency;
             newModel.SineTestModel.IsStepMode = IsSinusMode == false;
+            newModel.SineTestModel.Amplitude = (_stepMaxValue - _stepMinValue) / 2;
+            newModel.SineTestModel.Offset = (_stepMaxValue + _stepMinValue) / 2;
         }
 
         public void OnVerificationDone()
@@ -438,7 +440,7 @@ namespace SyreLio.Tuner.CurrentPageModel.Model
             // to a whole number, and any value below 1 becomes 0.
             recordingSetup.TimeResolution = (int)Math.Round(optimalResolution * 10000) / 10000;
             if (recordingSetup.TimeResolution >= 1)
-                recordingSetup.RecordingLength = NumOfRecSamples;
+                recordingSetup.RecordingLength = (int)Math.Round(1000.0 * 1000.0 * NumOfRecordedPeriods / (TS * SineTestModel.Frequency * recordingSetup.TimeResolution));
             else            
             {
                 // Fast sines cannot be decimated below 1, so the recording is lengthened instead.
