@@ -91,7 +91,7 @@ namespace SyreLio.Tuner.Model
                     // The _updateFromModel check keeps a refresh from the target from being
                     // written back to it. isMotionForRefresh is cleared before the target's
                     // MotionParameters are written.
-                    if(SelectedTarget != null && !_updateFromModel)
+                    if(SelectedTarget is SingleAxisTargetModel && !_updateFromModel)
                     {
                         isMotionForRefresh = false;
                         (SelectedTarget as SingleAxisTargetModel).MotionParameters.IsStep = _isStep; 
@@ -428,7 +428,7 @@ namespace SyreLio.Tuner.Model
                     _sineStepRunHeld = value;
                     NotifyPropertyChanged("SineStepRunHeld");
 
-                    if (SelectedTarget != null && !_updateFromModel)
+                    if (SelectedTarget is SingleAxisTargetModel && !_updateFromModel)
                     {
                         isMotionForRefresh = false;
                         (SelectedTarget as SingleAxisTargetModel).MotionParameters.SineStepRunHeld = _sineStepRunHeld;
