@@ -33,6 +33,7 @@ namespace SyreLio.Tuner.Model.UserUnits
                     if (_toolModel != null)
                     {
                         _toolModel.SelectedTargetChanged += SelectedTargetChanged;
+                        DS402UnitsModel = (_toolModel.SelectedDrive == null) ? null : _toolModel.SelectedDrive.DS402UnitsModel;
                     }
                 }
             }
