@@ -132,8 +132,17 @@ namespace SyreLio.Tuner.Model.Velocity_Position
                 {
                     _lowSpeedRange = value;
                     OnPropertyChanged(LowSpeedRange_PARAM, true);
-                    // Changing the low range sends GS[1] only.
+                    // Changing the low range sends GS[1], and on older firmware also the GS[6] ratio.
                     OnModelPropertyChanged(LowSpeedRange_PARAM, "GS[1]", LowSpeedRange);
+                    Version firmwareVersion = null;
+                    if (ToolModel.SelectedTarget is SingleAxisTargetModel)
+                    {
+                        firmwareVersion = ((SingleAxisTargetModel)ToolModel.SelectedTarget).FirmwareMainVersion;
+                    }
+                    if (firmwareVersion == null || firmwareVersion < NotationConventions.MaximumSpeedFirmwareVersion)
+                    {
+                        OnModelPropertyChanged(HighSpeedRange_PARAM, "GS[6]", (_lowSpeedRange == 0) ? _highSpeedRange : (_highSpeedRange / _lowSpeedRange));
+                    }
                 }
             }
         }
