@@ -78,9 +78,9 @@ namespace SyreLio.Tuner.Model.Velocity_Position
         public static void SetFilterStruct(ref FilterClass filter, FilterType type, params double[] parameters)
         {
             filter.Type = type;
-            // The array is created only for a non-NONE type. With type NONE and no array, any
-            // non-null parameters will fail on the first write.
-            if (type != FilterType.NONE && filter.Params == null)
+            // The array is created when it is missing and either the type is not NONE or
+            // parameters are given.
+            if ((type != FilterType.NONE || parameters != null) && filter.Params == null)
             {
                 filter.Params = new double[4];
             }
