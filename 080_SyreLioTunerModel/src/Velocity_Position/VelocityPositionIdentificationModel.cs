@@ -781,9 +781,10 @@ namespace SyreLio.Tuner.Model.Velocity_Position
             // compared, so the method falls through and enables excitation.
             if (this._toolModel != null && this._toolModel.SelectedTarget != null && this._toolModel.SelectedTarget.Connected)
             {
-                // The selected target is cast to SingleAxisTargetModel without a null check, so a
-                // connected target of another type would throw here.
-                if ((this._toolModel.SelectedTarget as SingleAxisTargetModel).FirmwareMainVersion < NotationConventions.ChirpInDriveFirmwareVersion)
+                // The firmware version is compared only for a single-axis target. A connected
+                // target of another type skips the comparison.
+                SingleAxisTargetModel singleAxisTarget = this._toolModel.SelectedTarget as SingleAxisTargetModel;
+                if (singleAxisTarget != null && singleAxisTarget.FirmwareMainVersion < NotationConventions.ChirpInDriveFirmwareVersion)
                 {
                     this.ExcitationInDrive = false;
                     return;
