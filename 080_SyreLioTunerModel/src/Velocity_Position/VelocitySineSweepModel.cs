@@ -667,13 +667,16 @@ namespace SyreLio.Tuner.Model.Velocity_Position
                 this.controllerParams.UpdateParamWithNumber("RM", 0);
             }
 
-            if (!isMotorOn)
+            if (this._targetModel.FirmwareMainVersion >= NotationConventions.DalvedexFirmwareVersion)
             {
-                this.controllerParams.UpdateParamWithNumber("CA[68]", 0);
-            }
+                if (!isMotorOn)
+                {
+                    this.controllerParams.UpdateParamWithNumber("CA[68]", 0);
+                }
 
-            // CA[69] is written whatever the firmware version is.
-            this.controllerParams.UpdateParamWithNumber("CA[69]", 0);
+                // CA[69] is written only on firmware versions that back it up.
+                this.controllerParams.UpdateParamWithNumber("CA[69]", 0);
+            }
 
             this.controllerParams.UpdateParamWithNumber("ER[2]", SineSweepData.TrackingLimits.ER2);
             this.controllerParams.UpdateParamWithNumber("ER[3]", SineSweepData.TrackingLimits.MaxPositionErrorER3);
