@@ -26,7 +26,7 @@ namespace SyreLio.Tuner.View.Controls
             int resolution = -1;
             // A resolution that is missing or not an integer fails every numeric check below, so
             // all gated behaviors are dropped.
-            bool resAsNumber = (values.Length > 2 && int.TryParse(values[2].ToString(), out resolution));
+            bool resAsNumber = (values.Length > 2 && int.TryParse(values[2]?.ToString(), out resolution));
             Version firmwareVersion = null;
             if (values.Length > 3)
             {
