@@ -496,6 +496,10 @@ namespace SyreLio.Tuner.ViewModel
                         SetupLoopFeedbackValues();
                     break;
                 case "DualFeedbackConfig":
+                    if (ConfigModel.FeedbackConfig == FeedbackEnum.Dual)
+                    {
+                        SafelyUpdateParamByFullName("ZI[15]", (int)ConfigModel.DualFeedbackConfig);
+                    }
                     SetupLoopFeedbackSelection();
                     break;
                 case "PossibleDualFeedbackValues":
@@ -573,9 +577,9 @@ namespace SyreLio.Tuner.ViewModel
                     break;
                 case "ZI[15]":
                     // ZI[15] is only taken when the page is in single feedback and the value is
-                    // allowed. Otherwise a dual feedback code could be read as a single feedback
-                    // enum.
-                    if (ConfigModel.FeedbackConfig == FeedbackEnum.Single && ConfigModel.PossibleSingleFeedbackValues.Contains((SingleFeedbackEnum)args.NewValue))
+                    // allowed (any value while no list is known). Otherwise a dual feedback code
+                    // could be read as a single feedback enum.
+                    if (ConfigModel.FeedbackConfig == FeedbackEnum.Single && (ConfigModel.PossibleSingleFeedbackValues == null || ConfigModel.PossibleSingleFeedbackValues.Contains((SingleFeedbackEnum)args.NewValue)))
                         ConfigModel.SingleFeedbackConfig = (SingleFeedbackEnum)args.NewValue;
                     break;
                 case "ZI[16]":
@@ -984,7 +988,7 @@ namespace SyreLio.Tuner.ViewModel
             switch (ConfigModel.FeedbackConfig)
             {
                 case FeedbackEnum.Single:
-                    if (!ConfigModel.PossibleSingleFeedbackValues.Contains(ConfigModel.SingleFeedbackConfig))
+                    if (ConfigModel.PossibleSingleFeedbackValues != null && !ConfigModel.PossibleSingleFeedbackValues.Contains(ConfigModel.SingleFeedbackConfig))
                     {
                         SetupLoopFeedbackValues();
                     }
@@ -994,7 +998,7 @@ namespace SyreLio.Tuner.ViewModel
                     }
                     break;
                 case FeedbackEnum.Dual:
-                    if (!ConfigModel.PossibleDualFeedbackValues.Contains(ConfigModel.DualFeedbackConfig))
+                    if (ConfigModel.PossibleDualFeedbackValues != null && !ConfigModel.PossibleDualFeedbackValues.Contains(ConfigModel.DualFeedbackConfig))
                     {
                         SetupLoopFeedbackValues();
                     }
