@@ -220,6 +220,7 @@ namespace SyreLio.Tuner.ViewModel
             // Externally identified plants come first, then all the others. The Bode chart pairs
             // this list with clonedPlants by index, so both must keep the same order.
             List<CurrentPlantIdentClass> plantsData = plants.Concat(clonedPlantsData.Where(x => x.IdentType != CurrentPlantIdentType.ExternalIdentification)).ToList();
+            clonedPlants = clonedPlants.Where(x => x.Data.IdentType == CurrentPlantIdentType.ExternalIdentification).Concat(clonedPlants.Where(x => x.Data.IdentType != CurrentPlantIdentType.ExternalIdentification)).ToList();
 
             if (Model.BodeChart)
             {
