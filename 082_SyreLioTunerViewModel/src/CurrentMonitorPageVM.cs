@@ -299,7 +299,7 @@ namespace SyreLio.Tuner.ViewModel
             // only when they carry a value.
             if (!IsCurrentPage && args.NewValue != null)//offset may change from the other page
             {
-                ParamUpdated(args);
+                UpdateCurrentLimits(args);
             }
         }
 
@@ -314,6 +314,11 @@ namespace SyreLio.Tuner.ViewModel
                 return;
             }
 
+            UpdateCurrentLimits(args);
+        }
+
+        private void UpdateCurrentLimits(ParameterChangedEventArgs args)
+        {
             // Unsubscribed so that mirroring a drive value into the model does not send it back.
             UnRegisterModelEvents();
 
