@@ -61,7 +61,23 @@ namespace SyreLio.Tuner.ViewModel
             }
             set
             {
+                if (_model != null)
+                {
+                    _model.ParameterChanged -= model_ParameterChanged;
+                    _model.VerificationDoneEvent -= VerificationDone;
+                    _model.IsOnlineChangedEvent -= Model_IsOnlineChanged;
+                    _model.SineTestParamChangedEvent -= SineTestParamChanged;
+                    _model.IsInMotionChangedEvent -= Model_IsInMotionChangedEvent;
+                }
                 _model = value as CurrentVerificationPageModel;
+                if (_model != null)
+                {
+                    _model.ParameterChanged += model_ParameterChanged;
+                    _model.VerificationDoneEvent += VerificationDone;
+                    _model.IsOnlineChangedEvent += Model_IsOnlineChanged;
+                    _model.SineTestParamChangedEvent += SineTestParamChanged;
+                    _model.IsInMotionChangedEvent += Model_IsInMotionChangedEvent;
+                }
                 OnModelChanged();
                 RaisePropertyChanged("Model");
             }
@@ -541,7 +557,7 @@ namespace SyreLio.Tuner.ViewModel
 
         private void CalculateStepValues()
         {
-            StepResponseTestSettings srtSettings = EASApplicationContext.Instance.DefaultSettingsModel.TuningWizardToolSettings.StepResponseTestSettings;
+            StepResponseTestSettings srtSettings = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.StepResponseTestSettings;
 
             double absExperimentLevel = srtSettings.CurrentExperimentLevel;
             double absOffsetLevel = srtSettings.CurrentOffsetLevel;
@@ -856,7 +872,7 @@ namespace SyreLio.Tuner.ViewModel
 
             // Without a time vector or a command vector nothing can be plotted. An error is shown
             // and both charts are left unchanged.
-            if ((time == null) || (currentCommand == null))
+            if ((time == null) || (currentCommand == null) || (currentCommand.Length == 0))
             {
                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "PlotStepResponse");
                 return;

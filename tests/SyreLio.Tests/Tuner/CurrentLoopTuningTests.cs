@@ -1,11 +1,13 @@
 using System.Linq;
 using DriveStandIn;
 using SyreLio.Controller.Command;
+using SyreLio.Core.Model;
 using SyreLio.Tests.Tools;
 using SyreLio.Tuner.Command;
 using SyreLio.Tuner.Command.CurrentLoop;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model;
+using SyreLio.Tuner.ViewModel;
 using Xunit;
 
 namespace SyreLio.Tests.Tuner
@@ -123,6 +125,39 @@ namespace SyreLio.Tests.Tuner
                     Assert.Empty(tool.ParamsModel.CurrentPlantIdents);
                 }
                 finally { drive.Disconnect(); }
+            }
+        }
+
+        /// <summary>
+        /// The step test's limits on the verification page, as the tool view builds it, follow the
+        /// experiment level of the user's settings (which the settings window edits): a continuous
+        /// current limit set on the current limits page makes them span twice that level of it.
+        /// </summary>
+        [Fact]
+        public void TheStepLimitsFollowTheExperimentLevelOfTheSettings()
+        {
+            Definitions.Load();
+            using (var listener = new DriveListener(0, "1"))
+            {
+                var drive = StandInDrive.Connect("Tuned", listener);
+                drive.CheckCommunicationVersion();
+                var settings = EASApplicationContext.Instance.CurrentSettingsModel.TuningWizardToolSettings.StepResponseTestSettings;
+                double level = settings.CurrentExperimentLevel;
+                settings.CurrentExperimentLevel = 0.4;
+                try
+                {
+                    var tool = StandInDrive.WithPages(StandInDrive.Tuner(drive));
+                    var verification = (CurrentVerificationPageModel)((CurrentVerificationPageVM)tool.PageDictionary["CurrentVerification"]).Model;
+
+                    tool.SafelyUpdateParamByFullName("CL[1]", 10);
+
+                    Assert.Equal(8, verification.StepMaxValue - verification.StepMinValue, 6);
+                }
+                finally
+                {
+                    settings.CurrentExperimentLevel = level;
+                    drive.Disconnect();
+                }
             }
         }
     }
