@@ -171,6 +171,7 @@ namespace SyreLio.Tuner.ViewModel
                         _selectedFromRow.PropertyChanged += SelectedRow_PropertyChanged;
                     }
                     OnPropertyChanged("SelectedFromRow");
+                    CheckReplaceModeEnabled();
                 }
             }
         }
@@ -205,6 +206,7 @@ namespace SyreLio.Tuner.ViewModel
                         _selectedToRow.PropertyChanged += SelectedRow_PropertyChanged;
                     }
                     OnPropertyChanged("SelectedToRow");
+                    CheckReplaceModeEnabled();
                 }
             }
         }
@@ -428,7 +430,7 @@ namespace SyreLio.Tuner.ViewModel
             // Replace availability is computed only in adding mode. The From and To rows may be
             // chosen in either order. It is enabled when at least one existing model point lies
             // within the inclusive range.
-            if (AddingMode)
+            if (AddingMode && SelectedFromRow != null && SelectedToRow != null)
             {
                 double fromFreq = SelectedFromRow.Frequency;
                 double toFreq = SelectedToRow.Frequency;
