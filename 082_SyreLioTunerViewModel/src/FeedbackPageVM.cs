@@ -844,10 +844,7 @@ namespace SyreLio.Tuner.ViewModel
 
         void DeleteSensorBySensorExec(SensorBaseModel sensor)
         {
-            if (SelectedSensorInSockets != null)
-            {
-                DeleteSensor((SelectedSensorInSockets.Model) as SensorBaseModel);
-            }
+            DeleteSensor(sensor);
         }
 
         void SelectSensorInSocketsExec(SensorBaseModel sensor)
@@ -879,10 +876,12 @@ namespace SyreLio.Tuner.ViewModel
                 oldValue.VisibleChanged -= SetUpdaterState_CheckPageEnabled;
 
             if (ToolModel != null)
+            {
                 ToolModel.VisibleChanged += SetUpdaterState_CheckPageEnabled;
 
-            MotorSettingsPageVM motorPageVM = ToolModel.PageDictionary["MotorSettings"] as MotorSettingsPageVM;
-            motorPageVM.UsingAnalogHallsCheckedEvent += new EventHandler(motorPageVM_UsingAnalogHallsCheckedEvent);
+                MotorSettingsPageVM motorPageVM = ToolModel.PageDictionary["MotorSettings"] as MotorSettingsPageVM;
+                motorPageVM.UsingAnalogHallsCheckedEvent += new EventHandler(motorPageVM_UsingAnalogHallsCheckedEvent);
+            }
         }
 
         /// <summary>
@@ -1958,7 +1957,8 @@ namespace SyreLio.Tuner.ViewModel
             {
                 this.Model.SensorGenericModel.MotorMagneticPitch = temp;
                 if (ToolModel.GetBestParamValueAsInteger(ParameterNaming.FeedbackParams.TT_3.FullName) == 1
-                    && !this.Model.SensorGenericModel.OnInit)
+                    && !this.Model.SensorGenericModel.OnInit
+                    && this.Model.CommutationSocket != null)
                 {
                     AnalogSinCosPortBSensorModel analogSinCosB = this.Model.CommutationSocket.Sensor as AnalogSinCosPortBSensorModel;
                     if (analogSinCosB != null)
@@ -2062,7 +2062,8 @@ namespace SyreLio.Tuner.ViewModel
             // ParamChangingByTool is set, so the page does not reload from values it is writing
             // itself.
             ToolModel.ParamChangingByTool = true;
-            ToolModel.SelectedDrive.FeedbackInProgress = true;
+            if (ToolModel.SelectedDrive != null)
+                ToolModel.SelectedDrive.FeedbackInProgress = true;
             bool applyChangedParams;
             try
             {
@@ -2149,7 +2150,8 @@ namespace SyreLio.Tuner.ViewModel
             finally
             {
                 ToolModel.ParamChangingByTool = false;
-                ToolModel.SelectedDrive.FeedbackInProgress = false;
+                if (ToolModel.SelectedDrive != null)
+                    ToolModel.SelectedDrive.FeedbackInProgress = false;
             }
 
             // The method returns true only when the base apply and every socket write-back
