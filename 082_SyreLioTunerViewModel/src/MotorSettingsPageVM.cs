@@ -417,7 +417,9 @@ namespace SyreLio.Tuner.ViewModel
                 case "CA[28]":
                     Model.MotorType = (MotorTypeEnum)((int)args.NewValue & 7);
                     IsDCMotor = MotorTypeHelper.IsDCMotor((int)Model.MotorType);
+                    RegisterModelEvents();
                     CheckAndFixMotorType();
+                    UnRegisterModelEvents();
                     break;
                 case "ZF[1]":
                     Model.ContinuousCurrent = (Single)args.NewValue;
