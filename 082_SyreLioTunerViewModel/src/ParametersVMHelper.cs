@@ -26,6 +26,7 @@ namespace SyreLio.Tuner.ViewModel
             // with the same method keeps the existing items and only picks the selection again.
             // ParamChangingByLoading is raised while clearing, so that changes to the selection
             // made here are treated as loading and not as user edits.
+            bool wasLoading = _model.ParamChangingByLoading;
             if (_model.SelectedScheduling != schedulingIndexesMethod)
             {
                 _model.ParamChangingByLoading = true;
@@ -69,7 +70,7 @@ namespace SyreLio.Tuner.ViewModel
                 }
                 finally
                 {
-                    _model.ParamChangingByLoading = false;
+                    _model.ParamChangingByLoading = wasLoading;
                 }
             }
 
