@@ -609,6 +609,12 @@ namespace SyreLio.Tuner.ViewModel
                 prop.ValueChangedEvent += model_ValueChangedEvent;
                 Model.ParametersList1.Add(prop);
 			}
+			else
+			{
+				var existing = Model.ParametersList1.FirstOrDefault(prop => string.Equals(prop.Name, cmd));
+				if (existing != null)
+					existing.ValueChangedEvent += model_ValueChangedEvent;
+			}
 		}
 
         /// <summary>
@@ -865,7 +871,7 @@ namespace SyreLio.Tuner.ViewModel
 
                     case "CA[33]":
                         double gamma = (double)value;
-                        result = Convert.ToInt32(gamma * 150);
+                        result = Convert.ToInt32(gamma * Model.SensorCalibrationModel.ResolverClock);
                         break;
 
                     case "CA[48]":
