@@ -18,6 +18,7 @@ namespace SyreLio.Tuner.ViewModel
         public delegate IEnumerable<SensorBaseModel> GetDisplaySensorsDelegate();
         public GetDisplaySensorsDelegate GetDisplaySensors;
         private Dictionary<Socket, SensorBaseModel> _lastUpdatedSockets = new Dictionary<Socket, SensorBaseModel>();
+        private readonly object _updateLock = new object();
         private Timer timer;
         public string ToolModelName { get; set; }
         /// <summary>
@@ -143,7 +144,7 @@ namespace SyreLio.Tuner.ViewModel
                 // readings.
                 foreach (SensorBaseModel sensor in GetDisplaySensors())
                 {
-                    if (sensor != null) sensor.Socket.Position = 0;
+                    if ((sensor != null) && (sensor.Socket != null)) sensor.Socket.Position = 0;
 
                 }
             }
@@ -151,11 +152,14 @@ namespace SyreLio.Tuner.ViewModel
 
         private void UpdateSelectedSensors()
         {
-            // Clearing the cache forces every displayed sensor to be read again on this pass.
-            _lastUpdatedSockets.Clear();
-            foreach (SensorBaseModel sensor in GetDisplaySensors())
+            lock (_updateLock)
             {
-                UpdateSensor(sensor);
+                // Clearing the cache forces every displayed sensor to be read again on this pass.
+                _lastUpdatedSockets.Clear();
+                foreach (SensorBaseModel sensor in GetDisplaySensors())
+                {
+                    UpdateSensor(sensor);
+                }
             }
         }
 
