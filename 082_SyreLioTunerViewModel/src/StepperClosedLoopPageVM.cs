@@ -522,7 +522,7 @@ namespace SyreLio.Tuner.ViewModel
         private void ActivateMotion()
         {
             // While a data load is running on the drive, motion is stopped rather than launched.
-            if (ToolModel.SelectedDrive.DataLoadOn)
+            if (ToolModel.SelectedDrive != null && ToolModel.SelectedDrive.DataLoadOn)
                 _businessLogic.Stop();
             else
                 _businessLogic.Launch();
