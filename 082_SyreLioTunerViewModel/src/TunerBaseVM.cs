@@ -39,7 +39,8 @@ namespace SyreLio.Tuner.ViewModel
 				RaisePropertyChanged("IsConnected");
 			// The flag stays set for the whole reload so changes made while loading count as
 			// coming from the tool; the finally clears it even if GetDriveData throws.
-			ToolModel.ParamChangingByTool = true;
+			if (ToolModel != null)
+				ToolModel.ParamChangingByTool = true;
 			try
 			{
 				if (ToolModel != null && ToolModel.Visible)
@@ -49,7 +50,8 @@ namespace SyreLio.Tuner.ViewModel
 			}
 			finally
 			{
-				ToolModel.ParamChangingByTool = false;
+				if (ToolModel != null)
+					ToolModel.ParamChangingByTool = false;
 			}
 			base.UpdatePage(source);
 			// Runs after base.UpdatePage and only for connect or disconnect updates.
