@@ -122,7 +122,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             // Connection events arrive for any target. Only an event for the selected target can
             // change the download condition, so events for other targets are ignored.
-            if (data.TargetModel != null && data.TargetModel == TunerToolModel.SelectedTarget)
+            if (data.TargetModel != null && TunerToolModel != null && data.TargetModel == TunerToolModel.SelectedTarget)
             {
                 cmdDownload.RaiseCanExecuteChanged();
             }
@@ -242,7 +242,7 @@ namespace SyreLio.Tuner.ViewModel
             List<string> errors = new List<string>();
             Dictionary<string, string> pagesParamsWithError = null;
             TunerToolModel tuner = TunerToolModel;
-            if (tuner != null && tuner.ParamsModel != null)
+            if (tuner != null && tuner.TargetParamsModel != null)
             {
                 pagesParamsWithError = tuner.TargetParamsModel.FailedParamsNames;
             }
