@@ -223,14 +223,13 @@ namespace SyreLio.Tuner.ViewModel
                 else
                 {
 
-                    // This indexes invalidList directly, so a Removed event with no earlier Added
-                    // for this name throws KeyNotFoundException.
-                    if (invalidList[prop.Name].Contains(e.Error))
+                    // A Removed event with no earlier Added for this name is ignored.
+                    if (invalidList.ContainsKey(prop.Name) && invalidList[prop.Name].Contains(e.Error))
                     {
                         var index = invalidList[prop.Name].IndexOf(e.Error);
                         invalidList[prop.Name].Remove(e.Error);
                     }
-                    if (invalidList[prop.Name].Count == 0)
+                    if (invalidList.ContainsKey(prop.Name) && invalidList[prop.Name].Count == 0)
                     {
                         page.InvalidProperties.Remove(prop.Name);
                     }
