@@ -63,9 +63,9 @@ namespace SyreLio.Tuner.ViewModel
                     err += -2;
                 }
             }
-            // The identified or measured plants come first, then the combined ones. This order can
-            // differ from plants, which the drawing code walks in step with plantsData.
-            plantsData = plantsIdentifiedOrMeasured.Concat(plantsCombined).ToList();
+            // The data is taken in the order of plants, which the drawing code walks in step with
+            // plantsData.
+            plantsData = plants.AsEnumerable().Select(x => x.Data).ToList();
 
             // A failure disables the charts and returns before any chart names or signals change,
             // so the previous drawing stays on screen.
@@ -241,7 +241,7 @@ namespace SyreLio.Tuner.ViewModel
                     plants,
                     plantsData,
                     viewModel.Model.PlotType == VelocityPositionPlotType.VelocityOpenLoop,
-                    false,
+                    true,
                     dataOnly,
                     viewModel.Model.PositionGainMargin,
                     viewModel.Model.PositionPhaseMargin,
@@ -310,7 +310,7 @@ namespace SyreLio.Tuner.ViewModel
                     return;
                 }
             }
-            plantsData = plantsIdentifiedOrMeasured.Concat(plantsCalculated).ToList();
+            plantsData = plants.AsEnumerable().Select(x => x.Data).ToList();
             if (!VerifyPlantsBeforeDrawing(plantsData, isPosition: true))
             {
                 EASApplicationContext.Instance.StatusModel.Error(Properties.Resources.InvalidPlant);
@@ -396,9 +396,15 @@ namespace SyreLio.Tuner.ViewModel
                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.HandledError, true, "PreparePosPlants");
                 return;
             }
-            // A26_M1 is called without a try block, so an exception from it propagates to the
-            // caller. The err check after it tests only what A25_M1 left.
-            A26.A26_M1(plantsData.Select(x => new PositionPlantIdentClass(x)).ToList(), pc, viewModel.Model.PlotType.Convert(), viewModel.Model.GetSchedulingIndex());
+            // An exception from A26_M1 sets err, so the err check after it reports the failure.
+            try
+            {
+                A26.A26_M1(plantsData.Select(x => new PositionPlantIdentClass(x)).ToList(), pc, viewModel.Model.PlotType.Convert(), viewModel.Model.GetSchedulingIndex());
+            }
+            catch
+            {
+                err = -1;
+            }
             if (err != 0)
             {
                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.HandledError, true, "PositionSystemCacl");
@@ -538,7 +544,7 @@ namespace SyreLio.Tuner.ViewModel
                 }
             }
 
-            plantsData = plantsIdentifiedOrMeasured.Concat(plantsData.Where(x => x.IdentType == VelocityAndPositionLoopTunerPlantIdentMethods.Calculate)).ToList();
+            plantsData = plantsClones.AsEnumerable().Select(x => x.Data).ToList();
             if (selectedPlantsCount > 0 && !VerifyPlantsBeforeDrawing(plantsData, !isVelocity))
             {
                 EASApplicationContext.Instance.StatusModel.Error(Properties.Resources.InvalidPlant);
@@ -637,7 +643,7 @@ namespace SyreLio.Tuner.ViewModel
                     return;
                 }
             }
-            plantsData = plantsIdentifiedOrMeasured.Concat(plantsCalculated).ToList();
+            plantsData = plants.AsEnumerable().Select(x => x.Data).ToList();
             if (!VerifyPlantsBeforeDrawing(plantsData, isPosition: true))
             {
                 EASApplicationContext.Instance.StatusModel.Error(Properties.Resources.InvalidPlant);
