@@ -197,11 +197,11 @@ namespace SyreLio.UploadsAndDownloads.Model
         public static void VerifyAllMotorsOff(MaestroTargetModel targetModel, List<Tuple<TargetModel, VerificationStates>> exceptions)
         {
             // A mask over the state bits of the status word. It is applied only when the enabled
-            // bit is set. Otherwise axisState keeps its earlier value.
+            // bit is set. Otherwise axisState keeps the default value.
             const uint MC_STATE_OPERATION_ENABLED = 0x000007F8;
             const uint STATUS_ENABLED = 0x40000000;
-            // axisState is declared outside the loops. An axis whose enabled bit is clear keeps
-            // the state of the axis checked before it, or the default value for the first axis.
+            // axisState is declared outside the loops and reset for each axis. An axis whose
+            // enabled bit is clear gets the default value.
             MC_STATE_SINGLE axisState = default(MC_STATE_SINGLE);
 
             var allMaestroTarColletion = new TargetModelsCollection();
@@ -222,6 +222,7 @@ namespace SyreLio.UploadsAndDownloads.Model
                             // the controller. The cast assumes every matched drive target is a
                             // GMASNetworkTargetModel.
                             uint allBits = (trg as GMASNetworkTargetModel).CurrentStatus.PLCStatus;
+                            axisState = default(MC_STATE_SINGLE);
                             if ((allBits & STATUS_ENABLED) == STATUS_ENABLED)
                             {
                                 uint stateOperation = allBits & MC_STATE_OPERATION_ENABLED;
@@ -642,9 +643,9 @@ namespace SyreLio.UploadsAndDownloads.Model
                             break;
                         }
 
-                        // Only the disabled state counts as cleared. An axis that is enabled and
-                        // not in error is still listed as failed.
-                        if (axisState != MC_STATE_SINGLE.MC_STATE_DISABLED)
+                        // Only the error state counts as not cleared. An axis that is enabled and
+                        // not in error counts as cleared.
+                        if (axisState == MC_STATE_SINGLE.MC_STATE_ERROR)
                         {
                             failedToFixExceptions.Add(exception);
                             break;

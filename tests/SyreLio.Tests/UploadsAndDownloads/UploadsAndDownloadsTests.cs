@@ -176,12 +176,7 @@ namespace SyreLio.Tests.UploadsAndDownloads
             try
             {
                 GMASNetworkTargetModel a01;
-                var controller = StandInController.Add(folder, out a01);
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                // The added drive gave the controller a new resource ID; Reach gives it the stand-in's again.
-                StandInController.Reach(controller);
-                StandInController.Connect(controller);
-                StandInController.ToOperationMode(controller);
+                var controller = OperationalWithTwoDrives(folder, out a01);
                 var drives = MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>().ToList();
                 foreach (var drive in drives)
                     drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
@@ -214,6 +209,32 @@ namespace SyreLio.Tests.UploadsAndDownloads
             }
         }
 
+        /// <summary>
+        /// The controller's motors-off check before a download, with its first drive enabled (its
+        /// status read) and the second's status not read yet: only the first is listed for power-off.
+        /// </summary>
+        [Fact]
+        public void OnlyTheEnabledDriveOfTheControllerIsListedForPowerOff()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("motors-off");
+            try
+            {
+                GMASNetworkTargetModel a01;
+                var controller = OperationalWithTwoDrives(folder, out a01);
+                a01.Axis.PowerOn(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
+                Assert.True(a01.RefreshLastErrorMessage());
+
+                var exceptions = new List<Tuple<TargetModel, VerificationStates>>();
+                GMASStateVerification.VerifyAllMotorsOff(controller, exceptions);
+                Assert.Equal(new[] { a01.Name }, exceptions.Select(e => e.Item1.Name));
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
+
         [Fact]
         public void AParametersFileOfAnotherDriveTypeIsRefused()
         {
@@ -226,6 +247,20 @@ namespace SyreLio.Tests.UploadsAndDownloads
                 Assert.Equal("File extension is wrong", down.ContainerDialogError);
             }
             finally { File.Delete(file); }
+        }
+
+        /// <summary>
+        /// A connected, operational controller of the stand-in with two drives in the open workspace.
+        /// </summary>
+        static MaestroTargetModel OperationalWithTwoDrives(string folder, out GMASNetworkTargetModel a01)
+        {
+            var controller = StandInController.Add(folder, out a01);
+            ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+            // The added drive gave the controller a new resource ID; Reach gives it the stand-in's again.
+            StandInController.Reach(controller);
+            StandInController.Connect(controller);
+            StandInController.ToOperationMode(controller);
+            return controller;
         }
     }
 }
