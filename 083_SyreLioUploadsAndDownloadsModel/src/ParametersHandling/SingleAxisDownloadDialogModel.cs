@@ -127,7 +127,8 @@ namespace SyreLio.UploadsAndDownloads.Model.ParametersHandling
                     }
                     foreach (TreeNodeModel subchild2 in subchild1.Children)
                     {
-                        if (((SyreLio.Workspace.Model.WorkspaceTree.WorkspaceTreeNodeModel)subchild2).Connected)
+                        if (subchild2 is SyreLio.Workspace.Model.WorkspaceTree.WorkspaceTreeNodeModel &&
+                            ((SyreLio.Workspace.Model.WorkspaceTree.WorkspaceTreeNodeModel)subchild2).Connected)
                         {
                             return true;
                         }
