@@ -174,8 +174,8 @@ namespace SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload
             if (target != null)
             {
                 string projectFolder = UserProgramUtils.GetProjectsImagesFolder(target, _settingsModel.LoadSavePath);
-                DirectoryInfo di = new DirectoryInfo(projectFolder);
-                if (di.Exists && !string.IsNullOrEmpty(FileFilter))
+                DirectoryInfo di = string.IsNullOrEmpty(projectFolder) ? null : new DirectoryInfo(projectFolder);
+                if (di != null && di.Exists && !string.IsNullOrEmpty(FileFilter))
                 {
                     FileInfo[] arrfi = di.GetFiles(this.FileFilter);
                     foreach (FileInfo fi in arrfi)
