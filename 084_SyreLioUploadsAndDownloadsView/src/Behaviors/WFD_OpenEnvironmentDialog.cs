@@ -118,15 +118,12 @@ namespace SyreLio.UploadsAndDownloads.View.Behaviors
                 // The handler is attached only while the dialog is open and removed afterwards, so
                 // a later view model never calls back into this behavior.
                 viewModel.OnCreateEnvironment += behavior.OnCreateEnvironment;
-                // DialogIsOpen is reset only when ShowDialog returns true; otherwise it stays
-                // true, and a binding has to clear it before the dialog can open again.
-                if (CreateEnvironment.ShowDialog(viewModel))
-                {
-                    // The reset is queued at DataBind priority rather than set inside this change
-                    // callback, so it happens after the current property change completes.
-                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(() =>
-                                                             { behavior.DialogIsOpen = false; }));
-                }
+                // DialogIsOpen is reset whatever ShowDialog returns, so the dialog can open again.
+                CreateEnvironment.ShowDialog(viewModel);
+                // The reset is queued at DataBind priority rather than set inside this change
+                // callback, so it happens after the current property change completes.
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.DataBind, new Action(() =>
+                                                         { behavior.DialogIsOpen = false; }));
                 viewModel.OnCreateEnvironment -= behavior.OnCreateEnvironment;
             }
         }
