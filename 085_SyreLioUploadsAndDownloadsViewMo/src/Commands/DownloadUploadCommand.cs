@@ -814,14 +814,15 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     {
                         string error;
                         // The SR reply comes back in the out string and is parsed as an integer
-                        // status. If parsing fails, the row is marked failed, but the code still
-                        // goes on with status at zero and can still add the drive below.
+                        // status. If parsing fails, the row is marked failed and the drive is
+                        // skipped.
                         drv.SendCommand("SR", out error, 1000);
                         int status;
                         if (!int.TryParse(error, out status))
                         {
                             ps.SetNote(Properties.Resource.FoeLogicCannotReadStatus);
                             ps.ProcessStage = ProcessStage.Failed;
+                            continue;
                         }
 
                         string driveError;
@@ -1152,10 +1153,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         uploadDownload.OnProgress -= this.DriveEvent;
                         uploadDownload.OnStart -= this.DriveEvent;
                         uploadDownload.OnCancel -= this.DriveEvent;
-                        // The whole stack is cleared as soon as any one transfer finishes. After
-                        // that, Stop can no longer cancel transfers to other drives that are still
-                        // running.
-                        this.uploadDownloadModels.Clear();
+                        // Only this transfer is removed from the stack, so Stop can still cancel
+                        // transfers to other drives that are still running.
+                        this.uploadDownloadModels = new Stack<IUploadDownloadModel>(this.uploadDownloadModels.Where(x => x != uploadDownload).Reverse());
 
                         // The disconnect runs on the thread that raised the event. The reconnect
                         // after it is dispatched to the UI thread.
@@ -1279,6 +1279,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
         /// </param>
         public void FinishEvent(int comHandle, LoadType type, Error error)
         {
+            var startIterator = this.iterator;
             try
             {
                 // A callback that comes after the last target is ignored. The finally block still
@@ -1461,10 +1462,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
             finally
             {
                 ////end from logic
-                this.iterator++;
                 // This runs on every exit, including the early returns and exceptions above, so
                 // one finish callback always moves the chain on by exactly one target.
-                this.MaestroLogic();
+                if (this.iterator == startIterator)
+                {
+                    this.iterator++;
+                    this.MaestroLogic();
+                }
             }
         }
 
