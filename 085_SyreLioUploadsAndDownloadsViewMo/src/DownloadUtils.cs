@@ -92,14 +92,14 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
             stopwatch.Start();
             // Each pass sleeps 100 ms, so about 1200 connect attempts fit into the 120 second
             // limit before the timeout branch returns.
-            while (!gmas.Connected)
+            while (true)
             {
                 if (wfdDownloadModel != null)
                 {
                     wfdDownloadModel.EndlessLoopIncrement();
                 }
 
-                if (gmas.Connect())
+                if (gmas.Connected || gmas.Connect())
                 {
                     // With waitOpMode false the first successful connect ends the wait, without
                     // checking operational mode.
