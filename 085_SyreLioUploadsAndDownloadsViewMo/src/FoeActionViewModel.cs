@@ -134,13 +134,16 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                         // drives from only one master are ever selected.
                         ClearNodes(SelectedParent);
                         SelectedParent = item;
+                    }
 
-                        if (item.HasChildrens)
+                    if (item.HasChildrens)
+                    {
+                        foreach (TreeElementViewModel child in item.Childrens)
                         {
-                            foreach (TreeElementViewModel child in item.Childrens)
+                            // Selecting a master cascades to all its drives. Each child setter
+                            // may call back into this method with the drive as item.
+                            if (!child.GetIsSelected())
                             {
-                                // Selecting a master cascades to all its drives. Each child setter
-                                // may call back into this method with the drive as item.
                                 child.IsSelected = true;
                             }
                         }
