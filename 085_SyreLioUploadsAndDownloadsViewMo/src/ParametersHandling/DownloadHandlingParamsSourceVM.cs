@@ -264,6 +264,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
         private void SetTargetsByDeviceType()
         {
             // Clear the list before start
+            _targetsByDeviceType.Clear();
+            gmasAndSingleAxisConnectedTargets = new TargetModelsCollection();
             foreach (DeviceType deviceType in Enum.GetValues(typeof(DeviceType)).Cast<DeviceType>())
             {
                 // Each device type's list starts with a None entry. Add throws on a key that is
@@ -291,7 +293,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             }
             //add gmas and single axis connected targets
             if (gmasAndSingleAxisConnectedTargets != null && gmasAndSingleAxisConnectedTargets.Count != 0)
-                TargetCollection = gmasAndSingleAxisConnectedTargets;
+                SetCommunication(gmasAndSingleAxisConnectedTargets.Where(t => !targetCollection.Contains(t)), targetCollection);
             foreach (TargetModel target in TargetCollection)
             {
                 // set all connected targets to combobox
