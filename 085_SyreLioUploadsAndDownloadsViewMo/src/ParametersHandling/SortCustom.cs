@@ -156,12 +156,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                 }
 
                             case DraleLix.Common.EASComponents.Personality.DeviceType.None:
-                                // A row of type None named NotationConventions.None always sorts
-                                // after a CAN or Ethernet row. Other rows of type None are
-                                // compared by name.
-                                if (y1.Target.Name == NotationConventions.None)
-                                    return -1;
-                                return x1.Target.Name.CompareTo(y1.Target.Name);
+                                // Every row of type None sorts after a CAN or Ethernet row, as
+                                // it does after a USB row.
+                                return -1;
                             default:
                                 return 1;
                         }
