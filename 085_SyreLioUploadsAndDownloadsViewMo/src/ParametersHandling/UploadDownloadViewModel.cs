@@ -44,6 +44,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
         private bool _isConnectionError;
         #endregion
 
+        public UploadDownloadViewModel()
+        {
+            _upDownloadParamsModel.DirtyChanged += OnDirtyChanged;
+        }
+
         #region Public Members
 
         /// <summary>
@@ -129,7 +134,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                 {
                     _DownloadCancel(_isCancelProgress, EventArgs.Empty);
                 }
-                OnPropertyChanged("IsCancel");
+                OnPropertyChanged("IsCancelProgress");
             }
         }
 
