@@ -212,6 +212,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 			// handler decrements it, and the final save waits until it reaches zero.
 			uploadGmasProgressAmount = GmasUpDownloadList.Count;
 
+			if (driveUploadList.Count == 0 && GmasUpDownloadList.Count == 0)
+			{
+				uploadCompletedSuccessfully = false;
+				UploadEndSucess();
+				return;
+			}
+
 			foreach (var item in driveUploadList)
 			{
 				item.IsCancelProgress = false;
@@ -262,10 +269,14 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 				Array = toolSettingsModel.ArrayStateSimpleIQ;
 			}
 
-			// When no filters are configured, OnFirstSetting is called. ArrayFilters is still the
-			// reference read above, and the loop below iterates it.
+			// When no filters are configured, OnFirstSetting is called and the filters and state
+			// are read again before the loop below iterates them.
 			if (ArrayFilters == null || ArrayFilters.Count == 0)
+			{
 				toolSettingsModel.OnFirstSetting();
+				ArrayFilters = item.UpDownloadParamsModel.Target.IsGoldOrPlatDrive() ? toolSettingsModel.ArrayFiltersGold : toolSettingsModel.ArrayFiltersSimpleIQ;
+				Array = item.UpDownloadParamsModel.Target.IsGoldOrPlatDrive() ? toolSettingsModel.ArrayStateGold : toolSettingsModel.ArrayStateSimpleIQ;
+			}
 
 			foreach (var arrayFilter in ArrayFilters)
 			{
@@ -520,12 +531,14 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 								deviceElem.InnerXml = File.ReadAllText(item.FilePath);
 							}
 							// The temporary per-device file is deleted only after its content has
-							// been appended. If reading fails, both steps are skipped silently.
+							// been appended. If reading fails, both steps are skipped and the run
+							// is marked as not fully successful.
 							pdoRootElem.AppendChild(deviceElem);
 							File.Delete(item.FilePath);
 						}
 						catch
 						{
+							uploadCompletedSuccessfully = false;
 						}
 						// This is set whenever the temporary file existed, even if reading it
 						// failed. In that case an output file may be written without that device's
