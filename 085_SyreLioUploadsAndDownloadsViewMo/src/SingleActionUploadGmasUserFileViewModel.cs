@@ -286,7 +286,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                                  delegate(object sender, RunWorkerCompletedEventArgs args)
                                  {
                                      // Result stays null on cancel, error or a missing address, so
-                                     // the previous list is kept in those cases.
+                                     // the list cleared before the run stays empty in those cases.
                                      if (args.Result != null)
                                      {
                                          Files = new ObservableCollection<UserFileObject>(args.Result as List<UserFileObject>);
@@ -309,6 +309,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                 }
             }
 
+            Files = new ObservableCollection<UserFileObject>();
             worker.RunWorkerAsync(hostIP);
         }
 
