@@ -70,6 +70,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                     InitTreeTargets();
                     InitFirstSelection();
                     InitNewModel();
+                    NotifyPropertyChanged("Targets");
                 }
             }
         }
@@ -457,8 +458,12 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
 
         public virtual void InitFirstSelection()
         {
-            // If AvailableTargets was empty the tree has no elements, and First() throws
-            // InvalidOperationException on both fallback paths below.
+            // If AvailableTargets was empty the tree has no elements, so nothing is selected.
+            if (_targets.Count == 0)
+            {
+                return;
+            }
+
             if (Model.WorkspaceSelectedTarget == null)
             {
                 //select the first logic element
