@@ -129,7 +129,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                     // events that set this property may arrive from the download process on
                     // another thread, so the notice is marshalled to the dispatcher.
                     Application.Current.Dispatcher.Invoke(()=>
-                        (RunBtnCmd as RelayCommand).RaiseCanExecuteChanged());
+                    {
+                        (RunBtnCmd as RelayCommand).RaiseCanExecuteChanged();
+                        (ResetSequenceCommand as RelayCommand).RaiseCanExecuteChanged();
+                    });
                 }
             }
         }
