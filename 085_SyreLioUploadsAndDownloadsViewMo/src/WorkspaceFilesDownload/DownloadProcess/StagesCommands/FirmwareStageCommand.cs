@@ -248,13 +248,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                         // for Maestros, we get the target communication and send reset
 
                         bool isLowerVersionExist = false;
-                        // Both flags stay set for later Maestros once raised, so after one
-                        // old-format Maestro every following Maestro also gets ResetControl, and
-                        // after one new-format Maestro every following one also gets the
-                        // critical-error reset.
+                        // Both flags are cleared for each Maestro, so each one gets only the
+                        // reset that matches its own version.
                         bool isNewVersionExists = false;
                         foreach (var maestro in maestroNeedReset)
                         {
+                            isLowerVersionExist = false;
+                            isNewVersionExists = false;
                             // Waits for each Maestro to come back after the user's reboot before
                             // querying its version.
                             DownloadUtils.WaitGmasToConnect(maestro, wfdDownloadModel: DownloadModel);
@@ -329,11 +329,12 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                     }
 
                 }
-                catch (Exception)
+                catch (Exception exp)
                 {
                     // A failure in the reboot and reset phase ends the run with false but does not
                     // rethrow.
                     stepLoopRetValue = false;
+                    DownloadModel.SetError(exp.Message);
                     DownloadModel.End();
                 }
 
