@@ -160,6 +160,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             {
                 log.Error("Exception in DoWork", ex);
 
+                // Mark the running stage as failed so the completion summary reports the error.
+                if (DownloadModel != null && DownloadModel.CurrentStage != null)
+                    DownloadModel.CurrentStage.Error = true;
+
                 // Sets the event so no wait stays blocked after an exception.
                 Resume();
             }
