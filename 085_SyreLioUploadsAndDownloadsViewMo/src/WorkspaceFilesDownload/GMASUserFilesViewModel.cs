@@ -607,17 +607,18 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 						// are skipped without a message.
 						if (!string.IsNullOrEmpty(extension) && IsLegalFile(directoryType, extension))
 						{
+							bool overwrite = false;
 							//Check if file is exist
 							if (File.Exists(fullPathFile))
 							{
-								// Yes deletes the existing copy so that File.Copy can write the
-								// new one. No skips this file and goes on with the rest.
+								// Yes lets File.Copy overwrite the existing copy. No skips this
+								// file and goes on with the rest.
 								var result = SyreLio.Core.UI.DynamicDialog.MessagePanel.ShowWarningMessagePanel(Resource.ImportFileTitle,
 								string.Format(Resource.ImportFileMessage, fullPathFile), System.Windows.Forms.MessageBoxButtons.YesNo);
 
 								if (result == System.Windows.Forms.DialogResult.Yes)
 								{
-									File.Delete(fullPathFile);
+									overwrite = true;
 								}
 								else if (result == System.Windows.Forms.DialogResult.No)
 								{
@@ -625,7 +626,14 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 								}
 							}
 
-							File.Copy(Path.Combine(directoryFrom, safeFileName), fullPathFile);
+							try
+							{
+								File.Copy(Path.Combine(directoryFrom, safeFileName), fullPathFile, overwrite);
+							}
+							catch (Exception)
+							{
+								continue;
+							}
 
 							var directory = Model.DirectoryList.FirstOrDefault(x => x.DirectoryName == directoryType);
 							if (directory != null)
@@ -706,9 +714,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
 					gmasToAddTo = Model.GmasList.FirstOrDefault(x => x.GmasName == fileGmas.Parent);
 				}
 
-				// The duplicate check compares FileInfo references. It works because the assigned
-				// entry shares its FileInfo with the directory-list item it was added from.
-				if (gmasToAddTo != null && gmasToAddTo.FileList != null && gmasToAddTo.FileList.FirstOrDefault(x => x.FileProp == fileToAdd.FileProp) == null)
+				// The duplicate check compares the full paths of the files.
+				if (gmasToAddTo != null && gmasToAddTo.FileList != null && gmasToAddTo.FileList.FirstOrDefault(x => x.FileProp.FullName == fileToAdd.FileProp.FullName) == null)
 				{
 					// For target entries, Parent holds the target name, which DeleteBySelectedItem
 					// uses to find the owning target.
