@@ -211,6 +211,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                     SetText(new ProgressListItemModel(string.Format(Resource.ImportUserProgramCompileCompletedSuccessfully,
                                                           SelectedProject.ProgramName),
                                                           StatusDescriptionType.Action));
+                    cmdImport.RaiseCanExecuteChanged();
                 }
                 else
                 {
