@@ -133,17 +133,19 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                         return;
 
                     // delete the temp folder if exist
-                    tempFile = Path.Combine(Path.GetTempPath(), Path.GetFileName(TargetLocation));
+                    string backupFolder = Path.Combine(Path.GetTempPath(),
+                        Path.GetFileName(TargetLocation.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)));
                     // The backup is named after the target's last path segment, so C:\Work\Env is
                     // saved to Env under the temp path. An older backup with that name is
                     // replaced.
-                    if (Directory.Exists(tempFile))
+                    if (Directory.Exists(backupFolder))
                     {
-                        Directory.Delete(tempFile, true);
+                        Directory.Delete(backupFolder, true);
                     }
 
                     // copy the folder and its all items to temp folder
-                    CopyFolder(TargetLocation, tempFile);
+                    CopyFolder(TargetLocation, backupFolder);
+                    tempFile = backupFolder;
 
                     // delete the target folder
                     Directory.Delete(TargetLocation, true);
@@ -174,8 +176,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                 }
                 else
                 {
-                    // The extracted files stay in the target. Because ImportSucceeded is still
-                    // false, the finally block also copies the backup back.
+                    // Because ImportSucceeded is still false, the finally block replaces the
+                    // extracted files with the backup, if one was taken.
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "SettingFileNotExist");
                     return;
                 }
@@ -192,6 +194,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                 if (ImportSucceeded == false && string.IsNullOrEmpty(tempFile) == false && Directory.Exists(tempFile))
                 {
                     // This runs after an exception and after the early returns alike.
+                    if (Directory.Exists(TargetLocation))
+                    {
+                        Directory.Delete(TargetLocation, true);
+                    }
                     CopyFolder(tempFile, TargetLocation);
                     Directory.Delete(tempFile, true);
                 }
