@@ -360,8 +360,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                     // confirms. Answering No leaves the list and the selection unchanged.
                     if (MessagePanel.ShowQuestionMessagePanel(Resource.ImportParametersFileTitle, string.Format(Resource.ImportParametersFileMessage, Path.GetFileName(SelectedFilePath)), MessageBoxButtons.YesNo) == DialogResult.Yes)
                     {
-                        File.Delete(copyPath);
-                        File.Copy(SelectedFilePath, copyPath);
+                        if (!string.Equals(Path.GetFullPath(SelectedFilePath), Path.GetFullPath(copyPath), StringComparison.OrdinalIgnoreCase))
+                        {
+                            File.Delete(copyPath);
+                            File.Copy(SelectedFilePath, copyPath);
+                        }
                         copyCreated = true;
                     }
                 }
