@@ -504,6 +504,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
                 if (xmlFile != null)
                 {
                     XElement root = xmlFile.Element(Resource.RootXMLWFD);
+                    if (root == null) return;
 
                     // The root element is emptied but kept, so reinitialising from the file finds
                     // a root with no page content. Its version attribute is not removed by
