@@ -194,8 +194,12 @@ namespace SyreLio.View.Model.Common
         /// </summary>
         public void UnregisterToCommunicationEvent()
         {
-            (MotionToolModel.SelectedTarget as MaestroTargetModel).AxesChangedEvent -= MaestroMultiAxesMotionToolViewModel_AxesChangedEvent;
-            ((TargetModel)(MotionToolModel.SelectedTarget as MaestroTargetModel)).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
+            var targetModel = (MotionToolModel.SelectedTarget as MaestroTargetModel);
+            if (targetModel != null)
+            {
+                targetModel.AxesChangedEvent -= MaestroMultiAxesMotionToolViewModel_AxesChangedEvent;
+                ((TargetModel)targetModel).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
+            }
         }
 
         /// <summary>
