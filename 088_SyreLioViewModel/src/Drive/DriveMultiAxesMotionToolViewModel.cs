@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -484,6 +485,8 @@ namespace SyreLio.View.Model.Drive
         {
             // The panel is rebuilt from State alone, so every current entry is removed first. The
             // order of State.AxesList becomes the column order.
+            if (State == null)
+                return false;
             MotionToolModel.ClearDesingList();
 
             foreach (var axisName in State.AxesList)
@@ -524,8 +527,10 @@ namespace SyreLio.View.Model.Drive
             catch (Exception ex)
             {
                 var message = ex.Message;
-                // Returning false tells SaveInWs to skip writing the file. The exception is not
-                // reported.
+                // Returning false tells SaveInWs to skip writing the file. The exception is
+                // reported to the user.
+                ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Error, true, "MultiMotion",
+                         new[] { Resources.Save_multi_drive_motion, message });
                 return false;
             }
         }
@@ -662,12 +667,12 @@ namespace SyreLio.View.Model.Drive
             motionModel.StopDeceleration = Convert.ToInt32(node.Element("StopDeceleration").Value);
             motionModel.SmoothFactor = Convert.ToInt32(node.Element("SmoothFactor").Value);
 
-            motionModel.HoldingTorqueInStandStill = Convert.ToSingle(node.Element("HoldingTorqueInStandStill").Value);
-            motionModel.TorqueWhileInConstantSpeed = Convert.ToSingle(node.Element("TorqueWhileInConstantSpeed").Value);
-            motionModel.TorqueWhileAccelerating = Convert.ToSingle(node.Element("TorqueWhileAccelerating").Value);
+            motionModel.HoldingTorqueInStandStill = Convert.ToSingle(node.Element("HoldingTorqueInStandStill").Value, CultureInfo.InvariantCulture);
+            motionModel.TorqueWhileInConstantSpeed = Convert.ToSingle(node.Element("TorqueWhileInConstantSpeed").Value, CultureInfo.InvariantCulture);
+            motionModel.TorqueWhileAccelerating = Convert.ToSingle(node.Element("TorqueWhileAccelerating").Value, CultureInfo.InvariantCulture);
 
-            motionModel.AccelerationCurrentFeedForward = Convert.ToSingle(node.Element("AccelerationCurrentFeedForward").Value);
-            motionModel.VelocityCurrentFeedForward = Convert.ToSingle(node.Element("VelocityCurrentFeedForward").Value);
+            motionModel.AccelerationCurrentFeedForward = Convert.ToSingle(node.Element("AccelerationCurrentFeedForward").Value, CultureInfo.InvariantCulture);
+            motionModel.VelocityCurrentFeedForward = Convert.ToSingle(node.Element("VelocityCurrentFeedForward").Value, CultureInfo.InvariantCulture);
 
             motionModel.HomingOffset = Convert.ToInt32(node.Element("HomingOffset").Value);
 
@@ -679,13 +684,13 @@ namespace SyreLio.View.Model.Drive
             // file throws an OverflowException here.
             motionModel.HomingAcceleration = Convert.ToUInt32(node.Element("HomingAcceleration").Value);
             motionModel.HomingPositionLimit = Convert.ToInt32(node.Element("HomingPositionLimit").Value);
-            motionModel.HomingTorqueLimit = Convert.ToSingle(node.Element("HomingTorqueLimit").Value);
+            motionModel.HomingTorqueLimit = Convert.ToSingle(node.Element("HomingTorqueLimit").Value, CultureInfo.InvariantCulture);
 
             motionModel.LowSpeed = Convert.ToUInt32(node.Element("LowSpeed").Value);
             motionModel.HighSpeed = Convert.ToUInt32(node.Element("HighSpeed").Value);
 
             motionModel.HomingTimeLimit = Convert.ToInt32(node.Element("HomingTimeLimit").Value);
-            motionModel.DetectionVelocityLimit = Convert.ToSingle(node.Element("DetectionVelocityLimit").Value);
+            motionModel.DetectionVelocityLimit = Convert.ToSingle(node.Element("DetectionVelocityLimit").Value, CultureInfo.InvariantCulture);
             motionModel.DetectionTimeLimit = Convert.ToInt32(node.Element("DetectionTimeLimit").Value);
         }
 
