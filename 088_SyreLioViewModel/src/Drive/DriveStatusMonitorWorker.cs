@@ -90,8 +90,9 @@ namespace SyreLio.View.Model.Drive
             }
             targetsBeingScheduled.Add(targetModel);
             driveBulkReadingTasks.ScheduleOrRefreshExistingBulkRead(targetModel, this, RunningInterval);
-            // A target scheduled twice gets this handler attached twice, because the set add is
-            // idempotent but the event subscription is not.
+            // The handler is removed first so a target scheduled twice keeps a single
+            // subscription, like the set entry.
+            targetModel.PropertyChanged -= TargetModel_PropertyChanged;
             targetModel.PropertyChanged += TargetModel_PropertyChanged;
         }
 

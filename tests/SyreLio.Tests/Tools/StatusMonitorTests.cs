@@ -72,6 +72,27 @@ namespace SyreLio.Tests.Tools
         }
 
         /// <summary>
+        /// Once the monitor is put away, a data load starting on the drive no longer reaches its rows.
+        /// </summary>
+        [Fact]
+        public void AfterTheMonitorStopsADataLoadOnTheDriveNoLongerReachesItsRows()
+        {
+            Run((tool, drive) =>
+            {
+                var acceleration = Insert(tool, drive, "AC");
+                Assert.True(SpinWait.SpinUntil(() => !string.IsNullOrEmpty(acceleration.Echo), TimeSpan.FromSeconds(10)));
+                tool.Deactivate();
+                string shown = acceleration.Echo;
+                try
+                {
+                    drive.DataLoadOn = true;
+                    Assert.Equal(shown, acceleration.Echo);
+                }
+                finally { drive.DataLoadOn = false; }
+            });
+        }
+
+        /// <summary>
         /// The rows saved and loaded back as the tab's save and load actions do once their file
         /// dialogs (WinForms, modal) give the file, the load's choice (a WPF window) being Replace.
         /// </summary>
