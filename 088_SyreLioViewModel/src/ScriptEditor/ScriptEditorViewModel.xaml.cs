@@ -51,7 +51,8 @@ namespace SyreLio.View.Model.ScriptEditor
 
             // Runs after the commands are created so the title shows the model's file name from
             // the start.
-            SetFileName();
+            if (this.DriveCustomCmdToolModel != null)
+                SetFileName();
 
 
 
