@@ -774,6 +774,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                                     // This is return, not break: a PropItemsNames member without a
                                     // case here ends the whole fill, so the items after it keep
                                     // their old values and get no handler.
+                                    isInteranlChange = false;
                                     return;
                             }
                             // Handlers are attached only on the first fill of a list. A refresh of
@@ -787,9 +788,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                     }
                     isInteranlChange = false;
                 }
-                catch
+                catch (Exception e)
                 {
-                    log.Error("InitializeTargetGrid Exception");
+                    isInteranlChange = false;
+                    log.Error("InitializeTargetGrid Exception: " + e.Message);
                 }
             
         }
@@ -910,6 +912,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                 }
                 catch
                 {
+                    isInteranlChange = false;
                     log.Error("UpdateConnectedTargetParmeters Exception");
                 }
             
@@ -1088,6 +1091,12 @@ namespace SyreLio.View.Model.SystemConfiguration
                         {
                             if (CurrentTarget.Parameters == null)
                                 break;
+                            var newModulo = Convert.ToInt32(item.GetValue());
+                            if (CurrentTarget.Parameters.CycleTimeModulo != newModulo)
+                            {
+                                CurrentTarget.Parameters.CycleTimeModulo = newModulo;
+                                SaveResidAndResources();
+                            }
                             // The bound is 2 to the power of the cached divider's underlying
                             // value. For example, a divider of 3 gives 8, and a stored modulo of 9
                             // is cut to 7. A modulo equal to 8 is left alone, because only values
