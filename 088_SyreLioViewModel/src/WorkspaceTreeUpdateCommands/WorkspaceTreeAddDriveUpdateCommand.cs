@@ -12,7 +12,7 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
             {
                 // For CAN maestros or nodes without a target, visibility stays and only enabled
                 // follows CanExecute; otherwise CanExecute decides visibility.
-                if ((_node.Target != null && _node.Target.IsCanMaestro()) || !HasTarget)
+                if ((_node != null && _node.Target != null && _node.Target.IsCanMaestro()) || !HasTarget)
                 {
                     _model.Enabled = item.Command.CanExecute(_node);
                 }
