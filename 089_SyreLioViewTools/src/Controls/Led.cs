@@ -312,7 +312,7 @@ namespace SyreLio.View.Tools.Controls
             rect = NewRectangle(rect, bitmap, rect2, Size);
 
             e.Graphics.FillEllipse(new SolidBrush(_draw_color), rect);
-            e.Graphics.DrawImageUnscaledAndClipped(bitmap, rect1);
+            e.Graphics.DrawImage(bitmap, rect1);
         }
 
         /// <summary>
