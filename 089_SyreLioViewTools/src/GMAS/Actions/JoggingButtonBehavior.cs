@@ -20,6 +20,7 @@ namespace SyreLio.View.Tools.GMAS.Actions
     public abstract class JoggingButtonBehavior:Behavior<UIElement>
     {
         protected  Button Button;
+        private bool jogStartedByPress;
         protected abstract void StartJogging();
         protected abstract void StopJogging();
 
@@ -143,6 +144,7 @@ namespace SyreLio.View.Tools.GMAS.Actions
                 {
                     if (!IsAxisInMotion())
                     {
+                        jogStartedByPress = true;
                         StartJogging();
                     }
                 }));
@@ -150,15 +152,16 @@ namespace SyreLio.View.Tools.GMAS.Actions
 
         private void OnUp(object sender, MouseButtonEventArgs e)
         {
-            // Stops only an axis that is moving when this runs; releasing over an idle axis sends
-            // nothing.
+            // Stops an axis that is moving when this runs, or one this press started; otherwise
+            // releasing sends nothing.
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background,
                new Action(delegate()
                {
-                   if (IsAxisInMotion())
+                   if (IsAxisInMotion() || jogStartedByPress)
                    {
                        StopJogging();
                    }
+                   jogStartedByPress = false;
                }));
         }
     }
