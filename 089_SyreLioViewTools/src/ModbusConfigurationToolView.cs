@@ -115,7 +115,7 @@ namespace SyreLio.View.Tools
                 {
                     // The selection is dropped before the device model is detached so nothing
                     // stays bound to a removed target.
-                    if (_toolModel.SelectedGmas.Target == target)
+                    if (_toolModel.SelectedGmas != null && _toolModel.SelectedGmas.Target == target)
                     {
                         _toolModel.ChangeSelectedTarget(null);
                     }
@@ -403,6 +403,10 @@ namespace SyreLio.View.Tools
 
         private void OpenAsinc()
         {
+            if (_toolModel.SelectedGmas == null)
+            {
+                return;
+            }
             if (_toolModel.SelectedGmas.HostComm != null)
             {
                 // The Modbus link is opened and polling started only when the device reports its
