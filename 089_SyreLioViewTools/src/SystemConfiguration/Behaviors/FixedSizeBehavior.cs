@@ -11,6 +11,7 @@ namespace SyreLio.View.Tools.SystemConfiguration.Behaviors
 	public class FixedSizeBehavior : Behavior<PropertyGridUC>
 	{
 		private DataGrid innerGrid;
+		private DependencyPropertyDescriptor widthDescriptor;
 
 		#region implementation
 
@@ -19,13 +20,21 @@ namespace SyreLio.View.Tools.SystemConfiguration.Behaviors
 			base.OnAttached();
 
 			AssociatedObject.Loaded += AssociatedObject_Loaded;
-			DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(PropertyGridUC));
-			dpd.AddValueChanged(this.AssociatedObject, ActualWidthChanged);
+			AssociatedObject.Unloaded += AssociatedObject_Unloaded;
+			widthDescriptor = DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(PropertyGridUC));
+			widthDescriptor.AddValueChanged(this.AssociatedObject, ActualWidthChanged);
 		}
 
 		void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
 		{
 			innerGrid = VisualUtils.FindVisualChild<DataGrid>(this.AssociatedObject);
+			widthDescriptor.RemoveValueChanged(this.AssociatedObject, ActualWidthChanged);
+			widthDescriptor.AddValueChanged(this.AssociatedObject, ActualWidthChanged);
+		}
+
+		private void AssociatedObject_Unloaded(object sender, RoutedEventArgs e)
+		{
+			widthDescriptor.RemoveValueChanged(this.AssociatedObject, ActualWidthChanged);
 		}
 
 		private void ActualWidthChanged(object s, EventArgs e)
@@ -42,6 +51,9 @@ namespace SyreLio.View.Tools.SystemConfiguration.Behaviors
 
 		protected override void OnDetaching()
 		{
+			AssociatedObject.Loaded -= AssociatedObject_Loaded;
+			AssociatedObject.Unloaded -= AssociatedObject_Unloaded;
+			widthDescriptor.RemoveValueChanged(this.AssociatedObject, ActualWidthChanged);
 			base.OnDetaching();
 		}
 
