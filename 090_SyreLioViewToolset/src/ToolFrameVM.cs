@@ -88,6 +88,12 @@ namespace SyreLio.View.Toolset
                 return;
             }
 
+            if (this.SelectedTool.Active)
+            {
+                RaisePropertyChanged("AvailableTools");
+                return;
+            }
+
             ToolVM = this.SelectedTool;
             // Marking the tool active hides it from every chooser once those lists are refreshed,
             // so one tool cannot be placed in two frames.
