@@ -361,7 +361,10 @@ namespace SyreLio.View.Toolset
                     this._toolsetModel.PerspectiveChangeEvent -= CurrentPerspectiveChanged;
                     this._toolsetModel.PerspectiveLayoutChangeEvent -= PerspectiveLayoutChanged;
                     this._toolsetModel.PerspectiveToolsChangeEvent -= PerspectiveToolsChanged;
-                    this._toolsetModel.MainTool.IsEnabledChanged -= ToolModel_IsEnabledChanged;
+                    if (this._toolsetModel.MainTool != null)
+                    {
+                        this._toolsetModel.MainTool.IsEnabledChanged -= ToolModel_IsEnabledChanged;
+                    }
 
                     if (_toolsetModel.MainTool != null && _toolsetModel.MainTool.TreeSelectionModels.Count > 0)
                     {
@@ -390,7 +393,10 @@ namespace SyreLio.View.Toolset
                     _toolsetModel.PerspectiveChangeEvent += CurrentPerspectiveChanged;
                     _toolsetModel.PerspectiveLayoutChangeEvent += PerspectiveLayoutChanged;
                     _toolsetModel.PerspectiveToolsChangeEvent += PerspectiveToolsChanged;
-                    _toolsetModel.MainTool.IsEnabledChanged += ToolModel_IsEnabledChanged;
+                    if (_toolsetModel.MainTool != null)
+                    {
+                        _toolsetModel.MainTool.IsEnabledChanged += ToolModel_IsEnabledChanged;
+                    }
 
                     if (_toolsetModel.MainTool != null && _toolsetModel.MainTool.TreeSelectionModels.Count > 0)
                     {
@@ -482,7 +488,7 @@ namespace SyreLio.View.Toolset
         {
             List<IToolView> tools;
             // A list already stored under this name is reused and cleared. It holds one entry per
-            // non-null tool model among the slots the current layout shows, in slot order.
+            // slot the current layout shows, in slot order, with null for a slot without a tool model.
             if (this._toolsetViews.ContainsKey(this._toolsetModel.Name))
             {
                 tools = this._toolsetViews[this._toolsetModel.Name];
@@ -499,6 +505,10 @@ namespace SyreLio.View.Toolset
                 {
                     IToolView toolView=this.GetToolViewByModel(toolModel);
                     tools.Add(toolView);
+                }
+                else
+                {
+                    tools.Add(null);
                 }
             }
             this._toolsetViews[this._toolsetModel.Name] = tools;
