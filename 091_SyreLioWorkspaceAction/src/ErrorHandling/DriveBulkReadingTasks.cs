@@ -269,7 +269,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                     bool to_break = false;
                     foreach (var item in targetSchedule.reads)
                     {
-                        foreach (var commandSets in item.Value.ActualCommands)
+                        foreach (var commandSets in item.Value.ActualCommands ?? new List<CommandsSet>())
                         {
                             if (commandSets.IsBulkRead == IsBulkRead.NoNoAvaliableSlot)
                             {
@@ -654,6 +654,10 @@ namespace SyreLio.Workspace.Action.ErrorHandling
 
         private void ExecuteBulkRead(SingleAxisTargetModel targetModel, KeyValuePair<DateTimeWrapper, ShceduledBulkRead> bulkRead)
         {
+            TargetSchedule targetSchedule;
+            lock (_syncScheduledReads)
+                targetSchedule = this._targetsSchedule[targetModel];
+
             lock (bulkRead.Value)
             {
                 // Possible states:
@@ -675,11 +679,11 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                         else if (actualCommands.commands.Count < 2)
                             actualCommands.IsBulkRead = IsBulkRead.NoNotEnoughCommands;
                         else
-                            TrySetBulkReadCommands(this._targetsSchedule[targetModel], bulkRead.Value, actualCommands);
+                            TrySetBulkReadCommands(targetSchedule, bulkRead.Value, actualCommands);
                     }
                     else if (actualCommands.IsBulkRead == IsBulkRead.YesButSetDidntWork)
                     {
-                        TrySetBulkReadCommands(this._targetsSchedule[targetModel], bulkRead.Value, actualCommands);
+                        TrySetBulkReadCommands(targetSchedule, bulkRead.Value, actualCommands);
                     }
 
                     if (actualCommands.IsBulkRead == IsBulkRead.Yes) // ==5
@@ -710,7 +714,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                 }
 
                 List<DriveCommand> commandsToPerformNotInBulk = new List<DriveCommand>();
-                Dictionary<string, object> reusedCommands = _targetsSchedule[targetModel].reusedCommands;
+                Dictionary<string, object> reusedCommands = targetSchedule.reusedCommands;
                 for (int i = 0; i < reusedCommands.Count; i++)
                 {
                     KeyValuePair<string, object> item = reusedCommands.ElementAt(i);
