@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Common.Logging;
@@ -100,27 +101,26 @@ namespace SyreLio.Workspace.Action
                                 // type.
                                 if (!isGroup)
                                 {
-                                    ((GmasAxisMotionModel)motionParameters).AbsolutePosition1 = Convert.ToDouble(node.Element("AbsolutePosition1").Value);
-                                    ((GmasAxisMotionModel)motionParameters).AbsolutePosition2 = Convert.ToDouble(node.Element("AbsolutePosition2").Value);
+                                    ((GmasAxisMotionModel)motionParameters).AbsolutePosition1 = Convert.ToDouble(node.Element("AbsolutePosition1").Value, CultureInfo.InvariantCulture);
+                                    ((GmasAxisMotionModel)motionParameters).AbsolutePosition2 = Convert.ToDouble(node.Element("AbsolutePosition2").Value, CultureInfo.InvariantCulture);
                                     ((GmasAxisMotionModel)motionParameters).AbsoluteIsRepetitive = Convert.ToBoolean(node.Element("AbsoluteIsRepetitive").Value);
-                                    ((GmasAxisMotionModel)motionParameters).RelativePosition = Convert.ToDouble(node.Element("RelativePosition").Value);
+                                    ((GmasAxisMotionModel)motionParameters).RelativePosition = Convert.ToDouble(node.Element("RelativePosition").Value, CultureInfo.InvariantCulture);
                                     ((GmasAxisMotionModel)motionParameters).RelativeIsRepetitive = Convert.ToBoolean(node.Element("RelativeIsRepetitive").Value);
                                 }
                                 // Fields are assigned in the order written. If one parse fails,
                                 // the fields above it stay updated and those below keep their old
                                 // values.
                                 motionParameters.JoggingRunHeld = Convert.ToBoolean(node.Element("JoggingRunHeld").Value);
-                                // float.Parse and the Convert calls use the current thread
-                                // culture. A file written under a culture with a different decimal
-                                // separator can fail or misread values.
-                                motionParameters.Speed = float.Parse(node.Element("Speed").Value);
+                                // Decimal values are read with the invariant culture, as the
+                                // file is written.
+                                motionParameters.Speed = float.Parse(node.Element("Speed").Value, CultureInfo.InvariantCulture);
                                 // DwellTime, VelocityHigh and VelocityLow are unsigned, so
                                 // negative text throws OverflowException.
                                 motionParameters.DwellTime = uint.Parse(node.Element("DwellTime").Value);
-                                motionParameters.Acceleration = float.Parse(node.Element("Acceleration").Value);
-                                motionParameters.Deceleration = float.Parse(node.Element("Deceleration").Value);
-                                motionParameters.StopDeceleration = float.Parse(node.Element("StopDeceleration").Value);
-                                motionParameters.Jerk = float.Parse(node.Element("Jerk").Value);
+                                motionParameters.Acceleration = float.Parse(node.Element("Acceleration").Value, CultureInfo.InvariantCulture);
+                                motionParameters.Deceleration = float.Parse(node.Element("Deceleration").Value, CultureInfo.InvariantCulture);
+                                motionParameters.StopDeceleration = float.Parse(node.Element("StopDeceleration").Value, CultureInfo.InvariantCulture);
+                                motionParameters.Jerk = float.Parse(node.Element("Jerk").Value, CultureInfo.InvariantCulture);
                                 MC_DIRECTION_ENUM direction;
                                 if (Enum.TryParse<MC_DIRECTION_ENUM>(node.Element("Direction").Value, out direction))
                                     motionParameters.Direction = direction;
@@ -133,7 +133,7 @@ namespace SyreLio.Workspace.Action
                                 PROFILER_TYPE profilerMode;
                                 if (profilerModeElement != null && Enum.TryParse<PROFILER_TYPE>(profilerModeElement.Value, out profilerMode))
                                     motionParameters.ProfilerMode = profilerMode;
-                                motionParameters.HomePosition = Convert.ToDouble(node.Element("HomePosition").Value);
+                                motionParameters.HomePosition = Convert.ToDouble(node.Element("HomePosition").Value, CultureInfo.InvariantCulture);
                                 motionParameters.SetPosition = Convert.ToInt32(node.Element("SetPosition").Value);
                                 MC_HOME_DIRECTION_ENUM homingDirection;
                                 if (Enum.TryParse<MC_HOME_DIRECTION_ENUM>(node.Element("HomingDirection").Value, out homingDirection))
@@ -150,17 +150,17 @@ namespace SyreLio.Workspace.Action
                                 // keep their current values.
                                 if (node.Element("HomeAcceleration") != null)
                                 {
-                                    motionParameters.HomeAcceleration = float.Parse(node.Element("HomeAcceleration").Value);
+                                    motionParameters.HomeAcceleration = float.Parse(node.Element("HomeAcceleration").Value, CultureInfo.InvariantCulture);
                                     MC_FILTER_BUFFERED_MODE_ENUM homeBufferedMode;
                                     if (Enum.TryParse<MC_FILTER_BUFFERED_MODE_ENUM>(node.Element("HomeBufferedMode").Value, out homeBufferedMode))
                                         motionParameters.HomeBufferedMode = homeBufferedMode;
-                                    motionParameters.HomeVelocity = float.Parse(node.Element("HomeVelocity").Value);
+                                    motionParameters.HomeVelocity = float.Parse(node.Element("HomeVelocity").Value, CultureInfo.InvariantCulture);
                                 }
                                 motionParameters.DistanceLimit = Convert.ToInt32(node.Element("DistanceLimit").Value);
-                                motionParameters.TorqueLimit = float.Parse(node.Element("TorqueLimit").Value);
+                                motionParameters.TorqueLimit = float.Parse(node.Element("TorqueLimit").Value, CultureInfo.InvariantCulture);
                                 motionParameters.TimeLimit = Convert.ToInt32(node.Element("TimeLimit").Value);
                                 motionParameters.DetectionTimeLimit = Convert.ToInt32(node.Element("DetectionTimeLimit").Value);
-                                motionParameters.DetectionVelocityLimit = Convert.ToDouble(node.Element("DetectionVelocityLimit").Value);
+                                motionParameters.DetectionVelocityLimit = Convert.ToDouble(node.Element("DetectionVelocityLimit").Value, CultureInfo.InvariantCulture);
                                 motionParameters.VelocityHigh = uint.Parse(node.Element("VelocityHigh").Value);
                                 motionParameters.VelocityLow = uint.Parse(node.Element("VelocityLow").Value);
                                 HomingMethodEnum homingMethod;
@@ -278,26 +278,26 @@ namespace SyreLio.Workspace.Action
                                 motionParameters.MotionMode = motionMode;
                             if (!isGroup)
                             {
-                                ((GmasAxisMotionModel)motionParameters).AbsolutePosition1 = Convert.ToDouble(node.Element("AbsolutePosition1").Value);
-                                ((GmasAxisMotionModel)motionParameters).AbsolutePosition2 = Convert.ToDouble(node.Element("AbsolutePosition2").Value);
+                                ((GmasAxisMotionModel)motionParameters).AbsolutePosition1 = Convert.ToDouble(node.Element("AbsolutePosition1").Value, CultureInfo.InvariantCulture);
+                                ((GmasAxisMotionModel)motionParameters).AbsolutePosition2 = Convert.ToDouble(node.Element("AbsolutePosition2").Value, CultureInfo.InvariantCulture);
                                 ((GmasAxisMotionModel)motionParameters).AbsoluteIsRepetitive = Convert.ToBoolean(node.Element("AbsoluteIsRepetitive").Value);
-                                ((GmasAxisMotionModel)motionParameters).RelativePosition = Convert.ToDouble(node.Element("RelativePosition").Value);
+                                ((GmasAxisMotionModel)motionParameters).RelativePosition = Convert.ToDouble(node.Element("RelativePosition").Value, CultureInfo.InvariantCulture);
                                 ((GmasAxisMotionModel)motionParameters).RelativeIsRepetitive = Convert.ToBoolean(node.Element("RelativeIsRepetitive").Value);
                             }
                             motionParameters.JoggingRunHeld = Convert.ToBoolean(node.Element("JoggingRunHeld").Value);
-                            motionParameters.Speed = float.Parse(node.Element("Speed").Value);
+                            motionParameters.Speed = float.Parse(node.Element("Speed").Value, CultureInfo.InvariantCulture);
                             motionParameters.DwellTime = uint.Parse(node.Element("DwellTime").Value);
-                            motionParameters.Acceleration = float.Parse(node.Element("Acceleration").Value);
-                            motionParameters.Deceleration = float.Parse(node.Element("Deceleration").Value);
-                            motionParameters.StopDeceleration = float.Parse(node.Element("StopDeceleration").Value);
-                            motionParameters.Jerk = float.Parse(node.Element("Jerk").Value);
+                            motionParameters.Acceleration = float.Parse(node.Element("Acceleration").Value, CultureInfo.InvariantCulture);
+                            motionParameters.Deceleration = float.Parse(node.Element("Deceleration").Value, CultureInfo.InvariantCulture);
+                            motionParameters.StopDeceleration = float.Parse(node.Element("StopDeceleration").Value, CultureInfo.InvariantCulture);
+                            motionParameters.Jerk = float.Parse(node.Element("Jerk").Value, CultureInfo.InvariantCulture);
                             MC_DIRECTION_ENUM direction;
                             if (Enum.TryParse<MC_DIRECTION_ENUM>(node.Element("Direction").Value, out direction))
                                 motionParameters.Direction = direction;
                             MC_FILTER_BUFFERED_MODE_ENUM bufferedMode;
                             if (Enum.TryParse<MC_FILTER_BUFFERED_MODE_ENUM>(node.Element("BufferedMode").Value, out bufferedMode))
                                 motionParameters.BufferedMode = bufferedMode;
-                            motionParameters.HomePosition = Convert.ToDouble(node.Element("HomePosition").Value);
+                            motionParameters.HomePosition = Convert.ToDouble(node.Element("HomePosition").Value, CultureInfo.InvariantCulture);
                             motionParameters.SetPosition = Convert.ToInt32(node.Element("SetPosition").Value);
                             MC_HOME_DIRECTION_ENUM homingDirection;
                             if (Enum.TryParse<MC_HOME_DIRECTION_ENUM>(node.Element("HomingDirection").Value, out homingDirection))
@@ -309,10 +309,10 @@ namespace SyreLio.Workspace.Action
                             if (Enum.TryParse<MC_SWITCH_MODE_ENUM>(node.Element("SwitchMode").Value, out switchMode))
                                 motionParameters.SwitchMode = switchMode;
                             motionParameters.DistanceLimit = Convert.ToInt32(node.Element("DistanceLimit").Value);
-                            motionParameters.TorqueLimit = float.Parse(node.Element("TorqueLimit").Value);
+                            motionParameters.TorqueLimit = float.Parse(node.Element("TorqueLimit").Value, CultureInfo.InvariantCulture);
                             motionParameters.TimeLimit = Convert.ToInt32(node.Element("TimeLimit").Value);
                             motionParameters.DetectionTimeLimit = Convert.ToInt32(node.Element("DetectionTimeLimit").Value);
-                            motionParameters.DetectionVelocityLimit = Convert.ToDouble(node.Element("DetectionVelocityLimit").Value);
+                            motionParameters.DetectionVelocityLimit = Convert.ToDouble(node.Element("DetectionVelocityLimit").Value, CultureInfo.InvariantCulture);
                             motionParameters.VelocityHigh = uint.Parse(node.Element("VelocityHigh").Value);
                             motionParameters.VelocityLow = uint.Parse(node.Element("VelocityLow").Value);
                             HomingMethodEnum homingMethod;

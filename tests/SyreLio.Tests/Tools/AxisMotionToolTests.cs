@@ -122,6 +122,37 @@ namespace SyreLio.Tests.Tools
         }
 
         /// <summary>
+        /// The tool's parameters, kept in the workspace when the tool is closed, are loaded back
+        /// with the workspace where a comma is the decimal separator: the decimal values come
+        /// back as kept.
+        /// </summary>
+        [Fact]
+        public void KeptMotionParametersLoadBackAsKeptWhereACommaIsTheDecimalSeparator()
+        {
+            Run((tool, controller, drive) =>
+            {
+                var view = new GmasMultiAxesMotionToolViewModel { ToolModel = tool };
+                tool.Visible = true;
+                // The controller chosen again, now that the view is there, as a user chooses it.
+                tool.SelectedTarget = null;
+                tool.SelectedTarget = controller;
+                var motion = (GmasAxisMotionModel)drive.MotionParameters;
+                motion.Speed = 1.5f;
+                motion.RelativePosition = 2.25;
+                tool.Visible = false;
+                motion.Speed = 1000;
+                motion.RelativePosition = 100;
+
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { ActionsRepository.Instance.GetIAction(typeof(LoadAllMaestroMotionParametersAction)).Execute(); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
+                Assert.Equal(1.5f, motion.Speed);
+                Assert.Equal(2.25, motion.RelativePosition);
+            });
+        }
+
+        /// <summary>
         /// A connected, operational controller of the stand-in with two drives in the open workspace,
         /// and the motion tool on the controller.
         /// </summary>
