@@ -77,6 +77,7 @@ namespace SyreLio.Workspace.Action
             }
 
             System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
+            bool workspaceLoaded = false;
 
             // The null check on workspace comes after it has already been used above, so it never
             // changes the outcome here.
@@ -161,6 +162,7 @@ namespace SyreLio.Workspace.Action
                     {
                         workspace.Path = workspace.PathToLoad;
                         workspace.SettingsModel.LoadSavePath = Path.GetDirectoryName(workspace.Path);
+                        workspaceLoaded = true;
                         IActionBase action = ActionsRepository.Instance.GetIAction(typeof(UseWorkspaceAsDefaultAction));
                         action.Execute();
                     }
@@ -197,9 +199,9 @@ namespace SyreLio.Workspace.Action
                 }
             }
 
-            // If a path to load remains, selections and motion parameters are loaded, with a new
-            // action made when the repository has none.
-            if (!string.IsNullOrWhiteSpace(MainModel.Instance.Workspace.PathToLoad))
+            // If the workspace loaded and a path to load remains, selections and motion parameters
+            // are loaded, with a new action made when the repository has none.
+            if (workspaceLoaded && !string.IsNullOrWhiteSpace(MainModel.Instance.Workspace.PathToLoad))
             {
                 LoadSelectionsTargetAction loadSelectionsTargetAction = ActionsRepository.GetInstance().GetIAction(typeof(LoadSelectionsTargetAction)) as LoadSelectionsTargetAction;
                 if (loadSelectionsTargetAction == null)
