@@ -405,7 +405,6 @@ namespace SyreLio.Workspace.Action
                         return Int16.Parse(val, System.Globalization.NumberStyles.HexNumber).ToString();
 
                     case "float":
-                        return float.Parse(val, System.Globalization.NumberStyles.HexNumber).ToString();
                     case "float32":
                         // Reinterprets the 32-bit pattern as an IEEE single. For example,
                         // "3F800000" gives 1.
