@@ -88,6 +88,7 @@ namespace SyreLio.Workspace.Action
 				workspacePath = createEnvironmentModel.Folder;
 				workspaceName = createEnvironmentModel.Name;
 				string path = Path.Combine(workspacePath, workspaceName + ".WS");
+				Directory.CreateDirectory(workspacePath);
 				FileStream file = File.Create(path);
 				file.Close();
 				GMDworkspace.Path = Path.Combine(new string[] { path });
@@ -126,7 +127,10 @@ namespace SyreLio.Workspace.Action
 				// This runs even when the folder was empty or was just created, so the copy below
 				// always starts from a fresh directory.
 				Directory.Delete(createEnvironmentModel.Folder, true);
-				CopyAllWorkspaceFilesAndDirectories(Path.GetDirectoryName(existingPath), createEnvironmentModel.Folder);
+				if (!CopyAllWorkspaceFilesAndDirectories(Path.GetDirectoryName(existingPath), createEnvironmentModel.Folder))
+				{
+					return false;
+				}
 				// The copy keeps the old workspace file name. That copy is renamed to
 				// "<Name>.GallerexWS" and then deleted, so only the new name remains.
 				string existingWorkspacePathInNewLocation = createEnvironmentModel.Folder + "\\" + Path.GetFileName(existingPath);
@@ -155,8 +159,8 @@ namespace SyreLio.Workspace.Action
 		}
 
 		/// <summary>
-		/// Returns true when dir1 is a strict ancestor of dir2. The comparison uses FullName, so it
-		/// is exact and case-sensitive, with no trailing-separator normalisation.
+		/// Returns true when dir1 is a strict ancestor of dir2. The comparison uses FullName,
+		/// ignoring case and trailing separators.
 		/// </summary>
 		private bool IsSubDirectory(string dir1, string dir2)
 		{
@@ -165,7 +169,8 @@ namespace SyreLio.Workspace.Action
 
 			while (d2.Parent != null)
 			{
-				if (d2.Parent.FullName == d1.FullName)
+				if (string.Equals(d2.Parent.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar),
+					d1.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
 				{
 					return true;
 				}
