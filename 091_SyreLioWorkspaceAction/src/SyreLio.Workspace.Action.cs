@@ -272,12 +272,6 @@ namespace SyreLio.Workspace.Action
                                 File.Copy(resourceGxmlFile, maestroResourcePathAfterPatch);
                                 res = comm.DownloadResources(fileName, startCallBack, progressCallBack, finCallBack);
                             }
-
-
-                            // Returns directly, skipping the !res check below. When the .gxml is
-                            // also missing, nothing is downloaded and Status is left unchanged
-                            // here.
-                            return;
                         }
                         else
                         {
@@ -474,8 +468,8 @@ namespace SyreLio.Workspace.Action
                         bool res = false;
 
                         // Copying is skipped when the project path already is the target's
-                        // Resources folder.
-                        if(!persConfigPath.Equals(tmpConfigPath))
+                        // Resources folder, and for Config.xml when the project has none.
+                        if(!persConfigPath.Equals(tmpConfigPath) && File.Exists(tmpConfigPath))
                             if (FileSystemUtil.Copy(tmpConfigPath, persConfigPath ,true))
                             {
                                 res = true;
