@@ -25,9 +25,8 @@ namespace SyreLio.Workspace.Action.TargetCreation
 
             foreach(var target in children)
             {
-                // Matches by substring, so the first group whose name contains groupName is taken
-                // even if it is not an exact match.
-                if(target.TargetType == TargetType.Group && target.Name.Contains(groupName))
+                // Matches the group whose name equals groupName exactly.
+                if(target.TargetType == TargetType.Group && target.Name == groupName)
                 {
                     groupTarget = target as GMASGroupTargetModel;
                     break;
