@@ -61,10 +61,10 @@ namespace SyreLio.Workspace.Action.TargetCreation
                         //remove all drives (and also axess from group targets) from this maestro
                         foreach (TargetModel TrgFromRemoveList in maestroChildrenToRemove)
                         {
-                            // Children are matched by exact name or by a name containing "." plus
+                            // Children are matched by exact name or by a dotted name segment equal to
                             // this target's name. This catches dotted child names such as axes of
                             // group targets.
-                            if (TrgFromRemoveList.Name.Contains("." + trg.Name) || (TrgFromRemoveList.Name == trg.Name))
+                            if (TrgFromRemoveList.Name.EndsWith("." + trg.Name) || TrgFromRemoveList.Name.Contains("." + trg.Name + ".") || (TrgFromRemoveList.Name == trg.Name))
                             {
                                 workspace.RemoveTarget(TrgFromRemoveList, false);
                                 // Removing a group reference alone leaves a stale entry in its
