@@ -167,11 +167,14 @@ namespace SyreLio.Workspace.Action
             string workspacePrevFilename = GetPersonalityfileName();
             try
             {
-                // The downloaded temporary file is moved to the versioned name, so later runs use
-                // the cache.
+                // On success the downloaded temporary file is moved to the versioned name, so later
+                // runs use the cache. Otherwise the temporary file is removed.
                 if (File.Exists(easPrevFilename))
                 {
-                    FileSystemUtil.Copy(easPrevFilename, workspacePrevFilename, true);
+                    if (error == Error.Success)
+                    {
+                        FileSystemUtil.Copy(easPrevFilename, workspacePrevFilename, true);
+                    }
                     FileSystemUtil.Delete(easPrevFilename);
                 }
                 else
