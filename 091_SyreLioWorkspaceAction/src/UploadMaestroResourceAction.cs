@@ -208,6 +208,11 @@ namespace SyreLio.Workspace.Action
                     OnResourceUploaded();
                 }
             }
+            catch (Exception ex)
+            {
+                log.Error("exception after resources upload ex= " + ex);
+                _umodel.Status = UpDownloadStaus.Failure;
+            }
             finally
             {
                 if (lockTaken)
