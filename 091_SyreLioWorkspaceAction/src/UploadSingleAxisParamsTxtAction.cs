@@ -82,7 +82,13 @@ namespace SyreLio.Workspace.Action
 
         private void _bw_CompletedEvent(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Error != null)
+            {
+                log.Error("Upload of single axis parameters failed", e.Error);
+                if (this.model != null)
+                    this.model.RaiseCancelledEvent();
+            }
+            else if (e.Cancelled)
             {
                 if (this.model != null)
                     this.model.RaiseCancelledEvent();
@@ -277,7 +283,8 @@ namespace SyreLio.Workspace.Action
             // progress.
             if (arrayFilter != null)
             {
-                if (paramIndex < arrayFilter.FirstIndex || paramIndex > arrayFilter.LastIndex)
+                int firstIndex = arrayFilter.FirstIndex < 0 ? 0 : arrayFilter.FirstIndex;
+                if (paramIndex < arrayFilter.FirstIndex || (arrayFilter.LastIndex > firstIndex && paramIndex > arrayFilter.LastIndex))
                 {
                     return;
                 }
