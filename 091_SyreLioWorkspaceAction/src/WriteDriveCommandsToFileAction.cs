@@ -130,8 +130,15 @@ namespace SyreLio.Workspace.Action
         /// <param name="e"></param>
         private void _bw_CompletedEvent(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Raised whether the work succeeded, returned early or threw, and skipped when Execute
-            // was called without properties.
+            // Finish is raised when the work succeeded or returned early, Cancelled when it threw;
+            // both are skipped when Execute was called without properties.
+            if (e.Error != null)
+            {
+                log.Error("Writing the drive commands file failed.", e.Error);
+                uploadSingleAxisParametersProperties?.RaiseCancelledEvent();
+                return;
+            }
+
             uploadSingleAxisParametersProperties?.RaiseFinishEvent();
         }
 
