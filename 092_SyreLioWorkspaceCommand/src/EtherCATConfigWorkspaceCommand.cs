@@ -467,6 +467,8 @@ namespace SyreLio.Workspace.Command
             else if (Res == COMMAND_RESULT.LIBRARY_ERROR)
             {
                 Log.Error(String.Format("{0}: EnableEthercatConfigMode returns NOT_PROCEED", _maestroTarget));
+                WaitingDialog.Stop();
+                return;
             }
 
             // Polling and the diagnostic, SR and bulk reading threads stay off while the
