@@ -224,7 +224,10 @@ namespace SyreLio.Workspace.Model
             var nodes = this.SelectNodes(XML_TargetPath);
             if (nodes != null)
             {
+                var snapshot = new List<XmlNode>();
                 foreach (XmlNode node in nodes)
+                    snapshot.Add(node);
+                foreach (XmlNode node in snapshot)
                 {
                     if (node.ParentNode != null)
                     {
