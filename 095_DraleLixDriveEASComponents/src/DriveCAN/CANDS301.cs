@@ -446,14 +446,14 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         #region NMT - Network Management
 
         /// <summary>
-        /// The nodeID argument is never used: byte 1 always carries CANnodeID. So SendNMTToAll
-        /// addresses this node too, not node 0. Byte 0 is the low byte of the command specifier.
+        /// Byte 1 carries nodeID, so SendNMTToAll addresses node 0, which reaches all nodes.
+        /// Byte 0 is the low byte of the command specifier.
         /// </summary>
         public bool SendNMT(byte nodeID, NMTCommandSpecifier cs, out string errorText)
         {
             errorText = string.Empty;
             var data = BitConverter.GetBytes((ushort)cs);
-            data[1] = (byte)CANnodeID;
+            data[1] = nodeID;
 
             var frame = new CANFrame();
             frame.InitializeFrame(CANFunctionCode.NMT, 0, data, 2);
@@ -519,7 +519,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// <summary>
         /// Chooses the initiate form from dataLength. With 0, the frame is expedited with no size.
         /// With 1..4, it is expedited and declares its size. Above 4, it is a segmented initiate
-        /// with the size carried in bytes 4..7. The method returns true even when the send or
+        /// with the size carried in bytes 4..7. The method returns false when the send or
         /// receive fails. An abort reply throws a CANException.
         /// </summary>
         public bool SDOIntDownload(ushort index, byte subindex, int dataLength, byte[] data, ushort timeout)
@@ -569,7 +569,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     throw new CANException(EXCEPTION_LEVEL.NORMAL_LEVEL, CAN_OP_TYPE.CAN_RECEIVE, responceFrame);
                 }
             }
-            return true;
+            return val;
         }
         #endregion
         #region Seg
@@ -702,7 +702,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     return false;
                 }
             }
-            return true;
+            return val;
         }
 
         #region Expedited
@@ -780,7 +780,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
         /// <summary>
         /// The expedited branch copies into bArr as passed in, so the caller must supply an array
-        /// of at least 4 - n bytes. That branch then sets bArr to null and returns false.
+        /// of at least 4 - n bytes. That branch then returns true.
         /// </summary>
         public bool SDO_UploadBinaryArray(ushort index, byte subindex, ref byte[] bArr, ushort timeout)
         {
@@ -812,6 +812,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 {
                     byte validCount = GetExpValidCount(frame);
                     Buffer.BlockCopy(resp, 0, bArr, 0, 4 - validCount);
+                    return true;
                 }
                 else
                 {
@@ -824,9 +825,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     return false;
 
                 }
-                bArr = null;
             }
-            return false;
         }
         #endregion
 
@@ -871,7 +870,8 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     {
                         answer += StringHelper.ToString(bCommandReturnValue[bCommandReturnValue.Length - (i + 1)]);
                     }
-                    byte.TryParse(answer, out commandReturnValue);
+                    if (!byte.TryParse(answer, out commandReturnValue))
+                        commandReturnValue = 0xFF;
                 }
                 if ((commandReturnValue == 0xFF) || (commandReturnValue == 0x3))
                 {
