@@ -69,9 +69,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 return result;
             }
 
-            // CANBoardBaudRate must not be null here. Instances built with the IP constructor
+            // CANBoardBaudRate may be null here; null orders first. Instances built with the IP constructor
             // leave it null. The comparison is textual, so "1000" orders before "250".
-            result = CANBoardBaudRate.CompareTo(info.CANBoardBaudRate);
+            result = string.Compare(CANBoardBaudRate, info.CANBoardBaudRate);
             if (result != 0)
             {
                 return result;
