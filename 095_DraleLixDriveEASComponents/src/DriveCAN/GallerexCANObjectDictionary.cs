@@ -273,9 +273,10 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             {
                 if (!isBHCommand)
                 {
-                    // The entry is the shared instance stored in the dictionary. Setting SubIndex
-                    // here changes it for every later BH lookup.
-                    retObj.SubIndex = (byte)bhVal;
+                    // A copy carries the sub-index, so the entry stored in the dictionary keeps
+                    // its own sub-index for later BH lookups.
+                    retObj = new DATA_OBJECT(retObj.Name, retObj.Access, retObj.Type, retObj.Index, (byte)bhVal,
+                                             retObj.Signature);
                 }
             }
             else
