@@ -13,9 +13,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
         /// <summary>
         /// Threads.
         /// </summary>        
-        private static Thread _readCANMessageThread;
+        private Thread _readCANMessageThread;
         //Event for exit from Read thread
-        private static EventWaitHandle _eventCANMessageThreadExit;
+        private EventWaitHandle _eventCANMessageThreadExit;
 
         /// <summary>
         /// Channel handles from canOpenChannel. A negative value means the channel did not open.
@@ -411,6 +411,8 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
 
                 if (!base.Connect(timeout, out error))
                 {
+                    CloseChanel(HandleRx);
+                    CloseChanel(HandleTx);
                     return false;
                 }
 
@@ -440,7 +442,10 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
                     iTime += 10;
                     if (iTime > timeout)
                     {
+                        _eventCANMessageThreadExit.Reset();
                         base.Disconnect();
+                        CloseChanel(HandleRx);
+                        CloseChanel(HandleTx);
                         error =
                         DriveErrorObject.CreateDriveLibraryErrorObject(
                             (int)LibraryErrorCodes.InternalError,
