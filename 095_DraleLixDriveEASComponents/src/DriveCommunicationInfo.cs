@@ -152,10 +152,10 @@ namespace DraleLix.Drive.EASComponents
                 case CommunicationType.USB:
                     return SerialCommInfo.ComPort == commInfo.SerialCommInfo.ComPort;
                 case CommunicationType.UDP:
-                    // Addresses are compared by reference, so two separate IPAddress objects with
-                    // the same value compare unequal.
-                    return ReferenceEquals(IPCommInfo.Address, commInfo.IPCommInfo.Address) && 
-                        ReferenceEquals(IPCommInfo.HostAddress, commInfo.IPCommInfo.HostAddress) &&
+                    // Addresses are compared by value, so two separate IPAddress objects with
+                    // the same value compare equal.
+                    return object.Equals(IPCommInfo.Address, commInfo.IPCommInfo.Address) && 
+                        object.Equals(IPCommInfo.HostAddress, commInfo.IPCommInfo.HostAddress) &&
                         IPCommInfo.Port == commInfo.IPCommInfo.Port;
                 default:
                     return false;
