@@ -499,9 +499,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 		private void DownloadEndSucess()
 		{
 			IsInProgress = false;
-			// Failure outranks partial success: any Failed device gives the failed or partial
-			// message even if others succeeded, and partial success shows only when no device
-			// failed.
+			// Any Failed device rules out the success message: the partial message shows when
+			// other devices succeeded, else the failed message.
 			if (downloadCompletedSuccessfully)
 			{
 				IsSuccess = true;
