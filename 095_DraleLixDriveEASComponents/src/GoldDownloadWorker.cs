@@ -371,6 +371,12 @@ namespace DraleLix.Drive.EASComponents
                         return;
                     }
                 }
+                else
+                {
+                    this.model.ChangeDescriptionWithoutEvent(LibraryErrorDescriptions.UnappropriatedDeviceStatus);
+                    this.model.OperationStatus = OPERATION_STATUS.FAILED;
+                    return;
+                }
             }
 
             // If result is false, the failure status was already set by the step that failed.
