@@ -62,7 +62,11 @@ namespace DraleLix.Drive.EASComponents
                     // This value is passed as the size argument of the upload, not as an end
                     // address.
                     finAdd = toc.maxLenUserProgPart;
-                    if (!IsProgramInDebugMode(startAdd))
+                    bool? debugMode = IsProgramInDebugMode(startAdd);
+                    // A null result means UploadDataFromAdress already set FAILED or CANCELED.
+                    if (debugMode == null)
+                        return;
+                    if (debugMode == false)
                     {
                         updownModel.ChangeDescriptionWithoutEvent(Resources.ProgramIsInReleaseModeOrNotExist);
                         updownModel.OperationStatus = UploadsAndDownloads.OPERATION_STATUS.FAILED;
@@ -300,11 +304,13 @@ namespace DraleLix.Drive.EASComponents
             }
         }
 
-        private bool IsProgramInDebugMode(uint startAddress)
+        private bool? IsProgramInDebugMode(uint startAddress)
         {
             // Reads 4 bytes at offset 0x10 of the program area. A value of 0 or all ones is taken
             // to mean no debug-mode program is present.
             byte[] programType = UploadDataFromAdress(startAddress + 0x10, 4, 0);
+            if (programType == null)
+                return null;
             uint programLength = BitConverter.ToUInt32(programType, 0);
             if (programLength == 0 || programLength == 0xFFFFFFFF)
                 return false;
