@@ -311,9 +311,9 @@ namespace DraleLix.Drive.EASComponents
         /// <param name="timeout">the maximum time to read or write from socket</param>
         private bool ReadComBinaryBH(out byte[] result, int timeout, int sizeHeaders, int echoSize)
 	    {
-			// size begins as the header length and grows once the header is parsed, to dataLength
-			// * itemSize + sizeHeaders.
-			int size = sizeHeaders;
+			// size begins as the echo plus header length and grows once the header is parsed, to
+			// dataLength * itemSize + sizeHeaders + echoSize.
+			int size = sizeHeaders + echoSize;
 		    _stopwatch.Start();
 		    bool finish = false;
 		    bool end = false;
@@ -325,13 +325,13 @@ namespace DraleLix.Drive.EASComponents
 				var data = ActuallyReadBinary(readTimeOut);
 				if (data != null)
 					resultStream = resultStream.Concat(data).ToList();
-				if (resultStream.Count >= sizeHeaders)
+				if (resultStream.Count >= sizeHeaders + echoSize)
 				{
 					// The command echo precedes the header, so it is skipped before decoding; e.g.
-					// dataLength 10 and itemSize 4 with a 12-byte header give size 52.
+					// dataLength 10 and itemSize 4 with a 12-byte header give size 52 plus the echo.
 					BH_HEAD headers = GetHeaders(resultStream.Skip(echoSize).ToList());
 			
-					size = (headers.dataLength) * headers.itemSize + sizeHeaders;
+					size = (headers.dataLength) * headers.itemSize + sizeHeaders + echoSize;
 				}
 				if (resultStream.Count >= size)
 				{
