@@ -277,7 +277,7 @@ namespace DraleLix.Drive.EASComponents.Personality
                 // throws and the row is logged as a problem.
                 var index1 = str.IndexOf('/');
                 //split the line at the forward slash to get the parameter name and values{Code, Help, View, etc}
-                var symbolAndName = str.Substring(0, index1).TrimEnd(',', ';');
+                var symbolAndName = str.Substring(0, index1).TrimEnd(',', ';', ' ', '\t');
                 // Skips two characters past the first '/', which suits a "//" comment. The
                 // remainder is a comma list of Key=Value attributes.
                 var parts = str.Substring(index1 + 2).Split(',');
