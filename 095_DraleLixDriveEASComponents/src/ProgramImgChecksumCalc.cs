@@ -19,15 +19,19 @@ namespace DraleLix.Drive.EASComponents
                 var sectionSize = swap(BitConverter.ToInt32(dataToCalculate, 0));//0x00
                 var programSize = swap(BitConverter.ToUInt32(dataToCalculate, 44));//0x2c
                 int sectionOffset = 0;
-                // Sections repeat until the offset reaches the program size; a zero section size
-                // would never advance, and reading past the buffer throws, which is reported as a
-                // failure.
+                // Sections repeat until the offset reaches the program size; a section size that
+                // is not positive would never advance, so it is reported as a failure.
+                if (sectionSize <= 0 && programSize > 0)
+                {
+                    error = "Failed to calculate checksum";
+                    return false;
+                }
                 while (sectionOffset < programSize)
                 {
                     // The final section may be shorter than sectionSize because Take stops at the
                     // end of the data.
                     var currentSection = dataToCalculate.Skip(sectionOffset).Take(sectionSize).ToArray();
-                    short currCheckSum = CalcCheckSumInternal(currentSection, sectionSize, 2);
+                    short currCheckSum = CalcCheckSumInternal(currentSection, currentSection.Length, 2);
                     // Each section sum is added as an unsigned 16-bit value, so a section result
                     // of -1 contributes 65535.
                     checksum += (ushort)currCheckSum;
