@@ -936,7 +936,7 @@ namespace DraleLix.Drive.EASComponents.Recording
 
         private void SendFtPlatDrive(string num, double fLevel)
         {
-            string query1 = "FT[" + num + "]=" + fLevel;
+            string query1 = "FT[" + num + "]=" + fLevel.ToString(CultureInfo.InvariantCulture);
             string output1;
 
             Communication.SendCommand(query1, out output1, 500);
@@ -952,7 +952,7 @@ namespace DraleLix.Drive.EASComponents.Recording
             else
             {
                 string output;
-                string q = "RP[" + num + "]=" + fLevel;
+                string q = "RP[" + num + "]=" + fLevel.ToString(CultureInfo.InvariantCulture);
                 Communication.SendCommand(q, out output, 500);
             }
 
@@ -1081,9 +1081,9 @@ namespace DraleLix.Drive.EASComponents.Recording
                 }
 
 
-                DraleLix.Common.EASComponents.Personality.SignalMetaData signalMetaData = Communication.PersonalityModel.SignalsMetaData[(int)recordingHeader.rvArray[signalNum]];
+                DraleLix.Common.EASComponents.Personality.SignalMetaData signalMetaData = Communication.PersonalityModel.SignalsMetaData[(int)recordingHeader.rvArray[i] & 0xFFFF];
                 
-                ConvertDataArrayToSamplesOnPlatinumDrive(signalNum, signalMetaData, data, recordingHeader, ref vx);
+                ConvertDataArrayToSamplesOnPlatinumDrive(i, signalMetaData, data, recordingHeader, ref vx);
             }
             else
             {

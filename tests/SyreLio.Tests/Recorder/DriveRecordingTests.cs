@@ -52,6 +52,35 @@ namespace SyreLio.Tests.Recorder
         }
 
         /// <summary>
+        /// Under regional settings with a decimal comma the level still reaches the drive with a
+        /// point, and the recording starts where it is crossed.
+        /// </summary>
+        [Fact]
+        public void ALevelWithDecimalsStartsTheRecordingUnderACommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                OnTheDrive((drive, tool, tab) =>
+                {
+                    SaveTrigger(tool, 499.5, "25");
+                    tab.StartRecordCommand.Execute(null);
+                    Thread.Sleep(100);
+                    MoveTo1000(drive);
+                    Assert.True(SpinWait.SpinUntil(() => !tool.SelectedTarget.IsInRecordingMode, TimeSpan.FromSeconds(10)));
+
+                    var position = tool.DispData.ChartDataList[0].SignalDisplayDataList.Single().SignalData.DataCollection.GetYList();
+                    Assert.Equal(100, position.FindIndex(p => p >= 499.5));
+                });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>
         /// Nothing checks a level against its signal: one past what a position can hold is saved
         /// and sent as it is, the drive waits for it, and the tab's stop ends the recording with
         /// nothing recorded.
