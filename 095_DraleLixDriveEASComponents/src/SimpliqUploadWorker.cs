@@ -20,7 +20,7 @@ namespace DraleLix.Drive.EASComponents
 
         /// <summary>
         /// Reads the table of contents first, since every upload takes its start addresses from it.
-        /// If the read fails, the status is set to FAILED but the selected upload still runs.
+        /// If the read fails, the status is set to FAILED and the selected upload does not run.
         /// </summary>
         protected override void DoWork(IUploadDownloadModel model)
         {
@@ -44,6 +44,7 @@ namespace DraleLix.Drive.EASComponents
                     updownModel.ChangeDescriptionWithoutEvent(drvError.GetRelevantDescription());
                 }
                 updownModel.OperationStatus = OPERATION_STATUS.FAILED;
+                return;
             }
 
             // Operation types with no case here do nothing beyond reading the table of contents.
@@ -333,7 +334,8 @@ namespace DraleLix.Drive.EASComponents
             byte[] res = UploadPortion(_toc.StartParametersPartition, PARAMHEADER_STRUCT.Size(),out error);
             if (res == null)
             {
-                updownModel.ChangeDescriptionWithoutEvent((error as DriveErrorObject).GetRelevantDescription());
+                var drvError = error as DriveErrorObject;
+                updownModel.ChangeDescriptionWithoutEvent(drvError != null ? drvError.GetRelevantDescription() : LibraryErrorDescriptions.CommunicationFailure);
                 updownModel.OperationStatus = OPERATION_STATUS.FAILED;
                 return;
             }
@@ -379,7 +381,7 @@ namespace DraleLix.Drive.EASComponents
 
         /// <summary>
         /// LP[4] returns the program length in bytes, which is parsed as a decimal number. A result
-        /// that is empty or null is reported as "no program".
+        /// that is empty is reported as "no program"; a null result keeps the status already set.
         /// </summary>
         private void StartUploadProgram()
         {
@@ -393,7 +395,12 @@ namespace DraleLix.Drive.EASComponents
             }
             byte[] arrProgram = this.UploadDataFromAddress(_toc.StartUserProgramPartition, StringConverter.ParseUint32(answer));
 
-            if (arrProgram == null || arrProgram.Length == 0)
+            if (arrProgram == null)
+            {
+                return;
+            }
+
+            if (arrProgram.Length == 0)
             {
                 updownModel.ChangeDescriptionWithoutEvent(LibraryErrorDescriptions.NoProgramExist);
                 updownModel.OperationStatus = OPERATION_STATUS.FAILED;
