@@ -393,6 +393,7 @@ namespace DraleLix.Drive.EASComponents
                     }
                     else if ((resultStream.Count > 1) && (resultStream[resultStream.Count - 2] == '?') && (resultStream[resultStream.Count - 1] == ';'))//command error- we didn't get the expected response size
                     {
+                        _stopwatch.Reset();
                         return ErrorType.CommandError;
                     }
                 }

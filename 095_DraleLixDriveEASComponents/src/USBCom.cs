@@ -252,7 +252,7 @@ namespace DraleLix.Drive.EASComponents
         /// <summary>
         /// Reads until at least size bytes have arrived. Once the timeout has passed, one more read
         /// is still allowed. The first read waits the full timeout and later reads wait 100 ms. A
-        /// failed read returns false with an empty result, even when returnAllAnyway is set.
+        /// failed read returns false; with returnAllAnyway set, the bytes collected so far are returned.
         /// </summary>
         private bool ReadComBinary(out byte[] result, uint size, int timeout, bool returnAllAnyway = false)
         {
@@ -270,7 +270,7 @@ namespace DraleLix.Drive.EASComponents
                     data = data.Concat(bytes).ToList();
                 else
                 {
-                    result = new byte[] { };
+                    result = returnAllAnyway ? data.ToArray() : new byte[] { };
                     return false;
                 }
                 // If more than size bytes arrive, the extra bytes are returned only when
@@ -297,9 +297,9 @@ namespace DraleLix.Drive.EASComponents
 
         private bool ReadComBinaryBH(out byte[] result, int timeout, int sizeHeaders, int echoSize)
         {
-            int readData = sizeHeaders;
-            // Uses the shared _stopwatch, which is reset only on a normal exit. An early return
-            // leaves it running, so the next timed read starts with that elapsed time.
+            int readData = sizeHeaders + echoSize;
+            // Uses the shared _stopwatch, which is reset here so each read starts timing from zero.
+            _stopwatch.Reset();
             _stopwatch.Start();
             bool stop = false;
             int currentTimeout = timeout;
@@ -317,15 +317,15 @@ namespace DraleLix.Drive.EASComponents
                     return false;
                 }
 
-                if (data.Count >= sizeHeaders)
+                if (data.Count >= sizeHeaders + echoSize)
                 {
-                    // The header is read after the echoed command, yet readData leaves out
-                    // echoSize, so the returned bytes still begin with the echo.
+                    // The header is read after the echoed command, so readData counts echoSize
+                    // too and the returned bytes begin with the echo.
                     var headers = GetHeaders(data.Skip(echoSize).ToList());
                     // Once the header is in, the expected total is the item count times the item
-                    // size plus the header, e.g. 100 items of 4 bytes with a 12-byte header gives
-                    // 412.
-                    readData = (int)headers.dataLength * headers.itemSize + sizeHeaders;
+                    // size plus the header and the echo, e.g. 100 items of 4 bytes with a 12-byte
+                    // header gives 412 plus the echo.
+                    readData = (int)headers.dataLength * headers.itemSize + sizeHeaders + echoSize;
 
                 }
                 if (data.Count >= readData)
@@ -391,7 +391,7 @@ namespace DraleLix.Drive.EASComponents
         }
         /// <summary>
         /// Returns null on any failure, timeouts included. Callers treat null as an aborted read
-        /// and drop any data already collected.
+        /// and drop any data already collected, unless a partial read was asked for.
         /// </summary>
         private byte[] ActuallyReadBinary(int timeout, uint maxSizeToRead)
         {
@@ -590,6 +590,7 @@ namespace DraleLix.Drive.EASComponents
         {
             int currDataSize = 0;
             int neededData = currDataSize + echoSize + headerAnalyzer.HeaderSize;
+            _stopwatch.Reset();
             _stopwatch.Start();
             bool stop = false;
             int currentTimeout = timeout;
