@@ -120,6 +120,7 @@ namespace DraleLix.Drive.EASComponents
                         error = true;
                         if ((model.Settings as UploadTxtSettings).StopOnError)
                         {
+                            model.OperationStatus = OPERATION_STATUS.FAILED;
                             return;
                         }
                         continue;
@@ -154,6 +155,7 @@ namespace DraleLix.Drive.EASComponents
                             error = true;
                             if ((model.Settings as UploadTxtSettings).StopOnError)
                             {
+                                model.OperationStatus = OPERATION_STATUS.FAILED;
                                 return;
                             }
                             continue;
@@ -191,6 +193,7 @@ namespace DraleLix.Drive.EASComponents
                             error = true;
                             if ((model.Settings as UploadTxtSettings).StopOnError)
                             {
+                                model.OperationStatus = OPERATION_STATUS.FAILED;
                                 return;
                             }
                             continue;
@@ -219,6 +222,7 @@ namespace DraleLix.Drive.EASComponents
                         error = true;
                         if ((model.Settings as UploadTxtSettings).StopOnError)
                         {
+                            model.OperationStatus = OPERATION_STATUS.FAILED;
                             return;
                         }
                         continue;
