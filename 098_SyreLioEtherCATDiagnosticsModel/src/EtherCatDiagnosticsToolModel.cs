@@ -439,10 +439,10 @@ namespace SyreLio.EtherCATDiagnostics.Model
                 }
                 else // The id in the second network. So, we have to decrease the first network amount of nodes from the id 
                 {
-                    vendorID = StCommstatisticsEx.pstSII_Content[id - 76].ulVendorId;
-                    productCode = StCommstatisticsEx.pstSII_Content[id - 76].ulProductCode;
-                    revisionNum = StCommstatisticsEx.pstSII_Content[id - 76].ulRevisionNo;
-                    serialNum = StCommstatisticsEx.pstSII_Content[id - 76].ulSerialNo;
+                    vendorID = StCommstatisticsEx2.pstSII_Content[id - 76].ulVendorId;
+                    productCode = StCommstatisticsEx2.pstSII_Content[id - 76].ulProductCode;
+                    revisionNum = StCommstatisticsEx2.pstSII_Content[id - 76].ulRevisionNo;
+                    serialNum = StCommstatisticsEx2.pstSII_Content[id - 76].ulSerialNo;
                 }
             }
             else
