@@ -198,7 +198,7 @@ namespace SyreLio.EtherCATDiagnostics.Model
             hostNameProperty.SetValue(TargetInfo.HostName);
             // Index 0 is the host name item set just above; reordering BuildStateInfoList changes
             // which value is read here.
-            var portnumber = MasterStateList[0].GetValue().ToString();
+            var portnumber = Convert.ToString(MasterStateList[0].GetValue());
 
             cycleTimeProperty.SetValue(TargetInfo.CycleTime);
             mailboxCycleTimeProperty.SetValue(TargetInfo.MailboxCycleTime);
