@@ -162,11 +162,11 @@ namespace SyreLio.EtherCATDiagnostics.Action
         {
             if (args is TargetModelEventArgs)
             {
-                isWorkspaceChanged = ((args as TargetModelEventArgs).Target.IsMaestro());
+                isWorkspaceChanged |= ((args as TargetModelEventArgs).Target.IsMaestro());
             }
             else if (args is TargetModelNameChangedEventArgs)
             {
-                isWorkspaceChanged = ((args as TargetModelNameChangedEventArgs).Target.IsMaestro());
+                isWorkspaceChanged |= ((args as TargetModelNameChangedEventArgs).Target.IsMaestro());
             }
             else
             {
