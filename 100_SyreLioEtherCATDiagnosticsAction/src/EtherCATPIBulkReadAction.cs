@@ -199,6 +199,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
                     foreach (VariableGallerexPIEx param in slaveGallerexPI.OutputList)
                     {
                         string type = param.DataType.Trim();
+                        if (type == "12") continue;
                         if (type == "0")
                         {
                             iBoolCounter++;
