@@ -136,7 +136,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
 
                 try
                 {
-                    if (mMcNetwork.GetNetworkInfoEx(slaveIDs, (byte)toolModel.ConfigurationSlaveNumber, ref stCommStatisticsEx2) != 0)
+                    if (mMcNetwork.GetNetworkInfoEx(slaveIDs, (byte)count, ref stCommStatisticsEx2) != 0)
                     {
                         toolModel.StCommstatisticsEx2 = stCommStatisticsEx2;
                         return false;
