@@ -210,9 +210,9 @@ namespace SyreLio.EtherCATDiagnostics.Action
                                 }
                             }
 
-                            // The final byte is parsed from only the first character of the
-                            // remaining text. For example, "1,2,3" gives bytes 1, 2 and 3.
-                            if (byte.TryParse(temp.Substring(0, 1), out data[i]))
+                            // The final byte is parsed from the whole remaining text. For
+                            // example, "1,2,3" gives bytes 1, 2 and 3.
+                            if (byte.TryParse(temp, out data[i]))
                             {
                                 varUnion._rawData = data;
                                 return true;
@@ -268,7 +268,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
                                     break;
                                 }
                             }
-                            if (byte.TryParse(temp.Substring(0, 1), out data[i]))
+                            if (byte.TryParse(temp, out data[i]))
                             {
                                 varUnion._rawData = data;
                                 return true;

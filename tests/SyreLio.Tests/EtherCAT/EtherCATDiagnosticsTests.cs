@@ -224,5 +224,30 @@ namespace SyreLio.Tests.EtherCAT
                 if (toolset != null) toolset.Deactivate();
             }
         }
+
+        #region Mends of the diagnostics actions (100)
+
+        /// <summary>
+        /// An output of no number type (VarType 12, three bytes) takes the bytes the user enters in the
+        /// process image grid, comma-separated, each one whole, the last one too.
+        /// </summary>
+        [Fact]
+        public void AnEnteredRawOutputReachesTheControllerWithItsLastByteWhole()
+        {
+            OnTheController(() => new EtherCATDiagnosticsToolModel(), (controller, drive, tool) =>
+            {
+                File.WriteAllText(Path.Combine(Path.GetDirectoryName(MainModel.Instance.Workspace.Path), "Targets", controller.Name, "Resources", "Config.xml"),
+                    Config.Replace("VarType='5' BitSize='32' BitOffs='0' Index='24698'", "VarType='12' BitSize='24' BitOffs='0' Index='24698'"));
+                Assert.True(controller.LoadGallerexPI(MainModel.Instance.Workspace.Path));
+                var row = new HierarchyProcessImage { Pi = controller.GallerexPI.SlaveGallerexPIList[0].OutputList.Single(), SlaveTargetModel = drive };
+                row.NewValue = "1,2,30";
+                ((IActionBaseExt<HierarchyProcessImage>)ActionsRepository.Instance.GetIAction(typeof(EtherCATUpdateOutValueAction))).Execute(row);
+                var held = new PI_VAR_UNION();
+                drive.MmcNode.ReadPIVar(0, PIVarDirection.OUT, VAR_TYPE.VAR_TYPE_NONE, ref held);
+                Assert.Equal(new byte[] { 1, 2, 30, 0 }, held._rawData);
+            });
+        }
+
+        #endregion
     }
 }
