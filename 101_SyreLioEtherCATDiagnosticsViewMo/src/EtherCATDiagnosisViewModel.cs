@@ -176,12 +176,12 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
 
         public GeneralDiagnostic()
         {
-            // Only the items added below are shown. A field that is declared but not added stays
-            // reachable in code, but the grid never displays it.
+            // Only the items added below are shown.
             List = new ObservableCollection<IPropItem>();
             List.Add(onlinePosition);
             List.Add(offlineProp);
             List.Add(WrongEtherCATState);
+            List.Add(EtherCATStateNotConfigured);
             List.Add(WrongDeviceType);
             List.Add(InitializationFailed);
             List.Add(MailboxInitializationFailed);
