@@ -108,6 +108,11 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 // Activation marks the workspace as changed, so the first time the view becomes
                 // visible it does a full target and config reload.
                 worksapceLoadedChanged = true;
+                if (!toolModel.IsFloating)
+                {
+                    toolModel.EtherCATDiagnosticsFloatingToolOpened -= OnEtherCATDiagnosticsFloatingToolOpen;
+                    toolModel.EtherCATDiagnosticsFloatingToolOpened += OnEtherCATDiagnosticsFloatingToolOpen;
+                }
                 toolModel.VisibleChanged += OnEtherCATDiagnosticsViewVisibleChanged;
                 MainModel.Instance.Workspace.LoadedChanged += OnWorkspaceLoadedChanged;
                 MainModel.Instance.Workspace.AddTargetEvent += OnWorkspaceLoadedChanged;
@@ -147,6 +152,9 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 MasterVM.DiagnosticToolModel = toolModel;
                 SlaveVM.DiagnosticToolModel = toolModel;
                 MasterVM.MasterModel = toolModel.MasterModel;
+                // Deactivate unhooks the master model's events and the setter hooks only a new model.
+                MasterVM.UnRegisterMasterDiagnosticModelEvents();
+                MasterVM.RegisterMasterDiagnosticModelEvents();
 
             }
 
@@ -219,6 +227,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 if (toolModel != null)
                 {
                     UnregisterToToolModelEvents();
+                    toolModel.ActiveChanged += ToolModelActiveChanged;
 
 
                     UnregisterConfigXmlfileChanges();
@@ -535,21 +544,23 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
                 return null;
             }
             var configXml = toolModel.GetTargetConfigXml(targetName);
+            SlaveConfig best = null;
             if (configXml != null && configXml.SlaveConfigList != null)
             {
                 foreach (var slaveConfig in configXml.SlaveConfigList)
                 {
-                    // The tree node text only has to contain the configured slave name, so the
-                    // first entry in list order whose name is a substring wins. With names like
-                    // "Drive1" and "Drive10", the earlier entry can take the match.
-                    if (slaveName.Contains(slaveConfig.SlaveMain.SlaveName))
+                    // The tree node text only has to contain the configured slave name. The
+                    // longest contained name wins, so with names like "Drive1" and "Drive10",
+                    // "Drive10" takes the match for its own node.
+                    if (slaveName.Contains(slaveConfig.SlaveMain.SlaveName) &&
+                        (best == null || slaveConfig.SlaveMain.SlaveName.Length > best.SlaveMain.SlaveName.Length))
                     {
-                        return slaveConfig;
+                        best = slaveConfig;
                     }
                 }
             }
 
-            return null;
+            return best;
         }
 
         /// <summary>

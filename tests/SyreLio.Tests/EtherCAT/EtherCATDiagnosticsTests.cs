@@ -88,21 +88,8 @@ namespace SyreLio.Tests.EtherCAT
             EtherCATDiagnosticsToolModel tool = null;
             try
             {
-                GMASNetworkTargetModel feeder;
-                var controller = StandInController.Add(folder, out feeder);
-                StandInController.Connect(controller);
-                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
-                var stacker = MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>().Single(d => d != feeder);
-                string resources = Path.Combine(folder, "Targets", controller.Name, "Resources");
-                Directory.CreateDirectory(resources);
-                File.WriteAllText(Path.Combine(resources, "Config.xml"), "<EtherCATConfig><Config><Master/>" +
-                    "<Slave><Info><Name>Feeder</Name><PhysAddr>1001</PhysAddr><AutoIncAddr>0</AutoIncAddr><ProductName>Gold</ProductName></Info></Slave>" +
-                    "<Slave><Info><Name>Stacker</Name><PhysAddr>1002</PhysAddr><AutoIncAddr>-1</AutoIncAddr><ProductName>Gold</ProductName></Info></Slave>" +
-                    "</Config></EtherCATConfig>");
-                var activity = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)];
-                if (activity.CurrentToolset == null)
-                    activity.CurrentToolset = activity.GetToolsets()[0];
-                ActionsRepository.Instance.GetIAction(typeof(GmasSetupAndMotionActivitySelectionAction)).Execute();
+                GMASNetworkTargetModel feeder, stacker;
+                var controller = ControllerActivityWithTwoSlaves(folder, "Feeder", "Stacker", out feeder, out stacker);
 
                 tool = (EtherCATDiagnosticsToolModel)ToolModelFactory.Instance.GetToolModel("EtherCATDiagnosticsToolModel");
                 tool.IsFloating = true;
@@ -246,6 +233,87 @@ namespace SyreLio.Tests.EtherCAT
                 drive.MmcNode.ReadPIVar(0, PIVarDirection.OUT, VAR_TYPE.VAR_TYPE_NONE, ref held);
                 Assert.Equal(new byte[] { 1, 2, 30, 0 }, held._rawData);
             });
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The stand-in controller with two drives, connected, whose EtherCAT configuration names the two
+        /// slaves, with the controller activity made current.
+        /// </summary>
+        static MaestroTargetModel ControllerActivityWithTwoSlaves(string folder, string first, string second, out GMASNetworkTargetModel firstDrive, out GMASNetworkTargetModel secondDrive)
+        {
+            GMASNetworkTargetModel drive;
+            var controller = StandInController.Add(folder, out drive);
+            StandInController.Connect(controller);
+            ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveMaestroNetworkTargetAction))).Execute(controller.Name);
+            firstDrive = drive;
+            secondDrive = MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>().Single(d => d != drive);
+            string resources = Path.Combine(folder, "Targets", controller.Name, "Resources");
+            Directory.CreateDirectory(resources);
+            File.WriteAllText(Path.Combine(resources, "Config.xml"), "<EtherCATConfig><Config><Master/>" +
+                "<Slave><Info><Name>" + first + "</Name><PhysAddr>1001</PhysAddr><AutoIncAddr>0</AutoIncAddr><ProductName>Gold</ProductName></Info></Slave>" +
+                "<Slave><Info><Name>" + second + "</Name><PhysAddr>1002</PhysAddr><AutoIncAddr>-1</AutoIncAddr><ProductName>Gold</ProductName></Info></Slave>" +
+                "</Config></EtherCATConfig>");
+            var activity = ActivityModelRepository.Instance[typeof(GmasSetupAndMotionActivityModel)];
+            if (activity.CurrentToolset == null)
+                activity.CurrentToolset = activity.GetToolsets()[0];
+            ActionsRepository.Instance.GetIAction(typeof(GmasSetupAndMotionActivitySelectionAction)).Execute();
+            return controller;
+        }
+
+        #region Diagnostics view models (issue 89, 101 mends)
+
+        /// <summary>
+        /// The docked diagnostics view left and come back to with the same view, as its toolset's view does
+        /// (the tool hidden and deactivated, then activated and shown again), then a drive's node picked in its
+        /// tree: the slave panel shows that drive, also when another drive's name starts its name. The toolset
+        /// is made current in a domain of its own, as the tools tab's removal of a panel needs WPF (see
+        /// Workspace/TargetPickTests).
+        /// </summary>
+        [Fact]
+        public void AfterComingBackToTheDockedViewAPickedDrivesNodeShowsThatDrive()
+        {
+            var domain = AppDomain.CreateDomain("DockedDiagnostics", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(ComeBackToTheDockedViewAndPickADrive);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void ComeBackToTheDockedViewAndPickADrive()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("ecat-docked-again");
+            try
+            {
+                GMASNetworkTargetModel drive1, drive10;
+                ControllerActivityWithTwoSlaves(folder, "Drive1", "Drive10", out drive1, out drive10);
+                var toolset = MainModel.Instance.CurrentActivity.GetToolsets().Single(t => t.Name == "EtherCATDiagnostics");
+                ((IActionBaseExt<IToolsetModel>)ActionsRepository.Instance.GetIAction(typeof(SyreLio.Activity.Action.Toolset.ChangeToolsetAction))).Execute(toolset);
+                var tool = (EtherCATDiagnosticsToolModel)toolset.MainTool;
+                var view = new EtherCatDiagnosticsViewModel { ToolModel = tool };
+                toolset.ActivateTool(tool);
+                tool.Visible = true;
+                tool.Visible = false;
+                toolset.DeactivateTool(tool);
+                toolset.ActivateTool(tool);
+                tool.Visible = true;
+
+                view.EtherCatDiagnosticsTreeModel.Root.Children.Single().Children.Single(n => n.Text == "Drive10").Selected = true;
+                Assert.True(view.SlaveVisability);
+                Assert.Same(drive10, view.SlaveVM.SlaveModel.TargetModel);
+                tool.Visible = false;
+                toolset.DeactivateTool(tool);
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
         }
 
         #endregion
