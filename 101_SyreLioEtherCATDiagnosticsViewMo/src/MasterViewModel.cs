@@ -525,7 +525,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
         {
             get
             {
-                return MasterModel.Target;
+                return MasterModel != null ? MasterModel.Target : null;
             }
             set
             {
@@ -785,7 +785,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
             // The edited value is sent only when the target has the PI manager feature and the
             // selected node holds a process-image item. Otherwise the edit is not sent to the
             // device.
-            if (ph != null && TargetModel.IsContainsFeature(NotationConventions.MaestroFeatureVersion_PI_MANAGER1))
+            if (ph != null && TargetModel != null && TargetModel.IsContainsFeature(NotationConventions.MaestroFeatureVersion_PI_MANAGER1))
             {
                 var action =
                    (EtherCATUpdateOutValueAction)ActionsRepository.GetInstance().GetIAction(typeof(EtherCATUpdateOutValueAction));
