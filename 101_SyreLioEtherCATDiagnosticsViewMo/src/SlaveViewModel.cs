@@ -551,7 +551,7 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
 
             var hierarchyProcessImage = _selectedItem.Tag as HierarchyProcessImage;
             var target = DiagnosticToolModel.SelectedTarget as MaestroTargetModel;
-            if (hierarchyProcessImage != null)
+            if (hierarchyProcessImage != null && target != null)
             {
                 if (target.IsContainsFeature(NotationConventions.MaestroFeatureVersion_PI_MANAGER1))
                 {
