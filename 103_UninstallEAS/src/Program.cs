@@ -337,9 +337,10 @@ namespace UninstallEAS
             String targetDir = args[3];
 
             // targetDir is concatenated directly, so it must end with a backslash: "C:\P\" gives
-            // "C:\P\UninstallEAS.exe /X{code} Name Pub". The parts are not quoted, so values
-            // containing spaces split into extra arguments on the later run.
-            String commandLine = $"{targetDir}UninstallEAS.exe /X{productCode} {productName} {publisher}";
+            // "C:\P\UninstallEAS.exe" /X{code} "Name" "C:\P\\", the /X action's name and folder.
+            // The parts are quoted, and the trailing backslash is doubled so it does not escape the
+            // closing quote.
+            String commandLine = $"\"{targetDir}UninstallEAS.exe\" /X{productCode} \"{productName}\" \"{targetDir}\\\"";
 
             if (Environment.Is64BitOperatingSystem)
             {

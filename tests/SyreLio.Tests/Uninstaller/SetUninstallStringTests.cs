@@ -18,7 +18,7 @@ namespace SyreLio.Tests.Uninstaller
                     Assert.Equal(0, run.Run("/U" + code, "Product", "Maker", "/opt/app/"));
                     using (var written = Registry.LocalMachine.OpenSubKey(key))
                     {
-                        Assert.Equal("/opt/app/UninstallEAS.exe /X" + code + " Product Maker", written.GetValue("UninstallString"));
+                        Assert.Equal("\"/opt/app/UninstallEAS.exe\" /X" + code + " \"Product\" \"/opt/app/\\\"", written.GetValue("UninstallString"));
                         Assert.Equal(0, written.GetValue("SystemComponent"));
                     }
                     Assert.Contains("WritingUninstallString", run.LogText);
