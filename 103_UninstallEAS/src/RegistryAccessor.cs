@@ -27,7 +27,7 @@ namespace UninstallEAS
         {
             RegistryKey registryKey = RegistryBase();
             if (registryKey == null) return null;
-            return (Key = registryKey.OpenSubKey(Location));
+            return (Key = registryKey.OpenSubKey(Location, true));
         }
 
         public RegistryKey CreateSubKey()
@@ -51,7 +51,7 @@ namespace UninstallEAS
         {
             RegistryKey registryKey = RegistryBase();
             if (registryKey == null) return;
-            registryKey.DeleteValue(Name);
+            using (RegistryKey subKey = registryKey.OpenSubKey(Location, true)) subKey.DeleteValue(Name);
         }
 
         public void SetValue(string value)
