@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): the shared value
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): the shared value
 // types and the plain complex-arithmetic helpers; every result is computed plainly from its inputs.
 using System;
 using System.Collections.Generic;

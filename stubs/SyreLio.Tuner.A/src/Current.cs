@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): current loop plant
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): current loop plant
 // and controller; every response is computed plainly from the plant data and the controller values.
 using System;
 using System.Collections.Generic;

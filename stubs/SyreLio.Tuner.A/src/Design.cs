@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): controller design
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): controller design
 // and achieved performance. The gains come plainly from the bandwidth and phase margin asked for and
 // the plants' responses at that frequency; the margins are read off the computed open loops.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): saves identified
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): saves identified
 // plants with the controllers and scheduled filters as a plain text file written from its inputs,
 // and reads the plants and controllers back from such a file.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): filter types and
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): filter types and
 // filter data; their responses are computed plainly from type and parameters (see Num.Filter).
 namespace SyreLio.Tuner.A.AB
 {

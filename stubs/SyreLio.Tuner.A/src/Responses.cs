@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): chart responses of
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): chart responses of
 // plants, controllers and loops, computed plainly from the plant data and the controller values.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): commutation and
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): commutation and
 // sensor calibration from recorded rotations, computed plainly from the samples given. Angles are in
 // counts of one electrical period (512 for the field angle); status 0 means success.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): velocity and
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): velocity and
 // position plants, controllers, frequency tables and their data structs; results are computed
 // plainly from their inputs.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the tuner's numeric engine (not in the first commit, names hidden): the named, colored,
+// Stand-in for the tuner's numeric engine (not in this source tree, names hidden): the named, colored,
 // checkable plant entries that the tuner lists and charts; names and colors are computed plainly from
 // the inputs.
 using System.Collections.Generic;

@@ -212,7 +212,7 @@ namespace SyreLio.Tests.EtherCAT
             }
         }
 
-        #region Mends of the diagnostics actions (100)
+        #region Diagnostics actions
 
         /// <summary>
         /// An output of no number type (VarType 12, three bytes) takes the bytes the user enters in the
@@ -262,7 +262,7 @@ namespace SyreLio.Tests.EtherCAT
             return controller;
         }
 
-        #region Diagnostics view models (issue 89, 101 mends)
+        #region Diagnostics view models
 
         /// <summary>
         /// The docked diagnostics view left and come back to with the same view, as its toolset's view does
