@@ -438,18 +438,18 @@ namespace SyreLio.EtherCATConfig.Command
                 return false;
             }
 
-            for (short num = 0; num < slaveCount; num++)
+            for (short position = 0; position < slaveCount; position++)
             {
-                // Slaves are addressed by position. num is the zero-based position and is passed
+                // Slaves are addressed by position. position is zero-based and is passed
                 // by ref as the slave id.
-                short slaveAlias = num;
+                short slaveAlias = position;
                 var content = new byte[128];
 
                 err = EtherCAT_Utils.SSGetSIIContentByPosIndex(pMasterHandle, 1, ref slaveAlias, ref content);
 
                 if (err != 0)
                 {
-                    Log.Debug(" *************** ERROR 3 GetNewScanDriverList num slave=" + num);
+                    Log.Debug(" *************** ERROR 3 GetNewScanDriverList num slave=" + position);
 
                     // After a failed SII read, the master is disconnected and reconnected up to 3
                     // times, re-reading after each successful reconnect.
@@ -471,7 +471,7 @@ namespace SyreLio.EtherCATConfig.Command
                 {
                     // The user sees the position as a physical address counted from 1001, so
                     // position 0 is shown as 1001 and position 4 as 1005.
-                    cnt.EtherCATErrors.ShowErrorTextMessage("SSGetSIIContentByPosIndex", err, Resources.Physical_Address_ + (1001 + num).ToString(CultureInfo.InvariantCulture));
+                    cnt.EtherCATErrors.ShowErrorTextMessage("SSGetSIIContentByPosIndex", err, Resources.Physical_Address_ + (1001 + position).ToString(CultureInfo.InvariantCulture));
 
                     err = EtherCATClient.DisconnectMaster(pMasterHandle);
                     if (err != 0)
@@ -493,11 +493,11 @@ namespace SyreLio.EtherCATConfig.Command
                 List<EtherCATDriveXmlWrapper> esiFiles = ConfigXml.ListXmlWrapper;
                 if (esiFiles == null)
                 {
-                    string name = EtherCATConfigToolModel.GetSlaveName(num, vendorId, null);
+                    string name = EtherCATConfigToolModel.GetSlaveName(position, vendorId, null);
                     // The drive is stored with its position negated (position 3 becomes -3); later
                     // code negates it again to address the slave.
-                    var driveInfo = new DriveInfo(name, -num, vendorId, product, revision, devState);
-                    driveList.Add(num, driveInfo);
+                    var driveInfo = new DriveInfo(name, -position, vendorId, product, revision, devState);
+                    driveList.Add(position, driveInfo);
                 }
                 else
                 {
@@ -524,9 +524,9 @@ namespace SyreLio.EtherCATConfig.Command
                             }
                         }
                     }
-                    string name2 = EtherCATConfigToolModel.GetSlaveName(num, vendorId, device);
-                    var driveInfo2 = new DriveInfo(name2, -num, vendorId, product, revision, devState);
-                    driveList.Add(num, driveInfo2);
+                    string name2 = EtherCATConfigToolModel.GetSlaveName(position, vendorId, device);
+                    var driveInfo2 = new DriveInfo(name2, -position, vendorId, product, revision, devState);
+                    driveList.Add(position, driveInfo2);
                 }
             }
             TimeHelper.LogDuration(Log, "GetNewScanDriverList", startTime);
@@ -761,8 +761,7 @@ namespace SyreLio.EtherCATConfig.Command
 
         private string HexAndUintName(uint value)
         {
-            string str = EtherCATDriveXmlWrapper.ToStringHex(value, 8);
-            return str;
+            return EtherCATDriveXmlWrapper.ToStringHex(value, 8);
         }
 
         public int InsertDeviceListNew(Dictionary<int, DriveInfo> driveList)
@@ -832,9 +831,9 @@ namespace SyreLio.EtherCATConfig.Command
                                 {
                                     #region test
 
-                                    string str1 = @"Type " + dev.Type + @"Revision " + string.Format(Resources.Device_with_new_revision, dev.Type,
+                                    string warningText = @"Type " + dev.Type + @"Revision " + string.Format(Resources.Device_with_new_revision, dev.Type,
                                                       @"0x" + Utility.ToStringHexValueOnly(dev.RevisionNo, 8), dev.RevisionNo);
-                                    EtherCATToolModel.AddInWarningList(str1);
+                                    EtherCATToolModel.AddInWarningList(warningText);
                                     #endregion
 
                                     list.Add(dev);
@@ -1158,11 +1157,11 @@ namespace SyreLio.EtherCATConfig.Command
             // aborts it.
             if (ExistDuplicatePDO(ref strError))
             {
-                DialogResult result1 = MessagePanel.ShowMessagePanel(
+                DialogResult answer = MessagePanel.ShowMessagePanel(
                   Resources.EtherCAT_Configuration,
                   strError,
                   MessageBoxButtons.OKCancel, MessageBoxIcon.Error);
-                if (result1 == DialogResult.Cancel)
+                if (answer == DialogResult.Cancel)
                 {
                     return false;
                 }
@@ -2744,13 +2743,12 @@ namespace SyreLio.EtherCATConfig.Command
             // Reads the first length bytes as a little-endian integer by copying them into a
             // zeroed 8-byte buffer. For example, {0x92, 0x01} with length 2 gives 0x0192 = 402. A
             // length above 8, or above valueByte.Length, throws.
-            var valueByte2 = new byte[8];
+            var buffer = new byte[8];
             for (int i = 0; i < length; i++)
             {
-                valueByte2[i] = valueByte[i];
+                buffer[i] = valueByte[i];
             }
-            long result = BitConverter.ToInt64(valueByte2, 0);
-            return result;
+            return BitConverter.ToInt64(buffer, 0);
         }
 
         public static string ODDataTypeToString(short dataType, short length)
