@@ -357,8 +357,8 @@ namespace SyreLio.EtherCATConfig.Model
                 foreach (var itemDefData in obj.DefaultData)
                 {
                     var value = itemDefData.Value;
-                    var dTemp = GetText(value);
-                    currentObject.DefData = new string(dTemp);
+                    var textChars = GetText(value);
+                    currentObject.DefData = new string(textChars);
                 }
             }
             else
@@ -418,8 +418,7 @@ namespace SyreLio.EtherCATConfig.Model
                 }
                 List.Add(currentObject);
             }
-            var tempModel = new TreeModelMailboxCoE { Children = List };
-            Model = tempModel;
+            Model = new TreeModelMailboxCoE { Children = List };
         }
 
         /// <summary>
@@ -512,8 +511,8 @@ namespace SyreLio.EtherCATConfig.Model
                         if (type.Contains(NameString))
                         {
                             var value = itemDefData.Value;
-                            var dTemp = GetText(value);
-                            item.DefData = new string(dTemp);
+                            var textChars = GetText(value);
+                            item.DefData = new string(textChars);
                         }
                         else if (item.Type.Equals("BOOL"))
                         {
@@ -530,31 +529,31 @@ namespace SyreLio.EtherCATConfig.Model
                         }
                         else
                         {
-                            int iCompanyIDParser;
+                            int parsedValue;
                             // "#x" and "0x" prefixes both mark a hex default; anything else is
                             // parsed as decimal.
                             if (itemDefData.Value.Length > 2 && itemDefData.Value.Substring(0, 2).Equals("#x") |
                                 itemDefData.Value.Substring(0, 2).Equals("0x"))
                             {
                                 var temp = itemDefData.Value.Substring(2).NormalizeValue();
-                                StringHelper.TryParseHexInt32(temp, out iCompanyIDParser);
+                                StringHelper.TryParseHexInt32(temp, out parsedValue);
                             }
                             else
                             {
-                                StringHelper.TryParseInt32(itemDefData.Value.NormalizeValue(), out iCompanyIDParser);
+                                StringHelper.TryParseInt32(itemDefData.Value.NormalizeValue(), out parsedValue);
                             }
                             // The hex width follows the magnitude: 5 gives "5(0x5)", 200 gives
                             // "200(0xC8)", 1000 gives "1000(0x03E8)".
                             var format = "{0}(0x{1:X4})";
-                            if (iCompanyIDParser < 256)
+                            if (parsedValue < 256)
                             {
                                 format = "{0}(0x{1:X2})";
                             }
-                            if (iCompanyIDParser < 16)
+                            if (parsedValue < 16)
                             {
                                 format = "{0}(0x{1:X1})";
                             }
-                            item.DefData = string.Format(format, iCompanyIDParser, iCompanyIDParser);
+                            item.DefData = string.Format(format, parsedValue, parsedValue);
                         }
                     }
                 }
@@ -609,14 +608,14 @@ namespace SyreLio.EtherCATConfig.Model
                             if (obj.DefaultData.ContainsKey(item.Value.Name))
                             {
                                 var tempValue = obj.DefaultData[item.Value.Name];
-                                uint data1 = 0;
-                                tempValue.GetHexOrDecValue(ref data1);
+                                uint enumKey = 0;
+                                tempValue.GetHexOrDecValue(ref enumKey);
                                 // A default that maps to an enum entry is shown as "Text (n)", and
                                 // the type is set to ENUM so SetDefData leaves it alone.
-                                if (dataType.EnumInfoList.ContainsKey((int)data1))
+                                if (dataType.EnumInfoList.ContainsKey((int)enumKey))
                                 {
-                                    var text = dataType.EnumInfoList[(int)data1].Text;
-                                    tempItem.DefData = text + " (" + data1 + ")";
+                                    var text = dataType.EnumInfoList[(int)enumKey].Text;
+                                    tempItem.DefData = text + " (" + enumKey + ")";
                                     tempItem.Type = "ENUM";
                                 }
                             }
