@@ -399,19 +399,19 @@ namespace SyreLio.ErrorMapping.Model.Editing
                         {
                             if (ChangedEndPosition)
                             {
-                                // num truncates, and x and y are the grid points just below and
+                                // pointCount truncates, and x and y are the grid points just below and
                                 // above the end. The count rounds up only when y is nearer and the
                                 // end is positive. For example, with start 0 and interval 2: an
-                                // end of 9 gives num 5, x 8 and y 10; the distances tie, so the
+                                // end of 9 gives pointCount 5, x 8 and y 10; the distances tie, so the
                                 // count is 5. An end of 9.5 gives 6.
-                                int num = (int)((_endPosition - _startPosition) / _intervalToCalculate + 1);
-                                var x = _startPosition + (num - 1) * _intervalToCalculate;
-                                var y = _startPosition + num * _intervalToCalculate;
+                                int pointCount = (int)((_endPosition - _startPosition) / _intervalToCalculate + 1);
+                                var x = _startPosition + (pointCount - 1) * _intervalToCalculate;
+                                var y = _startPosition + pointCount * _intervalToCalculate;
 
                                 if (Math.Abs(y - _endPosition) < Math.Abs(_endPosition - x) && _endPosition > 0)
-                                    NumberOfPoint = num + 1;
+                                    NumberOfPoint = pointCount + 1;
                                 else
-                                    NumberOfPoint = num;
+                                    NumberOfPoint = pointCount;
                             }
                             else
                                 EndPosition = _startPosition + (_numberOfPoint - 1) * _intervalToCalculate;
@@ -504,13 +504,13 @@ namespace SyreLio.ErrorMapping.Model.Editing
         {
             if (_intervalToCalculate != 0)
             {
-                int num = (int)((_endPosition - _startPosition) / _intervalToCalculate + 1);
-                var x = _startPosition + (num - 1) * _intervalToCalculate;
-                var y = _startPosition + num * _intervalToCalculate;
+                int pointCount = (int)((_endPosition - _startPosition) / _intervalToCalculate + 1);
+                var x = _startPosition + (pointCount - 1) * _intervalToCalculate;
+                var y = _startPosition + pointCount * _intervalToCalculate;
                 if (Math.Abs(y - _endPosition) < Math.Abs(_endPosition - x) && _endPosition > 0)
-                    NumberOfPoint = num + 1;
+                    NumberOfPoint = pointCount + 1;
                 else
-                    NumberOfPoint = num;
+                    NumberOfPoint = pointCount;
             }
         }
         #endregion
