@@ -166,17 +166,16 @@ namespace SyreLio.EtherCAT.StaticUtility
             // throws in the loop.
             Dictionary<int, DataTypeElementEtherCAT> dataTypeElementEtherCats = data as Dictionary<int, DataTypeElementEtherCAT>;
 
-            bool isBaseType = false;
+            bool hasNonBaseElement = false;
 
-            // The flag is named the other way round: it becomes true when some element is not a
-            // base type, which leads to ARRAY.
+            // Any element that is not a base type leads to ARRAY.
             foreach (KeyValuePair<int, DataTypeElementEtherCAT> pair in dataTypeElementEtherCats)
             {
                 if (!IsDataBaseTypes(pair.Value.Type))
-                    isBaseType = true;
+                    hasNonBaseElement = true;
             }
 
-            if (!isBaseType)
+            if (!hasNonBaseElement)
                 return DataType.RECORD;
 
             return DataType.ARRAY;
@@ -198,7 +197,7 @@ namespace SyreLio.EtherCAT.StaticUtility
                     data = dataType.DataTypeElementList;
                     array = dataType.ArrayInfoList;
                     Dictionary<int, DataTypeElementEtherCAT> dataTypeElementEtherCats = data as Dictionary<int, DataTypeElementEtherCAT>;
-                    bool isBaseType = false;
+                    bool hasNonBaseElement = false;
                     foreach (KeyValuePair<int, DataTypeElementEtherCAT> pair in dataTypeElementEtherCats)
                     {
                         // For a non-base element, array is replaced by that element's own data
@@ -206,12 +205,12 @@ namespace SyreLio.EtherCAT.StaticUtility
                         // key throws.
                         if (!IsDataBaseTypes(pair.Value.Type))
                         {
-                            isBaseType = true;
+                            hasNonBaseElement = true;
                             array = device.Profile.DataTypesList[pair.Value.Type];
                         }
                     }
 
-                    if (!isBaseType)
+                    if (!hasNonBaseElement)
                         return DataType.RECORD;
 
                     return DataType.ARRAY;
@@ -361,10 +360,10 @@ namespace SyreLio.EtherCAT.StaticUtility
             // The first byte pair of the stored address is the last octet of the dotted form,
             // matching GetIpnumberFromIpAddress; shorter data throws.
             string eoeIp = eoeData.Substring(20, 8);
-            int num;
+            int lastOctet;
             string currIp = eoeIp.Substring(0, 2);
-            StringHelper.TryParseHexInt32(currIp, out num);
-            return num;
+            StringHelper.TryParseHexInt32(currIp, out lastOctet);
+            return lastOctet;
         }
 
         /// <summary>
@@ -376,10 +375,10 @@ namespace SyreLio.EtherCAT.StaticUtility
             string[] eoeip = ipAddress.ToUpper().Split('.');
             if (eoeip.Length != 4)
                 return -1;
-            int num;
+            int lastOctet;
             // A last part that does not parse gives 0, not -1.
-            StringHelper.TryParseInt32(eoeip[3], out num);
-            return num;
+            StringHelper.TryParseInt32(eoeip[3], out lastOctet);
+            return lastOctet;
         }
 
 
@@ -666,7 +665,7 @@ namespace SyreLio.EtherCAT.StaticUtility
         /// <returns>if succeed return true else false</returns>
         public static bool GetHexOrDecValue(this string str,ref uint val)
         {
-            uint z;
+            uint parsed;
             bool ret = false;
 
             if (string.IsNullOrEmpty(str))
@@ -674,11 +673,11 @@ namespace SyreLio.EtherCAT.StaticUtility
             // Hex values use the "#x" prefix, e.g. "#x1000" and "4096" both give 4096; val is left
             // untouched on failure.
             if (str.StartsWith("#x"))
-                ret = StringHelper.TryParseHexUint32(str.Substring(2), out z);
+                ret = StringHelper.TryParseHexUint32(str.Substring(2), out parsed);
             else
-                ret = StringHelper.TryParseUint32(str, out z);
+                ret = StringHelper.TryParseUint32(str, out parsed);
             if (ret)
-                val = z;
+                val = parsed;
             return ret;
         }
 
