@@ -204,11 +204,11 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             // Remove Item 
             foreach (var s in listInstall)
             {
-                foreach (var s1 in listXmlInstall)
+                foreach (var esiWrapper in listXmlInstall)
                 {
-                    if (s1.ESIFileName.Equals(s))
+                    if (esiWrapper.ESIFileName.Equals(s))
                     {
-                        listXmlInstall.Remove(s1);
+                        listXmlInstall.Remove(esiWrapper);
                         break;
                     }
                 }
@@ -299,11 +299,11 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             // Remove Item 
             foreach (var s in listInstall)
             {
-                foreach (var s1 in installedEsiXmlList)
+                foreach (var esiWrapper in installedEsiXmlList)
                 {
-                    if (s1.ESIFileName.Equals(s))
+                    if (esiWrapper.ESIFileName.Equals(s))
                     {
-                        installedEsiXmlList.Remove(s1);
+                        installedEsiXmlList.Remove(esiWrapper);
                         break;
                     }
                 }
