@@ -682,15 +682,15 @@ namespace SyreLio.EtherCATConfig.Model
         private DataType GetDataListFromDataTypeNew(DataTypeEtherCAT dataType)
         {
             var temp = dataType.DataTypeElementList;
-            var isStructure = false;
+            var hasNonBaseElement = false;
             foreach (var item in temp)
             {
                 if (!IsDataBaseTypes(item.Value.Type))
                 {
-                    isStructure = true;
+                    hasNonBaseElement = true;
                 }
             }
-            if (!isStructure)
+            if (!hasNonBaseElement)
             {
                 return DataType.RECORD;
             }
@@ -706,15 +706,15 @@ namespace SyreLio.EtherCATConfig.Model
             data = dataType.DataTypeElementList;
             array = dataType.ArrayInfoList;
             var temp = data as Dictionary<int, DataTypeElementEtherCAT>;
-            var isStructure = false;
+            var hasNonBaseElement = false;
             foreach (var item in temp)
             {
                 if (!IsDataBaseTypes(item.Value.Type))
                 {
-                    isStructure = true;
+                    hasNonBaseElement = true;
                 }
             }
-            if (!isStructure)
+            if (!hasNonBaseElement)
             {
                 return DataType.RECORD;
             }
@@ -736,15 +736,15 @@ namespace SyreLio.EtherCATConfig.Model
                     return DataType.NONE;
                 }
                 var temp = data.DataTypeElementList;
-                var isStructure = false;
+                var hasNonBaseElement = false;
                 foreach (var item in temp)
                 {
                     if (!IsDataBaseTypes(item.Value.Type))
                     {
-                        isStructure = true;
+                        hasNonBaseElement = true;
                     }
                 }
-                if (!isStructure)
+                if (!hasNonBaseElement)
                 {
                     return DataType.RECORD;
                 }
@@ -766,15 +766,15 @@ namespace SyreLio.EtherCATConfig.Model
                 data = dataType.DataTypeElementList;
                 array = dataType.ArrayInfoList;
                 var temp = data as Dictionary<int, DataTypeElementEtherCAT>;
-                var isStructure = false;
+                var hasNonBaseElement = false;
                 foreach (var item in temp)
                 {
                     if (!IsDataBaseTypes(item.Value.Type))
                     {
-                        isStructure = true;
+                        hasNonBaseElement = true;
                     }
                 }
-                if (!isStructure)
+                if (!hasNonBaseElement)
                 {
                     return DataType.RECORD;
                 }
