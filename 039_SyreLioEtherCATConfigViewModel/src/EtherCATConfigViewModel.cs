@@ -1997,8 +1997,8 @@ namespace SyreLio.EtherCATConfig.ViewModel
             if (maestroTarget.CommunicationInfo != null && maestroTarget.CommunicationInfo.Type == Communication.Base.SenderTypes.Offline)
             {
                 var per = PersonalitiesRepository.Instance.GetPersonality(DraleLix.Common.EASComponents.Personality.DeviceType.GMAS, maestroTarget.Version);
-                var value2 = (per as DraleLix.GMAS.MMCLibDotNET.Personality.MaestroPersonality).FeaturesDictionary;
-                if (value2.Count > 0)
+                var features = (per as DraleLix.GMAS.MMCLibDotNET.Personality.MaestroPersonality).FeaturesDictionary;
+                if (features.Count > 0)
                 {
                     this.toolModel.GmasImageNew = true;
                 }
