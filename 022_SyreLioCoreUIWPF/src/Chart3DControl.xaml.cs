@@ -517,8 +517,7 @@ namespace SyreLio.Core.UI.WPF
         }
         public static implicit operator System.Drawing.Color(ColorRGB rgb)
         {
-            System.Drawing.Color c = System.Drawing.Color.FromArgb(rgb.R, rgb.G, rgb.B);
-            return c;
+            return System.Drawing.Color.FromArgb(rgb.R, rgb.G, rgb.B);
         }
         public static explicit operator ColorRGB(System.Drawing.Color c)
         {

@@ -60,8 +60,7 @@ namespace SyreLio.Core.UI.WPF.Converters
                     try
                     {
                         ImageSourceConverter imageSourceConverter = new ImageSourceConverter();
-                        var o = imageSourceConverter.ConvertFromString(path);
-                        return o;
+                        return imageSourceConverter.ConvertFromString(path);
                     }
                     catch (Exception)
                     {
