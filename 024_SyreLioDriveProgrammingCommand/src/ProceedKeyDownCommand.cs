@@ -182,8 +182,7 @@ namespace SyreLio.DriveProgramming.Command
 
             command.AppendFormat(" - {0}", pressedKey.KeyCode);
 
-            var str = command.ToString();
-            return str;
+            return command.ToString();
         }
 
         /// <summary>
