@@ -158,8 +158,7 @@ namespace SyreLio.DriveProgramming.Model
 			{
 				// A new collection is built on every read. Binding must therefore be refreshed by
 				// the SearchHistory property change, not by collection events.
-				var temp = new ObservableCollection<string>(_historyList);
-				return temp;
+				return new ObservableCollection<string>(_historyList);
 			}
 		}
 		/// <summary>
