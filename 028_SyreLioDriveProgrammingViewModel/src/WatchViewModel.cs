@@ -80,8 +80,7 @@ namespace SyreLio.DriveProgramming.ViewModel
             WatchVariableViewModel lastItem = null;
             if (Items != null && Items.Count > 0)
                 lastItem = Items.Last();
-            bool result = SelectedVariable != null && lastItem != SelectedVariable;
-            return result;
+            return SelectedVariable != null && lastItem != SelectedVariable;
         }
 
         public DelegateCommand CmdRemoveAllWatchItems { get; set; }
