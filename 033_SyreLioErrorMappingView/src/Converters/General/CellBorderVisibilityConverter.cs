@@ -27,13 +27,11 @@ namespace SyreLio.ErrorMapping.View.Converters.General
                 if (tabState != TabEnum.NotApplicable
                     && expStatus != ExperimentStates.NotApplicable && expStatus != ExperimentStates.StartUp)
                 {
-                    Thickness val = new Thickness(2);
-                    return val;
+                    return new Thickness(2);
                 }
             }
 
-            Thickness th = new Thickness(0);
-            return th;
+            return new Thickness(0);
         }
 
         /// <summary>
