@@ -591,8 +591,7 @@ namespace SyreLio.EtherCATConfig.Command
 		/// </summary>
 		public EtherCATState GetState(byte state)
 		{
-			var state1 = (EtherCATState)(state & 0xF);
-			return state1;
+			return (EtherCATState)(state & 0xF);
 		}
 
 		/// <summary>

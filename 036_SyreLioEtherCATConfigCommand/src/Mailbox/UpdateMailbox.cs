@@ -317,13 +317,12 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
         /// </summary>
         protected static long GetValue(byte[] valueByte, int length)
         {
-            var valuByte2 = new byte[8];
+            var buffer = new byte[8];
             for (int i = 0; i < length; i++)
             {
-                valuByte2[i] = valueByte[i];
+                buffer[i] = valueByte[i];
             }
-            long value = BitConverter.ToInt64(valuByte2, 0);
-            return value;
+            return BitConverter.ToInt64(buffer, 0);
         }
 
         /// <summary>
