@@ -248,8 +248,7 @@ namespace SyreLio.EtherCATConfig.Model.Topology
                         vendorName = slaveCfg.SlaveMain.VendorName;
                     }
 
-                    string ret = slaveCfg.SlaveMain.SlaveName + "(" + vendorName + ")";
-                    return ret;
+                    return slaveCfg.SlaveMain.SlaveName + "(" + vendorName + ")";
                 }
 
             }
