@@ -658,8 +658,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
             if (string.IsNullOrEmpty(addr))
                 return false;
             Regex reg = new Regex(@"^([1-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])(\.([0-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])){3}$");
-            Boolean result = (addr != string.Empty) ? reg.IsMatch(addr) : false;
-            return result;
+            return (addr != string.Empty) ? reg.IsMatch(addr) : false;
         }
 
         private void SetChangedConfigurationParameter()

@@ -93,8 +93,7 @@ namespace SyreLio.EtherCATConfig.ViewModel.EtherCATTree
         {
             // Formats the value as 8 hex digits, the full width of a 32-bit id, so names line up
             // for comparison.
-            string name = EtherCATDriveXmlWrapper.ToStringHex(value, 8);
-            return name;
+            return EtherCATDriveXmlWrapper.ToStringHex(value, 8);
         }
 
         
