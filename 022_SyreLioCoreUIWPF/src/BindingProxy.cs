@@ -15,7 +15,7 @@ namespace SyreLio.Core.UI.WPF
 
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
 

@@ -117,14 +117,14 @@ namespace SyreLio.Core.UI.WPF.ValidationRules
             else
             {
                 PropertyInfo maxPropertyInfo = validationContext.ObjectType.GetProperty(this.MaxPropertyName);
-                object value2 = maxPropertyInfo.GetValue(validationContext.ObjectInstance, null);
-                if (value2 is int)
+                object maxValue = maxPropertyInfo.GetValue(validationContext.ObjectInstance, null);
+                if (maxValue is int)
                 {
-                    maximum = int.Parse(((int)value2).ToString());
+                    maximum = int.Parse(((int)maxValue).ToString());
                 }
                 else
                 {
-                    maximum = (int)value2;
+                    maximum = (int)maxValue;
                 }
             }
 
