@@ -56,8 +56,8 @@ namespace SyreLio.DriveProgramming.Command
                 if (!string.IsNullOrEmpty(project.ActiveProgramPath))
                 {
                     var msg = string.Format(Properties.Resources.Project_Replace_Question, project.ProjectName);
-                    var result2 = MessagePanel.ShowQuestionMessagePanel(Properties.Resources.AddProgramToProject, msg, MessageBoxButtons.OKCancel);
-                    if (result2 != DialogResult.OK)
+                    var answer = MessagePanel.ShowQuestionMessagePanel(Properties.Resources.AddProgramToProject, msg, MessageBoxButtons.OKCancel);
+                    if (answer != DialogResult.OK)
                     {
                         return;
                     }
