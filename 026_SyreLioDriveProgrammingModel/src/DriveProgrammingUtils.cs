@@ -522,13 +522,13 @@ namespace SyreLio.DriveProgramming.Model
 		private static bool CheckString(ref string str)
 		{
 			string open_comm = "`";
-			string str1 = str.Replace("/*", open_comm);
-			str1 = str1.Replace("*/", open_comm);
+			string markedText = str.Replace("/*", open_comm);
+			markedText = markedText.Replace("*/", open_comm);
 			int n = 0;
 			string result = string.Empty;
 			char[] val = new char[str.Length];
 			int j = 0;
-			foreach (char ch in str1)
+			foreach (char ch in markedText)
 			{
 				if (ch == open_comm[0])
 				{
