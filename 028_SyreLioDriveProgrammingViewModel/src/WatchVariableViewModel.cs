@@ -455,10 +455,10 @@ namespace SyreLio.DriveProgramming.ViewModel
             {
                 // Row numbers are one-based and padded to two digits, e.g. "01". A row not in
                 // Items gets an empty string.
-                int num = _watchViewModel.Items.IndexOf(this) + 1;
-                if (num > 0)
+                int rowNumber = _watchViewModel.Items.IndexOf(this) + 1;
+                if (rowNumber > 0)
                 {
-                    return num.ToString().PadLeft(2, '0');
+                    return rowNumber.ToString().PadLeft(2, '0');
                 }
                 else
                 {
