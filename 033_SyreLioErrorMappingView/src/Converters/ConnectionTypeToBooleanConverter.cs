@@ -49,16 +49,16 @@ namespace SyreLio.ErrorMapping.View.Converters
                 return ConnectionTypeEnum.ToRefDevice;
             }
             // A non-bool value throws here.
-            bool flag = (bool)value;
+            bool isChecked = (bool)value;
             if (parameter.ToString() == "1")
             {
-                if (flag)
+                if (isChecked)
                 {
                     return ConnectionTypeEnum.ToRefDevice;
                 }
                 return ConnectionTypeEnum.ToLinearEncoder;
             }
-            if (flag)
+            if (isChecked)
             {
                 return ConnectionTypeEnum.ToLinearEncoder;
             }

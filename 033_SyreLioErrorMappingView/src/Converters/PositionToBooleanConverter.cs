@@ -47,16 +47,16 @@ namespace SyreLio.ErrorMapping.View.Converters
             {
                 return PositionEnum.StartPosition;
             }
-            bool flag = (bool)value;
+            bool isChecked = (bool)value;
             if (parameter.ToString() == "1")
             {
-                if (flag)
+                if (isChecked)
                 {
                     return PositionEnum.StartPosition;
                 }
                 return PositionEnum.EndPosition;
             }
-            if (flag)
+            if (isChecked)
             {
                 return PositionEnum.EndPosition;
             }

@@ -71,11 +71,11 @@ namespace SyreLio.ErrorMapping.View.Converters.Gmas
 
                 if (this.listErrTbl != null)
                 {
-                    for(int num = 0; num < this.listErrTbl.Count; num++)
+                    for(int tableIndex = 0; tableIndex < this.listErrTbl.Count; tableIndex++)
                     {
-                        if (num != this.index)
+                        if (tableIndex != this.index)
                         {
-                            numberOfPointsMaxVal = numberOfPointsMaxVal / (this.listErrTbl[num].NumberOfPoint > 0 ? this.listErrTbl[num].NumberOfPoint : 1);
+                            numberOfPointsMaxVal = numberOfPointsMaxVal / (this.listErrTbl[tableIndex].NumberOfPoint > 0 ? this.listErrTbl[tableIndex].NumberOfPoint : 1);
                         }
                     }
 
