@@ -1117,7 +1117,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
         {
             DateTime dt = DateTime.Now;
             int numFmmu = 0;
-            Dictionary<string, SmEtherCAT> dictionary = this.SlaveMain.Device.SmList;
+            Dictionary<string, SmEtherCAT> smList = this.SlaveMain.Device.SmList;
             this.SlaveFmmuList = new List<SlaveFmmu>();
             Boolean isSmEntering = true;
             Boolean isFmmuEntering = true;
@@ -1155,7 +1155,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 {
                     if (fmmuEtherCat.Type != FmmuType.MBoxState)
                     {
-                        foreach (KeyValuePair<string, SmEtherCAT> kvp in dictionary)
+                        foreach (KeyValuePair<string, SmEtherCAT> kvp in smList)
                         {
                             // Each SM whose name equals the FMMU type name gets the next FMMU
                             // number. One ESI FMMU can therefore produce several entries, or none.
@@ -1338,7 +1338,6 @@ namespace SyreLio.EtherCAT.ConfigurationFile
         public int GetHexInt(string str)
         {
             int value;
-            string str2 = str;
             // A 4-character string is read as a little-endian hex word, so "E803" gives 1000. Any
             // other length is parsed as decimal. A failed parse yields 0.
             if (str.Length == 4)
@@ -1347,7 +1346,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 return value;
             }
 
-            StringHelper.TryParseInt32(str2, out value);
+            StringHelper.TryParseInt32(str, out value);
             return value;
         }
 
