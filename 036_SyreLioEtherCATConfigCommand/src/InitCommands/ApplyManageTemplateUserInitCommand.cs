@@ -116,7 +116,7 @@ namespace SyreLio.EtherCATConfig.Command.InitCommands
 
                 List<InitUserTemplateXml> initUserList = InitUserTemplateXml.GetInitUserTemplateList();
 
-                bool flag = false;
+                bool hasNameCollision = false;
                 foreach (InitUserTemplateXml initUser in initUserList)
                 {
                     // Every template with a matching name is applied, so commands from duplicate
@@ -138,13 +138,13 @@ namespace SyreLio.EtherCATConfig.Command.InitCommands
                             }
                             else 
                             {
-                                flag = true;    
+                                hasNameCollision = true;    
                             }
                         }
                     }
 
                 }
-                if (flag) 
+                if (hasNameCollision) 
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.InfoMessage, false, "InitCommandAddedTemplate", null);
                 }
