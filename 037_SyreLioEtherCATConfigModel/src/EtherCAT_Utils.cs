@@ -400,12 +400,12 @@ namespace SyreLio.EtherCATConfig.Model
 			int result = 0;
 			IntPtr ptr = IntPtr.Zero;
 			// Room for 0x400 (1024) 16-bit indexes, which is 2048 bytes.
-			int num = 0x400;
+			int maxIndexCount = 0x400;
 
 			try
 			{
 				// 1024 * 2 (short to byte multiplier).
-				ptr = Marshal.AllocHGlobal(num * 2);
+				ptr = Marshal.AllocHGlobal(maxIndexCount * 2);
 				result = EtherCATClient.SlaveObjectDictionaryGetObjectIndexesEx(MasterHandle, hObject, ptr, ref pIndexLen);
 				if (result == 0)
 				{
