@@ -1136,14 +1136,14 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 					{
 						if (groupList.Contains(group))
 						{
-							IEnumerable<ITargetModel> result1 = groupList.Where(g => !g.Equals(group) &&
+							IEnumerable<ITargetModel> overlappingGroups = groupList.Where(g => !g.Equals(group) &&
 								(g as GMASGroupTargetModel).Axes.Any(
 									a => group.Axes.Any(a1 => a1.Key.Equals(a.Key))));
 
-							if (result1 != null && result1.Count() > 0)
+							if (overlappingGroups != null && overlappingGroups.Count() > 0)
 							{
-								CollectionUtils.RemoveRange(Model.ExperimentSettings.BaseTargets, result1.ToList());
-								CollectionUtils.RemoveRange(groupList, result1.ToList());
+								CollectionUtils.RemoveRange(Model.ExperimentSettings.BaseTargets, overlappingGroups.ToList());
+								CollectionUtils.RemoveRange(groupList, overlappingGroups.ToList());
 								result = true;
 							}
 						}
