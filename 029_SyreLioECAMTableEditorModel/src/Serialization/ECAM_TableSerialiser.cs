@@ -231,7 +231,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
         /// Turns one file line into the tab-separated "master, slave, style" row text that
         /// AddRowsWithData takes. Words that do not parse become 0, and a missing style stays 0.
         /// </summary>
-        private static string GetDataFromLine(string line, ECAMTableModel table, int num)
+        private static string GetDataFromLine(string line, ECAMTableModel table, int rowIndex)
         {
             GMASECAMTableSettings settings = table.Settings as GMASECAMTableSettings;
             double point1 = double.NaN;
@@ -260,7 +260,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
             }
             // With a fixed gap the master is row index times DefaultMasterGapValue; for example,
             // row 3 with a gap of 16 gives 48. Numbers are written with the current culture.
-            string dataLine = string.Format("\t{0}\t{1}\t{2}", settings.IsMasterGapFixed ? (num * ECAMTableSettings.DefaultMasterGapValue).ToString() : point1.ToString(), point2.ToString(), representation.ToString());
+            string dataLine = string.Format("\t{0}\t{1}\t{2}", settings.IsMasterGapFixed ? (rowIndex * ECAMTableSettings.DefaultMasterGapValue).ToString() : point1.ToString(), point2.ToString(), representation.ToString());
             return dataLine;
         }
 

@@ -419,13 +419,13 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
 
 
 
-        string GetTableName(int num, bool nice)
+        string GetTableName(int tableNumber, bool nice)
         {
             if (nice)
             {
-                return string.Format("Table {0}", num);
+                return string.Format("Table {0}", tableNumber);
             }
-            return string.Format("Table{0}", num);
+            return string.Format("Table{0}", tableNumber);
         }
 
         protected override string GetXsd()
