@@ -117,10 +117,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 					// ChartVolatile.RecordingLength, which is the fallback capacity when the
 					// computed value is not positive.
 					UpdateChartsCapacity(toolModel);
-					foreach (ChartData value in toolModel.DispData.ChartDataList.Values)
+					foreach (ChartData chartData in toolModel.DispData.ChartDataList.Values)
 					{
-						ChartData e = value;
-						UpdateChart(e, toolModel);
+						UpdateChart(chartData, toolModel);
 					}
 					UpdateChartsCapacity(toolModel);
 					toolModel.LastRecorderSetupDescriptor.TimeResolution = toolModel.CurrentRecordingSetup.TimeResolution;
@@ -191,7 +190,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
 		private void UpdateChartsCapacity(RecorderToolModel toolModel)
 		{
-			int num = -1;
+			int capacity = -1;
 			if (IsAutoModeRecording(toolModel))
 			{
 				int signalsCollectionCapacity = ChartsUtils.CalcMaxForSignal(toolModel);
@@ -199,29 +198,29 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 				// samples in the buffer. For example, a maximum of 20000 and a buffer holding 5000
 				// samples gives 5000.
 				int val = (int)(toolModel.CurrentRecordingSetup.RecordingBufferSize / (toolModel.CurrentRecordingSetup.SamplingTime * toolModel.CurrentRecordingSetup.TimeResolution));
-				num = Math.Min(signalsCollectionCapacity, val);
+				capacity = Math.Min(signalsCollectionCapacity, val);
 			}
 			else
 			{
-				num = toolModel.CurrentRecordingSetup.RecordingLength;
+				capacity = toolModel.CurrentRecordingSetup.RecordingLength;
 			}
-			foreach (ChartData value in toolModel.DispData.ChartDataList.Values)
+			foreach (ChartData chartData in toolModel.DispData.ChartDataList.Values)
 			{
 				// A capacity that is zero or negative falls back to each chart's own
 				// RecordingLength. Unshown signals have no such fallback and receive the value as
 				// it is.
-				if (num > 0)
+				if (capacity > 0)
 				{
-					value.SignalCapacity = num;
+					chartData.SignalCapacity = capacity;
 				}
 				else
 				{
-					value.SignalCapacity = value.ChartVolatile.RecordingLength;
+					chartData.SignalCapacity = chartData.ChartVolatile.RecordingLength;
 				}
 			}
 			foreach (SignalDisplayDataEx unShownSignals in toolModel.DispData.UnShownSignalsList)
 			{
-				unShownSignals.SignalData.DataCollection.SetCapacity(num);
+				unShownSignals.SignalData.DataCollection.SetCapacity(capacity);
 			}
 		}
 
@@ -244,39 +243,39 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 		{
 			if (_cursors != null && _cursors.ContainsKey(chartData))
 			{
-				bool flag = false;
+				bool canRestore = false;
 				// Cursors are restored only on a chart that still has signals. A rider must also
 				// find the same signal again, matched by analysis model, signal metadata or PI
 				// data, or it is not restored.
 				if (chartData.SignalDisplayDataList.Count > 0)
 				{
-					flag = true;
+					canRestore = true;
 					if (_cursors[chartData].Item1 is RiderData)
 					{
 						RiderData riderData = _cursors[chartData].Item1 as RiderData;
 						AnalysisModel analysisModel = riderData.SignalDisplayData.AnalysisModel;
 						SignalData signalData = riderData.SignalDisplayData.SignalData;
-						flag = false;
+						canRestore = false;
 						foreach (SignalDisplayDataEx signalDisplayData in chartData.SignalDisplayDataList)
 						{
 							if ((analysisModel != null && analysisModel.Equals(signalDisplayData.AnalysisModel)) || (analysisModel == null && ((signalData.SignalMetaData != null && signalDisplayData.SignalData.SignalMetaData != null && signalData.SignalMetaData.Equals(signalDisplayData.SignalData.SignalMetaData)) || (signalData.PIData != null && signalDisplayData.SignalData != null && signalDisplayData.SignalData.PIData != null && signalData.PIData.Equals(signalDisplayData.SignalData.PIData)))))
 							{
 								(_cursors[chartData].Item1 as RiderData).SignalDisplayData = signalDisplayData;
 								(_cursors[chartData].Item2 as RiderData).SignalDisplayData = signalDisplayData;
-								flag = true;
+								canRestore = true;
 								break;
 							}
 						}
 					}
 				}
-				if (flag)
+				if (canRestore)
 				{
 					if (_cursors[chartData].Item1 is RiderData)
 					{
-						IActionBaseExt<Tuple<ChartData, RiderData, RiderData>> actionBaseExt = ActionsRepository.Instance.GetIAction(typeof(SetRiderOnActiveChartAction)) as IActionBaseExt<Tuple<ChartData, RiderData, RiderData>>;
-						if (actionBaseExt != null)
+						IActionBaseExt<Tuple<ChartData, RiderData, RiderData>> setRiderAction = ActionsRepository.Instance.GetIAction(typeof(SetRiderOnActiveChartAction)) as IActionBaseExt<Tuple<ChartData, RiderData, RiderData>>;
+						if (setRiderAction != null)
 						{
-							actionBaseExt.Execute(new Tuple<ChartData, RiderData, RiderData>(chartData, _cursors[chartData].Item1 as RiderData, _cursors[chartData].Item2 as RiderData));
+							setRiderAction.Execute(new Tuple<ChartData, RiderData, RiderData>(chartData, _cursors[chartData].Item1 as RiderData, _cursors[chartData].Item2 as RiderData));
 							// Item3 records whether this chart's left cursor was the main rider.
 							// Only then are the main riders reassigned to the restored copies.
 							if (_cursors[chartData].Item3)
@@ -288,10 +287,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 					}
 					else
 					{
-						IActionBaseExt<Tuple<ChartData, CursorData, CursorData>> actionBaseExt2 = ActionsRepository.Instance.GetIAction(typeof(SetCursorOnActiveChartAction)) as IActionBaseExt<Tuple<ChartData, CursorData, CursorData>>;
-						if (actionBaseExt2 != null)
+						IActionBaseExt<Tuple<ChartData, CursorData, CursorData>> setCursorAction = ActionsRepository.Instance.GetIAction(typeof(SetCursorOnActiveChartAction)) as IActionBaseExt<Tuple<ChartData, CursorData, CursorData>>;
+						if (setCursorAction != null)
 						{
-							actionBaseExt2.Execute(new Tuple<ChartData, CursorData, CursorData>(chartData, _cursors[chartData].Item1, _cursors[chartData].Item2));
+							setCursorAction.Execute(new Tuple<ChartData, CursorData, CursorData>(chartData, _cursors[chartData].Item1, _cursors[chartData].Item2));
 						}
 					}
 				}
@@ -300,11 +299,11 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 			// the connected-riders flag is cleared instead.
 			if (chartData.ChartVolatile.CursorRight != null && chartData.ChartVolatile.CursorLeft != null && chartData.ChartVolatile.RiderIndex.HasValue)
 			{
-				CursorData cursorData = chartData.ChartVolatile.CursorRight;
-				CursorData cursorData2 = chartData.ChartVolatile.CursorLeft;
+				CursorData rightCursor = chartData.ChartVolatile.CursorRight;
+				CursorData leftCursor = chartData.ChartVolatile.CursorLeft;
 				Color color = chartData.SignalDisplayDataList[chartData.ChartVolatile.RiderIndex.Value].LineColor;
-				cursorData2.Color = color;
-				cursorData.Color = color;
+				leftCursor.Color = color;
+				rightCursor.Color = color;
 			}
 			else
 			{
@@ -314,23 +313,23 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
 		private void AdjustChartsVisibility(RecorderToolModel toolModel)
 		{
-			int num = 0;
-			foreach (ChartData value in toolModel.DispData.ChartDataList.Values)
+			int visibleCount = 0;
+			foreach (ChartData chartData in toolModel.DispData.ChartDataList.Values)
 			{
-				if (value.SignalDisplayDataList.Count > 0)
+				if (chartData.SignalDisplayDataList.Count > 0)
 				{
-					value.ChartVolatile.Visible = true;
-					num++;
+					chartData.ChartVolatile.Visible = true;
+					visibleCount++;
 				}
 				else
 				{
-					value.ChartVolatile.Visible = false;
-					value.ChartVolatile.Expanded = false;
+					chartData.ChartVolatile.Visible = false;
+					chartData.ChartVolatile.Expanded = false;
 				}
 			}
 			// Charts that have signals are laid out in two columns when there are more than three,
 			// and otherwise in one.
-			if (num > 3)
+			if (visibleCount > 3)
 			{
 				toolModel.ColumnsCount = 2;
 			}
@@ -351,9 +350,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 			}
 			if (toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData.ContainsKey(chartData.Index) && toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData[chartData.Index].Count > 0)
 			{
-				foreach (SignalSetup item in toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData[chartData.Index])
+				foreach (SignalSetup signalSetup in toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData[chartData.Index])
 				{
-					signalsUtils.UpdateSignalNameByUU(item, true);
+					signalsUtils.UpdateSignalNameByUU(signalSetup, true);
 				}
 			}
 			AdjustXAxis(toolModel, chartData);
@@ -366,10 +365,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 			SignalsUtils signalsUtils = new SignalsUtils();
 			if (toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData.ContainsKey(chartIndex) && toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData[chartIndex].Count > 0)
 			{
-				foreach (SignalSetup item in toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData[chartIndex])
+				foreach (SignalSetup signalSetup in toolModel.RecordingSetups[toolModel.SelectedTarget].SignalData[chartIndex])
 				{
 					SignalDisplayDataEx signalDisplayDataEx = null;
-					bool flag = false;
+					bool isNewEntry = false;
 					if (chartData != null)
 					{
 						foreach (SignalDisplayDataEx signalDisplayData in chartData.SignalDisplayDataList)
@@ -378,9 +377,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 							// and it shares both the axis and either the signal index with
 							// developer ID or the PI in/out type and offset. When several entries
 							// match, the last one wins.
-							bool flag2 = item.MetaData != null && signalDisplayData.SignalData.SignalMetaData != null && signalDisplayData.AnalysisModel == null && signalDisplayData.SignalData.SignalMetaData.SignalIndex == item.MetaData.SignalIndex && signalDisplayData.SignalData.DeveloperID == item.DeveloperID;
-							bool flag3 = item.PIData != null && signalDisplayData.SignalData.PIData != null && signalDisplayData.AnalysisModel == null && item.PIData.InOutType == signalDisplayData.SignalData.PIData.InOutType && item.PIData.VarOffset == signalDisplayData.SignalData.PIData.VarOffset;
-							if (signalDisplayData.SignalData != null && signalDisplayData.SignalData.AxisRef == signalsUtils.GetActualTargetAxisRef(item) && (flag2 || flag3))
+							bool matchesMetaData = signalSetup.MetaData != null && signalDisplayData.SignalData.SignalMetaData != null && signalDisplayData.AnalysisModel == null && signalDisplayData.SignalData.SignalMetaData.SignalIndex == signalSetup.MetaData.SignalIndex && signalDisplayData.SignalData.DeveloperID == signalSetup.DeveloperID;
+							bool matchesPIData = signalSetup.PIData != null && signalDisplayData.SignalData.PIData != null && signalDisplayData.AnalysisModel == null && signalSetup.PIData.InOutType == signalDisplayData.SignalData.PIData.InOutType && signalSetup.PIData.VarOffset == signalDisplayData.SignalData.PIData.VarOffset;
+							if (signalDisplayData.SignalData != null && signalDisplayData.SignalData.AxisRef == signalsUtils.GetActualTargetAxisRef(signalSetup) && (matchesMetaData || matchesPIData))
 							{
 								signalDisplayDataEx = signalDisplayData;
 							}
@@ -392,19 +391,19 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 							// below.
 							signalDisplayDataEx = new SignalDisplayDataEx();
 							signalDisplayDataEx.ShowSignalName = true;
-							signalDisplayDataEx.LineColor = item.LineColor;
-							signalDisplayDataEx.Name = item.Name;
-							flag = true;
+							signalDisplayDataEx.LineColor = signalSetup.LineColor;
+							signalDisplayDataEx.Name = signalSetup.Name;
+							isNewEntry = true;
 						}
-						UpdateSignalsNameByUU(toolModel, item, signalDisplayDataEx);
+						UpdateSignalsNameByUU(toolModel, signalSetup, signalDisplayDataEx);
 					}
 					else
 					{
 						foreach (SignalDisplayDataEx unShownSignals in toolModel.DispData.UnShownSignalsList)
 						{
-							bool flag5 = item.MetaData != null && unShownSignals.SignalData.SignalMetaData != null && unShownSignals.AnalysisModel == null && unShownSignals.SignalData.SignalMetaData.SignalIndex == item.MetaData.SignalIndex && unShownSignals.SignalData.DeveloperID == item.DeveloperID;
-							bool flag6 = item.PIData != null && unShownSignals.SignalData.PIData != null && unShownSignals.AnalysisModel == null && item.PIData.InOutType == unShownSignals.SignalData.PIData.InOutType && item.PIData.VarOffset == unShownSignals.SignalData.PIData.VarOffset;
-							if (unShownSignals.SignalData != null && unShownSignals.SignalData.AxisRef == signalsUtils.GetActualTargetAxisRef(item) && (flag5 || flag6))
+							bool matchesMetaData = signalSetup.MetaData != null && unShownSignals.SignalData.SignalMetaData != null && unShownSignals.AnalysisModel == null && unShownSignals.SignalData.SignalMetaData.SignalIndex == signalSetup.MetaData.SignalIndex && unShownSignals.SignalData.DeveloperID == signalSetup.DeveloperID;
+							bool matchesPIData = signalSetup.PIData != null && unShownSignals.SignalData.PIData != null && unShownSignals.AnalysisModel == null && signalSetup.PIData.InOutType == unShownSignals.SignalData.PIData.InOutType && signalSetup.PIData.VarOffset == unShownSignals.SignalData.PIData.VarOffset;
+							if (unShownSignals.SignalData != null && unShownSignals.SignalData.AxisRef == signalsUtils.GetActualTargetAxisRef(signalSetup) && (matchesMetaData || matchesPIData))
 							{
 								signalDisplayDataEx = unShownSignals;
 							}
@@ -413,17 +412,17 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 						{
 							signalDisplayDataEx = new SignalDisplayDataEx();
 							signalDisplayDataEx.ShowSignalName = true;
-							signalDisplayDataEx.LineColor = item.LineColor;
-							signalDisplayDataEx.Name = item.Name;
-							flag = true;
+							signalDisplayDataEx.LineColor = signalSetup.LineColor;
+							signalDisplayDataEx.Name = signalSetup.Name;
+							isNewEntry = true;
 						}
-						UpdateSignalsNameByUU(toolModel, item, signalDisplayDataEx);
+						UpdateSignalsNameByUU(toolModel, signalSetup, signalDisplayDataEx);
 					}
 					foreach (SignalData signalData in toolModel.DispData.RecordingData.SignalDataList)
 					{
-						if (signalData.AxisRef == signalsUtils.GetActualTargetAxisRef(item))
+						if (signalData.AxisRef == signalsUtils.GetActualTargetAxisRef(signalSetup))
 						{
-							if ((signalData.SignalMetaData != null && item.MetaData != null && signalData.SignalMetaData.SignalIndex == item.MetaData.SignalIndex && signalData.DeveloperID == item.DeveloperID) || (signalData.PIData != null && item.PIData != null && signalData.PIData.InOutType == item.PIData.InOutType && signalData.PIData.VarOffset == item.PIData.VarOffset))
+							if ((signalData.SignalMetaData != null && signalSetup.MetaData != null && signalData.SignalMetaData.SignalIndex == signalSetup.MetaData.SignalIndex && signalData.DeveloperID == signalSetup.DeveloperID) || (signalData.PIData != null && signalSetup.PIData != null && signalData.PIData.InOutType == signalSetup.PIData.InOutType && signalData.PIData.VarOffset == signalSetup.PIData.VarOffset))
 							{
 								// The entry is rebound to the newly recorded SignalData object, so
 								// the chart shows this recording and not the previous one.
@@ -442,12 +441,12 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 									break;
 								}
 								signalDisplayDataEx.SignalData.Name = signalDisplayDataEx.Name;
-								signalDisplayDataEx.SignalData.AxisRef = signalsUtils.GetActualTargetAxisRef(item);
+								signalDisplayDataEx.SignalData.AxisRef = signalsUtils.GetActualTargetAxisRef(signalSetup);
 								break;
 							}
 						}
 					}
-					if (flag)
+					if (isNewEntry)
 					{
 						if (chartData == null)
 						{
@@ -526,17 +525,17 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 					// and a resolution of 0.004, the new points start at 2.004, 2.008 and so on.
 					if (IsAutoModeRecording(toolModel) && signalData.DataCollection.Count < recordingSetup.RecordingLength && chartData.ChartPersistent.XAxisSignal != null)
 					{
-						List<double> list = new List<double>();
-						List<double> list2 = new List<double>();
-						double num = toolModel.SelectedResolution.value;
-						double num2 = chartData.ChartPersistent.XAxisSignal.DataCollection.GetX(chartData.ChartPersistent.XAxisSignal.DataCollection.Count - 1) + num;
+						List<double> xValues = new List<double>();
+						List<double> yValues = new List<double>();
+						double resolution = toolModel.SelectedResolution.value;
+						double nextX = chartData.ChartPersistent.XAxisSignal.DataCollection.GetX(chartData.ChartPersistent.XAxisSignal.DataCollection.Count - 1) + resolution;
 						for (int i = 0; i < signalData.DataCollection.Count; i++)
 						{
-							list.Add(num2);
-							list2.Add(signalData.DataCollection.GetY(i));
-							num2 += num;
+							xValues.Add(nextX);
+							yValues.Add(signalData.DataCollection.GetY(i));
+							nextX += resolution;
 						}
-						chartData.ChartPersistent.XAxisSignal.DataCollection.AppendData(list, list2);
+						chartData.ChartPersistent.XAxisSignal.DataCollection.AppendData(xValues, yValues);
 					}
 					else
 					{
@@ -625,49 +624,49 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 				// Only signals whose index appears in _signalsWithSpecialUnits are rewritten. Each
 				// one is divided or multiplied by the factor for its unit group, and the X values
 				// are kept as they are.
-				foreach (SignalData item in toolModel.DispData.RecordingData.SignalDataList.Where((SignalData s) => s.SignalMetaData != null && _signalsWithSpecialUnits.Contains(s.SignalMetaData.SignalIndex)))
+				foreach (SignalData signalData in toolModel.DispData.RecordingData.SignalDataList.Where((SignalData s) => s.SignalMetaData != null && _signalsWithSpecialUnits.Contains(s.SignalMetaData.SignalIndex)))
 				{
-					List<double> list = new List<double>();
-					List<double> list2 = new List<double>();
-					switch (item.SignalMetaData.SignalIndex)
+					List<double> xValues = new List<double>();
+					List<double> yValues = new List<double>();
+					switch (signalData.SignalMetaData.SignalIndex)
 					{
 					case 1:
 					case 8:
 					case 93:
 					case 105:
-						for (int j = 0; j < item.DataCollection.Count; j++)
+						for (int j = 0; j < signalData.DataCollection.Count; j++)
 						{
-							list.Add(item.DataCollection.GetX(j));
-							list2.Add(item.DataCollection.GetY(j) / toolModel.DispData.RecordingData.VelocityUnitFactor);
+							xValues.Add(signalData.DataCollection.GetX(j));
+							yValues.Add(signalData.DataCollection.GetY(j) / toolModel.DispData.RecordingData.VelocityUnitFactor);
 						}
 						break;
 					case 2:
 					case 3:
 					case 5:
-						for (int i = 0; i < item.DataCollection.Count; i++)
+						for (int i = 0; i < signalData.DataCollection.Count; i++)
 						{
-							list.Add(item.DataCollection.GetX(i));
-							list2.Add(item.DataCollection.GetY(i) / toolModel.DispData.RecordingData.PositionUnitFactor);
+							xValues.Add(signalData.DataCollection.GetX(i));
+							yValues.Add(signalData.DataCollection.GetY(i) / toolModel.DispData.RecordingData.PositionUnitFactor);
 						}
 						break;
 					case 89:
 					case 90:
 					{
-						for (int l = 0; l < item.DataCollection.Count; l++)
+						for (int l = 0; l < signalData.DataCollection.Count; l++)
 						{
-							list.Add(item.DataCollection.GetX(l));
-							list2.Add(item.DataCollection.GetY(l) / toolModel.DispData.RecordingData.VoltUnitFactor);
+							xValues.Add(signalData.DataCollection.GetX(l));
+							yValues.Add(signalData.DataCollection.GetY(l) / toolModel.DispData.RecordingData.VoltUnitFactor);
 						}
 						break;
 					}
 					case 194:
 					{
-						for (int m = 0; m < item.DataCollection.Count; m++)
+						for (int m = 0; m < signalData.DataCollection.Count; m++)
 						{
-							list.Add(item.DataCollection.GetX(m));
+							xValues.Add(signalData.DataCollection.GetX(m));
 							// For this index the stored Y value is square-rooted before it is
 							// divided by the voltage factor.
-							list2.Add(Math.Sqrt(item.DataCollection.GetY(m)) / toolModel.DispData.RecordingData.VoltUnitFactor);
+							yValues.Add(Math.Sqrt(signalData.DataCollection.GetY(m)) / toolModel.DispData.RecordingData.VoltUnitFactor);
 						}
 						break;
 					}
@@ -677,10 +676,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 						// empty lists for this signal.
 						if (toolModel.DispData.RecordingData.FilteredRMS_CurrentFactor != 1.0)
 						{
-							for (int n = 0; n < item.DataCollection.Count; n++)
+							for (int n = 0; n < signalData.DataCollection.Count; n++)
 							{
-								list.Add(item.DataCollection.GetX(n));
-								list2.Add(item.DataCollection.GetY(n) * toolModel.DispData.RecordingData.FilteredRMS_CurrentFactor);
+								xValues.Add(signalData.DataCollection.GetX(n));
+								yValues.Add(signalData.DataCollection.GetY(n) * toolModel.DispData.RecordingData.FilteredRMS_CurrentFactor);
 							}
 						}
 						break;
@@ -691,7 +690,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 						// These indices skip SetData entirely, so their data is left unchanged.
 						continue;
 					}
-					item.DataCollection.SetData(list, list2);
+					signalData.DataCollection.SetData(xValues, yValues);
 				}
 			}
 		}
@@ -700,24 +699,24 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 		{
 			if (IsAutoModeRecording(toolModel) || IsNormalModeRecording(toolModel))
 			{
-				IActionBaseExt<Tuple<ChartData, RecordingSetup>> actionBaseExt = ActionsRepository.GetInstance().GetIAction(typeof(SetChartDataLimitsExtAction)) as IActionBaseExt<Tuple<ChartData, RecordingSetup>>;
-				if (actionBaseExt != null)
+				IActionBaseExt<Tuple<ChartData, RecordingSetup>> setLimitsExtAction = ActionsRepository.GetInstance().GetIAction(typeof(SetChartDataLimitsExtAction)) as IActionBaseExt<Tuple<ChartData, RecordingSetup>>;
+				if (setLimitsExtAction != null)
 				{
 					// The limit action is shared, so IsAuto is forced off before it runs for this
 					// chart.
-					if (actionBaseExt is SetChartDataLimitsExtAction)
+					if (setLimitsExtAction is SetChartDataLimitsExtAction)
 					{
-						(actionBaseExt as SetChartDataLimitsExtAction).IsAuto = false;
+						(setLimitsExtAction as SetChartDataLimitsExtAction).IsAuto = false;
 					}
-					actionBaseExt.Execute(new Tuple<ChartData, RecordingSetup>(chartData, toolModel.CurrentRecordingSetup));
+					setLimitsExtAction.Execute(new Tuple<ChartData, RecordingSetup>(chartData, toolModel.CurrentRecordingSetup));
 				}
 			}
 			else
 			{
-				IActionBaseExt<ChartData> actionBaseExt2 = ActionsRepository.GetInstance().GetIAction(typeof(SetChartDataLimitsAction)) as IActionBaseExt<ChartData>;
-				if (actionBaseExt2 != null)
+				IActionBaseExt<ChartData> setLimitsAction = ActionsRepository.GetInstance().GetIAction(typeof(SetChartDataLimitsAction)) as IActionBaseExt<ChartData>;
+				if (setLimitsAction != null)
 				{
-					actionBaseExt2.Execute(chartData);
+					setLimitsAction.Execute(chartData);
 				}
 			}
 			// The volatile ranges start from the persistent ranges just set by the limit action.
@@ -731,7 +730,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 			int index = chartData.Index;
 			if (toolModel.CurrentRecordingSetup.ClearRequired)
 			{
-				List<SignalDisplayDataEx> list = new List<SignalDisplayDataEx>();
+				List<SignalDisplayDataEx> entriesToRemove = new List<SignalDisplayDataEx>();
 				if (toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode != TriggerMode.Automatic || !toolModel.SelectedTarget.IsInRecordingMode)
 				{
 					if (chartData.ChartVolatile.CursorLeft != null)
@@ -749,7 +748,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 				SignalsUtils signalsUtils = new SignalsUtils();
 				foreach (SignalDisplayDataEx signalDisplayData in chartData.SignalDisplayDataList)
 				{
-					bool flag = false;
+					bool keep = false;
 					if (signalDisplayData.SignalData != null)
 					{
 						if (toolModel.CurrentRecordingSetup.SignalData.ContainsKey(index))
@@ -761,25 +760,25 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 							SignalSetup signalSetup = signalCollection.Where((SignalSetup s) => s.DeveloperID == signalDisplayData.SignalData.DeveloperID && signalsUtils.GetActualTargetAxisRef(s) == signalDisplayData.SignalData.AxisRef && ((s.MetaData != null && signalDisplayData.SignalData.SignalMetaData != null && s.MetaData.Equals(signalDisplayData.SignalData.SignalMetaData)) || (s.PIData != null && signalDisplayData.SignalData.PIData != null && s.PIData.InOutType == signalDisplayData.SignalData.PIData.InOutType && s.PIData.VarOffset == signalDisplayData.SignalData.PIData.VarOffset))).FirstOrDefault();
 							if (signalSetup != null)
 							{
-								flag = true;
+								keep = true;
 								signalDisplayData.Name = signalSetup.Name;
 								signalDisplayData.LineColor = signalSetup.LineColor;
 							}
 						}
-						if (!flag && toolModel.CurrentRecordingSetup.AnalysisSetupModels.ContainsKey(index))
+						if (!keep && toolModel.CurrentRecordingSetup.AnalysisSetupModels.ContainsKey(index))
 						{
 							SerializableList<AnalysisSetupModel> analysisSetupCollection = toolModel.CurrentRecordingSetup.AnalysisSetupModels[index];
 							// Analysis signals are kept when an analysis setup on this chart has
 							// the same name.
 							if (analysisSetupCollection.Any((AnalysisSetupModel s) => s.Name == signalDisplayData.Name))
 							{
-								flag = true;
+								keep = true;
 							}
 						}
 					}
-					if (!flag)
+					if (!keep)
 					{
-						list.Add(signalDisplayData);
+						entriesToRemove.Add(signalDisplayData);
 					}
 					else
 					{
@@ -790,9 +789,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 				}
 				// Removal happens after the loop because the list cannot be changed while it is
 				// being enumerated.
-				foreach (SignalDisplayDataEx item in list)
+				foreach (SignalDisplayDataEx entry in entriesToRemove)
 				{
-					chartData.SignalDisplayDataList.Remove(item);
+					chartData.SignalDisplayDataList.Remove(entry);
 				}
 				chartData.ChartVolatile.XRange = chartData.ChartPersistent.XRange;
 				chartData.ChartVolatile.YRange = chartData.ChartPersistent.YRange;
@@ -805,13 +804,13 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 		/// </summary>
 		private bool IsAutoModeRecording(RecorderToolModel toolModel)
 		{
-			bool flag = toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic;
-			bool flag2 = toolModel.SelectedTarget.IsInRecordingMode || toolModel.IsAutoOnStoping;
-			if (!flag)
+			bool isAutomaticTrigger = toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Automatic;
+			bool isRecording = toolModel.SelectedTarget.IsInRecordingMode || toolModel.IsAutoOnStoping;
+			if (!isAutomaticTrigger)
 			{
 				return false;
 			}
-			return flag2;
+			return isRecording;
 		}
 
 		/// <summary>
@@ -819,9 +818,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 		/// </summary>
 		private bool IsNormalModeRecording(RecorderToolModel toolModel)
 		{
-			bool flag = toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Normal;
+			bool isNormalTrigger = toolModel.CurrentRecordingSetup.TriggerSetup.TrigMode == TriggerMode.Normal;
 			bool isInRecordingMode = toolModel.SelectedTarget.IsInRecordingMode;
-			if (!flag)
+			if (!isNormalTrigger)
 			{
 				return false;
 			}
