@@ -140,15 +140,15 @@ namespace SyreLio.Recorder.ViewModel
             /// <returns></returns>
             private bool ConnectTimeBaseCanExecute()
             {
-                bool flag = false;
+                bool canExecute = false;
                 // The ChartData null test comes first so the later member accesses are not reached
                 // on null. The command also needs at least one real, non-virtual signal with data,
                 // a shared X axis name, and no auto recording.
                 if (this.ChartData != null && this.ChartData.SignalDisplayDataList.Count > 0 && this.ChartData.ChartVolatile.ExistSameXAxisName && !IsInAutoRecording())
                 {
-                    flag = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
+                    canExecute = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
                 }
-                return flag;
+                return canExecute;
             }
 
             /// <summary>
@@ -173,13 +173,13 @@ namespace SyreLio.Recorder.ViewModel
             /// <returns></returns>
             private bool ConnectRiderCanExecute()
             {
-                bool flag = false;
+                bool canExecute = false;
                 // Same conditions as ConnectTimeBaseCanExecute.
                 if (this.ChartData != null && this.ChartData.SignalDisplayDataList.Count > 0 && this.ChartData.ChartVolatile.ExistSameXAxisName && !IsInAutoRecording())
                 {
-                    flag = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
+                    canExecute = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
                 }
-                return flag;
+                return canExecute;
             }
 
             /// <summary>
@@ -513,13 +513,13 @@ namespace SyreLio.Recorder.ViewModel
             /// <returns></returns>
             private bool AddMarkerCursorCanExecute()
             {
-                bool flag = false;
+                bool canExecute = false;
                 // Unlike the connect commands, a shared X axis name is not required here.
                 if (this.ChartData != null && this.ChartData.SignalDisplayDataList.Count > 0 && !IsInAutoRecording())
                 {
-                    flag = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
+                    canExecute = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
                 }
-                return flag;
+                return canExecute;
             }
 
             /// <summary>
@@ -595,12 +595,12 @@ namespace SyreLio.Recorder.ViewModel
             /// <returns></returns>
             private bool AddMarkerRiderCanExecute(SignalDisplayDataEx signalData)
             {
-                bool flag = false;
+                bool canExecute = false;
                 if (this.ChartData != null && this.ChartData.SignalDisplayDataList.Count > 0 && !IsInAutoRecording())
                 {
-                    flag = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
+                    canExecute = this.ChartData.SignalDisplayDataList.Any(signalDisplayData => (signalDisplayData.SignalData != null && !signalDisplayData.VirtualSignal));
                 }
-                return flag;
+                return canExecute;
             }
 
             /// <summary>
