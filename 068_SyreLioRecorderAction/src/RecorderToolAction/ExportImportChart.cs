@@ -525,7 +525,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             Dictionary<int, string> chartsYAxes = new Dictionary<int, string>();
             string line;
             // Skips the line right after the version header.
-            line = line = RcdReader.ReadLine();
+            line = RcdReader.ReadLine();
             Dictionary<int, string> chartsName = new Dictionary<int, string>();
             List<double> time = new List<double>();
             List<double> values = new List<double>();
@@ -1055,8 +1055,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             recordTime = 0;
             int indeeX = 0;
             String buf;
-            bool flag = false;
-            // Nothing in the source is read as data until the first [VieWindow] header sets flag.
+            bool foundViewWindow = false;
+            // Nothing in the source is read as data until the first [VieWindow] header sets foundViewWindow.
             // Vector sections before it are ignored.
             WorkState currentState = WorkState.Vw;
             while (indeeX < lengthSource)
@@ -1067,34 +1067,34 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 {
                     if (buf.Equals("[VieWindow]"))
                     {
-                        flag = true;
+                        foundViewWindow = true;
                         currentState = WorkState.Vw;
                     }
                     else if (buf.Equals("[Vector]"))
                     {
-                        if (flag != true) continue;
+                        if (foundViewWindow != true) continue;
                         currentState = WorkState.Vector;
                     }
                     else if (buf.Equals("[Vector_X]"))
                     {
-                        if (flag != true) continue;
+                        if (foundViewWindow != true) continue;
                         currentState = WorkState.VectorX;
                     }
                     else if (buf.Equals("[ Arrow ]"))
                     {
-                        if (flag != true) continue;
+                        if (foundViewWindow != true) continue;
                         currentState = WorkState.Arrow;
                     }
                     else if (buf.Equals("[ Text ]"))
                     {
-                        if (flag)
+                        if (foundViewWindow)
                             currentState = WorkState.Text;
                     }
 
                     continue;
                 }
 
-                if (flag)
+                if (foundViewWindow)
                 {
                     VWstrings ident = GetIdentifier(buf);
                     buf = GetStringAfterEqu(buf);
@@ -1462,9 +1462,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 return dispNumber;
             }
 
-            int num;
-            StringHelper.TryParseInt32(value, out num);
-            for (int i = 0; i < num; i++)
+            int zoomCount;
+            StringHelper.TryParseInt32(value, out zoomCount);
+            for (int i = 0; i < zoomCount; i++)
             {
                 string otherValue = GetValue(StrZoom);
                 if (otherValue.Equals(string.Empty))
