@@ -668,22 +668,22 @@ namespace SyreLio.Recorder.ViewModel
                 // appended at 689.
                 if (charts.Count == maxChart)
                 {
-                    descriptor = charts[(int) j];
+                    descriptor = charts[j];
                     isChart = false;
                 }
                 else
                 {
-                    descriptor = new SignalDescriptorsListByChart((int) j,
+                    descriptor = new SignalDescriptorsListByChart(j,
                         string.Format(SyreLio.Recorder.Model.Properties.Resources.ChartDefaultName, j + 1));
                     isChart = true;
                 }
 
-                string chartName = (chartsNames != null && chartsNames.ContainsKey((int) j))
-                    ? chartsNames[(int) j]
+                string chartName = (chartsNames != null && chartsNames.ContainsKey(j))
+                    ? chartsNames[j]
                     : null;
 
                 descriptor.SetChartName(chartName);
-                if (signalsSetupList.ContainsKey((int) j))
+                if (signalsSetupList.ContainsKey(j))
                 {
                     if (descriptor.SignalDescriptorsList == null)
                     {
@@ -697,7 +697,7 @@ namespace SyreLio.Recorder.ViewModel
                         descriptor.SignalDescriptorsList.CollectionChanged -= SignalsY_CollectionChanged;
                     }
 
-                    foreach (var signalSetup in signalsSetupList[(int) j])
+                    foreach (var signalSetup in signalsSetupList[j])
                     {
                         descriptor.SignalDescriptorsList.Add(signalSetup);
                         // Colour and name are snapshot here so Cancel can restore them.
@@ -726,11 +726,11 @@ namespace SyreLio.Recorder.ViewModel
                 // so edits through either view hit the same collection and handler.
                 descriptor.AxisDescriptorsList[0].Items = new ObservableCollection<IHierarchicalItem>();
                 descriptor.AxisDescriptorsList[1].Items = descriptor.SignalDescriptorsList;
-                if (xAxisSignals.ContainsKey((int) j))
+                if (xAxisSignals.ContainsKey(j))
                 {
-                    descriptor.AxisDescriptorsList[0].Items.Add(xAxisSignals[(int) j]);
-                    xAxisSignals[(int) j].NameChanged += signalSetupBase_NameChanged;
-                    xAxisSignals[(int) j].OldName = xAxisSignals[(int) j].Name;
+                    descriptor.AxisDescriptorsList[0].Items.Add(xAxisSignals[j]);
+                    xAxisSignals[j].NameChanged += signalSetupBase_NameChanged;
+                    xAxisSignals[j].OldName = xAxisSignals[j].Name;
                     // Any stored horizontal signal turns on the axis view for all charts. The
                     // field is set directly, and the loop at 693 applies it.
                     _showXAxis = true;
@@ -2064,9 +2064,7 @@ namespace SyreLio.Recorder.ViewModel
                 return null;
             }
 
-            List<SignalSetup> result = filtered.ToList();
-
-            return result;
+            return filtered.ToList();
         }
 
         /// <summary>
@@ -2476,7 +2474,7 @@ namespace SyreLio.Recorder.ViewModel
             var isSignalRepeated = false;
             if (new SignalsUtils().IsDeveloperSignal(signalSetup as SignalSetup) || signalSetup is AnalysisSetupModel)
             {
-                var num = 0;
+                var maxSuffix = 0;
                 var signalName = signalSetup.Name;
                 // The scan starts at -1 so hidden analysis inputs also reserve their suffixes.
                 for (int i = -1; i < 8; i++)
@@ -2490,11 +2488,11 @@ namespace SyreLio.Recorder.ViewModel
                                 if (signal.Name.Length == signalName.Length || int.TryParse(signal.Name.Substring(signalName.Length), out int valid))
                                 {
                                     isSignalRepeated = true;
-                                    var str = signal.Name.Substring(signalName.Length);
-                                    int.TryParse(str, out int n);
-                                    if (n > num)
+                                    var suffix = signal.Name.Substring(signalName.Length);
+                                    int.TryParse(suffix, out int n);
+                                    if (n > maxSuffix)
                                     {
-                                        num = n;
+                                        maxSuffix = n;
                                     }
                                 }
                             }
@@ -2507,11 +2505,11 @@ namespace SyreLio.Recorder.ViewModel
                         if (xAxisSignals[i].Name.Length == signalName.Length || int.TryParse(xAxisSignals[i].Name.Substring(signalName.Length), out int n2))
                         {
                             isSignalRepeated = true;
-                            var str = xAxisSignals[i].Name.Substring(signalName.Length);
-                            int.TryParse(str, out int n);
-                            if (n > num)
+                            var suffix = xAxisSignals[i].Name.Substring(signalName.Length);
+                            int.TryParse(suffix, out int n);
+                            if (n > maxSuffix)
                             {
-                                num = n;
+                                maxSuffix = n;
                             }
                         }
                     }
@@ -2520,7 +2518,7 @@ namespace SyreLio.Recorder.ViewModel
                 }
                 if (isSignalRepeated)
                 {
-                    signalSetup.Name = $"{signalSetup.Name}{num + 1}";
+                    signalSetup.Name = $"{signalSetup.Name}{maxSuffix + 1}";
                 }
             }
             else
