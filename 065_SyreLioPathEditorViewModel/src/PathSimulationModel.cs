@@ -70,8 +70,7 @@ namespace SyreLio.PathEditor.ViewModel
 
         protected IXLWorksheet CreateAndAddWorksheet(XLWorkbook wb, string name)
         {
-            IXLWorksheet result = wb.Worksheets.Add(name);
-            return result;
+            return wb.Worksheets.Add(name);
         }
 
         /// <summary>
@@ -274,8 +273,7 @@ namespace SyreLio.PathEditor.ViewModel
                                     {
                                         foreach (double propertyVal in valueArray)
                                         {
-                                            double val = propertyVal;
-                                            propValue = propValue + val + VALUES_SEPARATOR;
+                                            propValue = propValue + propertyVal + VALUES_SEPARATOR;
                                         }
 
                                         // Drops the trailing separator, e.g. {1.5, 2} gives
@@ -799,7 +797,7 @@ namespace SyreLio.PathEditor.ViewModel
                         // parse leaves StartPosition as it was.
                         if (Double.TryParse(startPos, out pos))
                         {
-                            newTableRow.StartPosition = (double)pos;
+                            newTableRow.StartPosition = pos;
                         }
                     }
                 }
