@@ -324,13 +324,13 @@ namespace SyreLio.PathEditor.ViewModel
                 }
                 else
                 {
-                    Array tmp = array.Clone() as Array;
+                    Array previousArray = array.Clone() as Array;
                     if (propItem.ValueType == "Double")
                         oldValue = Convert.ToDouble(oldValue);
                     else if (propItem.ValueType == "Single")
                         oldValue = Convert.ToSingle(oldValue);
-                    tmp.SetValue(oldValue, index);
-                    MotionCommand_PropItemModelValueChangededEvent(tmp, propItem.Name, command);
+                    previousArray.SetValue(oldValue, index);
+                    MotionCommand_PropItemModelValueChangededEvent(previousArray, propItem.Name, command);
                 }
 
                 TableModel.IsDirty = true;
