@@ -1675,14 +1675,14 @@ namespace SyreLio.PathEditor.ViewModel
             {
                 cut_copy_data = new System.Windows.Forms.DataObject();
             }
-            List<PathSimulationTableRowModel> list = new List<PathSimulationTableRowModel>();
-            foreach (TableRowModel item in SelectedRows)
+            List<PathSimulationTableRowModel> copiedRows = new List<PathSimulationTableRowModel>();
+            foreach (TableRowModel row in SelectedRows)
             {
-                list.Add(item as PathSimulationTableRowModel);
+                copiedRows.Add(row as PathSimulationTableRowModel);
             }
             // The copied rows are kept in this instance's own DataObject, not on the system
             // clipboard.
-            cut_copy_data.SetData(typeof(List<PathSimulationTableRowModel>).FullName, list);
+            cut_copy_data.SetData(typeof(List<PathSimulationTableRowModel>).FullName, copiedRows);
         }
 
         private bool CopyRowsCommandCanExecute()
@@ -1702,8 +1702,8 @@ namespace SyreLio.PathEditor.ViewModel
             System.Windows.Forms.DataObject dataObject = cut_copy_data;
             if (dataObject.GetDataPresent(typeof(List<PathSimulationTableRowModel>).FullName))
             {
-                Object obj = dataObject.GetData(typeof(List<PathSimulationTableRowModel>).FullName, true);
-                if (obj != null)
+                Object copiedData = dataObject.GetData(typeof(List<PathSimulationTableRowModel>).FullName, true);
+                if (copiedData != null)
                 {
                     int index = 0;
                     if (SelectedRows.Count == 0)
@@ -1722,12 +1722,12 @@ namespace SyreLio.PathEditor.ViewModel
 
                     PathSimulationViewModel.StartChainChange();
 
-                    List<PathSimulationTableRowModel> list = obj as List<PathSimulationTableRowModel>;
-                    foreach (PathSimulationTableRowModel item in list)
+                    List<PathSimulationTableRowModel> copiedRows = copiedData as List<PathSimulationTableRowModel>;
+                    foreach (PathSimulationTableRowModel copiedRow in copiedRows)
                     {
                         // Each paste inserts clones, so the same copied rows can be pasted many
                         // times without sharing row objects.
-                        PathSimulationTableRowModel pasteRow = item.Clone() as PathSimulationTableRowModel;
+                        PathSimulationTableRowModel pasteRow = copiedRow.Clone() as PathSimulationTableRowModel;
                         SelectedMaestroTab.TableRows.Insert(index++, pasteRow);
                         SelectedRows.Add(pasteRow);
                     }
