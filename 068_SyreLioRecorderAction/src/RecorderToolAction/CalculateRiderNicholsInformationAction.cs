@@ -38,7 +38,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
                 if (chartData.ChartPersistent.ChartType == ChartType.Nichols)
                 {
-                    int num = -1;
+                    int pointIndex = -1;
                     if (signalDisplayDataTemp.SignalData != null)
                     {
                         int i = 0;
@@ -47,17 +47,17 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                         while (i < signalDisplayDataTemp.SignalData.DataCollection.Count)
                         {
                             var point = chartData.ChartVolatile.CursorLeft.Position;
-                            if (point.X == signalDisplayDataTemp.SignalData.DataCollection.GetX(i) && num == -1)
+                            if (point.X == signalDisplayDataTemp.SignalData.DataCollection.GetX(i) && pointIndex == -1)
                             {
-                                num = i;
+                                pointIndex = i;
                             }
-                            if (num >= 0)
+                            if (pointIndex >= 0)
                                 break;
                             i++;
                         }
-                        if (num == -1)
+                        if (pointIndex == -1)
                         {
-                            num = 0;
+                            pointIndex = 0;
                         }
                     }
                     // The caption is set only when SignalData is present, and with no match the
@@ -67,7 +67,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                         chartData.ChartVolatile.XAxisCaptionAddition = string.Format(Resources.Nichols_Xaxis_caption, 
                             Math.Abs(chartData.ChartVolatile.CursorLeft.Position.X- chartData.ChartVolatile.CursorRight.Position.X), 
                             Math.Abs(chartData.ChartVolatile.CursorLeft.Position.Y - chartData.ChartVolatile.CursorRight.Position.Y), 
-                            signalDisplayDataTemp.SignalData.FrequencyValues[num]);
+                            signalDisplayDataTemp.SignalData.FrequencyValues[pointIndex]);
                     }
                 }
                 else
