@@ -578,10 +578,10 @@ namespace SyreLio.Recorder.View.Chart
 
         private TextBlock CreateTextBlock(AxisDouble xAxis, AxisDouble yAxis, string text, Point point)
         {
-            var text1 = new TextBlock();
-            text1.FontFamily = new FontFamily("Arial");
-            text1.Foreground = Brushes.Black;
-            text1.Text = text;
+            var textBlock = new TextBlock();
+            textBlock.FontFamily = new FontFamily("Arial");
+            textBlock.Foreground = Brushes.Black;
+            textBlock.Text = text;
             
             // bindingObj1 - PlotArea ActualHeight
             // bindingObj2 - PlotArea ActualWidth
@@ -603,10 +603,10 @@ namespace SyreLio.Recorder.View.Chart
 
             // The label's chart position goes in as the converter parameter, so the label moves
             // with the axis ranges and the area size.
-            this.MultiBind(bindList, text1,Canvas.LeftProperty, new TextBlockLeftCanvasConverter(), point);
-            this.MultiBind(bindList, text1, Canvas.TopProperty, new TextBlockTopCanvasConverter(), point);
+            this.MultiBind(bindList, textBlock,Canvas.LeftProperty, new TextBlockLeftCanvasConverter(), point);
+            this.MultiBind(bindList, textBlock, Canvas.TopProperty, new TextBlockTopCanvasConverter(), point);
             
-            return text1;
+            return textBlock;
         }
 
         public static Point GetPointNichols(ExtensionNIGraph graph, double parentHeight, double parentWidth, Range<Double> rangeX, Range<Double> rangeY, double dx, double dy)
