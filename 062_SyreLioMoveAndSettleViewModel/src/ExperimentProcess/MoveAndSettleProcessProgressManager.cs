@@ -84,8 +84,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess
                 distList = new List<double>();
                 foreach (var dist in testModel.Distance)
                 {
-                    var d = (double)dist;
-                    distList.Add(Math.Abs(d));
+                    distList.Add(Math.Abs(dist));
                 }
             }
             else
