@@ -459,8 +459,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
             var strBuilder = new StringBuilder("[");
             foreach (double val in values)
             {
-                var strVal = (double)val;
-                strBuilder.Append(strVal).Append(",");
+                strBuilder.Append(val).Append(",");
             }
             // Drops the last comma. Example: {1.5, 2} gives "[1.5,2]". An empty array would remove
             // the "[" and give just "]".
