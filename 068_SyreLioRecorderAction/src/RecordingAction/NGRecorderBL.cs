@@ -465,7 +465,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
             }
             // Each start adds another stop handler; RecordingComplete removes one handler per
             // finished cycle, so the count stays balanced.
-            _recWaiting.RunWorkerAsync((object)this);
+            _recWaiting.RunWorkerAsync(this);
         }
 
         void WaitForRecodingFinish(object sender, DoWorkEventArgs e)
