@@ -260,7 +260,7 @@ namespace SyreLio.Recorder.ViewModel
             // not exceed MaxChartNumber.
             int rows = ToolModel == null ? generalSettings.RecorderDefaultChartRows : ToolModel.RowCount > 0 ? ToolModel.RowCount : generalSettings.RecorderDefaultChartRows;
             int columns = ToolModel == null ? generalSettings.RecorderDefaultChartColumns : ToolModel.ColumnsCount > 0 ? ToolModel.ColumnsCount : generalSettings.RecorderDefaultChartColumns;
-            int chartsCount = (int)(rows * columns);
+            int chartsCount = rows * columns;
 
             for (int i = 0; i < chartsCount; i++)
             {
