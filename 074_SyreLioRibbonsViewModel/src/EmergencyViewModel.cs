@@ -67,12 +67,12 @@ namespace SyreLio.Ribbons.ViewModel
         {
             // A new object is passed, not null, as in StopCanExec, so both calls get the same kind
             // of argument.
-            this.stopCommand.Execute((object) new object());
+            this.stopCommand.Execute(new object());
         }
 
         private bool StopCanExec()
         {
-            return this.stopCommand != null && this.stopCommand.CanExecute((object) new object());
+            return this.stopCommand != null && this.stopCommand.CanExecute(new object());
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace SyreLio.Ribbons.ViewModel
             PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
             if (propertyChanged == null)
                 return;
-            propertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+            propertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
     }

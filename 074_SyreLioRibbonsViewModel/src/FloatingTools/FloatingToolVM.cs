@@ -142,7 +142,7 @@ namespace SyreLio.Ribbons.ViewModel.FloatingTools
             var propertyChanged = this.PropertyChanged;
             if (propertyChanged == null)
                 return;
-            propertyChanged((object)this, new PropertyChangedEventArgs(name));
+            propertyChanged(this, new PropertyChangedEventArgs(name));
         }
         # endregion
     }
