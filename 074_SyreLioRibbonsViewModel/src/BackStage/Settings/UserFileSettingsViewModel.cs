@@ -146,10 +146,10 @@ namespace SyreLio.Ribbons.ViewModel.BackStage.Settings
             // not touch UserFilesChecked or IsChecked.
             InSelectedAll = true;
 
-            bool? temp = IsChecked;
+            bool? checkedState = IsChecked;
 
             // Null is the indeterminate header state; in that case the rows are left as they are.
-            if (temp != null)
+            if (checkedState != null)
             {
                 bool isChecked = (bool)IsChecked;
                 foreach (UserFileModel userFile in UserFileSorce)
