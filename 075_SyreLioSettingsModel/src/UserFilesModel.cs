@@ -135,9 +135,9 @@ namespace SyreLio.Settings.Model
                         {
                             try
                                 {
-                                    string temp = (string)SettingsModelResources.ResourceManager.GetString(
+                                    string resourceString = SettingsModelResources.ResourceManager.GetString(
                                         propertyInfo.Name);
-                                    _propertiesResourceName.Add(propertyInfo, temp);
+                                    _propertiesResourceName.Add(propertyInfo, resourceString);
 
                             }
                             catch (Exception ex)
