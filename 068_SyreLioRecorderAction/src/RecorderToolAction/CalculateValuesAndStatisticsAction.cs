@@ -177,8 +177,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             for (int c = start; c <= stop; c++)
             {
               double val = YaxisData[c];
-              double temp = val - average;
-              sdSig1 += (temp * temp);
+              double deviation = val - average;
+              sdSig1 += (deviation * deviation);
               rms += (val * val);
             }
 
