@@ -344,9 +344,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // the MetaData for all later ones. Analysis entries then take the same shared MetaData
             // by name, and names not found are left as they are.
             var dicMetaData = new System.Collections.Generic.Dictionary<string, DraleLix.Common.EASComponents.Personality.SignalMetaData>();
-            foreach (var temp in recordingSetup.SignalData.Values)
+            foreach (var chartSignals in recordingSetup.SignalData.Values)
             {
-                foreach (var signalSetup in temp)
+                foreach (var signalSetup in chartSignals)
                 {
                     if (!dicMetaData.ContainsKey(signalSetup.Name))
                     {
@@ -358,9 +358,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 }
             }
 
-            foreach (var temp in recordingSetup.AnalysisSetupModels.Values)
+            foreach (var chartAnalyses in recordingSetup.AnalysisSetupModels.Values)
             {
-                foreach (var analysisSetupModel in temp)
+                foreach (var analysisSetupModel in chartAnalyses)
                 {
                     foreach (var analysisSetupModelInner in analysisSetupModel.CollectionOne)
                     {
