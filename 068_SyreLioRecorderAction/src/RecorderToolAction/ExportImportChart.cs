@@ -1274,7 +1274,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         /// </summary>
         private static List<double> GetValues(string buffer, double[] data, int[] sizes, string nameList)
         {
-            List<double> temp = new List<double>();
+            List<double> values = new List<double>();
             buffer = buffer.Trim();
             char[] charSplit = { ';' };
             string[] nameSplit = nameList.Split(charSplit);
@@ -1285,9 +1285,9 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 {
                     for (int j = 0; j < sizes[i]; j++)
                     {
-                        temp.Add(data[pointIndex + j]);
+                        values.Add(data[pointIndex + j]);
                     }
-                    return temp;
+                    return values;
                 }
                 // Offsets add up in order, so nameSplit and sizes must list the vectors in the
                 // same order as they are packed in data.
@@ -1295,7 +1295,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
             }
             // An unknown name yields an empty list, not an error.
-            return temp;
+            return values;
         }
 
         private static VWstrings GetIdentifier(string sourceText)
