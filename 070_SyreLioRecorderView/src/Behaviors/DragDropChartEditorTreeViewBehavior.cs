@@ -528,11 +528,11 @@ namespace SyreLio.Recorder.View.Behaviors
         /// <returns></returns>
         public static T FindVisualParent<T>(DependencyObject dependencyObject) where T : UIElement
         {
-            for (DependencyObject obj = dependencyObject; obj != null; obj = VisualTreeHelper.GetParent(obj))
+            for (DependencyObject current = dependencyObject; current != null; current = VisualTreeHelper.GetParent(current))
             {
-                T temp = obj as T;
-                if (temp != null)
-                    return temp;
+                T found = current as T;
+                if (found != null)
+                    return found;
             }
             return null;
         }
