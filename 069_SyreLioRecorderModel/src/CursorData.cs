@@ -145,13 +145,12 @@ namespace SyreLio.Recorder.Model {
 		/// _position directly raises no PositionChanged.
 		/// </summary>
 		public virtual object Clone() {
-            CursorData obj = new CursorData(this.Name, this.CursorType) {
+            return new CursorData(this.Name, this.CursorType) {
                 _showValuesAtCursor = this._showValuesAtCursor,
                 _position = this._position,                
                 Format = this.Format,
                 NeedUpdate = this.NeedUpdate
             };
-            return obj;
         }
 
         public void NotifyPositionChanged() {
