@@ -393,9 +393,9 @@ namespace SyreLio.Recorder.Model
                     }
                 }
 
-                foreach (SignalStatistics obj in items)
+                foreach (SignalStatistics match in items)
                 {
-                    SignalStatisticsTable.Remove(obj);
+                    SignalStatisticsTable.Remove(match);
                 }
             });
         }

@@ -332,9 +332,9 @@ namespace SyreLio.Recorder.Model
                     }
                 }
 
-                foreach (SignalValues obj in items)
+                foreach (SignalValues match in items)
                 {
-                    SignalValuesTable.Remove(obj);
+                    SignalValuesTable.Remove(match);
                 }
             });
         }
