@@ -137,14 +137,14 @@ namespace SyreLio.Ribbons.Core.View.Behavior
         {
             // Walks up from the control's parent, checking each ancestor's direct children for a
             // Ribbon. The first one found, which is the nearest, is used.
-            DependencyObject obj = VisualTreeHelper.GetParent(Control);
+            DependencyObject ancestor = VisualTreeHelper.GetParent(Control);
             Ribbon = null;
-            while (obj != null && Ribbon == null)
+            while (ancestor != null && Ribbon == null)
             {
-                int count = VisualTreeHelper.GetChildrenCount(obj);
+                int count = VisualTreeHelper.GetChildrenCount(ancestor);
                 for (int i = 0; i < count; i++)
                 {
-                    DependencyObject child = VisualTreeHelper.GetChild(obj, i);
+                    DependencyObject child = VisualTreeHelper.GetChild(ancestor, i);
                     if (child is Ribbon)
                     {
                         Ribbon = child as Ribbon;
@@ -152,7 +152,7 @@ namespace SyreLio.Ribbons.Core.View.Behavior
                     }
                 }
 
-                obj = VisualTreeHelper.GetParent(obj);
+                ancestor = VisualTreeHelper.GetParent(ancestor);
             }
         }
 
