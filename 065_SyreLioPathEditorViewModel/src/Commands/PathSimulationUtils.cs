@@ -233,8 +233,7 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                 paramStringsList.Add(FormatValue(array.GetValue(i), nullToVal));
             }
 
-            string result = string.Join(valuesSeparator, paramStringsList);
-            return result;
+            return string.Join(valuesSeparator, paramStringsList);
         }
 
         public string FormatValue(object value, string nullToVal)
