@@ -141,8 +141,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             // that file is deleted outright.
             if (!needLastFileData)
                 lengthToRemove -= maxForSignal;
-            var needDeleteLastFile = extraFile;
-            return needDeleteLastFile;
+            return extraFile;
         }
 
         private static void AdjustFiles(List<string> files, string rootFolder, int maxForSignal, RecorderToolModel toolModel, string filesName, int lengthToRemove, bool needDeleteLastFile, string extension)
