@@ -107,32 +107,31 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
                 }
 
                 XElement xTestModelsList = new XElement("TestModelsList");
-                foreach (MoveAndSettleSingleTestModel todoModel in ((MoveAndSettleExperimentSettingsModel)experimentBaseModel.ExperimentSettings).TestModelsList)
+                foreach (MoveAndSettleSingleTestModel testModel in ((MoveAndSettleExperimentSettingsModel)experimentBaseModel.ExperimentSettings).TestModelsList)
                 {
                     XElement xDistance = new XElement("Distance");
                     // Each distance becomes its own Value element, in list order. An empty list
                     // writes an empty Distance element.
-                    foreach (double value in todoModel.Distance)
+                    foreach (double value in testModel.Distance)
                     {
-                        Double Value = (Double)value;
-                        xDistance.Add(new XElement("Value", Value));
+                        xDistance.Add(new XElement("Value", value));
                     }
 
                     xTestModelsList.Add(new XElement("TestModel"
-                        , new XElement("TestID", todoModel.TestID)
-                        , new XElement("TestName", todoModel.TestName)
-                        , new XElement("Acceleration", todoModel.Acceleration)
-                        , new XElement("Deceleration", todoModel.Deceleration)
+                        , new XElement("TestID", testModel.TestID)
+                        , new XElement("TestName", testModel.TestName)
+                        , new XElement("Acceleration", testModel.Acceleration)
+                        , new XElement("Deceleration", testModel.Deceleration)
                         , xDistance
-                        , new XElement("GroupDimension", todoModel.GroupDimension)
-                        , new XElement("IsGroupTarget", todoModel.IsGroupTarget)
-                        , new XElement("Jerk", todoModel.Jerk)
-                        , new XElement("PositionUserUnit", todoModel.PositionUserUnit)
-                        , new XElement("VelocityUserUnit", todoModel.VelocityUserUnit)
-                        , new XElement("RelativePosition", todoModel.RelativePosition)
-                        , new XElement("Repetitions", todoModel.Repetitions)
-                        , new XElement("TargetTime", todoModel.TargetTime)
-                        , new XElement("Velocity", todoModel.Velocity)));
+                        , new XElement("GroupDimension", testModel.GroupDimension)
+                        , new XElement("IsGroupTarget", testModel.IsGroupTarget)
+                        , new XElement("Jerk", testModel.Jerk)
+                        , new XElement("PositionUserUnit", testModel.PositionUserUnit)
+                        , new XElement("VelocityUserUnit", testModel.VelocityUserUnit)
+                        , new XElement("RelativePosition", testModel.RelativePosition)
+                        , new XElement("Repetitions", testModel.Repetitions)
+                        , new XElement("TargetTime", testModel.TargetTime)
+                        , new XElement("Velocity", testModel.Velocity)));
                 }
 
                 XElement xExpStepsList = new XElement("ExpStepsList");
