@@ -25,23 +25,23 @@ namespace SyreLio.Recorder.Action.AnalysisActions
             var fftLen = 1;
 
             analysisModel.ResultSignal = new SignalData();
-            var list = analysisModel.CollectionOne[0];
+            var inputSignal = analysisModel.CollectionOne[0];
             // Sample spacing is taken from the first two X values, so the signal needs at least
             // two samples and is assumed evenly spaced.
-            double nStepX = list.DataCollection.GetX(1) - list.DataCollection.GetX(0);
+            double nStepX = inputSignal.DataCollection.GetX(1) - inputSignal.DataCollection.GetX(0);
             var indexStart = -1;
             var indexEnd = -1;
-            for (var i = 0; i < list.DataCollection.Count; i++)
+            for (var i = 0; i < inputSignal.DataCollection.Count; i++)
             {
                 // StartIndex and EndIndex are compared with X values, not sample positions; the
                 // first sample with X strictly above StartIndex starts the range.
-                if ((analysisModel.StartIndex < list.DataCollection.GetX(i)) && indexStart == -1)
+                if ((analysisModel.StartIndex < inputSignal.DataCollection.GetX(i)) && indexStart == -1)
                 {
                     indexStart = i;
                 }
                 // No indexStart check here, so indexEnd can be set before the start is found and
                 // the loop then stops early; an end below the start is raised to the start below.
-                if (analysisModel.EndIndex < list.DataCollection.GetX(i))
+                if (analysisModel.EndIndex < inputSignal.DataCollection.GetX(i))
                 {
                     indexEnd = i - 1;
                 }
@@ -58,7 +58,7 @@ namespace SyreLio.Recorder.Action.AnalysisActions
             }
             if (indexEnd < 0)
             {
-                indexEnd = list.DataCollection.Count - 1;
+                indexEnd = inputSignal.DataCollection.Count - 1;
             }
             indexEnd = Math.Max(indexEnd, indexStart);
 
@@ -68,10 +68,10 @@ namespace SyreLio.Recorder.Action.AnalysisActions
             for (fftLen = 1; fftLen <= Math.Abs(indexEnd - indexStart) / 2; fftLen *= 2) ;
             fftLen = Math.Min(fftLen, indexEnd - indexStart);
             var tmpList = new List<double>();
-            var temp1 = new double[indexEnd - indexStart];
+            var samples = new double[indexEnd - indexStart];
             // Copies indexEnd - indexStart samples, so the sample at indexEnd itself is left out.
-            list.DataCollection.GetYList().CopyTo(indexStart, temp1, 0, indexEnd - indexStart);
-            tmpList.AddRange(temp1);
+            inputSignal.DataCollection.GetYList().CopyTo(indexStart, samples, 0, indexEnd - indexStart);
+            tmpList.AddRange(samples);
             CalculateVectorFft(tmpList, ref listFreq, out resultList, fftLen, nStepX, analysisModel.Factor);
             analysisModel.ResultSignal.DataCollection.SetData(resultList, listFreq);
         }
