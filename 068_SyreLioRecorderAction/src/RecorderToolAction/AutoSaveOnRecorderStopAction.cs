@@ -18,14 +18,14 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             {
                 // Falls back to a new preparation action when none is registered; the save step
                 // itself is skipped if no save action is registered.
-                var function3 = (ActionsRepository.Instance.GetIAction(typeof(PrepareSaveScopeDataForEdvAction)) as IActionBaseExt<RecorderToolModel>) ??
+                var prepareSaveAction = (ActionsRepository.Instance.GetIAction(typeof(PrepareSaveScopeDataForEdvAction)) as IActionBaseExt<RecorderToolModel>) ??
                                 new PrepareSaveScopeDataForEdvAction();
-                function3.Execute(toolModel);
+                prepareSaveAction.Execute(toolModel);
 
-                IActionBaseExt<RecorderToolModel> function2 = ActionsRepository.Instance.GetIAction(typeof(AutoSaveScopeAction)) as IActionBaseExt<RecorderToolModel>;
-                if (function2 != null)
+                IActionBaseExt<RecorderToolModel> autoSaveAction = ActionsRepository.Instance.GetIAction(typeof(AutoSaveScopeAction)) as IActionBaseExt<RecorderToolModel>;
+                if (autoSaveAction != null)
                 {
-                    function2.Execute(toolModel);
+                    autoSaveAction.Execute(toolModel);
                 }
             }
         }
