@@ -91,10 +91,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                     else
                     {
                         string format = chartData.ChartPersistent.XAxisSignal != null ? Resources.XAxisSignal_Xaxis_caption : Resources.Xaxis_caption;
-                        var v1 = time;
-                        var v2 = valueDelta;
-                        double v3 = ((time == 0.0) ? 0.0 : (1.0 / time));
-                        chartData.ChartVolatile.XAxisCaptionAddition = string.Format(format, v1, v2, v3);
+                        double valueFreq = ((time == 0.0) ? 0.0 : (1.0 / time));
+                        chartData.ChartVolatile.XAxisCaptionAddition = string.Format(format, time, valueDelta, valueFreq);
                     }
                 }
             }
