@@ -24,26 +24,26 @@ namespace SyreLio.Recorder.Action.RecordingAction
             {
                 // Lock-free add. The delegate is recombined and swapped until no other thread has
                 // replaced ed in between.
-                var handler1 = ed;
+                var current = ed;
                 EventHandler assumed;
                 do
                 {
-                    assumed = handler1;
-                    EventHandler handler2 = (EventHandler)System.Delegate.Combine(assumed, value);
-                    handler1 = System.Threading.Interlocked.CompareExchange(ref ed, handler2, assumed);
-                } while (handler1 != assumed);
+                    assumed = current;
+                    EventHandler updated = (EventHandler)System.Delegate.Combine(assumed, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref ed, updated, assumed);
+                } while (current != assumed);
             }
             remove
             {
                 // Lock-free remove, retried the same way as add.
-                var handler1 = ed;
+                var current = ed;
                 EventHandler assumed;
                 do
                 {
-                    assumed = handler1;
-                    EventHandler handler2 = (EventHandler)System.Delegate.Remove(assumed, value);
-                    handler1 = System.Threading.Interlocked.CompareExchange(ref ed, handler2, assumed);
-                } while (handler1 != assumed);
+                    assumed = current;
+                    EventHandler updated = (EventHandler)System.Delegate.Remove(assumed, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref ed, updated, assumed);
+                } while (current != assumed);
             }
         }
 
