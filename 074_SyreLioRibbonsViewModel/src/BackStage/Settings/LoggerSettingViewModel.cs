@@ -37,10 +37,10 @@ namespace SyreLio.Ribbons.ViewModel.BackStage.Settings
         /// </summary>
         public LoggerSettingViewModel()
         {
-            var o = EASApplicationContext.Instance.CurrentSettingsModel.LoggerSettings;
+            var currentSettings = EASApplicationContext.Instance.CurrentSettingsModel.LoggerSettings;
             // Edits go to a clone so the shared settings stay unchanged until SaveData assigns it
             // back.
-            Model = o.Clone() as LoggerSettings;
+            Model = currentSettings.Clone() as LoggerSettings;
 
             OpenLog = new RelayCommand(OpenLogExecute);
             ClearLog = new RelayCommand(ClearLogExecute);
