@@ -170,12 +170,12 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                 {
                     // One condition drives all five buttons: a non-null selected drive that
                     // reports itself connected.
-                    var b = ((ToolModel.SelectedDrive != null && ToolModel.SelectedDrive.Connected));
-                    _resetFactoryDefaultsCommandCanExec = b;
-                    _loadInDeviceCommandCanExec = b;
-                    _saveInDeviceCommandCanExec = b;
-                    _downloadParameterCommandCanExec = b;
-                    _uploadParameterCommandCanExec = b;
+                    var isDriveConnected = ((ToolModel.SelectedDrive != null && ToolModel.SelectedDrive.Connected));
+                    _resetFactoryDefaultsCommandCanExec = isDriveConnected;
+                    _loadInDeviceCommandCanExec = isDriveConnected;
+                    _saveInDeviceCommandCanExec = isDriveConnected;
+                    _downloadParameterCommandCanExec = isDriveConnected;
+                    _uploadParameterCommandCanExec = isDriveConnected;
                     RaiseCanExecuteChanged(LoadInDeviceCommand);
                     RaiseCanExecuteChanged(SaveInDeviceCommand);
                     RaiseCanExecuteChanged(ResetFactoryDefaultsCommand);
