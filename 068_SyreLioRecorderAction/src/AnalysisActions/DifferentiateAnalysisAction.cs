@@ -29,20 +29,20 @@ namespace SyreLio.Recorder.Action.AnalysisActions
                 foreach (SignalData signalData in this._analysisModel.CollectionOne)
                 {
 
-                    List<double> _yValues = signalData.DataCollection.GetXList();
+                    List<double> signalXValues = signalData.DataCollection.GetXList();
 
                     // The result collection stays empty until SetData, so this test is true on
                     // every pass and the last signal's X list wins.
                     if (_analysisModel.ResultSignal.DataCollection.Count == 0)
                     {//very first signal determines the X axis
-                        xList = _yValues;
+                        xList = signalXValues;
                     }
 
                     // isXAxisIncluded is never set, so with the flag on every signal supplies its
                     // X list rather than its Y values.
                     if (this._analysisModel.IncludeAxisXIntoCollectionOne && !isXAxisIncluded)
                     {
-                        collection1 = _yValues;
+                        collection1 = signalXValues;
                     }
                     else
                     {
@@ -68,15 +68,15 @@ namespace SyreLio.Recorder.Action.AnalysisActions
             {
                 foreach (SignalData signalData in this._analysisModel.CollectionTwo)
                 {
-                    List<double> _yValues = signalData.DataCollection.GetXList();
+                    List<double> signalXValues = signalData.DataCollection.GetXList();
                     if (_analysisModel.ResultSignal.DataCollection.Count == 0)
                     {//very first signal determines the X axis
-                        xList = _yValues;
+                        xList = signalXValues;
                     }
 
                     if (this._analysisModel.IncludeAxisXIntoCollectionTwo && !isXAxisIncluded2)
                     {
-                        collection2 = _yValues;
+                        collection2 = signalXValues;
                     }
                     else
                     {
