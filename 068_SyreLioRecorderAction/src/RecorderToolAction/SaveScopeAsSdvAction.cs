@@ -111,11 +111,11 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 
                 foreach (int key in ChartDataList.Keys)
                 {
-                    ChartData c = ChartDataList[key];
-                    if (c.ChartPersistent.IsFrequencyChart)
+                    ChartData chartData = ChartDataList[key];
+                    if (chartData.ChartPersistent.IsFrequencyChart)
                         continue;
                     int colorIndex = 0;
-                    foreach (SignalDisplayDataEx signalDisplayDataEx in c.SignalDisplayDataList)
+                    foreach (SignalDisplayDataEx signalDisplayDataEx in chartData.SignalDisplayDataList)
                     {
                         sw.WriteLine("Display");
                         // Display numbers are 1-based chart keys.
