@@ -23,28 +23,28 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
         public void Execute(SignalsSetupEditorModel editorModel)
         {
             var recorder = editorModel.ToolModel;
-            RecordingSetup ss;
+            RecordingSetup recordingSetup;
 
             if (editorModel is SignalsSetupEditorModelForNonSetTarget)
             {
                 //Normal recording
-                ss = recorder.GmasGeneralRecordingSetup.SingleAxisSetup;
-                SaveSetupList(editorModel.SignalsSetupList, editorModel.XAxisSignals, editorModel.ChartsNames, recorder, ss);
+                recordingSetup = recorder.GmasGeneralRecordingSetup.SingleAxisSetup;
+                SaveSetupList(editorModel.SignalsSetupList, editorModel.XAxisSignals, editorModel.ChartsNames, recorder, recordingSetup);
 
                 //Group recording
-                ss = recorder.GmasGeneralRecordingSetup.GroupSetup;
-                SaveSetupList((editorModel as SignalsSetupEditorModelForNonSetTarget).SignalsSetupListForGroup, editorModel.XAxisSignals, (editorModel as SignalsSetupEditorModelForNonSetTarget).ChartsNamesForGroup, recorder, ss);
+                recordingSetup = recorder.GmasGeneralRecordingSetup.GroupSetup;
+                SaveSetupList((editorModel as SignalsSetupEditorModelForNonSetTarget).SignalsSetupListForGroup, editorModel.XAxisSignals, (editorModel as SignalsSetupEditorModelForNonSetTarget).ChartsNamesForGroup, recorder, recordingSetup);
             }
             else
             {
-                ss = recorder.RecordingSetups[recorder.SelectedTarget];
-                SaveSetupList(editorModel.SignalsSetupList, editorModel.XAxisSignals, editorModel.ChartsNames, recorder, ss);
+                recordingSetup = recorder.RecordingSetups[recorder.SelectedTarget];
+                SaveSetupList(editorModel.SignalsSetupList, editorModel.XAxisSignals, editorModel.ChartsNames, recorder, recordingSetup);
             }
 
             //X signals
             var xAxisTargets = editorModel is SignalsSetupEditorModelForNonSetTarget
-                ? new RecordingSetup[] { recorder.GmasGeneralRecordingSetup.SingleAxisSetup, ss }
-                : new RecordingSetup[] { ss };
+                ? new RecordingSetup[] { recorder.GmasGeneralRecordingSetup.SingleAxisSetup, recordingSetup }
+                : new RecordingSetup[] { recordingSetup };
             foreach (var xAxisTarget in xAxisTargets)
             foreach (var chart in editorModel.XAxisSignals.Keys)
             {
