@@ -663,10 +663,10 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 result = chartData.ChartPersistent.XAxisSignal.DataCollection.Count;
             else if (chartData.SignalDisplayDataList.Count > 0)
             {
-                SignalDisplayDataEx s = chartData.SignalDisplayDataList.FirstOrDefault(x => x != signalDisplayData);
-                if (s != null)
+                SignalDisplayDataEx otherSignal = chartData.SignalDisplayDataList.FirstOrDefault(x => x != signalDisplayData);
+                if (otherSignal != null)
                 {
-                    result = s.SignalData.DataCollection.Count;
+                    result = otherSignal.SignalData.DataCollection.Count;
                 }
             }
 
