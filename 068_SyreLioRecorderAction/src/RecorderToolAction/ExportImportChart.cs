@@ -1309,18 +1309,18 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             {
                 trueLength++;
             }
-            string sss = sourceText.Substring(0, trueLength).Trim();
-            VWstrings v = VWstrings.None;
+            string name = sourceText.Substring(0, trueLength).Trim();
+            VWstrings identifier = VWstrings.None;
             try
             {
                 // Names that do not match a VWstrings member fall back to None, so unknown keys
                 // are ignored instead of stopping the load.
-                v = (VWstrings)Enum.Parse(typeof(VWstrings), sss.Trim());
+                identifier = (VWstrings)Enum.Parse(typeof(VWstrings), name.Trim());
             }
             catch (Exception)
             {
             }
-            return v;
+            return identifier;
         }
 
 
