@@ -1189,7 +1189,7 @@ namespace SyreLio.PathEditor.ViewModel
         private void rowModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             IUndoableAction undoableAction = null;
-            ExPropertyChangedEventArgs ee = e as ExPropertyChangedEventArgs;
+            ExPropertyChangedEventArgs exArgs = e as ExPropertyChangedEventArgs;
             PathSimulationTableRowModel rowModel = sender as PathSimulationTableRowModel;
             bool addToUndo = true;
 
@@ -1212,7 +1212,7 @@ namespace SyreLio.PathEditor.ViewModel
                         SetMotionCommandBySelectedID(rowModel);
 
                         // End one or more changes on motion commands
-                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)ee).PropertyName, ee.OldValue));
+                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)exArgs).PropertyName, exArgs.OldValue));
                     }
                     else
                     {
@@ -1227,10 +1227,10 @@ namespace SyreLio.PathEditor.ViewModel
             else if (e.PropertyName == "MotionCommand")
             {
                 // Unsubscribe from PropItemModelValueChangededEvent 
-                if (ee != null && ee.OldValue is ScriptCommand)
+                if (exArgs != null && exArgs.OldValue is ScriptCommand)
                 {
-                    (ee.OldValue as ScriptCommand).PropItemModelValueChangededEvent -= MotionCommand_PropItemModelValueChangededEvent;
-                    (ee.OldValue as ScriptCommand).ScriptArrayPropItemChangedHandler -= MotionCommand_ArrayPropItemChangedHandler;
+                    (exArgs.OldValue as ScriptCommand).PropItemModelValueChangededEvent -= MotionCommand_PropItemModelValueChangededEvent;
+                    (exArgs.OldValue as ScriptCommand).ScriptArrayPropItemChangedHandler -= MotionCommand_ArrayPropItemChangedHandler;
                 }
                 // Subscribe to PropItemModelValueChangededEvent
                 if (rowModel.MotionCommand != null)
@@ -1264,7 +1264,7 @@ namespace SyreLio.PathEditor.ViewModel
                 {
                     // When the old target is null, the row is new and its target is being filled
                     // in, so there is nothing to undo and any open chain is dropped.
-                    if (ee != null && ee.OldValue == null)
+                    if (exArgs != null && exArgs.OldValue == null)
                     {
                         addToUndo = false; // when selecting overview/distances, target of new row will be initialized with the same target as previous row, so this flow will be canceled
                         _chain_changing = false;// when selecting overview/distances, sometimes target will be null but then import wizard will change it to the previous target, so we need to clear the chaing
@@ -1272,19 +1272,19 @@ namespace SyreLio.PathEditor.ViewModel
                     else
                     {
                         //selected target
-                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)ee).PropertyName, ee.OldValue));
+                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)exArgs).PropertyName, exArgs.OldValue));
                     }
                 }
             }
-            else if (e.PropertyName == "StartPosition" && ee != null && ee.OldValue == null)
+            else if (e.PropertyName == "StartPosition" && exArgs != null && exArgs.OldValue == null)
             {
                 addToUndo = false;
             }
 
-            if (addToUndo && ee != null && !TableModel.UndoRedoInProgress)
+            if (addToUndo && exArgs != null && !TableModel.UndoRedoInProgress)
             {
                 if (undoableAction == null)
-                    undoableAction = new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)ee).PropertyName, ee.OldValue);
+                    undoableAction = new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)exArgs).PropertyName, exArgs.OldValue);
 
                 // The cast gives null for an action that is not an EditRowUndoableAction, such as
                 // the chain that EndChainChange returns.
