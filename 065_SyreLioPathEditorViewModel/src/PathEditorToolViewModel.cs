@@ -1093,7 +1093,7 @@ namespace SyreLio.PathEditor.ViewModel
                     }
                     if (SelectedMaestroTab.AxisCollectionRecorderData != SelectedMaestroTab.SelectedAxisRecorder)
                     {
-                        Task task2 = new Task(() =>
+                        Task axisRecorderTask = new Task(() =>
                         {
                             try
                             {
@@ -1101,17 +1101,17 @@ namespace SyreLio.PathEditor.ViewModel
                             }
                             catch { }//No problem there is a race collection but won't create a mess
                         });
-                        task2.Start();
-                        _childThreads.Add(task2);
+                        axisRecorderTask.Start();
+                        _childThreads.Add(axisRecorderTask);
                     }
                     // This clears the updating flag only after all child refresh tasks have
                     // finished.
-                    Task task3 = new Task(() =>
+                    Task clearUpdatingTask = new Task(() =>
                     {
                         WaitChartsUpdating();
                         PathSimulationViewModel.RuntimeModel.ChartsDataInUpdating = false;
                     });
-                    task3.Start();
+                    clearUpdatingTask.Start();
                 }
             }
         }
