@@ -61,9 +61,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// True when the top three bits of byte 0 are 100 (specifier 4), which is the SDO abort
         /// response. The lower bits are ignored.
         /// </summary>
-        protected bool SDOAbort(CANFrame obj)
+        protected bool SDOAbort(CANFrame frame)
         {
-            var bits = new BitArray(obj.FrameData);
+            var bits = new BitArray(frame.FrameData);
             if (((bits[7] == true) && (bits[6] == false) && (bits[5] == false)))
             {
                 return true;
@@ -79,11 +79,11 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// Writes the low three bits of ccs into bits 5..7 of byte 0 and leaves bits 0..4 as they
         /// are. Values above 7 are cut to their low three bits.
         /// </summary>
-        protected void SetCommandSpecifier(byte ccs, ref CANFrame obj)
+        protected void SetCommandSpecifier(byte ccs, ref CANFrame frame)
         {
             var ccsArr = new BitArray(new[] { ccs });
             var curdata = new byte[1];
-            curdata[0] = obj.FrameData[0];
+            curdata[0] = frame.FrameData[0];
             var curCmd = new BitArray(curdata);
             for (int i = 0; i < 3; i++)
             {
@@ -92,20 +92,20 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 curCmd.Set(i + 5 + offSet, ccsArr[i]);
             }
             curCmd.CopyTo(curdata, 0);
-            obj.FrameData[0] = curdata[0];
+            frame.FrameData[0] = curdata[0];
         }
 
         /// <summary>
         /// Bit 1 of byte 0 is the expedited flag. Set means the data travels inside this frame.
         /// </summary>
-        private void SetTransfirType(bool val, ref CANFrame obj)
+        private void SetTransfirType(bool val, ref CANFrame frame)
         {
             var curdata = new byte[1];
-            curdata[0] = obj.FrameData[0];
+            curdata[0] = frame.FrameData[0];
             var curCmd = new BitArray(curdata);
             curCmd.Set(1, val);
             curCmd.CopyTo(curdata, 0);
-            obj.FrameData[0] = curdata[0];
+            frame.FrameData[0] = curdata[0];
         }
 
         /// <summary>
@@ -113,54 +113,54 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// dataLength 3 gives 1 and dataLength 0 gives 4, whose low two bits are 00. Lengths above
         /// 4 underflow the byte and leave only their low two bits.
         /// </summary>
-        private void SetDataSize(byte dataLength, ref CANFrame obj)
+        private void SetDataSize(byte dataLength, ref CANFrame frame)
         {
             var dsArr = new BitArray(new[] { (byte)(4 - dataLength) });
             var curdata = new byte[1];
-            curdata[0] = obj.FrameData[0];
+            curdata[0] = frame.FrameData[0];
             var curCmd = new BitArray(curdata);
             for (int i = 0; i < 2; i++)
             {
                 curCmd.Set(i + 2, dsArr[i]);
             }
             curCmd.CopyTo(curdata, 0);
-            obj.FrameData[0] = curdata[0];
+            frame.FrameData[0] = curdata[0];
         }
 
         /// <summary>
         /// Bit 0 of byte 0 is the size indicator, which tells the receiver that a size or
         /// unused-byte count is given.
         /// </summary>
-        private void SetSizeIndicator(bool val, ref CANFrame obj)
+        private void SetSizeIndicator(bool val, ref CANFrame frame)
         {
             var curdata = new byte[1];
-            curdata[0] = obj.FrameData[0];
+            curdata[0] = frame.FrameData[0];
             var curCmd = new BitArray(curdata);
             curCmd.Set(0, val);
             curCmd.CopyTo(curdata, 0);
-            obj.FrameData[0] = curdata[0];
+            frame.FrameData[0] = curdata[0];
         }
 
         /// <summary>
         /// The index goes little-endian into bytes 1..2 on a little-endian host, so 0x1023 becomes
         /// 0x23 0x10. The subindex goes into byte 3.
         /// </summary>
-        private void SetIndex(ushort index, ref CANFrame obj)
+        private void SetIndex(ushort index, ref CANFrame frame)
         {
             var ind = BitConverter.GetBytes(index);
-            obj.FrameData[1] = ind[0];
-            obj.FrameData[2] = ind[1];
+            frame.FrameData[1] = ind[0];
+            frame.FrameData[2] = ind[1];
         }
 
-        private void SetSubIndex(byte subindex, ref CANFrame obj)
+        private void SetSubIndex(byte subindex, ref CANFrame frame)
         {
-            obj.FrameData[3] = subindex;
+            frame.FrameData[3] = subindex;
         }
 
         /// <summary>
         /// Copies at most 4 bytes into bytes 4..7 and drops anything past the fourth byte.
         /// </summary>
-        private void SetExpeditData(byte[] data, ref CANFrame obj)
+        private void SetExpeditData(byte[] data, ref CANFrame frame)
         {
             byte length = (byte)data.Length;
 
@@ -172,63 +172,63 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
             for (int i = 0; i < length; i++)
             {
-                obj.FrameData[4 + i] = data[i];
+                frame.FrameData[4 + i] = data[i];
             }
         }
 
         /// <summary>
         /// Bit 0 of a segment's command byte marks the last segment.
         /// </summary>
-        protected void SetCompleted(ref CANFrame obj, bool val)
+        protected void SetCompleted(ref CANFrame frame, bool val)
         {
-            var curCmd = new BitArray(new[] { obj.FrameData[0] });
+            var curCmd = new BitArray(new[] { frame.FrameData[0] });
             curCmd.Set(0, val);
-            curCmd.CopyTo(obj.FrameData, 0);
+            curCmd.CopyTo(frame.FrameData, 0);
         }
 
         /// <summary>
         /// Puts the low three bits of val, the unused byte count of the segment, into bits 1..3 of
         /// byte 0.
         /// </summary>
-        protected void SetSegmentedValid(byte val, ref CANFrame obj)
+        protected void SetSegmentedValid(byte val, ref CANFrame frame)
         {
             var sizeIndicator = new BitArray(new[] { val });
-            var curSDOindex = new BitArray(new[] { obj.FrameData[0] });
+            var curSDOindex = new BitArray(new[] { frame.FrameData[0] });
             for (int i = 0; i < 3; i++)
             {
                 curSDOindex.Set(i + 1, sizeIndicator[i]);
             }
-            curSDOindex.CopyTo(obj.FrameData, 0);
+            curSDOindex.CopyTo(frame.FrameData, 0);
         }
 
         /// <summary>
         /// Segment data starts at byte 1. More than 7 bytes would run past the 8-byte frame.
         /// </summary>
-        protected void SetSegmentedData(byte[] data, ref CANFrame obj)
+        protected void SetSegmentedData(byte[] data, ref CANFrame frame)
         {
             for (int i = 0; i < data.Length; i++)
             {
-                obj.FrameData[1 + i] = data[i];
+                frame.FrameData[1 + i] = data[i];
             }
         }
 
         /// <summary>
         /// Bit 4 of byte 0 is the toggle bit, which alternates from one segment to the next.
         /// </summary>
-        protected void SetToggle(ref CANFrame obj, bool value)
+        protected void SetToggle(ref CANFrame frame, bool value)
         {
-            var curSDOindex = new BitArray(new[] { obj.FrameData[0] });
+            var curSDOindex = new BitArray(new[] { frame.FrameData[0] });
             curSDOindex.Set(4, value);
-            curSDOindex.CopyTo(obj.FrameData, 0);
+            curSDOindex.CopyTo(frame.FrameData, 0);
         }
 
         #endregion
 
         #region ParseSDOResponce
 
-        protected bool GetToggle(CANFrame obj)
+        protected bool GetToggle(CANFrame frame)
         {
-            var curCmd = new BitArray(obj.FrameData);
+            var curCmd = new BitArray(frame.FrameData);
             return curCmd[4];
         }
 
@@ -236,10 +236,10 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// The unused byte count in bits 2..3 is only read when both the expedited bit and the size
         /// bit are set. Otherwise the result is 0, so all 4 data bytes count as valid.
         /// </summary>
-        private byte GetExpValidCount(CANFrame obj)
+        private byte GetExpValidCount(CANFrame frame)
         {
             var bdata = new byte[1];
-            var curCmd = new BitArray(new[] { obj.FrameData[0] });
+            var curCmd = new BitArray(new[] { frame.FrameData[0] });
             var validCount = new BitArray(2);
             if (curCmd[0] && curCmd[1])
             {
@@ -256,10 +256,10 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// Reads the unused byte count of a segment from bits 1..3. The number of valid bytes is 7
         /// minus this value.
         /// </summary>
-        protected byte GetSegValidCount(CANFrame obj)
+        protected byte GetSegValidCount(CANFrame frame)
         {
             var bdata = new byte[1];
-            var curCmd = new BitArray(new[] { obj.FrameData[0] });
+            var curCmd = new BitArray(new[] { frame.FrameData[0] });
             var validCount = new BitArray(3);
             validCount.Set(0, curCmd[1]);
             validCount.Set(1, curCmd[2]);
@@ -273,21 +273,21 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// Always returns a 4-byte array. Only the first 4 - n bytes are copied, where n is the
         /// unused count, and the rest stay zero.
         /// </summary>
-        private void GetExpData(CANFrame obj, out byte[] data)
+        private void GetExpData(CANFrame frame, out byte[] data)
         {
             var dataArr = new byte[4];
             data = new byte[4];
-            byte validCount = GetExpValidCount(obj);
+            byte validCount = GetExpValidCount(frame);
             for (var i = 0; i < 4 - validCount; i++)
             {
-                dataArr[i] = obj.FrameData[4 + i];
+                dataArr[i] = frame.FrameData[4 + i];
             }
             Buffer.BlockCopy(dataArr, 0, data, 0, 4 - validCount);
         }
 
-        protected bool IsExpeditedUpload(CANFrame obj)
+        protected bool IsExpeditedUpload(CANFrame frame)
         {
-            var curCmd = new BitArray(new[] { obj.FrameData[0] });
+            var curCmd = new BitArray(new[] { frame.FrameData[0] });
             return (curCmd[1]);
         }
 
@@ -296,18 +296,18 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// is built by joining StringHelper.ToString of bytes 7..4 and then parsing the text, so
         /// the result depends on what that helper returns. If parsing fails, the size is 0.
         /// </summary>
-        protected bool IsSegmentedUpload(CANFrame obj, out int segDataLength)
+        protected bool IsSegmentedUpload(CANFrame frame, out int segDataLength)
         {
             segDataLength = 0;
-            var curCmd = new BitArray(new[] { obj.FrameData[0] });
+            var curCmd = new BitArray(new[] { frame.FrameData[0] });
             bool val = (curCmd[0] && curCmd[1] == false);
             if (val)
             {
                 string size = string.Empty;
-                size += StringHelper.ToString(obj.FrameData[7]);
-                size += StringHelper.ToString(obj.FrameData[6]);
-                size += StringHelper.ToString(obj.FrameData[5]);
-                size += StringHelper.ToString(obj.FrameData[4]);
+                size += StringHelper.ToString(frame.FrameData[7]);
+                size += StringHelper.ToString(frame.FrameData[6]);
+                size += StringHelper.ToString(frame.FrameData[5]);
+                size += StringHelper.ToString(frame.FrameData[4]);
                 int.TryParse(size, out segDataLength);
             }
             return val;
@@ -316,10 +316,10 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// <summary>
         /// When all four data bytes are zero, the string upload treats the value as empty.
         /// </summary>
-        private bool IsNullExpededData(CANFrame obj)
+        private bool IsNullExpededData(CANFrame frame)
         {
-            if ((obj.FrameData[4] == 0) && (obj.FrameData[5] == 0) && (obj.FrameData[6] == 0) &&
-                (obj.FrameData[7] == 0))
+            if ((frame.FrameData[4] == 0) && (frame.FrameData[5] == 0) && (frame.FrameData[6] == 0) &&
+                (frame.FrameData[7] == 0))
             {
                 return true;
             }
@@ -334,9 +334,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// The next three methods read fields packed into byte 1: bits 0..3 are the time
         /// multiplier, bits 4..5 the variable type, and bits 6..7 the data representation.
         /// </summary>
-        protected int GetTimeMultiPlier(CANFrame obj)
+        protected int GetTimeMultiPlier(CANFrame frame)
         {
-            var sdoInfo = new BitArray(new[] { obj.FrameData[1] });
+            var sdoInfo = new BitArray(new[] { frame.FrameData[1] });
             var timeMupliPlier = new BitArray(4);
             timeMupliPlier.SetAll(false);
             timeMupliPlier.Set(0, sdoInfo[0]);
@@ -349,9 +349,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             return data[0];
         }
 
-        protected int GetVarType(CANFrame obj)
+        protected int GetVarType(CANFrame frame)
         {
-            var sdoInfo = new BitArray(new[] { obj.FrameData[1] });
+            var sdoInfo = new BitArray(new[] { frame.FrameData[1] });
             var varType = new BitArray(2);
             varType.SetAll(false);
             varType.Set(0, sdoInfo[4]);
@@ -365,35 +365,35 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// <summary>
         /// Reads bytes 4..7 as a float in host byte order.
         /// </summary>
-        protected float GetDoubleRecordFactor(CANFrame obj)
+        protected float GetDoubleRecordFactor(CANFrame frame)
         {
             var data = new byte[4];
-            data[0] = obj.FrameData[4];
-            data[1] = obj.FrameData[5];
-            data[2] = obj.FrameData[6];
-            data[3] = obj.FrameData[7];
+            data[0] = frame.FrameData[4];
+            data[1] = frame.FrameData[5];
+            data[2] = frame.FrameData[6];
+            data[3] = frame.FrameData[7];
 
             BitConverter.ToSingle(data, 0);
             return BitConverter.ToSingle(data, 0);
         }
 
-        protected int GetIntRecordFactor(CANFrame obj)
+        protected int GetIntRecordFactor(CANFrame frame)
         {
-            var intBits = new BitArray(new[] { obj.FrameData[4], obj.FrameData[5], obj.FrameData[6], obj.FrameData[7] });
+            var intBits = new BitArray(new[] { frame.FrameData[4], frame.FrameData[5], frame.FrameData[6], frame.FrameData[7] });
             var data = new int[1];
             data.Initialize();
             intBits.CopyTo(data, 0);
             return data[0];
         }
 
-        protected ushort GetRecordLength(CANFrame obj)
+        protected ushort GetRecordLength(CANFrame frame)
         {
-            return BitConverter.ToUInt16(new[] { obj.FrameData[2], obj.FrameData[3] }, 0);
+            return BitConverter.ToUInt16(new[] { frame.FrameData[2], frame.FrameData[3] }, 0);
         }
 
-        protected int GetDataRepresent(CANFrame obj)
+        protected int GetDataRepresent(CANFrame frame)
         {
-            var sdoInfo = new BitArray(new[] { obj.FrameData[1] });
+            var sdoInfo = new BitArray(new[] { frame.FrameData[1] });
             var recRep = new BitArray(2);
             recRep.SetAll(false);
             recRep.Set(0, sdoInfo[6]);
@@ -413,9 +413,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// <summary>
         /// In a segment response, bit 0 of byte 0 set means the final segment.
         /// </summary>
-        protected bool IsUploadCompleted(CANFrame obj)
+        protected bool IsUploadCompleted(CANFrame frame)
         {
-            var completed = new BitArray(new[] { obj.FrameData[0] });
+            var completed = new BitArray(new[] { frame.FrameData[0] });
             return completed[0];
         }
 
@@ -429,11 +429,11 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// Called on every frame the bus raises, for this node or any other. Filtering is left to
         /// overrides of ParseCANFrame.
         /// </summary>
-        private void OnReceiveFrame(CANFrame obj)
+        private void OnReceiveFrame(CANFrame frame)
         {
-            if (obj == null)
+            if (frame == null)
                 return;
-            ParseCANFrame(obj);
+            ParseCANFrame(frame);
         }
 
 
@@ -591,7 +591,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             var frame = new CANFrame();
             frame.InitializeFrame(CANFunctionCode.SDO_rx, CANnodeID, dataArr, length);
             //  первый пакет
-            CANFrame obj;
+            CANFrame replyFrame;
             int i = 0;
             int dataTransfered = 7;
             while (i < dataLength)
@@ -616,13 +616,13 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 SetSegmentedData(dataSent, ref frame);
 
                 // отправляем на контроллер
-                bool val = SDOTrRx(frame, out obj, timeout);
+                bool val = SDOTrRx(frame, out replyFrame, timeout);
 
-                if (!val || obj == null)
+                if (!val || replyFrame == null)
                 {
                     return false;
                 }
-                if (SDOAbort(obj))
+                if (SDOAbort(replyFrame))
                 {
                     return false;
                 }
@@ -630,7 +630,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 // segment. The command specifier is left at 0, which is the download-segment
                 // value.
                 frame.ClearData();
-                SetToggle(ref frame, !GetToggle(obj));
+                SetToggle(ref frame, !GetToggle(replyFrame));
                 i += dataTransfered;
             }
             return true;
@@ -676,7 +676,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         /// <summary>
         /// Основной метод получения данных в формате INT 
         /// </summary>
-        public bool SDOIntUpload(ushort index, byte subindex, out CANFrame obj, ushort timeout)
+        public bool SDOIntUpload(ushort index, byte subindex, out CANFrame replyFrame, ushort timeout)
         {
             ushort length = 8;
             var dataArr = new byte[length];
@@ -684,20 +684,20 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
             frame.InitializeFrame(CANFunctionCode.SDO_rx, CANnodeID, dataArr, length);
             // Command specifier 2 is the initiate upload request. The reply comes back through
-            // obj.
+            // replyFrame.
             SetCommandSpecifier(2, ref frame);
             SetIndex(index, ref frame);
             SetSubIndex(subindex, ref frame);
             // отправляем на контроллер            
-            bool val = SDOTrRx(frame, out obj, timeout);
+            bool val = SDOTrRx(frame, out replyFrame, timeout);
 
             if (val)
             {
-                if (obj == null)
+                if (replyFrame == null)
                 {
                     return false;
                 }
-                if (SDOAbort(obj))
+                if (SDOAbort(replyFrame))
                 {
                     return false;
                 }
@@ -709,13 +709,13 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
         public bool SDOUploadDataExpedit(ushort index, byte subindex, out byte[] data, ushort timeout)
         {
-            var obj = new CANFrame(CANFunctionCode.SDO_tx, CANnodeID);
+            var replyFrame = new CANFrame(CANFunctionCode.SDO_tx, CANnodeID);
             data = new byte[4];
-            if (!SDOIntUpload(index, subindex, out obj, timeout))
+            if (!SDOIntUpload(index, subindex, out replyFrame, timeout))
             {
                 return false;
             }
-            GetExpData(obj, out data);
+            GetExpData(replyFrame, out data);
 
             return true;
         }
@@ -731,36 +731,36 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
         {
             lock (_object)
             {
-                var obj = new CANFrame(CANFunctionCode.SDO_tx, CANnodeID);
+                var replyFrame = new CANFrame(CANFunctionCode.SDO_tx, CANnodeID);
 
                 // отправляем на контроллер, 
                 // первый ответ содержит только первый пакет и длинну данных
-                if (!SDOIntUpload(index, subindex, out obj, timeout))
+                if (!SDOIntUpload(index, subindex, out replyFrame, timeout))
                 {
                     return false;
                 }
 
-                if (obj == null)
+                if (replyFrame == null)
                 {
                     return false;
                 }
-                if (SDOAbort(obj))
+                if (SDOAbort(replyFrame))
                 {
                     return false;
                 }
                 string strResult = String.Empty;
                 int upDataSize = 0;
-                if (IsExpeditedUpload(obj))
+                if (IsExpeditedUpload(replyFrame))
                 {
 
                     // получаем данные                 
-                    if (IsNullExpededData(obj))
+                    if (IsNullExpededData(replyFrame))
                     {
                         resp = strResult;
                         return true;
                     }
                     var res = new byte[4];
-                    GetExpData(obj, out res);
+                    GetExpData(replyFrame, out res);
 
                     // конвертируем данные в строку        
                     strResult = StringHelper.ToString(res);
@@ -770,7 +770,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     return true;
                 }
 
-                if (IsSegmentedUpload(obj, out upDataSize))
+                if (IsSegmentedUpload(replyFrame, out upDataSize))
                 {
                     return SDOUploadStringSegmented(timeout, upDataSize, ref resp);
                 }
@@ -818,8 +818,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 {
                     if (IsSegmentedUpload(frame, out upDataSize))
                     {
-                        bool val = SDORxBinaryArraySegmented(timeout, upDataSize, ref bArr);
-                        return val;
+                        return SDORxBinaryArraySegmented(timeout, upDataSize, ref bArr);
                     }
                     bArr = null;
                     return false;
