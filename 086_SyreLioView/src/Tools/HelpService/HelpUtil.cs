@@ -68,7 +68,7 @@ namespace SyreLio.View.Tools.HelpService
                             HelpDialog.Show();
 
                             HelpDialog.Closed +=
-                                (sender2, e2) =>
+                                (sender, e) =>
                                 {
                                     // Ending the dispatcher lets Dispatcher.Run return and the
                                     // thread finish. Clearing worker makes the next ShowHelp build
@@ -173,8 +173,8 @@ namespace SyreLio.View.Tools.HelpService
                 
                 log.Info("Focus control is System.Windows.Forms.Control " + obj.ToString());
 
-                var helpKey2 = RecursiveFindHelpKey(obj);
-                ShowHelp(helpKey2);
+                var controlHelpKey = RecursiveFindHelpKey(obj);
+                ShowHelp(controlHelpKey);
             }
             finally
             {
@@ -302,17 +302,17 @@ namespace SyreLio.View.Tools.HelpService
         {
             if (obj is System.Windows.FrameworkElement)
             {
-                System.Windows.FrameworkElement v = obj as System.Windows.FrameworkElement;
+                System.Windows.FrameworkElement element = obj as System.Windows.FrameworkElement;
 
-                if (v.IsFocused)
+                if (element.IsFocused)
                 {
-                    returnObj = v;
+                    returnObj = element;
                 }
 
-                for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(v); i++)
+                for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(element); i++)
                 {
-                    System.Windows.DependencyObject d = VisualTreeHelper.GetChild(v, i);
-                    RecursiveFindFocusControlInsideElementHost(d, ref returnObj);
+                    System.Windows.DependencyObject child = VisualTreeHelper.GetChild(element, i);
+                    RecursiveFindFocusControlInsideElementHost(child, ref returnObj);
                 }
             }
         }
@@ -325,12 +325,12 @@ namespace SyreLio.View.Tools.HelpService
         {
             if (obj is System.Windows.FrameworkElement)
             {
-                System.Windows.FrameworkElement v = obj as System.Windows.FrameworkElement;
+                System.Windows.FrameworkElement element = obj as System.Windows.FrameworkElement;
 
-                for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(v); i++)
+                for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(element); i++)
                 {
-                    System.Windows.DependencyObject d = VisualTreeHelper.GetChild(v, i);
-                    RecursiveFindHelpKeyInsideElementHost(d);
+                    System.Windows.DependencyObject child = VisualTreeHelper.GetChild(element, i);
+                    RecursiveFindHelpKeyInsideElementHost(child);
                 }
 
                 if (foundKey != null)
@@ -343,10 +343,10 @@ namespace SyreLio.View.Tools.HelpService
 
                 // At the same node, a key from the DataContext replaces a key from the element
                 // itself.
-                if (v.DataContext is IHelpService)
+                if (element.DataContext is IHelpService)
                 {
                     log.Info("Focus control found " + obj.ToString());
-                    foundKey = (v.DataContext as IHelpService).HelpKey;
+                    foundKey = (element.DataContext as IHelpService).HelpKey;
                 }    
                 
             }
@@ -382,8 +382,8 @@ namespace SyreLio.View.Tools.HelpService
             HwndSource source = HwndSource.FromHwnd(WindowHandle);
             if (source != null)
             {
-                System.Windows.DependencyObject xx = source.RootVisual;
-                IEnumerable visualChildren = System.Windows.LogicalTreeHelper.GetChildren(xx);
+                System.Windows.DependencyObject rootVisual = source.RootVisual;
+                IEnumerable visualChildren = System.Windows.LogicalTreeHelper.GetChildren(rootVisual);
 
                 IEnumerator e = visualChildren.GetEnumerator();
                 e.MoveNext();
