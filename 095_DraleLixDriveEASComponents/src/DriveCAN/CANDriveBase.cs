@@ -95,21 +95,21 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     {
                         if (success)
                         {
-                            String error1;
+                            String errorText;
                             // The node is reset before being started, with a 20 ms pause after
                             // each NMT command so the drive can settle.
-                            if (!SendNMT((byte)CANnodeID, NMTCommandSpecifier.ResetCommunication, out error1))
+                            if (!SendNMT((byte)CANnodeID, NMTCommandSpecifier.ResetCommunication, out errorText))
                             {
-                                error = DriveErrorObject.CreateDriveLibraryErrorObject((UInt16)11, LibraryErrorDescriptions.FailedSendingResetDrive + error1);
+                                error = DriveErrorObject.CreateDriveLibraryErrorObject((UInt16)11, LibraryErrorDescriptions.FailedSendingResetDrive + errorText);
                                 success = false;
                             }
 
                             System.Threading.Thread.Sleep(20);
                             if (success)
                             {
-                                if (!SendNMT((byte)CANnodeID, NMTCommandSpecifier.StartRemoteNode, out error1))
+                                if (!SendNMT((byte)CANnodeID, NMTCommandSpecifier.StartRemoteNode, out errorText))
                                 {
-                                    error = DriveErrorObject.CreateDriveLibraryErrorObject((UInt16)11, LibraryErrorDescriptions.FailedSendingStartDrive + error1);
+                                    error = DriveErrorObject.CreateDriveLibraryErrorObject((UInt16)11, LibraryErrorDescriptions.FailedSendingStartDrive + errorText);
                                     success = false;
                                 }
                                 System.Threading.Thread.Sleep(20);
@@ -159,7 +159,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             #region SendCommand Methods
             public bool SendCommand(String command, out String response,UInt16 timeout)
             {
-                String tmp = command + '\r';
+                String commandLine = command + '\r';
                 String local_response;
 
                 if (!SendCommandEchoOFF(command,out local_response,timeout))
@@ -171,10 +171,10 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                         {
                             // On failure a numeric reply is turned back into one character and
                             // echoed as command, CR, code, "?;".
-                            response = tmp +(char)errCode + '?' + ';';
+                            response = commandLine +(char)errCode + '?' + ';';
                         }
                         else
-                            response = tmp + '?' + ';';
+                            response = commandLine + '?' + ';';
                     }
                     else
                     {
@@ -184,7 +184,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 }
                 else
                 {
-                    response = tmp + local_response + ';';
+                    response = commandLine + local_response + ';';
                 }
 
                 return true;    
@@ -196,54 +196,51 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 lock (lock_SendCommand)
                 {
                     response = String.Empty;
-                    String command1;
+                    DATA_OBJECT dataObject = oDict.GetObjectByCommand(command);
 
-                    command1 = command;
-                    DATA_OBJECT obj = oDict.GetObjectByCommand(command1);
-
-                    if (obj == null)
+                    if (dataObject == null)
                     {
                         return false;
                     }
 
                     // The dictionary entry for the command decides the transport: SDO read, SDO
                     // write, PDO2 exchange or OS command.
-                    switch (obj.Access)
+                    switch (dataObject.Access)
                     {
                         case DATA_OBJECT_ACCESS.SDO_UPLOAD:
-                            if (obj.Type == DATA_OBJECT_TYPE.VisibleString)
+                            if (dataObject.Type == DATA_OBJECT_TYPE.VisibleString)
                             {
-                                if (!SDOUploadStringSeg(obj.Index, obj.SubIndex, ref response, timeout))
+                                if (!SDOUploadStringSeg(dataObject.Index, dataObject.SubIndex, ref response, timeout))
                                     return false;
                             }
                             else
                             {
-                                if (!UploadRecordBySDOseg(obj.Index, obj.SubIndex, ref response, timeout, 1))
+                                if (!UploadRecordBySDOseg(dataObject.Index, dataObject.SubIndex, ref response, timeout, 1))
                                     return false;
                             }
                             break;
 
                         case DATA_OBJECT_ACCESS.SDO_DOWNLOAD:
-                            if (!SDODownloadString(obj.Index, obj.SubIndex, command1, timeout))
+                            if (!SDODownloadString(dataObject.Index, dataObject.SubIndex, command, timeout))
                                 return false;
                             break;
 
                         case DATA_OBJECT_ACCESS.PDO_COMMAND:                            
-                            if (!PDO2_TransmitReceiveSynch(command1, ref response, timeout))
+                            if (!PDO2_TransmitReceiveSynch(command, ref response, timeout))
                                 return false;
                             // The reply must echo the command; what follows the command and one
                             // separator character is returned.
-                            if (response.IndexOf(command1) == -1)
+                            if (response.IndexOf(command) == -1)
                                 return false;
                             
-                            if (command1.Length == response.Length)
+                            if (command.Length == response.Length)
                                 response = string.Empty;
                             else
-                                response = response.Substring(command1.Length + 1, response.Length - command1.Length - 1);
+                                response = response.Substring(command.Length + 1, response.Length - command.Length - 1);
                             break;
 
                         case DATA_OBJECT_ACCESS.OS_COMMAND:
-                            OSCommand(command1, ref response, timeout);
+                            OSCommand(command, ref response, timeout);
                             break;
                         
                     }
@@ -272,7 +269,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 lock (lock_sdo)
                 {
                     CANFrame RxObj = new CANFrame(CANFunctionCode.SDO_tx, CANnodeID);
-                    int expcon;
+                    int segDataLength;
 
                     if (!SDOIntUpload(index, subindex, out RxObj, timeout))
                         return false;
@@ -296,7 +293,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                         return true;
                     }
 
-                    if (IsSegmentedUpload(RxObj, out expcon))
+                    if (IsSegmentedUpload(RxObj, out segDataLength))
                     {
                         return SDORxRecord(timeout, ref resp, format);
                     }
@@ -311,17 +308,17 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
                 CANFrame RxObj;
                 const byte dataLength = 8;
-                byte[] buffer1 = new byte[dataLength];
+                byte[] requestData = new byte[dataLength];
                 CANFrame TxObj = new CANFrame();
                 bool first = true;
 
                 byte[] payload = null;
-                BH_HEAD bh1 = new BH_HEAD();
+                BH_HEAD header = new BH_HEAD();
 
                 int ifactor = 0;
                 int dataExp = 10;
 
-                TxObj.InitializeFrame(CANFunctionCode.SDO_rx, (UInt16)CANnodeID, buffer1, dataLength);
+                TxObj.InitializeFrame(CANFunctionCode.SDO_rx, CANnodeID, requestData, dataLength);
 
                 SetCommandSpecifier(3, ref TxObj);
 
@@ -342,15 +339,15 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     if (first)
                     {
                         first = false;
-                        bh1.varType = (byte)RxObj.FrameData[1];
-                        bh1.represent = (byte)RxObj.FrameData[2];
-                        bh1.dataLength = BitConverter.ToInt16(RxObj.FrameData, 3);
-                        if (bh1.dataLength < 0)
+                        header.varType = RxObj.FrameData[1];
+                        header.represent = RxObj.FrameData[2];
+                        header.dataLength = BitConverter.ToInt16(RxObj.FrameData, 3);
+                        if (header.dataLength < 0)
                             return false;
                         // The first segment carries a header: byte 1 type, byte 2 representation,
                         // bytes 3-4 record length; buffer holds length*represent/2 bytes plus the
                         // 10-byte header, e.g. 100 entries with represent 8 give 410 bytes.
-                        payload = new byte[bh1.dataLength * bh1.represent / 2 + dataExp];
+                        payload = new byte[header.dataLength * header.represent / 2 + dataExp];
                     }
 
                     // Rejects a segment whose size is negative, larger than the frame, or would
@@ -375,21 +372,21 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 // Once all segments are in, the header is re-read from the payload itself;
                 // represent is halved here, so DataConverting multiplies it by 2 again when
                 // printing.
-                bh1.varType = payload[0];//DATATYPE
-                bh1.represent = payload[1] / 2;//CAST
-                bh1.dataLength = BitConverter.ToInt16(payload, 2);//INT16
-                bh1.timeMultiplier = BitConverter.ToInt16(payload, 4);//INT16
-                bh1.fFactor = BitConverter.ToSingle(payload, 6);//float4b                
+                header.varType = payload[0];//DATATYPE
+                header.represent = payload[1] / 2;//CAST
+                header.dataLength = BitConverter.ToInt16(payload, 2);//INT16
+                header.timeMultiplier = BitConverter.ToInt16(payload, 4);//INT16
+                header.fFactor = BitConverter.ToSingle(payload, 6);//float4b                
                 // The same four bytes are read twice, once as float and once as int, because the
                 // output string carries the raw int bits.
                 ifactor = BitConverter.ToInt32(payload, 6);//INT32
 
                 // Checked again after reassembly, as the header in the payload can claim more data
                 // than was received.
-                if (bh1.dataLength < 0 || (bh1.dataLength * bh1.represent) + dataExp > payload.Length)
+                if (header.dataLength < 0 || (header.dataLength * header.represent) + dataExp > payload.Length)
                     return false;
 
-                DataConverting(ref resp, bh1, ifactor, dataExp, payload);
+                DataConverting(ref resp, header, ifactor, dataExp, payload);
 
                 return true;
             }
@@ -463,8 +460,8 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     return false;
                 }
 
-                DATA_OBJECT d1 = new DATA_OBJECT("DL", DATA_OBJECT_ACCESS.SDO_DOWNLOAD, DATA_OBJECT_TYPE.VisibleString, (ushort)0x2051, (byte)0, String.Empty);
-                if (SDODownloadSeg(d1.Index, d1.SubIndex, dataArr.Length, dataArr, timeout))
+                DATA_OBJECT dataObject = new DATA_OBJECT("DL", DATA_OBJECT_ACCESS.SDO_DOWNLOAD, DATA_OBJECT_TYPE.VisibleString, (ushort)0x2051, (byte)0, String.Empty);
+                if (SDODownloadSeg(dataObject.Index, dataObject.SubIndex, dataArr.Length, dataArr, timeout))
                 {
                     // The first two bytes equal to 0xFFFF mark the final block, answered with
                     // ACK_CMPL instead of ACK_DATA; dataArr needs at least two bytes.
@@ -503,11 +500,11 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
                     if (reply)
                     {
-                        RxObj = new CANFrame(CANFunctionCode.PDO2_tx, (UInt16)CANnodeID, rcvdData);
+                        RxObj = new CANFrame(CANFunctionCode.PDO2_tx, CANnodeID, rcvdData);
                     }
                     else
                     {
-                        RxObj = new CANFrame(CANFunctionCode.PDO2_tx, (UInt16)CANnodeID);
+                        RxObj = new CANFrame(CANFunctionCode.PDO2_tx, CANnodeID);
                         RxObj.ClearData();
                         return false;
                     }
@@ -521,15 +518,15 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 }
             }
 
-            bool ParsePDO(CANFrame obj, ref String resp, bool isIndex)
+            bool ParsePDO(CANFrame frame, ref String resp, bool isIndex)
             {
                 Char[] buff = new Char[2];
                 buff.Initialize();
-                buff[0] = (Char)obj.FrameData[0];
-                buff[1] = (Char)obj.FrameData[1];
+                buff[0] = (Char)frame.FrameData[0];
+                buff[1] = (Char)frame.FrameData[1];
 
-                Int16 index = BitConverter.ToInt16(obj.FrameData, 2);
-                Int32 data = BitConverter.ToInt32(obj.FrameData, 4);
+                Int16 index = BitConverter.ToInt16(frame.FrameData, 2);
+                Int32 data = BitConverter.ToInt32(frame.FrameData, 4);
 
                 // Bit 0x4000 of the index word means bytes 4-7 hold a result code instead of data.
                 if ((index & 0x4000) != 0)
@@ -540,7 +537,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 }
 
                 // A 4-byte reply holds only the two command letters and index, with no value.
-                if (obj.Length == 4)
+                if (frame.Length == 4)
                 {
                     if (!isIndex)
                     {
@@ -562,7 +559,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     index = (Int16)(index & 0x3FFF);
                 }
 
-                float fdata = BitConverter.ToSingle(obj.FrameData, 4);
+                float fdata = BitConverter.ToSingle(frame.FrameData, 4);
 
                 if (isFloat)
                 {
@@ -589,12 +586,12 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 return true;
             }
 
-            private void PrepareCommandToSendByPDO2(String cmd, out bool flag, out byte[] data, out UInt16 sndLength)
+            private void PrepareCommandToSendByPDO2(String cmd, out bool isIndex, out byte[] data, out UInt16 sndLength)
             {
                 int ind0, ind1, equalIndex, dotIndex, data0;
 
                 data0 = 0;
-                flag = false;
+                isIndex = false;
                 // Two letters plus a 16-bit index make 4 bytes; an "=value" adds 4 more for 8.
                 sndLength = 4;
                 Char[] charArr = cmd.ToCharArray();
@@ -618,7 +615,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 {
                     inside = cmd.Substring(ind0 + 1, ind1 - ind0 - 1);
                     data0 = StringHelper.ParseInt16(inside);
-                    flag = true;
+                    isIndex = true;
                 }
                 // A dot anywhere in the command marks the value as float, both by bit 0x8000 in
                 // the index and by float encoding of the value.
@@ -627,29 +624,29 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     data0 |= 0x8000;
                 }
 
-                byte[] tmp = BitConverter.GetBytes(data0);
-                data[2] = tmp[0];
-                data[3] = tmp[1];
+                byte[] indexBytes = BitConverter.GetBytes(data0);
+                data[2] = indexBytes[0];
+                data[3] = indexBytes[1];
 
                 if (equalIndex != -1)
                 {
                     inside = cmd.Substring(equalIndex + 1);
-                    byte[] ttt;
+                    byte[] valueBytes;
                     int data1;
                     if (dotIndex != -1)
                     {
                         float fdata = StringHelper.ParseFloat(inside);
-                        ttt = BitConverter.GetBytes(fdata);
+                        valueBytes = BitConverter.GetBytes(fdata);
                     }
                     else
                     {
                         data1 = StringHelper.ParseInt32(inside);
-                        ttt = BitConverter.GetBytes(data1);
+                        valueBytes = BitConverter.GetBytes(data1);
                     }
-                    data[4] = ttt[0];
-                    data[4 + 1] = ttt[1];
-                    data[4 + 2] = ttt[2];
-                    data[4 + 3] = ttt[3];
+                    data[4] = valueBytes[0];
+                    data[4 + 1] = valueBytes[1];
+                    data[4 + 2] = valueBytes[2];
+                    data[4 + 3] = valueBytes[3];
                     sndLength = 8;
                 }
             }
@@ -813,16 +810,16 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             Int32 length = 0;
             CANFrame RxObj;
             const byte dataLength = 8;
-            byte[] buff = new byte[dataLength];
+            byte[] requestData = new byte[dataLength];
             CANFrame TxObj = new CANFrame();
             bool first = true;
             byte[] payload = null;
-            BH_HEAD bh1 = new BH_HEAD();
+            BH_HEAD header = new BH_HEAD();
 
             int ifactor = 0;
             int dataExp = 0;
 
-            TxObj.InitializeFrame(CANFunctionCode.SDO_rx, (UInt16)CANnodeID, buff, dataLength);
+            TxObj.InitializeFrame(CANFunctionCode.SDO_rx, CANnodeID, requestData, dataLength);
             SetCommandSpecifier(3, ref TxObj);//Record Data
 
 
@@ -841,30 +838,30 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 if (first)
                 {
                     first = false;
-                    bh1.timeMultiplier = (Int16)GetTimeMultiPlier(RxObj);
-                    bh1.varType = GetVarType(RxObj);
-                    bh1.fFactor = GetDoubleRecordFactor(RxObj);
+                    header.timeMultiplier = (Int16)GetTimeMultiPlier(RxObj);
+                    header.varType = GetVarType(RxObj);
+                    header.fFactor = GetDoubleRecordFactor(RxObj);
                     ifactor = GetIntRecordFactor(RxObj);
-                    bh1.dataLength = (Int16)GetRecordLength(RxObj);
-                    if (bh1.dataLength < 0)
+                    header.dataLength = (Int16)GetRecordLength(RxObj);
+                    if (header.dataLength < 0)
                         return false;
 
-                    int tmpDataRep = GetDataRepresent(RxObj);
+                    int dataRepresent = GetDataRepresent(RxObj);
 
-                    switch (tmpDataRep)
+                    switch (dataRepresent)
                     {
                         case 0://2 bytes
-                            bh1.represent = 2;
+                            header.represent = 2;
                             break;
                         default://4 bytes
-                            bh1.represent = 4;
+                            header.represent = 4;
                             break;
                     }
 
                     // This variant has no header bytes in the payload (dataExp is 0); header
                     // fields come from the first frame, and representation code 0 means 2-byte
                     // entries, anything else 4.
-                    payload = new byte[bh1.dataLength * bh1.represent];
+                    payload = new byte[header.dataLength * header.represent];
                 }
                 else
                 {
@@ -891,7 +888,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
             }//end while(true)
 
-            DataConverting(ref resp, bh1, ifactor, dataExp, payload);
+            DataConverting(ref resp, header, ifactor, dataExp, payload);
             return true;
         }//end SDORxRecords
 
@@ -907,7 +904,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             Int32 percentageStep = (Int32)((data.Length) / 100d);
             Int32 sendProgress = 0;
 
-            byte[] arrLen = BitConverter.GetBytes((Int32)data.Length);
+            byte[] arrLen = BitConverter.GetBytes(data.Length);
             // The total length goes in an initiate download first; the drive then needs time
             // before segments can follow.
             if (!SDOIntDownload(index, subindex, data.Length, arrLen, timeout))
@@ -926,7 +923,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             const byte dataLength = 8;
             byte[] buff = new byte[dataLength];
             CANFrame TxObj = new CANFrame();
-            TxObj.InitializeFrame(CANFunctionCode.SDO_rx, (ushort)CANnodeID, buff, dataLength);
+            TxObj.InitializeFrame(CANFunctionCode.SDO_rx, CANnodeID, buff, dataLength);
 
             //Initialize and increment itterator variables
             Int32 bytesSent = 0;
@@ -1006,8 +1003,8 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             // After the last segment the drive is given time before it is restarted with a
             // start-remote-node command, whose result is not checked.
             Thread.Sleep(4000);
-            String error1;
-            SendNMT((byte)CANnodeID, NMTCommandSpecifier.StartRemoteNode, out error1);
+            String errorText;
+            SendNMT((byte)CANnodeID, NMTCommandSpecifier.StartRemoteNode, out errorText);
             Thread.Sleep(20);
 
             updownModel.Percent = 100;
@@ -1036,10 +1033,10 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 dataCount = fileReader.DSP2.Count;
             }
 
-            DATA_OBJECT d1;
-            d1 = oDict.GetObjectByCommand(command);
+            DATA_OBJECT dataObject;
+            dataObject = oDict.GetObjectByCommand(command);
 
-            if (d1 == null)
+            if (dataObject == null)
             {
                 updownModel.Description = LibraryErrorDescriptions.CommandParsingError;
                 updownModel.OperationStatus = OPERATION_STATUS.FAILED;
@@ -1056,27 +1053,27 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
             {
                 if (dspNumber == 1)
                 {
-                    string temp0 = fileReader.DSP1[i] as string;
-                    byteLenghtLine = temp0.Length;
+                    string line = fileReader.DSP1[i] as string;
+                    byteLenghtLine = line.Length;
                     for (j = 0; j < byteLenghtLine; j++)
                     {
-                        byteBuffer[bynteObjectIndex + j] = (byte)temp0[j];
+                        byteBuffer[bynteObjectIndex + j] = (byte)line[j];
                     }
                     bynteObjectIndex += j;
                 }
                 else
                 {
-                    string temp1 = fileReader.DSP2[i] as string;
-                    byteLenghtLine = temp1.Length;
+                    string line = fileReader.DSP2[i] as string;
+                    byteLenghtLine = line.Length;
                     for (j = 0; j < byteLenghtLine; j++)
                     {
-                        byteBuffer[bynteObjectIndex + j] = (byte)temp1[j];
+                        byteBuffer[bynteObjectIndex + j] = (byte)line[j];
                     }
                     bynteObjectIndex += j;
                 }
             }
 
-            return SDODownloadSegsRecords(updownModel, (ushort)d1.Index, (byte)d1.SubIndex, byteBuffer, timeout);
+            return SDODownloadSegsRecords(updownModel, dataObject.Index, dataObject.SubIndex, byteBuffer, timeout);
         }
     }
 }
