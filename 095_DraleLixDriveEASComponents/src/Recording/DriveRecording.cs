@@ -82,29 +82,29 @@ namespace DraleLix.Drive.EASComponents.Recording
                 // This is a lock-free add: the new list is built from a snapshot and swapped in
                 // only if the field still holds that snapshot. Otherwise the loop retries with the
                 // value another thread stored.
-                EventHandler tmp = _acceptResultEvent;
+                EventHandler current = _acceptResultEvent;
                 EventHandler comparand;
                 do
                 {
-                    comparand = tmp;
-                    EventHandler val = (EventHandler)Delegate.Combine(comparand, value);
-                    tmp = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _acceptResultEvent, val, comparand);
+                    comparand = current;
+                    EventHandler updated = (EventHandler)Delegate.Combine(comparand, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _acceptResultEvent, updated, comparand);
                 }
-                while ((object)tmp != (object)comparand);
+                while ((object)current != (object)comparand);
             }
             remove
             {
                 // This uses the same compare-and-swap retry as add, so a concurrent add or remove
                 // is never lost.
-                EventHandler tmp = _acceptResultEvent;
+                EventHandler current = _acceptResultEvent;
                 EventHandler comparand;
                 do
                 {
-                    comparand = tmp;
-                    EventHandler val = (EventHandler)Delegate.Remove(comparand, value);
-                    tmp = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _acceptResultEvent, val, comparand);
+                    comparand = current;
+                    EventHandler updated = (EventHandler)Delegate.Remove(comparand, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref _acceptResultEvent, updated, comparand);
                 }
-                while ((object)tmp != (object)comparand);
+                while ((object)current != (object)comparand);
             }
         }
 
@@ -143,15 +143,15 @@ namespace DraleLix.Drive.EASComponents.Recording
                 return false;
 
             // Form Rc & Rg & Rl // Send command 
-            string tmp = "RC=" + rc;
-            SendRecorderCommand(tmp, out output, out error, 500);
+            string command = "RC=" + rc;
+            SendRecorderCommand(command, out output, out error, 500);
 
             // The enum's numeric value is sent as RG.
-            tmp = "RG=" + (uint)setup.TimeResolution;
-            SendRecorderCommand(tmp, out output, out error, 500);
+            command = "RG=" + (uint)setup.TimeResolution;
+            SendRecorderCommand(command, out output, out error, 500);
 
-            tmp = "RL=" + setup.RecordingLength;
-            SendRecorderCommand(tmp, out output, out error, 500);
+            command = "RL=" + setup.RecordingLength;
+            SendRecorderCommand(command, out output, out error, 500);
 
             return true;
         }
@@ -171,11 +171,11 @@ namespace DraleLix.Drive.EASComponents.Recording
             string output;
             // Condition holds the value from the last ConfigureRecording (2 or 3). It is 0 if
             // ConfigureRecording never ran or its trigger setup failed.
-            string tmp = "RR=" + Condition;
+            string command = "RR=" + Condition;
 
             IDriveErrorObject error;
             // Unlike SendRecorderCommand, this reports a refused RR as false instead of throwing.
-            bool isOk = Communication.SendCommandAnalyzeError(tmp, out output, out error, 500);
+            bool isOk = Communication.SendCommandAnalyzeError(command, out output, out error, 500);
             if (!isOk)
                 return false;
             return true;
@@ -478,11 +478,11 @@ namespace DraleLix.Drive.EASComponents.Recording
                 // Bit i of the RC mask marks RV[i + 1] as configured, so three signals give 0b111
                 // = 7. The upload side turns this back into a count with NumberOfSetBits and
                 // requests each signal with the same 1 << i.
-                int temp = 1 << i;
+                int signalBit = 1 << i;
                 if (i == 0)
-                    returnedRc = temp;
+                    returnedRc = signalBit;
                 else
-                    returnedRc |= temp;
+                    returnedRc |= signalBit;
             }
 
             return returnedRc;
@@ -515,8 +515,7 @@ namespace DraleLix.Drive.EASComponents.Recording
             // The signal index goes in the low 16 bits and the node in the high 16 bits, e.g.
             // index 5 on node 2 gives 5 + (2 << 16) = 131077. An index that does not fit in 16
             // bits spills into the node field.
-            uint returnValue = (uint)(signalSetup.SignalMetaData.SignalIndex) + (nodeVal << 16);
-            return returnValue;
+            return (uint)(signalSetup.SignalMetaData.SignalIndex) + (nodeVal << 16);
         }
 
 
@@ -543,11 +542,11 @@ namespace DraleLix.Drive.EASComponents.Recording
                 {
                     case TriggerSetupType.RECTRG_IMMEDIATELY:
                         {
-                            string query1 = "RP[3]=" + triggerSetupType;
-                            string output1;
-                            IDriveErrorObject error1;
+                            string query = "RP[3]=" + triggerSetupType;
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -556,11 +555,11 @@ namespace DraleLix.Drive.EASComponents.Recording
                         }
                     case TriggerSetupType.RECTRG_HIGH:
                         {
-                            string query1 = "RP[3]=" + triggerSetupType;
-                            string output1;
-                            IDriveErrorObject error1;
+                            string query = "RP[3]=" + triggerSetupType;
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -572,11 +571,11 @@ namespace DraleLix.Drive.EASComponents.Recording
                             // RECTRG_LOW sends RP[3]=5, then the input mask as RP[7] and the
                             // polarity as RP[6]. Mask and polarity follow the SimplIQ or NG rule
                             // depending on hardware.
-                            string query1 = "RP[3]=5";
-                            string output1;
-                            IDriveErrorObject error1;
+                            string query = "RP[3]=5";
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -593,14 +592,14 @@ namespace DraleLix.Drive.EASComponents.Recording
                                 GetTriggerMaskNG(out trgMsk, out trgPol, setup);
                             }
 
-                            query1 = "RP[7]=" + trgMsk;
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            query = "RP[7]=" + trgMsk;
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
 
-                            query1 = "RP[6]=" + trgPol;
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            query = "RP[6]=" + trgPol;
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -609,13 +608,13 @@ namespace DraleLix.Drive.EASComponents.Recording
                     case TriggerSetupType.CUSTOM_TRIGGER:
                         {
                             // The value for the recording request RV[]
-                            string query1 = "RV[16]=" + setup.TriggerSetup.TriggerSignal.SignalMetaData.SignalIndex;
+                            string query = "RV[16]=" + setup.TriggerSetup.TriggerSignal.SignalMetaData.SignalIndex;
                             // Here RV[16] takes the bare signal index with no node bits, while the
                             // PlatDrive path sends GetRvValue as RP[1].
-                            string output1;
-                            IDriveErrorObject error1;
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -629,15 +628,15 @@ namespace DraleLix.Drive.EASComponents.Recording
                             }                                
 
                             // The trigger criteria 
-                            query1 = "RP[3]=" + (int)setup.TriggerSetup.SlopeType;
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            query = "RP[3]=" + (int)setup.TriggerSetup.SlopeType;
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
 
                             // WaitForever = TRUE
-                            query1 = "RP[1]=" + (32768);
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            query = "RP[1]=" + (32768);
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -724,11 +723,11 @@ namespace DraleLix.Drive.EASComponents.Recording
                 {
                     case TriggerSetupType.RECTRG_IMMEDIATELY:
                         {
-                            string query1 = "RP[3]=" + triggerSetupType;
-                            string output1;
-                            IDriveErrorObject error1;
+                            string query = "RP[3]=" + triggerSetupType;
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -737,11 +736,11 @@ namespace DraleLix.Drive.EASComponents.Recording
                         }
                     case TriggerSetupType.RECTRG_HIGH:
                         {
-                            string query1 = "RP[3]=" + triggerSetupType;
-                            string output1;
-                            IDriveErrorObject error1;
+                            string query = "RP[3]=" + triggerSetupType;
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -750,11 +749,11 @@ namespace DraleLix.Drive.EASComponents.Recording
                         }
                     case TriggerSetupType.RECTRG_LOW:
                         {
-                            string query1 = "RP[3]=5";
-                            string output1;
-                            IDriveErrorObject error1;
+                            string query = "RP[3]=5";
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -763,14 +762,14 @@ namespace DraleLix.Drive.EASComponents.Recording
 
                             GetTriggerMaskNG(out trgMsk, out trgPol, setup);
 
-                            query1 = "RP[7]=" + trgMsk;
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            query = "RP[7]=" + trgMsk;
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
 
-                            query1 = "RP[6]=" + trgPol;
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            query = "RP[6]=" + trgPol;
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -779,13 +778,13 @@ namespace DraleLix.Drive.EASComponents.Recording
                     case TriggerSetupType.CUSTOM_TRIGGER:
                         {
                             // The value for the recording request RV[]
-                            string query1 = "RP[1]=" + GetRvValue(setup.TriggerSetup.TriggerSignal);
+                            string query = "RP[1]=" + GetRvValue(setup.TriggerSetup.TriggerSignal);
                             // PlatDrive takes the trigger signal in RP[1] with its node bits, as
                             // built by GetRvValue.
-                            string output1;
-                            IDriveErrorObject error1;
+                            string output;
+                            IDriveErrorObject error;
 
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -793,8 +792,8 @@ namespace DraleLix.Drive.EASComponents.Recording
                             if (!AnalogNG(setup))
                                 return 0;
 
-                            query1 = "RP[3]=" + (int)setup.TriggerSetup.SlopeType;
-                            if (!Communication.SendCommandAnalyzeError(query1, out output1, out error1, 500))
+                            query = "RP[3]=" + (int)setup.TriggerSetup.SlopeType;
+                            if (!Communication.SendCommandAnalyzeError(query, out output, out error, 500))
                             {
                                 return 0;
                             }
@@ -936,10 +935,10 @@ namespace DraleLix.Drive.EASComponents.Recording
 
         private void SendFtPlatDrive(string num, double fLevel)
         {
-            string query1 = "FT[" + num + "]=" + fLevel.ToString(CultureInfo.InvariantCulture);
-            string output1;
+            string query = "FT[" + num + "]=" + fLevel.ToString(CultureInfo.InvariantCulture);
+            string output;
 
-            Communication.SendCommand(query1, out output1, 500);
+            Communication.SendCommand(query, out output, 500);
         }
 
         private void SendRp4Or5(RecordingSetup setup, string num, double fLevel)
@@ -952,8 +951,8 @@ namespace DraleLix.Drive.EASComponents.Recording
             else
             {
                 string output;
-                string q = "RP[" + num + "]=" + fLevel.ToString(CultureInfo.InvariantCulture);
-                Communication.SendCommand(q, out output, 500);
+                string query = "RP[" + num + "]=" + fLevel.ToString(CultureInfo.InvariantCulture);
+                Communication.SendCommand(query, out output, 500);
             }
 
         }
@@ -1137,9 +1136,9 @@ namespace DraleLix.Drive.EASComponents.Recording
         /// </summary>
         private bool AnalogNG(RecordingSetup setup)
         {
-            string macroQuery1;
-            string output1;
-            IDriveErrorObject error1;
+            string query;
+            string output;
+            IDriveErrorObject error;
 
             // Analog type only
             if (setup.TriggerSetup.TriggerSignal.SignalMetaData.SignalType == 1)
@@ -1148,29 +1147,29 @@ namespace DraleLix.Drive.EASComponents.Recording
                 {
                     // InvariantCulture keeps '.' as the decimal separator whatever the regional
                     // settings, e.g. 1.5 and not 1,5.
-                    macroQuery1 = "FT[1]=" + setup.TriggerSetup.High.ToString(CultureInfo.InvariantCulture);
-                    if (!Communication.SendCommandAnalyzeError(macroQuery1, out output1, out error1, 1000))
+                    query = "FT[1]=" + setup.TriggerSetup.High.ToString(CultureInfo.InvariantCulture);
+                    if (!Communication.SendCommandAnalyzeError(query, out output, out error, 1000))
                     {
                         return false;
                     }
                 }
                 if (setup.TriggerSetup.SlopeType == DraleLix.Common.EASComponents.Recording.TriggerSlope.Negative)
                 {
-                    macroQuery1 = "FT[1]=" + setup.TriggerSetup.Low.ToString(CultureInfo.InvariantCulture);
-                    if (!Communication.SendCommandAnalyzeError(macroQuery1, out output1, out error1, 1000))
+                    query = "FT[1]=" + setup.TriggerSetup.Low.ToString(CultureInfo.InvariantCulture);
+                    if (!Communication.SendCommandAnalyzeError(query, out output, out error, 1000))
                     {
                         return false;
                     }
                 }
                 if (setup.TriggerSetup.SlopeType == DraleLix.Common.EASComponents.Recording.TriggerSlope.Window)
                 {
-                    macroQuery1 = "FT[1]=" + setup.TriggerSetup.High.ToString(CultureInfo.InvariantCulture);
-                    if (!Communication.SendCommandAnalyzeError(macroQuery1, out output1, out error1, 1000))
+                    query = "FT[1]=" + setup.TriggerSetup.High.ToString(CultureInfo.InvariantCulture);
+                    if (!Communication.SendCommandAnalyzeError(query, out output, out error, 1000))
                     {
                         return false;
                     }
-                    macroQuery1 = "FT[2]=" + setup.TriggerSetup.Low.ToString(CultureInfo.InvariantCulture);
-                    if (!Communication.SendCommandAnalyzeError(macroQuery1, out output1, out error1, 1000))
+                    query = "FT[2]=" + setup.TriggerSetup.Low.ToString(CultureInfo.InvariantCulture);
+                    if (!Communication.SendCommandAnalyzeError(query, out output, out error, 1000))
                     {
                         return false;
                     }
@@ -1181,7 +1180,7 @@ namespace DraleLix.Drive.EASComponents.Recording
         }
 
         /// <summary>
-        /// $Trace - See  MARK8821      Get Simpliq Mask .
+        /// Get Simpliq Mask.
         /// </summary>
         /// <param name="shMask"></param>
         /// <param name="shPol"></param>
