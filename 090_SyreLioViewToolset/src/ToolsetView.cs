@@ -577,8 +577,8 @@ namespace SyreLio.View.Toolset
                 // them by tool name.
                 for (int i = 0; i < ToolsLayoutCount.GetMaxToolcount(LayoutType); i++)
                 {
-                    var v = this.GetToolView(i);
-                    this._oldTools.Add(v);
+                    var toolView = this.GetToolView(i);
+                    this._oldTools.Add(toolView);
                 }
             }
             if (_newToolset)
@@ -658,9 +658,9 @@ namespace SyreLio.View.Toolset
                 }
             }
 
-            var a = this._oldTools.Where(t => (t != null && t.ToolModel != null && oldToolViewNames.Contains(t.ToolModel.Name) && t.ToolModel.Visible)).Select(t => t.ToolModel);
+            var toolModelsToHide = this._oldTools.Where(t => (t != null && t.ToolModel != null && oldToolViewNames.Contains(t.ToolModel.Name) && t.ToolModel.Visible)).Select(t => t.ToolModel);
 
-            foreach (var toolModel in a.ToList())
+            foreach (var toolModel in toolModelsToHide.ToList())
             {
                 toolModel.Visible = false;
             }
@@ -914,7 +914,7 @@ namespace SyreLio.View.Toolset
                 }
             }
 
-            object obj = toolView;
+            object slotContent = toolView;
 
             {
                 // A Windows Forms control cannot be set directly as WPF content. A new host is
@@ -924,7 +924,7 @@ namespace SyreLio.View.Toolset
                     var windowsFormsHost = new WindowsFormsHost();
                     var control = toolView as System.Windows.Forms.Control;
                     windowsFormsHost.Child = control;
-                    obj = windowsFormsHost;
+                    slotContent = windowsFormsHost;
                 }
             }
             // Index values outside 0 to 3 change no slot.
@@ -932,19 +932,19 @@ namespace SyreLio.View.Toolset
             {
                 case 0:
                     CleanToolView(ToolView1);
-                    ToolView1 = obj;
+                    ToolView1 = slotContent;
                     break;
                 case 1:
                     CleanToolView(ToolView2);
-                    ToolView2 = obj;
+                    ToolView2 = slotContent;
                     break;
                 case 2:
                     CleanToolView(ToolView3);
-                    ToolView3 = obj;
+                    ToolView3 = slotContent;
                     break;
                 case 3:
                     CleanToolView(ToolView4);
-                    ToolView4 = obj;
+                    ToolView4 = slotContent;
                     break;
                 default:
                     break;
@@ -957,12 +957,12 @@ namespace SyreLio.View.Toolset
             }
         }
 
-        private void CleanToolView(object p)
+        private void CleanToolView(object toolView)
         {
             {
-                if (p != null)
+                if (toolView != null)
                 {
-                    WindowsFormsHost host = p as WindowsFormsHost;
+                    WindowsFormsHost host = toolView as WindowsFormsHost;
                     if (host != null)
                     {
                         var form = host.Child;
@@ -987,7 +987,7 @@ namespace SyreLio.View.Toolset
 
         #region INotifyPropertyChanged Members
 
-        private void RaisePropertyChanged(string p)
+        private void RaisePropertyChanged(string propertyName)
         {
         }
 
@@ -1054,12 +1054,12 @@ namespace SyreLio.View.Toolset
                         WindowsFormsHost wfh = ToolView1 as WindowsFormsHost;
                         if (wfh != null)
                         {
-                            System.Windows.Forms.Control f = wfh.Child;
-                            if (f != null)
+                            System.Windows.Forms.Control control = wfh.Child;
+                            if (control != null)
                             {
                                 // A hosted Windows Forms tool uses its control's size as is, with
                                 // no scrollbar margin and no parent-fraction cap.
-                                _vm.SetMainToolMaxSize(new Size(f.Size.Width, f.Size.Height));
+                                _vm.SetMainToolMaxSize(new Size(control.Size.Width, control.Size.Height));
                             }
                         }
                     }
