@@ -83,24 +83,24 @@ namespace DraleLix.Drive.EASComponents
         /// </summary>
         private static uint swap(uint value)
         {
-            byte[] array = new byte[4];
-            byte[] temp = BitConverter.GetBytes(value);
-            array[0] = temp[1];
-            array[1] = temp[0];
-            array[2] = temp[3];
-            array[3] = temp[2];
-            return BitConverter.ToUInt32(array, 0);
+            byte[] swapped = new byte[4];
+            byte[] bytes = BitConverter.GetBytes(value);
+            swapped[0] = bytes[1];
+            swapped[1] = bytes[0];
+            swapped[2] = bytes[3];
+            swapped[3] = bytes[2];
+            return BitConverter.ToUInt32(swapped, 0);
         }
 
         private static int swap(int value)
         {
-            byte[] array = new byte[4];
-            byte[] temp = BitConverter.GetBytes(value);
-            array[0] = temp[1];
-            array[1] = temp[0];
-            array[2] = temp[3];
-            array[3] = temp[2];
-            return BitConverter.ToInt32(array, 0);
+            byte[] swapped = new byte[4];
+            byte[] bytes = BitConverter.GetBytes(value);
+            swapped[0] = bytes[1];
+            swapped[1] = bytes[0];
+            swapped[2] = bytes[3];
+            swapped[3] = bytes[2];
+            return BitConverter.ToInt32(swapped, 0);
         }
     }
 }
