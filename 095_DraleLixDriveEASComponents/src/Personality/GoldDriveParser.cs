@@ -42,24 +42,24 @@ namespace DraleLix.Drive.EASComponents.Personality
             var vhNode = xmlDoc.SelectSingleNode("ROOT/version.h");
             if (vhNode == null)
                 throw new Exception("Cannot parse Personality file. Node version.h was not found");
-            var node = vhNode.InnerText;
-            if (string.IsNullOrEmpty(node))
+            var versionHeaderText = vhNode.InnerText;
+            if (string.IsNullOrEmpty(versionHeaderText))
                 throw new Exception("Cannot parse Personality file. Node version.h has no content");
 
             // Some enum lines are a mess. There is a bracket in a comment inside enum user. So there a need to unify the line.
-            var arr = node.Split('\n', '\r');
+            var headerLines = versionHeaderText.Split('\n', '\r');
             // Any line starting with a closing brace is cut down to the bare brace. Text after it,
             // such as a comment holding another brace, would otherwise add a false split point
             // below.
-            for (int i = 0; i < arr.Count(); i++)
+            for (int i = 0; i < headerLines.Count(); i++)
             {
-                if (arr[i].StartsWith("}"))
-                    arr[i] = "}";
+                if (headerLines[i].StartsWith("}"))
+                    headerLines[i] = "}";
             }
 
             // Splitting on both braces makes the pieces alternate between a header (enum, struct
             // or typedef name) and the body that follows it.
-            var nodes = string.Join("\n",arr).Split('{', '}');
+            var nodes = string.Join("\n",headerLines).Split('{', '}');
             if (nodes.Count() < 2)
                 throw new Exception("Cannot parse Personality file. Node version.h has no data blocks");
 
@@ -80,9 +80,9 @@ namespace DraleLix.Drive.EASComponents.Personality
                     var lines = dataBlock.Split('\r', '\n');
                     lines = lines.Where(s => !string.IsNullOrWhiteSpace(s)).ToArray();
 
-                    foreach (string str in lines)
+                    foreach (string line in lines)
                     {
-                        var param = ParseParameterLine(str);
+                        var param = ParseParameterLine(line);
                         if (param != null)
                             dict.Add(param.ParameterName, param);
                     }
@@ -95,16 +95,16 @@ namespace DraleLix.Drive.EASComponents.Personality
                 {
                     var lines = dataBlock.Split('\r', '\n');
 
-                    foreach (string str in lines)
+                    foreach (string line in lines)
                     {
-                        if (string.IsNullOrWhiteSpace(str))
+                        if (string.IsNullOrWhiteSpace(line))
                             continue;
 
                         // The lookup is repeated for every line and scans the whole dictionary.
                         // Blocks with no matching structure parameter are skipped line by line.
                         var parentstruct = GetMatchingDriveStructureArray(dict, blockType);
                         if (parentstruct == null) continue;
-                        var param = ParseParameterLine(str, true, parentstruct.ParamType);
+                        var param = ParseParameterLine(line, true, parentstruct.ParamType);
                         if (param == null) continue;
                         var driveParameterModel = param as DriveParameterModel;
                         //Assign the parent struct type for this member.
@@ -151,15 +151,15 @@ namespace DraleLix.Drive.EASComponents.Personality
             if (gallerexError == null)
                 throw new Exception("Error block missing in Single Axis Personality file.");
             var error = gallerexError.InnerText;
-            var array = error.Split('\n');
-            foreach (var line in array)
+            var lines = error.Split('\n');
+            foreach (var line in lines)
             {
-                var num = -1;
-                var arr = line.Split(',');
+                var code = -1;
+                var fields = line.Split(',');
                 // Only lines of the form "number, text" count. A repeated code keeps its first
                 // text, and lines with no number are ignored.
-                if (arr.Length > 1 && Int32.TryParse(arr[0].Trim(), out num) && !gallerexErrors.ContainsKey(num))
-                    gallerexErrors.Add(num, new PersonalityError { Description = line.Substring(line.IndexOf(',') + 1).Trim() });
+                if (fields.Length > 1 && Int32.TryParse(fields[0].Trim(), out code) && !gallerexErrors.ContainsKey(code))
+                    gallerexErrors.Add(code, new PersonalityError { Description = line.Substring(line.IndexOf(',') + 1).Trim() });
             }
             return gallerexErrors;
         }
@@ -258,7 +258,7 @@ namespace DraleLix.Drive.EASComponents.Personality
         /// Returns null for lines that cannot be parsed. Any exception is logged with the file path
         /// and the row text, and never rethrown.
         /// </summary>
-        private DriveParameterBase ParseParameterLine(string str, bool isStructParam = false, Type fatherParamType = null)
+        private DriveParameterBase ParseParameterLine(string line, bool isStructParam = false, Type fatherParamType = null)
         {
             try
             {
@@ -275,12 +275,12 @@ namespace DraleLix.Drive.EASComponents.Personality
 
                 // The line must contain '/' (the comment start). With none, Substring(0, -1)
                 // throws and the row is logged as a problem.
-                var index1 = str.IndexOf('/');
+                var slashIndex = line.IndexOf('/');
                 //split the line at the forward slash to get the parameter name and values{Code, Help, View, etc}
-                var symbolAndName = str.Substring(0, index1).TrimEnd(',', ';', ' ', '\t');
+                var symbolAndName = line.Substring(0, slashIndex).TrimEnd(',', ';', ' ', '\t');
                 // Skips two characters past the first '/', which suits a "//" comment. The
                 // remainder is a comma list of Key=Value attributes.
-                var parts = str.Substring(index1 + 2).Split(',');
+                var parts = line.Substring(slashIndex + 2).Split(',');
                 //get the array size and the type
                 if (!isStructParam)
                 {
@@ -305,8 +305,8 @@ namespace DraleLix.Drive.EASComponents.Personality
                     //CMD,		CL_REFERENCE_TYPE_NONE = 0,
                     var param = symbolAndName.Split('_', '=', ',');
 
-                    int tempout;
-                    if (!Int32.TryParse(param[param.Count() - 1], out tempout))
+                    int memberIndex;
+                    if (!Int32.TryParse(param[param.Count() - 1], out memberIndex))
                         return null;
 
                     enumIndex = string.Format("{0}[{1}]",param[0].Trim(),param[param.Count() - 1].Trim());
@@ -315,11 +315,11 @@ namespace DraleLix.Drive.EASComponents.Personality
 
                 }
 
-                foreach (var str1 in parts)
+                foreach (var part in parts)
                 {
-                    if (string.IsNullOrWhiteSpace(str1))
+                    if (string.IsNullOrWhiteSpace(part))
                         continue;
-                    var trimmedString = str1.TrimStart();
+                    var trimmedString = part.TrimStart();
                     if (trimmedString.StartsWith("Help"))
                         help = GetParamValue(trimmedString);
                     else if (trimmedString.StartsWith("Group"))
@@ -340,9 +340,9 @@ namespace DraleLix.Drive.EASComponents.Personality
 
                 
                 int? arrSize = null;
-                int temp;
-                if (int.TryParse(arraySize, out temp))
-                    arrSize = temp;
+                int parsedSize;
+                if (int.TryParse(arraySize, out parsedSize))
+                    arrSize = parsedSize;
 
                 //Convert extracted parameter to EAS
                 return _driveParsingCommon.ConvertToIDriveParamsData(enumName, arrSize, enumIndex, help, group, type, grade,
@@ -350,7 +350,7 @@ namespace DraleLix.Drive.EASComponents.Personality
             }
             catch (Exception e)
             {
-                this._errorsWhileLoadingPersonality.Add(new ErrorDescription("While loading the Personality file of gold(" + this.filePath + "), there was a problem. The problematic row: " + str, e));
+                this._errorsWhileLoadingPersonality.Add(new ErrorDescription("While loading the Personality file of gold(" + this.filePath + "), there was a problem. The problematic row: " + line, e));
                 return null;
             }
         }
