@@ -138,72 +138,63 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
         {
             // Unlike canWrite, this passes a timeout as the last argument.
             var args = new object[] { handle, id, msg, dlc, flag, timeout };
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canWriteWait",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canWriteWait",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static int canOpenChannel(int channel, int flags)
         {
             var args = new object[] {channel, flags};
-            var ret = (int)CanlibCLSNETType.InvokeMember("canOpenChannel",
+            return (int)CanlibCLSNETType.InvokeMember("canOpenChannel",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static canStatus canSetBusParams(int handle, int freq, int tseg1, int tseg2, int sjw, int noSamp, int syncmode)
         {
             var args = new object[] {handle, freq, tseg1, tseg2, sjw, noSamp, syncmode};
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canSetBusParams",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canSetBusParams",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static canStatus canSetBusOutputControl(int handle, int drivertype)
         {
             var args = new object[] { handle, drivertype };
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canSetBusOutputControl",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canSetBusOutputControl",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static canStatus canBusOn(int handle)
         {
             var args = new object[] {handle};
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canBusOn",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canBusOn",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static canStatus canAccept(int handle, int envelope, int flag)
         {
             var args = new object[] { handle, envelope, flag };
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canAccept",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canAccept",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static canStatus canClose(int handle)
         {
             var args = new object[] {handle};
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canClose",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canClose",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
         public static canStatus canBusOff(int handle)
         {
             var args = new object[] {handle};
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canBusOff",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canBusOff",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static canStatus canWrite(int handle, int id, [In]byte[] msg, int dlc, int flag)
         {
             var args = new object[] { handle, id, msg, dlc, flag };
-            var ret = (canStatus)CanlibCLSNETType.InvokeMember("canWrite",
+            return (canStatus)CanlibCLSNETType.InvokeMember("canWrite",
                 BindingFlags.InvokeMethod | BindingFlags.Static | BindingFlags.Public, null, CanlibCLSNETInstance, args);
-            return ret;
         }
 
         public static canStatus canGetNumberOfChannels(out int channelCount)
