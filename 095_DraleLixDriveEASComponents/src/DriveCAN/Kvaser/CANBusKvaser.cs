@@ -135,7 +135,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
         private void CANMesageReadThreadFunc()
         {
             int id, dlc;
-            int flag = 0;
+            int msgFlags = 0;
             long time;
 
             var msg = new byte[8];
@@ -146,12 +146,12 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
             {
                 // Reads from the filtered HandleTx channel. The short 10 ms timeout lets the loop
                 // notice the exit event quickly.
-                CANBusKvaserAssemblyResolver.canStatus stat = CANBusKvaserAssemblyResolver.canReadWait(HandleTx, out id, msg, out dlc, out flag, out time, 10);
+                CANBusKvaserAssemblyResolver.canStatus status = CANBusKvaserAssemblyResolver.canReadWait(HandleTx, out id, msg, out dlc, out msgFlags, out time, 10);
 
-                if(stat != CANBusKvaserAssemblyResolver.canStatus.canERR_TIMEOUT && stat != CANBusKvaserAssemblyResolver.canStatus.canERR_NOMSG)
+                if(status != CANBusKvaserAssemblyResolver.canStatus.canERR_TIMEOUT && status != CANBusKvaserAssemblyResolver.canStatus.canERR_NOMSG)
                 {
 
-                    if (flag == CANBusKvaserAssemblyResolver.canMSG_STD)
+                    if (msgFlags == CANBusKvaserAssemblyResolver.canMSG_STD)
                     {
                         // Identifier 128 (0x80, function code 0x080 with node 0) is dropped and
                         // never reaches ReceiveProcessing.
@@ -167,7 +167,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
                             {
                                 //Ignore all exceptions.
                             }
-                            flag = 0;
+                            msgFlags = 0;
                             
                         }
                     }
@@ -175,7 +175,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
                     {
                         // Overrun flags are ignored. For other flags the error text is fetched but
                         // not passed on.
-                        switch (flag)
+                        switch (msgFlags)
                         {
                             case CANBusKvaserAssemblyResolver.canMSGERR_HW_OVERRUN:
                                 break;
@@ -185,9 +185,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
 
                             default:
                                 {
-                                    if (stat != CANBusKvaserAssemblyResolver.canStatus.canERR_NOMSG)
+                                    if (status != CANBusKvaserAssemblyResolver.canStatus.canERR_NOMSG)
                                     {
-                                        CANBusKvaserAssemblyResolver.canGetErrorText(stat, out string str);
+                                        CANBusKvaserAssemblyResolver.canGetErrorText(status, out string errorText);
                                     }
                                     break;
                                 }
@@ -311,7 +311,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
             // 100 ms at most.
             ushort retries = 10;
             
-            CANBusKvaserAssemblyResolver.canStatus stat = CANBusKvaserAssemblyResolver.canStatus.canERR_INVHANDLE;
+            CANBusKvaserAssemblyResolver.canStatus status = CANBusKvaserAssemblyResolver.canStatus.canERR_INVHANDLE;
 
             ushort cobID = obj.CobID;
             int length = obj.Length;
@@ -327,9 +327,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
                 while (retries-- > 0)
                 {
                     // Sends through HandleRx, the channel opened with the open filter.
-                    stat = CANBusKvaserAssemblyResolver.canWrite(HandleRx, cobID, message, length, CANBusKvaserAssemblyResolver.canMSG_STD);
+                    status = CANBusKvaserAssemblyResolver.canWrite(HandleRx, cobID, message, length, CANBusKvaserAssemblyResolver.canMSG_STD);
 
-                    if (stat != CANBusKvaserAssemblyResolver.canStatus.canERR_TXBUFOFL)
+                    if (status != CANBusKvaserAssemblyResolver.canStatus.canERR_TXBUFOFL)
                     {
                         break;
                     }
@@ -342,9 +342,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN.Kvaser
                     return false;
                 }
 
-                if (stat != CANBusKvaserAssemblyResolver.canStatus.canOK)
+                if (status != CANBusKvaserAssemblyResolver.canStatus.canOK)
                 {
-                    CANBusKvaserAssemblyResolver.canGetErrorText(stat, out errorText);
+                    CANBusKvaserAssemblyResolver.canGetErrorText(status, out errorText);
                     return false;
                 }
                 return true;
