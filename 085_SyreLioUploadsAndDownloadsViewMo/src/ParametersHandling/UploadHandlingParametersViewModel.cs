@@ -514,17 +514,17 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 							// text.
 							if (deviceType == DeviceType.MasterPegasus.ToString())
 							{
-								XmlDocument temp = new XmlDocument();
+								XmlDocument deviceDocument = new XmlDocument();
 								using (var reader = XmlReader.Create(item.FilePath))
 								{
-									temp.Load(reader);
+									deviceDocument.Load(reader);
 									reader.Close();
 								}
-								if (temp.FirstChild.Name != ROOT)
+								if (deviceDocument.FirstChild.Name != ROOT)
 								{
-									temp.RemoveChild(temp.FirstChild);
+									deviceDocument.RemoveChild(deviceDocument.FirstChild);
 								}
-								deviceElem.InnerXml = temp.InnerXml;
+								deviceElem.InnerXml = deviceDocument.InnerXml;
 							}
 							else
 							{
