@@ -151,11 +151,11 @@ namespace SyreLio.View.Model.SystemConfiguration
                                         if (currentTarget is GMASNetworkTargetModel)
                                         {
                                             GMASNetworkTargetModel Gmas = currentTarget as GMASNetworkTargetModel;
-                                            string tmp;
+                                            string typeIOText;
                                             if ((currentTarget as GMASNetworkTargetModel).IsGallerexDrive)
                                             {
-                                                tmp = Gmas.HardwareName;
-                                                if (string.IsNullOrEmpty(tmp))
+                                                typeIOText = Gmas.HardwareName;
+                                                if (string.IsNullOrEmpty(typeIOText))
                                                 {
                                                     item.SetValue(NotationConventions.NoneA);
                                                     // This break leaves only the switch; the item is
@@ -164,20 +164,20 @@ namespace SyreLio.View.Model.SystemConfiguration
                                                 }
                                                 // For example, HardwareName "X", MC 10 and BV 48
                                                 // give "X 10A / 48V".
-                                                tmp = Gmas.HardwareName + ' ' + Gmas.MC + "A / " + Gmas.BV + 'V';
+                                                typeIOText = Gmas.HardwareName + ' ' + Gmas.MC + "A / " + Gmas.BV + 'V';
                                             }
                                             else
                                             {
-                                                tmp = Gmas.EcatDeviceType;
+                                                typeIOText = Gmas.EcatDeviceType;
                                             }
 
-                                            if (string.IsNullOrEmpty(tmp))
+                                            if (string.IsNullOrEmpty(typeIOText))
                                             {
                                                 item.SetValue(NotationConventions.NoneA);
                                             }
                                             else
                                             {
-                                                item.SetValue(tmp);
+                                                item.SetValue(typeIOText);
                                             }
                                         }
                                         else
@@ -191,10 +191,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                                     // GMASNetworkTargetModel show an empty device name.
                                     if (CurrentTarget != null && CurrentTarget is GMASNetworkTargetModel && !(CurrentTarget as GMASNetworkTargetModel).IsGallerexDrive)
                                     {
-                                        string tmp = (CurrentTarget as GMASNetworkTargetModel).DeviceName;
-                                        if (!string.IsNullOrEmpty(tmp))
+                                        string deviceName = (CurrentTarget as GMASNetworkTargetModel).DeviceName;
+                                        if (!string.IsNullOrEmpty(deviceName))
                                         {
-                                            item.SetValue(tmp);
+                                            item.SetValue(deviceName);
                                             break;
                                         }
                                     }
@@ -210,8 +210,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                                         }
                                         else
                                         {
-                                            string tmp = (CurrentTarget as GMASNetworkTargetModel).VendorName;
-                                            item.SetValue(tmp);
+                                            item.SetValue((CurrentTarget as GMASNetworkTargetModel).VendorName);
                                         }
                                     }
                                     else
@@ -614,15 +613,15 @@ namespace SyreLio.View.Model.SystemConfiguration
                                     {
                                         if (CurrentTarget != null && CurrentTarget.Parameters != null)
                                         {
-                                            bool[] tmp = new bool[4];
+                                            bool[] moduleBits = new bool[4];
                                             // Only the low four bits are shown: an IOModuleType of
                                             // 5 (binary 0101) gives {true, false, true, false}.
                                             BitHelper32 data = new BitHelper32(CurrentTarget.Parameters.IOModuleType);
                                             for (int i = 0; i < 4; ++i)
                                             {
-                                                tmp[i] = data.IsBitSet(i);
+                                                moduleBits[i] = data.IsBitSet(i);
                                             }
-                                            item.SetValue(tmp);
+                                            item.SetValue(moduleBits);
                                         }
                                     }
                                     break;
@@ -836,31 +835,31 @@ namespace SyreLio.View.Model.SystemConfiguration
                                         GMASNetworkTargetModel target = CurrentTarget as GMASNetworkTargetModel;
                                         if (target != null) 
                                         {
-                                            string tmp;
+                                            string typeIOText;
                                             if (target.IsGallerexDrive)
                                             {
-                                                tmp = target.HardwareName;
-                                                if (string.IsNullOrEmpty(tmp))
+                                                typeIOText = target.HardwareName;
+                                                if (string.IsNullOrEmpty(typeIOText))
                                                 {
                                                     item.SetValue(NotationConventions.NoneA);
                                                     // This leaves only the switch; the loop moves on to
                                                     // the next item.
                                                     break;
                                                 }
-                                                tmp = target.HardwareName + ' ' + target.MC + "A / " + target.BV + 'V';
+                                                typeIOText = target.HardwareName + ' ' + target.MC + "A / " + target.BV + 'V';
                                             }
                                             else
                                             {
-                                                tmp = target.EcatDeviceType;
+                                                typeIOText = target.EcatDeviceType;
                                             }
 
-                                            if (string.IsNullOrEmpty(tmp))
+                                            if (string.IsNullOrEmpty(typeIOText))
                                             {
                                                 item.SetValue(NotationConventions.NoneA);
                                             }
                                             else
                                             {
-                                                item.SetValue(tmp);
+                                                item.SetValue(typeIOText);
                                             }
                                         }
                                         else
@@ -968,11 +967,11 @@ namespace SyreLio.View.Model.SystemConfiguration
                         break;
                     case PropItemsNames.CycleTime:
                         {
-                                var tmp = (uint)item.GetValue();
+                                var itemValue = (uint)item.GetValue();
 
-                            if (CurrentTarget.Parameters.CycleTime != tmp)
+                            if (CurrentTarget.Parameters.CycleTime != itemValue)
                             {
-                                CurrentTarget.Parameters.CycleTime = tmp;
+                                CurrentTarget.Parameters.CycleTime = itemValue;
                                 MaestroTargetHelper.CheckMaestroCycleTime(CurrentTarget as MaestroTargetModel);
                                 SaveResidAndResources();
                             }
@@ -983,10 +982,10 @@ namespace SyreLio.View.Model.SystemConfiguration
 
                     case PropItemsNames.SyncDelayTime:
                         {
-                            var tmp = (uint) item.GetValue();
-                            if (CurrentTarget.Parameters != null  && CurrentTarget.Parameters.SyncDelayTime != tmp)
+                            var itemValue = (uint) item.GetValue();
+                            if (CurrentTarget.Parameters != null  && CurrentTarget.Parameters.SyncDelayTime != itemValue)
                             {
-                                CurrentTarget.Parameters.SyncDelayTime = tmp;
+                                CurrentTarget.Parameters.SyncDelayTime = itemValue;
                                 SaveResidAndResources();
                             }
                             break;
@@ -994,31 +993,31 @@ namespace SyreLio.View.Model.SystemConfiguration
 
                     case PropItemsNames.MBCycleTime:
                         {
-                                var tmp = (uint)item.GetValue();
+                                var itemValue = (uint)item.GetValue();
 
-                            if (CurrentTarget.Parameters == null || CurrentTarget.Parameters.MBCycleTime == tmp)
+                            if (CurrentTarget.Parameters == null || CurrentTarget.Parameters.MBCycleTime == itemValue)
                                 break;
                             // The accepted range is 100 to 200000 inclusive. An entry outside it
                             // is reported, and the model keeps its previous value.
-                            if (tmp < 100 || tmp > 200000)
+                            if (itemValue < 100 || itemValue > 200000)
                             {
                                 MessagePanel.ShowErrorMessagePanel(Resources.Gallerex_Application_Studio, Resources.Value_must_be_in_the_range + " 100...200000", MessageBoxButtons.OK);
                                 break;
                             }
-                            if (CurrentTarget.Parameters.MBCycleTime != tmp)
+                            if (CurrentTarget.Parameters.MBCycleTime != itemValue)
                             {
-                                CurrentTarget.Parameters.MBCycleTime = tmp;
+                                CurrentTarget.Parameters.MBCycleTime = itemValue;
                                 SaveResidAndResources();
                             }
                             break;
                         }
                     case PropItemsNames.BGCycleTime:
                         {
-                            var tmp = (uint)item.GetValue();
+                            var itemValue = (uint)item.GetValue();
 
-                            if (CurrentTarget.Parameters != null && CurrentTarget.Parameters.BGCycleTime != tmp)
+                            if (CurrentTarget.Parameters != null && CurrentTarget.Parameters.BGCycleTime != itemValue)
                             {
-                                CurrentTarget.Parameters.BGCycleTime = tmp;
+                                CurrentTarget.Parameters.BGCycleTime = itemValue;
                                 SaveResidAndResources();
                             }
 
@@ -1078,11 +1077,11 @@ namespace SyreLio.View.Model.SystemConfiguration
                         {
                             if (CurrentTarget.Parameters == null)
                                 break;
-                            var tmp = (TimeDivider)item.GetValue();
-                            if (CurrentTarget.Parameters.CycleTimeDivider != tmp)
+                            var itemValue = (TimeDivider)item.GetValue();
+                            if (CurrentTarget.Parameters.CycleTimeDivider != itemValue)
                             {
-                                CurrentTarget.Parameters.CycleTimeDivider = tmp;
-                                cycleTimeDivider = tmp;
+                                CurrentTarget.Parameters.CycleTimeDivider = itemValue;
+                                cycleTimeDivider = itemValue;
                                 SaveResidAndResources();
                             }
                             break;
@@ -1398,14 +1397,14 @@ namespace SyreLio.View.Model.SystemConfiguration
                         break;
                     case PropItemsNames.IOModuleType:
                         if (CurrentTarget.Parameters != null) {
-                            var tmp = item.GetValue() as bool[];
+                            var itemValue = item.GetValue() as bool[];
                             // Starts from zero, so only the four shown bits survive an edit. A
                             // stored 18 (binary 10010) shows as {false, true, false, false}, and
                             // after ticking bit 0 it is written back as 3, not 19.
                             BitHelper32 data = new BitHelper32(0);
                             for (int i = 0; i < 4; ++i)
                             {
-                                if (tmp[i])
+                                if (itemValue[i])
                                 {
                                     data.SetBit(i);
                                 }
@@ -1426,10 +1425,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                     case PropItemsNames.DiInputCount:
                         if (CurrentTarget.Parameters != null)
                         {
-                            var tmp = (uint)item.GetValue();
-                            if (CurrentTarget.Parameters.DiInputCount != tmp)
+                            var itemValue = (uint)item.GetValue();
+                            if (CurrentTarget.Parameters.DiInputCount != itemValue)
                             {
-                                CurrentTarget.Parameters.DiInputCount = tmp;
+                                CurrentTarget.Parameters.DiInputCount = itemValue;
                                 SaveResidAndResources();
                             }
                         }
@@ -1437,10 +1436,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                     case PropItemsNames.DiOutputCount:
                         if (CurrentTarget.Parameters != null)
                         {
-                            var tmp = (uint)item.GetValue();
-                            if (CurrentTarget.Parameters.DiOutputCount != tmp)
+                            var itemValue = (uint)item.GetValue();
+                            if (CurrentTarget.Parameters.DiOutputCount != itemValue)
                             {
-                                CurrentTarget.Parameters.DiOutputCount = tmp;
+                                CurrentTarget.Parameters.DiOutputCount = itemValue;
                                 SaveResidAndResources();
                             }
                         }
@@ -1448,10 +1447,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                     case PropItemsNames.AnInputCount:
                         if (CurrentTarget.Parameters != null)
                         {
-                            var tmp = (uint)item.GetValue();
-                            if (CurrentTarget.Parameters.AnInputCount != tmp)
+                            var itemValue = (uint)item.GetValue();
+                            if (CurrentTarget.Parameters.AnInputCount != itemValue)
                             {
-                                CurrentTarget.Parameters.AnInputCount = tmp;
+                                CurrentTarget.Parameters.AnInputCount = itemValue;
                                 SaveResidAndResources();
                             }
                         }
@@ -1459,10 +1458,10 @@ namespace SyreLio.View.Model.SystemConfiguration
                     case PropItemsNames.AnOutputCount:
                         if (CurrentTarget.Parameters != null)
                         {
-                            var tmp = (uint)item.GetValue();
-                            if (CurrentTarget.Parameters.AnOutputCount != tmp)
+                            var itemValue = (uint)item.GetValue();
+                            if (CurrentTarget.Parameters.AnOutputCount != itemValue)
                             {
-                                CurrentTarget.Parameters.AnOutputCount = tmp;
+                                CurrentTarget.Parameters.AnOutputCount = itemValue;
                                 SaveResidAndResources();
                             }
                         }
