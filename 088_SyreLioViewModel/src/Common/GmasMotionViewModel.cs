@@ -272,18 +272,18 @@ namespace SyreLio.View.Model.Common
         {
             // Returns 0 when no state is loaded yet. Otherwise the count is capped by the
             // settings, for example 12 visible axes with a maximum of 8 columns gives 8.
-            int num = 0;
+            int numOfAxes = 0;
             if (_currentMotionVisibleAxes != null)
             {
-                num = _currentMotionVisibleAxes.Count;
+                numOfAxes = _currentMotionVisibleAxes.Count;
                 int maxNumOfAxes = EASApplicationContext.Instance.DefaultSettingsModel.GeneralSettings.MultiAxisMaxNumOfColumns;
                 
-                if (num > maxNumOfAxes)
+                if (numOfAxes > maxNumOfAxes)
                 {
-                    num = maxNumOfAxes ;
+                    numOfAxes = maxNumOfAxes ;
                 }
             }
-            return num;
+            return numOfAxes;
         }
 
         
