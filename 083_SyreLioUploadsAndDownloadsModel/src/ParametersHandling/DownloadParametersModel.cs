@@ -173,8 +173,7 @@ namespace SyreLio.UploadsAndDownloads.Model.ParametersHandling
         private void SetPersentAndColor(ref int percent, int maxPercent)                             // Sets the Persent And Color
         {
             percent++;
-            int res = percent * 100 / maxPercent;
-            DownloadPrecent = res;
+            DownloadPrecent = percent * 100 / maxPercent;
             Thread.Sleep(2);
         }
 
@@ -190,17 +189,17 @@ namespace SyreLio.UploadsAndDownloads.Model.ParametersHandling
 
             // A line may hold several commands separated by ";"; a trailing ";" leaves an empty
             // last item that is dropped, e.g. "A;B;" sends A and B.
-            string[] array = command.Split(';');
-            if (array.Length > 1)
+            string[] commands = command.Split(';');
+            if (commands.Length > 1)
             {
-                int len = array.Length;
-                if (array[len - 1].Length == 0) --len;
+                int len = commands.Length;
+                if (commands[len - 1].Length == 0) --len;
 
                 for (int i = 0; i < len; i++)
                 {
-                    if (array[i].Length > 0)
-                        if (array[i].Length > 0)
-                            SendCommand(array[i]);
+                    if (commands[i].Length > 0)
+                        if (commands[i].Length > 0)
+                            SendCommand(commands[i]);
                 }
             }
             else
