@@ -216,8 +216,7 @@ namespace SyreLio.Workspace.Action
                         {
                             foreach (DriveParameterModel param in (parameter as DriveStructureArray).DriveParameters.Values)
                             {
-                                int temp = param.EnumIndex;
-                                this.UploadSingleParamFromDrive(arrayFilter, temp, parameter.ParameterName, parametersCount, ref lenghtCounter);
+                                this.UploadSingleParamFromDrive(arrayFilter, param.EnumIndex, parameter.ParameterName, parametersCount, ref lenghtCounter);
                                 if (this.model != null && (this.model.Cancel || this.model.StopedDueToConnectionError))
                                 {
                                     e.Cancel = true;
