@@ -1740,10 +1740,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                     MMCNetwork network = (maestro.Communication as GMASCommunicationTCP).GetMMCNetworkInterface();
                     MMCComStatisticsEx stat = new MMCComStatisticsEx();
 
-                    ushort[] val = new ushort[this.model.TargetsData.Count()];
+                    ushort[] axisIds = new ushort[this.model.TargetsData.Count()];
                     for (int i = 0; i < this.model.TargetsData.Count(); i++)
                     {
-                        val[i] = (ushort)this.model.TargetsData[i].Target.ID;
+                        axisIds[i] = (ushort)this.model.TargetsData[i].Target.ID;
                     }
 
                     // Polling runs once a second for as many seconds as WaitMaestroToBeOperational
@@ -1754,10 +1754,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         timeout--;
                         try
                         {
-                            int res = network.GetNetworkInfoEx(val, (byte)val.Length, ref stat);
-                            if (res != 0)
+                            int result = network.GetNetworkInfoEx(axisIds, (byte)axisIds.Length, ref stat);
+                            if (result != 0)
                             {
-                                this.log.Error("Error returned from func GetNetworkInfoEx, error num = " + res);
+                                this.log.Error("Error returned from func GetNetworkInfoEx, error num = " + result);
                                 continue;
                             }
                             else
@@ -1813,13 +1813,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.Commands
                         if (p.ProcessStage != ProcessStage.Failed &&
                             p.ProcessStage != ProcessStage.Failed_Warning)
                         {
-                            string res;
+                            string palVersion;
 
-                            (p.Target as GMASNetworkTargetModel).SendCommand(p.Target.GetDrivePalVersionCommand(), out res, 1000);
+                            (p.Target as GMASNetworkTargetModel).SendCommand(p.Target.GetDrivePalVersionCommand(), out palVersion, 1000);
                             if (!string.IsNullOrWhiteSpace((this.model as UpDownloadFoeModel).PalFileVersion) &&
-                                !(this.model as UpDownloadFoeModel).PalFileVersion.Contains(res))
+                                !(this.model as UpDownloadFoeModel).PalFileVersion.Contains(palVersion))
                             {
-                                this.log.Error("The Drive's VP parameter = [" + res + "] value is different from the expected file value");
+                                this.log.Error("The Drive's VP parameter = [" + palVersion + "] value is different from the expected file value");
                                 p.SetNote(Properties.Resource.DriveVpParamValMismatchFileVal);
                                 p.ProcessStage = ProcessStage.Failed;
                             }
