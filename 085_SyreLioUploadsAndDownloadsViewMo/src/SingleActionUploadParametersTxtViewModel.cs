@@ -214,17 +214,17 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                     {
                         // Only arrays present in both the session list and the screen are updated;
                         // others keep their stored ranges.
-                        var temp = filtersViewModel.ArrayFilters.Where(x => x.ArrayName == settingsFilter.ArrayFilter.ArrayName).FirstOrDefault();
+                        var screenFilter = filtersViewModel.ArrayFilters.Where(x => x.ArrayName == settingsFilter.ArrayFilter.ArrayName).FirstOrDefault();
 
-                        if (temp != null)
+                        if (screenFilter != null)
                         {
-                            settingsFilter.MinIndex = temp.RangeStart;
-                            settingsFilter.MaxIndex = temp.RangeStop;
-                            settingsFilter.CustomFirstIndex = temp.RangeStartSelected;
-                            settingsFilter.CustomLastIndex = temp.RangeStopSelected;
+                            settingsFilter.MinIndex = screenFilter.RangeStart;
+                            settingsFilter.MaxIndex = screenFilter.RangeStop;
+                            settingsFilter.CustomFirstIndex = screenFilter.RangeStartSelected;
+                            settingsFilter.CustomLastIndex = screenFilter.RangeStopSelected;
                             // An unchecked array is stored as IgnoreAllArrays, which marks it
                             // ignored on the next load.
-                            settingsFilter.ArrayState = temp.ToUpload ? ArrayState.CustomArrayFilter : ArrayState.IgnoreAllArrays;
+                            settingsFilter.ArrayState = screenFilter.ToUpload ? ArrayState.CustomArrayFilter : ArrayState.IgnoreAllArrays;
                         }
                     }
                 }
@@ -247,14 +247,14 @@ namespace SyreLio.UploadsAndDownloads.ViewModel
                     // upload-all and ignore-all cases their ranges are not rewritten.
                     foreach (var settingsFilter in settingsModel.ArrayFiltersSimpleIQ)
                     {
-                        var temp = filtersViewModel.ArrayFilters.Where(x => x.ArrayName == settingsFilter.ArrayFilter.ArrayName).FirstOrDefault();
+                        var screenFilter = filtersViewModel.ArrayFilters.Where(x => x.ArrayName == settingsFilter.ArrayFilter.ArrayName).FirstOrDefault();
 
-                        if (temp != null)
+                        if (screenFilter != null)
                         {
-                            settingsFilter.MinIndex = temp.RangeStart;
-                            settingsFilter.MaxIndex = temp.RangeStop;
-                            settingsFilter.CustomFirstIndex = temp.RangeStartSelected;
-                            settingsFilter.CustomLastIndex = temp.RangeStopSelected;
+                            settingsFilter.MinIndex = screenFilter.RangeStart;
+                            settingsFilter.MaxIndex = screenFilter.RangeStop;
+                            settingsFilter.CustomFirstIndex = screenFilter.RangeStartSelected;
+                            settingsFilter.CustomLastIndex = screenFilter.RangeStopSelected;
                         }
                     }
                 }
