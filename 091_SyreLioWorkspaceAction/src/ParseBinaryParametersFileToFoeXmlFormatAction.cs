@@ -341,12 +341,12 @@ namespace SyreLio.Workspace.Action
                 lstrArr.Add(new string(arr.Skip(i).Take(2).ToArray()));
             }
             lstrArr.Reverse();
-            string val = string.Empty;
-            foreach (string str in lstrArr)
+            string bigEndian = string.Empty;
+            foreach (string pair in lstrArr)
             {
-                val += str;
+                bigEndian += pair;
             }
-            return val;
+            return bigEndian;
 
 
         }
@@ -408,10 +408,10 @@ namespace SyreLio.Workspace.Action
                     case "float32":
                         // Reinterprets the 32-bit pattern as an IEEE single. For example,
                         // "3F800000" gives 1.
-                        UInt32 num = UInt32.Parse(val, System.Globalization.NumberStyles.AllowHexSpecifier);
-                        byte[] floatVals = BitConverter.GetBytes(num);
-                        Single res = BitConverter.ToSingle(floatVals, 0);
-                        return res.ToString();
+                        UInt32 bits = UInt32.Parse(val, System.Globalization.NumberStyles.AllowHexSpecifier);
+                        byte[] floatVals = BitConverter.GetBytes(bits);
+                        Single floatValue = BitConverter.ToSingle(floatVals, 0);
+                        return floatValue.ToString();
                     default:
                         return "";
 
@@ -451,11 +451,11 @@ namespace SyreLio.Workspace.Action
             }
 
             string errStr;
-            string val;
-            if (!(_umodel.SelectedTarget as SingleAxisTargetModel).SendCommandCheckErr(_umodel.SelectedTarget.GetHomingParametersChecksumCommand(), out val, out errStr, 2000))
+            string checksum;
+            if (!(_umodel.SelectedTarget as SingleAxisTargetModel).SendCommandCheckErr(_umodel.SelectedTarget.GetHomingParametersChecksumCommand(), out checksum, out errStr, 2000))
                 return "0";
 
-            return val;
+            return checksum;
 
         }
 
