@@ -210,11 +210,11 @@ namespace DraleLix.Drive.EASComponents
                     IsLastPacket = true;
                 }
 
-                int i1 = 0;
-                for (UInt32 j1 = Offset; j1 < Offset + Data.Length; j1++)
+                int dataIndex = 0;
+                for (UInt32 streamIndex = Offset; streamIndex < Offset + Data.Length; streamIndex++)
                 {
-                    Data[i1] = Stream[j1];
-                    i1++;
+                    Data[dataIndex] = Stream[streamIndex];
+                    dataIndex++;
                 }
 
                 if (IsLastPacket)
@@ -264,7 +264,7 @@ namespace DraleLix.Drive.EASComponents
                     // caller sets 100.
                     double percent = ((100 - model.Percent) / 100.0);    //Percentage to increment per progress incrementation
 
-                    for (int i2 = 0; i2 < 100 ; i2++)
+                    for (int step = 0; step < 100 ; step++)
                     {
                         if (model.cancelProcess)
                         {
@@ -273,7 +273,7 @@ namespace DraleLix.Drive.EASComponents
                         }
 
                         //Increment the percentage gradually
-                        model.Percent = (int)(progressFromNow + percent * i2);
+                        model.Percent = (int)(progressFromNow + percent * step);
                         Thread.Sleep(45);
                     }
 
@@ -625,18 +625,18 @@ namespace DraleLix.Drive.EASComponents
 
         private bool CheckIfDeviceStatusMatch(DEVICE_STATUS ds, int timeout)
         {
-            bool res = false;
+            bool matched = false;
             int count = 0;
             // Runs at most five checks. It sleeps after every check, including a successful one,
             // so even success costs one timeout.
-            while (res == false && count < 5)
+            while (matched == false && count < 5)
             {
-                res = DeviceStatusMatch(ds);
+                matched = DeviceStatusMatch(ds);
                 count++;
                 Thread.Sleep(timeout);
             }
 
-            return res;
+            return matched;
         }
 
         /// <summary>
