@@ -45,15 +45,15 @@ namespace SyreLio.UploadsAndDownloads.Model
                     {
                         // Takes the 25 characters after the marker; a shorter line throws and the
                         // catch leaves both outputs empty.
-                        string temp = line.Substring(line.IndexOf(compareGcon) + compareGcon.Count(),25);
-                        var indexOfG = temp.IndexOf("G");
+                        string afterMarker = line.Substring(line.IndexOf(compareGcon) + compareGcon.Count(),25);
+                        var indexOfG = afterMarker.IndexOf("G");
                         if(indexOfG == -1) gconType = string.Empty;
                         else if(indexOfG == 0) gconType = "G";
                         else
                         {
                             // The letter just before the first G picks the family: C means CG, E
                             // or D mean EG, anything else or G at the start means plain G.
-                            var toCheck = temp.Substring(indexOfG-1, 1);
+                            var toCheck = afterMarker.Substring(indexOfG-1, 1);
                             if (toCheck == "C") gconType = "CG";
                             else if(toCheck == "E" || toCheck == "D") gconType = "EG";
                             else gconType = "G";
