@@ -290,9 +290,9 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
         {
             // Rows are shown only when the item is flagged as a display source; a
             // non-UploadDownloadViewModel item would throw here.
-            var temp = model as UploadDownloadViewModel;
+            var viewModel = model as UploadDownloadViewModel;
 
-                if (temp.IsSourceForDisplay)
+                if (viewModel.IsSourceForDisplay)
                 {
                     return true;
                 }
