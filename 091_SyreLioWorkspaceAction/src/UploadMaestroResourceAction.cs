@@ -66,8 +66,7 @@ namespace SyreLio.Workspace.Action
             // This clears the finished flag set by an earlier run, so a stale true cannot make the
             // timer act before this upload ends.
             _resUploadFinished = false;
-            string str = type.ToString();
-            _umodel.Description = str;
+            _umodel.Description = type.ToString();
             _umodel.End = false;
             _umodel.Progress = 0;
         }
@@ -87,8 +86,7 @@ namespace SyreLio.Workspace.Action
 
         public void GMASUploadOnFinish(int comHandle, LoadType type, DraleLix.GMAS.MMCLibDotNET.Error error)
         {
-            string str = type.ToString();
-            _umodel.Description = str;
+            _umodel.Description = type.ToString();
             _umodel.End = true;
             _umodel.Progress = 100;
             // The error argument is ignored. Whether the upload succeeded is judged afterwards
@@ -224,8 +222,7 @@ namespace SyreLio.Workspace.Action
 
         public void GMASCfgOnStart(int handle, LoadType type)
         {
-            string str = type.ToString();
-            _umodel.Description = str;
+            _umodel.Description = type.ToString();
             _umodel.End = false;
             _umodel.Progress = 0;
         }
@@ -243,8 +240,7 @@ namespace SyreLio.Workspace.Action
         /// </summary>
         public void GMASCfgOnFinish(int comHandle, LoadType type, DraleLix.GMAS.MMCLibDotNET.Error error)
         {
-            string str = type.ToString();
-            _umodel.Description = str;
+            _umodel.Description = type.ToString();
             _umodel.End = true;
             _umodel.Progress = 100;
             OnConfigUploaded();
