@@ -84,7 +84,7 @@ namespace SyreLio.Workspace.Action
                 }
 
                 workspaceExpandModel = new WorkspaceExpandModel();
-                bool temp = false;
+                bool parsedFlag = false;
                 string name = string.Empty;
 
 
@@ -92,10 +92,10 @@ namespace SyreLio.Workspace.Action
                 // below turns that into false.
                 name = doc.Element(workspaceExpandFileHeader).Element("Properties").Element("WorkspaceName").Value.ToString();
                 workspaceExpandModel.WorkspaceName = name;
-                // A value that does not parse leaves temp false, so an unreadable flag means
+                // A value that does not parse leaves parsedFlag false, so an unreadable flag means
                 // collapsed.
-                bool.TryParse(doc.Element(workspaceExpandFileHeader).Element("Properties").Element("IsExpand").Value.ToString(), out temp);
-                workspaceExpandModel.IsExpand = temp;
+                bool.TryParse(doc.Element(workspaceExpandFileHeader).Element("Properties").Element("IsExpand").Value.ToString(), out parsedFlag);
+                workspaceExpandModel.IsExpand = parsedFlag;
 
                 workspaceExpandModel.GmasExpandModelDictionary = new Dictionary<GmasExpandModel, bool>();
                 foreach (XElement gmasElement in doc.Element(workspaceExpandFileHeader).Element("Properties").Element("GmasExpandModelDictionary").Nodes())
@@ -116,22 +116,22 @@ namespace SyreLio.Workspace.Action
                     // absent.
                     if (gmasElement.Element("DeviceNetWork") != null)
                     {
-                        // temp is reused across fields, so it is reset before each parse.
-                        temp = false;
-                        bool.TryParse(gmasElement.Element("DeviceNetWork").Value.ToString(), out temp);
-                        gmasExpandModel.DeviceNetWork = temp;
+                        // parsedFlag is reused across fields, so it is reset before each parse.
+                        parsedFlag = false;
+                        bool.TryParse(gmasElement.Element("DeviceNetWork").Value.ToString(), out parsedFlag);
+                        gmasExpandModel.DeviceNetWork = parsedFlag;
                     }
                     if (gmasElement.Element("GateWay") != null)
                     {
-                        temp = false;
-                        bool.TryParse(gmasElement.Element("GateWay").Value.ToString(), out temp);
-                        gmasExpandModel.GateWay = temp;
+                        parsedFlag = false;
+                        bool.TryParse(gmasElement.Element("GateWay").Value.ToString(), out parsedFlag);
+                        gmasExpandModel.GateWay = parsedFlag;
                     }
                     if (gmasElement.Element("Groups") != null)
                     {
-                        temp = false;
-                        bool.TryParse(gmasElement.Element("Groups").Value.ToString(), out temp);
-                        gmasExpandModel.Groups = temp;
+                        parsedFlag = false;
+                        bool.TryParse(gmasElement.Element("Groups").Value.ToString(), out parsedFlag);
+                        gmasExpandModel.Groups = parsedFlag;
                     }
 
 
@@ -148,19 +148,19 @@ namespace SyreLio.Workspace.Action
                             name = groupElement.Element("Name").Value.ToString();
                             if (name != null)
                             {
-                                temp = false;
-                                bool.TryParse(groupElement.Element("IsExpand").Value.ToString(), out temp);
+                                parsedFlag = false;
+                                bool.TryParse(groupElement.Element("IsExpand").Value.ToString(), out parsedFlag);
                                 // A duplicate group name throws on Add, and the whole file is then
                                 // treated as unreadable.
-                                gmasExpandModel.GroupsDictionary.Add(name, temp);
+                                gmasExpandModel.GroupsDictionary.Add(name, parsedFlag);
                             }
                         }
                     }
-                    temp = false;
-                    bool.TryParse(gmasElement.Element("IsExpand").Value.ToString(), out temp);
+                    parsedFlag = false;
+                    bool.TryParse(gmasElement.Element("IsExpand").Value.ToString(), out parsedFlag);
                     // GmasExpandModel is the key, so duplicates are judged by that type's own
                     // equality.
-                    workspaceExpandModel.GmasExpandModelDictionary.Add(gmasExpandModel, temp);
+                    workspaceExpandModel.GmasExpandModelDictionary.Add(gmasExpandModel, parsedFlag);
                 }
                 return true;
             }
