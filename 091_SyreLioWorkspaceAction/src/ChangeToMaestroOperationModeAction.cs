@@ -56,8 +56,8 @@ namespace SyreLio.Workspace.Action
                 GMAS_ERROR err = new GMAS_ERROR();
                 DeviceErrorMessage lastErrMessage;
                 int operationMode;
-                var res = gmas.GetGMASOperationMode(out operationMode, ref err);
-                if (res != COMMAND_RESULT.COMMAND_OK)
+                var commandResult = gmas.GetGMASOperationMode(out operationMode, ref err);
+                if (commandResult != COMMAND_RESULT.COMMAND_OK)
                 {
                     DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                     ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -85,8 +85,8 @@ namespace SyreLio.Workspace.Action
                     }
                 }
 
-                res = gmas.ChangeToOperationMode(ref err);
-                if (res != COMMAND_RESULT.COMMAND_OK)
+                commandResult = gmas.ChangeToOperationMode(ref err);
+                if (commandResult != COMMAND_RESULT.COMMAND_OK)
                 {
                     DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                     ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -111,12 +111,12 @@ namespace SyreLio.Workspace.Action
                 if (!(targetModel as MaestroTargetModel).IsOperationalMode)
                 {
                     uint lerr;
-                    res = ((targetModel.Communication as IGMASCommunication)).ReadGlobalBoolParameter
+                    commandResult = ((targetModel.Communication as IGMASCommunication)).ReadGlobalBoolParameter
                     (MMC_BOOLEAN_PARAMETER_LIST_ENUM.MBPE_PRM_ASYNC_DETECTION_ERROR, 0, out lerr, ref err);
 
                     // A nonzero asynchronous detection error is the more specific reason and is
                     // shown in place of the generic timeout message.
-                    if ((res == COMMAND_RESULT.COMMAND_OK) && (lerr != 0))
+                    if ((commandResult == COMMAND_RESULT.COMMAND_OK) && (lerr != 0))
                     {
                         DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality((int)lerr, targetModel.Version, out lastErrMessage);
                         ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -149,8 +149,8 @@ namespace SyreLio.Workspace.Action
                 GMAS_ERROR err = new GMAS_ERROR();
                 int operationMode;
                 var gmas = targetModel.Communication as IGMASCommunication;
-                var res = gmas.GetGMASOperationMode(out operationMode, ref err);
-                if (res == COMMAND_RESULT.COMMAND_OK && operationMode == 0)
+                var commandResult = gmas.GetGMASOperationMode(out operationMode, ref err);
+                if (commandResult == COMMAND_RESULT.COMMAND_OK && operationMode == 0)
                 {
                     (targetModel as MaestroTargetModel).IsOperationalMode = true;
                     break;

@@ -26,8 +26,8 @@ namespace SyreLio.Workspace.Action
             GMAS_ERROR err = new GMAS_ERROR();
             DeviceErrorMessage lastErrMessage;
             int operationMode;
-            var res = gmas.GetGMASOperationMode(out operationMode, ref err);
-            if (res != Communication.Base.COMMAND_RESULT.COMMAND_OK)
+            var commandResult = gmas.GetGMASOperationMode(out operationMode, ref err);
+            if (commandResult != Communication.Base.COMMAND_RESULT.COMMAND_OK)
             {
                 DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                 ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
@@ -48,8 +48,8 @@ namespace SyreLio.Workspace.Action
                     return;
                 }
 
-                res = gmas.ChangeToPreOPMode(ref err);
-                if (res != Communication.Base.COMMAND_RESULT.COMMAND_OK)
+                commandResult = gmas.ChangeToPreOPMode(ref err);
+                if (commandResult != Communication.Base.COMMAND_RESULT.COMMAND_OK)
                 {
                     DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, targetModel.Version, out lastErrMessage);
                     ErrorDispatchingService.Instance.ShowErrorMessage(lastErrMessage);
