@@ -477,9 +477,9 @@ namespace SyreLio.Workspace.Command
             var IpPC = commInfo.IpInfo.Address.ToString().Split('.');
             if (IpPC.Length == 4)
             {
-                var val = 0;
-                StringHelper.TryParseInt32(IpPC[3],out  val);
-                IpPC[3] = (val + 1).ToString(CultureInfo.InvariantCulture);
+                var lastOctet = 0;
+                StringHelper.TryParseInt32(IpPC[3],out  lastOctet);
+                IpPC[3] = (lastOctet + 1).ToString(CultureInfo.InvariantCulture);
                 _maestroTarget.StartIPAddress = string.Join(".", IpPC);
             }
             _maestroTarget.DefaultGateway = commInfo.IpInfo.HostAddress.ToString();
