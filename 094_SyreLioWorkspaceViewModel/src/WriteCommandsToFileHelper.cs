@@ -155,14 +155,14 @@ namespace SyreLio.Workspace.ViewModel
             foreach (var command in extraGoldTextualParamsModel.ExtraGoldTextualParams)
             {
                 var commandStr = command.Key;
-                var res = new object();
-                if (singleAxisTargetModel.UpToDateParamsContainer.GetValueByFullName(commandStr, ref res))
+                var value = new object();
+                if (singleAxisTargetModel.UpToDateParamsContainer.GetValueByFullName(commandStr, ref value))
                 {
                     // For commands starting with "AA", colons in the value are replaced by dots
                     // before writing.
                     if (commandStr.StartsWith("AA"))
-                        res = res.ToString().Replace(':', '.');
-                    commands = string.Format("{0}{1}={2}\r\n", commands, commandStr, res.ToString());
+                        value = value.ToString().Replace(':', '.');
+                    commands = string.Format("{0}{1}={2}\r\n", commands, commandStr, value.ToString());
                 }
             }
             return commands;
