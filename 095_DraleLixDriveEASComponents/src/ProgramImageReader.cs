@@ -14,16 +14,16 @@ namespace DraleLix.Drive.EASComponents
             _path = path;
             byte[] mram = System.IO.File.ReadAllBytes(_path);
             _parameters = new byte[mram.Length];
-            byte[] tmp = new byte[2];
+            byte[] swapped = new byte[2];
             int i;
             // Swaps adjacent bytes: file bytes 12 34 become 34 12. With an odd file length the
             // final byte is never copied and stays 0.
             for (i = 0; i < mram.Length - 1; i += 2)
             {
-                tmp[0] = mram[i + 1];
-                tmp[1] = mram[i];
-                _parameters[i] = tmp[0];
-                _parameters[i + 1] = tmp[1]; // Little Endian	
+                swapped[0] = mram[i + 1];
+                swapped[1] = mram[i];
+                _parameters[i] = swapped[0];
+                _parameters[i + 1] = swapped[1]; // Little Endian	
             }
             _length = _parameters.Length;
             string error;
