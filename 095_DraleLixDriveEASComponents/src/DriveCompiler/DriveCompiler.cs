@@ -953,7 +953,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                         {
                             // Handing the process to the worker means it is not awaited here.
                             // bw_DoWork polls HasExited on it.
-                            bw.RunWorkerAsync((object)_compileProc);
+                            bw.RunWorkerAsync(_compileProc);
                         }
                         else
                         {
@@ -1284,7 +1284,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 ret.Path = _settings.ProgramPath;
                 ret.Line = -1;
                 ret.ErrorCode = 0;
-                ret.ExtraData = (object)hex;
+                ret.ExtraData = hex;
 
                 return ret;
             }
