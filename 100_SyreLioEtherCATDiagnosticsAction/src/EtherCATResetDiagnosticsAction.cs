@@ -87,9 +87,9 @@ namespace SyreLio.EtherCATDiagnostics.Action
         /// Handles only the system-errors-reset reply, unsubscribing first so later replies do not
         /// reset the counters again.
         /// </summary>
-        private void OnAsyncEvent(GMASCommunicationEventData obj)
+        private void OnAsyncEvent(GMASCommunicationEventData eventData)
         {
-            if (Enum.IsDefined(typeof(MC_FUNC_IDS), (int)obj.FunctionID) && (MC_FUNC_IDS)obj.FunctionID == MC_FUNC_IDS.GMAS_MC_CFG_SYSTEM_ERRORS_RESET)
+            if (Enum.IsDefined(typeof(MC_FUNC_IDS), (int)eventData.FunctionID) && (MC_FUNC_IDS)eventData.FunctionID == MC_FUNC_IDS.GMAS_MC_CFG_SYSTEM_ERRORS_RESET)
             {
                 GMASCommunicationEventData.Unsubscribe(OnAsyncEvent);
                 // Counters are reset only while the tool is still active and visible; otherwise
@@ -100,9 +100,9 @@ namespace SyreLio.EtherCATDiagnostics.Action
                 {
                     ResetCounter();
                     
-                    var x = obj as GMASComGlobalAsyncReplyEventData;
+                    var asyncReply = eventData as GMASComGlobalAsyncReplyEventData;
                     // A nonzero reply error asks the tool UI to refresh.
-                    if (x != null && x.EventReplyError != 0)
+                    if (asyncReply != null && asyncReply.EventReplyError != 0)
                         Messenger.Instance.GetEvent<UpdateToolModelUIEvent>().Publish(null);
                 }
             }
