@@ -19,7 +19,7 @@ namespace DraleLix.Drive.EASComponents
     {
 
         protected UploadDownloadModel updownModel;
-        private readonly uint portionMaxSize = (uint)100;
+        private readonly uint portionMaxSize = 100;
 
         protected override void DoWork(IUploadDownloadModel model)
         {
@@ -89,11 +89,11 @@ namespace DraleLix.Drive.EASComponents
             }
             UInt16 checkSum = DataConverter.CalcCheckSum(newDataArray,true);
             String resultCommand = DataConverter.ConvertFromBinHexFormat(data);
-            Char cRes = (Char)27;
+            Char escapeChar = (Char)27;
             
             // Example: data {0x12, 0x34} gives "DL##" plus the hex of the two bytes, then ESC,
             // then the checksum such as "0A1F"; X4 always pads it to four uppercase digits.
-            commandLPx = "DL##" + resultCommand + StringConverter.ToString(cRes) + StringConverter.ToString(checkSum, "X4");
+            commandLPx = "DL##" + resultCommand + StringConverter.ToString(escapeChar) + StringConverter.ToString(checkSum, "X4");
 
             //Timeout for downloading should be at least 10 seconds for MMC controller
             if (!this.updownModel.Communication.SendCommandAnalyzeError(commandLPx, out ErrorString, out Error, 10000))
