@@ -302,7 +302,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
 
         private static void SaveBulkReadResults(MaestroTargetModel currentMaestro, MMCBulkRead bulkRead)
         {
-            uint[] res = bulkRead.ReadResult;
+            uint[] readResult = bulkRead.ReadResult;
 
             List<NC_BULKREAD_CUSTOM_MOTION_PRESET> resList =
                 new List<NC_BULKREAD_CUSTOM_MOTION_PRESET>();
@@ -313,15 +313,15 @@ namespace SyreLio.Workspace.Action.ErrorHandling
             {
                 var resNew = new NC_BULKREAD_CUSTOM_MOTION_PRESET
                 {
-                    aPos = res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 0],
-                    aVel = res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 1],
-                    aTorque = (int)res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 2],
-                    ulAxisStatus = res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 3],
-                    uiInputs = res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 4],
-                    eOpMode = (OPM402)(int)res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 5],
-                    uiStatusRegister = res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 6],
-                    usLastEmcyErrorCode = { ulVar = res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 7] },
-                    ucCommError = { ulVar = res[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 8] }
+                    aPos = readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 0],
+                    aVel = readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 1],
+                    aTorque = (int)readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 2],
+                    ulAxisStatus = readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 3],
+                    uiInputs = readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 4],
+                    eOpMode = (OPM402)(int)readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 5],
+                    uiStatusRegister = readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 6],
+                    usLastEmcyErrorCode = { ulVar = readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 7] },
+                    ucCommError = { ulVar = readResult[i * NC_BULKREAD_CUSTOM_MOTION_PRESET.DataSizeWithoutUserUnits + 8] }
                 };
                 resList.Add(resNew);
             }
@@ -329,7 +329,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
         }
         private static void SaveBulkMotionReadResults(MaestroTargetModel currentMaestro, MMCBulkRead bulkRead)
         {
-            uint[] res = bulkRead.ReadResult;
+            uint[] readResult = bulkRead.ReadResult;
             List<NC_BULKREAD_CUSTOM_MOTION_PRESET> resList = new List<NC_BULKREAD_CUSTOM_MOTION_PRESET>();
 
             // Each node takes stride words in ReadResult. Node i's block starts at i * stride,
@@ -359,76 +359,76 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                                 // arguments are swapped for little-endian targets.
                                 if (currentMaestro.IsBigEndians())
                                     resNew.aPos =
-                                        CombineDouble(res[i * stride + paramPosition + 0], res[i * stride + paramPosition + 1]);
+                                        CombineDouble(readResult[i * stride + paramPosition + 0], readResult[i * stride + paramPosition + 1]);
                                 else
                                     resNew.aPos =
-                                        CombineDouble(res[i * stride + paramPosition + 1], res[i * stride + paramPosition + 0]);
+                                        CombineDouble(readResult[i * stride + paramPosition + 1], readResult[i * stride + paramPosition + 0]);
                                 break;
                             case NC_PARAM_NAMES_ENUM.mcapGp_ActPos:
                             case NC_PARAM_NAMES_ENUM.mcapGp_CommandedPos:
                                 resNew.aPos =
-                                    res[i * stride + paramPosition + 0];
+                                    readResult[i * stride + paramPosition + 0];
                                 break;
                             case NC_PARAM_NAMES_ENUM.mcapGp_ActVel_L:
                                 if (currentMaestro.IsBigEndians())
-                                    resNew.aVel = CombineDouble(res[i * stride + paramPosition + 0],
-                                        res[i * stride + paramPosition + 1]);
+                                    resNew.aVel = CombineDouble(readResult[i * stride + paramPosition + 0],
+                                        readResult[i * stride + paramPosition + 1]);
                                 else
-                                    resNew.aVel = CombineDouble(res[i * stride + paramPosition + 1],
-                                        res[i * stride + paramPosition + 0]);
+                                    resNew.aVel = CombineDouble(readResult[i * stride + paramPosition + 1],
+                                        readResult[i * stride + paramPosition + 0]);
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_ActVel:
-                                resNew.aVel = res[i * stride + paramPosition + 0];
+                                resNew.aVel = readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_ActTorque_L:
                                 if (currentMaestro.IsBigEndians())
-                                    resNew.tTorque = CombineDouble(res[i * stride + paramPosition + 0],
-                                        res[i * stride + paramPosition + 1]);
+                                    resNew.tTorque = CombineDouble(readResult[i * stride + paramPosition + 0],
+                                        readResult[i * stride + paramPosition + 1]);
                                 else
-                                    resNew.tTorque = CombineDouble(res[i * stride + paramPosition + 1],
-                                        res[i * stride + paramPosition + 0]);
+                                    resNew.tTorque = CombineDouble(readResult[i * stride + paramPosition + 1],
+                                        readResult[i * stride + paramPosition + 0]);
                                 break;
                             case NC_PARAM_NAMES_ENUM.mcapGp_ActTorque:
-                                resNew.aTorque = (int)res[i * stride + paramPosition + 0];
+                                resNew.aTorque = (int)readResult[i * stride + paramPosition + 0];
                                 break;
                             case NC_PARAM_NAMES_ENUM.mcapGp_uiInputs:
-                                resNew.uiInputs = res[i * stride + paramPosition + 0];
+                                resNew.uiInputs = readResult[i * stride + paramPosition + 0];
                                 break;
                             case NC_PARAM_NAMES_ENUM.mcapGp_uiOutputs:
-                                resNew.uiOutputs = res[i * stride + paramPosition + 0];
+                                resNew.uiOutputs = readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_faInputs:
-                                resNew.faInputs = res[i * stride + paramPosition + 0];
+                                resNew.faInputs = readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_uControlWord:
-                                resNew.uControlWord = res[i * stride + paramPosition + 0];
+                                resNew.uControlWord = readResult[i * stride + paramPosition + 0];
                                 break;
                             case NC_PARAM_NAMES_ENUM.mcapGp_uStatusWord:
-                                resNew.uStatusWord = res[i * stride + paramPosition + 0];
+                                resNew.uStatusWord = readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_uiStatusRegister:
-                                resNew.uiStatusRegister = res[i * stride + paramPosition + 0];
+                                resNew.uiStatusRegister = readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_ulAxisStatus:
-                                resNew.ulAxisStatus = res[i * stride + paramPosition + 0];
+                                resNew.ulAxisStatus = readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_eActualOpMode:
-                                resNew.eOpMode = (OPM402)(int)res[i * stride + paramPosition + 0];
+                                resNew.eOpMode = (OPM402)(int)readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_LastEmcyErrorCode:
-                                resNew.usLastEmcyErrorCode.ulVar = res[i * stride + paramPosition + 0];
+                                resNew.usLastEmcyErrorCode.ulVar = readResult[i * stride + paramPosition + 0];
                                 break;
 
                             case NC_PARAM_NAMES_ENUM.mcapGp_CommError:
-                                resNew.ucCommError.ulVar = res[i * stride + paramPosition + 0];
+                                resNew.ucCommError.ulVar = readResult[i * stride + paramPosition + 0];
                                 break;
                         }
                         #endregion
@@ -445,7 +445,7 @@ namespace SyreLio.Workspace.Action.ErrorHandling
         }
         private static void SaveBulkReadStatusResults(MaestroTargetModel currentMaestro, MMCBulkRead bulkRead)
         {
-            uint[] res = bulkRead.ReadResult;
+            uint[] readResult = bulkRead.ReadResult;
             List<TargetModel> targetModularList = new List<TargetModel>();
             // The order here (motor drives, then groups, then other axes) decides which three-word
             // block each node reads. It must match the node order the status buffer was
@@ -468,20 +468,20 @@ namespace SyreLio.Workspace.Action.ErrorHandling
                     {
                         // Only the axis status is used for this node type. The two remaining words
                         // of its block are skipped.
-                        node.AxisStatus = res[resCnt++];
+                        node.AxisStatus = readResult[resCnt++];
                         resCnt += 2;
                     }
                     else
                     {
-                        node.AxisStatus = res[resCnt++];
-                        node.StatusRegister = res[resCnt++];
-                        node.MotionMode = (OPM402)(int)res[resCnt++];
+                        node.AxisStatus = readResult[resCnt++];
+                        node.StatusRegister = readResult[resCnt++];
+                        node.MotionMode = (OPM402)(int)readResult[resCnt++];
                     }
                 }
                 else if (nodeElement is GMASGroupTargetModel)
                 {
                     var node = nodeElement as GMASGroupTargetModel;
-                    node.CurrentStatus.StatusRegister = res[resCnt++];
+                    node.CurrentStatus.StatusRegister = readResult[resCnt++];
                     resCnt += 2;
                 }
                 else
