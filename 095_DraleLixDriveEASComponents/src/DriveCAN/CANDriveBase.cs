@@ -588,9 +588,9 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
 
             private void PrepareCommandToSendByPDO2(String cmd, out bool isIndex, out byte[] data, out UInt16 sndLength)
             {
-                int ind0, ind1, equalIndex, dotIndex, data0;
+                int openBracketIndex, closeBracketIndex, equalIndex, dotIndex, indexWord;
 
-                data0 = 0;
+                indexWord = 0;
                 isIndex = false;
                 // Two letters plus a 16-bit index make 4 bytes; an "=value" adds 4 more for 8.
                 sndLength = 4;
@@ -603,28 +603,28 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 data[0] = (byte)charArr[0];
                 data[1] = (byte)charArr[1];
 
-                ind0 = cmd.IndexOf('[');
-                ind1 = cmd.IndexOf(']');
+                openBracketIndex = cmd.IndexOf('[');
+                closeBracketIndex = cmd.IndexOf(']');
 
                 equalIndex = cmd.IndexOf('=');
                 dotIndex = cmd.IndexOf('.');
 
                 String inside = String.Empty;
 
-                if ((ind0 != -1) && (ind1 != -1))
+                if ((openBracketIndex != -1) && (closeBracketIndex != -1))
                 {
-                    inside = cmd.Substring(ind0 + 1, ind1 - ind0 - 1);
-                    data0 = StringHelper.ParseInt16(inside);
+                    inside = cmd.Substring(openBracketIndex + 1, closeBracketIndex - openBracketIndex - 1);
+                    indexWord = StringHelper.ParseInt16(inside);
                     isIndex = true;
                 }
                 // A dot anywhere in the command marks the value as float, both by bit 0x8000 in
                 // the index and by float encoding of the value.
                 if (dotIndex != -1)
                 {
-                    data0 |= 0x8000;
+                    indexWord |= 0x8000;
                 }
 
-                byte[] indexBytes = BitConverter.GetBytes(data0);
+                byte[] indexBytes = BitConverter.GetBytes(indexWord);
                 data[2] = indexBytes[0];
                 data[3] = indexBytes[1];
 
@@ -632,7 +632,7 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                 {
                     inside = cmd.Substring(equalIndex + 1);
                     byte[] valueBytes;
-                    int data1;
+                    int intValue;
                     if (dotIndex != -1)
                     {
                         float fdata = StringHelper.ParseFloat(inside);
@@ -640,8 +640,8 @@ namespace DraleLix.Drive.EASComponents.DriveCAN
                     }
                     else
                     {
-                        data1 = StringHelper.ParseInt32(inside);
-                        valueBytes = BitConverter.GetBytes(data1);
+                        intValue = StringHelper.ParseInt32(inside);
+                        valueBytes = BitConverter.GetBytes(intValue);
                     }
                     data[4] = valueBytes[0];
                     data[4 + 1] = valueBytes[1];
