@@ -319,7 +319,7 @@ namespace SyreLio.Communication.GMAS
 
             if (this.SlaveID == 0) return false;
 
-            mdbMaster.WriteCoil(ref this.hndl, this.SlaveID, (int)startRef, (byte)value, out res);
+            mdbMaster.WriteCoil(ref this.hndl, this.SlaveID, startRef, value, out res);
             this.AnalizeRetunValue(res);
 
             if (res != 0) return false;
@@ -346,7 +346,7 @@ namespace SyreLio.Communication.GMAS
                 inParamString += ",";
             }
 
-            mdbMaster.ForceCoils(ref this.hndl, this.SlaveID, (int)startRef, inParamString , vals.Length, out res);
+            mdbMaster.ForceCoils(ref this.hndl, this.SlaveID, startRef, inParamString , vals.Length, out res);
             this.AnalizeRetunValue(res);
 
             if (res != 0) return false;
@@ -497,7 +497,7 @@ namespace SyreLio.Communication.GMAS
 
                 if (StringHelper.TryParseInt32(sub, out val) == false) return false;
 
-                resArr[count] = (int)val;
+                resArr[count] = val;
                 ++count;
 
                 retString = retString.Substring(index + 1, retString.Length - index - 1);
@@ -565,7 +565,7 @@ namespace SyreLio.Communication.GMAS
 
 
             // The count passed is the number of long items, not registers.
-            mdbMaster.WriteLongInts(ref this.hndl, this.SlaveID, (int)startRef, inParamString , vals.Length, out res);
+            mdbMaster.WriteLongInts(ref this.hndl, this.SlaveID, startRef, inParamString , vals.Length, out res);
             this.AnalizeRetunValue(res);
 
             if (res != 0) return false;
