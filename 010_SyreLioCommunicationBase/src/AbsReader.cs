@@ -509,7 +509,7 @@ namespace SyreLio.Communication.Base
                 // Only the first can_data_length bytes are copied into a fresh zeroed 8-byte
                 // buffer. can_data_length must be set before this setter runs and be at most 8,
                 // and the source array must be at least that long.
-                byte[] CANDATA = (byte[])value;
+                byte[] CANDATA = value;
                 data = new byte[8];
                 data.Initialize();
 
@@ -591,14 +591,12 @@ namespace SyreLio.Communication.Base
         {
             // Bits 7 to 10 pick the function type, so 0x5A3 gives 0x580, shown as TxSDO by
             // GetCOBTypeDescription.
-            int cob_id = (int)(obj.COB_ID & 0x0780);
-            return (cob_id);
+            return (obj.COB_ID & 0x0780);
         }
 
         public static int GetCOBType(can_object_data obj)
         {
-            int cob_id = (int)(obj.cob_id & 0x0780);
-            return (cob_id);
+            return (obj.cob_id & 0x0780);
         }
 
         /// <summary>
@@ -821,11 +819,11 @@ namespace SyreLio.Communication.Base
             byte[] byt_arr = new byte[1];
 
             System.Collections.BitArray bArrData = new System.Collections.BitArray(new byte[] { obj.Data[0] });
-            System.Collections.BitArray bArrVal2 = new System.Collections.BitArray(3);
-            bArrVal2.Set(0, bArrData.Get(1));
-            bArrVal2.Set(1, bArrData.Get(2));
-            bArrVal2.Set(2, bArrData.Get(3));
-            bArrVal2.CopyTo(byt_arr, 0);
+            System.Collections.BitArray bArrVal = new System.Collections.BitArray(3);
+            bArrVal.Set(0, bArrData.Get(1));
+            bArrVal.Set(1, bArrData.Get(2));
+            bArrVal.Set(2, bArrData.Get(3));
+            bArrVal.CopyTo(byt_arr, 0);
             return (byt_arr[0]);
         }
         public static void SetCompleted(ref CAN_OBJECT obj, bool val)
@@ -844,8 +842,7 @@ namespace SyreLio.Communication.Base
         public static UInt16 GetRecordLength(CAN_OBJECT obj)
         {
             // Bytes 2 and 3 are read low byte first, so Data[2]=0x10, Data[3]=0x02 gives 0x0210.
-            UInt16 u16Length = BitConverter.ToUInt16(new byte[] { obj.Data[2], obj.Data[3] }, 0);
-            return (u16Length);
+            return BitConverter.ToUInt16(new byte[] { obj.Data[2], obj.Data[3] }, 0);
         }
 
         public static float GetDoubleRecordFactor(CAN_OBJECT obj)
