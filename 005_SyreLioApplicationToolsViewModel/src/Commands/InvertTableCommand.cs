@@ -50,9 +50,9 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                         // entry is left in place.
                         for (int i = 0; i < model.TableItems.Count / 2; i++)
                         {
-                            var item1 = model.TableItems[i];
-                            var item2 = model.TableItems[max - i];
-                            SwapData(OutputCompareMode.TablePositionTime, item1, item2);
+                            var entry = model.TableItems[i];
+                            var mirroredEntry = model.TableItems[max - i];
+                            SwapData(OutputCompareMode.TablePositionTime, entry, mirroredEntry);
                         }
                         model.InvalidatePoints();
                     }
@@ -60,9 +60,9 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                     {
                         for (int i = 0; i < model.TableItems.Count / 2; i++)
                         {
-                            var item1 = model.TableItems[i];
-                            var item2 = model.TableItems[max - i];
-                            SwapData(OutputCompareMode.TablePosOnPosOff, item1, item2);
+                            var entry = model.TableItems[i];
+                            var mirroredEntry = model.TableItems[max - i];
+                            SwapData(OutputCompareMode.TablePosOnPosOff, entry, mirroredEntry);
                         }
                         // Reversing a double table also swaps Pos1 and Pos2 within an entry, so
                         // the odd center entry still needs its own swap. For five entries, entry 2
