@@ -118,9 +118,9 @@ namespace SyreLio.Controls.ViewModel
         /// </summary>
         private void SetArrayFilters()
         {
-            foreach (ArrayFiltersWrapper arrayFilters in ArrayFilters)
+            foreach (ArrayFiltersWrapper arrayFilter in ArrayFilters)
             {
-                arrayFilters.SetState(_arrayState);
+                arrayFilter.SetState(_arrayState);
             }
         }
 
@@ -200,25 +200,25 @@ namespace SyreLio.Controls.ViewModel
             {
                 // Saved entries are matched by array name, and the first match wins. Saved entries
                 // with no matching filter are skipped.
-                ArrayFiltersWrapper arrayFilters = ArrayFilters.Where(x => x.ArrayFilter.ArrayName == filterFromSettings.ArrayFilter.ArrayName).FirstOrDefault();
+                ArrayFiltersWrapper matchingFilter = ArrayFilters.Where(x => x.ArrayFilter.ArrayName == filterFromSettings.ArrayFilter.ArrayName).FirstOrDefault();
 
-                if (arrayFilters != null)
+                if (matchingFilter != null)
                 {
                     switch (filterFromSettings.ArrayState)
                     {
                         // The bounds come from the saved entry's MinIndex and MaxIndex. These can
                         // differ from the MaxIndex that InitArraySize set on the current filter.
                         case ArrayState.All:
-                            arrayFilters.CustomFirstIndex = filterFromSettings.MinIndex;
-                            arrayFilters.CustomLastIndex = filterFromSettings.MaxIndex;
+                            matchingFilter.CustomFirstIndex = filterFromSettings.MinIndex;
+                            matchingFilter.CustomLastIndex = filterFromSettings.MaxIndex;
                             break;
                         case ArrayState.Ignore:
-                            arrayFilters.CustomFirstIndex = filterFromSettings.MinIndex;
-                            arrayFilters.CustomLastIndex = filterFromSettings.MinIndex;
+                            matchingFilter.CustomFirstIndex = filterFromSettings.MinIndex;
+                            matchingFilter.CustomLastIndex = filterFromSettings.MinIndex;
                             break;
                         case ArrayState.Custom:
-                            arrayFilters.CustomFirstIndex = filterFromSettings.CustomFirstIndex;
-                            arrayFilters.CustomLastIndex = filterFromSettings.CustomLastIndex;
+                            matchingFilter.CustomFirstIndex = filterFromSettings.CustomFirstIndex;
+                            matchingFilter.CustomLastIndex = filterFromSettings.CustomLastIndex;
                             break;
                     }
 
