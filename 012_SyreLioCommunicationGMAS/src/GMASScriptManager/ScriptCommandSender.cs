@@ -215,20 +215,20 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                 case VAR_TYPE.VAR_TYPE_RAW_DATA:
                     byte[] rawValue = new byte[3];
                     int counter = 0;
-                    string tmp = value;
+                    string remaining = value;
                     int commaLoc;
                     byte val;
                     // Raw data takes up to three comma-separated bytes, filling rawValue in order:
                     // "1,2,3" gives {1, 2, 3} and "7" gives {7, 0, 0}. The loop stops after two
                     // commas, so whatever follows the second comma is handled by the single parse
                     // below.
-                    while (-1 != (commaLoc = tmp.IndexOf(',')))
+                    while (-1 != (commaLoc = remaining.IndexOf(',')))
                     {
-                        if (Byte.TryParse(tmp.Substring(0, commaLoc), out val))
+                        if (Byte.TryParse(remaining.Substring(0, commaLoc), out val))
                             rawValue[counter] = val;
                         else
                             return false;
-                        tmp = tmp.Substring(commaLoc + 1);
+                        remaining = remaining.Substring(commaLoc + 1);
                         ++counter;
                         if (counter == 2)
                             break;
@@ -236,7 +236,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                     // Only the first character of the remaining text is parsed here, so each final
                     // element is a single digit 0 to 9. A non-digit there makes the whole
                     // conversion fail and nothing is written.
-                    if (byte.TryParse(tmp.Substring(0, 1), out rawValue[counter]))
+                    if (byte.TryParse(remaining.Substring(0, 1), out rawValue[counter]))
                         varUnion._rawData = rawValue;
                     else
                         return false;
@@ -258,25 +258,25 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                 case LARGE_VAR_TYPE.LARGE_VAR_TYPE_RAW_DATA:
                     byte[] rawValue = new byte[3];
                     int counter = 0;
-                    string tmp = value;
+                    string remaining = value;
                     int commaLoc;
                     byte val;
                     // This uses the same three-byte comma rule as the small raw data case: "4,5,6"
                     // gives {4, 5, 6}.
-                    while (-1 != (commaLoc = tmp.IndexOf(',')))
+                    while (-1 != (commaLoc = remaining.IndexOf(',')))
                     {
-                        if (Byte.TryParse(tmp.Substring(0, commaLoc), out val))
+                        if (Byte.TryParse(remaining.Substring(0, commaLoc), out val))
                             rawValue[counter] = val;
                         else
                             return false;
-                        tmp = tmp.Substring(commaLoc + 1);
+                        remaining = remaining.Substring(commaLoc + 1);
                         ++counter;
                         if (counter == 2)
                             break;
                     }
                     // As with the small type, only the first character left after the last comma
                     // is parsed.
-                    if (byte.TryParse(tmp.Substring(0, 1), out rawValue[counter]))
+                    if (byte.TryParse(remaining.Substring(0, 1), out rawValue[counter]))
                         varUnion._rawData = rawValue;
                     else
                         return false;
@@ -1651,7 +1651,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
             group.dbForeArm = (double)propertyList.FirstOrDefault(x => x.Name == "dbForeArm").GetValue();
             group.dbBaseRadius = (double)propertyList.FirstOrDefault(x => x.Name == "dbBaseRadius").GetValue();
             group.dbEndEffectorRadius = (double)propertyList.FirstOrDefault(x => x.Name == "dbEndEffectorRadius").GetValue();
-            var isTempChanged = false;
+            var nodeListEnded = false;
             // Nodes are numbered from 1 in property names ("eType1", "hNode1") but stored from
             // index 0, so property "eType3" lands in sNode[2].
             for (int i = 1; i <= group.sNode.Length; i++)
@@ -1660,33 +1660,33 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                 // The first missing "eTypeN" ends node reading for good: every later node gets
                 // defaults even if its properties exist. With eType1 and eType2 present and eType3
                 // absent, only nodes 1 and 2 are read.
-                if (!isTempChanged)
+                if (!nodeListEnded)
                 {
-                    var coef = propertyList.FirstOrDefault(x => x.Name == "eType" + i);
-                    if (coef != null)
+                    var eTypeItem = propertyList.FirstOrDefault(x => x.Name == "eType" + i);
+                    if (eTypeItem != null)
                     {
                         // eType and iMcsToAcsFuncID must be PropItem<ListItemModel>; any other
                         // item type makes the "as" cast yield null and this line throws.
                         param.eType =
                             (NC_AXIS_IN_GROUP_TYPE_ENUM_EX)
-                            ((coef as PropItem<ListItemModel>).Value.Value);
+                            ((eTypeItem as PropItem<ListItemModel>).Value.Value);
                     }
                     else
                     {
-                        isTempChanged = true;
+                        nodeListEnded = true;
                     }
 
                 }
-                if (!isTempChanged)
+                if (!nodeListEnded)
                 {
                     // A missing "iMcsToAcsFuncID" leaves the field at its default value instead of
                     // stopping the loop.
-                    var tmp = propertyList.FirstOrDefault(x => x.Name == "iMcsToAcsFuncID" + i);
-                    if (tmp != null)
+                    var funcIdItem = propertyList.FirstOrDefault(x => x.Name == "iMcsToAcsFuncID" + i);
+                    if (funcIdItem != null)
                     {
                         param.iMcsToAcsFuncID =
                             (NC_TR_FUNC_ID_ENUM)
-                            ((tmp as PropItem<ListItemModel>).Value.Value);
+                            ((funcIdItem as PropItem<ListItemModel>).Value.Value);
                     }
 
                     param.ulTrCoef = GetTrCoefArray(propertyList, i);
@@ -1751,33 +1751,33 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
             group.dWristTheta2OffsetCoef = (double)propertyList.FirstOrDefault(x => x.Name == "dWristTheta2OffsetCoef").GetValue();
             // cElbowSign is read through ToString and sbyte.Parse, so any value whose text is an
             // integer from -128 to 127 is accepted. A null value throws here.
-            group.cElbowSign = sbyte.Parse(((object)(propertyList.FirstOrDefault(x => x.Name == "cElbowSign").GetValue())).ToString());
-            var isTempChanged = false;
+            group.cElbowSign = sbyte.Parse(propertyList.FirstOrDefault(x => x.Name == "cElbowSign").GetValue().ToString());
+            var nodeListEnded = false;
             for (int i = 1; i <= group.sNode.Length; i++)
             {
                 var param = new MC_KIN_NODE_DEF();
-                if(!isTempChanged)
+                if(!nodeListEnded)
                 {
-                    var coef = propertyList.FirstOrDefault(x => x.Name == "eType" + i);
-                    if (coef != null)
+                    var eTypeItem = propertyList.FirstOrDefault(x => x.Name == "eType" + i);
+                    if (eTypeItem != null)
                     {
                         param.eType =
                             (NC_AXIS_IN_GROUP_TYPE_ENUM_EX)
-                            ((coef as PropItem<ListItemModel>).Value.Value);
+                            ((eTypeItem as PropItem<ListItemModel>).Value.Value);
                     }
                     else
                     {
-                        isTempChanged = true;
+                        nodeListEnded = true;
                     }
                 }
-                if(!isTempChanged)
+                if(!nodeListEnded)
                 {
-                    var tmp = propertyList.FirstOrDefault(x => x.Name == "iMcsToAcsFuncID" + i);
-                    if (tmp != null)
+                    var funcIdItem = propertyList.FirstOrDefault(x => x.Name == "iMcsToAcsFuncID" + i);
+                    if (funcIdItem != null)
                     {
                         param.iMcsToAcsFuncID =
                             (NC_TR_FUNC_ID_ENUM)
-                            ((tmp as PropItem<ListItemModel>).Value.Value);
+                            ((funcIdItem as PropItem<ListItemModel>).Value.Value);
                     }
 
                     param.ulTrCoef = GetTrCoefArray(propertyList, i);
@@ -1831,35 +1831,35 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
             group.dWristTheta2OffsetCoef = (double)propertyList.FirstOrDefault(x => x.Name == "dWristTheta2OffsetCoef").GetValue();
             // This follows the same parse rule as the SCARA elbow sign: the text must be an
             // integer that fits in an sbyte.
-            group.cElbowSign = sbyte.Parse(((object)(propertyList.FirstOrDefault(x => x.Name == "cElbowSign").GetValue())).ToString());
+            group.cElbowSign = sbyte.Parse(propertyList.FirstOrDefault(x => x.Name == "cElbowSign").GetValue().ToString());
 
-            var isTempChanged = false;
+            var nodeListEnded = false;
             for (int i = 1; i <= group.sNode.Length; i++)
             {
                 var param = new MC_KIN_NODE_DEF();
-                if(!isTempChanged)
+                if(!nodeListEnded)
                 {
-                    var coef = propertyList.FirstOrDefault(x => x.Name == "eType" + i);
-                    if (coef != null)
+                    var eTypeItem = propertyList.FirstOrDefault(x => x.Name == "eType" + i);
+                    if (eTypeItem != null)
                     {
                         param.eType =
                             (NC_AXIS_IN_GROUP_TYPE_ENUM_EX)
-                            ((coef as PropItem<ListItemModel>).Value.Value);
+                            ((eTypeItem as PropItem<ListItemModel>).Value.Value);
                     }
                     else
                     {
                        // From here on every remaining node, up to all 16, is sent with defaults.
-                       isTempChanged = true;
+                       nodeListEnded = true;
                     }                    
                 }
-                if(!isTempChanged)
+                if(!nodeListEnded)
                 {
-                    var tmp = propertyList.FirstOrDefault(x => x.Name == "iMcsToAcsFuncID" + i);
-                    if (tmp != null)
+                    var funcIdItem = propertyList.FirstOrDefault(x => x.Name == "iMcsToAcsFuncID" + i);
+                    if (funcIdItem != null)
                     {
                         param.iMcsToAcsFuncID =
                             (NC_TR_FUNC_ID_ENUM)
-                            ((tmp as PropItem<ListItemModel>).Value.Value);
+                            ((funcIdItem as PropItem<ListItemModel>).Value.Value);
                     }
 
                     param.ulTrCoef = GetTrCoefArray(propertyList, i);
@@ -2159,7 +2159,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                 {
                     // A missing axis, a non-MMCAxis instance or a null target name all end up in
                     // the catch below.
-                    masterAxisRef = (_maestroComm.GetSingleAxisInstance(tempAxis.Name as string) as MMCAxis).AxisReference;
+                    masterAxisRef = (_maestroComm.GetSingleAxisInstance(tempAxis.Name) as MMCAxis).AxisReference;
                 }
                 catch
                 {
@@ -2214,7 +2214,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                 ScriptTargetModel scriptTargetModel = tempMaster.GetValue() as ScriptTargetModel;
                 try
                 {
-                    masterAxisRef = ((MMCAxis)_maestroComm.GetSingleAxisInstance(scriptTargetModel.Name as string)).AxisReference;
+                    masterAxisRef = ((MMCAxis)_maestroComm.GetSingleAxisInstance(scriptTargetModel.Name)).AxisReference;
                 }
                 catch
                 {
