@@ -101,18 +101,18 @@ namespace SyreLio.ApplicationTools.ViewModel.Commands
                     for (int i = 1; i < lines.Count(); i++)
                     {
                         var line = lines[i];
-                        var nums = line.Split(delimiter);
-                        int num1 = 0;
-                        int num2 = 0;
+                        var fields = line.Split(delimiter);
+                        int firstValue = 0;
+                        int secondValue = 0;
                         // Lines whose first field is not an integer are skipped, including blank
                         // lines. A second field that fails to parse is stored as 0.
-                        if (int.TryParse(nums[0], out num1))
+                        if (int.TryParse(fields[0], out firstValue))
                         {
-                            numbers.Add(num1);
-                            if (nums.Length > 1)
+                            numbers.Add(firstValue);
+                            if (fields.Length > 1)
                             {
-                                int.TryParse(nums[1], out num2);
-                                numbers.Add(num2);
+                                int.TryParse(fields[1], out secondValue);
+                                numbers.Add(secondValue);
                             }
                         }
                     }
