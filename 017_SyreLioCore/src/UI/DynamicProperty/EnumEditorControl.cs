@@ -20,7 +20,7 @@ namespace SyreLio.Core.UI.DynamicProperty
         private IWindowsFormsEditorService _editorService = null;
         private int _noneIndex = -1;
         private bool _noFire = false;
-        private bool _flag = false;
+        private bool _isFlagsEnum = false;
         private int _value = 0;
         #endregion
 
@@ -36,14 +36,14 @@ namespace SyreLio.Core.UI.DynamicProperty
             _value = value;
 
             if (context.PropertyDescriptor.PropertyType.GetCustomAttributes(typeof(FlagsAttribute), false).Length > 0)
-                _flag = true;
+                _isFlagsEnum = true;
 
-            lstEnumValue.Visible = !_flag;
-            chklstEnumValue.Visible = _flag;
+            lstEnumValue.Visible = !_isFlagsEnum;
+            chklstEnumValue.Visible = _isFlagsEnum;
 
             chklstEnumValue.Items.Clear();
             lstEnumValue.Items.Clear();
-            ListBox lstBox = _flag ? (ListBox)chklstEnumValue : (ListBox)lstEnumValue;
+            ListBox lstBox = _isFlagsEnum ? (ListBox)chklstEnumValue : (ListBox)lstEnumValue;
 
             var fields = _type.GetFields(BindingFlags.Public | BindingFlags.Static);
             var converter = TypeDescriptor.GetConverter(_type);
@@ -54,7 +54,7 @@ namespace SyreLio.Core.UI.DynamicProperty
             foreach (var f in fields)
             {
                 string Name = f.Name;
-                string value2 = Name;
+                string displayText = Name;
                 string DispName = string.Empty;
                 bool IsBrowsable = true;
                 var attributes = f.GetCustomAttributes(typeof(EnumItemAttribute), false) as EnumItemAttribute[];
@@ -76,12 +76,12 @@ namespace SyreLio.Core.UI.DynamicProperty
 
                 if (IsBrowsable)
                 {
-                    value2 = converter.ConvertToString(f.GetValue(null));
+                    displayText = converter.ConvertToString(f.GetValue(null));
                     // Stores the row of the zero-valued entry for the check handler. It is only
                     // set when that entry is listed.
                     if ((int)f.GetValue(null) == 0)
                         _noneIndex = lstBox.Items.Count;
-                    lstBox.Items.Add(new EnumItemData(Name, value2, DispName, lstBox.Items.Count));
+                    lstBox.Items.Add(new EnumItemData(Name, displayText, DispName, lstBox.Items.Count));
                 }
             }
 
@@ -110,7 +110,7 @@ namespace SyreLio.Core.UI.DynamicProperty
                     }
                 }
             }
-            if (_flag)
+            if (_isFlagsEnum)
             {
                 // Selecting the first row fills the name and description labels, because
                 // SelectedIndexChanged is also wired to the checked list.
@@ -121,7 +121,7 @@ namespace SyreLio.Core.UI.DynamicProperty
 
         public object GetValue()
         {
-            if (_flag)
+            if (_isFlagsEnum)
             {
                 // Joins the checked names with commas, for example "A,C", to be parsed back into
                 // one value.
