@@ -653,35 +653,35 @@ namespace SyreLio.Communication.GMAS
             // so no concurrent subscription is lost.
             add
             {
-                CommunicationEventHandler<CommunicationEventArgs> temp2;
-                CommunicationEventHandler<CommunicationEventArgs> temp1 = fComEvent;
+                CommunicationEventHandler<CommunicationEventArgs> snapshot;
+                CommunicationEventHandler<CommunicationEventArgs> current = fComEvent;
                 do
                 {
-                    temp2 = temp1;
-                    // Delegate.Combine returns a new delegate and leaves temp2 untouched, which is
+                    snapshot = current;
+                    // Delegate.Combine returns a new delegate and leaves snapshot untouched, which is
                     // what makes the compare-and-swap retry valid. Combining with a null field
                     // simply yields value.
-                    CommunicationEventHandler<CommunicationEventArgs> newCommunicationEvent = (CommunicationEventHandler<CommunicationEventArgs>)Delegate.Combine(temp2, value);
-                    temp1 = Interlocked.CompareExchange<CommunicationEventHandler<CommunicationEventArgs>>(ref fComEvent, newCommunicationEvent, temp2);
+                    CommunicationEventHandler<CommunicationEventArgs> newCommunicationEvent = (CommunicationEventHandler<CommunicationEventArgs>)Delegate.Combine(snapshot, value);
+                    current = Interlocked.CompareExchange<CommunicationEventHandler<CommunicationEventArgs>>(ref fComEvent, newCommunicationEvent, snapshot);
                 }
-                while ((CommunicationEventHandler<CommunicationEventArgs>)temp1 != temp2);
+                while (current != snapshot);
             }
             // Lock-free remove, the same compare-and-swap loop as add. Removing a handler that was
             // never added leaves the list unchanged, and removing the last handler sets the field
             // back to null.
             remove
             {
-                CommunicationEventHandler<CommunicationEventArgs> temp2;
-                CommunicationEventHandler<CommunicationEventArgs> temp1 = fComEvent;
+                CommunicationEventHandler<CommunicationEventArgs> snapshot;
+                CommunicationEventHandler<CommunicationEventArgs> current = fComEvent;
                 do
                 {
-                    temp2 = temp1;
+                    snapshot = current;
                     // Delegate.Remove drops only the last occurrence of value, so a handler added
                     // twice must be removed twice.
-                    CommunicationEventHandler<CommunicationEventArgs> newCommunicationEvent = (CommunicationEventHandler<CommunicationEventArgs>)Delegate.Remove(temp2, value);
-                    temp1 = Interlocked.CompareExchange<CommunicationEventHandler<CommunicationEventArgs>>(ref fComEvent, newCommunicationEvent, temp2);
+                    CommunicationEventHandler<CommunicationEventArgs> newCommunicationEvent = (CommunicationEventHandler<CommunicationEventArgs>)Delegate.Remove(snapshot, value);
+                    current = Interlocked.CompareExchange<CommunicationEventHandler<CommunicationEventArgs>>(ref fComEvent, newCommunicationEvent, snapshot);
                 }
-                while ((CommunicationEventHandler<CommunicationEventArgs>)temp1 != temp2);
+                while (current != snapshot);
             }
         }
 
