@@ -398,8 +398,8 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             // is shared, and its sensor type is kept.
             for (int i = 5; i < 8; i++)
             {
-                var s79 = ToolModel.GetBestParamValueAsInteger("CA[4" + i + "]");
-                if (s79 == socket)
+                var otherSocket = ToolModel.GetBestParamValueAsInteger("CA[4" + i + "]");
+                if (otherSocket == socket)
                 {
                     setCa79 = false;
                     break;
