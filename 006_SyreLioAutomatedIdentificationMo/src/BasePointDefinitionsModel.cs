@@ -51,9 +51,9 @@ namespace SyreLio.AutomatedIdentification.Model
                     // dictionary no longer raise DefinitionValueChanged.
                     if (_values != null)
                     {
-                        foreach (var value1 in Values)
+                        foreach (var entry in Values)
                         {
-                            value1.Value.ValueChanged -= DoubleValueChanged;
+                            entry.Value.ValueChanged -= DoubleValueChanged;
                         }
                         _values.CollectionChanged -= Values_CollectionChanged;
                     }
@@ -62,9 +62,9 @@ namespace SyreLio.AutomatedIdentification.Model
                     {
                         // Values already returns the new dictionary here, so existing entries are
                         // hooked as well as later additions.
-                        foreach (var value1 in Values)
+                        foreach (var entry in Values)
                         {
-                            value1.Value.ValueChanged += DoubleValueChanged;
+                            entry.Value.ValueChanged += DoubleValueChanged;
                         }
                         Values.CollectionChanged += Values_CollectionChanged;
                     }
