@@ -648,7 +648,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
 		}
 		#region private
 
-		private void UpdateTable(int i1, int i2)
+		private void UpdateTable(int firstIndex, int lastIndex)
 		{
 			log.Debug("Start UpdateTable");
 			// The table is rebuilt only in table modes and only for two or more points. A single
