@@ -164,8 +164,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
                     {
                         if (t.IsValid == false || t.IsValid2 == false)
                         {
-                            ValidationResult retValRes = new ValidationResult(Resources.OC_ArrayValidation_PosInvalid);
-                            return retValRes;
+                            return new ValidationResult(Resources.OC_ArrayValidation_PosInvalid);
                         }
                     }else
                     {
@@ -173,8 +172,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
                         {
                             if (t.IsValid == false)
                             {
-                                ValidationResult retValRes = new ValidationResult(Resources.OC_ArrayValidation_PosInvalid);
-                                return retValRes;
+                                return new ValidationResult(Resources.OC_ArrayValidation_PosInvalid);
                             }
                         }
                     }
