@@ -590,8 +590,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
 			{
 				// This is the largest point count allowed from the current first index. For
 				// example, NT (max 254) with first index 250 leaves 5.
-				int retValue = MaxTableIndx - TableFirstIndex + 1;
-				return retValue;
+				return MaxTableIndx - TableFirstIndex + 1;
 			
 			}
 		}
