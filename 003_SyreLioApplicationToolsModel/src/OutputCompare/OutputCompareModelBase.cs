@@ -122,8 +122,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
             if (indx>= 0) 
             {
                 string cmd = _commandMappings.GetCommandString(name);
-                string ret = string.Format("{0}[{1}]",cmd,OCCommandArrayOffset + indx);
-                return ret;
+                return string.Format("{0}[{1}]",cmd,OCCommandArrayOffset + indx);
             }
 
             // An unknown name yields an empty command string, which RaiseParameterChanged still
@@ -137,8 +136,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
             get { 
                 // With no PageModel attached, the model reports no invalid parameters and ignores
                 // attempts to set the flag.
-                bool hasInvalid = PageModel != null? PageModel.HasInvalidParam : false;
-                return hasInvalid;
+                return PageModel != null? PageModel.HasInvalidParam : false;
             }
 
             set { 
@@ -153,8 +151,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
 
         public int InvalidParamsCount()
         {
-            int counter= PageModel != null? PageModel.InvalidParamsCount() : 0;
-            return counter;
+            return PageModel != null? PageModel.InvalidParamsCount() : 0;
         }
 
         public virtual Dictionary<string, string> InvalidProperties
