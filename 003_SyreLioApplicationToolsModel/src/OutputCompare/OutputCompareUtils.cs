@@ -17,8 +17,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
         /// </summary>
         public static string GetOLCmd(OutputCompareOutput outputCompareOutput)
         {
-            string olCmd = string.Format("OL[{0}]", (int)outputCompareOutput);
-            return olCmd;
+            return string.Format("OL[{0}]", (int)outputCompareOutput);
         }
 
         /// <summary>
@@ -37,8 +36,7 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
         /// </summary>
         public static string GetGOCmd(OutputCompareModel model)
         {
-            string goCmd = string.Format("GO[{0}]", (int)model.OutputSelection);
-            return goCmd;
+            return string.Format("GO[{0}]", (int)model.OutputSelection);
         }
 
         /// <summary>
