@@ -299,8 +299,8 @@ namespace SyreLio.Communication.Base
                     {
                         if (reader.NodeType == XmlNodeType.Element)
                         {
-                            string str = reader.Name;
-                            switch (str)
+                            string elementName = reader.Name;
+                            switch (elementName)
                             {
                                 case "COM_PORT":
                                     reader.Read();
@@ -320,8 +320,8 @@ namespace SyreLio.Communication.Base
                     {
                         if (reader.NodeType == XmlNodeType.Element)
                         {
-                            string str = reader.Name;
-                            switch (str)
+                            string elementName = reader.Name;
+                            switch (elementName)
                             {
                                 case "COM_PORT":
                                     reader.Read();
@@ -342,8 +342,8 @@ namespace SyreLio.Communication.Base
                     {
                         if (reader.NodeType == XmlNodeType.Element)
                         {
-                            string str = reader.Name;
-                            switch (str)
+                            string elementName = reader.Name;
+                            switch (elementName)
                             {
                                 case "COM_PORT":
                                     reader.Read();
@@ -383,8 +383,8 @@ namespace SyreLio.Communication.Base
                     {
                         if (reader.NodeType == XmlNodeType.Element)
                         {
-                            string str = reader.Name;
-                            switch (str)
+                            string elementName = reader.Name;
+                            switch (elementName)
                             {
                                 case "COM_PORT":
                                     reader.Read();
@@ -429,8 +429,8 @@ namespace SyreLio.Communication.Base
                     {
                         if (reader.NodeType == XmlNodeType.Element)
                         {
-                            string str = reader.Name;
-                            switch (str)
+                            string elementName = reader.Name;
+                            switch (elementName)
                             {
                                 case "IP_ADDRESS":
                                     reader.Read();
@@ -459,8 +459,8 @@ namespace SyreLio.Communication.Base
                     {
                         if (reader.NodeType == XmlNodeType.Element)
                         {
-                            string str = reader.Name;
-                            switch (str)
+                            string elementName = reader.Name;
+                            switch (elementName)
                             {
                                 case "IP_ADDRESS":
                                     reader.Read();
@@ -491,8 +491,8 @@ namespace SyreLio.Communication.Base
                     {
                         if (reader.NodeType == XmlNodeType.Element)
                         {
-                            string str = reader.Name;
-                            switch (str)
+                            string elementName = reader.Name;
+                            switch (elementName)
                             {
                                 case "IP_ADDRESS":
                                     reader.Read();
@@ -531,15 +531,13 @@ namespace SyreLio.Communication.Base
         protected static ICommunicationInfo CreateUSBCommunication(string device, SenderTypes type, string comPort)
         {
             IDriveCommunicationInfo driveCommInfo = DriveCommunicationFactory.CreateUSBCommunicationInfo(comPort);
-            CommunicationInfo _sI = new CommunicationInfo(type, driveCommInfo, device);
-            return _sI;
+            return new CommunicationInfo(type, driveCommInfo, device);
         }
 
         protected static ICommunicationInfo CreateRS232Communication(string device, SenderTypes type, string comPort, UInt32 baudrate, Parity parity, byte stopbits, byte bytesize)
         {
             IDriveCommunicationInfo driveCommInfo = DriveCommunicationFactory.CreateRS232CommunicationInfo(comPort, baudrate, parity, stopbits, bytesize);
-            CommunicationInfo _sI = new CommunicationInfo(type, driveCommInfo, device);
-            return _sI;
+            return new CommunicationInfo(type, driveCommInfo, device);
         }
 
 
@@ -561,14 +559,12 @@ namespace SyreLio.Communication.Base
             if (!IPAddress.TryParse(host_ip, out _hostIp))
                 _hostIp = IPAddress.Parse("127.0.0.1");
             IDriveCommunicationInfo driveCommInfo = DriveCommunicationFactory.CreateUDPCommunicationInfo(_ip, _hostIp, port);
-            CommunicationInfo _sI = new CommunicationInfo(type, driveCommInfo, device);
-            return _sI;
+            return new CommunicationInfo(type, driveCommInfo, device);
         }
         public static ICommunicationInfo CreateDriveUDPCommunication(string device, SenderTypes type, IPAddress ip, IPAddress host_ip, UInt16 port)
         {
             IDriveCommunicationInfo driveCommInfo = DriveCommunicationFactory.CreateUDPCommunicationInfo(ip, host_ip, port);
-            CommunicationInfo _sI = new CommunicationInfo(type, driveCommInfo, device);
-            return _sI;
+            return new CommunicationInfo(type, driveCommInfo, device);
         }
         public static ICommunicationInfo CreateGmasTCPCommunication(string device, SenderTypes type, string ip, string host_ip, UInt16 port)
         {
@@ -581,8 +577,7 @@ namespace SyreLio.Communication.Base
             // TCP multi entries keep only IP info; they do not go through
             // DriveCommunicationFactory and have no drive or serial info.
             var _ipInfo = new IPBaseInfo(_ip, _hostIp, port);
-            CommunicationInfo _sI = new CommunicationInfo(type, _ipInfo, device);
-            return _sI;
+            return new CommunicationInfo(type, _ipInfo, device);
         }
         #endregion
         #region static convert to cycle time
@@ -711,8 +706,7 @@ namespace SyreLio.Communication.Base
                         (ushort)nodeId,
                         deviceType == "SIMPLIQ"
                         ? CANNodeType.Simpliq : CANNodeType.NonSimpliQ);
-            CommunicationInfo _sI = new CommunicationInfo(SenderTypes.CAN, driveCommInfo, string.Empty);
-            return _sI;
+            return new CommunicationInfo(SenderTypes.CAN, driveCommInfo, string.Empty);
         }
 
         public static ICommunicationInfo CreateDriveCANGMASCommunication(IPAddress gmasIP, IPAddress gmasHostIP, string axisName, string deviceType)
@@ -721,11 +715,9 @@ namespace SyreLio.Communication.Base
                 CANNodeType.Simpliq : CANNodeType.NonSimpliQ;
             IDriveCommunicationInfo driveCommInfo = DriveCommunicationFactory.CreateCANGMASCommunicationInfo(gmasIP, gmasHostIP, axisName, newType);
 
-            // These raw values select the SenderTypes member for SimpliQ versus non-SimpliQ CAN
-            // over GMAS; they must match the enum's values.
-            var type = (SenderTypes)(newType == CANNodeType.Simpliq ? 2048 : 4096);
-            CommunicationInfo _sI = new CommunicationInfo(type, driveCommInfo, string.Empty);
-            return _sI;
+            // This selects the SenderTypes member for SimpliQ versus non-SimpliQ CAN over GMAS.
+            var type = newType == CANNodeType.Simpliq ? SenderTypes.GMASTCPCAN : SenderTypes.GMASTCPCAN_NG;
+            return new CommunicationInfo(type, driveCommInfo, string.Empty);
         }
         #endregion
 
