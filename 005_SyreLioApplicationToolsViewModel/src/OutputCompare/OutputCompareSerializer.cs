@@ -116,8 +116,7 @@ namespace SyreLio.ApplicationTools.ViewModel.OutputCompare
         /// <returns></returns>
 		private static string GetSheetName(OutputCompareModel model)
         {
-            string name = String.Format("OutputCompare {0}", model.OCNumber);
-            return name;
+            return String.Format("OutputCompare {0}", model.OCNumber);
         }
 
         /// <summary>
