@@ -61,8 +61,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.ExperimentProcess.Experiment
             // These two always run, in this order, after any motor-off commands queued above.
             commandsToExecute.Add(new MoveToBasePositionsCommandStep());
             commandsToExecute.Add(new ActualIdentificationCommandStep());
-            bool result = ExperimentExecutor.RunCommandSteps(commandsToExecute);
-            return result;
+            return ExperimentExecutor.RunCommandSteps(commandsToExecute);
         }
     }
 }
