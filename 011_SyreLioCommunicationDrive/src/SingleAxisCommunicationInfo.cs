@@ -45,8 +45,7 @@ namespace SyreLio.Communication.Drive
             // Only the CAN id is set here; the device string is stored as the command prefix.
             IPCANBaseInfo info = new IPCANBaseInfo();
             info._canid = CanID;
-            CommunicationInfo cinfo = new SingleAxisCommunicationInfo(type, info, device);
-            return cinfo;
+            return new SingleAxisCommunicationInfo(type, info, device);
         }
 
         /// <summary>
