@@ -12,8 +12,7 @@ namespace SyreLio.Core.PropertyGrid.Utils
         public static IPropItem GetProperty(this Collection<IPropItem> propertyList, string name)
         {
             // The first item with a matching name wins when names repeat.
-            var item = propertyList.FirstOrDefault(x => x.Name == name);
-            return item;
+            return propertyList.FirstOrDefault(x => x.Name == name);
         }
 
         /// <summary>
