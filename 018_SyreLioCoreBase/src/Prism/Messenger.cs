@@ -38,8 +38,7 @@ namespace SyreLio.Core.Base.Prism
         /// </summary>
         public TEventType GetEvent<TEventType>() where TEventType : EventBase, new()
         {
-            var evt = EventAggregator.GetEvent<TEventType>();
-            return evt;
+            return EventAggregator.GetEvent<TEventType>();
         }
 
         private static object _syncRoot = new object();
