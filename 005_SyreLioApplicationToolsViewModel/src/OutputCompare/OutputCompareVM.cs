@@ -324,7 +324,7 @@ namespace SyreLio.ApplicationTools.ViewModel.OutputCompare
             // is then left as it was.
             if (!found)
             {
-                model.OutputSelection = (OutputCompareOutput)0;
+                model.OutputSelection = OutputCompareOutput.None;
             }
         }
 
