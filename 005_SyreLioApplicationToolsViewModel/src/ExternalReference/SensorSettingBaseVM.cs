@@ -533,10 +533,10 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                 case AxisControlEnum.CommutationHalls:
                 {
                     int motorType = ToolModel.GetBestParamValueAsInteger("CA[28]");
-                    bool isBrushLessMotor = MotorTypeHelper.IsDCMotor(motorType);
+                    bool isDCMotor = MotorTypeHelper.IsDCMotor(motorType);
                     // For the listed configurations commutation is needed unless MotorTypeHelper
                     // reports the motor type as a DC motor.
-                    if (!isBrushLessMotor)
+                    if (!isDCMotor)
                     {
                         IsComm = true;
                     }
