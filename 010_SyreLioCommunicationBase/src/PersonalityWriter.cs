@@ -155,7 +155,7 @@ namespace SyreLio.Communication.Base
                 File.SetAttributes(files[i], FileAttributes.Normal); // make file read/writeable
 
             //Flags.h
-            XmlNode v = root.SelectSingleNode("Flags.h");
+            XmlNode flagsNode = root.SelectSingleNode("Flags.h");
             FileStream fs = null;
             fs = File.Open(System.IO.Path.Combine(writeDir, "Flags.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
@@ -163,7 +163,7 @@ namespace SyreLio.Communication.Base
 
             // Each UTF-16 char is cut down to its low byte. Any character above U+00FF is
             // therefore changed in the written header.
-            var content = v.InnerText.ToCharArray();
+            var content = flagsNode.InnerText.ToCharArray();
             byte[] buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
@@ -173,12 +173,12 @@ namespace SyreLio.Communication.Base
             fs.Close();
 
             //MenemTab.h
-            XmlNode m = root.SelectSingleNode("MenemTab.h");
+            XmlNode menemTabNode = root.SelectSingleNode("MenemTab.h");
             fs = File.Open(System.IO.Path.Combine(writeDir, "MenemTab.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
                 return;
 
-            content = m.InnerText.ToCharArray();
+            content = menemTabNode.InnerText.ToCharArray();
             buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
@@ -188,12 +188,12 @@ namespace SyreLio.Communication.Base
             fs.Close();
 
             //OpCod.h
-            XmlNode o = root.SelectSingleNode("OpCod.h");
+            XmlNode opCodNode = root.SelectSingleNode("OpCod.h");
             fs = File.Open(System.IO.Path.Combine(writeDir, "OpCod.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
                 return;
 
-            content = o.InnerText.ToCharArray();
+            content = opCodNode.InnerText.ToCharArray();
             buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
@@ -203,12 +203,12 @@ namespace SyreLio.Communication.Base
             fs.Close();
 
             //Sys_Funcs.h
-            XmlNode s = root.SelectSingleNode("Sys_Funcs.h");
+            XmlNode sysFuncsNode = root.SelectSingleNode("Sys_Funcs.h");
             fs = File.Open(System.IO.Path.Combine(writeDir, "Sys_Funcs.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
                 return;
 
-            content = s.InnerText.ToCharArray();
+            content = sysFuncsNode.InnerText.ToCharArray();
             buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
@@ -297,13 +297,13 @@ namespace SyreLio.Communication.Base
                 File.SetAttributes(files[i], FileAttributes.Normal); // make file read/writeable
 
             //Flags.h
-            XmlNode v = root.SelectSingleNode("Flags.h");
+            XmlNode flagsNode = root.SelectSingleNode("Flags.h");
             FileStream fs = null;
             fs = File.Open(System.IO.Path.Combine(compilerPath, "Flags.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
                 return;
 
-            var content = v.InnerText.ToCharArray();
+            var content = flagsNode.InnerText.ToCharArray();
             byte[] buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
@@ -313,12 +313,12 @@ namespace SyreLio.Communication.Base
             fs.Close();
 
             //MenemTab.h
-            XmlNode m = root.SelectSingleNode("MenemTab.h");
+            XmlNode menemTabNode = root.SelectSingleNode("MenemTab.h");
             fs = File.Open(System.IO.Path.Combine(compilerPath, "MenemTab.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
                 return;
 
-            content = m.InnerText.ToCharArray();
+            content = menemTabNode.InnerText.ToCharArray();
             buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
@@ -328,12 +328,12 @@ namespace SyreLio.Communication.Base
             fs.Close();
 
             //OpCod.h
-            XmlNode o = root.SelectSingleNode("OpCod.h");
+            XmlNode opCodNode = root.SelectSingleNode("OpCod.h");
             fs = File.Open(System.IO.Path.Combine(compilerPath, "OpCod.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
                 return;
 
-            content = o.InnerText.ToCharArray();
+            content = opCodNode.InnerText.ToCharArray();
             buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
@@ -343,12 +343,12 @@ namespace SyreLio.Communication.Base
             fs.Close();
 
             //Sys_Funcs.h
-            XmlNode s = root.SelectSingleNode("Sys_Funcs.h");
+            XmlNode sysFuncsNode = root.SelectSingleNode("Sys_Funcs.h");
             fs = File.Open(System.IO.Path.Combine(compilerPath, "Sys_Funcs.h"), FileMode.Create, FileAccess.ReadWrite);
             if (fs == null)
                 return;
 
-            content = s.InnerText.ToCharArray();
+            content = sysFuncsNode.InnerText.ToCharArray();
             buffer = new byte[content.Length];
             for (i = 0; i < content.Length; i++)
                 buffer[i] = (byte)content[i];
