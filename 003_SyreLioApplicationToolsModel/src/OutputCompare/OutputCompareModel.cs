@@ -1371,12 +1371,12 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
 				}
 				for (var i = 1; i <= 4; i++)
 				{
-					SensorID s = default(SensorID);
+					SensorID sensorId = default(SensorID);
 					if (ToolModel.SelectedTarget != null && ToolModel.SelectedTarget.Connected)
 					{
 						// Sensor IDs for sockets 1-4 are read from CA[41]..CA[44].
 						int val = ToolModel.GetBestParamValueAsInteger(String.Format("CA[{0}]", (40 + i)));
-						s = (SensorID)val;
+						sensorId = (SensorID)val;
 					}
 					var si = _socketList[i];
 					if (SocketNumberForPositionLoop == i)
@@ -1384,13 +1384,13 @@ namespace SyreLio.ApplicationTools.Model.OutputCompare
 						si.Name = String.Format("Socket {0} (Position)", i);
 						// Main feedback takes the sensor ID of whichever socket closes the
 						// position loop.
-						_socketList[0].SensorID = s;
+						_socketList[0].SensorID = sensorId;
 					}
 					else
 					{
 						si.Name = String.Format("Socket {0}", i);
 					}
-					si.SensorID = s;
+					si.SensorID = sensorId;
 				}
 
 				return _socketList;
