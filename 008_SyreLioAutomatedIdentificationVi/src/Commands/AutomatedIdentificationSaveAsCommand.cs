@@ -60,11 +60,11 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
 
                 if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    string s = sfd.FileName;
-                    log.Info(String.Format("Save File {0} As...", s));
+                    string fileName = sfd.FileName;
+                    log.Info(String.Format("Save File {0} As...", fileName));
                     // The file path is updated only after a successful write, so a failed save
                     // keeps the old path.
-                    if (AutomatedIdentificationCommandUtils.SaveSettingsFile(viewModel, s))
+                    if (AutomatedIdentificationCommandUtils.SaveSettingsFile(viewModel, fileName))
                     {
                         viewModel.ResetFilePath(Path.GetFileName(sfd.FileName), Path.GetDirectoryName(sfd.FileName), true);
                     }
