@@ -23,11 +23,11 @@ namespace SyreLio.Controls.ViewModel
                 log.Error(trg.Name + " is not singleAxisTargetModel");
                 return;
             }
-            string str;
+            string reply;
             DeviceErrorMessage err;
             // A failed or timed-out command (2000 ms) is shown to the user; the method does not
             // throw or report it to the caller.
-            if (!singleAxisTrg.SendCommandCheckErr("KL", out str, out err, 2000))
+            if (!singleAxisTrg.SendCommandCheckErr("KL", out reply, out err, 2000))
                 ErrorDispatchingService.Instance.ShowErrorMessage(err);
         }
 
@@ -84,10 +84,10 @@ namespace SyreLio.Controls.ViewModel
         #endregion
         private static void SendCommanadInterpeterMotorOff(SingleAxisTargetModel singleAxisTrg)
         {
-            string str;
+            string reply;
             DeviceErrorMessage err;
             // Uses a 1000 ms timeout, half the one used for stopping the user program.
-            if (!singleAxisTrg.SendCommandCheckErr("MO=0",out str,out err, 1000))
+            if (!singleAxisTrg.SendCommandCheckErr("MO=0",out reply,out err, 1000))
                 ErrorDispatchingService.Instance.ShowErrorMessage(err);
         }
     }
