@@ -422,11 +422,11 @@ namespace SyreLio.Communication.Base
                 // 24. Reordering the blocks without moving the bit indexes would decode the wrong
                 // sections.
                 if (containsInZip.Get(0))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext1 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext1 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext1);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext1 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext1);
+                    bufer = UploadMemoryPart(_toc.startOFtext1 - _toc.startOFtext1, (UInt32)_toc.lenOFtext1);
                     // Zipped sections are unpacked through a temporary Content.zip placed next to
                     // the output file. If the unzip fails, str stays empty.
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
@@ -441,11 +441,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext2 != 0 && _toc.lenOFtext2 != 0xFFFF)
             {
                 if (containsInZip.Get(1))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext2 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext2 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext2);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext2 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext2);
+                    bufer = UploadMemoryPart(_toc.startOFtext2 - _toc.startOFtext1, (UInt32)_toc.lenOFtext2);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -458,11 +458,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext3 != 0 && _toc.lenOFtext3 != 0xFFFF)
             {
                 if (containsInZip.Get(2))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext3 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext3 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext3);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext3 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext3);
+                    bufer = UploadMemoryPart(_toc.startOFtext3 - _toc.startOFtext1, (UInt32)_toc.lenOFtext3);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -475,11 +475,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext4 != 0 && _toc.lenOFtext4 != 0xFFFF)
             {
                 if (containsInZip.Get(3))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext4 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext4 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext4);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext4 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext4);
+                    bufer = UploadMemoryPart(_toc.startOFtext4 - _toc.startOFtext1, (UInt32)_toc.lenOFtext4);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -492,11 +492,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext5 != 0 && _toc.lenOFtext5 != 0xFFFF)
             {
                 if (containsInZip.Get(4))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext5 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext5 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext5);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext5 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext5);
+                    bufer = UploadMemoryPart(_toc.startOFtext5 - _toc.startOFtext1, (UInt32)_toc.lenOFtext5);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -509,11 +509,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext6 != 0 && _toc.lenOFtext6 != 0xFFFF)
             {
                 if (containsInZip.Get(5))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext6 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext6 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext6);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext6 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext6);
+                    bufer = UploadMemoryPart(_toc.startOFtext6 - _toc.startOFtext1, (UInt32)_toc.lenOFtext6);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -526,11 +526,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext7 != 0 && _toc.lenOFtext7 != 0xFFFF)
             {
                 if (containsInZip.Get(6))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext7 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext7 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext7);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext7 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext7);
+                    bufer = UploadMemoryPart(_toc.startOFtext7 - _toc.startOFtext1, (UInt32)_toc.lenOFtext7);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -543,11 +543,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext8 != 0 && _toc.lenOFtext8 != 0xFFFF)
             {
                 if (containsInZip.Get(7))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext8 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext8 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext8);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext8 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext8);
+                    bufer = UploadMemoryPart(_toc.startOFtext8 - _toc.startOFtext1, (UInt32)_toc.lenOFtext8);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -560,11 +560,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext9 != 0 && _toc.lenOFtext9 != 0xFFFF)
             {
                 if (containsInZip.Get(8))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext9 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext9 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext9);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext9 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext9);
+                    bufer = UploadMemoryPart(_toc.startOFtext9 - _toc.startOFtext1, (UInt32)_toc.lenOFtext9);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -577,11 +577,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext10 != 0 && _toc.lenOFtext10 != 0xFFFF)
             {
                 if (containsInZip.Get(9))
-                    str = UploadMemoryPartToString((UInt32)_toc.startOFtext10 - (uint)_toc.startOFtext1,
+                    str = UploadMemoryPartToString(_toc.startOFtext10 - _toc.startOFtext1,
                                                    (UInt32)_toc.lenOFtext10);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)_toc.startOFtext10 - (uint)_toc.startOFtext1, (UInt32)_toc.lenOFtext10);
+                    bufer = UploadMemoryPart(_toc.startOFtext10 - _toc.startOFtext1, (UInt32)_toc.lenOFtext10);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -594,11 +594,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext11 != 0 && _toc.lenOFtext11 != 0xFFFF)
             {
                 if (containsInZip.Get(10))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startOFtext11 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startOFtext11 - _toc.startOFtext1,
                                                    _toc.lenOFtext11);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startOFtext11 - _toc.startOFtext1), _toc.lenOFtext11);
+                    bufer = UploadMemoryPart(_toc.startOFtext11 - _toc.startOFtext1, _toc.lenOFtext11);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -611,11 +611,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext12 != 0 && _toc.lenOFtext12 != 0xFFFF)
             {
                 if (containsInZip.Get(11))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startOFtext12 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startOFtext12 - _toc.startOFtext1,
                                                    _toc.lenOFtext12);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startOFtext12 - _toc.startOFtext1), _toc.lenOFtext12);
+                    bufer = UploadMemoryPart(_toc.startOFtext12 - _toc.startOFtext1, _toc.lenOFtext12);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -628,11 +628,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext13 != 0 && _toc.lenOFtext13 != 0xFFFF)
             {
                 if (containsInZip.Get(12))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startOFtext13 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startOFtext13 - _toc.startOFtext1,
                                                    _toc.lenOFtext13);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startOFtext13 - _toc.startOFtext1), _toc.lenOFtext13);
+                    bufer = UploadMemoryPart(_toc.startOFtext13 - _toc.startOFtext1, _toc.lenOFtext13);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -645,11 +645,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext14 != 0 && _toc.lenOFtext14 != 0xFFFF)
             {
                 if (containsInZip.Get(13))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startOFtext14 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startOFtext14 - _toc.startOFtext1,
                                                    _toc.lenOFtext14);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startOFtext14 - _toc.startOFtext1), _toc.lenOFtext14);
+                    bufer = UploadMemoryPart(_toc.startOFtext14 - _toc.startOFtext1, _toc.lenOFtext14);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -662,11 +662,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenOFtext15 != 0 && _toc.lenOFtext15 != 0xFFFF)
             {
                 if (containsInZip.Get(14))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startOFtext15 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startOFtext15 - _toc.startOFtext1,
                                                    _toc.lenOFtext15);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startOFtext15 - _toc.startOFtext1), _toc.lenOFtext15);
+                    bufer = UploadMemoryPart(_toc.startOFtext15 - _toc.startOFtext1, _toc.lenOFtext15);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -679,11 +679,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar1 != 0 && _toc.lenBinar1 != 0xFFFF)
             {
                 if (containsInZip.Get(15))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar1 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar1 - _toc.startOFtext1,
                                                    _toc.lenBinar1);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar1 - _toc.startOFtext1), _toc.lenBinar1);
+                    bufer = UploadMemoryPart(_toc.startBinar1 - _toc.startOFtext1, _toc.lenBinar1);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -696,11 +696,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar2 != 0 && _toc.lenBinar2 != 0xFFFF)
             {
                 if (containsInZip.Get(16))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar2 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar2 - _toc.startOFtext1,
                                                    _toc.lenBinar2);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar2 - _toc.startOFtext1), _toc.lenBinar2);
+                    bufer = UploadMemoryPart(_toc.startBinar2 - _toc.startOFtext1, _toc.lenBinar2);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -713,11 +713,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar3 != 0 && _toc.lenBinar3 != 0xFFFF)
             {
                 if (containsInZip.Get(17))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar3 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar3 - _toc.startOFtext1,
                                                    _toc.lenBinar3);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar3 - _toc.startOFtext1), _toc.lenBinar3);
+                    bufer = UploadMemoryPart(_toc.startBinar3 - _toc.startOFtext1, _toc.lenBinar3);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -730,11 +730,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar4 != 0 && _toc.lenBinar4 != 0xFFFF)
             {
                 if (containsInZip.Get(18))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar4 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar4 - _toc.startOFtext1,
                                                    _toc.lenBinar4);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar4 - _toc.startOFtext1), _toc.lenBinar4);
+                    bufer = UploadMemoryPart(_toc.startBinar4 - _toc.startOFtext1, _toc.lenBinar4);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -749,11 +749,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar5 != 0 && _toc.lenBinar5 != 0xFFFF)
             {
                 if (containsInZip.Get(19))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar5 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar5 - _toc.startOFtext1,
                                                    _toc.lenBinar5);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar5 - _toc.startOFtext1), _toc.lenBinar5);
+                    bufer = UploadMemoryPart(_toc.startBinar5 - _toc.startOFtext1, _toc.lenBinar5);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -771,11 +771,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar6 != 0 && _toc.lenBinar6 != 0xFFFF)
             {
                 if (containsInZip.Get(20))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar6 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar6 - _toc.startOFtext1,
                                                    _toc.lenBinar6);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar6 - _toc.startOFtext1), _toc.lenBinar6);
+                    bufer = UploadMemoryPart(_toc.startBinar6 - _toc.startOFtext1, _toc.lenBinar6);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -789,11 +789,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar7 != 0 && _toc.lenBinar7 != 0xFFFF)
             {
                 if (containsInZip.Get(21))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar7 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar7 - _toc.startOFtext1,
                                                    _toc.lenBinar7);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar7 - _toc.startOFtext1), _toc.lenBinar7);
+                    bufer = UploadMemoryPart(_toc.startBinar7 - _toc.startOFtext1, _toc.lenBinar7);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
 
@@ -808,11 +808,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar8 != 0 && _toc.lenBinar8 != 0xFFFF)
             {
                 if (containsInZip.Get(22))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar8 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar8 - _toc.startOFtext1,
                                                    _toc.lenBinar8);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar8 - _toc.startOFtext1), _toc.lenBinar8);
+                    bufer = UploadMemoryPart(_toc.startBinar8 - _toc.startOFtext1, _toc.lenBinar8);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -826,11 +826,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar9 != 0 && _toc.lenBinar9 != 0xFFFF)
             {
                 if (containsInZip.Get(23))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar9 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar9 - _toc.startOFtext1,
                                                    _toc.lenBinar9);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar9 - _toc.startOFtext1), _toc.lenBinar9);
+                    bufer = UploadMemoryPart(_toc.startBinar9 - _toc.startOFtext1, _toc.lenBinar9);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -844,11 +844,11 @@ namespace SyreLio.Communication.Base
             if (_toc.lenBinar10 != 0 && _toc.lenBinar10 != 0xFFFF)
             {
                 if (containsInZip.Get(24))
-                    str = UploadMemoryPartToString((UInt32)(_toc.startBinar10 - _toc.startOFtext1),
+                    str = UploadMemoryPartToString(_toc.startBinar10 - _toc.startOFtext1,
                                                    _toc.lenBinar10);
                 else
                 {
-                    bufer = UploadMemoryPart((UInt32)(_toc.startBinar10 - _toc.startOFtext1), _toc.lenBinar10);
+                    bufer = UploadMemoryPart(_toc.startBinar10 - _toc.startOFtext1, _toc.lenBinar10);
                     ProceedZipContent(System.IO.Path.GetDirectoryName(Path), bufer, out str);
                 }
             }
@@ -1040,7 +1040,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<version.h>\n");
             if (_toc.lenOFtext1 != 0 && _toc.lenOFtext1 != 0xFFFF)//version
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext1 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext1 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext1);
                 fp.Write(str);
             }
@@ -1051,7 +1051,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<DspCompiler\\MenemTab.h>\\r\\n");
             if (_toc.lenOFtext2 != 0 && _toc.lenOFtext2 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext2 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext2 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext2);
                 fp.Write(str);
             }
@@ -1060,7 +1060,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<DspCompiler\\OpCod.h>\\r\\n");
             if (_toc.lenOFtext3 != 0 && _toc.lenOFtext3 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext3 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext3 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext3);
                 fp.Write(str);
             }
@@ -1069,7 +1069,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<DspCompiler\\Sys_Funcs.h>\\r\\n");
             if (_toc.lenOFtext4 != 0 && _toc.lenOFtext4 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext4 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext4 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext4);
                 fp.Write(str);
             }
@@ -1078,7 +1078,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<DspCompiler\\Flags.h>\\r\\n");
             if (_toc.lenOFtext5 != 0 && _toc.lenOFtext5 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext5 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext5 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext5);
                 fp.Write(str);
             }
@@ -1087,7 +1087,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<RecVectors.ini>");
             if (_toc.lenOFtext6 != 0 && _toc.lenOFtext6 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext6 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext6 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext6);
                 fp.Write(str);
             }
@@ -1096,7 +1096,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<DspCompiler\\CompilerSetup.ini>\\r\\n");
             if (_toc.lenOFtext7 != 0 && _toc.lenOFtext7 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext7 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext7 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext7);
                 fp.Write(str);
             }
@@ -1105,7 +1105,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<ErrorCodes.h>\r\n");
             if (_toc.lenOFtext8 != 0 && _toc.lenOFtext8 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext8 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext8 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext8);
                 fp.Write(str);
             }
@@ -1114,7 +1114,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Text9>\r\n");
             if (_toc.lenOFtext9 != 0 && _toc.lenOFtext9 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext9 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext9 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext9);
                 fp.Write(str);
             }
@@ -1123,7 +1123,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Text10>\r\n");
             if (_toc.lenOFtext10 != 0 && _toc.lenOFtext10 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext10 - (uint)_toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext10 - _toc.startOFtext1,
                                                (UInt32)_toc.lenOFtext10);
                 fp.Write(str);
             }
@@ -1132,7 +1132,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Text11>\r\n");
             if (_toc.lenOFtext11 != 0 && _toc.lenOFtext11 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext11 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext11 - _toc.startOFtext1,
                                                _toc.lenOFtext11);
                 fp.Write(str);
             }
@@ -1140,7 +1140,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Text12>\r\n");
             if (_toc.lenOFtext12 != 0 && _toc.lenOFtext12 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext12 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext12 - _toc.startOFtext1,
                                                _toc.lenOFtext12);
                 fp.Write(str);
             }
@@ -1149,7 +1149,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Text13>\r\n");
             if (_toc.lenOFtext13 != 0 && _toc.lenOFtext13 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext13 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext13 - _toc.startOFtext1,
                                                _toc.lenOFtext13);
                 fp.Write(str);
             }
@@ -1158,7 +1158,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Text14>\r\n");
             if (_toc.lenOFtext14 != 0 && _toc.lenOFtext14 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext14 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext14 - _toc.startOFtext1,
                                                _toc.lenOFtext14);
                 fp.Write(str);
             }
@@ -1167,7 +1167,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Text15>\r\n");
             if (_toc.lenOFtext15 != 0 && _toc.lenOFtext15 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startOFtext15 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startOFtext15 - _toc.startOFtext1,
                                                _toc.lenOFtext15);
                 fp.Write(str);
             }
@@ -1176,7 +1176,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary 1>\r\n");
             if (_toc.lenBinar1 != 0 && _toc.lenBinar1 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar1 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar1 - _toc.startOFtext1,
                                                _toc.lenBinar1);
                 fp.Write(str);
             }
@@ -1184,7 +1184,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary 2>\r\n");
             if (_toc.lenBinar2 != 0 && _toc.lenBinar2 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar2 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar2 - _toc.startOFtext1,
                                                _toc.lenBinar2);
                 fp.Write(str);
             }
@@ -1193,7 +1193,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary 3>\r\n");
             if (_toc.lenBinar3 != 0 && _toc.lenBinar3 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar3 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar3 - _toc.startOFtext1,
                                                _toc.lenBinar3);
                 fp.Write(str);
             }
@@ -1202,7 +1202,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary 4>\r\n");
             if (_toc.lenBinar4 != 0 && _toc.lenBinar4 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar4 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar4 - _toc.startOFtext1,
                                                _toc.lenBinar4);
                 fp.Write(str);
             }
@@ -1211,7 +1211,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary5>\r\n");
             if (_toc.lenBinar5 != 0 && _toc.lenBinar5 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar5 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar5 - _toc.startOFtext1,
                                                _toc.lenBinar5);
                 fp.Write(str);
             }
@@ -1220,7 +1220,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary6>\r\n");
             if (_toc.lenBinar6 != 0 && _toc.lenBinar6 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar6 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar6 - _toc.startOFtext1,
                                                _toc.lenBinar6);
                 fp.Write(str);
             }
@@ -1229,7 +1229,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary7>\r\n");
             if (_toc.lenBinar7 != 0 && _toc.lenBinar7 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar7 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar7 - _toc.startOFtext1,
                                                _toc.lenBinar7);
                 fp.Write(str);
             }
@@ -1238,7 +1238,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary8>\r\n");
             if (_toc.lenBinar8 != 0 && _toc.lenBinar8 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar8 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar8 - _toc.startOFtext1,
                                                _toc.lenBinar8);
                 fp.Write(str);
             }
@@ -1247,7 +1247,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary9>\r\n");
             if (_toc.lenBinar9 != 0 && _toc.lenBinar9 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar9 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar9 - _toc.startOFtext1,
                                                _toc.lenBinar9);
                 fp.Write(str);
             }
@@ -1256,7 +1256,7 @@ namespace SyreLio.Communication.Base
             fp.Write("<Binary10>\r\n");
             if (_toc.lenBinar10 != 0 && _toc.lenBinar10 != 0xFFFF)
             {
-                str = UploadMemoryPartToString((UInt32)_toc.startBinar10 - _toc.startOFtext1,
+                str = UploadMemoryPartToString(_toc.startBinar10 - _toc.startOFtext1,
                                                _toc.lenBinar10);
                 fp.Write(str);
             }
