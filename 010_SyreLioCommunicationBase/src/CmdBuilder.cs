@@ -68,7 +68,7 @@ namespace SyreLio.Communication.Base
             int val = Int32.Parse(valStamdBlue);
 
             int[] resIntArr = new int[1];
-            resIntArr[0] = (int)val;
+            resIntArr[0] = val;
 
             BitArray intArray = new BitArray(resIntArr);
 
