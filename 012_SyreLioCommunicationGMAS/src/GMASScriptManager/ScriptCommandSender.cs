@@ -718,7 +718,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
             axis.CoordSystem = (MC_COORD_SYSTEM_ENUM)propertyList.FirstOrDefault(x => x.Name == "CoordSystem").GetValue();
 
             // Superimposed is always sent as 0, whatever the property list holds.
-            axis.Superimposed = (byte)0;
+            axis.Superimposed = 0;
 
             /*variable input parameter*/
             var distance = (double[])propertyList.FirstOrDefault(x => x.Name == "DistanceArray")
@@ -757,7 +757,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
             axis.TransitionParameter = new double[16];
             FillTransition(propertyList, axis);
             axis.CoordSystem = (MC_COORD_SYSTEM_ENUM)propertyList.FirstOrDefault(x => x.Name == "CoordSystem").GetValue();
-            axis.Superimposed = (byte)0;
+            axis.Superimposed = 0;
             axis.Velocity = (float)propertyList.FirstOrDefault(x => x.Name == "Velocity").GetValue();
             axis.AuxPoint = (double[])propertyList.FirstOrDefault(x => x.Name == "AuxPoint").GetValue();
             var arcShortLong = NC_ARC_SHORT_LONG_ENUM.NC_ARC_SHORT;
@@ -848,7 +848,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
             // values are read from the property list.
             axis.TransitionMode = NC_TRANSITION_MODE_ENUM.NC_TM_NONE;
 
-            axis.Superimposed = (byte)0;
+            axis.Superimposed = 0;
             // The Variable property must be present, but its value may be null. In that case a
             // variable value of 0 is sent.
             var variable = (ScriptVariable)propertyList.FirstOrDefault(x => x.Name == "Variable").GetValue();
@@ -1083,7 +1083,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
 
             // The path is checked first, then the handle variable. A bad script stops before the
             // MMCCamTable is created.
-            ScriptVariable variable = (ScriptVariable)propertyList.GetPropertyValue<ScriptVariable>("Variable");
+            ScriptVariable variable = propertyList.GetPropertyValue<ScriptVariable>("Variable");
 
             ThrowOnNull(variable, SCRIPT_EXCEPTION_MEM_HANDLE_IS_NULL);
 
@@ -1121,7 +1121,7 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
         public void CAMIn(Collection<IPropItem> propertyList)
         {
 
-            ScriptVariable variable = (ScriptVariable)propertyList.GetPropertyValue<ScriptVariable>("Variable");
+            ScriptVariable variable = propertyList.GetPropertyValue<ScriptVariable>("Variable");
             ThrowOnNull(variable, SCRIPT_EXCEPTION_MEM_HANDLE_IS_NULL);
 
             double masterOffset = propertyList.GetPropertyValue<double>("MasterOffset");
@@ -1155,9 +1155,9 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
            MC_BUFFERED_MODE_ENUM bufferMode = MC_BUFFERED_MODE_ENUM.MC_BLENDING_LOW_MODE;
             uint executionOptions = 0;
 
-            // The variable value is cast to uint, so it is expected to hold the table ID written
-            // by ECAMTableSelect or LoadTableFromFile.
-            uint cameTable = (uint)variable.VariableValue;
+            // The variable value is expected to hold the table ID written by ECAMTableSelect or
+            // LoadTableFromFile.
+            uint cameTable = variable.VariableValue;
             ((MMCAxis)admSlave).CamIn(admMaster,masterOffset, slaveOffset,masterScaling,slaveScaling, startDistance, syncPosition, eMasterValueSource, bufferMode, executionOptions,eCurveType, ePeriodicMode, cameTable, bAutoOffset, bExecute);
         }
 
