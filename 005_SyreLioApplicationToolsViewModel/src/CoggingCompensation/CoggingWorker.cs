@@ -586,7 +586,7 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
                     return false;
                 }
 
-                moveState = (int)(Int32.Parse(ret));
+                moveState = Int32.Parse(ret);
             } while (moveState > 1);
 
             return true;
