@@ -162,7 +162,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
             switch (args.Name)
             {
                 case "EM":
-                    switch ((int)args.Index)
+                    switch (args.Index)
                     {
                         case 2:
                             _model.LastIndex = (Int32)args.NewValue;
