@@ -174,7 +174,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                     if (_model.AutoEnableAtPowerOn == EnableDisableEnum.Enable)
                         SafelyUpdateParamByFullName("FF[1]", 0);
                     else
-                        ((ParametersToolModelExtended)ToolModel).ChangedParams.RemoveByFullName("FF[1]");
+                        ToolModel.ChangedParams.RemoveByFullName("FF[1]");
                     break;
                 case "AccelerationLowPass":
                     // A low-pass filter with zero frequency or zero damping would be meaningless.
@@ -196,7 +196,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
         {
             // This ignores echoes of writes the tool itself makes. It also ignores updates while
             // the page is hidden, since GetDriveData reloads everything on entry.
-            if (!IsCurrentPage || !ToolModel.Visible || ((ParametersToolModelExtended)ToolModel).ParamChangingByTool)
+            if (!IsCurrentPage || !ToolModel.Visible || ToolModel.ParamChangingByTool)
                 return;
 
             UnRegisterModelEvents();
