@@ -166,10 +166,10 @@ namespace SyreLio.ApplicationTools.View
 				string helpKey = null;
 				if (ToolModel is TunerToolModel)
 				{
-					helpKey = (ToolModel as TunerToolModel).GetHelpKey((recorderView as IPageView).PageModel as TunerPageModel);
+					helpKey = (ToolModel as TunerToolModel).GetHelpKey(recorderView.PageModel as TunerPageModel);
 				}
 				recorderView.RecorderContent = new RecorderViewExt { ShowCloseButton = false, HelpKey = helpKey };
-				var vm = (recorderView as IPageView).PageModel as IPageWithRecorder;
+				var vm = recorderView.PageModel as IPageWithRecorder;
 				if (vm != null)
 				{
 					recorderView.RecorderContent.ToolModel = vm.GetRecorderToolModel();
@@ -183,7 +183,7 @@ namespace SyreLio.ApplicationTools.View
 		{
 			get
 			{
-				return ((IHelpService)ToolModel).HelpKey;
+				return ToolModel.HelpKey;
 			}
 		}
 
