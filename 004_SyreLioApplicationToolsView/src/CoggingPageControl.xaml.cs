@@ -39,7 +39,7 @@ namespace SyreLio.ApplicationTools.View
 				// ApplicationToolsToolModel whose CoggingData is a TunerBaseModelWithRecorder.
 				if ((_pageModel != null) && (_pageModel.ToolModel != null))
 				{
-					((_pageModel.ToolModel as ApplicationToolsToolModel).CoggingData as TunerBaseModelWithRecorder).RecorderModel.Activate();
+					(_pageModel.ToolModel as ApplicationToolsToolModel).CoggingData.RecorderModel.Activate();
 				}
 			}
 		}
