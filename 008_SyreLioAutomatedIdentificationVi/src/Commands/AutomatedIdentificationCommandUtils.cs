@@ -128,7 +128,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                     // and saving throws.
                     ExperimentBaseTarget experimentBaseTarget = tagetValue.Key as ExperimentBaseTarget;
                     expStep.Add(new XElement("Point",
-                                             new XElement("TargetName", ((NamedElement)experimentBaseTarget.Target).Name),
+                                             new XElement("TargetName", experimentBaseTarget.Target.Name),
                                              new XElement("Parent-Group-Name", experimentBaseTarget.ParentGroup),
                                              new XElement("Position", tagetValue.Value.Value)));
                 }
@@ -277,7 +277,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                 case ExperimentType.SineSweepIdentification:
                     VelocitySineSweepDataModel currentSineSweepModel = AISettings.SineSweepData;
                     VelocitySineSweepModel sineSweepModel = new VelocitySineSweepModel();
-                    ((BaseLoopModel)sineSweepModel).TargetModel = AISettings.SelectedDrive;
+                    sineSweepModel.TargetModel = AISettings.SelectedDrive;
 
                     commandToRet = new VelocitySineSweepActualCommand(processModel.VelocityGeneralData,
                                                                     currentSineSweepModel,
