@@ -53,7 +53,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                 ExperimentModel = toolModel.Model,
                 SelectedTarget = toolModel.SelectedTarget,
                 SelectedMaestro = ((AutomatedIdentificationToolViewModel)toolModel).SelectedMaestro,
-                AvailableTargets = (IList<ITargetModel>)toolModel.AvailableTargets,
+                AvailableTargets = toolModel.AvailableTargets,
                 ExperimentAxesPositions = toolModel.ExperimentAxesPositions,
                 ExperimentName = sessionName,
                 ExperimentPlantsFilePath =  Path.Combine(toolModel.Model.ExperimentSettings.ExperimentPath, string.Format("{0}_PlantData_{1}{2}", sessionName, DateTime.Now.ToString("yyyy-MM-dd hh_mm_ss", CultureInfo.InvariantCulture), ".MatWV"))
