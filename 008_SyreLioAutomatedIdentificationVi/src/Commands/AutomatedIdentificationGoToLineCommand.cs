@@ -434,7 +434,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             ExpStepModel expStepModel;
             if (model.SelectedTab == AITabEnum.ExpResults)
             {
-                expStepModel = ((ExpStepResultModel)model.SelectedStepResult).ExpStepModel;
+                expStepModel = model.SelectedStepResult.ExpStepModel;
             }
             else
             {
