@@ -76,9 +76,9 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
 
                 // The remembered folder is used only if it still exists, so a deleted or moved
                 // folder falls back to the dialog's default location.
-                if (System.IO.Directory.Exists(((ToolModel)viewModel).SettingsModel.LoadSavePath))
+                if (System.IO.Directory.Exists(viewModel.SettingsModel.LoadSavePath))
                 {
-                    openFileDlgLoadFile.InitialDirectory = ((ToolModel)viewModel).SettingsModel.LoadSavePath;
+                    openFileDlgLoadFile.InitialDirectory = viewModel.SettingsModel.LoadSavePath;
                 }
 
                 openFileDlgLoadFile.CheckFileExists = true;
@@ -91,7 +91,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
                     log.Info(string.Format("Automated Identification: Open Experiment Settings File - {0}", selectedFilePath));
 
                     //Set current open path for future loading
-                    ((ToolModel)viewModel).SettingsModel.LoadSavePath = System.IO.Path.GetDirectoryName(openFileDlgLoadFile.FileName);
+                    viewModel.SettingsModel.LoadSavePath = System.IO.Path.GetDirectoryName(openFileDlgLoadFile.FileName);
                     // The undo stack is cleared and the file path reset only after a successful
                     // load; on failure the user gets a file error naming the path. The remembered
                     // folder is updated either way.
