@@ -39,9 +39,9 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
 
                 // A remembered folder that no longer exists is skipped, so the dialog opens in its
                 // own default location.
-                if (Directory.Exists(((ToolModel)viewModel).SettingsModel.LoadSavePath))
+                if (Directory.Exists(viewModel.SettingsModel.LoadSavePath))
                 {
-                    sfd.InitialDirectory = ((ToolModel)viewModel).SettingsModel.LoadSavePath;
+                    sfd.InitialDirectory = viewModel.SettingsModel.LoadSavePath;
                 }
 
                 sfd.Filter =
