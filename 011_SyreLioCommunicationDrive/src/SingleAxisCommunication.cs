@@ -566,7 +566,7 @@ namespace SyreLio.Communication.Drive
 			if (DriveConnection != null)
 			{
 				// The loaded info is cached on the connection so that it can be used there later.
-				DriveConnection.ProductInfo = (IDriveProductInfo)productInfo;
+				DriveConnection.ProductInfo = productInfo;
 			}
 
 			return productInfo;
