@@ -64,7 +64,7 @@ namespace SyreLio.Controller.Command
             {
                 if (_commandByType.ContainsKey(type))
                 {
-                    command = _commandByType[type] as ICommand;
+                    command = _commandByType[type];
                 }
                 else
                 {
