@@ -68,7 +68,7 @@ namespace SyreLio.Core.Base.Enums
                 .Where(f => IsBrowsable(f))
                 .Select(f => f.GetValue(null))
                 .ToArray();
-            return new StandardValuesCollection((ICollection)values);
+            return new StandardValuesCollection(values);
         }
 
         private static bool IsBrowsable(FieldInfo field)
