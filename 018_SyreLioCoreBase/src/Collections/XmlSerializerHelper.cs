@@ -118,10 +118,10 @@ namespace SyreLio.Core.Base.Collections
                 }
                 else
                 {
-                    IEnumerable<Type> t2 = typeCorrections.Where(tt => tt.GetCustomAttributes(typeof(SerializableAttribute), true).Count() >= 1);
-                    if (t2 != null && t2.Count() == 1)
+                    IEnumerable<Type> serializableTypes = typeCorrections.Where(tt => tt.GetCustomAttributes(typeof(SerializableAttribute), true).Count() >= 1);
+                    if (serializableTypes != null && serializableTypes.Count() == 1)
                     {
-                        t = t2.FirstOrDefault();
+                        t = serializableTypes.FirstOrDefault();
                         log.Warn(string.Format("Using type [{0}] , insted of [{1}]", t.ToString(), name));
                     }
                 }
