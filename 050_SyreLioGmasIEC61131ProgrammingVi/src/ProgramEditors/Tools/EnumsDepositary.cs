@@ -439,8 +439,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
 			var treeNode = e.Item as TreeNode;
 			if (treeNode == null) return;
 
-			string str1 = string.Empty;
-			string str2 = string.Empty;
+			string enumName = string.Empty;
+			string valueName = string.Empty;
 
 			// Dragging an enum folder sends its first shown value. Dragging a value sends it with
 			// its parent enum's name.
@@ -448,22 +448,22 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
 			{
 				var enumItem = treeNode.Tag as EnumItem;
 
-				str1 = enumItem.Name;
-				if (treeNode.Nodes.Count > 0) str2 = (string)treeNode.Nodes[0].Tag;
+				enumName = enumItem.Name;
+				if (treeNode.Nodes.Count > 0) valueName = (string)treeNode.Nodes[0].Tag;
 			}
 			else
 			{
-				str2 = (string)treeNode.Tag;
+				valueName = (string)treeNode.Tag;
 				if (treeNode.Parent != null)
 				{
 					var enumItem = treeNode.Parent.Tag as EnumItem;
-					if (enumItem != null) str1 = enumItem.Name;
+					if (enumItem != null) enumName = enumItem.Name;
 				}
 			}
 
 			// Nothing is dragged unless both parts are known, for example an enum whose values are
 			// all filtered out.
-			if (string.IsNullOrEmpty(str1) || string.IsNullOrEmpty(str2))
+			if (string.IsNullOrEmpty(enumName) || string.IsNullOrEmpty(valueName))
 				return;
 
 			var dataObject = new DataObject();
@@ -476,7 +476,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
 						// Payload is "Enum#Value" plus a terminating NUL. Enum MODE with value RUN
 						// gives "MODE#RUN\0". StreamWriter over a stream writes UTF-8 without a
 						// byte order mark.
-						streamWriter.Write("{0}#{1}\0", str1, str2);
+						streamWriter.Write("{0}#{1}\0", enumName, valueName);
 						streamWriter.Flush();
 						dataObject.SetData(dragDefFormat.Name, stream);
 						// DoDragDrop blocks until the drop ends, so it must run inside the using
