@@ -126,12 +126,12 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             if (!string.IsNullOrEmpty(comment))
             {
                 var start = comment.IndexOf("(*", StringComparison.InvariantCultureIgnoreCase);
-                var temp = comment.IndexOf("*)", StringComparison.InvariantCultureIgnoreCase);
+                var end = comment.IndexOf("*)", StringComparison.InvariantCultureIgnoreCase);
                 // A comment such as "Timer (* on delay *)" becomes " on delay ". Comments without
                 // both markers are returned unchanged.
-                if (start > 0 && temp > 0 && temp - start > 0)
+                if (start > 0 && end > 0 && end - start > 0)
                 {
-                    comment = comment.Substring(start + 2, temp - start - 2);
+                    comment = comment.Substring(start + 2, end - start - 2);
                 }
             }
             return comment;
@@ -967,10 +967,10 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             // Only the first word of the block name is used, upper-cased. For example, "mc_move
             // axis" becomes "MC_MOVE". With no selection or with a folder selected, the general
             // key is used.
-            var temp = nodeTag.IndexOf(' ');
-            if (temp != -1)
+            var spaceIndex = nodeTag.IndexOf(' ');
+            if (spaceIndex != -1)
             {
-                nodeTag = nodeTag.Substring(0, temp);
+                nodeTag = nodeTag.Substring(0, spaceIndex);
             }
             return nodeTag.ToUpperInvariant();
         }
