@@ -202,8 +202,8 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                     // FromSetModel is held true only while the handler runs so it can tell a model
                     // load apart from a user edit.
                     numAxes.FromSetModel = true;
-                    bool tmp;
-                    numAxes.PropItemChangedHandler.Execute(numAxes, chosenCommand.PropertyList, out tmp);
+                    bool refresh;
+                    numAxes.PropItemChangedHandler.Execute(numAxes, chosenCommand.PropertyList, out refresh);
                     numAxes.FromSetModel = false;
                 }
             }
@@ -539,12 +539,12 @@ namespace SyreLio.GmasScriptManager.Model.Commands
 
             for (int i = 0; i < arr.Length; i++)
             {
-                ListItemModel tmp = property.ValuesList.FirstOrDefault(x => x.DisplayName == arr[i].DisplayName);
+                ListItemModel matchingItem = property.ValuesList.FirstOrDefault(x => x.DisplayName == arr[i].DisplayName);
 
-                if (tmp != null)
+                if (matchingItem != null)
                 {
-                    tmp.IsChecked = arr[i].IsChecked;
-                    tmpArr[i] = tmp;
+                    matchingItem.IsChecked = arr[i].IsChecked;
+                    tmpArr[i] = matchingItem;
                 }
                 else
                 {
@@ -1049,14 +1049,14 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                             {
                                 if (!(item is IUUSupportedPropItem))
                                 {
-                                    var temp = newCommand.PropertyList.FirstOrDefault(x => x.Name == item.Name) as IUUSupportedPropItem;
-                                    if (temp != null)
+                                    var templateItem = newCommand.PropertyList.FirstOrDefault(x => x.Name == item.Name) as IUUSupportedPropItem;
+                                    if (templateItem != null)
                                     {
                                         IUUSupportedPropItem newItem;
                                         // The old item's value type must match the template's
                                         // double or float type, or the cast yields null and
                                         // throws.
-                                        if (temp is UUSupportedPropItem<double>)
+                                        if (templateItem is UUSupportedPropItem<double>)
                                         {
                                             newItem = new UUSupportedPropItem<double>();
                                             (newItem as UUSupportedPropItem<double>).Value = (item as PropItem<double>).Value;
@@ -1099,15 +1099,15 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                                         newItem.UndoRedoMode = item.UndoRedoMode;
                                         newItem.ValueConverter = item.ValueConverter;
                                         newItem.ValuesList = item.ValuesList;
-                                        newItem.ScriptUnitType = temp.ScriptUnitType;
-                                        newItem.DispalyUnitsType = temp.DispalyUnitsType;
-                                        newItem.TextMask = temp.TextMask;
-                                        newItem.MaskFormat = temp.MaskFormat;
+                                        newItem.ScriptUnitType = templateItem.ScriptUnitType;
+                                        newItem.DispalyUnitsType = templateItem.DispalyUnitsType;
+                                        newItem.TextMask = templateItem.TextMask;
+                                        newItem.MaskFormat = templateItem.MaskFormat;
 
                                         // Replaced at the same index so the property order, and
                                         // index-paired duplicates, stay unchanged.
                                         command.PropertyList.RemoveAt(i);
-                                        command.PropertyList.Insert(i, (IPropItem)newItem);
+                                        command.PropertyList.Insert(i, newItem);
                                     }
                                 }
                             }
@@ -1126,8 +1126,8 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                     }
                     if (axisPropItem != null)
                     {
-                        bool tmp;
-                        axisPropItem.PropItemChangedHandler.Execute(axisPropItem, command.PropertyList, out tmp);
+                        bool refresh;
+                        axisPropItem.PropItemChangedHandler.Execute(axisPropItem, command.PropertyList, out refresh);
                     }
                 }
             }
