@@ -275,7 +275,7 @@ namespace SyreLio.GmasScriptManager.Model.Commands
             {
                 // The owning command is appended, so subscribers know which command's array
                 // changed.
-                _scriptArrayPropItemChangedHandler(propItem, (int)index, oldValue, array, this);
+                _scriptArrayPropItemChangedHandler(propItem, index, oldValue, array, this);
             }
         }
         private void property_PropItemModelValueChangededEvent(object sender, object oldValue, object newValue, string name)
