@@ -215,8 +215,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
                 // WM_COMMAND from a child window packs the notification code in the high word of
                 // WParam and the control id in the low word. For example, wParam 0x000203EB gives
                 // notify 2 and id 1003.
-                uint notify = ((uint)wParam >> 16);
-                uint id = (uint)wParam & 0xffff;
+                uint notify = (wParam >> 16);
+                uint id = wParam & 0xffff;
 
                 // SpylistID ?
                 if (id == SpylistID)
