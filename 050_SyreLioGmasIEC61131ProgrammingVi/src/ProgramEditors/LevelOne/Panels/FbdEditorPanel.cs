@@ -1199,10 +1199,10 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             //                  HIWORD = Message type
             if (m.Msg == (int) WindowMessages.WM_COMMAND && ProgrammingModel != null)
             {
-                uint tmp = (uint)(int)m.WParam;
+                uint wParam = (uint)(int)m.WParam;
 
-                uint wID = tmp & 0xffff;
-                uint wMessage = tmp >> 16;
+                uint wID = wParam & 0xffff;
+                uint wMessage = wParam >> 16;
 
                 // We get notification from our modeless window
                 if (wID == WindowID)
