@@ -143,10 +143,10 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 			{
 				// The old model is uninitialized before the field changes so its handlers are
 				// detached from the instance they were attached to.
-				var temp = ProgrammingModel;
-				if (temp != null)
+				var oldModel = ProgrammingModel;
+				if (oldModel != null)
 				{
-					UninitializePresenter(temp);
+					UninitializePresenter(oldModel);
 				}
 
 				programmingModel = value;
