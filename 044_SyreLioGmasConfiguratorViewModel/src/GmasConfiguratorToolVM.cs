@@ -290,10 +290,10 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 {
                     // Multi-line failure texts keep lines 0 and 2 only; for example "A\nB\nC\nD"
                     // becomes "A\nC". Shorter texts are kept whole.
-                    string[] temp = errorParamsNamesDic[paramName].Split('\n');
-                    if (temp.Length >= 3)
+                    string[] lines = errorParamsNamesDic[paramName].Split('\n');
+                    if (lines.Length >= 3)
                     {
-                        returnList.Add(temp[0] + '\n' + temp[2]);
+                        returnList.Add(lines[0] + '\n' + lines[2]);
                     }
                     else
                         returnList.Add(errorParamsNamesDic[paramName]);
