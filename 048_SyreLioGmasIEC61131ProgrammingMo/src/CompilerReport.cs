@@ -105,12 +105,12 @@ namespace SyreLio.GmasIEC61131Programming.Model
             try
             {
                 // Splitting always yields at least one element, even for a line without spaces, so
-                // tmp[0] exists.
-                string[] tmp = line.Split(new[] { ' ' });
-                uint c;
+                // words[0] exists.
+                string[] words = line.Split(new[] { ' ' });
+                uint number;
                 // Only the text before the first space is parsed; a line that does not start with
                 // a number adds zero.
-                return (uint)(uint.TryParse(tmp[0], out c) ? (int)c : 0);
+                return (uint)(uint.TryParse(words[0], out number) ? (int)number : 0);
             }
             catch 
             {
