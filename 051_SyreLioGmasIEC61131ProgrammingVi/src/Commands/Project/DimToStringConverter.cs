@@ -34,10 +34,10 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             if (string.IsNullOrWhiteSpace(str))
                 return 0u;
 
-            uint tmp;
-            if (!UInt32.TryParse(str, out tmp))
+            uint dim;
+            if (!UInt32.TryParse(str, out dim))
                 return 0u;
-            return tmp;
+            return dim;
         }
         #endregion
     }

@@ -40,15 +40,15 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
             if (string.IsNullOrWhiteSpace(str))
                 return StringLength.F0;
 
-            uint tmp;
-            if (!UInt32.TryParse(str, out tmp))
+            uint length;
+            if (!UInt32.TryParse(str, out length))
                 return StringLength.F0;
 
             // Lengths above 255 are clamped, so typing 300 stores 255.
-            if (tmp > 255)
-                tmp = 255;
+            if (length > 255)
+                length = 255;
 
-            return (StringLength) tmp;
+            return (StringLength) length;
 	    }
         #endregion
     }
