@@ -125,11 +125,11 @@ namespace SyreLio.GmasScriptManager.Model.PropertyHandlers
 
                 if (propertyConditionAxis.PropItemChangedHandler != null)
                 {
-                    bool temp;
+                    bool axisRefresh;
                     propertyConditionAxis.PropItemChangedHandler.Execute(
                         propertyConditionAxis,
                         propertyList,
-                        out temp);
+                        out axisRefresh);
                 }
 
                 propertyConditionAxis.FromHandler = false;
