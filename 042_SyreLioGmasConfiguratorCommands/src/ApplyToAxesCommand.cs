@@ -319,47 +319,47 @@ namespace SyreLio.GmasConfigurator.Commands
             if (_page.ParamNames == null)
                 return false;
 
-            List<string> paramNames1 = _page.ParamNames;
-            for (int i = 0; i < paramNames1.Count; ++i)
+            List<string> paramNames = _page.ParamNames;
+            for (int i = 0; i < paramNames.Count; ++i)
             {
                 // PROFILE_TIME and OVERALL_MOTION_TIME are never copied to other axes.
-                if (paramNames1[i].Equals("PROFILE_TIME"))
+                if (paramNames[i].Equals("PROFILE_TIME"))
                     continue;
-                if (paramNames1[i].Equals("OVERALL_MOTION_TIME"))
+                if (paramNames[i].Equals("OVERALL_MOTION_TIME"))
                     continue;
 
                 object outValue = null;
                 // A pending, unwritten change for the selected axis takes precedence over the
                 // value held by the target.
-                if (toolModel.ChangedParams.GetValueByFullName(toolModel.SelectedTarget.Name, paramNames1[i], ref outValue))
+                if (toolModel.ChangedParams.GetValueByFullName(toolModel.SelectedTarget.Name, paramNames[i], ref outValue))
                 {
                     // Dictionary.Add throws on a repeated key, so ParamNames must not list the
                     // same name twice.
-                    setValue.Add(paramNames1[i], outValue);
+                    setValue.Add(paramNames[i], outValue);
                     continue;
                 }
 
                 MaestroParameter param;
-                if (!toolModel.MaestroPersonality.ParametersDictionary.ContainsKey(paramNames1[i]))
+                if (!toolModel.MaestroPersonality.ParametersDictionary.ContainsKey(paramNames[i]))
                 {
-                    if (!toolModel.GmasTarget.ParameterContainer.ExtraParameters.ContainsKey(paramNames1[i]))
+                    if (!toolModel.GmasTarget.ParameterContainer.ExtraParameters.ContainsKey(paramNames[i]))
                     {
-                        Log.Error("No in GmasPersonality parameters and - ExtraParameters" + paramNames1[i]);
+                        Log.Error("No in GmasPersonality parameters and - ExtraParameters" + paramNames[i]);
                         continue;
                     }
-                    param = toolModel.GmasTarget.ParameterContainer.ExtraParameters[paramNames1[i]];
+                    param = toolModel.GmasTarget.ParameterContainer.ExtraParameters[paramNames[i]];
                     if (param == null)
                     {     
-                        Log.Error("No in GmasPersonality parameters and - ExtraParameters" + paramNames1[i]);
+                        Log.Error("No in GmasPersonality parameters and - ExtraParameters" + paramNames[i]);
                         continue;
                     }
                 }
                 else
                 {
-                    param = toolModel.MaestroPersonality.ParametersDictionary[paramNames1[i]] as MaestroParameter;
+                    param = toolModel.MaestroPersonality.ParametersDictionary[paramNames[i]] as MaestroParameter;
                     if (param == null)
                     {
-                        Log.Error("No in GmasPersonality parameters-" + paramNames1[i]);
+                        Log.Error("No in GmasPersonality parameters-" + paramNames[i]);
                         continue;
                     }
                 }
@@ -367,34 +367,34 @@ namespace SyreLio.GmasConfigurator.Commands
                 // Read as a group only when the selected target is a group.
                 bool isSetRingToMotor = toolModel.SelectedTarget.TargetType == Target.Model.TargetType.Group;
 
-                object obj = toolModel.GmasTarget.GetBestParameterValue(toolModel.SelectedTarget.Name, param, isSetRingToMotor);
+                object value = toolModel.GmasTarget.GetBestParameterValue(toolModel.SelectedTarget.Name, param, isSetRingToMotor);
 
-                if (obj == null)
+                if (value == null)
                 {
-                    Log.Error("Fatal Error-" + paramNames1[i]);
+                    Log.Error("Fatal Error-" + paramNames[i]);
                 }
-                else if (obj is string)
+                else if (value is string)
                 {
-                    setValue.Add(paramNames1[i], Convert.ToDouble(obj));
+                    setValue.Add(paramNames[i], Convert.ToDouble(value));
                 }
-                else if(obj is GMAS_ERROR)
+                else if(value is GMAS_ERROR)
                 {
-                    var error = (obj as GMAS_ERROR);
+                    var error = (value as GMAS_ERROR);
                     // Status 0 or above goes to the device-error report and a negative status to
                     // the library-error report.
                     if(error.status >= 0)
                     {                        
-                        WriteParametersCommand.SetErrorr(error, _toolModel.GmasTarget, paramNames1[i], param, _page, _toolModel, _pageModel);
+                        WriteParametersCommand.SetErrorr(error, _toolModel.GmasTarget, paramNames[i], param, _page, _toolModel, _pageModel);
                     }
                     else
                     {
-                        WriteParametersCommand.SetLibraryErrorr(error, _toolModel.GmasTarget, paramNames1[i], param, _page, _toolModel, _pageModel);
+                        WriteParametersCommand.SetLibraryErrorr(error, _toolModel.GmasTarget, paramNames[i], param, _page, _toolModel, _pageModel);
                     }
                 }
                 else
                 {
-                    setValue.Add(paramNames1[i], obj);
-                    Log.Debug("Set param - " + paramNames1[i] + " value - " + obj);
+                    setValue.Add(paramNames[i], value);
+                    Log.Debug("Set param - " + paramNames[i] + " value - " + value);
                 }
                 
             }
