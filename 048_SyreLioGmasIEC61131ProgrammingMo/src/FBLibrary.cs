@@ -53,7 +53,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
 
         public object Clone()
         {
-            var obj = new FBLibrary(Name, Type)
+            var clone = new FBLibrary(Name, Type)
             {
                 Color = Color
             };
@@ -61,9 +61,9 @@ namespace SyreLio.GmasIEC61131Programming.Model
             // then fails Equals against the source.
             if (Items != null)
             {
-                obj.Items = CollectionHelper.CloneCollection(Items);
+                clone.Items = CollectionHelper.CloneCollection(Items);
             }
-            return obj;
+            return clone;
         }
 
         #endregion
