@@ -615,27 +615,27 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             if (parameters.Length < 4) 
                 return;
 
-            var obj = (object)parameters[3];
-            if (obj == null)
+            var item = parameters[3];
+            if (item == null)
                 return;
 
-            if (obj is ProgramModel)
+            if (item is ProgramModel)
             {
-                ReopenProgramItem(obj as ProgramModel);
+                ReopenProgramItem(item as ProgramModel);
                 return;
             }
 
-            if (obj is GraphicModel)
+            if (item is GraphicModel)
             {
-                ReopenGraphicItem(obj as GraphicModel);
+                ReopenGraphicItem(item as GraphicModel);
                 return;
             }
 
             // A project item stands for its global defines, which are reopened under the
             // "GlobalDefines" container.
-            if (obj is ProjectModel)
+            if (item is ProjectModel)
             {
-                ReopenGlobalDefines(obj as ProjectModel);
+                ReopenGlobalDefines(item as ProjectModel);
                 return;
             }
         }
@@ -678,8 +678,8 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             if (parameters.Length < 4) 
                 return;
 
-            var obj = (object)parameters[3];
-            if (obj == null)
+            var item = parameters[3];
+            if (item == null)
                 return;
 
             // The third parameter must be the project. A layout is refreshed only for programs and
@@ -690,14 +690,14 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 return;
             }
 
-            var program = obj as ProgramModel;
+            var program = item as ProgramModel;
             if (program != null)
             {
                 RefreshProgramItemLayout(program);
                 return;
             }
 
-            var graphic = obj as GraphicModel;
+            var graphic = item as GraphicModel;
             if (graphic != null)
             {
                 RefreshGraphicItemLayout(graphic);

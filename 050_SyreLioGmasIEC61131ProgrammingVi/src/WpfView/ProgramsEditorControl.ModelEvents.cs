@@ -501,32 +501,11 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             if (parameters.Length < 4)
                 return;
 
-            var obj = parameters[3];
+            var item = parameters[3];
 
-            if (obj is ProgramModel)
+            if (item is ProgramModel)
             {
-                var program = obj as ProgramModel;
-
-                if ((SelectedEditor != null) && ReferenceEquals(SelectedEditor.InnerModel, program))
-                {
-                    var provider = SelectedEditor as IEditorContextProvider;
-                    if (provider != null)
-                    {
-                        provider.UpdateEditorContext();
-                    }
-                    else
-                    {
-                        program.EditorContext = null;
-                    }
-                }
-                else
-                {
-                    program.EditorContext = null;
-                }
-            }
-            else if (obj is ProgramContainer)
-            {
-                var program = (obj as ProgramContainer).Program;
+                var program = item as ProgramModel;
 
                 if ((SelectedEditor != null) && ReferenceEquals(SelectedEditor.InnerModel, program))
                 {
@@ -545,9 +524,30 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                     program.EditorContext = null;
                 }
             }
-            else if (obj is GraphicModel)
+            else if (item is ProgramContainer)
             {
-                var graphic = obj as GraphicModel;
+                var program = (item as ProgramContainer).Program;
+
+                if ((SelectedEditor != null) && ReferenceEquals(SelectedEditor.InnerModel, program))
+                {
+                    var provider = SelectedEditor as IEditorContextProvider;
+                    if (provider != null)
+                    {
+                        provider.UpdateEditorContext();
+                    }
+                    else
+                    {
+                        program.EditorContext = null;
+                    }
+                }
+                else
+                {
+                    program.EditorContext = null;
+                }
+            }
+            else if (item is GraphicModel)
+            {
+                var graphic = item as GraphicModel;
 
                 var page = SelectedPage;
                 // If the selected graphic's editor is not a context provider, the graphic's
@@ -565,9 +565,9 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                     graphic.EditorContext = null;
                 }
             }
-            else if (obj is ProjectModel)
+            else if (item is ProjectModel)
             {
-                var project = obj as ProjectModel;
+                var project = item as ProjectModel;
 
                 // For a project, only the selected page counts, and only when it is a Program
                 // component belonging to that project.
