@@ -72,9 +72,7 @@ namespace SyreLio.GMASEventLogger.Model.Data
         public  MaestroFiltersData Clone()
         {
             // The copy has the same name and selection but no subscribers.
-            MaestroFiltersData obj = new MaestroFiltersData(this.NameMaestro, this.SelectMaestro);
-
-            return obj;
+            return new MaestroFiltersData(this.NameMaestro, this.SelectMaestro);
         }
 
         #region INotifyPropertyChanged Members
