@@ -371,19 +371,19 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 			private readonly GraphicDescription eventSource;
 			private readonly WeakReference wr;
 
-			public EventWrapper(GraphicDescription eventSource, EditorPanel obj)
+			public EventWrapper(GraphicDescription eventSource, EditorPanel panel)
 			{
 				this.eventSource = eventSource;
-				wr = new WeakReference(obj);
+				wr = new WeakReference(panel);
 				eventSource.PropertiesChanged += OnEvent;
 			}
 
 			private void OnEvent(object sender, EventArgs e)
 			{
-				var obj = (EditorPanel)wr.Target;
-				if (obj != null)
+				var panel = (EditorPanel)wr.Target;
+				if (panel != null)
 				{
-					obj.GraphicPropertiesChanged(sender, e);
+					panel.GraphicPropertiesChanged(sender, e);
 				}
 				else
 				{
