@@ -1001,16 +1001,16 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
             {
                 return null;
             }
-            var obj = node as IContentOwner;
-            if (obj != null && obj.Content != null)
+            var contentOwner = node as IContentOwner;
+            if (contentOwner != null && contentOwner.Content != null)
             {
-                if (obj.Content is ProjectModel)
+                if (contentOwner.Content is ProjectModel)
                 {
-                    return obj.Content as ProjectModel;
+                    return contentOwner.Content as ProjectModel;
                 }
-                if (obj.Content is IProjectModelContainer)
+                if (contentOwner.Content is IProjectModelContainer)
                 {
-                    return (obj.Content as IProjectModelContainer).Project;
+                    return (contentOwner.Content as IProjectModelContainer).Project;
                 }
             }
             return null;
