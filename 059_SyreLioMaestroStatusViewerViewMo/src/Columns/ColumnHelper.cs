@@ -644,10 +644,10 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Columns
 
 			try
 			{
-				var obj = XamlReader.Parse(xaml, context);
+				var root = XamlReader.Parse(xaml, context);
 				// The hard cast sits inside the try, so XAML whose root is of the wrong type also
 				// returns default(T) instead of throwing.
-				return obj == null ? default(T) : (T)obj;
+				return root == null ? default(T) : (T)root;
 			}
 			catch
 			{
