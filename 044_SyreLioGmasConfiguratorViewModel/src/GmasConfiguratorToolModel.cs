@@ -312,8 +312,8 @@ namespace SyreLio.GmasConfigurator.ViewModel
         {
             get
             {
-                var ret = ClassFactory.Instance.GetObject("GmasConfiguratorToolViewModel");
-                var treeToolModel = ret as IGmasConfiguratorToolModelAggregator;
+                var viewModel = ClassFactory.Instance.GetObject("GmasConfiguratorToolViewModel");
+                var treeToolModel = viewModel as IGmasConfiguratorToolModelAggregator;
                 if (treeToolModel != null)
                 {
                     var iTreeModel = treeToolModel as TreeWithPagesVMBase;
@@ -436,9 +436,9 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 }
                 else
                 {
-                    foreach (GmasConfiguratorPageVM pageVM2 in pageVM.Pages)
+                    foreach (GmasConfiguratorPageVM childPageVM in pageVM.Pages)
                     {
-                        UpdatePageModelAfterRevert(pageVM2);
+                        UpdatePageModelAfterRevert(childPageVM);
                     }
                 }
 
@@ -476,14 +476,14 @@ namespace SyreLio.GmasConfigurator.ViewModel
             if (_orderedPages == null || _orderedPages.Count == 0) return null;
             // IndexOf returns -1 for a page not in the list, which makes the start index 0, so
             // navigation restarts from the first page.
-            int n = _currentPage == null ? 0 : _orderedPages.IndexOf(_currentPage) + 1;
+            int index = _currentPage == null ? 0 : _orderedPages.IndexOf(_currentPage) + 1;
             var page = (GmasConfiguratorPageModel)null;
-            while (n >= 0 && n < _orderedPages.Count)
+            while (index >= 0 && index < _orderedPages.Count)
             {
-                page = _orderedPages[n] as GmasConfiguratorPageModel;
+                page = _orderedPages[index] as GmasConfiguratorPageModel;
                 if (page != null && page.Enabled && page.Navigable)
                     break;
-                n++;
+                index++;
             }
 
             // Rechecked after the loop because when nothing matches, page holds the last candidate
@@ -509,14 +509,14 @@ namespace SyreLio.GmasConfigurator.ViewModel
             if (_pages == null || _pages.Count == 0) return null;
             // IndexOf returning -1 gives a start of -2, so the loop is skipped and the method
             // returns null.
-            int n = _currentPage == null ? _orderedPages.Count - 1 : _orderedPages.IndexOf(_currentPage) - 1;
+            int index = _currentPage == null ? _orderedPages.Count - 1 : _orderedPages.IndexOf(_currentPage) - 1;
             var page = (GmasConfiguratorPageModel)null;
-            while (n >= 0 && n < _orderedPages.Count)
+            while (index >= 0 && index < _orderedPages.Count)
             {
-                page = _orderedPages[n] as GmasConfiguratorPageModel;
+                page = _orderedPages[index] as GmasConfiguratorPageModel;
                 if (page != null && page.Enabled && page.Navigable)
                     break;
-                n--;
+                index--;
             }
 
             // Rechecked after the loop because when nothing matches, page holds the last candidate
@@ -616,7 +616,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
             var children = new TargetModelsCollection();
             var workspace = MainModel.Instance.Workspace;
             workspace.Targets.GetMaestroChildren(GmasTarget.Name, ref children);
-            var ret = new List<string>();
+            var groupReferenceNames = new List<string>();
             foreach (TargetModel virtualTarget in children)
             {
                 if (virtualTarget.TargetType == TargetType.GroupReference)
@@ -624,12 +624,12 @@ namespace SyreLio.GmasConfigurator.ViewModel
                     var groupReferenceTargetModel = virtualTarget as GMASGroupsReferenceTargetModel;
                     if (groupReferenceTargetModel != null && groupReferenceTargetModel.GroupName.Equals(groupName))
                     {
-                        ret.Add(groupReferenceTargetModel.Name);
+                        groupReferenceNames.Add(groupReferenceTargetModel.Name);
                     }
                 }
             }
 
-            return ret;
+            return groupReferenceNames;
         }
 
         #region Event Handlers
@@ -848,9 +848,9 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 // type-conversion branch.
                 if (value2 is string && (value2 as string).Contains("0x"))
                 {
-                    Int32 v;
-                    StringHelper.TryParseHexInt32(value2 as string, out v);
-                    if (value1.Equals(v))
+                    Int32 hexValue;
+                    StringHelper.TryParseHexInt32(value2 as string, out hexValue);
+                    if (value1.Equals(hexValue))
                     {
                         return true;
                     }
