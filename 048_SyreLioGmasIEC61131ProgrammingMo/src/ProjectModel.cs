@@ -1889,8 +1889,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
             // The program name is taken from the file into a 256-character buffer. A program with
             // that name must not already exist.
             StringBuilder name = new StringBuilder(256);
-            uint r0 = DBSrv.GetImportProgramName(DatabaseClient, importFileName, name, 256);
-            if (r0 != 0)
+            uint nameResult = DBSrv.GetImportProgramName(DatabaseClient, importFileName, name, 256);
+            if (nameResult != 0)
             {
                 return null;
             }
@@ -1922,8 +1922,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 return null;
             }
             StringBuilder name = new StringBuilder(256);
-            uint r0 = DBSrv.GetImportProgramName(DatabaseClient, importFileName, name, 256);
-            if (r0 != 0)
+            uint nameResult = DBSrv.GetImportProgramName(DatabaseClient, importFileName, name, 256);
+            if (nameResult != 0)
             {
                 error = String.Format(Resources.Model_Cannot_obtain_program_name_from_file , importFileName);
                 return null;
@@ -2362,8 +2362,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
             uint sizeGrp = 0;
             uint rem1Grp = 0;
             uint nbVars = 0;
-            string res = Marshal.PtrToStringAnsi(DBSrv.GetGroupDesc(DatabaseClient, DatabaseProject, grpID, ref typeGrp, ref flagGrp, ref sizeGrp, ref rem1Grp, ref nbVars));
-            return res;
+            return Marshal.PtrToStringAnsi(DBSrv.GetGroupDesc(DatabaseClient, DatabaseProject, grpID, ref typeGrp, ref flagGrp, ref sizeGrp, ref rem1Grp, ref nbVars));
         }
 
         public uint GetGroupID(string grpName)
@@ -2409,8 +2408,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
         {
             uint grpID = DBSrv.FindGroup(DatabaseClient, DatabaseProject, group);
             uint typeID = DBSrv.FindType(DatabaseClient, DatabaseProject, type);
-            uint res = DBSrv.CreateVar(DatabaseClient, DatabaseProject, grpID, UInt32.MaxValue, typeID, 0, 0, flag, name);
-            return res;
+            return DBSrv.CreateVar(DatabaseClient, DatabaseProject, grpID, UInt32.MaxValue, typeID, 0, 0, flag, name);
         }
 
         public uint AddNewVariable()
@@ -2942,9 +2940,9 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 // IsProgramEnabled and IsProgramDisabled both return false.
                 if (enabledIfPropertyUndefined)
                 {
-                    bool res = this.SetProperty(programID, (uint)K5Constants.ProgramProperties.ENABLEPROGRAM, "#TRUE#");
-                    val = res ? "#TRUE#" : "#FALSE#";
-                    if (res)
+                    bool written = this.SetProperty(programID, (uint)K5Constants.ProgramProperties.ENABLEPROGRAM, "#TRUE#");
+                    val = written ? "#TRUE#" : "#FALSE#";
+                    if (written)
                     {
                         SaveProject();
                     }
@@ -6178,22 +6176,22 @@ namespace SyreLio.GmasIEC61131Programming.Model.TypeEditors {
     ///<summary> Project group dynamic editor </summary>
     public class ProjectGroupsTypeEditor : DropDownUITypeEditor {
         protected override bool FillListBoxItems (ListBox listBox, ITypeDescriptorContext context, object value) {
-            var p = context.Instance as IProjectContainer;
+            var container = context.Instance as IProjectContainer;
             // Returning false leaves the list unfilled when the instance has no project.
-            if (p == null || p.Project == null) return false;
+            if (container == null || container.Project == null) return false;
 
             // The buffer is sized from the group count read just before, so GetGroups must not
             // report more groups than this count.
-            var nbGroup = DBSrv.GetNbGroup (p.Project.DatabaseClient, p.Project.DatabaseProject);
+            var nbGroup = DBSrv.GetNbGroup (container.Project.DatabaseClient, container.Project.DatabaseProject);
             var groups = new uint[nbGroup];
-            DBSrv.GetGroups (p.Project.DatabaseClient, p.Project.DatabaseProject, groups);
+            DBSrv.GetGroups (container.Project.DatabaseClient, container.Project.DatabaseProject, groups);
             // Indexes run from 0 to nbGroup - 1 over the buffer just filled by GetGroups; a zero
             // count leaves the list empty.
-            for (uint num = 0; num < nbGroup; num++) {
+            for (uint index = 0; index < nbGroup; index++) {
                 uint set = 0, enable = 0, sort = 0, type = 0, nb = 0;
                 // The description pointer is read as an ANSI string; the set, enable, sort, type
                 // and nb outputs are not used.
-                var description = Marshal.PtrToStringAnsi (DBSrv.GetGroupDesc (p.Project.DatabaseClient, p.Project.DatabaseProject, groups[num], ref set, ref enable, ref sort, ref type, ref nb));
+                var description = Marshal.PtrToStringAnsi (DBSrv.GetGroupDesc (container.Project.DatabaseClient, container.Project.DatabaseProject, groups[index], ref set, ref enable, ref sort, ref type, ref nb));
                 // Groups with no description are left out, so list positions need not match group
                 // indexes.
                 if (!string.IsNullOrEmpty (description)) {
