@@ -43,9 +43,9 @@ namespace SyreLio.GmasConfigurator.Model
                 {
                     if (t.Name.Equals(n))
                     {
-                        var t1 = new TragetViewModel(t);
+                        var targetViewModel = new TragetViewModel(t);
 
-                        Targets.Add(t1);
+                        Targets.Add(targetViewModel);
                         break;
                     }
                     
