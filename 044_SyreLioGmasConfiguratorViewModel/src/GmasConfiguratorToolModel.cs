@@ -925,9 +925,9 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 }
                 else
                 {
-                    foreach (GmasConfiguratorPageVM pageVM2 in pageVM.Pages)
+                    foreach (GmasConfiguratorPageVM childPageVM in pageVM.Pages)
                     {
-                        if (!pageVM2.Model.CanDeactivate())
+                        if (!childPageVM.Model.CanDeactivate())
                         {
                             return false;
                         }
