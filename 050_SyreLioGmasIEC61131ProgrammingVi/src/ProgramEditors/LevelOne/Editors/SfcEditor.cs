@@ -625,8 +625,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
             {// SFC reset related (do not test the other things)
                 return true;
             }
-            string s1 = dbgParams.GetSteppingProgramName();
-            if (String.Compare(ProgramName, s1, StringComparison.OrdinalIgnoreCase) != 0)
+            string steppingProgramName = dbgParams.GetSteppingProgramName();
+            if (String.Compare(ProgramName, steppingProgramName, StringComparison.OrdinalIgnoreCase) != 0)
             {
                 return false;
             }
@@ -697,8 +697,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
             {
                 return false;
             }
-            string s1 = ep.GetErrorOwnerProgramName();
-            return String.Compare(ProgramName, s1, StringComparison.OrdinalIgnoreCase) == 0;
+            string ownerProgramName = ep.GetErrorOwnerProgramName();
+            return String.Compare(ProgramName, ownerProgramName, StringComparison.OrdinalIgnoreCase) == 0;
         }
 
         /// <summary>
