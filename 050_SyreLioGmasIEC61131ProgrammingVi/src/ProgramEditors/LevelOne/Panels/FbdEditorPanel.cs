@@ -1319,8 +1319,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             {
                 if (insertSymbol)
                 {
-                    IntPtr p2 = DBSrv.GetSerBuffer(DatabaseClient);
-                    string swSelSymbolName = Marshal.PtrToStringAnsi(p2);
+                    IntPtr symbolBuffer = DBSrv.GetSerBuffer(DatabaseClient);
+                    string swSelSymbolName = Marshal.PtrToStringAnsi(symbolBuffer);
                     DBSrv.ReleaseSerBuffer(DatabaseClient);
                     InnerEditor.InsertSymbol(swSelSymbolName);
                 }

@@ -941,11 +941,11 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 {
                     // The chosen symbol comes back in a serialization buffer. It is copied to a
                     // managed string before the buffer is released.
-                    var res = DBSrv.GetSerBuffer(this.DatabaseClient);
-                    string sSymbol1 = Marshal.PtrToStringAnsi(res);
+                    var symbolBuffer = DBSrv.GetSerBuffer(this.DatabaseClient);
+                    string selectedSymbol = Marshal.PtrToStringAnsi(symbolBuffer);
                     DBSrv.ReleaseSerBuffer(this.DatabaseClient);
 
-                    this.InnerEditor.InsertSymbol(sSymbol1);
+                    this.InnerEditor.InsertSymbol(selectedSymbol);
                 }
             }
 
