@@ -93,13 +93,13 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 
                 if (sec != null)
                 {
-                    foreach (var node1 in node.Nodes)
+                    foreach (var programNode in node.Nodes)
                     {
-                        CycleTreeGridProgram prog = node1.Tag as CycleTreeGridProgram;
+                        CycleTreeGridProgram prog = programNode.Tag as CycleTreeGridProgram;
 
                         if (prog != null && prog.Name == name)
                         {
-                            this.ProfilesTree.SelectedItem = node1;
+                            this.ProfilesTree.SelectedItem = programNode;
                             return;
                         }
                     }
