@@ -26,9 +26,9 @@ namespace SyreLio.GmasScriptManager.Command
                 // need to stop the script runtime before changing the target
                 var oldTarget = toolModel.GetScirptNameByGmasName(runtimeModel.SelectedGmasTarget);
                 var scriptState = runtimeModel.RunningState;
-                var oldTarget1 = runtimeModel.SelectedGmasTarget.Name;
+                var oldTargetName = runtimeModel.SelectedGmasTarget.Name;
                 var newTarget = toolModel.SelectedGmasTarget.Name;
-                if (MessagePanel.ShowQuestionMessagePanel(Properties.Resources.StopRuntimeScriptMessageTitle, string.Format(Properties.Resources.StopRuntimeScriptMessage, oldTarget, scriptState, oldTarget1, newTarget), System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
+                if (MessagePanel.ShowQuestionMessagePanel(Properties.Resources.StopRuntimeScriptMessageTitle, string.Format(Properties.Resources.StopRuntimeScriptMessage, oldTarget, scriptState, oldTargetName, newTarget), System.Windows.Forms.MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                 {
                     runtimeModel.RunningState = GmasScriptRunningState.Stop;
                     // Short pause after setting Stopped, before the runtime is given the new
