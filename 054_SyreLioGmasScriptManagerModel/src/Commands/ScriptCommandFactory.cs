@@ -210,25 +210,25 @@ namespace SyreLio.GmasScriptManager.Model.Commands
 
             foreach (var property in chosenCommand.PropertyList)
             {
-                var p1 = fileCommand.PropertyList.Where(x => x.Name == property.Name).ToList();
-                if (p1.Any())
+                var fileProperties = fileCommand.PropertyList.Where(x => x.Name == property.Name).ToList();
+                if (fileProperties.Any())
                 {
-                    IPropItem tmpProp = null;
+                    IPropItem fileProperty = null;
                     // When a name occurs more than once, the n-th file property is paired with the
                     // n-th template property of that name. If the file has fewer duplicates than
                     // the template, the index is out of range.
-                    if (p1.Count > 1)
+                    if (fileProperties.Count > 1)
                     {
-                        var p = chosenCommand.PropertyList.Where(x => x.Name == property.Name).ToList();
-                        tmpProp = p1[p.IndexOf(property)];
+                        var templateProperties = chosenCommand.PropertyList.Where(x => x.Name == property.Name).ToList();
+                        fileProperty = fileProperties[templateProperties.IndexOf(property)];
                     }
                     else
                     {
-                        tmpProp = p1[0];
+                        fileProperty = fileProperties[0];
                     }
-                    if (tmpProp != null)
+                    if (fileProperty != null)
                     {
-                        var item = tmpProp.GetCurrentValue() as ListItemModel;
+                        var item = fileProperty.GetCurrentValue() as ListItemModel;
                         if (property.ValuesList != null && property.ValuesList.Count > 0)
                         {
                             if (item != null)
@@ -237,37 +237,37 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                                 // the values now offered; otherwise the template default stays.
                                 if (property.ValuesList.Any(_item => _item.Value.Equals(item.Value)))
                                 {
-                                    property.SetValue(tmpProp.GetCurrentValue());
+                                    property.SetValue(fileProperty.GetCurrentValue());
                                 }
                             }
                             else
                             {
                                 // For list-backed properties, a non-ListItemModel value is copied
                                 // only if it is a collection, such as a node array.
-                                var values = tmpProp.GetCurrentValue() as System.Collections.IEnumerable;
+                                var values = fileProperty.GetCurrentValue() as System.Collections.IEnumerable;
                                 if (values != null)
                                 {
-                                    property.SetValue(tmpProp.GetCurrentValue());
+                                    property.SetValue(fileProperty.GetCurrentValue());
                                 }
                             }
                         }
                         else
                         {
-                            property.SetValue(tmpProp.GetCurrentValue());
+                            property.SetValue(fileProperty.GetCurrentValue());
                         }
-                        property.IsExpanded = tmpProp.IsExpanded;
-                        property.IsParentExpanded = tmpProp.IsParentExpanded;
+                        property.IsExpanded = fileProperty.IsExpanded;
+                        property.IsParentExpanded = fileProperty.IsParentExpanded;
 
                         IUUSupportedPropItem uuSupportedProp = property as IUUSupportedPropItem;
                         if (uuSupportedProp != null)
                         {
-                            IUUSupportedPropItem tempHandlerProp = tmpProp as IUUSupportedPropItem;
+                            IUUSupportedPropItem fileUUSupportedProp = fileProperty as IUUSupportedPropItem;
 
-                            if (tempHandlerProp != null)
+                            if (fileUUSupportedProp != null)
                             {
-                                uuSupportedProp.ScriptUnitType = tempHandlerProp.ScriptUnitType;
+                                uuSupportedProp.ScriptUnitType = fileUUSupportedProp.ScriptUnitType;
                             }
-                            property.SecondDescription = tmpProp.SecondDescription;
+                            property.SecondDescription = fileProperty.SecondDescription;
                         }
                     }
                 }
