@@ -2141,17 +2141,17 @@ namespace SyreLio.GmasScriptManager.Model
                         propItem.SetValue(positionArray);
                         break;
                     case "DistanceArray":
-                        var grp1 = changed as GMASGroupTargetModel;
+                        var group = changed as GMASGroupTargetModel;
                         var distanceArray = new double[16];
-                        var i1 = 0;
-                        foreach (var axis in grp1.Axes.Values)
+                        var distanceIndex = 0;
+                        foreach (var axis in group.Axes.Values)
                         {
                             foreach (var target in AxisTargets)
                             {
                                 if (target.Name == axis.Name)
                                 {
-                                    distanceArray[i1] = ((target as GMASNetworkTargetModel).MotionParameters as GmasAxisMotionModel).RelativePosition;
-                                    i1++;
+                                    distanceArray[distanceIndex] = ((target as GMASNetworkTargetModel).MotionParameters as GmasAxisMotionModel).RelativePosition;
+                                    distanceIndex++;
                                     break;
                                 }
                             }
