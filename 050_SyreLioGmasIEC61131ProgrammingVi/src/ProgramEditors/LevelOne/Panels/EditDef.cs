@@ -20,7 +20,6 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         /// <summary>
         /// Global Defines Editor constructor.
         /// save a reference to the panel to notify it when program changed.
-        /// Task #6407
         /// </summary>
         /// <param name="panel"></param>
         public EditDef(GlobalDefinesEditorPanel panel)
@@ -69,7 +68,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             // Override the retrieving project path to return the full path of the global defines file.
             // This will fix the fault for default configuration libraries path at Project Tasks -> Tools Tasks And Options -> Function Blocks library
-            // Task #6407 - (This is a hot fix for v5.2.3. On v.5.3.0 it's to replace using Wrapper methods with specific function in the panel.)
+            // (This is a hot fix for v5.2.3. On v.5.3.0 it's to replace using Wrapper methods with specific function in the panel.)
             if (EditorPanel == null)
                 return base.GetProgramPath();
             // With a panel the path of the defines file is reported instead of the base program

@@ -115,8 +115,6 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             //  W5 SDK
             String szSymbolName = base.GetSymbolName();
             
-            // as it was - for sure I have something reason - see Task #6343
-
             if (String.IsNullOrEmpty(szSymbolName))
                 szSymbolName = GetSymbolName(-1);
             
@@ -322,7 +320,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             {
                 String szNextLine = szLines[i];
 
-                // Task #6241 We need to do the find in a different way: lines chatacters before "//"
+                // We need to do the find in a different way: lines chatacters before "//"
                 Int32 index = szNextLine.IndexOf("//", System.StringComparison.InvariantCultureIgnoreCase);
                 // Lines that start with "//" are skipped entirely; otherwise only the text before
                 // "//" is appended.
