@@ -252,7 +252,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 				initialErrorMessage = error;
 				return;
 			}
-			CWnd.SendMessage(InnerEditor.Handle, 7, IntPtr.Zero, IntPtr.Zero);
+			CWnd.SendMessage(InnerEditor.Handle, CWnd.WM_SETFOCUS, IntPtr.Zero, IntPtr.Zero);
 			InnerEditor.LocateError(error);
 		}
 

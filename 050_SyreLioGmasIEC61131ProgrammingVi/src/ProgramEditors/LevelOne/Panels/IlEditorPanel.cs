@@ -439,8 +439,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 initialErrorMessage = error;
                 return;
             }
-            // Message 7 is sent to the inner editor window before the error is located.
-            CWnd.SendMessage(InnerEditor.Handle, 7, IntPtr.Zero, IntPtr.Zero);
+            // WM_SETFOCUS is sent to the inner editor window before the error is located.
+            CWnd.SendMessage(InnerEditor.Handle, CWnd.WM_SETFOCUS, IntPtr.Zero, IntPtr.Zero);
             InnerEditor.LocateError(error);
         }
 

@@ -322,8 +322,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
                 return;
             }
             
-            // Message 7 is sent to the inner editor window before locating the error.
-            CWnd.SendMessage(InnerEditor.Handle, 7, (IntPtr)0, (IntPtr)0);
+            // WM_SETFOCUS is sent to the inner editor window before locating the error.
+            CWnd.SendMessage(InnerEditor.Handle, CWnd.WM_SETFOCUS, (IntPtr)0, (IntPtr)0);
             InnerEditor.LocateError(error);
         }
         
