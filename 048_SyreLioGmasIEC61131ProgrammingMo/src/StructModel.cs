@@ -79,9 +79,9 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 return false;
             }
             var tempPtr = Dictionary.Handle;
-            // Sends WM_KEYDOWN (0x100) with the Insert key (0x2D) to the editor window, so a new
+            // Sends WM_KEYDOWN with the Insert key to the editor window, so a new
             // variable is added the same way as a key press.
-            CWnd.SendMessage(tempPtr, 0x100, 0x2d, IntPtr.Zero);
+            CWnd.SendMessage(tempPtr, CWnd.WM_KEYDOWN, CWnd.VK_INSERT, IntPtr.Zero);
             return true;
         }
 

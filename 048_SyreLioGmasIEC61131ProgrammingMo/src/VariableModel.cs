@@ -1074,13 +1074,13 @@ namespace SyreLio.GmasIEC61131Programming.Model
         private static void UpdateEditorsAfterReplacing(ProgrammingModel programmingModel, ProjectModel project, ListBox listBox)
         {
             List<string> lines = new List<string>();
-            int objectsCount = CWnd.SendMessage(listBox.Handle, 395, 0, IntPtr.Zero);
+            int objectsCount = CWnd.SendMessage(listBox.Handle, Const.LB_GETCOUNT, 0, IntPtr.Zero);
 
             for (int i = 0; i < objectsCount; i++)
             {
                 // Each item is read into a fixed 4096-character buffer.
                 StringBuilder stringBuilder = new StringBuilder(4096);
-                CWnd.SendMessage(listBox.Handle, 393, i, stringBuilder);
+                CWnd.SendMessage(listBox.Handle, Const.LB_GETTEXT, i, stringBuilder);
                 string tempString = stringBuilder.ToString();
                 if (!string.IsNullOrEmpty(tempString))
                 {
