@@ -370,7 +370,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
             // The inner editor reports its events to this parent window as WM_COMMAND. The low
             // word of wParam is the child's control ID and the high word is the notification code;
             // for example, wParam 0x000203E9 gives id 0x3E9 = 1001 and code 2.
-            if (m.Msg == 0x111) // WM_COMMAND
+            if (m.Msg == Wrappers.WinAPI.CWnd.WM_COMMAND)
             {
                 var wp = (uint)m.WParam.ToInt32();
                 uint id = wp & 0xFFFF;

@@ -48,7 +48,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         {
             // A window message is sent before the caret is moved, so the caret is placed on the
             // editor window after that message is handled.
-            CWnd.SendMessage(Handle, 0x0007, System.IntPtr.Zero, System.IntPtr.Zero);
+            CWnd.SendMessage(Handle, CWnd.WM_SETFOCUS, System.IntPtr.Zero, System.IntPtr.Zero);
             GotoXY(posX, posY);
         }
 

@@ -1115,7 +1115,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             // WParam is the control ID and the high word is the notification code. Every message,
             // handled or not, still reaches base.WndProc below, except the Ctrl+click path of
             // notification 7 which returns early.
-            if (m.Msg == 0x111 && ProgrammingModel != null)
+            if (m.Msg == CWnd.WM_COMMAND && ProgrammingModel != null)
             {
                 // WParam is narrowed through int before uint so a 64-bit pointer value is cut to
                 // its low 32 bits. For example 0x001403E8 gives code 0x03E8 (1000) and notifyCode

@@ -703,7 +703,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == 273 && ProgrammingModel != null)
+            if (m.Msg == CWnd.WM_COMMAND && ProgrammingModel != null)
             {
                 // The low 16 bits carry the child id and the high 16 bits the notify code. For
                 // example, 0x000303E8 gives id 1000 and code 3.
