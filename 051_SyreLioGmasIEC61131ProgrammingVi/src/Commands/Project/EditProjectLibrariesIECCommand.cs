@@ -41,7 +41,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                     return ;
                 }
                 // second property for other project – close ProjectConfigurationEditor – Libraries
-                Wrappers.WinAPI.CWnd.PostMessage(LibWinHandle, 0x0010/*WM_CLOSE*/, 0, 0);
+                Wrappers.WinAPI.CWnd.PostMessage(LibWinHandle, Wrappers.WinAPI.Const.WM_CLOSE, 0, 0);
 
                 // so windows to have a time to close it
                 Application.DoEvents();

@@ -271,7 +271,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
         /// </summary>
         public static int GetListBoxItemsCount(IntPtr hWnd)
         {
-            return CWnd.SendMessage(hWnd, 0x18B, 0, IntPtr.Zero);
+            return CWnd.SendMessage(hWnd, Const.LB_GETCOUNT, 0, IntPtr.Zero);
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
         public static string GetListBoxItemText(IntPtr hWnd, Int32 index)
         {
             var sb = new StringBuilder(Math.Max(4096, CWnd.SendMessage(hWnd, 0x18A, index, IntPtr.Zero) + 1));
-            CWnd.SendMessage(hWnd, 0x189, index, sb);
+            CWnd.SendMessage(hWnd, Const.LB_GETTEXT, index, sb);
             return sb.ToString();
         }
         #endregion
