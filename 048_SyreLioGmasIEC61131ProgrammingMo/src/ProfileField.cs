@@ -35,10 +35,10 @@ namespace SyreLio.GmasIEC61131Programming.Model
             line = line.Trim();
             // Empty lines are dropped before trimming, so a line of only spaces still comes back
             // as an empty string.
-            var ret = line.Split(new [] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-            for (var i = 0; i < ret.Length; i++)
-                ret[i] = ret[i].Trim();
-            return ret;
+            var lines = line.Split(new [] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            for (var i = 0; i < lines.Length; i++)
+                lines[i] = lines[i].Trim();
+            return lines;
         }
 
         /// <summary>
@@ -80,8 +80,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 if (String.IsNullOrEmpty(FieldType)) return String.Empty;
                 var ind = FieldType.IndexOf(":=", StringComparison.InvariantCultureIgnoreCase);
                 if (ind == -1) return FieldType;
-                var ret = FieldType.Substring(0, ind);
-                return ret.Trim();
+                return FieldType.Substring(0, ind).Trim();
             }
         }
 
@@ -97,8 +96,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 var ind = FieldType.IndexOf(":=", StringComparison.InvariantCultureIgnoreCase);
                 if (ind == -1)
                     return FieldType.IndexOf("STRING", StringComparison.InvariantCultureIgnoreCase) == 0 ? "''" : String.Empty;
-                var ret = FieldType.Substring(ind + 2);
-                return ret.Trim();
+                return FieldType.Substring(ind + 2).Trim();
             }
         }
 
@@ -108,19 +106,19 @@ namespace SyreLio.GmasIEC61131Programming.Model
         /// </summary>
         public string GetFieldDescriptions(uint num = 0)
         {
-            var ret = String.Empty;
-            if (FieldDescription == null || FieldDescription.Length == 0) return ret;
-            var njmb = num;
+            var descriptions = String.Empty;
+            if (FieldDescription == null || FieldDescription.Length == 0) return descriptions;
+            var remaining = num;
             foreach (var desc in FieldDescription)
             {
                 if (num > 0)
                 {
-                    if (njmb == 0) break;
-                    njmb--;
+                    if (remaining == 0) break;
+                    remaining--;
                 }
-                ret = String.IsNullOrEmpty(ret) ? desc : String.Format("{0}; {1}", ret, desc);
+                descriptions = String.IsNullOrEmpty(descriptions) ? desc : String.Format("{0}; {1}", descriptions, desc);
             }
-            return ret;
+            return descriptions;
         }
     }
 }
