@@ -98,7 +98,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 				return false ;
 			// Reads property 10 of the project itself. The answer depends only on whether the
 			// property exists, not on its value.
-			string p = DBSrv.GetProperty(_m_hClient, _m_hProject, _m_hProject, 10) ;
+			string p = DBSrv.GetProperty(_m_hClient, _m_hProject, _m_hProject, (uint)K5Constants.ProjectProperties.LIBRARY) ;
 			return (p != null) ;
 		}
 
@@ -142,8 +142,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 		public static string GetEventDesc (uint dwEvent, ref uint pdwFlags)
 		{
 			// pdwFlags is filled by the native call as well as being passed in.
-			string sReturn =  DBSrv.GetEventDesc(dwEvent, ref pdwFlags) ;
-			return sReturn;
+			return DBSrv.GetEventDesc(dwEvent, ref pdwFlags) ;
 		}
 
 		#endregion
@@ -884,15 +883,15 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 			// Presence of project property 3 means enabled. Property 4 holds the stamp as decimal
 			// text. uint.Parse throws if that text is not a plain unsigned number. A missing
 			// property 4 gives a stamp of 0.
-			string sTmp = GetProperty(_m_hProject, 3);
+			string sTmp = GetProperty(_m_hProject, (uint)K5Constants.ProjectProperties.ENABLEHOT);
 			bEnabled = ( sTmp != null ) ;
-			sTmp = GetProperty(_m_hProject, 4);
+			sTmp = GetProperty(_m_hProject, (uint)K5Constants.ProjectProperties.TIMESTAMPHOT);
 			if ( sTmp != null )
 				dwStamp = uint.Parse(sTmp);
 			else
 				dwStamp = 0;
 			// Property 2 holds the settings text. It is null when absent.
-			sTmp = GetProperty(_m_hProject, 2);
+			sTmp = GetProperty(_m_hProject, (uint)K5Constants.ProjectProperties.SETTABLE);
 			return sTmp ;
 		}
 
