@@ -876,7 +876,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                         {
                             uint dim;
                             uint[] dims;
-                            if (VariableModel.ParseVariableDimensions(DBSrv.GetProperty(Project.DatabaseClient, Project.DatabaseProject, varList[k], 3), out dim, out dims) && dims != null)
+                            if (VariableModel.ParseVariableDimensions(DBSrv.GetProperty(Project.DatabaseClient, Project.DatabaseProject, varList[k], (uint)K5Constants.VariableProperties.ARRAYSIZE), out dim, out dims) && dims != null)
                             {
                                 if (dims.Length == 2)
                                 {

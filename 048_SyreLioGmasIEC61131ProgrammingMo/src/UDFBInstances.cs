@@ -131,7 +131,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                     {
                         // Property 3 holds the dimension text. If parsing fails or gives no dims,
                         // the code falls through to the single-index loop that uses dim.
-                        if (VariableModel.ParseVariableDimensions(DBSrv.GetProperty(program.Project.DatabaseClient, program.Project.DatabaseProject, varsId[j], 3), out var res, out var dims)
+                        if (VariableModel.ParseVariableDimensions(DBSrv.GetProperty(program.Project.DatabaseClient, program.Project.DatabaseProject, varsId[j], (uint)K5Constants.VariableProperties.ARRAYSIZE), out var res, out var dims)
                             && dims != null)
                         {
                             // For a two-dimensional array with dims {2,3}, this adds six names,
