@@ -271,8 +271,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
         private string GetVarProfileName(uint varID)
         {
             // Property 2 is the variable's profile name.
-            var pname = DBSrv.GetProperty(Project.DatabaseClient, Project.DatabaseProject, varID, 2);
-            return pname;
+            return DBSrv.GetProperty(Project.DatabaseClient, Project.DatabaseProject, varID, 2);
         }
 
         /// <summary>
