@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using SyreLio.GmasIEC61131Programming.Model.Events;
 using SyreLio.GmasIEC61131Programming.Model.Options;
 using SyreLio.GmasIEC61131Programming.Model.Properties;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Model
 {
@@ -91,22 +92,22 @@ namespace SyreLio.GmasIEC61131Programming.Model
             ProgrammingModel.FireOutputMessage(status);
             // Communication status 8 is OK. Application status 59 (Break) raises the stepping
             // event instead of the normal status event and returns early.
-            if (project.ComStatus == 8)
+            if (project.ComStatus == (uint)K5Constants.CommunicationLinkStatus.CNX_OK)
             {
-                if (project.AppStatus == 59)
+                if (project.AppStatus == (uint)K5Constants.Application.APP_IN_BREAKPOINT)
                 {
                     project.FireProjectStatusEventSteppingEx(0);
                     return;
                 }
                 // A Stop after a step command means the step ran past the end of the program code.
-                if (project.AppStatus == 16 && 
+                if (project.AppStatus == (uint)K5Constants.Application.APP_SUSPENDED && 
                     project.LastExecutedCommandIsStep())
                 {
                     ProgrammingModel.FireRuntimeOutputMessage(Resources.Model_Step_beyond_the_boundaries_of_the_program_code);
                 }
                 project.FireProjectStatusEvent();
             }
-            else if (project.ComStatus == 14)
+            else if (project.ComStatus == (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR)
             {
                 project.FireProjectStatusEvent();
                 if (project.IsProjectConnected)
