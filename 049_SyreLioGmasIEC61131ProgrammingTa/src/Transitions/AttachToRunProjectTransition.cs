@@ -1,4 +1,5 @@
 using SyreLio.GmasIEC61131Programming.Tasks.Tasks;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 {
@@ -15,7 +16,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
         /// </summary>
         protected override OngoingStatus CheckStatus(OngoingTaskContext context)
         {
-            if (context.Project.AppStatus != 15)
+            if (context.Project.AppStatus != (uint)K5Constants.Application.APP_IN_RUN)
                 return OngoingStatus.NeedToWait;
             return OngoingStatus.Continue;
         }

@@ -4,6 +4,7 @@ using System;
 using SyreLio.GmasIEC61131Programming.Tasks.Properties;
 using SyreLio.GmasIEC61131Programming.Model;
 using SyreLio.GmasIEC61131Programming.Model.Events;
+using SyreLio.GmasIEC61131Programming.Wrappers.K5;
 
 namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
 {
@@ -86,7 +87,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
         /// </summary>
         protected override bool CheckComStatus(OngoingTaskContext context)
         {
-            if (context.Project.ComStatus == 14)
+            if (context.Project.ComStatus == (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR)
             {
                 context.PrintBuildMessage(Resources.Transitions_Communication_error_Possible_IEC_Runtime_is_not_work);
                 return false;
@@ -100,7 +101,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
         /// </summary>
         protected override bool CheckAppStatus(OngoingTaskContext context)
         {
-            if (context.Project.AppStatus != 16)
+            if (context.Project.AppStatus != (uint)K5Constants.Application.APP_SUSPENDED)
                 return false;
             int count = (context.Project.Breakpoints != null ? context.Project.Breakpoints.Count : 0);
             return CheckBreakpointsNumber(count);
@@ -232,7 +233,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
             context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
             // Communication error is checked before the status comparison so a dead link fails
             // instead of waiting.
-            if (context.Project.ComStatus == 14)//Communication error. Possible IEC Runtime is not work.
+            if (context.Project.ComStatus == (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR)//Communication error. Possible IEC Runtime is not work.
             {
                 context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.OutputMessage);
                 return OngoingStatus.Failed;
@@ -284,7 +285,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
             if (context.EventPublisher == null) return OngoingStatus.Failed;
 
             context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
-            if (context.Project.ComStatus == 14)//Communication error. Possible IEC Runtime is not work.
+            if (context.Project.ComStatus == (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR)//Communication error. Possible IEC Runtime is not work.
             {
                 context.PrintMessage(Resources.Transitions_Communication_error, ProgrammingModelEventType.OutputMessage);
                 return OngoingStatus.Failed;
@@ -314,7 +315,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
         /// </summary>
         protected override OngoingStatus CheckStatus(OngoingTaskContext context)
         {
-            if (context.Project.AppStatus != 15)
+            if (context.Project.AppStatus != (uint)K5Constants.Application.APP_IN_RUN)
                 return OngoingStatus.NeedToWait;
             return OngoingStatus.Continue;
         }
@@ -331,7 +332,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
         /// </summary>
         protected override OngoingStatus CheckStatus(OngoingTaskContext context)
         {
-            if (context.Project.AppStatus != 59)
+            if (context.Project.AppStatus != (uint)K5Constants.Application.APP_IN_BREAKPOINT)
                 return OngoingStatus.NeedToWait;
             return OngoingStatus.Continue;
         }
@@ -354,7 +355,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
             // Until loading completes, only a communication error (14) fails; anything else waits.
             if (!context.Project.LoadComplete)
             {
-                if (context.Project.ComStatus == 14)
+                if (context.Project.ComStatus == (uint)K5Constants.CommunicationLinkStatus.CNX_ERROR)
                 {
                     context.PrintBuildMessage(string.Format(Resources.Transitions_Downloading_code_to_Target_failed_due_to_communication_error, context.Project.TargetAddress));
                     return OngoingStatus.Failed;
@@ -384,7 +385,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
         protected override OngoingStatus CheckAfterDownloading(OngoingTaskContext context)
         {
             context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
-            if (context.Project.ComStatus == 12)
+            if (context.Project.ComStatus == (uint)K5Constants.CommunicationLinkStatus.CNX_NOAPP)
             {
                 context.PrintBuildMessage(string.Format(Resources.Transitions_Code_downloading_to_Target_completed, context.Project.TargetAddress));
                 return OngoingStatus.Continue;
@@ -406,7 +407,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Transitions
         protected override OngoingStatus CheckAfterDownloading(OngoingTaskContext context)
         {
             context.Project.RefreshProjectStatusCrossThread(context.EventPublisher);
-            if (context.Project.ComStatus != 12)
+            if (context.Project.ComStatus != (uint)K5Constants.CommunicationLinkStatus.CNX_NOAPP)
             {
                 context.PrintMessage(string.Format(Resources.Transitions_Code_downloading_to_Target_completed, context.Project.TargetAddress));
                 return OngoingStatus.Continue;
