@@ -74,12 +74,12 @@ namespace SyreLio.GmasIEC61131Programming.Model
         {
             switch (wParam)
             {
-                case 2: MiddlewareEventStatus(project); break;
-                case 1: MiddlewareEventChange(project, lParam); break;
-                case 4: MiddlewareEventLoadProgress(project, lParam); break;
-                case 3: MiddlewareEventTiming(project); break;
-                case 12: MiddlewareEventLoadComplete(project); break;
-                case 6: MiddlewareEventPolling(project); break;
+                case MW.K5MWEV_STATUS: MiddlewareEventStatus(project); break;
+                case MW.K5MWEV_CHANGE: MiddlewareEventChange(project, lParam); break;
+                case MW.K5MWEV_PROGRESS: MiddlewareEventLoadProgress(project, lParam); break;
+                case MW.K5MWEV_TIMING: MiddlewareEventTiming(project); break;
+                case MW.K5MWEV_LOADCOMPLETE: MiddlewareEventLoadComplete(project); break;
+                case MW.K5MWEV_POLL: MiddlewareEventPolling(project); break;
             }
         }
 
@@ -261,13 +261,13 @@ namespace SyreLio.GmasIEC61131Programming.Model
             string str = comStatus.ToString(CultureInfo.InvariantCulture);
             switch (comStatus)
             {
-                case 8: str = Resources.ComStatus_OK; break;
-                case 9: str = Resources.ComStatus_Invalid; break;
-                case 12: str = Resources.ComStatus_NoApp; break;
-                case 13: str = Resources.ComStatus_OtherApp; break;
-                case 14: str = Resources.ComStatus_Error; break;
-                case 10: str = Resources.ComStatus_LogOn; break;
-                case 11: str = Resources.ComStatus_LogOff; break;
+                case MW.K5MWSTAT_CNXOK: str = Resources.ComStatus_OK; break;
+                case MW.K5MWSTAT_CNXINVALID: str = Resources.ComStatus_Invalid; break;
+                case MW.K5MWSTAT_CNXNOAPP: str = Resources.ComStatus_NoApp; break;
+                case MW.K5MWSTAT_CNXOTHERAPP: str = Resources.ComStatus_OtherApp; break;
+                case MW.K5MWSTAT_CNXCOMMERROR: str = Resources.ComStatus_Error; break;
+                case MW.K5MWSTAT_CNXLOGON: str = Resources.ComStatus_LogOn; break;
+                case MW.K5MWSTAT_CNXLOGOFF: str = Resources.ComStatus_LogOff; break;
             }
             return str;
         }
@@ -280,13 +280,13 @@ namespace SyreLio.GmasIEC61131Programming.Model
             string str = appStatus.ToString(CultureInfo.InvariantCulture);
             switch (appStatus)
             {
-                case 15: str = Resources.AppStatus_Run; break;
-                case 16: str = Resources.AppStatus_Stop; break;
-                case 12: str = Resources.AppStatus_Loaded; break;
-                case 59: str = Resources.AppStatus_Break; break;
-                case 17: str = Resources.AppStatus_SFCBreak; break;
-                case 18: str = Resources.AppStatus_Error; break;
-                case 19: str = Resources.AppStatus_Invalid; break;
+                case MW.K5MWSTAT_APPRUN: str = Resources.AppStatus_Run; break;
+                case MW.K5MWSTAT_APPSTOP: str = Resources.AppStatus_Stop; break;
+                case (uint)K5Constants.Application.APP_LOADED: str = Resources.AppStatus_Loaded; break;
+                case MW.K5MWSTAT_APPSTEPPING: str = Resources.AppStatus_Break; break;
+                case MW.K5MWSTAT_APPSFCBREAK: str = Resources.AppStatus_SFCBreak; break;
+                case MW.K5MWSTAT_APPERROR: str = Resources.AppStatus_Error; break;
+                case MW.K5MWSTAT_APPINVALID: str = Resources.AppStatus_Invalid; break;
             }
             return str;
         }
