@@ -78,7 +78,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 						System.Threading.Thread.Sleep(3000);
                         programmingModel.PauseDBEvents = false;
 						// Inform that a program is added - CTRL_PROGRAMS_INFO | INFO_PROGRAM | ENTRY_ADD
-                        programmingModel.FireProgramsEventCrossThread(131073u, program.ProgramID);
+                        programmingModel.FireProgramsEventCrossThread(Wrappers.W5.DatabaseEvent.ObjectCreated, program.ProgramID);
 					});
 		}
 
