@@ -61,7 +61,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Variable
             pm.PauseDBEvents = true;
             variable.RenameVariable(newName);
 
-            Task.Factory.StartNew(() => { Thread.Sleep(3000); pm.PauseDBEvents = false; pm.FireProgramsEventCrossThread(458754u, variable.VariableID); });
+            Task.Factory.StartNew(() => { Thread.Sleep(3000); pm.PauseDBEvents = false; pm.FireProgramsEventCrossThread((uint)ItemDBA.UPD_PROG_DB_NAME_VAR, variable.VariableID); });
         }
 
         #region ICommand implementation
