@@ -186,11 +186,11 @@ namespace SyreLio.GmasIEC61131Programming.Model
                     continue;
 
                 uint progLanguage = 0;
-                uint progType = 0;
+                uint progSection = 0;
                 uint progRef = 0;
                 DBSrv.GetProgramDesc(project.DatabaseClient, project.DatabaseProject, programs[i],
-                    ref progLanguage, ref progType, ref progRef);
-                bool isFunctionBlock = (progType == 16);
+                    ref progLanguage, ref progSection, ref progRef);
+                bool isFunctionBlock = (progSection == (uint)ProgramSection.UDFB);
                 bool isSubProgram = !isFunctionBlock && DBSrv.GetProgramOnCallFlag(project.DatabaseClient, project.DatabaseProject, programs[i]) == 1;
 
                 // A matching program that is neither a sub-program nor a function block is
