@@ -1723,8 +1723,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
         {
             uint typePou = 0;
             uint classPou = 0;
-            uint size = 0;
-            DBSrv.GetProgramDesc(DatabaseClient, DatabaseProject, programID, ref typePou, ref classPou, ref size);
+            uint parentID = 0;
+            DBSrv.GetProgramDesc(DatabaseClient, DatabaseProject, programID, ref typePou, ref classPou, ref parentID);
             return (ProgramSection)classPou;
         }
 
@@ -1732,8 +1732,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
         {
             uint typePou = 0;
             uint classPou = 0;
-            uint size = 0;
-            DBSrv.GetProgramDesc(DatabaseClient, DatabaseProject, programID, ref typePou, ref classPou, ref size);
+            uint parentID = 0;
+            DBSrv.GetProgramDesc(DatabaseClient, DatabaseProject, programID, ref typePou, ref classPou, ref parentID);
             return (ProgramLanguage)typePou;
         }
 
