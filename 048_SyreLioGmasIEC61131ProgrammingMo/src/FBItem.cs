@@ -623,11 +623,11 @@ namespace SyreLio.GmasIEC61131Programming.Model
         /// </summary>
         public string GetPrjInfo(bool buildInfo = true, bool typeInfo = true)
         {
-            string str = string.Format("{0}\n", Comment);
+            string info = string.Format("{0}\n", Comment);
             if (buildInfo)
             {
                 if (IsFromLib)
-                    str += string.Format("{0}{1} {2}\n", Offset, FromLibDelimeter, LibName);
+                    info += string.Format("{0}{1} {2}\n", Offset, FromLibDelimeter, LibName);
             }
 
             if (typeInfo)
@@ -661,28 +661,28 @@ namespace SyreLio.GmasIEC61131Programming.Model
                         }
                     }
                     if (numInputs > 0)
-                        str += inputs;
+                        info += inputs;
 
                     if (numInOuts > 0)
-                        str += inouts;
+                        info += inouts;
 
                     if (numOutputs > 0)
-                        str += outputs;
+                        info += outputs;
                 }
 
             }
 
-            return str;
+            return info;
         }
 
         public string GetDbInfo(bool buildInfo = true, bool typeInfo = true)
         {
-            string str = string.Format("{0}\n", Comment);
+            string info = string.Format("{0}\n", Comment);
 
             if (buildInfo)
             {
                 if (IsFromLib)
-                    str += string.Format("{0}{1} {2}\n", Offset, FromLibDelimeter, LibName);
+                    info += string.Format("{0}{1} {2}\n", Offset, FromLibDelimeter, LibName);
 
                 // Library names containing "Gallerex" show the version, with the build date in
                 // brackets when it is known. Other libraries show a Build line only when the date
@@ -691,14 +691,14 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 if (IsFromGallerexLib)
                 {
                     if (LibBuild != DateTime.MinValue)
-                        str += string.Format("{0}{1} {2} ({3})\n", Offset, VersionDelimeter, LibVersion, LibBuild.ToString(DataTimeFormat, CultureInfo.InvariantCulture));
+                        info += string.Format("{0}{1} {2} ({3})\n", Offset, VersionDelimeter, LibVersion, LibBuild.ToString(DataTimeFormat, CultureInfo.InvariantCulture));
                     else
-                        str += string.Format("{0}{1} {2}\n", Offset, VersionDelimeter, LibVersion);
+                        info += string.Format("{0}{1} {2}\n", Offset, VersionDelimeter, LibVersion);
                 }
                 else
                 {
                     if (LibBuild != DateTime.MinValue)
-                        str += string.Format("{0}{1} {2}\n", Offset, BuildDelimeter, LibBuild.ToString(DataTimeFormat, CultureInfo.InvariantCulture));
+                        info += string.Format("{0}{1} {2}\n", Offset, BuildDelimeter, LibBuild.ToString(DataTimeFormat, CultureInfo.InvariantCulture));
                 }
             }
 
@@ -709,7 +709,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 // plain inputs. In/Outs appears only if there is at least one.
                 if (InpNum > 0)
                 {
-                    str += string.Format("{0}\n", InputsDelimeter);
+                    info += string.Format("{0}\n", InputsDelimeter);
 
                     var inOutList = new List<string>();
 
@@ -726,19 +726,19 @@ namespace SyreLio.GmasIEC61131Programming.Model
                         if (DBReg.IsBlockInputRef(ID, i))
                             inOutList.Add(param);
                         else
-                            str += param;
+                            info += param;
                     }
 
                     if (inOutList.Count > 0)
                     {
-                        str += string.Format("{0}\n", InOutsDelimeter);
-                        str = inOutList.Aggregate(str, (current, s) => current + s);
+                        info += string.Format("{0}\n", InOutsDelimeter);
+                        info = inOutList.Aggregate(info, (current, s) => current + s);
                     }
                 }
 
                 if (OutNum > 0)
                 {
-                    str += string.Format("{0}\n", OutputsDelimeter);
+                    info += string.Format("{0}\n", OutputsDelimeter);
 
                     for (uint i = 0; i < OutNum; i++)
                     {
@@ -751,12 +751,12 @@ namespace SyreLio.GmasIEC61131Programming.Model
                             typeName += "[]";
 
                         string param = string.Format("{0}{1}{2}{3}\n", Offset, outputName, TypeDelimeter, typeName);
-                        str += param;
+                        info += param;
                     }
                 }
             }
 
-            return str;
+            return info;
         }
 
         /// <summary>
