@@ -563,8 +563,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
         /// <returns>0 based index for the desired child</returns>
         public int GetChildProgramPosition()
         {
-            int num;
-            return GetChildProgramPosition(out num);
+            int siblingCount;
+            return GetChildProgramPosition(out siblingCount);
         }
 
         /// <summary>
