@@ -592,14 +592,14 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         {
             get
             {
-                int num = 0;
-                if (IsActionEnabled) num++;
-                if (IsP1Enabled) num++;
-                if (IsNEnabled) num++;
-                if (IsP0Enabled) num++;
-                if (IsNotesEnabled) num++;
+                int count = 0;
+                if (IsActionEnabled) count++;
+                if (IsP1Enabled) count++;
+                if (IsNEnabled) count++;
+                if (IsP0Enabled) count++;
+                if (IsNotesEnabled) count++;
 
-                return num;
+                return count;
             }
         }
 
