@@ -846,10 +846,10 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                         });
                     }
 
-                    IPropItem tmpPrt = label.PropertyList.FirstOrDefault(x => x.Name == "RelatedName");
-                    if (tmpPrt != null)
+                    IPropItem relatedNameProp = label.PropertyList.FirstOrDefault(x => x.Name == "RelatedName");
+                    if (relatedNameProp != null)
                     {
-                        label.PropertyList.Remove(tmpPrt);
+                        label.PropertyList.Remove(relatedNameProp);
                     }
                 }
                 else
