@@ -534,8 +534,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
         private SFCEditorTabViewModel AddSfcEditorPage(ProgramModel program, SfcLevelTwoStartupLayout levelTwoLayout)
         {
-            var result=ViewModel.AddSFCEditor(program, levelTwoLayout);
-            return result;
+            return ViewModel.AddSFCEditor(program, levelTwoLayout);
         }
 
         public SFCEditorTabViewModel AddSfcEditorPage(ProgramModel program, TabPageLayoutType layout,
