@@ -96,8 +96,7 @@ namespace SyreLio.GmasScriptManager.Model
                     try
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(GmasScriptRelationsModel));
-                        GmasScriptRelationsModel myModel = (GmasScriptRelationsModel)serializer.Deserialize(reader);
-                        return myModel;
+                        return (GmasScriptRelationsModel)serializer.Deserialize(reader);
                     }
                     catch (Exception ex)
                     {
