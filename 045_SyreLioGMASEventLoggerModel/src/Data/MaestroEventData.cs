@@ -225,7 +225,7 @@ namespace SyreLio.GMASEventLogger.Model.Data
                 switch (i)
                 {
                     case 0:
-                        GetDataTime(splitedStr[0]);
+                        SetDataTime(splitedStr[0]);
                         break;
                     case 1:
                         GmasName = splitedStr[1];
@@ -282,7 +282,7 @@ namespace SyreLio.GMASEventLogger.Model.Data
         #endregion
 
         #region private methods
-        private void GetDataTime(string data)
+        private void SetDataTime(string data)
         {
             DateTime dataTime;
             // A null provider means the current culture. If neither format matches, TryParseExact
