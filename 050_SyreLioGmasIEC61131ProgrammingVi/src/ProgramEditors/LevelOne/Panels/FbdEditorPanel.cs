@@ -996,20 +996,20 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
         /// <param name="mode">The mode that should be checked.</param>
         public bool IsCheck(FBDMode mode)
         {
-            IsCheckMode(mode);
+            UpdateIsCheck(mode);
             return isCheck;
         }
         /// <summary>
         /// Indicates whether the specified mode should be checked.
         /// </summary>
         /// <param name="mode">The mode that should be checked.</param>
-        private void IsCheckMode(FBDMode mode)
+        private void UpdateIsCheck(FBDMode mode)
         {
             // Verify if you need to access control from non-UI thread
             // Post the info messages, only after "onResize" event has been handled
             if (InvokeRequired)
             {
-                CrossThreadCallbackMode fMethod = IsCheckMode;
+                CrossThreadCallbackMode fMethod = UpdateIsCheck;
                 Invoke(fMethod, mode);
                 return;
             }
