@@ -297,26 +297,26 @@ namespace SyreLio.GmasConfigurator.Model
                    return;
                 }
                 string propeort = paramPropertyNames[nameEnum];
-                var p = GetType().GetProperty(propeort + "MinValue");
-                if (p != null)
+                var property = GetType().GetProperty(propeort + "MinValue");
+                if (property != null)
                 {
-                    var pt = p.PropertyType;
+                    var propertyType = property.PropertyType;
                     // An enum-typed MinValue ends the method before MaxValue is written.
-                    if (pt.BaseType != null && pt.BaseType.Name.Equals("Enum"))
+                    if (propertyType.BaseType != null && propertyType.BaseType.Name.Equals("Enum"))
                     {
                         return;
                     }
-                    p.SetValue(this, Convert.ChangeType(min, p.PropertyType), null);
+                    property.SetValue(this, Convert.ChangeType(min, property.PropertyType), null);
                 }
-                p = GetType().GetProperty(propeort + "MaxValue");
-                if (p != null)
+                property = GetType().GetProperty(propeort + "MaxValue");
+                if (property != null)
                 {
-                    var pt = p.PropertyType;
-                    if (pt.BaseType != null && pt.BaseType.Name.Equals("Enum"))
+                    var propertyType = property.PropertyType;
+                    if (propertyType.BaseType != null && propertyType.BaseType.Name.Equals("Enum"))
                     {
                         return;
                     }
-                    p.SetValue(this, Convert.ChangeType(max, p.PropertyType), null);
+                    property.SetValue(this, Convert.ChangeType(max, property.PropertyType), null);
                 }
             }
             catch (Exception ey)
@@ -338,17 +338,17 @@ namespace SyreLio.GmasConfigurator.Model
                     return;
                 }
                 string propeort = paramPropertyNames[sparam];
-                var p = GetType().GetProperty(propeort);
-                if (p != null)
+                var property = GetType().GetProperty(propeort);
+                if (property != null)
                 {
-                    var pt = p.PropertyType;
+                    var propertyType = property.PropertyType;
                     // Enum properties take the numeric value and convert it with Enum.ToObject, so
                     // this path raises the same change events as a user edit.
-                    if (pt.BaseType != null && pt.BaseType.Name.Equals("Enum"))
+                    if (propertyType.BaseType != null && propertyType.BaseType.Name.Equals("Enum"))
                     {
-                        var o = Enum.ToObject(pt, Convert.ToUInt32(value));
+                        var enumValue = Enum.ToObject(propertyType, Convert.ToUInt32(value));
 
-                        p.SetValue(this, o, null);
+                        property.SetValue(this, enumValue, null);
                         return;
                     }
                     // FAST_REFERENCE may arrive as hex text with a 0x prefix or as decimal text;
@@ -357,15 +357,15 @@ namespace SyreLio.GmasConfigurator.Model
                     {
                         if ((value as string).Contains("0x"))
                         {
-                            int o;
-                            StringHelper.TryParseHexInt32(value as string, out o);
-                            value = (uint)o;
+                            int hexValue;
+                            StringHelper.TryParseHexInt32(value as string, out hexValue);
+                            value = (uint)hexValue;
                         }
                         else value = Convert.ToUInt32(value);
                     }
 
                     // Convert.ChangeType follows the current culture for strings.
-                    p.SetValue(this, Convert.ChangeType(value, p.PropertyType), null);
+                    property.SetValue(this, Convert.ChangeType(value, property.PropertyType), null);
                 }
             }
             catch (Exception ey)
@@ -387,15 +387,15 @@ namespace SyreLio.GmasConfigurator.Model
                     return;
                 }
                 string propeort = paramPropertyNames[sparam];
-                var p = GetType().GetProperty(propeort + "Background");
-                if (p != null)
+                var property = GetType().GetProperty(propeort + "Background");
+                if (property != null)
                 {
-                    var pt = p.PropertyType;
-                    if (pt.BaseType != null && pt.BaseType.Name.Equals("Enum"))
+                    var propertyType = property.PropertyType;
+                    if (propertyType.BaseType != null && propertyType.BaseType.Name.Equals("Enum"))
                     {
                         return;
                     }
-                    p.SetValue(this, Convert.ChangeType(color, p.PropertyType), null);
+                    property.SetValue(this, Convert.ChangeType(color, property.PropertyType), null);
                 }
             }
             catch (Exception ey)
