@@ -107,8 +107,7 @@ namespace SyreLio.Tuner.Model.Commutation
 		}
 		public static bool IsAbsoluteSensor(SyreLio.Tuner.Model.Feedback.SensorID sensorID)
 		{
-			SyreLio.Tuner.Model.Feedback.SensorID sensorID2 = sensorID;
-			switch (sensorID2)
+			switch (sensorID)
 			{
 			case SyreLio.Tuner.Model.Feedback.SensorID.SerialAbsoluteBiSSPortA:
 			case SyreLio.Tuner.Model.Feedback.SensorID.SerialAbsoluteLorvolinPortA:
@@ -170,8 +169,8 @@ namespace SyreLio.Tuner.Model.Commutation
 		}
 		public bool InitCommutationParamsBackup()
 		{
-			bool flag = this.InitBaseParamsBackup(this.CommutationParamsBackup);
-			if (!flag)
+			bool succeeded = this.InitBaseParamsBackup(this.CommutationParamsBackup);
+			if (!succeeded)
 			{
 				return false;
 			}
@@ -184,17 +183,17 @@ namespace SyreLio.Tuner.Model.Commutation
 				{
 					// A negative index means the parameter has no array index, so only its bare
 					// name is used.
-					string text = (current.Value < 0) ? current.Key : string.Format("{0}[{1}]", current.Key, current.Value);
-					if (this.HoldParamsBackup.Contains(text))
+					string fullName = (current.Value < 0) ? current.Key : string.Format("{0}[{1}]", current.Key, current.Value);
+					if (this.HoldParamsBackup.Contains(fullName))
 					{
-						this.CommutationParamsBackup.UpdateParamByFullName(text, this.HoldParamsBackup.Params[current]);
+						this.CommutationParamsBackup.UpdateParamByFullName(fullName, this.HoldParamsBackup.Params[current]);
 					}
 					else
 					{
-						string text2;
-						if (!this.CommutationParamsBackup.ReadParameterFromDrive(text, out text2))
+						string error;
+						if (!this.CommutationParamsBackup.ReadParameterFromDrive(fullName, out error))
 						{
-							ErrorDispatchingService.GetInstance().ShowDriveCommandErrorMessage(text, text2);
+							ErrorDispatchingService.GetInstance().ShowDriveCommandErrorMessage(fullName, error);
 							return false;
 						}
 					}
@@ -202,42 +201,42 @@ namespace SyreLio.Tuner.Model.Commutation
 			}
 			else
 			{
-				flag = (flag && this.CommutationParamsBackup.ReadAllFromDrive(true));
+				succeeded = (succeeded && this.CommutationParamsBackup.ReadAllFromDrive(true));
 			}
-			return flag;
+			return succeeded;
 		}
-		private bool InitBaseParamsBackup(CommandsContainer _paramsBackup)
+		private bool InitBaseParamsBackup(CommandsContainer paramsBackup)
 		{
-			_paramsBackup.Clear();
+			paramsBackup.Clear();
 			Version firmwareMainVersion = this.TargetModel.FirmwareMainVersion;
-			bool flag = true;
-			flag = (flag && _paramsBackup.CreateWithDefaultValue("AC"));
-			flag = (flag && _paramsBackup.CreateWithDefaultValue("DC"));
-			flag = (flag && _paramsBackup.CreateWithDefaultValue("SP"));
-			flag = (flag && _paramsBackup.CreateWithDefaultValue("SD"));
-			flag = (flag && _paramsBackup.CreateWithDefaultValue("SF"));
+			bool succeeded = true;
+			succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("AC"));
+			succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("DC"));
+			succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("SP"));
+			succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("SD"));
+			succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("SF"));
 			if (this._targetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.PhaseAdvancedFirmwareVersion)
 			{
-				flag = (flag && _paramsBackup.CreateWithDefaultValue("FF[4]"));
+				succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("FF[4]"));
 			}
-			flag = (flag && _paramsBackup.CreateWithDefaultValue("CA[53]"));
+			succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("CA[53]"));
 			if (this._targetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.RefererenceModeFirmwareVersion)
 			{
-				flag = (flag && _paramsBackup.CreateWithDefaultValue("RM"));
+				succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("RM"));
 			}
 			// A null firmware version is treated as newer than the Dalvedex version, so CA[68..70]
 			// are included.
 			if (firmwareMainVersion == null || firmwareMainVersion > SyreLio.Core.Base.Strings.NotationConventions.DalvedexFirmwareVersion)
 			{
-				flag = (flag && _paramsBackup.CreateWithDefaultValue("CA[68]"));
-				flag = (flag && _paramsBackup.CreateWithDefaultValue("CA[69]"));
-				flag = (flag && _paramsBackup.CreateWithDefaultValue("CA[70]"));
-				if (this.TargetModel.NGDriveType != (DraleLix.Drive.EASComponents.HardwareType)0)
+				succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("CA[68]"));
+				succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("CA[69]"));
+				succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("CA[70]"));
+				if (this.TargetModel.NGDriveType != DraleLix.Drive.EASComponents.HardwareType.Undefined)
 				{
-					flag = (flag && _paramsBackup.CreateWithDefaultValue("MR[1]"));
+					succeeded = (succeeded && paramsBackup.CreateWithDefaultValue("MR[1]"));
 				}
 			}
-			return flag;
+			return succeeded;
 		}
 		public bool InitParams()
 		{
@@ -248,63 +247,63 @@ namespace SyreLio.Tuner.Model.Commutation
 				return false;
 			}
 			DeviceErrorMessage deviceErrorMessage;
-			string text;
+			string response;
 			// Limits and modes are changed only when the motor is off; MR[1] is still cleared when
 			// it is on.
 			if (!this.TargetModel.GetMotorStatus())
 			{
-				if (this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.RefererenceModeFirmwareVersion && !this.TargetModel.SendCommandCheckErr("RM=0", out text, out deviceErrorMessage, 500))
+				if (this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.RefererenceModeFirmwareVersion && !this.TargetModel.SendCommandCheckErr("RM=0", out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
 				}
 				if (this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.DalvedexFirmwareVersion)
 				{
-					if (!this.TargetModel.SendCommandCheckErr("CA[68]=0", out text, out deviceErrorMessage, 500))
+					if (!this.TargetModel.SendCommandCheckErr("CA[68]=0", out response, out deviceErrorMessage, 500))
 					{
 						ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 						return false;
 					}
-					if (!this.TargetModel.SendCommandCheckErr("CA[69]=0", out text, out deviceErrorMessage, 500))
+					if (!this.TargetModel.SendCommandCheckErr("CA[69]=0", out response, out deviceErrorMessage, 500))
 					{
 						ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 						return false;
 					}
-					if (!this.TargetModel.SendCommandCheckErr("CA[70]=0", out text, out deviceErrorMessage, 500))
+					if (!this.TargetModel.SendCommandCheckErr("CA[70]=0", out response, out deviceErrorMessage, 500))
 					{
 						ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 						return false;
 					}
 				}
-				if (this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.PhaseAdvancedFirmwareVersion && !this.TargetModel.SendCommandCheckErr("FF[4]=0", out text, out deviceErrorMessage, 500))
+				if (this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.PhaseAdvancedFirmwareVersion && !this.TargetModel.SendCommandCheckErr("FF[4]=0", out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
 				}
-				if (!this.TargetModel.SendCommandCheckErr("CA[53]=0", out text, out deviceErrorMessage, 500))
+				if (!this.TargetModel.SendCommandCheckErr("CA[53]=0", out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
 				}
 				// Acceleration, deceleration and stop deceleration are set to 1e6 for the test
 				// moves; the previous values are in the backup.
-				if (!this.TargetModel.SendCommandCheckErr("AC=1e6", out text, out deviceErrorMessage, 500))
+				if (!this.TargetModel.SendCommandCheckErr("AC=1e6", out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
 				}
-				if (!this.TargetModel.SendCommandCheckErr("DC=1e6", out text, out deviceErrorMessage, 500))
+				if (!this.TargetModel.SendCommandCheckErr("DC=1e6", out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
 				}
-				if (!this.TargetModel.SendCommandCheckErr("SD=1e6", out text, out deviceErrorMessage, 500))
+				if (!this.TargetModel.SendCommandCheckErr("SD=1e6", out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
 				}
 			}
-			if (this.TargetModel.NGDriveType != (DraleLix.Drive.EASComponents.HardwareType)0 && !this.TargetModel.SendCommandCheckErr("MR[1]=0", out text, out deviceErrorMessage, 500))
+			if (this.TargetModel.NGDriveType != DraleLix.Drive.EASComponents.HardwareType.Undefined && !this.TargetModel.SendCommandCheckErr("MR[1]=0", out response, out deviceErrorMessage, 500))
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 				return false;
@@ -318,24 +317,24 @@ namespace SyreLio.Tuner.Model.Commutation
 		public bool InitHoldParamsBackup(bool isDigitalHalls, bool inhibitVPF)
 		{
 			this.HoldParamsBackup.Clear();
-			bool flag = this.InitBaseParamsBackup(this.HoldParamsBackup);
+			bool succeeded = this.InitBaseParamsBackup(this.HoldParamsBackup);
 			if (isDigitalHalls)
 			{
-				flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[1]"));
-				flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[2]"));
-				flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[3]"));
-				flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[4]"));
-				flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[5]"));
-				flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[6]"));
+				succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[1]"));
+				succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[2]"));
+				succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[3]"));
+				succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[4]"));
+				succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[5]"));
+				succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[6]"));
 			}
-			flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[20]"));
-			flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[17]"));
-			flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("CA[25]"));
-			flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("SC[8]"));
-			flag = (flag && this.HoldParamsBackup.CreateWithDefaultValue("IL[1]"));
+			succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[20]"));
+			succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[17]"));
+			succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("CA[25]"));
+			succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("SC[8]"));
+			succeeded = (succeeded && this.HoldParamsBackup.CreateWithDefaultValue("IL[1]"));
 			// The values are read from the drive even if a parameter failed to be created, and the
 			// result combines both outcomes.
-			return this.HoldParamsBackup.ReadAllFromDrive(true) && flag;
+			return this.HoldParamsBackup.ReadAllFromDrive(true) && succeeded;
 		}
 		public void RestoreHoldParamsBackup()
 		{
@@ -346,7 +345,7 @@ namespace SyreLio.Tuner.Model.Commutation
 		}
 		public void ApplyHiperfaceSignalsCorrelation()
 		{
-			for (int i = 1; i < 2000; i++)
+			for (int i = 1; i < ExperimentCapacity; i++)
 			{
 				// Every sample after the first is reflected about sample 0, reversing the
 				// direction of the recorded travel; for example with sample 0 at 100, a sample of
@@ -365,8 +364,8 @@ namespace SyreLio.Tuner.Model.Commutation
 				});
 				return false;
 			}
-			int num = (int)valueOfParam;
-			for (int i = 0; i < 2000; i++)
+			int bitShift = (int)valueOfParam;
+			for (int i = 0; i < ExperimentCapacity; i++)
 			{
 				// Every one of the 2000 samples must be flagged valid; a single invalid sample
 				// rejects the whole run.
@@ -375,11 +374,11 @@ namespace SyreLio.Tuner.Model.Commutation
 					ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "GurleyData", new string[0]);
 					return false;
 				}
-				int num2 = (int)System.Math.Floor(this.AbsolutePositionPositiveRotationData[i]);
+				int position = (int)System.Math.Floor(this.AbsolutePositionPositiveRotationData[i]);
 				// Each Gurley sample is floored and shifted left by CA[31] bits so that it is on
 				// the same scale as the resolution used in FindBitsNumber; a sample of 5 with
 				// CA[31]=3 becomes 40.
-				this.AbsolutePositionPositiveRotationData[i] = (double)(num2 << num);
+				this.AbsolutePositionPositiveRotationData[i] = (double)(position << bitShift);
 			}
 			return true;
 		}
@@ -394,16 +393,16 @@ namespace SyreLio.Tuner.Model.Commutation
 				});
 				return false;
 			}
-			int num = (int)valueOfParam;
-			for (int i = 0; i < 2000; i++)
+			int bitShift = (int)valueOfParam;
+			for (int i = 0; i < ExperimentCapacity; i++)
 			{
 				if (!SyreLio.Core.Base.Utils.MathUtils.AlmostEqual(this.GurleyDataValidNegative[i], 1.0, 0.0001))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "GurleyData", new string[0]);
 					return false;
 				}
-				int num2 = (int)System.Math.Floor(this.AbsolutePositionNegativeRotationData[i]);
-				this.AbsolutePositionNegativeRotationData[i] = (double)(num2 << num);
+				int position = (int)System.Math.Floor(this.AbsolutePositionNegativeRotationData[i]);
+				this.AbsolutePositionNegativeRotationData[i] = (double)(position << bitShift);
 			}
 			return true;
 		}
@@ -417,34 +416,34 @@ namespace SyreLio.Tuner.Model.Commutation
 			object valueOfParam = this.TargetModel.GetValueOfParam("CA", 47, false);
 			if (valueOfParam != null)
 			{
-				int num = (int)valueOfParam;
-				if (num != 0 && !list.Contains(num))
+				int socket = (int)valueOfParam;
+				if (socket != 0 && !list.Contains(socket))
 				{
-					list.Add(num);
+					list.Add(socket);
 				}
 			}
 			valueOfParam = this.TargetModel.GetValueOfParam("CA", 45, false);
 			if (valueOfParam != null)
 			{
-				int num = (int)valueOfParam;
-				if (num != 0 && !list.Contains(num))
+				int socket = (int)valueOfParam;
+				if (socket != 0 && !list.Contains(socket))
 				{
-					list.Add(num);
+					list.Add(socket);
 				}
 			}
 			valueOfParam = this.TargetModel.GetValueOfParam("CA", 46, false);
 			if (valueOfParam != null)
 			{
-				int num = (int)valueOfParam;
-				if (num != 0 && !list.Contains(num))
+				int socket = (int)valueOfParam;
+				if (socket != 0 && !list.Contains(socket))
 				{
-					list.Add(num);
+					list.Add(socket);
 				}
 			}
 			// Socket 4 is added implicitly when ZI[10]=3, ZI[11]=0 and ZI[14]=1, even if no CA
 			// entry names it.
-			bool flag = this.TargetModel.GetBestParamValueAsInteger("ZI[10]") == 3 && this.TargetModel.GetBestParamValueAsInteger("ZI[11]") == 0 && this.TargetModel.GetBestParamValueAsInteger("ZI[14]") == 1;
-			if (flag && !list.Contains(4))
+			bool impliedSocket4 = this.TargetModel.GetBestParamValueAsInteger("ZI[10]") == 3 && this.TargetModel.GetBestParamValueAsInteger("ZI[11]") == 0 && this.TargetModel.GetBestParamValueAsInteger("ZI[14]") == 1;
+			if (impliedSocket4 && !list.Contains(4))
 			{
 				list.Add(4);
 			}
@@ -457,23 +456,23 @@ namespace SyreLio.Tuner.Model.Commutation
 			{
 				// SocketValBeforeExp and SocketValAfterExp are indexed in the same order as
 				// GetSockets, so they must hold at least as many entries.
-				bool flag = this.SocketValAfterExp[i] - this.SocketValBeforeExp[i] < 0;
-				if (flag ^ this.SwapUserDirection)
+				bool decreased = this.SocketValAfterExp[i] - this.SocketValBeforeExp[i] < 0;
+				if (decreased ^ this.SwapUserDirection)
 				{
-					string text = "CA[" + (53 + sockets[i]) + "]";
+					string paramName = "CA[" + (53 + sockets[i]) + "]";
 					object valueOfParam = this.TargetModel.GetBestValueOfParam("CA", 53 + sockets[i]);
 					if (valueOfParam == null)
 					{
 						ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "GetParam", new string[]
 						{
-							text
+							paramName
 						});
 						return false;
 					}
 					int param = ((int)valueOfParam == 1) ? 0 : 1;
 					DeviceErrorMessage deviceErrorMessage;
-					string text2;
-					if (!this.TargetModel.SendCommandCheckErr(text + "=" + param, out text2, out deviceErrorMessage, 500))
+					string response;
+					if (!this.TargetModel.SendCommandCheckErr(paramName + "=" + param, out response, out deviceErrorMessage, 500))
 					{
 						ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 						return false;
@@ -491,7 +490,7 @@ namespace SyreLio.Tuner.Model.Commutation
 		}
 		public bool ApplySocketAndMotorDirection(out bool polePairsUpdated, bool sendparams = true)
 		{
-			bool flag = false;
+			bool againstMotor = false;
 			this.ChangeComSocketDir = 0;
 			polePairsUpdated = false;
 			List<int> sockets = this.GetSockets();
@@ -513,12 +512,11 @@ namespace SyreLio.Tuner.Model.Commutation
 							{
 								string commandString = "CA[" + (53 + current) + "]=0";
 								DeviceErrorMessage deviceErrorMessage;
-								string text;
-								if (!this.TargetModel.SendCommandCheckErr(commandString, out text, out deviceErrorMessage, 500))
+								string response;
+								if (!this.TargetModel.SendCommandCheckErr(commandString, out response, out deviceErrorMessage, 500))
 								{
 									ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
-									bool result = false;
-									return result;
+									return false;
 								}
 							}
 						}
@@ -530,52 +528,51 @@ namespace SyreLio.Tuner.Model.Commutation
 						// The socket reading falls during the negative run, which means this
 						// socket counts against the motor and must be inverted unless the user
 						// asked for a swapped direction.
-						flag = (this.Socket1NegativeRotationData[0] - this.Socket1NegativeRotationData[1999] < 0.0);
+						againstMotor = (this.Socket1NegativeRotationData[0] - this.Socket1NegativeRotationData[1999] < 0.0);
 						break;
 					case 2:
-						flag = (this.Socket2NegativeRotationData[0] - this.Socket2NegativeRotationData[1999] < 0.0);
+						againstMotor = (this.Socket2NegativeRotationData[0] - this.Socket2NegativeRotationData[1999] < 0.0);
 						break;
 					case 3:
-						flag = (this.Socket3NegativeRotationData[0] - this.Socket3NegativeRotationData[1999] < 0.0);
+						againstMotor = (this.Socket3NegativeRotationData[0] - this.Socket3NegativeRotationData[1999] < 0.0);
 						break;
 					case 4:
-						flag = (this.Socket4NegativeRotationData[0] - this.Socket4NegativeRotationData[1999] < 0.0);
+						againstMotor = (this.Socket4NegativeRotationData[0] - this.Socket4NegativeRotationData[1999] < 0.0);
 						break;
 					default:
 						continue;
 					}
-					if (flag ^ this.SwapUserDirection)
+					if (againstMotor ^ this.SwapUserDirection)
 					{
 						valueOfParam = this.TargetModel.GetValueOfParam("CA", 53 + current, false);
-						int num = 1;
+						int direction = 1;
 						if (valueOfParam != null)
 						{
 							// An unreadable direction is treated as 0, so 1 is written.
-							num = ((int)valueOfParam != 0) ? 0 : 1;
+							direction = ((int)valueOfParam != 0) ? 0 : 1;
 						}
-						string text2 = string.Concat(new object[]
+						string directionCommand = string.Concat(new object[]
 						{
 							"CA[",
 							53 + current,
 							"]=",
-							num
+							direction
 						});
 						// ChangeComSocketDir is set only when the first socket, which is used for
 						// pole pair detection, actually changes direction. If CA[53+n] could not
 						// be read, it counts as 0, so writing 1 is a change.
-						if (current == sockets[0] && (valueOfParam == null || (int)valueOfParam != num))
+						if (current == sockets[0] && (valueOfParam == null || (int)valueOfParam != direction))
 						{
 							this.ChangeComSocketDir = 1;
 						}
 						if (sendparams)
 						{
 							DeviceErrorMessage deviceErrorMessage;
-							string text;
-							if (!this.TargetModel.SendCommandCheckErr(text2, out text, out deviceErrorMessage, 500))
+							string response;
+							if (!this.TargetModel.SendCommandCheckErr(directionCommand, out response, out deviceErrorMessage, 500))
 							{
 								ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
-								bool result = false;
-								return result;
+								return false;
 							}
 						}
 					}
@@ -592,7 +589,7 @@ namespace SyreLio.Tuner.Model.Commutation
 				}
 				// The mirroring is done even when sendparams is false, so the stored data always
 				// matches the chosen direction.
-				for (int i = 0; i < 2000; i++)
+				for (int i = 0; i < ExperimentCapacity; i++)
 				{
 					// The field angle is mirrored in 512 counts to match the swapped motor
 					// direction before unwrapping; 100 becomes 412.
@@ -600,20 +597,20 @@ namespace SyreLio.Tuner.Model.Commutation
 					this.FieldAngleNegativeRotationData[i] = 512.0 - this.FieldAngleNegativeRotationData[i];
 				}
 			}
-			int num2 = 0;
-			A30.A30_M1(512, 2000, this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, ref num2);
-			if (num2 != 0)
+			int status = 0;
+			A30.A30_M1(Def360Degree, ExperimentCapacity, this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, ref status);
+			if (status != 0)
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "UnwrapResults", new string[0]);
 				return false;
 			}
-			int num3 = 0;
+			int countsPerRevolution = 0;
 			valueOfParam = this.TargetModel.GetValueOfParam("CA", 18, false);
 			if (valueOfParam != null)
 			{
-				num3 = (int)valueOfParam;
+				countsPerRevolution = (int)valueOfParam;
 			}
-			int num4 = 0;
+			int identifiedPolePairs = 0;
 			double[] socket1PositiveRotationData = null;
 			// If sockets is empty, sockets[0] throws; a socket number outside 1..4 leaves the data
 			// null.
@@ -632,23 +629,23 @@ namespace SyreLio.Tuner.Model.Commutation
 				socket1PositiveRotationData = this.Socket4PositiveRotationData;
 				break;
 			}
-			A09.A09_M1(512, num3, 2000, this.FieldAnglePositiveRotationData, socket1PositiveRotationData, ref num4, ref num2);
-			if (num2 != 0)
+			A09.A09_M1(Def360Degree, countsPerRevolution, ExperimentCapacity, this.FieldAnglePositiveRotationData, socket1PositiveRotationData, ref identifiedPolePairs, ref status);
+			if (status != 0)
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "PolePairs", new string[0]);
 				return false;
 			}
-			if (num4 <= 0)
+			if (identifiedPolePairs <= 0)
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "InvalidPolePairsNumber", new string[0]);
 				return false;
 			}
-			int num5 = 0;
+			int storedPolePairs = 0;
 			valueOfParam = this.TargetModel.GetValueOfParam("CA", 19, false);
 			if (valueOfParam != null)
 			{
-				num5 = (int)valueOfParam;
-				this.PolePairPerRev = num5;
+				storedPolePairs = (int)valueOfParam;
+				this.PolePairPerRev = storedPolePairs;
 			}
 			else
 			{
@@ -659,19 +656,19 @@ namespace SyreLio.Tuner.Model.Commutation
 			// between the stored and the identified value.
 			if (sendparams)
 			{
-				if (num5 == 0)
+				if (storedPolePairs == 0)
 				{
 					DeviceErrorMessage deviceErrorMessage;
-					string text2;
-					if (!this.TargetModel.SendCommandCheckErr("CA[19]=" + num4, out text2, out deviceErrorMessage, 500))
+					string response;
+					if (!this.TargetModel.SendCommandCheckErr("CA[19]=" + identifiedPolePairs, out response, out deviceErrorMessage, 500))
 					{
 						ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 						return false;
 					}
-					this.PolePairPerRev = num4;
+					this.PolePairPerRev = identifiedPolePairs;
 					polePairsUpdated = true;
 				}
-				else if (num5 != num4 && !this.ShowPolePairsMessge(num5, num4, out polePairsUpdated))
+				else if (storedPolePairs != identifiedPolePairs && !this.ShowPolePairsMessge(storedPolePairs, identifiedPolePairs, out polePairsUpdated))
 				{
 					return false;
 				}
@@ -679,7 +676,7 @@ namespace SyreLio.Tuner.Model.Commutation
 			else
 			{
 				// In a dry run the identified pole pairs are only stored in the model.
-				this.PolePairPerRev = num4;
+				this.PolePairPerRev = identifiedPolePairs;
 			}
 			return true;
 		}
@@ -695,13 +692,13 @@ namespace SyreLio.Tuner.Model.Commutation
 				new SyreLio.Core.UI.DynamicDialog.DialogButtonModel(Properties.Resources.Cancel, System.Windows.Forms.DialogResult.Cancel, true, false, true)
 			}));
 			DeviceErrorMessage deviceErrorMessage;
-			string text;
+			string response;
 			switch (dialogResult)
 			{
 			case System.Windows.Forms.DialogResult.Yes:
 				return true;
 			case System.Windows.Forms.DialogResult.No:
-				if (!this.TargetModel.SendCommandCheckErr("CA[19]=" + identifiedPolePairsNumber, out text, out deviceErrorMessage, 500))
+				if (!this.TargetModel.SendCommandCheckErr("CA[19]=" + identifiedPolePairsNumber, out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
@@ -717,16 +714,16 @@ namespace SyreLio.Tuner.Model.Commutation
 		private bool SwapMotorDirection()
 		{
 			DeviceErrorMessage deviceErrorMessage;
-			string text;
-			int num = 0;
+			string response;
+			int direction = 0;
 			object valueOfParam = this.TargetModel.GetValueOfParam("CA", 25, false);
 			if (valueOfParam != null)
 			{
-				num = (int)valueOfParam;
+				direction = (int)valueOfParam;
 			}
 			// CA[25] is toggled; a missing value counts as 0 and becomes 1.
-			num = (num == 1) ? 0 : 1;
-			if (!this.TargetModel.SendCommandCheckErr("CA[25]=" + num, out text, out deviceErrorMessage, 500))
+			direction = (direction == 1) ? 0 : 1;
+			if (!this.TargetModel.SendCommandCheckErr("CA[25]=" + direction, out response, out deviceErrorMessage, 500))
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 				return false;
@@ -735,17 +732,17 @@ namespace SyreLio.Tuner.Model.Commutation
 		}
 		public bool FindBrushlessCommutationDigitalHalls(bool sendparams = true, bool isunbalanced = false)
 		{
-			double[] array = new double[7];
-			int num = 0;
-			double num2 = 0.0;
-			double num3 = 0.0;
-			A18.A18_M1(512, 128, 2000, this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, this.HallSensorPositiveRotationData, this.HallSensorNegativeRotationData, array, ref num2, ref num3, ref num);
-			if (num != 0)
+			double[] commutationValues = new double[7];
+			int status = 0;
+			double positiveOffset = 0.0;
+			double negativeOffset = 0.0;
+			A18.A18_M1(Def360Degree, Def90Degree, ExperimentCapacity, this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, this.HallSensorPositiveRotationData, this.HallSensorNegativeRotationData, commutationValues, ref positiveOffset, ref negativeOffset, ref status);
+			if (status != 0)
 			{
-				if (num > 0)
+				if (status > 0)
 				{
 					string hallSensorStatus = string.Empty;
-					switch (num)
+					switch (status)
 					{
 					case 1:
 						hallSensorStatus = Properties.Resources.HallA_Disconnected;
@@ -774,7 +771,7 @@ namespace SyreLio.Tuner.Model.Commutation
 						hallSensorStatus
 					});
 				}
-				else if (num == -4)
+				else if (status == -4)
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "HallCommutationVibrations", new string[0]);
 				}
@@ -787,22 +784,22 @@ namespace SyreLio.Tuner.Model.Commutation
 				}
 				return false;
 			}
-			this.PrintToLogCommutationOffset("Hall", num2, num3, isunbalanced, !sendparams);
-			int num4 = 0;
+			this.PrintToLogCommutationOffset("Hall", positiveOffset, negativeOffset, isunbalanced, !sendparams);
+			int hallOrderSum = 0;
 			if (!sendparams)
 			{
 				// With sendparams false this run is the first unbalanced pass; its offset is kept
 				// for the second pass, which calls with sendparams true.
-				this.UnbalancedFirstCommOffset = (int)array[6];
+				this.UnbalancedFirstCommOffset = (int)commutationValues[6];
 			}
 			else if (isunbalanced)
 			{
 				// When the two unbalanced results differ by more than 42 counts (about a sixth of
 				// 256), the first offset is moved by 85 counts (one sixth of 512) towards the
 				// second, so both refer to the same hall sector before being combined.
-				if (System.Math.Abs((double)this.UnbalancedFirstCommOffset - array[6]) > 42.0)
+				if (System.Math.Abs((double)this.UnbalancedFirstCommOffset - commutationValues[6]) > 42.0)
 				{
-					if (array[6] > (double)this.UnbalancedFirstCommOffset)
+					if (commutationValues[6] > (double)this.UnbalancedFirstCommOffset)
 					{
 						this.UnbalancedFirstCommOffset += 85;
 					}
@@ -813,29 +810,29 @@ namespace SyreLio.Tuner.Model.Commutation
 				}
 				// Only the element at index 6 is combined; it is written to CA[7] by the loop
 				// below.
-				array[6] = (double)this.CalculateUnbalancedCommOffset(this.UnbalancedFirstCommOffset, (int)array[6]);
+				commutationValues[6] = (double)this.CalculateUnbalancedCommOffset(this.UnbalancedFirstCommOffset, (int)commutationValues[6]);
 			}
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < commutationValues.Length; i++)
 			{
-				string commandString = "CA[" + (i + 1) + "]=" + (int)array[i];
+				string commandString = "CA[" + (i + 1) + "]=" + (int)commutationValues[i];
 				// Entries 3, 4 and 5 are written to CA[4]..CA[6]; any total other than 6 means the
 				// hall pattern is rejected after the values have already been sent.
 				if (i == 3 || i == 4 || i == 5)
 				{
-					num4 += (int)array[i];
+					hallOrderSum += (int)commutationValues[i];
 				}
 				if (sendparams)
 				{
 					DeviceErrorMessage deviceErrorMessage;
-					string text;
-					if (!this.TargetModel.SendCommandCheckErr(commandString, out text, out deviceErrorMessage, 500))
+					string response;
+					if (!this.TargetModel.SendCommandCheckErr(commandString, out response, out deviceErrorMessage, 500))
 					{
 						ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 						return false;
 					}
 				}
 			}
-			if (num4 != 6)
+			if (hallOrderSum != 6)
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "NoHallSensorsConnected", new string[0]);
 				return false;
@@ -844,14 +841,14 @@ namespace SyreLio.Tuner.Model.Commutation
 		}
 		public bool FindBrushlessCommutationAnalogHalls(bool sendparams = true, bool isunbalanced = false)
 		{
-			int num = 0;
-			double num2 = 1.0;
-			int num3 = 0;
+			int offset = 0;
+			double ratio = 1.0;
+			int status = 0;
 			// ChangeComSocketDir is set only by ApplySocketAndMotorDirection, so that method must
 			// run before this one for the mirroring to apply.
 			if (this.ChangeComSocketDir == 1)
 			{
-				for (int i = 0; i < 2000; i++)
+				for (int i = 0; i < ExperimentCapacity; i++)
 				{
 					// The sin/cos angle is mirrored in 65536 counts when the first socket's
 					// direction was flipped; for example 16383 becomes 65536 and wraps to 0, and 0
@@ -860,28 +857,28 @@ namespace SyreLio.Tuner.Model.Commutation
 					this.SinCosAtan2NegativeRotationData[i] = (81919.0 - this.SinCosAtan2NegativeRotationData[i]) % 65536.0;
 				}
 			}
-			double num4 = 0.0;
-			double num5 = 0.0;
-			A02.A02_M1(512, 128, 2000, this.SinCosAtan2PositiveRotationData, this.SinCosAtan2NegativeRotationData, this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, ref num, ref num2, ref num4, ref num5, ref num3);
-			if (num3 != 0)
+			double positiveOffset = 0.0;
+			double negativeOffset = 0.0;
+			A02.A02_M1(Def360Degree, Def90Degree, ExperimentCapacity, this.SinCosAtan2PositiveRotationData, this.SinCosAtan2NegativeRotationData, this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, ref offset, ref ratio, ref positiveOffset, ref negativeOffset, ref status);
+			if (status != 0)
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "AnalogHallSensorCommutation", new string[0]);
 				return false;
 			}
-			this.PrintToLogCommutationOffset((this.CommutationSensorID == SyreLio.Tuner.Model.Feedback.SensorID.ResolverPortB) ? "Resolver" : "Analog Hall", num4, num5, isunbalanced, !sendparams);
+			this.PrintToLogCommutationOffset((this.CommutationSensorID == SyreLio.Tuner.Model.Feedback.SensorID.ResolverPortB) ? "Resolver" : "Analog Hall", positiveOffset, negativeOffset, isunbalanced, !sendparams);
 			if (!sendparams)
 			{
-				this.UnbalancedFirstCommOffset = num;
+				this.UnbalancedFirstCommOffset = offset;
 			}
 			else if (isunbalanced)
 			{
-				num = this.CalculateUnbalancedCommOffset(this.UnbalancedFirstCommOffset, num);
+				offset = this.CalculateUnbalancedCommOffset(this.UnbalancedFirstCommOffset, offset);
 			}
 			if (sendparams)
 			{
 				DeviceErrorMessage deviceErrorMessage;
-				string text;
-				if (!this.TargetModel.SendCommandCheckErr("CA[7]=" + num, out text, out deviceErrorMessage, 500))
+				string response;
+				if (!this.TargetModel.SendCommandCheckErr("CA[7]=" + offset, out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
@@ -892,11 +889,11 @@ namespace SyreLio.Tuner.Model.Commutation
 					ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "ObtainPolePairs", new string[0]);
 					return false;
 				}
-				int num6 = (int)valueOfParam;
+				int polePairs = (int)valueOfParam;
 				// CA[32] is the pole pair count divided by the ratio reported by the analysis,
 				// rounded half to even; for example 4 pairs with a ratio of 2.0 gives 2.
-				int num7 = (int)System.Math.Round((double)num6 / num2, System.MidpointRounding.ToEven);
-				if (!this.TargetModel.SendCommandCheckErr("CA[32]=" + num7, out text, out deviceErrorMessage, 500))
+				int scaledPolePairs = (int)System.Math.Round((double)polePairs / ratio, System.MidpointRounding.ToEven);
+				if (!this.TargetModel.SendCommandCheckErr("CA[32]=" + scaledPolePairs, out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
@@ -922,36 +919,36 @@ namespace SyreLio.Tuner.Model.Commutation
 				});
 				return false;
 			}
-			int num = (int)valueOfParam;
+			int countsPerRevolution = (int)valueOfParam;
 			int bitNum;
 			if (!this.FindBitsNumber(out bitNum))
 			{
 				return false;
 			}
-			int num2 = 0;
-			int num3 = 0;
-			double num4 = 0.0;
-			double num5 = 0.0;
-			A01.A01_M1(512, 128, 2000, this.PolePairPerRev, bitNum, num, SyreLio.Tuner.Model.Commutation.CommutationModel.ConvertAbsoluteSensorPosition(bitNum, this.AbsolutePositionPositiveRotationData), SyreLio.Tuner.Model.Commutation.CommutationModel.ConvertAbsoluteSensorPosition(bitNum, this.AbsolutePositionNegativeRotationData), this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, ref num4, ref num5, ref num3, ref num2);
-			if (num2 != 0)
+			int status = 0;
+			int offset = 0;
+			double positiveOffset = 0.0;
+			double negativeOffset = 0.0;
+			A01.A01_M1(Def360Degree, Def90Degree, ExperimentCapacity, this.PolePairPerRev, bitNum, countsPerRevolution, SyreLio.Tuner.Model.Commutation.CommutationModel.ConvertAbsoluteSensorPosition(bitNum, this.AbsolutePositionPositiveRotationData), SyreLio.Tuner.Model.Commutation.CommutationModel.ConvertAbsoluteSensorPosition(bitNum, this.AbsolutePositionNegativeRotationData), this.FieldAnglePositiveRotationData, this.FieldAngleNegativeRotationData, ref positiveOffset, ref negativeOffset, ref offset, ref status);
+			if (status != 0)
 			{
 				ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "AbsoluteSerialCommutation", new string[0]);
 				return false;
 			}
-			this.PrintToLogCommutationOffset((this.CommutationSensorID == SyreLio.Tuner.Model.Feedback.SensorID.VirtualAbsoluteGurleyPortB) ? "Gurley" : "Serial Absolute", num4, num5, isunbalanced, !sendparams);
+			this.PrintToLogCommutationOffset((this.CommutationSensorID == SyreLio.Tuner.Model.Feedback.SensorID.VirtualAbsoluteGurleyPortB) ? "Gurley" : "Serial Absolute", positiveOffset, negativeOffset, isunbalanced, !sendparams);
 			if (!sendparams)
 			{
-				this.UnbalancedFirstCommOffset = num3;
+				this.UnbalancedFirstCommOffset = offset;
 			}
 			else if (isunbalanced)
 			{
-				num3 = this.CalculateUnbalancedCommOffset(this.UnbalancedFirstCommOffset, num3);
+				offset = this.CalculateUnbalancedCommOffset(this.UnbalancedFirstCommOffset, offset);
 			}
 			if (sendparams)
 			{
 				DeviceErrorMessage deviceErrorMessage;
-				string text;
-				if (!this.TargetModel.SendCommandCheckErr("CA[7]=" + num3, out text, out deviceErrorMessage, 500))
+				string response;
+				if (!this.TargetModel.SendCommandCheckErr("CA[7]=" + offset, out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
@@ -971,8 +968,7 @@ namespace SyreLio.Tuner.Model.Commutation
 					{
 						if ((int)valueOfParam == 4)
 						{
-							bool result = true;
-							return result;
+							return true;
 						}
 					}
 				}
@@ -981,24 +977,24 @@ namespace SyreLio.Tuner.Model.Commutation
 		}
 		public bool FindHallsOnlyCorrelation()
 		{
-			double[] array = new double[6];
-			int num = 0;
+			double[] commutationValues = new double[6];
+			int status = 0;
 			// With a swapped direction the negative run is used, since it then corresponds to
 			// positive user motion.
 			if (this.SwapUserDirection)
 			{
-				A18.A18_M2(512, this.FieldAngleNegativeRotationData, this.HallSensorNegativeRotationData, array, ref num);
+				A18.A18_M2(Def360Degree, this.FieldAngleNegativeRotationData, this.HallSensorNegativeRotationData, commutationValues, ref status);
 			}
 			else
 			{
-				A18.A18_M2(512, this.FieldAnglePositiveRotationData, this.HallSensorPositiveRotationData, array, ref num);
+				A18.A18_M2(Def360Degree, this.FieldAnglePositiveRotationData, this.HallSensorPositiveRotationData, commutationValues, ref status);
 			}
-			if (num != 0)
+			if (status != 0)
 			{
-				if (num > 0)
+				if (status > 0)
 				{
 					string hallSensorStatus = string.Empty;
-					switch (num)
+					switch (status)
 					{
 					case 1:
 						hallSensorStatus = Properties.Resources.HallA_Disconnected;
@@ -1027,7 +1023,7 @@ namespace SyreLio.Tuner.Model.Commutation
 						hallSensorStatus
 					});
 				}
-				else if (num == -4)
+				else if (status == -4)
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "HallCommutationVibrations", new string[0]);
 				}
@@ -1040,12 +1036,12 @@ namespace SyreLio.Tuner.Model.Commutation
 				}
 				return false;
 			}
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < commutationValues.Length; i++)
 			{
-				string commandString = "CA[" + (i + 1) + "]=" + (int)array[i];
+				string commandString = "CA[" + (i + 1) + "]=" + (int)commutationValues[i];
 				DeviceErrorMessage deviceErrorMessage;
-				string text;
-				if (!this.TargetModel.SendCommandCheckErr(commandString, out text, out deviceErrorMessage, 500))
+				string response;
+				if (!this.TargetModel.SendCommandCheckErr(commandString, out response, out deviceErrorMessage, 500))
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
 					return false;
@@ -1061,18 +1057,18 @@ namespace SyreLio.Tuner.Model.Commutation
 		{
 			// The difference between the two unbalanced measurements drives the correction; equal
 			// offsets give a zero angle, so the first offset is returned unchanged.
-			int num = secondCommOffset - firstCommOffset;
+			int offsetDifference = secondCommOffset - firstCommOffset;
 			// The factor converts 512-count electrical angle units to radians, so 128 counts is
 			// pi/2 and 512 counts is 2*pi.
-			double num2 = (double)num * 0.01227184630308513;
-			double num3 = (double)firstCommOffset * 0.01227184630308513;
+			double differenceAngle = (double)offsetDifference * 0.01227184630308513;
+			double firstOffsetAngle = (double)firstCommOffset * 0.01227184630308513;
 			// The first offset is corrected by the angle between two current vectors whose
 			// magnitude ratio is currentlevelratio; a ratio of zero gives an infinite denominator,
 			// making the correction zero.
-			double num4 = num3 - System.Math.Atan(System.Math.Sin(num2) / (1.0 / this.currentlevelratio - System.Math.Cos(num2)));
+			double correctedAngle = firstOffsetAngle - System.Math.Atan(System.Math.Sin(differenceAngle) / (1.0 / this.currentlevelratio - System.Math.Cos(differenceAngle)));
 			// The offset is taken modulo 512 by masking; for example a result of -3 counts becomes
 			// 509 rather than a negative value.
-			return (int)(num4 / 0.01227184630308513) & 511;
+			return (int)(correctedAngle / 0.01227184630308513) & 511;
 		}
 		public bool FindBitsNumber(out int bitsNumber)
 		{
@@ -1088,7 +1084,7 @@ namespace SyreLio.Tuner.Model.Commutation
 					bitsNumber = 0;
 					return false;
 				}
-				int num = (int)valueOfParam;
+				int ca21 = (int)valueOfParam;
 				valueOfParam = this.TargetModel.GetValueOfParam("CA", 31, false);
 				if (valueOfParam == null)
 				{
@@ -1099,14 +1095,14 @@ namespace SyreLio.Tuner.Model.Commutation
 					bitsNumber = 0;
 					return false;
 				}
-				int num2 = (int)valueOfParam;
+				int ca31 = (int)valueOfParam;
 				// For the Gurley sensor the resolution is the sum of CA[21] and CA[31].
-				bitsNumber = num + num2;
+				bitsNumber = ca21 + ca31;
 				if (bitsNumber < 1)
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "SensorResolution", new string[]
 					{
-						"Bits number less then 1: CA[31]=" + num2 + " , CA[21]=" + num
+						"Bits number less then 1: CA[31]=" + ca31 + " , CA[21]=" + ca21
 					});
 					return false;
 				}
@@ -1125,14 +1121,14 @@ namespace SyreLio.Tuner.Model.Commutation
 					bitsNumber = 0;
 					return false;
 				}
-				int num3 = (int)commandsContainer.GetValueAsNumber("CA[31]", typeof(int));
-				int num4 = (int)commandsContainer.GetValueAsNumber("CA[58]", typeof(int));
-				int num5 = (int)commandsContainer.GetValueAsNumber("CA[59]", typeof(int));
-				int num6 = (int)commandsContainer.GetValueAsNumber("CA[62]", typeof(int));
-				bool flag = this.TargetModel.FirmwareMainVersion == null || this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.SineSweepUnitsFirmwareVersion;
+				int ca31 = (int)commandsContainer.GetValueAsNumber("CA[31]", typeof(int));
+				int ca58 = (int)commandsContainer.GetValueAsNumber("CA[58]", typeof(int));
+				int ca59 = (int)commandsContainer.GetValueAsNumber("CA[59]", typeof(int));
+				int ca62 = (int)commandsContainer.GetValueAsNumber("CA[62]", typeof(int));
+				bool isNewOrUnknownFirmware = this.TargetModel.FirmwareMainVersion == null || this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.SineSweepUnitsFirmwareVersion;
 				// For Hiperface the bit count is CA[59]+CA[31]-5, and on newer or unknown firmware
 				// CA[58] is also subtracted when CA[62] is 0.
-				bitsNumber = (flag ? (num5 + num3 - 5 - ((num6 == 0) ? num4 : 0)) : (num5 + num3 - 5));
+				bitsNumber = (isNewOrUnknownFirmware ? (ca59 + ca31 - 5 - ((ca62 == 0) ? ca58 : 0)) : (ca59 + ca31 - 5));
 			}
 			else
 			{
@@ -1147,19 +1143,19 @@ namespace SyreLio.Tuner.Model.Commutation
 					bitsNumber = 0;
 					return false;
 				}
-				int num4 = (int)commandsContainer.GetValueAsNumber("CA[58]", typeof(int));
-				int num5 = (int)commandsContainer.GetValueAsNumber("CA[59]", typeof(int));
-				int num7 = (int)commandsContainer.GetValueAsNumber("CA[61]", typeof(int));
-				int num6 = (int)commandsContainer.GetValueAsNumber("CA[62]", typeof(int));
-				bool flag = this.TargetModel.FirmwareMainVersion == null || this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.SineSweepUnitsFirmwareVersion;
+				int ca58 = (int)commandsContainer.GetValueAsNumber("CA[58]", typeof(int));
+				int ca59 = (int)commandsContainer.GetValueAsNumber("CA[59]", typeof(int));
+				int ca61 = (int)commandsContainer.GetValueAsNumber("CA[61]", typeof(int));
+				int ca62 = (int)commandsContainer.GetValueAsNumber("CA[62]", typeof(int));
+				bool isNewOrUnknownFirmware = this.TargetModel.FirmwareMainVersion == null || this.TargetModel.FirmwareMainVersion >= SyreLio.Core.Base.Strings.NotationConventions.SineSweepUnitsFirmwareVersion;
 				// On newer or unknown firmware, CA[58] is subtracted from the usable bits only
 				// when CA[62] is 0; for example CA[59]=23, CA[61]=3, CA[58]=2, CA[62]=0 gives 18.
-				bitsNumber = (flag ? (num5 - num7 - ((num6 == 0) ? num4 : 0)) : (num5 - num7));
+				bitsNumber = (isNewOrUnknownFirmware ? (ca59 - ca61 - ((ca62 == 0) ? ca58 : 0)) : (ca59 - ca61));
 				if (bitsNumber < 1)
 				{
 					ErrorDispatchingService.Instance.ShowErrorMessage(SyreLio.ErrorProcessing.MessageCategoryEnum.Operational, true, "SensorResolution", new string[]
 					{
-						Properties.Resources.BitsNumberLessThen1 + "CA[58]=" + num4 + " , CA[59]=" + num5 + " , CA[61]=" + num7
+						Properties.Resources.BitsNumberLessThen1 + "CA[58]=" + ca58 + " , CA[59]=" + ca59 + " , CA[61]=" + ca61
 					});
 					return false;
 				}
@@ -1172,15 +1168,15 @@ namespace SyreLio.Tuner.Model.Commutation
 		/// </summary>
 		public static double[] ConvertAbsoluteSensorPosition(int absoluteBitNumber, double[] inputArray)
 		{
-			double[] array = new double[inputArray.Length];
+			double[] converted = new double[inputArray.Length];
 			// Mask of the low absoluteBitNumber bits; for 20 bits it is 0xFFFFF, so higher bits of
 			// each sample are discarded.
-			long num = (1L << absoluteBitNumber) - 1L;
-			for (int i = 0; i < array.Length; i++)
+			long mask = (1L << absoluteBitNumber) - 1L;
+			for (int i = 0; i < converted.Length; i++)
 			{
-				array[i] = (double)((long)inputArray[i] & num);
+				converted[i] = (double)((long)inputArray[i] & mask);
 			}
-			return array;
+			return converted;
 		}
 		public override int GetTimeStep()
 		{
