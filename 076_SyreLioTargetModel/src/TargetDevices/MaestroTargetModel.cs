@@ -1304,8 +1304,8 @@ namespace SyreLio.Target.Model.TargetDevices
                                 // order.
                                 for (int i = 0; i < 5; i++)
                                 {
-                                    int flag = 1 << i;
-                                    if ((eDownloadVersionStatus & flag) != 0)
+                                    int statusBit = 1 << i;
+                                    if ((eDownloadVersionStatus & statusBit) != 0)
                                     {
                                         switch (i + 1)
                                         {
@@ -1459,10 +1459,10 @@ namespace SyreLio.Target.Model.TargetDevices
             {
                 var gmasPersonality =
                         PersonalitiesRepository.Instance.GetGmasPersonality(Version) as MaestroPersonality;
-                // flag is true only for the first axis. Only the first Gallerex drive gets the
+                // isFirstAxis is true only for the first axis. Only the first Gallerex drive gets the
                 // WS[30] retry loop of up to about 11 attempts with 500 ms pauses. Later drives
                 // get one attempt, and all drives share the same counter.
-                var flag = true;
+                var isFirstAxis = true;
                 int readWS30counter = 0;
                 foreach (var tm in this.Axes)
                 {
@@ -1472,7 +1472,7 @@ namespace SyreLio.Target.Model.TargetDevices
                         continue;
                     }
                     //Read WS30 from the Smart Motor (delay after communication fail), else no required to read it again
-                    bool flag2 = true;
+                    bool ws30Read = true;
                     uint value = 0;
                     if (axis.IsGallerexDrive)
                     {
@@ -1480,7 +1480,7 @@ namespace SyreLio.Target.Model.TargetDevices
                         {
                             try
                             {
-                                flag2 = true;
+                                ws30Read = true;
                                 if (axis.Axis != null)
                                 {
                                     value = (uint) axis.Axis.SendIntCmdViaSDO("WS[30]", 500);
@@ -1489,20 +1489,20 @@ namespace SyreLio.Target.Model.TargetDevices
                             catch (MMCException ex)
                             {
                                 log.Warn(ex.Message);
-                                flag2 = false;
+                                ws30Read = false;
                                 if (readWS30counter < 10)
                                 {
                                     Thread.Sleep(500);
                                 }
                             }
-                            if (!flag || flag2)
+                            if (!isFirstAxis || ws30Read)
                             {
                                 break;
                             }
 
                         } while (readWS30counter++ < 10);
                     }
-                    flag = false;
+                    isFirstAxis = false;
 
                     // With no resource file change, a Gallerex drive whose WS[30] value is
                     // unchanged is skipped. An EtherCAT device that already has a name and type is
@@ -1511,7 +1511,7 @@ namespace SyreLio.Target.Model.TargetDevices
                     {
                         if (axis.IsGallerexDrive)
                         {
-                            if (flag2 && (value == axis.WS30))
+                            if (ws30Read && (value == axis.WS30))
                             {
                                 continue;
                             }
@@ -1554,7 +1554,7 @@ namespace SyreLio.Target.Model.TargetDevices
 
                     if (axis.IsGallerexDrive)
                     {
-                        if (flag2)
+                        if (ws30Read)
                         {
                             try
                             {
@@ -1761,27 +1761,27 @@ namespace SyreLio.Target.Model.TargetDevices
 
         }
 
-        private void OnMaestroCommunicationEvent(GMASCommunicationEventData obj)
+        private void OnMaestroCommunicationEvent(GMASCommunicationEventData eventData)
         {            
-            if (obj == null)
+            if (eventData == null)
                 return;
 
-            GmasEventsTraceLog.Trace(obj.ToString());
+            GmasEventsTraceLog.Trace(eventData.ToString());
 
             // Function ids outside MC_FUNC_IDS are traced but not handled.
-            if (!Enum.IsDefined(typeof(MC_FUNC_IDS), (int)obj.FunctionID))
+            if (!Enum.IsDefined(typeof(MC_FUNC_IDS), (int)eventData.FunctionID))
                 return;
 
-            switch ((MC_FUNC_IDS)obj.FunctionID)
+            switch ((MC_FUNC_IDS)eventData.FunctionID)
             {
                 case MC_FUNC_IDS.MC_ASYNC_REPLY:
-                    OnAsyncReplayEvent(obj as GMASComAsyncReplyEventData);
+                    OnAsyncReplayEvent(eventData as GMASComAsyncReplyEventData);
                     break;
                 case MC_FUNC_IDS.MC_NODE_ERROR_INFO:
-                    OnNodeErrorEvent(obj as GMASComNodeErrorEventData);
+                    OnNodeErrorEvent(eventData as GMASComNodeErrorEventData);
                     break;
                 case MC_FUNC_IDS.MC_GLOBAL_ASYNC_REPLY:
-                    OnGlobalAsyncReplayEvent(obj as GMASComGlobalAsyncReplyEventData);
+                    OnGlobalAsyncReplayEvent(eventData as GMASComGlobalAsyncReplyEventData);
                     break;
             }
         }
