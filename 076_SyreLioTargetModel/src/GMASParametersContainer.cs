@@ -101,31 +101,31 @@ namespace SyreLio.Target.Model
         {
             add
             {
-                ParameterUpdated c2;
-                ParameterUpdated c1 = this.parameterUpdatedEvent;
+                ParameterUpdated original;
+                ParameterUpdated current = this.parameterUpdatedEvent;
                 // Lock-free add: the delegate is rebuilt and swapped in only if no other thread
                 // changed it meanwhile. Otherwise the loop retries with the newer value. The other
                 // event accessors work the same way.
                 do
                 {
-                    c2 = c1;
-                    var c3 = (ParameterUpdated)System.Delegate.Combine(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterUpdatedEvent, c3, c2);
+                    original = current;
+                    var updated = (ParameterUpdated)System.Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterUpdatedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
 
             remove
             {
-                ParameterUpdated c2;
-                ParameterUpdated c1 = this.parameterUpdatedEvent;
+                ParameterUpdated original;
+                ParameterUpdated current = this.parameterUpdatedEvent;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (ParameterUpdated)System.Delegate.Remove(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterUpdatedEvent, c3, c2);
+                    original = current;
+                    var updated = (ParameterUpdated)System.Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterUpdatedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
         }
 
@@ -136,28 +136,28 @@ namespace SyreLio.Target.Model
         {
             add
             {
-                ParameterUpdated c2;
-                ParameterUpdated c1 = this.parameterRemovedEvent;
+                ParameterUpdated original;
+                ParameterUpdated current = this.parameterRemovedEvent;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (ParameterUpdated)System.Delegate.Combine(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterRemovedEvent, c3, c2);
+                    original = current;
+                    var updated = (ParameterUpdated)System.Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterRemovedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
 
             remove
             {
-                ParameterUpdated c2;
-                ParameterUpdated c1 = this.parameterRemovedEvent;
+                ParameterUpdated original;
+                ParameterUpdated current = this.parameterRemovedEvent;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (ParameterUpdated)System.Delegate.Remove(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterRemovedEvent, c3, c2);
+                    original = current;
+                    var updated = (ParameterUpdated)System.Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<ParameterUpdated>(ref this.parameterRemovedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
         }
 
@@ -168,28 +168,28 @@ namespace SyreLio.Target.Model
         {
             add
             {
-                EventHandler<GmasParameterConatinerChangedEventArgs> c2;
-                EventHandler<GmasParameterConatinerChangedEventArgs> c1 = this.parameterChangedEvent;
+                EventHandler<GmasParameterConatinerChangedEventArgs> original;
+                EventHandler<GmasParameterConatinerChangedEventArgs> current = this.parameterChangedEvent;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler<GmasParameterConatinerChangedEventArgs>)System.Delegate.Combine(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler<GmasParameterConatinerChangedEventArgs>>(ref this.parameterChangedEvent, c3, c2);
+                    original = current;
+                    var updated = (EventHandler<GmasParameterConatinerChangedEventArgs>)System.Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler<GmasParameterConatinerChangedEventArgs>>(ref this.parameterChangedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
 
             remove
             {
-                EventHandler<GmasParameterConatinerChangedEventArgs> c2;
-                EventHandler<GmasParameterConatinerChangedEventArgs> c1 = this.parameterChangedEvent;
+                EventHandler<GmasParameterConatinerChangedEventArgs> original;
+                EventHandler<GmasParameterConatinerChangedEventArgs> current = this.parameterChangedEvent;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler<GmasParameterConatinerChangedEventArgs>)System.Delegate.Remove(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler<GmasParameterConatinerChangedEventArgs>>(ref this.parameterChangedEvent, c3, c2);
+                    original = current;
+                    var updated = (EventHandler<GmasParameterConatinerChangedEventArgs>)System.Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler<GmasParameterConatinerChangedEventArgs>>(ref this.parameterChangedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
         }
 
@@ -200,28 +200,28 @@ namespace SyreLio.Target.Model
         {
             add
             {
-                EventHandler c2;
-                EventHandler c1 = this.allLoadedEvent;
+                EventHandler original;
+                EventHandler current = this.allLoadedEvent;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler)System.Delegate.Combine(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.allLoadedEvent, c3, c2);
+                    original = current;
+                    var updated = (EventHandler)System.Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.allLoadedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
 
             remove
             {
-                EventHandler c2;
-                EventHandler c1 = this.allLoadedEvent;
+                EventHandler original;
+                EventHandler current = this.allLoadedEvent;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler)System.Delegate.Remove(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.allLoadedEvent, c3, c2);
+                    original = current;
+                    var updated = (EventHandler)System.Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.allLoadedEvent, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
         }
 
@@ -232,28 +232,28 @@ namespace SyreLio.Target.Model
         {
             add
             {
-                EventHandler<GmasGroupParameterContainerChangedEventArgs> c2;
-                EventHandler<GmasGroupParameterContainerChangedEventArgs> c1 = this.groupParametersChanged;
+                EventHandler<GmasGroupParameterContainerChangedEventArgs> original;
+                EventHandler<GmasGroupParameterContainerChangedEventArgs> current = this.groupParametersChanged;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler<GmasGroupParameterContainerChangedEventArgs>)System.Delegate.Combine(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler<GmasGroupParameterContainerChangedEventArgs>>(ref this.groupParametersChanged, c3, c2);
+                    original = current;
+                    var updated = (EventHandler<GmasGroupParameterContainerChangedEventArgs>)System.Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler<GmasGroupParameterContainerChangedEventArgs>>(ref this.groupParametersChanged, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
 
             remove
             {
-                EventHandler<GmasGroupParameterContainerChangedEventArgs> c2;
-                EventHandler<GmasGroupParameterContainerChangedEventArgs> c1 = this.groupParametersChanged;
+                EventHandler<GmasGroupParameterContainerChangedEventArgs> original;
+                EventHandler<GmasGroupParameterContainerChangedEventArgs> current = this.groupParametersChanged;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler<GmasGroupParameterContainerChangedEventArgs>)System.Delegate.Remove(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler<GmasGroupParameterContainerChangedEventArgs>>(ref this.groupParametersChanged, c3, c2);
+                    original = current;
+                    var updated = (EventHandler<GmasGroupParameterContainerChangedEventArgs>)System.Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler<GmasGroupParameterContainerChangedEventArgs>>(ref this.groupParametersChanged, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
         }
 
@@ -264,28 +264,28 @@ namespace SyreLio.Target.Model
         {
             add
             {
-                EventHandler<ClearGmasParametersEventArgs> c2;
-                EventHandler<ClearGmasParametersEventArgs> c1 = this.parametersCleared;
+                EventHandler<ClearGmasParametersEventArgs> original;
+                EventHandler<ClearGmasParametersEventArgs> current = this.parametersCleared;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler<ClearGmasParametersEventArgs>)System.Delegate.Combine(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler<ClearGmasParametersEventArgs>>(ref this.parametersCleared, c3, c2);
+                    original = current;
+                    var updated = (EventHandler<ClearGmasParametersEventArgs>)System.Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler<ClearGmasParametersEventArgs>>(ref this.parametersCleared, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
 
             remove
             {
-                EventHandler<ClearGmasParametersEventArgs> c2;
-                EventHandler<ClearGmasParametersEventArgs> c1 = this.parametersCleared;
+                EventHandler<ClearGmasParametersEventArgs> original;
+                EventHandler<ClearGmasParametersEventArgs> current = this.parametersCleared;
                 do
                 {
-                    c2 = c1;
-                    var c3 = (EventHandler<ClearGmasParametersEventArgs>)System.Delegate.Remove(c2, value);
-                    c1 = System.Threading.Interlocked.CompareExchange<EventHandler<ClearGmasParametersEventArgs>>(ref this.parametersCleared, c3, c2);
+                    original = current;
+                    var updated = (EventHandler<ClearGmasParametersEventArgs>)System.Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler<ClearGmasParametersEventArgs>>(ref this.parametersCleared, updated, original);
                 }
-                while (c1 != c2);
+                while (current != original);
             }
         }
         #endregion
