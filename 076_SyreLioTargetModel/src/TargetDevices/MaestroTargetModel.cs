@@ -1583,9 +1583,9 @@ namespace SyreLio.Target.Model.TargetDevices
                                 }
                                 workspaceChanged = true;
                             }
-                            catch (MMCException ex2)
+                            catch (MMCException ex)
                             {
-                                log.Warn(ex2.Message);
+                                log.Warn(ex.Message);
                                 axis.HardwareName = string.Empty;
                                 axis.MC = 0f;
                                 axis.BV = 0;
