@@ -289,9 +289,9 @@ namespace SyreLio.Tuner.Model.UserUnits
                     // polarity in bit 6. The current word is read from ToolModel so that the other
                     // bits are kept. For example, a word of 0x40 with position set to Reversed
                     // becomes 0xC0. ToolModel must be set before either polarity changes.
-                    Int32 value2 = ToolModel.GetBestParamValueAsInteger("OF[14]");
-                    SetBitValue(ref value2, 7, _positionPolarity == Polarity.Reversed);
-                    OnParameterChanged("OF[14]", value2);
+                    Int32 of14 = ToolModel.GetBestParamValueAsInteger("OF[14]");
+                    SetBitValue(ref of14, 7, _positionPolarity == Polarity.Reversed);
+                    OnParameterChanged("OF[14]", of14);
                 }
             }
         }
@@ -311,9 +311,9 @@ namespace SyreLio.Tuner.Model.UserUnits
 
                     OnPropertyChanged("VelocityPolarity", true);
 
-                    Int32 value2 = ToolModel.GetBestParamValueAsInteger("OF[14]");
-                    SetBitValue(ref value2, 6, _velocityPolarity == Polarity.Reversed);
-                    OnParameterChanged("OF[14]", value2);
+                    Int32 of14 = ToolModel.GetBestParamValueAsInteger("OF[14]");
+                    SetBitValue(ref of14, 6, _velocityPolarity == Polarity.Reversed);
+                    OnParameterChanged("OF[14]", of14);
                 }
             }
         }
