@@ -383,46 +383,46 @@ namespace SyreLio.Target.Model {
                 }
                 if (type == typeof(short))
                 {
-                    var val2 = (short)val;
+                    var sVal = (short)val;
                     var res = new GenericParamValue<short>()
                     {
-                        Value = val2
+                        Value = sVal
                     };
                     return res;
                 }
                 if (type == typeof(ushort))
                 {
-                    var val2 = (ushort)val;
+                    var usVal = (ushort)val;
                     var res = new GenericParamValue<ushort>()
                     {
-                        Value = val2
+                        Value = usVal
                     };
                     return res;
                 }
                 if (type == typeof(uint))
                 {
-                    var val2 = (uint)val;
+                    var uiVal = (uint)val;
                     var res = new GenericParamValue<uint>()
                     {
-                        Value = val2
+                        Value = uiVal
                     };
                     return res;
                 }
                 if(type == typeof(float))
                 {
-                    var val2 = (float)val;
+                    var fVal = (float)val;
                     var res = new GenericParamValue<float>()
                     {
-                        Value = val2
+                        Value = fVal
                     };
                     return res;
                 }
                 if (type == typeof(double))
                 {
-                    var val2 = (double)val;
+                    var dVal = (double)val;
                     var res = new GenericParamValue<double>()
                     {
-                        Value = val2
+                        Value = dVal
                     };
                     return res;
                 }
@@ -629,8 +629,7 @@ namespace SyreLio.Target.Model {
            if (personality != null && personality.ParametersDictionary.ContainsKey(paramName))
            {
                var drvParam = (personality.ParametersDictionary[paramName] as DriveParameterBase);
-               Type type = drvParam.ParamType;
-               return type;
+               return drvParam.ParamType;
            }
            if (EASApplicationContext.Instance != null)
            {
@@ -653,18 +652,15 @@ namespace SyreLio.Target.Model {
        public object GetValueAsNumber(string fullName, Type numType)
        {
            object val = null;
-           object val2;
            if (GetValueByFullName(fullName, ref val))
            {
                try
                {
-                   val2 = Convert.ChangeType(val, numType);
-                   return val2;
+                   return Convert.ChangeType(val, numType);
                }
                catch
                {
-                   val2 = Activator.CreateInstance(numType);
-                   return val2;
+                   return Activator.CreateInstance(numType);
                }
 
            }
