@@ -108,7 +108,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer.LoadParametersFromFile
                     // attribute throws and is reported as an unreadable file.
                     foreach (XmlNode networkNode in xmlDoc.GetElementsByTagName("Parameters-file")[0].ChildNodes)
                     {
-                        var flag = false;
+                        var isDefault = false;
                         if (networkNode.Attributes["Type"].InnerText == "GMAS")
                         {
                             var systemName = networkNode.Attributes["Name"].InnerText;
@@ -119,8 +119,8 @@ namespace SyreLio.Tools.Action.ParameterExplorer.LoadParametersFromFile
                             var gmasTypeHeader = GetTypeHeader(Resource.GmasHeader);
                             // GMAS versions are used whole, unlike drive versions, which go
                             // through GetSubVersion first.
-                            systemModel.PersonalityPath = GetPersonalityPath(systemModel.PersonalityPath, DeviceType.GMAS, out flag);
-                            systemModel.IsDefualt = flag;
+                            systemModel.PersonalityPath = GetPersonalityPath(systemModel.PersonalityPath, DeviceType.GMAS, out isDefault);
+                            systemModel.IsDefualt = isDefault;
                             Model.Data.Add(gmasSysHeader);
                             gmasTypeHeader.Children.Add(gmasSysHeader);
                         }
@@ -155,15 +155,15 @@ namespace SyreLio.Tools.Action.ParameterExplorer.LoadParametersFromFile
                         : deviceType == DeviceType.TitanDrive
                             ? GetTypeHeader(Resource.PlatDriveHeader)
                             : GetTypeHeader(Resource.SimpliqHeader);
-                            systemModel.PersonalityPath = GetPersonalityPath(systemModel.PersonalityPath, deviceType,out flag);
-                            systemModel.IsDefualt = flag;
+                            systemModel.PersonalityPath = GetPersonalityPath(systemModel.PersonalityPath, deviceType,out isDefault);
+                            systemModel.IsDefualt = isDefault;
                             Model.Data.Add(driveSysHeader);
                             typeHeader.Children.Add(driveSysHeader);
                         }
                         // The flag is set per node, so the file is valid only once at least one
                         // node parses; an exception later resets it to false.
                         parametersFileValid = true;
-                        if (flag)
+                        if (isDefault)
                         {
                             displayDefualtMsg = true;
                         }
