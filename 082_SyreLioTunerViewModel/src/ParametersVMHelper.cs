@@ -320,25 +320,25 @@ namespace SyreLio.Tuner.ViewModel
                     // writes the same value into the gsCategoryVal - 1 slots just below it as
                     // well, so that under the automatic index every scheduled entry gets the same
                     // value.
-                    string str = new string(item.Name.Where(cs => Char.IsNumber(cs)).ToArray());
-                    // By default all 63 scheduled slots are filled: num-62 up to num-1 in the
-                    // loop, and then num itself.
+                    string digits = new string(item.Name.Where(cs => Char.IsNumber(cs)).ToArray());
+                    // By default all 63 scheduled slots are filled: highestSlot-62 up to highestSlot-1 in the
+                    // loop, and then highestSlot itself.
                     int gsCategoryVal = 63;
                     int selectedGs = FiltersHelper.GetGSValue(item.CategoryID, toolModel);
                     // Best settling has only three indexes (standstill, settling and in motion),
-                    // so only the two slots below num are filled, not 62.
+                    // so only the two slots below highestSlot are filled, not 62.
                     if (selectedGs == (int) VelocityDesignScheduling.BestSettling)
                         gsCategoryVal = 3;
-                    int num;
-                    if (Int32.TryParse(str, out num))
+                    int highestSlot;
+                    if (Int32.TryParse(digits, out highestSlot))
                     {
                         for (int i = 1; i < gsCategoryVal; i++)
                         {
-                            string name = string.Format("KG[{0}]", num - i);
+                            string name = string.Format("KG[{0}]", highestSlot - i);
                             model.OnModelPropertyChanged(item.CategoryID, name, item.GetValue());
                         }
-                        string name2 = string.Format("KG[{0}]", num);
-                        model.OnModelPropertyChanged(item.CategoryID, name2, item.GetValue());
+                        string highestSlotName = string.Format("KG[{0}]", highestSlot);
+                        model.OnModelPropertyChanged(item.CategoryID, highestSlotName, item.GetValue());
                     }
                 }
                 else
