@@ -243,21 +243,21 @@ namespace SyreLio.Tuner.View.Behaviors
                     if (tree != null && e.LeftButton == MouseButtonState.Pressed)
                     {
                         //get the item that is being dragged
-                        SensorBaseModel obj = null;
+                        SensorBaseModel draggedSensor = null;
                         // The dragged payload is the tree's selected item, unwrapped from
                         // PropertyGridVM when needed; anything else starts no drag.
                         if (tree.SelectedItem is SensorBaseModel)
                         {
-                            obj = tree.SelectedItem as SensorBaseModel;
+                            draggedSensor = tree.SelectedItem as SensorBaseModel;
                         }
 
                         if (tree.SelectedItem is PropertyGridVM)
                         {
-                            obj = ((PropertyGridVM)tree.SelectedItem).Model as SensorBaseModel;
+                            draggedSensor = ((PropertyGridVM)tree.SelectedItem).Model as SensorBaseModel;
                         }
-                        if (obj != null)
+                        if (draggedSensor != null)
                         {
-                            DataObject dataObject = new DataObject(typeof(SensorBaseModel), obj);
+                            DataObject dataObject = new DataObject(typeof(SensorBaseModel), draggedSensor);
                             // The payload is keyed by SensorBaseModel, the type every DragOver and
                             // Drop handler reads back.
                             DragDrop.DoDragDrop(sensorItemSelection, dataObject, DragDropEffects.Copy);
