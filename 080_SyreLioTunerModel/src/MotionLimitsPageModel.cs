@@ -222,7 +222,7 @@ namespace SyreLio.Tuner.Model
                     // is at least PU_VU_FirmwareVersion. Otherwise the other bits start from 0 and
                     // are written as 0.
                     bool usePoValue = ((ToolModel.SelectedDrive == null) || (!ToolModel.SelectedDrive.Connected) || (ToolModel.SelectedDrive.FirmwareMainVersion >= NotationConventions.PU_VU_FirmwareVersion));
-                    int po_number = ((usePoValue) ? (int)ToolModel.GetBestParamValueAsInteger("PO") : (int)0);
+                    int po_number = ((usePoValue) ? ToolModel.GetBestParamValueAsInteger("PO") : 0);
 
                     SetBitValue(ref po_number, 6, ((int)_moduloMode % 2 == 1));
 
@@ -294,7 +294,7 @@ namespace SyreLio.Tuner.Model
         {
             // Reads XA[4] again on every change, so the other XA[4] flag keeps its stored value
             // instead of a stale copy.
-            int xa_number = (int)ToolModel.GetBestParamValueAsInteger("XA[4]");
+            int xa_number = ToolModel.GetBestParamValueAsInteger("XA[4]");
 
             SetBitValue(ref xa_number, bitNum, bitValue);
 
