@@ -68,9 +68,9 @@ namespace SyreLio.Tuner.Model
 
                     // Only the low 3 bits of CA[28] hold the motor type. The other bits are taken
                     // from the current value and kept, so types above 7 do not fit.
-                    int ca20 = (int)ToolModel.GetBestParamValueAsInteger("CA[28]");
-                    ModelUtils.SetBits(3, (int)_motorType, 0, ref ca20, 0);
-                    OnParameterChanged("CA[28]", ca20);
+                    int ca28 = ToolModel.GetBestParamValueAsInteger("CA[28]");
+                    ModelUtils.SetBits(3, (int)_motorType, 0, ref ca28, 0);
+                    OnParameterChanged("CA[28]", ca28);
                 }
             }
         }
