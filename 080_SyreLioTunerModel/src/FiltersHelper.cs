@@ -471,8 +471,8 @@ namespace SyreLio.Tuner.Model
         /// </summary>
         public static float GetCycleTimeForParamRange(ParametersToolModelBase toolModel, out float maxFrequency, Loop loop = Loop.Velocity)
         {
-            // Casting to int drops any fractional microseconds before the conversion to seconds.
-            var sampleTime = (int)TunerParamsModel.GetSampleTime(loop, toolModel.SelectedTarget as SingleAxisTargetModel);
+            // GetSampleTime gives whole microseconds, converted here to seconds.
+            var sampleTime = TunerParamsModel.GetSampleTime(loop, toolModel.SelectedTarget as SingleAxisTargetModel);
             var cycleTime = sampleTime * 1E-06f;
             maxFrequency = 0.8f / (2 * cycleTime);
 
