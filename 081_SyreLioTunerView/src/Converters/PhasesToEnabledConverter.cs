@@ -18,8 +18,6 @@ namespace SyreLio.Tuner.View.Converters
     /// <returns>A converted value. If the method returns <see langword="null" />, the valid <see langword="null" /> value is used.</returns>
     public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
-      object returnValue;
-
       if (values != null)
       {
         // Logical OR over the bound values: the result is true as soon as one value is a boxed
@@ -29,8 +27,7 @@ namespace SyreLio.Tuner.View.Converters
         {
           if (value is bool && (bool)value)
           {
-            returnValue = true;
-            return returnValue;
+            return true;
           }
         }
       }
