@@ -251,8 +251,7 @@ namespace SyreLio.Tuner.ViewModel
             properties.Add(typeof(DataGridItem), new Dictionary<string, string>());
             properties[typeof(DataGridItem)].Add("Column", "Column.Column.Header");
             properties[typeof(DataGridItem)].Add("Index", "Row.RowIndex");
-            string ErrorDescription = ExtractIListErrors(propName, properties);
-            return ErrorDescription;
+            return ExtractIListErrors(propName, properties);
 
 
         }
@@ -317,8 +316,8 @@ namespace SyreLio.Tuner.ViewModel
             var method = typeof(TunerValidationExceptionBehavior).GetMethod("GetObj", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             foreach (var pair in properties)
             {
-                MethodInfo stam = method.MakeGenericMethod(pair.Key);
-                parameterValue = stam.Invoke(this, new object[] { Item, pair.Value });
+                MethodInfo genericMethod = method.MakeGenericMethod(pair.Key);
+                parameterValue = genericMethod.Invoke(this, new object[] { Item, pair.Value });
                 if (parameterValue != null)
                 {
                     return parameterValue;
@@ -335,8 +334,8 @@ namespace SyreLio.Tuner.ViewModel
             var method = typeof(TunerValidationExceptionBehavior).GetMethod("GetBinding", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             foreach (var pair in _propertiesPerType)
             {
-                MethodInfo stam = method.MakeGenericMethod(pair.Key);
-                parameterValue = stam.Invoke(this, new object[] { Item, pair.Value }) as Binding;
+                MethodInfo genericMethod = method.MakeGenericMethod(pair.Key);
+                parameterValue = genericMethod.Invoke(this, new object[] { Item, pair.Value }) as Binding;
                 if (parameterValue != null)
                 {
                     return parameterValue;
@@ -381,34 +380,34 @@ namespace SyreLio.Tuner.ViewModel
             {
                 return null;
             }
-            PropertyInfo prop4 = null;
-            object prop5 = parameterValue;
+            PropertyInfo propertyInfo = null;
+            object currentValue = parameterValue;
             if (prop != "")
             {
                 foreach (var name in prop.Split('.'))
                 {
-                    parameterValue = prop5;
+                    parameterValue = currentValue;
                     if (parameterValue == null)
                     {
                         return null;
                     }
-                    var x = parameterValue.GetType();
-                    prop4 = x.GetProperty(name);
-                    if (prop4 == null)
+                    var valueType = parameterValue.GetType();
+                    propertyInfo = valueType.GetProperty(name);
+                    if (propertyInfo == null)
                     {
                         return null;
                     }
-                    prop5 =
-                        prop4.GetValue(parameterValue, null);
+                    currentValue =
+                        propertyInfo.GetValue(parameterValue, null);
 
                 }
             }
-            if (prop5 == null || !(typeof(T).IsAssignableFrom(prop5.GetType())))
+            if (currentValue == null || !(typeof(T).IsAssignableFrom(currentValue.GetType())))
             {
                 return null;
             }
 
-            return prop5;
+            return currentValue;
         }
         private Binding GetBinding<T>(DependencyObject Item, DependencyProperty dp) where T : DependencyObject
         {
