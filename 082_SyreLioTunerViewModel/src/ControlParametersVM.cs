@@ -525,20 +525,20 @@ namespace SyreLio.Tuner.ViewModel
                 return;
             }
 
-            int i;
+            int kvIndex;
             // All digits in the property name are joined into one number, so a name like "F1x2"
             // gives 12. A name without digits skips both the default values and the helper update,
             // but the filter type is still updated.
-            string s = new string(prop.Name.Where(cs => char.IsNumber(cs)).ToArray());
-            if (int.TryParse(s, out i))
+            string digits = new string(prop.Name.Where(cs => char.IsNumber(cs)).ToArray());
+            if (int.TryParse(digits, out kvIndex))
             {
                 // Defaults are applied only when the user changes the type. During a reload from
                 // the drive, the drive's own values must not be overwritten.
                 if (!Model.ParamChangingByLoading)
                 {
-                    SetVelocityPositionParamsDefaultValues(prop.CategoryID, prop.Value, i);
+                    SetVelocityPositionParamsDefaultValues(prop.CategoryID, prop.Value, kvIndex);
                 }
-ParametersVMHelper.FilterTypeChanged(prop, filtersList,i,_toolModel,PropItem_ValueChangedEvent);
+ParametersVMHelper.FilterTypeChanged(prop, filtersList,kvIndex,_toolModel,PropItem_ValueChangedEvent);
             }
             this.Model.UpdateFilterType(prop);
         }
@@ -558,12 +558,9 @@ ParametersVMHelper.FilterTypeChanged(prop, filtersList,i,_toolModel,PropItem_Val
                 int start = index - 4;
                 if (_toolModel.VelocityPositionData.DefaultParameters.ContainsKey(filterType))
                 {
-                    float val;
-
-                    foreach (float intValue in _toolModel.VelocityPositionData.DefaultParameters[filterType])
+                    foreach (float defaultValue in _toolModel.VelocityPositionData.DefaultParameters[filterType])
                     {
-                        val = (float)intValue;
-                        this.Model.OnModelPropertyChanged(categoryID, string.Format("KV[{0}]", start), val);
+                        this.Model.OnModelPropertyChanged(categoryID, string.Format("KV[{0}]", start), defaultValue);
                         start += 1;
                     }
                 }
