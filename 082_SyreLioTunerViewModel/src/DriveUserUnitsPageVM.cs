@@ -383,29 +383,29 @@ namespace SyreLio.Tuner.ViewModel
 
         public void CalculateVelocityFactor()
         {
-            double a = ToolModel.GetBestParamValueAsDouble("FC[9]");
-            double b = ToolModel.GetBestParamValueAsDouble("FC[10]");
+            double fc9 = ToolModel.GetBestParamValueAsDouble("FC[9]");
+            double fc10 = ToolModel.GetBestParamValueAsDouble("FC[10]");
             // Velocity factor = position factor · FC10/FC9. With a position factor of 1500 and
             // FC10/FC9 = 1/60, this gives 25.
-            VelocityUnitsFactor = PositionUnitsFactor * (b / a);
+            VelocityUnitsFactor = PositionUnitsFactor * (fc10 / fc9);
         }
 
         public void CalculateAccelerationFactor()
         {
-            double a = ToolModel.GetBestParamValueAsDouble("FC[11]");
-            double b = ToolModel.GetBestParamValueAsDouble("FC[12]");
+            double fc11 = ToolModel.GetBestParamValueAsDouble("FC[11]");
+            double fc12 = ToolModel.GetBestParamValueAsDouble("FC[12]");
             // Acceleration factor = velocity factor · FC12/FC11, so it must be computed after the
             // velocity factor.
-            AccelerationUnitsFactor = VelocityUnitsFactor * (b / a);
+            AccelerationUnitsFactor = VelocityUnitsFactor * (fc12 / fc11);
         }
 
         public override bool ApplyChangedParams()
         {
-            object obj;
+            object tt4;
             // A pending TT[4] is sent on its own before the other changed parameters.
-            if (ToolModel.ChangedParams.Contains("TT", 4) && GetBestParamValue("TT[4]", out obj))
+            if (ToolModel.ChangedParams.Contains("TT", 4) && GetBestParamValue("TT[4]", out tt4))
             {
-                ToolModel.SendParamCheckErr("TT[4]", obj);
+                ToolModel.SendParamCheckErr("TT[4]", tt4);
             }
             return base.ApplyChangedParams();
         }
