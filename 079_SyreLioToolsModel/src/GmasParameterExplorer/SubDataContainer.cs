@@ -51,13 +51,13 @@ namespace SyreLio.Tools.Model.GMASParameterExplorer
         {
             // Collects every child value in order and hands the whole array to the parent, which
             // rebuilds its own value from it.
-            var arr = new T[SubData.Length];
+            var values = new T[SubData.Length];
             for (int i = 0; i < SubData.Length; i++)
             {
-                arr[i] = SubData[i].Value;
+                values[i] = SubData[i].Value;
             }
 
-            this.Parent.FillValues(arr);
+            this.Parent.FillValues(values);
         }
 
         /// <summary>The fill values.</summary>
@@ -67,14 +67,14 @@ namespace SyreLio.Tools.Model.GMASParameterExplorer
             // The flag is reset only on normal exit; if a child setter throws, it stays set and
             // later child edits no longer reach the parent.
             inChange = true;
-            var t = new T[SubData.Length];
+            var subValues = new T[SubData.Length];
             // Reinterprets the raw bytes of the parent's value as an array of T, so a float or int
             // splits into two shorts in machine byte order. The byte count comes from the source
             // array, so it must not exceed the size of SubData.Length elements of T.
-            Buffer.BlockCopy(arr, 0, t, 0, Buffer.ByteLength(arr));
+            Buffer.BlockCopy(arr, 0, subValues, 0, Buffer.ByteLength(arr));
             for (int i = 0; i < SubData.Length; i++)
             {
-                SubData[i].Value = t[i];
+                SubData[i].Value = subValues[i];
             }
 
             inChange = false;
