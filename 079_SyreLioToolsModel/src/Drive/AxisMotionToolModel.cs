@@ -1696,18 +1696,18 @@ namespace SyreLio.Tools.Model.Drive
                             else
                             {
                                 bool IsSingleAxis = this is SingleAxisMotionToolModel;
-                                bool check = false;
+                                bool shouldReport = false;
                                 // A single-axis view reports only while visible. The multi-axis
                                 // view reports only while active.
                                 if (IsSingleAxis && Visible)
                                 {
-                                    check = true;
+                                    shouldReport = true;
                                 }
                                 if (!IsSingleAxis && Active)
                                 {
-                                    check = true;
+                                    shouldReport = true;
                                 }
-                                if (check)
+                                if (shouldReport)
                                 {
                                     ErrorDispatchingService.Instance.ShowErrorMessage(SelectedDrive.LastParameterError);
                                 }
@@ -2283,15 +2283,15 @@ namespace SyreLio.Tools.Model.Drive
             {
                 return;
             }
-            int binary;
+            int homingError;
             int state;
-            binary = (sw & (int)TargetStatusWord.SW_HOMING_ERROR);
+            homingError = (sw & (int)TargetStatusWord.SW_HOMING_ERROR);
             state = sw & ((int)TargetStatusWord.SW_HOMING_UNATTAINED | (int)TargetStatusWord.SW_HOMING_ACHIEVED);
 
             // The stop event fires on a homing error, on the combined unattained/achieved state
             // equal to 5 << 10, or once the axis is disabled. All of these apply only while a home
             // run is in progress.
-            if (binary == (int)TargetStatusWord.SW_HOMING_ERROR || state == 5 << 10 || DriveStatus == AxisState.Disabled)
+            if (homingError == (int)TargetStatusWord.SW_HOMING_ERROR || state == 5 << 10 || DriveStatus == AxisState.Disabled)
             {
                 if (HomeDS402StopEvent != null)
                 {
@@ -2300,7 +2300,7 @@ namespace SyreLio.Tools.Model.Drive
             }
             // The error message is raised separately from the stop event, so a disable without a
             // homing error stops quietly.
-            if (binary == (int)TargetStatusWord.SW_HOMING_ERROR)
+            if (homingError == (int)TargetStatusWord.SW_HOMING_ERROR)
             {
                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.Faults, true, "MultiMotion", Resources.HomeDS402, Resources.Homingerror);
             }
