@@ -285,10 +285,10 @@ namespace SyreLio.Tuner.Model
             if (ChangedParams.Contains(paramFullName))
             {
                 bool removed = false;
-                object val2 = null;
+                object changedValue = null;
                 // check if changed param value == actuall updated value
                 // if so, its already applied
-                if (ChangedParams.GetValueByFullName(paramFullName, ref val2) && val2.Equals(args.NewValue))
+                if (ChangedParams.GetValueByFullName(paramFullName, ref changedValue) && changedValue.Equals(args.NewValue))
                     removed = true;
 
                 ChangedParams.RemoveByFullName(paramFullName, removed);
