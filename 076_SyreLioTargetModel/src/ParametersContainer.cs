@@ -303,10 +303,10 @@ namespace SyreLio.Target.Model {
                     // check in regular parameters
                     if (personality != null && personality.ParametersDictionary.ContainsKey(paramName))
                     {
-                        var drvKesharaParam = (personality.ParametersDictionary[paramName] as DriveStructureArray);
-                        if (drvKesharaParam != null)
+                        var drvArrayParam = (personality.ParametersDictionary[paramName] as DriveStructureArray);
+                        if (drvArrayParam != null)
                         {
-                            var dVal = drvKesharaParam.GetNumericValue(indx);
+                            var dVal = drvArrayParam.GetNumericValue(indx);
                             if (dVal != null)
                             {
                                 val = dVal;
