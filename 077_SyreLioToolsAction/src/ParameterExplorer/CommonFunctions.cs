@@ -601,7 +601,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
         }
 
         /*
-         * Handles one parameter adds to tavla's datasource
+         * Handles one parameter adds to the table's datasource
          */
         private static IChildrenContainer AddSingleAxisRow(DriveParameterBase parameter)
         {
@@ -647,7 +647,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
         }
 
         /*
-         * Handles one parameter adds to tavla's datasource
+         * Handles one parameter adds to the table's datasource
          */
         private static void AddArrayItem(DriveParameterBase parameter, int index, DriveParameterBase term, HeaderDataUnit arrayHeaderDataUnit)
         {
