@@ -178,15 +178,15 @@ namespace SyreLio.Tuner.Model.Commutation
 			// being read again from the drive.
 			if (this.TargetModel.GetMotorStatus())
 			{
-				List<KeyValuePair<string, int>> list = System.Linq.Enumerable.ToList<KeyValuePair<string, int>>(this.CommutationParamsBackup.Params.Keys);
-				foreach (KeyValuePair<string, int> current in list)
+				List<KeyValuePair<string, int>> paramKeys = System.Linq.Enumerable.ToList<KeyValuePair<string, int>>(this.CommutationParamsBackup.Params.Keys);
+				foreach (KeyValuePair<string, int> paramKey in paramKeys)
 				{
 					// A negative index means the parameter has no array index, so only its bare
 					// name is used.
-					string fullName = (current.Value < 0) ? current.Key : string.Format("{0}[{1}]", current.Key, current.Value);
+					string fullName = (paramKey.Value < 0) ? paramKey.Key : string.Format("{0}[{1}]", paramKey.Key, paramKey.Value);
 					if (this.HoldParamsBackup.Contains(fullName))
 					{
-						this.CommutationParamsBackup.UpdateParamByFullName(fullName, this.HoldParamsBackup.Params[current]);
+						this.CommutationParamsBackup.UpdateParamByFullName(fullName, this.HoldParamsBackup.Params[paramKey]);
 					}
 					else
 					{
@@ -499,18 +499,18 @@ namespace SyreLio.Tuner.Model.Commutation
 			{
 				while (enumerator.MoveNext())
 				{
-					int current = enumerator.Current;
-					valueOfParam = this.TargetModel.GetValueOfParam("CA", 40 + current, false);
+					int socket = enumerator.Current;
+					valueOfParam = this.TargetModel.GetValueOfParam("CA", 40 + socket, false);
 					// A socket of type 4 is a halls-only socket; it is forced to direction 0 and
 					// excluded from the direction test.
 					if (valueOfParam != null && (int)valueOfParam == 4)
 					{
 						if (sendparams)
 						{
-							valueOfParam = this.TargetModel.GetValueOfParam("CA", 53 + current, false);
+							valueOfParam = this.TargetModel.GetValueOfParam("CA", 53 + socket, false);
 							if (valueOfParam != null && (int)valueOfParam == 1)
 							{
-								string commandString = "CA[" + (53 + current) + "]=0";
+								string commandString = "CA[" + (53 + socket) + "]=0";
 								DeviceErrorMessage deviceErrorMessage;
 								string response;
 								if (!this.TargetModel.SendCommandCheckErr(commandString, out response, out deviceErrorMessage, 500))
@@ -522,7 +522,7 @@ namespace SyreLio.Tuner.Model.Commutation
 						}
 						continue;
 					}
-					switch (current)
+					switch (socket)
 					{
 					case 1:
 						// The socket reading falls during the negative run, which means this
@@ -544,7 +544,7 @@ namespace SyreLio.Tuner.Model.Commutation
 					}
 					if (againstMotor ^ this.SwapUserDirection)
 					{
-						valueOfParam = this.TargetModel.GetValueOfParam("CA", 53 + current, false);
+						valueOfParam = this.TargetModel.GetValueOfParam("CA", 53 + socket, false);
 						int direction = 1;
 						if (valueOfParam != null)
 						{
@@ -554,14 +554,14 @@ namespace SyreLio.Tuner.Model.Commutation
 						string directionCommand = string.Concat(new object[]
 						{
 							"CA[",
-							53 + current,
+							53 + socket,
 							"]=",
 							direction
 						});
 						// ChangeComSocketDir is set only when the first socket, which is used for
 						// pole pair detection, actually changes direction. If CA[53+n] could not
 						// be read, it counts as 0, so writing 1 is a change.
-						if (current == sockets[0] && (valueOfParam == null || (int)valueOfParam != direction))
+						if (socket == sockets[0] && (valueOfParam == null || (int)valueOfParam != direction))
 						{
 							this.ChangeComSocketDir = 1;
 						}
@@ -962,8 +962,8 @@ namespace SyreLio.Tuner.Model.Commutation
 			{
 				while (enumerator.MoveNext())
 				{
-					int current = enumerator.Current;
-					object valueOfParam = this.TargetModel.GetValueOfParam("CA", 40 + current, false);
+					int socket = enumerator.Current;
+					object valueOfParam = this.TargetModel.GetValueOfParam("CA", 40 + socket, false);
 					if (valueOfParam != null)
 					{
 						if ((int)valueOfParam == 4)
