@@ -43,30 +43,30 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
             // the current list.
             add
             {
-                EventHandler eventHandler = this.canExecuteChanged;
-                EventHandler eventHandler2;
+                EventHandler current = this.canExecuteChanged;
+                EventHandler original;
                 do
                 {
-                    eventHandler2 = eventHandler;
-                    var eventHandler3 = (EventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange(ref this.canExecuteChanged, eventHandler3, eventHandler2);
+                    original = current;
+                    var updated = (EventHandler)Delegate.Combine(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.canExecuteChanged, updated, original);
                 }
-                while (eventHandler != eventHandler2);
+                while (current != original);
             }
 
             // Mirrors the add accessor, so concurrent removals never lose another thread's
             // subscription.
             remove
             {
-                EventHandler eventHandler = this.canExecuteChanged;
-                EventHandler eventHandler2;
+                EventHandler current = this.canExecuteChanged;
+                EventHandler original;
                 do
                 {
-                    eventHandler2 = eventHandler;
-                    var eventHandler3 = (EventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = System.Threading.Interlocked.CompareExchange(ref this.canExecuteChanged, eventHandler3, eventHandler2);
+                    original = current;
+                    var updated = (EventHandler)Delegate.Remove(original, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this.canExecuteChanged, updated, original);
                 }
-                while (eventHandler != eventHandler2);
+                while (current != original);
             }
         }
 
