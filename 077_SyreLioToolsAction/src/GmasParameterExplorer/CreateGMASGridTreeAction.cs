@@ -35,8 +35,8 @@ namespace SyreLio.Tools.Action.GmasParameterExplorer
             // so rows attach at the root.
             CommonFunctions.UpdateParameters(toolModel, container, personality, toolModel.SelectedModel.Data, false, null);
             CommonFunctions.InitDeviceModeInfoHeader(toolModel, toolModel.SelectedTarget.Version);
-            DeviceParametersModel target2 = toolModel.SelectedModel as DeviceParametersModel;
-            target2.LastUploadVersion = personality.Version;
+            DeviceParametersModel parametersModel = toolModel.SelectedModel as DeviceParametersModel;
+            parametersModel.LastUploadVersion = personality.Version;
         }
 
         public void Execute()
