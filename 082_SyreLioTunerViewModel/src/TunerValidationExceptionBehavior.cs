@@ -134,10 +134,10 @@ namespace SyreLio.Tuner.ViewModel
                     var Selected = ExtractObject(e.OriginalSource as Control, properites);
                     if (Selected == null)
                     {
-                        var prop2 = new DataGridItem(FindParent<DataGridCell>(e.OriginalSource as DependencyObject), GetObj<FilterRow>(e.OriginalSource as Control, "") as FilterRow);
-                        if (prop2.Row != null && prop2.Column != null)
+                        var gridItem = new DataGridItem(FindParent<DataGridCell>(e.OriginalSource as DependencyObject), GetObj<FilterRow>(e.OriginalSource as Control, "") as FilterRow);
+                        if (gridItem.Row != null && gridItem.Column != null)
                         {
-                            Selected = prop2;
+                            Selected = gridItem;
                         }
                     }
                     invalidObjectList[PropName].Add(Selected);
