@@ -345,7 +345,7 @@ namespace SyreLio.DriveProgramming.Model
                                     target != null &&
                                     debugModel.ProjectModel == projectModel &&
                                     debugModel.Target == target &&
-                                    !DriveProgrammingUtils.IsForbiddenCommand(word)) // #4819, #5991 - don't show res value
+                                    !DriveProgrammingUtils.IsForbiddenCommand(word)) // don't show res value
                                 {
                                     string value = null, units = null, result = null;
                                     STACK_ENTRY_TYPE unitsType;

@@ -131,7 +131,7 @@ namespace SyreLio.DriveProgramming.ViewModel
         }
 
         /// <summary>
-        /// bug 17921: show variable name if in the complete list
+        /// show variable name if in the complete list
         /// The complete varibale list is shared between trace and watch
         /// Get the variable name from the pacage if it is there (it is asnewed the _description in the compleat list)
         /// all the variable typed that are on the compleat list are displayed descriptive - from the dirve msg

@@ -837,7 +837,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 			AxisMotionParams oldParams = SelectedAxisMotionParams;
 			SelectedAxisMotionParams = axisMotionParams;
 
-			// Avoiding Bug #25858: SelectedAxisMotionParams are initialize to 0 for the first time
+			// SelectedAxisMotionParams are initialize to 0 for the first time
 			if (SelectedAxisMotionParams != null && oldParams == null)
 			{
 				if (SelectedAxisMotionParams.Acceleration == 0)

@@ -923,7 +923,7 @@ namespace SyreLio.Recorder.ViewModel
                     SourceSignalDescriptorsList.Add(new SignalOriginDescriptor(signal));
                     signalNames.Add(signal.Name);
                 }
-                // The analysis signal add last due to BUG#271258
+                // The analysis signal add last
                 foreach (AnalysisModel analysisModel in Model.ToolModel.DispData.RecordingData.AnalysisSignalChartDataList)
                 {
                     analysisModel.ResultSignal.OldName = analysisModel.ResultSignal.Name;//保留旧名称，以便用户在编辑器里操作取消的时候进行名称还原

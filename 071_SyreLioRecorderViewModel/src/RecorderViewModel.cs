@@ -994,7 +994,7 @@ namespace SyreLio.Recorder.ViewModel
                     RecorderBL.StopRecording();
                 }
 
-                // #28890 Workaround - Save setup (e.measure defaults[+gap setting]) when
+                // Workaround - Save setup (e.measure defaults[+gap setting]) when
                 // manual recording option "immediate"
                 if (_toolModel.SelectedTarget != null &&
                     _toolModel.AllowSaveRecordingSetups == true)

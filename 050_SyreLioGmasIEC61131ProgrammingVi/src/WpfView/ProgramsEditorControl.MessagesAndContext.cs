@@ -233,7 +233,6 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView {
 
 
         private void OnSelectedPageChanged(object sender, EventArgs e) {
-            // bug# 27085
             // during Init time problems could be found that PageItem contains 
             // the page from previous session, and problems could be found 
             // starting with Options dialog, which is initialized according to the 

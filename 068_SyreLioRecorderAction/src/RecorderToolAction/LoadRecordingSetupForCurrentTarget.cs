@@ -157,7 +157,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
             if (recordingSetup != null)
             {
 
-                //#15424: Strict checking for compatibility of existing recording setup to current selected target
+                //Strict checking for compatibility of existing recording setup to current selected target
                 if (!MatchingTargetTypes(recordingSetup.TargetType, toolModel.SelectedTarget.TargetType))
                 {
                     throw new WrongRecordingSetupTargetTypeException(toolModel.SelectedTarget.TargetType, recordingSetup.TargetType);
@@ -209,7 +209,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                     {
                         for (int i = 0; i < analysisSetupModel.CollectionOne.Count; i++)
                         {
-                            //#13344: [GUI][Recorder]: Selecting multiple signals for analysis might cause GUI to hang or crash 
+                            //Selecting multiple signals for analysis might cause GUI to hang or crash 
                             if (toolModel.IsGmas)
                             {
                                 // Analysis entries are replaced with the matching instance from

@@ -401,7 +401,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tools
                 EnableByDisablePolling(newMaestro);
             }
 
-            // 1.6.5.2, #48874 - Modbus work with 2 Maestro's on the same machine does not work
+            // Modbus work with 2 Maestro's on the same machine does not work
             // if connect to another Maestro, without reenabling the tool panel, Mtransaction was not allowed.
             EnableDisablePlayStop();
         }
