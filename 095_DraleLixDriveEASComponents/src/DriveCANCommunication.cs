@@ -53,12 +53,12 @@ namespace DraleLix.Drive.EASComponents
                     {
                         // Only Kvaser and GMAS can create a bus; for other manufacturers canBus
                         // stays null and the method returns false.
-                        canBus = (CANBus)new CANBusKvaser(nodeInfo);
+                        canBus = new CANBusKvaser(nodeInfo);
                         break;
                     }
                     case CANBoardManufacturer.GMAS:
                     {
-                        canBus = (CANBus)new CANBusGMAS(nodeInfo, true);
+                        canBus = new CANBusGMAS(nodeInfo, true);
                         break;
                     }
                 }
