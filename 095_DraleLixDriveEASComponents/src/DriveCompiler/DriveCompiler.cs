@@ -94,7 +94,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulCompilationDone; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     // Steps by 2 and touches i and i + 1, which relies on the 4-byte length being
@@ -121,7 +121,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulVirtMachCodeSegAddr; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -146,7 +146,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulVirtMachCodeSegLeng; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -170,7 +170,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulTextBackupSegAddr; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -194,7 +194,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulTextBackupSegLeng; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -218,7 +218,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulFuncSymTabAddr; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -242,7 +242,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulFuncSymTabLeng; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -266,7 +266,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulVarSymTabAddr; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -290,7 +290,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulVarSymTabLeng; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -314,7 +314,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulAutoFuncSymTabAddr; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -338,7 +338,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulAutoFuncSymTabLeng; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
@@ -362,7 +362,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                 get { return ulLastAddr; }
                 set
                 {
-                    uint number = (uint)value;
+                    uint number = value;
                     byte[] bytes = BitConverter.GetBytes(number);
                     byte[] reversed = new byte[bytes.Length];
                     for (int i = 0; i < bytes.Length; i += 2)
