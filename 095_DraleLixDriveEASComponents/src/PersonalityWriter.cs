@@ -46,12 +46,12 @@ namespace DraleLix.Drive.EASComponents
                     // Offsets are relative to the start of text 1 because _data begins at that
                     // address. Here the offset is always 0. For example, startOFtext2 = 0x1200
                     // with startOFtext1 = 0x1000 reads from _data[0x200].
-                    data = UploadMemoryPartToString((uint) _ngToc.startOFtext1 - (uint) _ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext1 - _ngToc.startOFtext1,
                                                     _ngToc.lenOFtext1);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext1 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext1);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext1 - _ngToc.startOFtext1, _ngToc.lenOFtext1);
                     // ExtractToString returns empty when the blob holds no file entry. If the
                     // range exceeds _data, UploadMemoryPart returns null, which then reaches the
                     // zip stream.
@@ -68,12 +68,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(1))
                 {
-                    data = UploadMemoryPartToString((uint) _ngToc.startOFtext2 - (uint) _ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext2 - _ngToc.startOFtext1,
                                                     (uint) _ngToc.lenOFtext2);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext2 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext2);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext2 - _ngToc.startOFtext1, _ngToc.lenOFtext2);
                     data = ExtractToString(genData);
                 }
             }
@@ -87,12 +87,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(2))
                 {
-                    data = UploadMemoryPartToString((uint) _ngToc.startOFtext3 - (uint) _ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext3 - _ngToc.startOFtext1,
                                                     (uint) _ngToc.lenOFtext3);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext3 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext3);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext3 - _ngToc.startOFtext1, _ngToc.lenOFtext3);
                     data = ExtractToString(genData);
                 }
             }
@@ -106,12 +106,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(3))
                 {
-                    data = UploadMemoryPartToString((uint) _ngToc.startOFtext4 - (uint) _ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext4 - _ngToc.startOFtext1,
                                                     (uint) _ngToc.lenOFtext4);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext4 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext4);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext4 - _ngToc.startOFtext1, _ngToc.lenOFtext4);
                     data = ExtractToString(genData);
                 }
             }
@@ -125,12 +125,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(4))
                 {
-                    data = UploadMemoryPartToString((uint) _ngToc.startOFtext5 - (uint) _ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext5 - _ngToc.startOFtext1,
                                                     (uint) _ngToc.lenOFtext5);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext5 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext5);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext5 - _ngToc.startOFtext1, _ngToc.lenOFtext5);
                     data = ExtractToString(genData);
                 }
             }
@@ -144,12 +144,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(5))
                 {
-                    data = UploadMemoryPartToString((uint) _ngToc.startOFtext6 - (uint) _ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext6 - _ngToc.startOFtext1,
                                                     (uint) _ngToc.lenOFtext6);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint) _ngToc.startOFtext6 - (uint) _ngToc.startOFtext1,
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext6 - _ngToc.startOFtext1,
                                                       _ngToc.lenOFtext6);
                     data = ExtractToString(genData);
                 }
@@ -164,12 +164,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(6))
                 {
-                    data = UploadMemoryPartToString((uint)_ngToc.startOFtext7 - (uint)_ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext7 - _ngToc.startOFtext1,
                                                     (uint)_ngToc.lenOFtext7);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext7 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext7);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext7 - _ngToc.startOFtext1, _ngToc.lenOFtext7);
                     data = ExtractToString(genData);
                 }
             }
@@ -183,12 +183,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(7))
                 {
-                    data = UploadMemoryPartToString((uint)_ngToc.startOFtext8 - (uint)_ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext8 - _ngToc.startOFtext1,
                                                     (uint)_ngToc.lenOFtext8);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext8 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext8);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext8 - _ngToc.startOFtext1, _ngToc.lenOFtext8);
                     data = ExtractToString(genData);
                 }
             }
@@ -204,12 +204,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(8))
                 {
-                    data = UploadMemoryPartToString((uint)_ngToc.startOFtext9 - (uint)_ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext9 - _ngToc.startOFtext1,
                                                     (uint)_ngToc.lenOFtext9);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext9 - (uint)_ngToc.startOFtext1, _ngToc.lenOFtext9);
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext9 - _ngToc.startOFtext1, _ngToc.lenOFtext9);
                     data = ExtractToString(genData);
                 }
             }
@@ -223,12 +223,12 @@ namespace DraleLix.Drive.EASComponents
             {
                 if (bitArray.Get(9))
                 {
-                    data = UploadMemoryPartToString((uint)_ngToc.startOFtext10 - (uint)_ngToc.startOFtext1,
+                    data = UploadMemoryPartToString(_ngToc.startOFtext10 - _ngToc.startOFtext1,
                                                     (uint)_ngToc.lenOFtext10);
                 }
                 else
                 {
-                    byte[] genData = UploadMemoryPart((uint)_ngToc.startOFtext10 - (uint)_ngToc.startOFtext1,
+                    byte[] genData = UploadMemoryPart(_ngToc.startOFtext10 - _ngToc.startOFtext1,
                                                       _ngToc.lenOFtext10);
                     data = ExtractToString(genData);
                 }
