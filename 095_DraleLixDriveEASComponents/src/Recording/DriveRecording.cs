@@ -448,7 +448,7 @@ namespace DraleLix.Drive.EASComponents.Recording
         {
             // Parallel bit count: bits are summed in pairs, then nibbles, then bytes, and the
             // multiply gathers the byte sums into the top byte, e.g. 0x0B (1011b) gives 3.
-            i -= (int)((i >> 1) & 0x55555555);
+            i -= (i >> 1) & 0x55555555;
             i = (i & 0x33333333) + (int)((uint)(i >> 2) & 0x33333333);
             return (((i + (i >> 4)) & 0x0F0F0F0F) * 0x01010101) >> 24;
         }
@@ -904,7 +904,7 @@ namespace DraleLix.Drive.EASComponents.Recording
                                     // signed 32-bit integer and scaled, not read as a float.
                                     if (isSimplIQ)
                                     {
-                                        long temp = (long)ParseHexInt64(s);
+                                        long temp = ParseHexInt64(s);
 
                                         if(temp >= 2147483648)                                        
                                         {
