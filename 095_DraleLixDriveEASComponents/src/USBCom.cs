@@ -325,7 +325,7 @@ namespace DraleLix.Drive.EASComponents
                     // Once the header is in, the expected total is the item count times the item
                     // size plus the header and the echo, e.g. 100 items of 4 bytes with a 12-byte
                     // header gives 412 plus the echo.
-                    readData = (int)headers.dataLength * headers.itemSize + sizeHeaders + echoSize;
+                    readData = headers.dataLength * headers.itemSize + sizeHeaders + echoSize;
 
                 }
                 if (data.Count >= readData)
