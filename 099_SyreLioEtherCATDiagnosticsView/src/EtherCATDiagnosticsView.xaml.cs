@@ -49,9 +49,9 @@ namespace SyreLio.EtherCATDiagnostics.View
         {
             get
             {
-                // This assumes the tool model implements IHelpService. A null tool model or one
-                // without that interface throws InvalidCastException or NullReferenceException.
-                return ((IHelpService)this.ToolModel).HelpKey;
+                // IToolModel extends IHelpService, so the key comes from the tool model. A null
+                // tool model throws NullReferenceException.
+                return this.ToolModel.HelpKey;
             }
         }
     }
