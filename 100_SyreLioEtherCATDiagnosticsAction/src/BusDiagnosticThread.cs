@@ -621,7 +621,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
                 var workspaceTreeModel = MainModel.Instance.CurrentActivity.CurrentToolset.TreeModels[0] as Workspace.ViewModel.WorkspaceTreeModel;
                 if (workspaceTreeModel != null)
                 {
-                    var treeNode = workspaceTreeModel.GetTreeNode(trg) as WorkspaceTreeNodeModel;
+                    var treeNode = workspaceTreeModel.GetTreeNode(trg);
                     if (treeNode != null)
                     {
                         treeNode.RefreshToolTip();
