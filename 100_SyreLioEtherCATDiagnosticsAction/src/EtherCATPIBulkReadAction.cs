@@ -117,7 +117,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
             // slave start offset is according PI_MANAGER2
             foreach (var item in maestro.GallerexPI.SlaveGallerexPIList)
             {
-                SlaveGallerexPI slaveGallerexPI = item.Value as SlaveGallerexPI;
+                SlaveGallerexPI slaveGallerexPI = item.Value;
                 if (slaveGallerexPI.InputList != null)
                 {
                     foreach (VariableGallerexPIEx param in slaveGallerexPI.InputList)
@@ -157,7 +157,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
             // slave start offset is according PI_MANAGER3
             foreach (var item in maestro.GallerexPI.SlaveGallerexPIList)
             {
-                SlaveGallerexPI slaveGallerexPI = item.Value as SlaveGallerexPI;
+                SlaveGallerexPI slaveGallerexPI = item.Value;
                 int iInsertBoolOfssetInput = lstToReturn.Count;
                 if (slaveGallerexPI.InputList != null)
                 {
@@ -279,7 +279,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
             // slave start offset is according PI_MANAGER3
             foreach (var item in maestro.GallerexPI.SlaveGallerexPIList)
             {
-                SlaveGallerexPI slaveGallerexPI = item.Value as SlaveGallerexPI;
+                SlaveGallerexPI slaveGallerexPI = item.Value;
                 if (slaveGallerexPI.InputList != null)
                 {
                     int iBoolCount = GetBoolParamCount(slaveGallerexPI.InputList);
@@ -394,7 +394,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
             // slave start offset is according PI_MANAGER2
             foreach (var item in maestro.GallerexPI.SlaveGallerexPIList)
             {
-                SlaveGallerexPI slaveGallerexPI = item.Value as SlaveGallerexPI;
+                SlaveGallerexPI slaveGallerexPI = item.Value;
                 if (slaveGallerexPI.InputList != null)
                 {
                     foreach (VariableGallerexPIEx param in slaveGallerexPI.InputList)
