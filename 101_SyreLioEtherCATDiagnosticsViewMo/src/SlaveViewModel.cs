@@ -372,12 +372,12 @@ namespace SyreLio.EtherCATDiagnostics.ViewModel
         private void GetTable(IList childrenListSlave, InOutputType inOutput)
         {
             //if network is down or target was not selected
-            if (SlaveTargetModel == null || ((GMASChildTargetModel)SlaveTargetModel).Parent == null)
+            if (SlaveTargetModel == null || SlaveTargetModel.Parent == null)
             {
                 return;
             }
 
-            MaestroTargetModel TargetModel = ((GMASChildTargetModel)SlaveTargetModel).Parent as MaestroTargetModel;
+            MaestroTargetModel TargetModel = SlaveTargetModel.Parent as MaestroTargetModel;
             if (TargetModel == null || TargetModel.GallerexPI == null || TargetModel.GallerexPI.SlaveGallerexPIList == null)
             {
                 return;
