@@ -442,7 +442,7 @@ namespace SyreLio.AutomatedIdentification.ViewModel.Commands
             }
 
             return new Dictionary<object, DoubleValue>(
-                    expStepModel.Values.ToDictionary(x => (object)x.Key, x => new DoubleValue(x.Value.Value))
+                    expStepModel.Values.ToDictionary(x => x.Key, x => new DoubleValue(x.Value.Value))
                 );
         }
 
