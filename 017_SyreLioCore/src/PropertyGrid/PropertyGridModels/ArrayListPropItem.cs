@@ -37,7 +37,7 @@ namespace SyreLio.Core.PropertyGrid.PropertyGridModels {
             // A choice shared by several positions raises one event per matching index, compared
             // by reference.
             for (int i = 0; i < Value.Length; i++) {
-                if ((object)item == Value.GetValue(i) as ListItemModel) {
+                if (item == Value.GetValue(i) as ListItemModel) {
                     if (ArrayListPropItemChangedHandler != null)
                         ArrayListPropItemChangedHandler(i, item, Value, isBoolValue);
                 }

@@ -43,7 +43,7 @@ namespace SyreLio.Core.UI.DynamicProperty
 
             chklstEnumValue.Items.Clear();
             lstEnumValue.Items.Clear();
-            ListBox lstBox = _isFlagsEnum ? (ListBox)chklstEnumValue : (ListBox)lstEnumValue;
+            ListBox lstBox = _isFlagsEnum ? chklstEnumValue : lstEnumValue;
 
             var fields = _type.GetFields(BindingFlags.Public | BindingFlags.Static);
             var converter = TypeDescriptor.GetConverter(_type);
