@@ -76,7 +76,7 @@ namespace SyreLio.Core.UI.DynamicDialog
             System.Windows.Application application = System.Windows.Application.Current;
             if (application != null && !application.Dispatcher.CheckAccess())
             {
-                return (DialogResult)application.Dispatcher.Invoke(
+                return application.Dispatcher.Invoke(
                     new Func<DialogResult>(() => Show(createViewModel, mainWindowOwner)));
             }
 
