@@ -110,7 +110,7 @@ namespace SyreLio.DriveProgramming.Command
             finally
             {
                 toolModel.RefreshBreakpoints(projectModel);
-                Messenger.Instance.GetEvent<UpdateToolModelUIEvent>().Publish((IToolModel)toolModel);
+                Messenger.Instance.GetEvent<UpdateToolModelUIEvent>().Publish(toolModel);
             }
         }
 

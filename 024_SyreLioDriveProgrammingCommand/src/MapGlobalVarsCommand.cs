@@ -38,7 +38,7 @@ namespace SyreLio.DriveProgramming.Command
                 var view = ClassFactory.Instance.GetObject("RecordVariablesMappingView") as Window;
                 // The dialog edits a copy of the stored mapping. Cancelling leaves MapDataObject
                 // unchanged; the copy replaces it only when accepted.
-                var vm = new RecordVariableMapContext(workspaceModel.ActiveProject.MapDataObject as RecordVariableMapContext);
+                var vm = new RecordVariableMapContext(workspaceModel.ActiveProject.MapDataObject);
 
                 // Active targets that are not SingleAxisTargetModel make this command do nothing.
                 var target = workspaceModel.ActiveTarget as SingleAxisTargetModel;
