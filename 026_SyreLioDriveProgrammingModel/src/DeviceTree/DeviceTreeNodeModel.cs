@@ -211,7 +211,7 @@ namespace SyreLio.DriveProgramming.Model.DeviceTree
                 {
                     // Compared by reference: only the exact target instance being debugged counts,
                     // not another model of the same drive.
-                    if ((object)this.Target == (object)TreeModel.ToolModel.DebugModel.Target && TreeModel.ToolModel.DebugModel.IsRunning())
+                    if (this.Target == TreeModel.ToolModel.DebugModel.Target && TreeModel.ToolModel.DebugModel.IsRunning())
                         isDebuged = true;
                 }
                 return isDebuged;
