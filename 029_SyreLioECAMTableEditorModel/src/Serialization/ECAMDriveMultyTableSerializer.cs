@@ -347,7 +347,7 @@ namespace SyreLio.ECAMTableEditor.Model.Serialization
                     dataModel.MasterGap = XmlUtils.GetElementIntValue(elem, "Master-Gap-Value", -1);
                 }
 
-                DriveECAMRawTableDataModel rawDataModel = dTableModel.RawDataModel as DriveECAMRawTableDataModel;
+                DriveECAMRawTableDataModel rawDataModel = dTableModel.RawDataModel;
                 if (rawDataModel != null)
                 {
                     // Raw Data Master gap

@@ -84,7 +84,7 @@ namespace SyreLio.ECAMTableEditor.Model.Data.DataModels
         {
             // A drive row is handled as a GMAS row as well, so drive rows also carry curve style
             // and connecting values.
-            var row = IsDriveTable ? (GMASECAMTableRowModel)new DriveECAMTableRowModel(UndoModel) : new GMASECAMTableRowModel(UndoModel);
+            var row = IsDriveTable ? new DriveECAMTableRowModel(UndoModel) : new GMASECAMTableRowModel(UndoModel);
             row.Ignore = true;
             // Index is 1-based and is right only for an append; an insert renumbers all rows next.
             row.Index = TableRows.Count + 1;
