@@ -79,7 +79,7 @@ namespace SyreLio.ECAMTableEditor.View
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
     }
 }
