@@ -2428,8 +2428,8 @@ namespace SyreLio.ECAMTableEditor.ViewModel
             if (model == null || model.SelectedItems == null)
                 return false;
 
-            // SelectedItems is cast to object[]. Any other collection type would throw here.
-            return ((object[])model.SelectedItems).Count() > 0;
+            // SelectedItems is declared as object[].
+            return model.SelectedItems.Count() > 0;
         }
 
         #region Cut Rows
@@ -2471,7 +2471,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
             // Rows are joined in selection order, using the row string format that the data model
             // also parses on paste.
-            foreach (object obj in (object[])dataModel.SelectedItems)
+            foreach (object obj in dataModel.SelectedItems)
             {
                 if (obj is ECAMTableRowModel)
                     toClipboardString += dataModel.GetRowString(obj as ECAMTableRowModel);
@@ -2520,7 +2520,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
 
             int index;
             // With nothing selected, the rows are added after the last row.
-            if (dataModel.SelectedItems == null || ((object[])dataModel.SelectedItems).Count() == 0)
+            if (dataModel.SelectedItems == null || dataModel.SelectedItems.Count() == 0)
             {
                 index = dataModel.TableRows.Count;
             }
@@ -2531,7 +2531,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                 // counts as 0.
                 index = dataModel.SelectedIndex < 0 ? 0 : dataModel.SelectedIndex;
 
-                foreach (object obj in (object[])dataModel.SelectedItems)
+                foreach (object obj in dataModel.SelectedItems)
                 {
                     if (obj is ECAMTableRowModel && (obj as ECAMTableRowModel).Index > index)
                         index = (obj as ECAMTableRowModel).Index;
@@ -2589,13 +2589,13 @@ namespace SyreLio.ECAMTableEditor.ViewModel
                 return;
             IECAMDataModel model = GetCurrentDataModel();
 
-            if (model.SelectedItems == null || ((object[])model.SelectedItems).Count() < 1)
+            if (model.SelectedItems == null || model.SelectedItems.Count() < 1)
                 return;
 
             // Row Index is 1-based, so 1 is subtracted to get the positions that DeleteRows takes.
             // For example, rows 1 and 3 delete positions 0 and 2.
             model.DeleteRows(Model.CurrentSheetModel.SelectedTable.Settings, false,
-                                ((object[])model.SelectedItems).OfType<ECAMTableRowModel>().Select(x => x.Index - 1).ToArray());
+                                model.SelectedItems.OfType<ECAMTableRowModel>().Select(x => x.Index - 1).ToArray());
 
             RefreshSelectedTableData();
         }

@@ -202,7 +202,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                         DriveECAMTableModel tm = table as DriveECAMTableModel;
                         if (tm == null || !(tm.Settings is DriveECAMTableSettings))
                             return;
-                        if (CheckIfGenerateNeeded(tm as DriveECAMTableModel))
+                        if (CheckIfGenerateNeeded(tm))
                             _toolModel.DriveGenerateWithoutRefresh(table, true);
                         // With apply-all, each table is written using its own index range and row
                         // data.
@@ -253,7 +253,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands
                     else
                     {
                         DeviceErrorMessage deviceErrorMessage;
-                        (target as TargetModel).ErrorProcessor.CreateErrorFromDriveErrorId(error, command, out deviceErrorMessage, target);
+                        target.ErrorProcessor.CreateErrorFromDriveErrorId(error, command, out deviceErrorMessage, target);
                         ErrorDispatchingService.Instance.ShowErrorMessage(deviceErrorMessage);
                     }
                 }

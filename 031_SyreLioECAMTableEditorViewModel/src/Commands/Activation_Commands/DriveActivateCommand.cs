@@ -60,7 +60,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands.Activation_Commands
                 ok = drive.SendCommandCheckErr(command, out res, out error, TimeOut);
                 if (!ok)
                 {
-                    (drive as TargetModel).ErrorProcessor.CreateErrorFromDriveErrorId(error, command, out deviceArrorMessage, drive);
+                    drive.ErrorProcessor.CreateErrorFromDriveErrorId(error, command, out deviceArrorMessage, drive);
                     ErrorDispatchingService.Instance.ShowErrorMessage(deviceArrorMessage);
                     return;
                 }
@@ -73,7 +73,7 @@ namespace SyreLio.ECAMTableEditor.ViewModel.Commands.Activation_Commands
             }
             else
             {
-                (drive as TargetModel).ErrorProcessor.CreateErrorFromDriveErrorId(error, command, out deviceArrorMessage, drive);
+                drive.ErrorProcessor.CreateErrorFromDriveErrorId(error, command, out deviceArrorMessage, drive);
                 ErrorDispatchingService.Instance.ShowErrorMessage(deviceArrorMessage);
             }
         }
