@@ -52,7 +52,7 @@ namespace SyreLio.ErrorMapping.View
             {
                 if (ItemsSource is Dimension1)
                 {
-                    args.CanExecute = !((CellData)(CurrentItem as CellData)).IsZeroPadding;
+                    args.CanExecute = !(CurrentItem as CellData).IsZeroPadding;
                 }
                 else if (ItemsSource is Dimension2)
                 {

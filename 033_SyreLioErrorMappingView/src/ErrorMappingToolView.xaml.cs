@@ -113,7 +113,7 @@ namespace SyreLio.ErrorMapping.View
         {
             get
             {
-                return ((IHelpService)ToolModel).HelpKey;
+                return ToolModel.HelpKey;
             }
         }
     }

@@ -29,7 +29,7 @@ namespace SyreLio.ErrorMapping.View.Action
         {
             Window edtiPointsWin = new EditPoint();
             edtiPointsWin.Title = Resources.EditExperimentPointsTitle;
-            var mainHandle = new WindowInteropHelper(MainWindowHolder.Instance.MainWindow as Window).Handle;
+            var mainHandle = new WindowInteropHelper(MainWindowHolder.Instance.MainWindow).Handle;
             var helper = new WindowInteropHelper(edtiPointsWin);
             helper.Owner = mainHandle;
             

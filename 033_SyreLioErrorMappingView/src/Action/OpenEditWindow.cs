@@ -171,7 +171,7 @@ namespace SyreLio.ErrorMapping.View.Action
                 vm.ItemsSource = SelectedRows;
                 // Without padding the selection index is used as it is, with -1 (no selection)
                 // mapped to the first row.
-                if (isDim1 && ((Collection<CellData>)dim1).Count > 0)
+                if (isDim1 && dim1.Count > 0)
                 {
                     vm.SelectedFromRow = dim1.Headers[SelectedIndexD1 == -1 ? 0 : SelectedIndexD1];
                 }
@@ -181,9 +181,9 @@ namespace SyreLio.ErrorMapping.View.Action
             // two dimensions the range depends on EditByColumn.
             if (isDim1)
             {
-                if (((Collection<CellData>)dim1).Count > 0)
+                if (dim1.Count > 0)
                 {
-                    vm.SelectedToRow = dim1.Headers[((Collection<CellData>)dim1).Count - 1];
+                    vm.SelectedToRow = dim1.Headers[dim1.Count - 1];
                 }
                 vm.ComboBoxItemsSource = new ObservableCollection<double>();
                 vm.EditTableItemsSource = dim1.Headers;
@@ -196,7 +196,7 @@ namespace SyreLio.ErrorMapping.View.Action
             vm.IsIntValues = IsDrive;
             editWindow.DataContext = vm;
             
-            var rHandle = new WindowInteropHelper(MainWindowHolder.Instance.MainWindow as Window).Handle;
+            var rHandle = new WindowInteropHelper(MainWindowHolder.Instance.MainWindow).Handle;
             var helper = new WindowInteropHelper(editWindow);
             helper.Owner = rHandle;
             // ShowDialog blocks until the window closes. The handlers are detached only
@@ -236,7 +236,7 @@ namespace SyreLio.ErrorMapping.View.Action
         private void SetSelectedItemsBySelectedOption(EditItemsVM vm)
         {
             Dimension2 itemsSource = vm.ItemsSource as Dimension2;
-            if (itemsSource != null && itemsSource.Count > 0 && itemsSource[0] != null && ((Collection<CellData>)itemsSource[0]).Count > 0)
+            if (itemsSource != null && itemsSource.Count > 0 && itemsSource[0] != null && itemsSource[0].Count > 0)
             {
                 // IndexOf is taken on the unpadded SelectedRows and yields -1 when CurrentItemD2
                 // is not in it.
@@ -281,7 +281,7 @@ namespace SyreLio.ErrorMapping.View.Action
                         vm.SelectedFromRow = itemsSource[0].Headers[SelectedColumnD2 == -1 ? 0 : SelectedColumnD2];
                     }
                     // The range always ends at the last column header.
-                    vm.SelectedToRow = itemsSource[0].Headers[((Collection<CellData>)itemsSource[0]).Count - 1];
+                    vm.SelectedToRow = itemsSource[0].Headers[itemsSource[0].Count - 1];
                     vm.ComboBoxItemsSource = itemsSource.Headers;
                     vm.EditTableItemsSource = itemsSource[0].Headers;
                 }
