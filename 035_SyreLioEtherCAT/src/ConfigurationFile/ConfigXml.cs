@@ -533,7 +533,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     fileCofig);
                 return null;
             }
-            var xmlRootNode = ((XmlNode)etherCATConfig).SelectSingleNode("EtherCATConfig");
+            var xmlRootNode = etherCATConfig.SelectSingleNode("EtherCATConfig");
             if (xmlRootNode == null)
             {
                 ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.FatalError, true, "corrupted",
@@ -914,15 +914,15 @@ namespace SyreLio.EtherCAT.ConfigurationFile
 
                 var etherCATConfig = new EtherCATConfigXMLWrapper(newFileTemp);
 
-                var xmlAllNode = ((XmlNode)etherCATConfig).SelectSingleNode("EtherCATConfig");
+                var xmlAllNode = etherCATConfig.SelectSingleNode("EtherCATConfig");
                 if (xmlAllNode != null)
                 {
-                    var resIdNode = ((XmlDocument)etherCATConfig).CreateNode(XmlNodeType.Element, "ResID", "");
+                    var resIdNode = etherCATConfig.CreateNode(XmlNodeType.Element, "ResID", "");
                     resIdNode.InnerText = ResID;
                     xmlAllNode.AppendChild(resIdNode);
 
                     // GALLEREX Special Resources
-                    var resRootNode = ((XmlDocument)etherCATConfig).CreateNode(XmlNodeType.Element,
+                    var resRootNode = etherCATConfig.CreateNode(XmlNodeType.Element,
                         "GallerexSpecialResources", "");
 
                     // AddGallerexPI
@@ -948,7 +948,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     xmlAllNode.AppendChild(resRootNode);
 
                     var xmlConfig =
-                        ((XmlDocument)etherCATConfig).CreateNode(XmlNodeType.Element, "Config", "");
+                        etherCATConfig.CreateNode(XmlNodeType.Element, "Config", "");
                     xmlAllNode.AppendChild(xmlConfig);
 
                     // Prepare Mailbox for each Slave
@@ -1020,7 +1020,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     AddProcessImage(etherCATConfig, xmlConfig, slaveList);
 
                     // ExternalDrivers
-                    var externalDriversNode = ((XmlDocument)etherCATConfig).CreateNode(XmlNodeType.Element,
+                    var externalDriversNode = etherCATConfig.CreateNode(XmlNodeType.Element,
                         "ExternalDrivers", "");
                     xmlConfig.AppendChild(externalDriversNode);
 
@@ -1059,11 +1059,11 @@ namespace SyreLio.EtherCAT.ConfigurationFile
         /// </summary>
         public void GallerexDcToXml(EtherCATConfigXMLWrapper xmlWrapper, XmlNode xmlNode, List<SlaveConfig> slaveList)
         {
-            var gallerexDc = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "GallerexDC", "");
+            var gallerexDc = xmlWrapper.CreateNode(XmlNodeType.Element, "GallerexDC", "");
             foreach (var slaveConfig in slaveList)
             {
                 var xmlSlave =
-                    ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "Slave", "");
+                    xmlWrapper.CreateNode(XmlNodeType.Element, "Slave", "");
                 xmlWrapper.AppendObjectAttribute(xmlSlave, "ID", -slaveConfig.SlaveMain.AutoIncAddr);
 
                 if (slaveConfig.SlaveMain.Device != null)
@@ -1075,15 +1075,15 @@ namespace SyreLio.EtherCAT.ConfigurationFile
 
         public void GallerexInitToXml(EtherCATConfigXMLWrapper xmlWrapper, XmlNode xmlNode, List<SlaveConfig> slaveList)
         {
-            var gallerexDc = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "GallerexInit", "");
+            var gallerexDc = xmlWrapper.CreateNode(XmlNodeType.Element, "GallerexInit", "");
 
             foreach (var slaveConfig in slaveList)
             {
                 var xmlSlave =
-                    ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "slave", "");
+                    xmlWrapper.CreateNode(XmlNodeType.Element, "slave", "");
                 xmlWrapper.AppendObjectAttribute(xmlSlave, "ID", -slaveConfig.SlaveMain.AutoIncAddr);
 
-                var uncheckInits = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "UncheckInits", "");
+                var uncheckInits = xmlWrapper.CreateNode(XmlNodeType.Element, "UncheckInits", "");
                 foreach (var initCommand in slaveConfig.InitCmdsList)
                 {
                     if (!initCommand.Value.Active)
@@ -1093,7 +1093,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 }
                 xmlSlave.AppendChild(uncheckInits);
 
-                var coEInits = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "CoEInits", "");
+                var coEInits = xmlWrapper.CreateNode(XmlNodeType.Element, "CoEInits", "");
                 foreach (var initCmdsMailbox in slaveConfig.SlaveMailbox.InitCmdsListStudioGn)
                 {
                     if (!initCmdsMailbox.Value.Active)
@@ -1103,7 +1103,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 }
                 xmlSlave.AppendChild(coEInits);
 
-                var userInits = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "UserInits", "");
+                var userInits = xmlWrapper.CreateNode(XmlNodeType.Element, "UserInits", "");
                 foreach (var initCmdsMailbox in slaveConfig.SlaveMailbox.InitCmdsListUser)
                 {
                     if (!initCmdsMailbox.Value.Active)
@@ -1126,17 +1126,17 @@ namespace SyreLio.EtherCAT.ConfigurationFile
         /// </summary>
         public void GallerexFmmuToXml(EtherCATConfigXMLWrapper xmlWrapper, XmlNode xmlNode, List<SlaveConfig> slaveList)
         {
-            var gallerexDc = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "GallerexFmmu", "");
+            var gallerexDc = xmlWrapper.CreateNode(XmlNodeType.Element, "GallerexFmmu", "");
 
             foreach (var slaveConfig in slaveList)
             {
                 var xmlSlave =
-                    ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "slave", "");
+                    xmlWrapper.CreateNode(XmlNodeType.Element, "slave", "");
                 xmlWrapper.AppendObjectAttribute(xmlSlave, "ID", -slaveConfig.SlaveMain.AutoIncAddr);
 
                 foreach (var keyValue in slaveConfig.SlaveMain.ProcessImageDictionary)
                 {
-                    var smNode = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "SM", "");
+                    var smNode = xmlWrapper.CreateNode(XmlNodeType.Element, "SM", "");
                     xmlWrapper.AppendObjectAttribute(smNode, "SMNumber", keyValue.Key);
                     xmlWrapper.AppendObjectAttribute(smNode, "ObjectsCount", keyValue.Value.Count);
 
@@ -1156,12 +1156,12 @@ namespace SyreLio.EtherCAT.ConfigurationFile
 
         private void GallerexSlotsToXml(EtherCATConfigXMLWrapper xmlWrapper, XmlNode xmlNode, List<SlaveConfig> slaveList)
         {
-            var gallerexDc = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "GallerexSlots", "");
+            var gallerexDc = xmlWrapper.CreateNode(XmlNodeType.Element, "GallerexSlots", "");
 
             foreach (var slaveConfig in slaveList)
             {
                 var xmlSlave =
-                    ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "slave", "");
+                    xmlWrapper.CreateNode(XmlNodeType.Element, "slave", "");
                 xmlWrapper.AppendObjectAttribute(xmlSlave, "ID", -slaveConfig.SlaveMain.AutoIncAddr);
 
                 if ((slaveConfig.SlaveMain.Slots != null) && (slaveConfig.SlaveMain.Slots.Count > 0))
@@ -1226,7 +1226,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             }
 
             var xmlMaster =
-                ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "Master", "");
+                xmlWrapper.CreateNode(XmlNodeType.Element, "Master", "");
             Master.ToXml(xmlWrapper, xmlMaster);
             xmlNode.AppendChild(xmlMaster);
         }
@@ -1248,7 +1248,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 slave.InitCmdsList = InitCmds.SlaveInitCmdsList;
             }
             var xmlSlave =
-                ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "Slave", "");
+                xmlWrapper.CreateNode(XmlNodeType.Element, "Slave", "");
             slave.ToXml(xmlWrapper, xmlSlave, segment, segmentSubIndex, _maestroPiMode);
             xmlNode.AppendChild(xmlSlave);
 
@@ -1285,9 +1285,9 @@ namespace SyreLio.EtherCAT.ConfigurationFile
             List<SlaveConfig> slaveList)
         {
             var xmlProcessImage =
-                ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "ProcessImage", "");
+                xmlWrapper.CreateNode(XmlNodeType.Element, "ProcessImage", "");
 
-            var xmlInputs = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "Inputs",
+            var xmlInputs = xmlWrapper.CreateNode(XmlNodeType.Element, "Inputs",
                 "");
 
             var bitLength = 0;
@@ -1316,7 +1316,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 slaveConfig.SlaveMain.ProcessImageToXml("Inputs", xmlWrapper, xmlInputs, ref bitLength);
             }
 
-            var xmlOutputs = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element,
+            var xmlOutputs = xmlWrapper.CreateNode(XmlNodeType.Element,
                 "Outputs", "");
 
             bitLength = 0;
