@@ -50,7 +50,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 if (dependOnSlotGroup)
                     increment += cSGPI * sl_group;
                 if (dependOnSlot)
-                    increment += (uint)(slot.Position * cSPI);
+                    increment += slot.Position * cSPI;
                 log.Debug(string.Format("PDO increment for slot '{0}' in Position={1}, -> {2}", slot.Name, slot.Position, increment));
             }
             return increment;
@@ -100,7 +100,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                 // Only the parts whose depend flag is set are added. With both flags false, the
                 // increment is 0.
                 if (dependOnSlot)
-                    increment += (uint)(slot.Position * cSIdxI);
+                    increment += slot.Position * cSIdxI;
                 log.Debug(string.Format("PDO  Index increment for slot '{0}' in Position={1}, -> {2}", slot.Name, slot.Position, increment));
             }
             return increment;

@@ -1833,7 +1833,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                         }
                         else
                         {
-                            int numberSm = (int)rx.SelectInSm;
+                            int numberSm = rx.SelectInSm;
                             foreach (EntryEtherCAT entry in rx.EntryList.Values)
                             {
                                 lenInputAr[numberSm] += entry.BitLen;
@@ -1885,7 +1885,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                         }
                         else
                         {
-                            int numberSm = (int)rx.SelectInSm;
+                            int numberSm = rx.SelectInSm;
                             foreach (EntryEtherCAT entry in rx.EntryList.Values)
                             {
                                 lenInputAr[numberSm] += entry.BitLen;

@@ -94,7 +94,7 @@ namespace SyreLio.EtherCAT.Slave_XML
         {
             if (ActiveOpMode == null)
                 return;
-            var xmlNode2 = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "ActiveOpMode", null);
+            var xmlNode2 = xmlWrapper.CreateNode(XmlNodeType.Element, "ActiveOpMode", null);
             xmlWrapper.AppendObjectAttribute(xmlNode2, "Name", ActiveOpMode.Name);
             // Fills in OpModeSelect from Name on first save, which changes the active mode object
             // itself.

@@ -49,7 +49,7 @@ namespace SyreLio.EtherCAT.Slave_XML
         /// </summary>
         public void ToXml(EtherCATDriveXmlWrapper xmlWrapper, XmlNode xmlRoot)
         {
-            var xmlNode = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "Group", null);
+            var xmlNode = xmlWrapper.CreateNode(XmlNodeType.Element, "Group", null);
             xmlWrapper.AppendObjectAttribute(xmlNode, "SortOrder", SortOrder.ToString(CultureInfo.InvariantCulture));
             var xmlNodeName = xmlWrapper.AppendNode(xmlNode, "Name", Name);
             xmlWrapper.AppendObjectAttribute(xmlNodeName, "LcId", LcId);

@@ -57,7 +57,7 @@ namespace SyreLio.EtherCAT.Slave_XML
                 foreach (XmlNode tempNode1 in nodeList)
                 {
                     data = tempNode1.InnerText;
-                    shift = (int)XmlUtils.GetInt(XmlUtils.GetAttributeText(tempNode1, "OSFac"));
+                    shift = XmlUtils.GetInt(XmlUtils.GetAttributeText(tempNode1, "OSFac"));
                     // PdoList is keyed by the Pdo text, with the OSFac attribute as the value. A
                     // repeated Pdo keeps the first OSFac it saw.
                     if (!PdoList.ContainsKey(data))

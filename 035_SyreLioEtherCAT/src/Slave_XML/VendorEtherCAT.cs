@@ -49,7 +49,7 @@ namespace SyreLio.EtherCAT.Slave_XML
         /// </summary>
         public void ToXml(EtherCATDriveXmlWrapper xmlWrapper, XmlNode xmlRoot)
         {
-            var xmlNode = ((XmlDocument)xmlWrapper).CreateNode(XmlNodeType.Element, "Vendor", null);
+            var xmlNode = xmlWrapper.CreateNode(XmlNodeType.Element, "Vendor", null);
             xmlWrapper.AppendNode(xmlNode, "Id", Id);
             xmlWrapper.AppendNode(xmlNode, "Name", Name);
             xmlRoot.AppendChild(xmlNode);
