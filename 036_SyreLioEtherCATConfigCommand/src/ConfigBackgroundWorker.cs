@@ -490,7 +490,7 @@ namespace SyreLio.EtherCATConfig.Command
 				}
 				ECATToolModel.WrongConfiguration = 0;
 			}
-			mainSlaveCount = (ushort)_masterDiagnost.wMainSlaveCount;
+			mainSlaveCount = _masterDiagnost.wMainSlaveCount;
 			// _noSlave keeps the "no slaves" message from repeating every poll. It is reset only
 			// when the worker restarts or new slaves appear.
 			if (mainSlaveCount == 0 && !_noSlave)

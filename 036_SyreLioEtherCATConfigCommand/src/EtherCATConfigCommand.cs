@@ -2271,7 +2271,7 @@ namespace SyreLio.EtherCATConfig.Command
             }
 
             // количество модулей
-            moduleNumber = (byte)moduleNumberByte[0];
+            moduleNumber = moduleNumberByte[0];
 
             for (subIndex = 1; subIndex <= moduleNumber; subIndex++)
             {

@@ -72,7 +72,7 @@ namespace SyreLio.EtherCATConfig.Command
             MaestroTarget = (MaestroTargetModel) parameter;
             
             //Check Config.xml file.
-            string targetDirectory = GeMaestroResourcetDirectory(((MaestroTargetModel) MaestroTarget).Name);
+            string targetDirectory = GeMaestroResourcetDirectory(MaestroTarget.Name);
             // The existing configuration is read from Config.xml in the target's Resources folder
             // under the workspace.
             string configFilePath = Path.Combine(targetDirectory, "Config.xml");

@@ -143,7 +143,7 @@ namespace SyreLio.EtherCATConfig.Command
         		const string networkInterface = "eth1";
         		const string lg = "";
         		// The alias and interface name are fixed here rather than taken from the model.
-        		updateResult = (int)EtherCATClient.ConnectMaster(EtherCATToolModel.MasterHandle, alias, networkInterface, lg);
+        		updateResult = EtherCATClient.ConnectMaster(EtherCATToolModel.MasterHandle, alias, networkInterface, lg);
         		// Besides 0, the code 32777 from ConnectMaster is treated as a successful
         		// connection; every other code shows the error text and aborts.
         		if (updateResult == 0 || updateResult == 32777)

@@ -50,7 +50,7 @@ namespace SyreLio.EtherCATConfig.Command.DiagnosticSlave
             }
             // Both writes run even when the first fails, and their results are checked together
             // afterwards.
-            var returnValue = EtherCATClient.CWriteMemoryByPosIndex(etherCATToolModel.MasterHandle, 1, ref AutoIncAddr, INPUT_OFFSET, (short)(INPUT_SIZE), writebuffer);
+            var returnValue = EtherCATClient.CWriteMemoryByPosIndex(etherCATToolModel.MasterHandle, 1, ref AutoIncAddr, INPUT_OFFSET, INPUT_SIZE, writebuffer);
 
             //Reset Expected errors
             var clearValue = EtherCATClient.CWriteMemoryByPosIndex(etherCATToolModel.MasterHandle, 1, ref AutoIncAddr, 0x310, (short)3, writebuffer);

@@ -14,10 +14,10 @@ namespace SyreLio.EtherCATConfig.Command.MenuDiagnosticsCommand
             TargetModel targetModel = parameter as TargetModel;
             if (targetModel != null)
             {
-                // The action is fetched from the repository by type and then run as a
-                // MaestroTargetAction for this target.
+                // The action is fetched from the repository by type and then run for this
+                // target.
                 var connectAction = (ConnectToMaestroAction)ActionsRepository.Instance.GetIAction(typeof(ConnectToMaestroAction));
-                ((MaestroTargetAction)connectAction).Execute(targetModel);
+                connectAction.Execute(targetModel);
             }
         }
         public bool CanExecute(object parameter)
