@@ -154,10 +154,10 @@ namespace SyreLio.UploadsAndDownloads.Model
             byte byte1; byte byte2; byte[] arrayToConvert;byte[] arrayToConvert2;
             while (i < bytes.Length)
             {
-                byte1 = (byte)bytes[i++];
+                byte1 = bytes[i++];
                 if (i < bytes.Length)
                 {
-                    byte2 = (byte)bytes[i++]; ;
+                    byte2 = bytes[i++]; ;
                     arrayToConvert = new byte[] {byte1, byte2};
                     // The sum wraps at 16 bits on purpose, so overflow is discarded rather than
                     // carried.

@@ -26,9 +26,9 @@ namespace SyreLio.UploadsAndDownloads.Model
                 // The drive connection is taken only from a single-axis target that uses
                 // SingleAxisCommunication. For any other target, driveConnection keeps whatever
                 // value it already had.
-                if (target is SingleAxisTargetModel && ((SingleAxisTargetModel)(target as SingleAxisTargetModel)).Communication is SingleAxisCommunication)
+                if (target is SingleAxisTargetModel && (target as SingleAxisTargetModel).Communication is SingleAxisCommunication)
                 {
-                    driveConnection = ((SingleAxisCommunication)((SingleAxisTargetModel)(target as SingleAxisTargetModel)).Communication).DriveConnection;
+                    driveConnection = ((SingleAxisCommunication)(target as SingleAxisTargetModel).Communication).DriveConnection;
                 }
                 NotifyPropertyChanged("Target");
             }
