@@ -114,7 +114,7 @@ namespace SyreLio.UploadsAndDownloads.View.Behaviors
                 // each group, so the list is non-empty only when one target is chosen as display
                 // source more than once. Example: three display sources on targets A, A, B yield
                 // one item.
-                var tmpSourcesForDisplay = (from up in _viewModel.UpDownloadList.Where(up => up.IsSourceForDisplay) group up by ((up.UpDownloadParamsModel.Target as TargetModel).Name) into grp from item in grp.Skip(1) select item).ToList();
+                var tmpSourcesForDisplay = (from up in _viewModel.UpDownloadList.Where(up => up.IsSourceForDisplay) group up by (up.UpDownloadParamsModel.Target.Name) into grp from item in grp.Skip(1) select item).ToList();
                 // Duplicates stop the download before any drive is queried; IsInProgress is reset
                 // since no transfer will follow.
                 if (tmpSourcesForDisplay != null && tmpSourcesForDisplay.Count > 0)
