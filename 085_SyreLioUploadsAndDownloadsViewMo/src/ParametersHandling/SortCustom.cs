@@ -120,7 +120,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                             // example, "Net.A.3" and "Net.B.1" compare as "3" and
                                             // "1". When a name has no dot, LastIndexOf returns -1
                                             // and the whole name is used.
-                                            return (string.Compare((string)x1.Target.Name.Substring(x1.Target.Name.LastIndexOf('.') + 1), (string)y1.Target.Name.Substring(y1.Target.Name.LastIndexOf('.') + 1)));
+                                            return (string.Compare(x1.Target.Name.Substring(x1.Target.Name.LastIndexOf('.') + 1), y1.Target.Name.Substring(y1.Target.Name.LastIndexOf('.') + 1)));
                                         }
                                         // ParentGMASName on x is non-empty here, and a null on y
                                         // sorts x after y. An empty but non-null ParentGMASName on
@@ -133,7 +133,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                         return -1;
                                     else
                                     {
-                                        return (string.Compare((string)x1.Target.Name, (string)y1.Target.Name));
+                                        return (string.Compare(x1.Target.Name, y1.Target.Name));
                                     }
                                 }
                                 else if (!string.IsNullOrEmpty(x1.Target.ParentGMASName))
@@ -152,7 +152,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                     return -1;
                                 else
                                 {
-                                    return (string.Compare((string)x1.Target.Name, (string)y1.Target.Name));
+                                    return (string.Compare(x1.Target.Name, y1.Target.Name));
                                 }
 
                             case DraleLix.Common.EASComponents.Personality.DeviceType.None:
@@ -270,7 +270,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                     {
                                         if (x1.ParentName == y1.ParentName)
                                         {
-                                            return (string.Compare((string)x1.Name.Substring(x1.Name.LastIndexOf('.') + 1), (string)y1.Name.Substring(y1.Name.LastIndexOf('.') + 1)));
+                                            return (string.Compare(x1.Name.Substring(x1.Name.LastIndexOf('.') + 1), y1.Name.Substring(y1.Name.LastIndexOf('.') + 1)));
                                         }
                                         // When the parents differ, the full names are compared
                                         // rather than the parent names. A null ParentName on y
@@ -284,7 +284,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                         return 1;
                                     else
                                     {
-                                        return (string.Compare((string)x1.Name, (string)y1.Name));
+                                        return (string.Compare(x1.Name, y1.Name));
                                     }
                                 }
                                 else
@@ -310,7 +310,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                         return 1;
                                     else
                                     {
-                                        return (string.Compare((string)x1.Name, (string)y1.Name));
+                                        return (string.Compare(x1.Name, y1.Name));
                                     }
                                 }
                             case DraleLix.Common.EASComponents.Personality.DeviceType.None:
@@ -416,7 +416,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                     {
                                         if (x1.ParentName == y1.ParentName)
                                         {
-                                            return (string.Compare((string)x1.Name.Substring(x1.Name.LastIndexOf('.') + 1), (string)y1.Name.Substring(y1.Name.LastIndexOf('.') + 1)));
+                                            return (string.Compare(x1.Name.Substring(x1.Name.LastIndexOf('.') + 1), y1.Name.Substring(y1.Name.LastIndexOf('.') + 1)));
                                         }
                                         if (y1.ParentName == null)
                                             return -1;
@@ -427,7 +427,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                         return 1;
                                     else
                                     {
-                                        return (string.Compare((string)x1.Name, (string)y1.Name));
+                                        return (string.Compare(x1.Name, y1.Name));
                                     }
                                 }
                                 else
@@ -451,7 +451,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                                         return 1;
                                     else
                                     {
-                                        return (string.Compare((string)x1.Name, (string)y1.Name));
+                                        return (string.Compare(x1.Name, y1.Name));
                                     }
                                 }
 

@@ -266,7 +266,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
                     DownloadModel.SetText(new ProgressListItemModel(string.Format("[{0}] {1}",
                                                                                   firmwareModel.FirmwareTargetName,
-                                                                                  ((IUploadDownloadModel)model).Description), statusType));
+                                                                                  model.Description), statusType));
                 }
             }
 
