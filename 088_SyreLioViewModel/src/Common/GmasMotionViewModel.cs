@@ -129,7 +129,7 @@ namespace SyreLio.View.Model.Common
             if (targetModel != null)
             {
                 (targetModel).AxesChangedEvent += new EventHandler(MaestroMultiAxesMotionToolViewModel_AxesChangedEvent);
-                ((TargetModel)targetModel).PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
+                targetModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
             }
         }
 
@@ -181,7 +181,7 @@ namespace SyreLio.View.Model.Common
                         // non-null. A null list here throws.
                         if (_currentMotionVisibleAxes.Count == 0)
                         {
-                            changeMaestroStateToDefault(targetModel as MaestroTargetModel, false);
+                            changeMaestroStateToDefault(targetModel, false);
                         }
                         SaveTargetState(targetModel);
                     }
@@ -198,7 +198,7 @@ namespace SyreLio.View.Model.Common
             if (targetModel != null)
             {
                 targetModel.AxesChangedEvent -= MaestroMultiAxesMotionToolViewModel_AxesChangedEvent;
-                ((TargetModel)targetModel).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
+                targetModel.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
             }
         }
 
@@ -327,12 +327,12 @@ namespace SyreLio.View.Model.Common
             if (eventArgs.OldTarget != null && eventArgs.OldTarget is MaestroTargetModel)
             {
                 ((eventArgs.OldTarget as MaestroTargetModel).AxesChangedEvent) -= new EventHandler(MaestroMultiAxesMotionToolViewModel_AxesChangedEvent);
-                ((eventArgs.OldTarget as MaestroTargetModel) as TargetModel).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
+                (eventArgs.OldTarget as MaestroTargetModel).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(SelectedTarget_PropertyChanged);
             }
             if (eventArgs.NewTarget is MaestroTargetModel)
             {
                 (eventArgs.NewTarget as MaestroTargetModel).AxesChangedEvent += new EventHandler(MaestroMultiAxesMotionToolViewModel_AxesChangedEvent);
-                ((eventArgs.NewTarget as MaestroTargetModel) as TargetModel).PropertyChanged += SelectedTarget_PropertyChanged;
+                (eventArgs.NewTarget as MaestroTargetModel).PropertyChanged += SelectedTarget_PropertyChanged;
             }
         }
       
@@ -348,7 +348,7 @@ namespace SyreLio.View.Model.Common
                 GetTargetState(targetModel);
                 if (_currentMotionVisibleAxes.Count == 0)
                 {
-                    changeMaestroStateToDefault(targetModel as MaestroTargetModel, false);
+                    changeMaestroStateToDefault(targetModel, false);
                 }
                 SaveTargetState(targetModel);
             }

@@ -253,7 +253,7 @@ namespace SyreLio.View.Model.Common
             // Requires a ResetNumOfAxisAction registered in the repository that implements
             // IActionBaseExt<IToolModel>. The tool model is passed to it as IToolModel.
             var action = ActionsRepository.Instance.GetIAction(typeof(ResetNumOfAxisAction)) as IActionBaseExt<IToolModel>;
-            action.Execute(this.MotionToolModel as IToolModel);
+            action.Execute(this.MotionToolModel);
         }
 
         /// <summary>

@@ -358,7 +358,7 @@ namespace SyreLio.View.Model.Drive
                 Deactivate();
                 if (oldTarget != null )
                 {
-                    SaveMotionModel(PathState + oldTarget.Name + "/" + "MotionModel", (SingleAxisTargetModel)oldTarget);
+                    SaveMotionModel(PathState + oldTarget.Name + "/" + "MotionModel", oldTarget);
                 }
             }
         }
@@ -385,7 +385,7 @@ namespace SyreLio.View.Model.Drive
                 Deactivate();
                 if (oldTarget != null )
                 {
-                    SaveMotionModel(PathState + oldTarget.Name + "/" + "MotionModel", (SingleAxisTargetModel)oldTarget);
+                    SaveMotionModel(PathState + oldTarget.Name + "/" + "MotionModel", oldTarget);
                 }
                
             }

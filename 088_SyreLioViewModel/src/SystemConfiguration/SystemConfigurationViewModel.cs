@@ -1064,7 +1064,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                         {
                             NNC newNnc = (NNC)item.GetValue();
 
-                            if (CurrentTarget.Parameters!= null && CurrentTarget.Parameters.Nnc != (NNC) newNnc)
+                            if (CurrentTarget.Parameters!= null && CurrentTarget.Parameters.Nnc != newNnc)
                             {
                                 CurrentTarget.Parameters.Nnc = newNnc;
                                 SaveResidAndResources();
@@ -2319,7 +2319,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                     // once.
                     model.Value = device.Value.TargetName + " , " + device.Value.TargetIP;
                     model.DisplayName = device.Value.TargetName + " , " + device.Value.TargetIP;
-                    model.Tag = (string) device.Value.HostIP;
+                    model.Tag = device.Value.HostIP;
                     content.Add(model);
                 }
                 {
@@ -2714,7 +2714,7 @@ namespace SyreLio.View.Model.SystemConfiguration
                 // Uniqueness is checked within the parent Maestro for every listed type except
                 // Gold and SimpliQ drives.
                 if ((CurrentTarget.TargetType != TargetType.DriveNG && CurrentTarget.TargetType != TargetType.DriveSimpleIQ) && MainModel.Instance.Workspace.Targets.ContainsIdInMaestro(CurrentTarget,
-                    ((NamedElement)CurrentTarget).Name, ((NamedElement)parent).Name, newId))
+                    CurrentTarget.Name, parent.Name, newId))
                 {
                     ErrorDispatchingService.Instance.ShowErrorMessage(MessageCategoryEnum.WorkspaceModification, true, "DuplicateIdNumber", new[] { newId.ToString() });
                     return false;
@@ -2743,14 +2743,14 @@ namespace SyreLio.View.Model.SystemConfiguration
                     {
                         foreach (TargetModel child in childs)
                         {
-                            if (((NamedElement)child).Name.Contains(((NamedElement)CurrentTarget).Name))
+                            if (child.Name.Contains(CurrentTarget.Name))
                             {
                                 child.ID = newId;
                                 SenderTypes type;
                                 var item = (child.CommunicationInfo as SingleAxisCommunicationInfo);
                                 if (item != null)
                                 {
-                                    type = ((CommunicationInfo)item).Type;
+                                    type = item.Type;
                                 }
                                 else
                                 {

@@ -49,7 +49,7 @@ namespace SyreLio.View.Model.WorkspaceTreeUpdateCommands
                 _model = mpar.Item;
                 // Expects Parameters to be an object array whose first element is the node; a
                 // non-node element gives a null _node.
-                _node =  ((object [])(mpar.Parameters))[0] as WorkspaceTreeNodeModel;
+                _node =  mpar.Parameters[0] as WorkspaceTreeNodeModel;
                 return true;
             }
 
