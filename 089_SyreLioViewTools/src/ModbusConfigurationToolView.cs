@@ -413,7 +413,7 @@ namespace SyreLio.View.Tools
                 // server running; the table is loaded either way.
                 if (_toolModel.SelectedGmas.HostComm.GMASModbusServerIsRunning())
                 {
-                    _toolModel.Modbus.Init(1, IPAddress.Parse((_toolModel.SelectedGmas.Target as MaestroTargetModel).CommunicationInfo.IpInfo.Address.ToString()));
+                    _toolModel.Modbus.Init(1, IPAddress.Parse(_toolModel.SelectedGmas.Target.CommunicationInfo.IpInfo.Address.ToString()));
                     if (_toolModel.IsRefreshMode && bwUpdateData.IsBusy == false)
                     {
                         bwUpdateData.RunWorkerAsync();
@@ -551,8 +551,8 @@ namespace SyreLio.View.Tools
         {
             get
             {
-                // Throws InvalidCastException when the model does not implement IHelpService.
-                return  ((IHelpService)this.ToolModel).HelpKey;
+                // Throws NullReferenceException when the model is null.
+                return  this.ToolModel.HelpKey;
             }
         }
 

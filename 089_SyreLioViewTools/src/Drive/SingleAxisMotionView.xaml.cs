@@ -84,8 +84,8 @@ namespace SyreLio.View.Tools.Drive
 
         public string HelpKey
         {
-            // ToolModel must be non-null and implement IHelpService, or this throws.
-            get { return ((IHelpService) ToolModel).HelpKey; }
+            // ToolModel must be non-null, or this throws.
+            get { return ToolModel.HelpKey; }
         }
 
         #endregion

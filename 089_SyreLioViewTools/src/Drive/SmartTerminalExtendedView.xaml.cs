@@ -26,9 +26,9 @@ namespace SyreLio.View.Tools.Drive
         #region IHelpService Members
 
         /// <summary>
-        /// Throws when the tool model is null or does not implement IHelpService.
+        /// Throws when the tool model is null.
         /// </summary>
-        public string HelpKey { get { return ((IHelpService)ToolModel).HelpKey; } }
+        public string HelpKey { get { return ToolModel.HelpKey; } }
 
         #endregion IHelpService Members
     }

@@ -73,7 +73,7 @@ namespace SyreLio.View.Tools.Drive
 
         #region IHelpService Members
 
-        public string HelpKey { get { return ((IHelpService)ToolModel).HelpKey; } }
+        public string HelpKey { get { return ToolModel.HelpKey; } }
 
         #endregion IHelpService Members
 

@@ -29,7 +29,7 @@ namespace SyreLio.View.Tools.Drive
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
     }
 }

@@ -66,7 +66,7 @@ namespace SyreLio.View.Tools.EventLogger
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
     }
 }

@@ -35,8 +35,8 @@ namespace SyreLio.View.Tools.GMAS
 
         public string HelpKey
         {
-            // The tool model must implement IHelpService. A null model or any other type throws.
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            // A null tool model throws.
+            get { return ToolModel.HelpKey; }
         }
         
     }

@@ -30,7 +30,7 @@ namespace SyreLio.View.Tools.GmasParameterExplorer
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace SyreLio.View.Tools.MoveAndSettle
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
     }
 }

@@ -45,9 +45,8 @@ namespace SyreLio.View.Tools.ParametersComparison
 
         public string HelpKey
         {
-            // ToolModel must also implement IHelpService or this cast throws; a null ToolModel
-            // makes the read throw.
-            get { return ((IHelpService)this.ToolModel).HelpKey; }
+            // A null ToolModel makes the read throw.
+            get { return this.ToolModel.HelpKey; }
         }
 
     }

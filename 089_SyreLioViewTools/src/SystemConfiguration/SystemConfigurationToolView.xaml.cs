@@ -97,12 +97,11 @@ namespace SyreLio.View.Tools.SystemConfiguration
         #region IHelpService Members
 
         /// <summary>
-        /// The direct cast requires ToolModel to implement IHelpService, otherwise
-        /// InvalidCastException is thrown.
+        /// ToolModel is an IToolModel, which extends IHelpService, so the key is read from it directly.
         /// </summary>
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
 
         #endregion

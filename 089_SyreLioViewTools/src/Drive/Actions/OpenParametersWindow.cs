@@ -137,9 +137,9 @@ namespace SyreLio.View.Tools.Drive.Actions
                 hhh = Properties.Resources.DriveProfilerParametersTitle;
 
 
-            // SelectedTarget must be a NamedElement here.
+            // SelectedTarget is a TargetModel, so it always has a Name.
             if (ToolModel.SelectedTarget != null)
-                hhh += " " +((NamedElement)ToolModel.SelectedTarget).Name;            
+                hhh += " " +ToolModel.SelectedTarget.Name;            
 
             AxisParametersToolView dialog = new AxisParametersToolView
             {

@@ -67,7 +67,7 @@ namespace SyreLio.View.Tools.Drive.Behavior
 		private void OpenCommandCanExecute(object target, CanExecuteRoutedEventArgs e)
 		{
 			 var act = new LoadCommandsFromFileAction();
-		  act.Execute(DriveCustomViewModel.CustomCmdToolModel as IToolModel);
+		  act.Execute(DriveCustomViewModel.CustomCmdToolModel);
 		}
 
 		private void SaveCommandExecuted(object target, ExecutedRoutedEventArgs e)
@@ -77,7 +77,7 @@ namespace SyreLio.View.Tools.Drive.Behavior
 		private void SaveCommandCanExecute(object target, CanExecuteRoutedEventArgs e)
 		{
 		  var act = new SaveAllCommandsToFileAction();
-		  act.Execute(DriveCustomViewModel.CustomCmdToolModel as IToolModel);
+		  act.Execute(DriveCustomViewModel.CustomCmdToolModel);
 		}
   
 		private void CopyCommandExecuted(object target, ExecutedRoutedEventArgs e)
@@ -85,7 +85,7 @@ namespace SyreLio.View.Tools.Drive.Behavior
 
 		private void CopyCommandCanExecute(object target, CanExecuteRoutedEventArgs e)
 		{
-		  var customCmdModel = DriveCustomViewModel as DriveCustomCmdToolViewModel;
+		  var customCmdModel = DriveCustomViewModel;
 		  // Null while no view model is bound, and then nothing happens.
 		  if (customCmdModel != null)
 		  {
@@ -100,7 +100,7 @@ namespace SyreLio.View.Tools.Drive.Behavior
 
 		private void CutCommandCanExecute(object target, CanExecuteRoutedEventArgs e)
 		{
-		  var customCmdModel = DriveCustomViewModel as DriveCustomCmdToolViewModel;
+		  var customCmdModel = DriveCustomViewModel;
 		  if (customCmdModel != null)
 		  {
 			customCmdModel.CustomCmdToolModel.CommandModel.clearClipboard();
@@ -113,7 +113,7 @@ namespace SyreLio.View.Tools.Drive.Behavior
 
 		private void PasteCommandCanExecute(object target, CanExecuteRoutedEventArgs e)
 		{
-		  var customCmdModel = DriveCustomViewModel as DriveCustomCmdToolViewModel;
+		  var customCmdModel = DriveCustomViewModel;
 		  if (customCmdModel != null)
 			customCmdModel.CustomCmdToolModel.CommandModel.insertFromClipboard();
 		}

@@ -35,7 +35,7 @@ namespace SyreLio.View.Tools.ParameterExplorer.Actions
                     // Shows only the first validation error; GetHasError above ensures the list
                     // has at least one entry.
                     MessagePanel.ShowErrorMessagePanel(Resources.UpdateFailed, Validation.GetErrors(element)[0].ErrorContent.ToString(), System.Windows.Forms.MessageBoxButtons.OK);
-                    ((DataGrid)AssociatedObject).CancelEdit();
+                    AssociatedObject.CancelEdit();
 
                     /*We cancel the Editting Event here.*/
                     args.Cancel = true;
