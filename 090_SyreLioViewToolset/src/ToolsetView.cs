@@ -773,7 +773,7 @@ namespace SyreLio.View.Toolset
             ToolWithToolbar toolWithToolbar = toolView as ToolWithToolbar;
             if (toolWithToolbar != null && toolWithToolbar.ToolModel == toolModel)
             {
-                view = (IToolView)toolWithToolbar;
+                view = toolWithToolbar;
             }
 
             if (view == null)
@@ -798,7 +798,7 @@ namespace SyreLio.View.Toolset
             ToolWithToolbar toolWithToolbar = toolView as ToolWithToolbar;
             if (toolWithToolbar != null)
             {
-                view = (IToolView)toolWithToolbar;
+                view = toolWithToolbar;
             }
             if (view == null)
             {
