@@ -663,10 +663,10 @@ namespace SyreLio.Workspace.Action
                     return;
                 }
 
-                string command = String.Format("CA[{0}]", (this._target as SingleAxisTargetModel).CA_LINEAR_MOTOR_RES);
+                string command = String.Format("CA[{0}]", this._target.CA_LINEAR_MOTOR_RES);
                 string err = "";
                 string Response = "";
-                _target.SendCommandCheckErr(command, out Response, out err, (int)EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout);
+                _target.SendCommandCheckErr(command, out Response, out err, EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout);
                 int linearMotorResolution;
                 if (err.Equals(string.Empty))
                 {
@@ -680,8 +680,8 @@ namespace SyreLio.Workspace.Action
                     linearMotorResolution = 0;
                 }
 
-                command = String.Format("CA[{0}]", (this._target as SingleAxisTargetModel).CA_MAIN_ENCODER_BITS);
-                _target.SendCommandCheckErr(command, out Response, out err, (int)EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout);
+                command = String.Format("CA[{0}]", this._target.CA_MAIN_ENCODER_BITS);
+                _target.SendCommandCheckErr(command, out Response, out err, EASApplicationContext.GetInstance().CurrentSettingsModel.GeneralSettings.DriveTimeout);
                 int mainEncoderRes;
                 if (err.Equals(string.Empty))
                 {

@@ -25,7 +25,7 @@ namespace SyreLio.Workspace.Action
                 return;
             }
 
-            var temp = param as GMASNetworkTargetModel;
+            var temp = param;
             if (temp == null)
             {
                 log.Error("Action Argument (TargetModel) is not GMASNetworkTargetModel");

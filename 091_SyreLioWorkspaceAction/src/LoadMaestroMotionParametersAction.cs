@@ -47,7 +47,7 @@ namespace SyreLio.Workspace.Action
                     List<TargetModel> groups = null;
                     // When the target is disconnected or not in operational mode, groups come from
                     // the workspace. Otherwise the live Groups collection is used.
-                    if (!((TargetModel)maestro_target).Connected || !maestro_target.IsOperationalMode)
+                    if (!maestro_target.Connected || !maestro_target.IsOperationalMode)
                         groups = this.getGroupsFromWs(maestro_target);
                     else
                         groups = maestro_target.Groups.ToList<TargetModel>();
@@ -203,7 +203,7 @@ namespace SyreLio.Workspace.Action
         public List<TargetModel> getAxesFromWs(MaestroTargetModel maestro)
         {
             TargetModelsCollection coll = new TargetModelsCollection();
-            SyreLio.Main.Model.MainModel.Instance.Workspace.Targets.GetMaestroNetworkNGTargets(((SyreLio.Core.Base.Elements.NamedElement)maestro).Name, ref coll);
+            SyreLio.Main.Model.MainModel.Instance.Workspace.Targets.GetMaestroNetworkNGTargets(maestro.Name, ref coll);
             return coll.ToList<TargetModel>();
         }
         /// <summary>
@@ -212,7 +212,7 @@ namespace SyreLio.Workspace.Action
         public List<TargetModel> getGroupsFromWs(MaestroTargetModel maestro)
         {
             TargetModelsCollection coll = new TargetModelsCollection();
-            SyreLio.Main.Model.MainModel.Instance.Workspace.Targets.GetMaestroGroupTargets(((SyreLio.Core.Base.Elements.NamedElement)maestro).Name, ref coll);
+            SyreLio.Main.Model.MainModel.Instance.Workspace.Targets.GetMaestroGroupTargets(maestro.Name, ref coll);
             return coll.ToList<TargetModel>();
         }
         /// <summary>
@@ -231,7 +231,7 @@ namespace SyreLio.Workspace.Action
                 if (maestro_target.Axes == null)
                     axes = this.getAxesFromWs(maestro_target);
                 List<TargetModel> groups = null;
-                if (!((TargetModel)maestro_target).Connected || !maestro_target.IsOperationalMode)
+                if (!maestro_target.Connected || !maestro_target.IsOperationalMode)
                     groups = this.getGroupsFromWs(maestro_target);
                 else
                     groups = maestro_target.Groups.ToList<TargetModel>();
@@ -367,7 +367,7 @@ namespace SyreLio.Workspace.Action
             if (maestro_target.Axes == null)
                 axes = this.getAxesFromWs(maestro_target);
             List<TargetModel> groups = null;
-            if (!((TargetModel)maestro_target).Connected || !maestro_target.IsOperationalMode)
+            if (!maestro_target.Connected || !maestro_target.IsOperationalMode)
                 groups = this.getGroupsFromWs(maestro_target);
             else
                 groups = maestro_target.Groups.ToList<TargetModel>();

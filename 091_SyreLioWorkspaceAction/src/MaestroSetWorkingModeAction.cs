@@ -92,7 +92,7 @@ namespace SyreLio.Workspace.Action
                         if (err.errorID != -113)
                         {
                             DeviceErrorMessage MReturnCode;
-                            if (DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality((int)err.errorID, target.Version, out MReturnCode))
+                            if (DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, target.Version, out MReturnCode))
                             {
                                 ErrorDispatchingService.Instance.ShowErrorMessage(MReturnCode);
                             }
@@ -159,7 +159,7 @@ namespace SyreLio.Workspace.Action
                     default:
                         log.Error("maestro failed functionName = IsEthercatConfigMode  errorId=" + err.errorID + " command= " + err.Command + "  status= " + err.status);
                         DeviceErrorMessage MReturnCode;
-                        if (DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality((int)err.errorID, target.Version, out MReturnCode))
+                        if (DeviceErrorProcessor.Instance.CreateErrorFromMaestroPersonality(err.errorID, target.Version, out MReturnCode))
                         {
                             ErrorDispatchingService.Instance.ShowErrorMessage(MReturnCode);
                         }

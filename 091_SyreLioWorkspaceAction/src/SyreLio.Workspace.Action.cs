@@ -349,7 +349,7 @@ namespace SyreLio.Workspace.Action
 
                 if (!res)
                 {
-                    MessagePanel.ShowErrorMessagePanel(Properties.Resources.Download_GMAS_Resource, Properties.Resources.Download_resource_failed_for_ + ((NamedElement)_target).Name, MessageBoxButtons.OK);
+                    MessagePanel.ShowErrorMessagePanel(Properties.Resources.Download_GMAS_Resource, Properties.Resources.Download_resource_failed_for_ + _target.Name, MessageBoxButtons.OK);
                     _dmodel.Status = UpDownloadStaus.Failure;
                     return;
                 }
@@ -361,7 +361,7 @@ namespace SyreLio.Workspace.Action
                 _dmodel.Status = UpDownloadStaus.Failure;
                 // Any other failure, including file copy errors, is reported as workspace error
                 // index 5 for this target.
-                workspace.InvokeNewMessage(new ErrorMessage(this.workspace, string.Format(Properties.Resources.With, ErrorMessage.Errors[5], ((NamedElement)_target).Name), 5));
+                workspace.InvokeNewMessage(new ErrorMessage(this.workspace, string.Format(Properties.Resources.With, ErrorMessage.Errors[5], _target.Name), 5));
             }
         }
         /// <summary>

@@ -51,7 +51,7 @@ namespace SyreLio.Workspace.Action
         public void Execute(UpDownloadModel model)
         {
             _umodel = model;
-            TargetModel mod1 = model.Target as TargetModel;
+            TargetModel mod1 = model.Target;
             _target = mod1 as MaestroTargetModel;
             _path = model.Path;
             workspace = MainModel.Instance.Workspace;

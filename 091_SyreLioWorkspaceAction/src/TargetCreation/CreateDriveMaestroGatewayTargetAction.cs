@@ -88,11 +88,11 @@ namespace SyreLio.Workspace.Action.TargetCreation
                 return;
 
 
-            WorkspaceModel workspaceModel = SyreLio.Main.Model.MainModel.Instance.Workspace as WorkspaceModel;
+            WorkspaceModel workspaceModel = SyreLio.Main.Model.MainModel.Instance.Workspace;
 
             // Looks the parent controller up by name; a null result leads to the Unknown device
             // type.
-            var maestroTrg = ((WorkspaceModel)workspaceModel).Targets.GetTarget(param.ParentGMASName);
+            var maestroTrg = workspaceModel.Targets.GetTarget(param.ParentGMASName);
             TargetModel newTarget = CreateTarget(param,maestroTrg);
             if (newTarget != null)
             {
@@ -104,15 +104,15 @@ namespace SyreLio.Workspace.Action.TargetCreation
                     maestroTrg.CommunicationInfo.IpInfo.HostAddress != null)
                 {
                     ((ICommand)ClassFactory.Instance.GetObject("CreateMaestroCanGatewayCommInfoFromParentCommand")).Execute(newTarget);
-                    ((WorkspaceModel)workspaceModel).AddTargetInList(newTarget, true, false, maestroTrg.CommunicationInfo.IpInfo.Address, maestroTrg.CommunicationInfo.IpInfo.HostAddress, 0);
+                    workspaceModel.AddTargetInList(newTarget, true, false, maestroTrg.CommunicationInfo.IpInfo.Address, maestroTrg.CommunicationInfo.IpInfo.HostAddress, 0);
                 }
                 else
                 {
-                    ((WorkspaceModel)workspaceModel).AddTarget(newTarget, true, false);
+                    workspaceModel.AddTarget(newTarget, true, false);
                 }
                 if (maestroTrg != null)
                 {
-                    ((WorkspaceModel)workspaceModel).SaveSpecificMaestroResources(maestroTrg);
+                    workspaceModel.SaveSpecificMaestroResources(maestroTrg);
                 }
 
                 // Marks the workspace as modified.
