@@ -272,7 +272,7 @@ namespace SyreLio.Workspace.Model.WorkspaceTree
         {
             target.NameChanged += target_NameChanged;
 
-            INotifyPropertyChanged propertyChanged = target as INotifyPropertyChanged;
+            INotifyPropertyChanged propertyChanged = target;
             if (propertyChanged != null)
             {
                 propertyChanged.PropertyChanged += target_PropertyChanged;
@@ -287,7 +287,7 @@ namespace SyreLio.Workspace.Model.WorkspaceTree
             }
             target.NameChanged -= target_NameChanged;
 
-            INotifyPropertyChanged propertyChanged = target as INotifyPropertyChanged;
+            INotifyPropertyChanged propertyChanged = target;
             if (propertyChanged != null)
             {
                 propertyChanged.PropertyChanged -= target_PropertyChanged;
