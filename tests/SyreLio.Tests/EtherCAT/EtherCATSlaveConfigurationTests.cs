@@ -128,7 +128,7 @@ namespace SyreLio.Tests.EtherCAT
                 // Saving the slave without its description keeps the configuration file: a failed
                 // save shows its error window (WPF, which Mono lacks), and the file must stay.
                 string file = Path.Combine(tool.PathFolderGMASResource, "Config.xml");
-                Record.Exception(() => tool.ConfigMain.ToXML(tool.ConfigMain.SlaveConfigList, (MaestroTargetModel)tool.GMASTarget, file));
+                Record.Exception(() => tool.ConfigMain.ToXML(tool.ConfigMain.SlaveConfigList, tool.GMASTarget, file));
                 var slave = XDocument.Load(file).Root.Element("Config").Elements("Slave").Single();
                 Assert.Equal("i01", (string)slave.Element("Info").Element("Name"));
             });
