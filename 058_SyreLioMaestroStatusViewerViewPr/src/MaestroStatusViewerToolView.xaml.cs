@@ -70,7 +70,7 @@ namespace SyreLio.MaestroStatusViewer.View
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
     }
 }
