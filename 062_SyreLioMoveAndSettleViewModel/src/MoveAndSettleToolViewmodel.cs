@@ -380,7 +380,7 @@ namespace SyreLio.MoveAndSettle.ViewModel
                 string groupTestPresetFileName = Path.Combine(moveAndSettlePresetFolder, "Move&Settle_group_test_preset.gcnf");
 
                 (SettingsModel as MoveAndSettleSettingsModel).DefaultSingleAxisTestPreset = new RecordingSetup();
-                (_settingsModel as MoveAndSettleSettingsModel).DefaultGroupTestPreset = new RecordingSetup();
+                _settingsModel.DefaultGroupTestPreset = new RecordingSetup();
 
                 if (File.Exists(singleTestPresetFileName))
                 {
@@ -642,7 +642,7 @@ namespace SyreLio.MoveAndSettle.ViewModel
             {
                 TryRemoveTestedTarget(eventArgs.OldTarget);
             }
-            TargetModel newTarget = eventArgs.NewTarget as TargetModel;
+            TargetModel newTarget = eventArgs.NewTarget;
             if (newTarget != null && !((MoveAndSettleExperimentSettingsModel)Model.ExperimentSettings).TestedTargets.Contains(newTarget) && newTarget.ID != -1)
             {
                 // add the new target
@@ -1161,7 +1161,7 @@ namespace SyreLio.MoveAndSettle.ViewModel
                 ExperimentTargetVM experimentTargetVM;
                 foreach (var expModelForTarget in ExperimentModelForTargets)
                 {
-                    experimentTargetVM = expModelForTarget.Value.VM as ExperimentTargetVM;
+                    experimentTargetVM = expModelForTarget.Value.VM;
                     if (experimentTargetVM != null && experimentTargetVM.HasChanges)
                     {
                         var fileModel = new FileModel();

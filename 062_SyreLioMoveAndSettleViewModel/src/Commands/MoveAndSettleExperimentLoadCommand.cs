@@ -514,7 +514,7 @@ namespace SyreLio.MoveAndSettle.ViewModel.Commands
 
             foreach (XElement node in distanceModelCollection.Nodes())
             {
-                distanceValues.Add(StringHelper.ParseDouble(((XElement)node).Value));
+                distanceValues.Add(StringHelper.ParseDouble(node.Value));
 
             }
 
