@@ -669,7 +669,7 @@ namespace SyreLio.PathEditor.Model
                 // The copy gets its own command through the setter, which hooks the copy's
                 // handlers; the setter runs only if IgnoreChanges is off and the clone differs by
                 // reference from the shared command.
-                copy.MotionCommand = (MotionCommand as ScriptCommand).Clone() as FunctionBlockDependentCommand;
+                copy.MotionCommand = MotionCommand.Clone() as FunctionBlockDependentCommand;
             }
             return copy;
         }
