@@ -106,7 +106,7 @@ namespace SyreLio.PathEditor.View
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
     }
 }
