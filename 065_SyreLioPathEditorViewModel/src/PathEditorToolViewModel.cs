@@ -1734,7 +1734,7 @@ namespace SyreLio.PathEditor.ViewModel
 
                 }
             }
-            SelectedMaestroTab.UndoManager.AddUndoCommand(PathSimulationViewModel.EndChainChange(new AddRowsUndoableAction(SelectedRows.ToList<TableRowModel>() as IEnumerable<ITableRow>)));
+            SelectedMaestroTab.UndoManager.AddUndoCommand(PathSimulationViewModel.EndChainChange(new AddRowsUndoableAction(SelectedRows.ToList<TableRowModel>())));
         }
 
         private bool PasteRowsCommandCanExecute()
@@ -1770,7 +1770,7 @@ namespace SyreLio.PathEditor.ViewModel
                     SelectedMaestroTab.TableRows.Add(tableRowDuplicate);
                     SelectedMaestroTab.UndoManager.AddUndoCommand(PathSimulationViewModel.EndChainChange(new AddRowsUndoableAction(
                         
-                        new List<PathSimulationTableRowModel>(){ tableRowDuplicate } as IEnumerable<ITableRow>)));
+                        new List<PathSimulationTableRowModel>(){ tableRowDuplicate })));
                     
                 }
             }
@@ -1893,7 +1893,7 @@ namespace SyreLio.PathEditor.ViewModel
                     PathSimulationTableRowModel tableRowDuplicate = GetDuplicatedRow() as PathSimulationTableRowModel;
                     SelectedMaestroTab.TableRows.Insert(SelectedMaestroTab.SelectedIndex + 1, tableRowDuplicate);
                     SelectedMaestroTab.UndoManager.AddUndoCommand(new AddRowsUndoableAction(
-                        new List<PathSimulationTableRowModel>(){ tableRowDuplicate } as IEnumerable<ITableRow>));
+                        new List<PathSimulationTableRowModel>(){ tableRowDuplicate }));
                     SelectedMaestroTab.FixTableRowsIndex();
                 }
             }

@@ -915,7 +915,7 @@ namespace SyreLio.PathEditor.ViewModel
             if (rowModel.MotionCommand != null)
             {
                 // The position array is used when there is one, otherwise the distance array.
-                IPropItem prop = ((rowModel.MotionCommand).PropertyList["PositionArray"] as IPropItem) ?? (IPropItem)((rowModel.MotionCommand).PropertyList["DistanceArray"] as IPropItem);
+                IPropItem prop = ((rowModel.MotionCommand).PropertyList["PositionArray"] as IPropItem) ?? ((rowModel.MotionCommand).PropertyList["DistanceArray"] as IPropItem);
                 if (prop != null)
                 {
                     double[] posArray = prop.GetValue() as double[];
@@ -1212,7 +1212,7 @@ namespace SyreLio.PathEditor.ViewModel
                         SetMotionCommandBySelectedID(rowModel);
 
                         // End one or more changes on motion commands
-                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)exArgs).PropertyName, exArgs.OldValue));
+                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, exArgs.PropertyName, exArgs.OldValue));
                     }
                     else
                     {
@@ -1272,7 +1272,7 @@ namespace SyreLio.PathEditor.ViewModel
                     else
                     {
                         //selected target
-                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)exArgs).PropertyName, exArgs.OldValue));
+                        undoableAction = EndChainChange(new EditRowUndoableAction(rowModel, exArgs.PropertyName, exArgs.OldValue));
                     }
                 }
             }
@@ -1284,7 +1284,7 @@ namespace SyreLio.PathEditor.ViewModel
             if (addToUndo && exArgs != null && !TableModel.UndoRedoInProgress)
             {
                 if (undoableAction == null)
-                    undoableAction = new EditRowUndoableAction(rowModel, ((PropertyChangedEventArgs)exArgs).PropertyName, exArgs.OldValue);
+                    undoableAction = new EditRowUndoableAction(rowModel, exArgs.PropertyName, exArgs.OldValue);
 
                 // The cast gives null for an action that is not an EditRowUndoableAction, such as
                 // the chain that EndChainChange returns.
@@ -1385,7 +1385,7 @@ namespace SyreLio.PathEditor.ViewModel
                 {
                     CheckRemoveAxisElement(e.OldTarget.Name, false);
                 }
-                SetPositionEnableForTarget(TableModel, e.OldTarget.Name, e.OldTarget as TargetModel, e.OldTarget != null && e.OldTarget as GMASGroupTargetModel != null, rowModel.IsACS_Mode);
+                SetPositionEnableForTarget(TableModel, e.OldTarget.Name, e.OldTarget, e.OldTarget != null && e.OldTarget as GMASGroupTargetModel != null, rowModel.IsACS_Mode);
             }
             if (e.NewTarget != null)
             {
@@ -1658,7 +1658,7 @@ namespace SyreLio.PathEditor.ViewModel
         private void InitMotionCommandsLists()
         {
             AxisFunctionBlocks = new List<FunctionBlockDependentCommand>();
-            ScriptCommandCategory category = MaestroScriptCommands.Instance.AxisCommandRepository.Categories.FirstOrDefault(c => (c as NamedElement).Name == "Motion Commands");
+            ScriptCommandCategory category = MaestroScriptCommands.Instance.AxisCommandRepository.Categories.FirstOrDefault(c => c.Name == "Motion Commands");
             if (category != null)
             {
                 foreach (IScriptCommandItem item in category.Items)
@@ -1675,7 +1675,7 @@ namespace SyreLio.PathEditor.ViewModel
             }
             GroupFunctionBlocks = new List<FunctionBlockDependentCommand>();
             {
-                ScriptCommandCategory groupCategory = MaestroScriptCommands.Instance.GroupCommandRepository.Categories.FirstOrDefault(c => (c as NamedElement).Name == "Motion Commands");
+                ScriptCommandCategory groupCategory = MaestroScriptCommands.Instance.GroupCommandRepository.Categories.FirstOrDefault(c => c.Name == "Motion Commands");
                 if (groupCategory != null)
                 {
                     foreach (IScriptCommandItem item in groupCategory.Items)

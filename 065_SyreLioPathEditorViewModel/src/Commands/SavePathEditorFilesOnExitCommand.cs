@@ -29,8 +29,8 @@ namespace SyreLio.PathEditor.ViewModel.Commands
                     {
                         foreach(var tableEditingBaseModel in maestroPathEditorModel.TablesList)
                         {
-                            // Entries of other types are skipped.
-                            TableEditingBaseModel innerTableEditingBaseModel = tableEditingBaseModel as TableEditingBaseModel;
+                            // Null entries are skipped.
+                            TableEditingBaseModel innerTableEditingBaseModel = tableEditingBaseModel;
 
                             if(innerTableEditingBaseModel != null && innerTableEditingBaseModel.IsDirty == true)
                             {
