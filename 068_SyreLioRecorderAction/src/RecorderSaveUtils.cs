@@ -698,11 +698,11 @@ namespace SyreLio.Recorder.Action
 
                         if (signalDataDictionary.Element("SignalSetup") != null)
                         {
-                            recordingSetup.XAxisSignals.Add(key, (SignalSetupBase)ExtractSignalSetup(signalDataDictionary.Element("SignalSetup"), isMaestro));
+                            recordingSetup.XAxisSignals.Add(key, ExtractSignalSetup(signalDataDictionary.Element("SignalSetup"), isMaestro));
                         }
                         else // Old Xml format
                         {
-                            recordingSetup.XAxisSignals.Add(key, (SignalSetupBase)ExtractSignalSetup(signalDataDictionary.Element("value").Element("SignalSetup"), isMaestro));
+                            recordingSetup.XAxisSignals.Add(key, ExtractSignalSetup(signalDataDictionary.Element("value").Element("SignalSetup"), isMaestro));
                         }
                     }
                 }

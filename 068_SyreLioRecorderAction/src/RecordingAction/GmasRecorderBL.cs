@@ -187,7 +187,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
             {
                 // Every chart is flagged for a first record. Only Normal trigger mode also marks
                 // the run as normal. RecordingComplete clears both flags when the run ends.
-                foreach (ChartData chart in ((Dictionary<Int32, ChartData>)_toolModel.DispData.ChartDataList).Values)
+                foreach (ChartData chart in _toolModel.DispData.ChartDataList.Values)
                 {
                     chart.IsFirstRec = true;
                     if (_toolModel.CurrentRecordingSetup.TriggerSetup != null &&
@@ -921,7 +921,7 @@ namespace SyreLio.Recorder.Action.RecordingAction
                 // Reset the IsFirstRec and IsNormalRun flag
                 if (_toolModel.DispData != null)
                 {
-                    foreach (ChartData chart in ((Dictionary<Int32, ChartData>)_toolModel.DispData.ChartDataList).Values)
+                    foreach (ChartData chart in _toolModel.DispData.ChartDataList.Values)
                     {
                         chart.IsFirstRec = true;
                         chart.IsNormalRun = false;
