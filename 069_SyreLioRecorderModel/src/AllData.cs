@@ -498,7 +498,7 @@ namespace SyreLio.Recorder.Model
 
             try
             {
-                ((XmlDocument)xmlDoc).Load(recorderPath);
+                xmlDoc.Load(recorderPath);
                 XmlNode root = xmlDoc.GetRoot(xmlDoc.RootString);
                 XmlNodeList list = xmlDoc.GetNodeDriveList();
                 // This iterates a result list returned by SelectNodes, not ChildNodes, so removing

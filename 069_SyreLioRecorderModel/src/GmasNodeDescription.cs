@@ -19,11 +19,10 @@ namespace SyreLio.Recorder.Model
         {
             NodeType = nodeType;
             Target = target;
-            // With a null target, Name is left null. The cast to object avoids any overloaded
-            // equality operator.
-            if ((object)target != null)
+            // With a null target, Name is left null.
+            if (target != null)
             {
-                Name = ((NamedElement)target).Name;
+                Name = target.Name;
             }
         }
 

@@ -39,7 +39,7 @@ namespace SyreLio.Recorder.Model.Setup
                          TriggerSignal.Target.TargetType == TargetType.GMASNetwork ||
                          TriggerSignal.Target.TargetType == TargetType.RmhRedundencyMotorHandling))
                     {
-                        return ((NamedElement)TriggerSignal.Target).Name + "." + TriggerSignal.Name;
+                        return TriggerSignal.Target.Name + "." + TriggerSignal.Name;
                     }
                     return TriggerSignal.Name;
                 }
@@ -73,8 +73,8 @@ namespace SyreLio.Recorder.Model.Setup
                 if (_target != null)
                 {
                     // Target is not serialized; TargetName carries it. A null target leaves
-                    // TargetName unchanged, and a target that is not a NamedElement throws.
-                    TargetName = ((NamedElement)_target).Name;
+                    // TargetName unchanged.
+                    TargetName = _target.Name;
                 }
             }
         }
