@@ -67,10 +67,9 @@ namespace SyreLio.Recorder.View
         {
             get
             {
-                // With no key of its own, the view uses the tool model's key. The cast throws if
-                // the tool model does not implement IHelpService.
+                // With no key of its own, the view uses the tool model's key.
                 if (string.IsNullOrWhiteSpace(helpKey) && ToolModel != null) {
-                    return ((IHelpService)ToolModel).HelpKey;
+                    return ToolModel.HelpKey;
                 }
                 return helpKey;
             }

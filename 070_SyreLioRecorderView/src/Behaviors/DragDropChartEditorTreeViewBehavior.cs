@@ -225,7 +225,7 @@ namespace SyreLio.Recorder.View.Behaviors
                         var args = new DataObject(typeof(SignalDisplayDescriptor), selectedDisplaytModel);
                         // DoDragDrop returns only when the drag ends, so _isDrag is cleared
                         // afterwards to stop further mouse moves from starting a second drag.
-                        DragDrop.DoDragDrop((DependencyObject)this.chartListItemSelection, args, DragDropEffects.Move);
+                        DragDrop.DoDragDrop(this.chartListItemSelection, args, DragDropEffects.Move);
                         this._isDrag = false;
                     }
                 }
@@ -262,7 +262,7 @@ namespace SyreLio.Recorder.View.Behaviors
                             var args = new DataObject(typeof(SignalOriginDescriptor), selectedDisplaytModel);
                             // Copy leaves the signal in the signal list; it can be dropped onto
                             // several axes.
-                            DragDrop.DoDragDrop((DependencyObject)this.signalListItemSelection, args, DragDropEffects.Copy);
+                            DragDrop.DoDragDrop(this.signalListItemSelection, args, DragDropEffects.Copy);
                             this._isDrag = false;
                         }
                     }
@@ -295,7 +295,7 @@ namespace SyreLio.Recorder.View.Behaviors
                     if (selectedDisplaytModel != null)
                     {
                         var args = new DataObject(typeof(Analysis), selectedDisplaytModel);
-                        DragDrop.DoDragDrop((DependencyObject)treeView, args, DragDropEffects.Copy);
+                        DragDrop.DoDragDrop(treeView, args, DragDropEffects.Copy);
                         this._isDrag = false;
                     }
                 }
