@@ -248,7 +248,7 @@ namespace SyreLio.Recorder.ViewModel
                     // The horizontal axis is looked up as AxisDescriptorsList[0] of some chart.
                     // First throws if no chart owns this list.
                     SignalDescriptorsListByChart signalDescr = Model.SignalsByChart.First(x => x.AxisDescriptorsList[0].Items.Equals(list));
-                    if (signalDescr.SignalDescriptorsList.Any(x => (((IHierarchicalItem) x) as SignalDisplayDescriptor).AnalysisModel != null && (((IHierarchicalItem) x) as SignalDisplayDescriptor).AnalysisModel.Type == AnalysisType.FFT))
+                    if (signalDescr.SignalDescriptorsList.Any(x => (x as SignalDisplayDescriptor).AnalysisModel != null && (x as SignalDisplayDescriptor).AnalysisModel.Type == AnalysisType.FFT))
                     {
                         return;
                     }
