@@ -136,10 +136,10 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         private void InitCommands()
         {
-            // Typed as CommandWithToolModel but cast to CommandImpl in OnUpdateUI, so both
-            // commands have to derive from CommandImpl.
-            StartOutputCompareCommand = new StartOutputCompareCommand() as CommandWithToolModel;
-            StopOutputCompareCommand = new StopOutputCompareCommand() as CommandWithToolModel;
+            // Both are typed as CommandWithToolModel, which derives from CommandImpl, so
+            // OnUpdateUI can call RaiseCanExecute on them.
+            StartOutputCompareCommand = new StartOutputCompareCommand();
+            StopOutputCompareCommand = new StopOutputCompareCommand();
 
             SaveFileCommand = new RelayCommand(SaveFileExec);
             LoadFileCommand = new RelayCommand(LoadFileExec);
@@ -331,8 +331,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         protected override void OnUpdateUI(IToolModel toolmodel)
         {
-            ((CommandImpl)StartOutputCompareCommand).RaiseCanExecute();
-            ((CommandImpl)StopOutputCompareCommand).RaiseCanExecute();
+            StartOutputCompareCommand.RaiseCanExecute();
+            StopOutputCompareCommand.RaiseCanExecute();
 
             // Invoke runs synchronously on the UI thread, so the caller waits until
             // DeviceButtonsIsEnabled has been set; the call can come from a non-UI thread.
@@ -456,7 +456,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
 
         public IToolModel ToolModel
         {
-            get { return _toolModel as IToolModel; }
+            get { return _toolModel; }
             set 
             {
                 // The group visibility is recomputed here from the outgoing tool model, before the
@@ -476,7 +476,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 
                 if (_targetSelection != null)
                 {
-                    _targetSelection.ToolModel = _toolModel as IToolModel;
+                    _targetSelection.ToolModel = _toolModel;
                 }
                 
                 if (_toolModel != null)

@@ -911,11 +911,11 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             {
                 if (e.PropertyName == "CurrentNumOfColumns")
                 {
-                    GmasAxesMotion.AxisTextBoxText = ((MultiAxesMotionBaseToolModel)(GmasMultiAxesMotionToolModel)sender).CurrentNumOfColumns.ToString();
+                    GmasAxesMotion.AxisTextBoxText = ((GmasMultiAxesMotionToolModel)sender).CurrentNumOfColumns.ToString();
                 }
                 else if (e.PropertyName == "StartFromAxis")
                 {
-                    GmasAxesMotion.StartAxisTextBoxText = ((MultiAxesMotionBaseToolModel)(GmasMultiAxesMotionToolModel)sender).StartFromAxis.ToString();
+                    GmasAxesMotion.StartAxisTextBoxText = ((GmasMultiAxesMotionToolModel)sender).StartFromAxis.ToString();
                 }
             });
         }

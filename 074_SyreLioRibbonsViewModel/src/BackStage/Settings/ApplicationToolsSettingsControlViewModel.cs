@@ -14,7 +14,7 @@ namespace SyreLio.Ribbons.ViewModel.BackStage.Settings
     {
         private ApplicationToolsToolSettingsModel _model;
 
-        private string name = ((CategoryItem)EASApplicationContext.Instance.CurrentSettingsModel.ApplicationToolsSettings).DisplayName;
+        private string name = EASApplicationContext.Instance.CurrentSettingsModel.ApplicationToolsSettings.DisplayName;
 
         public ApplicationToolsSettingsControlViewModel()
             : base()

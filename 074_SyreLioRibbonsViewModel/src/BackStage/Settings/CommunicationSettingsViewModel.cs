@@ -28,7 +28,7 @@ namespace SyreLio.Ribbons.ViewModel.BackStage.Settings
 
         private string personalityPath;
 
-        private string name = ((CategoryItem)EASApplicationContext.Instance.CurrentSettingsModel.CommunicationSettings).DisplayName;
+        private string name = EASApplicationContext.Instance.CurrentSettingsModel.CommunicationSettings.DisplayName;
 
         /// <summary>
         /// Each prefix ends with '_' because it is compared with the file name up to and including

@@ -819,9 +819,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
         private void UpdateInnerData()
         {
             // Context is re-read from CommandData on every refresh. CommandData must already hold
-            // the array stored by CommandDataFromEventData, because the cast to object[] runs
-            // before any check.
-            Context = BaseCommandParameterConverter.GetParameter((object[])CommandData,
+            // the array stored by CommandDataFromEventData.
+            Context = BaseCommandParameterConverter.GetParameter(CommandData,
                 (int)ProgrammingCommandDataIndexer.Context);
 
             // Every editor context except the global-defines ProjectModel carries its own project.

@@ -282,7 +282,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tools
 
         private void DeleteExec()
         {
-            var delCommand = CommandRepository.Instance.GetCommand(typeof(DeleteDataCommand)) as System.Windows.Input.ICommand;
+            var delCommand = CommandRepository.Instance.GetCommand(typeof(DeleteDataCommand));
             delCommand.Execute(ToolModel as ModbusConfigurationToolModel);
         }
 

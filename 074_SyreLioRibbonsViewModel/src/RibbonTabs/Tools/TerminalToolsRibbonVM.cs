@@ -196,7 +196,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tools
 
             // The flag is read above before it is set back, so the model sees false on Stop.
             StartTraceButtonIsVisible = true;
-            ((CommandSendingToolModel)(ToolModel as SmartTerminalToolModel)).CommandModel.IsTraced = false;
+            (ToolModel as SmartTerminalToolModel).CommandModel.IsTraced = false;
             IActionBaseExt<IToolModel> action =
                 ActionsRepository.Instance.GetIAction(typeof (SaveTerminalCommandsToFileAction)) as
                     IActionBaseExt<IToolModel>;

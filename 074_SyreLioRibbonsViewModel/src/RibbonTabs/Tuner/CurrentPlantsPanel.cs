@@ -162,7 +162,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             // a handler that was never attached does nothing.
             if (pageModel != null)
             {
-                (pageModel as ValidationViewModelBase).PropertyChanged -= PageModel_PropertyChanged;
+                pageModel.PropertyChanged -= PageModel_PropertyChanged;
             }
             if (ToolModel.CurrentPage != null && ToolModel.CurrentPage is CurrentBaseVM)
             {
@@ -179,7 +179,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                     PlantsControlVM.PlantsCurrType = PlantsControlViewModel.PlantsType.CurrentIdentification;
                     break;
                 case TunerPageModelID.CurrentBodeVerification:
-                    (pageModel as ValidationViewModelBase).PropertyChanged += PageModel_PropertyChanged;
+                    pageModel.PropertyChanged += PageModel_PropertyChanged;
                     SetBodeVerificationPlantType();
                     break;
             }

@@ -126,9 +126,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                     _bodeIsChecked = value;
                     // Pages that are not VelocityPositionBaseVM keep only the ribbon state. No
                     // chart flag is written to them.
-                    if (this.ToolModel != null && ((ParametersToolModelWithPages)this.ToolModel).CurrentPage is VelocityPositionBaseVM)
+                    if (this.ToolModel != null && this.ToolModel.CurrentPage is VelocityPositionBaseVM)
                     {
-                        (((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).BodeChart = _bodeIsChecked;
+                        (this.ToolModel.CurrentPage as VelocityPositionBaseVM).BodeChart = _bodeIsChecked;
                     }
                     this.OnPropertyChanged("BodeIsChecked");
                 }
@@ -220,7 +220,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             // Passes the current page's model to the shared ClearControllerCommand. The
             // can-execute check always returns true, so availability depends on visibility alone;
             // on a page that is not a VelocityPositionBaseVM nothing is cleared.
-            VelocityPositionBaseVM page = ((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM;
+            VelocityPositionBaseVM page = this.ToolModel.CurrentPage as VelocityPositionBaseVM;
             if (page == null)
             {
                 return;
@@ -267,7 +267,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         {
             // AllFocused is held true for the whole plot change and cleared at the end.
             this.ToolModel.AllFocused = true;
-            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(((ParametersToolModelWithPages)this.ToolModel).CurrentPage);
+            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(this.ToolModel.CurrentPage);
             if (currentPage != null)
             {
                 // Nothing is reapplied when the page already shows percent speed on a Nichols
@@ -286,7 +286,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         private void VcCommandExec()
         {
             this.ToolModel.AllFocused = true;
-            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(((ParametersToolModelWithPages)this.ToolModel).CurrentPage);
+            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(this.ToolModel.CurrentPage);
             if (currentPage != null)
             {
                 // Current plots are always shown as Bode. These commands reapply the plot only if
@@ -303,7 +303,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         private void PoCommandExec()
         {
             this.ToolModel.AllFocused = true;
-            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(((ParametersToolModelWithPages)this.ToolModel).CurrentPage);
+            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(this.ToolModel.CurrentPage);
             if (currentPage != null)
             {
                 if (currentPage.PlotType != VelocityPositionPlotType.Position || currentPage.BodeChart)
@@ -318,7 +318,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         private void PcCommandExec()
         {
             this.ToolModel.AllFocused = true;
-            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(((ParametersToolModelWithPages)this.ToolModel).CurrentPage);
+            VelocityPositionBaseVM currentPage = (VelocityPositionBaseVM)(this.ToolModel.CurrentPage);
             if (currentPage != null)
             {
                 if (currentPage.PlotType != VelocityPositionPlotType.BodeAndPhase || !currentPage.BodeChart)
@@ -368,7 +368,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         protected override void toolModel_CurrentPageChanged(object sender, EventArgs args)
         {
             // Clear Controller is shown only on the design page.
-            bool isDesignView = ((ParametersToolModelWithPages)this.ToolModel).CurrentPage != null && ((ParametersToolModelWithPages)this.ToolModel).CurrentPage is VelocityPositionDesignVM;
+            bool isDesignView = this.ToolModel.CurrentPage != null && this.ToolModel.CurrentPage is VelocityPositionDesignVM;
             this.ClearControllerVisibility = isDesignView;
             // Detach from the previous page model before attaching to the new one. Otherwise the
             // old model keeps raising PlotChanged into this panel, and returning to a page would
@@ -377,9 +377,9 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             {
                 this.pageModel.PlotChangedEvent -= PlotChanged;
             }
-            if (((ParametersToolModelWithPages)this.ToolModel).CurrentPage != null && ((ParametersToolModelWithPages)this.ToolModel).CurrentPage is VelocityPositionBaseVM)
+            if (this.ToolModel.CurrentPage != null && this.ToolModel.CurrentPage is VelocityPositionBaseVM)
             {
-                VelocityPositionBaseVM vm = ((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM;
+                VelocityPositionBaseVM vm = this.ToolModel.CurrentPage as VelocityPositionBaseVM;
                 this.pageModel = vm.Model;
                 this.pageModel.PlotChangedEvent += PlotChanged;
             }
@@ -415,17 +415,17 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         {
             // Design and scheduling pages list every VelocityPositionPlotType value in enum order.
             // The enum value itself serves as the list index there.
-            if (((ParametersToolModelWithPages)this.ToolModel).CurrentPage is VelocityPositionDesignVM || ((ParametersToolModelWithPages)this.ToolModel).CurrentPage is SchedulingPageVM)
+            if (this.ToolModel.CurrentPage is VelocityPositionDesignVM || this.ToolModel.CurrentPage is SchedulingPageVM)
             {
-                this.BodeIsChecked = ((((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).BodeChart);
-                int selectedPlotType = (int)(((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).PlotType;
+                this.BodeIsChecked = ((this.ToolModel.CurrentPage as VelocityPositionBaseVM).BodeChart);
+                int selectedPlotType = (int)(this.ToolModel.CurrentPage as VelocityPositionBaseVM).PlotType;
                 this.SetupList(typeof(VelocityPositionPlotType), Properties.Resources.ResourceManager, selectedPlotType);
-                this.NicholsIsChecked = !(((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).BodeChart;
+                this.NicholsIsChecked = !(this.ToolModel.CurrentPage as VelocityPositionBaseVM).BodeChart;
             }
-            else if (((ParametersToolModelWithPages)this.ToolModel).CurrentPage is VelocityPositionBodeVerificationVM)
+            else if (this.ToolModel.CurrentPage is VelocityPositionBodeVerificationVM)
             {
-                this.BodeIsChecked = (((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).BodeChart;
-                this.NicholsIsChecked = !(((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).BodeChart;
+                this.BodeIsChecked = (this.ToolModel.CurrentPage as VelocityPositionBaseVM).BodeChart;
+                this.NicholsIsChecked = !(this.ToolModel.CurrentPage as VelocityPositionBaseVM).BodeChart;
                 Array types;
                 // Count-based plot types are offered only in torque mode. With DualLoop, the
                 // percent types are left out.
@@ -462,7 +462,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
                                 VelocityPositionPlotType.VelocityBodeAndPhase
                             };
                 }
-                int selection = GetSelectedIndexByPlotType((((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).PlotType);
+                int selection = GetSelectedIndexByPlotType((this.ToolModel.CurrentPage as VelocityPositionBaseVM).PlotType);
                 this.SetupList(types, Properties.Resources.ResourceManager, selection);
             }
             else
@@ -540,16 +540,16 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             bool plotsAllowed = this.PlotTypeList.Count > 1;
             bool percents = plotsAllowed;
             bool counts = ToolModel.AppConfigModel.OperationModeConfig == OperationModeEnum.Torque;
-            bool velocity = !(((ParametersToolModelWithPages)this.ToolModel).CurrentPage is VelocityPositionBodeVerificationVM)
+            bool velocity = !(this.ToolModel.CurrentPage is VelocityPositionBodeVerificationVM)
                                 || ToolModel.AppConfigModel.AxisControlConfig != AxisControlEnum.DualLoop;
             // The combo selection is written back to the page only when there is a real choice. A
             // one-entry list never overwrites the page's plot type.
             if (plotsAllowed)
             {
-                VelocityPositionBaseVM curPage = ((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM;
+                VelocityPositionBaseVM curPage = this.ToolModel.CurrentPage as VelocityPositionBaseVM;
                 if (curPage != null)
                 {
-                    (((ParametersToolModelWithPages)this.ToolModel).CurrentPage as VelocityPositionBaseVM).PlotType = selectedPlotType;
+                    (this.ToolModel.CurrentPage as VelocityPositionBaseVM).PlotType = selectedPlotType;
                 }
             }
             this.PlotTypeCommandIsEnabled = plotsAllowed;

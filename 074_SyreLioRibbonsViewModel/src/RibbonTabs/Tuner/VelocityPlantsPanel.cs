@@ -81,7 +81,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             LoadVelocityPlantsCommand lvpc = (LoadVelocityPlantsCommand)CommandRepository.Instance.GetCommand(typeof(LoadVelocityPlantsCommand));
 
             // Requires the current page to be a VelocityPositionBaseVM. Otherwise nothing is loaded.
-            VelocityPositionBaseVM page = ((ParametersToolModelWithPages)ToolModel).CurrentPage as VelocityPositionBaseVM;
+            VelocityPositionBaseVM page = ToolModel.CurrentPage as VelocityPositionBaseVM;
             if (page == null)
             {
                 return;
@@ -92,7 +92,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
 
         private void SaveAllPlantsCommandExec()
         {
-            VelocityPositionBaseVM page = ((ParametersToolModelWithPages)ToolModel).CurrentPage as VelocityPositionBaseVM;
+            VelocityPositionBaseVM page = ToolModel.CurrentPage as VelocityPositionBaseVM;
             if (page == null)
             {
                 return;
@@ -122,7 +122,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         {
             // Plant selection is forwarded only to pages that implement IPageWithRecorder. Other
             // pages ignore it.
-            IPageWithRecorder iPageWithRecorder = ((ParametersToolModelWithPages)ToolModel).CurrentPage as IPageWithRecorder;
+            IPageWithRecorder iPageWithRecorder = ToolModel.CurrentPage as IPageWithRecorder;
 
             if (iPageWithRecorder != null)
             {
