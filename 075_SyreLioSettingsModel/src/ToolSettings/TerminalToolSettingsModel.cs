@@ -58,7 +58,7 @@ namespace SyreLio.Settings.Model.ToolSettings
             // CollectionChanged. A null argument throws only after the list is already cleared.
             IEnumerable<CustomCommand> source = ReferenceEquals(commands, _commandsSet)
                 ? new List<CustomCommand>(commands)
-                : (IEnumerable<CustomCommand>)commands;
+                : commands;
 
             _commandsSet.Clear(); 
 
