@@ -311,7 +311,7 @@ namespace SyreLio.Target.Model
                             try
                             {
                                 // Bad or missing text gives 0 and does not throw.
-                                _baudRate = (UInt32)UInt32.Parse(sBaudRate);
+                                _baudRate = UInt32.Parse(sBaudRate);
                             }
                             catch (Exception)
                             {
@@ -329,7 +329,7 @@ namespace SyreLio.Target.Model
                             var sipPort = GetCommunicationInfoAttributeValue(param[2], StrIPPort);
                             try
                             {
-                                _ipport = (UInt16)UInt16.Parse(sipPort);
+                                _ipport = UInt16.Parse(sipPort);
                             }
                             catch (Exception)
                             {

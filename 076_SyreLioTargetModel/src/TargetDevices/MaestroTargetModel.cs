@@ -919,8 +919,8 @@ namespace SyreLio.Target.Model.TargetDevices
                         _communication = value as IGMASCommunication;
                         if (_communication != null)
                         {
-                            ((ICommunication)_communication).CommunicationEvent += OnCommunicationEvent;
-                            ((ICommunication)_communication).CommunicationFailEvent += OnCommunicationFailEvent;
+                            _communication.CommunicationEvent += OnCommunicationEvent;
+                            _communication.CommunicationFailEvent += OnCommunicationFailEvent;
                             var gmasCommunicaion = _communication as GMASCommunicationTCP;
                             if (gmasCommunicaion != null)
                             {
@@ -1097,7 +1097,7 @@ namespace SyreLio.Target.Model.TargetDevices
                 return false;
             }
 
-            return (_communication != null) && ((ICAN)_communication).VirtualTransmit(cObj, out errorText);
+            return (_communication != null) && _communication.VirtualTransmit(cObj, out errorText);
         }
 
         public bool VirtualReceive(ref can_object_data cObj)
@@ -1107,7 +1107,7 @@ namespace SyreLio.Target.Model.TargetDevices
                 return false;
             }
 
-            return (_communication != null) && ((ICAN)_communication).VirtualReceive(ref cObj);
+            return (_communication != null) && _communication.VirtualReceive(ref cObj);
         }
         
         /// <summary>
@@ -1819,7 +1819,7 @@ namespace SyreLio.Target.Model.TargetDevices
                 // Bytes 4 to 7 of the event payload hold the SDO abort code, read as an Int32 in
                 // the host's byte order. A payload shorter than 8 bytes throws, which is logged
                 // and reported as no message shown.
-                abortCode = BitConverter.ToInt32(((GMASCommunicationEventData) data).Data.Skip(4).Take(4).ToArray(), 0);
+                abortCode = BitConverter.ToInt32(data.Data.Skip(4).Take(4).ToArray(), 0);
             }
             catch(Exception ex)
             {
@@ -1832,9 +1832,9 @@ namespace SyreLio.Target.Model.TargetDevices
                 DeviceErrorMessage errMessage = null;
                 string title = data.EventReplyName;
                 //reversed
-                string reason = ((GMASCommunicationEventData) data).Data[2].ToString("X")
-                                + ((GMASCommunicationEventData) data).Data[1].ToString("X")
-                                + "." + ((GMASCommunicationEventData) data).Data[3].ToString("X");
+                string reason = data.Data[2].ToString("X")
+                                + data.Data[1].ToString("X")
+                                + "." + data.Data[3].ToString("X");
 
                 // The reason is built from bytes 2, 1 and 3 in that order. Each byte is printed in
                 // hex without padding. Bytes 0x10, 0x60 and 0x41 at Data[1..3] give "6010.41", and
