@@ -1047,18 +1047,18 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                                 DisplayType = item.ValueType == "0" ? item.Display : DisplayType.Dec,
                             };
 
-                            TypeConverter converter = TypeDescriptor.GetConverter((gmr as TargetRow).ParameterType);
+                            TypeConverter converter = TypeDescriptor.GetConverter(gmr.ParameterType);
                             if (arrayUploadedParam.Values.TryGetValue(i, out object parameterObj))
                             {
                                 // A value the row's type cannot convert is logged and left unset,
                                 // but the row is still added.
                                 if (converter.IsValid(parameterObj))
                                 {
-                                    (gmr as TargetRow).Value = parameterObj;
+                                    gmr.Value = parameterObj;
                                 }
                                 else
                                 {
-                                    log.Error($"Parameter {(gmr as TargetRow).Name} value is invalid format ");
+                                    log.Error($"Parameter {gmr.Name} value is invalid format ");
                                 }
 
                                 headerGmasParameterRow.Children.Add(gmr);
@@ -1068,16 +1068,16 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                             {
                                 if (converter.IsValid(item.Default))
                                 {
-                                    (gmr as TargetRow).Value = item.Default;
+                                    gmr.Value = item.Default;
                                 }
                                 else
                                 {
-                                    log.Error($"Parameter {(gmr as TargetRow).Name} value is invalid format ");
+                                    log.Error($"Parameter {gmr.Name} value is invalid format ");
                                 }
 
                                 headerGmasParameterRow.Children.Add(gmr);
                                 (gmr as IParentContainer).Parent = headerGmasParameterRow as IParentContainer;
-                                (gmr as TargetRow).IsDefault = true;
+                                gmr.IsDefault = true;
                             }
                         }
                     }
@@ -1110,16 +1110,16 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                             object defaultValue = item.Default;
                             // Defaults are converted for int rows so the stored value matches the
                             // row type; Convert.ToInt32 throws on values it cannot convert.
-                            if ((gmr as TargetRow).ParameterType == typeof(int))
+                            if (gmr.ParameterType == typeof(int))
                             {
                                 defaultValue = Convert.ToInt32(defaultValue);
                             }
 
-                            (gmr as TargetRow).Value = defaultValue;
+                            gmr.Value = defaultValue;
 
                             headerGmasParameterRow.Children.Add(gmr);
                             (gmr as IParentContainer).Parent = headerGmasParameterRow as IParentContainer;
-                            (gmr as TargetRow).IsDefault = true;
+                            gmr.IsDefault = true;
                         }
                     }
                 }
@@ -1146,14 +1146,14 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                             ParameterName = item.ParameterName,
                             DisplayType = item.ValueType == "0" ? item.Display : DisplayType.Dec,
                         };
-                        TypeConverter converter = TypeDescriptor.GetConverter((gmr as TargetRow).ParameterType);
+                        TypeConverter converter = TypeDescriptor.GetConverter(gmr.ParameterType);
                         if (converter.IsValid(simpleUploadedParam.Value))
                         {
-                            (gmr as TargetRow).Value = simpleUploadedParam.Value;
+                            gmr.Value = simpleUploadedParam.Value;
                         }
                         else
                         {
-                            log.Error($"Parameter {(gmr as TargetRow).Name} value is invalid format ");
+                            log.Error($"Parameter {gmr.Name} value is invalid format ");
                         }
                         parametersHeaderUnit.Children.Add(gmr);
                         (gmr as IParentContainer).Parent = parametersHeaderUnit as IParentContainer;
@@ -1176,15 +1176,15 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                             DisplayType = item.ValueType == "0" ? item.Display : DisplayType.Dec,
                         };
                         object defaultValue = item.Default;
-                        if ((gmr as TargetRow).ParameterType == typeof(int))
+                        if (gmr.ParameterType == typeof(int))
                         {
                             defaultValue = Convert.ToInt32(defaultValue);
                         }
 
-                        (gmr as TargetRow).Value = defaultValue;
+                        gmr.Value = defaultValue;
                         parametersHeaderUnit.Children.Add(gmr);
                         (gmr as IParentContainer).Parent = parametersHeaderUnit as IParentContainer;
-                        (gmr as TargetRow).IsDefault = true;
+                        gmr.IsDefault = true;
                     }
                 }
             }
@@ -1206,15 +1206,15 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                 DisplayType = parameter.ValueType == "0" ? parameter.Display : DisplayType.Dec,
             };
 
-            TypeConverter converter = TypeDescriptor.GetConverter((parameterRow as TargetRow).ParameterType);
+            TypeConverter converter = TypeDescriptor.GetConverter(parameterRow.ParameterType);
             var log = Common.Logging.LogManager.GetLogger(typeof(CommonFunctions));
             if (converter.IsValid(value))
             {
-                (parameterRow as TargetRow).Value = value;
+                parameterRow.Value = value;
             }
             else
             {
-                log.Error($"Parameter {(parameterRow as TargetRow).Name} value is invalid format ");
+                log.Error($"Parameter {parameterRow.Name} value is invalid format ");
             }
             return parameterRow;
         }
