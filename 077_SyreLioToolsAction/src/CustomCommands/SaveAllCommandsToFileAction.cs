@@ -46,7 +46,7 @@ namespace SyreLio.Tools.Action.CustomCommands
                 }
                 else
                 {
-                    IActionBaseExt<SyreLio.Tools.Model.IToolModel> saveAsAction = ((IActionBase)ActionsRepository.Instance.GetIAction(typeof(SyreLio.Tools.Action.CustomCommands.SaveAsAction))) as IActionBaseExt<SyreLio.Tools.Model.IToolModel>;
+                    IActionBaseExt<SyreLio.Tools.Model.IToolModel> saveAsAction = ActionsRepository.Instance.GetIAction(typeof(SyreLio.Tools.Action.CustomCommands.SaveAsAction)) as IActionBaseExt<SyreLio.Tools.Model.IToolModel>;
                     saveAsAction.Execute(param);
                 }
             }

@@ -50,7 +50,7 @@ namespace SyreLio.Tools.Action.GMAS
             // Calculate speed.
             float speed;
             // Low speed is a tenth of the configured speed, e.g. 250 becomes 25.
-            if (((AxisMotionBaseToolModel)this._toolModel).IsLowSpeed)
+            if (this._toolModel.IsLowSpeed)
             {
                 speed = this._toolModel.MotionParameters.Speed / 10f;
             }

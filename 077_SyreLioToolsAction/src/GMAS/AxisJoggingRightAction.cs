@@ -49,7 +49,7 @@ namespace SyreLio.Tools.Action.GMAS
             float speed;
             // Low speed divides the configured speed by ten, e.g. 250 becomes 25; the positive
             // sign moves the axis right.
-            if (((AxisMotionBaseToolModel)this._toolModel).IsLowSpeed)
+            if (this._toolModel.IsLowSpeed)
             {
                 speed = this._toolModel.MotionParameters.Speed / 10f;
             }

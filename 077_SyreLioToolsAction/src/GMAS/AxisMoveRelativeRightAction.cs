@@ -46,7 +46,7 @@ namespace SyreLio.Tools.Action.GMAS
             // Calculate speed.
             float speed;
             // Low speed divides the configured speed by ten, e.g. 250 becomes 25.
-            if (((AxisMotionBaseToolModel)this._toolModel).IsLowSpeed)
+            if (this._toolModel.IsLowSpeed)
             {
                 speed = this._toolModel.MotionParameters.Speed / 10f;
             }

@@ -327,7 +327,7 @@ namespace SyreLio.Tools.Action.GMAS
 			if(_PROFILER_TYPE_supported)
 			{
 				// Change to disabled combo until connection is establish
-				if(!((GmasAxisMotionBaseToolModel)_toolModel).GmasTarget.Connected)
+				if(!_toolModel.GmasTarget.Connected)
 				{
 					_toolModel.ParametersModel.AddMotionParameter(new PropItem<ListItemModel>()
 					{

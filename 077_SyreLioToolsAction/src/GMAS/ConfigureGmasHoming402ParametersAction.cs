@@ -86,9 +86,7 @@ namespace SyreLio.Tools.Action.GMAS
             // Left null when the feature is present, which the shown call passes straight to
             // GetBrowsableMethods as "hide nothing".
             List<HomingMethodEnum> homingMethodsToHide = null;
-            // The cast to bool throws if IsContainsFeature returns a null nullable value, so the
-            // target must be able to answer the feature query before this runs.
-            var hasHomeOnBlock = (bool)this._toolModel.GmasTarget.IsContainsFeature(NotationConventions.MaestroFeatureVersion_HOME_ON_BLOCK_EXT);
+            var hasHomeOnBlock = this._toolModel.GmasTarget.IsContainsFeature(NotationConventions.MaestroFeatureVersion_HOME_ON_BLOCK_EXT);
 
             if (!hasHomeOnBlock)
             {

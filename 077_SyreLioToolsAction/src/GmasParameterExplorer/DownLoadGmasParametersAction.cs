@@ -22,7 +22,7 @@ namespace SyreLio.Tools.Action.GmasParameterExplorer
         {
             // Takes the first parameters explorer in the current toolset, or null when none is
             // open.
-            var tool = MainModel.Instance.CurrentActivity.CurrentToolset.Tools.Where(t => t is ParametersExplorerModel).FirstOrDefault() as IToolModel;
+            var tool = MainModel.Instance.CurrentActivity.CurrentToolset.Tools.Where(t => t is ParametersExplorerModel).FirstOrDefault();
 
             if (tool != null)
             {

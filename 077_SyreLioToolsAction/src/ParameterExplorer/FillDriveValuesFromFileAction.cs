@@ -112,7 +112,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
 
         protected virtual Dictionary<string, string> GetFileParameters(ParametersExplorerModel param)
         {
-            return CommonFunctions.GetFileParameters((GetFileParametersModel(param) as FileBaseParametersModel).FileName);
+            return CommonFunctions.GetFileParameters(GetFileParametersModel(param).FileName);
         }
     }
 }

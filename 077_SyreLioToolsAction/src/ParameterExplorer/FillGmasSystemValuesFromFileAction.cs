@@ -34,7 +34,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
         {
             // Each system is grouped under a header named by the section's Name attribute.
             string name = param.CurrentDocumentForTranslate.Attributes["Name"].InnerText;
-            IChildrenContainer item = ((IEnumerable<IChildrenContainer>)param.SelectedModel.Data).FirstOrDefault(c => c.Name == name);
+            IChildrenContainer item = param.SelectedModel.Data.FirstOrDefault(c => c.Name == name);
             // A missing header is created once and added, so later sections with the same name
             // reuse it.
             if (item == null)

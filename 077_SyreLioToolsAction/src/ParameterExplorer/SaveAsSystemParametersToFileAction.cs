@@ -100,9 +100,9 @@ namespace SyreLio.Tools.Action.ParameterExplorer
                 }
                 else if (model != null)
                 {
-                    // A non-GMAS model is treated as a FileParametersModel whose values contain
-                    // the "% Drive FW Version" key.
-                    var fileModel = model as FileParametersModel;
+                    // A non-GMAS model is a FileParametersModel whose values contain the
+                    // "% Drive FW Version" key.
+                    var fileModel = model;
 
                     XmlNode xmlnode1 = finalDocument.CreateElement(DEVICE);
                     xmlnode0.AppendChild(xmlnode1);

@@ -135,7 +135,7 @@ namespace SyreLio.Tools.Action.ParameterExplorer
 					// param_val holds only names with no row in the tree, and these go into the
 					// info section.
 					FillValues(param.SelectedModel.Data, param_val);
-					DeviceType deviceType = (param.SelectedTarget as TargetModel).GetTargetDeviceType();
+					DeviceType deviceType = param.SelectedTarget.GetTargetDeviceType();
 
 					PersonalityBase personality = PersonalitiesRepository.Instance.GetPersonality(deviceType, target.FirmwareVersion);
 					CommonFunctions.FillInfo(param, personality, root, param_val, (object value, string name) =>
@@ -203,8 +203,8 @@ namespace SyreLio.Tools.Action.ParameterExplorer
 
 				CommonFunctions.MaestroInfo(param, gmasParametersFile, item, f.FileName, (row, val) =>
 				{
-					(row as TargetRow).ValueFromFile = val;
-					(row as TargetRow).IsReadOnly = true;
+					row.ValueFromFile = val;
+					row.IsReadOnly = true;
 				});
 				param.SelectedModel.Compare = true;
 
