@@ -150,7 +150,7 @@ namespace SyreLio.Tools.Command.ParamaterExplorer
                 return child.Parent as SystemParametersExplorerHeader;
             }
 
-            return GetSystemHeader((child.Parent as IParentContainer));
+            return GetSystemHeader(child.Parent);
         }
 
         private static void UpdateDrive(System.Collections.IList Items, SingleAxisTargetModel target)
