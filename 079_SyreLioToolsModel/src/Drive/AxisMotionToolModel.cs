@@ -1911,7 +1911,7 @@ namespace SyreLio.Tools.Model.Drive
                 DwellTime = driveModel.DwellTime;
                 setLastDriveFault(driveModel);
 
-                if (((TargetModel)driveModel).IsGoldOrPlatDrive())
+                if (driveModel.IsGoldOrPlatDrive())
                 {
                     Position = driveModel.MainPositionUU;
                 }
@@ -1922,7 +1922,7 @@ namespace SyreLio.Tools.Model.Drive
                 Status = driveModel.ProgramStatus;
                 Speed = driveModel.PTPProfilerSpeed;
                 StatusRegister = driveModel.StatusRegister;
-                if (((TargetModel)driveModel).IsGoldOrPlatDrive())
+                if (driveModel.IsGoldOrPlatDrive())
                 {
                     Velocity = driveModel.VelocityOfMainFeedback;
                 }
@@ -1955,7 +1955,7 @@ namespace SyreLio.Tools.Model.Drive
                 OV2 = driveModel.OV2;
 
                 FieldbusState = driveModel.FieldbusState;
-                if (((Target.Model.TargetModel)driveModel).TargetType == TargetType.MULTI_AXIS_BOARD || ((TargetModel)driveModel).TargetType == TargetType.MULTI_AXIS_BOARD_OVER_ECAT)
+                if (driveModel.TargetType == TargetType.MULTI_AXIS_BOARD || driveModel.TargetType == TargetType.MULTI_AXIS_BOARD_OVER_ECAT)
                 {
                     Fls = (driveModel.InputPorts & 0x400) == 0x400;
                     Rls = (driveModel.InputPorts & 0x800) == 0x800;

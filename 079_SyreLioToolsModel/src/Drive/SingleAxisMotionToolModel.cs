@@ -697,9 +697,9 @@ namespace SyreLio.Tools.Model.Drive
                 //refresh last fault message
                 setLastDriveFault(target);
                 //refresh prog status
-                SetProgramStatus((int)target.ProgramStatus);
+                SetProgramStatus(target.ProgramStatus);
                 //refresh status
-                SetStatus((int)target.OV2);
+                SetStatus(target.OV2);
 
                 AmplitudeHigh = target.AmplitudeHigh;
                 float frequencyHigh = target.FrequencyHigh;

@@ -145,7 +145,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
 
                 // The profiler-type feature is queried only while the target is connected, so a
                 // disconnected source never pushes a profiler mode to any axis.
-                if(((TargetModel)selectedAxis.GmasTarget).Connected)
+                if(selectedAxis.GmasTarget.Connected)
                 { 
                     profileTypeFeature = selectedAxis.GmasTarget.IsContainsFeature(NotationConventions.MaestroFeatureVersion_PROFILER_TYPE);
                 }
@@ -550,7 +550,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                         // change.
                         if (group == null || nwTarget == null)
                             return;
-                        GMASGroupsReferenceTargetModel axis = (group.Axes as Dictionary<string, GMASGroupsReferenceTargetModel>).Values.Where(a => a.Name == nwTarget.Name).FirstOrDefault();
+                        GMASGroupsReferenceTargetModel axis = group.Axes.Values.Where(a => a.Name == nwTarget.Name).FirstOrDefault();
                         if (axis != null)
                         {
                             int index;
@@ -611,7 +611,7 @@ namespace SyreLio.Tools.Model.MultiAxesMotion
                                     if ((nwTarget.MotionParameters as GmasAxisMotionModel).PTPRelPosIsValid)
                                     {
                                         bool value = true;
-                                        foreach (GMASGroupsReferenceTargetModel v in (group.Axes as Dictionary<string, GMASGroupsReferenceTargetModel>).Values)
+                                        foreach (GMASGroupsReferenceTargetModel v in group.Axes.Values)
                                         {
                                             GMASNetworkTargetModel netModel = AxesList.Where(a => a.Name == v.Name).FirstOrDefault() as GMASNetworkTargetModel;
                                             if (netModel != null && !(netModel.MotionParameters as GmasAxisMotionModel).PTPRelPosIsValid)
