@@ -116,7 +116,7 @@ namespace SyreLio.Tuner.Model
             }
             if ( newModel != null )
             {
-                ((ToolModel)newModel.CommutationData.RecorderModel).Activate();
+                newModel.CommutationData.RecorderModel.Activate();
                 newModel.StageEnded += GenericModel_StageEnded;
             }
         }

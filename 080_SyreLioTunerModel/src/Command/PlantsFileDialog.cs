@@ -16,7 +16,7 @@ namespace SyreLio.Tuner.Command
         /// </summary>
         public static string Ask(TunerToolModel toolModel, string extension, bool save)
         {
-            using (FileDialog dialog = save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog { CheckFileExists = true })
+            using (FileDialog dialog = save ? new SaveFileDialog() : new OpenFileDialog { CheckFileExists = true })
             {
                 dialog.Filter = string.Format("*{0}|*{0}", extension);
                 dialog.DefaultExt = extension;

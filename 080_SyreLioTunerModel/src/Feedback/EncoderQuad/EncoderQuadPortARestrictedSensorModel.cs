@@ -35,7 +35,7 @@ namespace SyreLio.Tuner.Model.Feedback.EncoderQuad
         {
             // Treated as supported when no drive is selected or it is offline; the version is
             // checked only on a connected drive.
-            get { return PageModel.ToolModel.SelectedDrive == null || !((TargetModel)PageModel.ToolModel.SelectedDrive).Connected || DriveVersion >= NotationConventions.EncoderQuadARestrictedVersion; }
+            get { return PageModel.ToolModel.SelectedDrive == null || !PageModel.ToolModel.SelectedDrive.Connected || DriveVersion >= NotationConventions.EncoderQuadARestrictedVersion; }
         }
 
         protected override string GlitchFilterParamName

@@ -36,7 +36,7 @@ namespace SyreLio.Tuner.Model.Feedback.Handlers
             {
                 // Firmware is checked only when a drive is selected and connected; without a
                 // connection the version is unknown and the field is allowed.
-                bool isValidFw = sensorModel.PageModel != null && sensorModel.PageModel.ToolModel.SelectedDrive != null && ((TargetModel)sensorModel.PageModel.ToolModel.SelectedDrive).Connected;
+                bool isValidFw = sensorModel.PageModel != null && sensorModel.PageModel.ToolModel.SelectedDrive != null && sensorModel.PageModel.ToolModel.SelectedDrive.Connected;
                 // With no connected drive validAbsFw is true, so the firmware limit only hides the
                 // field when a connected drive reports an older main version.
                 bool validAbsFw = !isValidFw ||

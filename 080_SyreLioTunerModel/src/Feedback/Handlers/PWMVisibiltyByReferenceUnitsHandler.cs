@@ -33,7 +33,7 @@ namespace SyreLio.Tuner.Model.Feedback.Handlers
                 // Offline or without a page model the firmware is assumed to support it, so
                 // current fields are not hidden.
                 var fwSupportsIacalc = sensor.PageModel == null || sensor.PageModel.ToolModel.SelectedDrive == null ||
-                                       !((TargetModel)sensor.PageModel.ToolModel.SelectedDrive).Connected ||
+                                       !sensor.PageModel.ToolModel.SelectedDrive.Connected ||
                                        sensor.DriveVersion >= NotationConventions.ErrorBitMaskFirmwareVersion;
 
                 //If there is IACALCVALUE, show current params. Otherwise show velocity params.

@@ -61,7 +61,7 @@ namespace SyreLio.Tuner.Model.Feedback.Handlers
                 }
 
                 // Update visibility for high bits mask
-                bool isValidFw = sensorModel.PageModel != null && sensorModel.PageModel.ToolModel.SelectedDrive != null && ((TargetModel)sensorModel.PageModel.ToolModel.SelectedDrive).Connected;
+                bool isValidFw = sensorModel.PageModel != null && sensorModel.PageModel.ToolModel.SelectedDrive != null && sensorModel.PageModel.ToolModel.SelectedDrive.Connected;
                 bool validAbsFw = !isValidFw ||
                                   sensorModel.PageModel.ToolModel.SelectedDrive.FirmwareMainVersion >=
                                   NotationConventions.SineSweepUnitsFirmwareVersion;

@@ -93,11 +93,11 @@ namespace SyreLio.Tuner.Model.Feedback.Handlers
                             // The whole choice list is swapped rather than edited. Both
                             // collections must be set before this runs, or ValuesList becomes
                             // null.
-                            hwPanaResProp.ValuesList = PanaIncOldHwResValues as BetterObservableCollection<ListItemModel>;
+                            hwPanaResProp.ValuesList = PanaIncOldHwResValues;
                         }
                         else
                         {
-                            hwPanaResProp.ValuesList = PanaIncNewHwResValues as BetterObservableCollection<ListItemModel>;
+                            hwPanaResProp.ValuesList = PanaIncNewHwResValues;
                         }
 
                         // Re-selects the item that matches the model's resolution in the new list.
