@@ -27,10 +27,9 @@ namespace SyreLio.Tuner.View
                 _pageModel = value as GantryIdentificationVM;
                 DataContext = _pageModel;
 
-                // The ID is set before activation, and the recorder is cast to ToolModel to call
-                // Activate, so a recorder of another type fails with a cast error.
+                // The ID is set before activation.
                 _pageModel.Model.RecorderModel.ID = _pageModel.Model.RecorderModel.GetType().Name;
-                ((ToolModel)_pageModel.Model.RecorderModel).Activate();
+                _pageModel.Model.RecorderModel.Activate();
             }
         }
 

@@ -18,13 +18,13 @@ namespace SyreLio.Tuner.View
         public IPageModel PageModel { get { return _pageModel; }
             set 
             { 
-                // The value must be a VelocityPositionBodeVerificationVM whose RecorderModel is a
-                // ToolModel; otherwise the lines below throw NullReferenceException.
+                // The value must be a VelocityPositionBodeVerificationVM; otherwise the lines
+                // below throw NullReferenceException.
                 _pageModel = value as VelocityPositionBodeVerificationVM;
                 // The recorder model is given its runtime type name as ID before it is activated.
                 DataContext = _pageModel; 
-                (_pageModel.Model.RecorderModel as ToolModel).ID = _pageModel.Model.RecorderModel.GetType().Name;
-                (_pageModel.Model.RecorderModel as ToolModel).Activate();
+                _pageModel.Model.RecorderModel.ID = _pageModel.Model.RecorderModel.GetType().Name;
+                _pageModel.Model.RecorderModel.Activate();
             }
         }
 		public VelocityPositionBodeVerificationPageControl()

@@ -18,12 +18,12 @@ namespace SyreLio.Tuner.View
         public IPageModel PageModel { get { return _pageModel; }
             set 
             { 
-                // The value must be a VelocityPositionDesignVM whose RecorderModel is a ToolModel;
-                // otherwise the next lines throw NullReferenceException.
+                // The value must be a VelocityPositionDesignVM; otherwise the next lines throw
+                // NullReferenceException.
                 _pageModel = value as VelocityPositionDesignVM;
                 // The recorder model is activated on every assignment of a page model.
                 DataContext = _pageModel;
-                (_pageModel.Model.RecorderModel as ToolModel).Activate();
+                _pageModel.Model.RecorderModel.Activate();
             }
 
         }
