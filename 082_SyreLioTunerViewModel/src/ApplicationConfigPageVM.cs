@@ -1148,7 +1148,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 // For every FC parameter on the DriveUserUnits page, the value is reset to 1 when
                 // it differs.
-                foreach (string paramName in ((ParametersToolModelWithPages)TunerToolModel).PagesParamNames["DriveUserUnits"])
+                foreach (string paramName in TunerToolModel.PagesParamNames["DriveUserUnits"])
                 {
                     if (paramName.StartsWith("FC"))
                     {

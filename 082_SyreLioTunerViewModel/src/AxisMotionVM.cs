@@ -614,8 +614,8 @@ namespace SyreLio.Tuner.ViewModel
     private void SineStop()
     {
       SineTesterStopAction action = ActionsRepository.Instance.GetIAction(typeof(SineTesterStopAction)) as SineTesterStopAction;
-      // The model is passed as ISineTesterModel, the type this stop action takes.
-      action.Execute((ISineTesterModel)MotionToolModel);
+      // The stop action takes an ISineTesterModel, which the motion tool model implements.
+      action.Execute(MotionToolModel);
     }
   }
 }

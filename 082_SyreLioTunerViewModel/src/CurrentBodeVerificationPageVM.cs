@@ -391,7 +391,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             base.OnToolModelChange(oldValue);
             // update model tool model reference 
-            (this.Model as BaseWithRecorderPageModel).ToolModel = this.TunerToolModel;
+            this.Model.ToolModel = this.TunerToolModel;
             if (oldValue != null)
             {
                 // Handlers are detached from the old tool model first so that an old model does

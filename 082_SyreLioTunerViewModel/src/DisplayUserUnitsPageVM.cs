@@ -633,7 +633,7 @@ namespace SyreLio.Tuner.ViewModel
         protected override void ParamUpdated(ParameterChangedEventArgs args)
         {
             // the following are axess parameters that determines the user units for the page
-            if (IsCurrentPage && ((ParametersToolModelExtended)ToolModel).ParamChangingByTool ||
+            if (IsCurrentPage && ToolModel.ParamChangingByTool ||
                 ToolModel.SelectedDrive == null || ToolModel.SelectedDrive.UnitsInProgress)
             {
                 return;

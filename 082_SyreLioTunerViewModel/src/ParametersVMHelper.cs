@@ -749,14 +749,14 @@ namespace SyreLio.Tuner.ViewModel
                                                 EventHandler FilterTypeChanged, EventHandler PropItem_ValueChangedEvent,
                                                 EventHandler FilterType_ParentExpandedChanged)
         {
-            ((IParameters)model).ParamChangingByLoading = true;
+            model.ParamChangingByLoading = true;
             model.GantryVelocityControllerGain = toolModel.GetBestParamValueAsFloat("KP[4]");
             model.GantryVelocityControllerZero = toolModel.GetBestParamValueAsFloat("KI[4]");
             model.GantryPositionControllerGain = toolModel.GetBestParamValueAsFloat("KP[5]");
 
             RefreshGantryFilters(model, toolModel, FilterTypeChanged, PropItem_ValueChangedEvent,
                                  FilterType_ParentExpandedChanged);
-            ((IParameters)model).ParamChangingByLoading = false;
+            model.ParamChangingByLoading = false;
         }
 
         private static void RefreshGantryFilters(IGantryParameters model,

@@ -192,7 +192,7 @@ namespace SyreLio.Tuner.ViewModel
                 // and splitting on '[' gives the name and the index.
                 String[] paramNameWithIndex = changedParamName.Trim(new char[] { ']' }).Split(new char[] { '[' });
 
-                Int32 kvIndex = FiltersHelper.GetKvIndexToUpdateByChangedParam(paramNameWithIndex[0], Int32.Parse(paramNameWithIndex[1]), (ParametersToolModelBase)ToolModel);
+                Int32 kvIndex = FiltersHelper.GetKvIndexToUpdateByChangedParam(paramNameWithIndex[0], Int32.Parse(paramNameWithIndex[1]), ToolModel);
                 // Only a positive index means another KV parameter depends on this one and must be
                 // rewritten.
                 if (kvIndex > 0)
@@ -253,7 +253,7 @@ namespace SyreLio.Tuner.ViewModel
                     Model.FiltersList.Remove(p);
                 });
 
-            FiltersHelper.SetStepperFilters(Model.FiltersList, (ParametersToolModelBase)ToolModel);
+            FiltersHelper.SetStepperFilters(Model.FiltersList, ToolModel);
             Model.FiltersList.ToList().ForEach((prop) =>
                 {
                     // Unsubscribing before subscribing keeps each handler attached at most once,
@@ -266,7 +266,7 @@ namespace SyreLio.Tuner.ViewModel
 
             // Filter types are loaded after the handlers are attached, so FilterTypeChanged runs
             // for them while _onLoading is still true.
-            FiltersHelper.LoadFilterTypes(Model.FiltersList, (ParametersToolModelBase)ToolModel);
+            FiltersHelper.LoadFilterTypes(Model.FiltersList, ToolModel);
         }
 
         private void FilterType_IsParentExpandedChanged(object sender, EventArgs e)

@@ -144,7 +144,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 if (TunerToolModel != null)
                 {
-                    TunerToolModel tunerModel = (TunerToolModel as TunerToolModel);
+                    TunerToolModel tunerModel = TunerToolModel;
                     if (tunerModel != null)
                     {
                         return tunerModel.EnabledPages;

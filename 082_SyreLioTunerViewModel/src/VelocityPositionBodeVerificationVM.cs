@@ -470,7 +470,7 @@ namespace SyreLio.Tuner.ViewModel
         protected override void OnToolModelChange(ParametersToolModelWithPages oldValue)
         {
             base.OnToolModelChange(oldValue);
-            ((BaseWithRecorderPageModel)Model).ToolModel = TunerToolModel;
+            Model.ToolModel = TunerToolModel;
 
             if (oldValue != null)
             {

@@ -134,7 +134,7 @@ namespace SyreLio.Tuner.ViewModel
 
             // The sweep runs from 1 up to 0.8 of the Nyquist frequency. For example, a sample time
             // of 0.0001 s gives 0.8 / 0.0002 = 4000.
-            double[] freqArray = VelocityControllerMaker.FrequencyArrayGenerator(1, 0.8 / (2 * viewModel.Model.VelocityController.SampleTimeSec), (int)arrayCap);
+            double[] freqArray = VelocityControllerMaker.FrequencyArrayGenerator(1, 0.8 / (2 * viewModel.Model.VelocityController.SampleTimeSec), arrayCap);
             foreach (double frequency in freqArray)
             {
                 // Each frequency starts with an empty response, which A31_M1 is expected to fill
@@ -376,7 +376,7 @@ namespace SyreLio.Tuner.ViewModel
             };
             plants.Add(new VelocityPlantIdentWrapper(name, plantData, color, true));
 
-            double[] freqArray = VelocityControllerMaker.FrequencyArrayGenerator(1, 0.8 / (2 * viewModel.Model.PositionController.SampleTimeSec), (int)arrayCap);
+            double[] freqArray = VelocityControllerMaker.FrequencyArrayGenerator(1, 0.8 / (2 * viewModel.Model.PositionController.SampleTimeSec), arrayCap);
             foreach (double frequency in freqArray)
             {
                 plantData.PlantResponse.Add(frequency, new VelPlantFreqResponse());
@@ -710,7 +710,7 @@ namespace SyreLio.Tuner.ViewModel
 
             // The frequencies are taken from the position controller's sample time: the sweep
             // reaches 0.8 / (2 * SampleTimeSec).
-            double[] freqArray = VelocityControllerMaker.FrequencyArrayGenerator(1, 0.8 / (2 * viewModel.Model.PositionController.SampleTimeSec), (int)arrayCap);
+            double[] freqArray = VelocityControllerMaker.FrequencyArrayGenerator(1, 0.8 / (2 * viewModel.Model.PositionController.SampleTimeSec), arrayCap);
             foreach (double frequency in freqArray)
             {
                 plantData.PlantResponse.Add(frequency, new VelPlantFreqResponse());

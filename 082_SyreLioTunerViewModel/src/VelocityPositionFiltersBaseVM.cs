@@ -103,7 +103,7 @@ namespace SyreLio.Tuner.ViewModel
         {
             FiltersHelper.GS2SelectedIndex = Model.SelectedScheduling2.Index;
 
-            ParametersVMHelper.UpdateSelectedIndexByScheduling((IParameters) _model, _schedulingIndexes, Model.SelectedScheduling,
+            ParametersVMHelper.UpdateSelectedIndexByScheduling(_model, _schedulingIndexes, Model.SelectedScheduling,
                 Model.SelectedScheduling2.Index);
 
             LoadFineTuningParams();
@@ -139,7 +139,7 @@ namespace SyreLio.Tuner.ViewModel
             _model.ParameterChanged += Model_ParameterChanged;
             _model.SelectedSchedulingChangedEvent += Model_SelectedSchedulingChangedEvent;
             _model.SelectedSchedulingIndexChangedEvent += Model_SelectedSchedulingIndexChangedEvent;
-            ((BaseWithRecorderPageModel)_model).CancelFrequencyLimitChanged += Model_CancelFrequencyLimitChanged;
+            _model.CancelFrequencyLimitChanged += Model_CancelFrequencyLimitChanged;
         }
 
         private void UnRegisterModelEvents()
@@ -147,13 +147,13 @@ namespace SyreLio.Tuner.ViewModel
             _model.ParameterChanged -= Model_ParameterChanged;
             _model.SelectedSchedulingChangedEvent -= Model_SelectedSchedulingChangedEvent;
             _model.SelectedSchedulingIndexChangedEvent -= Model_SelectedSchedulingIndexChangedEvent;
-            ((BaseWithRecorderPageModel)_model).CancelFrequencyLimitChanged -= Model_CancelFrequencyLimitChanged;
+            _model.CancelFrequencyLimitChanged -= Model_CancelFrequencyLimitChanged;
         }
 
         protected override void OnToolModelChange(ParametersToolModelWithPages oldValue)
         {
             base.OnToolModelChange(oldValue);
-            ((BaseWithRecorderPageModel)_model).ToolModel = TunerToolModel;
+            _model.ToolModel = TunerToolModel;
         }
 
         public override void GetDriveData(UpdateSource source)
@@ -501,7 +501,7 @@ namespace SyreLio.Tuner.ViewModel
                 }
             });
 
-            FiltersHelper.OnIndexChanged(indexProp, _model.SchedulingFiltersList, (ParametersToolModelBase)ToolModel, true);
+            FiltersHelper.OnIndexChanged(indexProp, _model.SchedulingFiltersList, ToolModel, true);
 
             {
                 // First throws if the category has no property shown as Scheduling.
@@ -532,7 +532,7 @@ namespace SyreLio.Tuner.ViewModel
                         Model.OnModelPropertyChanged(indexProp.CategoryID, key, index);
                     }
 
-                    ParametersVMHelper.UpdateSelectedIndexByScheduling((IParameters) _model, _schedulingIndexes, schedulingType, index);
+                    ParametersVMHelper.UpdateSelectedIndexByScheduling(_model, _schedulingIndexes, schedulingType, index);
                 }
             }
         }

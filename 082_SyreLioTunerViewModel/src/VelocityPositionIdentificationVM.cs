@@ -191,7 +191,7 @@ namespace SyreLio.Tuner.ViewModel
             {
                 // For controls support.
                 if (TunerToolModel != null && TunerToolModel.CurrentTunerPage != this)
-                    return ((SyreLio.Tools.Model.ToolModel)TunerToolModel).HelpKey;
+                    return TunerToolModel.HelpKey;
 
                 // Advanced mode, return page key.
                 if (_onAdvanced)
