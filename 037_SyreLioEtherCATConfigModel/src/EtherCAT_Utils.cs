@@ -1056,7 +1056,7 @@ namespace SyreLio.EtherCATConfig.Model
             // Returns 0 for a null or short buffer and for unknown selectors, which is the same as
             // a zero counter.
             byte retVal = 0;
-            if ((DiagnosticBuff != null) && (DiagnosticBuff.Length >= ((byte)EtherCAT_Utils.SlaveDiagLengthToRead)))
+            if ((DiagnosticBuff != null) && (DiagnosticBuff.Length >= EtherCAT_Utils.SlaveDiagLengthToRead))
             {
                 switch (DiagnosticsBuffData)
                 {
