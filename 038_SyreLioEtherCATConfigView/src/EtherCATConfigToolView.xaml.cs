@@ -37,7 +37,7 @@ namespace SyreLio.EtherCATConfig.View
 
         public string HelpKey
         {
-            get { return ((IHelpService)this.ToolModel).HelpKey; }
+            get { return this.ToolModel.HelpKey; }
         }
 
         /// <summary>
