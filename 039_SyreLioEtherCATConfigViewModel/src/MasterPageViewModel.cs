@@ -515,8 +515,8 @@ namespace SyreLio.EtherCATConfig.ViewModel
             if (masterMain.DefaultCycleTime)
             {
                 int numberOfSlaves = EtherCATToolModel.ConfigMain.SlaveConfigList.Count;
-                // The cast throws if GMASTarget is not a TargetModel.
-                if (((TargetModel)EtherCATToolModel.GMASTarget).IsPMAS() == false)
+                // Throws if GMASTarget is null.
+                if (EtherCATToolModel.GMASTarget.IsPMAS() == false)
                 {
                     // Default cycle time for this target: ((slaves - 1) / Utility.DefaultAxes + 1)
                     // * Utility.DefCycle. The integer division rounds the slave count up to whole

@@ -498,15 +498,15 @@ namespace SyreLio.EtherCATConfig.ViewModel
                 {
                     case InOutputType.Input:
                         IsEnabledInput =
-                            ((TypeParameterEventArgs) e as TypeParameterEventArgs).Value;
+                            ((TypeParameterEventArgs) e).Value;
                         break;
                     case InOutputType.Output:
                         IsEnabledOutput =
-                            ((TypeParameterEventArgs) e as TypeParameterEventArgs).Value;
+                            ((TypeParameterEventArgs) e).Value;
                         break;
                     case InOutputType.UserInit:
                         IsEnabledUserInits =
-                            ((TypeParameterEventArgs) e as TypeParameterEventArgs).Value;
+                            ((TypeParameterEventArgs) e).Value;
                         break;
                 }
             }
