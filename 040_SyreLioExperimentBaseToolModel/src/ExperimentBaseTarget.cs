@@ -56,7 +56,7 @@ namespace SyreLio.ExperimentBaseTool.Model
         }
 
         public ExperimentBaseTarget(GMASNetworkTargetModel target, string parentGroup)
-            : this((TargetModel)target)
+            : this(target)
         {
             this.ParentGroup = parentGroup;
         }
