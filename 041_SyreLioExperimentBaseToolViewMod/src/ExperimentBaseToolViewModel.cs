@@ -1436,7 +1436,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel
 					    target.TargetType == TargetType.DriveNGGMASNetwork ||
 					    target.TargetType == TargetType.Group)
 					{
-						availableTargets.Add(target as ITargetModel);
+						availableTargets.Add(target);
 					}
 				}
 				AvailableTargets = new BetterObservableCollection<ITargetModel>(availableTargets.OrderBy(target => target.Name));

@@ -42,7 +42,7 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.ExperimentProcess.ExperimentComma
             // 0 on a fresh step.
             if (runtimeModel.SelectedMaestro != null)
             {
-                MaestroPersonality maestroPersonality = PersonalitiesRepository.Instance.GetPersonality(DeviceType.Maestro, ((TargetModel)(runtimeModel.SelectedMaestro)).Version) as MaestroPersonality;
+                MaestroPersonality maestroPersonality = PersonalitiesRepository.Instance.GetPersonality(DeviceType.Maestro, runtimeModel.SelectedMaestro.Version) as MaestroPersonality;
                 axisStateParamNumber = Convert.ToUInt32(((maestroPersonality.ParametersDictionary["AXIS_STATE"] as MaestroParameter).eNumNumber));
             }
 
