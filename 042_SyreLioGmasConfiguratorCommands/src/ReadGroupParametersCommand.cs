@@ -165,10 +165,10 @@ namespace SyreLio.GmasConfigurator.Commands
                         val = (double)1;
                         break;
                     case "UU_ENUM_POS":
-                        val = (int)0;
+                        val = 0;
                         break;
                     case "UU_ENUM_VEL":
-                        val = (int)0;
+                        val = 0;
                         break;
                     default:
                         break;
