@@ -242,7 +242,7 @@ namespace SyreLio.GmasConfigurator.ViewModel
                 GmasConfiguratorPageVM page = tool.CurrentPage as GmasConfiguratorPageVM;
                 if (page != null)
                 {
-                    GmasConfiguratorPageModel model = page.Model as GmasConfiguratorPageModel;
+                    GmasConfiguratorPageModel model = page.Model;
                     if (model != null)
                     {
                         errors.AddRange(GetCurrentPageErrorsFailedParams(failedParamsNamesDic, model.FailedParamsNames));

@@ -85,7 +85,7 @@ namespace SyreLio.GmasConfigurator.View
 
         public string HelpKey
         {
-            get { return ((IHelpService)ToolModel).HelpKey; }
+            get { return ToolModel.HelpKey; }
         }
     }
 }
