@@ -181,9 +181,9 @@ namespace SyreLio.GMASEventLogger.Model
         /// </summary>
         public static uint Color2Colorref(uint r, uint g, uint b)
         {
-            return (uint)(r +
+            return r +
                (g << 8) +
-               (b << 16));
+               (b << 16);
         }
     }
 }
