@@ -60,7 +60,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 return;
             }
 
-            var lProgramCount = (FB_Size)K5.DBSrv.GetNbProgram(project.DatabaseClient, project.DatabaseProject, ProgramTypeAll);
+            var lProgramCount = K5.DBSrv.GetNbProgram(project.DatabaseClient, project.DatabaseProject, ProgramTypeAll);
             if (lProgramCount < 1)
             {
                 return;
@@ -164,7 +164,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 return;
             }
 
-            var blocksCount = (FB_Size)K5.DBReg.GetNbBlock(BlockAttributeMaskAll);
+            var blocksCount = K5.DBReg.GetNbBlock(BlockAttributeMaskAll);
             var blocks = new uint[blocksCount];
             K5.DBReg.GetBlocks(BlockAttributeMaskAll, blocks);
 
@@ -547,7 +547,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
                 return 0;
             }
 
-            var count = (FB_Size)K5.DBSrv.GetNbType(item.Project.DatabaseClient, item.Project.DatabaseProject);
+            var count = K5.DBSrv.GetNbType(item.Project.DatabaseClient, item.Project.DatabaseProject);
             
             if (count == 0)
             {

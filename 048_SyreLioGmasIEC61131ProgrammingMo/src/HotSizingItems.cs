@@ -66,8 +66,8 @@ namespace SyreLio.GmasIEC61131Programming.Model
         /// </summary>
         public object Clone()
         {
-            // The cast selects the item-copying constructor, so the clone holds cloned items.
-            return new HotSizingItems((IEnumerable<HotSizingItem>)this);
+            // The item-copying constructor makes the clone hold cloned items.
+            return new HotSizingItems(this);
         }
         #endregion
 

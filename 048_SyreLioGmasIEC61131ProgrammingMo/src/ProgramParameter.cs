@@ -416,7 +416,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
             PropertyDescriptor toRemove = pdList.Find(name, false);
             if (toRemove != null)
             {
-                ((List<PropertyDescriptor>)pdList).Remove(toRemove);
+                pdList.Remove(toRemove);
             }
         }
 

@@ -233,7 +233,7 @@ namespace SyreLio.GmasIEC61131Programming.Model {
       // The name lookup is case-sensitive. A name that is not in the list is ignored.
       var removedField = pdList.Find(name, false);
       if (removedField != null)
-        ((List<PropertyDescriptor>)pdList).Remove(removedField);   
+        pdList.Remove(removedField);   
     }
     #region IEquatable
 
