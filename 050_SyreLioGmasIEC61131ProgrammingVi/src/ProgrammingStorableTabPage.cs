@@ -82,7 +82,7 @@ namespace SyreLio.GmasIEC61131Programming.View
                                     // set.
                                     int sRef = se.SfcLevelTwoEditor.IsStep ? se.SfcLevelTwoEditor.StepReference : 0;
                                     int tRef = se.SfcLevelTwoEditor.IsTransition ? se.SfcLevelTwoEditor.TransitionReference : 0;
-                                    int qual = (int)se.SfcLevelTwoEditor.Qualifier;
+                                    int qual = se.SfcLevelTwoEditor.Qualifier;
                                     // Each field is written as tag, value, tag, so
                                     // "[Path]C:\p.prg[Path]" holds the path between two copies of
                                     // its tag; a reader can find a value by locating the pair of
@@ -105,14 +105,14 @@ namespace SyreLio.GmasIEC61131Programming.View
                                     {
                                         sRef1 = sfcLevelTwoDoubleEditor.FirstTool.IsStep ? sfcLevelTwoDoubleEditor.FirstTool.StepReference : 0;
                                         tRef1 = sfcLevelTwoDoubleEditor.FirstTool.IsTransition ? sfcLevelTwoDoubleEditor.FirstTool.TransitionReference : 0;
-                                        qual1 = (int)sfcLevelTwoDoubleEditor.FirstTool.Qualifier;
+                                        qual1 = sfcLevelTwoDoubleEditor.FirstTool.Qualifier;
                                     }
                                     
                                     if (sfcLevelTwoDoubleEditor.SecondTool != null)
                                     {
                                         sRef2 = sfcLevelTwoDoubleEditor.SecondTool.IsStep ? sfcLevelTwoDoubleEditor.SecondTool.StepReference : 0;
                                         tRef2 = sfcLevelTwoDoubleEditor.SecondTool.IsTransition ? sfcLevelTwoDoubleEditor.SecondTool.TransitionReference : 0;
-                                        qual2 = (int)sfcLevelTwoDoubleEditor.SecondTool.Qualifier;
+                                        qual2 = sfcLevelTwoDoubleEditor.SecondTool.Qualifier;
 
                                         // The inner splitter distance is refreshed here, before
                                         // SplitterDistanceInner is read into the string below, and

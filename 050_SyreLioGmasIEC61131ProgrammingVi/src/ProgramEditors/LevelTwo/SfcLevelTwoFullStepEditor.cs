@@ -134,13 +134,13 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
         /// <param name="enableDebug">Enable/Disable debugging. True=Enable, False=Disable</param>
         public override void EnableDebugging(bool enableDebug)
         {
-            // Every visible section's editor must implement IDebuggingPresenter, otherwise the
-            // cast throws.
-            if (IsActionEnabled) ((IDebuggingPresenter) ActionBaseEditor).EnableDebugging(enableDebug);
-            if (IsNotesEnabled) ((IDebuggingPresenter) NotesBaseEditor).EnableDebugging(enableDebug);
-            if (IsP1Enabled) ((IDebuggingPresenter) P1BaseEditor).EnableDebugging(enableDebug);
-            if (IsNEnabled) ((IDebuggingPresenter) NBaseEditor).EnableDebugging(enableDebug);
-            if (IsP0Enabled) ((IDebuggingPresenter) P0BaseEditor).EnableDebugging(enableDebug);
+            // Every visible section's editor must be set and implement IBaseEditor, otherwise the
+            // call throws.
+            if (IsActionEnabled) ActionBaseEditor.EnableDebugging(enableDebug);
+            if (IsNotesEnabled) NotesBaseEditor.EnableDebugging(enableDebug);
+            if (IsP1Enabled) P1BaseEditor.EnableDebugging(enableDebug);
+            if (IsNEnabled) NBaseEditor.EnableDebugging(enableDebug);
+            if (IsP0Enabled) P0BaseEditor.EnableDebugging(enableDebug);
         }
 
         /// <summary>

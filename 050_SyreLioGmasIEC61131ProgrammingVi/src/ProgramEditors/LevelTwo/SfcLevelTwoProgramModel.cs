@@ -302,7 +302,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelTwo
 
             // Format example: a program named Main whose editor is step 5 with qualifier 32
             // becomes "Main (Step: 5 - 32)".
-            string programName = ((NamedElement)program).Name;
+            string programName = program.Name;
 
             var so = baseEditor as ISfcLevelTwoEditorParamsOwner;
             if (so == null)

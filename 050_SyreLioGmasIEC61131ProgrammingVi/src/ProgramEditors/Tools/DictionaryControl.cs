@@ -724,7 +724,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
         private bool GetNewStructName(ref string name)
         {
             var dialog = new InputTextPanel(name);
-            var dialogWindow = new ControlHostWindow((Control)dialog, MessageResult.Cancel)
+            var dialogWindow = new ControlHostWindow(dialog, MessageResult.Cancel)
             {
                 Title = Properties.Resources.DictionaryControl_GetNewStructName_New_Structure_Name,
                 ResizeMode = WpfResizeMode.NoResize,

@@ -21,7 +21,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Any index other than 0 maps to Properties, including -1 when no tab is selected.
-            return (ProgrammingToolType)((int)value == 0 ? ProgrammingToolType.Dictionary : ProgrammingToolType.Properties);
+            return (int)value == 0 ? ProgrammingToolType.Dictionary : ProgrammingToolType.Properties;
         }
 
         #endregion

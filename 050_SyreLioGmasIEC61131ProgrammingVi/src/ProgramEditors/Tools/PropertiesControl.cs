@@ -115,9 +115,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
                 if (value != null)
                 {
                     weakRefPou = new WeakReference(value);
-                    // The value must also implement IProjectModelContainer, or this cast throws.
                     // Setting the POU always replaces Project with the POU's own project.
-                    Project = ((IProjectModelContainer)value).Project;
+                    Project = value.Project;
 
                 }
                 else

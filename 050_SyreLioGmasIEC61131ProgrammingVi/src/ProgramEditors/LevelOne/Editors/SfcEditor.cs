@@ -1029,7 +1029,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
         void ShowLevelTwoEditor()
         {
             LockSfcObject(true);
-            panelLevel2.Controls.Add((Control) SfcLevelTwoControl);
+            panelLevel2.Controls.Add(SfcLevelTwoControl);
         }
 
         /// <summary>
@@ -1056,7 +1056,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Editors
             SfcLevelTwoEditor.SelectionChanged -= OnSelectionChanged; 
             LockSfcObject(false);
             UpdateSfcLevelTwoSplitterDistance();
-            panelLevel2.Controls.Remove((Control) SfcLevelTwoControl);
+            panelLevel2.Controls.Remove(SfcLevelTwoControl);
             SfcLevelTwoControl = null;
         }
 

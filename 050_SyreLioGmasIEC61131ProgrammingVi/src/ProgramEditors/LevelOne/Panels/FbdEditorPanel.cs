@@ -440,9 +440,9 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             foreach (KeyValuePair<uint, BreakpointModel> breakpoint in breakpoints)
             {
-                uint type = (uint)(ProjectModel.IsProjectConnectionNoError && !ProjectModel.IsForceToStopDebugging ?
+                uint type = ProjectModel.IsProjectConnectionNoError && !ProjectModel.IsForceToStopDebugging ?
                                           (breakpoint.Value.IsTracepoint ? (uint)BkpType.IsTracepointEnabled : (uint)BkpType.IsBreakpointEnabled) :
-                                          (breakpoint.Value.IsTracepoint ? (uint)BkpType.IsTracepoint : (uint)BkpType.IsBreakpoint));
+                                          (breakpoint.Value.IsTracepoint ? (uint)BkpType.IsTracepoint : (uint)BkpType.IsBreakpoint);
                 InnerEditor.SetBkpEx(breakpoint.Value.GetBreakpointInfo(false), type);
             }
         }
@@ -1079,7 +1079,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             UpdateBreakpointContext();
             UpdateEditorContext();
             Point p = MousePosition;
-            ShowContextMenu(this, p, ProgramLanguage != ProgramLanguage.SFC ? ProgramModel as object : SfcLevelTwoProgram);
+            ShowContextMenu(this, p, ProgramLanguage != ProgramLanguage.SFC ? ProgramModel : SfcLevelTwoProgram);
         }
 
         #endregion
@@ -1120,7 +1120,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             UpdateEditorContext();
             UpdateBreakpointContext();
             NamedElement treeNodeModel = ProgramLanguage == ProgramLanguage.SFC ?
-                SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this) : ProgramModel as NamedElement;
+                SfcLevelTwoProgramModel.MakeSfcLevelTwoProgram(ProgramModel, this) : ProgramModel;
             SelectionChanged.Raise(this, new SelectEditorEventArgs(treeNodeModel));
             ProgrammingModel.FireChangeContext(treeNodeModel);
         }

@@ -508,7 +508,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 					// notification code; for example, WParam 0x000303E8 gives Id 1000, code 3.
 					uint Value = (uint)(int)m.WParam;
 					uint Id = Value & 65535;
-					uint IdC = (uint)(Value >> 16);
+					uint IdC = Value >> 16;
 
 					// Only notifications from the inner editor, which was created with this ID,
 					// are handled.

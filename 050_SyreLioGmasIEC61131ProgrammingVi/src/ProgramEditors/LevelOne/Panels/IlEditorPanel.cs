@@ -1261,7 +1261,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             // The symbol at the caret is replaced by the template text, and the caret is then
             // moved one column right of its old position.
             InnerEditorEx.InsertTextInsteadOf((int)caretX, (int)caretY, template, symbol);
-            ((Edit)InnerEditorEx).GotoXY(caretX + 1, caretY);
+            InnerEditorEx.GotoXY(caretX + 1, caretY);
         }
 
        
@@ -1543,7 +1543,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             //We pass first step for machine, but if user clicked inside of step 1, we expect editor level two param, because will fired SFCFindPattern.
             //We always returns 'null' for level one. Need to get current editor context.
             object context = ProgramLanguage != ProgramLanguage.SFC ? 
-                (object)ProgramModel : SfcLevelTwoProgram;
+                ProgramModel : SfcLevelTwoProgram;
             
             ShowContextMenu(this, point, context);
         }

@@ -1447,7 +1447,7 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             Point point = Control.MousePosition;
             // SFC programs get their level-two model as the menu context, other languages the
             // program model.
-            object context = (ProgramLanguage == ProgramLanguage.SFC) ? (object)SfcLevelTwoProgram : ProgramModel;
+            object context = (ProgramLanguage == ProgramLanguage.SFC) ? SfcLevelTwoProgram : ProgramModel;
 
             ShowContextMenu(this, point, context);
         }

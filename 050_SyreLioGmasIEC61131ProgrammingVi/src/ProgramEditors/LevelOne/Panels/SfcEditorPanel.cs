@@ -920,8 +920,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             // The position is packed in a single value, with x in the low 16 bits and y in the
             // next 16. For example 0x00C80064 gives x = 100 and y = 200.
-            p.x = (int)(pos & 0xffff);
-            p.y = ((int)(pos >> 16) & 0xffff);
+            p.x = pos & 0xffff;
+            p.y = ((pos >> 16) & 0xffff);
             pars.ptPos = p;
 
             pars.dwOptions = createImmediately ? VarDialogCreateImmediately : VarDialogInsertSymbol;

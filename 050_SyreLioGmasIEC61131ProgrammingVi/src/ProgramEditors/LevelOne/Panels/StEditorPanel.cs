@@ -1606,8 +1606,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
             POINT point;
             // The symbol position packs x in the low word and y in the high word; 0x00200010 gives
             // x 16, y 32.
-            point.x = (int)(sPos & 0xFFFF);
-            point.y = (int)(sPos >> 16) & 0xFFFF;
+            point.x = sPos & 0xFFFF;
+            point.y = (sPos >> 16) & 0xFFFF;
             vsel.ptPos = point;
             vsel.dwOptions = createImmediately ? (uint)203 : 75;
             // enableVarDlg is static, so only one variable dialog can be open across all ST
@@ -1691,8 +1691,8 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.LevelOne.Panels
 
             var lPos = InnerEditor.GetSymbolPos();
             POINT point;
-            point.x = (int)(lPos & 0xFFFF);
-            point.y = (int)(lPos >> 16) & 0xFFFF;
+            point.x = lPos & 0xFFFF;
+            point.y = (lPos >> 16) & 0xFFFF;
             uint varId = 0;
             DBSrv.str_K5DBvsel vsel = new DBSrv.str_K5DBvsel()
             {
