@@ -416,7 +416,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             }
             else
             {
-                ComponentTabViewModel page = SelectedPage as ComponentTabViewModel;
+                ComponentTabViewModel page = SelectedPage;
                 if (page.Component.ComponentType == ComponentType.GlobalDefines ||
                     page.Component.ComponentType == ComponentType.Profiles ||
                     page.Component.ComponentType == ComponentType.DataTypes ||
@@ -424,7 +424,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 {
                     // A fresh container is built around the same project, so the search is scoped
                     // to the whole project.
-                    FindInEditor(new EditorCommandFindArgv(new ProjectContainer(((ProjectContainer)page.Component).Project), string.Empty));
+                    FindInEditor(new EditorCommandFindArgv(new ProjectContainer(page.Component.Project), string.Empty));
                 }
             }
         }
@@ -467,7 +467,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             ProjectContainer project = argv.POU as ProjectContainer;
             if (project != null && project.Project != null)
             {
-                findInProject = ((ProjectContainer)project).Project.Name;
+                findInProject = project.Project.Name;
 
                 FindInProjectContainer(project.Project);
             }
@@ -514,7 +514,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 false, 
 				program.Project.IsProjectConnected, 
 				LanguageType.GMAS.ToString());
-			((BaseFindModel) findModel).PropertyChanged +=
+			findModel.PropertyChanged +=
 				(o, args) => { OnFindPropertyChanged(args, findModel); };
             findModelessWindow = ProgramFindReplaceWindow.ShowModelModeless(findModel);
         }
@@ -736,7 +736,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 false, 
 				graphic.Project.IsProjectConnected, 
 				LanguageType.GraphicGMAS.ToString());
-			((BaseFindModel)findModel).PropertyChanged += (o, args) => { OnFindPropertyChanged(args, findModel); };
+			findModel.PropertyChanged += (o, args) => { OnFindPropertyChanged(args, findModel); };
             findModelessWindow = ProgramFindReplaceWindow.ShowModelModeless(findModel);
         }
 

@@ -295,7 +295,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
         {
             foreach (var page in TabPages)
             {
-                if ((page.Component as ProjectContainer).Project == project && page.Component.ComponentType == type)
+                if (page.Component.Project == project && page.Component.ComponentType == type)
                 {
                     return page;
                 }
@@ -564,7 +564,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             {
                 if (page.Component.ComponentType == ComponentType.Profiles)
                 {
-                    (page.Component as ProjectContainer).Project.ParseProfiles(true);
+                    page.Component.Project.ParseProfiles(true);
 
                     // Find the page.
                     TabItem tabPage = tabcontrol.ItemContainerGenerator.ContainerFromItem(page) as TabItem;

@@ -341,7 +341,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 // Ordinal comparison, so the name must match exactly, including case.
                 if (String.CompareOrdinal(projContainer.Name, "GlobalDefines") == 0)
                 {
-                    SaveGlobalDefines(((IProjectModelContainer) container).Project);
+                    SaveGlobalDefines(container.Project);
                 }
             }
         }
@@ -573,7 +573,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 // component belonging to that project.
                 if (SelectedPage == null ||
                     !(SelectedPage.Component.ComponentType == ComponentType.Program &&
-                      ReferenceEquals((SelectedPage.Component as ProjectContainer).Project, project)))
+                      ReferenceEquals(SelectedPage.Component.Project, project)))
                     return;
 
                 var provider = GetEditor(SelectedPage) as IEditorContextProvider;

@@ -59,12 +59,12 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                         // Each line reads "Project.Name (symbol)". For a program the symbol
                         // depends on its language. Graphics share one fixed symbol and show their
                         // name without its extension.
-                        item = string.Format("{0}.{1} ({2})", ((ProjectContainer)progModel).Project.Name,
-                            ((NamedElement)progModel).Name, ProgramTreeNodeModel.GetLanguageSymbol(progModel));
+                        item = string.Format("{0}.{1} ({2})", progModel.Project.Name,
+                            progModel.Name, ProgramTreeNodeModel.GetLanguageSymbol(progModel));
                     }
                     else if ((editor as IPouEditor)?.InnerModel is GraphicModel grapgicModel)
                     {
-                        item = string.Format("{0}.{1} ({2})", ((ProjectContainer)grapgicModel).Project.Name,
+                        item = string.Format("{0}.{1} ({2})", grapgicModel.Project.Name,
                             grapgicModel.NameWithoutExtension,
                             GraphicModel.LanguageSymbol);
                     }
@@ -290,8 +290,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
             {
                 if (ViewModel.Selection.SelectedComponent != null)
                 {
-                    // The cast throws if the selected component is not a ProjectContainer.
-                    return ((ProjectContainer)ViewModel.Selection.SelectedComponent).Project;
+                    return ViewModel.Selection.SelectedComponent.Project;
                 }
                 return null;
             }

@@ -427,19 +427,19 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
 					if (page.Component.ComponentType == ComponentType.GlobalDefines)
 					{
-                        ProgrammingModel.LayoutModel.InsertGlobalDefinesData(((ProjectContainer)page.Component).Project);
+                        ProgrammingModel.LayoutModel.InsertGlobalDefinesData(page.Component.Project);
 						continue;
 					}
 
 					if (page.Component.ComponentType == ComponentType.Variables)
 					{
-						ProgrammingModel.LayoutModel.InsertDictionaryData(((ProjectContainer)page.Component).Project);
+						ProgrammingModel.LayoutModel.InsertDictionaryData(page.Component.Project);
 						continue;
 					}
 
 					if (page.Component.ComponentType == ComponentType.DataTypes)
 					{
-                        ProgrammingModel.LayoutModel.InsertDataTypesData(((ProjectContainer)page.Component).Project);
+                        ProgrammingModel.LayoutModel.InsertDataTypesData(page.Component.Project);
 						continue;
 					}
 				}
@@ -542,9 +542,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 			var projectPages = new BaseTabPages();
 			foreach (var page in ViewModel.TabsContainerViewModel.Tabs)
 			{
-				// Every tab component is cast to ProjectContainer; a tab of another kind throws
-				// here.
-				if (((ProjectContainer)page.Component).Project == project)
+				if (page.Component.Project == project)
 				{
 					// Pages are keyed by component name, so equal names within one project give
 					// duplicate keys.

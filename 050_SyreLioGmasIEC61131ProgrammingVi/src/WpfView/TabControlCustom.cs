@@ -114,17 +114,17 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 switch (vm.Component.ComponentType)
                 {
                     case ComponentType.GlobalDefines:
-                        // Global definitions, dictionary, profile and data type tabs need the
-                        // component to be a ProjectContainer to reach its Project.
+                        // Global definitions, dictionary, profile and data type tabs are built on
+                        // the component's Project.
                         return new WindowsFormsHost()
                         {
-                            Child = new GlobalDefinesEditorPanel((programmingVm).ProgrammingModel, (vm.Component as ProjectContainer).Project)
+                            Child = new GlobalDefinesEditorPanel((programmingVm).ProgrammingModel, vm.Component.Project)
                         };
                     case ComponentType.Variables:
                         return new WindowsFormsHost()
                         {
 
-                            Child = new DictionaryControl((programmingVm).ProgrammingModel, (vm.Component as ProjectContainer).Project, true)
+                            Child = new DictionaryControl((programmingVm).ProgrammingModel, vm.Component.Project, true)
                         };
 
 
@@ -190,14 +190,14 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                         }
                         break;
                     case ComponentType.Profiles:
-                        return new ProfilesEditorView(new ProfilesEditorViewModel(programmingVm.ProgrammingModel, (vm.Component as ProjectContainer).Project));
+                        return new ProfilesEditorView(new ProfilesEditorViewModel(programmingVm.ProgrammingModel, vm.Component.Project));
 
                      case ComponentType.DataTypes:
                          // Same control as the dictionary tab, but built without the final true
                          // argument.
                          return new WindowsFormsHost()
                                     {
-                                        Child = new DictionaryControl((programmingVm).ProgrammingModel, (vm.Component as ProjectContainer).Project)
+                                        Child = new DictionaryControl((programmingVm).ProgrammingModel, vm.Component.Project)
                                     };
                         
                     case ComponentType.Graphic:
