@@ -369,55 +369,51 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands
                 return projectContainer.Project;
 
             FolderModel folder = GetFolderModel(parameter);
-            // The explicit cast assumes FolderModel converts to ProjectContainer; if that
-            // conversion fails at run time it throws instead of falling through to the next form.
             if (folder != null)
-                return ((ProjectContainer)folder).Project;
+                return folder.Project;
 
             ProgramModel program = GetProgramModel(parameter);
-            // The same cast to ProjectContainer is used for every later model kind, so each must
-            // support that conversion.
             if (program != null)
-                return ((ProjectContainer)program).Project;
+                return program.Project;
 
             ProgramContainer programContainer = GetProgramContainer(parameter);
             // The Program check lets an empty program container fall through to the remaining
             // forms instead of ending the search.
             if (programContainer != null && programContainer.Program != null)
-                return ((ProjectContainer)programContainer.Program).Project;
+                return programContainer.Program.Project;
 
             GraphicModel graphic = GetGraphicModel(parameter);
             if (graphic != null)
-                return ((ProjectContainer)graphic).Project;
+                return graphic.Project;
 
             GraphicContainer graphicContainer = GetGraphicContainer(parameter);
             // As with programs, an empty graphic container does not stop the search.
             if (graphicContainer != null && graphicContainer.Graphic != null)
-                return ((ProjectContainer)graphicContainer.Graphic).Project;
+                return graphicContainer.Graphic.Project;
 
             VariableModel variable = GetVariableModel(parameter);
             if (variable != null)
-                return ((ProjectContainer)variable).Project;
+                return variable.Project;
 
             VariableContainer variableContainer = GetVariableContainer(parameter);
             // An empty variable container also lets the search continue to structs, profiles and
             // edit-variables models.
             if (variableContainer != null && variableContainer.Variable != null)
-                return ((ProjectContainer)variableContainer.Variable).Project;
+                return variableContainer.Variable.Project;
 
             StructModel structModel = GetStructModel(parameter);
             if (structModel != null)
-                return ((ProjectContainer)structModel).Project;
+                return structModel.Project;
 
             Profile profile = GetProfile(parameter);
             if (profile != null)
-                return ((ProjectContainer)profile).Project;
+                return profile.Project;
 
             // Edit-variables models come last, so any other model found in the same parameter
             // takes priority.
             EditVariablesModel editVariables = GetEditVariablesModel(parameter);
             if (editVariables != null)
-                return ((ProjectContainer)editVariables).Project;
+                return editVariables.Project;
 
             // Null when none of the listed forms is present.
             return null;

@@ -62,7 +62,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
         {
             get
             {
-                return Project == null ? String.Empty : ((NamedElement) Project).Name;
+                return Project == null ? String.Empty : Project.Name;
             }
         }
 
@@ -103,7 +103,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
             {
                 // The project is named in the tooltip only when one is set; otherwise only the
                 // generic project label is shown.
-                return ((Project == null) ? Resources.ProjectTreeNodeModel_ToolTip_Project : string.Format("{0} {1}, location {2}", (Project.IsLibrary?"Library":Resources.ProjectTreeNodeModel_ToolTip_Project), ((NamedElement)Project).Name, Project.Folder));
+                return ((Project == null) ? Resources.ProjectTreeNodeModel_ToolTip_Project : string.Format("{0} {1}, location {2}", (Project.IsLibrary?"Library":Resources.ProjectTreeNodeModel_ToolTip_Project), Project.Name, Project.Folder));
             }
         }
 

@@ -598,7 +598,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Tree
 
                 var presenter = node as IContextMenuOwner;
                 if (presenter != null)
-                    ((IContextMenuPresenter)presenter).ShowContextMenu(point, ProgrammingModel);
+                    presenter.ShowContextMenu(point, ProgrammingModel);
             }
             return true;
         }

@@ -39,9 +39,8 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 
         public string GetImageForTarget(TargetModel target)
         {
-            // The cast to object forces a reference null check, so any == overload on TargetModel
-            // is bypassed. A missing target or an empty folder yields an empty path.
-            if ((object)target == null || string.IsNullOrEmpty(ProjectPath))
+            // A missing target or an empty folder yields an empty path.
+            if (target == null || string.IsNullOrEmpty(ProjectPath))
             {
                 return string.Empty;
             }
@@ -74,7 +73,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
         {
             // Only Maestro targets get a name. Any other target type yields an empty string.
             var maestroTarget = target as MaestroTargetModel;
-            if ((object)maestroTarget == null || string.IsNullOrEmpty(ProjectPath))
+            if (maestroTarget == null || string.IsNullOrEmpty(ProjectPath))
             {
                 return string.Empty;
             }

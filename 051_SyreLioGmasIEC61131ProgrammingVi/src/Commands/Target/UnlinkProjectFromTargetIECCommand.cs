@@ -25,12 +25,12 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Target
                 return;
 
             // Without a linked project there is nothing to unlink and nothing is refreshed.
-            var project = pm.GetLinkedProject(target as ITargetModel);
+            var project = pm.GetLinkedProject(target);
 
             if (project == null)
                 return;
 
-            pm.UnlinkProjectFromTarget(target as ITargetModel, project);
+            pm.UnlinkProjectFromTarget(target, project);
             pm.FireRefreshTargetsTreeItem(target);
             pm.FireUpdateAccessibility();
         }
@@ -48,7 +48,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Target
             if (pm == null)
                 return false;
 
-            ProjectModel pr = pm.GetLinkedProject(target as ITargetModel);
+            ProjectModel pr = pm.GetLinkedProject(target);
 
             // Unlinking is allowed only while the linked project is not connected.
             return pr != null && pr.IsProjectNotConnected;
