@@ -312,7 +312,7 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5 {
         /// </summary>
         public static UInt32 Color2Colorref(uint r, uint g, uint b)
         {
-            return (uint)(r) + ((uint)(g) << 8) + ((uint)(b) << 16);
+            return r + (g << 8) + (b << 16);
         }
     }
 }
