@@ -60,7 +60,7 @@ namespace SyreLio.GmasScriptManager.Command
                 if (newCommand is Model.Commands.JunctionCommand)
                 {
                     // Add the label command as well
-                    toolModel.ScriptModel.CommandList.Insert(index, (newCommand as Model.Commands.JunctionCommand).LabelCommand as Model.Commands.ScriptCommand);
+                    toolModel.ScriptModel.CommandList.Insert(index, (newCommand as Model.Commands.JunctionCommand).LabelCommand);
                 }
             }
         }

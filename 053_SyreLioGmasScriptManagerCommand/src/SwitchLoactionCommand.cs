@@ -25,7 +25,7 @@ namespace SyreLio.GmasScriptManager.Command
             {
                 // This cast assumes the tool's settings model is always a
                 // GmasScriptManagerToolSettingsModel, and it throws otherwise.
-                GmasScriptManagerToolSettingsModel settingsModel = (GmasScriptManagerToolSettingsModel)((ToolModel)toolModel).SettingsModel;
+                GmasScriptManagerToolSettingsModel settingsModel = (GmasScriptManagerToolSettingsModel)toolModel.SettingsModel;
                 // Flipping this flag swaps which panel comes first, and running the command twice
                 // restores the original layout.
                 settingsModel.MotionToolFirst = !settingsModel.MotionToolFirst;

@@ -37,13 +37,13 @@ namespace SyreLio.GmasScriptManager.Command
                     // to the undo list twice.
                     if (scriptCommand is JunctionCommand)
                     {
-                        ((ScriptCommand) ((JunctionCommand)scriptCommand).LabelCommand).IsCommented = false;
-                        undoAction.AddCommandToList((ScriptCommand)((JunctionCommand)scriptCommand).LabelCommand);
+                        ((JunctionCommand)scriptCommand).LabelCommand.IsCommented = false;
+                        undoAction.AddCommandToList(((JunctionCommand)scriptCommand).LabelCommand);
                     }
                     else if (scriptCommand is LabelCommand)
                     {
-                        ((ScriptCommand)((LabelCommand)scriptCommand).RelatedCommand).IsCommented = false;
-                        undoAction.AddCommandToList((ScriptCommand)((LabelCommand)scriptCommand).RelatedCommand);
+                        ((LabelCommand)scriptCommand).RelatedCommand.IsCommented = false;
+                        undoAction.AddCommandToList(((LabelCommand)scriptCommand).RelatedCommand);
                     }
                 }
             }
