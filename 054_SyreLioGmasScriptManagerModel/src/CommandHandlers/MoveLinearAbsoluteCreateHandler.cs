@@ -74,7 +74,7 @@ namespace SyreLio.GmasScriptManager.Model.CommandHandlers
                 isCna = mode == NC_TRANSITION_MODE_ENUM.NC_TRANSITION_CNA || mode == NC_TRANSITION_MODE_ENUM. NC_TRANSITION_PTP;
             }
 
-            ObservableCollection<ListItemModel > transitionModeList = (ObservableCollection<ListItemModel >)PropertyGridUtils.GetProperty(propertyList, "TransitionMode").ValuesList;
+            ObservableCollection<ListItemModel > transitionModeList = PropertyGridUtils.GetProperty(propertyList, "TransitionMode").ValuesList;
 
             // FeatureList must be set and non-empty before Execute. Its first item is used as a
             // marker for whether all feature modes are present.

@@ -616,7 +616,7 @@ namespace SyreLio.GmasScriptManager.Model.Commands
 
                             // Selection is matched by parameter number, not by reference, because
                             // the list items are freshly taken from the parameters manager.
-                            if (selected != null && selected is ScriptParameterModel && ((selected as ScriptParameterModel).ParameterNumber == (item as ScriptParameterModel).ParameterNumber))
+                            if (selected != null && selected is ScriptParameterModel && ((selected as ScriptParameterModel).ParameterNumber == item.ParameterNumber))
                             {
                                 isSelected = true;
                             }
@@ -1166,7 +1166,7 @@ namespace SyreLio.GmasScriptManager.Model.Commands
                     var tmpItem = GetCommandByMethodName(itemCategory.Items as List<IScriptCommandItem>, methodName);
                     if (tmpItem != null)
                     {
-                        return tmpItem as ScriptCommand;
+                        return tmpItem;
                     }
                 }
             }

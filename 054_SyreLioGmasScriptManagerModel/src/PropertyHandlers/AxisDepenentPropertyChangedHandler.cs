@@ -128,7 +128,7 @@ namespace SyreLio.GmasScriptManager.Model.PropertyHandlers
                             if (paramProperty.PropItemChangedHandler != null)
                             {
                                 bool refreshChanged;
-                                paramProperty.PropItemChangedHandler.Execute((IPropItem)paramProperty, propertyList, out refreshChanged);
+                                paramProperty.PropItemChangedHandler.Execute(paramProperty, propertyList, out refreshChanged);
                             }
    
                          }
