@@ -249,7 +249,7 @@ namespace SyreLio.GmasScriptManager.View
 
         void _toolModel_VisibleChanged(object sender, EventArgs e)
         {
-            (((this.gmasStatusPanel.DataContext as SyreLio.View.Model.GMAS.GmasMultiAxesMotionToolViewModel).ToolModel as SyreLio.Tools.Model.MultiAxesMotion.GmasMultiAxesMotionToolModel) as SyreLio.Tools.Model.ToolModel).Visible = _toolModel.Visible;
+            ((this.gmasStatusPanel.DataContext as SyreLio.View.Model.GMAS.GmasMultiAxesMotionToolViewModel).ToolModel as SyreLio.Tools.Model.MultiAxesMotion.GmasMultiAxesMotionToolModel).Visible = _toolModel.Visible;
         }
 
         /// <summary>

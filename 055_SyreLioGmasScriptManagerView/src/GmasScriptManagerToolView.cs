@@ -188,8 +188,8 @@ namespace SyreLio.GmasScriptManager.View
         {
             get
             {
-                // Throws if the assigned model does not implement IHelpService.
-                return ((IHelpService)ToolModel).HelpKey;
+                // Throws if no model is assigned.
+                return ToolModel.HelpKey;
             }
         }
         #endregion
