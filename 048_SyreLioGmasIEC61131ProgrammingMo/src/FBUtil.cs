@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using SyreLio.GmasIEC61131Programming.Wrappers;
 using K5 = SyreLio.GmasIEC61131Programming.Wrappers.K5;
-using FB_Size = System.UInt32;
 
 namespace SyreLio.GmasIEC61131Programming.Model
 {
