@@ -89,7 +89,7 @@ namespace SyreLio.Target.Model
                 reader.MoveToContent();
                 while (reader.NodeType != XmlNodeType.EndElement)
                 {
-                    var item = XmlSerializerHelper.ReadItem(s_Item, reader) as TargetModel;
+                    var item = XmlSerializerHelper.ReadItem(s_Item, reader, typeof(TargetModel)) as TargetModel;
                     if (item != null)
                         base.AddCore(item);
                     else

@@ -250,7 +250,7 @@ namespace SyreLio.Core.Base.Collections
             reader.MoveToContent();
             while (reader.NodeType != XmlNodeType.EndElement)
             {
-                object value = XmlSerializerHelper.ReadItem(s_Item, reader);
+                object value = XmlSerializerHelper.ReadItem(s_Item, reader, typeof(T));
                 if (value is T)
                 {
                     _items.Add((T)value);

@@ -31,10 +31,10 @@ namespace SyreLio.Core.Base.Collections
             while (reader.NodeType != XmlNodeType.EndElement)
             {
                 reader.ReadStartElement(s_Item);
-                object keyObj = XmlSerializerHelper.ReadItem(s_Key, reader);
+                object keyObj = XmlSerializerHelper.ReadItem(s_Key, reader, typeof(TKey));
                 TKey key = keyObj != null ? (TKey)keyObj : default(TKey);
                 // WriteXml writes no value element for a null value.
-                object valueObj = reader.IsStartElement(s_Value) ? XmlSerializerHelper.ReadItem(s_Value, reader) : null;
+                object valueObj = reader.IsStartElement(s_Value) ? XmlSerializerHelper.ReadItem(s_Value, reader, typeof(TValue)) : null;
                 TValue value = valueObj != null ? (TValue)valueObj : default(TValue);
                 if (keyObj != null && valueObj != null)
                     this.Add(key, value);

@@ -27,7 +27,7 @@ namespace SyreLio.Core.Base.Collections
 
             while (reader.NodeType != XmlNodeType.EndElement)
             {
-                object val = XmlSerializerHelper.ReadItem(s_Item, reader);
+                object val = XmlSerializerHelper.ReadItem(s_Item, reader, typeof(T));
                 if (val != null)
                 {
                     T item = (T)val;

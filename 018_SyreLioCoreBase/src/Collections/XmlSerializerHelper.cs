@@ -129,14 +129,14 @@ namespace SyreLio.Core.Base.Collections
 
             return t;
         }
-        public static object ReadItem(string elementName, XmlReader reader)
+        public static object ReadItem(string elementName, XmlReader reader, Type expectedType)
         {
             try
             {
                 reader.ReadStartElement(elementName);
 
                 Type itemType = ReadItemType(reader);
-                if (itemType != null && IsTypeSerializable(itemType))
+                if (itemType != null && expectedType.IsAssignableFrom(itemType) && IsTypeSerializable(itemType))
                 {
                     object item = ReadItemCore(itemType, reader);
                     // A failed read leaves the content unread; skip it to reach the end element.
