@@ -68,7 +68,7 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                             // file open for writing.
                             using (var xamlFileStream = File.Open(offlineModbusPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                             {
-                                using (var reader = new XamlXmlReader(xamlFileStream))
+                                using (var reader = new XamlXmlReader(xamlFileStream, new LoadFromFileCommand.ModbusMapSchemaContext()))
                                 {
                                     loadedModbus = XamlServices.Load(reader) as ModbusConfigurationGmasModel ?? modbusPartialForDeserialization;
                                     reader.Close();

@@ -59,7 +59,7 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                     {
                         var temp = modelFromFile;
 
-                        using (XamlXmlReader r = new XamlXmlReader(openDialog.FileName))
+                        using (XamlXmlReader r = new XamlXmlReader(openDialog.FileName, new ModbusMapSchemaContext()))
                         {
                             var loaded = XamlServices.Load(r) as ModbusConfigurationGmasModel;
 
@@ -215,6 +215,23 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
             AddLongData(model, lst, Properties.Resources.Long_TableName,
                                           Properties.Resources.Long_Header,
                                           Properties.Resources.Long_Name);
+        }
+
+        /// <summary>
+        /// Resolves only the types a saved Modbus map names: the model's own, the lists that hold
+        /// them and the XAML language's, so a file can create no other type.
+        /// </summary>
+        internal class ModbusMapSchemaContext : XamlSchemaContext
+        {
+            protected override XamlType GetXamlType(string xamlNamespace, string name, params XamlType[] typeArguments)
+            {
+                XamlType type = base.GetXamlType(xamlNamespace, name, typeArguments);
+                if (type == null || type.UnderlyingType == null || xamlNamespace == XamlLanguage.Xaml2006Namespace)
+                    return type;
+                Type clrType = type.UnderlyingType.IsGenericType ? type.UnderlyingType.GetGenericTypeDefinition() : type.UnderlyingType;
+                return clrType.Assembly == typeof(ModbusConfigurationGmasModel).Assembly || clrType == typeof(List<>)
+                    || clrType == typeof(RangeObservableCollection<>) ? type : null;
+            }
         }
 
         internal static bool GetMemoryAddress(string addressString, string name, out int address)
