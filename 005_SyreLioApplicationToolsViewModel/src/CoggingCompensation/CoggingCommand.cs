@@ -62,7 +62,6 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
             toolModel = pageModel.AppToolModel;
             model = toolModel.CoggingModel;
             recorderModel = toolModel.CoggingData.RecorderModel;
-            toolModel.ParamChangingByTool = true;
 
             model.IsRecordingUploaded = false;
             target = toolModel.SelectedDrive;
@@ -99,8 +98,10 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
 
             // The motor must be off before parameters are applied; if this fails, nothing has been
             // changed yet.
+            toolModel.ParamChangingByTool = true;
             if(!CommandUtils.SendMotorCommand((int)MotorCommand.MotorOff, target, null, MotorSafetyVerification.DoNotVerifyMotorOff))
 			{
+                toolModel.ParamChangingByTool = false;
                 return; 
             }
 
@@ -161,12 +162,12 @@ namespace SyreLio.ApplicationTools.ViewModel.CoggingCompensation
         private void AfterProcessEnded()
         {
             // Runs first, so the recorder setup is restored even when restoring the backup
-            // parameters fails. A failed restore skips the chart update, the recorded data and the
-            // flag reset.
+            // parameters fails. A failed restore skips the chart update and the recorded data.
             ResetRecConfiguration();
 
             if (!model.RestoreBackupParams())
             {
+                toolModel.ParamChangingByTool = false;
                 return;
             }
 
