@@ -394,7 +394,7 @@ namespace SyreLio.ApplicationTools.ViewModel.ExternalReference
                     Model.InjectionPoint = InjectionPoint.Position;
                     break;
                 case OperationModeEnum.MotionControlPWMSignMagnitude:
-                    Model.InjectionPoint = InjectionPoint.Position;
+                    Model.InjectionPoint = InjectionPoint.Current;
                     break;
                 case OperationModeEnum.MotionControlPWMOutputFrequency:
                     Model.InjectionPoint = InjectionPoint.Current;
