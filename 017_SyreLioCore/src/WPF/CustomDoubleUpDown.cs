@@ -53,14 +53,14 @@ namespace SyreLio.Core.WPF
         {
             if (Value != null)
             {
-                var decrement = Value* _upDownSencitivity;
+                var decrement = Math.Abs(Value.Value)*_upDownSencitivity;
                 if (Math.Abs((double) decrement) < 1e-11)
                 {
                     decrement = 1e-11;
                 }
                 // If the step would reach or cross Minimum, the value snaps to Minimum. With a
-                // null Minimum the comparison is false, so Value becomes null.
-                if (Value > decrement && (Value - decrement) > Minimum)
+                // null Minimum there is no bound, so the value always steps down.
+                if (Minimum == null || (Value - decrement) > Minimum)
                 {
                     Value = Value - decrement;
                 }
