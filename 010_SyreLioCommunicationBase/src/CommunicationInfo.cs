@@ -741,13 +741,14 @@ namespace SyreLio.Communication.Base
 
             switch (Type)
             {
-                // Gateway and multi serial or USB types, and IPSinglePeer, are compared by type
-                // alone, so two of them with different ports compare equal.
+                // Gateway and multi serial or USB types are compared by type alone, so two of
+                // them with different ports compare equal.
                 case SenderTypes.USBSinglePeer:
                 case SenderTypes.SerialSinglePeer:
                     if (0 != SerialInfo.CompareTo(commInfo.SerialInfo))
                         return 2;
                     break;
+                case SenderTypes.IPSinglePeer:
                 case SenderTypes.IPSingleGw:
                 case SenderTypes.IPMulti:
                     if (0 != IpInfo.CompareTo(commInfo.IpInfo))
