@@ -230,9 +230,9 @@ namespace SyreLio.Communication.Base
             {
                 if(!isProperCmd)
                 {
-                    // The stored object is assigned the subindex directly rather than a copy, so
-                    // the value persists in the table for later lookups of BH.
-                    ret.SubIndex = value;
+                    // A copy carries the subindex, so the stored object keeps its own for later
+                    // lookups of BH.
+                    ret = new DATA_OBJECT(ret.Name, ret.Access, ret.Type, ret.Index, value, ret.Signature);
                 }
             }
             else//maybe a direct write of object

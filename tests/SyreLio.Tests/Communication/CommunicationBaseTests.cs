@@ -13,5 +13,13 @@ namespace SyreLio.Tests.Communication
             Assert.NotEqual(0, info.CompareTo(CommunicationInfo.CreateIPCommunicationInfo("10.0.0.6", "10.0.0.1", "5001")));
             Assert.NotEqual(0, info.CompareTo(CommunicationInfo.CreateIPCommunicationInfo("10.0.0.5", "10.0.0.1", "5002")));
         }
+
+        [Fact]
+        public void AMaskedBHLeavesThePlainBHAtItsSubindex()
+        {
+            var dictionary = new ObjectDictionary();
+            Assert.Equal(4, dictionary.GetObjectByCommand("BH=8").SubIndex);
+            Assert.Equal(0, dictionary.GetObjectByCommand("BH").SubIndex);
+        }
     }
 }
