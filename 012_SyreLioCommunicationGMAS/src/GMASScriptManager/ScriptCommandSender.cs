@@ -1001,11 +1001,11 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
         /// <param name="targetName">Axis name</param>
         public void SetOverride(Collection<IPropItem> propertyList, string targetName)
         {
-            float velFactor = 0.0f;
+            float velFactor = (float)propertyList.FirstOrDefault(x => x.Name == "VelFactor").GetValue();
             float AccFactor = 0.0f;
-            // The value read from "VelFactor" is passed as the jerk factor. The velocity factor,
-            // the acceleration factor and the sensor mask are always sent as 0.
-            float jerkFactor = (float)propertyList.FirstOrDefault(x => x.Name == "VelFactor").GetValue();
+            // Only the velocity factor is read from "VelFactor". The acceleration factor, the
+            // jerk factor and the sensor mask are always sent as 0.
+            float jerkFactor = 0.0f;
             ushort sensorMask = 0;
             MMCSingleAxis singleAxis = _maestroComm.GetSingleAxisInstance(targetName);
             singleAxis.SetOverride(velFactor, AccFactor, jerkFactor, sensorMask);
