@@ -233,10 +233,9 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                         if (counter == 2)
                             break;
                     }
-                    // Only the first character of the remaining text is parsed here, so each final
-                    // element is a single digit 0 to 9. A non-digit there makes the whole
-                    // conversion fail and nothing is written.
-                    if (byte.TryParse(remaining.Substring(0, 1), out rawValue[counter]))
+                    // The remaining text is parsed whole as the final byte. Text that is not a
+                    // byte there makes the whole conversion fail and nothing is written.
+                    if (byte.TryParse(remaining, out rawValue[counter]))
                         varUnion._rawData = rawValue;
                     else
                         return false;
@@ -274,9 +273,8 @@ namespace SyreLio.Communication.GMAS.GMASScriptManager
                         if (counter == 2)
                             break;
                     }
-                    // As with the small type, only the first character left after the last comma
-                    // is parsed.
-                    if (byte.TryParse(remaining.Substring(0, 1), out rawValue[counter]))
+                    // As with the small type, the text left after the last comma is parsed whole.
+                    if (byte.TryParse(remaining, out rawValue[counter]))
                         varUnion._rawData = rawValue;
                     else
                         return false;
