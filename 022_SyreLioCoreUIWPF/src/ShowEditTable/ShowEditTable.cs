@@ -423,6 +423,9 @@ namespace SyreLio.Core.UI.WPF.ShowEditTable
             //clear all
             if (this.grid.ColumnDefinitions.Count > 3)
                 grid.ColumnDefinitions.RemoveRange(3, grid.ColumnDefinitions.Count - 3);
+            for (int k = grid.Children.Count - 1; k >= 0; k--)
+                if (Grid.GetColumn(grid.Children[k]) >= 3)
+                    grid.Children.RemoveAt(k);
 
             for (int i = 0; i < Columns.Count; i++)
             {
