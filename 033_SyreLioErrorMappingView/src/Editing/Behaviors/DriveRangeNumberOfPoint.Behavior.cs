@@ -155,11 +155,10 @@ namespace SyreLio.ErrorMapping.View.Editing.Behaviors
                         if (maxNumberOfPointsFromTxb > baseVal)
                         {
                             maxNumberOfPointsFromTxb = baseVal;
-                            // With zero padding, an over-limit count is set to 3 even when the new
-                            // maximum is lower. A maximum of 2 still gives 3.
+                            // As in the coercion path, the upper bound wins: an over-limit count
+                            // becomes the new maximum. Zero padding only raises the minimum shown.
                             if (isZeroPadding)
                             {
-                                maxNumberOfPointsFromTxb = 3;
                                 cachedNumberOfPoint = 3;
                             }
                             isChanged = true;
