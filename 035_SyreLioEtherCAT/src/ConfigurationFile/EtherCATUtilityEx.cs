@@ -263,8 +263,8 @@ namespace SyreLio.EtherCAT.ConfigurationFile
 
         /// <summary>
         /// An explicit Sm on the PDO wins. Otherwise the candidate sync managers follow from the
-        /// PDO index range: Rx indices select the Inputs sync managers and Tx indices select the
-        /// Outputs ones, as written. An index outside both ranges gives an empty list.
+        /// PDO index range: Rx indices select the Outputs sync managers and Tx indices select the
+        /// Inputs ones. An index outside both ranges gives an empty list.
         /// </summary>
         private static List<int> GetSmListForPdo(RxTxPdoEtherCAT pdo, SlaveConfig slaveConfig)
         {
@@ -281,7 +281,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     foreach (SmEtherCAT smModelETCAT in deviceEtherCAT.SmList.Values)
                     {
                         SmType nameType = smModelETCAT.NameType;
-                        if (nameType == SmType.Inputs)
+                        if (nameType == SmType.Outputs)
                         {
                             listSmForPDO.Add(smModelETCAT.NumSm);
                         }
@@ -292,7 +292,7 @@ namespace SyreLio.EtherCAT.ConfigurationFile
                     foreach (SmEtherCAT smModelETCAT in deviceEtherCAT.SmList.Values)
                     {
                         SmType nameType = smModelETCAT.NameType;
-                        if (nameType == SmType.Outputs)
+                        if (nameType == SmType.Inputs)
                         {
                             listSmForPDO.Add(smModelETCAT.NumSm);
                         }
