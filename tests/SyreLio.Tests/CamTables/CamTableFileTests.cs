@@ -46,6 +46,11 @@ namespace SyreLio.Tests.CamTables
                 string text = File.ReadAllText(cam);
                 Assert.Contains("ECAM num of pts\t3\n", text);
                 Assert.Contains("ECAM data start\n\t0.000000\t0.000000\n\t16.000000\t2.500000\t1\n\t32.000000\t-4.250000\t0\nECAM data end\n", text);
+
+                // The .cam file opens back with its three points, and the load reports success.
+                rows = Opened(cam, folder).CurrentSheetModel.Tables[0].DataModel.TableRows;
+                Assert.Equal(new double[] { 0, 16, 32 }, rows.Select(r => r.MasterPos));
+                Assert.Equal(new double[] { 0, 2.5, -4.25 }, rows.Select(r => r.SlavePos));
             }
             finally
             {
