@@ -50,9 +50,8 @@ namespace SyreLio.EtherCATConfig.Command.InitCommands
                 if (!Directory.Exists(templatePath))
                     return;
 
-                // The loop ends only when SelectedItems becomes null, which DeleteItem does not
-                // set itself; it relies on the model clearing the selection when NameList changes.
-                while (_model.SelectedItems != null)
+                // The selection is deleted once; the view clears it when its name leaves NameList.
+                if (_model.SelectedItems != null)
                 {
                     DeleteItem(_model.SelectedItems, templatePath);
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using SyreLio.Activity.Action;
 using SyreLio.Activity.Action.Toolset;
@@ -104,6 +105,13 @@ namespace SyreLio.Tests.EtherCAT
                 Assert.Equal("PS", (string)command.Element("Transition"));
                 Assert.Equal("24672", (string)command.Element("Index"));
                 Assert.Equal("08", (string)command.Element("Data"));
+
+                // The dialog's delete button on the chosen template, then again once its file is
+                // gone: each click returns.
+                Assert.True(Task.Run(() => manage.DeleteManageTemplateUserInitCommand.Execute(manage.Model)).Wait(5000));
+                Assert.False(File.Exists(Path.Combine(templates, "Mode.tmic")));
+                Assert.Empty(manage.Model.NameList);
+                Assert.True(Task.Run(() => manage.DeleteManageTemplateUserInitCommand.Execute(manage.Model)).Wait(5000));
             }
             finally
             {
