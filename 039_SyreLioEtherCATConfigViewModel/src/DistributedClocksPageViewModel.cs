@@ -63,10 +63,12 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     CheckBoxEnable = true;
                     if (_masterDc.ReferenceClock == (int)RefClock.firstDCslave)
                     {
+                        // Read before RadioButtonMaster = false resets MasterTimeAsRef.
+                        bool writeMasterTime = _masterDc.MasterTimeAsRef != (int)WriteTime.WithoutMasterTime;
                         RadioButtonFirstDCSlave = true;
                         RadioButtonMaster = false;
 
-                        CheckBoxWriteMaster = _masterDc.MasterTimeAsRef != (int)WriteTime.WithoutMasterTime;
+                        CheckBoxWriteMaster = writeMasterTime;
                     }
                     else
                     {
@@ -167,6 +169,8 @@ namespace SyreLio.EtherCATConfig.ViewModel
             get { return _checkBoxWriteMaster; }
             set
             {
+                // Written also when unchanged, as loading the page resets it through RadioButtonMaster.
+                _masterDc.MasterTimeAsRef = (int)(value ? WriteTime.WithMasterTime : WriteTime.WithoutMasterTime);
                 if (_checkBoxWriteMaster != value)
                 {
                     _checkBoxWriteMaster = value;

@@ -161,6 +161,25 @@ namespace SyreLio.Tests.EtherCAT
             });
         }
 
+        [Fact]
+        public void TheWriteMasterTimeCheckboxOfTheClocksPageIsKeptInTheConfiguration()
+        {
+            WithConfigurationRead(Description, (tool, read) =>
+            {
+                // The master's clocks page: distributed clocks switched on, with the first DC slave
+                // as reference, and the master's time written to it.
+                var page = new DistributedClocksPageViewModel { EtherCATToolModel = tool };
+                page.CheckBoxEnable = true;
+                page.CheckBoxWriteMaster = true;
+                Assert.Equal(1, tool.ConfigMain.Master.MasterDC.MasterTimeAsRef);
+
+                // The page shown again keeps it.
+                page.Visible = true;
+                Assert.True(page.CheckBoxWriteMaster);
+                Assert.Equal(1, tool.ConfigMain.Master.MasterDC.MasterTimeAsRef);
+            });
+        }
+
         /// <summary>
         /// Runs a check on the configuration tool reading the controller's configuration with the
         /// given description file, then puts the user's slave library back and clears the
