@@ -794,8 +794,8 @@ namespace SyreLio.EtherCATConfig.ViewModel
 
         /// <summary>
         /// Layout: the "3F000000" header (8 chars), the MAC without dashes (12), then IP, mask,
-        /// gateway and DNS server (8 hex each), then DnsName. The result is padded with '0' or cut
-        /// to exactly SizeData, which leaves 64 characters for the name.
+        /// gateway and DNS server (8 hex each), then DnsName as hex bytes. The result is padded with
+        /// '0' (zero bytes) or cut to exactly SizeData, which leaves 32 bytes for the name.
         /// </summary>
         public string GetData()
         {
@@ -809,7 +809,10 @@ namespace SyreLio.EtherCATConfig.ViewModel
             temp += IpToData(SubNetMask);
             temp += IpToData(DefGateway);
             temp += IpToData(DnsServer);
-            temp += DnsName;
+            foreach (char c in DnsName ?? string.Empty)
+            {
+                temp += ToStringHex2(c);
+            }
             var length = temp.Length;
             if (length == SizeData)
             {
@@ -889,21 +892,18 @@ namespace SyreLio.EtherCATConfig.ViewModel
             DnsServer = IpFromData(eoEData.Substring(startIndex, 8));
             startIndex += 8;
 
-            // Every trailing '0' character is removed, which undoes the padding added by GetData.
-            _dnsName = eoEData.Substring(startIndex);
-            int ii = _dnsName.Length;
-            for (int i = ii - 1; i >= 0; i--)
+            // The name's hex bytes end at the first zero byte, the padding added by GetData.
+            string dnsName = string.Empty;
+            for (int i = startIndex; i + 1 < eoEData.Length; i += 2)
             {
-                if (_dnsName.Substring(i, 1).Equals("0"))
-                {
-                    _dnsName = _dnsName.Substring(0, _dnsName.Length - 1);
-                }
-                else
+                int c = StringHelper.ParseHexInt32(eoEData.Substring(i, 2));
+                if (c == 0)
                 {
                     break;
                 }
+                dnsName += (char)c;
             }
-            DnsName = _dnsName;
+            DnsName = dnsName;
 
         }
 

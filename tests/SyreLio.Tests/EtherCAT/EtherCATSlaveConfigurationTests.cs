@@ -162,6 +162,25 @@ namespace SyreLio.Tests.EtherCAT
         }
 
         [Fact]
+        public void TheMailboxPageShowsTheStoredEoEDnsNameAndKeepsItsBytes()
+        {
+            // The slave's stored EoE settings: its MAC, IP 192.168.1.13, mask, gateway, no DNS
+            // server, then the DNS name "plc10" as bytes, padded with zero bytes.
+            string data = "3F00000010189EFF00130D01A8C000FFFFFF0101A8C000000000706C633130".PadRight(116, '0');
+            string config = Config.Replace("<Protocol>CoE</Protocol>", "<Protocol>CoE</Protocol><Protocol>EoE</Protocol><EoE><InitCmds><InitCmd><Data>" + data + "</Data></InitCmd></InitCmds></EoE>");
+            WithConfigurationRead(Description, (tool, read) =>
+            {
+                tool.SelectedSlaveConfig = tool.ConfigMain.SlaveConfigList.Single();
+                var page = new MailboxPageViewModel { EtherCATToolModel = tool };
+                page.Visible = true;
+
+                Assert.Equal("192.168.1.13", page.IpAddress);
+                Assert.Equal("plc10", page.DnsName);
+                Assert.Equal(data, page.GetData());
+            }, config);
+        }
+
+        [Fact]
         public void TheWriteMasterTimeCheckboxOfTheClocksPageIsKeptInTheConfiguration()
         {
             WithConfigurationRead(Description, (tool, read) =>
@@ -185,7 +204,7 @@ namespace SyreLio.Tests.EtherCAT
         /// given description file, then puts the user's slave library back and clears the
         /// workspace.
         /// </summary>
-        static void WithConfigurationRead(string description, Action<EtherCATConfigToolModel, bool> check)
+        static void WithConfigurationRead(string description, Action<EtherCATConfigToolModel, bool> check, string config = Config)
         {
             Definitions.Load();
             string folder = Path.Combine(Path.GetTempPath(), "ecat-config-" + Guid.NewGuid().ToString("N"));
@@ -194,7 +213,7 @@ namespace SyreLio.Tests.EtherCAT
             try
             {
                 bool read;
-                var tool = ConfigurationToolReading(folder, description, out read);
+                var tool = ConfigurationToolReading(folder, description, out read, config);
                 check(tool, read);
             }
             finally
@@ -210,7 +229,7 @@ namespace SyreLio.Tests.EtherCAT
         /// description file in the user's slave library (a folder of the test's), and the tool on
         /// the controller, as its view model sets it up, reading the configuration.
         /// </summary>
-        static EtherCATConfigToolModel ConfigurationToolReading(string folder, string description, out bool read)
+        static EtherCATConfigToolModel ConfigurationToolReading(string folder, string description, out bool read, string config = Config)
         {
             var workspace = MainModel.Instance.Workspace;
             workspace.RemoveAllTargets();
@@ -219,7 +238,7 @@ namespace SyreLio.Tests.EtherCAT
             var controller = (MaestroTargetModel)workspace.Targets.Single();
             string resources = Path.Combine(folder, "Targets", controller.Name, "Resources");
             Directory.CreateDirectory(resources);
-            File.WriteAllText(Path.Combine(resources, "Config.xml"), Config);
+            File.WriteAllText(Path.Combine(resources, "Config.xml"), config);
 
             string library = Path.Combine(folder, "EtherCAT Slave User Library");
             Directory.CreateDirectory(library);
