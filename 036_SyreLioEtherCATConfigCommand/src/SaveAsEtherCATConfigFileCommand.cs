@@ -55,8 +55,7 @@ namespace SyreLio.EtherCATConfig.Command
 			}
 		}
 		/// <summary>
-		/// Returns null when the user cancels the dialog, and that null is passed on to ToXML
-		/// unchanged.
+		/// Returns null when the user cancels the dialog, and Execute then saves nothing.
 		/// </summary>
 		private string SaveDialog()
 		{
@@ -85,10 +84,15 @@ namespace SyreLio.EtherCATConfig.Command
 			{
 				return;
 			}
+			string file = SaveDialog();
+			if (file == null)
+			{
+				return;
+			}
 			// A fresh ResID is written to the tool model and to ConfigMain before serialising, so
 			// both hold the same value as the saved file.
 			EtherCATToolModel.ResID = EtherCATToolModel.ConfigMain.ResID = Utility.GetResID();
-			EtherCATToolModel.ConfigMain.ToXML(EtherCATToolModel.ConfigMain.SlaveConfigList, EtherCATToolModel.GMASTarget, SaveDialog());
+			EtherCATToolModel.ConfigMain.ToXML(EtherCATToolModel.ConfigMain.SlaveConfigList, EtherCATToolModel.GMASTarget, file);
 		}
 
 		#endregion
