@@ -51,11 +51,15 @@ namespace SyreLio.EtherCATConfig.Command.MenuCommands
 
         protected override void WorkerDoWork(object sender, DoWorkEventArgs e)
         {
-            // Blocks after reporting until the Start handler has finished and pulses the lock.
+            // Blocks after reporting until the Start handler has finished; it marks the worker
+            // cancelled before pulsing, so a pulse sent before this wait is not lost.
             worker.ReportProgress(50, StartEditEtherCATConfigState.Start);
             lock (WorkerLock)
             {
-                Monitor.Wait(WorkerLock);
+                while (!worker.CancellationPending)
+                {
+                    Monitor.Wait(WorkerLock);
+                }
             }
         }
 
@@ -85,6 +89,7 @@ namespace SyreLio.EtherCATConfig.Command.MenuCommands
                     lock (WorkerLock)
                     {
                         // Releases the worker blocked in WorkerDoWork so that it can complete.
+                        worker.CancelAsync();
                         Monitor.Pulse(WorkerLock);
                     }
                     break;

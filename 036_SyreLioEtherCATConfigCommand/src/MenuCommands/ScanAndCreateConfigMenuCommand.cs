@@ -53,7 +53,10 @@ namespace SyreLio.EtherCATConfig.Command.MenuCommands
             worker.ReportProgress(50, StartEditEtherCATConfigState.Start);
             lock (WorkerLock)
             {
-                Monitor.Wait(WorkerLock);
+                while (!worker.CancellationPending)
+                {
+                    Monitor.Wait(WorkerLock);
+                }
             }
         }
 
@@ -76,6 +79,7 @@ namespace SyreLio.EtherCATConfig.Command.MenuCommands
                     lock (WorkerLock)
                     {
                         // Without this pulse, the worker waiting in WorkerDoWork never finishes.
+                        worker.CancelAsync();
                         Monitor.Pulse(WorkerLock);
                     }
                     break;
