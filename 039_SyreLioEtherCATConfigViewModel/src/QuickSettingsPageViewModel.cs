@@ -334,8 +334,8 @@ namespace SyreLio.EtherCATConfig.ViewModel
             EtherCATToolModel.ConfigMain.GallerexPIValue.UpdateTotalInOut();
         }
         /// <summary>
-        /// User start-up command apply: every checked drive gets the dictionary built from the
-        /// checked init templates in place of its previous user commands.
+        /// User start-up command apply: every checked drive gets its own copy of the dictionary built
+        /// from the checked init templates in place of its previous user commands.
         /// </summary>
         public void ShowMessage()
         {
@@ -352,7 +352,7 @@ namespace SyreLio.EtherCATConfig.ViewModel
                     {
                         slaveConfig.SlaveMailbox.InitCmdsListUser.Clear();
                     }
-                    slaveConfig.SlaveMailbox.InitCmdsListUser = uilist;
+                    slaveConfig.SlaveMailbox.InitCmdsListUser = new Dictionary<string, InitCmdsMailbox>(uilist);
                 }
             }
         }
