@@ -42,11 +42,12 @@ namespace SyreLio.ExperimentBaseTool.ViewModel.Commands
                     // A view model of any other type is stored as null, which leaves the command
                     // disabled.
                     ExperimentBaseToolViewModel newToolModel = value as ExperimentBaseToolViewModel;
-                    // Runs before the field is updated, so the handler still sees the old view
-                    // model and can unsubscribe from it.
-                    this.OnToolModelChanged(this.toolModel, newToolModel);
-
+                    // The field is updated first, so CanExecute is computed for the new view model;
+                    // the old one is handed over so the handler can unsubscribe from it.
+                    ExperimentBaseToolViewModel oldToolModel = this.toolModel;
                     this.toolModel = newToolModel;
+
+                    this.OnToolModelChanged(oldToolModel, newToolModel);
                 }
             }
         }

@@ -59,10 +59,14 @@ namespace SyreLio.Tests.MoveAndSettle
                 StandInController.ToOperationMode(controller);
 
                 var tool = (MoveAndSettleToolViewModel)ToolModelFactory.Instance.GetToolModel("MoveAndSettleToolModel");
+                tool.SelectedTarget = controller;
+                // A second such tool (another toolset's) takes the shared experiment commands; the
+                // toolbar showing the first gives them back to it, and its start button is enabled.
+                ToolModelFactory.Instance.GetToolModel("MoveAndSettleToolModel");
                 var toolbar = (VmToolWithToolbar)ClassFactory.Instance.GetObject("MoveAndSettleToolbar");
                 toolbar.ChangeToolModel(tool);
                 var start = toolbar.ExtraItems.OfType<StartExperimentVmCommand>().Single();
-                tool.SelectedTarget = controller;
+                Assert.True(start.Command.CanExecute(toolbar.ToolModel));
                 var settings = (MoveAndSettleExperimentSettingsModel)tool.Model.ExperimentSettings;
                 settings.ExperimentPath = folder;
                 settings.RecordTests = false;
