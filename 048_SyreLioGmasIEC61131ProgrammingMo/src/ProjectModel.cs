@@ -3969,7 +3969,7 @@ namespace SyreLio.GmasIEC61131Programming.Model
             }
             if (MiddlewareClient != 0)
             {
-                DBSrv.Disconnect(MiddlewareClient);
+                MW.Disconnect(MiddlewareClient);
                 MiddlewareClient = 0;
             }
             NeedUpdateProfiles = false;
