@@ -58,7 +58,7 @@ namespace SyreLio.GmasIEC61131Programming.Tasks.Tasks
             if (Project!=null && EventPublisher != null)
             {
                 Context.PrintRuntimeMessage(string.Format(Resources.Tasks_Project_was_forced_to_begin_stop_sequence, Project.Name));
-                Context.FireEventCrossThread(ProgrammingModelEventType.ProjectBuilding);
+                Context.FireEventCrossThread(ProgrammingModelEventType.UpdateAccessibility);
             }
 
             base.OnTaskStarted();
