@@ -141,7 +141,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
                     // notification is published only when both builds succeed.
                     if (success)
                     {
-                        File.Copy(oprojectInfo.AppliForBigEndian, Path.Combine(paths.Item2, oprojectInfo.NameForBigEndian), true);
+                        File.Copy(oprojectInfo.AppliForLittleEndian, Path.Combine(paths.Item2, oprojectInfo.NameForLittleEndian), true);
 
                         ProjectModel.ResetProjectParametersForRelease(project.Folder, RuntimeSystemType.BigEndian);
                         success = (project.CompileProject(listBox.Handle) != CompilationResult.Failed);
@@ -151,7 +151,7 @@ namespace SyreLio.GmasIEC61131Programming.ViewModel.Commands.Project
 
                         if (success)
                         {
-                            File.Copy(oprojectInfo.AppliForLittleEndian, Path.Combine(paths.Item2, oprojectInfo.NameForLittleEndian), true);
+                            File.Copy(oprojectInfo.AppliForBigEndian, Path.Combine(paths.Item2, oprojectInfo.NameForBigEndian), true);
                             Messenger.Instance.GetEvent<WFDNotification>().Publish(new WFDNotificationData
                             {
                                 Success = true,
