@@ -89,7 +89,8 @@ namespace SyreLio.GmasIEC61131Programming.Wrappers.K5
 				szCommDriver = "K5NET5.DLL";
 			}
 			//Open first K5 project
-			_m_hProject = MW.OpenProject(_m_hClient, szProjectPath,
+			_m_hProject = dwPassword != 0 ? MW.OpenProjectPass(dwPassword, _m_hClient, szProjectPath, szCommDriver, szSettings, dwTargetID, dwProtocol) :
+				MW.OpenProject(_m_hClient, szProjectPath,
 					// whole project path & name
 					szCommDriver, // communication driver dll
 					szSettings,	// settings
