@@ -2,8 +2,11 @@ using System.Linq;
 using SyreLio.Ribbons.Core.ViewModel;
 using SyreLio.Ribbons.ViewModel.RibbonTabs;
 using SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner;
+using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
 using SyreLio.Tuner.Model;
+using SyreLio.Tuner.Model.Velocity_Position;
+using SyreLio.Tuner.ViewModel;
 using Xunit;
 
 namespace SyreLio.Tests.Ribbons
@@ -42,6 +45,24 @@ namespace SyreLio.Tests.Ribbons
             plants.SaveAllPlantsCommand.Execute(null);
             currentPlants.SaveAllPlantsCommand.Execute(null);
             velocity.ClearControllerCommand.Execute(null);
+        }
+
+        [Fact]
+        public void TheVerificationPageOfADualLoopAxisOutOfTorqueModeKeepsItsSpeedPlotSelected()
+        {
+            Definitions.Load();
+            var ribbon = (TunerRibbonViewModel)RibbonExRepository.Instance.GetRibbonsByToolID("ExpertTuningToolModel").Single();
+            var tool = StandInDrive.WithPages((TunerToolModel)ToolModelFactory.Instance.GetToolModel("ExpertTuningToolModel"));
+            var velocity = ribbon.RibbonPanels.Values.OfType<VelocityPanel>().Single();
+            velocity.ToolModel = tool;
+            tool.AppConfigModel.AxisControlConfig = AxisControlEnum.DualLoop;
+            tool.AppConfigModel.OperationModeConfig = OperationModeEnum.Position;
+            var page = (VelocityPositionBodeVerificationVM)tool.PageDictionary["VelocityPositionBodeVerification"];
+            page.PlotType = VelocityPositionPlotType.Velocity;
+
+            tool.CurrentPage = page;
+
+            Assert.Equal(VelocityPositionPlotType.Velocity, velocity.PlotTypeList[velocity.PlotTypeSelectedIndex].EnumValue);
         }
     }
 }

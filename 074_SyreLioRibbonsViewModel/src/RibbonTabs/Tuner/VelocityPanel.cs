@@ -486,7 +486,7 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
         /// </summary>
         private int GetSelectedIndexByPlotType(VelocityPositionPlotType plotType)
         {
-            if (ToolModel.AppConfigModel.AxisControlConfig == AxisControlEnum.DualLoop)
+            if (ToolModel.AppConfigModel.OperationModeConfig == OperationModeEnum.Torque && ToolModel.AppConfigModel.AxisControlConfig == AxisControlEnum.DualLoop)
             {
                 switch (plotType)
                 {
