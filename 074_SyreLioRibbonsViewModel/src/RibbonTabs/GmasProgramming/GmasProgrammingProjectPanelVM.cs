@@ -379,10 +379,10 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.GmasProgramming
                                             this.ShortcutDataTypesCanExec() ||
                                             this.ShortcutProfilesCanExec();
 
-                // Remove and Duplicate sit in this group but do not count toward enabling it; the
-                // group follows the two save-as commands only.
                 this.IsSaveProjectEnabled = this.SaveProjectAsXMLCanExec() ||
-                                            this.SaveProjectAsDirCanExec();
+                                            this.SaveProjectAsDirCanExec() ||
+                                            this.RemoveProjectCanExec() ||
+                                            this.DuplicateProjectCanExec();
 
                 this.IsOptionsProjectEnabled = this.LibrariesProjectCanExec() ||
                                             this.CycleProjectCanExec() ||
