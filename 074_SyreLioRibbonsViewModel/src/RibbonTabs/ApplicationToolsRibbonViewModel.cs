@@ -459,10 +459,6 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
             get { return _toolModel; }
             set 
             {
-                // The group visibility is recomputed here from the outgoing tool model, before the
-                // new value is stored, so it reflects the old page until the next page-change
-                // event calls SetToolStripVisibility again.
-                SetToolStripVisibility();
                 // Handlers come off the old model before the field is replaced, so a swapped-out
                 // model no longer drives this tab's buttons.
                 if (_toolModel != null)
@@ -473,6 +469,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs
                 // Any IToolModel that is not an ApplicationToolsToolModel turns into null here,
                 // which leaves the tab unsubscribed and every command guard false.
                 _toolModel = value as ApplicationToolsToolModel;
+                // The group visibility follows the new model's current page.
+                SetToolStripVisibility();
                 
                 if (_targetSelection != null)
                 {
