@@ -1,3 +1,4 @@
+using System.Threading;
 using Common.Logging;
 using SyreLio.Core.Base.Strings;
 using SyreLio.Target.Model.TargetDevices;
@@ -11,17 +12,18 @@ namespace SyreLio.Tools.Action.DriveCommands
         protected override void ExecuteInner()
         {
             log.Info("Home DS402");            
-            // This requests PLC state 6 and then polls until the drive reports 6. The loop ends
-            // only on 6 or on a failed read.
+            // This requests PLC state 6 and then polls up to 20 times, 100 ms apart, until the
+            // drive reports 6. The loop ends on 6, on a failed read or after about 2 s.
             if (!SendCommandCheckErr(_targetModel.GetDrivePlcStateCommand() + "=6")) return;
             int state = 0;
             string respond;
-            while (state != 6)
+            for (int i = 0; i < 20 && state != 6; i++)
             {
                 if (!SendCommandCheckErr(_targetModel.GetDrivePlcStateCommand(), out respond))
                     break;
                 
                 int.TryParse(respond, out state);
+                if (state != 6) Thread.Sleep(100);
             }
             if (state != 6) return;
             
