@@ -68,6 +68,10 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                                         XamlServices.Save(writer, gmasModel);
                                     }
                                 }
+                                // Cleared only once the file is written, so a controller whose
+                                // folder was missing or whose save threw is written again by the
+                                // next save.
+                                gmasModel.Edited = false;
                             }
                             catch(Exception ex)
                             {
@@ -76,9 +80,6 @@ namespace SyreLio.Tools.Command.ModbusConfiguration
                             }
                             
                         }
-                        // Cleared even when the folder was missing or the save threw, so that
-                        // controller is not written again until it is edited anew.
-                        gmasModel.Edited = false;
                     }
                 }
                 
