@@ -72,9 +72,9 @@ namespace SyreLio.Tools.Action.ParameterExplorer
             };
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
 
-            worker.RunWorkerAsync();
-            // Set after starting the worker; the worker clears it when done.
+            // Set before starting the worker, which clears it when done.
             driveModel.OnDriveLoad = true;
+            worker.RunWorkerAsync();
         }
 
         private static void ShowLoadError(StringBuilder error)
