@@ -65,9 +65,11 @@ namespace SyreLio.Tools.Action.ModbusConfiguration
             // First throws InvalidOperationException when no entry matches, so DisplayTypeList
             // must hold an entry for every data type, Binary and FVarInt included.
             GmasType displayType = model.DisplayTypeList.First(item => item.DataType == DataType.DataType);
-            if (displayType.DataType == GmasDataType.HoldingRegister)
+            // A register display type already chosen (Float, Long or Short) is kept.
+            if (displayType.DataType == GmasDataType.HoldingRegister &&
+                DisplayType.DataType != GmasDataType.Coil && DisplayType.DataType != GmasDataType.Input)
             {
-                displayType = model.DisplayTypeList.First(item => item.DataType == GmasDataType.HoldingRegister);
+                displayType = DisplayType;
             }
             return displayType;
         }

@@ -61,6 +61,9 @@ namespace SyreLio.Tests.Tools
                 Add(tool, GmasDataType.Float, 100, 2);
                 var grid = new ModbusGridTreeModel(tool);
                 Assert.Equal(new[] { 100, 101, 102, 103 }, tool.SelectedGmas.Registers.Keys.OrderBy(key => key));
+                // The add dialog opened again (as the tab's Add does) still shows the float type.
+                Assert.Equal(GmasDataType.Float, new AddModbusViewModel { Model = tool.AddModbusDataModel }.DisplayType.DataType);
+                Assert.Equal(GmasDataType.Float, tool.AddModbusDataModel.DataType);
 
                 // The tab's Delete (and the grid's Delete key) run the delete command on the tool
                 // (the tab itself follows the tool's server on WPF's dispatcher, which Mono lacks);
