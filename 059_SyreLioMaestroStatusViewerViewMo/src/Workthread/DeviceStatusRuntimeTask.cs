@@ -195,8 +195,8 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Workthread
                         }
 
                         // SDO parameters are read for one device per cycle, round robin, to keep
-                        // each cycle short; the index advances only when the current device is
-                        // valid.
+                        // each cycle short; an invalid current device is skipped, so the index
+                        // advances either way.
                         if (CheckCurrentDevice(iDevice))
                         {
                             if(_token.IsCancellationRequested)
@@ -208,6 +208,8 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Workthread
                             
                             iDevice = GetCurrentDevice(iDevice);
                         }
+                        else
+                            iDevice = GetCurrentDevice(iDevice);
                     }
                     if (Sleep(CycleTime, _token))
                         break;
