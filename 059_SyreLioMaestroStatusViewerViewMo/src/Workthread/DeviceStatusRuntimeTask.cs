@@ -314,16 +314,15 @@ namespace SyreLio.MaestroStatusViewer.ViewModel.Workthread
         }
         private int GetCurrentDevice(int currentDevice)
         {
-            if (StatusCollection == null || StatusCollectionSize == 0)
+            if (StatusCollection == null || StatusCollectionSize == 0 || StatusCollection.DisplayedCount == 0)
                 return -1;
 
             currentDevice++;
             if (currentDevice >= StatusCollectionSize)
                 currentDevice = 0;
 
-            // Recurses until a displayed entry is found. If no entry is displayed this never
-            // returns and ends in stack overflow, so at least one displayed status is required
-            // while the collection is non-empty.
+            // Recurses until a displayed entry is found; with no entry displayed there is no
+            // current device, as for an empty collection.
             if (!StatusCollection[currentDevice].IsDisplayed)
                 return GetCurrentDevice(currentDevice);
 

@@ -64,6 +64,26 @@ namespace SyreLio.Tests.StatusViewer
             });
         }
 
+        /// <summary>
+        /// A start typed past the last drive stays in its box (only the set button checks it), so
+        /// when the rows are shown again, as a reconnection shows them, none is displayed: the
+        /// worker keeps running with no drive to read.
+        /// </summary>
+        [Fact]
+        public void TheWorkerKeepsRunningWithNoDriveDisplayed()
+        {
+            Run((tool, controller, drive) =>
+            {
+                tool.StartingDeviceNumber = 2;
+                tool.UpdateDisplayedStatusCollection();
+                Assert.Empty(tool.StatusCollectionDisplayed);
+
+                tool.StartTask(controller);
+                Thread.Sleep(1000);
+                Assert.True(tool.IsTaskStarted);
+            });
+        }
+
         /// <summary>A connected controller with one drive, and the viewer shown on it.</summary>
         static void Run(Action<MaestroStatusViewerToolModel, MaestroTargetModel, GMASNetworkTargetModel> test)
         {
