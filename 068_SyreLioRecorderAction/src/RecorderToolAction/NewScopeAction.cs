@@ -672,8 +672,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 					}
 					case 213:
 					{
-						// When the factor is 1.0 the lists stay empty. SetData below then receives
-						// empty lists for this signal.
+						// When the factor is 1.0 SetData is skipped, so the data is left unchanged.
 						if (toolModel.DispData.RecordingData.FilteredRMS_CurrentFactor != 1.0)
 						{
 							for (int n = 0; n < signalData.DataCollection.Count; n++)
@@ -682,6 +681,8 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 								yValues.Add(signalData.DataCollection.GetY(n) * toolModel.DispData.RecordingData.FilteredRMS_CurrentFactor);
 							}
 						}
+						else
+							continue;
 						break;
 					}
 					case 4:
