@@ -14,7 +14,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction {
                     chartData.ChartVolatile.AxisScaleJoint = toolModel.DispData.DisplayMData.AxisScaleJoint;
                     
                     // set axes size
-                    if(toolModel.DispData.DisplayMData.AxisScaleSize == AxisScaleSize.ScaleToAllSignal) {
+                    if(toolModel.DispData.DisplayMData.AxisScaleSize == AxisScaleSize.Fine) {
                         // Data-limits scaling is looked up as an IActionBaseExt<ChartData>; if the
                         // repository gives anything else, the chart is left unscaled.
                         IActionBaseExt<ChartData> action = ActionsRepository.Instance.GetIAction(typeof(SetChartDataLimitsAction)) as IActionBaseExt<ChartData>;
@@ -22,7 +22,7 @@ namespace SyreLio.Recorder.Action.RecorderToolAction {
                             action.Execute(chartData);
                         }
                     }else {
-                        // Any mode other than ScaleToAllSignal uses exact scratch limits.
+                        // Any mode other than Fine uses exact scratch limits.
                         IActionBaseExt<ChartData> action = ActionsRepository.Instance.GetIAction(typeof(SetChartScratchLimitsAction)) as IActionBaseExt<ChartData>;
                         if (action != null)
                         {
