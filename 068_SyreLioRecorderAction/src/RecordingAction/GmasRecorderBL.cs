@@ -871,11 +871,18 @@ namespace SyreLio.Recorder.Action.RecordingAction
             try
             {
                 // A cancelled worker, or a recorder that has been made inactive, counts as a user
-                // or system stop.
+                // or system stop; a worker that cancelled itself on a status error while the
+                // recorder was still active is stopped here and shown as an error.
                 if (e.Cancelled || !_recorderActive)
                 {
                     log.Debug("RecordingComplete - CancelationUsed");
-                    if (trMode == TriggerMode.Automatic || (_oneCycleCompleted && trMode == TriggerMode.Normal))
+                    if (_recorderActive)
+                    {
+                        _recorderActive = false;
+                        StopRecording();
+                        UpdateEventRun(MaestroRecordStep.MAESTRO_RECORD_ERROR, 100, 100);
+                    }
+                    else if (trMode == TriggerMode.Automatic || (_oneCycleCompleted && trMode == TriggerMode.Normal))
                     {
                         // In Automatic or waitForCycleCompleted, recording should be considered completed
                         if (trMode == TriggerMode.Normal)
