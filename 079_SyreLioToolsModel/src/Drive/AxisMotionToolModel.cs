@@ -1924,11 +1924,11 @@ namespace SyreLio.Tools.Model.Drive
                 StatusRegister = driveModel.StatusRegister;
                 if (driveModel.IsGoldOrPlatDrive())
                 {
-                    Velocity = driveModel.VelocityOfMainFeedback;
+                    Velocity = (int)driveModel.VelocityOfMainFeedbackUU;
                 }
                 else
                 {
-                    Velocity = (int)driveModel.VelocityOfMainFeedbackUU;
+                    Velocity = driveModel.VelocityOfMainFeedback;
                 }
                 
                 HomingAcceleration = driveModel.HomingAcceleration;

@@ -43,6 +43,16 @@ namespace SyreLio.Tests.Tools
                 tool.AbsolutePosition1 = 12500;
                 view.DriveMoveAbsolute1.Execute(tool);
                 Assert.True(SpinWait.SpinUntil(() => tool.StatusTxt == Texts.InMotion_Text && tool.Velocity == 2500, TimeSpan.FromSeconds(5)));
+                // The other drive picked and this one again while it moves (under Mono each pick stops
+                // as in OnThePickedDrive, before this node is unselected): the tool reads the velocity
+                // its reading reads; shown again, it reads on.
+                var tree = (WorkspaceTreeModel)MainModel.Instance.CurrentActivity.CurrentToolset.TreeModels[0];
+                Record.Exception(() => tree.GetTreeNode(MainModel.Instance.Workspace.Targets.OfType<SingleAxisTargetModel>().Single(d => d != drive)).Selected = true);
+                tree.GetTreeNode(drive).Selected = false;
+                Record.Exception(() => tree.GetTreeNode(drive).Selected = true);
+                Assert.Equal(2500, tool.Velocity);
+                tool.Visible = false;
+                tool.Visible = true;
                 Assert.True(SpinWait.SpinUntil(() => tool.Position == 12500 && tool.StatusTxt == Texts.DriveMotionStatus_TargetReached, TimeSpan.FromSeconds(15)));
                 view.DriveOnOffCommand.Execute(tool);
                 Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(5)));
@@ -122,7 +132,7 @@ namespace SyreLio.Tests.Tools
 
                     Assert.True(SpinWait.SpinUntil(() => tool.DriveStatus == AxisState.Disabled && tool.StatusTxt == Texts.DriveMotionStatus_Disabled, TimeSpan.FromSeconds(15)));
                     test(tool, view, drives[0]);
-                }, "Drive01");
+                }, "Drive01", "Drive02");
             }
             finally
             {
