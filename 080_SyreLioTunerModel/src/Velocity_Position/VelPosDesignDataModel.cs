@@ -434,7 +434,7 @@ namespace SyreLio.Tuner.Model.Velocity_Position
             // order as velocityPlants and no more of them, or the indexer throws.
             foreach (var item in plants)
             {
-                UnwrapPhasePosition(item.Data);
+                UnwrapPhasePosition(velocityPlants[index]);
                 item.Data = velocityPlants[index];
                 index++;
             }
