@@ -541,7 +541,8 @@ namespace SyreLio.Ribbons.ViewModel.RibbonTabs.Tuner
             bool percents = plotsAllowed;
             bool counts = ToolModel.AppConfigModel.OperationModeConfig == OperationModeEnum.Torque;
             bool velocity = !(this.ToolModel.CurrentPage is VelocityPositionBodeVerificationVM)
-                                || ToolModel.AppConfigModel.AxisControlConfig != AxisControlEnum.DualLoop;
+                                || ToolModel.AppConfigModel.AxisControlConfig != AxisControlEnum.DualLoop
+                                || ToolModel.AppConfigModel.OperationModeConfig != OperationModeEnum.Torque;
             // The combo selection is written back to the page only when there is a real choice. A
             // one-entry list never overwrites the page's plot type.
             if (plotsAllowed)
