@@ -3,6 +3,8 @@ using DriveStandIn;
 using SyreLio.ApplicationTools.Model;
 using SyreLio.ApplicationTools.Model.OutputCompare;
 using SyreLio.ApplicationTools.ViewModel.OutputCompare;
+using SyreLio.Ribbons.Core.ViewModel;
+using SyreLio.Ribbons.ViewModel.RibbonTabs;
 using SyreLio.Tests.Tools;
 using SyreLio.Tools.Model;
 using Xunit;
@@ -52,6 +54,14 @@ namespace SyreLio.Tests.ApplicationTools
                     // off.
                     Assert.False(OutputCompareUtils.SetVirtualArrayValue(compare, "GV", 0, 999));
                     Assert.Equal(200, compare.TableItems[0].Pos2);
+
+                    // The tool handed to its ribbon tab with the output compare page current: the
+                    // tab shows the output compare group.
+                    tool.CurrentPage = tool.Pages.OfType<OutputCompareVM>().Single();
+                    var tab = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<ApplicationToolsRibbonViewModel>().Single();
+                    Record.Exception(() => tab.ToolModel = tool);
+                    Assert.True(tab.OutputCompareGroupIsVisible);
+                    tab.ToolModel = null;
                 }
                 finally { drive.Disconnect(); }
             }
