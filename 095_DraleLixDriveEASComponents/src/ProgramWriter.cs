@@ -61,11 +61,11 @@ namespace DraleLix.Drive.EASComponents
             //Configure Labels
             while ((index = strData.IndexOf('\n')) != -1)
             {
-                strTable += strData.Substring(0, index + 1);
                 // Once three or fewer characters remain, the loop stops and the rest is appended
                 // as is.
                 if (strData.Length < 3)
                     break;
+                strTable += strData.Substring(0, index + 1);
 
                 try
                 {
