@@ -229,11 +229,10 @@ namespace SyreLio.EtherCATDiagnostics.Action
                         !target.IsEstablishingConnection &&
                         (target.IsOperationalMode || IsEthercatDiagnosticToolActive())){
 
-                        // This return ends the whole cycle, so targets after this one are not
-                        // polled either.
+                        // This target is skipped; the targets after it are still polled.
                         if (target.DisablePollingThreads && !IsEthercatDiagnosticToolActive())
                         {
-                            return;
+                            continue;
                         }
 
                         // At the fast rate, the per-target checks run only every TimeoutIteration
