@@ -183,6 +183,8 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
             }
             catch
             {
+                // A failed save fails the step through the step's error handling.
+                throw;
             }
             return true;
         }
