@@ -154,7 +154,8 @@ namespace SyreLio.Tuner.Model.CurrentLoop
             CurrentControllerParams.Clear();
             ProfileParams.Clear();
             InitCurrentControllerParams();
-            InitProfileParams();
+            if (!InitProfileParams())
+                return false;
 
             // The number of experiments is capped at 16; zero or a negative number is rejected
             // further down.

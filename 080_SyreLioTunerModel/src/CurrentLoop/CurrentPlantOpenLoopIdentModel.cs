@@ -31,7 +31,8 @@ namespace SyreLio.Tuner.Model.CurrentLoop
             CurrentControllerParams.Clear();
             ProfileParams.Clear();
             InitCurrentControllerParams();
-            InitProfileParams();
+            if (!InitProfileParams())
+                return false;
             // Same cap of 16 experiments as in the closed-loop model.
             ExperimentsNumber = expNumber < 16 ? expNumber : 16;
             DesiredCurrentMaxLevel = IdentData.MaxCurrentLevel / 100.0;
