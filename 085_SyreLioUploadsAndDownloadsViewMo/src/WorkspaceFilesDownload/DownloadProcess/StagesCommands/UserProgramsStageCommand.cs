@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -27,8 +28,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
     {
         private static ILog log = LogManager.GetLogger(typeof(UserProgramsStageCommand));
 
-        private Dictionary<IUploadDownloadModel, SingleAxisTargetModel> _driveDownloadModels = new Dictionary<IUploadDownloadModel, SingleAxisTargetModel>();
-        private Dictionary<string, int> _checkSums = new Dictionary<string, int>();
+        private ConcurrentDictionary<IUploadDownloadModel, SingleAxisTargetModel> _driveDownloadModels = new ConcurrentDictionary<IUploadDownloadModel, SingleAxisTargetModel>();
+        private ConcurrentDictionary<string, int> _checkSums = new ConcurrentDictionary<string, int>();
         private bool _allDrivesStartedDownload = false;
         private bool _downloadDrivesCompleted = false;
         private bool _downloadCanceled = false;
@@ -219,7 +220,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
             {
                 // A download that could not start will raise no finish or fail event, so it is
                 // dropped here to keep the pending count correct.
-                _driveDownloadModels.Remove(dwnMdl);
+                _driveDownloadModels.TryRemove(dwnMdl, out _);
                 log.Info(String.Format("Fail to download program {0} to {1}, {2}",
                     Path.GetFileNameWithoutExtension(imagePath), drive.Name, drvErr.LibraryErrorDescription));
                 DownloadModel.SetError(string.Format(Resource.UserProgramDownloadDriveImageFailed, drive.Name, Path.GetFileNameWithoutExtension(imagePath), drvErr.LibraryErrorDescription));
@@ -267,7 +268,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 }
                 // Every fail or finish event removes its model and rechecks completion, which is
                 // what lets the wait loop in Execute end.
-                _driveDownloadModels.Remove(dwnMdl);
+                _driveDownloadModels.TryRemove(dwnMdl, out _);
                 CheckIfDownloadDrivesCompleted();
             }
         }
@@ -295,13 +296,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                     // calculation succeeds.
                     if (!_checkSums.ContainsKey(dwnMdl.StorePath))
                     {
-                        br = new BinaryReader(File.Open(dwnMdl.StorePath, FileMode.Open));
+                        br = new BinaryReader(File.Open(dwnMdl.StorePath, FileMode.Open, FileAccess.Read, FileShare.Read));
                         imageSource = new byte[br.BaseStream.Length];
                         br.Read(imageSource, 0, (int)br.BaseStream.Length);
                         br.Close();
                         if (ProgramImgChecksumCalc.CalcChecksum(imageSource, out checkSumBin, out checkSumText))
                         {
-                            _checkSums.Add(dwnMdl.StorePath, checkSumBin);
+                            _checkSums.TryAdd(dwnMdl.StorePath, checkSumBin);
                         }
                     }
                     
@@ -333,7 +334,7 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                                     Path.GetFileNameWithoutExtension(dwnMdl.StorePath), dwnMdl.Description));
                     }
                 }
-                _driveDownloadModels.Remove(dwnMdl);
+                _driveDownloadModels.TryRemove(dwnMdl, out _);
                 CheckIfDownloadDrivesCompleted();
             }
         }
