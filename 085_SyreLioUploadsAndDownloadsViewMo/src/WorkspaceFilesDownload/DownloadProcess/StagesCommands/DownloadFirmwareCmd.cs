@@ -164,12 +164,12 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
         #endregion
 
         /// <summary>
-        /// This marks a cancel only while the overall download is running. It is checked before
-        /// each network group starts.
+        /// This marks a cancel once the user has stopped the overall download. It is checked
+        /// before each network group starts.
         /// </summary>
         public void CheckUserCanceledProcess()
         {
-            if (DownloadModel != null && DownloadModel.DownloadStatus == ProcessStatusEnum.Started)
+            if (DownloadModel != null && DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
             {
                 userCanceled = true;
             }
