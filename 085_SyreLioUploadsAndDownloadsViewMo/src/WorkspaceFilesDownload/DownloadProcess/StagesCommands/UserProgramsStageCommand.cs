@@ -59,7 +59,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                 }
 
                 CheckProcessCancel();
-                if (_downloadCanceled) return;
+                if (_downloadCanceled)
+                {
+                    StageFinished();
+                    return;
+                }
 
                 // Checksums are cached per image path for this run only, so each image file is
                 // read and summed once even when several drives receive it.
