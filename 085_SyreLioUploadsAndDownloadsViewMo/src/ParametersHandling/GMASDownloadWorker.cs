@@ -98,8 +98,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
 			// Sending the file is not enough on its own. The controller has to commit the
 			// parameters to persistent memory before the download counts as finished, so a failed
-			// commit marks the whole download failed.
-			if (this.LoadParameters())
+			// transfer is not committed and a failed commit marks the whole download failed.
+			if (error == Emt.Error.NoError && this.LoadParameters())
 			{
 				this._dmodel.Status = UpDownloadStaus.Success;
 			}

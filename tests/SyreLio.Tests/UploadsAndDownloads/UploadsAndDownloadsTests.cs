@@ -15,6 +15,8 @@ using SyreLio.Tests.Tools;
 using SyreLio.UploadsAndDownloads.Model;
 using SyreLio.UploadsAndDownloads.ViewModel;
 using SyreLio.UploadsAndDownloads.ViewModel.Commands;
+using SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling;
+using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
 using SyreLio.Workspace.Action;
 using Xunit;
 
@@ -247,6 +249,32 @@ namespace SyreLio.Tests.UploadsAndDownloads
                 Assert.Equal("File extension is wrong", down.ContainerDialogError);
             }
             finally { File.Delete(file); }
+        }
+
+        /// <summary>A parameters file held open by another program fails the transfer of its download: the row ends failed.</summary>
+        [Fact]
+        public void AControllerParametersDownloadWhoseTransferFailsEndsFailed()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("gmas-download");
+            try
+            {
+                var controller = StandInController.Add(folder);
+                StandInController.Connect(controller);
+                string file = Path.Combine(folder, "MMCParameters.xml");
+                File.WriteAllText(file, "<root/>");
+                var row = new UploadDownloadViewModel { UpDownloadParamsModel = new DownloadParamsModel { Target = controller, Source = new SourceDownloadParamsModel { Path = file } }, UpDownloadModel = new UpDownloadHandlingParamsModel() };
+                using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    new GMASDownloadWorker { UploadHandlingParamsVM = row }.startWorker();
+                    Assert.True(SpinWait.SpinUntil(() => row.UpDownloadModel.Status == UpDownloadStaus.Success || row.UpDownloadModel.Status == UpDownloadStaus.Failure, TimeSpan.FromSeconds(30)));
+                }
+                Assert.Equal(UpDownloadStaus.Failure, row.UpDownloadModel.Status);
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
         }
 
         /// <summary>
