@@ -160,6 +160,10 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             this.model.End = true;
 
             //If error happened, so the Status - if UploadFailed.
+            if (error != Emt.Error.NoError)
+            {
+                this.model.Status = UpDownloadStaus.Failure;
+            }
             if (this.model.Status == UpDownloadStaus.Failure)
             {
                 return;

@@ -251,6 +251,27 @@ namespace SyreLio.Tests.UploadsAndDownloads
             finally { File.Delete(file); }
         }
 
+        /// <summary>A controller that holds no parameters file fails the transfer of its upload: the row ends failed.</summary>
+        [Fact]
+        public void AControllerParametersUploadWhoseTransferFailsEndsFailed()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("gmas-upload");
+            try
+            {
+                var controller = StandInController.Add(folder);
+                StandInController.Connect(controller);
+                var row = new UploadDownloadViewModel { UpDownloadParamsModel = new DownloadParamsModel { Target = controller }, UpDownloadModel = new UpDownloadHandlingParamsModel() };
+                new GMASUploadWorker { UploadHandlingParamsVM = row }.startWorker();
+                Assert.True(SpinWait.SpinUntil(() => row.UpDownloadModel.Status == UpDownloadStaus.Success || row.UpDownloadModel.Status == UpDownloadStaus.Failure, TimeSpan.FromSeconds(30)));
+                Assert.Equal(UpDownloadStaus.Failure, row.UpDownloadModel.Status);
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
+
         /// <summary>A parameters file held open by another program fails the transfer of its download: the row ends failed.</summary>
         [Fact]
         public void AControllerParametersDownloadWhoseTransferFailsEndsFailed()
