@@ -110,6 +110,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
             else
             {
                 _dmodel.Progress = 100;
+                // An exception thrown in the worker fails the download, so SV and LD are skipped.
+                if (e.Error != null)
+                {
+                    _dmodel.Status = UpDownloadStaus.Failure;
+                }
                 if (_dmodel.Status != UpDownloadStaus.Failure)
                 {
                     // downloadParametersmodel is null when the file was missing, but the ERROR
