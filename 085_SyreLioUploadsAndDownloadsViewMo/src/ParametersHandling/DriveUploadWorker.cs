@@ -188,6 +188,11 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
 
         public override void _worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // An exception thrown in the worker fails the upload.
+            if (e.Error != null)
+            {
+                UploadHandlingParamsVM.UpDownloadModel.Status = UpDownloadStaus.Failure;
+            }
             base._worker_RunWorkerCompleted(sender, e);
         }
     }
