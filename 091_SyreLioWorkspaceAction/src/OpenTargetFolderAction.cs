@@ -28,7 +28,7 @@ namespace SyreLio.Workspace.Action
             string tmpPath = MainModel.GetInstance().Workspace.Path;
             // This is the directory containing the workspace file. It is null when the path is a
             // root, or when the path is null or empty.
-            string rootPath = Path.GetDirectoryName(tmpPath);
+            string rootPath = String.IsNullOrEmpty(tmpPath) ? null : Path.GetDirectoryName(tmpPath);
 
             WorkspaceTreeNodeModel tnode = parameter as WorkspaceTreeNodeModel;
             if (tnode == null)
@@ -38,14 +38,13 @@ namespace SyreLio.Workspace.Action
             }
 
             // Nodes without a target open the workspace directory itself.
-            if (tnode.Target != null)
+            if (tnode.Target != null && rootPath != null)
             {
                 rootPath = Path.Combine(rootPath, "Targets");
                 rootPath = Path.Combine(rootPath, tnode.Target.Name);
             }
 
-            // Path.Combine above throws on a null rootPath, so this check only guards node types
-            // that are not targets.
+            // A workspace without a saved path has no folder, for the workspace and its targets.
             if (rootPath == null)
             {
                 string message = Resources.FolderNotFound + rootPath;

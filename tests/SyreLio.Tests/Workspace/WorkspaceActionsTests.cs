@@ -4,10 +4,13 @@ using System.Linq;
 using DraleLix.GMAS.MMCLibDotNET;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
+using SyreLio.Controller.Command;
+using SyreLio.Core.UI.Tree;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model.TargetDevices;
 using SyreLio.Tests.Tools;
 using SyreLio.Workspace.Action;
+using SyreLio.Workspace.Model.WorkspaceTree;
 using Xunit;
 
 namespace SyreLio.Tests.Workspace
@@ -40,6 +43,34 @@ namespace SyreLio.Tests.Workspace
                 Assert.Equal(controller.TargetType, opened.TargetType);
             }
             finally { Directory.Delete(folder, true); }
+        }
+
+        /// <summary>
+        /// A workspace not saved yet, or whose file is gone (the load clears its path), has no
+        /// folder: its node's and its drive's Open folder end in the message (WPF), not in a failure
+        /// on the missing path.
+        /// </summary>
+        [Fact]
+        public void OpeningTheFolderOfAWorkspaceWithoutAPathDoesNotFailOnThePath()
+        {
+            Definitions.Load();
+            string folder = Path.Combine(Path.GetTempPath(), "workspace-folder-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var workspace = MainModel.Instance.Workspace;
+            try
+            {
+                workspace.RemoveAllTargets();
+                workspace.Path = Path.Combine(folder, "New.GallerexWS");
+                ActionsRepository.Instance.GetIAction(typeof(CreateGoldDriveTargetAction)).Execute();
+                var driveNode = new WorkspaceTreeNodeModel { Target = workspace.Targets.Single() };
+
+                workspace.Path = null;
+                Assert.IsNotType<ArgumentNullException>(Record.Exception(() => CommandRepository.Instance.GetCommand("OpenTargetFolder").Execute(driveNode)));
+                workspace.Path = string.Empty;
+                Assert.IsNotType<ArgumentException>(Record.Exception(() =>
+                    CommandRepository.Instance.GetCommand("OpenWorkspaceFolder").Execute(new WorkspaceTreeNodeModel { NodeType = TreeNodeType.Workspace })));
+            }
+            finally { workspace.RemoveAllTargets(); Directory.Delete(folder, true); }
         }
 
         /// <summary>
