@@ -207,7 +207,7 @@ namespace SyreLio.Workspace.Action
                 // BeginInvoke does not wait, so the worker finishes without waiting on the UI
                 // thread while it closes the dialog.
                 this._loadingControl.Dispatcher.BeginInvoke(new ThreadStart(() => { this._loadingControl.Close(); }));
-                ConnectActionEndedEventData.Publish(_target);
+                ConnectActionEndedEventData.Publish(target as SingleAxisTargetModel);
             }
         }
 
