@@ -61,8 +61,7 @@ namespace SyreLio.Tuner.View.Controls
                         valid = false;
                      break;
                   case OutputFunctionalBehavior.TamagawaABSEncoderStatus:
-                     // This is an upper bound: resolution 4 keeps the item, 5 removes it.
-                     if ((!resAsNumber) || (resolution > 4) || ((firmwareVersion != null) && (firmwareVersion < NotationConventions.SerialEntDat2FirmwareVersion)))
+                     if ((!resAsNumber) || (resolution < 14) || ((firmwareVersion != null) && (firmwareVersion < NotationConventions.SerialEntDat2FirmwareVersion)))
                         valid = false;
                      break;
                   case OutputFunctionalBehavior.ErrorBitMask:

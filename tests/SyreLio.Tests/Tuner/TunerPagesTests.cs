@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
 using DriveStandIn;
 using SyreLio.Core.Base;
+using SyreLio.Core.Base.Utils;
 using SyreLio.Tests.Tools;
 using SyreLio.Tuner.CurrentPageModel.Model;
 using SyreLio.Tuner.Model;
+using SyreLio.Tuner.View.Controls;
 using SyreLio.Tuner.ViewModel;
 using Xunit;
 
@@ -47,6 +50,15 @@ namespace SyreLio.Tests.Tuner
                 }
                 finally { drive.Disconnect(); }
             }
+        }
+
+        [Fact]
+        public void ATamagawaEncoderOfSeventeenBitsKeepsItsEncoderStatusOutput()
+        {
+            var outputs = new IOComboItemsModel().OutputFBItems;
+            var shown = (Dictionary<ComboObject, string>)new OutputFBItemsConverter().Convert(new object[] { null, outputs, 17 }, null, null, null);
+
+            Assert.Contains(shown.Keys, x => (OutputFunctionalBehavior)x.EnumValue == OutputFunctionalBehavior.TamagawaABSEncoderStatus);
         }
     }
 }
