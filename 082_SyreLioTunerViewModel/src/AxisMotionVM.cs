@@ -228,8 +228,6 @@ namespace SyreLio.Tuner.ViewModel
       {
         case "UnitMode":
           bool unitModelIsValidated = false;
-          // Here Position falls to default, so in Position mode the unit mode never counts as
-          // matching.
           switch (OperationModeConfig)
           {
             case OperationModeEnum.Torque:
@@ -240,6 +238,9 @@ namespace SyreLio.Tuner.ViewModel
               break;
             case OperationModeEnum.Current:
               unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.CurrentLoop;
+              break;
+            case OperationModeEnum.Position:
+              unitModelIsValidated = MotionToolModel.UnitMode == UnitMode.PositionLoop;
               break;
             default:
               unitModelIsValidated = false;
