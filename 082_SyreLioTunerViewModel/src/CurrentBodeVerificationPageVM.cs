@@ -42,11 +42,9 @@ namespace SyreLio.Tuner.ViewModel
                         this.UnRegisterModelEvents();
                     }
                     this._model = value as CurrentBodeVerificationPageModel;
-                    // This dereferences the new model before the null check below, so assigning
-                    // null or a model of another type throws here.
-                    this._model.PlotType = CurrentPlotType.ClosedLoopWithPreFilter;
                     if (this._model != null)
                     {
+                        this._model.PlotType = CurrentPlotType.ClosedLoopWithPreFilter;
                         this.RegisterModelEvents();
                     }
                     this.RaisePropertyChanged("Model");
