@@ -36,7 +36,7 @@ namespace SyreLio.Workspace.Command
             if (type == SenderTypes.SerialSingleGw || type == SenderTypes.IPSingleGw)
             {
                 TargetModel targetModelParent = MainModel.Instance.Workspace.Targets.GetTarget(node.Target.ParentGMASName);
-                if (targetModelParent == null || targetModelParent.CommunicationInfo.Type == SenderTypes.Offline)
+                if (targetModelParent == null || targetModelParent.CommunicationInfo == null || targetModelParent.CommunicationInfo.Type == SenderTypes.Offline)
                 {
                     return false;
                 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using SyreLio.Communication.Base;
+using SyreLio.Controller.Command;
 using SyreLio.Core.UI.ContextMenus;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
@@ -67,6 +68,29 @@ namespace SyreLio.Tests.Workspace
                 var controllerNode = tree.GetTreeNode(controller);
                 tree.UpdateContextMenuCommand.Execute(controllerNode);
                 Assert.DoesNotContain(controllerNode.ContextMenuList, i => i.Name == "SystemConfiguration_GMAS_ConnectGateways");
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
+
+        [Fact]
+        public void AGatewayIsNotConnectableWhileItsControllerHasNoCommunication()
+        {
+            string folder = StandInController.Folder("gateway-none");
+            try
+            {
+                Definitions.Load();
+                StandInController.Open(folder);
+                var tree = WorkspaceTreeContextMenuTests.Tree();
+                var gateway = AddGateway(tree);
+                // As the configuration view sets a Gold gateway of a CAN controller, and stores a
+                // controller whose communication is set to none.
+                gateway.CommunicationInfo = CommunicationInfo.CreateIPGWCommunicationInfo("127.0.0.1", "127.0.0.1", "5001");
+                MainModel.Instance.Workspace.Targets.OfType<MaestroTargetModel>().Single().CommunicationInfo = null;
+
+                Assert.False(CommandRepository.Instance.GetCommand("ConnectDeviceCommand").CanExecute(tree.GetTreeNode(gateway)));
             }
             finally
             {
