@@ -429,13 +429,13 @@ namespace SyreLio.Workspace.Command
 				((s & DevicePLCStatus.STAND_STILL) == DevicePLCStatus.STAND_STILL));
 		}
 		/// <summary>
-		/// Returns true while none of the moving, startup or stopping bits is set; the wait loop
-		/// ends once one appears.
+		/// Returns true while any of the moving, startup or stopping bits is set; the wait loop
+		/// ends once none is.
 		/// </summary>
 		private bool IsInMotion(GMASGroupTargetModel trg)
 		{
 			MC_STATE_GROUP s = (MC_STATE_GROUP)trg.MmcGroup.GroupReadStatus();
-			return !(((s & MC_STATE_GROUP.GROUP_MOVING) == MC_STATE_GROUP.GROUP_MOVING) ||
+			return (((s & MC_STATE_GROUP.GROUP_MOVING) == MC_STATE_GROUP.GROUP_MOVING) ||
 				((s & MC_STATE_GROUP.GROUP_STARTUP) == MC_STATE_GROUP.GROUP_STARTUP) ||
 				((s & MC_STATE_GROUP.GROUP_STOPPING) == MC_STATE_GROUP.GROUP_STOPPING));
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using SyreLio.Controller.Action;
@@ -7,6 +8,7 @@ using SyreLio.Core.UI.Tree;
 using SyreLio.Main.Model;
 using SyreLio.Target.Model;
 using SyreLio.Target.Model.TargetDevices;
+using SyreLio.Tests.Tools;
 using SyreLio.Workspace.Action;
 using SyreLio.Workspace.Command;
 using SyreLio.Workspace.Model.WorkspaceTree;
@@ -73,6 +75,39 @@ namespace SyreLio.Tests.Workspace
             {
                 MainModel.Instance.Workspace.RemoveAllTargets();
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The emergency stop with the stop-motors setting on, as the settings view sets it, on a
+        /// connected controller of the stand-in whose group stands still: the group is switched off
+        /// without waiting for a motion to end.
+        /// </summary>
+        [Fact]
+        public void TheEmergencyStopSwitchesOffAStandingGroupAtOnce()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("emergency-stop");
+            var settings = MainModel.Instance.SettingsModel.GeneralSettings;
+            bool stopMotors = settings.IsEmergencyButtonStopMotors;
+            try
+            {
+                var controller = StandInController.Add(folder);
+                ((IActionBaseExt<string>)ActionsRepository.Instance.GetIAction(typeof(CreateTargetGroupAction))).Execute(controller.Name);
+                // The controller holds the workspace's resources, so connecting opens no conflict dialog.
+                StandInController.Reach(controller);
+                StandInController.Connect(controller);
+                Assert.NotEmpty(controller.Groups);
+                settings.IsEmergencyButtonStopMotors = true;
+
+                var watch = Stopwatch.StartNew();
+                CommandRepository.Instance.GetCommand("EmergencyStopCommand").Execute(null);
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(5));
+            }
+            finally
+            {
+                settings.IsEmergencyButtonStopMotors = stopMotors;
+                StandInController.Clear(folder);
             }
         }
     }
