@@ -257,7 +257,8 @@ namespace SyreLio.Workspace.Command
         private void HandleFailedDownloadEvents()
         {
             _isSucceeded = false;
-            _statusUpdateTimer.Close();
+            if (_statusUpdateTimer != null)
+                _statusUpdateTimer.Close();
             Log.Error("Failed download resource file");
             // Polling is restarted whether the download succeeds or fails.
             _maestroTarget.DisablePollingThreads = false;
