@@ -363,16 +363,18 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
 
                     // Before a firmware download, an embedded IEC 61131 runtime and its startup
                     // flag must be cleared, and any startup script removed. Either step can end
-                    // the download when the user cancels.
+                    // the download on an error or when the user cancels.
                     if (MaestroTargetHelper.IsIec61131Embedded(maestro))
                     {
                         if (!DisableIecRuntime(maestro, maestroComm))
                         {
+                            commandCompleted = true;
                             return;
                         }
                     }
                     if (!DeleteGmasStartupScript(maestro, maestroComm))
                     {
+                        commandCompleted = true;
                         return;
                     }
 
