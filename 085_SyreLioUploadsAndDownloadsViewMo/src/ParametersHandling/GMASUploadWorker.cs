@@ -51,9 +51,8 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling
                 return;
             }
 
-            // A null error object lets the failure path tell whether the controller filled in a
-            // device error.
-            GMAS_ERROR result = null;
+            // The controller fills in the error object when the save fails.
+            GMAS_ERROR result = new GMAS_ERROR();
 
             // The controller must save its parameters before they are fetched. If saving fails, no
             // file is requested.
