@@ -178,7 +178,8 @@ namespace SyreLio.MoveAndSettle.ViewModel.ExperimentProcess.ExperimentCommandSte
                     var saveInEvd = new SaveRecording();
                     // Takes one data set from the queue per save. The save is skipped entirely
                     // when RecorderDataAccepted is not true.
-                    saveInEvd.Save(recorderBL.ToolModel.RecordingDataModelQueue.Dequeue(), edvFullPath);
+                    if (!saveInEvd.Save(recorderBL.ToolModel.RecordingDataModelQueue.Dequeue(), edvFullPath))
+                        throw new IOException(edvFullPath);
                 }
             }
             catch
