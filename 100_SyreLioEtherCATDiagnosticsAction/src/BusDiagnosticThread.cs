@@ -221,6 +221,7 @@ namespace SyreLio.EtherCATDiagnostics.Action
 
                 if (!MainModel.Instance.Workspace.Loaded) return;
 
+                bool tickCounted = false;
                 foreach (TargetModel trg in MaestroTrgCollection)
                 {
                     var target = trg as MaestroTargetModel;
@@ -236,9 +237,11 @@ namespace SyreLio.EtherCATDiagnostics.Action
                         }
 
                         // At the fast rate, the per-target checks run only every TimeoutIteration
-                        // ticks, keeping their period near the default one.
-                        if (Timeout == FastTimeout)
+                        // ticks, keeping their period near the default one. A tick is counted once
+                        // per cycle, so every target is checked on the same tick.
+                        if (Timeout == FastTimeout && !tickCounted)
                         {
+                            tickCounted = true;
                             CurrentIteration++;
                             CurrentIteration %= TimeoutIteration;
                             if (CurrentIteration != 0)
