@@ -17,6 +17,10 @@ using SyreLio.UploadsAndDownloads.ViewModel;
 using SyreLio.UploadsAndDownloads.ViewModel.Commands;
 using SyreLio.UploadsAndDownloads.ViewModel.ParametersHandling;
 using SyreLio.UploadsAndDownloads.Model.ParametersHandling;
+using SyreLio.UploadsAndDownloads.Model.WorkspaceFilesDownload;
+using SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadProcess;
+using SyreLio.Core.Base.Enums;
+using SyreLio.Core.UI.NotifyDirty;
 using SyreLio.Workspace.Action;
 using Xunit;
 
@@ -204,6 +208,47 @@ namespace SyreLio.Tests.UploadsAndDownloads
                     ((GMASNetworkTargetModel)row.Target).SendCommand("VP", out version);
                     Assert.Equal("31", version);
                 }
+            }
+            finally
+            {
+                StandInController.Clear(folder);
+            }
+        }
+
+        /// <summary>
+        /// The download page's run, with a firmware file picked for both drives behind the
+        /// controller (held open by another program, so its transfer fails): the drives' group is
+        /// sent, and its end names them.
+        /// </summary>
+        [Fact]
+        public void AWorkspaceFirmwareDownloadSendsTheFileToTheDrivesBehindTheController()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("wfd-foe");
+            try
+            {
+                GMASNetworkTargetModel a01;
+                var controller = OperationalWithTwoDrives(folder, out a01);
+                var drives = MainModel.Instance.Workspace.Targets.OfType<GMASNetworkTargetModel>().ToList();
+                foreach (var drive in drives)
+                    drive.Axis.PowerOff(DraleLix.GMAS.MMCLibDotNET.MC_BUFFERED_MODE_ENUM.MC_ABORTING_MODE);
+                string abs = Path.Combine(folder, "Gold_01.abs");
+                File.WriteAllText(abs, "firmware");
+
+                // The firmware page's tree, as it lists the controller and its drives, the file picked for each drive.
+                var tree = new FirmwareTarget { FirmwareTargetModel = controller, FirmwareTargetName = controller.Name, FirmwareType = FirmwareTargetTypeEnum.GMAS, Children = new NotifyDirtyCollection<FirmwareTarget>() };
+                foreach (var drive in drives)
+                    tree.Children.Add(new FirmwareTarget { FirmwareTargetModel = drive, FirmwareTargetName = drive.Name, ParentTarget = controller.Name, FirmwareType = FirmwareTargetTypeEnum.DriveEtherCATSlave, FirmwareVersion = new DriveFileVersion { FileProp = new FileInfo(abs) } });
+                var firmware = new FirmwareModel();
+                firmware.FirmwareCollection.Children = new NotifyDirtyCollection<FirmwareTarget> { tree };
+                var page = new DownloadPageModel();
+                foreach (var stage in page.StagesList.Skip(1)) stage.DownloadThisPhase = false;
+                using (new FileStream(abs, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    new WFDProcessCommand { PagesModels = new Dictionary<DownloadStageEnum, object> { { DownloadStageEnum.Firmware, firmware } } }.Execute(page);
+                    Assert.True(SpinWait.SpinUntil(() => page.DownloadStatus == ProcessStatusEnum.Done, TimeSpan.FromSeconds(60)));
+                }
+                Assert.Contains(page.StatusList, line => line.StatusDescripton.Contains(controller.Name + "." + a01.Name));
             }
             finally
             {
