@@ -123,26 +123,29 @@ namespace SyreLio.GmasIEC61131Programming.View.ProgramEditors.Tools
         }
 
         /// <summary>
-        /// This hides Control.Dispose instead of overriding it, so it only runs when called through
-        /// this type; disposal through a base reference skips closing the project.
+        /// This overrides Control.Dispose, so it also runs when the host disposes the control
+        /// through a base reference.
         /// </summary>
-        public new void Dispose()
+        protected override void Dispose(bool disposing)
         {
-            // The project is closed before the pages are cleared, because each page's CloseProject
-            // still needs its inner control and listeners.
-            this.CloseProject();
-
-            if (this.tabControl != null)
+            if (disposing)
             {
-                this.tabControl.TabPages.Clear();
+                // The project is closed before the pages are cleared, because each page's
+                // CloseProject still needs its inner control and listeners.
+                this.CloseProject();
+
+                if (this.tabControl != null)
+                {
+                    this.tabControl.TabPages.Clear();
+                }
+
+                this.pageGraphics = null;
+                this.pageBlocks = null;
+                this.pageEnums = null;
+                this.pageSpylist = null;
             }
 
-            this.pageGraphics = null;
-            this.pageBlocks = null;
-            this.pageEnums = null;
-            this.pageSpylist = null;
-
-            base.Dispose();
+            base.Dispose(disposing);
         }
 
         public FunctionBlocksDepositary FunctionBlocksDepositary
