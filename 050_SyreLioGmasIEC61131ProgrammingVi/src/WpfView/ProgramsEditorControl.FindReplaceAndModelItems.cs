@@ -462,7 +462,7 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
 
             // On an editor view, the variable is first shown in the editor's own dictionary.
             // Members of a profile skip this step and go to the routes below.
-            if (curPage.Component.ComponentType == ComponentType.Program && !variable.IsProfileMember && ShowInEditorDictionary(variable))
+            if (curPage != null && curPage.Component.ComponentType == ComponentType.Program && !variable.IsProfileMember && ShowInEditorDictionary(variable))
             {
                 return;
             }
@@ -518,13 +518,13 @@ namespace SyreLio.GmasIEC61131Programming.View.WpfView
                 return;
             }
 
-            if (curPage.Component.ComponentType == ComponentType.Graphic && curPage.Component.Project == variable.Project)
+            if (curPage != null && curPage.Component.ComponentType == ComponentType.Graphic && curPage.Component.Project == variable.Project)
             {
                 ShowInDictionary(curPage, variable);
                 return;
             }
 
-            if (curPage.Component.ComponentType == ComponentType.Program && curPage.Component.Project == variable.Project && ShowInEditorDictionary(variable))
+            if (curPage != null && curPage.Component.ComponentType == ComponentType.Program && curPage.Component.Project == variable.Project && ShowInEditorDictionary(variable))
             {
                 return;
             }
