@@ -660,9 +660,9 @@ namespace SyreLio.EtherCATConfig.Model
                             // The padding length fills up to the next alignment. For example, 20 bits
                             // with 16-bit alignment gives a 12-bit padding PDO.
                             RxTxPdoEtherCAT alRxPdo = AddAlignment(alignment - (tempSize % alignment), rxSm, rxSu, pair, "MDP_Rx");
-                            // The padding PDO index comes from the group's RxPdo value for both
-                            // directions. A second group with the same value makes Add throw on
-                            // the duplicate key.
+                            // The padding PDO index comes from the group's RxPdo value (TxPdo for
+                            // the Tx padding). A second group with the same value makes Add throw
+                            // on the duplicate key.
                             slaveConfig.SlaveMain.Device.RxPdoList.Add(alRxPdo.Index, alRxPdo);
                         }
                         tempSize = txSize;
@@ -793,7 +793,7 @@ namespace SyreLio.EtherCATConfig.Model
 
 			uint rp = 0;
 			// If the value can't be parsed, rp stays 0 and the PDO index is 0.
-			Utility.GetHexOrDecValue(pair.Value.RxPdo, ref rp);
+			Utility.GetHexOrDecValue(r_t == "MDP_Tx" ? pair.Value.TxPdo : pair.Value.RxPdo, ref rp);
 
 			RxTxPdoEtherCAT pdo = new RxTxPdoEtherCAT
 			{
