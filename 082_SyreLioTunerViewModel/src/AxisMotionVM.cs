@@ -361,6 +361,10 @@ namespace SyreLio.Tuner.ViewModel
               unitModelIsValid = currenUnitMode == UnitMode.CurrentLoop;
               currenUnitMode = UnitMode.CurrentLoop;
               break;
+            case OperationModeEnum.Position:
+              unitModelIsValid = currenUnitMode == UnitMode.PositionLoop;
+              currenUnitMode = UnitMode.PositionLoop;
+              break;
             default:
               unitModelIsValid = false;
               currenUnitMode = UnitMode.PositionLoop;
