@@ -418,14 +418,14 @@ namespace SyreLio.Workspace.Command
 		}
 
 		/// <summary>
-		/// Returns true while none of the Motion, Ready or Standstill bits is set; as soon as any
-		/// one is set, the wait loop ends.
+		/// Returns true while the Motion bit is set or neither the Disabled nor the Standstill bit
+		/// is; the wait loop ends once the axis is disabled or stands still.
 		/// </summary>
 		private bool IsInMotion(GMASNetworkTargetModel trg)
 		{
 			DevicePLCStatus s = (DevicePLCStatus)trg.Axis.ReadStatus();
-			return !(((s & DevicePLCStatus.DISCRETE_MOTION) == DevicePLCStatus.DISCRETE_MOTION) ||
-				((s & DevicePLCStatus.DISABLED) == DevicePLCStatus.DISABLED) ||
+			return ((s & DevicePLCStatus.DISCRETE_MOTION) == DevicePLCStatus.DISCRETE_MOTION) ||
+				!(((s & DevicePLCStatus.DISABLED) == DevicePLCStatus.DISABLED) ||
 				((s & DevicePLCStatus.STAND_STILL) == DevicePLCStatus.STAND_STILL));
 		}
 		/// <summary>
