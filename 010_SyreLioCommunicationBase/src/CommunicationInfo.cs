@@ -327,12 +327,15 @@ namespace SyreLio.Communication.Base
                                     reader.Read();
                                     str_comPort = reader.Value;
                                     break;
+                                case "DEV_NAME":
+                                    reader.Read();
+                                    devName = reader.Value;
+                                    break;
                                 default:
                                     break;
                             }
                         }
                     }
-                    // No DEVNAME case is read for USB gateways, so devName is still empty here.
                     _sI = CreateUSBCommunication(devName, SenderTypes.USBSingleGw, str_comPort);
                     break;
                 case "USB_MULTI":
@@ -390,9 +393,7 @@ namespace SyreLio.Communication.Base
                                     reader.Read();
                                     str_comPort = reader.Value;
                                     break;
-                                // The reader looks for DEVNAME while ToXMLString writes DEV_NAME,
-                                // so a round trip does not restore the device name.
-                                case "DEVNAME":
+                                case "DEV_NAME":
                                     reader.Read();
                                     devName = reader.Value;
                                     break;
@@ -474,7 +475,7 @@ namespace SyreLio.Communication.Base
                                     reader.Read();
                                     port = StringHelper.ParseUint16(reader.Value);
                                     break;
-                                case "DEVNAME":
+                                case "DEV_NAME":
                                     reader.Read();
                                     devName = reader.Value;
                                     break;

@@ -15,6 +15,14 @@ namespace SyreLio.Tests.Communication
         }
 
         [Fact]
+        public void AnIPGatewayEntryReadBackKeepsItsDeviceName()
+        {
+            var info = CommunicationInfo.CreateDriveUDPCommunication("Axis1", SenderTypes.IPSingleGw, "10.0.0.5", "10.0.0.1", 5001);
+            var read = CommunicationInfo.CreateCommunicationInfo("<COMM>" + info.ToXMLString() + "</COMM>");
+            Assert.Equal("Axis1", read.DeviceName);
+        }
+
+        [Fact]
         public void AMaskedBHLeavesThePlainBHAtItsSubindex()
         {
             var dictionary = new ObjectDictionary();
