@@ -480,8 +480,8 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
             };
 
             // The in-use check also creates the lock file when it succeeds. A lock file written by
-            // this call is released after the compiler exits, or when the command line cannot be
-            // built.
+            // this call is released after the compiler exits, or when the compiler files cannot be
+            // written or the command line cannot be built.
             if (IsCompilerInUse(settings))
             {
                 ret.Response = ResponseType.Error;
@@ -771,8 +771,8 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
 
         /// <summary>
         /// Writes the compiler toolset into the compiler folder. Existing files are kept when the
-        /// compiler executable is present and recreation is not forced. Returns null in every case,
-        /// so compilation always proceeds to Run.
+        /// compiler executable is present and recreation is not forced. Returns null when the files
+        /// are in place, and the error when writing them fails, so compilation stops before Run.
         /// </summary>
         private CompileResponse CreateCompilerFolder()
         {
@@ -874,6 +874,8 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                     CompileResponse comResponse = new CompileResponse(_settings.Num);
                     comResponse.Response = ResponseType.Error;
                     comResponse.Message = string.Format(LibraryErrorDescriptions.ErrorCreatingCompilerCommonFiles, ex);
+                    ReleaseInUse();
+                    return comResponse;
                 }
 
                 // Rewriting the files can take time, so the lock file is re-created to refresh its
