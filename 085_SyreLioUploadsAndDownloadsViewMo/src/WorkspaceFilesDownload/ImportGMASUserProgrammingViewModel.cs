@@ -179,15 +179,15 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload
             string to;
             string from; 
             var path = GetFromAndTo(maestroModel, prjInfo, out from, out to);
-            // The folder is created before the try block, so a failure there is not reported in
-            // the output list.
-            if (!Directory.Exists(path))
-            {
-                Directory.CreateDirectory(path);
-            }
-
             try
             {
+                // The folder is created inside the try block, so a failure there is reported in
+                // the output list.
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+
                 // The image can be removed after CanImport ran, so its existence is checked again
                 // before copying.
                 if(!File.Exists(from))
