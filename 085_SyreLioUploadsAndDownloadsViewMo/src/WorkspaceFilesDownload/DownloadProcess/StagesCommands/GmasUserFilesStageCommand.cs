@@ -63,10 +63,13 @@ namespace SyreLio.UploadsAndDownloads.ViewModel.WorkspaceFilesDownload.DownloadP
                     Directory.CreateDirectory(ecamTempPath);
                 }
 
-                // On abort this returns without StageFinished, the base call or deleting the temp
-                // folders.
+                // On abort this finishes the stage and returns without the base call or deleting
+                // the temp folders.
                 if (DownloadModel.DownloadStatus == ProcessStatusEnum.Closing)
+                {
+                    StageFinished();
                     return;
+                }
 
                 // Targets still disconnected after the connect step are skipped; only those with
                 // listed files get a command.
