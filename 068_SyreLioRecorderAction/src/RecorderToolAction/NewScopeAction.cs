@@ -518,6 +518,12 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
 				if (xAxisSignalSetup != null)
 				{
 					SignalData signalData = toolModel.DispData.RecordingData.SignalDataList.FirstOrDefault((SignalData s) => s.AxisRef == new SignalsUtils().GetActualTargetAxisRef(xAxisSignalSetup) && ((s.SignalMetaData != null && xAxisSignalSetup.MetaData != null && s.SignalMetaData.SignalIndex == xAxisSignalSetup.MetaData.SignalIndex && s.DeveloperID == xAxisSignalSetup.DeveloperID) || (s.PIData != null && xAxisSignalSetup.PIData != null && s.PIData.InOutType == xAxisSignalSetup.PIData.InOutType && s.PIData.VarOffset == xAxisSignalSetup.PIData.VarOffset)));
+					// The X axis signal of a chart with no signals of its own is not recorded.
+					if (signalData == null)
+					{
+						chartData.ChartPersistent.XAxisSignal = null;
+						return;
+					}
 					signalData.Name = xAxisSignalSetup.Name;
 					// In auto mode, when a partial chunk shorter than the recording length
 					// arrives, the new values are appended to the existing X axis signal. Their X

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using DraleLix.Common.EASComponents.Recording;
 using DraleLix.GMAS.MMCLibDotNET;
+using DraleLix.GMAS.MMCLibDotNET.Recording;
 using SyreLio.Communication.Base;
 using SyreLio.Communication.GMAS;
 using SyreLio.Controller.Action;
@@ -161,6 +163,46 @@ namespace SyreLio.Tests.Recorder
                 Assert.Matches(@"ErrorDispatchingService\.ShowErrorMessage[^\n]*codeID[^\n]*\n[^\n]*StartRecordingAction\.Execute", refused.StackTrace);
                 Assert.False(tool.SelectedTarget.IsInRecordingMode);
                 Assert.False(tool.IsInRecording);
+            }
+            finally
+            {
+                tool?.Deactivate();
+                StandInController.Clear(folder);
+            }
+        }
+
+        /// <summary>
+        /// An X axis signal dropped on a chart that shows no signal of its own: the other chart's
+        /// signal is recorded and the recording ends without an error.
+        /// </summary>
+        [Fact]
+        public void AnXAxisSignalOnAChartWithoutSignalsLetsTheRecordingEndWell()
+        {
+            Definitions.Load();
+            string folder = StandInController.Folder("recording");
+            RecorderToolModel tool = null;
+            try
+            {
+                GMASNetworkTargetModel drive;
+                tool = RecorderOnTheController(folder, out drive);
+                var signals = tool.GmasAxes[drive].SignalSetups;
+                var editor = new SignalsSetupEditorModel(tool);
+                Action<IActionBaseExt<SignalsSetupEditorBaseModel>>(typeof(InitializeSignalsSetupEditorAction)).Execute(editor);
+                editor.SignalsSetupList[0] = new[] { (SignalSetupBase)signals.First() }.ToList();
+                editor.XAxisSignals[1] = signals.Last();
+                Action<IActionBaseExt<SignalsSetupEditorModel>>(typeof(SaveSignalsSetupAction)).Execute(editor);
+                tool.CurrentRecordingSetup.RecorderGapIndex = 1;
+                tool.CurrentRecordingSetup.RecordingLength = 400;
+
+                var steps = new List<MaestroRecordStep>();
+                ((GmasRecorderBL)tool.RecorderBL).UpdateEvent += (step, total, current) => { lock (steps) steps.Add(step); };
+                var tab = RibbonExRepository.Instance.GetRibbonsByToolID(tool.ID).OfType<RecordingRibbonViewModel>().Single();
+                ((IToolRibbonTab)tab).ToolModel = tool;
+                tab.StartRecordCommand.Execute(null);
+                Assert.True(SpinWait.SpinUntil(() => !tool.SelectedTarget.IsInRecordingMode, TimeSpan.FromSeconds(10)));
+
+                lock (steps) Assert.DoesNotContain(MaestroRecordStep.MAESTRO_RECORD_ERROR, steps);
+                Assert.Equal(400, tool.DispData.ChartDataList[0].SignalDisplayDataList.Single().SignalData.DataCollection.GetYList().Count);
             }
             finally
             {
