@@ -904,6 +904,13 @@ namespace SyreLio.Recorder.Action.RecordingAction
                     {
                         AbortRecording();
                     }
+                    else
+                    {
+                        // A triggered run's worker ends uncancelled only when it failed; the error
+                        // is already reported, so the recorder is stopped as on a status error.
+                        _recorderActive = false;
+                        StopRecording();
+                    }
                 }
 
             }
