@@ -130,8 +130,7 @@ namespace SyreLio.Recorder.Action.AnalysisActions
             // dTime - time of calculation, taken from the values of Collection One
             double yOld, yCurr, dTime;
             // Each step adds xValues[i] times the change in y; for example x = 1, 2 and y = 3, 5
-            // give 1, then 1 + 2 * (5 - 3) = 5. The first entry is xValues[0], not a y-based
-            // value.
+            // give 0, then 0 + 2 * (5 - 3) = 4. The integral starts at 0.
             dTime = yOld = 0;
 
             analysisYValues = new List<double>();
@@ -140,7 +139,7 @@ namespace SyreLio.Recorder.Action.AnalysisActions
                 dTime = xValues[i]; //[ms]
                 yCurr = yOld;
                 yOld = yValues[i];
-                analysisYValues.Add(i == 0 ? xValues[i] : analysisYValues[i - 1] + dTime * (yOld - yCurr));
+                analysisYValues.Add(i == 0 ? 0 : analysisYValues[i - 1] + dTime * (yOld - yCurr));
             }
         }
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using SyreLio.Recorder.Action;
 using SyreLio.Recorder.Model;
+using SyreLio.Recorder.Model.Analysis;
 using Xunit;
 
 namespace SyreLio.Tests.Recorder
@@ -31,6 +33,23 @@ namespace SyreLio.Tests.Recorder
             Assert.Equal(new List<double> { -1, 4, 0, 0 }, data.GetYList());
             Assert.Equal(-1, data.GetYMin());
             Assert.Equal(30, data.GetLastX());
+        }
+
+        /// <summary>
+        /// The integral of a signal over the time axis starts at 0: a constant 2 gives 0, 2, 4.
+        /// </summary>
+        [Fact]
+        public void AnIntegralOverTimeStartsAtZero()
+        {
+            Definitions.Load();
+            var signal = new SignalData();
+            signal.DataCollection.SetData(new List<double> { 0, 1, 2 }, new List<double> { 2, 2, 2 });
+            var analysis = new AnalysisModel(AnalysisType.Integral) { Factor = 1, IncludeAxisXIntoCollectionTwo = true, XValues = signal.DataCollection.GetXList() };
+            analysis.CollectionOne.Add(signal);
+
+            new AnalysisUtils().GetAnalysisActionByType(AnalysisType.Integral).Execute(analysis);
+
+            Assert.Equal(new List<double> { 0, 2, 4 }, analysis.ResultSignal.DataCollection.GetYList());
         }
     }
 }
