@@ -280,11 +280,15 @@ namespace SyreLio.Recorder.Action.RecorderToolAction
                 {
                     // The trigger is bound to the axis with the matching name. If a name was saved
                     // but no such axis exists any more, the whole trigger is reset to a fresh
-                    // TriggerSetup. That reset drops the trigger handlers just copied in.
+                    // TriggerSetup, which takes over the trigger handlers as well.
                     recordingSetup.TriggerSetup.Target = toolModel.GmasAxes.SingleOrDefault(s => s.Key.Name == recordingSetup.TriggerSetup.TargetName).Key;
                     if (recordingSetup.TriggerSetup.Target == null && recordingSetup.TriggerSetup.TargetName != null)
                     {
                         recordingSetup.TriggerSetup = new TriggerSetup();
+                        foreach (var item in toolModel.RecordingSetups[toolModel.SelectedTarget].TriggerSetup.GetPropertyChangedInvokationList())
+                        {
+                            recordingSetup.TriggerSetup.PropertyChanged += (System.ComponentModel.PropertyChangedEventHandler)(item);
+                        }
                     }
                     else if (recordingSetup.TriggerSetup.TriggerSignal != null)
                     {
