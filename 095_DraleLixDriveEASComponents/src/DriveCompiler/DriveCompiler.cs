@@ -772,7 +772,8 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
         /// <summary>
         /// Writes the compiler toolset into the compiler folder. Existing files are kept when the
         /// compiler executable is present and recreation is not forced. Returns null when the files
-        /// are in place, and the error when writing them fails, so compilation stops before Run.
+        /// are in place, and the error, also sent to the callback, when writing them fails, so
+        /// compilation stops before Run.
         /// </summary>
         private CompileResponse CreateCompilerFolder()
         {
@@ -874,6 +875,7 @@ namespace DraleLix.Drive.EASComponents.DriveCompiler
                     CompileResponse comResponse = new CompileResponse(_settings.Num);
                     comResponse.Response = ResponseType.Error;
                     comResponse.Message = string.Format(LibraryErrorDescriptions.ErrorCreatingCompilerCommonFiles, ex);
+                    NotifayCallback(ResponseType.Error, comResponse.Message);
                     ReleaseInUse();
                     return comResponse;
                 }
