@@ -97,6 +97,7 @@ namespace SyreLio.EtherCATConfig.Command.Mailbox
             StopProgressBackground();
             _coEModel.EtherCATToolModel.CancelMailboxWaitedDialogEvent -= EtherCATToolModel_CancelMailboxWaitedDialogEvent;
             _updateOdcoECommandEnabled = true;
+            _coEModel.UpdateODCoECommandEnabled = _updateOdcoECommandEnabled;
         }
 
         /// <summary>
